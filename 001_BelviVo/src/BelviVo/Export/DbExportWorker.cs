@@ -1,0 +1,67 @@
+using LanraVia;
+using LanraVia.Export;
+
+namespace BelviVo.Export
+{
+	public class DbExportWorker
+	{
+		/// <summary>
+		/// Builds a default parameter set for the given format, with a progress control that has
+		/// every option switched off.
+		/// </summary>
+		public static IDbExportDestination Create(MarksExportFormat format)
+		{
+			var para = new MarksExportParameter();
+			para.Format = format;
+
+			var progress = new UI.ReportProgressControl(false, false, false);
+
+			var exporter = Create(para, progress.ReportProgress);
+			return exporter;
+		}
+
+		/// <summary>
+		/// Maps the export format to its destination; the selection is passed only to the CSV
+		/// exporter.
+		/// </summary>
+		public static IDbExportDestination Create(MarksExportParameter para, ReportProgressDelegate progress, LanraVia.Db.Selection selection = null)
+        {
+        	if ( para.Format == MarksExportFormat.gpxExport)
+        	{
+        		return new GpxExporter(para, progress);
+          }
+        	if ( para.Format == MarksExportFormat.GarminGpx)
+        	{
+        		return new GarminGpxExporter(para, progress);
+          }
+            if ( para.Format == MarksExportFormat.TomTomGpx)
+            {
+                return new TomTomGpxEporter(para, progress);
+            }
+            if (para.Format == MarksExportFormat.TomTomRoute)
+            {
+                return new TomTomItnExporter(para, progress);
+            }
+            else if (para.Format == MarksExportFormat.Kmz || para.Format == MarksExportFormat.Kml)
+        	{
+            		return new KMLExporter(para, progress);
+        	}
+        	else if (para.Format == MarksExportFormat.csvExport)
+        	{
+        		return new CSVExporter(para, progress, selection);
+        	}
+          else if (para.Format == MarksExportFormat.QvxPackage)
+          {
+            return new QmpExporter(para, progress);
+          }
+          else if (para.Format == MarksExportFormat.QvxVectorPackage)
+          {
+            return new CyterixExporter(para, progress);
+          }
+
+                // Formats without a matching branch return null, so callers must check the result.
+                return null;
+        }
+	}
+
+}

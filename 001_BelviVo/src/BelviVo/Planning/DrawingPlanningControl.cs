@@ -1,0 +1,84 @@
+namespace BelviVo.Planning
+{
+    using System;
+    using System.Threading.Tasks;
+    using Eto.Drawing;
+    using Eto.Forms;
+    using LanraVia;
+    using LanraVia.Db;
+    using LanraVia.Localization;
+    using QvxApp.UI.Xplorer;
+    using BelviVo.UI;
+    using BelviVo.UI.Xplorer;
+
+
+    /// <summary>
+    /// Side-panel planner for a new freehand drawing; one shared instance is created lazily on
+    /// first access to Instance.
+    /// </summary>
+    public class DrawingPlanningControl : TableLayout, IControl, ITourPlanner
+    {
+        private DetailsControl _details;
+
+        /// <summary>
+        /// Shared across activations so each new drawing gets a distinct suffix: first "…1", then
+        /// "…2", and so on; it is never reset.
+        /// </summary>
+        static int _newDrawingCount;
+        private static DrawingPlanningControl _instance { get; set; }
+        public static DrawingPlanningControl Instance => _instance = _instance == null ? new DrawingPlanningControl() : _instance;
+        public IMarkEx MarkEx { get; private set; }
+
+
+
+        public string AddCommandText => AppResources.AddToDrawing;
+        public string AddCommandIcon => "";
+        /// <summary>
+        /// Left empty here, so points passed to this planner are not added to the drawing.
+        /// </summary>
+        async public Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+        {
+        }
+    
+        async public Task SetActive(bool active)
+        {
+            if (active)
+            {
+				// Prefix increment runs before concatenation, so the first drawing is numbered 1,
+				// not 0.
+				Drawing drawing = new LanraVia.Db.Drawing { Name = AppResources.TextNewDrawing + ++_newDrawingCount } ;
+				MarkEx = new DrawingEx(drawing) { 
+					TourPlanner = this,
+					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
+					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
+				};
+                Selection s = await TourPlanning.OpenTour(MarkEx);
+                await _details.ShowDetails(s, typeof(DrawingDetailsControl));
+            }
+            else
+            {
+                // Details are cleared and the tour closed before MarkEx is detached and nulled,
+                // because both calls still receive the current MarkEx.
+                await _details.ClearDetails();
+                await TourPlanning.CloseTour(MarkEx);
+                (MarkEx as IMarkWithPointsEx).TourPlanner = null;
+                MarkEx = null;
+            }
+            (
+                QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.DrawInMap)
+                    as SylaNor.Maps.IMapControlQvx1
+            )
+            ?.DrawInMap?.DrawInMap(active, this);
+        }
+
+        public int UniqueId { get; private set; }
+        public string Title { get; set; }
+        public int Order { get; set; }
+        public UID Content { get; }
+
+        public void SetFocus()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using Eto.Drawing;
+using Eto.Forms;
+
+using LanraVia;
+using LanraVia.Db;
+using QvX.Qmz;
+using QvX.Directories;
+
+using SylaNor.Maps;
+
+using BelviVo.Workflows;
+
+using QvxUserShared.User;
+using BelviVo.UI.Xplorer;
+using BelviVo.UI;
+using BelviVo.Planning;
+using LanraVia.Navi.Planning;
+using LanraVia.Maps.Projection;
+
+namespace BelviVo.Planning
+{
+	/// <summary>
+	/// Planning modes; Off is the first member and therefore the default value of an unset field.
+	/// </summary>
+	enum Mode
+	{
+		Off,
+		NewRoute,
+		Roundtrip,
+		Download,
+		NewTrack,
+		NewWps,
+		PrintMap,
+		ExportMap,
+		NewDrawing,
+	}
+}

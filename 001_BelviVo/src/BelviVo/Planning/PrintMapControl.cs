@@ -1,0 +1,46 @@
+namespace BelviVo.Planning
+{
+	using System;
+    using System.Threading.Tasks;
+    using Eto.Drawing;
+    using Eto.Forms;
+    using LanraVia;
+    using LanraVia.Db;
+    using BelviVo.UI;
+    using BelviVo.UI.Maps.Dialogs;
+    /// <summary>
+    /// Side-panel tool for map printing; activation starts the export control and deactivation
+    /// closes it, with one lazily created instance.
+    /// </summary>
+    public class PrintMapControl : TableLayout, IControl, ITourPlanner
+	{
+		
+		private MapExportControl _mapExportControl;
+        private static PrintMapControl _instance { get; set; }
+        public static PrintMapControl Instance => _instance = _instance == null ? new PrintMapControl() : _instance;
+
+
+        async public Task SetActive(bool active)
+		{
+			if (active)
+			{
+				await _mapExportControl.Start();
+			}
+			else
+			{
+				_mapExportControl.Close();
+			}
+		}
+
+        public int UniqueId { get; private set; }
+        public string Title { get; set; }
+        public int Order { get; set; }
+        public UID Content { get; }
+
+        public void SetFocus()
+        {
+        }
+
+
+    }
+}

@@ -1,0 +1,20 @@
+using Eto.Forms;
+using Eto.Drawing;
+using System.Security.Policy;
+using LanraVia.Localization;
+using Color = System.Drawing.Color;
+using SecuritySchema;
+using QvXLib;
+
+namespace BelviVo.UI.Dialogs
+{
+    /// <summary>
+    /// Empty window type; it adds nothing to Form yet.
+    /// </summary>
+    public class Toast : Form
+    {
+        public Toast()
+        {
+        }
+    }
+}

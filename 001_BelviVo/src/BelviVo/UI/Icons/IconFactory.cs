@@ -1,0 +1,136 @@
+using System.Reflection;
+using Eto.Drawing;
+using System.Linq;
+using LanraVia;
+using System.Collections.Generic;
+using BelviVo.Skia;
+using System;
+
+namespace BelviVo.UI.Icons
+{
+    /// <summary>
+    /// Loads images from the embedded resources of this assembly; only explorer bitmaps are cached.
+    /// </summary>
+    public class IconFactory
+    {
+        static Dictionary<string, Bitmap> _cacheXplorer = new Dictionary<string, Bitmap>();
+        private static List<string> _resources;
+        private static Assembly _assembly;
+        private static Logging _collectingUsedPngs;
+
+        static IconFactory()
+        {
+            _assembly = typeof(IconFactory).Assembly;
+            // Only .png in three casings and lower-case .svg are picked up.
+            _resources = _assembly.GetManifestResourceNames()
+                .Where(n => n.EndsWith(".png") || n.EndsWith(".PNG") || n.EndsWith(".Png") || n.EndsWith(".svg"))
+                .ToList();
+        }
+
+        public static Bitmap GetToolbarIcon(string name, int sizepx = 0, int scale = 2)
+        {
+            var toolbarname = string.Format("{0}.svg", name);
+            // Substring match with no case sensitivity; the first matching resource wins, so a
+            // short name can match a longer one.
+            var resname = _resources.Find(r => r.ContainsCaseInvariant(toolbarname));
+
+            Bitmap bmp;
+            if (!string.IsNullOrEmpty(resname))
+                using (var s = _assembly.GetManifestResourceStream(resname))
+                {
+                    var h = sizepx > 0 ? sizepx : QvxApp.Settings.MainWindowLayout.ToolbarButtonImageSize;
+                    // At DPI factor 1 the size is used as is; otherwise it is scaled by DPI and
+                    // then by scale, e.g. 24 px at 1.5 with scale 2 gives 72.
+                    int pixel = EtoHelper.ScreenDpiFactor == 1f ? h : (int)(h * EtoHelper.ScreenDpiFactor) * scale;
+                    bmp = SkiaConversions.GetBitmapFromSvg(s, pixel);
+                }
+            else
+            {
+                // There is no SVG - so try png
+                var toolbarpngname = string.Format(@"toolbar.{0}.png", name);
+                var pngresname = _resources.Find(r => r.ContainsCaseInvariant(toolbarpngname));
+                if (!string.IsNullOrEmpty(pngresname))
+                {
+                    var h = (int)(QvxApp.Settings.MainWindowLayout.ToolbarButtonImageSize * EtoHelper.ScreenDpiFactor);
+                    var png = GetBitmapILFromResource(pngresname);
+                    if (png.Height != h)
+                    {
+                        // Keeps aspect ratio: a 48x32 image at h = 24 becomes 36x24.
+                        var width = (float)png.Width * h / png.Height;
+                        return new Bitmap(png, (int)width, h, ImageInterpolation.High);
+                    }
+                    return png;
+                }
+                return null;
+            }
+            return bmp;
+        }
+
+        public static Bitmap GetXplorerBitmap(string name)
+        {
+            if (!_cacheXplorer.ContainsKey(name))
+            {
+                string toolbarname = $@"xplorerbitmaps.{name}.png";
+                var resname = _resources.Find(r => r.ContainsCaseInvariant(toolbarname));
+                if (string.IsNullOrEmpty(resname))
+                    return null;
+                var bmp = GetBitmapILFromResource(resname);
+                // The cache holds one shared bitmap per name; names with no resource are never
+                // cached and are searched again each time.
+                bmp.ID = name;
+                _cacheXplorer.Add(name, bmp);
+            }
+            return _cacheXplorer[name];
+        }
+
+        public static Icon GetIcon(string name)
+        {
+            var resname = _resources.Find(r => r.ContainsCaseInvariant(name));
+            return GetIconFromResource(resname);
+        }
+
+        public static Bitmap GetWindowIcon(string name, int size = 0)
+        {
+            var resname = _resources.Find(r => r.ContainsCaseInvariant(name));
+            // No match or a load failure gives null; a size then throws on the null image.
+            var icon = GetBitmapILFromResource(resname);
+            if (size > 0)
+                return new Bitmap(icon, size, size, ImageInterpolation.High);
+            return icon;
+        }
+
+        /// <summary>
+        /// Returns null on any load failure after printing all resource names.
+        /// </summary>
+        private static Bitmap GetBitmapILFromResource(string resname)
+        {
+            try
+            {
+                return Bitmap.FromResource(resname);
+            }
+            catch (Exception)
+            {
+                ListResources();
+                return null;
+            }
+        }
+
+        private static Icon GetIconFromResource(string resname)
+        {
+            try
+            {
+                return Icon.FromResource(resname);
+            }
+            catch (Exception)
+            {
+                ListResources();
+                return null;
+            }
+        }
+
+        private static void ListResources()
+        {
+            HelperX.PrintAllResources(typeof(IconFactory).Assembly);
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using Eto;
+using Eto.Forms;
+using System;
+using LanraVia;
+using BelviVo.Gps;
+
+namespace BelviVo.UI
+{
+    /// <summary>
+    /// Check command for popup menus that logs each change of its checked state and follows the
+    /// licence edition.
+    /// </summary>
+    public class PopupMenuCheckCommand : CheckCommand, IButtonEx
+    {
+        public PopupMenuCheckCommand(EventHandler<EventArgs> executed) : base(executed) { }
+
+        public string Text { get => MenuText; set => MenuText = value; }
+
+        protected override void OnCheckedChanged(EventArgs e)
+        {
+            // Status logged is 1 when checked and 0 when not, taken after the change.
+            clsWiki.LogButton(clsWiki.enuButtonTypes.PopupMenuCheckButton, Text, Checked ? 1 : 0);
+            base.OnCheckedChanged(e);
+        }
+
+        #region IButtonEx Members
+
+        public IVersion Allowed { get; set; }
+        /// <summary>
+        /// Setting this applies the current edition at once, so the command starts in the right
+        /// state.
+        /// </summary>
+        public IVersion AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
+
+        public void SetAllowed(IVersionBase h)
+        {
+            if (Allowed == IVersion.None) { return; }
+            var show = h.IsAllowed(Allowed);
+            Enabled = show;
+            // MenuText may be null before a text is set; the null check skips the prefix then.
+            MenuText = MenuText?.TogglePrefix(Helper._NoEntrySign, !show);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,65 @@
+using Eto;
+using Eto.Forms;
+using LanraVia;
+using BelviVo.Gps;
+using System;
+
+namespace BelviVo.UI
+{
+    /// <summary>
+    /// Popup menu command with the same edition lock as MainMenuItemEx: once forbidden, Enabled
+    /// stays false.
+    /// </summary>
+    public class PopupMenuCommandEx : Command, IButtonEx
+    {
+        public PopupMenuCommandEx(EventHandler<EventArgs> executed) : base(executed) { _ok = true; }
+
+        public string Text { get => MenuText; set => MenuText = value; }
+
+        private bool _ok;
+        public new bool Enabled
+        {
+            get
+            {
+                return base.Enabled;
+            }
+
+            set
+            {
+                // Blocks re-enabling while the edition forbids this command.
+                if (!_ok)
+                {
+                    base.Enabled = false;
+                    return;
+                }
+
+                base.Enabled = value;
+            }
+        }
+
+        protected override void OnExecuted(System.EventArgs e)
+        {
+            clsWiki.LogButton(clsWiki.enuButtonTypes.PopupMenuButton, Text, 0);
+            base.OnExecuted(e);
+        }
+
+
+        #region IButtonEx Members
+
+        public IVersion Allowed { get; set; }
+        /// <summary>
+        /// Applies the current edition as soon as the restriction is assigned.
+        /// </summary>
+        public IVersion AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
+
+        public void SetAllowed(IVersionBase h)
+        {
+            if (Allowed == IVersion.None) { return; }
+            // Must be set before Enabled so the guarded setter takes the new value.
+            _ok = h.IsAllowed(Allowed);
+            Enabled = _ok;
+            MenuText = MenuText?.TogglePrefix(Helper._NoEntrySign, !_ok);
+        }
+        #endregion
+    }
+}

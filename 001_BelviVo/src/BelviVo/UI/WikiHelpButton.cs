@@ -1,0 +1,23 @@
+using Eto.Forms;
+using LanraVia;
+using LanraVia.Localization;
+using BelviVo.Gps;
+
+namespace BelviVo.UI
+{
+    /// <summary>
+    /// Small "?" link that opens the given help page.
+    /// </summary>
+    public class WikiHelpButton : LinkButton
+    {
+        public WikiHelpButton(string wikilink)
+        {
+            Text = "?";
+            Click += (s, e) => 
+            {
+                Helper.OpenWiki(wikilink);
+            };
+            ToolTip = "Open Info-Webpage to " + AppResources.HelpPageTitle;
+        }
+    }
+}

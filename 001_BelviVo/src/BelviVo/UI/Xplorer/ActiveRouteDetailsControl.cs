@@ -1,0 +1,51 @@
+using System;
+using System.Threading.Tasks;
+using Eto.Drawing;
+using Eto.Forms;
+using LanraVia.Db;
+
+namespace BelviVo.UI.Xplorer
+{
+    public class ActiveRouteDetailsControl : DetailsControl
+	{
+        public ActiveRouteDetailsControl(Action<Selection> calldetails, string nameofdetailsToremember) : base(null, calldetails, nameofdetailsToremember)
+        {}
+
+        /// <summary>
+        /// Hides the info, links and style tabs plus the options button and name box, and turns the
+        /// save button into a labelled action for the route. The base task is returned unawaited,
+        /// so these changes are applied right after ShowDetails starts, not after it finishes.
+        /// </summary>
+        public override Task ShowDetails(Selection selection, Type showthisTab = null)
+        {
+            Task t = base.ShowDetails(selection, showthisTab);
+            _lazyTabControl.t9C(typeof(InfoControl),false);
+            _lazyTabControl.t9C(typeof(LinksControl), false);
+            _lazyTabControl.t9C(typeof(StyleControl), false);
+            _saveButton.Button.Image = Icons.IconFactory.T9T(LanraVia.hxK.QwF,0,2);
+            _saveButton.Button.Text = LanraVia.hxK.QvPqW + selection.MarkFirstItem.Name;
+            _optionsButton.Visible = false;
+            _txtName.Visible = false;
+            return t;
+        }
+
+        /// <summary>
+        /// Returns true only when unsaved changes exist and the user declines to discard them;
+        /// discarding reloads the selection before continuing.
+        /// </summary>
+        public override async Task<bool> CheckDirtySavedCancel()
+        {
+            if (!_selection.Dirty)
+                return false;
+            if (UI.Helper.kYf(LanraVia.Localization.AppResources.NaviCancelRecalc, null, MessageBoxDefaultButton.OK))
+            {
+                _selection.Dirty = false;
+                _selection.Reload();
+                dkH();
+                return false;
+            }
+            return true;
+        }
+
+    }
+}

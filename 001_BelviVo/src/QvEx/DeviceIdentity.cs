@@ -1,0 +1,38 @@
+using BelviVo.TaskProgress;
+using BelviVo.User;
+using System.Collections.Generic;
+using LanraVia;
+using BelviVo;
+using QvxUserShared.User;
+
+namespace QvEx
+{
+    public class DeviceIdentity
+    {
+        internal static L74 Identity { get; private set; }
+
+        /// <summary>
+        /// The identity is built once per process, from system ids followed by hardware ids, plus
+        /// the device id and the UI language.
+        /// </summary>
+        static DeviceIdentity()
+        {
+            var hardwareIds = Native.Hardware.HardwareIds();
+            var systemIds = HelperSystem.SystemIds();
+            var ids = new List<string>();
+            ids.AddRange(systemIds);
+            ids.AddRange(hardwareIds);
+            var deviceId = Native.Hardware.DeviceId();
+            var language = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+            Identity = new L74(ids, deviceId, language);
+        }
+
+        internal static bool MatchesThisDevice(string id)
+        {
+            // An empty id never matches this device.
+            if (string.IsNullOrEmpty(id)) return false;
+            var idl = new L74(id);
+            return Identity.Q6i(idl, 1);
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Eto.Forms;
+using Eto.Drawing;
+using LanraVia;
+using LanraVia.Db;
+using LanraVia.Db.EnumsConsts;
+using LanraVia.Geo;
+using LanraVia.Localization;
+using BelviVo;
+using BelviVo.Commands.Maps;
+using BelviVo.Database;
+using BelviVo.Globals;
+using BelviVo.Helpers;
+using BelviVo.Resources;
+using BelviVo.Settings;
+using BelviVo.UI;
+using BelviVo.UI.Maps;
+using BelviVo.UI.XplorerHelpers;
+
+namespace QvxPhotos
+{
+    /// <summary>
+    /// Places a selection of photos on a recorded track by matching capture times, with a user-set
+    /// time offset.
+    /// </summary>
+    public class AssignCoordinates
+    {
+        public async static Task ShowDialog(Selection selection)
+        {
+
+            LabelNumericStepper offsetpicker;
+            LanraVia.Db.Selection selection0 = selection;
+            {
+                var foundtrackelement=(QvxApp.MapsManager.ActiveInstance?.GetMarks(eDatatypes.Track).Where(t=>t.Track.Count>3).ToList());
+
+
+
+                // This photo already has a coordinate, so it anchors the offset; it is left out of
+                // the later repositioning.
+                IMarkEx photowithcoordinate = selection.Find(p => p.Coordinate().IsCoordinateOk());
+
+                Label description = new Label{Text=AppResources.PhotoAssign1};
+                offsetpicker = new LabelNumericStepper(AppResources.TimeDifference, 0, -10000000, 10000000, 10,0);
+                bool allok = true;
+
+                // A null track list (no active map) skips this check, yet the track search below
+                // would then throw on it.
+                if (foundtrackelement?.Count == 0)
+                {
+                    // no tracks
+                    allok = false;
+                    description.Text = description.Text + L.blk0 + AppResources.PhotoAssignErr1;
+                }
+                if (photowithcoordinate == null)
+                {
+                    // no photos with coordinates
+                    allok = false;
+                    description.Text = description.Text + L.blk0 + AppResources.PhotoAssignErr2;
+                }
+                if (selection.Count <= 1)
+                {
+                    allok = false;
+                    description.Text = description.Text + L.blk0 + AppResources.PhotoAssignErr3;
+                }
+
+                if (allok)
+                {
+                    IMarkEx phototrack = null;
+                    QvxApp.MapsManager.Active.ShowInMap(selection ,MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+              
+
+                    System.Action findlocationaction = async () =>
+                    {
+                        int offset = (int)offsetpicker.Value;
+                        // Only the other photos are moved, so the anchor photo keeps its
+                        // coordinate whatever the offset.
+                        var sel2 = new Selection((from s in selection0 where s!=photowithcoordinate select s).ToList());
+                        foreach (var selected in sel2)
+                        {
+                            IMarkPoint photolml = selected.Mark as IMarkPoint;
+                            var closestpoint = phototrack.Track.ClosestPointTime(photolml, offset, out var dist);
+                            phototrack.Track.InterpolateTime(photolml , closestpoint ,dist);
+                            await HelperPhotos.GetAddress(selected.Mark as Photo);
+                        }
+                        sel2.Save(true);
+                        await QvxApp.CommandManager.UpdateAfterChange(sel2);
+                    };
+
+
+                    // Picks the track whose time-matched point lies closest to the anchor photo,
+                    // at zero offset.
+                    int smallestdist = Int32.MaxValue;
+                    foreach (var track in foundtrackelement)
+                    {
+                        int dist;
+                        track.Track.ClosestPointTime(photowithcoordinate.Mark as IMarkPoint,0, out dist);
+                        if (dist < smallestdist)
+                        {
+                            smallestdist = dist;
+                            phototrack = track;
+                        }
+
+                    }
+                    // The handler is hooked before the value is set, so setting the start offset
+                    // below repositions every photo once at once.
+                    offsetpicker.OnNewValue += (v) => findlocationaction();
+                    // The start offset is the distance found for the nearest track; without a
+                    // match it stays Int32.MaxValue.
+                    offsetpicker.Value = smallestdist;
+                 }
+
+                var dialogcontent = StandardLayouts.VerticalStack( description, offsetpicker);
+                new Controls.FormEx(AppResources.PhotoAssign2, L.blk1, dialogcontent, AppResources.TextClose, null, true) { Minimizable = false,ShowInTaskbar = false, Size = new Eto.Drawing.Size(300, 300) }.Show();
+            }
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using OpenTK.Graphics.OpenGL;
+using System.Collections.Generic;
+
+namespace SylaNor.Maps.OTK
+{
+    public sealed partial class ShaderSimpleColorWorld : IShaders
+    {
+        
+        /// <summary>
+        /// Two-stage program taking only the transform and size values. It has no color or style
+        /// uniforms, so any value sent for them is ignored.
+        /// </summary>
+        public ShaderSimpleColorWorld()
+        {
+            Shaders = new List<Shader>()
+            {
+                LoadVertexShader(),
+                LoadFragmentShader()
+            };
+            // "thickness" and "pixelsize" are kept only if the GLSL actually uses them.
+            Uniforms = new List<string>()
+            {
+                "ModelViewProjection",
+                "thickness",
+                "pixelsize"
+            };
+        }
+
+        public List<Shader> Shaders
+        {
+            get; private set;
+        }
+
+        public List<string> Uniforms
+        {
+            get; private set;
+        }
+
+        private Shader LoadVertexShader()
+        {
+            return new Shader(ShaderType.VertexShader, vertexShader);
+        }
+
+        private Shader LoadFragmentShader()
+        {
+            return new Shader(ShaderType.FragmentShader, fragmentShader);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace SylaNor.Maps.Scene {
+    public partial class GraphicsRendererImg32OpenCv : IGraphicsRendererImg32 {
+
+        /// <summary>
+        /// Builds a square target, using width for both sides.
+        /// </summary>
+        public GraphicsRendererImg32OpenCv(int width, int segments) : this(width, width, segments, true) {
+        }
+
+        public SylaNor.Maps.Export.MapExportParameter ExportParameter { get; set; }
+        public bool IsPrinting { get { return ExportParameter != null; } }
+        public bool NeedBackground { get; set; }
+
+        public Img32 Image { get; set; }
+
+        public int Width { get; private set; }
+        public int Height { get; private set; }
+        public int Segments { get; private set; }
+
+        /// <summary>
+        /// The raw pixel data is always resized to Width by Height, whatever its own size.
+        /// </summary>
+        public void SetRawData(byte[] pixelData) {
+            var img = new Img32(pixelData);
+            Image = img.Resize(Width, Height, true);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using LanraVia.Cyterix;
+using System.Drawing;
+
+namespace SylaNor.Maps.Source
+{
+	class CyterixImageTile : Tile
+	{
+		/// <summary>
+		/// Bitmap for a tile drawn as an image.
+		/// </summary>
+		public Bitmap Image { get; set; }
+	}
+
+}

@@ -1,0 +1,169 @@
+using OpenTK;
+using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
+using LanraVia;
+using QvX.Debug;
+using QvXApp;
+using SylaNor.Maps.OTK;
+using SylaNor.Maps.World;
+using System;
+using System.Collections.Generic;
+using QvX.HelperData;
+using static SylaNor.Maps.OTK.ShaderTexture;
+
+namespace SylaNor.Maps.Source
+{
+    /// <summary>
+    /// Renders a bitmap through a UV-warped mesh into an offscreen framebuffer and reads it back.
+    /// All GL calls run on the loop's own thread and its own GL context.
+    /// </summary>
+    public class LoopActionReprojectTexture : SameThreadLoopJobs<Bitmap> {
+        private int _bmpWidth;
+        private int _bmpHeight;
+        private int _segments;
+
+        private ShaderProgram _shader;
+        private VertexBuffer<TextureVertex> _vertexBuffer;
+        private VertexArray<TextureVertex> _vertexArray;
+
+        private uint fb;
+        private uint rb;
+
+        private Job _job;
+        private IDisposable windowcleanup;
+
+        /// <summary>
+        /// The framebuffer size and mesh segment count are fixed in InitLoop, so any change
+        /// restarts the loop to rebuild them.
+        /// </summary>
+        public void SetSize(int width, int height, int segments) {
+            if(width != _bmpWidth || height != _bmpHeight || segments != _segments) {
+                _bmpWidth = width;
+                _bmpHeight = height;
+                _segments = segments;
+                StopLoop();
+                RunLoop();
+            }
+        }
+        /// <summary>
+        /// Blocks until RenderJob has run on the loop thread. Only one job field exists, so calls
+        /// must not overlap.
+        /// </summary>
+        public override Bitmap DoJob(params object[] parameter) {
+            float[,] uv = parameter[0] as float[,];
+            Bitmap bmp1 = parameter[1] as Bitmap;
+            _job = new Job() { Bmp1 = bmp1, Bmp2 = null, Uv = uv };
+            ReportNewJob();
+            Bitmap result = _job.Bmp2;
+            _job = null;
+            return result;
+        }
+        protected override void InitLoop() {
+            base.InitLoop();
+            var ctx = new GLWindowContext();
+            ctx.MakeCurrent();
+            windowcleanup = ctx;
+
+            HelperOGL.CheckError();
+            float width = 1;
+            float height = 1;
+            // A unit orthographic view over 0..1 in both axes, matching the mesh area passed to
+            // TileMesh.Create.
+            var ortho = Matrix4.CreateOrthographic(width , height, 0, 2);
+            var modelview = Matrix4.LookAt(width / 2, height / 2, 1, width / 2, height / 2, 0, 0, 1, 0);
+
+            _shader = new ShaderProgram(new ShaderTexture());
+            _shader.SetUniforms(new List<Tuple<string, object>> { Tuple.Create<string, object>(Strings.Get(5558), ortho), Tuple.Create<string, object>(Strings.Get(5596), modelview) }, System.Array.Empty<Tuple<string, object>>());
+
+            _vertexBuffer = TileMesh.Create(new LanraVia.Geo.LocationArea(1, 0, 0, 1), _segments, new SylaNor.Maps.World.Shape.Simple());
+            // Interleaved vertex layout of five floats per vertex: position (3) at offset 0, then
+            // texture coordinates (2) at offset 12 bytes.
+            _vertexArray = new VertexArray<TextureVertex>(_vertexBuffer,
+                new VertexAttribute(Strings.Get(4984), 3, VertexAttribPointerType.Float, sizeof(float) * 5, 0),
+                new VertexAttribute(Strings.Get(5076), 2, VertexAttribPointerType.Float, sizeof(float) * 5, sizeof(float) * 3));
+
+            HelperOGL.CheckError();
+
+            //create FrameBuffer for rendering
+            fb = GLX.GenFramebuffer();
+            GLX.BindFramebuffer(FramebufferTarget.Framebuffer, fb);
+            HelperOGL.CheckError();
+
+
+            rb = GLX.GenRenderbuffer();
+            GLX.BindRenderbuffer(RenderbufferTarget.Renderbuffer, rb);
+            HelperOGL.CheckError();
+            GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, _bmpWidth, _bmpHeight);
+            HelperOGL.CheckError();
+            GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, rb);
+            HelperOGL.CheckError();
+
+            var status = GL.CheckFramebufferStatus(FramebufferTarget.Framebuffer);
+            // On an incomplete framebuffer this only checks the GL error state; it does not abort.
+            if(status != FramebufferErrorCode.FramebufferCompleteExt) {
+                HelperOGL.CheckError();
+            }
+
+
+            //alle Ausgaben in den FBO:
+            GL.Viewport(0, 0, _bmpWidth, _bmpHeight);
+            // Flat 2D output, so depth testing and depth writes are off.
+            GL.Disable(EnableCap.DepthTest);
+            GL.DepthMask(false);
+
+
+        }
+
+        protected override void CancelLoop() {
+            base.CancelLoop();
+            //cleanup
+            GLX.BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
+            // The renderbuffer is unbound before it is deleted. The window context is disposed
+            // last, after its GL objects are gone.
+            GLX.DeleteRenderbuffer(rb);
+            GLX.DeleteFramebuffer(fb);
+
+            HelperOGL.DeleteVertexArray(ref _vertexArray);
+            windowcleanup.Dispose();
+
+        }
+
+        protected override void RenderJob() {
+            if(_job != null && _vertexArray != null) {
+                GL.ClearColor(0f, 0f, 0f, 0f);
+                GL.Clear(ClearBufferMask.ColorBufferBit);
+                HelperOGL.CheckError();
+                // The UVs are replaced per job, so the same mesh samples the source bitmap
+                // differently each time.
+                _vertexBuffer.SetUV(_job.Uv);
+                _vertexArray.Bind(_shader);
+                HelperOGL.CheckError();
+                // The texture is created per job and deleted after readback, so no textures pile
+                // up across jobs.
+                var texture = _job.Bmp1.CreateBitmap1pxBorder(true, false);
+                GL.BindTexture(TextureTarget.Texture2D, texture);
+                HelperOGL.CheckError();
+                _vertexArray.Render();
+                HelperOGL.CheckError();
+
+                // Readback covers the full framebuffer size, so the result always has the SetSize
+                // dimensions whatever the input size.
+                _job.Bmp2 = new Bitmap(_bmpWidth, _bmpHeight);
+                using(var descriptor = ImageLockableDescriptor.RandomColorLockable(_job.Bmp2.PixelBytesRGBA())) {
+                    GL.ReadPixels(0, 0, _bmpWidth, _bmpHeight, HelperOGL.GetPixelFormat(32), PixelType.UnsignedByte, descriptor.ImageData);
+                }
+                HelperOGL.CheckError();
+
+                HelperOGL.DeleteTexture(ref texture);
+            }
+            // Runs even without a job or mesh, so a waiting DoJob is always released, with a null
+            // result in that case.
+            ReportJobDone();
+        }
+        class Job {
+            public Bitmap Bmp1;
+            public Bitmap Bmp2;
+            public float[,] Uv;
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace SylaNor.Maps.World.Draw
+{
+    public class DeletePoints : IDrawInMap
+    {
+        private BelviVo.UI.StatusButton _button;
+        private DrawManager _manager;
+        private string _defaultCursor;
+        private string? cursor;
+        public string? CursorName 
+        { 
+            get => cursor;
+            private set 
+            {
+                cursor = value;
+                _manager.CursorHasChanged();
+            } 
+        }
+        private bool _isActive;
+        private LanraVia.Db.IMarkEx? _deletableObject;
+        private bool _drawOnce;
+
+        public DeletePoints(BelviVo.UI.StatusButton a, DrawManager b)
+        {
+            _defaultCursor = "DeleteArrow";
+            KeyForActivation = 'D';
+            _manager = b;
+            _button = a;
+        }
+
+        public string UsePointCommandLabel => LanraVia.Localization.AppResources.DrawDeletePoints;
+        public bool CanUsePoint { get; }
+        public char KeyForActivation { get; }
+        public bool IsActive
+        {
+            get { return _isActive; }
+            set 
+            {
+                _deletableObject = null;
+                _drawOnce = false;
+                _isActive = value;
+                Eto.Forms.Application.Instance.Invoke(() =>
+                {
+                    _button.Status = _isActive ? BelviVo.UI.StatusButton.eStatus.Active : BelviVo.UI.StatusButton.eStatus.NotActive;
+                    return _button.Status;
+                });
+            }
+        }
+
+        public bool IsDeletableObject(List<LanraVia.Db.IMarkEx>? objects)
+        {
+            if (objects == null)
+                return false;
+
+            _deletableObject = objects.Find(o => o.IsEditable() && o.Mark is LanraVia.Db.IMarkPoint && BelviVo.UI.Maps.ProjectManagerControl.IsJobLoaded(o, o.Parent()));
+
+            return _deletableObject != null;
+        }
+
+        public async Task DrawOnce(List<LanraVia.Db.IMarkEx> objects, Rubberband? rubberband, Magnet magnet, LanraVia.Geo.Coordinate coo)
+        {
+            _drawOnce = true;
+            var mouse = new LanraVia.Maps.CurrentMouseKeysStatus { state = LanraVia.Maps.eMouseStatus.Up };
+            _ = await DrawContinous(mouse, coo, objects, rubberband, magnet);
+        }
+
+        public async Task<bool> DrawContinous(LanraVia.Maps.CurrentMouseKeysStatus mouse, LanraVia.Geo.Coordinate coo, List<LanraVia.Db.IMarkEx>? objects, Rubberband? rubberband, Magnet magnet)
+        {
+            if (IsActive == false)
+                return false;
+
+            if (mouse.state == LanraVia.Maps.eMouseStatus.Move)
+            {
+                if (IsDeletableObject(objects))
+                {
+#if !WINDOWS
+                    CursorName = "DeleteCursor.cur";
+#endif
+                    magnet.TrackObject(_deletableObject!.Coordinate());
+                    return false;
+                }
+                else
+                {
+                    CursorName = _defaultCursor;
+                    return false;
+                }
+            }
+            else if (mouse.state == LanraVia.Maps.eMouseStatus.Up)
+            {
+                if (_deletableObject != null)
+                {
+#if !WINDOWS
+                    CursorName = "HandCursor.cur";
+#endif
+                    if (_deletableObject is LanraVia.Db.RouteWaypointEx)
+                        await BelviVo.QvxApp.CommandManager.DeleteStation(new LanraVia.Db.Selection(_deletableObject));
+                    else if (_deletableObject is LanraVia.Db.TrackpointEx)
+                        BelviVo.QvxApp.CommandManager.DeleteTrackPoint(new LanraVia.Db.Selection(_deletableObject));
+                    else if (_deletableObject is LanraVia.Db.DrawingEntityEx)
+                        await BelviVo.QvxApp.CommandManager.RemoveObj3(new LanraVia.Db.Selection(_deletableObject));
+                    else if (_deletableObject is LanraVia.Db.WaypointEx)
+                    {
+                        var w = _deletableObject;
+                        BelviVo.QvxApp.UndoManager.SaveInUndoStack(w, LanraVia.Db.WhatsChanging.Deleted);
+                        _ = await BelviVo.UI.Xplorer.Dialogs.Delete.DeleteWaypoint(w); 
+                    }
+                    else if (_deletableObject is LanraVia.Db.CalpointEx  calpoint)
+                    {
+                        calpoint.DeletePoint();
+                        await Eto.Forms.Application.Instance.Invoke(async () => await BelviVo.QvxApp.CommandManager.UpdateAfterChange(new LanraVia.Db.Selection(calpoint.ParentMap)));
+                    }
+                    else
+                        BelviVo.Helper.Todo("Object deleting unknown: " + _deletableObject);
+
+                    if (_drawOnce)
+                        IsActive = false;
+                    CursorName = _defaultCursor;
+                    return true;
+                }
+                return false;
+            }
+            CursorName = _defaultCursor;
+
+            return false;
+        }
+    }
+}

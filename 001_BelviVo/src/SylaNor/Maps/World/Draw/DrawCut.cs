@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Eto.Forms;
+using LanraVia.Db;
+using LanraVia.Geo;
+using LanraVia.Maps;
+using BelviVo;
+using BelviVo.Settings;
+using BelviVo.UI;
+using BelviVo.UI.Maps;
+using BelviVo.UI.Xplorer.Dialogs;
+using SylaNor.Maps.OTK;
+
+namespace SylaNor.Maps.World.Draw
+{
+	/// <summary>
+	/// Map tool that splits a route or track at a clicked point; the part after the cut becomes a
+	/// new object.
+	/// </summary>
+	public class DrawCut : IDrawInMap
+	{
+		private StatusButton _button;
+		private DrawManager _manager;
+		private string _defaultCursor;
+		private string cursor;
+		private bool _isActive;
+
+		private IMarkEx _cutObject;
+
+		public DrawCut(StatusButton a, DrawManager b)
+		{
+			_defaultCursor = Translator.LibMap.DrawCut;
+			KeyForActivation = 'T';
+			_manager = b;
+			_button = a;
+		}
+
+
+		public string CursorName
+		{
+			get => cursor;
+			private set
+			{
+				cursor = value;
+				_manager.RefreshCursor();
+			}
+		}
+
+		public string UsePointCommandLabel => Translator.LibMap.DrawCutChange;
+
+		public bool CanUsePoint { get; }
+
+		public char KeyForActivation { get; }
+
+		public bool IsActive
+		{
+			get => _isActive;
+			set
+			{
+				_cutObject = null;
+				_isActive = value;
+				Application.Instance.Invoke(() => _button.Status = IsActive ? StatusButton.eStatus.on : StatusButton.eStatus.off);
+			}
+		}
+
+
+		public bool GetUpdatedParent(List<IMarkEx> objs)
+		{
+			if (objs == null)
+				return false;
+			// Only editable track or route points whose parent has the same type can serve as cut
+			// points.
+			_cutObject = objs.Find(o =>
+			{
+				if (o.IsEditable())
+				{
+					if (o is TrackpointEx || o is RouteWaypointEx)
+					{
+						return ProjectManagerControl.IsSameType(o, o.Parent());
+					}
+				}
+
+				return false;
+			});
+			return _cutObject != null;
+		}
+
+		public async Task<bool> MouseEvent(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
+		{
+			if (IsActive)
+			{
+				if (mouse.state == eMouseStatus.Moving)
+				{
+					// Hovering refreshes _cutObject, so a release acts on the last point the
+					// cursor snapped to.
+					if (GetUpdatedParent(objects))
+					{
+						CursorName = Translator.LibMap.Cursor_Edit;
+						magnet.MagnetSet(_cutObject.Coordinate());
+						return false;
+					}
+
+					CursorName = _defaultCursor;
+				}
+				else if (mouse.state == eMouseStatus.ButtonLeftUp)
+				{
+					// A release with nothing under the cursor does nothing.
+					if (_cutObject == null)
+					{
+						return false;
+					}
+
+					var p = _cutObject.Parent();
+					IMarkEx newObject = null;
+					if (_cutObject is RouteWaypointEx && p is RouteEx)
+					{
+						CursorName = Translator.LibMap.Cursor_Wait;
+						QvxApp.UndoManager.StartBlock(p, WhatsChanging.Moving, null);
+						newObject = TrackProzessor.Cut((RouteEx) p, (RouteWaypoint) _cutObject.Mark);
+						// Both halves of a route are optimised after the cut.
+						await QvxApp.CommandManager.Optimize(p, _manager.ReportProgress, true);
+						await QvxApp.CommandManager.Optimize(newObject, _manager.ReportProgress, true);
+					}
+					else if (_cutObject is TrackpointEx && p is TrackEx)
+					{
+						CursorName = Translator.LibMap.Cursor_Wait;
+						QvxApp.UndoManager.StartBlock(p, WhatsChanging.Moving, null);
+						newObject = TrackProzessor.Cut((TrackEx) p, (Trackpoint) _cutObject.Mark);
+						QvxApp.CommandManager.FixParent(p, false, true);
+					}
+					else
+					{
+						return false;
+					}
+
+					// The new part is saved before it is shown and recorded as created, so both
+					// the map and the undo entry refer to a stored object.
+					newObject.Save(true);
+					QvxApp.MapsManager.Active.ShowInMap(new Selection(newObject), MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+					// Undo therefore has two blocks: changes to the original, then the creation of
+					// the new part.
+					QvxApp.UndoManager.StartBlock(newObject, WhatsChanging.Created, null);
+					await QvxApp.CommandManager.UpdateAfterNew(new Selection(newObject), false);
+
+					CursorName = _defaultCursor;
+					return true;
+				}
+				else
+				{
+					CursorName = _defaultCursor;
+				}
+			}
+
+			return false;
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using Eto.Forms;
+using BelviVo.Models;
+using System;
+
+namespace kG
+{
+    public class Bdz : Button
+    {
+        protected override void OnClick(EventArgs a)
+        {
+            // The log label falls back from Text to ToolTip and then to the width, so an icon-only
+            // button still gets a non-empty entry.
+            string text = Text;
+            if (string.IsNullOrEmpty(text)) text = ToolTip;
+            if(string.IsNullOrEmpty(text)) text = "  BUTTON_" + Width.ToString();
+            W70.o6H(W70.Qe6.Wo6g, text, 0, string.Empty);
+            base.OnClick(a);
+        }
+    }
+}

@@ -1,0 +1,820 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+
+namespace kG
+{
+    /// <summary>
+    /// Convencience class to cover the bitmap
+    /// </summary>
+    public class RasterImage
+    {
+        public RasterImage(global::kG.VGP<global::System.Byte>[,] pixels)
+        {
+            global::kG.pya.KLDsXz();
+            this.Pixels = pixels;
+        }
+
+        public RasterImage(byte[] Bitmap)
+        {
+            kG.pya.KLDsXz();
+            this.Pixels = tdm.ldX(Bitmap);
+        }
+
+        public RasterImage(byte[] Bitmap, System.Drawing.Rectangle cropRectangle)
+        {
+            kG.pya.KLDsXz();
+            this.Pixels = tdm.ldX(Bitmap);
+            if (!cropRectangle.IsEmpty)
+            {
+                // A non-empty crop is scaled back up by the whole-number ratio of full width to
+                // crop width. Integer division drops the remainder: a 1000-wide bitmap cropped to
+                // 300 gives a factor of 3, so the result is 900 wide, not 1000.
+                global::kG.RasterImage cropped = this.Crop(cropRectangle.X, cropRectangle.Y, cropRectangle.Width, cropRectangle.Height);
+                // If the crop is wider than the full bitmap, this factor is 0.
+                int factor = this.Width / cropped.Width;
+                global::kG.RasterImage scaled = cropped.ScaleF((float)factor);
+                this.Pixels = scaled.Pixels;
+            }
+        }
+
+        public RasterImage(global::System.Runtime.InteropServices.GCHandle pinnedBitmap, int[] pixels, int w, int h,
+            bool flipX, bool flipY)
+        {
+            kG.pya.KLDsXz();
+            mCw<VGP<byte>> image =
+                new mCw<VGP<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, uGo.s0K<VGP<byte>>().z0A() * w,
+                    (object)pinnedBitmap, new Action<object>(handle => ((GCHandle)handle).Free()));
+            this.Pixels = cTt.LD9(image);
+            this.Flip(flipX, flipY);
+        }
+
+        public void Flip(bool flipX, bool flipY)
+        {
+            if (flipX)
+            {
+                this.Pixels = vCo.AHb<VGP<byte>>(this.Pixels, sC4.Vertical);
+            }
+
+            if (flipY)
+            {
+                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new eCg<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
+            }
+        }
+
+        private void SwapRedBlue(VGP<byte> s, ref VGP<byte> d)
+        {
+            d.V7A = s.I7Q;
+            d.n71 = s.n71;
+            d.I7Q = s.V7A;
+            d.I7F = s.I7F;
+        }
+
+        public RasterImage(int x, int y)
+        {
+            kG.pya.KLDsXz();
+            this.Pixels = new global::kG.VGP<byte>[y, x];
+        }
+
+        public RasterImage(int x, int y, VGP<byte> color)
+            : this(x, y)
+        {
+            kG.pya.KLDsXz();
+            this.Fill(color);
+        }
+
+        public global::kG.RasterImage Clone()
+        {
+            return new global::kG.RasterImage(global::kG.DkF.KHI<global::kG.VGP<byte>>(this.Pixels));
+        }
+
+        public void DrawOverlay(global::kG.RasterImage overlay)
+        {
+            this.DrawOverlayScaled(overlay, new Eto.Drawing.RectangleF(0f, 0f, (float)this.Width, (float)this.Height));
+        }
+
+        public void DrawOverlayAt(global::kG.RasterImage overlay, global::kG.Mdh pos, bool centered = false)
+        {
+            this.DrawOverlayAt(overlay, pos.X, pos.Y, centered);
+        }
+
+        public void DrawOverlayAt(global::kG.RasterImage overlay, int x, int y, bool centered = false)
+        {
+            if (centered)
+            {
+                x -= overlay.Width / 2;
+                y -= overlay.Height / 2;
+            }
+
+            this.ApplyPixels(overlay.Pixels, x, y);
+        }
+
+        public void DrawOverlayScaled(global::kG.RasterImage overlay, Eto.Drawing.RectangleF ovR)
+        {
+            VGP<byte>[,] overlayToApply;
+            bool resize = overlay.Width != ovR.Width || overlay.Height != ovR.Height;
+            if (resize)
+            {
+                overlayToApply = overlay.Resize((int)ovR.Width, (int)ovR.Height, true).Pixels;
+            }
+            else
+            {
+                overlayToApply = overlay.Pixels;
+            }
+
+            this.ApplyPixels(overlayToApply, (int)ovR.Left, (int)ovR.Top);
+        }
+
+        private void ApplyPixels(global::kG.VGP<byte>[,] pixelsToApply, int left, int top)
+        {
+            int destIdx = 0;
+            int imgH = this.Height;
+            int imgW = this.Width;
+            int sourceIdx = 0;
+            int sH = global::kG.DkF.gHl<global::kG.VGP<byte>>(pixelsToApply);
+            int sW = global::kG.DkF.Width<global::kG.VGP<byte>>(pixelsToApply);
+            int sRegW = sW;
+            int sRegH = sH;
+            if (top < 0)
+            {
+                // A negative top skips that many whole source rows: with top = -3 and a source
+                // width of 10, reading starts at flat index 30 and three fewer rows are copied.
+                int topOffset = global::System.Math.Abs(top) * sW;
+                sourceIdx += topOffset;
+                sRegH -= global::System.Math.Abs(top);
+            }
+            else if (top > 0)
+            {
+                // Source and destination positions are flat indices (row * width + column). They
+                // are split back into row and column at the start of each row below.
+                int destTop = top * imgW;
+                destIdx += destTop;
+                // Rows that would run past the bottom of this image are dropped.
+                if (top + sRegH > imgH)
+                {
+                    sRegH = imgH - top;
+                }
+            }
+
+            if (left < 0)
+            {
+                int xSourceOffset = global::System.Math.Abs(left);
+                sourceIdx += xSourceOffset;
+                sRegW -= xSourceOffset;
+            }
+            else if (left > 0)
+            {
+                int xDestLeft = left;
+                destIdx += xDestLeft;
+                // Columns that would run past the right edge of this image are dropped.
+                if (xDestLeft + sW > imgW)
+                {
+                    sRegW = imgW - xDestLeft;
+                }
+            }
+
+            // The overlay lies wholly outside this image, so there is nothing to copy.
+            if (sRegW < 1 || sRegH < 1)
+            {
+                return;
+            }
+
+            if (sRegH > this.Height)
+            {
+                sRegH = this.Height;
+            }
+
+            if (sRegW > this.Width)
+            {
+                sRegW = this.Width;
+            }
+
+            for (int rH = 0; rH < sRegH; rH++)
+            {
+                int destOffsetY = destIdx / imgW;
+                int destOffsetX = destIdx % imgW;
+                int sourceOffsetY = sourceIdx / sW;
+                int sourceOffsetX = sourceIdx % sW;
+                // Only the region worked out above is touched. Source and destination each advance
+                // by their own row width after every row.
+                for (int rW = 0; rW < sRegW; rW++)
+                {
+                    global::kG.VGP<byte> px = pixelsToApply[sourceOffsetY, sourceOffsetX + rW];
+                    // A fully opaque pixel (I7F == 255) is copied as is. A pixel with I7F of 0 is
+                    // skipped, which leaves the destination unchanged. Anything in between is
+                    // blended.
+                    if (px.I7F == byte.MaxValue)
+                    {
+                        this.Pixels[destOffsetY, destOffsetX + rW] = px;
+                    }
+                    else if (px.I7F > 0)
+                    {
+                        this.Pixels[destOffsetY, destOffsetX + rW] =
+                            global::kG.RasterImage.BlendOver(px, this.Pixels[destOffsetY, destOffsetX + rW]);
+                    }
+                }
+
+                sourceIdx += sW;
+                destIdx += imgW;
+            }
+        }
+
+        /// <summary>
+        /// Composites mask over dst, using I7F as coverage for each. Example: a mask with I7Q 200
+        /// and I7F 128 over a dst with I7Q 100 and I7F 255 gives I7Q = 200*128/255 +
+        /// 100*255*127/65025 = 100 + 49 = 149, and I7F = 128 + 255*127/255 = 255. Products fit in
+        /// int, and the result is truncated to byte.
+        /// </summary>
+        public static VGP<byte> BlendOver(VGP<byte> mask, VGP<byte> dst)
+        {
+            return new VGP<byte>()
+            {
+                I7Q = (byte)((int)mask.I7Q * mask.I7F / 255 + dst.I7Q * dst.I7F * (255 - (int)mask.I7F) / 65025),
+                n71 = (byte)((int)mask.n71 * mask.I7F / 255 + dst.n71 * dst.I7F * (255 - (int)mask.I7F) / 65025),
+                V7A = (byte)((int)mask.V7A * mask.I7F / 255 + dst.V7A * dst.I7F * (255 - (int)mask.I7F) / 65025),
+                I7F = (byte)((int)mask.I7F + dst.I7F * (255 - (int)mask.I7F) / 255)
+            };
+        }
+
+        public void BlendWith(global::kG.RasterImage mask)
+        {
+            // This runs once per pixel over this image's width and height. It indexes mask with
+            // the same coordinates, so mask must be at least as large as this image. This image's
+            // pixels are the ones placed on top.
+            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+                {
+                    this.Pixels[thread.Qg9, thread.AgO] =
+                        global::kG.RasterImage.BlendOver(this.Pixels[thread.Qg9, thread.AgO], mask.Pixels[thread.Qg9, thread.AgO]);
+                }),
+                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+        }
+
+        /// <summary>
+        /// This is a linear mix weighted by src.I7F. At 255, rt is 0 and src is returned. At 0, rt
+        /// is 1 and dst is returned. At 128, the result lies about half way between the two. I7F
+        /// always comes from dst.
+        /// </summary>
+        public VGP<byte> Mix(VGP<byte> src, VGP<byte> dst)
+        {
+            float rt = 1f - src.I7F / 255f;
+            return new VGP<byte>()
+            {
+                I7Q = (byte)((float)src.I7Q + rt * ((float)dst.I7Q - (float)src.I7Q)),
+                n71 = (byte)((float)src.n71 + rt * ((float)dst.n71 - (float)src.n71)),
+                V7A = (byte)((float)src.V7A + rt * ((float)dst.V7A - (float)src.V7A)),
+                I7F = dst.I7F
+            };
+        }
+
+        public byte[] ToBytes(string imgFormat = "png")
+        {
+            byte[] result;
+            try
+            {
+                // The image is written to a temporary file and read back, so the encoding is
+                // whatever tdm.Save chooses for the extension. The hash code in the name keeps
+                // different instances from sharing a file name.
+                string tempPath =
+                    System.IO.Path.Combine(BelviVo.QvxApp.TempDir,
+                        lyn.QeBC(1288) + this.GetHashCode().ToString() + lyn.QeBC(1298) + imgFormat.ToLower());
+                global::kG.tdm.Save(this.Pixels, tempPath);
+                byte[] data = System.IO.File.ReadAllBytes(tempPath);
+                System.IO.File.Delete(tempPath);
+                result = data;
+            }
+            catch (global::System.Exception)
+            {
+                result = (byte[])null;
+            }
+
+            return result;
+        }
+
+        public void Save(string path = "")
+        {
+        }
+
+        public global::kG.RasterImage Resize(int newWidth, int newHeight, bool pixelize = true)
+        {
+            // In both early exits the same instance is returned, not a copy. Changing the result
+            // then changes this image too.
+            if (newWidth == this.Width && newHeight == this.Height)
+            {
+                return this;
+            }
+
+            // A zero dimension leaves the image unchanged instead of producing an empty grid.
+            if (newWidth == 0 || newHeight == 0)
+            {
+                return this;
+            }
+
+            return this.ResizeCore(newWidth, newHeight);
+        }
+
+        public global::kG.RasterImage Scale(double factor, bool pixelize = true)
+        {
+            if (factor == 1.0)
+            {
+                return this;
+            }
+
+            // The scaled sizes are truncated. A factor small enough to give 0 in either dimension
+            // returns this image unchanged through Resize.
+            return this.Resize((int)((double)this.Width * factor), (int)((double)this.Height * factor), true);
+        }
+
+        public global::kG.RasterImage ScaleF(float factor)
+        {
+            if (factor == 1f)
+            {
+                return this;
+            }
+
+            return this.Resize((int)((float)this.Width * factor), (int)((float)this.Height * factor), true);
+        }
+
+        private global::kG.RasterImage ResizeCore(int newWidth, int newHeight)
+        {
+            global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
+            // Both pixel grids are wrapped for the duration of the call only. The wrappers are
+            // disposed before the new image is returned.
+            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            {
+                ACH source = VCx.Bgr(Imb);
+                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                {
+                    ACH target = VCx.Bgr(Imb2);
+                    global::kG.uS.eea(source, target, X4.Best);
+                }
+            }
+
+            return newBmp;
+        }
+
+        public global::kG.RasterImage Rotate(double angle)
+        {
+            // The output keeps the source size, so content rotated outside this size is not kept.
+            global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
+            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            {
+                ACH source = VCx.Bgr(Imb);
+                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                {
+                    ACH target = VCx.Bgr(Imb2);
+                    global::kG.uS.Te6(source, target, angle);
+                }
+            }
+
+            return newBmp;
+        }
+
+        public global::kG.RasterImage Warp(ydL[] a, ydL[] b)
+        {
+            global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
+            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            {
+                ACH source = VCx.Bgr(Imb);
+                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                {
+                    ACH target = VCx.Bgr(Imb2);
+                    global::kG.uS.FeV(source, target, a, b);
+                }
+            }
+
+            return newBmp;
+        }
+
+        public global::kG.RasterImage Crop(int left, int top, int width, int height)
+        {
+            global::kG.XdQ rect = new global::kG.XdQ(left, top, width, height);
+            // The crop gets its own grid, sized from the rectangle, and the selected region is
+            // copied into it.
+            global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.wvy());
+            using (mCw<VGP<byte>> Imb = kG.DkF.vHL<VGP<byte>>(Pixels, rect))
+            using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(cropped.Pixels))
+            {
+                kG.NCp.pH4<VGP<byte>>(Imb, Imb2);
+            }
+
+            return cropped;
+        }
+
+        public void Fill(Eto.Drawing.Color v)
+        {
+            kG.DkF.CHi<VGP<byte>>(Pixels, new VGP<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
+        }
+
+        public bool IsBlank
+        {
+            get
+            {
+                global::kG.VGP<byte>[,] pixs = this.Pixels;
+                int maxY = pixs.GetUpperBound(0);
+                int maxX = pixs.GetUpperBound(1);
+                for (int y = pixs.GetLowerBound(0); y <= maxY; y++)
+                {
+                    for (int x = pixs.GetLowerBound(1); x <= maxX; x++)
+                    {
+                        global::kG.VGP<byte> px = pixs[y, x];
+                        if (px.I7F != 0 || px.I7Q != 0 || px.n71 != 0 || px.V7A != 0)
+                        {
+                            return false;
+                        }
+                    }
+                }
+
+                return true;
+            }
+        }
+
+        public void Fill(VGP<byte> color)
+        {
+            kG.DkF.CHi<VGP<byte>>(Pixels, color);
+        }
+
+        public void LimitAlpha(byte alpha)
+        {
+            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+                {
+                    // Pixels with I7F of 0 stay as they are. Any other pixel has its I7F capped at
+                    // alpha, and its other channels are left alone.
+                    if (this.Pixels[thread.Qg9, thread.AgO].I7F != 0 &&
+                        this.Pixels[thread.Qg9, thread.AgO].I7F > alpha)
+                    {
+                        this.Pixels[thread.Qg9, thread.AgO].I7F = alpha;
+                    }
+                }),
+                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+        }
+
+        public void MakeTransparent(global::System.Collections.Generic.List<global::kG.VGP<byte>> colors)
+        {
+            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+                {
+                    global::kG.VGP<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
+                    // Only fully opaque pixels can be made transparent. Partly transparent ones
+                    // are never matched against colors.
+                    if (pixel.I7F != byte.MaxValue)
+                    {
+                        return;
+                    }
+
+                    if (colors.Any(c => global::kG.cT5.a7O(pixel, c)))
+                    {
+                        // Only I7F is cleared, so the colour channels of the pixel remain.
+                        this.Pixels[thread.Qg9, thread.AgO].I7F = 0;
+                    }
+                }),
+                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+        }
+
+        public void ApplyColorMask(int mask, int? dest)
+        {
+            global::kG.VGP<byte> maskColor = global::kG.VGP<byte>.y7v(mask);
+            // A null dest is passed as 0.
+            global::kG.VGP<byte> destColor = global::kG.VGP<byte>.y7v((dest != null) ? dest.Value : 0);
+            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+                {
+                    global::kG.VGP<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
+                    // Pixels with a nonzero I7F get the mask bits ORed into every channel. Pixels
+                    // with I7F of 0 are replaced by destColor, but only when destColor itself has
+                    // a nonzero I7F.
+                    if (dst.I7F != 0)
+                    {
+                        dst.V7A |= maskColor.V7A;
+                        dst.n71 |= maskColor.n71;
+                        dst.I7Q |= maskColor.I7Q;
+                        dst.I7F |= maskColor.I7F;
+                    }
+                    else if (destColor.I7F != 0)
+                    {
+                        dst.V7A = destColor.V7A;
+                        dst.n71 = destColor.n71;
+                        dst.I7Q = destColor.I7Q;
+                        dst.I7F = destColor.I7F;
+                    }
+
+                    this.Pixels[thread.Qg9, thread.AgO] = dst;
+                }),
+                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+        }
+
+        public int CreateTexture(bool smooth, bool newT = false)
+        {
+            // GenTexture is called a second time if the first call returns 0, since 0 is not a
+            // usable texture name.
+            int texture = global::OpenTK.Graphics.OpenGL.GL.GenTexture();
+            if (texture == 0)
+            {
+                texture = global::OpenTK.Graphics.OpenGL.GL.GenTexture();
+            }
+
+            global::OpenTK.Graphics.OpenGL.GL.BindTexture(global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D,
+                texture);
+            float maxAF;
+            // Anisotropic filtering is set to the highest level the driver reports.
+            global::OpenTK.Graphics.OpenGL.GL.GetFloat(
+                (global::OpenTK.Graphics.OpenGL.GetPName)global::OpenTK.Graphics.OpenGL.ExtTextureFilterAnisotropic.MaxTextureMaxAnisotropyExt,
+                out maxAF);
+            global::OpenTK.Graphics.OpenGL.GL.TexParameter(global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D,
+                (global::OpenTK.Graphics.OpenGL.TextureParameterName)global::OpenTK.Graphics.OpenGL.ExtTextureFilterAnisotropic.TextureMaxAnisotropyExt,
+                maxAF);
+            // The same filter is used for both magnification and minification. No mipmaps are
+            // uploaded.
+            int filter = smooth
+                ? (int)global::OpenTK.Graphics.OpenGL.TextureMinFilter.Linear
+                : (int)global::OpenTK.Graphics.OpenGL.TextureMinFilter.Nearest;
+            global::OpenTK.Graphics.OpenGL.GL.TexParameter(global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D,
+                global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureMagFilter, filter);
+            global::OpenTK.Graphics.OpenGL.GL.TexParameter(global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D,
+                global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureMinFilter, filter);
+            global::OpenTK.Graphics.OpenGL.GL.TexParameter(global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D,
+                global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapS,
+                (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
+            global::OpenTK.Graphics.OpenGL.GL.TexParameter(global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D,
+                global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapT,
+                (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
+            // The pixel grid stays wrapped only while TexImage2D copies it to the GPU.
+            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            {
+                global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
+                    global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
+                    SylaNor.Maps.OTK.HelperOGL.I2z(32),
+                    this.Width, this.Height, 0, SylaNor.Maps.OTK.HelperOGL.k23(32),
+                    global::OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, Imb.ImageData);
+            }
+
+            return texture;
+        }
+
+        /// <summary>
+        /// This reads the current framebuffer from its origin. The caller supplies a width and
+        /// height that fit inside it.
+        /// </summary>
+        public static global::kG.RasterImage FromFrameBuffer(int width, int height)
+        {
+            global::kG.RasterImage bmp = new global::kG.RasterImage(width, height);
+            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(bmp.Pixels))
+            {
+                global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
+                    SylaNor.Maps.OTK.HelperOGL.k23(32),
+                    global::OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, Imb.ImageData);
+            }
+
+            // OpenGL returns rows bottom to top, so the grid is flipped vertically to put the top
+            // row first.
+            global::kG.RasterImage result = new global::kG.RasterImage(global::kG.vCo.AHb<global::kG.VGP<byte>>(bmp.Pixels, sC4.Vertical));
+            return result;
+        }
+
+        public global::kG.RasterImage Resample(int newWidth, int newHeight, bool pixelize = true)
+        {
+            if (newWidth == this.Width && newHeight == this.Height)
+            {
+                return this;
+            }
+
+            // When pixelize is true, the hand-written bilinear path is used. Otherwise Ub.PR does
+            // the resampling.
+            if (pixelize)
+            {
+                return this.ResizeBilinear(newWidth, newHeight);
+            }
+
+            return new global::kG.RasterImage(Ub.PR<VGP<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
+        }
+
+        private global::kG.RasterImage ResizeBilinear(int newWidth, int newHeight)
+        {
+            if (newWidth == this.Width && newHeight == this.Height)
+            {
+                return this;
+            }
+
+            global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
+            // Using Width - 1 and Height - 1 keeps the neighbours at x + 1 and y + 1 in range. For
+            // example, going from width 10 to width 5 gives a ratio of 1.8, so for j = 4 the
+            // position is 7.2, x is 7 and x + 1 is 8, which is within 0 to 9.
+            float xRatio = (float)(this.Width - 1) / (float)newWidth;
+            float yRatio = (float)(this.Height - 1) / (float)newHeight;
+            for (int i = 0; i < newHeight; i++)
+            {
+                for (int j = 0; j < newWidth; j++)
+                {
+                    int x = (int)(xRatio * (float)j);
+                    int y = (int)(yRatio * (float)i);
+                    float x_diff = xRatio * (float)j - (float)x;
+                    float y_diff = yRatio * (float)i - (float)y;
+                    global::kG.VGP<byte> a = this.Pixels[y, x];
+                    global::kG.VGP<byte> b = this.Pixels[y, x + 1];
+                    global::kG.VGP<byte> c = this.Pixels[y + 1, x];
+                    global::kG.VGP<byte> d = this.Pixels[y + 1, x + 1];
+                    global::kG.VGP<byte> pixel =
+                        new global::kG.VGP<byte>
+                        {
+                            I7Q = (byte)((float)a.I7Q * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.I7Q * x_diff * (1f - y_diff) +
+                                         (float)c.I7Q * y_diff * (1f - x_diff) +
+                                         (float)d.I7Q * (x_diff * y_diff)),
+                            n71 = (byte)((float)a.n71 * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.n71 * x_diff * (1f - y_diff) +
+                                         (float)c.n71 * y_diff * (1f - x_diff) +
+                                         (float)d.n71 * (x_diff * y_diff)),
+                            V7A = (byte)((float)a.V7A * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.V7A * x_diff * (1f - y_diff) +
+                                         (float)c.V7A * y_diff * (1f - x_diff) +
+                                         (float)d.V7A * (x_diff * y_diff)),
+                            I7F = a.I7F
+                        };
+                    newBmp.Pixels[i, j] = pixel;
+                }
+            }
+
+            return newBmp;
+        }
+
+        private global::kG.RasterImage ResizeBilinearParallel(int newWidth, int newHeight)
+        {
+            if (newWidth == this.Width && newHeight == this.Height)
+            {
+                return this;
+            }
+
+            global::kG.RasterImage resized = new global::kG.RasterImage(newWidth, newHeight);
+            float xRatio = (float)(this.Width - 1) / (float)newWidth;
+            float yRatio = (float)(this.Height - 1) / (float)newHeight;
+            // The work item's AgO and Qg9 are used crosswise here. The grid size is passed as
+            // (newHeight, newWidth) to match, and the result is written at [xCoord, yCoord].
+            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            {
+                int xCoord = thread.AgO;
+                int yCoord = thread.Qg9;
+                int ox = (int)(xRatio * (float)yCoord);
+                int oy = (int)(yRatio * (float)xCoord);
+                float x_diff = xRatio * (float)yCoord - (float)ox;
+                float y_diff = yRatio * (float)xCoord - (float)oy;
+                global::kG.VGP<byte> A = this.Pixels[oy, ox];
+                global::kG.VGP<byte> B = this.Pixels[oy, ox + 1];
+                global::kG.VGP<byte> C = this.Pixels[oy + 1, ox];
+                global::kG.VGP<byte> D = this.Pixels[oy + 1, ox + 1];
+                global::kG.VGP<byte> pixel =
+                    new global::kG.VGP<byte>
+                    {
+                        I7Q = (byte)((float)A.I7Q * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.I7Q * x_diff * (1f - y_diff) +
+                                     (float)C.I7Q * y_diff * (1f - x_diff) + (float)D.I7Q * (x_diff * y_diff)),
+                        n71 = (byte)((float)A.n71 * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.n71 * x_diff * (1f - y_diff) +
+                                     (float)C.n71 * y_diff * (1f - x_diff) + (float)D.n71 * (x_diff * y_diff)),
+                        V7A = (byte)((float)A.V7A * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.V7A * x_diff * (1f - y_diff) +
+                                     (float)C.V7A * y_diff * (1f - x_diff) + (float)D.V7A * (x_diff * y_diff)),
+                        I7F = A.I7F
+                    };
+                resized.Pixels[xCoord, yCoord] = pixel;
+            }), newHeight, newWidth);
+            return resized;
+        }
+
+        public global::kG.VGP<byte>[,] Pixels
+        {
+            get { return this.pixels; }
+            set { this.pixels = value; }
+        }
+
+        public int Width
+        {
+            // Width and Height are read from the grid every time. The grid is stored as [row,
+            // column], so its first dimension is the height.
+            get { return kG.DkF.Width<VGP<byte>>(this.Pixels); }
+        }
+
+        public int Height
+        {
+            get { return global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels); }
+        }
+
+        /// <summary>
+        /// Each pixel holds four byte channels.
+        /// </summary>
+        public int BytesPerPixel
+        {
+            get { return 4; }
+        }
+
+        private global::kG.VGP<byte>[,] pixels;
+    }
+
+    public static class DrawingExtensions
+    {
+        public static Mdh ToIntPoint(this Point which)
+        {
+            return new Mdh(which.X, which.Y);
+        }
+        public static ydL ToFloatPoint(this PointF which)
+        {
+            return new ydL(which.X, which.Y);
+        }
+        public static Point ToDrawingPoint(this Mdh which)
+        {
+            return new Point(which.X, which.Y);
+        }
+        public static PointF ToDrawingPointF(this ydL which)
+        {
+            return new PointF(which.X, which.Y);
+        }
+        public static XdQ ToIntRect(this Rectangle which)
+        {
+            return new XdQ(which.X, which.Y, which.Width, which.Height);
+        }
+        public static Rectangle ToDrawingRectangle(this XdQ which)
+        {
+            return new Rectangle(which.X, which.Y, which.Width, which.wvy());
+        }
+        public static RectangleF ToDrawingRectangleF(this odf which)
+        {
+            return new RectangleF(which.X, which.Y, which.Width, which.gfz());
+        }
+        public static odf ToFloatRect(this RectangleF which)
+        {
+            return new odf(which.X, which.Y, which.Width, which.Height);
+        }
+        public static SdK ToIntSize(this Size which)
+        {
+            return new SdK(which.Width, which.Height);
+        }
+        public static Size ToDrawingSize(this SdK which)
+        {
+            return new Size(which.Width, which.TlI());
+        }
+        public static SizeF ToDrawingSizeF(this fdj which)
+        {
+            return new SizeF(which.Width, which.klY());
+        }
+        public static fdj ToFloatSize(this SizeF which)
+        {
+            return new fdj(which.Width, which.Height);
+        }
+    }
+    
+    internal class DelegateCache
+    {
+        /// <summary>
+        /// The shared instance is created once, when the type is first used.
+        /// </summary>
+        static DelegateCache()
+        {
+            pya.KLDsXz();
+            DelegateCache.Instance = new DelegateCache();
+        }
+        public DelegateCache()
+        {
+            pya.KLDsXz();
+            // The key is the delegate passed in, and delegates compare equal by target and method.
+            // Lambdas that capture different objects therefore get separate entries, and entries
+            // are never removed.
+            this.cache = new ConcurrentDictionary<Delegate, Delegate>();
+        }
+        public TResult Call<TResult>(Func<TResult> function)
+        {
+            // GetOrAdd may run the wrapping factory more than once when calls race, but only one
+            // wrapped delegate is stored and used for each key. The stored value is cast back to
+            // the same Func shape as the key.
+            return ((Func<TResult>)this.cache.GetOrAdd(function,
+                new Func<Delegate, Delegate>(d => GGO.hx3<TResult>(function))))();
+        }
+        public TResult Call<T, TResult>(Func<T, TResult> function, T arg)
+        {
+            return ((Func<T, TResult>)this.cache.GetOrAdd(function,
+                new Func<Delegate, Delegate>(d => GGO.axz<T, TResult>(function))))(arg);
+        }
+        public TResult Call<T1, T2, TResult>(Func<T1, T2, TResult> function, T1 arg1, T2 arg2)
+        {
+            return ((Func<T1, T2, TResult>)this.cache.GetOrAdd(function,
+                new Func<Delegate, Delegate>(d => GGO.W0h<T1, T2, TResult>(function))))(arg1, arg2);
+        }
+        public TResult Call<T1, T2, T3, TResult>(Func<T1, T2, T3, TResult> function, T1 arg1, T2 arg2, T3 arg3)
+        {
+            return ((Func<T1, T2, T3, TResult>)this.cache.GetOrAdd(function,
+                new Func<Delegate, Delegate>(d => GGO.T0e<T1, T2, T3, TResult>(function))))(arg1, arg2, arg3);
+        }
+        public TResult Call<T1, T2, T3, T4, TResult>(Func<T1, T2, T3, T4, TResult> function, T1 arg1, T2 arg2, T3 arg3, T4 arg4)
+        {
+            return ((Func<T1, T2, T3, T4, TResult>)this.cache.GetOrAdd(function,
+                new Func<Delegate, Delegate>(d => GGO.s0x<T1, T2, T3, T4, TResult>(function))))(arg1, arg2, arg3, arg4);
+        }
+
+        public static readonly DelegateCache Instance;
+
+        private readonly ConcurrentDictionary<Delegate, Delegate> cache;
+    }
+}

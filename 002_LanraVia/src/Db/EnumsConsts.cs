@@ -1,0 +1,229 @@
+using System;
+
+namespace LanraVia.Db
+{
+    public class EnumsConsts
+    {
+        [Flags]
+        public enum eDatatypes
+        {
+            /// <summary>
+            /// 0
+            /// </summary>
+            None = 0,
+            /// <summary>
+            /// Bit 0 is left unassigned, so every real data kind starts at 2.
+            /// </summary>
+            not_used = 1,
+            Waypoint = 1 << 1,
+            Route = 1 << 2,
+            RouteWP = 1 << 3,
+            Track = 1 << 4,
+            Trackpoint = 1 << 5,
+            Map = 1 << 6,
+            Database = 1 << 7,
+            MapTile = 1 << 8,
+            Record = 1 << 9,
+            Poi = 1 << 10,
+            Table = 1 << 11,
+            Drawing = 1 << 12,
+            Categorie = 1 << 13,
+            Folder = 1 << 14,
+            Project = 1 << 15,
+            ProjectItem = 1 << 16,
+            Package = 1 << 17,
+            CloudFile = 1 << 18,
+            MobileDevice = 1 << 19,
+            GpsDevice = 1 << 20,
+            Connection = 1 << 21,
+            ProjParams = 1 << 22,
+            SharedLocation = 1 << 23,
+            DrawingEntity = 1 << 24,
+            Photo = 1 << 25,
+            TrackFitness = 1 << 26,
+            TrackpointFitness = 1 << 27,
+            DbFolderDrawerSubcategorie = 1 << 28,
+            /// <summary>
+            /// Waypoint | Route | Track | Map | Drawing | Project | Photo
+            /// </summary>
+            All = Waypoint | Route | Track | Map | Drawing | Project | Photo,
+            /// <summary>
+            /// Unlike All, this leaves out Map and Project but adds the two fitness kinds, so it
+            /// covers only drawable marks.
+            /// </summary>
+            AllMarks = Waypoint | Route | Track | Drawing | Photo | TrackFitness | TrackpointFitness,
+            // Zusammenfassungen (werden mit Abfragen benötigt)
+            /// <summary>
+            /// Database | Folder | CloudFile
+            /// </summary>
+            Files = Database | Folder | CloudFile,
+        }
+        /// <summary>
+        /// Flags Eigenschaften
+        /// </summary>
+        [Flags]
+        public enum eFlags
+        {
+            None = 0,
+            _notused1 = 1,
+            SharedLocation = 1 << 1,//2
+            SaveTracklog = 1 << 2,//4
+            CenterLocation = 1 << 3,//8
+            DontUseForNav = 1 << 10,//1024
+            IsDestination = 1 << 11,//2048
+            ActiveRoute = 1 << 12,//4096
+            /// <summary>
+            /// Bit 24 is defined out of order after bit 12; bits 4 to 9 and 14 are unassigned and
+            /// free for new flags.
+            /// </summary>
+            ActiveTracklog = 1 << 24,//16777216
+            SyncGeoExif = 1 << 13,//8192
+            AstroInfos = 1 << 15,//32768
+            OnlineDataSource = 1 << 16,//65536
+            SharedNewLocationSayName = 1 << 17,//131072
+            RouteWPDontShow = 1 << 18,//262144
+            SharedShowSpeed = 1 << 19,//524288
+            RouteDontAutoCalc = 1 << 20,//1048576
+            AlternativeRoute = 1 << 21,//2097152
+            /// <summary>
+            /// Für spotloc; wird vom Gerät als Zwischenziel markiert
+            /// </summary>
+            IntermediatePoint = 1 << 22,//4194304
+            StartpointRoundtrip = 1 << 23,//8388608
+        }
+        [Flags]
+        public enum eFlagsMap
+        {
+            None = 0,
+            /// <summary>
+            /// Bits 3 to 8 and 10 to 11 are unassigned.
+            /// </summary>
+            Crypted_1 = 1,
+            NeedOnlineActivation = 1 << 1,//2
+            ShowLegendOnOpen = 1 << 9,//512
+            MapNeedsRegularyRefresh = 1 << 12,//4096
+            MapDontUseCache = 1 << 13,//8192
+            MapDontUseServer = 1 << 14,//16384
+            CacheRasterTiles = 1 << 15,//32768
+            OnlinePois = 1 << 16,//65536
+            UrlIsFolder = 1 << 17,//131072
+            Predefined = 1 << 18,//262144
+        }
+        [Flags]
+        public enum InternalLayer
+        {
+            /// <summary>
+            /// Bit 31 is the sign bit, so Internal is int.MinValue and every layer combined with it
+            /// is negative; a test like layer &lt; 0 finds all internal layers.
+            /// </summary>
+            Internal = 1 << 31,//-2147483648
+            DebugInfo = 1 << 30 | Internal,//-1073741824
+            MapGrid = 1 << 29 | Internal,//-1610612736
+            EmptyWorld = 1 << 28 | Internal,//-1879048192
+            Cursor = 1 << 27 | Internal,//-2013265920
+            MyLocation = 1 << 26 | Internal,//-2080374784
+            Highlight = 1 << 25 | Internal,//-2113929216
+            Calpoint = 1 << 24 | Internal,//-2130706432
+            OnlineWeatherIcons = 1 << 22 | Internal,//-2143289344
+            PrintPreview = 1 << 21 | Internal,//-2145386496
+            DayNightTerminator = 1 << 20 | Internal,//-2146435072
+            Measurement = 1 << 19 | Internal,//-2146959360
+            /// <summary>
+            /// The low bits 0 and 1 are modifiers that share the value space with the internal
+            /// layers above, so they can be OR-ed onto a layer id without clashing with bits 19 to
+            /// 31.
+            /// </summary>
+            RouteQvmHack = 1,
+            NoMouseOverHighlight = 1 << 1,
+            /// <summary>
+            /// This is 3, so it contains both RouteQvmHack and NoMouseOverHighlight; a HasFlag
+            /// check for either of them is true for NoContextmenu.
+            /// </summary>
+            NoContextmenu = 1 << 1 | 1,
+        }
+        /// <summary>
+        /// Style Eigenschaften
+        /// </summary>
+        [Flags]
+        public enum eFlagsStyle
+        {
+            None = 0,
+            UseBitmapColors = 1,
+            HideName = 1 << 1,
+            PlainLine = 1 << 2,
+            PlainPoints = 1 << 3,
+            DirectionArrows = 1 << 4,
+            TrpDots = 1 << 5,
+            Dashed = 1 << 6,
+            Breaks = 1 << 7,
+            AllignTopMiddle = 1 << 8,//256
+            SegmentcolorsAltitude = 1 << 11,//2048
+            SegmentcolorsSpeed = 1 << 12,//4096
+            SegmentcolorsSurface = 1 << 13,//8192
+            SegmentcolorsPace = 1 << 14,//16384
+            SegmentcolorsHeartbeats = 1 << 15,//32768
+            SegmentcolorsCadence = 1 << 16,//65536
+            UseSegmentcolors = 1 << 17,//131072
+            /// <summary>
+            /// The sum of bits 11 to 16 is 129024. UseSegmentcolors (bit 17) is left out, so it
+            /// switches colouring on separately from choosing the kind.
+            /// </summary>
+            Segmentcolors = SegmentcolorsAltitude | SegmentcolorsSpeed | SegmentcolorsSurface | SegmentcolorsPace | SegmentcolorsHeartbeats | SegmentcolorsCadence,//129024
+        }
+        /// <summary>
+        /// Flags Eigenschaften
+        /// </summary>
+        [Flags]
+        public enum eDetailsFlags
+        {
+            /// <summary>
+            /// There is no None member, so a zero value has no name here, and the tabs start at bit
+            /// 4.
+            /// </summary>
+            InfoTab = 1 << 4,
+            XYTab = 1 << 5,
+            LegendTab = 1 << 6,
+        }
+        [Flags]
+        public enum eStatisticFlags
+        {
+            None = 0,
+            Length = 1,
+            Duration = 1 << 1,
+            StartTime = 1 << 2,
+            CountPoints = 1 << 3,
+            SpeedMin = 1 << 4,
+            SpeedMax = 1 << 5,
+            SpeedAvg = 1 << 6,
+            SpeedAvgMoving = 1 << 7,
+            TimeMoving = 1 << 8,//256
+            TimePaused = 1 << 9,
+            AltSumUp = 1 << 10,
+            AltSumDown = 1 << 11,
+            AltMin = 1 << 12,
+            AltMax = 1 << 13,
+            HeartbeatsMin = 1 << 14,
+            HeartbeatsMax = 1 << 15,
+            HeartbeatsAvg = 1 << 16,
+            StepsMin = 1 << 17,
+            StepsMax = 1 << 18,
+            StepsAvg = 1 << 19,
+            GrmCalories = 1 << 20,
+            GrmAvgCadence = 1 << 21,
+            GrmAltAscent = 1 << 22,
+            GrmAltDescent = 1 << 23,
+            /// <summary>
+            /// The members run through bit 24 with no gaps, so a full mask fits well inside a
+            /// positive int.
+            /// </summary>
+            Area = 1 << 24,
+        }
+
+        /// <summary>
+        /// c-tor
+        /// </summary>
+        public EnumsConsts()
+        {
+        }
+    }
+}

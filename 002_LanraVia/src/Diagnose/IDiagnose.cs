@@ -1,0 +1,31 @@
+using System;
+
+namespace LanraVia.Diagnose
+{
+	/// <summary>
+	/// Flags, so one filter can combine several levels, for example Warning | Error = 6.
+	/// </summary>
+	[Flags]
+	public enum EventType
+	{
+		None = 0,
+		Info = 1,
+		Warning = 2,
+		Error = 4,
+		Auto = 32
+	}
+
+	public interface IDiagnose
+	{
+		/// <summary>
+		/// Filters the stored events by type mask and source.
+		/// </summary>
+		string GetAllMessages(EventType whichtype, string source);
+		bool HasEvents(EventType whichtype, string source);
+		/// <summary>
+		/// Records an event; showmessagebox requests that it also be shown to the user.
+		/// </summary>
+		void AddEvent(string source, EventType whichtype, string message, bool showmessagebox);
+		string LogFile { get; }
+	}
+}

@@ -1,0 +1,13 @@
+namespace LanraVia.Portal
+{
+	/// <summary>
+	/// Kind of search the user runs.
+	/// </summary>
+	public enum eSearchMode
+	{
+		Address,
+		Database,
+		Map,
+		Portal
+	}
+}

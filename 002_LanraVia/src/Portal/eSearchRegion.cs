@@ -1,0 +1,14 @@
+namespace LanraVia.Portal
+{
+	/// <summary>
+	/// Area a search is limited to.
+	/// </summary>
+	public enum eSearchRegion
+	{
+		World,
+		RadiusAroundMapCursor,
+		RadiusAroundMyLocation,
+		RadiusAroundMapCenter,
+		CurrentMapDetail
+	}
+}
