@@ -1,0 +1,46 @@
+// Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): what every headless control
+// does beyond keeping its values: its size is one value whether set as Size, Width, Height or
+// ClientSize (a headless window has no frame).
+using System;
+using Eto.Drawing;
+
+namespace Eto.Mac.Forms
+{
+	public class ControlHandler : WidgetHandler
+	{
+		public int Width
+		{
+			get => Value<int>("Width");
+			set => Size = new Size(value, Height);
+		}
+
+		public int Height
+		{
+			get => Value<int>("Height");
+			set => Size = new Size(Width, value);
+		}
+
+		public Size Size
+		{
+			get => new Size(Width, Height);
+			set
+			{
+				if (value == Size)
+					return;
+				Proxy.Store("Width", value.Width);
+				Proxy.Store("Height", value.Height);
+				Proxy.RaiseChanged("Size");
+			}
+		}
+
+		public Size ClientSize
+		{
+			get => Size;
+			set => Size = value;
+		}
+
+		public bool HasFocus => Value<bool>("Focused");
+
+		public void Focus() => Proxy.Store("Focused", true);
+	}
+}
