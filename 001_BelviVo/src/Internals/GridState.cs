@@ -18,7 +18,6 @@ using QvxExtCore;
 using QvxMapForgeCore;
 
 using MapsforgeSharp;
-using MapsforgeSharp.Snippets;
 
 using Eto.Drawing;
 using Eto.Forms;

@@ -1,6 +1,4 @@
 using Eto.Forms;
-using GeoJSON.Net.Geometry;
-using Itinero;
 using kG;
 using MapsUI;
 using LanraVia;

@@ -1,7 +1,6 @@
 using System;
 
 using SimpleAuth;
-using SimpleAuth.Extras;
 using QvxUserShared;
 using QvxUserShared.User;
 using QvX.Props.WebSocket;

@@ -1,7 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using GeoJSON.Net;
-using GeoJSON.Net.Geometry;
 using LanraVia.Db;
 using LanraVia.Gps;
 using QvX.Statistics.Geometry;
