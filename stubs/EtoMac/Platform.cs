@@ -38,6 +38,8 @@ namespace Eto.Mac
 				return new WindowHandler();
 			if (typeof(Grid.IHandler).IsAssignableFrom(type))
 				return new GridHandler();
+			if (type == typeof(TabControl.IHandler))
+				return new TabControlHandler();
 			if (type == typeof(TextArea.IHandler))
 				return new TextAreaHandler();
 			if (typeof(Control.IHandler).IsAssignableFrom(type))

@@ -24,7 +24,8 @@ namespace Eto.Mac.Forms
 			{ "Minimizable", true }, { "ShowInTaskbar", true }, { "ShowHeader", true }, { "AutoSize", true },
 			{ "Opacity", 1.0 }, { "SelectedIndex", -1 }, { "MaxValue", 100 }, { "Increment", 1.0 },
 			{ "Zoom", 1f }, { "LogicalPixelSize", 1f }, { "Scale", 1f }, { "RealScale", 1f },
-			{ "PointsPerPixel", 1f }, { "BitsPerPixel", 32 }, { "IsMain", true }
+			{ "PointsPerPixel", 1f }, { "BitsPerPixel", 32 }, { "IsMain", true },
+			{ "Selection", Eto.Forms.Range.FromLength(0, 0) }
 		};
 
 		Dictionary<string, object> values = new Dictionary<string, object>();
@@ -169,8 +170,8 @@ namespace Eto.Mac.Forms
 			if (name != null)
 			{
 				var widgetType = Widget?.GetType();
-				var property = widgetType?.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-				var declared = property?.GetCustomAttribute<DefaultValueAttribute>()?.Value;
+				var declared = widgetType?.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+					.Where(p => p.Name == name).Select(p => p.GetCustomAttribute<DefaultValueAttribute>()?.Value).FirstOrDefault(v => v != null);
 				if (declared != null && Convertible(declared, type, out var converted))
 					return converted;
 				if (defaults.TryGetValue(name, out var known) && Convertible(known, type, out converted))

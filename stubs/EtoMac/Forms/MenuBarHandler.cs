@@ -9,14 +9,28 @@ namespace Eto.Mac.Forms
 	{
 		ButtonMenuItem applicationMenu;
 		ButtonMenuItem helpMenu;
+		MenuItem aboutItem;
+		MenuItem quitItem;
 
 		public ButtonMenuItem ApplicationMenu => applicationMenu ??= new ButtonMenuItem { Text = "Application" };
 
 		public ButtonMenuItem HelpMenu => helpMenu ??= new ButtonMenuItem { Text = "Help" };
 
 		// as on a Mac, About heads the application menu and Quit ends it
-		public void SetAboutItem(MenuItem item) => ApplicationMenu.Items.Insert(0, item);
+		public void SetAboutItem(MenuItem item)
+		{
+			ApplicationMenu.Items.Remove(aboutItem);
+			aboutItem = item;
+			if (item != null)
+				ApplicationMenu.Items.Insert(0, item);
+		}
 
-		public void SetQuitItem(MenuItem item) => ApplicationMenu.Items.Add(item);
+		public void SetQuitItem(MenuItem item)
+		{
+			ApplicationMenu.Items.Remove(quitItem);
+			quitItem = item;
+			if (item != null)
+				ApplicationMenu.Items.Add(item);
+		}
 	}
 }
