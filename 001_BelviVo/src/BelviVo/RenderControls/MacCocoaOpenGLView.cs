@@ -1,6 +1,5 @@
 using System;
 using AppKit;
-using CoreAnimation;
 using CoreGraphics;
 using SylaNor.Maps.World;
 using LanraVia.DragDrop;

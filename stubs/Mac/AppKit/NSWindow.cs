@@ -1,0 +1,28 @@
+// Stand-in for macOS's AppKit: NSWindow, only its first responder and cursor rectangles.
+using Foundation;
+
+namespace AppKit
+{
+    public class NSWindow : NSObject
+    {
+        internal NSResponder FirstResponder { get; private set; }
+
+        /// <summary>
+        /// A responder that does not accept becoming first responder is refused.
+        /// </summary>
+        public bool MakeFirstResponder(NSResponder responder)
+        {
+            if (responder != null && !responder.AcceptsFirstResponder())
+            {
+                return false;
+            }
+            FirstResponder = responder;
+            return true;
+        }
+
+        public void InvalidateCursorRectsForView(NSView view)
+        {
+            view.ResetCursorRects();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for macOS's Foundation: NSError, an error with its domain, code and description.
+namespace Foundation
+{
+    public class NSError : NSObject
+    {
+        internal NSError(string domain, long code, string description)
+        {
+            Domain = domain;
+            Code = code;
+            LocalizedDescription = description;
+        }
+
+        public string Domain { get; }
+
+        public long Code { get; }
+
+        public string LocalizedDescription { get; }
+
+        public override string ToString()
+        {
+            return LocalizedDescription;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for macOS's Foundation: NSObject, the base of the Objective-C objects, with a handle that ObjCRuntime.Runtime resolves.
+using System;
+using System.Runtime.InteropServices;
+
+namespace Foundation
+{
+    public class NSObject : IDisposable
+    {
+        GCHandle handle;
+
+        public IntPtr Handle
+        {
+            get
+            {
+                if (!handle.IsAllocated)
+                {
+                    handle = GCHandle.Alloc(this, GCHandleType.Weak);
+                }
+                return GCHandle.ToIntPtr(handle);
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (handle.IsAllocated)
+            {
+                handle.Free();
+            }
+        }
+    }
+}
