@@ -41,8 +41,11 @@ namespace AppKit
 
         protected override void Dispose(bool disposing)
         {
-            Bitmap?.Dispose();
-            Bitmap = null;
+            if (disposing)
+            {
+                Bitmap?.Dispose();
+                Bitmap = null;
+            }
             base.Dispose(disposing);
         }
     }

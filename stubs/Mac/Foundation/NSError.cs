@@ -10,11 +10,11 @@ namespace Foundation
             LocalizedDescription = description;
         }
 
-        public string Domain { get; }
+        internal string Domain { get; }
 
-        public long Code { get; }
+        internal long Code { get; }
 
-        public string LocalizedDescription { get; }
+        internal string LocalizedDescription { get; }
 
         public override string ToString()
         {

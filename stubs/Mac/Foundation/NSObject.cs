@@ -8,7 +8,7 @@ namespace Foundation
     {
         GCHandle handle;
 
-        public IntPtr Handle
+        internal IntPtr Handle
         {
             get
             {
@@ -18,6 +18,11 @@ namespace Foundation
                 }
                 return GCHandle.ToIntPtr(handle);
             }
+        }
+
+        ~NSObject()
+        {
+            Dispose(false);
         }
 
         public void Dispose()

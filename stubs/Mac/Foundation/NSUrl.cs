@@ -34,10 +34,5 @@ namespace Foundation
         {
             get { return path; }
         }
-
-        public override string ToString()
-        {
-            return new System.Uri(path).AbsoluteUri;
-        }
     }
 }
