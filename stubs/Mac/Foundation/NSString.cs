@@ -7,7 +7,7 @@ namespace Foundation
     {
         readonly string value;
 
-        public NSString(string str)
+        internal NSString(string str)
         {
             value = str;
         }

@@ -261,7 +261,7 @@ namespace ZensaLix.Usb
             {
                 Log(loc);
 
-                var coordinate = AppConverters.ToCoordinate(loc);
+                var coordinate = AppConverters.Cord2Cord(loc);
                 // A horizontal accuracy under 50 m counts as a standard fix; 50 m or more is
                 // marked Investigate.
                 coordinate.More.Fix = coordinate.More.HorizontalAccuracy < 50 ? Fix.Standard : Fix.Investigate;
