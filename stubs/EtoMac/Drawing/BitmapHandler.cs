@@ -2,6 +2,7 @@
 // its size and pixels in memory, in a SkiaSharp bitmap, which also reads and writes image files.
 using System;
 using System.IO;
+using AppKit;
 using Eto.Drawing;
 using SkiaSharp;
 
@@ -12,6 +13,11 @@ namespace Eto.Mac.Drawing
 		SKBitmap bitmap;
 
 		public BitmapHandler()
+		{
+		}
+
+		public BitmapHandler(NSImage image)
+			: this(image.Bitmap.Copy(SKColorType.Bgra8888))
 		{
 		}
 
