@@ -40,6 +40,10 @@ namespace Eto.Mac
 				return new GridHandler();
 			if (type == typeof(TabControl.IHandler))
 				return new TabControlHandler();
+			if (type == typeof(Slider.IHandler) || type == typeof(ProgressBar.IHandler))
+				return new SliderHandler();
+			if (type == typeof(NumericStepper.IHandler))
+				return new NumericStepperHandler();
 			if (type == typeof(TextArea.IHandler))
 				return new TextAreaHandler();
 			if (typeof(Control.IHandler).IsAssignableFrom(type))
