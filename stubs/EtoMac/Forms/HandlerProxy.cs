@@ -49,11 +49,7 @@ namespace Eto.Mac.Forms
 
 		internal object Stored(string name) => values.TryGetValue(name, out var value) ? value : null;
 
-		internal bool IsStored(string name) => values.ContainsKey(name);
-
 		internal void Store(string name, object value) => values[name] = value;
-
-		internal void Forget(string name) => values.Remove(name);
 
 		protected override object Invoke(MethodInfo method, object[] args)
 		{
