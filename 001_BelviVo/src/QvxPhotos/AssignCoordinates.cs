@@ -13,7 +13,6 @@ using BelviVo.Commands.Maps;
 using BelviVo.Database;
 using BelviVo.Globals;
 using BelviVo.Helpers;
-using BelviVo.Resources;
 using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Maps;

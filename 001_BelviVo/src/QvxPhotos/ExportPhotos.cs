@@ -13,7 +13,6 @@ using BelviVo.Commands;
 using BelviVo.Helpers;
 using BelviVo.Helpers.Logging;
 using BelviVo.Helpers.IO;
-using  BelviVo.Resources;
 using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Controls;

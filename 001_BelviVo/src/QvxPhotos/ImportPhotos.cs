@@ -17,7 +17,6 @@ using BelviVo.Helpers;
 using BelviVo.Helpers.Logging;
 using BelviVo.Import;
 using BelviVo.Helpers.IO;
-using BelviVo.Resources;
 using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Controls;

@@ -96,7 +96,7 @@ namespace BelviVo.Import
             #region dialog
             var labelresult = new TextBoxReadonly();
             var layout = StandardLayouts.k9r(progress, labelresult);
-            var dialog = new DialogEx(QvLoc.Resources.Resources7.r4150, AppResources.Importing + AppResources.TextFiles, layout, QvLoc.Resources.AppResources.TextClose);
+            var dialog = new DialogEx(QvLoc.Resources.Resources7.r4150, AppResources.Importing + AppResources.TextFiles, layout, AppResources.TextClose);
             #endregion
 
             #region start import
@@ -501,7 +501,7 @@ namespace BelviVo.Import
             };
             #endregion
             #region exec dialog
-            dialog = new DialogEx(QvLoc.Resources.Resources7.r3200, "Import databases", layout, QvLoc.Resources.AppResources.TextClose);
+            dialog = new DialogEx(QvLoc.Resources.Resources7.r3200, "Import databases", layout, AppResources.TextClose);
             dialog.zON();
             // Clicking the button before the modal opens shows the file picker right away. If the
             // picker is cancelled, the dialog opens empty and the button can be used again.

@@ -146,7 +146,7 @@ namespace BelviVo.Settings
             {
                 if (busy)
                 {
-                    progress.ReportProgress(QvLoc.Resources.r5531, eReportStatus.Busy);
+                    progress.ReportProgress(QvLoc.Resources.Resources7.r5531, eReportStatus.Busy);
                 }
                 else //find connected device
                 {
@@ -163,11 +163,11 @@ namespace BelviVo.Settings
                     var found = AlnoRo.DeviceManager.Providers.FirstOrDefault(p => p.Name.Contains(com));
                     if (found == null)
                     {
-                        progress.ReportProgress(QvLoc.Resources.r5535 + com + " " + AppResources.TextNotFound, eReportStatus.Warning);
+                        progress.ReportProgress(QvLoc.Resources.Resources7.r5535 + com + " " + AppResources.TextNotFound, eReportStatus.Warning);
                     }
                     else
                     {
-                        progress.ReportProgress(QvLoc.Resources.r5534, eReportStatus.Default);
+                        progress.ReportProgress(QvLoc.Resources.Resources7.r5534, eReportStatus.Default);
                     }
                 }
             };

@@ -8,7 +8,6 @@ using Qv2;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using QvLocalizableStringsBase;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
