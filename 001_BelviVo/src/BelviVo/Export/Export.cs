@@ -247,7 +247,7 @@ namespace BelviVo.Export
             // Content for Marks
 
             {
-                var formatPicker = new OptionPicker<MarksExportFormat>(StringDecoder.Decode(114700), control_width);
+                var formatPicker = new OptionPicker<MarksExportFormat>(StringTable.Get(114700), control_width);
                 // Labels are the enum names, in the same order as Values.
                 formatPicker.ValueLabels = (from v in combo_box_values select v.ToString()).ToList();
                 formatPicker.Values = combo_box_values;
@@ -270,10 +270,10 @@ namespace BelviVo.Export
                 fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.CreateVerticalLayout(formatPicker, filePicker, stackGlebuPlatsbergen, btnOpenResult) };
             }
 
-            ButtonWithEnableControl btnExport = new ButtonWithEnableControl() { Text = StringDecoder.Decode(184374) };
+            ButtonWithEnableControl btnExport = new ButtonWithEnableControl() { Text = StringTable.Get(184374) };
             btnExport.Click += async (object s, EventArgs e) =>
             {
-                progress.ReportProgress(StringDecoder.Decode(191344));
+                progress.ReportProgress(StringTable.Get(191344));
 
                 // Reloaded from the picker on every click, because the per-file loop below
                 // overwrites parameter.File and the next run must start from the chosen path
@@ -373,7 +373,7 @@ namespace BelviVo.Export
             ;
 
             string headline = AppResources.ExportToGpxFile;
-            string title = StringDecoder.Decode(175806) + selection.ToString() + StringDecoder.Decode(184402);
+            string title = StringTable.Get(175806) + selection.ToString() + StringTable.Get(184402);
 
             var dialog = new DialogEx(headline, title, finalPanel, AppResources.TextClose)
             {

@@ -5,7 +5,7 @@ using LanraVia.Db;
 using Eto.Forms;
 
 using LanraVia.Localization;
-using LC = Globals.StringDecoder;
+using LC = kG.lyn;
 
 namespace BelviVo.UI.Xplorer
 {
