@@ -94,7 +94,7 @@ namespace BelviVo.Oem
         /// </summary>
         public string NBml(string UrlParameter)
         {
-            return string.IsNullOrEmpty(UrlParameter) ? lyn.QeBC(153726) + (LanraVia.Localization.LocalizedStrings.IsGerman ? lyn.QeBC(153818) : lyn.QeBC(153790)) : lyn.QeBC(134892) + UrlParameter;
+            return string.IsNullOrEmpty(UrlParameter) ? lyn.QeBC(153726) + (LanraVia.HelperX.IsGerman ? lyn.QeBC(153818) : lyn.QeBC(153790)) : lyn.QeBC(134892) + UrlParameter;
         }
         public string ShopWelcome => string.Format(AppResources.AccountWelcome, ShopName);
         public string ShopRenewalCoupon { get; }
