@@ -36,13 +36,6 @@ namespace LanraVia.Localization {
             }
         }
         
-        /// <summary>
-        ///   The localized string whose key is the given text; text that is no key stands as it is.
-        /// </summary>
-        public static string Localize(string text) {
-            return ResourceManager.GetString(text, resourceCulture) ?? text;
-        }
-        
         public static string AccountActivateDemo {
             get {
                 return ResourceManager.GetString("AccountActivateDemo", resourceCulture);
@@ -838,6 +831,12 @@ namespace LanraVia.Localization {
         public static string Height {
             get {
                 return ResourceManager.GetString("Height", resourceCulture);
+            }
+        }
+        
+        public static string HelpCoordinateUnexpected {
+            get {
+                return ResourceManager.GetString("HelpCoordinateUnexpected", resourceCulture);
             }
         }
         

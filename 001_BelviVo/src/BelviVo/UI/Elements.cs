@@ -7,7 +7,7 @@ using eDatatypes = LanraVia.Db.EnumsConsts.eDatatypes;
 using Eto.Drawing;
 using Eto.Forms;
 using HelperX = QvX.HelperX;
-using Resources = BelviVo.Localization.Resources.Resources;
+using Resources = LanraVia.Localization.AppResources;
 using Resources7 = QvLoc.Resources.Resources7;
 using StandardLayouts = BelviVo.UI.StandardLayouts;
 using Units = LanraVia.Geo.Units;

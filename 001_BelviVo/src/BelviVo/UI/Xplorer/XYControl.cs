@@ -12,7 +12,6 @@ using LanraVia.Db;
 using LanraVia.Db.Schema;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using LanraVia.Localization.LocalizationManager;
 using QvX.Loctite.SAreas;
 using LanraVia.Maps;
 using LanraVia.Cyterix;
