@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Reflection;
+using LanraVia.Cyterix;
 using LanraVia.Localization;
+using LanraVia.Portal;
 using Xunit;
 
 namespace Tests.LanraVia
@@ -17,6 +19,12 @@ namespace Tests.LanraVia
             {
                 Assert.False(string.IsNullOrEmpty((string)key.GetValue(null)), key.Name);
             }
+        }
+
+        [Fact]
+        public void PoiCategoryShowsItsGroupsEnglishText()
+        {
+            Assert.Equal("Road surface", new Category(PoiGroup.Road_Surface, "").Label);
         }
     }
 }
