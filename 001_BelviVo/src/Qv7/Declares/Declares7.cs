@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using StringDecoder = kG.lyn;
 
 namespace Qv7.Declares
 {
