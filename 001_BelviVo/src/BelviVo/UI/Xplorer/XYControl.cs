@@ -103,7 +103,7 @@ namespace BelviVo.UI.Xplorer
     {
       var OptionsButton = new Button()
       {
-        Style = yyG.FAzWnr(141868),
+        Style = kG.lyn.QeBC(141868),
         ToolTip = yyG.toolbarOptions,
         Image = IconFactory.GetIcon(yyG.toolbarOptions, 0, 2),
         Size = EtoHelper.ButtomImageSize
@@ -135,58 +135,58 @@ namespace BelviVo.UI.Xplorer
           if (_curves.Count > 1)
             cm.Items.Add(new SeparatorMenuItem());
 
-          var miXM0 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "X") + yyG.FAzWnr(166370) + AppResources.NaviDistance, Checked = _xMode == XAxisMode.distance };
+          var miXM0 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "X") + kG.lyn.QeBC(166370) + AppResources.NaviDistance, Checked = _xMode == XAxisMode.distance };
           miXM0.Click += (s, e) => Switch(XAxisMode.distance, _yMode, _yStart0);
           cm.Items.Add(miXM0);
 
-          var miXM1 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "X") + yyG.FAzWnr(166370) + AppResources.ParameterTime, Checked = _xMode == XAxisMode.time };
+          var miXM1 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "X") + kG.lyn.QeBC(166370) + AppResources.ParameterTime, Checked = _xMode == XAxisMode.time };
           miXM1.Click += (s, e) => Switch(XAxisMode.time, _yMode, _yStart0);
           cm.Items.Add(miXM1);
 
-          var miXM2 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "X") + yyG.FAzWnr(166370) + AppResources.TextDuration2, Checked = _xMode == XAxisMode.walltime };
+          var miXM2 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "X") + kG.lyn.QeBC(166370) + AppResources.TextDuration2, Checked = _xMode == XAxisMode.walltime };
           miXM2.Click += (s, e) => Switch(XAxisMode.walltime, _yMode, _yStart0);
           cm.Items.Add(miXM2);
 
           cm.Items.Add(new SeparatorMenuItem());
 
-          var miYM0 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(119156) + AppResources.ParameterSpeed, Checked = _yMode == YAxisMode.speed };
+          var miYM0 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(119156) + AppResources.ParameterSpeed, Checked = _yMode == YAxisMode.speed };
           miYM0.Click += (s, e) => Switch(_xMode, YAxisMode.speed, _yStart0);
           cm.Items.Add(miYM0);
 
-          var miYM1 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(119156) + AppResources.ParameterAlt, Checked = _yMode == YAxisMode.altitude };
+          var miYM1 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(119156) + AppResources.ParameterAlt, Checked = _yMode == YAxisMode.altitude };
           miYM1.Click += (s, e) => Switch(_xMode, YAxisMode.altitude, _yStart0);
           cm.Items.Add(miYM1);
 
-          var miYM2 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(119156) + AppResources.CumAltsUp, Checked = _yMode == YAxisMode.cumaltsup };
+          var miYM2 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(119156) + AppResources.CumAltsUp, Checked = _yMode == YAxisMode.cumaltsup };
           miYM2.Click += (s, e) => Switch(_xMode, YAxisMode.cumaltsup, _yStart0);
           cm.Items.Add(miYM2);
 
-          var miYM3 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(119156) + AppResources.CumAltsDown, Checked = _yMode == YAxisMode.cumaltsdown };
+          var miYM3 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(119156) + AppResources.CumAltsDown, Checked = _yMode == YAxisMode.cumaltsdown };
           miYM3.Click += (s, e) => Switch(_xMode, YAxisMode.cumaltsdown, _yStart0);
           cm.Items.Add(miYM3);
 
           // Heart rate and cadence are only offered for tracks.
           if (_selection.IsTracks)
           {
-            var miYM4 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(119156) + AppResources.TextHeartbeats, Checked = _yMode == YAxisMode.heartbeats };
+            var miYM4 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(119156) + AppResources.TextHeartbeats, Checked = _yMode == YAxisMode.heartbeats };
             miYM4.Click += (s, e) => Switch(_xMode, YAxisMode.heartbeats, _yStart0);
             cm.Items.Add(miYM4);
 
-            var miYM5 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(119156) + AppResources.TextCadence, Checked = _yMode == YAxisMode.cadence };
+            var miYM5 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(119156) + AppResources.TextCadence, Checked = _yMode == YAxisMode.cadence };
             miYM5.Click += (s, e) => Switch(_xMode, YAxisMode.cadence, _yStart0);
             cm.Items.Add(miYM5);
           }
 
           cm.Items.Add(new SeparatorMenuItem());
 
-          var miY0 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + yyG.FAzWnr(202178), Checked = _yStart0 };
+          var miY0 = new CheckMenuItem() { Text = string.Format(AppResources.TextAxis, "Y") + kG.lyn.QeBC(202178), Checked = _yStart0 };
           miY0.Click += (s, e) => Switch(_xMode, _yMode, !_yStart0);
           cm.Items.Add(miY0);
 
           cm.Items.Add(new SeparatorMenuItem());
 
           // Saving a picture is disabled while there is no curve to draw.
-          var miBmp = new ButtonMenuItem() { Text = yyG.FAzWnr(135178), Enabled = _curves?.Count > 0 };
+          var miBmp = new ButtonMenuItem() { Text = kG.lyn.QeBC(135178), Enabled = _curves?.Count > 0 };
           miBmp.Click += (s, e) => Export();
           cm.Items.Add(miBmp);
         }
@@ -309,7 +309,7 @@ namespace BelviVo.UI.Xplorer
 
     void Export()
     {
-      var file = SaveFileDialogEx.Show(FileDialogPurpose.SaveScreenshot, yyG.FAzWnr(166436), AppResources.TextDiagram + " " + _curves[0].Mark.Name, this);
+      var file = SaveFileDialogEx.Show(FileDialogPurpose.SaveScreenshot, kG.lyn.QeBC(166436), AppResources.TextDiagram + " " + _curves[0].Mark.Name, this);
       if (!string.IsNullOrEmpty(file))
       {
         var b = _imgGraph.Image as Bitmap;

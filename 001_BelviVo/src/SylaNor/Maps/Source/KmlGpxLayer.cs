@@ -16,6 +16,7 @@ using LanraVia.Geo;
 using static LanraVia.HelperWeb;
 using BelviVo;
 using BelviVo.Import;
+using Strings = BelviVo.StringTable;
 
 
 

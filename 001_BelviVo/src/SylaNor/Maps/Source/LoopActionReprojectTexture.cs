@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using QvX.HelperData;
 using static SylaNor.Maps.OTK.ShaderTexture;
+using Strings = BelviVo.StringTable;
 
 namespace SylaNor.Maps.Source
 {
