@@ -1,5 +1,3 @@
-using BelviVo.TaskProgress;
-using BelviVo.User;
 using System.Collections.Generic;
 using LanraVia;
 using BelviVo;
@@ -9,7 +7,7 @@ namespace QvEx
 {
     public class DeviceIdentity
     {
-        internal static L74 Identity { get; private set; }
+        internal static kG.IdGroup Identity { get; private set; }
 
         /// <summary>
         /// The identity is built once per process, from system ids followed by hardware ids, plus
@@ -24,15 +22,15 @@ namespace QvEx
             ids.AddRange(hardwareIds);
             var deviceId = Native.Hardware.DeviceId();
             var language = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-            Identity = new L74(ids, deviceId, language);
+            Identity = new kG.IdGroup(ids, deviceId, language);
         }
 
         internal static bool MatchesThisDevice(string id)
         {
             // An empty id never matches this device.
             if (string.IsNullOrEmpty(id)) return false;
-            var idl = new L74(id);
-            return Identity.Q6i(idl, 1);
+            var idl = new kG.IdGroup(id);
+            return Identity.SharesAtLeast(idl, 1);
         }
     }
 }

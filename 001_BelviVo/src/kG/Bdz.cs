@@ -1,5 +1,4 @@
 using Eto.Forms;
-using BelviVo.Models;
 using System;
 
 namespace kG
@@ -13,7 +12,7 @@ namespace kG
             string text = Text;
             if (string.IsNullOrEmpty(text)) text = ToolTip;
             if(string.IsNullOrEmpty(text)) text = "  BUTTON_" + Width.ToString();
-            W70.o6H(W70.Qe6.Wo6g, text, 0, string.Empty);
+            UsageTracker.Track(UsageTracker.Category.Wo6g, text, 0, string.Empty);
             base.OnClick(a);
         }
     }

@@ -21,7 +21,7 @@ namespace kG {
 		/// Same text as the base ToString, but uses this class's Name.
 		/// </summary>
 		public override string ToString() {
-			return this.Name + string.Format("; SEP: {0}", (this.DBxr()?.aVK()));
+			return this.Name + string.Format("; SEP: {0}", (this.DBxr()?.ToIdentString()));
 		}
 
 		public ExistingBasicMapUserConstraints () {

@@ -59,25 +59,25 @@ namespace kG {
 			return !this.GetBlockedKeys().Contains(a);
 		}
 
-		private readonly List<IJv> blockedFeatures;
+		private readonly List<Feature> blockedFeatures;
 
-		private List<IJv> GetBlockedFeatures() {
+		private List<Feature> GetBlockedFeatures() {
 			return this.blockedFeatures;
 		}
 
-		public virtual bool tBxI(IJv a) {
+		public virtual bool tBxI(Feature a) {
 			return !this.GetBlockedFeatures().Contains(a);
 		}
 
 		/// <summary>
 		/// Always true, so the blocked list does not affect this check here.
 		/// </summary>
-		public bool fBxf(IJv a) {
+		public bool fBxf(Feature a) {
 			return true;
 		}
 
 		public override string ToString() {
-			return this.Name + string.Format("; SEP: {0}", (this.DBxr()?.aVK()));
+			return this.Name + string.Format("; SEP: {0}", (this.DBxr()?.ToIdentString()));
 		}
 
 		public ExistingUserConstraints () {
@@ -87,25 +87,25 @@ namespace kG {
 			this.secondLimit = 3;
 			this.articleNo = "NORROBEX";
 			this.blockedKeys = new List<string>();
-			List<IJv> b = new List<IJv>();
-			b.Add(IJv.WeatherYRNO);
-			b.Add(IJv.RoadSurface);
-			b.Add(IJv.OfflineElevations);
-			b.Add(IJv.Projects);
-			b.Add(IJv.PoisAlongRoute);
-			b.Add(IJv.TravelExpenses);
-			b.Add(IJv.QvPhoto);
-			b.Add(IJv.RouteOptimization);
-			b.Add(IJv.Max99);
-			b.Add(IJv.Trip);
-			b.Add(IJv.ExtentedTrackEditing);
-			b.Add(IJv.EditDefaultStyle);
-			b.Add(IJv.NetDrop);
-			b.Add(IJv.RoutingOptionsFull);
-			b.Add(IJv.OfflineRouting);
-			b.Add(IJv.Stau);
-			b.Add(IJv.Petrolprices);
-			b.Add(IJv.CloudSync);
+			List<Feature> b = new List<Feature>();
+			b.Add(Feature.WeatherYRNO);
+			b.Add(Feature.RoadSurface);
+			b.Add(Feature.OfflineElevations);
+			b.Add(Feature.Projects);
+			b.Add(Feature.PoisAlongRoute);
+			b.Add(Feature.TravelExpenses);
+			b.Add(Feature.QvPhoto);
+			b.Add(Feature.RouteOptimization);
+			b.Add(Feature.Max99);
+			b.Add(Feature.Trip);
+			b.Add(Feature.ExtentedTrackEditing);
+			b.Add(Feature.EditDefaultStyle);
+			b.Add(Feature.NetDrop);
+			b.Add(Feature.RoutingOptionsFull);
+			b.Add(Feature.OfflineRouting);
+			b.Add(Feature.Stau);
+			b.Add(Feature.Petrolprices);
+			b.Add(Feature.CloudSync);
 			this.blockedFeatures = b;
 		}
 	}

@@ -64,20 +64,20 @@ namespace kG {
 			return !this.GetBlockedKeys().Contains(a);
 		}
 
-		private readonly List<IJv> blockedFeatures;
+		private readonly List<Feature> blockedFeatures;
 
-		private List<IJv> GetBlockedFeatures() {
+		private List<Feature> GetBlockedFeatures() {
 			return this.blockedFeatures;
 		}
 
-		public bool tBxI(IJv a) {
+		public bool tBxI(Feature a) {
 			return !this.GetBlockedFeatures().Contains(a);
 		}
 
 		/// <summary>
 		/// Ignores the feature and always returns true, regardless of the blocked list.
 		/// </summary>
-		public bool fBxf(IJv a) {
+		public bool fBxf(Feature a) {
 			return true;
 		}
 
@@ -90,44 +90,44 @@ namespace kG {
 			this.firstLimit = 1;
 			this.secondLimit = 1;
 			this.blockedKeys = new List<string>();
-			List<IJv> b = new List<IJv>();
-			b.Add(IJv.PlanningRts);
-			b.Add(IJv.Tracknavigation);
-			b.Add(IJv.RoutingOptionsFull);
-			b.Add(IJv.RouteOptimization);
-			b.Add(IJv.Traffic);
-			b.Add(IJv.OfflineMaps);
-			b.Add(IJv.OfflineRouting);
-			b.Add(IJv.ShareData);
-			b.Add(IJv.ShareLocation);
-			b.Add(IJv.Weather);
-			b.Add(IJv.WeatherYRNO);
-			b.Add(IJv.PM);
-			b.Add(IJv.RoundTrips);
-			b.Add(IJv.RouteOptionCurvy);
-			b.Add(IJv.RoadSurface);
-			b.Add(IJv.AlternativeRoutes);
-			b.Add(IJv.Tracklogs);
-			b.Add(IJv.Max99);
-			b.Add(IJv.Max3);
-			b.Add(IJv.ImportGpx);
-			b.Add(IJv.ImportOther);
-			b.Add(IJv.ExportGpx);
-			b.Add(IJv.ExportOther);
-			b.Add(IJv.SearchFull);
-			b.Add(IJv.Projects);
-			b.Add(IJv.QvPhoto);
-			b.Add(IJv.Trip);
-			b.Add(IJv.ExtentedTrackEditing);
-			b.Add(IJv.EditDefaultStyle);
-			b.Add(IJv.GoogleMaps);
-			b.Add(IJv.NetDrop);
-			b.Add(IJv.TravelExpenses);
-			b.Add(IJv.PoisAlongRoute);
-			b.Add(IJv.OfflineElevations);
-			b.Add(IJv.Stau);
-			b.Add(IJv.Petrolprices);
-			b.Add(IJv.CloudSync);
+			List<Feature> b = new List<Feature>();
+			b.Add(Feature.PlanningRts);
+			b.Add(Feature.Tracknavigation);
+			b.Add(Feature.RoutingOptionsFull);
+			b.Add(Feature.RouteOptimization);
+			b.Add(Feature.Traffic);
+			b.Add(Feature.OfflineMaps);
+			b.Add(Feature.OfflineRouting);
+			b.Add(Feature.ShareData);
+			b.Add(Feature.ShareLocation);
+			b.Add(Feature.Weather);
+			b.Add(Feature.WeatherYRNO);
+			b.Add(Feature.PM);
+			b.Add(Feature.RoundTrips);
+			b.Add(Feature.RouteOptionCurvy);
+			b.Add(Feature.RoadSurface);
+			b.Add(Feature.AlternativeRoutes);
+			b.Add(Feature.Tracklogs);
+			b.Add(Feature.Max99);
+			b.Add(Feature.Max3);
+			b.Add(Feature.ImportGpx);
+			b.Add(Feature.ImportOther);
+			b.Add(Feature.ExportGpx);
+			b.Add(Feature.ExportOther);
+			b.Add(Feature.SearchFull);
+			b.Add(Feature.Projects);
+			b.Add(Feature.QvPhoto);
+			b.Add(Feature.Trip);
+			b.Add(Feature.ExtentedTrackEditing);
+			b.Add(Feature.EditDefaultStyle);
+			b.Add(Feature.GoogleMaps);
+			b.Add(Feature.NetDrop);
+			b.Add(Feature.TravelExpenses);
+			b.Add(Feature.PoisAlongRoute);
+			b.Add(Feature.OfflineElevations);
+			b.Add(Feature.Stau);
+			b.Add(Feature.Petrolprices);
+			b.Add(Feature.CloudSync);
 			this.blockedFeatures = b;
 		}
 	}

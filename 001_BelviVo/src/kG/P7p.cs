@@ -315,8 +315,8 @@ namespace kG
                 string articleName = uAF.Fae(articleNoBox.Text);
                 articleNameLabel.Text = articleName;
                 // Import needs three things: a verified account, an article number that uAF.Fae
-                // resolves to a non-empty name, and a serial number accepted by u7o.V6F.
-                importButton.Enabled = BelviVo.QvxApp.AccountManager.GXT().Verified && !string.IsNullOrEmpty(articleName) && u7o.V6F(serialNoBox.Text);
+                // resolves to a non-empty name, and a serial number accepted by RegionIds.IsRegionId.
+                importButton.Enabled = BelviVo.QvxApp.AccountManager.GXT().Verified && !string.IsNullOrEmpty(articleName) && RegionIds.IsRegionId(serialNoBox.Text);
                 resultLabel.Text = BelviVo.QvxApp.AccountManager.GXT().Verified ? "" : LanraVia.Localization.AppResources.AccountVerifyHint1;
             };
             Action updateState = () =>
@@ -575,18 +575,18 @@ namespace kG
             MarkChanged();
         }
 
-        internal static void lmQ(string articleNo, string articleName, QvxUserShared.User.ModuleUsageAllowed usage, IJv variant = IJv.Navi)
+        internal static void lmQ(string articleNo, string articleName, QvxUserShared.User.ModuleUsageAllowed usage, Feature variant = Feature.Navi)
         {
             // The message concatenates two resource texts and formats them with article number,
             // name, usage and variant. The Navi variant is shown as an empty string.
-            if (BelviVo.Helper.kYf(string.Format($"{LanraVia.Localization.AppResources.AccountArticleNoLicFound}{lyn.QeBC(134832)}{LanraVia.Localization.AppResources.AccountAskGotoShop}{lyn.QeBC(134862)}", articleNo, articleName, usage.ToString(), variant == IJv.Navi ? "" : variant.ToString()), null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (BelviVo.Helper.kYf(string.Format($"{LanraVia.Localization.AppResources.AccountArticleNoLicFound}{lyn.QeBC(134832)}{LanraVia.Localization.AppResources.AccountAskGotoShop}{lyn.QeBC(134862)}", articleNo, articleName, usage.ToString(), variant == Feature.Navi ? "" : variant.ToString()), null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
                 // Confirming opens the shop link with the article number appended.
                 BelviVo.Helper.oY0($"{lyn.QeBC(134892)}{articleNo}");
             }
         }
 
-        internal static void DmF(string articleNo, string articleName, IJv variant = IJv.Navi)
+        internal static void DmF(string articleNo, string articleName, Feature variant = Feature.Navi)
         {
             // Formatting arguments are the variant, the article number and the article name, in
             // that order. The resource text must match this order.

@@ -37,13 +37,13 @@ namespace kG {
 			return !this.GetBlockedKeys().Contains(a);
 		}
 
-		private readonly List<IJv> blockedFeatures;
+		private readonly List<Feature> blockedFeatures;
 
-		protected List<IJv> GetBlockedFeatures() {
+		protected List<Feature> GetBlockedFeatures() {
 			return this.blockedFeatures;
 		}
 
-		public virtual bool tBxI(IJv a) {
+		public virtual bool tBxI(Feature a) {
 			return !this.GetBlockedFeatures().Contains(a);
 		}
 
@@ -51,7 +51,7 @@ namespace kG {
 		/// When the OEM config shows disallowed controls, every feature reports true; otherwise
 		/// this defers to tBxI, so overrides apply.
 		/// </summary>
-		public bool fBxf(IJv a) {
+		public bool fBxf(Feature a) {
 			if(QvxApp.OemConfig.ShowControlsNotAllowed) {
 				return true;
 			}
@@ -60,7 +60,7 @@ namespace kG {
 
 		public override string ToString() {
 			// The null-conditional prints an empty SEP when no W7r has been set.
-			return this.Name + string.Format("; SEP: {0}", (this.DBxr()?.aVK()));
+			return this.Name + string.Format("; SEP: {0}", (this.DBxr()?.ToIdentString()));
 		}
 
 		public int MaxCountDbs {
@@ -82,45 +82,45 @@ namespace kG {
 		public StandaloneConstraints () {
 			this.articleNo = "NORROBEX-Standalone";
 			this.blockedKeys = new List<string>();
-			List<IJv> b = new List<IJv>();
-			b.Add(IJv.ImportOther);
-			b.Add(IJv.MapExport);
-			b.Add(IJv.ExportOther);
-			b.Add(IJv.PlanningTrsWps);
-			b.Add(IJv.PlanningRtsEx);
-			b.Add(IJv.DownloadMaps);
-			b.Add(IJv.GpsOnline);
-			b.Add(IJv.Navi);
-			b.Add(IJv.Live);
-			b.Add(IJv.Connections);
-			b.Add(IJv.Projects);
-			b.Add(IJv.MultiMapwindows);
-			b.Add(IJv.CalibrateMaps);
-			b.Add(IJv.QmvrCompiler);
-			b.Add(IJv.Multitracking);
-			b.Add(IJv.Roadbookeditor);
-			b.Add(IJv.ShapeFormat);
-			b.Add(IJv.Drawings);
-			b.Add(IJv.RouteOptimization);
-			b.Add(IJv.Traffic);
-			b.Add(IJv.DemShader);
-			b.Add(IJv.QvPhoto);
-			b.Add(IJv.OnlyQvNotEr);
-			b.Add(IJv.EditInMap2);
-			b.Add(IJv.PM);
-			b.Add(IJv.DatatypesEx);
-			b.Add(IJv.ChooseMaps);
-			b.Add(IJv.Trip);
-			b.Add(IJv.ExtentedTrackEditing);
-			b.Add(IJv.EditDefaultStyle);
-			b.Add(IJv.GoogleMaps);
-			b.Add(IJv.NetDrop);
-			b.Add(IJv.TravelExpenses);
-			b.Add(IJv.PoisAlongRoute);
-			b.Add(IJv.OfflineElevations);
-			b.Add(IJv.Stau);
-			b.Add(IJv.Petrolprices);
-			b.Add(IJv.CloudSync);
+			List<Feature> b = new List<Feature>();
+			b.Add(Feature.ImportOther);
+			b.Add(Feature.MapExport);
+			b.Add(Feature.ExportOther);
+			b.Add(Feature.PlanningTrsWps);
+			b.Add(Feature.PlanningRtsEx);
+			b.Add(Feature.DownloadMaps);
+			b.Add(Feature.GpsOnline);
+			b.Add(Feature.Navi);
+			b.Add(Feature.Live);
+			b.Add(Feature.Connections);
+			b.Add(Feature.Projects);
+			b.Add(Feature.MultiMapwindows);
+			b.Add(Feature.CalibrateMaps);
+			b.Add(Feature.QmvrCompiler);
+			b.Add(Feature.Multitracking);
+			b.Add(Feature.Roadbookeditor);
+			b.Add(Feature.ShapeFormat);
+			b.Add(Feature.Drawings);
+			b.Add(Feature.RouteOptimization);
+			b.Add(Feature.Traffic);
+			b.Add(Feature.DemShader);
+			b.Add(Feature.QvPhoto);
+			b.Add(Feature.OnlyQvNotEr);
+			b.Add(Feature.EditInMap2);
+			b.Add(Feature.PM);
+			b.Add(Feature.DatatypesEx);
+			b.Add(Feature.ChooseMaps);
+			b.Add(Feature.Trip);
+			b.Add(Feature.ExtentedTrackEditing);
+			b.Add(Feature.EditDefaultStyle);
+			b.Add(Feature.GoogleMaps);
+			b.Add(Feature.NetDrop);
+			b.Add(Feature.TravelExpenses);
+			b.Add(Feature.PoisAlongRoute);
+			b.Add(Feature.OfflineElevations);
+			b.Add(Feature.Stau);
+			b.Add(Feature.Petrolprices);
+			b.Add(Feature.CloudSync);
 			this.blockedFeatures = b;
 		}
 	}

@@ -25,18 +25,18 @@ namespace kG {
 		/// <summary>
 		/// Filled with an empty list and never read; tBxI does not consult it.
 		/// </summary>
-		private readonly List<IJv> starterFeatures;
+		private readonly List<Feature> starterFeatures;
 
-		private List<IJv> GetStarterFeatures() {
+		private List<Feature> GetStarterFeatures() {
 			return this.starterFeatures;
 		}
 
-		public override bool tBxI(IJv a) {
-			return a == IJv.Basic;
+		public override bool tBxI(Feature a) {
+			return a == Feature.Basic;
 		}
 
 		public StarterConstraints() {
-			this.starterFeatures = new List<IJv>();
+			this.starterFeatures = new List<Feature>();
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using LanraVia.Localization;
 using QvxUserShared;
-using QvFit;
 
 namespace kG
 {
@@ -34,7 +33,7 @@ namespace kG
                 // A set to null or empty triggers a fresh lookup.
                 if (string.IsNullOrEmpty(name))
                 {
-                    name = uAF.GetProductName(QvArticleNo);
+                    name = uAF.Fae(QvArticleNo);
                 }
 				return name;
             }
@@ -43,8 +42,8 @@ namespace kG
 
 		[JsonProperty("OrderStatus")]                      public String OrderStatus { get; set; }
         [JsonProperty("ActivationStatus")]                 public QvxUserShared.User.ModuleActivationStatus ActivationStatus { get; set; }
-        [JsonProperty("Activations")]                      public List<j58> Activations { get; set; } = new List<j58>();
-        [JsonProperty("Activation")]                       public j58 Activation { get; set; }
+        [JsonProperty("Activations")]                      public List<DeviceModule> Activations { get; set; } = new List<DeviceModule>();
+        [JsonProperty("Activation")]                       public DeviceModule Activation { get; set; }
 
         private bool activationsChanged;
 
@@ -68,22 +67,22 @@ namespace kG
         }
 
 
-		public void AddActivation(j58 activation)
+		public void AddActivation(DeviceModule activation)
         {
             this.Activations.Add(activation);
             activationsChanged = true;
         }
-        public void ReplaceActivations(List<j58> activations)
+        public void ReplaceActivations(List<DeviceModule> activations)
         {
             this.Activations = activations;
             activationsChanged = true;
         }
 
-        public j58 ReturnActivation()
+        public DeviceModule ReturnActivation()
         {
             // This requires Activation to be set. SetupActivationStatus only sets it when the
             // current device has an activation.
-            var a = Activation.Copy();
+            var a = Activation.Clone();
             // Status 6 marks this copy as a return. RemoveOldActivations later deletes it together
             // with the matching activation of the same device.
             a.Status = 6;
@@ -132,7 +131,7 @@ namespace kG
 
         public static void RemoveOldActivations(W7r license)
         {
-            List<j58> acts = license.Activations;
+            List<DeviceModule> acts = license.Activations;
             // This caps the work at 25 passes per activation, so 4 activations allow at most 100
             // passes and the loop always ends.
             int maxIterations = acts.Count*25; //hur många jobb man vill lägga på att göra detta..
@@ -141,12 +140,12 @@ namespace kG
             for (; ; )
             {
                 //för varje de her ska vi ta bort de aktiveringar som gäller för det här + raden under!
-                j58 found = acts.Find(a => a.Status == 6);
+                DeviceModule found = acts.Find(a => a.Status == 6);
                 if (found == null) { break; }
                 acts.Remove(found);
                 // This drops one entry for the same device that has a different status, so a
                 // return removes itself together with the activation it cancels.
-                j58 whatElse = acts.Find(a=>a.Status!= found.Status && a.DeviceId == found.DeviceId);
+                DeviceModule whatElse = acts.Find(a=>a.Status!= found.Status && a.DeviceId == found.DeviceId);
                 if (whatElse != null) { acts.Remove(whatElse); }
                 i++;
                 if (i > maxIterations) { break; }   //finns risk för oändliga loopar
@@ -301,6 +300,19 @@ namespace kG
         public bool IsSelfServed()
         {
             return OrderStatus == uAF.SelfServed ;
+        }
+
+        /// <summary>
+        /// The device's own demo licence (VJM), which is dated from the device record and is never moved.
+        /// </summary>
+        public bool uV5()
+        {
+            return QvArticleNo == new VJM().QvArticleNo;
+        }
+
+        public bool oVh()
+        {
+            return activationsChanged;
         }
 
         public bool IsLocked()

@@ -19,21 +19,21 @@ namespace kG
         {
             if (!auth.IsOk)
                 return 0;
-            int num = await h5G.FindClientId(new d5l { JtlKunde = jtlkunde });
+            int num = await h5G.FindClientId(new Customer { JtlKunde = jtlkunde });
             return num;
         }
 
-        private static async System.Threading.Tasks.Task<int> CreateClient(d5l client)
+        private static async System.Threading.Tasks.Task<int> CreateClient(Customer client)
         {
-            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<d5l>(client);
+            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<Customer>(client);
             int val = await h5G.W8S(lyn.QeBC(179512), jsonstring);
             return val;
         }
 
-        private static async System.Threading.Tasks.Task<int> FindClientId(d5l client)
+        private static async System.Threading.Tasks.Task<int> FindClientId(Customer client)
         {
-            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<d5l>(client);
-            d5l ret = await h5G.Query<d5l>(lyn.QeBC(179620), jsonstring);
+            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<Customer>(client);
+            Customer ret = await h5G.Query<Customer>(lyn.QeBC(179620), jsonstring);
             int num = ret == null ? 0 : ret.Id;
             return num;
         }
@@ -48,7 +48,7 @@ namespace kG
                 return true;
             if (personaldata.JtlKunde <= 0)
                 return false;
-            personaldata.ClientId = await h5G.CreateClient(new d5l
+            personaldata.ClientId = await h5G.CreateClient(new Customer
             {
                 JtlKunde = personaldata.JtlKunde,
                 Email = auth.Username
@@ -108,7 +108,7 @@ namespace kG
             // The module is prepared before the activation request so the request carries its
             // current Id; the order status is set afterwards regardless of what the request
             // returned.
-            module.W69();
+            module.FixLicenses();
             await h5G.RequestActivation(module, personaldata.ClientId, personaldata.DeviceId);
             module.OrderStatus = lyn.QeBC(136744);
             uAF.sVT(personaldata);
@@ -149,15 +149,15 @@ namespace kG
                 // request; each module then keeps only the rows whose ModuleId matches.
                 string moduleIds = string.Join(lyn.QeBC(118814), ((IEnumerable<W7r>) modules).Select<W7r, int>((Func<W7r, int>) (r => r.Id)));
 
-                j58[] activationArray = await h5G.Query<j58[]>(lyn.QeBC(179814), moduleIds);
+                DeviceModule[] activationArray = await h5G.Query<DeviceModule[]>(lyn.QeBC(179814), moduleIds);
 
                 for (int i = 0; i < modules.Length; i++)
                 {
                     W7r module = modules[i];
-                    module.p6G(activationArray == null ? new List<j58>() : ((IEnumerable<j58>) activationArray).Where<j58>(a => a.ModuleId == module.Id).ToList<j58>());
+                    module.ReplaceActivations(activationArray == null ? new List<DeviceModule>() : ((IEnumerable<DeviceModule>) activationArray).Where<DeviceModule>(a => a.ModuleId == module.Id).ToList<DeviceModule>());
                     // Locked takes precedence over the serial check; the remaining two states
                     // depend on u7o.V6F for the serial.
-                    module.OrderStatus = module.Locked != 0 ? lyn.QeBC(136786) : u7o.V6F(module.Serial) ? lyn.QeBC(136744) : lyn.QeBC(125782);
+                    module.OrderStatus = module.Locked != 0 ? lyn.QeBC(136786) : RegionIds.IsRegionId(module.Serial) ? lyn.QeBC(136744) : lyn.QeBC(125782);
                 }
                 return ((IEnumerable<W7r>) modules).ToList<W7r>();
             }
@@ -173,7 +173,7 @@ namespace kG
             List<int> intList = new List<int>();
             foreach (W7r module in modules)
             {
-                foreach (j58 activation in module.Activations)
+                foreach (DeviceModule activation in module.Activations)
                 {
                     if (!intList.Contains(activation.DeviceId))
                         intList.Add(activation.DeviceId);
@@ -200,7 +200,7 @@ namespace kG
                     module.ClientId = clientid;
                     module.Id = await h5G.f8X(module);
                 }
-                j58 activation = new j58();
+                DeviceModule activation = new DeviceModule();
                 // The activation takes the module's own creation time when uV5 holds, otherwise
                 // the local current time.
                 activation.Created = module.uV5() ? module.Created : DateTime.Now;
@@ -211,7 +211,7 @@ namespace kG
                 activation.Id = await h5G.SaveActivation(activation);
                 if (activation.Id > 0)
                 {
-                    module.x64(activation);
+                    module.AddActivation(activation);
                     return true;
                 }
             }
@@ -244,9 +244,9 @@ namespace kG
             throw new Exception(lyn.QeBC(179464));
         }
 
-        private static async System.Threading.Tasks.Task<int> SaveActivation(j58 activation)
+        private static async System.Threading.Tasks.Task<int> SaveActivation(DeviceModule activation)
         {
-            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<j58>(activation);
+            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<DeviceModule>(activation);
             int id = await h5G.W8S(lyn.QeBC(179172), jsonstring);
             activation.Id = id;
             return activation.Id;
@@ -260,21 +260,21 @@ namespace kG
             foreach (W7r module in modules)
             {
                 if (!module.uV5() && module.oVh())
-                    await h5G.SaveActivation(module.q6y());
+                    await h5G.SaveActivation(module.Activation);
             }
         }
 
         private static async System.Threading.Tasks.Task RequestActivation(W7r module, int clientid, int deviceid)
         {
-            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<j58>(new j58()
+            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<DeviceModule>(new DeviceModule()
             {
                 ModuleId = module.Id,
                 ClientId = clientid,
                 DeviceId = deviceid
             });
-            j58 activation = await h5G.Query<j58>(lyn.QeBC(179588), jsonstring);
+            DeviceModule activation = await h5G.Query<DeviceModule>(lyn.QeBC(179588), jsonstring);
             if (activation != null)
-                module.x64(activation);
+                module.AddActivation(activation);
         }
 
         private static async System.Threading.Tasks.Task<W7r> FindModuleBySerial(string serialno)
@@ -343,41 +343,41 @@ namespace kG
             return obj;
         }
 
-        private static async System.Threading.Tasks.Task<int> SaveDeviceRecord(Q5k devicerecord)
+        private static async System.Threading.Tasks.Task<int> SaveDeviceRecord(Device devicerecord)
         {
-            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<Q5k>(devicerecord);
+            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<Device>(devicerecord);
             int id = await h5G.W8S(lyn.QeBC(179430), jsonstring);
             return id;
         }
 
-        private static async System.Threading.Tasks.Task<Q5k> FindDeviceRecord(L74 deviceid)
+        private static async System.Threading.Tasks.Task<Device> FindDeviceRecord(IdGroup deviceid)
         {
             // The device is found by the joined parts from F6E, escaped as a single value; only
             // the first match is used.
-            string osescaped = Uri.EscapeDataString(string.Join(lyn.QeBC(136510), (IEnumerable<string>) deviceid.F6E()));
+            string osescaped = Uri.EscapeDataString(string.Join(lyn.QeBC(136510), (IEnumerable<string>) deviceid.Ids));
             string parameter = string.Format(lyn.QeBC(179652), (object) osescaped, (object) h5G.ServiceKey);
             LanraVia.HelperWeb.DownloadResult result = await LanraVia.HelperWeb.DownloadAsyncPost(lyn.QeBC(179264), parameter, lyn.QeBC(179342));
-            Q5k output;
+            Device output;
             if (result.IsOk)
             {
                 if (result.ResultAsString.Contains(lyn.QeBC(179412)))
                     throw new Exception(result.ResultAsString);
-                Q5k[] r = LanraVia.HelperX.DeserialiseJsonString<Q5k[]>(result.ResultAsString, false);
-                output = r == null ? null : r.FirstOrDefault<Q5k>();
+                Device[] r = LanraVia.HelperX.DeserialiseJsonString<Device[]>(result.ResultAsString, false);
+                output = r == null ? null : r.FirstOrDefault<Device>();
             }
             else
                 throw new Exception(result.ErrorMessage);
             return output;
         }
 
-        private static async System.Threading.Tasks.Task<int> CreateDeviceRecord(L74 deviceid, string mashinename)
+        private static async System.Threading.Tasks.Task<int> CreateDeviceRecord(IdGroup deviceid, string mashinename)
         {
-            int id = await h5G.SaveDeviceRecord(new Q5k()
+            int id = await h5G.SaveDeviceRecord(new Device()
             {
-                Fingerprint = deviceid.E6Y(),
+                Fingerprint = deviceid.Joined,
                 Mashinename = mashinename,
-                Os = deviceid.S6X(),
-                Lang = deviceid.w6V()
+                Os = deviceid.Name,
+                Lang = deviceid.Description
             });
             return id;
         }
@@ -387,15 +387,15 @@ namespace kG
         /// machine name. After creating a record it is looked up again to obtain the server's Id,
         /// and j8A marks it as newly created.
         /// </summary>
-        internal static async System.Threading.Tasks.Task<Q5k> P8q(L74 deviceid, string creator)
+        internal static async System.Threading.Tasks.Task<Device> P8q(IdGroup deviceid, string creator)
         {
             string mashinename = !string.IsNullOrEmpty(creator) ? LanraVia.HelperX.Filter_09azAZ(creator, false, false) : creator;
-            Q5k record = await h5G.FindDeviceRecord(deviceid);
+            Device record = await h5G.FindDeviceRecord(deviceid);
             if (record == null)
             {
                 await h5G.CreateDeviceRecord(deviceid, mashinename);
                 record = await h5G.FindDeviceRecord(deviceid);
-                record.j8A = true;
+                record.IsCurrent = true;
             }
             return record;
         }
@@ -405,7 +405,7 @@ namespace kG
         /// is 0 here, so the module and its activation belong to no client. An existing serial only
         /// gets an activation request rather than a new save.
         /// </summary>
-        internal static async System.Threading.Tasks.Task<W7r> v8L(Q5k devicerecord)
+        internal static async System.Threading.Tasks.Task<W7r> v8L(Device devicerecord)
         {
             W7r devicemodule = VJM.zS4(devicerecord.Id, devicerecord.Created);
             int clientid = 0;
@@ -426,7 +426,7 @@ namespace kG
         /// </summary>
         internal static async System.Threading.Tasks.Task f8a(int deviceid, bool ok)
         {
-            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<f5D>(new f5D()
+            string jsonstring = LanraVia.HelperX.SerialiseJsonStringFull<DeviceVersion>(new DeviceVersion()
             {
                 DeviceId = deviceid,
                 QvxVersion = BelviVo.HelperAssemblies.AssemblyVersionString

@@ -14,17 +14,17 @@ namespace kG
 {
 	public partial class UsageTracker
 	{
-		public static void Track(Qe6 element, string info, int number = 0, string extraInfo = "")
+		public static void Track(Category element, string info, int number = 0, string extraInfo = "")
 		{
 			if (!QvxApp.Settings.General.SendUsageStatistics)
 			{
 				// With statistics switched off, only this element still gets through, and it is
 				// re-tagged as forced usage. Every other element is dropped here.
-				if (element != Qe6._XX_MESSAGE_FORCED_NO_STATISTICS_)
+				if (element != Category._XX_MESSAGE_FORCED_NO_STATISTICS_)
 				{
 					return;
 				}
-				element = Qe6._XX_MESSAGE_FORCED_USAGE_;
+				element = Category._XX_MESSAGE_FORCED_USAGE_;
 			}
 			// There must be an account object before the task starts, because the task reads
 			// DeviceId from it again.
@@ -40,7 +40,7 @@ namespace kG
 				{
 					// Free text is reduced to letters and digits before sending. Default values
 					// such as Int1 = 0 or empty strings are left out of the JSON.
-					string json = HelperX.SerialiseJsonString<R5X>(new R5X
+					string json = HelperX.SerialiseJsonString<UiEvent>(new UiEvent
 					{
 						DeviceId = QvxApp.AccountManager.GXT().DeviceId,
 						UiElement = (int)element,

@@ -19,7 +19,7 @@ namespace kG {
             }
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.ToIdentString());
         }
     }
     public class oJI : iJn {
@@ -55,11 +55,11 @@ namespace kG {
         public override bool tBxI(string pluginName) {
             return true;
         }
-        public override bool tBxI(IJv module) {
+        public override bool tBxI(Feature module) {
             return true;
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.ToIdentString());
         }
     }
     public class AJ3 {
@@ -76,22 +76,22 @@ namespace kG {
         private string _Edition;
         private W7r _License;
         private List<string> _PluginsNotAllowed = new List<string>();
-        private List<IJv> _ModulesNotAllowed = new List<IJv>(new IJv[] {
-            IJv.WeatherYRNO,
-            IJv.RoadSurface,
-            IJv.OfflineElevations,
-            IJv.Projects,
-            IJv.PoisAlongRoute,
-            IJv.TravelExpenses,
-            IJv.QvPhoto,
-            IJv.RouteOptimization,
-            IJv.Max99,
-            IJv.Trip,
-            IJv.ExtentedTrackEditing,
-            IJv.EditDefaultStyle,
-            IJv.Stau,
-            IJv.Petrolprices,
-            IJv.CloudSync
+        private List<Feature> _ModulesNotAllowed = new List<Feature>(new Feature[] {
+            Feature.WeatherYRNO,
+            Feature.RoadSurface,
+            Feature.OfflineElevations,
+            Feature.Projects,
+            Feature.PoisAlongRoute,
+            Feature.TravelExpenses,
+            Feature.QvPhoto,
+            Feature.RouteOptimization,
+            Feature.Max99,
+            Feature.Trip,
+            Feature.ExtentedTrackEditing,
+            Feature.EditDefaultStyle,
+            Feature.Stau,
+            Feature.Petrolprices,
+            Feature.CloudSync
         });
         public static string DSf() {
             return (!LanraVia.PlatformDependant.IsAndroid ? lyn.QeBC(138492) : lyn.QeBC(138508));
@@ -132,17 +132,17 @@ namespace kG {
         public virtual bool tBxI(string pluginName) {
             return !this.GetPluginsNotAllowed().Contains(pluginName);
         }
-        private List<IJv> GetModulesNotAllowed() {
+        private List<Feature> GetModulesNotAllowed() {
             return this._ModulesNotAllowed;
         }
-        public virtual bool tBxI(IJv module) {
+        public virtual bool tBxI(Feature module) {
             return !this.GetModulesNotAllowed().Contains(module);
         }
-        public bool fBxf(IJv module) {
+        public bool fBxf(Feature module) {
             return true;
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.ToIdentString());
         }
     }
     public class eJ6 : gJ0 {
@@ -153,43 +153,43 @@ namespace kG {
         private int _MaxCountRts = 1;
         private int _MaxCountTrs = 1;
         private List<string> _PluginsNotAllowed = new List<string>();
-        private List<IJv> _ModulesNotAllowed = new List<IJv>(new IJv[] {
-            IJv.PlanningRts,
-            IJv.Tracknavigation,
-            IJv.RoutingOptionsFull,
-            IJv.RouteOptimization,
-            IJv.Traffic,
-            IJv.OfflineMaps,
-            IJv.OfflineRouting,
-            IJv.ShareData,
-            IJv.ShareLocation,
-            IJv.Weather,
-            IJv.WeatherYRNO,
-            IJv.PM,
-            IJv.RoundTrips,
-            IJv.RouteOptionCurvy,
-            IJv.RoadSurface,
-            IJv.AlternativeRoutes,
-            IJv.Tracklogs,
-            IJv.Max99,
-            IJv.Max3,
-            IJv.ImportGpx,
-            IJv.ImportOther,
-            IJv.ExportGpx,
-            IJv.ExportOther,
-            IJv.SearchFull,
-            IJv.Projects,
-            IJv.QvPhoto,
-            IJv.Trip,
-            IJv.ExtentedTrackEditing,
-            IJv.EditDefaultStyle,
-            IJv.GoogleMaps,
-            IJv.TravelExpenses,
-            IJv.PoisAlongRoute,
-            IJv.OfflineElevations,
-            IJv.Stau,
-            IJv.Petrolprices,
-            IJv.CloudSync
+        private List<Feature> _ModulesNotAllowed = new List<Feature>(new Feature[] {
+            Feature.PlanningRts,
+            Feature.Tracknavigation,
+            Feature.RoutingOptionsFull,
+            Feature.RouteOptimization,
+            Feature.Traffic,
+            Feature.OfflineMaps,
+            Feature.OfflineRouting,
+            Feature.ShareData,
+            Feature.ShareLocation,
+            Feature.Weather,
+            Feature.WeatherYRNO,
+            Feature.PM,
+            Feature.RoundTrips,
+            Feature.RouteOptionCurvy,
+            Feature.RoadSurface,
+            Feature.AlternativeRoutes,
+            Feature.Tracklogs,
+            Feature.Max99,
+            Feature.Max3,
+            Feature.ImportGpx,
+            Feature.ImportOther,
+            Feature.ExportGpx,
+            Feature.ExportOther,
+            Feature.SearchFull,
+            Feature.Projects,
+            Feature.QvPhoto,
+            Feature.Trip,
+            Feature.ExtentedTrackEditing,
+            Feature.EditDefaultStyle,
+            Feature.GoogleMaps,
+            Feature.TravelExpenses,
+            Feature.PoisAlongRoute,
+            Feature.OfflineElevations,
+            Feature.Stau,
+            Feature.Petrolprices,
+            Feature.CloudSync
         });
         public string Name {
             get {
@@ -227,13 +227,13 @@ namespace kG {
         public bool tBxI(string pluginName) {
             return !this.GetPluginsNotAllowed().Contains(pluginName);
         }
-        private List<IJv> GetModulesNotAllowed() {
+        private List<Feature> GetModulesNotAllowed() {
             return this._ModulesNotAllowed;
         }
-        public bool tBxI(IJv module) {
+        public bool tBxI(Feature module) {
             return !this.GetModulesNotAllowed().Contains(module);
         }
-        public bool fBxf(IJv module) {
+        public bool fBxf(Feature module) {
             return true;
         }
         public override string ToString() {
@@ -244,41 +244,41 @@ namespace kG {
         private string _QvArticleNo;
         private W7r _License;
         private List<string> _PluginsNotAllowed = new List<string>();
-        private List<IJv> _ModulesNotAllowed = new List<IJv>(new IJv[] {
-            IJv.ExportOther,
-            IJv.OnlinePoiLayer,
-            IJv.WriteableDbs,
-            IJv.EditInMap,
-            IJv.EditInMap2,
-            IJv.PM,
-            IJv.Search,
-            IJv.Print,
-            IJv.PlanningRts,
-            IJv.Routing,
-            IJv.GpsSendReceive,
-            IJv.ImportGpx,
-            IJv.ImportOther,
-            IJv.MapExport,
-            IJv.PlanningTrsWps,
-            IJv.DownloadTours,
-            IJv.DownloadMaps,
-            IJv.GpsOnline,
-            IJv.Navi,
-            IJv.Live,
-            IJv.Connections,
-            IJv.Projects,
-            IJv.MultiMapwindows,
-            IJv.NetDrop,
-            IJv.CalibrateMaps,
-            IJv.QmvrCompiler,
-            IJv.Multitracking,
-            IJv.Roadbookeditor,
-            IJv.ShapeFormat,
-            IJv.Drawings,
-            IJv.RouteOptimization,
-            IJv.Traffic,
-            IJv.DemShader,
-            IJv.QvPhoto
+        private List<Feature> _ModulesNotAllowed = new List<Feature>(new Feature[] {
+            Feature.ExportOther,
+            Feature.OnlinePoiLayer,
+            Feature.WriteableDbs,
+            Feature.EditInMap,
+            Feature.EditInMap2,
+            Feature.PM,
+            Feature.Search,
+            Feature.Print,
+            Feature.PlanningRts,
+            Feature.Routing,
+            Feature.GpsSendReceive,
+            Feature.ImportGpx,
+            Feature.ImportOther,
+            Feature.MapExport,
+            Feature.PlanningTrsWps,
+            Feature.DownloadTours,
+            Feature.DownloadMaps,
+            Feature.GpsOnline,
+            Feature.Navi,
+            Feature.Live,
+            Feature.Connections,
+            Feature.Projects,
+            Feature.MultiMapwindows,
+            Feature.NetDrop,
+            Feature.CalibrateMaps,
+            Feature.QmvrCompiler,
+            Feature.Multitracking,
+            Feature.Roadbookeditor,
+            Feature.ShapeFormat,
+            Feature.Drawings,
+            Feature.RouteOptimization,
+            Feature.Traffic,
+            Feature.DemShader,
+            Feature.QvPhoto
         });
         public string Name {
             get {
@@ -305,7 +305,7 @@ namespace kG {
         public bool tBxI(string pluginName) {
             return !this.GetPluginsNotAllowed().Contains(pluginName);
         }
-        private List<IJv> GetModulesNotAllowed() {
+        private List<Feature> GetModulesNotAllowed() {
             return this._ModulesNotAllowed;
         }
         public int MaxCountDbs {
@@ -319,10 +319,10 @@ namespace kG {
         public int LBx1() {
             return int.MaxValue;
         }
-        public bool tBxI(IJv module) {
+        public bool tBxI(Feature module) {
             return !this.GetModulesNotAllowed().Contains(module);
         }
-        public bool fBxf(IJv module) {
+        public bool fBxf(Feature module) {
             return true;
         }
         public override string ToString() {
@@ -345,7 +345,7 @@ namespace kG {
         public static VJM OSG() {
             W7r license = VJM.zS4(123, DateTime.Today);
             license.ActivationStatus = QvxUserShared.User.ModuleActivationStatus.Activated;
-            license.Activation = new j58 {
+            license.Activation = new DeviceModule {
                 Created = DateTime.Today
             };
             VJM result = new VJM();
@@ -363,14 +363,14 @@ namespace kG {
             }
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().ToIdentString());
         }
     }
     public class jJ8 : gJ0 {
         private string _QvArticleNo;
         private W7r _License = new W7r();
         private List<string> _PluginsNotAllowed = new List<string>();
-        private List<IJv> _ModulesNotAllowed = new List<IJv>();
+        private List<Feature> _ModulesNotAllowed = new List<Feature>();
         public string Name {
             get {
                 return lyn.QeBC(138950);
@@ -396,13 +396,13 @@ namespace kG {
         public virtual bool tBxI(string pluginName) {
             return false;
         }
-        private List<IJv> GetModulesNotAllowed() {
+        private List<Feature> GetModulesNotAllowed() {
             return this._ModulesNotAllowed;
         }
-        public bool tBxI(IJv module) {
-            return module == IJv.Basic;
+        public bool tBxI(Feature module) {
+            return module == Feature.Basic;
         }
-        public bool fBxf(IJv module) {
+        public bool fBxf(Feature module) {
             return true;
         }
         public override string ToString() {
@@ -434,11 +434,11 @@ namespace kG {
         public override bool tBxI(string pluginName) {
             return true;
         }
-        public override bool tBxI(IJv module) {
+        public override bool tBxI(Feature module) {
             return true;
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().ToIdentString());
         }
     }
     public class cJo : nJc {
@@ -453,12 +453,12 @@ namespace kG {
             }
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().ToIdentString());
         }
         public override bool tBxI(string pluginName) {
             return true;
         }
-        public override bool tBxI(IJv module) {
+        public override bool tBxI(Feature module) {
             return true;
         }
     }
@@ -476,37 +476,37 @@ namespace kG {
         public override bool tBxI(string pluginName) {
             return true;
         }
-        public override bool tBxI(IJv module) {
+        public override bool tBxI(Feature module) {
             return true;
         }
     }
     public class nJS : gJ0 {
         private W7r _License;
         private List<string> _PluginsNotAllowed = new List<string>();
-        private List<IJv> _ModulesNotAllowed = new List<IJv>(new IJv[] {
-            IJv.ImportOther,
-            IJv.MapExport,
-            IJv.OnlinePoiLayer,
-            IJv.PlanningTrsWps,
-            IJv.DownloadTours,
-            IJv.DownloadMaps,
-            IJv.GpsOnline,
-            IJv.Navi,
-            IJv.Live,
-            IJv.Connections,
-            IJv.Projects,
-            IJv.MultiMapwindows,
-            IJv.NetDrop,
-            IJv.CalibrateMaps,
-            IJv.QmvrCompiler,
-            IJv.Multitracking,
-            IJv.Roadbookeditor,
-            IJv.ShapeFormat,
-            IJv.Drawings,
-            IJv.RouteOptimization,
-            IJv.Traffic,
-            IJv.DemShader,
-            IJv.QvPhoto
+        private List<Feature> _ModulesNotAllowed = new List<Feature>(new Feature[] {
+            Feature.ImportOther,
+            Feature.MapExport,
+            Feature.OnlinePoiLayer,
+            Feature.PlanningTrsWps,
+            Feature.DownloadTours,
+            Feature.DownloadMaps,
+            Feature.GpsOnline,
+            Feature.Navi,
+            Feature.Live,
+            Feature.Connections,
+            Feature.Projects,
+            Feature.MultiMapwindows,
+            Feature.NetDrop,
+            Feature.CalibrateMaps,
+            Feature.QmvrCompiler,
+            Feature.Multitracking,
+            Feature.Roadbookeditor,
+            Feature.ShapeFormat,
+            Feature.Drawings,
+            Feature.RouteOptimization,
+            Feature.Traffic,
+            Feature.DemShader,
+            Feature.QvPhoto
         });
         public string Name {
             get {
@@ -533,17 +533,17 @@ namespace kG {
         public bool tBxI(string pluginName) {
             return !this.GetPluginsNotAllowed().Contains(pluginName);
         }
-        private List<IJv> GetModulesNotAllowed() {
+        private List<Feature> GetModulesNotAllowed() {
             return this._ModulesNotAllowed;
         }
-        public bool tBxI(IJv module) {
+        public bool tBxI(Feature module) {
             return !this.GetModulesNotAllowed().Contains(module);
         }
-        public bool fBxf(IJv module) {
+        public bool fBxf(Feature module) {
             return true;
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr().ToIdentString());
         }
         public int MaxCountDbs {
             get {
@@ -569,18 +569,18 @@ namespace kG {
             }
         }
         public override string ToString() {
-            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.aVK());
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.ToIdentString());
         }
     }
     public class VJV : gJ0 {
         private W7r _License;
         private List<string> _PluginsNotAllowed = new List<string>();
-        private List<IJv> _ModulesNotAllowed = new List<IJv>(new IJv[] {
-            IJv.Multitracking,
-            IJv.Roadbookeditor,
-            IJv.ShapeFormat,
-            IJv.Drawings,
-            IJv.RouteOptimization
+        private List<Feature> _ModulesNotAllowed = new List<Feature>(new Feature[] {
+            Feature.Multitracking,
+            Feature.Roadbookeditor,
+            Feature.ShapeFormat,
+            Feature.Drawings,
+            Feature.RouteOptimization
         });
         public virtual string Name {
             get {
@@ -607,13 +607,13 @@ namespace kG {
         public virtual bool tBxI(string pluginName) {
             return !this.GetPluginsNotAllowed().Contains(pluginName);
         }
-        private List<IJv> GetModulesNotAllowed() {
+        private List<Feature> GetModulesNotAllowed() {
             return this._ModulesNotAllowed;
         }
-        public virtual bool tBxI(IJv module) {
+        public virtual bool tBxI(Feature module) {
             return !this.GetModulesNotAllowed().Contains(module);
         }
-        public bool fBxf(IJv module) {
+        public bool fBxf(Feature module) {
             return true;
         }
         public override string ToString() {

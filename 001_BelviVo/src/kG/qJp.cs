@@ -26,19 +26,19 @@ namespace kG {
             }
         }
 
-        public static IJv DEN(eDatatypes datatype) {
+        public static Feature DEN(eDatatypes datatype) {
             switch (datatype) {
                 case eDatatypes.QvMetaSettings:
-                    return IJv.Projects;
+                    return Feature.Projects;
 				
                 case eDatatypes.QvDrawing:
-                    return IJv.Drawings;
+                    return Feature.Drawings;
             }
-            return IJv.None;
+            return Feature.None;
         }
 
         public static bool CEb(eDatatypes datatype) {
-            IJv module = qJp.DEN(datatype);
+            Feature module = qJp.DEN(datatype);
             return QvxApp.ActualVersion.tBxI(module);
         }
 

@@ -48,6 +48,28 @@ namespace kG
             }
         }
 
+        // Order states that W7r compares against; h5G sets these same values on the modules it reads.
+        internal static readonly string InOrder = lyn.QeBC(136744);
+        internal static readonly string SelfServed = lyn.QeBC(125782);
+
+        // Article numbers of the extension and operations licences. Their real numbers come only
+        // with a licence from the licence server; these names hold their places.
+        internal const string _QvArticleNoExtTeamAutomationServer = "ExtTeamAutomationServer";
+        internal const string _QvArticleNoExtTeamLicenseServer = "ExtTeamLicenseServer";
+        internal const string _QvArticleNoExtPro = "ExtPro";
+        internal const string _QvArticleNoExtPlus = "ExtPlus";
+        internal const string _QvArticleNoExtAutomationStudio = "ExtAutomationStudio";
+        internal const string _QvArticleNoExtTeam = "ExtTeam";
+        internal const string _QvArticleNoOpsUserCalc = "OpsUserCalc";
+        internal const string _QvArticleNoOpsUserIncCal = "OpsUserIncCal";
+        internal const string _QvArticleNoOpsUserFull = "OpsUserFull";
+        internal const string _QvArticleNoOpsUserEvent = "OpsUserEvent";
+        internal static readonly List<string> _QvArticleNoOps = new List<string> {
+            _QvArticleNoOpsUserCalc,
+            _QvArticleNoOpsUserIncCal,
+            _QvArticleNoOpsUserFull,
+            _QvArticleNoOpsUserEvent };
+
         private static List<string> FreeArticleNumbers = new List<string> {
             "36",
             "01050100" };
@@ -63,12 +85,12 @@ namespace kG
             {
                 // Only the first licence whose number matches and which passes neither tVq nor rVH
                 // is considered.
-                W7r moduleLicence = account.Modules?.Find(m => uAF.BVj(m.QvArticleNo, articleNo) && !m.tVq() && !m.rVH());
+                W7r moduleLicence = account.Modules?.Find(m => uAF.BVj(m.QvArticleNo, articleNo) && !m.IsLocked() && !m.IsExpired());
                 if (moduleLicence == null)
                 {
                     return QvxUserShared.User.ModuleUsageAllowed.NoLicenseForModuleFound;
                 }
-                else if (moduleLicence.rVH())
+                else if (moduleLicence.IsExpired())
                 {
                     return QvxUserShared.User.ModuleUsageAllowed.ModuleIsExpired;
                 }
@@ -172,7 +194,7 @@ namespace kG
                         List<W7r> otherModules = (from m in account.Modules
                                                   where m != module
                                                   select m).ToList<W7r>();
-                        module.A6W(account, otherModules);
+                        module.SetupActivationStatus(account, otherModules);
                     }
                 }
                 using (IEnumerator<W7r> enumerator = (from m in account.Modules
@@ -185,7 +207,7 @@ namespace kG
                         List<W7r> otherModules = (from m in account.Modules
                                                   where m != unusedModule
                                                   select m).ToList<W7r>();
-                        unusedModule.A6W(account, otherModules);
+                        unusedModule.SetupActivationStatus(account, otherModules);
                     }
                 }
             }
@@ -211,12 +233,12 @@ namespace kG
                     // with only one licence is left untouched.
                     for (int i = 1; i < licences.Count; i++)
                     {
-                        DateTime previousStart = licences[i - 1].K6N();
+                        DateTime previousStart = licences[i - 1].Aktiveringsdatum;
                         // Worked example: the previous licence has UsageDays 365 and this one
                         // starts 300 days after it, so 65 days are carried over. If the gap is 400
                         // days, nothing is carried over, because negative remainders are clamped
                         // to 0.
-                        double daysBetween = (licences[i].K6N() - previousStart).TotalDays;
+                        double daysBetween = (licences[i].Aktiveringsdatum - previousStart).TotalDays;
                         double remainingDays = licences[i - 1].UsageDays - daysBetween;
                         // Carry-over accumulates down the chain. Each licence gets its
                         // predecessor's LeftoverDays plus whatever the predecessor had left unused
@@ -245,7 +267,7 @@ namespace kG
                 {
                     // First pass: products are tried in list order (verified products first, then
                     // the demo), and the first cVp match wins.
-                    W7r found = account.Modules.Find(m => m.cVp() && uAF.BVj(m.QvArticleNo, product.QvArticleNo));
+                    W7r found = account.Modules.Find(m => m.CanOrderActivatedOrExpired() && uAF.BVj(m.QvArticleNo, product.QvArticleNo));
                     if (found != null)
                     {
                         activeModule = found;
@@ -258,7 +280,7 @@ namespace kG
                     {
                         // Fallback pass: there is no break here, so the match for the last product
                         // in the list wins.
-                        W7r found = account.Modules.Find(m => m.wVI() && !m.uV5() && uAF.BVj(m.QvArticleNo, product.QvArticleNo));
+                        W7r found = account.Modules.Find(m => m.CanOrderActivated() && !m.uV5() && uAF.BVj(m.QvArticleNo, product.QvArticleNo));
                         if (found != null)
                         {
                             activeModule = found;
@@ -419,12 +441,12 @@ namespace kG
 
         internal static async Task daD()
         {
-            await B78.u6I();
+            await ModuleCatalogStore.UpdateAsync();
         }
 
         internal static List<W7r> fa5()
         {
-            return B78.h6w();
+            return ModuleCatalogStore.AllModules;
         }
 
         internal static void xag(ref List<W7r> modules)
@@ -451,7 +473,7 @@ namespace kG
                         modules.Remove(bundle);
                         if (mainModule.QvArticleNo == "0806002101" || mainModule.QvArticleNo == "0806002102" || mainModule.QvArticleNo == "0806002103" || mainModule.QvArticleNo == "0806002104")
                         {
-                            W7r mainLicence = bundle.G6T();
+                            W7r mainLicence = bundle.Copy();
                             mainLicence.Name = mainModule.Name;
                             mainLicence.QvArticleNo = mainModule.QvArticleNo;
                             // The derived serial is the bundle serial with the bundle article
@@ -461,7 +483,7 @@ namespace kG
                         }
                         if (extraModule.QvArticleNo.StartsWithCaseInvariant("0801800001"))
                         {
-                            W7r extraLicence = bundle.G6T();
+                            W7r extraLicence = bundle.Copy();
                             extraLicence.Name = extraModule.Name;
                             extraLicence.QvArticleNo = extraModule.QvArticleNo;
                             extraLicence.DownloadLink = "https://ln%20ba3sag.pyh//:s";

@@ -486,7 +486,7 @@ namespace BelviVo.Gps
             this.StopGpsCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnStopGpsCommand))
             {
                 Text = AppResources.ToobarStopGps,
-                Allowed = kG.IJv.Navi
+                Allowed = kG.Feature.Navi
             };
             this.GpsOnlineCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGPSOnlineCommand))
             {
@@ -495,7 +495,7 @@ namespace BelviVo.Gps
                 Shortcut = Keys.F4,
                 Image = (Image)IconFactory.T9T(QeBC(143356), 0, 2),
                 ToolbarGroup = QeBC(143366),
-                Allowed = kG.IJv.GpsOnline
+                Allowed = kG.Feature.GpsOnline
             };
             this.MOBCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnMobCommand))
             {
@@ -504,14 +504,14 @@ namespace BelviVo.Gps
                 Shortcut = Keys.F6,
                 Image = (Image)IconFactory.T9T(QeBC(116464), 0, 2),
                 ToolbarGroup = QeBC(143366),
-                Allowed = kG.IJv.GpsOnline
+                Allowed = kG.Feature.GpsOnline
             };
             this.CenterLocatonCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnZentraMapCommand))
             {
                 Text = Resources7.r0113,
                 Image = (Image)IconFactory.T9T(QeBC(116426), 0, 2),
                 ToolbarGroup = QeBC(143366),
-                Allowed = kG.IJv.GpsOnline
+                Allowed = kG.Feature.GpsOnline
             };
             this.GpsInfosCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGpsInfosCommand))
             {
@@ -529,24 +529,24 @@ namespace BelviVo.Gps
                 Text = AppResources.NaviStartDest,
                 Image = (Image)IconFactory.T9T(QeBC(143450), 0, 2),
                 ToolbarGroup = QeBC(143366),
-                Allowed = kG.IJv.Navi
+                Allowed = kG.Feature.Navi
             };
             this.GotoCursorCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGotoCursorCommand))
             {
                 Text = AppResources.NaviStartDest + QeBC(143462),
                 Image = (Image)IconFactory.T9T(QeBC(143450), 0, 2),
-                Allowed = kG.IJv.Navi
+                Allowed = kG.Feature.Navi
             };
             this.GotoSelectionCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGotoSelectionCommand))
             {
                 Text = AppResources.NaviStartDest,
                 Image = (Image)IconFactory.T9T(QeBC(143450), 0, 2),
-                Allowed = kG.IJv.Navi
+                Allowed = kG.Feature.Navi
             };
             this.ToggleAutocenterCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnToggleAutocenterCommand))
             {
                 Text = QeBC(143484),
-                Allowed = kG.IJv.GpsOnline
+                Allowed = kG.Feature.GpsOnline
             };
         }
 

@@ -276,7 +276,7 @@ namespace BelviVo.Import
             StackLayout layout = null;
             // Without the ImportOther feature, only checkboxes 0, 1 and 8 are laid out. The hidden
             // ones keep their state, and Select All still checks them, so they are searched too.
-            if (QvxApp.ActualVersion.tBxI(kG.IJv.ImportOther))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.ImportOther))
             {
                 layout = StandardLayouts.U9A(
                     new Label {Text = info},
@@ -377,7 +377,7 @@ namespace BelviVo.Import
             #region start
             Action startImport = async () =>
             {
-                kG.W70.o6H(kG.W70.Qe6.Info, "Migration started", 0, "");
+                kG.UsageTracker.Track(kG.UsageTracker.Category.Info, "Migration started", 0, "");
                 progress.ReportProgress("", eReportStatus.REMOVE_LASTINFO);
                 progress.Summary = "";
                 txtResults.Text = progress.Summary;
@@ -441,7 +441,7 @@ namespace BelviVo.Import
             #endregion
 
             #region exec dialog
-            kG.W70.o6H(kG.W70.Qe6.Info, AppResources.glTXt, 0, "");
+            kG.UsageTracker.Track(kG.UsageTracker.Category.Info, AppResources.glTXt, 0, "");
             // startImport is passed as the dialog's start action and runs when the default button
             // is pressed.
             dialog = new DialogEx(AppResources.MigrateFrom, title, layout, "Cancel", startImport, true, true, true);

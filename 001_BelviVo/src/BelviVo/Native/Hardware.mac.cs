@@ -61,7 +61,7 @@ namespace BelviVo.Native
         /// <summary>
         /// Always returns null.
         /// </summary>
-        internal static L74 GetCurrentLocation()
+        internal static kG.IdGroup GetCurrentLocation()
         {
             return null;
         }

@@ -60,7 +60,7 @@ namespace BelviVo.QmvrCompiler
 				Image = IconFactory.T9T(kG.lyn.QeBC(144158), 0, 2),
 				ToolbarGroup = "",
 				ToolTip = AppResources.OpenXmlExtern,
-				Allowed = kG.IJv.QmvrCompiler
+				Allowed = kG.Feature.QmvrCompiler
 			};
 			button.Button.Visible = QvxApp.Settings.Maps.CyterixExpertEditMode;
 			return button;

@@ -215,7 +215,7 @@ namespace BelviVo.Settings {
 
                 // A null list leaves both choices available; otherwise the first choice (New) is
                 // disabled and only the current map window can be picked.
-                List<bool> supported = QvxApp.ActualVersion.tBxI(kG.IJv.MultiMapwindows) ? null : new List<bool> { false, true };
+                List<bool> supported = QvxApp.ActualVersion.tBxI(kG.Feature.MultiMapwindows) ? null : new List<bool> { false, true };
                 var gr = new EnumSettingGroupboxControl<WhichWinEnum>(QvLoc.Resources.Resources7.r3403, this, nameof(WhichWin), new List<WhichWinEnum> { WhichWinEnum.New, WhichWinEnum.CurrentOverlay }, new List<string> { QvLoc.Resources.Resources7.r3405, AppResources.SettingCurrentMapwindow }, supported, Orientation.Vertical, wwcaction);
                 (gr.Content as StackLayout).Items.Add(ReplaceMainmapControl);
                 return gr;

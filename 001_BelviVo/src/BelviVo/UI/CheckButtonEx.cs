@@ -28,7 +28,7 @@ namespace BelviVo.UI
         /// <param name="usvg">Icon name from toolicons folder.</param>
         /// <param name="buttonTxt">Button-caption.</param>
         /// <param name="allowed">Level of allowance.</param>
-        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt, IJv allowed = IJv.None)
+        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt, Feature allowed = Feature.None)
         {
             kG.pya.KLDsXz();
             _ok = true;
@@ -41,7 +41,7 @@ namespace BelviVo.UI
                 checkedaction?.Invoke(Checked);
                 Button.Checked = Checked;
                 // Reports the menu text with 1 for checked and 0 for unchecked.
-                W70.o6H(W70.Qe6.Execute, MenuText, Checked ? 1 : 0);
+                UsageTracker.Track(UsageTracker.Category.Execute, MenuText, Checked ? 1 : 0);
             };
             Shortcut = shortcut;
             MenuText = caption;
@@ -91,9 +91,9 @@ namespace BelviVo.UI
             }
         }
 
-        public IJv Allowed { get; set; }
+        public Feature Allowed { get; set; }
 
-        public IJv AllowedInitially
+        public Feature AllowedInitially
         {
             set { Allowed = value; }
         }
@@ -103,7 +103,7 @@ namespace BelviVo.UI
         /// </summary>
         public void SetAllowed(gJ0 Membership)
         {
-            if (Allowed == IJv.None) return;
+            if (Allowed == Feature.None) return;
             _visible = Membership.fBxf(Allowed);
             _ok = Membership.tBxI(Allowed);
             Enabled = _ok;

@@ -3,16 +3,8 @@ using System;
 using SimpleAuth;
 using QvxUserShared;
 using QvxUserShared.User;
-using QvX.Props.WebSocket;
-using QvX.Props;
 using SylaNor.Maps.Source;
 using LanraVia.Maps;
-using WUtils;
-using QvX.Directories;
-using QvX.Snippets.Funcs;
-using QvX.Properties;
-using Qv7;
-using QvX.Premium;
 
 namespace QvxUserShared.User
 {
@@ -31,6 +23,8 @@ namespace QvxUserShared.User
 		NotAvailable,
 		Waiting,
 		Useless,
+		Unused,
+		ActiviationRunning,
 
 		/// <summary>
 		/// Error values are explicit so they stay fixed when states are added.

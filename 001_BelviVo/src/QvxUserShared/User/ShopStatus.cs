@@ -4,13 +4,9 @@ using Eto.Drawing;
 using Eto.Forms;
 
 using LanraVia;
-using QvX.Snippets;
 
 using BelviVo.UI.Xplorer;
 using QvxUserShared.User;
-using QvX.KodiToGrpc.Protos;
-using QvX.Directories;
-using QvX.Compression.Snippets;
 
 namespace QvxUserShared.User
 {

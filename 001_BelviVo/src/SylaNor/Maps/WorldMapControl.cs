@@ -287,7 +287,7 @@ namespace SylaNor.Maps
             }
             else
             {
-                W70.o6H(W70.Qe6.QvMapControl79, selection.ToString(), 0, "");
+                UsageTracker.Track(UsageTracker.Category.QvMapControl79, selection.ToString(), 0, "");
                 this._mapControlQvx1.ReportProgress("Showing " + selection.ToString(), LanraVia.eReportStatus.Scanning, 0);
                 bool flag = true;
                 List<S77> list = new List<S77>();
@@ -443,7 +443,7 @@ namespace SylaNor.Maps
                 return;
             }
 
-            W70.o6H(W70.Qe6.QvMapControl76, selection.ToString(), 0, "");
+            UsageTracker.Track(UsageTracker.Category.QvMapControl76, selection.ToString(), 0, "");
             if (selection.Datatype == EnumsConsts.eDatatypes.Wp ||
                 selection.Datatype == EnumsConsts.eDatatypes.Drawing ||
                 selection.Datatype == EnumsConsts.eDatatypes.DbMap)

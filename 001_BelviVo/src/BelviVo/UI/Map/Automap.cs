@@ -43,7 +43,7 @@ namespace BelviVo.UI.Map
                 MapControlWithToolbar mapsmanager = QvxApp.MapsManager.Active;
                 // Without the ChooseMaps feature the call falls back to MoreLayer.Gym and no
                 // search runs.
-                if (QvxApp.ActualVersion.tBxI(kG.IJv.ChooseMaps))
+                if (QvxApp.ActualVersion.tBxI(kG.Feature.ChooseMaps))
                 {
                     // Only the first loaded full map is used as the reference; it may be null,
                     // which the callees tolerate.

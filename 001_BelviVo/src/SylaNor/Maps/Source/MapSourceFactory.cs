@@ -235,7 +235,7 @@ namespace SylaNor.Maps.Source
 			}
 			// Elevation maps also need the DEM shading feature; unlike the check above,
 			// AccountManager is not null-checked here.
-			if (mapItem.IsDem && !QvxApp.AccountManager.VXE(kG.IJv.DemShader))
+			if (mapItem.IsDem && !QvxApp.AccountManager.VXE(kG.Feature.DemShader))
 			{
 				return false;
 			}

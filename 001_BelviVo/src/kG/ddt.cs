@@ -1,0 +1,26 @@
+using System;
+
+namespace kG
+{
+	public static class ddt
+	{
+		/// <summary>
+		/// The share of rect's area that lies inside contRect, from 0 (apart or empty) to 1 (wholly inside).
+		/// </summary>
+		public static float Ffu(odf rect, odf contRect)
+		{
+			float area = rect.Width * rect.gfz();
+			if (area <= 0f)
+			{
+				return 0f;
+			}
+			float w = Math.Min(rect.nf4(), contRect.nf4()) - Math.Max(rect.X, contRect.X);
+			float h = Math.Min(rect.pfW(), contRect.pfW()) - Math.Max(rect.Y, contRect.Y);
+			if (w <= 0f || h <= 0f)
+			{
+				return 0f;
+			}
+			return w * h / area;
+		}
+	}
+}

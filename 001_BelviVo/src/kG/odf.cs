@@ -1,0 +1,52 @@
+namespace kG
+{
+	/// <summary>
+	/// A rectangle in floating point. sfy is the top, nf4 the right and pfW the bottom edge; gfz the height.
+	/// </summary>
+	public struct odf
+	{
+		public odf(float x, float y, float width, float height)
+		{
+			pya.KLDsXz();
+			this.X = x;
+			this.Y = y;
+			this.Width = width;
+			this.height = height;
+		}
+
+		public float X;
+
+		public float Y;
+
+		public float Width;
+
+		private float height;
+
+		public float gfz()
+		{
+			return this.height;
+		}
+
+		public float sfy()
+		{
+			return this.Y;
+		}
+
+		public float nf4()
+		{
+			return this.X + this.Width;
+		}
+
+		public float pfW()
+		{
+			return this.Y + this.height;
+		}
+
+		public static explicit operator odf(IntRectangle r)
+		{
+			return new odf(r.X, r.Y, r.Width, r.GetHeight());
+		}
+
+		public static readonly odf clB;
+	}
+}
