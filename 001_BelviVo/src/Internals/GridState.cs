@@ -2,20 +2,10 @@ using Qv7.Declares;
 
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.Snippets;
 using LanraVia.Geo;
 using LanraVia.Maps;
-using LanraVia.Navi.Geo2Tree;
 using LanraVia.Cyterix;
-using LanraVia.Cyterix.Snippets;
-using QvX.Qmz;
-using QvX.Qmz.Snippets;
-using QvX.Snippets;
-using QvX.Snippets.Funcs;
-using QvX.Directories;
 
-using QvxExtCore;
-using QvxMapForgeCore;
 
 using MapsforgeSharp;
 
@@ -26,7 +16,6 @@ using BelviVo;
 using BelviVo.Export;
 using BelviVo.Settings;
 using BelviVo.Settings.Controls;
-using BelviVo.Workflows;
 using QvxUserShared.User;
 
 namespace Internals

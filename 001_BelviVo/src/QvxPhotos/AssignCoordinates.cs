@@ -9,14 +9,10 @@ using LanraVia.Db.EnumsConsts;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using BelviVo;
-using BelviVo.Commands.Maps;
 using BelviVo.Database;
-using BelviVo.Globals;
-using BelviVo.Helpers;
 using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Maps;
-using BelviVo.UI.XplorerHelpers;
 
 namespace QvxPhotos
 {

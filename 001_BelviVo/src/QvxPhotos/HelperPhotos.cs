@@ -13,7 +13,6 @@ using LanraVia.Portal;
 using BelviVo;
 using BelviVo.UI;
 using BelviVo.UI.Icons;
-using QvxItinero;
 
 namespace QvxPhotos
 {
@@ -127,9 +126,9 @@ namespace QvxPhotos
         /// Returns null when the file does not exist; callers either check for null or rely on an
         /// exception being caught.
         /// </summary>
-        private static kG.QI LoadFromFile(string file)
+        private static kG.RasterImage LoadFromFile(string file)
         {
-            kG.QI image = null;
+            kG.RasterImage image = null;
             if (File.Exists(file))
             {
                 if (IsRaw(file))
@@ -140,7 +139,7 @@ namespace QvxPhotos
                         image = kG.tc.Ue1(new Eto.Drawing.Bitmap(file));
                 }
                 else
-                    image = new kG.QI(File.ReadAllBytes(file));
+                    image = new kG.RasterImage(File.ReadAllBytes(file));
             }
             return image;
         }
@@ -159,7 +158,7 @@ namespace QvxPhotos
                 // создать уменьшенную картинку из полноразмерной, если нет уменьшенной
                 if (QvxApp.Settings.PhotoSettings.PreviewSize > 0 || photo.Thumb32 == null)
                 {
-                    kG.QI image;
+                    kG.RasterImage image;
                     if ((image = LoadFromFile(photo.PathFile)) != null)
                     {
                         // With PreviewSize 0 the large preview falls back to 256 pixels, and the
@@ -245,7 +244,7 @@ namespace QvxPhotos
 
                     if (fullphoto)
                     {
-                        kG.QI image2 = LoadFromFile(photo.PathFile);
+                        kG.RasterImage image2 = LoadFromFile(photo.PathFile);
                         // Rotation is applied before conversion so the cached bitmap is already
                         // upright.
                         if (photo.PhotoDataEx.Rotation != 0)

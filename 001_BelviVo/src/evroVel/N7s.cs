@@ -4,7 +4,6 @@ using System.Linq;
 using LanraVia;
 using LanraVia.Pois;
 using LanraVia.Portal;
-using QvX.Dataitems;
 using LanraVia.Cyterix;
 using LanraVia.Db;
 using System.Data;

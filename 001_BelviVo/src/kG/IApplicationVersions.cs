@@ -4,8 +4,8 @@ using LanraVia.Db;
 using LanraVia.Db.DefaultDbs;
 using LanraVia.Navi.Profiles;
 using LanraVia.Search;
-using QvX.Packages.QvFiles;
-using QvX.User;
+using static LanraVia.Packages.QvFiles;
+using LanraVia.User;
 
 namespace kG
 {

@@ -16,7 +16,7 @@ namespace kG
         uGo ColorInfo { get; }
         IntPtr GetData(int x, int y);
         IntPtr GetData(int y);
-        IImageShared GetSubRect(XdQ rect);
+        IImageShared GetSubRect(IntRectangle rect);
     }
     /// <summary>
     /// The destination is passed by ref, so the converter writes straight into the caller's struct.

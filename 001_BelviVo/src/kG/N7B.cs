@@ -1,5 +1,5 @@
-using QvX.Packages.QvFiles;
-using QvX.User;
+using static LanraVia.Packages.QvFiles;
+using LanraVia.User;
 using System;
 using System.Collections.Specialized;
 using System.Globalization;

@@ -135,7 +135,7 @@ return mCw<T>.N5h(image);
 /// <param name="image">2D array.</param>
 /// <param name="area">Area inside the 2D array for which you want the Bitmaps.</param>
 /// <returns>New Bitmaps for the 2D array subset.</returns>
-public static mCw<T> vHL<T>(this T[,] image, XdQ area) where T : struct {
+public static mCw<T> vHL<T>(this T[,] image, IntRectangle area) where T : struct {
 return mCw<T>.N5h(image).y50(area);
 }
 
@@ -252,20 +252,20 @@ dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
 /// <summary>
 /// Overwrites array subset with a given value.
 /// </summary>
-public static void lHJ<T>(this T[,] array, T value, XdQ area) where T : struct {
+public static void lHJ<T>(this T[,] array, T value, IntRectangle area) where T : struct {
 FillAreaState<T> state = new FillAreaState<T>();
 state.array = array;
 state.area = area;
 state.value = value;
 // The callback ranges over the area size only and is offset by the area origin. The area must lie
 // inside the array, or indexing throws.
-dCU.vgG(state.Run, state.area.Width, state.area.wvy());
+dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
 /// Overwrites array subset with a given value where the given mask is set.
 /// </summary>
-public static void zHU<T>(this T[,] array, T value, XdQ area, bool[,] mask) {
+public static void zHU<T>(this T[,] array, T value, IntRectangle area, bool[,] mask) {
 FillAreaBoolMaskState<T> state = new FillAreaBoolMaskState<T>();
 state.mask = mask;
 state.area = area;
@@ -275,13 +275,13 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, state.area.Width, state.area.wvy());
+dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
 /// Overwrites array subset with a given value where the given mask has a non-zero value.
 /// </summary>
-public static void JHX<T>(this T[,] array, T value, XdQ area, tTJ<byte>[,] mask) {
+public static void JHX<T>(this T[,] array, T value, IntRectangle area, tTJ<byte>[,] mask) {
 FillAreaByteMaskState<T> state = new FillAreaByteMaskState<T>();
 state.mask = mask;
 state.area = area;
@@ -291,7 +291,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, state.area.Width, state.area.wvy());
+dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -359,7 +359,7 @@ array[thread.Qg9, thread.AgO] = value;
 
 private sealed class FillAreaState<T> where T : struct {
 public T[,] array;
-public XdQ area;
+public IntRectangle area;
 public T value;
 public FillAreaState() {
 pya.KLDsXz();
@@ -371,7 +371,7 @@ array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 
 private sealed class FillAreaBoolMaskState<T> {
 public bool[,] mask;
-public XdQ area;
+public IntRectangle area;
 public T[,] array;
 public T value;
 public FillAreaBoolMaskState() {
@@ -384,7 +384,7 @@ if (mask[thread.Qg9 + area.Y, thread.AgO + area.X]) array[thread.Qg9 + area.Y, t
 
 private sealed class FillAreaByteMaskState<T> {
 public tTJ<byte>[,] mask;
-public XdQ area;
+public IntRectangle area;
 public T[,] array;
 public T value;
 public FillAreaByteMaskState() {
@@ -436,7 +436,7 @@ public static class rkX {
 public static TDst[,] YHV<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
 // The area is taken from the first channel at the origin. An empty list throws here, and all
 // channels are assumed to be at least this size.
-XdQ area = new XdQ(default(Mdh), channels[0].RHt());
+IntRectangle area = new IntRectangle(default(IntPoint), channels[0].RHt());
 return RHa<TDst, TSrc>(channels, area, channelIndices);
 }
 
@@ -449,8 +449,8 @@ return RHa<TDst, TSrc>(channels, area, channelIndices);
 /// <param name="area">Area of the source channels to compose.</param>
 /// <param name="channelIndices">List of target 2D array image channel indices. Its length must be at most equal to the number of channels.</param>
 /// <returns>2D array with subset area and indicated channels.</returns>
-public static TDst[,] RHa<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, XdQ area, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
-TDst[,] result = new TDst[area.wvy(), area.Width];
+public static TDst[,] RHa<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, IntRectangle area, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
+TDst[,] result = new TDst[area.GetHeight(), area.Width];
 using (mCw<TDst> target = result.GHq<TDst>()) {
 // Channels are paired with indices by position. Extra channels beyond channelIndices.Length are
 // ignored, and fewer channels than indices throws.

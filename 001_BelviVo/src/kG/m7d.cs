@@ -1,8 +1,6 @@
 using LanraVia.Db;
 using LanraVia.Geo;
 using BelviVo;
-using BelviVo.QueryX;
-using SylaNor.Items;
 using SylaNor.Maps;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;

@@ -97,7 +97,7 @@ namespace kG
             this.DrawOverlayScaled(overlay, new Eto.Drawing.RectangleF(0f, 0f, (float)this.Width, (float)this.Height));
         }
 
-        public void DrawOverlayAt(global::kG.RasterImage overlay, global::kG.Mdh pos, bool centered = false)
+        public void DrawOverlayAt(global::kG.RasterImage overlay, global::kG.IntPoint pos, bool centered = false)
         {
             this.DrawOverlayAt(overlay, pos.X, pos.Y, centered);
         }
@@ -374,7 +374,7 @@ namespace kG
             return newBmp;
         }
 
-        public global::kG.RasterImage Warp(ydL[] a, ydL[] b)
+        public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
             using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
@@ -392,10 +392,10 @@ namespace kG
 
         public global::kG.RasterImage Crop(int left, int top, int width, int height)
         {
-            global::kG.XdQ rect = new global::kG.XdQ(left, top, width, height);
+            global::kG.IntRectangle rect = new global::kG.IntRectangle(left, top, width, height);
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
-            global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.wvy());
+            global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
             using (mCw<VGP<byte>> Imb = kG.DkF.vHL<VGP<byte>>(Pixels, rect))
             using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(cropped.Pixels))
             {
@@ -716,29 +716,29 @@ namespace kG
 
     public static class DrawingExtensions
     {
-        public static Mdh ToIntPoint(this Point which)
+        public static IntPoint ToIntPoint(this Point which)
         {
-            return new Mdh(which.X, which.Y);
+            return new IntPoint(which.X, which.Y);
         }
-        public static ydL ToFloatPoint(this PointF which)
+        public static FloatPoint ToFloatPoint(this PointF which)
         {
-            return new ydL(which.X, which.Y);
+            return new FloatPoint(which.X, which.Y);
         }
-        public static Point ToDrawingPoint(this Mdh which)
+        public static Point ToDrawingPoint(this IntPoint which)
         {
             return new Point(which.X, which.Y);
         }
-        public static PointF ToDrawingPointF(this ydL which)
+        public static PointF ToDrawingPointF(this FloatPoint which)
         {
             return new PointF(which.X, which.Y);
         }
-        public static XdQ ToIntRect(this Rectangle which)
+        public static IntRectangle ToIntRect(this Rectangle which)
         {
-            return new XdQ(which.X, which.Y, which.Width, which.Height);
+            return new IntRectangle(which.X, which.Y, which.Width, which.Height);
         }
-        public static Rectangle ToDrawingRectangle(this XdQ which)
+        public static Rectangle ToDrawingRectangle(this IntRectangle which)
         {
-            return new Rectangle(which.X, which.Y, which.Width, which.wvy());
+            return new Rectangle(which.X, which.Y, which.Width, which.GetHeight());
         }
         public static RectangleF ToDrawingRectangleF(this odf which)
         {

@@ -1,5 +1,5 @@
 using LanraVia;
-using QvX.Packages.QvFiles;
+using static LanraVia.Packages.QvFiles;
 using BelviVo;
 using System.Collections.Generic;
 using System.Linq;

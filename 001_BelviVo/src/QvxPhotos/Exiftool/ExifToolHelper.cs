@@ -1,7 +1,5 @@
 using Eto.Forms;
 using BelviVo;
-using QvxPhotos.QvxExif;
-using QvxPhotos.WorkLists;
 using System.IO;
 
 namespace QvxPhotos.Exiftool

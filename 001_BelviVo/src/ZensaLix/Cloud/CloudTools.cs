@@ -5,8 +5,6 @@ using LanraVia;
 using LanraVia.Files;
 using LanraVia.Live;
 using LanraVia.Live.Cloud;
-using ZensaLix.Ftp;
-using QvxMapsforge.Helper.SkiaSharp;
 
 namespace ZensaLix.Cloud
 {

@@ -12,7 +12,6 @@ using LanraVia.Live.Cloud;
 using Newtonsoft.Json;
 using LanraVia.Db;
 using LanraVia.Files;
-using easyRoutes.UsedForms;
 using LanraVia.Declares;
 
 namespace ZensaLix.Cloud

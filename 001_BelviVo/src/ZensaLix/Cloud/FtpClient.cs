@@ -4,7 +4,6 @@ using System.Net;
 using System.Collections.Generic;
 using LanraVia;
 using LanraVia.Db;
-using QvX.Farsi;
 using LanraVia.Files;
 using LanraVia.Live.Cloud;
 using LanraVia.Declares;

@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
 using LanraVia;
-using QvxMapsforge.Helper.SkiaSharp;
 
 namespace ZensaLix.Cloud
 {

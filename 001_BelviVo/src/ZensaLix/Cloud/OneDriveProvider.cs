@@ -1,4 +1,3 @@
-using easyGPS_MultiplyXS4wineUwpUnoWasmSkia;
 using Newtonsoft.Json;
 using LanraVia;
 using LanraVia.Db;
@@ -6,7 +5,6 @@ using LanraVia.Declares.Clouds;
 using LanraVia.Files;
 using LanraVia.Live.Cloud;
 using ZensaLix.Cloud.OneDriveJson;
-using ZensaLix.Common;
 using SimpleAuth;
 using System;
 using System.Collections.Generic;

@@ -7,9 +7,7 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Diagnose;
 using LanraVia.Gps;
-using QvX.Si;
 using BelviVo;
-using QvxMapsforge.MapProvider;
 
 namespace ZensaLix.Usb
 {

@@ -11,10 +11,8 @@ using LanraVia.Diagnose;
 using LanraVia.Gps;
 using LanraVia.Live;
 using LanraVia.Live.Cloud;
-using QvX.Si;
 using BelviVo;
 using BelviVo.Native;
-using QvxMapsforge.Helper.SkiaSharp;
 using Environment = System.Environment;
 
 namespace ZensaLix.Usb

@@ -41,7 +41,7 @@ namespace SylaNor.Maps.Dashboard
         private int _i;
         private int _ty;
         private int _alpha;
-        private XdQ _r;
+        private IntRectangle _r;
         private bool _needVertexbufferupdate;
         private bool _isInit;
 
@@ -213,7 +213,7 @@ namespace SylaNor.Maps.Dashboard
         }
         public virtual bool Hidden { get; set; }
         [Newtonsoft.Json.JsonIgnore]
-        public virtual XdQ ViewportSize
+        public virtual IntRectangle ViewportSize
         {
             get
             {
@@ -324,7 +324,7 @@ namespace SylaNor.Maps.Dashboard
         {
             // Does nothing until the viewport has a size, because the alignment maths depends on
             // it, and the texture stays dirty until then.
-            if (ViewportSize.Width == 0 || ViewportSize.wvy() == 0)
+            if (ViewportSize.Width == 0 || ViewportSize.GetHeight() == 0)
             {
                 return;
             }
@@ -369,7 +369,7 @@ namespace SylaNor.Maps.Dashboard
             {
                 // Top alignment counts from the far edge of the viewport, leaving TopOffset as a
                 // gap.
-                Y = ViewportSize.wvy() - Height - TopOffset;
+                Y = ViewportSize.GetHeight() - Height - TopOffset;
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.Right))
             {
@@ -431,7 +431,7 @@ namespace SylaNor.Maps.Dashboard
             Y = Y + y;
             ClampPosition();
             Allign = Allign.SetOrClearFlag(PanelAllign.Right, X == ViewportSize.Width - Width);
-            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.wvy() - Height);
+            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.GetHeight() - Height);
         }
 
         private void ClampPosition()
@@ -450,9 +450,9 @@ namespace SylaNor.Maps.Dashboard
             {
                 Y = 0;
             }
-            if (Y + Height >= ViewportSize.wvy())
+            if (Y + Height >= ViewportSize.GetHeight())
             {
-                Y = ViewportSize.wvy() - Height;
+                Y = ViewportSize.GetHeight() - Height;
             }
         }
 
