@@ -310,6 +310,14 @@ namespace kG
             return QvArticleNo == new VJM().QvArticleNo;
         }
 
+        /// <summary>
+        /// The activation added last, such as the return entry that ReturnActivation adds.
+        /// </summary>
+        public DeviceModule q6y()
+        {
+            return Activations.LastOrDefault();
+        }
+
         public bool oVh()
         {
             return activationsChanged;

@@ -260,7 +260,7 @@ namespace kG
             foreach (W7r module in modules)
             {
                 if (!module.uV5() && module.oVh())
-                    await h5G.SaveActivation(module.Activation);
+                    await h5G.SaveActivation(module.q6y());
             }
         }
 

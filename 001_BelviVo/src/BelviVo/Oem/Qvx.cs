@@ -2,7 +2,7 @@ using Eto.Forms;
 using kG;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using LanraVia.Db.Update;
 using LanraVia.Localization;
 using LanraVia.Navi;

@@ -391,7 +391,7 @@ public class MainWindow : Form
 
         // The OEM configuration is applied after all main menus are in place, so it sees the final
         // item list.
-        QvxApp.OemConfig.ApplyMenu(_mainMenu.Items);
+        QvxApp.OemConfig.CBxG(_mainMenu.Items);
 
         Menu = _mainMenu;
     }

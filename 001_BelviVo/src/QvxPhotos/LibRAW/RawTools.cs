@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
+using Imaging;
 using kG;
 
 namespace QvxPhotos.LibRAW

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Imaging;
 using kG;
 
 namespace QvxPhotos.MediaDataExtractor

@@ -1,0 +1,387 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using LanraVia;
+using LanraVia.Localization;
+using LanraVia.User;
+
+namespace kG
+{
+    /// <summary>
+    /// The user's account and licences. Licences come only from the licence server (h5G) and are
+    /// not kept on disk: the tier the program runs as (QvxApp.ActualVersion) follows from the
+    /// licences the server answered in this session, and is the edition's None tier without them.
+    /// </summary>
+    public class AccountManager
+    {
+        private readonly string file;
+        private readonly AAI account;
+        private readonly Authentification login;
+        private readonly Authentification subscription;
+        private bool verifying;
+
+        public event Action<bool> OnVerifying;
+        public event Action OnModuleListChanged;
+
+        public AccountManager()
+        {
+            file = Path.Combine(PlatformDependant.AppDataRootFolder, "Account.json");
+            try
+            {
+                if (File.Exists(file))
+                {
+                    account = HelperX.DeserialiseJsonString<AAI>(File.ReadAllText(file), false);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            if (account == null)
+            {
+                account = new AAI();
+            }
+            // A stored file holds the login and the device name only; licences, the client and
+            // the verified flag come from the server again.
+            account.Modules = new List<W7r>();
+            account.Verified = false;
+            account.ClientId = 0;
+            login = new Authentification { UserPassword64 = account.Auth64 };
+            subscription = new Authentification { UserPassword64 = account.Subscription64 };
+        }
+
+        public AAI GXT()
+        {
+            return account;
+        }
+
+        public AAI GetUserInformations()
+        {
+            return account;
+        }
+
+        /// <summary>
+        /// The login to the shop, edited in place by the account dialog.
+        /// </summary>
+        public Authentification DXG()
+        {
+            return login;
+        }
+
+        /// <summary>
+        /// The login to the subscription, edited in place by the account dialog.
+        /// </summary>
+        public Authentification qXW()
+        {
+            return subscription;
+        }
+
+        /// <summary>
+        /// True while a request to the licence server runs.
+        /// </summary>
+        public bool gXO()
+        {
+            return verifying;
+        }
+
+        private void SetVerifying(bool busy)
+        {
+            verifying = busy;
+            OnVerifying?.Invoke(busy);
+        }
+
+        /// <summary>
+        /// Sets the tier from the active licence, and hands a new tier to every licensed command.
+        /// </summary>
+        private void UpdateVersion()
+        {
+            gJ0 version = KJF.BE3(uAF.iVb(account));
+            if (!KJF.eEz(version, BelviVo.QvxApp.ActualVersion))
+            {
+                BelviVo.QvxApp.ActualVersion = version;
+                qJp.SET(version);
+            }
+        }
+
+        private async Task RunOnServer(Func<Task> request)
+        {
+            SetVerifying(true);
+            try
+            {
+                await request();
+            }
+            finally
+            {
+                UpdateVersion();
+                SetVerifying(false);
+                OnModuleListChanged?.Invoke();
+            }
+        }
+
+        private async Task<Device> FindDevice()
+        {
+            Device device = await h5G.P8q(QvEx.DeviceIdentity.Identity, account.Mashinename);
+            account.DeviceId = device.Id;
+            return device;
+        }
+
+        /// <summary>
+        /// Takes the modules the server holds for the client in place of those known so far.
+        /// </summary>
+        private async Task LoadModules()
+        {
+            List<W7r> modules = await h5G.W8J(account.ClientId);
+            uAF.xag(ref modules);
+            account.Modules = new List<W7r>();
+            uAF.xVs(account.Modules, modules);
+            uAF.KVN(account);
+        }
+
+        /// <summary>
+        /// Verifies the account with the licence server and reads its licences.
+        /// </summary>
+        public Task rX6()
+        {
+            return RunOnServer(async () =>
+            {
+                account.Verified = false;
+                account.Modules = new List<W7r>();
+                await FindDevice();
+                if (account.ClientId == 0)
+                {
+                    account.ClientId = await h5G.F8v(login, account.JtlKunde);
+                }
+                account.Verified = await h5G.U8t(account, login);
+                if (account.Verified)
+                {
+                    await LoadModules();
+                    uAF.sVT(account);
+                }
+                await h5G.f8a(account.DeviceId, account.Verified);
+            });
+        }
+
+        /// <summary>
+        /// Asks the licence server for this device's demo licence.
+        /// </summary>
+        public Task yXX()
+        {
+            return RunOnServer(async () =>
+            {
+                Device device = await FindDevice();
+                W7r demo = await h5G.v8L(device);
+                account.Modules.RemoveAll(m => m.Serial == demo.Serial);
+                account.Modules.Add(demo);
+                uAF.sVT(account);
+            });
+        }
+
+        /// <summary>
+        /// Activates on this device the modules the server holds unused for the client.
+        /// </summary>
+        public Task eXU()
+        {
+            return RunOnServer(async () =>
+            {
+                await LoadModules();
+                await h5G.k8w(account, login);
+                uAF.sVT(account);
+            });
+        }
+
+        /// <summary>
+        /// Activates or returns one module on this device.
+        /// </summary>
+        public Task hXc(W7r module, bool activate)
+        {
+            if (!activate)
+            {
+                return VXJ(new List<W7r> { module });
+            }
+            return RunOnServer(async () =>
+            {
+                await h5G.D8o(module, account.ClientId, account.DeviceId, account.Modules);
+                uAF.sVT(account);
+            });
+        }
+
+        /// <summary>
+        /// Returns the activations of these modules on this device to the server.
+        /// </summary>
+        public Task VXJ(List<W7r> modules)
+        {
+            return RunOnServer(async () =>
+            {
+                List<W7r> returned = modules.Where(m => m.Activation != null).ToList();
+                returned.ForEach(m => m.ReturnActivation());
+                await h5G.x8K(returned);
+                returned.ForEach(W7r.RemoveOldActivations);
+                uAF.sVT(account);
+            });
+        }
+
+        /// <summary>
+        /// Returns the activations of all modules on every device to the server, one device at a time.
+        /// </summary>
+        public Task nXi()
+        {
+            return RunOnServer(async () =>
+            {
+                List<W7r> modules = account.Modules.Where(m => !m.uV5()).ToList();
+                foreach (int deviceId in h5G.D8U(modules))
+                {
+                    List<W7r> returned = new List<W7r>();
+                    foreach (W7r module in modules)
+                    {
+                        DeviceModule activation = module.Activations.FirstOrDefault(a => a.DeviceId == deviceId && a.Status != 6);
+                        if (activation == null)
+                        {
+                            continue;
+                        }
+                        DeviceModule ret = activation.Clone();
+                        ret.Status = 6;
+                        ret.Created = DateTime.Now;
+                        module.AddActivation(ret);
+                        returned.Add(module);
+                    }
+                    await h5G.x8K(returned);
+                }
+                modules.ForEach(W7r.RemoveOldActivations);
+                uAF.sVT(account);
+            });
+        }
+
+        /// <summary>
+        /// Imports licences given as (serial, article number) and answers the server's word on each, one a line.
+        /// </summary>
+        public async Task<string> TXo(List<Tuple<string, string>> licenses)
+        {
+            List<string> results = new List<string>();
+            await RunOnServer(async () =>
+            {
+                foreach (Tuple<string, string> license in licenses)
+                {
+                    results.Add(await h5G.A82(license.Item1, license.Item2, account));
+                }
+                uAF.sVT(account);
+            });
+            return string.Join(Environment.NewLine, results);
+        }
+
+        /// <summary>
+        /// The number of licences that are ordered and may still be activated here.
+        /// </summary>
+        public int Em5()
+        {
+            return account.Modules.Count(m => m.IsMayActivateNotExpired());
+        }
+
+        /// <summary>
+        /// The names of those licences.
+        /// </summary>
+        public string sXS()
+        {
+            return string.Join(", ", account.Modules.Where(m => m.IsMayActivateNotExpired()).Select(m => m.Name));
+        }
+
+        /// <summary>
+        /// Brings the tier up to date and tells whether a licence unlocks one above None.
+        /// </summary>
+        public bool EmH()
+        {
+            UpdateVersion();
+            return !KJF.eEz(BelviVo.QvxApp.ActualVersion, BelviVo.QvxApp.OemConfig.None);
+        }
+
+        public string cXj()
+        {
+            return account.Verified ? BelviVo.QvxApp.ActualVersion.ToString() : AppResources.AccountVerifyHint1;
+        }
+
+        /// <summary>
+        /// Before the account dialog opens: the module catalogue, whose names the dialog shows, is refreshed.
+        /// </summary>
+        public void xXZ()
+        {
+            _ = uAF.daD();
+        }
+
+        /// <summary>
+        /// After the account dialog closed.
+        /// </summary>
+        public void mXr()
+        {
+            UpdateVersion();
+            OnModuleListChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Whether a licence allows the module a map needs; if not, the user is told and offered the shop.
+        /// </summary>
+        public bool lXV(string moduleId, string name)
+        {
+            QvxUserShared.User.ModuleUsageAllowed usage = uAF.jVy(moduleId, account, BelviVo.QvxApp.ActualVersion);
+            if (usage == QvxUserShared.User.ModuleUsageAllowed.Yes)
+            {
+                return true;
+            }
+            P7p.lmQ(moduleId, name, usage);
+            return false;
+        }
+
+        /// <summary>
+        /// Whether the tier allows a feature; if not, the user is told which tier would and offered the shop.
+        /// </summary>
+        public bool VXE(Feature feature)
+        {
+            if (BelviVo.QvxApp.ActualVersion.tBxI(feature))
+            {
+                return true;
+            }
+            gJ0 needed = BelviVo.QvxApp.OemConfig.AllQvxVersions.FirstOrDefault(v => v.tBxI(feature));
+            if (needed != null)
+            {
+                P7p.DmF(needed.QvArticleNo, needed.Name, feature);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Verifies the account again at start, when there is a login; a failure leaves it unverified.
+        /// </summary>
+        public async Task Update()
+        {
+            if (!login.IsOk)
+            {
+                UpdateVersion();
+                return;
+            }
+            try
+            {
+                await rX6();
+            }
+            catch (Exception ex)
+            {
+                BelviVo.QvxApp.Diagnose.AddEvent("Account", LanraVia.Diagnose.EventType.Exception, ex.Message, false);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the login and the device name.
+        /// </summary>
+        public void Save()
+        {
+            account.Auth64 = login.UserPassword64;
+            account.Subscription64 = subscription.UserPassword64;
+            AAI stored = new AAI
+            {
+                JtlKunde = account.JtlKunde,
+                Mashinename = account.Mashinename,
+                Auth64 = account.Auth64,
+                Subscription64 = account.Subscription64
+            };
+            File.WriteAllText(file, HelperX.SerialiseJsonStringFull(stored));
+        }
+    }
+}
