@@ -8,7 +8,7 @@ namespace kG
     {
         static bool changed;
         static BelviVo.UI.DialogEx dialog;
-        static BelviVo.UI.ButtonWithProgress activateButton;
+        static BelviVo.UI.Controls.ButtonWithProgress activateButton;
         static int DialogWidth;
         static int TextWidth;
         static int lastNewModuleCount;
@@ -91,7 +91,7 @@ namespace kG
             // verifyButton and updateState are declared before the lambdas that use them, because
             // those lambdas are created before the values are assigned. They must be assigned
             // before any handler runs.
-            BelviVo.UI.ButtonWithProgress verifyButton = null;
+            BelviVo.UI.Controls.ButtonWithProgress verifyButton = null;
             Action<bool> updateState = null;
             Action<object, object> onLoginChanged = (s, v) =>
             {
@@ -110,7 +110,7 @@ namespace kG
                 BelviVo.QvxApp.AccountManager.GXT().Mashinename = System.Environment.MachineName;
             }
             BelviVo.UI.LabelTextbox deviceNameBox = new BelviVo.UI.LabelTextbox(LanraVia.Localization.AppResources.TextDeviceName, BelviVo.QvxApp.AccountManager.GXT().Mashinename, labelWidth, inputWidth, false, false, "");
-            verifyButton = new BelviVo.UI.ButtonWithProgress(
+            verifyButton = new BelviVo.UI.Controls.ButtonWithProgress(
                 LanraVia.Localization.AppResources.AccountVerify, buttonWidth, true, false)
             {
                 Enabled = BelviVo.QvxApp.AccountManager.DXG().IsOk
@@ -133,7 +133,7 @@ namespace kG
                     updateState(false);
                 }
             };
-            BelviVo.UI.ButtonWithProgress demoButton = new BelviVo.UI.ButtonWithProgress(
+            BelviVo.UI.Controls.ButtonWithProgress demoButton = new BelviVo.UI.Controls.ButtonWithProgress(
                 LanraVia.Localization.AppResources.AccountActivateDemo, buttonWidth, true, false)
             {
                 Visible = false
@@ -160,7 +160,7 @@ namespace kG
                     updateState(false);
                 }
             };
-            activateButton = new BelviVo.UI.ButtonWithProgress(
+            activateButton = new BelviVo.UI.Controls.ButtonWithProgress(
                 LanraVia.Localization.AppResources.ActivateAppTitle, buttonWidth, true, false)
             {
                 Visible = false
@@ -215,7 +215,7 @@ namespace kG
         private Eto.Forms.Control CreateLicensesPage()
         {
             // The context menu is rebuilt on every click, so each menu gets its own item handlers.
-            BelviVo.UI.ButtonWithProgress deactivateButton = new BelviVo.UI.ButtonWithProgress(QvLoc.Resources.Resources7.r6130 + lyn.QeBC(120522), 0, true, false);
+            BelviVo.UI.Controls.ButtonWithProgress deactivateButton = new BelviVo.UI.Controls.ButtonWithProgress(QvLoc.Resources.Resources7.r6130 + lyn.QeBC(120522), 0, true, false);
             deactivateButton.Click += (s, e) =>
             {
                 Eto.Forms.ButtonMenuItem thisDeviceItem = new Eto.Forms.ButtonMenuItem { Text = LanraVia.Localization.AppResources.LicDeactivateMenuThis };
@@ -299,7 +299,7 @@ namespace kG
             Eto.Forms.Label resultLabel = new Eto.Forms.Label { Text = "" };
             Eto.Forms.Label articleNameLabel = new Eto.Forms.Label { Text = "" };
             int labelWidth = 80;
-            BelviVo.UI.ButtonWithProgress importButton = new BelviVo.UI.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 0, true, false);
+            BelviVo.UI.Controls.ButtonWithProgress importButton = new BelviVo.UI.Controls.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 0, true, false);
             // The placeholders state the expected lengths: 6 characters for the article number and
             // 35 for the serial number.
             BelviVo.UI.LabelTextbox articleNoBox = new BelviVo.UI.LabelTextbox(LanraVia.Localization.AppResources.ArticleNo, "", labelWidth, 130, false, true, "")
@@ -384,7 +384,7 @@ namespace kG
             // This stays null until a read succeeds. The null-conditional Count check treats null
             // as "nothing found", which keeps the import button disabled.
             List<W7r> foundModules = null;
-            BelviVo.UI.ButtonWithProgress importButton = new BelviVo.UI.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 150, false, false);
+            BelviVo.UI.Controls.ButtonWithProgress importButton = new BelviVo.UI.Controls.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 150, false, false);
             importButton.Click += async (s, e) =>
             {
                 try
@@ -421,7 +421,7 @@ namespace kG
                 }
             };
             refresh();
-            BelviVo.UI.ButtonWithProgress readButton = new BelviVo.UI.ButtonWithProgress(LanraVia.Localization.AppResources.AccountReadLic7, 150, true, false);
+            BelviVo.UI.Controls.ButtonWithProgress readButton = new BelviVo.UI.Controls.ButtonWithProgress(LanraVia.Localization.AppResources.AccountReadLic7, 150, true, false);
             readButton.Click += async (s, e) =>
             {
                 try

@@ -27,7 +27,7 @@ namespace QvEx.QvFiles
             var allUserModules = QvxApp.AccountManager.GetUserInformations().Modules;
             // Only modules with a download link and an article number beginning with one of these
             // prefixes are offered as files.
-            foreach (Module m in allUserModules.Where(m => !string.IsNullOrEmpty(m.DownloadLink) &&
+            foreach (kG.W7r m in allUserModules.Where(m => !string.IsNullOrEmpty(m.DownloadLink) &&
                                                            (m.QvArticleNo.StartsWith("DE") || m.QvArticleNo.StartsWith("ChrisTest") || m.QvArticleNo.StartsWith("DEV") || m.QvArticleNo.StartsWith("DIST"))))
             {
                 var f = new File

@@ -1,5 +1,6 @@
 using Foundation;
 using LanraVia.Diagnose;
+using LanraVia.Gps;
 using BelviVo;
 using System;
 using System.Collections.Generic;

@@ -8,6 +8,7 @@ using Foundation;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Diagnose;
+using LanraVia.Files;
 using LanraVia.Gps;
 using LanraVia.Live;
 using LanraVia.Live.Cloud;

@@ -26,17 +26,17 @@ namespace BelviVo.UI.Xplorer
         bool _allowed;
         static Eto.Drawing.Color _backColor;
         static Eto.Drawing.Color _foreColor;
-        public VersionLevel Allowed { get; set; }
-        public VersionLevel AllowedInitially { get; set; }
+        public Feature Allowed { get; set; }
+        public Feature AllowedInitially { get; set; }
         /// <summary>
         /// Sets whether this node is usable under the given version. Allowed == 0 means no edition
         /// restriction. Only tracks, routes, projects, drawings and maps may expand, and a
         /// disallowed node never expands. The property change lets the tree redraw it.
         /// </summary>
-        public void SetAllowed(AppVersion qvversion)
+        public void SetAllowed(gJ0 qvversion)
         {
             CanHaveTreeChildren = Datatype == eDatatypes.Track || Datatype == eDatatypes.Route || Datatype == eDatatypes.Project || Datatype == eDatatypes.Drawing || Datatype == eDatatypes.MapEx;
-            _allowed = Allowed == 0 || qvversion.Perpetual(Allowed);
+            _allowed = Allowed == 0 || qvversion.tBxI(Allowed);
             if (!_allowed)
             {
                 CanHaveTreeChildren = false;
@@ -135,7 +135,7 @@ namespace BelviVo.UI.Xplorer
         {
             if (!_allowed)
             {
-                AppVersion ver = VersionInfo.GetVersions().FirstOrDefault(v => v.Perpetual(Allowed));
+                gJ0 ver = KJF.USh().FirstOrDefault(v => v.tBxI(Allowed));
                 string s = string.Format(StringTable.Get(188522), Datatype, ver.Name);
                 return new List<string>() { s };
             }
