@@ -271,7 +271,7 @@ namespace ZensaLix.Usb
                 coonew.Datetime = DateTime.UtcNow;
                 coonew.Course = course;
                 coonew.Speed = speed;
-                coonew.More.Fix = _fix.Checked.Value ? Fix.d3 : Fix.NOFIX;
+                coonew.More.Fix = _fix.Checked.Value ? Fix.Fix3D : Fix.NoFix;
                 if (_onGpsLocationChanged != null)
                     _onGpsLocationChanged(coonew);
 
@@ -298,7 +298,7 @@ namespace ZensaLix.Usb
             _pos.Datetime = DateTime.UtcNow;
             _pos.Course = coursebox.Value;
             _pos.Speed = speedbox.Value;
-            _pos.More.Fix = _fix.Checked.Value ? Fix.d3 : Fix.NOFIX;
+            _pos.More.Fix = _fix.Checked.Value ? Fix.Fix3D : Fix.NoFix;
             if (_onGpsLocationChanged != null)
                 _onGpsLocationChanged(_pos);
         }

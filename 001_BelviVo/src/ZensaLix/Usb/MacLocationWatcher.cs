@@ -261,9 +261,9 @@ namespace ZensaLix.Usb
                 Log(loc);
 
                 var coordinate = AppConverters.Cord2Cord(loc);
-                // A horizontal accuracy under 50 m counts as a standard fix; 50 m or more is
-                // marked Investigate.
-                coordinate.More.Fix = coordinate.More.HorizontalAccuracy < 50 ? Fix.Standard : Fix.Investigate;
+                // A horizontal accuracy under 50 m counts as a good fix (FixOk); 50 m or more is
+                // marked PoorFix.
+                coordinate.More.Fix = coordinate.More.HorizontalAccuracy < 50 ? Fix.FixOk : Fix.PoorFix;
                 Status = coordinate.More.Fix.ToString();
 
 
