@@ -13,6 +13,7 @@ using BelviVo.UI;
 using BelviVo.Packages;
 using BelviVo;
 using QvxUserShared.User;
+using kG;
 
 
 namespace QvEx
@@ -23,7 +24,7 @@ namespace QvEx
     public class ModulesPresenter : TableLayout, IPresenterExtra
     {
         private ListPresenter m_list;
-        private Action<Module, bool> m_actionButtonClicked;
+        private Action<W7r, bool> m_actionButtonClicked;
         private GridColumn m_sortColumn;
 
         [Serializable]
@@ -34,9 +35,9 @@ namespace QvEx
             /// the module's status methods on every repaint.
             /// </summary>
             public Module1 Module1 { get; private set; }
-            public Module Module { get; private set; }
+            public W7r Module { get; private set; }
 
-            public ModulesTreeGridItem(Module module)
+            public ModulesTreeGridItem(W7r module)
                 : base(null)
             {
                 Module1 = new Module1(module);
@@ -66,7 +67,7 @@ namespace QvEx
             public string AstToString { get; set; }
             public string OstToString { get; set; }
 
-            public Module1(Module m)
+            public Module1(W7r m)
             {
                 Name = m.Name;
                 QvArticleNo = m.QvArticleNo;
@@ -75,25 +76,25 @@ namespace QvEx
                 Ast = m.ActivationStatus;
                 MaxUsage = m.MaxUsage.ToString();
                 ActUsage = m.ActUsage.ToString();
-                ExpireInfo = m.GetExpireDateString();                
+                ExpireInfo = m.DaysLeftString;                
                 Serial = m.Serial;
                 DownloadLink = m.DownloadLink;
                 Isoo = m.IsSignedOff();
                 Iex = m.IsExpired();
                 osb = m.IsOfflineSignOffAvailable();
-                mna = m.CanBeManuallyDeactivated();
-                rtu = m.IsDirectlyActivatableAndUsable();
+                mna = m.CanOrderActivated();
+                rtu = m.IsMayActivateNotExpired();
                 
 #pragma warning disable CS0618
                 // Localized text is captured at construction; a language change shows only after
                 // the next refresh.
                 AstToString = LocalizedStrings.LocalizeEnum(Ast);
-                OstToString = LocalizedStrings.LocalizeEnum(Module.GetOrderStatus(OrderStatus));
+                OstToString = LocalizedStrings.LocalizeEnum(uAF.PVG(OrderStatus));
 #pragma warning restore CS0618
             }
         }
 
-        public ModulesPresenter(ButtonWithProgress activationButton, Action<Module, bool> actionButtonClicked)
+        public ModulesPresenter(ButtonWithProgress activationButton, Action<W7r, bool> actionButtonClicked)
         {
             m_actionButtonClicked = actionButtonClicked;
 
@@ -177,7 +178,7 @@ namespace QvEx
             // activation status) by default.
             if (m_sortColumn == null) m_sortColumn = m_list.GetColumn(4);
 
-            IEnumerable<Module> modules = m_sortColumn == null
+            IEnumerable<W7r> modules = m_sortColumn == null
                                          ? modulesFull
                                          : (m_sortColumn as PresenterGridColumn).Sort(modulesFull);
 
@@ -217,7 +218,7 @@ namespace QvEx
             var deactivateMenuItem = new ButtonMenuItem
             {
                 Text = AppResources.DeactivateApp + " " + module.Name,
-                Enabled = module.ActivationStatus == ModuleActivationStatus.Activated && !module.IsModuleOsActivated()
+                Enabled = module.ActivationStatus == ModuleActivationStatus.Activated && !module.uV5()
             };
 
             deactivateMenuItem.Click += delegate

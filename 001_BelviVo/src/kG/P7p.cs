@@ -153,7 +153,7 @@ namespace kG
                     {
                         // A report is sent only if the user allows bug reports in the general
                         // settings. The error is shown to the user either way.
-                        d7F.G6g(LanraVia.HelperX.CreateExeptionMessage(ex, true, null), lyn.QeBC(190518), true);
+                        ErrorReporter.SendErrorReport(LanraVia.HelperX.CreateExeptionMessage(ex, true, null), lyn.QeBC(190518), true);
                     }
                     BelviVo.Helper.cYt(ex, false, null);
                     demoButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
@@ -283,8 +283,8 @@ namespace kG
                     deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
-            o7Z licenses = new o7Z(deactivateButton, onModuleActivation);
-            licenses.kmJ(null);
+            QvEx.ModulesPresenter licenses = new QvEx.ModulesPresenter(deactivateButton, onModuleActivation);
+            licenses.Refresh(null);
             return licenses;
         }
 
