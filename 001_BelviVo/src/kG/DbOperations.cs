@@ -90,7 +90,7 @@ namespace kG {
                 if (dbType == DefaultDbs.DbType.Pois) {
                     BelviVo.QvxApp.OemConfig.vBmC(vm, new_file_created, out var addedItems);
                     if (!string.IsNullOrEmpty(addedItems))
-                        BelviVo.Helper.mYq(string.Format(AppResources.OnlineMapsAdded
+                        BelviVo.Helper.ShowMessageBox(string.Format(AppResources.OnlineMapsAdded
                             , AppResources.DbOnlineMapsPois, addedItems), Eto.Forms.MessageBoxType.Information);
                 }
 
@@ -167,7 +167,7 @@ namespace kG {
                 // MaxCountDbs 20, a 26th database is refused while 25 are open.
                 if (_cache.Count >= BelviVo.QvxApp.OemConfig.MaxCountDbs + 5) // statdbs + 5
                 {
-                    BelviVo.Helper.mYq(
+                    BelviVo.Helper.ShowMessageBox(
                         string.Format(AppResources.DbCountLimitationFmt,
                             BelviVo.QvxApp.OemConfig.MaxCountDbs), Eto.Forms.MessageBoxType.Information);
                     return null;
@@ -298,7 +298,7 @@ namespace kG {
         /// </summary>
         public bool CopyDb(string oldDbpath, string newDbpath, bool moveToTrash) {
             if (_fileOperations.FileExists(newDbpath)) {
-                BelviVo.Helper.mYq(AppResources.MessageFileExists + Environment.NewLine + newDbpath);
+                BelviVo.Helper.ShowMessageBox(AppResources.MessageFileExists + Environment.NewLine + newDbpath);
                 return false;
             }
 

@@ -126,7 +126,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.mYq(ex.Message, Eto.Forms.MessageBoxType.Warning);
+                    BelviVo.Helper.ShowMessageBox(ex.Message, Eto.Forms.MessageBoxType.Warning);
                     verifyButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                     // After a failure, updateState(false) puts all buttons back into their idle
                     // state.
@@ -155,7 +155,7 @@ namespace kG
                         // settings. The error is shown to the user either way.
                         ErrorReporter.SendErrorReport(LanraVia.HelperX.CreateExeptionMessage(ex, true, null), lyn.QeBC(190518), true);
                     }
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     demoButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                     updateState(false);
                 }
@@ -175,7 +175,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     activateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                     updateState(false);
                 }
@@ -223,7 +223,7 @@ namespace kG
                 {
                     // Both deactivation choices ask first, with Cancel as the default button.
                     // Nothing happens unless the user confirms.
-                    if (BelviVo.Helper.JYv(LanraVia.Localization.AppResources.LicDeactivateAllThisDevice, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
+                    if (BelviVo.Helper.AskYesNo(LanraVia.Localization.AppResources.LicDeactivateAllThisDevice, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
                     {
                         try
                         {
@@ -237,7 +237,7 @@ namespace kG
                         }
                         catch (Exception ex)
                         {
-                            BelviVo.Helper.cYt(ex, false, null);
+                            BelviVo.Helper.ExceptionHandler(ex, false, null);
                             deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                         }
                     }
@@ -245,7 +245,7 @@ namespace kG
                 Eto.Forms.ButtonMenuItem allDevicesItem = new Eto.Forms.ButtonMenuItem { Text = LanraVia.Localization.AppResources.LicDeactivateMenuAll };
                 allDevicesItem.Click += async (sender, args) =>
                 {
-                    if (BelviVo.Helper.JYv(LanraVia.Localization.AppResources.LicDeactivateAllDevices, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
+                    if (BelviVo.Helper.AskYesNo(LanraVia.Localization.AppResources.LicDeactivateAllDevices, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
                     {
                         try
                         {
@@ -256,7 +256,7 @@ namespace kG
                         }
                         catch (Exception ex)
                         {
-                            BelviVo.Helper.cYt(ex, false, null);
+                            BelviVo.Helper.ExceptionHandler(ex, false, null);
                             deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                         }
                     }
@@ -279,7 +279,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
@@ -361,7 +361,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     importButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
@@ -400,7 +400,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     importButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
@@ -477,7 +477,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     readButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
@@ -499,7 +499,7 @@ namespace kG
             infoLink.Text = System.Environment.NewLine + lyn.QeBC(135278);
             infoLink.Click += new System.EventHandler<System.EventArgs>((object sender, System.EventArgs args) =>
             {
-                BelviVo.Helper.oY0(lyn.QeBC(177960));
+                BelviVo.Helper.OpenApp(lyn.QeBC(177960));
             });
 
             return BelviVo.UI.StandardLayouts.U9A(infoLabel, userControl, passwordControl, infoLink);
@@ -544,7 +544,7 @@ namespace kG
                 Eto.Forms.Clipboard.Instance.Text = requestBox.Text;
                 // The message box shows the text read back from the clipboard, so the user sees
                 // what was actually copied.
-                BelviVo.Helper.mYq(lyn.QeBC(178272) + System.Environment.NewLine + System.Environment.NewLine + Eto.Forms.Clipboard.Instance.Text, Eto.Forms.MessageBoxType.Information);
+                BelviVo.Helper.ShowMessageBox(lyn.QeBC(178272) + System.Environment.NewLine + System.Environment.NewLine + Eto.Forms.Clipboard.Instance.Text, Eto.Forms.MessageBoxType.Information);
             };
             applyButton.Click += async (s, e) =>
             {
@@ -559,7 +559,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     resultLabel.Text = lyn.QeBC(162430);
                 }
             };
@@ -579,10 +579,10 @@ namespace kG
         {
             // The message concatenates two resource texts and formats them with article number,
             // name, usage and variant. The Navi variant is shown as an empty string.
-            if (BelviVo.Helper.kYf(string.Format($"{LanraVia.Localization.AppResources.AccountArticleNoLicFound}{lyn.QeBC(134832)}{LanraVia.Localization.AppResources.AccountAskGotoShop}{lyn.QeBC(134862)}", articleNo, articleName, usage.ToString(), variant == Feature.Navi ? "" : variant.ToString()), null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (BelviVo.Helper.AskCancel(string.Format($"{LanraVia.Localization.AppResources.AccountArticleNoLicFound}{lyn.QeBC(134832)}{LanraVia.Localization.AppResources.AccountAskGotoShop}{lyn.QeBC(134862)}", articleNo, articleName, usage.ToString(), variant == Feature.Navi ? "" : variant.ToString()), null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
                 // Confirming opens the shop link with the article number appended.
-                BelviVo.Helper.oY0($"{lyn.QeBC(134892)}{articleNo}");
+                BelviVo.Helper.OpenApp($"{lyn.QeBC(134892)}{articleNo}");
             }
         }
 
@@ -590,9 +590,9 @@ namespace kG
         {
             // Formatting arguments are the variant, the article number and the article name, in
             // that order. The resource text must match this order.
-            if (BelviVo.Helper.kYf(string.Format($"{LanraVia.Localization.AppResources.AccountQvxVersionNeededForFunktion}{lyn.QeBC(13086)}{LanraVia.Localization.AppResources.AccountAskGotoShop}", variant, articleNo, articleName), null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (BelviVo.Helper.AskCancel(string.Format($"{LanraVia.Localization.AppResources.AccountQvxVersionNeededForFunktion}{lyn.QeBC(13086)}{LanraVia.Localization.AppResources.AccountAskGotoShop}", variant, articleNo, articleName), null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
-                BelviVo.Helper.oY0($"{lyn.QeBC(134892)}{articleNo}");
+                BelviVo.Helper.OpenApp($"{lyn.QeBC(134892)}{articleNo}");
             }
         }
 
@@ -671,7 +671,7 @@ namespace kG
                 string articlesText = newCount == 1 ? LanraVia.Localization.AppResources.AccountThisArticleIsNew :
                                                 string.Format(LanraVia.Localization.AppResources.AccountTheseArticlesAreNew, newCount);
 
-                if (BelviVo.Helper.kYf(string.Format(LanraVia.Localization.AppResources.AccountNewArticleNotActivated, articlesText, BelviVo.QvxApp.AccountManager.sXS()), null, Eto.Forms.MessageBoxDefaultButton.OK))
+                if (BelviVo.Helper.AskCancel(string.Format(LanraVia.Localization.AppResources.AccountNewArticleNotActivated, articlesText, BelviVo.QvxApp.AccountManager.sXS()), null, Eto.Forms.MessageBoxDefaultButton.OK))
                 {
                     JmA();
                 }
@@ -689,7 +689,7 @@ namespace kG
                 // call.
                 string message = string.Format(LanraVia.Localization.AppResources.AccountNotActivatedHint, BelviVo.QvxApp.AccountManager.Em5(),
                     LanraVia.Localization.AppResources.DialogCancel);
-                e.Cancel = !BelviVo.Helper.JYv(message, null, Eto.Forms.MessageBoxDefaultButton.OK);
+                e.Cancel = !BelviVo.Helper.AskYesNo(message, null, Eto.Forms.MessageBoxDefaultButton.OK);
             }
         }
 
@@ -707,9 +707,9 @@ namespace kG
             if (!BelviVo.QvxApp.AccountManager.EmH())
             {
                 string page = lyn.QeBC(134980);
-                if (BelviVo.Helper.kYf(string.Format(LanraVia.Localization.AppResources.NoLicenceViewerHint, BelviVo.QvxApp.OemConfig.AppName, BelviVo.QvxApp.OemConfig.ShopName), null, Eto.Forms.MessageBoxDefaultButton.OK))
+                if (BelviVo.Helper.AskCancel(string.Format(LanraVia.Localization.AppResources.NoLicenceViewerHint, BelviVo.QvxApp.OemConfig.AppName, BelviVo.QvxApp.OemConfig.ShopName), null, Eto.Forms.MessageBoxDefaultButton.OK))
                 {
-                    BelviVo.Helper.oY0(BelviVo.QvxApp.OemConfig.NBml(page));
+                    BelviVo.Helper.OpenApp(BelviVo.QvxApp.OemConfig.NBml(page));
                 }
             }
 

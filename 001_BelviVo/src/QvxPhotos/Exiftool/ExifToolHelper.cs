@@ -16,9 +16,9 @@ namespace QvxPhotos.Exiftool
             exe = @"Exiftool\exiftool(-k).exe";
             if (File.Exists(exe)) return true;
 
-            if (Helper.kYf(QvLoc.Resources.Resources7.r6157, null, MessageBoxDefaultButton.Yes))
+            if (Helper.AskCancel(QvLoc.Resources.Resources7.r6157, null, MessageBoxDefaultButton.Yes))
             {
-                Helper.oY0(@"https://exiftool.org/");
+                Helper.OpenApp(@"https://exiftool.org/");
             }
             return false;
         }
