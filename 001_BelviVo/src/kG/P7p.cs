@@ -34,7 +34,7 @@ namespace kG
                     tabs.Pages.Add(CreateActivationRequestTab());
                 }
             }
-            tabs.q9O(0);
+            tabs.SelectTabIndex(0);
             this.Content = tabs;
             this.Padding = new Eto.Drawing.Padding(6);
         }
@@ -55,32 +55,32 @@ namespace kG
 
         private BelviVo.UI.LazyTabPage CreateAccountTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateAccountPage, LanraVia.Localization.AppResources.TextAccount, true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateAccountPage, LanraVia.Localization.AppResources.TextAccount, true);
         }
 
         private BelviVo.UI.LazyTabPage CreateLicensesTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateLicensesPage, LanraVia.Localization.AppResources.AccountMyLicenses, false);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateLicensesPage, LanraVia.Localization.AppResources.AccountMyLicenses, false);
         }
 
         private BelviVo.UI.LazyTabPage CreateManualImportTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateManualImportPage, LanraVia.Localization.AppResources.AccountManualImport, true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateManualImportPage, LanraVia.Localization.AppResources.AccountManualImport, true);
         }
 
         private BelviVo.UI.LazyTabPage CreateLegacyImportTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateLegacyImportPage, lyn.QeBC(135004), true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateLegacyImportPage, lyn.QeBC(135004), true);
         }
 
         private BelviVo.UI.LazyTabPage CreateSubscriptionTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateSubscriptionPage, lyn.QeBC(135028), true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateSubscriptionPage, lyn.QeBC(135028), true);
         }
 
         private BelviVo.UI.LazyTabPage CreateActivationRequestTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateActivationRequestPage, lyn.QeBC(135052), true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateActivationRequestPage, lyn.QeBC(135052), true);
         }
 
         private Eto.Forms.Control CreateAccountPage()
@@ -209,7 +209,7 @@ namespace kG
             // The current verifying state is applied once at build time, so the page starts
             // correct before any event arrives.
             updateState(BelviVo.QvxApp.AccountManager.gXO());
-            return BelviVo.UI.StandardLayouts.U9A(welcomeLabel, emailControl, passwordControl, verifyButton, statusLabel, deviceNameBox, demoButton, activateButton);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(welcomeLabel, emailControl, passwordControl, verifyButton, statusLabel, deviceNameBox, demoButton, activateButton);
         }
 
         private Eto.Forms.Control CreateLicensesPage()
@@ -264,7 +264,7 @@ namespace kG
                 BelviVo.UI.ContextMenuEx menu = new BelviVo.UI.ContextMenuEx();
                 menu.Items.Add(thisDeviceItem);
                 menu.Items.Add(allDevicesItem);
-                menu.vQE(deactivateButton);
+                menu.Show(deactivateButton);
             };
             // This is an async lambda stored as an Action, so callers cannot await it. Every
             // exception must therefore be caught inside it, as done here.
@@ -365,7 +365,7 @@ namespace kG
                     importButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
-            return BelviVo.UI.StandardLayouts.U9A(hintLabel, BelviVo.UI.StandardLayouts.e9F(articleNoBox, articleNameLabel), serialNoBox, importButton, resultLabel);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(hintLabel, BelviVo.UI.StandardLayouts.StdLayoutV(articleNoBox, articleNameLabel), serialNoBox, importButton, resultLabel);
         }
 
         private Eto.Forms.Control CreateLegacyImportPage()
@@ -428,9 +428,9 @@ namespace kG
                 {
                     string message;
                     readButton.ReportProgress.Invoke("", LanraVia.eReportStatus.Busy, 0);
-                    // YrW decides whether a legacy installation can be read. If not, its message
+                    // IsAvailable decides whether a legacy installation can be read. If not, its message
                     // is shown as an error and nothing is changed.
-                    if (BelviVo.HelperQv7.YrW(out message))
+                    if (BelviVo.HelperQv7.IsAvailable(out message))
                     {
                         readButton.Enabled = false;
                         importButton.Enabled = false;
@@ -481,7 +481,7 @@ namespace kG
                     readButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
-            return BelviVo.UI.StandardLayouts.U9A(hintLabel, new Eto.Forms.Label(), readButton, foundLabel, new Eto.Forms.Label(), importButton, verifyLabel);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(hintLabel, new Eto.Forms.Label(), readButton, foundLabel, new Eto.Forms.Label(), importButton, verifyLabel);
         }
 
         private Eto.Forms.Control CreateSubscriptionPage()
@@ -502,7 +502,7 @@ namespace kG
                 BelviVo.Helper.OpenApp(lyn.QeBC(177960));
             });
 
-            return BelviVo.UI.StandardLayouts.U9A(infoLabel, userControl, passwordControl, infoLink);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(infoLabel, userControl, passwordControl, infoLink);
         }
 
         private void OnSubscriptionChanged(object sender, object value)
@@ -553,7 +553,7 @@ namespace kG
                     resultLabel.Text = "";
                     // The reply is applied with the name from the name control and the answer text
                     // exactly as entered. An empty answer is passed on unchanged.
-                    string result = await BelviVo.QvxApp.AccountManager.oXK(nameControl.N1i(), answerBox.Text);
+                    string result = await BelviVo.QvxApp.AccountManager.oXK(nameControl.GetText(), answerBox.Text);
                     resultLabel.Text = result;
                     MarkChanged();
                 }
@@ -564,10 +564,10 @@ namespace kG
                 }
             };
 
-            return BelviVo.UI.StandardLayouts.U9A(
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(
                 introLabel, nameControl, emailControl, createRequestButton, requestLabel, requestBox,
                 copyButton, answerLabel, answerBox,
-                BelviVo.UI.StandardLayouts.e9F(applyButton, resultLabel));
+                BelviVo.UI.StandardLayouts.StdLayoutV(applyButton, resultLabel));
         }
 
         private void OnSettingChanged(object sender, object value)
@@ -624,7 +624,7 @@ namespace kG
             dialog = new BelviVo.UI.DialogEx(
                             title, header, panel,
                             lyn.QeBC(178488));
-            dialog.EOW(string.Format(LanraVia.Localization.AppResources.TextVisitQvShop, BelviVo.QvxApp.OemConfig.ShopName),
+            dialog.ShowExtraLink(string.Format(LanraVia.Localization.AppResources.TextVisitQvShop, BelviVo.QvxApp.OemConfig.ShopName),
                     BelviVo.QvxApp.OemConfig.NBml(null));
             dialog.Size = new Eto.Drawing.Size(DialogWidth, 600);
             dialog.Resizable = true;
