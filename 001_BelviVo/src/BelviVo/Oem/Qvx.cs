@@ -3,7 +3,6 @@ using kG;
 using LanraVia;
 using LanraVia.Db;
 using static LanraVia.Db.DefaultDbs;
-using LanraVia.Db.Update;
 using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
