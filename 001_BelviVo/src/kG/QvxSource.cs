@@ -190,7 +190,7 @@ return uGo.s0K<T>();
 /// <summary>
 /// Computes and returns a stride, i.e. length of a row measured in bytes, padded to the given alignment.
 /// </summary>
-public static int vHo<TImage>(this TImage image, int alignment = 4) where TImage : rCP {
+public static int vHo<TImage>(this TImage image, int alignment = 4) where TImage : IImageShared {
 int stride = image.Width * image.ColorInfo.z0A();
 // An alignment of 0 means no padding. Example: width 10 at 3 bytes per pixel gives 30 bytes, which
 // pads to 32 with alignment 4. A row that is already aligned is left unchanged.

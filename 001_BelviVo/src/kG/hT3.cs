@@ -1,0 +1,9 @@
+namespace kG
+{
+    /// <summary>
+    /// A pixel colour.
+    /// </summary>
+    public interface hT3
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace kG
+{
+    /// <summary>
+    /// The cell one call of a dCU loop works on: row Qg9, column AgO.
+    /// </summary>
+    public struct jCa
+    {
+        public int Qg9;
+        public int AgO;
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace kG
+{
+    /// <summary>
+    /// What a pixel type is made of: its channel type, the number of channels and their sizes in bytes.
+    /// </summary>
+    public class uGo
+    {
+        /// <summary>
+        /// Which parts x0U compares.
+        /// </summary>
+        public enum NeR
+        {
+            TheSame
+        }
+
+        private readonly Type colorType;
+        private readonly Type channelType;
+        private readonly int pixelSize;
+        private readonly int channelSize;
+
+        private uGo(Type colorType, Type channelType, int pixelSize, int channelSize)
+        {
+            pya.KLDsXz();
+            this.colorType = colorType;
+            this.channelType = channelType;
+            this.pixelSize = pixelSize;
+            this.channelSize = channelSize;
+        }
+
+        /// <summary>
+        /// For a colour of T channels (oGH&lt;byte&gt;) the channel type is T; a plain value type is its own single channel.
+        /// </summary>
+        public static uGo s0K<T>() where T : struct
+        {
+            Type type = typeof(T);
+            int size = Unsafe.SizeOf<T>();
+            if (type.IsGenericType)
+            {
+                Type channel = type.GetGenericArguments()[0];
+                return new uGo(type, channel, size, Marshal.SizeOf(channel));
+            }
+            return new uGo(type, type, size, size);
+        }
+
+        /// <summary>
+        /// Bytes of one pixel.
+        /// </summary>
+        public int z0A()
+        {
+            return pixelSize;
+        }
+
+        /// <summary>
+        /// Bytes of one channel.
+        /// </summary>
+        public int R0E()
+        {
+            return channelSize;
+        }
+
+        public int U0V()
+        {
+            return pixelSize / channelSize;
+        }
+
+        public Type h0Y()
+        {
+            return channelType;
+        }
+
+        public bool x0U(uGo other, NeR parts)
+        {
+            return other != null && colorType == other.colorType;
+        }
+    }
+}
