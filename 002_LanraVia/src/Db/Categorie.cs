@@ -2,10 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using LanraVia.Enums;
 using SQLite;
 using Newtonsoft.Json;
-using LanraVia.WebserverApi;
 
 namespace LanraVia.Db
 {

@@ -1,7 +1,5 @@
 using LanraVia.Files;
 using LanraVia.Localization;
-using LanraVia.Misc;
-using LanraVia.Providers;
 using SQLite;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Linq = System.Linq.Enumerable;
 using LanraVia.Geo;
-using LanraVia.Utils;
 using LanraVia.Localization;
 
 namespace LanraVia.Db

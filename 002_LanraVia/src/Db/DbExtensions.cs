@@ -4,7 +4,6 @@ using LanraVia.Db.Statistic;
 using LanraVia.Db.Style;
 using LanraVia.Localization;
 using System.Linq;
-using HelperWeb;
 using LanraVia.Portal;
 
 namespace LanraVia.Db
@@ -375,7 +374,7 @@ namespace LanraVia.Db
             {
                 progress?.Invoke(AppResources.MessageDownloadFull + " " + markex.Mark.Name, eReportStatus.Busy, 0);
                 // Source is used as the download address for the full tour data.
-                var res = await HelperWeb.HelperWeb.DownloadAsyncResult(markex.Mark.Source, HelperWeb.HelperWeb.eWhat.text);
+                var res = await HelperWeb.DownloadAsyncResult(markex.Mark.Source, HelperWeb.eWhat.text);
                 if (res.IsOk)
                     await OnlinePortal.FullDataDownloaded(markex, res.ResultAsString, progress);
                 else

@@ -220,6 +220,59 @@ namespace LanraVia.Db
         }
 
         /// <summary>
+        /// Flags of map layers that are not map files: a layer shown under the others after a
+        /// restart, one that only gives information, one read for its text content only (bits
+        /// left free in eFlagsMap).
+        /// </summary>
+        [Flags]
+        public enum eMapFlags
+        {
+            None = 0,
+            ShowInBackgroundOnReboot = 1 << 3,
+            UseInformationOnly = 1 << 4,
+            OnlyLoadAndProcessTextualContent = 1 << 5,
+        }
+        /// <summary>
+        /// How a new waypoint (man overboard, shared location) is named.
+        /// </summary>
+        public enum eNameOpts
+        {
+            NoName = 0,
+            NumberOnly = 1,
+            AddressOnline = 2,
+        }
+        /// <summary>
+        /// Marks that the program itself puts into the map; the values are their Flags.
+        /// </summary>
+        public enum eMarkGPSEnum
+        {
+            eInternalLayer = InternalLayer.Internal,
+            eIniCrosshair = InternalLayer.Cursor,
+            eINIMyLocation = InternalLayer.MyLocation,
+        }
+        public static int GetFlag(eMarkGPSEnum mark)
+        {
+            return (int)mark;
+        }
+        /// <summary>
+        /// Values of a mark's Flags, to test with IsFlagSet: the internal marks share the bits of
+        /// InternalLayer; ShowOnMap is the active route (eFlags.ActiveRoute), Predefined a map the
+        /// program brings (eFlagsMap.Predefined).
+        /// </summary>
+        public class AppInfoFlags
+        {
+            public const int Internal = (int)InternalLayer.Internal;
+            public const int Cursor = (int)InternalLayer.Cursor;
+            public const int MyLocation = (int)InternalLayer.MyLocation;
+            public const int Measurement = (int)InternalLayer.Measurement;
+            public const int ShowOnMap = (int)eFlags.ActiveRoute;
+            public const int Predefined = (int)eFlagsMap.Predefined;
+            /// <summary>
+            /// A tour of an online portal of which only the summary is loaded yet.
+            /// </summary>
+            public const int NeedDownloadingFullData = (int)eFlags.OnlineDataSource;
+        }
+        /// <summary>
         /// c-tor
         /// </summary>
         public EnumsConsts()

@@ -1,13 +1,9 @@
-using Qv2.ALL;
 using LanraVia.Files;
 using LanraVia.Geo;
-using LanraVia.GUI;
 using LanraVia.Maps;
-using LanraVia.Num;
 using LanraVia.Pois;
 using LanraVia.Portal;
 using LanraVia.Cyterix;
-using LanraVia.Cyterix.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;

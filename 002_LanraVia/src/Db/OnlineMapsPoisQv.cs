@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LanraVia.Localization;
 using System.IO.Compression;
-using static LanraVia.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using System.Runtime.CompilerServices;
 using LanraVia.Portal;
 using System.Security.Cryptography;

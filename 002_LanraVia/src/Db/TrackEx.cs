@@ -1,4 +1,3 @@
-using LanraVia.Db.Renderer.Maps;
 using LanraVia.Db.Statistic;
 using LanraVia.Geo;
 using LanraVia.Maps;
@@ -6,12 +5,10 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using PublicLib;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 
 using static LanraVia.Db.EnumsConsts;
-using static LanraVia.Logger.LogProvider;
 
 namespace LanraVia.Db
 {

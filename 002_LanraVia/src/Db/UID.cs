@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
-using LanraVia.Consts;
 
 namespace LanraVia.Db
 {

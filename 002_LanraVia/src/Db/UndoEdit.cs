@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices; 
-using LanraVia.Consts;
 using LanraVia.Db;
 
 namespace LanraVia.Db

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using LanraVia.Core;
-using LanraVia.Types;
 using LanraVia.Geo;
-using LanraVia.GsGs;
 
 namespace LanraVia.Db
     {
@@ -24,7 +21,7 @@ namespace LanraVia.Db
         public bool HideColor1 { get; set; }
         public bool HideColor2 { get; set; }
 
-        public Types.EnumsConsts.eStatisticFlags LabelStatsFlags { get; set; }
+        public EnumsConsts.eStatisticFlags LabelStatsFlags { get; set; }
         public bool LabelStatsShow { get; set; }
 
         public ExtraStyle ArrowsStyle { get; set; }

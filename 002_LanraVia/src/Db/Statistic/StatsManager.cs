@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using LanraVia.Localization;
 using System;
 using System.Linq;
-using static LanraVia.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using System.Runtime.CompilerServices;
 
 namespace LanraVia.Db.Statistic

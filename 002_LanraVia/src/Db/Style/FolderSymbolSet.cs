@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using LanraVia.Db.Style;
 using LanraVia.Files;
-using LanraVia.Klassen;
 
 namespace LanraVia.Db.Style
 {

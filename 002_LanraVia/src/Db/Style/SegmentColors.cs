@@ -4,8 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using LanraVia.Geo;
-using LanraVia.Interfaces;
-using EnumsConsts = LanraVia.EnumsConsts;
+using EnumsConsts = LanraVia.Db.EnumsConsts;
 
 namespace LanraVia.Db.Style
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LanraVia.Geo;
-using LanraVia.Osm;
 using LanraVia.Cyterix;
 
 namespace LanraVia.Db.Style

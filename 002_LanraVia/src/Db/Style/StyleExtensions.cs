@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using LanraVia.Db.Style;
-using LanraVia.Klassen;
 using LanraVia.Cyterix;
-using LanraVia.Utilities;
 
 namespace LanraVia.Db.Style
 {

@@ -6,8 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using LanraVia.Geo;
-using LanraVia.XmlProcessing.Gpx;
-using EnumsConsts = LanraVia.EnumsConsts;
+using EnumsConsts = LanraVia.Db.EnumsConsts;
 
 namespace LanraVia.Db.Style
 {
@@ -18,10 +17,8 @@ namespace LanraVia.Db.Style
 		private readonly EnumsConsts.eDatatypes
 			_suitableFor = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.RouteWP;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override EnumsConsts.eDatatypes SuitableForDatatypes => _suitableFor;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override List<Symbol> Symbols
 		{
 			get
@@ -65,12 +62,10 @@ namespace LanraVia.Db.Style
 	{
 		private readonly string _name = "OSM filled";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string Name => _name;
 
 		private readonly string _resourceId = "square.big.";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string ResourceId => _resourceId;
 	}
 
@@ -78,12 +73,10 @@ namespace LanraVia.Db.Style
 	{
 		private readonly string _name = "OSM classic";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string Name => _name;
 
 		private readonly string _resourceId = "classic.big.";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string ResourceId => _resourceId;
 	}
 
@@ -91,12 +84,10 @@ namespace LanraVia.Db.Style
 	{
 		private readonly string _name = "Standard";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string Name => _name;
 
 		private readonly string _resourceId = "g16a_";
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string ResourceId => _resourceId;
 
 		private readonly EnumsConsts.eDatatypes _suitableFor = EnumsConsts.eDatatypes.Waypoint | EnumsConsts.eDatatypes.RouteWP;
@@ -147,10 +138,8 @@ namespace LanraVia.Db.Style
 			new Symbol(0, "Flag, dest","fahne_ziel")
 		};
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override EnumsConsts.eDatatypes SuitableForDatatypes => _suitableFor;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override List<Symbol> Symbols => _symbols;
 	}
 
@@ -211,16 +200,13 @@ namespace LanraVia.Db.Style
 	{
 		private readonly string _resourceId;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual string ResourceId => _resourceId;
 
 		private readonly string _name;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual string Name => _name;
 
 		private readonly EnumsConsts.eDatatypes _suitableFor;
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual EnumsConsts.eDatatypes SuitableForDatatypes => _suitableFor;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -231,11 +217,9 @@ namespace LanraVia.Db.Style
 
 		private readonly List<Symbol> _symbols;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual List<Symbol> Symbols => _symbols;
 
 		private readonly bool _hasOptions = false;
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual bool HasOptions => _hasOptions;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
