@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using LanraVia.Geo;
 using LanraVia.Maps;
@@ -52,6 +54,30 @@ namespace LanraVia.Db
 
         public void SetVectorStart(Coordinate coo)
         {
+        }
+
+        /// <summary>
+        /// The marks of the categorie, each with its database.
+        /// </summary>
+        public Selection GetAllItems()
+        {
+            var selection = new Selection();
+            if (Viewmodel == null)
+                return selection;
+            IEnumerable<IMark> marks;
+            switch (CatDatatype)
+            {
+                case EnumsConsts.eDatatypes.Waypoint: marks = Viewmodel.GetWaypoints(Mark.Id); break;
+                case EnumsConsts.eDatatypes.Route: marks = Viewmodel.GetRoutes(Mark.Id); break;
+                case EnumsConsts.eDatatypes.Track: marks = Viewmodel.GetTracks(Mark.Id); break;
+                case EnumsConsts.eDatatypes.Map: marks = Viewmodel.GetMaps(Mark.Id); break;
+                case EnumsConsts.eDatatypes.Drawing: marks = Viewmodel.GetMarks<Drawing>(Mark.Id); break;
+                case EnumsConsts.eDatatypes.Photo: marks = Viewmodel.GetMarks<Photo>(Mark.Id); break;
+                case EnumsConsts.eDatatypes.Project: marks = Viewmodel.GetMarks<Project>(Mark.Id); break;
+                default: marks = new List<IMark>(); break;
+            }
+            selection.AddRange(marks.Select(m => DbHelper.NewMarkEx(m, Viewmodel)));
+            return selection;
         }
 
         /// <summary>

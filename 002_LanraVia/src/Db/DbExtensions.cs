@@ -85,6 +85,8 @@ namespace LanraVia.Db
             return trp;
         }
 
+        public static EnumsConsts.eDatatypes Datatype(this IMark mark) { return DbHelper.Datatype(mark); }
+
         public static Coordinate Coordinate(this IMark mark)
         {
             return (mark as IMarkPoint)?.Coordinate;

@@ -526,7 +526,7 @@ namespace LanraVia.Db
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IMarkEx NewMarkEx(IMark mark, ViewModel viewmodel, IDbOperations dboperations = null, IMarkEx parent = null)
+        public static IMarkEx NewMarkEx(IMark mark, ViewModel viewmodel = null, IDbOperations dboperations = null, IMarkEx parent = null)
         {
             if (mark != null)
             {
@@ -787,7 +787,7 @@ namespace LanraVia.Db
         public static void SetIntermediatePoint(RouteWaypoint rwp)
         {
             rwp.IsIntermediatePoint = true;
-            rwp.Flagstyle = (ushort)EnumsConsts.eFlagStyles.eCircleStyle;
+            rwp.Flagstyle = (ushort)EnumsConsts.eFlagsStyle.PlainPoints;
             // Intermediate route points get a fixed white-dot look, so they differ from normal
             // route waypoints.
             rwp.Symbol = "g22_Dot, White";

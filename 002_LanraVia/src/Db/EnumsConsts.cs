@@ -11,6 +11,7 @@ namespace LanraVia.Db
             /// 0
             /// </summary>
             None = 0,
+            Unknown = None,
             /// <summary>
             /// Bit 0 is left unassigned, so every real data kind starts at 2.
             /// </summary>
@@ -82,6 +83,10 @@ namespace LanraVia.Db
             OnlineDataSource = 1 << 16,//65536
             SharedNewLocationSayName = 1 << 17,//131072
             RouteWPDontShow = 1 << 18,//262144
+            /// <summary>
+            /// A direction of a navigation result, not a station of the route.
+            /// </summary>
+            IsNaviDirection = RouteWPDontShow,
             SharedShowSpeed = 1 << 19,//524288
             RouteDontAutoCalc = 1 << 20,//1048576
             AlternativeRoute = 1 << 21,//2097152

@@ -34,7 +34,7 @@ namespace LanraVia.Db
             return new Selection {dfe as IMarkEx};
         }
 
-        public FileEx(FileItem file, ViewModel viewmodel, IDbOperations dboperations)
+        public FileEx(FileItem file, ViewModel viewmodel, IDbOperations dboperations = null)
         {
             Mark = file;
             Viewmodel = viewmodel;

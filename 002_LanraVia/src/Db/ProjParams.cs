@@ -198,5 +198,35 @@ namespace LanraVia.Db
             {
             }
         }
+    
+        /// <summary>
+        /// The IMark values a projection has no column for: kept at run time only.
+        /// </summary>
+        [SQLite.Ignore]
+        public string Summary { get; set; }
+        [SQLite.Ignore]
+        public bool Selected { get; set; }
+        [SQLite.Ignore]
+        public int Rating { get; set; }
+        [SQLite.Ignore]
+        public System.DateTime Modified { get; set; }
+        [SQLite.Ignore]
+        public System.DateTime Created { get; set; }
+        [SQLite.Ignore]
+        public System.DateTime DatetimeLocal => Created.ToLocalTime();
+        [SQLite.Ignore]
+        public Links Links { get; set; }
+
+        [SQLite.Ignore]
+        public IMark Clone
+        {
+            get
+            {
+                var clone = (ProjParams)MemberwiseClone();
+                clone.Id = 0;
+                clone.IdCat = 0;
+                return clone;
+            }
+        }
     }
 }

@@ -536,5 +536,28 @@ namespace LanraVia.Db
                 _layer = value;
             }
         }
+    
+        /// <summary>
+        /// The IMark and IMarkPoint values a project item has no column for: kept at run time
+        /// only.
+        /// </summary>
+        [SQLite.Ignore]
+        public bool Selected { get; set; }
+        [SQLite.Ignore]
+        public int Rating { get; set; }
+        [SQLite.Ignore]
+        public System.DateTime Datetime { get; set; }
+        [SQLite.Ignore]
+        public System.DateTime DatetimeLocal => Datetime.ToLocalTime();
+        [SQLite.Ignore]
+        public double Depth { get; set; }
+        [SQLite.Ignore]
+        public double Course { get; set; }
+        [SQLite.Ignore]
+        public double Speed { get; set; }
+        [SQLite.Ignore]
+        public double TotalMeters { get; set; }
+        [SQLite.Ignore]
+        public double TotalSeconds { get; set; }
     }
 }

@@ -141,6 +141,8 @@ namespace LanraVia.Db
         }
 
         public bool Hidden { get; set; }
+
+        public MouseHit MouseHit { get; set; }
         public string Name2 { get; set; }
         public bool NeedRecalc { get; set; }
         public long ID { get; set; }

@@ -356,7 +356,7 @@ namespace LanraVia.Db
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public RouteEx(Route route, ViewModel viewmodel)
+    public RouteEx(Route route, ViewModel viewmodel = null)
     {
       this.Viewmodel = viewmodel;
       this.Mark = (IMark) route;
@@ -454,7 +454,7 @@ namespace LanraVia.Db
       this.Destination = this.Mark.Name;
       IMarkStyle style = (IMarkStyle) this.Mark;
       style.Color1 = HelperX.Argb2Color(60, (byte) 0, (byte) 0, byte.MaxValue);
-      style.Color2 = 0U;
+      style.Color2 = 0;
       style.Size1 = 300;
       style.Flagstyle = (byte) 2;
       this.Mark.Name = "Active Route";
@@ -1020,7 +1020,7 @@ namespace LanraVia.Db
             Flags = 2097152
           };
           DefaultStyles.ApplyDefaultStyle(DefaultStyles.StyleTypes.AlternativeRoute, (IMark) route);
-          this._trackAlternatives = new TrackEx((IMark) route, (ViewModel) null)
+          this._trackAlternatives = new TrackEx(route, (ViewModel) null)
           {
             Track = this.Navi.AlternativeSegments,
             Tag = (object) this

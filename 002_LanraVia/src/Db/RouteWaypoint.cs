@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using LanraVia.Geo;
+using LanraVia.Navi;
 using SQLite;
 
 namespace LanraVia.Db
@@ -99,6 +100,40 @@ namespace LanraVia.Db
         [Ignore]
         public Coordinate Coordinate { get => new Coordinate(Lat, Lon, Alt);
             set { if (value == null) return; Lat = value.Latitude; Lon = value.Longitude; Alt = value.Altitude; NotifyPropertyChanged(); } }
+
+        #endregion
+        #region RouteWaypoint
+
+        /// <summary>
+        /// Bits of Flags of the points a navigation puts between the stations of a route.
+        /// </summary>
+        [System.Flags]
+        public enum eFlags
+        {
+            Notvisible = EnumsConsts.eFlags.RouteWPDontShow,
+            ShapingPoint = EnumsConsts.eFlags.RouteWPDontShow,
+        }
+
+        /// <summary>
+        /// The turn (or start, via, destination) at this point.
+        /// </summary>
+        public eManeuver ManeuverType { get; set; }
+
+        /// <summary>
+        /// A station of the route, set by the user; the directions of a navigation are not.
+        /// </summary>
+        [Ignore]
+        public bool IsRelevant => !HelperX.IsFlagSet(Flags, (int)EnumsConsts.eFlags.RouteWPDontShow);
+
+        /// <summary>
+        /// A point the route only passes through (Garmin shaping point, via).
+        /// </summary>
+        [Ignore]
+        public bool IsIntermediatePoint
+        {
+            get { return HelperX.IsFlagSet(Flags, (int)EnumsConsts.eFlags.IntermediatePoint); }
+            set { int flags = Flags; HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.IntermediatePoint, value); Flags = flags; }
+        }
 
         #endregion
         #region INotifyPropertyChanged

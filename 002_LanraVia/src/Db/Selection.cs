@@ -571,7 +571,7 @@ namespace LanraVia.Db
         {
             get
             {
-                return this.Any(m => HelperX.IsFlagSet(m.Mark.Flags, (int)EnumsConsts.eDetailsFlags.ExifGpsDateSync));
+                return this.Any(m => HelperX.IsFlagSet(m.Mark.Flags, (int)EnumsConsts.eFlags.SyncGeoExif));
             }
         }
 
@@ -592,7 +592,7 @@ namespace LanraVia.Db
         /// </summary>
         public bool CanNavigate
         {
-            get { return IsSingle && HelperX.IsFlagNotSet(MarkFirstItem.Flags, (int)EnumsConsts.eDetailsFlags.IsNavigating) &&
+            get { return IsSingle && HelperX.IsFlagNotSet(MarkFirstItem.Flags, (int)EnumsConsts.eFlags.IsDestination) &&
                        (Datatype == EnumsConsts.eDatatypes.Track || Datatype == EnumsConsts.eDatatypes.Route ||
                        Datatype == EnumsConsts.eDatatypes.Waypoint || Datatype == EnumsConsts.eDatatypes.Poi); }
         }

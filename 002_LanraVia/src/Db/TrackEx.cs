@@ -128,7 +128,7 @@ namespace LanraVia.Db
             return "TrackEx: " + Mark?.Name;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public TrackEx(Track track, ViewModel viewmodel)
+        public TrackEx(Track track, ViewModel viewmodel = null)
         {
             Viewmodel = viewmodel;
             Mark = track;

@@ -89,7 +89,7 @@ namespace LanraVia.Db.Style
 		public static bool HasSegmentColor(IMark mark)
 		{
 			// True if any colouring kind bit is set, independent of the UseSegmentcolors switch.
-			return ((mark as IMarkStyle).Flagstyle & (int)EnumsConsts.eFlagsStyle.SegmentcolorsMask) != 0;
+			return ((mark as IMarkStyle).Flagstyle & (int)EnumsConsts.eFlagsStyle.Segmentcolors) != 0;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

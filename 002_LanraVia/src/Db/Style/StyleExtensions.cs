@@ -484,7 +484,7 @@ namespace LanraVia.Db.Style
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void SetDefaultStyle(this IMarkStyle markstyle, bool black_if_new)
+        public static void SetDefaultStyle(this IMarkStyle markstyle, bool black_if_new = false)
         {
             // The black_if_new argument is not used here; defaults come from DefaultStyles.
             DefaultStyles.ApplyDefaultStyleIfMissing(markstyle);
