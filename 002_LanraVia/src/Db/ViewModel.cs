@@ -238,12 +238,14 @@ namespace LanraVia.Db
         /// Runs a select on a table of marks: deleted marks are left out unless the query asks for
         /// them, and the '%text%' of LIKE conditions is bound as a parameter.
         /// </summary>
-        private List<T> QueryMarks<T>(string query, params object[] args) where T : new()
+        private List<T> QueryMarks<T>(string query, string order, params object[] args) where T : new()
         {
             if (!TableExists(typeof(T)))
                 return new List<T>();
             query = HelperSql.InjectDeletedCondition(query, false, TableName(typeof(T)));
             query = HelperSql.PrepareLike(query, ref args);
+            if (!string.IsNullOrEmpty(order))
+                query += " ORDER BY " + order;
             return GetConenction().Query<T>(query, args);
         }
 
@@ -259,9 +261,7 @@ namespace LanraVia.Db
         {
             string where = Where(idcat, phrase);
             string query = "SELECT * FROM \"" + TableName(typeof(T)) + "\"" + (string.IsNullOrEmpty(where) ? "" : " WHERE " + where);
-            if (!string.IsNullOrEmpty(order))
-                query += " ORDER BY " + order;
-            return QueryMarks<T>(query);
+            return QueryMarks<T>(query, order);
         }
 
         public List<Waypoint> GetWaypoints(int idcat = 0, string order = null, string phrase = null) => GetMarks<Waypoint>(idcat, order, phrase);
@@ -329,7 +329,7 @@ namespace LanraVia.Db
             string query = "SELECT * FROM \"" + TableName(typeof(T)) + "\" WHERE IdParent=?";
             if (!string.IsNullOrEmpty(where))
                 query += " AND (" + where + ")";
-            return QueryMarks<T>(query + " ORDER BY " + order, parent.Id);
+            return QueryMarks<T>(query, order, parent.Id);
         }
 
         /// <summary>
@@ -401,8 +401,8 @@ namespace LanraVia.Db
         public List<Categorie> GetCategories(eDatatypes datatype = eDatatypes.None, string order = null, string phrase = null)
         {
             string where = HelperSql.CombineWhere(datatype != eDatatypes.None ? "Datatype=" + (int)datatype : null, string.IsNullOrEmpty(phrase) ? null : "(" + phrase + ")");
-            string query = "SELECT * FROM Categorie" + (string.IsNullOrEmpty(where) ? "" : " WHERE " + where) + " ORDER BY " + (order ?? "Name");
-            return QueryMarks<Categorie>(query);
+            string query = "SELECT * FROM Categorie" + (string.IsNullOrEmpty(where) ? "" : " WHERE " + where);
+            return QueryMarks<Categorie>(query, order ?? "Name");
         }
 
         /// <summary>
@@ -413,7 +413,7 @@ namespace LanraVia.Db
             lock (_lock)
             {
                 created = false;
-                var cat = QueryMarks<Categorie>("SELECT * FROM Categorie WHERE Name=? AND Datatype=?", name, (int)datatype).FirstOrDefault();
+                var cat = QueryMarks<Categorie>("SELECT * FROM Categorie WHERE Name=? AND Datatype=?", null, name, (int)datatype).FirstOrDefault();
                 if (cat == null)
                 {
                     cat = new Categorie { Name = name, Datatype = datatype };
@@ -752,7 +752,7 @@ namespace LanraVia.Db
         /// </summary>
         public List<PoiMark> GetPoiMarks(string tilekey)
         {
-            return QueryMarks<PoiMark>("SELECT * FROM PoiMark WHERE TileKey=?", tilekey);
+            return QueryMarks<PoiMark>("SELECT * FROM PoiMark WHERE TileKey=?", null, tilekey);
         }
 
         /// <summary>
