@@ -5,7 +5,7 @@ using Eto.Forms;
 using Eto.Drawing;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using BelviVo;

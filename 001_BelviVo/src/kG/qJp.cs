@@ -1,5 +1,5 @@
 namespace kG {
-    using LanraVia.Db.EnumsConsts;
+    using static LanraVia.Db.EnumsConsts;
     using BelviVo;
     using System.Collections.Generic;
     using LanraVia.Db;

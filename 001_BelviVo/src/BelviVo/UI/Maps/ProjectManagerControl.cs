@@ -24,7 +24,7 @@ using SeparatorMenuItem = Eto.Forms.SeparatorMenuItem;
 using Graphics = System.Drawing.Graphics;
 using static BelviVo.UI.Xplorer.PresenterExtensions;
 using BelviVo.UI.Xplorer.Forms;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 
 namespace BelviVo.UI.Maps
 {

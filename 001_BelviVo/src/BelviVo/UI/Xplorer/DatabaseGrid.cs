@@ -8,7 +8,7 @@ using LanraVia;
 using LanraVia.Files;
 using LanraVia.Db;
 using BelviVo.Database;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using Eto.CustomControls;
 using System.Threading;
 using System.Threading.Tasks;
