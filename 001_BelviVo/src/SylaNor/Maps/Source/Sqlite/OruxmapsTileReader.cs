@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Eto.Drawing;
 using Imaging;
-using Qv2;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
