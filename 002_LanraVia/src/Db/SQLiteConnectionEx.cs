@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LanraVia.Cyterix;
 using LanraVia.Diagnose;
 
 namespace SQLite
@@ -50,6 +51,22 @@ namespace SQLite
         public IEnumerable<T> QueryVec<T>(string sql, params object[] args) where T : new()
         {
             return Query<T>(sql, args);
+        }
+
+        /// <summary>
+        /// Lines of a vector map (columns Id, Label, Coords, Flags, StyleId).
+        /// </summary>
+        public IEnumerable<Line> QueryVecLines(string sql, params object[] args)
+        {
+            return Query<Line>(sql, args);
+        }
+
+        /// <summary>
+        /// Pois of a vector map (columns Id, Label, Info, Lat, Lon, Z, Flags, StyleId).
+        /// </summary>
+        public IEnumerable<Poi> QueryVecPois(string sql, params object[] args)
+        {
+            return Query<Poi>(sql, args);
         }
 
         public List<T> QuerySimple<T>(string sql, params object[] args) where T : new()
