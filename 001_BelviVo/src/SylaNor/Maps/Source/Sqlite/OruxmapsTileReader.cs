@@ -7,7 +7,6 @@ using Imaging;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using QvLocalizableStringsBase;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
