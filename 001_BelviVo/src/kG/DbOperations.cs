@@ -33,7 +33,7 @@ namespace kG {
             IFileOperations fileOperations,
             IDiagnose diagnose) {
             _cache = new ObjectCache<string, ViewModel>();
-            SQLite.SQLiteConnection.InitForQv(diagnose);
+            SQLite.SQLiteConnectionEx.InitForQv(diagnose);
             _workspace = workspace;
             _userDbFolder = userDb;
             _cacheFolder = cacheFolder;
