@@ -87,6 +87,12 @@ namespace LanraVia.Db
 
         public static EnumsConsts.eDatatypes Datatype(this IMark mark) { return DbHelper.Datatype(mark); }
 
+        public static IMarkEx NewMarkEx(this IMark mark, ViewModel viewmodel = null) { return DbHelper.NewMarkEx(mark, viewmodel); }
+
+        public static bool IsInternalCursor(this IMark mark) { return DbHelper.IsInternalCursor(mark); }
+
+        public static IMarkEx GetParent(this IMarkEx markex) { return DbHelper.GetParent(markex); }
+
         public static Coordinate Coordinate(this IMark mark)
         {
             return (mark as IMarkPoint)?.Coordinate;

@@ -135,6 +135,37 @@ namespace LanraVia.Db
             set { int flags = Flags; HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.IntermediatePoint, value); Flags = flags; }
         }
 
+        /// <summary>
+        /// The start of a roundtrip: the route is calculated from this single station back to it.
+        /// </summary>
+        [Ignore]
+        public bool IsStartpointRoundtrip
+        {
+            get { return HelperX.IsFlagSet(Flags, (int)EnumsConsts.eFlags.StartpointRoundtrip); }
+            set { int flags = Flags; HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.StartpointRoundtrip, value); Flags = flags; }
+        }
+
+        /// <summary>
+        /// The exit to take at a roundabout (0: none).
+        /// </summary>
+        public int ManeuverRoundaboutExit { get; set; }
+
+        /// <summary>
+        /// Makes the point a station of the route, shown and stopped at.
+        /// </summary>
+        public void MakeStation()
+        {
+            int flags = Flags;
+            HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.RouteWPDontShow, false);
+            HelperX.FlagSet(ref flags, (int)EnumsConsts.eFlags.IntermediatePoint, false);
+            Flags = flags;
+        }
+
+        public void SetIntermediatePoint()
+        {
+            DbHelper.SetIntermediatePoint(this);
+        }
+
         #endregion
         #region INotifyPropertyChanged
 

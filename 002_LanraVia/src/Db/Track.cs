@@ -114,6 +114,14 @@ namespace LanraVia.Db
         }
         public string StatisticsXml { get; set; }
 
+        /// <summary>
+        /// The values the recording device gave for the track (GPX track statistics).
+        /// </summary>
+        public int AscentMeters { get; set; }
+        public int DescentMeters { get; set; }
+        public int Calories { get; set; }
+        public int AvgCadence { get; set; }
+
         #endregion
         #region INotifyPropertyChanged
 

@@ -80,6 +80,11 @@ namespace LanraVia.Db
         public float Temperature { get; set; }
         public int HeartBeatsPerMinute { get; set; }
         public int StepsPerMinute { get; set; }
+        /// <summary>
+        /// Passed while navigating along the track; not stored.
+        /// </summary>
+        [Ignore]
+        public bool Passed { get; set; }
         [Ignore]
         public Coordinate Coordinate { get => new Coordinate(Lat, Lon, Alt);
             set { if (value == null) return; Lat = value.Latitude; Lon = value.Longitude; Alt = value.Altitude; NotifyPropertyChanged(); } }

@@ -388,11 +388,21 @@ namespace LanraVia.Db
             {
                 foreach (var cat in cats)
                 {
-                    var type = TableType(cat.Datatype);
-                    cat.CountRecords = type != null && TableExists(type) ? GetConenction().GetCounts(TableName(type), "IdCat=" + cat.Id + " AND (Deleted=0 OR Deleted IS NULL)") : 0;
+                    cat.CountRecords = GetCategorieRecordsCount(cat.Datatype, cat.Id);
                 }
             }
             return cats;
+        }
+
+        /// <summary>
+        /// The number of marks (not in the trash bin) of a categorie.
+        /// </summary>
+        public int GetCategorieRecordsCount(eDatatypes datatype, int idcat)
+        {
+            var type = TableType(datatype);
+            if (type == null || !TableExists(type))
+                return 0;
+            return GetConenction().GetCounts(TableName(type), "IdCat=" + idcat + " AND (Deleted=0 OR Deleted IS NULL)");
         }
 
         /// <summary>

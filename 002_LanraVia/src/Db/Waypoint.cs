@@ -123,6 +123,12 @@ namespace LanraVia.Db
         [Ignore, JsonIgnore]
         public object Tag { get; set; }
 
+        /// <summary>
+        /// Where a shared location comes from and how old its position is.
+        /// </summary>
+        [Ignore]
+        public string SharedStatus => Source + " " + Units.ToStringAge(Datetime);
+
         [Ignore]
         public bool IsSharedLocation => HelperX.IsFlagSet(Flags, (int)EnumsConsts.eFlags.SharedLocation);
 
