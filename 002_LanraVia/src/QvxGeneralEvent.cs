@@ -1,0 +1,10 @@
+namespace LanraVia
+{
+    /// <summary>
+    /// Events that QvxGeneralEventNotifier hands to every subscriber.
+    /// </summary>
+    public enum QvxGeneralEvent
+    {
+        IosMemoryWarningReceived
+    }
+}

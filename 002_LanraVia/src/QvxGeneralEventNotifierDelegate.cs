@@ -1,0 +1,4 @@
+namespace LanraVia
+{
+    public delegate void QvxGeneralEventNotifierDelegate(QvxGeneralEvent generalevent, object data);
+}
