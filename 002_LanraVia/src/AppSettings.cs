@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using LanraVia.Crypt.Zip;
 using LanraVia.Db;
-using LanraVia.Db.Sorting;
+using static LanraVia.Db.Sorting;
 using LanraVia.Db.Style;
-using LanraVia.Declares.Clouds;
-using LanraVia.Declares.CompassControl;
-using LanraVia.Declares.Map;
+using static LanraVia.Declares.Clouds;
+using static LanraVia.Declares.CompassControl;
+using static LanraVia.Declares.Map;
 using LanraVia.Geo;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 using LanraVia.NetDrop;
 using LanraVia.Navi.Profiles;
 using LanraVia.Portal;
 using LanraVia.Portal.Weather;
-using QvX.User;
+using LanraVia.User;
 
 namespace LanraVia
 {
@@ -827,13 +827,13 @@ namespace LanraVia
 			set => AddOrUpdateValue("Units", (int) value);
 			// The default combines one flag from each unit group into a single integer. Storage
 			// keeps just that integer.
-			get => (eUnits) GetValueOrDefault("Units", (int) (eUnits.Degree | eUnits.Kaana | eUnits.Deg_min | eUnits.Km | eUnits.Min));
+			get => (eUnits) GetValueOrDefault("Units", (int) eUnits.Metric);
 		}
 
 		public eUnits AltUnits
 		{ 
 			set => AddOrUpdateValue("AltUnits", (int) value);
-			get => (eUnits) GetValueOrDefault("AltUnits", (int) (eUnits.alt_m | eUnits.alt_Meter));
+			get => (eUnits) GetValueOrDefault("AltUnits", (int) eUnits.AltMeter);
 		}
 
 		public eMode WeatherMode

@@ -21,7 +21,8 @@ namespace LanraVia.Declares
         {
             Skydrive = 0,
             Dropbox_todo_ = 10,
-            FTP_todo_ = 50
+            FTP_todo_ = 50,
+            None = -1
         };
 
         public enum eExportDest
@@ -81,7 +82,8 @@ namespace LanraVia.Declares
         public enum eCompassMode
         {
             Gps = 0,
-            Magnetic = 1
+            Magnetic = 1,
+            Motion = 2
         };
     }
 
@@ -93,7 +95,8 @@ namespace LanraVia.Declares
             Road = 1,
             Sat = 2,
             Hybrid = 3,
-            Terrain = 4
+            Terrain = 4,
+            Auto = 5
         };
     }
 }

@@ -33,6 +33,29 @@ namespace LanraVia.Geo
       DistMilliMeter = 4194304,
       CoordinateMeterBottomToTop = 8388608,
       CoordinateMeter = 16777216,
+      CoordinatePixel_YUp = 33554432,
+      CoordinatePixelMercator = 67108864,
+      AreaSquareMiles = 134217728,
+      AreaSquareInch = 268435456,
+      // The names the program and the map sources use for the same units.
+      km = DistKilometer,
+      Km = DistKilometer,
+      Meter = DistMeter,
+      mile = DistMiles,
+      km2 = AreaSquareKilometer,
+      Hectar = AreaHectar,
+      mile2 = AreaSquareMiles,
+      Inch2 = AreaSquareInch,
+      Coord = CoordinateWgs84,
+      LatLng = CoordinateWgs84,
+      Degree = CoordinateWgs84,
+      Pixel = CoordinatePixel,
+      MapPixel = CoordinatePixel,
+      eUnitPixel = CoordinatePixel,
+      CoordinatePixel_YDown = CoordinatePixel,
+      PixelMercator = CoordinatePixelMercator,
+      m = CoordinateMeter,
+      eUnitMM = DistMilliMeter,
       Metric = DistKilometer | SpeedKilometerHour | CourseGeo | CourseRound0 | AreaHectar,
       Nautical = DistNauticmiles | SpeedKnots | CourseGeo | CourseRound0 | AreaHectar,
       English = DistMiles | SpeedMilesHour | CourseGeo | CourseRound0 | AreaHectar
@@ -52,7 +75,15 @@ namespace LanraVia.Geo
       AustriaM28 = 9,
       AustriaM31 = 10,
       AustriaM34 = 11,
-      NZ = 12
+      NZ = 12,
+      // The names the program uses for the same systems.
+      WGS84 = DDMMM,
+      Wgs1984 = DDMMM,
+      Metric = Metergrid,
+      Gauss_Krueger = GaussKrueger3,
+      DHDN = GaussKrueger3,
+      NATO_MGRS = MGRS,
+      Swiss_Grid = CH1903
     }
 
     public enum eSizeUnit
