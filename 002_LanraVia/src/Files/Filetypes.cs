@@ -85,6 +85,12 @@ namespace LanraVia.Files
         };
 
         /// <summary>
+        /// Extensions of the program's own database files and of its map tile caches.
+        /// </summary>
+        public const string Qvf = ".qvf";
+        public const string MapCache = ".qvmdb";
+
+        /// <summary>
         /// Wildcard filter for dialogs that accept any file; it is not derived from the catalog.
         /// </summary>
         public static string[] AllExtensions = new[]

@@ -23,6 +23,22 @@ namespace LanraVia.Files
 		Symbol = 0x800,
 		Photo = 0x1000,
 		RAW = 0x2000,
-		Video = 0x4000
+		Video = 0x4000,
+		QvfCache = 0x8000,
+		OsmandSeed = 0x10000,
+		ImportRender = 0x20000,
+		OldVectormap = 0x40000,
+		Qvroutes = 0x80000,
+		// The names the program uses for the kinds above, and for groups of them.
+		Pbf = OsmPbf,
+		QvPackage = Package,
+		Mapsforge = Vectormap,
+		Image = Symbol,
+		IconPngBmp = Symbol,
+		LegacyPhoto = Photo,
+		QvDatabase = QvmDb,
+		SqliteDatabase = QvmDb,
+		QvClouddb = QvmDb,
+		Datafile = MarksImport | Qv5db | QvmDb
 	}
 }
