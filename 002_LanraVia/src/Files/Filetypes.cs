@@ -85,10 +85,11 @@ namespace LanraVia.Files
         };
 
         /// <summary>
-        /// Extensions of the program's own database files and of its map tile caches.
+        /// The extension of the program's own databases and the ending of its map tile caches,
+        /// as DbHelper names and recognises them.
         /// </summary>
         public const string Qvf = ".qvf";
-        public const string MapCache = ".qvmdb";
+        public const string MapCache = "_cache.qvmdb";
 
         /// <summary>
         /// Wildcard filter for dialogs that accept any file; it is not derived from the catalog.
