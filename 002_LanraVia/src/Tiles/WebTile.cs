@@ -1,3 +1,6 @@
+using System;
+using LanraVia.Geo;
+
 namespace LanraVia.Tiles
 {
     /// <summary>
@@ -18,6 +21,19 @@ namespace LanraVia.Tiles
         public int Y { get; }
 
         public int Z { get; }
+
+        /// <summary>
+        /// The tile's area in WGS84 degrees, with the zoom level as Level.
+        /// </summary>
+        public LocationArea ToArea()
+        {
+            double n = Math.Pow(2, Z);
+            double west = X / n * 360 - 180;
+            double east = (X + 1) / n * 360 - 180;
+            double north = Math.Atan(Math.Sinh(Math.PI * (1 - 2 * Y / n))) * 180 / Math.PI;
+            double south = Math.Atan(Math.Sinh(Math.PI * (1 - 2 * (Y + 1) / n))) * 180 / Math.PI;
+            return new LocationArea(north, west, south, east) { Level = Z };
+        }
 
         public override string ToString() => $"{Z}/{X}/{Y}";
     }
