@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using LanraVia.Maps.Projection;
 
 namespace LanraVia.Geo
 {
@@ -30,6 +31,12 @@ namespace LanraVia.Geo
             /// </summary>
             double[] GridSíze { get; }
 
+            /// <summary>
+            /// The projection from WGS84 into the system's grid; for the systems in zones (UTM,
+            /// Gauss-Krüger) the zone of the coordinate shown last.
+            /// </summary>
+            Proj4 Proj4 { get; }
+
             string ToString(Coordinate coo);
 
             bool TryParse(string text, out Coordinate coo);
@@ -42,10 +49,16 @@ namespace LanraVia.Geo
             Current = Create(coordinatesystem);
         }
 
+        /// <summary>
+        /// The coordinate shown last, whose zone the zoned systems' Proj4 takes.
+        /// </summary>
+        private static Coordinate _shown = new Coordinate(0, 9);
+
         public static string ToStringCoo(Coordinate coo)
         {
             if (coo == null)
                 return "";
+            _shown = coo;
             return Current.ToString(coo);
         }
 
@@ -146,6 +159,8 @@ namespace LanraVia.Geo
             public eUnit Unit => eUnit.Degree;
 
             public double[] GridSíze => DegreeGridSteps;
+
+            public Proj4 Proj4 => Proj4.CreateProj4("+proj=longlat +datum=WGS84 +no_defs");
 
             public string ToString(Coordinate coo)
             {
@@ -276,15 +291,21 @@ namespace LanraVia.Geo
 
         private class Ellipsoid
         {
-            public static readonly Ellipsoid Wgs84 = new Ellipsoid(6378137.0, 1 / 298.257223563);
-            public static readonly Ellipsoid Grs80 = new Ellipsoid(6378137.0, 1 / 298.257222101);
-            public static readonly Ellipsoid Bessel = new Ellipsoid(6377397.155, 1 / 299.1528128);
+            public static readonly Ellipsoid Wgs84 = new Ellipsoid("WGS84", 6378137.0, 1 / 298.257223563);
+            public static readonly Ellipsoid Grs80 = new Ellipsoid("GRS80", 6378137.0, 1 / 298.257222101);
+            public static readonly Ellipsoid Bessel = new Ellipsoid("bessel", 6377397.155, 1 / 299.1528128);
 
-            public Ellipsoid(double a, double f)
+            public Ellipsoid(string name, double a, double f)
             {
+                Name = name;
                 A = a;
                 E2 = f * (2 - f);
             }
+
+            /// <summary>
+            /// The name proj.4 knows the ellipsoid by.
+            /// </summary>
+            public string Name { get; }
 
             public double A { get; }
 
@@ -332,6 +353,25 @@ namespace LanraVia.Geo
             private readonly double _k0;
             private readonly double _fe;
             private readonly double _fn;
+
+            public Proj4 Proj4
+            {
+                get
+                {
+                    double lon0 = _lon0, fe = _fe;
+                    if (lon0 == 0)
+                    {
+                        var zone = Math.Round(_shown.Longitude / 3);
+                        lon0 = zone * 3;
+                        fe = zone * 1000000 + 500000;
+                    }
+                    var ci = CultureInfo.InvariantCulture;
+                    var towgs84 = _shift == null ? "" : " +towgs84=" + string.Join(",", _shift.Select(v => v.ToString(ci))) + ",0,0,0,0";
+                    return Proj4.CreateProj4("+proj=tmerc +lat_0=0 +lon_0=" + lon0.ToString(ci) + " +k=" + _k0.ToString(ci)
+                                             + " +x_0=" + fe.ToString(ci) + " +y_0=" + _fn.ToString(ci)
+                                             + " +ellps=" + _ellipsoid.Name + towgs84 + " +units=m +no_defs");
+                }
+            }
 
             public TransverseMercator(Units.eCoordinatesystem id, Ellipsoid ellipsoid, double[] shift, double lon0, double k0, double fe, double fn)
             {
@@ -465,6 +505,14 @@ namespace LanraVia.Geo
 
             public double[] GridSíze => MeterGridSteps;
 
+            public Proj4 Proj4
+            {
+                get
+                {
+                    return Proj4.CreateProj4("+proj=utm +zone=" + Zone(_shown.Latitude, _shown.Longitude) + (_shown.Latitude < 0 ? " +south" : "") + " +datum=WGS84 +units=m +no_defs");
+                }
+            }
+
             public static int Zone(double lat, double lon)
             {
                 if (lat >= 56 && lat < 64 && lon >= 3 && lon < 12)
@@ -531,6 +579,8 @@ namespace LanraVia.Geo
 
             public double[] GridSíze => MeterGridSteps;
 
+            public Proj4 Proj4 => new Utm().Proj4;
+
             public string ToString(Coordinate coo)
             {
                 Utm.Forward(coo.Latitude, coo.Longitude, out int zone, out char band, out double e, out double n);
@@ -594,6 +644,8 @@ namespace LanraVia.Geo
 
             public double[] GridSíze => MeterGridSteps;
 
+            public Proj4 Proj4 => Proj4.CreateProj4("+proj=somerc +lat_0=46.95240555555556 +lon_0=7.439583333333333 +k_0=1 +x_0=600000 +y_0=200000 +ellps=bessel +towgs84=674.374,15.056,405.346,0,0,0,0 +units=m +no_defs");
+
             public string ToString(Coordinate coo)
             {
                 var p = (coo.Latitude * 3600 - 169028.66) / 10000;
@@ -650,6 +702,8 @@ namespace LanraVia.Geo
             public eUnit Unit => eUnit.Meter;
 
             public double[] GridSíze => MeterGridSteps;
+
+            public Proj4 Proj4 => Proj4.CreateProj4("+proj=lcc +lat_1=49 +lat_2=44 +lat_0=46.5 +lon_0=3 +x_0=700000 +y_0=6600000 +ellps=GRS80 +towgs84=0,0,0,0,0,0,0 +units=m +no_defs");
 
             public string ToString(Coordinate coo)
             {
