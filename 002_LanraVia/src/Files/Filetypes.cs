@@ -92,6 +92,14 @@ namespace LanraVia.Files
         public const string MapCache = "_cache.qvmdb";
 
         /// <summary>
+        /// Extensions of a render theme and of the images it names.
+        /// </summary>
+        public const string RenderTheme = ".xml";
+        public const string Png = ".png";
+        public const string Jpg = ".jpg";
+        public const string Svg = ".svg";
+
+        /// <summary>
         /// Wildcard filter for dialogs that accept any file; it is not derived from the catalog.
         /// </summary>
         public static string[] AllExtensions = new[]
