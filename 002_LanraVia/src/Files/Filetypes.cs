@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LanraVia.Db;
 using static LanraVia.Db.EnumsConsts;
 using LanraVia.Localization;
 using static LanraVia.Db.EnumsConsts.eDatatypes;
