@@ -320,7 +320,7 @@ namespace LanraVia.Geo
                 // Falls back to "Cursor" when no short address exists. The time is stamped in UTC
                 // at the moment of conversion.
                 var wp = new Waypoint { Name = (!string.IsNullOrEmpty(_address?.Short) ? _address.Short : "Cursor"), Info = _address?.Long, Coordinate = Location, Datetime = DateTime.UtcNow };
-                Style.DefaultStyles.ApplyDefaultStyle(wp);
+                Db.Style.DefaultStyles.ApplyDefaultStyle(wp);
                 return wp;
             }
         }
