@@ -201,6 +201,6 @@ namespace LanraVia.Cyterix
                 return "Search offline in my qmvs";
             }
         }
-        public CurrentlyVisiblePois CurrentPoiFilter { get; set; }
+        public Pois.CurrentlyVisiblePois CurrentPoiFilter { get; set; }
     }
 }

@@ -18,6 +18,22 @@ namespace LanraVia.Maps
 		DragUpDown = 10,
 		Drop = 11,
 		Wheel = 12,
-		Pinch2 = 13
+		Pinch2 = 13,
+		Dragged = 14,
+		Null = None,
+		Moving = Move,
+		mousemove = Move,
+		Hover = Move,
+		MouseDown = LeftButtonDown,
+		mousedown = LeftButtonDown,
+		MouseDown_Control = RightButtonDown,
+		MouseUp = LeftButtonUp,
+		Up = LeftButtonUp,
+		ButtonLeftUp = LeftButtonUp,
+		MouseUp_Control = RightButtonUp,
+		Dragging = Dragged,
+		MouseWheel = Wheel,
+		MagnifyBegin = Pinch2,
+		ScrollBegin = DragGesture2
 	}
 }

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Pri.PolygonTools.BooleanOp;
 using LanraVia.Geo;
 using LanraVia.Cyterix;
 using System;

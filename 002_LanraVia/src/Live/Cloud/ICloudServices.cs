@@ -1,4 +1,4 @@
-using LanraVia.Declares.Clouds;
+using static LanraVia.Declares.Clouds;
 using LanraVia.Db;
 using LanraVia.Files;
 using System.Collections.Generic;
