@@ -4,8 +4,6 @@ using OsmSharp.Complete;
 using OsmSharp.Streams;
 using LanraVia;
 using LanraVia.Geo;
-using QvX.HgtDir;
-using QvX.Map;
 using LanraVia.Cyterix;
 using SQLite;
 using System;

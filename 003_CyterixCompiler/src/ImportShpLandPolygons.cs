@@ -2,7 +2,6 @@ using ClipperLib;
 using NetTopologySuite.Geometries;
 using LanraVia;
 using LanraVia.Geo;
-using QvX.Map;
 using LanraVia.Cyterix;
 using System;
 using System.Collections.Generic;

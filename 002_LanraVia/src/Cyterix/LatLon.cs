@@ -1,5 +1,4 @@
 using System;
-using LanraVia.Meta;
 using LanraVia.Geo;
 
 namespace LanraVia.Cyterix

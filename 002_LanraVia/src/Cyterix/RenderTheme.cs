@@ -1,4 +1,3 @@
-using LanraVia.Meta;
 using LanraVia.Geo;
 
 namespace LanraVia.Cyterix

@@ -1,4 +1,3 @@
-using LanraVia.Meta;
 using LanraVia.Geo;
 using System.Collections.Generic;
 using Newtonsoft.Json;

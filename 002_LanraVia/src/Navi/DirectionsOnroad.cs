@@ -1,6 +1,5 @@
 using LanraVia.Localization;
 using LanraVia.Db;
-using LanraVia.DataLib;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
 using LanraVia.Tiles;

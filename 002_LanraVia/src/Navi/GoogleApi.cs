@@ -7,7 +7,6 @@ using LanraVia.Db;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using LanraVia.Localization;
-using LanraVia.DataLib;
 using LanraVia.Db.Style;
 
 namespace LanraVia.Navi

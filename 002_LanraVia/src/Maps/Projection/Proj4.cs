@@ -2,7 +2,7 @@ namespace LanraVia.Maps.Projection
 {
     using LanraVia.Geo;
     using LanraVia.Geo.Coordinatesystems;
-    using LanraVia.Geo.Units;
+    using static LanraVia.Geo.Units;
     using Proj4CSharp;
     using System;
     using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Linq;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using LanraVia.Portal.Gm;
 using LanraVia.Cyterix;
 
 namespace LanraVia.Portal.Petrol

@@ -4,6 +4,11 @@ namespace LanraVia.Portal.Petrol
     {
         public partial class Tags
         {
+            // Backing fields of the properties in TankerkoenigTools.3, .6, .7 and .8.
+            string din, dio, dip, diq, dir, dis, dit, diu, div, diw, dix, diy, diz, dja, djb, djc, djd, dje, djf, djg, djh, dji, djj, djk, djl, djm, djn, djo, djp, djq, djr, djs, djt, dju, djv, djw, djx, djy, djz, dka, dkb, dkc, dkd, dke, dkf, dkg, dkh, dki, dkj, dkk, dkl, dkm, dkn, dko, dkp, dkq, dkr, dks, dkt, dku, dkv, dkw, dkx, dky, dkz;
+            string dpz, dqa, dqb, dqc, dqd, dqe, dqf, dqg, dqh, dqi, dqj, dqk, dql, dqm, dqn, dqo, dqp, dqq, dqr, dqs, dqt, dqu, dqv, dqw, dqx, dqy, dqz, dra, drb, drc, drd, drf, drg, drh, dri, drj, drk, drl, drm, drn, dro, drp, drq, drr, drs, drt, dru, drv, drw, drx, dry, drz, dsa, dsb, dsc, dsd, dse, dsf, dsg, dsh, dsi, dsj, dsk, dsl;
+            string dva, dvb, dvc, dvd, dve, dvf, dvg, dvh, dvi, dvj, dvk, dvl, dvm, dvn, dvo, dvp, dvq, dvr, dvs, dvt, dvu, dvv, dvw, dvx, dvy, dvz, dwa, dwb, dwc, dwd, dwe, dwf, dwg, dwh, dwi, dwj, dwk, dwl, dwm, dwn, dwo, dwp, dwq, dwr, dws, dwt, dwu, dwv, dww, dwx, dwy, dwz, dxa, dxb, dxc, dxd, dxe, dxf, dxg, dxh, dxi, dxj, dxk, dxl;
+            string dxm, dxn, dxo, dxp, dxq, dxr, dxs, dxt, dxu, dxv, dxw, dxx, dxy, dxz, dya, dyb, dyc, dyd, dye, dyf, dyg, dyh, dyi, dyj, dyk, dyl, dym, dyn, dyo, dyp, dyq, dyr, dys, dyt, dyu, dyv, dyw, dyx, dyy, dyz, dza, dzb, dzc, dzd, dze, dzf, dzg, dzh, dzi, dzj, dzk, dzl, dzm, dzn, dzo, dzp, dzq, dzr, dzs, dzt, dzu, dzv, dzw, dzx;
             /// <summary>
             /// Every tag is kept as raw text, and a tag missing from the input stays null. Callers
             /// must allow for null on any property. Values such as opening hours, dates or yes/no

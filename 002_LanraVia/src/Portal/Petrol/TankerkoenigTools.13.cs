@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LanraVia.Extensions;
-using LanraVia.Alvemex.Extensions;
-using LanraVia.Alvemex.Http;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Runtime.CompilerServices;

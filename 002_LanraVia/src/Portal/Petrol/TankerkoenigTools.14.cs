@@ -11,7 +11,7 @@ namespace LanraVia.Portal.Petrol
         /// callers must parse them and handle non-numeric text. When a tag is absent from the JSON,
         /// Newtonsoft.Json leaves that property null, so a null value means the tag was not given.
         /// </summary>
-        public class Tags
+        public partial class Tags
         {
             public string maxspeed { get; set; }
             public string oneway { get; set; }
