@@ -6,12 +6,8 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.GpsDataTask;
-using LanraVia.Live.InReach.Xml;
 using LanraVia.Live.Xml;
 using Newtonsoft.Json;
-using QvX.Misc;
-using QvX.UserInterface.Widgets;
 using Environment = System.Environment;
 using HW = HelperWeb.eWhat;
 
