@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LanraVia.Db;
+using LanraVia.Geo;
 
 namespace LanraVia.Live.FR24
 {
@@ -104,6 +105,57 @@ namespace LanraVia.Live.FR24
             }
             return false;
         }
+        /// <summary>
+        /// Adds the positions of the waypoint's flight since fromdate as one new segment; the
+        /// flight's track is looked up by its Flightradar24 id.
+        /// </summary>
+        public async Task DownloadTrack(WaypointEx sourcewpex, TrackEx desttrack, DateTime fromdate, ReportProgressDelegate reportprogress)
+        {
+            Waypoint wp = (Waypoint)sourcewpex.Mark;
+            string flight = wp.Source.Split(';').Last();
+            reportprogress?.Invoke("Track Fr24 " + wp.Name, eReportStatus.Busy, 0);
+            string response = await HelperWeb.GetJsonAsync(
+                $"https://fr24api.flightradar24.com/api/flights?flights={flight}",
+                "Bearer YOUR_FR24_API_TOKEN"
+            );
+            if (string.IsNullOrEmpty(response)) return;
+            var id = HelperX.DeserialiseJsonString<RootobjectFlight>(response, true)?.data?.FirstOrDefault()?.fr24_id;
+            if (string.IsNullOrEmpty(id)) return;
+
+            response = await HelperWeb.GetJsonAsync(
+                $"https://fr24api.flightradar24.com/api/flight-tracks?flight_id={id}",
+                "Bearer YOUR_FR24_API_TOKEN"
+            );
+            if (string.IsNullOrEmpty(response)) return;
+            var positions = HelperX.DeserialiseJsonString<RootobjectTrack[]>(response, true)?.FirstOrDefault()?.tracks;
+            if (positions == null) return;
+
+            var track = new Segment();
+            foreach (var p in positions.Where(p => p.timestamp >= fromdate))
+            {
+                track.Add(new Trackpoint
+                {
+                    Lat = p.lat,
+                    Lon = p.lon,
+                    Alt = p.alt * 0.3048,//feet to meters
+                    Speed = p.gspeed,
+                    Course = p.track,
+                    Datetime = p.timestamp
+                });
+            }
+            desttrack.Track.Add(track);
+            desttrack.UpdaeStatistik();
+        }
+
+        /// <summary>
+        /// The flight-tracks answer: the positions of one flight.
+        /// </summary>
+        public class RootobjectTrack
+        {
+            public string fr24_id { get; set; }
+            public Datum[] tracks { get; set; }
+        }
+
         string GetInfo(Datum flight)
         {
             // Uses IATA codes, which may be empty for some airports, while the ICAO codes are also
