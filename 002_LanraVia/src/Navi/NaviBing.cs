@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.IO;
 using LanraVia.Localization;
 using LanraVia.Navi.Profiles;
 using System;
@@ -9,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using static LanraVia.Db.EnumsConsts;
-using static HelperWeb;
+using static LanraVia.HelperWeb;
 
 namespace LanraVia.Navi
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
-using HelperWeb;
+using static LanraVia.HelperWeb;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
@@ -86,7 +86,7 @@ namespace LanraVia.Portal
 			}
 
 			thissearch.Url = Uri.EscapeUriString(url);
-			var data = await HelperWeb.HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
+			var data = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 			SearchResults results;
 			if (data.IsOk)
 			{

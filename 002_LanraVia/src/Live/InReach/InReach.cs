@@ -9,7 +9,7 @@ using LanraVia.Geo;
 using LanraVia.Live.Xml;
 using Newtonsoft.Json;
 using Environment = System.Environment;
-using HW = HelperWeb.eWhat;
+using HW = LanraVia.HelperWeb.eWhat;
 
 
 namespace LanraVia.Live.InReach

@@ -2,12 +2,11 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using HelperWeb;
+using static LanraVia.HelperWeb;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LanraVia;
 using LanraVia.Localization;
-using QvXLib;
 
 namespace LanraVia.Portal.Weather
 {
@@ -46,7 +45,7 @@ namespace LanraVia.Portal.Weather
             if (LanraVia.Localization.AppResources.ResourceLanguage == "de")
                 url += "&lang=de";
 
-            DownloadResult r = await HelperWeb.HelperWeb.DownloadAsyncResult(url, HelperWeb.eWhat.xml);
+            DownloadResult r = await HelperWeb.DownloadAsyncResult(url, HelperWeb.eWhat.xml);
             // A reply that downloads but does not parse as XML falls through to the error result
             // below.
             if (r.IsOk && r.ResultAsXml != null)
