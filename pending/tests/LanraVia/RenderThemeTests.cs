@@ -44,7 +44,8 @@ namespace Tests.LanraVia
             var primary = Assert.Single(rt.GetStyleRender(new Line { StyleId = 1 }).Styles);
             Assert.Equal(unchecked((int)0xffff0000), primary.Color);
             Assert.Equal(1.5f * 2.8f, primary.Size, 3);
-            Assert.Equal(0, primary.MinZoom);
+            // Without zoom-max a rule has no upper limit.
+            Assert.Equal(32, primary.MaxZoom);
 
             var track = Assert.Single(rt.GetStyleRender(new Line { StyleId = 2 }).Styles);
             Assert.Equal(unchecked((int)0x80604020), track.Color);

@@ -46,6 +46,6 @@ namespace LanraVia.Cyterix.Xml.MapsForge
         public byte zoommin { get; set; }
 
         [XmlAttribute("zoom-max")]
-        public byte zoommax { get; set; } = 127;
+        public byte zoommax { get; set; }
     }
 }
