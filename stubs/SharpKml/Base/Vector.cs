@@ -1,0 +1,18 @@
+// Replacement for SharpKml: a KML coordinate (longitude, latitude, optional altitude) as KmlManager
+// reads and writes it.
+namespace SharpKml.Base
+{
+    public class Vector
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+        public double? Altitude { get; set; }
+
+        public Vector(double latitude, double longitude, double? altitude = null)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+            Altitude = altitude;
+        }
+    }
+}
