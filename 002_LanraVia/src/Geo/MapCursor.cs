@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using LanraVia.Db;
 using LanraVia.Portal;
-using Proj4Net.Geom;
 
 namespace LanraVia.Geo
 {

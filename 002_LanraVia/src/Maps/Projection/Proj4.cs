@@ -1,9 +1,9 @@
+using Proj4CSharp;
 namespace LanraVia.Maps.Projection
 {
     using LanraVia.Geo;
     using LanraVia.Geo.Coordinatesystems;
     using LanraVia.Geo.Units;
-    using Proj4CSharp;
     using System;
     using System.Collections.Generic;
 
