@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using LanraVia.Geo.Kml;
 using SharpKml.Base;
 using SharpKml.Dom;
 using SharpKml.Engine;
