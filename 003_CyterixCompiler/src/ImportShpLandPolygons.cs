@@ -127,7 +127,7 @@ namespace CyterixCompiler
 								int numPoints = geom.NumPoints;
 								for (int np = 0; np < numPoints; ++np)
 								{
-									Coordinate coordN = geom.Coordinates[np];
+									NetTopologySuite.Geometries.Coordinate coordN = geom.Coordinates[np];
 									LatLon latLon = new LatLon();
 									if (bclip)
 									{
