@@ -4,9 +4,9 @@ namespace SharpKml.Base
 {
     public class Vector
     {
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-        public double? Altitude { get; set; }
+        public double Latitude { get; }
+        public double Longitude { get; }
+        public double? Altitude { get; }
 
         public Vector(double latitude, double longitude, double? altitude = null)
         {
