@@ -19,6 +19,7 @@ namespace LanraVia.Db
         private SQLiteConnectionEx _connection;
         private readonly object _lock = new object();
         private readonly HashSet<Type> _tablesChecked = new HashSet<Type>();
+        private readonly HashSet<Type> _tablesFound = new HashSet<Type>();
         private Track _onlineTrack;
 
         /// <summary>
@@ -52,7 +53,8 @@ namespace LanraVia.Db
 
         /// <summary>
         /// Checks the version of the file: a file this version can't use is kept with CantUse set
-        /// and the reason. A new file gets the version and the table of categories.
+        /// and the reason. A new file gets the version; tables are made when their first record
+        /// is written.
         /// </summary>
         public ViewModel(SQLiteConnectionEx connection, string path, string name, eDatatypes datatype)
         {
@@ -65,13 +67,8 @@ namespace LanraVia.Db
             string reason;
             CantUse = !QvmdbVersion.CheckVersion(connection, out isnewdb, out reason);
             CantUseReason = reason;
-            if (!CantUse && !IsReadOnly)
-            {
-                if (isnewdb)
-                    QvmdbVersion.WriteVersion(connection);
-                CreateTable<Categorie>();
-                CreateTable<Meta>();
-            }
+            if (!CantUse && !IsReadOnly && isnewdb)
+                QvmdbVersion.WriteVersion(connection);
         }
 
         #region Database
@@ -96,8 +93,12 @@ namespace LanraVia.Db
         /// </summary>
         public string Info
         {
-            get => Meta.GetValue(this, nameof(Info));
-            set => Meta.SetValue(this, nameof(Info), value);
+            get => TableExists(typeof(Meta)) ? Meta.GetValue(this, nameof(Info)) : null;
+            set
+            {
+                CreateTableForWrite(typeof(Meta));
+                Meta.SetValue(this, nameof(Info), value);
+            }
         }
 
         public static bool IsCyterix(ViewModel viewmodel)
@@ -168,6 +169,7 @@ namespace LanraVia.Db
                 Path = path;
                 Name = System.IO.Path.GetFileNameWithoutExtension(path);
                 _tablesChecked.Clear();
+                _tablesFound.Clear();
             }
         }
 
@@ -204,10 +206,13 @@ namespace LanraVia.Db
 
         private bool TableExists(Type type)
         {
-            if (_tablesChecked.Contains(type))
+            if (_tablesChecked.Contains(type) || _tablesFound.Contains(type))
                 return true;
             var conn = GetConenction();
-            return conn.ExecuteScalar<int>("SELECT COUNT(*) FROM sqlite_master WHERE type = ? AND name = ?", "table", conn.GetMapping(type).TableName) > 0;
+            if (conn.ExecuteScalar<int>("SELECT COUNT(*) FROM sqlite_master WHERE type = ? AND name = ?", "table", conn.GetMapping(type).TableName) == 0)
+                return false;
+            _tablesFound.Add(type);
+            return true;
         }
 
         private string TableName(Type type)
