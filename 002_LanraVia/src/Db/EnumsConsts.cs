@@ -45,6 +45,23 @@ namespace LanraVia.Db
             TrackpointFitness = 1 << 27,
             DbFolderDrawerSubcategorie = 1 << 28,
             /// <summary>
+            /// Files to import: a map of the QV9 format, routing data.
+            /// </summary>
+            QV9 = 1 << 29,
+            Itinero = 1 << 30,
+            /// <summary>
+            /// What a database file holds (the datatype it is opened with).
+            /// </summary>
+            NONE = None,
+            USER = Database,
+            POI = Poi,
+            MAPS = Map,
+            FULLMAP = Map,
+            ORIENTATION = ProjParams,
+            POI_TRACK = Poi | Track,
+            POI_CACHE = Poi | MapTile,
+            MAP_CACHE = Map | MapTile,
+            /// <summary>
             /// Waypoint | Route | Track | Map | Drawing | Project | Photo
             /// </summary>
             All = Waypoint | Route | Track | Map | Drawing | Project | Photo,
