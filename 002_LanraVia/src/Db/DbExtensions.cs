@@ -64,10 +64,8 @@ namespace LanraVia.Db
             if (mark is Waypoint) return (mark as Waypoint).ToRwp;
             var mp = mark as IMarkPoint;
             if (mp == null) return null;
-            // Flags is assigned, not copied, so clearing Internal below may also alter the source
-            // mark's flags if Flags is a reference type.
             var rwp = new RouteWaypoint() { Coordinate = mp.Coordinate, Info = mark.Info, Links = mark.Links, Flags = mark.Flags };
-            rwp.Flags.FlagClear(EnumsConsts.AppInfoFlags.Internal);
+            rwp.Flags = HelperX.FlagClear(rwp.Flags, EnumsConsts.AppInfoFlags.Internal);
             // we dont clone PoiTags stuff
             if (mark is IMarkStyle) (mark as IMarkStyle).CopyStyleToStyle(rwp);
             return rwp;
