@@ -45,11 +45,15 @@ namespace LanraVia.Db
         };
 
         /// <summary>
-        /// A cache database opened on its connection alone (tiles or pois of a map).
+        /// A cache database read on the connection of its map source (tiles or pois of a map):
+        /// disposing the ViewModel leaves that connection open.
         /// </summary>
         public ViewModel(SQLiteConnectionEx connection) : this(connection, connection.DatabasePath, System.IO.Path.GetFileNameWithoutExtension(connection.DatabasePath), eDatatypes.None)
         {
+            _ownsConnection = false;
         }
+
+        private readonly bool _ownsConnection = true;
 
         /// <summary>
         /// Checks the version of the file: a file this version can't use is kept with CantUse set
@@ -86,7 +90,7 @@ namespace LanraVia.Db
         public bool CantUse { get; private set; }
         public string CantUseReason { get; private set; }
         public bool IsDisposed { get; private set; }
-        public bool IsReadOnly => _connection?.IsReadOnly ?? false;
+        public bool IsReadOnly => _connection?.IsReadOnly ?? _readOnlyAfterClose;
 
         /// <summary>
         /// A note on the database (e.g. when and from what it was imported), kept in its Meta table.
@@ -175,7 +179,8 @@ namespace LanraVia.Db
 
         public void Dispose()
         {
-            Close();
+            if (_ownsConnection)
+                Close();
             IsDisposed = true;
         }
 
