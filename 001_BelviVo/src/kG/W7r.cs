@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using LanraVia.Localization;
-using QvxUserShared;
+using User = QvxUserShared.User;
 
 namespace kG
 {

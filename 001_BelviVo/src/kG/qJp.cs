@@ -28,10 +28,10 @@ namespace kG {
 
         public static Feature DEN(eDatatypes datatype) {
             switch (datatype) {
-                case eDatatypes.QvMetaSettings:
+                case eDatatypes.Project:
                     return Feature.Projects;
 				
-                case eDatatypes.QvDrawing:
+                case eDatatypes.Drawing:
                     return Feature.Drawings;
             }
             return Feature.None;

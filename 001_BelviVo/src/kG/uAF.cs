@@ -497,7 +497,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.QvxApp.Diagnose.AddEvent("Evaluation of the new supported Serial formats", LanraVia.Diagnose.EventType.Exception, bundle.QvArticleNo + "|" + ex.Message, false);
+                    BelviVo.QvxApp.Diagnose.AddEvent("Evaluation of the new supported Serial formats", LanraVia.Diagnose.EventType.Error, bundle.QvArticleNo + "|" + ex.Message, false);
                 }
             }
         }

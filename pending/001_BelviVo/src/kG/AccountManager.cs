@@ -363,7 +363,7 @@ namespace kG
             }
             catch (Exception ex)
             {
-                BelviVo.QvxApp.Diagnose.AddEvent("Account", LanraVia.Diagnose.EventType.Exception, ex.Message, false);
+                BelviVo.QvxApp.Diagnose.AddEvent("Account", LanraVia.Diagnose.EventType.Error, ex.Message, false);
             }
         }
 
