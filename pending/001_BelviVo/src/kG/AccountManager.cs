@@ -368,6 +368,29 @@ namespace kG
         }
 
         /// <summary>
+        /// For the About box: the tier, and each licence with its state and how long it runs.
+        /// </summary>
+        public string GetAllMessages()
+        {
+            string txt = BelviVo.QvxApp.ActualVersion?.ToString() ?? string.Empty;
+            foreach (W7r module in account.Modules)
+            {
+                HelperX.AddLine(ref txt, module.Name + ": " + module.ActivationStatus + " " + module.DaysLeftString);
+            }
+            return txt;
+        }
+
+        /// <summary>
+        /// For a support request: the user and this device at the licence server, whether the account is verified, then the licences.
+        /// </summary>
+        public string GetAccountSummary()
+        {
+            string txt = "Account: " + login.Username + ", device " + account.DeviceId + ", client " + account.ClientId + (account.Verified ? ", verified" : ", not verified");
+            HelperX.AddLine(ref txt, GetAllMessages());
+            return txt;
+        }
+
+        /// <summary>
         /// Keeps the login and the device name.
         /// </summary>
         public void Save()
