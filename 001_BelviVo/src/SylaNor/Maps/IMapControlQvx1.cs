@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using OpenTK;
 using LanraVia;
-using QvX.AppBase;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps;

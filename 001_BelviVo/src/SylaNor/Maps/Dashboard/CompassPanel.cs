@@ -6,7 +6,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Navi;
 using SylaNor.Maps.World;
-using SylaNor.UI;
 using BelviVo;
 
 namespace SylaNor.Maps.Dashboard

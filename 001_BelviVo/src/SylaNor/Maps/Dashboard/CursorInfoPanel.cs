@@ -6,8 +6,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Portal;
-using LanraVia.Portal.Geonames;
-using SylaNor.UI;
 using SylaNor.Maps.World;
 using BelviVo;
 using LanraVia.Dems;

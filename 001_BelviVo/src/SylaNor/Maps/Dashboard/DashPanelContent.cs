@@ -7,29 +7,19 @@ using OpenTK.Graphics.OpenGL4;
 
 using LanraVia;
 using LanraVia.Db;
-using QvX.Properties;
 
-using SylaNor.Plugins;
 
 using LanraVia.Geo;
-using LanraVia.Geo.Snippets;
 
 using LanraVia.Cyterix;
-using LanraVia.Cyterix.Snippets.RoadBook;
 
-using LanraVia.Navi.Instructions;
-using LanraVia.Navi.Geo2Tree;
 
-using QvX.Snippets.Funcs;
 
 using SylaNor.Maps.OTK;
-using QvX.Shaders;
-using QvX.Snippets.Funcs.Colors;
 using Newtonsoft.Json;
 using SylaNor.Maps.Source;
 using Newtonsoft.Json.Linq;
 using LanraVia.Gps;
-using QvX.Snippets;
 using Internals;
 
 namespace SylaNor.Maps.Dashboard

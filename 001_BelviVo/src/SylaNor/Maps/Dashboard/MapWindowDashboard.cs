@@ -5,21 +5,16 @@ using OpenTK;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.Fitting;
 using BelviVo;
 using SylaNor.Maps.World;
 using Eto.Forms;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
 using System.Threading.Tasks;
-using SylaNor.Controls;
 using Newtonsoft.Json;
 using BelviVo.Settings;
 using BelviVo.UI.Icons;
 using LanraVia.Localization;
-using QvX.Items;
-using SylaNor.Maps.Mapbox;
-using SylaNor.Maps.Items;
 using Newtonsoft.Json.Linq;
 
 namespace SylaNor.Maps.Dashboard

@@ -7,7 +7,6 @@ using LanraVia.Localization;
 using LanraVia.Db;
 using LanraVia.Cyterix;
 using LanraVia.Tiles;
-using QvXApp.UI;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -3,10 +3,8 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Tiles;
-using SylaNor.Maps.PrintSettings;
 using System.Collections.Generic;
 using System.Linq;
-using QvX.PropertyHelper;
 
 namespace SylaNor.Maps.Export
 {

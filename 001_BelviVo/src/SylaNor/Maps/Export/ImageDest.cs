@@ -5,7 +5,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using LanraVia;
 using LanraVia.Geo;
-using SylaNor.Imaging;
 using BelviVo;
 using BelviVo.UI;
 

@@ -4,13 +4,10 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Tiles;
-using SylaNor.Maps.PrintSettings;
 using SylaNor.Maps.Source;
 using Newtonsoft.Json;
-using LanraVia.Geo.Utilities;
 using System.Collections.Generic;
 using System.Linq;
-using QvX.PropertyHelper;
 
 namespace SylaNor.Maps.Export
 {

@@ -5,7 +5,6 @@ using Eto.Drawing;
 using System.Collections.Generic;
 using LanraVia;
 using LanraVia.Geo;
-using SylaNor.Imaging;
 using BelviVo;
 using BelviVo.UI;
 

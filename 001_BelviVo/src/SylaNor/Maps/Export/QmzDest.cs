@@ -6,7 +6,6 @@ using QvLoc.Resources;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Tiles;
-using QvX.Za;
 using BelviVo;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using LanraVia;
 using LanraVia.Cyterix;
-using QvxDbShared;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -7,7 +7,6 @@ using LanraVia.Navi;
 using BelviVo;
 using SylaNor.Maps.OTK;
 using SylaNor.Maps.World;
-using SylaNor.Shape;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

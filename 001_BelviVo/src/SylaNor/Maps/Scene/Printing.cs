@@ -3,7 +3,6 @@ using SylaNor.Maps.OTK;
 using SkiaSharp;
 using System.Collections.Generic;
 using LanraVia;
-using QvX.Env.Exceptionator;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Db.Style;

@@ -1,10 +1,8 @@
-using QvX.Env;
 using BelviVo;
 using SylaNor.Maps.World;
 using SkiaSharp;
 using System.Collections.Generic;
 using System.Linq;
-using QvX.Env.Exceptionator;
 using LanraVia.Geo;
 using LanraVia.Db;
 using LanraVia.Db.Style;

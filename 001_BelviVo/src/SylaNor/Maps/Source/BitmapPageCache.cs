@@ -1,12 +1,8 @@
 using Eto.Drawing;
 using LanraVia;
-using QvX.Tasks;
 using BelviVo;
-using SylaNor.Maps.Framework;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
-using SylaNor.MapUi;
-using SylaNor.ProjectionMath;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

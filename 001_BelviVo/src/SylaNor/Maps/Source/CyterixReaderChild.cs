@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Cyterix;
-using QvX.Tags;
 using LanraVia.Pois;
 using SylaNor.Maps.World;
 using BelviVo;

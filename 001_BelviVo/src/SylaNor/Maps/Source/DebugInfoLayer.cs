@@ -4,10 +4,8 @@ using Eto.Drawing;
 using LanraVia;
 using LanraVia.Geo;
 using BelviVo;
-using SylaNor.Maps.Framework;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
-using SylaNor.MapUi;
 using static SylaNor.Maps.Source.SampleStyles;
 
 namespace SylaNor.Maps.Source

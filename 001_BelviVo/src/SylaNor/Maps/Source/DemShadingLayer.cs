@@ -3,7 +3,6 @@ using SylaNor.Maps.Dems;
 using SkiaSharp;
 using System;
 using LanraVia.Db;
-using QvXeto;
 using LanraVia;
 using LanraVia.Dems;
 using SylaNor.Maps.Scene;

@@ -5,7 +5,6 @@ using LanraVia.Geo;
 using LanraVia.Maps;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;
-using QvXeto;
 using BelviVo;
 using SylaNor.Maps.Scene;
 using SkiaSharp;

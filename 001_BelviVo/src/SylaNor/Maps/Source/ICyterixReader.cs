@@ -1,6 +1,5 @@
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.UtilityImports;
 using System.Collections.Generic;
 using System.IO.Compression;
 

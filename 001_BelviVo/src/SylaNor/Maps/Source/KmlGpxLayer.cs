@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
-using QvX.Json;
 using LanraVia.Cyterix;
 using LanraVia.Files;
 using SylaNor.Maps.World;

@@ -2,13 +2,10 @@ using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
 using LanraVia;
-using QvX.Debug;
-using QvXApp;
 using SylaNor.Maps.OTK;
 using SylaNor.Maps.World;
 using System;
 using System.Collections.Generic;
-using QvX.HelperData;
 using static SylaNor.Maps.OTK.ShaderTexture;
 
 namespace SylaNor.Maps.Source

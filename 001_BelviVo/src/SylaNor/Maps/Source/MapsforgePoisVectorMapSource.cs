@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using Eto.Forms;
 using Eto.Drawing;
-using LanraVia.ItineroX;
 using LanraVia.Db;
 using LanraVia.Cyterix;
 using LanraVia;
@@ -20,13 +19,10 @@ using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source.Sqlite;
 using LanraVia.Portal;
 using SQLite;
-using LanraviaMapsforge;
-using LanraviaMapsforge.MapsforgeObjects;
 using MapsforgeSharp.Reader;
 using MapsforgeSharp.Core.Model;
 using MapsforgeSharp.Core.Datastore;
 #if MAC
-using LanraVia.MacShared;
 #endif
 
 namespace SylaNor.Maps.Source

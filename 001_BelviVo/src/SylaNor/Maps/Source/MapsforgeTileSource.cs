@@ -4,7 +4,6 @@ using LanraVia.Db;
 using LanraVia.Layer.Maps.Scene;
 using LanraVia.Layer.Maps.Vector;
 using LanraVia.Cyterix;
-using LanraviaApp;
 using SylaNor.Maps.World;
 using SQLite;
 using System;
@@ -15,8 +14,6 @@ using System.Collections.Concurrent;
 using Eto.Drawing;
 using Eto.Forms;
 using OpenTK;
-using LanraviaMapsforge;
-using LanraviaMapsforge.MapsforgeObjects;
 using MapsforgeSharp.Core.Model;
 using MapsforgeSharp.Reader;
 

@@ -10,7 +10,6 @@ using LanraVia.Db;
 using SylaNor.Maps.Scene;
 using LanraVia.Db.EnumsConsts;
 using LanraVia.Maps.Projection;
-using QvX.Services;
 using Eto.Drawing;
 using LanraVia.Localization;
 using LanraVia.Tiles;

@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.GsonExtractions;
 using LanraVia.Portal;
 using LanraVia.Pois;
 using LanraVia.Cyterix;
@@ -9,7 +8,6 @@ using BelviVo;
 using BelviVo.Renderthemes;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
-using SylaNor.Utils;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

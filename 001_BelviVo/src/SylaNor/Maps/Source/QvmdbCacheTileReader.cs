@@ -11,7 +11,6 @@ using LanraVia.Tiles;
 using BelviVo;
 using SylaNor.Maps;
 using SylaNor.Maps.Source;
-using SylaNor.Maps.Tile;
 using SylaNor.Maps.World;
 
 namespace SylaNor.Maps.Source

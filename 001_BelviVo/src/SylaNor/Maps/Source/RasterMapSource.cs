@@ -3,7 +3,6 @@ using Imaging;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.GUI.Common;
 using LanraVia.Maps;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;

@@ -5,15 +5,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using LanraVia;
-using QvX.Common;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
-using QvxPlatform.Shared.Geography;
 using LanraVia.Maps;
-using QvxPlatform.Std2;
 
 namespace SylaNor.Maps.Source
 {

@@ -1,5 +1,4 @@
 using Eto.Drawing;
-using LibTiffNet;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;

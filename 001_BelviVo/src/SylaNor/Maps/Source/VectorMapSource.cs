@@ -4,8 +4,6 @@ using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
 using LanraVia.Geo.Units;
-using LanraVia.Maps.Mapframework;
-using LanraVia.Maps.Mapframework.Marks;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;
 using LanraVia.Tiles;

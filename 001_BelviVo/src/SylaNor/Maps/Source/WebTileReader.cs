@@ -1,8 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
-using QvX.Debug;
 using LanraVia.Maps.Projection;
-using QvX.Misc;
 using LanraVia.Tiles;
 using BelviVo;
 using System;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using OpenTK;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.Primitives;
+using LanraVia.Primitives;
 using Internals;
 
 namespace SylaNor.Maps.World

@@ -2,8 +2,6 @@ using LanraVia;
 using LanraVia.Geo;
 using System;
 using LanraVia.Db;
-using LanraVia.Db.Geo;
-using QvX.DbServices;
 using System.Collections.Generic;
 using System.Threading;
 using SylaNor.Maps.Source;

@@ -6,7 +6,6 @@ using LanraVia.Db.Style;
 using LanraVia.Geo;
 using LanraVia.Cyterix;
 using SylaNor.Maps.OTK;
-using SylaNor.Maps.World.Renderer;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

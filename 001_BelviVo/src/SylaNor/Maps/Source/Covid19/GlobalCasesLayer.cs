@@ -9,11 +9,9 @@ using LanraVia;
 using LanraVia.Db;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using QvX.Import;
 using SylaNor.Maps.World;
 using SylaNor.Maps.Scene;
 using LanraVia.Geo;
-using LanraVia.Geo.Countries;
 using LanraVia.Xy;
 
 namespace SylaNor.Maps.Source.Covid19

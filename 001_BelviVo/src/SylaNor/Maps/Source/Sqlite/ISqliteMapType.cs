@@ -1,17 +1,9 @@
 using System.Collections.Generic;
 
 using LanraVia.Db;
-using QvX.Directories;
 using LanraVia.Geo;
-using LanraVia.Navi.Geo2Tree;
-using QvX.Properties;
-using QvX.Snippets;
-using QvX.Snippets.Funcs;
-using QvX.UDBC;
 using SQLite;
 
-using Example;
-using QvXMapProvidersCore;
 
 namespace SylaNor.Maps.Source.Sqlite
 {

@@ -4,18 +4,14 @@ using System.IO;
 using System.Linq;
 using Eto.Drawing;
 using Imaging;
-using Qv2;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using QvLocalizableStringsBase;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.Json;
 using LanraVia.Maps.Projection;
 using LanraVia.Tiles;
-using QvXControl.Support;
 using SylaNor.Maps.Scene;
 using SQLite;
 

@@ -9,7 +9,6 @@ using LanraVia.Tiles;
 using Imaging;
 using OpenTK.Graphics.ES11;
 using SylaNor.Maps.Source;
-using QvX.Interfaces;
 
 namespace SylaNor.Maps.Source.Sqlite
 {

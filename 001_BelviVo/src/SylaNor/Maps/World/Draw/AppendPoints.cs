@@ -4,7 +4,6 @@ using LanraVia.Dems;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps;
-using QvX.MethodCommands;
 using BelviVo;
 using BelviVo.Planning;
 using BelviVo.UI;

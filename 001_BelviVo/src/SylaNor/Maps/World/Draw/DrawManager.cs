@@ -8,8 +8,6 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps;
 using BelviVo;
-using BelviVo.Geo;
-using BelviVo.Maps.World;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;

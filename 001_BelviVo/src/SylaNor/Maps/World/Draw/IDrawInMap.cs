@@ -10,12 +10,7 @@ using OpenTK;
 using LanraVia;
 using LanraVia.Geo;
 using LanraVia.Db;
-using QvX.Directories;
 using LanraVia.Maps;
-using LanraVia.Navi.Geo2Tree;
-using QvX.Qmz;
-using QvX.Snippets;
-using QvX.Snippets.Funcs;
 using SylaNor.Maps.OTK;
 using SylaNor.Maps.World.Shape;
 

@@ -10,7 +10,6 @@ using BelviVo;
 using Eto.Forms;
 using SylaNor.Maps.Dashboard;
 using OpenTK;
-using MapBoxVectorTileSource;
 using BelviVo.UI.Maps;
 
 namespace SylaNor.Maps.World.Draw

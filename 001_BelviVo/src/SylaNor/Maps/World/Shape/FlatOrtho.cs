@@ -1,7 +1,6 @@
 using LanraVia.Maps;
 using LanraVia.Geo;
 using BelviVo;
-using BelviVo.Maps.World;
 
 namespace SylaNor.Maps.World.Shape
 {

@@ -3,12 +3,9 @@ using System;
 using OpenTK;
 
 using LanraVia.Geo;
-using LanraVia.Geo.Snippets;
-using QvX.MathProjections;
 
 using SylaNor.Maps.OTK;
 
-using QvX.Shaders;
 using Qv7;
 using Internals;
 

@@ -1,5 +1,4 @@
 using SylaNor.Maps.Scene;
-using SylaNor.Maps.RenderHelper;
 
 
 namespace SylaNor.Maps.Source.Raster.Ecw
