@@ -70,7 +70,7 @@ namespace SylaNor.Maps.Source
             };
         }
 
-        public override void Init(IMarkEx mapitem, IMapControlLanravia1 mapcontrol, ReportProgressDelegate reportprogress)
+        public override void Init(IMarkEx mapitem, IMapControlQvx1 mapcontrol, ReportProgressDelegate reportprogress)
         {
             base.Init(mapitem, mapcontrol, reportprogress);
 

@@ -132,7 +132,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             return false;
         }
 
-        public override void Init(IMarkEx markEx, IMapControlLanravia1 mapControl, ReportProgressDelegate reportprogress)
+        public override void Init(IMarkEx markEx, IMapControlQvx1 mapControl, ReportProgressDelegate reportprogress)
         {
             _poisRenderer = new MapmarksRendererWorld(mapControl, markEx.Mark.Name);
             RenderObjectTools.Add(RenderObjectsWorld, _poisRenderer);

@@ -177,7 +177,7 @@ namespace SylaNor.Maps.Source
         }
 
 
-        public static bool RenderFeature(PointOfInterest feature, float zoom, float iconfactor, float fontfactor, ObjectCache<int, bool> cache, RenderThemeEx renderThemeEx, IMapControlLanravia1 mapcontrol, MapmarksRendererWorld poisrenderer, string tagsstring)
+        public static bool RenderFeature(PointOfInterest feature, float zoom, float iconfactor, float fontfactor, ObjectCache<int, bool> cache, RenderThemeEx renderThemeEx, IMapControlQvx1 mapcontrol, MapmarksRendererWorld poisrenderer, string tagsstring)
         {
             var key = 0;
             if (cache != null)

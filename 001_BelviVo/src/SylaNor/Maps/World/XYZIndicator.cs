@@ -1,5 +1,6 @@
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Graphics;
 using LanraVia.Db;
 using LanraVia.Geo;
 using SylaNor.Maps.OTK;

@@ -33,7 +33,7 @@ namespace SylaNor.Maps.World.Draw
         private IMarkEx _appendingObject;
         private IMarkEx _parent;
         private int _insertIdx;
-        private OpenTK.Graphics.OpenGL.Color4 _col4;
+        private OpenTK.Graphics.Color4 _col4;
         private bool _drawOnce;
 
         public AppendPoints(StatusButton a, DrawManager b)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Eto.Forms;
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Graphics;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;

@@ -1,4 +1,5 @@
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Graphics;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps;
