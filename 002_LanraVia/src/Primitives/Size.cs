@@ -13,10 +13,5 @@ namespace LanraVia.Primitives
       Width = width;
       Height = height;
     }
-
-    public override string ToString()
-    {
-      return Width + " x " + Height;
-    }
   }
 }
