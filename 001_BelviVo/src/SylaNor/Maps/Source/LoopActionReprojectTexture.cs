@@ -7,6 +7,7 @@ using SylaNor.Maps.World;
 using System;
 using System.Collections.Generic;
 using static SylaNor.Maps.OTK.ShaderTexture;
+using Strings = BelviVo.StringTable;
 
 namespace SylaNor.Maps.Source
 {
