@@ -1,5 +1,5 @@
 using OpenTK;
-using LanraVia.Db.MarkStyleEx;
+using static LanraVia.Db.MarkStyleEx;
 using SylaNor.Maps.OTK;
 using SylaNor.Maps.World;
 using System;
@@ -62,7 +62,7 @@ namespace SylaNor.Maps.Scene
             }
         }
 
-        public void HandleViewChanged(IRenderObject _, RenderContext context, bool __)
+        public void OnViewChanged(IRenderObject _, ViewportRect context, bool __)
         {
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel)
             {

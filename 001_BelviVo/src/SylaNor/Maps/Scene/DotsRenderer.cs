@@ -45,7 +45,7 @@ namespace SylaNor.Maps.Scene
             PrepareShader();
         }
 
-        public void HandleViewChanged(IRenderObject _, RenderContext context, bool __)
+        public void OnViewChanged(IRenderObject _, ViewportRect context, bool __)
         {
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel)
             {
@@ -55,7 +55,7 @@ namespace SylaNor.Maps.Scene
 
         void PrepareShader()
         {
-            // Stored so HandleViewChanged rebuilds only when the zoom resolution changes.
+            // Stored so OnViewChanged rebuilds only when the zoom resolution changes.
             _resolutionDP = _mapControl.ResolutionDegreePerPixel;
             float st = _style.Size1.StyleSizeToLinePixel()*QvxApp.Settings.Maps.RenderScaleFactor;
             st *= 5;

@@ -134,7 +134,7 @@ namespace SylaNor.Maps.Scene {
             // actually be drawn next.
             IVertexArray va = _newVA != null ? _newVA : _vertexArray;
             if (va != null) {
-                _isOutside = va.BoundingBox.IsOutside(_mapControl, viewportRect);
+                _isOutside = va.BoundingBox.IsOutsideViewport(_mapControl, viewportRect);
                 if (_arrowsRenderer != null)
                     _arrowsRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
                 if (_dotsRenderer != null)

@@ -8,7 +8,7 @@ using LanraVia.Geo;
 using LanraVia.Maps;
 using LanraVia.Db;
 using SylaNor.Maps.Scene;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using LanraVia.Maps.Projection;
 using Eto.Drawing;
 using LanraVia.Localization;

@@ -3,7 +3,7 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;
 using LanraVia.Tiles;

@@ -418,7 +418,7 @@ namespace SylaNor.Maps.World
 			Name = name;
 			_mapControl = control;
 			var size = _mapControl.ViewportSize;
-			_vpRect = new RenderContext(0, 0, (int)size.X, (int)size.Y);
+			_vpRect = new ViewportRect(0, 0, (int)size.X, (int)size.Y);
 		}
 		~MapmarksRendererWorld() {
 		}
@@ -775,8 +775,8 @@ namespace SylaNor.Maps.World
 			}
 		}
 
-		RenderContext _vpRect;
-		public void OnViewportChanged(IRenderObject l, RenderContext vp, bool islayerchange) {
+		ViewportRect _vpRect;
+		public void OnViewportChanged(IRenderObject l, ViewportRect vp, bool islayerchange) {
 			_vpRect = vp;
 			_needVisibleCheck = true;
 		}

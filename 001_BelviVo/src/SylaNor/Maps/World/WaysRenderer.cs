@@ -29,7 +29,7 @@ namespace SylaNor.Maps.World
         /// </summary>
         ShaderProgram _shaderDashed;
         IMapControlQvx1 _mapControl;
-        RectangleD _viewportRect;
+        ViewportRect _viewportRect;
         /// <summary>
         /// Holds only the ids of lines added through AddPolyline(Line, ...), so Contains answers
         /// false for lines added by AddEntity.
@@ -231,7 +231,7 @@ namespace SylaNor.Maps.World
                 way.outsideview = false;
         }
 
-        public void Update(IRenderObject o, RectangleD viewportRect, bool async)
+        public void Update(IRenderObject o, ViewportRect viewportRect, bool async)
         {
             // The rectangle is kept so that lines added later are tested against the same view.
             _viewportRect = viewportRect;
