@@ -463,11 +463,11 @@ namespace SylaNor.Maps.Dashboard
         private void UpdateVertexBuffer()
         {
             ClampPosition();
-            _vertexBuffer.boc(0, new Vector3(X, Y, 0f));
-            _vertexBuffer.boc(1, new Vector3(X + Width, Y, 0f));
-            _vertexBuffer.boc(2, new Vector3(X + Width, Y + Height, 0f));
-            _vertexBuffer.boc(3, new Vector3(X, Y + Height, 0f));
-            _vertexArray.pB0B(_shader);
+            _vertexBuffer.SetPosition(0, new Vector3(X, Y, 0f));
+            _vertexBuffer.SetPosition(1, new Vector3(X + Width, Y, 0f));
+            _vertexBuffer.SetPosition(2, new Vector3(X + Width, Y + Height, 0f));
+            _vertexBuffer.SetPosition(3, new Vector3(X, Y + Height, 0f));
+            _vertexArray.Update(_shader);
             _needVertexbufferupdate = false;
         }
 
@@ -485,17 +485,17 @@ namespace SylaNor.Maps.Dashboard
                 _vertexBuffer = new VertexBuffer<TextureVertex>(20, 4, 2);
                 // The V coordinate is flipped, with the bottom row at 1, so the bitmap is not
                 // drawn upside down.
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X, Y, 0f), new Vector2(0f, 1f)));
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X + Width, Y, 0f), new Vector2(1f, 1f)));
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X + Width, Y + Height, 0f), new Vector2(1f, 0f)));
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X, Y + Height, 0f), new Vector2(0f, 0f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X, Y, 0f), new Vector2(0f, 1f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X + Width, Y, 0f), new Vector2(1f, 1f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X + Width, Y + Height, 0f), new Vector2(1f, 0f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X, Y + Height, 0f), new Vector2(0f, 0f)));
                 _needVertexbufferupdate = false;
                 // A strip order of 0, 3, 1, 2 makes two triangles covering the quad.
-                _vertexBuffer.LoU(new ushort[4] { 0, 3, 1, 2 }, BeginMode.TriangleStrip);
+                _vertexBuffer.SetIndices(new ushort[4] { 0, 3, 1, 2 }, BeginMode.TriangleStrip);
                 _vertexArray = new VertexArray<TextureVertex>(_vertexBuffer, new VertexAttribute("vertexPos_in", 3, VertexAttribPointerType.Float, 20, 0, false), new VertexAttribute("vertexTCoord_in", 2, VertexAttribPointerType.Float, 20, 12, false));
-                _vertexArray.pB0B(_shader);
+                _vertexArray.Update(_shader);
             }
-            HelperOGL.soD();
+            HelperOGL.CheckGLErrors();
         }
 
         public void Render(List<Tuple<string, object>> shader_params)
@@ -507,7 +507,7 @@ namespace SylaNor.Maps.Dashboard
             // GL objects are created lazily here, so the panel can be built before a GL context
             // exists.
             EnsureRenderResources();
-            _shader.e2P(shader_params);
+            _shader.SetUniformVariables(shader_params);
             if (_needTextureUpdate)
             {
                 UpdateTexture();
@@ -517,7 +517,7 @@ namespace SylaNor.Maps.Dashboard
                 UpdateVertexBuffer();
             }
             GL.BindTexture(TextureTarget.Texture2D, _textureId);
-            HelperOGL.soD();
+            HelperOGL.CheckGLErrors();
             _vertexArray.Render();
         }
 
@@ -529,9 +529,9 @@ namespace SylaNor.Maps.Dashboard
             ReleaseBitmap();
             mKW();
             _needTextureUpdate = true;
-            _shader?.G29();
+            _shader?.Dispose();
             _shader = null;
-            HelperOGL.So0(ref _vertexArray);
+            HelperOGL.DeleteVertexArray(ref _vertexArray);
             _vertexBuffer = null;
             _needVertexbufferupdate = true;
         }
@@ -546,7 +546,7 @@ namespace SylaNor.Maps.Dashboard
 
         protected void mKW()
         {
-            HelperOGL.iox(ref _textureId);
+            HelperOGL.DeleteTexture(ref _textureId);
         }
 
         public DashTextPanel()

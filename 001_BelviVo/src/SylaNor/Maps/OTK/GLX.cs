@@ -126,11 +126,11 @@ namespace SylaNor.Maps.OTK
         public static extern void NowUniformMatrix2(int n, int transpose, bool ar, ref float farr);
 
         /// <summary>
-        /// The matrix is flattened row by row, so row 0 holds R0C0 and R0C1.
+        /// The matrix is flattened row by row, so row 0 holds M11 and M12.
         /// </summary>
         public static void UniformMatrix2(int n, bool ar, ref Matrix2 arr)
         {
-            float[] farr = new[] { arr.R0C0, arr.R0C1, arr.R1C0, arr.R1C1 };
+            float[] farr = new[] { arr.M11, arr.M12, arr.M21, arr.M22 };
             NowUniformMatrix2(n, 1, ar, ref farr[0]);
         }
 
@@ -140,7 +140,7 @@ namespace SylaNor.Maps.OTK
 
         private static float[,] ToFloatArray(Matrix2 m)
         {
-            return new float[,] { { m.R0C0, m.R0C1 }, { m.R1C0, m.R1C1 } };
+            return new float[,] { { m.M11, m.M12 }, { m.M21, m.M22 } };
         }
 
         private static Matrix2 ToMatrix(float[,] array)

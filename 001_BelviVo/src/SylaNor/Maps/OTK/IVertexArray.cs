@@ -34,6 +34,16 @@ namespace SylaNor.Maps.OTK
 	{
 		void Render();
 
+		/// <summary>
+		/// Enable binds the array, Draw draws it (as often as needed, e.g. once per colour pass),
+		/// Disable unbinds it; Render does all three.
+		/// </summary>
+		void Enable();
+
+		void Draw();
+
+		void Disable();
+
 		void Update(ShaderProgram program);
 
 		void CreateBuffers();

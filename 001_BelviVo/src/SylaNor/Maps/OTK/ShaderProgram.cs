@@ -171,6 +171,15 @@ namespace SylaNor.Maps.OTK
             HelperOGL.CheckGLErrors(); // make sure that uniforms are not causing errors
         }
 
+        /// <summary>
+        /// SetUniform for float uniforms: whole numbers are sent as float, which glUniform1i
+        /// would refuse for a float uniform.
+        /// </summary>
+        public void SetUniformF(string name, object data)
+        {
+            SetUniform(name, data is int i ? (float)i : data);
+        }
+
         public void Dispose()
         {
         }

@@ -75,7 +75,7 @@ namespace SylaNor.Maps.OTK
             foreach (var texture in _textureCache.Values)
             {
                 var x = texture.Item1;
-                HelperOGL.FreeTexture(ref x);
+                HelperOGL.DeleteTexture(ref x);
             }
         }
     }

@@ -75,18 +75,18 @@ namespace SylaNor.Maps.Scene {
         /// </summary>
         bool beta() {
             if (_newVA != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 // The previous array is released before it is replaced, so each swap leaves only
                 // one live array.
                 if (_vertexArray != null)
                     _vertexArray.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.BeforeRender(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
             else if (_vertexArray != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
             return false;
@@ -97,7 +97,7 @@ namespace SylaNor.Maps.Scene {
                 return;
 
             var shaderParams = new Tuple<string, object>("WorldOffset", _mapControl.WorldShape.Offset);
-            _shader.Activate(shader_params, shaderParams);
+            _shader.SetUniformVariables(shader_params, shaderParams);
 
             VboGeometries.Polylines.Render(_shader, _vertexArray, _style, 1f, 3f);
         }

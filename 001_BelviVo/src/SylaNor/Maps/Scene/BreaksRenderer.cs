@@ -97,19 +97,19 @@ namespace SylaNor.Maps.Scene
         {
             if (_newVA != null)
             {
-                _shader = ShaderCache.i2p(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 // The replaced array is disposed before the staged one takes its place, so only
                 // one array is held at a time.
                 _vertexArray?.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.pB0B(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
 
             if (_vertexArray != null)
             {
-                _shader = ShaderCache.i2p(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
 
@@ -122,7 +122,7 @@ namespace SylaNor.Maps.Scene
             if (!PrepareVertexArray())
                 return;
             var Offset = new Tuple<string, object>("offset", _mapControl.WorldShape.Offset);
-            _shader.e2P(shader_params, Offset);
+            _shader.SetUniformVariables(shader_params, Offset);
             VboGeometries.Polylines.RK0(_shader, _vertexArray, _style, 1, 3);
         }
 

@@ -150,16 +150,16 @@ namespace SylaNor.Maps.Scene {
         /// </summary>
         bool beta() {
             if (_newVA != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 if (_vertexArray != null)
                     _vertexArray.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.BeforeRender(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
             else if (_vertexArray != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
             return false;
@@ -178,7 +178,7 @@ namespace SylaNor.Maps.Scene {
 
             var shaderParams = new Tuple<string, object>("WorldOffset", _mapControl.WorldShape.Offset);
             var shaderParams2 = new Tuple<string, object>("LatScale", 0.5f);
-            _shader.Activate(shader_params, shaderParams, shaderParams2);
+            _shader.SetUniformVariables(shader_params, shaderParams, shaderParams2);
             // Depth testing is turned off so the line and its decorations are not hidden by
             // terrain or other depth-written layers. It is turned back on at the end.
             GL.Disable(EnableCap.DepthTest);

@@ -62,7 +62,7 @@ namespace SylaNor.Maps.Source
             ctx.MakeCurrent();
             windowcleanup = ctx;
 
-            HelperOGL.CheckError();
+            HelperOGL.CheckGLErrors();
             float width = 1;
             float height = 1;
             // A unit orthographic view over 0..1 in both axes, matching the mesh area passed to
@@ -71,7 +71,7 @@ namespace SylaNor.Maps.Source
             var modelview = Matrix4.LookAt(width / 2, height / 2, 1, width / 2, height / 2, 0, 0, 1, 0);
 
             _shader = new ShaderProgram(new ShaderTexture());
-            _shader.SetUniforms(new List<Tuple<string, object>> { Tuple.Create<string, object>(Strings.Get(5558), ortho), Tuple.Create<string, object>(Strings.Get(5596), modelview) }, System.Array.Empty<Tuple<string, object>>());
+            _shader.SetUniformVariables(new List<Tuple<string, object>> { Tuple.Create<string, object>(Strings.Get(5558), ortho), Tuple.Create<string, object>(Strings.Get(5596), modelview) }, System.Array.Empty<Tuple<string, object>>());
 
             _vertexBuffer = TileMesh.Create(new LanraVia.Geo.LocationArea(1, 0, 0, 1), _segments, new SylaNor.Maps.World.Shape.Simple());
             // Interleaved vertex layout of five floats per vertex: position (3) at offset 0, then
@@ -80,26 +80,26 @@ namespace SylaNor.Maps.Source
                 new VertexAttribute(Strings.Get(4984), 3, VertexAttribPointerType.Float, sizeof(float) * 5, 0),
                 new VertexAttribute(Strings.Get(5076), 2, VertexAttribPointerType.Float, sizeof(float) * 5, sizeof(float) * 3));
 
-            HelperOGL.CheckError();
+            HelperOGL.CheckGLErrors();
 
             //create FrameBuffer for rendering
             fb = GLX.GenFramebuffer();
             GLX.BindFramebuffer(FramebufferTarget.Framebuffer, fb);
-            HelperOGL.CheckError();
+            HelperOGL.CheckGLErrors();
 
 
             rb = GLX.GenRenderbuffer();
             GLX.BindRenderbuffer(RenderbufferTarget.Renderbuffer, rb);
-            HelperOGL.CheckError();
+            HelperOGL.CheckGLErrors();
             GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, _bmpWidth, _bmpHeight);
-            HelperOGL.CheckError();
+            HelperOGL.CheckGLErrors();
             GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, rb);
-            HelperOGL.CheckError();
+            HelperOGL.CheckGLErrors();
 
             var status = GL.CheckFramebufferStatus(FramebufferTarget.Framebuffer);
             // On an incomplete framebuffer this only checks the GL error state; it does not abort.
             if(status != FramebufferErrorCode.FramebufferCompleteExt) {
-                HelperOGL.CheckError();
+                HelperOGL.CheckGLErrors();
             }
 
 
@@ -130,27 +130,27 @@ namespace SylaNor.Maps.Source
             if(_job != null && _vertexArray != null) {
                 GL.ClearColor(0f, 0f, 0f, 0f);
                 GL.Clear(ClearBufferMask.ColorBufferBit);
-                HelperOGL.CheckError();
+                HelperOGL.CheckGLErrors();
                 // The UVs are replaced per job, so the same mesh samples the source bitmap
                 // differently each time.
                 _vertexBuffer.SetUV(_job.Uv);
-                _vertexArray.Bind(_shader);
-                HelperOGL.CheckError();
+                _vertexArray.Update(_shader);
+                HelperOGL.CheckGLErrors();
                 // The texture is created per job and deleted after readback, so no textures pile
                 // up across jobs.
                 var texture = _job.Bmp1.CreateBitmap1pxBorder(true, false);
                 GL.BindTexture(TextureTarget.Texture2D, texture);
-                HelperOGL.CheckError();
+                HelperOGL.CheckGLErrors();
                 _vertexArray.Render();
-                HelperOGL.CheckError();
+                HelperOGL.CheckGLErrors();
 
                 // Readback covers the full framebuffer size, so the result always has the SetSize
                 // dimensions whatever the input size.
                 _job.Bmp2 = new Bitmap(_bmpWidth, _bmpHeight);
                 using(var descriptor = ImageLockableDescriptor.RandomColorLockable(_job.Bmp2.PixelBytesRGBA())) {
-                    GL.ReadPixels(0, 0, _bmpWidth, _bmpHeight, HelperOGL.GetPixelFormat(32), PixelType.UnsignedByte, descriptor.ImageData);
+                    GL.ReadPixels(0, 0, _bmpWidth, _bmpHeight, HelperOGL.PixelFormatFromBits(32), PixelType.UnsignedByte, descriptor.ImageData);
                 }
-                HelperOGL.CheckError();
+                HelperOGL.CheckGLErrors();
 
                 HelperOGL.DeleteTexture(ref texture);
             }

@@ -52,8 +52,8 @@ namespace SylaNor.Maps.World
 
 		public void Dispose()
 		{
-			HelperOGL.ODispose_VertexArray(ref _vertexArray);
-			HelperOGL.DeleteTextureId(ref _textureId);
+			HelperOGL.DeleteVertexArray(ref _vertexArray);
+			HelperOGL.DeleteTexture(ref _textureId);
 		}
 
 		public string Key
@@ -292,7 +292,7 @@ namespace SylaNor.Maps.World
 			{
 				_textureId = _image.GetTextureId(
 					QvxApp.Settings.Maps.TextureQualityLinear, mipmaps: false);
-				HelperOGL.DeleteTextureId(ref _textureIdOld);
+				HelperOGL.DeleteTexture(ref _textureIdOld);
 			}
 
 			if (_textureId != 0)
@@ -354,7 +354,7 @@ namespace SylaNor.Maps.World
 			if (_hasNewVertexBuffer)
 			{
 				_hasNewVertexBuffer = false;
-				HelperOGL.ODispose_VertexArray(ref _vertexArray);
+				HelperOGL.DeleteVertexArray(ref _vertexArray);
 			}
 
 			if (_vertexArray == null)
@@ -367,7 +367,7 @@ namespace SylaNor.Maps.World
 					new VertexAttribute("vertexNormal", 3, VertexAttribPointerType.Float, 32, 12),
 					new VertexAttribute("vertexTexture", 2, VertexAttribPointerType.Float, 32, 24)
 				});
-				_vertexArray.Prime(a);
+				_vertexArray.Update(a);
 			}
 		}
 	}

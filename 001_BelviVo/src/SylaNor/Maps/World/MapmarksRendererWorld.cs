@@ -771,7 +771,7 @@ namespace SylaNor.Maps.World
 					new VertexAttribute("texCoord", 2, VertexAttribPointerType.Float, 20, 3 * sizeof(float), false)
 				};
 				_vertexArray = new VertexArray<TextureVertex>(_vertexBuffer, attrs);
-				_vertexArray.SetShader(_shader);
+				_vertexArray.Update(_shader);
 			}
 		}
 
@@ -824,12 +824,12 @@ namespace SylaNor.Maps.World
 			shader_params.Add(Tuple.Create<string, object>("sizePx", Vector2.Zero));
 			shader_params.Add(Tuple.Create<string, object>("offsetPx", Vector2.Zero));
 
-			_shader.Render(shader_params);
+			_shader.SetUniformVariables(shader_params);
 
 			// Depth testing is off so markers always draw over the terrain; it is turned back on
 			// after the loop.
 			GL.Disable(EnableCap.DepthTest);
-			_vertexArray.Bind();
+			_vertexArray.Enable();
 
 			// Kicks off a background update when needed; this frame draws the current list.
 			RefreshVisibleMarks();
@@ -873,7 +873,7 @@ namespace SylaNor.Maps.World
 				vertexcounter++;
 				_vertexBuffer.Render();
 			}
-			_vertexArray.Unbind();
+			_vertexArray.Disable();
 
 			GL.BindTexture(TextureTarget.Texture2D, 0);
 			GL.Enable(EnableCap.DepthTest);

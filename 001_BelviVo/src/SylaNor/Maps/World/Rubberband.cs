@@ -262,11 +262,11 @@ namespace SylaNor.Maps.World {
                 // Five vertices drawn as one line strip, enough for a closed four-corner outline.
                 _vertexBuffer = new VertexBuffer<ColouredVertex>(28, 8, 2);
 
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
 
                 ushort[] indices = { 0, 1, 2, 3, 4 };
                 _vertexBuffer.SetIndices(indices, OpenTK.Graphics.OpenGL.BeginMode.LineStrip);
@@ -289,7 +289,7 @@ namespace SylaNor.Maps.World {
 
             EnsureBuffers();
 
-            _shader.SetParameters(shader_params);
+            _shader.SetUniformVariables(shader_params);
             // Depth testing is off only for this draw, so the band stays visible over terrain and
             // other objects. It is turned back on for everything rendered after it.
             OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.DepthTest);

@@ -5,7 +5,7 @@ namespace SylaNor.Maps.World
 	/// </summary>
 	public class ViewportRect
 	{
-		public ViewportRect(double x, double y, double width, double height)
+		public ViewportRect(int x, int y, int width, int height)
 		{
 			X = x;
 			Y = y;
@@ -13,9 +13,9 @@ namespace SylaNor.Maps.World
 			Height = height;
 		}
 
-		public double X { get; }
-		public double Y { get; }
-		public double Width { get; }
-		public double Height { get; }
+		public int X { get; }
+		public int Y { get; }
+		public int Width { get; }
+		public int Height { get; }
 	}
 }

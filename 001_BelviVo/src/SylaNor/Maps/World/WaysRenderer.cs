@@ -80,7 +80,7 @@ namespace SylaNor.Maps.World
             if (way != null)
             {
                 var de2 = de as IMarkStyle;
-                way.col = HelperOGL.ToVector4(HelperOGL.HexToColor(de2.Color1));
+                way.col = HelperOGL.ToVector4(HelperOGL.ToColor4(de2.Color1));
                 way.width = de2.Size1.StyleSizeToLinePixel() * linewidth;
                 way.draworder = draworder;
                 // A new draw order only takes effect when setupShader re-sorts on the next render.
@@ -97,7 +97,7 @@ namespace SylaNor.Maps.World
             var ds = de as IMarkStyle;
             Way way = new Way
             {
-                col = HelperOGL.ToVector4(HelperOGL.HexToColor(ds.Color1)),
+                col = HelperOGL.ToVector4(HelperOGL.ToColor4(ds.Color1)),
                 width = ds.Size1.StyleSizeToLinePixel() * linewidth,
                 va = va,
                 draworder = draworder,
@@ -122,7 +122,7 @@ namespace SylaNor.Maps.World
             var va = VboGeometries.Polylines.BuildConsecutiveLines(segment, _mapControl.WorldShape);
             Way way = new Way
             {
-                col = HelperOGL.ToVector4(HelperOGL.HexToColor(stil.Color)),
+                col = HelperOGL.ToVector4(HelperOGL.ToColor4(stil.Color)),
                 width = stil.Size * linewidth,
                 va = va,
                 draworder = stil.Draworder,
@@ -175,7 +175,7 @@ namespace SylaNor.Maps.World
             {
                 Way way = new Way
                 {
-                    col = HelperOGL.ToVector4(HelperOGL.HexToColor(stil.Color)),
+                    col = HelperOGL.ToVector4(HelperOGL.ToColor4(stil.Color)),
                     width = stil.Size * linewidth,
                     draworder = stil.Draworder,
                     id = pl.Id,
@@ -243,10 +243,10 @@ namespace SylaNor.Maps.World
         void setupShader()
         {
             if (_shader == null)
-                _shader = ShaderCache.Get(_mapControl.UniqueId, typeof(ShaderPolylinesUni));
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, typeof(ShaderPolylinesUni));
 
             if (_shaderDashed == null)
-                _shaderDashed = ShaderCache.Get(_mapControl.UniqueId, typeof(ShaderDashedLinePlain));
+                _shaderDashed = ShaderCache.GetCachedShader(_mapControl.UniqueId, typeof(ShaderDashedLinePlain));
 
             // The bag has no order, so it is copied and sorted by draworder before drawing; lower
             // values are drawn first and end up underneath.
@@ -288,7 +288,7 @@ namespace SylaNor.Maps.World
                     // and not again on later frames.
                     if (!way.ready)
                     {
-                        way.va.PositionAttribute(way.HasDashes ? _shaderDashed : _shader);
+                        way.va.Update(way.HasDashes ? _shaderDashed : _shader);
                         way.ready = true;
                     }
 
@@ -299,7 +299,7 @@ namespace SylaNor.Maps.World
 
                     if (way.HasDashes)
                     {
-                        _shaderDashed.UseShaderEx(shader_params, p1);
+                        _shaderDashed.SetUniformVariables(shader_params, p1);
                         _shaderDashed.SetUniform("ViewportSize", _mapControl.ViewportSize);
                         // Only the first two dash values are used; HasDashes guarantees there are
                         // at least two.
@@ -310,7 +310,7 @@ namespace SylaNor.Maps.World
                     }
                     else
                     {
-                        _shader.UseShaderEx(shader_params, p1, p2);
+                        _shader.SetUniformVariables(shader_params, p1, p2);
                         _shader.SetUniform("color", way.col);
                         _shader.SetUniform("Thickness", w);
                     }

@@ -30,8 +30,8 @@ namespace SylaNor.Maps.World
 		{
 			set
 			{
-				_vertexBuffer.ChangeVertex(7, value);
-				_vertexArray.Prime(_shader);
+				_vertexBuffer.SetPosition(7, value);
+				_vertexArray.Update(_shader);
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace SylaNor.Maps.World
 				// Eight indices drawn as lines give four segments: the X, Y and Z axes and the
 				// magenta cursor line.
 				var indices = new ushort[] { 0, 1, 2, 3, 4, 5, 6, 7 };
-				_vertexBuffer.BufferIndices(indices, BeginMode.Lines);
+				_vertexBuffer.SetIndices(indices, BeginMode.Lines);
 
 				_vertexArray = new VertexArray<ColouredVertex>(_vertexBuffer, new[]
 				{
@@ -70,7 +70,7 @@ namespace SylaNor.Maps.World
 					new VertexAttribute("vertexColour", 4, VertexAttribPointerType.Float, 28, 12)
 				});
 
-				_vertexArray.Prime(_shader);
+				_vertexArray.Update(_shader);
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace SylaNor.Maps.World
 				return;
 
 			EnsureBuffers();
-			_shader.UseShaders(shader_params);
+			_shader.SetUniformVariables(shader_params);
 			_vertexArray.Render();
 		}
 

@@ -116,7 +116,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             }
 
 
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.Lines);
+            vb.SetIndices(index.ToArray(), BeginMode.Lines);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderDashedLinePlain) };
@@ -187,7 +187,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 }
             }
 
-            vb.AddIndexToBuffer(index.ToArray(), start);
+            vb.SetIndices(index.ToArray(), start);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderPolylinesUni) };
@@ -229,7 +229,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 }
             }
 
-            vb.AddIndexToBuffer(index.ToArray(), connect ? BeginMode.Points : BeginMode.LineStrip);
+            vb.SetIndices(index.ToArray(), connect ? BeginMode.Points : BeginMode.LineStrip);
 
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPointsLinesPlain.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
@@ -261,7 +261,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                     var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
                     // The colour index pos + 1 is the running vertex number across all segments,
                     // not the index inside the current segment.
-                    var oglcolor = HelperOGL.ColorToColorF(colors.GetColor1(pos + 1));
+                    var oglcolor = HelperOGL.ToColor4(colors.GetColor1(pos + 1));
                     vb.AddVertex(new ColouredVertex(vertex, oglcolor));
 
                     if (max == 0) // this is just a point, only one points
@@ -288,7 +288,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 }
             }
 
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.LinesAdjacency);
+            vb.SetIndices(index.ToArray(), BeginMode.LinesAdjacency);
             var va = new VertexArray<ColouredVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesColors.a_position, 3, VertexAttribPointerType.Float, ColouredVertex.Size, 0, false),
                new VertexAttribute (ShaderPolylinesColors.a_color, 4, VertexAttribPointerType.Float, ColouredVertex.Size, Vector3.SizeInBytes, false)}
@@ -325,7 +325,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             }
 
 
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.Lines);
+            vb.SetIndices(index.ToArray(), BeginMode.Lines);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderPolylineArrows) };
@@ -356,7 +356,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                     pos++;
                 }
             }
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.Points);
+            vb.SetIndices(index.ToArray(), BeginMode.Points);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (OTK.ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderPolylineDots) };
@@ -383,7 +383,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
 
             if (style.RenderOuterColor())
             {
-                var outercolor = HelperOGL.ColorF4(HelperOGL.ColorToColorF(style.Color2));
+                var outercolor = HelperOGL.ToVector4(HelperOGL.ToColor4(style.Color2));
                 shader.SetUniformF(ShaderPolylineDots.u_outlinewidth, outlinewidth * BelviVo.QvxApp.Settings.Maps.RenderScaleFactor * scale);
                 shader.SetUniformF(ShaderPolylineDots.u_color, outercolor);
                 va.Draw();
@@ -391,7 +391,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
 
             if (style.RenderInnerColor())
             {
-                var innercolor = HelperOGL.ColorF4(HelperOGL.ColorToColorF(style.Color1));
+                var innercolor = HelperOGL.ToVector4(HelperOGL.ToColor4(style.Color1));
                 shader.SetUniformF(ShaderPolylineDots.u_outlinewidth, 0f);
                 shader.SetUniformF(ShaderPolylineDots.u_color, innercolor);
                 va.Draw();
@@ -411,7 +411,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             float width = style.Size1.StyleSizeToLinePixel() * BelviVo.QvxApp.Settings.Maps.RenderScaleFactor * scale;
 
             if (width == 0) return;
-            Vector4 color = HelperOGL.ColorF4(HelperOGL.ColorToColorF(style.Color1));
+            Vector4 color = HelperOGL.ToVector4(HelperOGL.ToColor4(style.Color1));
 
             if (color.W > 0)
                 GL.LineWidth(width);
