@@ -86,13 +86,13 @@ namespace SylaNor.Maps.Source
             TilePreparer.Cancel();
         }
 
-        public override void Notify(IMarkEx mapitem, WhatsChanging whatschanging)
+        public override void ApplyChange(IMarkEx mapitem, WhatsChanging whatschanging)
         {
-            base.Notify(mapitem, whatschanging);
+            base.ApplyChange(mapitem, whatschanging);
         }
-        protected override async Task RenderAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderAsync(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
 
             var dtt = DateTime.UtcNow;

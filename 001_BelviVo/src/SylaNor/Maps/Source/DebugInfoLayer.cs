@@ -56,9 +56,9 @@ namespace SylaNor.Maps.Source
 
         public override LocationArea Boundingbox => _mainLayer.Boundingbox;
 
-        protected async override Task Repaint(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected async override Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.Repaint(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
             var onepixel = _mainLayer.OriginalTilePixelSize;
 

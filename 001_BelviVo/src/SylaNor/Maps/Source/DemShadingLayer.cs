@@ -33,12 +33,12 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void RegisterPoi(IMarkEx g, WhatsChanging whatsnew)
+        public override void ApplyChanges(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.Geometry)
                 _manager.CreateAsync(g.Mark as MapItem, whatsnew);
 
-            base.RegisterPoi(g, whatsnew);
+            base.ApplyChanges(g, whatsnew);
         }
 
         public IDemReader DemReader { get; private set; }

@@ -36,10 +36,10 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void RegisterPoi(IMarkEx g, WhatsChanging whatsnew)
+        public override void ApplyChange(IMarkEx g, WhatsChanging whatsnew)
         {
             MarkEx = g; // MarkEx is in now new version
-            base.RegisterPoi(g, whatsnew);
+            base.ApplyChange(g, whatsnew);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace SylaNor.Maps.Source
         /// <param name="parameter"></param>
         /// <param name="hits"></param>
         /// <returns></returns>
-        public async override Task GetHits(object parameter, List<IMarkEx> hits)
+        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
             {
@@ -103,9 +103,9 @@ namespace SylaNor.Maps.Source
             return base.Contains(markex);
         }
 
-        protected override async Task RenderSkiaLayer(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderSkiaLayer(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
             if (!cancellationtoken.IsCancellationRequested)
             {
                 // The tile is rendered at the size of the target graphics, so the image covers the
@@ -174,9 +174,9 @@ namespace SylaNor.Maps.Source
         }
         int _level = 0;
 
-        protected override async Task RenderSkiaLayer(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderSkiaLayer(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
             // Rebuilding is skipped only while the tile still lies inside the enlarged area and
             // the zoom level has not changed.
@@ -188,11 +188,11 @@ namespace SylaNor.Maps.Source
                 await MakeDegreeGrid(cancellationtoken, QvxApp.Settings.Units.DegreeGrid);
         }
 
-        public override void RegisterPoi(IMarkEx g, WhatsChanging whatsnew)
+        public override void ApplyChange(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.CoordinateSystem)
                 _currentMapDetailBig = null; // Force recreation of the grid
-            base.RegisterPoi(g, whatsnew);
+            base.ApplyChange(g, whatsnew);
         }
 
         private DrawingEntity GetClassicGridDrawingEntity(string name, Segment grid, double latitude, GridSettings settings)
@@ -291,7 +291,7 @@ namespace SylaNor.Maps.Source
             }
             // Registering the new geometry triggers redrawing of the grid lines.
             drawingex.DREs = gridlist;
-            RegisterPoi(drawingex, WhatsChanging.Geometry);
+            ApplyChange(drawingex, WhatsChanging.Geometry);
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace SylaNor.Maps.Source
                 }
             }
             drawingex.DREs = gridlist;
-            RegisterPoi(drawingex, WhatsChanging.Geometry);
+            ApplyChange(drawingex, WhatsChanging.Geometry);
         }
     }
 }

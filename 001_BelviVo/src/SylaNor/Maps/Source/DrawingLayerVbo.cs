@@ -37,10 +37,10 @@ namespace SylaNor.Maps.Source
 
             base.Init(markEx, mapcontrol, progress);
 
-            SetMarkEx(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
+            ApplyChange(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
         }
 
-        public override void SetMarkEx(IMarkEx markEx, WhatsChanging whatsChanged)
+        public override void ApplyChange(IMarkEx markEx, WhatsChanging whatsChanged)
         {
             this.Visible = !markEx.Hidden;
 
@@ -66,13 +66,13 @@ namespace SylaNor.Maps.Source
             }
 
 
-            base.SetMarkEx(markEx, whatsChanged);
+            base.ApplyChange(markEx, whatsChanged);
 
             // A render is requested after every change, even when no buffers were rebuilt.
             this._mapControl.WriteRenderFlags(eRenderLoopFlags.Render);
         }
 
-        public async override Task GetHit(object parameter, List<IMarkEx> hits)
+        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea area)
             {
@@ -126,7 +126,7 @@ namespace SylaNor.Maps.Source
             }
         }
 
-        protected async override Task Repaint(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected async override Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
             // Nothing is painted here, since the entities are drawn through the renderer's
             // buffers. Printing returns early as well.

@@ -148,12 +148,12 @@ CREATE TABLE IF NOT EXISTS poi_categories
             _mapex.PoiSource = _poiSource;
 
             base.Init(markEx, mapControl, reportprogress);
-            CheckStatus();
+            OnUpdate();
         }
 
-        public override void Notify(IMarkEx markEx, WhatsChanging whatschanging)
+        public override void ApplyChange(IMarkEx markEx, WhatsChanging whatschanging)
         {
-            base.Notify(markEx, whatschanging);
+            base.ApplyChange(markEx, whatschanging);
 
             _mapItem = (MapItem)markEx.Mark;
             _vmapSettings = _mapItem.Vecmapsettings;
@@ -173,7 +173,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             }
         }
 
-        public override void CheckStatus()
+        public override void OnUpdate()
         {
             RenderStatistic = "(" + _poisRenderer.Count + " POI)";
         }
@@ -185,20 +185,20 @@ CREATE TABLE IF NOT EXISTS poi_categories
             _poisRenderer.CleanUp();
         }
 
-        protected override void OnMapMoved()
+        protected override void OnZoomChanged()
         {
-            base.OnMapMoved();
+            base.OnZoomChanged();
             Clear();
         }
 
-        public override async Task CheckCollisionsAsync(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             _poisRenderer.CheckCollisions(parameter, hits);
         }
 
-        protected override async Task RenderAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderAsync(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
             var zoom = _currentZoom + _vmapSettings.ZoomOffsetPois;
             foreach (var category in _mapex.VisiblePoiCategories)

@@ -71,14 +71,14 @@ namespace SylaNor.Maps.Source
 
         }
 
-        protected override void CreateInternalCoordinateSystem()
+        protected override void InitProjection()
         {
             var calibration = CalibrationInfo.CreateMercator(BitmapSizePixel.Width, BitmapSizePixel.Height);
             ProjectionMap = new Proj4(calibration, 0);
             _calPointInterpolator = new CalibrationPointInterpolation(calibration, ProjectionMap, MarkEx.Mark.Name);
         }
 
-        public override List<LocationArea> GetTiledData()
+        public override List<LocationArea> GetGlobeTiles()
         {
             return _globe;
         }
@@ -88,9 +88,9 @@ namespace SylaNor.Maps.Source
             _tileLoader?.Dispose();
         }
 
-        public override async Task<bool> PaintTile(LocationArea tile, IGraphicsRendererImg32 graphics, MapLayer mainlayer, CancellationToken cancellationtoken)
+        public override async Task<bool> IsTileNeededAsync(LocationArea tile, IGraphicsRendererImg32 graphics, MapLayer mainlayer, CancellationToken cancellationtoken)
         {
-            if (! await base.PaintTile(tile, graphics, mainlayer, cancellationtoken)) return false;
+            if (! await base.IsTileNeededAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
             if (null == _tileLoader) return true;
             double _opacity = ((MapItem) MarkEx.Mark).OverlayAlpha;
 

@@ -67,7 +67,7 @@ namespace SylaNor.Maps.Source
 			_cache?.Dispose();
 		}
 
-		public override void SetMarkEx(IMarkEx markEx, WhatsChanging whatsChanged)
+		public override void ApplyChange(IMarkEx markEx, WhatsChanging whatsChanged)
 		{
 			MarkEx = markEx;  //just for a certainity
 
@@ -111,10 +111,10 @@ namespace SylaNor.Maps.Source
 				}
 			}
 
-			base.SetMarkEx(markEx, whatsChanged);
+			base.ApplyChange(markEx, whatsChanged);
 		}
 
-		public override async Task AfterSelect(object parameter, List<IMarkEx> hits)
+		public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
 		{
 			_poisRenderer.KnockdownFromAfterSelect(parameter, hits);
 		}
@@ -138,9 +138,9 @@ namespace SylaNor.Maps.Source
 			throw new Exception("Server implementation not available.");
 		}
 
-		protected override async Task LoadAndRender(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+		protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
 		{
-			await base.LoadAndRender(cancellationtoken, graphics);
+			await base.PrepareZoomAsync(cancellationtoken, graphics);
 
 			// Printing draws what the renderer already holds and loads nothing new.
 			if (graphics.IsPrinting)

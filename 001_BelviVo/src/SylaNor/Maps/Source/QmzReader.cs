@@ -32,8 +32,8 @@ namespace SylaNor.Maps.Source {
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override List<LocationArea> GetAreas() {
-            return base.GetAreas();
+        public override List<LocationArea> GetGlobeTiles() {
+            return base.GetGlobeTiles();
         }
     }
 }

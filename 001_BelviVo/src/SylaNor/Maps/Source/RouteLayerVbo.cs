@@ -58,7 +58,7 @@ namespace SylaNor.Maps.Source
       return;
     }
 
-    public override async Task OnMouseClick(object parameter, List<IMarkEx> hits)
+    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
     {
       if (parameter is LocationArea loc)
       {
@@ -158,7 +158,7 @@ namespace SylaNor.Maps.Source
     /// <summary>
     /// called each time the route changes
     /// </summary>
-    public override void MarkdChanged(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void ApplyChange(IMarkEx mark, WhatsChanging whatsChanged)
     {
       if (mark is RouteWaypointEx) // nur Rwp hat sich geaendert
       {
@@ -166,7 +166,7 @@ namespace SylaNor.Maps.Source
         // events only touch the marker.
         if (whatsChanged == WhatsChanging.Changed)
         {
-          MarkdChanged((mark as IMarkPointEx).Parent, whatsChanged);
+          ApplyChange((mark as IMarkPointEx).Parent, whatsChanged);
         }
         else
         {
@@ -211,11 +211,11 @@ namespace SylaNor.Maps.Source
       }
     }
 
-    protected override async Task Render(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+    protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
     {
       if (graphics.IsPrinting)
       {
-        await base.Render(cancellationtoken, graphics);
+        await base.PrepareZoomAsync(cancellationtoken, graphics);
         SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
         Printing.PrintRoute(MarkEx.Mark, MarkEx.Track, _segmentColors, _scene, this, 0, _tile, graphics.ExportParameter);
         _rwpRenderer.Print(_scene, _tile, graphics.ExportParameter);

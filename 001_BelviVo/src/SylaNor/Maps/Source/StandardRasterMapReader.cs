@@ -76,10 +76,10 @@ namespace SylaNor.Maps.Source
             base.Init(map, mapControlQvx, progressfunc);
         }
 
-        public override async Task<bool> Draw(LocationArea tile, IGraphicsRendererImg32 graphics,
+        public override async Task<bool> IsTileNeededAsync(LocationArea tile, IGraphicsRendererImg32 graphics,
             RectangleLayer mainlayer, CancellationToken cancellationtoken)
         {
-            if (!await base.Draw(tile, graphics, mainlayer, cancellationtoken)) return false;
+            if (!await base.IsTileNeededAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
 
             // _sourceRect, _isOverlay and _needReproject are used only after the base Draw has
             // returned true for this tile.

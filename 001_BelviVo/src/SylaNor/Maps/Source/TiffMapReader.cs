@@ -68,9 +68,9 @@ namespace SylaNor.Maps.Source
             _cache = new ObjectCache<long, Img>(50, "MapTile");
             base.Init(markEx, ctrl, _bw);
         }
-        public override async Task<bool> Draw(LanraVia.Geo.LocationArea tile, IGraphicsRendererImg32 graphics, S77Img32 mainlayer, CancellationToken cancellationtoken)
+        public override async Task<bool> IsTileNeededAsync(LanraVia.Geo.LocationArea tile, IGraphicsRendererImg32 graphics, S77Img32 mainlayer, CancellationToken cancellationtoken)
         {
-            var areaok = await base.Draw(tile, graphics, mainlayer, cancellationtoken);
+            var areaok = await base.IsTileNeededAsync(tile, graphics, mainlayer, cancellationtoken);
             if (!areaok)
                 return false;
 

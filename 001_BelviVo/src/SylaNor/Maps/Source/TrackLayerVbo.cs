@@ -36,7 +36,7 @@ namespace SylaNor.Maps.Source
             Refresh();
         }
 
-        public override Task IMapSource_GetAtAsync(object a, List<IMarkEx> b)
+        public override Task UpdateMarksAsync(object a, List<IMarkEx> b)
         {
             if (a is LocationArea area)
             {
@@ -97,7 +97,7 @@ namespace SylaNor.Maps.Source
             set => base.DrawOrder = value;
         }
 
-        public override void OnMarkChanged(IMarkEx a, WhatsChanging b)
+        public override void ApplyChange(IMarkEx a, WhatsChanging b)
         {
             // A point edit is forwarded as a change of its parent track, so the line is rebuilt
             // for the whole track; other point changes are ignored.
@@ -105,7 +105,7 @@ namespace SylaNor.Maps.Source
             {
                 if (b == WhatsChanging.Points)
                 {
-                    OnMarkChanged((a as IMarkPointEx).Parent, b);
+                    ApplyChange((a as IMarkPointEx).Parent, b);
                     return;
                 }
             }
@@ -155,12 +155,12 @@ namespace SylaNor.Maps.Source
                 _labelRenderer.Add(MarkEx);
         }
 
-        protected override async Task RenderAsync(System.Threading.CancellationToken a, IGraphicsRendererImg32 b)
+        protected override async Task PrepareZoomAsync(System.Threading.CancellationToken a, IGraphicsRendererImg32 b)
         {
             // Only printing and export draw here; on screen the world renderers draw the track.
             if (b.IsPrinting)
             {
-                await base.RenderAsync(a, b);
+                await base.PrepareZoomAsync(a, b);
                 SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
                 Printing.PrintTrack(MarkEx.Mark, (MarkEx.Track), this._segmentColors, _scene, this, 0, _tile, b.ExportParameter);
             }

@@ -46,22 +46,22 @@ namespace SylaNor.Maps.Source
     {
       return MapmarksRenderer.Contains(clickedwp);
     }
-    public override void MarkdChanged(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void ApplyChange(IMarkEx mark, WhatsChanging whatsChanged)
     {
       MapmarksRenderer.MarkdChanged(mark, whatsChanged);
       _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
     }
-    public override async Task OnMouseClick(object parameter, List<IMarkEx> hits)
+    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
     {
       MapmarksRenderer.OnMouseClick(parameter, hits);
     }
-    protected override async Task Render(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+    protected override async Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
     {
       // On screen the render objects draw themselves, so this only adds output when printing or
       // exporting.
       if (graphics.IsPrinting)
       {
-        await base.Render(cancellationtoken, graphics);
+        await base.PrepareZoomAsync(cancellationtoken, graphics);
         MapmarksRenderer.Print(_scene, _tile, graphics.ExportParameter);
       }
     }

@@ -54,9 +54,9 @@ namespace SylaNor.Maps.Source
 
         }
 
-        protected override void OnColorModeChanged()
+        protected override void OnZoomChanged()
         {
-            base.OnColorModeChanged();
+            base.OnZoomChanged();
             StartAutoupdate();
         }
 
@@ -93,9 +93,9 @@ namespace SylaNor.Maps.Source
             TilePreparer.yB4P();
         }
 
-        protected override async Task OnRenderTile(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.OnRenderTile(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
             var tileCache = _tile.LevelKey;
             if (!_iconCache.ContainsKey(tileCache))
             {

@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Source.Covid19
             base.Init(marke, mapControl, report);
         }
 
-        public override void ChangeNotification(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
+        public override void ApplyChange(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
         {
             // Only a centre change rebuilds the markers; other changes are ignored.
             if (whatwaschanged == WhatsChanging.Center)
@@ -113,7 +113,7 @@ namespace SylaNor.Maps.Source.Covid19
             }
         }
 
-        protected async override Task Import(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected async override Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
             // Downloading only happens while no data is held, so later imports reuse the parsed
             // rows.
@@ -126,7 +126,7 @@ namespace SylaNor.Maps.Source.Covid19
                 // failure too.
                 _reportProgress("", LanraVia.eReportStatus.UnBlockProgress, 0);
             }
-            await base.Import(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
         }
 
         async Task DownloadAndImport()
@@ -506,7 +506,7 @@ namespace SylaNor.Maps.Source.Covid19
         /// <summary>
         /// Clicks are forwarded to the marker renderer only when the parameter is a LocationArea.
         /// </summary>
-        public override async Task OnClick(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
                 _iconRenderer.OnClick(parameter, hits);
