@@ -13,6 +13,7 @@ using SylaNor.Maps.World;
 using SylaNor.Maps.World.Draw;
 using SylaNor.Maps.World.Shape;
 using Internals;
+using MapLayer = kG.S77;
 
 // MapControl only, basic interface
 namespace SylaNor.Maps

@@ -176,14 +176,14 @@ namespace SylaNor.Maps
 
             string text;
             bool flag;
-            if (!MapSourceFactory.wIo(map.Mark as MapItem, out text))
+            if (!MapSourceFactory.CheckMapAvailable(map.Mark as MapItem, out text))
             {
                 Helper.mYq(text, Eto.Forms.MessageBoxType.Information);
                 flag = false;
             }
             else
             {
-                S77 s = MapSourceFactory.eIK(map, this._mapControlQvx1);
+                S77 s = MapSourceFactory.CreateMapControl(map, this._mapControlQvx1);
                 if (s != null)
                 {
                     // A hidden map is still added, only as an invisible layer; its draw order
@@ -238,7 +238,7 @@ namespace SylaNor.Maps
                 S77 s = FindLayer(mark);
                 if (s != null)
                 {
-                    s.pB0B(mark, changing);
+                    s.ApplyChanges(mark, changing);
                 }
             }
         }
@@ -251,7 +251,7 @@ namespace SylaNor.Maps
             S77 s = FindLayer(mark);
             if (s != null)
             {
-                s.pB0B(mark, changing);
+                s.ApplyChanges(mark, changing);
 
                 // Assumes every shared-location mark is a WaypointEx; if it is not, the cast gives
                 // null and this line throws.
@@ -280,7 +280,7 @@ namespace SylaNor.Maps
             string text;
             // Validation runs before anything is shown; on failure the user sees the message as a
             // warning and nothing is added to the map.
-            if (!MapSourceFactory.NI2(selection, out text))
+            if (!MapSourceFactory.CheckMapsAvailable(selection, out text))
             {
                 Helper.mYq(text, Eto.Forms.MessageBoxType.Warning);
                 result = false;
@@ -410,7 +410,7 @@ namespace SylaNor.Maps
                         this._mapControlQvx1.AB0d(list4.ToArray());
                     }
                     bool flag2;
-                    this._mapControlQvx1.Layer.Basemap?.CBE8(out flag2);
+                    this._mapControlQvx1.Layer.Basemap?.GetDirtyState(out flag2);
 
                     // Clears the progress text that was set as the selection started to load.
                     this._mapControlQvx1.ReportProgress("", LanraVia.eReportStatus.ScanningReady, 0);

@@ -5,6 +5,7 @@ using LanraVia.Geo;
 using LanraVia.Tiles;
 using System.Collections.Generic;
 using System.Linq;
+using MarkExSaved = kG.S77;
 
 namespace SylaNor.Maps.Export
 {

@@ -60,7 +60,7 @@ namespace SylaNor.Maps.Export
                     int num4 = 30;
                     Preparation.Page e = Prepare.Pages.First();
                     Dictionary<int, List<LocationArea>> areaArr = new Dictionary<int, List<LocationArea>>();
-                    List<LocationArea> mapSourceAreaByProjectArea = baselayer.wBEE();
+                    List<LocationArea> mapSourceAreaByProjectArea = baselayer.GetGlobeTiles();
                     for (int level = parameter.QmzMinLevel; level <= parameter.ExportLevel; level++)
                     {
                         List<LocationArea> list = new List<LocationArea>();
@@ -122,7 +122,7 @@ namespace SylaNor.Maps.Export
                     foreach (var item2 in Prepare.Pages)
                     {
                         List<LocationArea> list = new List<LocationArea>();
-                        foreach (var item3 in baselayer.wBEE())
+                        foreach (var item3 in baselayer.GetGlobeTiles())
                         {
                             CollectTilesByLevel(item3, item2.areapixel, eZ, ref list, maxtiles2);
                         }
@@ -183,7 +183,7 @@ namespace SylaNor.Maps.Export
                         // the test.
                         if (prior_area == null)
                         {
-                            baselayer.mBEe(_mapControl.GeoCursor, out var x, out var y);
+                            baselayer.ConvertToPixel(_mapControl.GeoCursor, out var x, out var y);
                             prior_area = item2.Tiles.FirstOrDefault((LocationArea t) => t.IsPointIn(baselayer.BitmapSizePixel.Height - y, x, 0.0));
                         }
 
@@ -205,12 +205,12 @@ namespace SylaNor.Maps.Export
 
                     for (int i = 0; i < Prepare.Pages.Count; i++)
                     {
-                        LocationArea aa = baselayer.eIZ(Prepare.Pages[i].areapixel);
+                        LocationArea aa = baselayer.ToGeoArea(Prepare.Pages[i].areapixel);
                         parameter.PreviewDrawing.AddEntity(DrawingEntity.CreatePrintPage(aa, $"Page {i + 1 } / {Prepare.Pages.Count}"));
                     }
 
                     var imagelayer = _mapControl.Layer.OtU(parameter.PreviewDrawing);
-                    imagelayer?.pB0B(parameter.PreviewDrawing, WhatsChanging.Changing);
+                    imagelayer?.ApplyChanges(parameter.PreviewDrawing, WhatsChanging.Changing);
                 }
 
             }

@@ -8,6 +8,7 @@ using SylaNor.Maps.Source;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
+using MarkExSaved = kG.S77;
 
 namespace SylaNor.Maps.Export
 {
@@ -135,7 +136,7 @@ namespace SylaNor.Maps.Export
                 foreach (var e in PreviewDrawing.DREs)
                 {
                     var area = new LocationArea(e.Segment);
-                    var areaWgs = mapSource.uIr(area);
+                    var areaWgs = mapSource.ToGeoArea(area);
                     AddPages(areaWgs, area, newPages, true);
                 }
                 Prepare.Pages = newPages;
@@ -143,7 +144,7 @@ namespace SylaNor.Maps.Export
             else
             {
                 Prepare.Pages = new List<Preparation.Page>();
-                var areaWgs = mapSource.uIr(AreaWgs);
+                var areaWgs = mapSource.ToGeoArea(AreaWgs);
                 AddPages(areaWgs,  AreaWgs, Prepare.Pages,false);
             }
         }

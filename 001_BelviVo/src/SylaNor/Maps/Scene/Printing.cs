@@ -9,6 +9,7 @@ using LanraVia.Db.Style;
 using System.Linq;
 using System.Windows.Forms;
 using Imaging;
+using ScreenProjector = kG.S77;
 
 namespace SylaNor.Maps.Scene
 {
@@ -34,7 +35,7 @@ namespace SylaNor.Maps.Scene
                 indices[idx += 1] = ccount;
                 for (int i = 0; i < seg.Count; i++)
                 {
-                    xyc.mBEe(seg[i].Coordinate, out var a, out var b);
+                    xyc.ConvertToPixel(seg[i].Coordinate, out var a, out var b);
                     xlist.Add(a);
                     ylist.Add(b);
                 }
@@ -84,7 +85,7 @@ namespace SylaNor.Maps.Scene
                     var yxz = new float[seg.Count];
                     for (var j = 0; j < seg.Count; j++)
                     {
-                        xyc.mBEe(seg[j].Coordinate, out xyz[j], out yxz[j]);
+                        xyc.ConvertToPixel(seg[j].Coordinate, out xyz[j], out yxz[j]);
                     }
                     var style = segmentColors.Styles[i];
                     // Segments without a style are left undrawn.

@@ -63,7 +63,7 @@ namespace SylaNor.Maps.Source
         {
             return MarkEx.IsSame(markEx);
         }
-        public override void ApplyChange(IMarkEx markEx, WhatsChanging whatChanged)
+        public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatChanged)
         {
             MarkEx = markEx;
             _map = MarkEx.Mark as MapItem;
@@ -74,7 +74,7 @@ namespace SylaNor.Maps.Source
                 _renderThemeName = "";                  // force update
 
             LoadRenderThemeStuff();
-            PoisLayer.ApplyChange(markEx, whatChanged);
+            PoisLayer.ApplyChanges(markEx, whatChanged);
         }
 
         private void LoadRenderThemeStuff()

@@ -36,10 +36,10 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void ApplyChange(IMarkEx g, WhatsChanging whatsnew)
+        public override void ApplyChanges(IMarkEx g, WhatsChanging whatsnew)
         {
             MarkEx = g; // MarkEx is in now new version
-            base.ApplyChange(g, whatsnew);
+            base.ApplyChanges(g, whatsnew);
         }
 
         /// <summary>
@@ -188,11 +188,11 @@ namespace SylaNor.Maps.Source
                 await MakeDegreeGrid(cancellationtoken, QvxApp.Settings.Units.DegreeGrid);
         }
 
-        public override void ApplyChange(IMarkEx g, WhatsChanging whatsnew)
+        public override void ApplyChanges(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.CoordinateSystem)
                 _currentMapDetailBig = null; // Force recreation of the grid
-            base.ApplyChange(g, whatsnew);
+            base.ApplyChanges(g, whatsnew);
         }
 
         private DrawingEntity GetClassicGridDrawingEntity(string name, Segment grid, double latitude, GridSettings settings)
@@ -291,7 +291,7 @@ namespace SylaNor.Maps.Source
             }
             // Registering the new geometry triggers redrawing of the grid lines.
             drawingex.DREs = gridlist;
-            ApplyChange(drawingex, WhatsChanging.Geometry);
+            ApplyChanges(drawingex, WhatsChanging.Geometry);
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace SylaNor.Maps.Source
                 }
             }
             drawingex.DREs = gridlist;
-            ApplyChange(drawingex, WhatsChanging.Geometry);
+            ApplyChanges(drawingex, WhatsChanging.Geometry);
         }
     }
 }

@@ -37,10 +37,10 @@ namespace SylaNor.Maps.Source
 
             base.Init(markEx, mapcontrol, progress);
 
-            ApplyChange(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
+            ApplyChanges(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
         }
 
-        public override void ApplyChange(IMarkEx markEx, WhatsChanging whatsChanged)
+        public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatsChanged)
         {
             this.Visible = !markEx.Hidden;
 
@@ -66,7 +66,7 @@ namespace SylaNor.Maps.Source
             }
 
 
-            base.ApplyChange(markEx, whatsChanged);
+            base.ApplyChanges(markEx, whatsChanged);
 
             // A render is requested after every change, even when no buffers were rebuilt.
             this._mapControl.WriteRenderFlags(eRenderLoopFlags.Render);

@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Source
 			{
 				return 1.0;
 			}
-			LocationArea area = layer.wBEE().First();
+			LocationArea area = layer.GetGlobeTiles().First();
 			double ratio = area.Height / area.Width;
 			if (area.Unit == eUnits.Pixel)
 			{
@@ -198,7 +198,7 @@ namespace SylaNor.Maps.Source
 		{
 			// Pixel Y counts from the top, while the coordinate counts from the bottom: in a
 			// 1000-pixel-high bitmap, Y 200 becomes 800.
-			return layer.pBEj(new Coordinate(layer.BitmapSizePixel.Height - point.Y.Value, point.X.Value, eUnits.Pixel));
+			return layer.ConvertToLatLon(new Coordinate(layer.BitmapSizePixel.Height - point.Y.Value, point.X.Value, eUnits.Pixel));
 		}
 
 		public static LocationArea ToPixelArea(this IMapControl layer, LocationArea area)
@@ -220,14 +220,14 @@ namespace SylaNor.Maps.Source
 			// the bounding box stays wide enough.
 			float[] xs = new float[8];
 			float[] ys = new float[8];
-			layer.mBEe(area.Northwest, out xs[0], out ys[0]);
-			layer.mBEe(area.NortCenter, out xs[1], out ys[1]);
-			layer.mBEe(area.Northeast, out xs[2], out ys[2]);
-			layer.mBEe(area.WestCenter, out xs[3], out ys[3]);
-			layer.mBEe(area.EastCenter, out xs[4], out ys[4]);
-			layer.mBEe(area.Southwest, out xs[5], out ys[5]);
-			layer.mBEe(area.SouthCenter, out xs[6], out ys[6]);
-			layer.mBEe(area.Southeast, out xs[7], out ys[7]);
+			layer.ConvertToPixel(area.Northwest, out xs[0], out ys[0]);
+			layer.ConvertToPixel(area.NortCenter, out xs[1], out ys[1]);
+			layer.ConvertToPixel(area.Northeast, out xs[2], out ys[2]);
+			layer.ConvertToPixel(area.WestCenter, out xs[3], out ys[3]);
+			layer.ConvertToPixel(area.EastCenter, out xs[4], out ys[4]);
+			layer.ConvertToPixel(area.Southwest, out xs[5], out ys[5]);
+			layer.ConvertToPixel(area.SouthCenter, out xs[6], out ys[6]);
+			layer.ConvertToPixel(area.Southeast, out xs[7], out ys[7]);
 			// Casting to int truncates toward zero, so fractional pixel edges are cut.
 			int minX = (int)xs.Min();
 			int maxX = (int)xs.Max();
@@ -244,14 +244,14 @@ namespace SylaNor.Maps.Source
 		{
 			if (area.Unit == eUnits.Pixel)
 			{
-				Coordinate northwest = layer.pBEj(area.Northwest);
-				Coordinate southwest = layer.pBEj(area.Southwest);
-				Coordinate northeast = layer.pBEj(area.Northeast);
-				Coordinate southeast = layer.pBEj(area.Southeast);
-				Coordinate northCenter = layer.pBEj(area.NortCenter);
-				Coordinate southCenter = layer.pBEj(area.SouthCenter);
-				Coordinate westCenter = layer.pBEj(area.WestCenter);
-				Coordinate eastCenter = layer.pBEj(area.EastCenter);
+				Coordinate northwest = layer.ConvertToLatLon(area.Northwest);
+				Coordinate southwest = layer.ConvertToLatLon(area.Southwest);
+				Coordinate northeast = layer.ConvertToLatLon(area.Northeast);
+				Coordinate southeast = layer.ConvertToLatLon(area.Southeast);
+				Coordinate northCenter = layer.ConvertToLatLon(area.NortCenter);
+				Coordinate southCenter = layer.ConvertToLatLon(area.SouthCenter);
+				Coordinate westCenter = layer.ConvertToLatLon(area.WestCenter);
+				Coordinate eastCenter = layer.ConvertToLatLon(area.EastCenter);
 				LocationArea geoArea = new LocationArea();
 				geoArea.North = new List<double> { northwest.Latitude, northeast.Latitude, northCenter.Latitude }.Max();
 				geoArea.South = new List<double> { southwest.Latitude, southeast.Latitude, southCenter.Latitude }.Min();

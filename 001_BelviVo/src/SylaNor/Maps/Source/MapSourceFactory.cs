@@ -163,9 +163,9 @@ namespace SylaNor.Maps.Source
 					// Files with no known extension are probed as a SQLite map first, then as
 					// elevation data; the order decides which reader wins for a file matching
 					// both.
-					if (SqliteMapManager.MIM(mapfile))
+					if (SqliteMapManager.IsSqliteFile(mapfile))
 					{
-						result = SqliteMapManager.cIN(mapfile, reportprogress);
+						result = SqliteMapManager.OpenMapInfo(mapfile, reportprogress);
 					}
 					else if (DemTools.IsDem(mapfile))
 					{
@@ -371,9 +371,9 @@ namespace SylaNor.Maps.Source
 				{
 					mapControl = new QmzReader();
 				}
-				else if (SqliteMapManager.MIM(text))
+				else if (SqliteMapManager.IsSqliteFile(text))
 				{
-					mapControl = SqliteMapManager.bIb(mapItem);
+					mapControl = SqliteMapManager.OpenMapLayer(mapItem);
 				}
 				else if (DemTools.IsDem(text))
 				{

@@ -151,9 +151,9 @@ CREATE TABLE IF NOT EXISTS poi_categories
             OnUpdate();
         }
 
-        public override void ApplyChange(IMarkEx markEx, WhatsChanging whatschanging)
+        public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatschanging)
         {
-            base.ApplyChange(markEx, whatschanging);
+            base.ApplyChanges(markEx, whatschanging);
 
             _mapItem = (MapItem)markEx.Mark;
             _vmapSettings = _mapItem.Vecmapsettings;

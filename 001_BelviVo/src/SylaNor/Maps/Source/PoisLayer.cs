@@ -67,7 +67,7 @@ namespace SylaNor.Maps.Source
 			_cache?.Dispose();
 		}
 
-		public override void ApplyChange(IMarkEx markEx, WhatsChanging whatsChanged)
+		public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatsChanged)
 		{
 			MarkEx = markEx;  //just for a certainity
 
@@ -111,7 +111,7 @@ namespace SylaNor.Maps.Source
 				}
 			}
 
-			base.ApplyChange(markEx, whatsChanged);
+			base.ApplyChanges(markEx, whatsChanged);
 		}
 
 		public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)

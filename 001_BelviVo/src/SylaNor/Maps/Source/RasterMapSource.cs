@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ScreenProjector = kG.S77;
 
 namespace SylaNor.Maps.Source {
     public class RasterMapSource : ScreenProjector, IDisposable {
@@ -137,7 +138,7 @@ namespace SylaNor.Maps.Source {
             if (!_needReproject)
                 return targetLocation;
 
-            return  _mainLayer.eIZ(targetLocation);
+            return  _mainLayer.ToGeoArea(targetLocation);
         }
 
         /// <summary>
@@ -152,7 +153,7 @@ namespace SylaNor.Maps.Source {
             if (location.Unit == Units.eUnits.Pixel) {
                 if (!_needReproject)
                     source = new Rectangle((int)location.West, BitmapSizePixel.Height - (int)location.North, (int)location.Width, (int)location.Height);
-            } else source = this.YIY(location);
+            } else source = this.ToPixelRectangle(location);
 
             return source;
         }
@@ -441,7 +442,7 @@ namespace SylaNor.Maps.Source {
         /// coordinate tiles are tested against the bounding box enlarged by 1.2 as a margin; any
         /// other unit returns false.
         /// </summary>
-        public virtual async Task<bool> IsTileNeededAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector reprojectLayer, CancellationToken cancellationToken) {
+        public virtual async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector reprojectLayer, CancellationToken cancellationToken) {
 
             if (tile.FullyCovering)
                 return false;

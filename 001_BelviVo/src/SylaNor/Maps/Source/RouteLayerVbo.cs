@@ -158,7 +158,7 @@ namespace SylaNor.Maps.Source
     /// <summary>
     /// called each time the route changes
     /// </summary>
-    public override void ApplyChange(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
     {
       if (mark is RouteWaypointEx) // nur Rwp hat sich geaendert
       {
@@ -166,7 +166,7 @@ namespace SylaNor.Maps.Source
         // events only touch the marker.
         if (whatsChanged == WhatsChanging.Changed)
         {
-          ApplyChange((mark as IMarkPointEx).Parent, whatsChanged);
+          ApplyChanges((mark as IMarkPointEx).Parent, whatsChanged);
         }
         else
         {

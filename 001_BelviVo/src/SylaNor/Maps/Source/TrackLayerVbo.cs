@@ -97,7 +97,7 @@ namespace SylaNor.Maps.Source
             set => base.DrawOrder = value;
         }
 
-        public override void ApplyChange(IMarkEx a, WhatsChanging b)
+        public override void ApplyChanges(IMarkEx a, WhatsChanging b)
         {
             // A point edit is forwarded as a change of its parent track, so the line is rebuilt
             // for the whole track; other point changes are ignored.
@@ -105,7 +105,7 @@ namespace SylaNor.Maps.Source
             {
                 if (b == WhatsChanging.Points)
                 {
-                    ApplyChange((a as IMarkPointEx).Parent, b);
+                    ApplyChanges((a as IMarkPointEx).Parent, b);
                     return;
                 }
             }

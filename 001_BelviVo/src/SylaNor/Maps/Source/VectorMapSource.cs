@@ -15,6 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Eto.Drawing;
+using ScreenProjector = kG.S77;
 
 namespace SylaNor.Maps.Source
 {
@@ -210,7 +211,7 @@ namespace SylaNor.Maps.Source
         /// <summary>
         /// to be overriden by the actual source
         /// </summary>
-        public virtual void GetDefaultFlag(out bool needRerender)
+        public virtual void GetDirtyState(out bool needRerender)
         {
             needRerender = false;
         }
@@ -244,7 +245,7 @@ namespace SylaNor.Maps.Source
             return mark.IsSame(MarkEx);
         }
 
-        public virtual void ApplyChange(IMarkEx mark, WhatsChanging e)
+        public virtual void ApplyChanges(IMarkEx mark, WhatsChanging e)
         {
             // A coordinate change swaps only the Mark inside the existing MarkEx; any other change
             // replaces MarkEx itself.
@@ -298,7 +299,7 @@ namespace SylaNor.Maps.Source
 
             double west, north, width, height;
             // These flags are recomputed on every render because the main layer's projection can
-            // differ between calls, and ToMapPixel depends on them.
+            // differ between calls, and ConvertToPixel depends on them.
             _needReproject = !ProjectionMap.IsSame(_mainLayer.ProjectionMap);
             _isOverlay = !this.IsBaseMap();
             if (tile.Unit == eUnits.MapPixel)
@@ -312,8 +313,8 @@ namespace SylaNor.Maps.Source
                 height = tile.Height;
                 // _tile is rebuilt in latitude and longitude through the main layer, so WebTile
                 // and the scene level work in geographic coordinates.
-                var nw0 = _mainLayer.ToLatLon(tile.Northwest);
-                var se0 = _mainLayer.ToLatLon(tile.Southeast);
+                var nw0 = _mainLayer.ConvertToLatLon(tile.Northwest);
+                var se0 = _mainLayer.ConvertToLatLon(tile.Southeast);
                 _tile = new LocationArea(nw0.Latitude, nw0.Longitude, se0.Latitude, se0.Longitude) { Level = tile.Level };
             }
             else
@@ -404,14 +405,14 @@ namespace SylaNor.Maps.Source
             };
         }
 
-        public void ToMapPixel(Coordinate latlong, out float screenx, out float screeny)
+        public void ConvertToPixel(Coordinate latlong, out float screenx, out float screeny)
         {
             if (_noproj)
             {
                 // A source that needs reprojection uses the main layer's pixel space instead.
                 if (_needReproject)
                 {
-                    _mainLayer.ToMapPixel(latlong, out screenx, out screeny);
+                    _mainLayer.ConvertToPixel(latlong, out screenx, out screeny);
                     return;
                 }
                 ProjectionMap.LatLon2XY(latlong.Latitude, latlong.Longitude, out var x, out var y);
@@ -437,7 +438,7 @@ namespace SylaNor.Maps.Source
         }
 
 
-        public Coordinate ToLatLon(Coordinate screenPos)
+        public Coordinate ConvertToLatLon(Coordinate screenPos)
         {
             if (_noproj)
             {
@@ -498,7 +499,7 @@ namespace SylaNor.Maps.Source
             ys = new float[size];
             for (int i = 0; i < size; i++)
             {
-                ToMapPixel(new Coordinate(points[i].Lat, points[i].Lon), out xs[i], out ys[i]);
+                ConvertToPixel(new Coordinate(points[i].Lat, points[i].Lon), out xs[i], out ys[i]);
             }
         }
 
@@ -509,7 +510,7 @@ namespace SylaNor.Maps.Source
             ys = new float[size];
             for (int i = 0; i < size; i++)
             {
-                ToMapPixel(new Coordinate(points[i]), out xs[i], out ys[i]);
+                ConvertToPixel(new Coordinate(points[i]), out xs[i], out ys[i]);
             }
         }
 
@@ -524,12 +525,12 @@ namespace SylaNor.Maps.Source
             if (isarea)
             {
                 var center = points.Center;
-                ToMapPixel(new Coordinate(center), out xtext, out ytext);
+                ConvertToPixel(new Coordinate(center), out xtext, out ytext);
                 return true;
             }
             else
             {
-                ToMapPixel(new Coordinate(points[size / 2]), out xtext, out ytext);
+                ConvertToPixel(new Coordinate(points[size / 2]), out xtext, out ytext);
                 // type must be non-null on this path. "street" must match exactly apart from case,
                 // while "mountainpass" may appear anywhere in type. xtext and ytext stay set even
                 // when false is returned.

@@ -46,7 +46,7 @@ namespace SylaNor.Maps.Source
     {
       return MapmarksRenderer.Contains(clickedwp);
     }
-    public override void ApplyChange(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
     {
       MapmarksRenderer.MarkdChanged(mark, whatsChanged);
       _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);

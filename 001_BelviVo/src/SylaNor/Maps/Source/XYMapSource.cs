@@ -12,6 +12,7 @@ using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
 using Imaging;
 using Eto.Drawing;
+using ScreenProjector = kG.S77;
 
 
 
@@ -93,7 +94,7 @@ namespace SylaNor.Maps.Source
                 for (int i = 0; i < segment.Count; i++)
                 {
                     float x, y;
-                    mapsource.ProjectCoordinate(segment[i].Coordinate, out x, out y);
+                    mapsource.ConvertToPixel(segment[i].Coordinate, out x, out y);
 
                     xlist.Add(x);
                     ylist.Add(y);
@@ -179,7 +180,7 @@ namespace SylaNor.Maps.Source
                 }
             }
         }
-        public void ProjectCoordinate(Coordinate coordinat, out float x, out float y)
+        public void ConvertToPixel(Coordinate coordinat, out float x, out float y)
         {
             // The chart maps Latitude to height above the baseline _heightGraph, with y growing
             // downward. For example, baseline 200 and value 50 give y 150.

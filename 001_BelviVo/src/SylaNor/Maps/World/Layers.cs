@@ -3,6 +3,7 @@ using LanraVia.Db;
 using LanraVia.Dems;
 using SylaNor.Maps.Source;
 using System.Linq;
+using Layer = kG.S77;
 
 namespace SylaNor.Maps.World
 {

@@ -16,6 +16,7 @@ using System.Threading;
 using OpenTK.Graphics.OpenGL;
 using LanraVia.Db.Style;
 using Imaging;
+using ScreenProjector = kG.S77;
 
 namespace SylaNor.Maps.World
 {
@@ -700,7 +701,7 @@ namespace SylaNor.Maps.World
 					if (mm.Markex.Mark.IsInternalCursor())
 						return;
 					IMark mark = mm.Markex.Mark;
-					bm.GeoToBasemap((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
+					bm.ConvertToPixel((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
 
 					foreach (var tx in mm.Textures) {
 						if (tx.Flag == TextureType.IconMarkStyle) {

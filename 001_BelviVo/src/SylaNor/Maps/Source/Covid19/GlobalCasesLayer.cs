@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Source.Covid19
             base.Init(marke, mapControl, report);
         }
 
-        public override void ApplyChange(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
+        public override void ApplyChanges(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
         {
             // Only a centre change rebuilds the markers; other changes are ignored.
             if (whatwaschanged == WhatsChanging.Center)

@@ -9,6 +9,7 @@ using LanraVia.Tiles;
 using Imaging;
 using OpenTK.Graphics.ES11;
 using SylaNor.Maps.Source;
+using ScreenProjector = kG.S77;
 
 namespace SylaNor.Maps.Source.Sqlite
 {

@@ -16,6 +16,7 @@ using SylaNor.Maps.World.Shape;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using RenderLayer = kG.S77;
 
 namespace SylaNor.Maps.World.Draw
 {
