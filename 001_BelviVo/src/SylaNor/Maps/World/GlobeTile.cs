@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using TileMap2Maps = kG.S77;
 using static OpenTK.Graphics.OpenGL.GL;
 
 namespace SylaNor.Maps.World
@@ -232,10 +233,10 @@ namespace SylaNor.Maps.World
 			{
 				foreach (var layer in GetLayersNeededForTile(onlymainmap))
 				{
-					// FullyCovering is reset before each layer, since a layer's GetImage may
+					// FullyCovering is reset before each layer, since a layer's RenderTileAsync may
 					// change it.
 					_area.FullyCovering = false;
-					await layer.GetImage(_area, ir);
+					await layer.RenderTileAsync(_area, ir, null, CancellationToken.None);
 
 					// Raster overlays get their alpha applied for every format except JPEG.
 					if (layer is RasterMapSource && exportparameter.Format != MapExportFormat.Raster_Jpg)
