@@ -8,6 +8,7 @@ using SylaNor.Maps.Scene;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Vi = kG.RasterImage;
 
 namespace SylaNor.Maps.Dashboard
 {

@@ -6,6 +6,7 @@ using LanraVia.Tiles;
 using System.Collections.Generic;
 using System.Linq;
 using MarkExSaved = kG.S77;
+using Vi = kG.RasterImage;
 
 namespace SylaNor.Maps.Export
 {

@@ -1,6 +1,7 @@
 using OpenTK.Graphics.OpenGL;
 using LanraVia;
 using System;
+using Img32 = kG.RasterImage;
 
 namespace SylaNor.Maps.OTK {
     public class OffscreenRenderContext : IDisposable {
@@ -27,7 +28,7 @@ namespace SylaNor.Maps.OTK {
         /// </summary>
         public Img32 RenderToBitmap() {
             Img32 bmp = new Img32(_bmpWidth, _bmpHeight);
-            using (LockedBitmap<Pixel<byte>> locked = BitmapHelper.LockBitmapReadWrite<Pixel<byte>>(bmp.GetRawBitmap())) {
+            using (LockedBitmap<kG.VGP<byte>> locked = BitmapHelper.LockBitmapReadWrite<kG.VGP<byte>>(bmp.GetRawBitmap())) {
                 GL.ReadPixels(0, 0, _bmpWidth, _bmpHeight, HelperOGL.PixelFormatFromBits(32), PixelType.UnsignedByte, locked.ImageData);
             }
             return bmp;

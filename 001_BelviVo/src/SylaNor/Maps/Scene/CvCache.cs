@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq.Expressions;
+using Img32 = kG.RasterImage;
 
 namespace SylaNor.Maps.Scene {
     public class CvCache : IDisposable {

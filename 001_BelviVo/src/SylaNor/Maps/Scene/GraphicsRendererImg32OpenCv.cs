@@ -1,3 +1,5 @@
+using Img32 = kG.RasterImage;
+
 namespace SylaNor.Maps.Scene {
     public partial class GraphicsRendererImg32OpenCv : IGraphicsRendererImg32 {
 

@@ -11,6 +11,7 @@ using LanraVia.Maps;
 using LanraVia.Cyterix;
 using SylaNor.Maps.World.Shape;
 using Internals;
+using Bitmap32 = kG.RasterImage;
 
 namespace SylaNor.Maps.Scene
 {

@@ -1,6 +1,7 @@
 using Imaging;
 using SkiaSharp;
 using System.Collections.Generic;
+using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Scene
 {

@@ -6,6 +6,7 @@ using SylaNor.Maps.World;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using RgbaImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {

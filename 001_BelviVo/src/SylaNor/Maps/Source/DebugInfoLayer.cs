@@ -7,6 +7,7 @@ using BelviVo;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
 using static SylaNor.Maps.Source.SampleStyles;
+using RgbaImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {

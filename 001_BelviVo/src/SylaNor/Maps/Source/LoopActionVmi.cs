@@ -9,6 +9,7 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps.Projection;
 using SylaNor.Maps.Source;
+using Vi = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {

@@ -15,7 +15,7 @@ using LanraVia.Localization;
 using LanraVia.Tiles;
 using static LanraVia.Tiles.WebTiles;
 
-using DirectBitmap = kG.Vi;
+using DirectBitmap = kG.RasterImage;
 using MapLayer = kG.S77;
 using BelviVo.UI;
 

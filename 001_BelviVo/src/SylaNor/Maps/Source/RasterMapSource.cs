@@ -15,6 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ScreenProjector = kG.S77;
+using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source {
     public class RasterMapSource : ScreenProjector, IDisposable {
@@ -173,12 +174,12 @@ namespace SylaNor.Maps.Source {
                 // is always Pixel(0,0,0,255); the configured replacement colour is added only when
                 // enabled and nonzero.
                 if (_transparentColors == null) {
-                    _transparentColors = new List<Pixel<byte>>() { new Pixel<byte>(0, 0, 0, 255) };
+                    _transparentColors = new List<kG.VGP<byte>>() { new kG.VGP<byte>(0, 0, 0, 255) };
                     var mc = (MarkEx.Mark as MapItem).Vecmapsettings;
                     if (mc.DoReplaceColorTransparent &&
                         mc.ReplaceColorTransparent != 0)
                     {
-                        var vgp = Pixel<byte>.y7v(mc.ReplaceColorTransparent);
+                        var vgp = kG.VGP<byte>.y7v(mc.ReplaceColorTransparent);
                         _transparentColors.Add(vgp);
                     }
                 }
@@ -189,7 +190,7 @@ namespace SylaNor.Maps.Source {
 
         }
 
-        protected List<Pixel<byte>> _transparentColors;
+        protected List<kG.VGP<byte>> _transparentColors;
 
         /// <summary>
         /// Order matters: MarkEx is set before the tile preparer gets this instance, and

@@ -14,6 +14,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using S77Img32 = kG.S77;
+using Img = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {
@@ -225,7 +226,7 @@ namespace SylaNor.Maps.Source
             return _cache.GetItem(id);
         }
 
-        private void CopyRGBA(Pixel<byte> source, ref Pixel<byte> destination)
+        private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
         {
             destination.B = source.R;
             destination.G = source.G;

@@ -14,6 +14,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TileMap2Maps = kG.S77;
 using static OpenTK.Graphics.OpenGL.GL;
+using Img32 = kG.RasterImage;
 
 namespace SylaNor.Maps.World
 {

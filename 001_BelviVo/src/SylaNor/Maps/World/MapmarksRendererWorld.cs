@@ -17,6 +17,7 @@ using OpenTK.Graphics.OpenGL;
 using LanraVia.Db.Style;
 using Imaging;
 using ScreenProjector = kG.S77;
+using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.World
 {

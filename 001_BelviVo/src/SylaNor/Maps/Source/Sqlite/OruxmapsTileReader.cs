@@ -15,6 +15,7 @@ using LanraVia.Tiles;
 using SylaNor.Maps.Scene;
 using SQLite;
 using ScreenProjector = kG.S77;
+using SceneImage = kG.RasterImage;
 
 #nullable enable
 
