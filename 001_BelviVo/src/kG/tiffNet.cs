@@ -548,8 +548,8 @@ namespace kG
             {
                 global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
                     global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
-                    SylaNor.Maps.OTK.HelperOGL.I2z(32),
-                    this.Width, this.Height, 0, SylaNor.Maps.OTK.HelperOGL.k23(32),
+                    SylaNor.Maps.OTK.HelperOGL.PixelInternalFormatFromBits(32),
+                    this.Width, this.Height, 0, SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),
                     global::OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, Imb.ImageData);
             }
 
@@ -566,7 +566,7 @@ namespace kG
             using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(bmp.Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
-                    SylaNor.Maps.OTK.HelperOGL.k23(32),
+                    SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),
                     global::OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, Imb.ImageData);
             }
 

@@ -58,6 +58,20 @@ namespace SylaNor.Maps.OTK
         }
 
         /// <summary>
+        /// GL storage format of a texture made from a bitmap of bitsPerPixel bits.
+        /// </summary>
+        public static PixelInternalFormat PixelInternalFormatFromBits(int bitsPerPixel)
+        {
+            switch (bitsPerPixel)
+            {
+                case 32: return PixelInternalFormat.Rgba;
+                case 24: return PixelInternalFormat.Rgb;
+                case 8: return PixelInternalFormat.R8;
+                default: throw new ArgumentOutOfRangeException(nameof(bitsPerPixel), bitsPerPixel, null);
+            }
+        }
+
+        /// <summary>
         /// Binds texture id unless it is already the bound one (lastId), and remembers it.
         /// </summary>
         public static void GetOrBindTexture(int id, ref int lastId)

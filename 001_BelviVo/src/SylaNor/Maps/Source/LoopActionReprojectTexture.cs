@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using static SylaNor.Maps.OTK.ShaderTexture;
 using Strings = BelviVo.StringTable;
+using Bitmap = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {
@@ -138,7 +139,7 @@ namespace SylaNor.Maps.Source
                 HelperOGL.CheckGLErrors();
                 // The texture is created per job and deleted after readback, so no textures pile
                 // up across jobs.
-                var texture = _job.Bmp1.CreateBitmap1pxBorder(true, false);
+                var texture = _job.Bmp1.CreateTexture(true, false);
                 GL.BindTexture(TextureTarget.Texture2D, texture);
                 HelperOGL.CheckGLErrors();
                 _vertexArray.Render();

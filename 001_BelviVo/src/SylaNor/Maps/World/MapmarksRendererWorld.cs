@@ -18,6 +18,7 @@ using LanraVia.Db.Style;
 using Imaging;
 using ScreenProjector = kG.S77;
 using SceneImage = kG.RasterImage;
+using SizeF = Eto.Drawing.SizeF;
 
 namespace SylaNor.Maps.World
 {
