@@ -27,7 +27,7 @@ namespace SylaNor.Maps.Source
 			_mapControl = mapControl;
 
 			_poisRenderer = new MapmarksRendererWorld(mapControl, layerItem.Mark.Name);
-			RenderObjectTools.AddBatchRenderer(RenderObjectsWorld, _poisRenderer);
+			RenderObjectTools.AddUnique(RenderObjectsWorld, _poisRenderer);
 			this.MarkEx = layerItem;
 			_mapex = layerItem as MapEx;
 			_mapItem = layerItem.Mark as MapItem;

@@ -179,7 +179,7 @@ namespace SylaNor.Maps.Source
 			{
 				layer.RenderObjectScreen.IsMouseOver = isMouseOver;
 			}
-			RenderObjectTools.rqg(layer.RenderObjectsWorld, isMouseOver);
+			RenderObjectTools.SetListMouseOver(layer.RenderObjectsWorld, isMouseOver);
 		}
 
 		public static bool IsChildOfMark(this IMapControl layer, object mark)

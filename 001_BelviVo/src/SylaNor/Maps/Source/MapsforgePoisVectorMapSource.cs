@@ -135,7 +135,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
         public override void Init(IMarkEx markEx, IMapControlQvx1 mapControl, ReportProgressDelegate reportprogress)
         {
             _poisRenderer = new MapmarksRendererWorld(mapControl, markEx.Mark.Name);
-            RenderObjectTools.Add(RenderObjectsWorld, _poisRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _poisRenderer);
 
             _mapItem = (MapItem)markEx.Mark;
             _mapex = markEx as MapEx;

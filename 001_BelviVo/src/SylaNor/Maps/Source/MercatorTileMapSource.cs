@@ -59,7 +59,7 @@ namespace SylaNor.Maps.Source
             this.BitmapSizePixel = new Rectangle(0, 0, GetPixelSize(MaxLevel, OriginalTilePixelSize.Width), GetPixelSize(MaxLevel, OriginalTilePixelSize.Height));
 
             // BitmapSizePixel must be set before base.Init, which builds the coordinate system
-            // from it through CreateInternalCoordinateSystem.
+            // from it through InitProjection.
             base.Init(item, map_control, prgEvent);
 
             Boundingbox = LocationArea.World;
@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Source
             if (null == _tileLoader) return true;
             double _opacity = ((MapItem) MarkEx.Mark).OverlayAlpha;
 
-            // here no overlays, this done in base.PaintTile, here only standard tiles source
+            // here no overlays, this done in base.RenderTileAsync, here only standard tiles source
             int x = (int)(tile.West / tile.Width);
             // Pixel north grows upward from the bitmap bottom while web tile Y counts down from
             // the top, so the row is measured from BitmapSizePixel.Height.

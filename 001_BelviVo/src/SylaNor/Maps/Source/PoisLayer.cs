@@ -41,7 +41,7 @@ namespace SylaNor.Maps.Source
 		public override void Init(IMarkEx layerItem, IMapControlQvx1 mapControl, ReportProgressDelegate progress)
 		{
 			_poisRenderer = new MapmarksRendererWorld(mapControl, layerItem.Mark.Name);
-			RenderObjectTools.AddBatchRenderer(RenderObjectsWorld, _poisRenderer);
+			RenderObjectTools.AddUnique(RenderObjectsWorld, _poisRenderer);
 
 			layerItem.Mark.Layer = 70000;
 			_mapex = layerItem as MapEx;

@@ -246,7 +246,7 @@ namespace SylaNor.Maps.Source {
             if (vectors == null) return;
 
             var renderer = new WaysRenderer(_mapControl);
-            RenderObjectTools.Xq0(RenderObjectsWorld, renderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, renderer);
 
             LocationArea abb = new LocationArea(vectors);
             Coordinate c = ConvertToLatLon(abb.Northwest);
@@ -302,12 +302,12 @@ namespace SylaNor.Maps.Source {
         /// </summary>
         private void createCalPointsRendererWorld() {
             
-            RenderObjectTools.dqx(RenderObjectsWorld);
+            RenderObjectTools.DisposeList(RenderObjectsWorld);
 
             if ((MarkEx as MapEx).ShowCalpoints) {
 
                 _calpointsRenderer = new MapmarksRendererWorld(_mapControl, MarkEx.Mark.Name);
-                RenderObjectTools.Xq0(RenderObjectsWorld, _calpointsRenderer);
+                RenderObjectTools.AddUnique(RenderObjectsWorld, _calpointsRenderer);
 
                 int number = 0;
                 foreach (var cal in (MarkEx.Mark as MapItem).Calibration.CalibrationPoints) {
@@ -383,7 +383,7 @@ namespace SylaNor.Maps.Source {
             _reprojector?.Dispose();
             TilePreparer?.Dispose();
             RenderObjectScreen?.Dispose();
-            RenderObjectTools.dqx(RenderObjectsWorld);
+            RenderObjectTools.DisposeList(RenderObjectsWorld);
             Disposed?.Invoke(this, null);
         }
 

@@ -39,10 +39,10 @@ namespace SylaNor.Maps.Source
       // Feeds the line renderer before it joins the render list, so the first frame already has
       // the track.
       _lineRenderer.MarkdChanged(MarkEx, WhatsChanging.Changed);
-      RenderObjectTools.AddRenderObject(RenderObjectsWorld, _lineRenderer);
+      RenderObjectTools.AddUnique(RenderObjectsWorld, _lineRenderer);
       // The suffix keeps the waypoint renderer's name apart from the route's own name.
       _rwpRenderer = new MapmarksRendererWorld(_mapControl, markex.Mark.Name + "_RWPs");
-      RenderObjectTools.AddRenderObject(RenderObjectsWorld, _rwpRenderer);
+      RenderObjectTools.AddUnique(RenderObjectsWorld, _rwpRenderer);
       CreateRwps();
       Visible = !MarkEx.Hidden;
       _rwpRenderer.Hidden = markex.Hidden;
@@ -150,7 +150,7 @@ namespace SylaNor.Maps.Source
       {
         if (_lineRendererAlternatives != null)
         {
-          RenderObjectTools.RemoveRenderObject(RenderObjectsWorld, _lineRendererAlternatives);
+          RenderObjectTools.Remove(RenderObjectsWorld, _lineRendererAlternatives);
           _lineRendererAlternatives = null;
         }
       }

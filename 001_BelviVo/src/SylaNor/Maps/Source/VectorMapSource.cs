@@ -116,12 +116,12 @@ namespace SylaNor.Maps.Source
         {
             get
             {
-                return !RenderObjectTools.AreScreenVisible(RenderObjectsWorld);
+                return !RenderObjectTools.GetListVisibility(RenderObjectsWorld);
             }
 
             set
             {
-                RenderObjectTools.SetWorldVisibility(RenderObjectsWorld, !value);
+                RenderObjectTools.SetListVisibility(RenderObjectsWorld, !value);
             }
         }
 
@@ -265,7 +265,7 @@ namespace SylaNor.Maps.Source
             // last, after the render objects are released.
             TilePreparer.Dispose();
             RenderObjectScreen?.Dispose();
-            RenderObjectTools.Dispose(RenderObjectsWorld);
+            RenderObjectTools.DisposeList(RenderObjectsWorld);
             Disposed?.Invoke(this, null);
         }
 

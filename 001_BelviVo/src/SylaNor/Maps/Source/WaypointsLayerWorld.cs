@@ -40,7 +40,7 @@ namespace SylaNor.Maps.Source
       // this layer is not tied to one mark.
       base.Init(_dummy, mapcontrol, reportProgressDelegate);
       MapmarksRenderer = new MapmarksRendererWorld(_mapControl, _name);
-      RenderObjectTools.AddRenderObject(RenderObjectsWorld, MapmarksRenderer);
+      RenderObjectTools.AddUnique(RenderObjectsWorld, MapmarksRenderer);
     }
     public override bool Contains(IMarkEx clickedwp)
     {

@@ -37,7 +37,7 @@ namespace SylaNor.Maps.Source
         public override void Init(IMarkEx markEx, IMapControlQvx1 mcrt, ReportProgressDelegate reportProgress)
         {
             _iconsRenderer = new MapmarksRendererWorld(mcrt, markEx.Mark.Name);
-            RenderObjectTools.Xq0(RenderObjectsWorld, _iconsRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _iconsRenderer);
             DrawOrder = 1001;
             _iconCache = new ObjectCache<string, bool>();
             _rnd = new Random();

@@ -94,9 +94,9 @@ namespace SylaNor.Maps.Source.Covid19
             MaxLevel = 32;
 
             _renderer = new WaysRenderer(mapControl);
-            RenderObjectTools.AddRenderer(RenderObjectsWorld, _renderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _renderer);
             _iconRenderer = new MapmarksRendererWorld(mapControl, "Epi-demic (Johns Hopkins)");
-            RenderObjectTools.AddRenderer(RenderObjectsWorld, _iconRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _iconRenderer);
 
 
             // Stored in a static property, so the last initialised instance wins.
