@@ -16,7 +16,7 @@ namespace kG
     /// <summary>
     /// A map layer held by the map control: one map source (raster, tile, vector, POI, drawing
     /// ...) with its mark, its projection between coordinates and map pixels, and its tiles.
-    /// The files name it ScreenProjector, Layer, MapLayer, IMapControl and the like.
+    /// The files name it ScreenProjector, Layer, MapLayer, IMapControl, MarkLayerObject and the like.
     /// </summary>
     public interface S77 : IDisposable
     {
@@ -71,6 +71,11 @@ namespace kG
         /// layer has nothing for the tile.
         /// </summary>
         Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, S77 mainLayer, CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Adds the marks of this layer found at parameter (a coordinate or an area) to hits.
+        /// </summary>
+        Task HitTestAsync(object parameter, List<IMarkEx> hits);
 
         void ApplyChanges(IMarkEx markEx, WhatsChanging reason);
 

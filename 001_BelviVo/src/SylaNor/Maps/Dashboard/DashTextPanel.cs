@@ -42,7 +42,7 @@ namespace SylaNor.Maps.Dashboard
         private int _i;
         private int _ty;
         private int _alpha;
-        private XdQ _r;
+        private ScreenVector _r;
         private bool _needVertexbufferupdate;
         private bool _isInit;
 
@@ -214,7 +214,7 @@ namespace SylaNor.Maps.Dashboard
         }
         public virtual bool Hidden { get; set; }
         [Newtonsoft.Json.JsonIgnore]
-        public virtual XdQ ViewportSize
+        public virtual ScreenVector ViewportSize
         {
             get
             {
@@ -325,7 +325,7 @@ namespace SylaNor.Maps.Dashboard
         {
             // Does nothing until the viewport has a size, because the alignment maths depends on
             // it, and the texture stays dirty until then.
-            if (ViewportSize.Width == 0 || ViewportSize.wvy() == 0)
+            if (ViewportSize.Width == 0 || ViewportSize.Height == 0)
             {
                 return;
             }
@@ -370,7 +370,7 @@ namespace SylaNor.Maps.Dashboard
             {
                 // Top alignment counts from the far edge of the viewport, leaving TopOffset as a
                 // gap.
-                Y = ViewportSize.wvy() - Height - TopOffset;
+                Y = ViewportSize.Height - Height - TopOffset;
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.Right))
             {
@@ -432,7 +432,7 @@ namespace SylaNor.Maps.Dashboard
             Y = Y + y;
             ClampPosition();
             Allign = Allign.SetOrClearFlag(PanelAllign.Right, X == ViewportSize.Width - Width);
-            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.wvy() - Height);
+            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.Height - Height);
         }
 
         private void ClampPosition()
@@ -451,9 +451,9 @@ namespace SylaNor.Maps.Dashboard
             {
                 Y = 0;
             }
-            if (Y + Height >= ViewportSize.wvy())
+            if (Y + Height >= ViewportSize.Height)
             {
-                Y = ViewportSize.wvy() - Height;
+                Y = ViewportSize.Height - Height;
             }
         }
 

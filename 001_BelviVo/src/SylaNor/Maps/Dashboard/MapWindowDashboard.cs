@@ -352,7 +352,7 @@ namespace SylaNor.Maps.Dashboard
 			set {
 				// The viewport always starts at the origin. Only X and Y become width and height,
 				// and Z is ignored.
-				_vp = new Rectangle(0, 0, (int)value.X, (int)value.Y);
+				_vp = new ScreenVector(0, 0, (int)value.X, (int)value.Y);
 				Panels.ForEach(p => p.ViewportSize = _vp);
 			}
 		}
@@ -456,14 +456,14 @@ namespace SylaNor.Maps.Dashboard
 			}
 		}
 
-		public void UpdateFrom(IRenderObject from, Rectangle actualViewport, bool animationNow) {
+		public void Place(IRenderObject from, ScreenVector actualViewport, bool animationNow) {
 		}
 
 		public void OnRenderLoop(eRenderLoopFlags flag) {
 			throw new NotImplementedException();
 		}
 
-		public void OnChanging(Object sender, WhatsChanging whatsChanging) {
+		public void Update(Object sender, WhatsChanging whatsChanging) {
 			throw new NotImplementedException();
 		}
 
@@ -502,7 +502,7 @@ namespace SylaNor.Maps.Dashboard
 		const int FONT_MIN_SIZE = 4;
 		const int FONT_MAX_SIZE = 44;
 		static int ALPHA_DEFAULT;
-		private Rectangle _vp;
+		private ScreenVector _vp;
 		private Dictionary<DashElement, Object[]> _lastParameter; 
 	}
 

@@ -1,5 +1,4 @@
 using OpenTK;
-using SylaNor.Maps.World;
 
 namespace SylaNor.Maps.OTK
 {
@@ -21,14 +20,14 @@ namespace SylaNor.Maps.OTK
 
         /// <summary>
         /// True when the box seen through the map control lies wholly beside the viewport, so
-        /// nothing of it can be drawn. An empty box is outside; with no viewport known yet nothing
-        /// is.
+        /// nothing of it can be drawn. An empty box is outside; with no viewport known yet (size 0)
+        /// nothing is.
         /// </summary>
-        public bool IsOutsideViewport(IMapControlQvx1 mapControl, ViewportRect viewport)
+        public bool IsOutsideViewport(IMapControlQvx1 mapControl, ScreenVector viewport)
         {
             if (_isEmpty)
                 return true;
-            if (viewport == null)
+            if (viewport.Width == 0 && viewport.Height == 0)
                 return false;
 
             float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;

@@ -48,7 +48,7 @@ namespace SylaNor.Maps.Scene {
             createArrows();
         }
 
-        public void OnViewChanged(IRenderObject renderObject, ViewportRect viewportRect, bool matrixChanged) {
+        public void Place(IRenderObject renderObject, ScreenVector viewportRect, bool matrixChanged) {
             // Rebuilding only when degrees-per-pixel changes keeps plain panning cheap. Zooming
             // changes the spacing in degrees, so it forces a rebuild.
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel) {
@@ -117,7 +117,7 @@ namespace SylaNor.Maps.Scene {
 
         public string Name { get; set; }
 
-        public bool PickShape(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
+        public bool CanInteract(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
             return false;
         }
     }

@@ -32,7 +32,7 @@ namespace SylaNor.Maps.Scene
             _pixel = 200;
             _mapControl = mapControl;
         }
-        public void HandleWhatsChanging(object what, LanraVia.Db.WhatsChanging wc)
+        public void Update(object what, LanraVia.Db.WhatsChanging wc)
         {
             var params1 = what as List<object>;
 
@@ -62,7 +62,7 @@ namespace SylaNor.Maps.Scene
             }
         }
 
-        public void OnViewChanged(IRenderObject _, ViewportRect context, bool __)
+        public void Place(IRenderObject _, ScreenVector context, bool __)
         {
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel)
             {
@@ -133,7 +133,7 @@ namespace SylaNor.Maps.Scene
                 _mapControl.xB0k(_vertexArray);
         }
 
-        public bool TryHitTest(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
+        public bool CanInteract(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
 
         public Vector3 Size { get; set; }
         public bool Hidden { get; set; }

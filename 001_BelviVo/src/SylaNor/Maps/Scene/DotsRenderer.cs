@@ -31,7 +31,7 @@ namespace SylaNor.Maps.Scene
             _pixel = 20;
             _mapControl = mapControl;
         }
-        public void HandleWhatsChanging(object what, LanraVia.Db.WhatsChanging wc)
+        public void Update(object what, LanraVia.Db.WhatsChanging wc)
         {
             var params1 = what as List<object>;
 
@@ -45,7 +45,7 @@ namespace SylaNor.Maps.Scene
             PrepareShader();
         }
 
-        public void OnViewChanged(IRenderObject _, ViewportRect context, bool __)
+        public void Place(IRenderObject _, ScreenVector context, bool __)
         {
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel)
             {
@@ -107,7 +107,7 @@ namespace SylaNor.Maps.Scene
                 _mapControl.xB0k(_vertexArray);
         }
 
-        public bool TryHitTest(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
+        public bool CanInteract(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
 
         public Vector3 Size { get; set; }
         public bool Hidden { get; set; }

@@ -26,7 +26,7 @@ namespace SylaNor.Maps.Scene {
         bool _isOutside;
         bool _segmentedColors;
         bool _isDashed;
-        ViewportRect _viewportRect;
+        ScreenVector _viewportRect;
 
         ArrowsRenderer _arrowsRenderer;
         DotsRenderer _dotsRenderer;
@@ -128,7 +128,7 @@ namespace SylaNor.Maps.Scene {
             _mapControl.SendRedraw(eRenderLoopFlags.Render);
         }
 
-        public void OnViewChanged(IRenderObject renderObject, ViewportRect viewportRect, bool matrixChanged) {
+        public void Place(IRenderObject renderObject, ScreenVector viewportRect, bool matrixChanged) {
             _viewportRect = viewportRect;
             // A pending array is preferred, so visibility is judged on the geometry that will
             // actually be drawn next.
@@ -136,11 +136,11 @@ namespace SylaNor.Maps.Scene {
             if (va != null) {
                 _isOutside = va.BoundingBox.IsOutsideViewport(_mapControl, viewportRect);
                 if (_arrowsRenderer != null)
-                    _arrowsRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
+                    _arrowsRenderer.Place(renderObject, viewportRect, matrixChanged);
                 if (_dotsRenderer != null)
-                    _dotsRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
+                    _dotsRenderer.Place(renderObject, viewportRect, matrixChanged);
                 if (_breaksRenderer != null)
-                    _breaksRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
+                    _breaksRenderer.Place(renderObject, viewportRect, matrixChanged);
             }
         }
 
@@ -233,7 +233,7 @@ namespace SylaNor.Maps.Scene {
 
         public string Name { get; set; }
 
-        public bool PickShape(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
+        public bool CanInteract(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
             return false;
         }
 

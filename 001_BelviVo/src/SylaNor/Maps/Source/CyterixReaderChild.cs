@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Source
         }
 
         // necessary to find polygons which has no labels
-        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
             try
             {
@@ -143,7 +143,7 @@ namespace SylaNor.Maps.Source
 
                 else if (parameter is LocationArea)
                 {
-                    await PoisLayer?.UpdateMarksAsync(parameter, hits);
+                    await PoisLayer?.HitTestAsync(parameter, hits);
 
                     if (QvxApp.Settings.Maps.CyterixExpertEditMode)
                     {

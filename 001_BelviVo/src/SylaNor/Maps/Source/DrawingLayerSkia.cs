@@ -48,7 +48,7 @@ namespace SylaNor.Maps.Source
         /// <param name="parameter"></param>
         /// <param name="hits"></param>
         /// <returns></returns>
-        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+        public async override Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
             {

@@ -72,7 +72,7 @@ namespace SylaNor.Maps.Source
             this._mapControl.WriteRenderFlags(eRenderLoopFlags.Render);
         }
 
-        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+        public async override Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea area)
             {

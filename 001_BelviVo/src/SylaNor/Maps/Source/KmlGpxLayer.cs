@@ -43,9 +43,9 @@ namespace SylaNor.Maps.Source {
             MinLevel = 0;
             MaxLevel = 32;
             _renderer = new WaysRenderer(mapcontrol);
-            RenderObjectsWorld.AddRenderObject(_renderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _renderer);
             _iconRenderer = new MapmarksRendererWorld(mapcontrol, markex.Mark.Name);
-            RenderObjectsWorld.AddRenderObject(_iconRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _iconRenderer);
             base.Init(markex, mapcontrol, reportprogress);
             // Fire-and-forget, so Init returns before any download or import. LadeLaden catches
             // its own exceptions, which keeps failures from being lost in the discarded task.
@@ -93,7 +93,7 @@ namespace SylaNor.Maps.Source {
         /// tolerance is a fifth of the area width, so a 100 m wide click area accepts points within
         /// 20 m of its center.
         /// </summary>
-        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits) {
+        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits) {
             if(parameter is LocationArea area) {
                 foreach(IMarkEx track in _tracks) {
                     if(area.IsIntersecting(track.BoundingBox)) {

@@ -191,7 +191,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             Clear();
         }
 
-        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
             _poisRenderer.CheckCollisions(parameter, hits);
         }

@@ -114,7 +114,7 @@ namespace SylaNor.Maps.Source
 			base.ApplyChanges(markEx, whatsChanged);
 		}
 
-		public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+		public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
 		{
 			_poisRenderer.KnockdownFromAfterSelect(parameter, hits);
 		}

@@ -38,7 +38,7 @@ namespace SylaNor.Maps.Source
       _lineRenderer = new PolylineRenderer(_mapControl);
       // Feeds the line renderer before it joins the render list, so the first frame already has
       // the track.
-      _lineRenderer.MarkdChanged(MarkEx, WhatsChanging.Changed);
+      _lineRenderer.Update(MarkEx, WhatsChanging.Changed);
       RenderObjectTools.AddUnique(RenderObjectsWorld, _lineRenderer);
       // The suffix keeps the waypoint renderer's name apart from the route's own name.
       _rwpRenderer = new MapmarksRendererWorld(_mapControl, markex.Mark.Name + "_RWPs");
@@ -58,7 +58,7 @@ namespace SylaNor.Maps.Source
       return;
     }
 
-    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+    public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
     {
       if (parameter is LocationArea loc)
       {
@@ -118,8 +118,8 @@ namespace SylaNor.Maps.Source
     /// </summary>
     public override bool Visible
     {
-      get { return !RenderObjectsWorld.IsHidden(); }
-      set { RenderObjectsWorld.hide(!value); }
+      get { return !RenderObjectTools.GetListVisibility(RenderObjectsWorld); }
+      set { RenderObjectTools.SetListVisibility(RenderObjectsWorld, !value); }
     }
 
     PolylineRenderer _lineRenderer;
@@ -144,7 +144,7 @@ namespace SylaNor.Maps.Source
           RenderObjectsWorld.Insert(idx, _lineRendererAlternatives);
 
         }
-        _lineRendererAlternatives.MarkdChanged(_routex.TrackAlternatives, WhatsChanging.Changed);
+        _lineRendererAlternatives.Update(_routex.TrackAlternatives, WhatsChanging.Changed);
       }
       else
       {
@@ -170,7 +170,7 @@ namespace SylaNor.Maps.Source
         }
         else
         {
-          _rwpRenderer.MarkdChanged(mark, whatsChanged);
+          _rwpRenderer.Update(mark, whatsChanged);
           _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
         }
       }
@@ -207,7 +207,7 @@ namespace SylaNor.Maps.Source
         // This runs after CreateRwps; it adds, updates or removes the alternatives renderer to
         // match HasAlternatives.
         CreateAlternativesLayerVbo();
-        _lineRenderer.MarkdChanged(MarkEx, whatsChanged);
+        _lineRenderer.Update(MarkEx, whatsChanged);
       }
     }
 

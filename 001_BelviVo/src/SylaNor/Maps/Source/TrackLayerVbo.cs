@@ -25,18 +25,18 @@ namespace SylaNor.Maps.Source
             TilePreparer = new TilePreparerVbo();
             ((MarkEx.Mark) as IMarkStyle).SetDefaultStyle(false);
             _lineRenderer = new PolylineRenderer(_mapControl);
-            RenderObjectsWorld.AddRenderObject(_lineRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _lineRenderer);
             _labelRenderer = new MapmarksRendererWorld(_mapControl, (a.Mark.Name));
-            RenderObjectsWorld.AddRenderObject(_labelRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _labelRenderer);
             // The line renderer must get the points once at start, before the first draw.
-            _lineRenderer.OnMarkChanged(MarkEx, WhatsChanging.Points);
+            _lineRenderer.Update(MarkEx, WhatsChanging.Points);
 
             Visible = !MarkEx.Hidden;
             DrawOrder = 40000;
             Refresh();
         }
 
-        public override Task UpdateMarksAsync(object a, List<IMarkEx> b)
+        public override Task HitTestAsync(object a, List<IMarkEx> b)
         {
             if (a is LocationArea area)
             {
@@ -140,7 +140,7 @@ namespace SylaNor.Maps.Source
                     else
                         MarkEx = a;
 
-                    _lineRenderer.OnMarkChanged(MarkEx, b);
+                    _lineRenderer.Update(MarkEx, b);
                     Refresh();
                 }
             }

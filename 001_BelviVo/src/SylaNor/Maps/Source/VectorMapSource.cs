@@ -236,7 +236,7 @@ namespace SylaNor.Maps.Source
         /// called from the mewreader and probably also after
         /// different mark actions in the maps datatreeview
         /// </summary>
-        public virtual async Task UpdateMarksAsync(object caller, List<IMarkEx> marks)
+        public virtual async Task HitTestAsync(object caller, List<IMarkEx> marks)
         {
         }
 

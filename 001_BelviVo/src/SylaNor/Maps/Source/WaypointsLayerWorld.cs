@@ -48,10 +48,10 @@ namespace SylaNor.Maps.Source
     }
     public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
     {
-      MapmarksRenderer.MarkdChanged(mark, whatsChanged);
+      MapmarksRenderer.Update(mark, whatsChanged);
       _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
     }
-    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+    public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
     {
       MapmarksRenderer.OnMouseClick(parameter, hits);
     }

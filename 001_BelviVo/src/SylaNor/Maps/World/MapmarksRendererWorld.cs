@@ -421,7 +421,7 @@ namespace SylaNor.Maps.World
 			Name = name;
 			_mapControl = control;
 			var size = _mapControl.ViewportSize;
-			_vpRect = new ViewportRect(0, 0, (int)size.X, (int)size.Y);
+			_vpRect = new ScreenVector(0, 0, (int)size.X, (int)size.Y);
 		}
 		~MapmarksRendererWorld() {
 		}
@@ -725,7 +725,7 @@ namespace SylaNor.Maps.World
 		}
 		#endregion
 
-		public void OnMarkChanged(object o, WhatsChanging whatsChanging) {
+		public void Update(object o, WhatsChanging whatsChanging) {
 			if (whatsChanging == WhatsChanging.ReimportBase) {
 				// After a base reimport every world location is cleared and recomputed on the next
 				// check.
@@ -778,8 +778,8 @@ namespace SylaNor.Maps.World
 			}
 		}
 
-		ViewportRect _vpRect;
-		public void OnViewportChanged(IRenderObject l, ViewportRect vp, bool islayerchange) {
+		ScreenVector _vpRect;
+		public void Place(IRenderObject l, ScreenVector vp, bool islayerchange) {
 			_vpRect = vp;
 			_needVisibleCheck = true;
 		}
@@ -932,7 +932,7 @@ namespace SylaNor.Maps.World
 		public bool IsMouseOver { get; set; }
 		public void HandleRenderLoopFlags(eRenderLoopFlags renderloopflags) {
 		}
-		public bool TryHitTest(Vector3 rayloc, Coordinate coordinate, ref List<object> picked) {
+		public bool CanInteract(Vector3 rayloc, Coordinate coordinate, ref List<object> picked) {
 			return false;
 		}
 

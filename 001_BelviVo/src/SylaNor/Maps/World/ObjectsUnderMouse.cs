@@ -8,6 +8,7 @@ using SylaNor.Maps.Source;
 using OpenTK;
 using System.Linq;
 using System.Threading.Tasks;
+using MarkLayerObject = kG.S77;
 
 namespace SylaNor.Maps.World {
     public class ObjectsUnderMouse {
@@ -55,7 +56,7 @@ namespace SylaNor.Maps.World {
             _found = new List<IMarkEx>();
             foreach (MarkLayerObject w in _mapControlQvx1.Layer) {
                 if (w.Visible) {
-                    await w.HitTest(l, _found);
+                    await w.HitTestAsync(l, _found);
                 }
             }
             OnFoundObjects?.Invoke(_found);
@@ -67,7 +68,7 @@ namespace SylaNor.Maps.World {
         /// </summary>
         public void CheckMaps(Coordinate coordinate, List<IMarkEx> found) {        //Testet ob man auf einem Filter klickt
             foreach (var m in _mapControlQvx1.Layer.Where((m) => m.MarkEx is MapEx).ToList()) {
-                m.HitTest(coordinate, found);
+                m.HitTestAsync(coordinate, found);
             }
             if (!(found.Contains(_mapControlQvx1.Layer.Basemap.MarkEx))
                 && !(_mapControlQvx1.Layer.Basemap is CyterixReaderMultiSkia)  //Es darf nicht die OtkMap sein, nur Filter anprüfen bei QMVs, ansonsten friert alles ein, weil ziemlich viele Dateien
@@ -100,7 +101,7 @@ namespace SylaNor.Maps.World {
                 // Screen-space render objects are tested first, using pixel coordinates. Any hit
                 // there is returned directly and the layers are not searched.
                 foreach (IRenderObject i in renderobjectsscreen) {
-                    i.HitTest(new OpenTK.Vector3(mx, my, 0), null as Coordinate, ref erg_render_objects);
+                    i.CanInteract(new OpenTK.Vector3(mx, my, 0), null as Coordinate, ref erg_render_objects);
                 }
                 if (erg_render_objects.Count > 0) {
                     return erg_render_objects.Select((object h) => h as IMarkEx).ToList() as List<IMarkEx>;
@@ -120,7 +121,7 @@ namespace SylaNor.Maps.World {
                         }
                         int count = found.Count;
                         if (w.Visible) {
-                            await w.HitTest(l, found);
+                            await w.HitTestAsync(l, found);
                         }
                         // Each layer is flagged with whether it added at least one hit in this
                         // pass.

@@ -75,14 +75,14 @@ namespace SylaNor.Maps.World
 			}
 		}
 
-		public static void ApplyMapTransformation(List<IRenderObject> a, IRenderObject r, Matrix4dX m, bool b = true)
+		public static void ApplyMapTransformation(List<IRenderObject> a, IRenderObject r, ScreenVector m, bool b = true)
 		{
 			if (a == null || a.Count == 0)
 				return;
 
 			foreach (var x in a)
 			{
-				x.ApplyMapTransformation(r, m, b);
+				x.Place(r, m, b);
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace SylaNor.Maps.World
 
 			foreach (var x in a)
 			{
-				x.ApplyPatches(o, w);
+				x.Update(o, w);
 			}
 		}
 

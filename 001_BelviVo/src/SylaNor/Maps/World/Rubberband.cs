@@ -307,14 +307,14 @@ namespace SylaNor.Maps.World {
             if (_vertexArray != null) _vertexArray.Dispose();
         }
 
-        public void OnCursorChanged(IRenderObject renderObject, CursorState state, bool value) {
+        public void Place(IRenderObject renderObject, ScreenVector state, bool value) {
         }
 
         public int GetOrder() {
             return 0;
         }
 
-        public bool HitTest(OpenTK.Vector3 screenPosition, Coordinate coordinate, ref List<object> found) {
+        public bool CanInteract(OpenTK.Vector3 screenPosition, Coordinate coordinate, ref List<object> found) {
             return false;
         }
 

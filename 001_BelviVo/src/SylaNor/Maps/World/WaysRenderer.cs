@@ -29,7 +29,7 @@ namespace SylaNor.Maps.World
         /// </summary>
         ShaderProgram _shaderDashed;
         IMapControlQvx1 _mapControl;
-        ViewportRect _viewportRect;
+        ScreenVector _viewportRect;
         /// <summary>
         /// Holds only the ids of lines added through AddPolyline(Line, ...), so Contains answers
         /// false for lines added by AddEntity.
@@ -231,7 +231,7 @@ namespace SylaNor.Maps.World
                 way.outsideview = false;
         }
 
-        public void Update(IRenderObject o, ViewportRect viewportRect, bool async)
+        public void Place(IRenderObject o, ScreenVector viewportRect, bool async)
         {
             // The rectangle is kept so that lines added later are tested against the same view.
             _viewportRect = viewportRect;
@@ -342,9 +342,9 @@ namespace SylaNor.Maps.World
             public override string ToString() => $"{draworder}, id: {id}";
         }
 
-        public bool CtrlRay(Vector3 start, Coordinate currentPosition, ref List<object> ray_results) => false;
+        public bool CanInteract(Vector3 start, Coordinate currentPosition, ref List<object> ray_results) => false;
 
-        public void Highlight(object mark, WhatsChanging what)
+        public void Update(object mark, WhatsChanging what)
         {
             if (what == WhatsChanging.Visibility)
             {

@@ -74,7 +74,7 @@ namespace SylaNor.Maps.World
 			}
 		}
 
-		public void ApplyMapTransformation(IRenderObject r, Matrix4dX m, bool b = true)
+		public void Place(IRenderObject r, ScreenVector m, bool b = true)
 		{ }
 		public void Render(Matrix4 projection_matrix, Matrix4 view_matrix) { }
 
@@ -102,7 +102,7 @@ namespace SylaNor.Maps.World
 			return 0;
 		}
 
-		public bool FindFirstIntersection(Vector3 ray, Coordinate coord, ref List<object> list) { return false; }
+		public bool CanInteract(Vector3 ray, Coordinate coord, ref List<object> list) { return false; }
 
 		public bool IsMouseOver { get; set; }
 
@@ -110,7 +110,7 @@ namespace SylaNor.Maps.World
 		{
 		}
 
-		public void ApplyPatches(object o, WhatsChanging w)
+		public void Update(object o, WhatsChanging w)
 		{
 		}
 

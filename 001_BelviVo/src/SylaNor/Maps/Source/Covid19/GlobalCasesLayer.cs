@@ -506,7 +506,7 @@ namespace SylaNor.Maps.Source.Covid19
         /// <summary>
         /// Clicks are forwarded to the marker renderer only when the parameter is a LocationArea.
         /// </summary>
-        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
+        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
                 _iconRenderer.OnClick(parameter, hits);

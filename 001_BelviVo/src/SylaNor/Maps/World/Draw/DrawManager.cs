@@ -16,7 +16,6 @@ using SylaNor.Maps.World.Shape;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using RenderLayer = kG.S77;
 
 namespace SylaNor.Maps.World.Draw
 {
@@ -360,11 +359,11 @@ namespace SylaNor.Maps.World.Draw
 		}
 
 		#region unused
-		public void Attach(IRenderObject owner, RenderLayer layer, bool flag)
+		public void Place(IRenderObject owner, ScreenVector layer, bool flag)
 		{
 		}
 
-		public bool GetCursor(Vector3 m, Coordinate c, ref List<object> f)
+		public bool CanInteract(Vector3 m, Coordinate c, ref List<object> f)
 		{
 			return false;
 		}
@@ -377,7 +376,7 @@ namespace SylaNor.Maps.World.Draw
 		{
 		}
 
-		public void ObjectChanging(object sender, WhatsChanging what)
+		public void Update(object sender, WhatsChanging what)
 		{
 		}
 
