@@ -44,7 +44,7 @@ namespace SylaNor.Maps.Export
             await mapcontrol.PreparePagesAndMapInfo(parameter, true);
         }
 
-        bool IDestination.IsValidPageConfig(out string a)
+        bool IDestination.ValidateParameter(out string a)
         {
             // The page configuration counts as valid when an image can be created for the pixel
             // size of the first page; any exception becomes the returned message.
@@ -259,7 +259,7 @@ namespace SylaNor.Maps.Export
             }
         }
 
-        bool IDestination.CheckDestinationParameter(IMapControlQvx1 mapcontrol, out string msg)
+        bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string msg)
         {
             // Without a chosen file name the destination parameters are cleared and the export is
             // not started.

@@ -32,7 +32,7 @@ namespace SylaNor.Maps.Export
             await b.PrepareExport(a, true);
         }
 
-        bool IDestination.CheckExportParameters(out string report)
+        bool IDestination.ValidateParameter(out string report)
         {
             report = string.Empty;
 
@@ -119,7 +119,7 @@ namespace SylaNor.Maps.Export
             }
         }
 
-        bool IDestination.DisplayingMapExportParameters(IMapControlQvx1 mapcontrol, out string report)
+        bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string report)
         {
             // An empty file name clears the destination parameters, so no export runs without a
             // target.

@@ -49,7 +49,7 @@ namespace SylaNor.Maps.Export
 			await b.PrepareExport(a, true);
 		}
 
-		bool IDestination.CheckExportParameters(out string report)
+		bool IDestination.ValidateParameter(out string report)
         {
             report = string.Empty;
 
@@ -177,7 +177,7 @@ namespace SylaNor.Maps.Export
 			}
 		}
 
-		bool IDestination.DisplayingMapExportParameters(IMapControlQvx1 mapcontrol, out string report)
+		bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string report)
 		{
 			report = "";
 			if (_settings == null)

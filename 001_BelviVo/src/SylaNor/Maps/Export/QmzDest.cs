@@ -44,7 +44,7 @@ namespace SylaNor.Maps.Export
       await mapcontrol.PrepareCutRangeCalculations(param, true);
     }
 
-    bool IDestination.TestParamsLocalOnly(out string message)
+    bool IDestination.ValidateParameter(out string message)
     {
       message = string.Empty;
       try
@@ -236,7 +236,7 @@ namespace SylaNor.Maps.Export
       }
     }
 
-    bool IDestination.CheckUserParams(IMapControlQvx1 mapcontrol, out string message)
+    bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string message)
     {
       // Each failing check clears DestParams, so a stale destination is never left from an earlier
       // valid state.

@@ -91,7 +91,7 @@ namespace SylaNor.Maps.World.Draw
 
         private bool FindAppendableObject(List<IMarkEx> objects, Coordinate point)
         {
-            if (QuerForPossibleSelection(objects))
+            if (IsPossibleNextPoint(objects))
             {
                 IMarkEx first = _parent.FirstPoint();
                 IMarkEx last = _parent.LastPoint();
@@ -111,7 +111,7 @@ namespace SylaNor.Maps.World.Draw
             return false;
         }
 
-        public bool QuerForPossibleSelection(List<IMarkEx> objects)
+        public bool IsPossibleNextPoint(List<IMarkEx> objects)
         {
             if (objects == null) return false;
             // Once an append has started, the target stays fixed, so hovering over other objects
@@ -125,16 +125,16 @@ namespace SylaNor.Maps.World.Draw
             return _parent != null;
         }
 
-        public async Task ExecAction(List<IMarkEx> objects, Rubberband rubberband, Magnet magnet, Coordinate point)
+        public async Task Mousemove(List<IMarkEx> objects, Rubberband rubberband, Magnet magnet, Coordinate point)
         {
             _drawOnce = true;
             // The click position is replaced by the first hit object's coordinate, so objects must
             // be non-empty here.
             point = objects[0].Coordinate();
-            await MouseMove(new CurrentMouseKeysStatus { state = eMouseStatus.mousedown }, point, objects, rubberband, magnet);
+            await Mousedown(new CurrentMouseKeysStatus { state = eMouseStatus.mousedown }, point, objects, rubberband, magnet);
         }
 
-        public async Task<bool> MouseMove(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, 
+        public async Task<bool> Mousedown(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, 
             Rubberband rubberband0, Magnet magnet)
         {
             bool haschanged = false;
@@ -167,7 +167,7 @@ namespace SylaNor.Maps.World.Draw
                             if (!(_parent as IMarkWithPointsEx).AddPoint(null, int.MaxValue))
                             {
                                 _appendingObject = null;
-                                // In one-shot mode, started by ExecAction, finishing the append
+                                // In one-shot mode, started by Mousemove, finishing the append
                                 // also switches the tool off.
                                 if (_drawOnce)
                                     IsActive = false;
@@ -191,7 +191,7 @@ namespace SylaNor.Maps.World.Draw
                 {
                     // The first click on a candidate object only chooses it as the target; points
                     // are added by later clicks.
-                    if (QuerForPossibleSelection(objects))
+                    if (IsPossibleNextPoint(objects))
                     {
                         _appendingObject = _appendableObject;
                         _col4 = HelperOGL.ToColor4((_parent.Mark as IMarkStyle).Color1);

@@ -65,7 +65,7 @@ namespace SylaNor.Maps.World.Draw
 		}
 
 
-		public bool GetUpdatedParent(List<IMarkEx> objs)
+		public bool IsPossibleNextPoint(List<IMarkEx> objs)
 		{
 			if (objs == null)
 				return false;
@@ -86,7 +86,7 @@ namespace SylaNor.Maps.World.Draw
 			return _cutObject != null;
 		}
 
-		public async Task<bool> MouseEvent(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
+		public async Task<bool> Mousedown(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
 		{
 			if (IsActive)
 			{
@@ -94,7 +94,7 @@ namespace SylaNor.Maps.World.Draw
 				{
 					// Hovering refreshes _cutObject, so a release acts on the last point the
 					// cursor snapped to.
-					if (GetUpdatedParent(objects))
+					if (IsPossibleNextPoint(objects))
 					{
 						CursorName = Translator.LibMap.Cursor_Edit;
 						magnet.MagnetSet(_cutObject.Coordinate());

@@ -83,7 +83,7 @@ namespace SylaNor.Maps.World.Draw
 		{
 			o = null;
 			g = 0;
-			if (GetUpdatedParent(objects))
+			if (IsPossibleNextPoint(objects))
 			{
 				IMarkEx c1 = _parent.FirstPoint();
 				IMarkEx c2 = _parent.LastPoint();
@@ -106,7 +106,7 @@ namespace SylaNor.Maps.World.Draw
 		/// Takes the first editable route or track whose parent has the same type, so plain points
 		/// under the cursor are skipped.
 		/// </summary>
-		public bool GetUpdatedParent(List<IMarkEx> objs)
+		public bool IsPossibleNextPoint(List<IMarkEx> objs)
 		{
 			if (objs == null)
 				return false;
@@ -127,7 +127,7 @@ namespace SylaNor.Maps.World.Draw
 		}
 
 
-		public async Task<bool> MouseEvent(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
+		public async Task<bool> Mousedown(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
 		{
 			if (IsActive)
 			{

@@ -92,7 +92,7 @@ namespace SylaNor.Maps.World.Draw
 				// Snap candidates are rebuilt on every event, so hits left over from the previous
 				// mouse position never carry over.
 				_magnet.ClearAll ();
-				bool handled=await _active.ProcessMouseInMap(mouse, c, _objectsUnderMouse._found, _rubberBand, _magnet);
+				bool handled=await _active.Mousedown(mouse, c, _objectsUnderMouse._found, _rubberBand, _magnet);
 				// Escape ends the active tool only if the tool itself did not consume the key. The
 				// call is marshalled to the UI thread because this method is async.
 				if(handled == false && mouse.Key(27) && _active.IsActive)
@@ -117,7 +117,7 @@ namespace SylaNor.Maps.World.Draw
 		/// </summary>
 		public void SetCoordinate(Coordinate c)
 		{
-			_active.ProcessMouseInMap (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, c, null, _rubberBand, _magnet);
+			_active.Mousedown (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, c, null, _rubberBand, _magnet);
 		}
 
 
@@ -197,8 +197,8 @@ namespace SylaNor.Maps.World.Draw
 						IDrawInMap il = _active;
 						// The down event is sent with a null rubber band so that only the up event
 						// draws feedback. Together the two events simulate a click on the point.
-						await il.ProcessMouseInMap (new CurrentMouseKeysStatus { state = eMouseStatus.MouseDown }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, null, _magnet);
-						await _active.ProcessMouseInMap (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, _rubberBand, _magnet);
+						await il.Mousedown (new CurrentMouseKeysStatus { state = eMouseStatus.MouseDown }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, null, _magnet);
+						await _active.Mousedown (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, _rubberBand, _magnet);
 					}
 					catch (Exception)
 					{
@@ -340,14 +340,14 @@ namespace SylaNor.Maps.World.Draw
 			{
 				return false;
 			}
-			if (_drawMove.CanMove (s))
+			if (_drawMove.IsPossibleNextPoint (s))
 			{
 				PopupMenuCommandEx p = new PopupMenuCommandEx ((se,ev) =>
 				{
 					// The tool is activated before the selected object is handed to it, because
 					// Activate clears the rubber band and the magnet.
 					Activate (_drawMove, true);
-					_drawMove.GetObject(s,_rubberBand, _magnet, c);
+					_drawMove.Mousemove(s,_rubberBand, _magnet, c);
 				}) {MenuText = AppResources.DrawMove, Image = IconFactory.GetImage(kG.lyn.QeBC(6220), 0, 2), AllowedInitially=Features.EditInMap};
 				ruldchangeItem = p.CreateMenuItem();
 				return true;

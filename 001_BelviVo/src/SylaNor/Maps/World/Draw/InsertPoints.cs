@@ -53,7 +53,7 @@ namespace SylaNor.Maps.World.Draw
             }
         }
 
-        public bool IsDeletableObject(List<LanraVia.Db.IMarkEx>? objects)
+        public bool IsPossibleNextPoint(List<LanraVia.Db.IMarkEx>? objects)
         {
             if (objects == null)
                 return false;
@@ -66,22 +66,22 @@ namespace SylaNor.Maps.World.Draw
             return _insertableObject != null;
         }
 
-        public async Task DrawOnce(List<LanraVia.Db.IMarkEx> objects, Rubberband? rubberband, Magnet magnet, LanraVia.Geo.Coordinate coo)
+        public async Task Mousemove(List<LanraVia.Db.IMarkEx> objects, Rubberband? rubberband, Magnet magnet, LanraVia.Geo.Coordinate coo)
         {
             _drawOnce = true;
             coo = objects[0].Coordinate();
             var mouse = new LanraVia.Maps.CurrentMouseKeysStatus { state = LanraVia.Maps.eMouseStatus.Up};
-            _ = await DrawContinous(mouse, coo, objects, rubberband, magnet);
+            _ = await Mousedown(mouse, coo, objects, rubberband, magnet);
         }
         
-        public async Task<bool> DrawContinous(LanraVia.Maps.CurrentMouseKeysStatus mouse, LanraVia.Geo.Coordinate coo, List<LanraVia.Db.IMarkEx>? objects, Rubberband? rubberband, Magnet magnet)
+        public async Task<bool> Mousedown(LanraVia.Maps.CurrentMouseKeysStatus mouse, LanraVia.Geo.Coordinate coo, List<LanraVia.Db.IMarkEx>? objects, Rubberband? rubberband, Magnet magnet)
         {
             if (IsActive == false)
                 return false;
 
             if (mouse.state == LanraVia.Maps.eMouseStatus.Move)
             {
-                if (IsDeletableObject(objects))
+                if (IsPossibleNextPoint(objects))
                 {
                     magnet.TrackObject(coo);
 #if !WINDOWS
@@ -112,7 +112,7 @@ namespace SylaNor.Maps.World.Draw
             else if (mouse.state == LanraVia.Maps.eMouseStatus.Up)
             {
                 // new pt selected
-                if (IsDeletableObject(objects))
+                if (IsPossibleNextPoint(objects))
                 {
                     _insertIdx = _insertableObject!.MouseHit.LineIdx!.Value + 1;
 

@@ -79,7 +79,7 @@ namespace SylaNor.Maps.World.Draw
         /// </summary>
         /// <param name="objs"></param>
         /// <returns></returns>
-        public bool MovePoint(List<IMarkEx> objs)
+        public bool IsPossibleNextPoint(List<IMarkEx> objs)
             {
             // An empty or null hit list means nothing is under the cursor.
             if (objs == null || objs.Count == 0)
@@ -120,7 +120,7 @@ namespace SylaNor.Maps.World.Draw
         /// <param name="rubberband"></param>
         /// <param name="magnet"></param>
         /// <param name="coo"></param>
-        async public Task MouseAt(
+        async public Task Mousemove(
             List<IMarkEx> objects,
             Rubberband rubberband,
             Magnet magnet,
@@ -131,7 +131,7 @@ namespace SylaNor.Maps.World.Draw
             // tool.
             _drawOnce = true;
 
-            await MouseAt(
+            await Mousedown(
                 new CurrentMouseKeysStatus { state = eMouseStatus.Drag },
                 coo,
                 objects,
@@ -150,7 +150,7 @@ namespace SylaNor.Maps.World.Draw
         /// <param name="objects"></param>
         /// <param name="rubberband"></param>
         /// <param name="magnet"></param>
-        async public Task<bool> MouseAt(
+        async public Task<bool> Mousedown(
                 CurrentMouseKeysStatus mouse,
                 Coordinate coo,
                 List<IMarkEx> objects,
@@ -161,7 +161,7 @@ namespace SylaNor.Maps.World.Draw
                 {
                 if (mouse.state == eMouseStatus.Hover)
                     {
-                    if (MovePoint(objects))
+                    if (IsPossibleNextPoint(objects))
                         {
                         CursorName = AppResources.FindCursor;
 
@@ -210,7 +210,7 @@ namespace SylaNor.Maps.World.Draw
                     {
                     // Only dashboards react to continuous dragging. Map points move by hover and
                     // drop instead.
-                    if (MovePoint(objects) && _movableObject is IWorld)
+                    if (IsPossibleNextPoint(objects) && _movableObject is IWorld)
                             {
                             var dash = (_movableObject as IWorld).GetDashboard();
                             dash.Mouse(mouse.Dx, mouse.Dy);
@@ -230,7 +230,7 @@ namespace SylaNor.Maps.World.Draw
                 else if (mouse.state == eMouseStatus.Drag)
                     {
                     //show it as drag
-                    if (MovePoint(objects))
+                    if (IsPossibleNextPoint(objects))
                         {
                         _movingObject = _movableObject;
                         // Cleared so that a drop with no hover move in between changes nothing. It

@@ -19,12 +19,12 @@ namespace SylaNor.Maps.World.Draw
         public bool CanUsePoint { get; }
         public bool IsActive { get; set; }
         public char KeyForActivation { get; }
-        public bool IsDeletableObject(List<LanraVia.Db.IMarkEx>? a)
+        public bool IsPossibleNextPoint(List<LanraVia.Db.IMarkEx>? a)
         {
             return false;
         }
 
-        public Task DrawOnce(List<LanraVia.Db.IMarkEx> a, Rubberband? b, Magnet c, LanraVia.Geo.Coordinate d)
+        public Task Mousemove(List<LanraVia.Db.IMarkEx> a, Rubberband? b, Magnet c, LanraVia.Geo.Coordinate d)
         {
             return Task.CompletedTask;
         }
@@ -32,7 +32,7 @@ namespace SylaNor.Maps.World.Draw
         /// <summary>
         /// Always returns false, whatever the mouse state or objects.
         /// </summary>
-        public async Task<bool> DrawContinous(LanraVia.Maps.CurrentMouseKeysStatus a, LanraVia.Geo.Coordinate b, List<LanraVia.Db.IMarkEx>? c, Rubberband? d, Magnet e)
+        public async Task<bool> Mousedown(LanraVia.Maps.CurrentMouseKeysStatus a, LanraVia.Geo.Coordinate b, List<LanraVia.Db.IMarkEx>? c, Rubberband? d, Magnet e)
         {
             return false;
         }

@@ -97,7 +97,7 @@ namespace SylaNor.Maps.World.Draw
         /// <summary>
         /// Select in a map an area for selecting mapmarks
         /// </summary>
-        public async Task<bool> Do(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> ms, Rubberband rubberband, Magnet magnet)
+        public async Task<bool> Mousedown(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> ms, Rubberband rubberband, Magnet magnet)
         {
             if (IsActive == false)
                 return false;
@@ -239,12 +239,12 @@ namespace SylaNor.Maps.World.Draw
             return false;
         }
 
-       public bool MouseMove(List<IMarkEx> a)
+       public bool IsPossibleNextPoint(List<IMarkEx> a)
         {
             return false;
         }
 
-        public async Task DoOnLoseFocus(List<IMarkEx> ms,Rubberband rubberband, Magnet magnet,Coordinate coo)
+        public async Task Mousemove(List<IMarkEx> ms,Rubberband rubberband, Magnet magnet,Coordinate coo)
         {
         }
     }
