@@ -466,7 +466,7 @@ namespace SylaNor.Maps
                     {
 
                         var layerexistingmarks = new List<IMarkEx>();
-                        await s.AB0S(eMarkEx, layerexistingmarks);
+                        await s.HitTestAsync(eMarkEx, layerexistingmarks);
 
                         if (layerexistingmarks.Count > 0)
                         {

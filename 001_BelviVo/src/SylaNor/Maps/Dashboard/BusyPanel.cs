@@ -39,7 +39,7 @@ namespace SylaNor.Maps.Dashboard
         /// parameter[0] is the map control used to request redraws, [1] is the text and [2] is the
         /// status.
         /// </summary>
-        public async override Task HBJb(params object[] parameter)
+        public async override Task RefreshData(params object[] parameter)
         {
             eReportStatus msg = (eReportStatus)parameter[2];
             _mapcontrol = (IMapControlQvx1)parameter[0];

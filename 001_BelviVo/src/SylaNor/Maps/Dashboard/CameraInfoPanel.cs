@@ -46,7 +46,7 @@ namespace SylaNor.Maps.Dashboard
         /// parameter[0] selects the message kind. MapResult reads indices 1 to 5 and 7, so its
         /// payload must hold at least eight items of the cast types.
         /// </summary>
-        public async override Task HBJb(params object[] parameter)
+        public async override Task RefreshData(params object[] parameter)
         {
             switch ((DashPanelUpdateMessage)parameter[0])
             {

@@ -126,7 +126,7 @@ namespace SylaNor.Maps.Dashboard
                 return imgPointToNavi;
         }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             // Keeps room for two text lines under the square icon.
             Height = Width + 2 * FontSize;

@@ -52,7 +52,7 @@ namespace SylaNor.Maps.Dashboard
 
         public override List<DashElementInfos> AvailableInfos { get; }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             // A hide request only flags the texture for rebuilding and leaves the text as it is.
             if (parameter.Contains("hide_layer"))

@@ -260,7 +260,7 @@ namespace SylaNor.Maps.Dashboard
         /// Makes a new panel of the same runtime type, which needs a parameterless constructor, and
         /// copies the settings and position into it.
         /// </summary>
-        public IDashPanel GB41()
+        public IDashPanel Clone()
         {
             IDashPanel dashPanel = (IDashPanel)Activator.CreateInstance(GetType());
             LKQ(this, dashPanel, addPosition: true);
@@ -285,7 +285,7 @@ namespace SylaNor.Maps.Dashboard
         /// Hit test in panel coordinates, including the padding. Hidden or non-rendering panels
         /// never report a hit.
         /// </summary>
-        public virtual bool AB0S(int x, int y, ref List<object> result)
+        public virtual bool CanInteract(int x, int y, ref List<object> result)
         {
             if (Hidden || _dontRender)
             {
@@ -299,7 +299,7 @@ namespace SylaNor.Maps.Dashboard
             return false;
         }
 
-        public async virtual Task HBJb(params object[] parameter)
+        public async virtual Task RefreshData(params object[] parameter)
         {
 
         }
@@ -425,7 +425,7 @@ namespace SylaNor.Maps.Dashboard
         /// stays only when the panel ends up touching that edge, so dragging away from an edge
         /// clears it.
         /// </summary>
-        public void CB4I(int x, int y)
+        public void Resize(int x, int y)
         {
 
             X = X + x;

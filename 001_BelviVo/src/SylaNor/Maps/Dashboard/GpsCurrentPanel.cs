@@ -59,7 +59,7 @@ namespace SylaNor.Maps.Dashboard
 
         public override List<DashElementInfos> AvailableInfos { get; }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             if(parameter[0] is Coordinate)
             {

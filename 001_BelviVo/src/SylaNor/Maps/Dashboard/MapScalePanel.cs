@@ -28,7 +28,7 @@ namespace SylaNor.Maps.Dashboard
         /// parameter[0] selects the action: 0 marks the text stale, 1 recomputes it if stale, 2
         /// sets the text directly and marks it stale again.
         /// </summary>
-        public override async Task DisplayAsync(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             if ((int)parameter[0] == 0)
             {

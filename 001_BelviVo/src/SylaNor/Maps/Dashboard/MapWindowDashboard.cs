@@ -375,7 +375,7 @@ namespace SylaNor.Maps.Dashboard
 			// The last arguments are kept per element so RefreshParameter and CopySettingsFrom can
 			// push them again after settings change.
 			_lastParameter [element] = parameter;
-			panel.SetParameters(parameter);
+			panel.RefreshData(parameter);
 		}
 
 		/// <summary>
@@ -431,7 +431,7 @@ namespace SylaNor.Maps.Dashboard
 		/// Every panel is tested, even after a hit, so a later panel can still change
 		/// popupFuncParams. The result is true if any panel reported a hit.
 		/// </summary>
-		public bool HitTest(OpenTK.Vector3 mousePosition, Coordinate mouseCoordinate, ref List<Object> popupFuncParams) {
+		public bool CanInteract(OpenTK.Vector3 mousePosition, Coordinate mouseCoordinate, ref List<Object> popupFuncParams) {
 			if (this.Hidden) {
 				return false;
 			}
@@ -440,7 +440,7 @@ namespace SylaNor.Maps.Dashboard
 			bool ok = false;
 			foreach (IDashPanel panel in Panels)
 			{
-				if (panel.HitTest(x, y, ref popupFuncParams))
+				if (panel.CanInteract(x, y, ref popupFuncParams))
 				{
 					ok = true;
 				}
@@ -534,7 +534,7 @@ namespace SylaNor.Maps.Dashboard
 		public override DashElement Element { get; }
 		public override List<DashElementInfos> AvailableInfos { get; }
 
-		public async override Task SetParameters(params Object[] parameter) {
+		public async override Task RefreshData(params Object[] parameter) {
 			// Only a TrackEx whose Mark is a Track updates the text. Any other argument leaves the
 			// previous text unchanged.
 			Track tr = (parameter [0] as TrackEx)?.Mark as Track;
@@ -557,9 +557,9 @@ namespace SylaNor.Maps.Dashboard
 		public override DashElement Element { get; }
 		public override List<DashElementInfos> AvailableInfos { get; }
 
-		public override bool HitTest(int x, int y, ref List<Object> popupFuncParams) {
+		public override bool CanInteract(int x, int y, ref List<Object> popupFuncParams) {
 			PopupFuncParams = null;
-			if (base.HitTest(x, y, ref popupFuncParams))
+			if (base.CanInteract(x, y, ref popupFuncParams))
 			{
 				// find command with relative y
 				int command_index = (Height - (y - Y)) / (_size + _pad * 2);
@@ -611,7 +611,7 @@ namespace SylaNor.Maps.Dashboard
 			Width = each.Width;
 			Height = each.GetHeight();
 
-			// The order must match the drawing order above, because HitTest maps a slot index
+			// The order must match the drawing order above, because CanInteract maps a slot index
 			// straight to this array.
 			_command = new String [] { "show_info", "show_last", "zoom_in", "zoom_out", "stop" };
 

@@ -38,7 +38,7 @@ namespace SylaNor.Maps.Dashboard
         /// Expects parameter[0] as the start coordinate and parameter[1] as the mouse coordinate; a
         /// missing mouse coordinate leaves the previous text unchanged.
         /// </summary>
-        public async override Task DisplayAsync(params object[] parameter)
+        public async override Task RefreshData(params object[] parameter)
         {
             var gStart = parameter[0] as Coordinate;
             var gMouse = parameter[1] as Coordinate;

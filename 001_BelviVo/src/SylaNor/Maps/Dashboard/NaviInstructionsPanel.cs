@@ -49,7 +49,7 @@ namespace SylaNor.Maps.Dashboard
 
         public override List<DashElementInfos> AvailableInfos { get; }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             // A plain string replaces the whole text, e.g. a status message while no route is
             // active.

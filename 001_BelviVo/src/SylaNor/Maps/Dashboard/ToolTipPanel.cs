@@ -39,7 +39,7 @@ namespace SylaNor.Maps.Dashboard
 
         public override DashElement Element { get; }
 
-        public async override Task DisplayAsync(params object[] parameter)
+        public async override Task RefreshData(params object[] parameter)
         {
             // A null parameter array hides the tooltip immediately.
             if (parameter == null)
