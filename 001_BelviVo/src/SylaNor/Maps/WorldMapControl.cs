@@ -190,7 +190,7 @@ namespace SylaNor.Maps
                     // follows the mark's layer value.
                     s.Visible = (map.Hidden ? false : true);
                     s.DrawOrder = map.Mark.Layer;
-                    this._mapControlQvx1.TB0Y(s);
+                    this._mapControlQvx1.AddLayers(s);
                     flag = true;
                 }
                 else
@@ -223,7 +223,7 @@ namespace SylaNor.Maps
             }
             if (selection.Where(m => !m.IsSharedLocation()).Count() > 0)
             {
-                this._mapControlQvx1.yB0x(changing, selection);
+                this._mapControlQvx1.UpdateLayers(changing, selection);
             }
         }
 
@@ -298,7 +298,7 @@ namespace SylaNor.Maps
                 // that screen position; none of its items are added and the call reports false.
                 if (selection.DropPointInMap != null)
                 {
-                    Vector3 vector = this._mapControlQvx1.tB0a(selection.DropPointInMap.x, selection.DropPointInMap.y);
+                    Vector3 vector = this._mapControlQvx1.ScreenToWorld(selection.DropPointInMap.x, selection.DropPointInMap.y);
                     this._mapControlQvx1.WorldShape.RB7o(vector);
                     result = false;
                 }
@@ -395,19 +395,19 @@ namespace SylaNor.Maps
                     // freshly added layer for a re-shown track, map or db item.
                     if (list.Count > 0)
                     {
-                        this._mapControlQvx1.xB0m(list.ToArray());
+                        this._mapControlQvx1.RemoveLayers(list.ToArray());
                     }
                     if (list2.Count > 0)
                     {
-                        this._mapControlQvx1.XB04(list2.ToArray());
+                        this._mapControlQvx1.AddLayers(list2.ToArray());
                     }
                     if (list3.Count > 0)
                     {
-                        this._mapControlQvx1.AB0d(list3.ToArray());
+                        this._mapControlQvx1.AddPois(list3.ToArray());
                     }
                     if (list4.Count > 0)
                     {
-                        this._mapControlQvx1.AB0d(list4.ToArray());
+                        this._mapControlQvx1.AddPois(list4.ToArray());
                     }
                     bool flag2;
                     this._mapControlQvx1.Layer.Basemap?.GetDirtyState(out flag2);
@@ -448,7 +448,7 @@ namespace SylaNor.Maps
                 selection.Datatype == EnumsConsts.eDatatypes.Drawing ||
                 selection.Datatype == EnumsConsts.eDatatypes.DbMap)
             {
-                this._mapControlQvx1.sB0H(selection.ToArray());
+                this._mapControlQvx1.RemovePois(selection.ToArray());
 
             }
             else if (selection.Datatype == EnumsConsts.eDatatypes.Map)
@@ -492,7 +492,7 @@ namespace SylaNor.Maps
 
                     }
                 }
-                this._mapControlQvx1.xB0m(layers.ToArray());
+                this._mapControlQvx1.RemoveLayers(layers.ToArray());
             }
 
             // Runs for every removed item, whichever branch handled it.
@@ -521,7 +521,7 @@ namespace SylaNor.Maps
         /// </summary>
         public void Resume()
         {
-            this._mapControlQvx1.WB06(eRenderLoopFlags.CamChanged);
+            this._mapControlQvx1.RenderLoopController(eRenderLoopFlags.CamChanged);
         }
 
         /// <summary>

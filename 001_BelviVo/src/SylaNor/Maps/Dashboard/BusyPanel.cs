@@ -109,7 +109,7 @@ namespace SylaNor.Maps.Dashboard
             _aniCount++;
             NKF(text);
             Hidden = false;
-            _mapcontrol.WB06(eRenderLoopFlags.Render);
+            _mapcontrol.RenderLoopController(eRenderLoopFlags.Render);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace SylaNor.Maps.Dashboard
             NKF("");
             Hidden = true;
             _busy1 = false;
-            _mapcontrol.WB06(eRenderLoopFlags.Render);
+            _mapcontrol.RenderLoopController(eRenderLoopFlags.Render);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace SylaNor.Maps.Dashboard
                 X = m.x + 20;
                 Y = m.y - 20;
                 _timerShow.Change(_showDelay, Timeout.Infinite);
-                _mapControlQvx1.InvalidateMap(World.eRenderLoopFlags.Render);
+                _mapControlQvx1.RenderLoopController(World.eRenderLoopFlags.Render);
                 if (parameter.Length >= 2)
                 {
                     if (parameter[1] is IMarkEx)
@@ -97,7 +97,7 @@ namespace SylaNor.Maps.Dashboard
                 {
                     Text = text;
                     _dontRender = false;
-                    _mapControlQvx1.InvalidateMap(World.eRenderLoopFlags.Render);
+                    _mapControlQvx1.RenderLoopController(World.eRenderLoopFlags.Render);
 
                     _timerHide.Change(_hideDelay, Timeout.Infinite);
                 }
@@ -138,7 +138,7 @@ namespace SylaNor.Maps.Dashboard
         void HideTooltip(object myState)
         {
             _dontRender = true;
-            _mapControlQvx1.InvalidateMap(World.eRenderLoopFlags.Render);
+            _mapControlQvx1.RenderLoopController(World.eRenderLoopFlags.Render);
 
             // Disarms the hide timer so a hide called directly does not fire again later.
             _timerHide.Change(Timeout.Infinite, Timeout.Infinite);

@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Scene {
 
         public void Dispose() {
             if (_vertexArray != null) {
-                _mapControl.DisposeVertexArray(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
             }
         }
 

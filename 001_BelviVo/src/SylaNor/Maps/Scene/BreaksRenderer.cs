@@ -130,7 +130,7 @@ namespace SylaNor.Maps.Scene
         {
             // Only the active array is handed to the map control. A staged _newVA is not.
             if (_vertexArray != null)
-                _mapControl.xB0k(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
         }
 
         public bool CanInteract(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;

@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Scene
         public void Dispose()
         {
             if (_vertexArray != null)
-                _mapControl.xB0k(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
         }
 
         public bool CanInteract(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;

@@ -125,7 +125,7 @@ namespace SylaNor.Maps.Scene {
             // The bounding box is reset to visible until the next view change recomputes it. A
             // redraw is then requested so the new array is swapped in.
             _isOutside = false;
-            _mapControl.SendRedraw(eRenderLoopFlags.Render);
+            _mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
 
         public void Place(IRenderObject renderObject, ScreenVector viewportRect, bool matrixChanged) {
@@ -212,7 +212,7 @@ namespace SylaNor.Maps.Scene {
             if (_dotsRenderer != null)
                 _dotsRenderer.Dispose();
             if (_vertexArray != null) {
-                _mapControl.DisposeVertexArray(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
             }
         }
 

@@ -69,7 +69,7 @@ namespace SylaNor.Maps.Source
             base.ApplyChanges(markEx, whatsChanged);
 
             // A render is requested after every change, even when no buffers were rebuilt.
-            this._mapControl.WriteRenderFlags(eRenderLoopFlags.Render);
+            this._mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
 
         public async override Task HitTestAsync(object parameter, List<IMarkEx> hits)

@@ -319,11 +319,11 @@ namespace SylaNor.Maps.Source
 					vectorMap.OpenForRead(mapItem, reportProgress);
 					// Vector maps are drawn by one shared multi-reader holding a child per map.
 					IMapControl multiReader = mapHost.Layer.Find((IMapControl x) => x is ICyterixReader);
-					// A map on layer 0 replaces the existing multi-reader through xB0m, so a new
+					// A map on layer 0 replaces the existing multi-reader through RemoveLayers, so a new
 					// multi-reader is created for it.
 					if (multiReader != null && mapItem.Layer == 0)
 					{
-						mapHost.xB0m(new IMapControl[] { multiReader });
+						mapHost.RemoveLayers(new IMapControl[] { multiReader });
 						multiReader = null;
 					}
 					CyterixReaderChild childReader = new CyterixReaderChild(vectorMap, mapEx, mapHost);

@@ -196,7 +196,7 @@ namespace SylaNor.Maps.Source
             if (node != null || line != null)
             {
                 var coord = new Coordinate(feature.Position.Latitude, feature.Position.Longitude);
-                var pos = mapcontrol.WorldShape.WorldToGLPos(coord);
+                var pos = mapcontrol.WorldShape.GeoToWorld(coord);
 
                 poisrenderer.Add2(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
 

@@ -319,7 +319,7 @@ namespace SylaNor.Maps.Source {
                         _calpointsRenderer.AddMark(calx, false, true);
                     }
                 }
-                _mapControl.WB06(eRenderLoopFlags.TileMeshCreated);
+                _mapControl.RenderLoopController(eRenderLoopFlags.TileMeshCreated);
             }
         }
         
@@ -365,7 +365,7 @@ namespace SylaNor.Maps.Source {
             if (reason == WhatsChanging.Calibration) {
                 InitProjection();
                 createCalPointsRendererWorld();
-                _mapControl.WB06(eRenderLoopFlags.CaliOrShapeChanged);
+                _mapControl.RenderLoopController(eRenderLoopFlags.CaliOrShapeChanged);
 
             } else if (reason == WhatsChanging.ShowCalPoints) {
                 createCalPointsRendererWorld();

@@ -171,7 +171,7 @@ namespace SylaNor.Maps.Source
         else
         {
           _rwpRenderer.Update(mark, whatsChanged);
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
       }
       else
@@ -182,19 +182,19 @@ namespace SylaNor.Maps.Source
 
         if (whatsChanged == WhatsChanging.Resorted) // object order changed
         {
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
           return;
         }
         if (whatsChanged == WhatsChanging.MouseEnter)
         {
           _lineRenderer.IsMouseOver = true;
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
           return;
         }
         if (whatsChanged == WhatsChanging.MouseLeave)
         {
           _lineRenderer.IsMouseOver = false;
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
           return;
         }
 

@@ -115,19 +115,19 @@ namespace SylaNor.Maps.Source
                 _labelRenderer.Hidden = a.Hidden;
                 if (b == WhatsChanging.Zoompix)
                 {
-                    _mapControl.SetRenderLoopFlags(eRenderLoopFlags.Render);
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
 
                 else if (b == WhatsChanging.MouseEnter)
                 {
                     _lineRenderer.IsMouseOver = true;
-                    _mapControl.SetRenderLoopFlags(eRenderLoopFlags.Render);
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
 
                 else if (b == WhatsChanging.MouseLeft)
                 {
                     _lineRenderer.IsMouseOver = false;
-                    _mapControl.SetRenderLoopFlags(eRenderLoopFlags.Render);
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
                 else
                 {

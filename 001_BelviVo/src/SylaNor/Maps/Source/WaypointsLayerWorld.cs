@@ -49,7 +49,7 @@ namespace SylaNor.Maps.Source
     public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
     {
       MapmarksRenderer.Update(mark, whatsChanged);
-      _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+      _mapControl.RenderLoopController(eRenderLoopFlags.Render);
     }
     public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
     {

@@ -219,7 +219,7 @@ namespace SylaNor.Maps.World
 						// exists.
 						_textureIdOld = _textureId;
 						_textureId = 0;
-						_mapControlQvx1.RenderTrigger(eRenderLoopFlags.Render);
+						_mapControlQvx1.RenderLoopController(eRenderLoopFlags.Render);
 					}
 				});
 			}
@@ -345,7 +345,7 @@ namespace SylaNor.Maps.World
 						_hasNewVertexBuffer = true;
 						_vertexBuffer = task.Result;
 
-						_mapControlQvx1.RenderTrigger(eRenderLoopFlags.TileMeshCreated);
+						_mapControlQvx1.RenderLoopController(eRenderLoopFlags.TileMeshCreated);
 					}
 				});
 			}

@@ -215,7 +215,7 @@ namespace SylaNor.Maps.World
 						_newTexturesForRender.Add(tx);
 				}
 
-				_mapControl.Render(eRenderLoopFlags.Render);
+				_mapControl.RenderLoopController(eRenderLoopFlags.Render);
 
 				// The render list is swapped in one call at the end, never filled item by item.
 				_texturesForRender.Recreate(_newTexturesForRender);
@@ -404,7 +404,7 @@ namespace SylaNor.Maps.World
 				UpdateLocationWorld(mm);
 
 			// Also stores ScreenPixel, which the overlap test and ScreenRect read later.
-			var vec = _mapControl.World2Viewport(mm.LocationWorld - _mapControl.WorldShape.Offset);
+			var vec = _mapControl.WorldToScreen(mm.LocationWorld - _mapControl.WorldShape.Offset);
 			mm.ScreenPixel = vec;
 
 			return _vpRect.Contains((int)mm.ScreenPixel.X, (int)mm.ScreenPixel.Y);
@@ -413,7 +413,7 @@ namespace SylaNor.Maps.World
 		private void UpdateLocationWorld(Mapmark mm) {
 			// The stored location includes the shape offset; projection and rendering subtract it
 			// again.
-			mm.LocationWorld = _mapControl.WorldShape.FromCoordinate(mm.Markex.Mark.Coordinate()) + _mapControl.WorldShape.Offset;
+			mm.LocationWorld = _mapControl.WorldShape.GeoToWorld(mm.Markex.Mark.Coordinate()) + _mapControl.WorldShape.Offset;
 		}
 		
 		#endregion
@@ -885,7 +885,7 @@ namespace SylaNor.Maps.World
 			foreach (var mm in _mapmarks) {
 				foreach (var tx in mm.Textures) {
 					// GL textures are handed to the control's dispose queue, not deleted directly.
-					_mapControl.EnqueueDispose(tx);
+					_mapControl.AddDisposable(tx);
 				}
 			}
 			_mapmarks.Clear();
@@ -918,7 +918,7 @@ namespace SylaNor.Maps.World
 		public void Dispose() {
 			ClearAll();
 			if (_vertexArray != null)
-				_mapControl.EnqueueDispose(_vertexArray);
+				_mapControl.AddDisposable(_vertexArray);
 		}
 
 		public OpenTK.Vector3 Location { get; set; }
@@ -947,7 +947,7 @@ namespace SylaNor.Maps.World
 				// A repaint is requested only when the value actually changes.
 				if (_suspended != value) {
 					_suspended = value;
-					_mapControl.Render(eRenderLoopFlags.Render);
+					_mapControl.RenderLoopController(eRenderLoopFlags.Render);
 				}
 				} }
 		#endregion

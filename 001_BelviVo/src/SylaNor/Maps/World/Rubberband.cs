@@ -69,7 +69,7 @@ namespace SylaNor.Maps.World {
             // The vertex colour is fixed when the buffer is built. Release the old array and drop
             // the buffer so Render rebuilds both with the new colour. Update does nothing until
             // that has happened.
-            if (_vertexArray != null) _mapControl.ReleaseVertexArray(_vertexArray);
+            if (_vertexArray != null) _mapControl.AddDisposable(_vertexArray);
             _vertexBuffer = null;   //Beim nächsten Rendern einen neuen bauen
 
             _color = color;
@@ -201,10 +201,10 @@ namespace SylaNor.Maps.World {
                     if (_drawMode == DrawingEntityType.Rectangle) {
                         Coordinate a0 = new Coordinate(_c0.Latitude, origin.Longitude);
                         Coordinate b0 = new Coordinate(origin.Latitude, _c0.Longitude);
-                        Vector3 f = WorldShape.ToWorld(_c0);
-                        Vector3 s = WorldShape.ToWorld(a0);
-                        Vector3 t = WorldShape.ToWorld(origin);
-                        Vector3 fo = WorldShape.ToWorld(b0);
+                        Vector3 f = WorldShape.GeoToWorld(_c0);
+                        Vector3 s = WorldShape.GeoToWorld(a0);
+                        Vector3 t = WorldShape.GeoToWorld(origin);
+                        Vector3 fo = WorldShape.GeoToWorld(b0);
 
                         _vertexBuffer.SetPosition(0, f);
                         _vertexBuffer.SetPosition(1, s);
@@ -217,17 +217,17 @@ namespace SylaNor.Maps.World {
 
                         List<Coordinate> circlePoints = Calculations.CalcCirclePoints(p0, p1, 8);
                         for (int i = 0; i < circlePoints.Count; i++) {
-                            Vector3 p = WorldShape.ToWorld(circlePoints[i]);
+                            Vector3 p = WorldShape.GeoToWorld(circlePoints[i]);
                             _vertexBuffer.SetPosition(i, p);
                         }
                     } else if (_boundingBox != null) {
                         // The offset from the grab point to the mouse is applied to all four box
                         // corners, so the outline follows the drag.
                         var translation = origin - _c0;
-                        Vector3 nw = WorldShape.ToWorld(_boundingBox.Northwest + translation);
-                        Vector3 ne = WorldShape.ToWorld(_boundingBox.Northeast + translation);
-                        Vector3 se = WorldShape.ToWorld(_boundingBox.Southeast + translation);
-                        Vector3 sw = WorldShape.ToWorld(_boundingBox.Southwest + translation);
+                        Vector3 nw = WorldShape.GeoToWorld(_boundingBox.Northwest + translation);
+                        Vector3 ne = WorldShape.GeoToWorld(_boundingBox.Northeast + translation);
+                        Vector3 se = WorldShape.GeoToWorld(_boundingBox.Southeast + translation);
+                        Vector3 sw = WorldShape.GeoToWorld(_boundingBox.Southwest + translation);
                         _vertexBuffer.SetPosition(0, nw);
                         _vertexBuffer.SetPosition(1, ne);
                         _vertexBuffer.SetPosition(2, se);
@@ -237,9 +237,9 @@ namespace SylaNor.Maps.World {
                         // Strip order is anchor 0, mouse, anchor 1. The last three vertices all
                         // sit on anchor 1, so the remaining segments have zero length and draw
                         // nothing.
-                        Vector3 f = WorldShape.ToWorld(_c0);
-                        Vector3 fo = WorldShape.ToWorld(_c1);
-                        Vector3 s = WorldShape.ToWorld(origin);
+                        Vector3 f = WorldShape.GeoToWorld(_c0);
+                        Vector3 fo = WorldShape.GeoToWorld(_c1);
+                        Vector3 s = WorldShape.GeoToWorld(origin);
                         _vertexBuffer.SetPosition(0, f);
                         _vertexBuffer.SetPosition(1, s);
                         _vertexBuffer.SetPosition(2, fo);

@@ -217,7 +217,7 @@ namespace SylaNor.Maps.World
             // Vertex arrays are released before the collections are replaced, because shared
             // arrays from AddPolyline are reachable only through the old bag.
             foreach (var way in _ways)
-                _mapControl.CleanUp(way.va);
+                _mapControl.AddDisposable(way.va);
 
             _ways = new ConcurrentBag<Way>();
             _index = new ConcurrentDictionary<long, byte>();

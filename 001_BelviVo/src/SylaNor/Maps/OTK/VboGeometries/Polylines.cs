@@ -104,7 +104,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
                     pos++;
                     index.Add((uint)pos);
@@ -152,7 +152,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
                     // A one-point segment adds four indices of 0, which is the first vertex of the
                     // whole buffer and not this point.
@@ -219,7 +219,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
                     pos++;
                     index.Add((uint)pos);
@@ -258,7 +258,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     // The colour index pos + 1 is the running vertex number across all segments,
                     // not the index inside the current segment.
                     var oglcolor = HelperOGL.ToColor4(colors.GetColor1(pos + 1));
@@ -313,10 +313,10 @@ namespace SylaNor.Maps.OTK.VboGeometries
             foreach (var t in coords)
             {
 
-                var vertex = (worldShape.GetPosition(t.Item1) + worldShape.Offset);
+                var vertex = (worldShape.GeoToWorld(t.Item1) + worldShape.Offset);
                 vb.AddVertex(new UniVertex(vertex));
 
-                var vertex2 = (worldShape.GetPosition(t.Item2) + worldShape.Offset);
+                var vertex2 = (worldShape.GeoToWorld(t.Item2) + worldShape.Offset);
                 vb.AddVertex(new UniVertex(vertex2));
 
                 index.Add(pos);
@@ -349,7 +349,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             {
                 foreach (var sp in s)
                 {
-                    var vertex = (worldShape.GetPosition(sp.Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(sp.Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
 
                     index.Add(pos);

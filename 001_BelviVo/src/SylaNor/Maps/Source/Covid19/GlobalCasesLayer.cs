@@ -445,7 +445,7 @@ namespace SylaNor.Maps.Source.Covid19
                 _iconRenderer.Clear();
                 _iconRenderer.AddMapmarkRange(waypoints.ToArray());
                 _renderer.Invalidate();
-                _mapControl.RenderRequest(eRenderLoopFlags.Render);
+                _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
         }
 
@@ -499,7 +499,7 @@ namespace SylaNor.Maps.Source.Covid19
                 _iconRenderer.Clear();
                 _iconRenderer.AddMapmarkRange(waypoints.ToArray());
                 _renderer.Invalidate();
-                _mapControl.RenderRequest(eRenderLoopFlags.Render);
+                _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
         }
 

@@ -305,7 +305,7 @@ namespace SylaNor.Maps.World.Draw
                                 var cp = _movingObject as CalpointEx;
                                 // The drop coordinate goes through world space to image XY,
                                 // because the calibration point is defined in map image pixels.
-                                var world = rubberband.WorldShape.CoordinateToWorld(_newCoordinate);
+                                var world = rubberband.WorldShape.GeoToWorld(_newCoordinate);
                                 var xy = rubberband.WorldShape.WorldToXY(world);
                                 cp.PointMoved(xy);
                                 // The calibration update runs on the UI thread and is awaited, so
