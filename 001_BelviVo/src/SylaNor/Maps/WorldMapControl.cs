@@ -269,7 +269,7 @@ namespace SylaNor.Maps
         S77 FindLayer(IMarkEx mark)
         {
             var layer = this._mapControlQvx1.Layer;
-            var x = layer.OtU(mark);
+            var x = layer.FindLayer(mark);
             return x;
 
         }

@@ -209,7 +209,7 @@ namespace SylaNor.Maps.Export
                         parameter.PreviewDrawing.AddEntity(DrawingEntity.CreatePrintPage(aa, $"Page {i + 1 } / {Prepare.Pages.Count}"));
                     }
 
-                    var imagelayer = _mapControl.Layer.OtU(parameter.PreviewDrawing);
+                    var imagelayer = _mapControl.Layer.FindLayer(parameter.PreviewDrawing);
                     imagelayer?.ApplyChanges(parameter.PreviewDrawing, WhatsChanging.Changing);
                 }
 
