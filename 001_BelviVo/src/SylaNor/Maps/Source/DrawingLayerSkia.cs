@@ -141,7 +141,7 @@ namespace SylaNor.Maps.Source
 
             // 7.5. Rendern nach Bitmap 
             GraphicsRendererImg32OpenCv graphicsHitTestTarget = new GraphicsRendererImg32OpenCv(width, height, 8, true);
-            graphicsHitTestTarget.NeedBackground = this.NeedBackground();
+            graphicsHitTestTarget.NeedBackground = this.IsBaseLayer();
             // Rendering is not cancelled here even if the token fires; the caller checks the token
             // only before starting.
             await renderer.RenderAsync(graphicsHitTestTarget, CancellationToken.None);

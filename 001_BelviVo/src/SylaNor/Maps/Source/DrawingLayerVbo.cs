@@ -120,7 +120,7 @@ namespace SylaNor.Maps.Source
 
                 }
             }
-            else if (MapSourceExtensions.IsHit(this, parameter))
+            else if (MapSourceExtensions.IsChildOfMark(this, parameter))
             {
                 hits.Add(this.MarkEx);
             }

@@ -433,7 +433,7 @@ namespace SylaNor.Maps.Source {
                 if (_mapControl.Worldmode != Worldmodes.Off) // globe or map overlay
                     return _mapControl.Layer.Count > 1 && this == _mapControl.Layer.ElementAt(1);
 
-                return this.yIV(); // first element, global or not doesnt matter
+                return this.IsBaseLayer(); // first element, global or not doesnt matter
             }
         }
 

@@ -100,7 +100,7 @@ namespace SylaNor.Maps.Source
           }
         }
       }
-      else if (MapSourceExtensions.HitTest(this, parameter)) // passiert haeufig bei free-dragging, nur 1x am Anfang richtig
+      else if (MapSourceExtensions.IsChildOfMark(this, parameter)) // passiert haeufig bei free-dragging, nur 1x am Anfang richtig
         hits.Add(MarkEx); // ist bei LayerPois eleganter geloest
     }
     public override bool Contains(IMarkEx clickedwp)

@@ -125,7 +125,7 @@ namespace SylaNor.Maps.World {
                         }
                         // Each layer is flagged with whether it added at least one hit in this
                         // pass.
-                        MapSourceExtensions.SetObjectsFound(w, (found.Count > count));
+                        MapSourceExtensions.SetMouseOver(w, (found.Count > count));
                     }
                 } catch (Exception ex) { }
                 return found;
