@@ -65,7 +65,7 @@ namespace SylaNor.Maps.Source
         if (loc.IsIntersecting(Boundingbox))
         {
           List<IMarkEx> hitspts = new List<IMarkEx>();
-          if (_rwpRenderer.OnMouseClick(parameter, hitspts))
+          if (_rwpRenderer.CollectMarksInArea(parameter, hitspts))
           {
             // Only relevant stations count; a hit on any other point falls through to the line
             // test.

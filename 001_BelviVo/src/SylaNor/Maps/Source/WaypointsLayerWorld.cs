@@ -53,7 +53,7 @@ namespace SylaNor.Maps.Source
     }
     public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
     {
-      MapmarksRenderer.OnMouseClick(parameter, hits);
+      MapmarksRenderer.CollectMarksInArea(parameter, hits);
     }
     protected override async Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
     {

@@ -509,7 +509,7 @@ namespace SylaNor.Maps.Source.Covid19
         public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
-                _iconRenderer.OnClick(parameter, hits);
+                _iconRenderer.CollectMarksInArea(parameter, hits);
         }
     }
 }
