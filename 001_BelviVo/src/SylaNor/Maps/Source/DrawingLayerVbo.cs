@@ -48,11 +48,11 @@ namespace SylaNor.Maps.Source
             // change only restyles the existing ones.
             if (whatsChanged == WhatsChanging.ItemsInvalidatedLoadEveryThingAgain)
             {
-                this._renderer.init();
+                this._renderer.CleanUp();
 
                 // erstelle alle vbos im vbo-manager
                 foreach (var item in (markEx as DrawingEx).DREs)
-                    this._renderer.Add(item, 1f, 0);
+                    this._renderer.AddEntity(item, 1f, 0);
 
                 // Buffer is called after all entities have been added, so the buffers are uploaded
                 // once per rebuild.
@@ -62,7 +62,7 @@ namespace SylaNor.Maps.Source
             if (whatsChanged == WhatsChanging.StyleWithSelectedchanged)//Style or Selected
             {
                 foreach (var item in (markEx as DrawingEx).DREs)
-                    this._renderer.ChangeStyle(item, 1f, 0);
+                    this._renderer.ChangeEntity(item, 1f, 0);
             }
 
 
@@ -78,7 +78,7 @@ namespace SylaNor.Maps.Source
             {
                 // Any earlier selection is cleared before testing, so only the entities hit this
                 // time stay selected.
-                _renderer.SetMarkViewChanged(null, WhatsChanging.SelectionCleared);
+                _renderer.Update(null, WhatsChanging.SelectionCleared);
                 LocationArea lq = area;//visibile rect
                 // The whole drawing is skipped when the query area misses its bounding box.
                 if (lq.IsIntersecting(this.Boundingbox))
@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Source
                             var hitpointindex = item.Segment.HitPoint(lq.Center, lq.Width / 5);//hit point, no line hit
                             if (hitpointindex >= 0)
                             {
-                                _renderer.SetMarkViewChanged(item, WhatsChanging.Selected);
+                                _renderer.Update(item, WhatsChanging.Selected);
 
                                 hits.Add(new DrawingEntityEx (item, drawwingEx));
                                 // A point hit ends the search at once, so points take priority
@@ -109,7 +109,7 @@ namespace SylaNor.Maps.Source
                             var linehitpoint = item.Segment.HitLine(lq.Center, lq.Width / 5, true);
                             if (linehitpoint >= 0)
                             {                                                                          // test line hit
-                                _renderer.SetMarkViewChanged(item, WhatsChanging.Selected);
+                                _renderer.Update(item, WhatsChanging.Selected);
 
                                 MarkEx.MouseHit = new MouseHit() { LineIdx = linehitpoint };
 

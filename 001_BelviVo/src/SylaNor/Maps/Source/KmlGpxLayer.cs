@@ -61,20 +61,20 @@ namespace SylaNor.Maps.Source {
         /// </summary>
         private void SetzeDaten() {
             LocationArea area;
-            _renderer.Clear();
+            _renderer.CleanUp();
             area = new LocationArea();
             foreach(IMarkEx track in _tracks) {
                 area.Join(track.BoundingBox);
                 if(track.Mark.RenderInnerColor()) {
                     SingleStyle innerstyle = track.Mark.ToInnerLineStyle(1);
-                    _renderer.AddWay(track.Track, innerstyle, 1);
+                    _renderer.AddEntity(track.Track, innerstyle, 1);
                 }
             }
             foreach(RouteEx routex in _routes) {
                 area.Join(routex.BoundingBox);
                 if(routex.Mark.RenderInnerColor()) {
                     SingleStyle innerstyle = routex.Mark.ToInnerLineStyle(1);
-                    _renderer.AddWay(routex.Track, innerstyle, 1);
+                    _renderer.AddEntity(routex.Track, innerstyle, 1);
                 }
                 // Route waypoints are wrapped with their parent route, so each icon knows which
                 // route it belongs to.

@@ -218,7 +218,7 @@ namespace SylaNor.Maps.Source
         await base.PrepareZoomAsync(cancellationtoken, graphics);
         SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
         Printing.PrintRoute(MarkEx.Mark, MarkEx.Track, _segmentColors, _scene, this, 0, _tile, graphics.ExportParameter);
-        _rwpRenderer.Print(_scene, _tile, graphics.ExportParameter);
+        _rwpRenderer.ExportMarks(_scene, _tile, graphics.ExportParameter);
       }
     }
 
@@ -226,14 +226,14 @@ namespace SylaNor.Maps.Source
     {
       // The renderer is cleared on every rebuild; when the flag below is set, the route shows no
       // station markers at all.
-      _rwpRenderer.Clear();
+      _rwpRenderer.ClearAll();
 
       if (HelperX.IsFlagNotSet(_routex.Mark.Flags, 8388608))
       {
-        _rwpRenderer.CreateTab(_routex);
+        _rwpRenderer.AddTrackLabel(_routex);
         foreach (var rwp in _routex.RWPs)
           if (rwp.IsRelevant)
-            _rwpRenderer.CreateWp(new RouteWaypointEx(rwp, _routex), false, false);
+            _rwpRenderer.AddMark(new RouteWaypointEx(rwp, _routex), false, false);
       }
     }
 

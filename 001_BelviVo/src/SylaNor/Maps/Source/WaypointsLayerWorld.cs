@@ -44,7 +44,7 @@ namespace SylaNor.Maps.Source
     }
     public override bool Contains(IMarkEx clickedwp)
     {
-      return MapmarksRenderer.Contains(clickedwp);
+      return MapmarksRenderer.ContainsMark(clickedwp);
     }
     public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
     {
@@ -62,7 +62,7 @@ namespace SylaNor.Maps.Source
       if (graphics.IsPrinting)
       {
         await base.PrepareZoomAsync(cancellationtoken, graphics);
-        MapmarksRenderer.Print(_scene, _tile, graphics.ExportParameter);
+        MapmarksRenderer.ExportMarks(_scene, _tile, graphics.ExportParameter);
       }
     }
   }

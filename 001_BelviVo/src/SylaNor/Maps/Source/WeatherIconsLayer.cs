@@ -48,7 +48,7 @@ namespace SylaNor.Maps.Source
         public override void Dispose()
         {
             base.Dispose();
-            _iconsRenderer.JtR();
+            _iconsRenderer.ClearAll();
             _iconCache.Clear();
             _autorefreshTimer.Dispose();
 
@@ -66,7 +66,7 @@ namespace SylaNor.Maps.Source
         /// </summary>
         private void StartAutoupdate()
         {
-            _iconsRenderer.JtR();
+            _iconsRenderer.ClearAll();
             _iconCache.Clear();
 
             // One hour in milliseconds, used as both first delay and period.
@@ -87,7 +87,7 @@ namespace SylaNor.Maps.Source
         private void AutorefreshTimerTick(object parameter)
         {
             // kill the renderers
-            _iconsRenderer.JtR();
+            _iconsRenderer.ClearAll();
             _iconCache.Clear();
             // trigger job
             TilePreparer.yB4P();
@@ -109,7 +109,7 @@ namespace SylaNor.Maps.Source
                 var res = await OpenWeather.Instance().Search(job);
                 if (res.HasResult)
                 {
-                    _iconsRenderer.Btx(res.Marks.FirstOrDefault(), false, true);
+                    _iconsRenderer.AddMark(res.Marks.FirstOrDefault(), false, true);
                 }
 
                 // The key is stored even when the search found nothing, so a tile is asked only

@@ -442,8 +442,8 @@ namespace SylaNor.Maps.Source.Covid19
 
                 // The marker list is replaced in one call after all countries are built, then a
                 // render is requested so the map redraws.
-                _iconRenderer.Clear();
-                _iconRenderer.AddMapmarkRange(waypoints.ToArray());
+                _iconRenderer.ClearAll();
+                _iconRenderer.AddMarks(waypoints.ToArray());
                 _renderer.Invalidate();
                 _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
@@ -496,8 +496,8 @@ namespace SylaNor.Maps.Source.Covid19
 
                 }
 
-                _iconRenderer.Clear();
-                _iconRenderer.AddMapmarkRange(waypoints.ToArray());
+                _iconRenderer.ClearAll();
+                _iconRenderer.AddMarks(waypoints.ToArray());
                 _renderer.Invalidate();
                 _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
