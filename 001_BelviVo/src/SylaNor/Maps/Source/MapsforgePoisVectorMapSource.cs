@@ -182,7 +182,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
         {
             RenderStatistic = "";
             _cache.Clear();
-            _poisRenderer.CleanUp();
+            _poisRenderer.ClearAll();
         }
 
         protected override void OnZoomChanged()
@@ -193,7 +193,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
 
         public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
         {
-            _poisRenderer.CheckCollisions(parameter, hits);
+            _poisRenderer.CollectMarksAtPoint(parameter, hits);
         }
 
         protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)

@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Source
             wp.Id = 0; // 0 auf dem Karton bedeutet an der Basis verankern statt am unteren Ende
         }
       }
-      _poisRenderer.AddPois(values, cat.Key);
+      _poisRenderer.AddPoiMarks(values, cat.Key);
     }
   }
 }

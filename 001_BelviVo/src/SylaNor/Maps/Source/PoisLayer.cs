@@ -89,7 +89,7 @@ namespace SylaNor.Maps.Source
 				{
 					if (newcats.Find(c => c.Key == cat.Key) == null)  //not in lst
 					{
-						_poisRenderer.DeleteCategory(cat.Key);
+						_poisRenderer.RemoveMarksByKey(cat.Key);
 
 						//delete from cache
 						foreach (var j in _jobCache.Where(j => j.Key.Contains(cat.Key)))
@@ -101,7 +101,7 @@ namespace SylaNor.Maps.Source
 			{
 				// A style change drops all drawn POIs and all job keys so every tile is reloaded
 				// and redrawn with the new theme.
-				_poisRenderer.Dispose_();
+				_poisRenderer.ClearAll();
 				_jobCache?.Clear();
 
 				if (_renderThemeEx?.Name != _mapItem.Vecmapsettings.RenderTheme)
@@ -116,7 +116,7 @@ namespace SylaNor.Maps.Source
 
 		public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
 		{
-			_poisRenderer.KnockdownFromAfterSelect(parameter, hits);
+			_poisRenderer.CollectMarksAtPoint(parameter, hits);
 		}
 
 		protected virtual async Task<SearchResults> LoadPoisAndAddToCacheAsync(LocationArea tile1, string lockey, int scenelevel, Category cat)
@@ -145,7 +145,7 @@ namespace SylaNor.Maps.Source
 			// Printing draws what the renderer already holds and loads nothing new.
 			if (graphics.IsPrinting)
 			{
-				_poisRenderer.RenderForPrinting(this._scene, this._tile, graphics.ExportParameter);
+				_poisRenderer.ExportMarks(this._scene, this._tile, graphics.ExportParameter);
 				return;
 			}
 			if (cancellationtoken.IsCancellationRequested)
@@ -157,7 +157,7 @@ namespace SylaNor.Maps.Source
 		{
 			if (graphics.IsPrinting)
 			{
-				_poisRenderer.RenderForPrinting(scene, this._tile, graphics.ExportParameter);
+				_poisRenderer.ExportMarks(scene, this._tile, graphics.ExportParameter);
 				return;
 			}
 

@@ -148,11 +148,11 @@ namespace SylaNor.Maps.Source
 
         void Refresh()
         {
-            _labelRenderer.Clear();
+            _labelRenderer.ClearAll();
             // Flag 8388608 set means the label is left off; the renderer is cleared first so a
             // stale label never stays.
             if (HelperX.IsFlagNotSet(MarkEx.Mark.Flags, 8388608))
-                _labelRenderer.Add(MarkEx);
+                _labelRenderer.AddTrackLabel(MarkEx);
         }
 
         protected override async Task PrepareZoomAsync(System.Threading.CancellationToken a, IGraphicsRendererImg32 b)
