@@ -29,7 +29,7 @@ namespace SylaNor.Maps.Source
     /// The result is cached after the first call, with 0 meaning not yet computed, and the
     /// parameter is not used.
     /// </summary>
-    protected override double GetQuerySize(int query_size_degree)
+    protected override double GetPoiSearchRadius(int query_size_degree)
     {
       if (_querySizeDegree == 0)
       {
@@ -42,7 +42,7 @@ namespace SylaNor.Maps.Source
       return _querySizeDegree;
     }
 
-    protected override async Task<SearchResults> AsyncGetPoisInArea(LocationArea tile1, string tilekey, int query_size_degree, Category cat)
+    protected override async Task<SearchResults> LoadPoisAndAddToCacheAsync(LocationArea tile1, string tilekey, int query_size_degree, Category cat)
     {
       // If the source name does not parse, eWhere keeps the enum default and the search still
       // runs.
@@ -61,7 +61,7 @@ namespace SylaNor.Maps.Source
       return r;
     }
 
-    protected override void AddToRenderer(IEnumerable<PoiMark> pois, Category cat, int todo)
+    protected override void DisplayPois(IEnumerable<PoiMark> pois, Category cat, int todo)
     {
       // The list is built once so the same objects that get styled below are the ones handed to
       // the renderer.
