@@ -19,6 +19,7 @@ using Newtonsoft.Json.Linq;
 
 namespace SylaNor.Maps.Dashboard
 {
+#if false // DashElement and DashElementInfos build from their copy in DashPanelContent.cs
 	public enum DashElement
 	{
 		CursorInfo,
@@ -53,6 +54,7 @@ namespace SylaNor.Maps.Dashboard
         InstructionShort,
         Trip
     }
+#endif
 
     public class MapWindowDashboard : IRenderObject
 	{

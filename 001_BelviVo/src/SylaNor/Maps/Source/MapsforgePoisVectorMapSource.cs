@@ -98,7 +98,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
 
         ObjectCache<int, bool> _cache;
 
-        public void RenewMetadata()
+        public void LoadMapInfo()
         {
             var metadatas = Connection.Query<metadata>("SELECT * FROM metadata", false);
             MapInfo = new MapItem()
@@ -114,7 +114,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             PoiManager.Create(MapInfo);
         }
 
-        public bool IsCompatible(List<TableItem> tables)
+        public bool ParseTablenames(List<TableItem> tables)
         {
             var tp = tables.FirstOrDefault(t => t.name == "poi_categories");
             if (tp != null)

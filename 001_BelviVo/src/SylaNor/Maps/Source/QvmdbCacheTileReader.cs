@@ -30,7 +30,7 @@ namespace SylaNor.Maps.Source
 		/// <summary>
 		/// Fills MapInfo; Connection must be set before this is called.
 		/// </summary>
-		public void bBEU()
+		public void LoadMapInfo()
 		{
 			var minZ = Connection.ExecuteScalar<int>(lyn.QeBC(6978));
 			var maxZ = Connection.ExecuteScalar<int>(lyn.QeBC(7034));
@@ -91,7 +91,7 @@ namespace SylaNor.Maps.Source
 	    /// <summary>
 	    /// Requires at least two tables and both of the named ones to recognise the database type.
 	    /// </summary>
-	    public bool pBEW(List<SQLite.TableItem> tables)
+	    public bool ParseTablenames(List<SQLite.TableItem> tables)
 	    {
 	        if (tables.Count >= 2)
 	        {

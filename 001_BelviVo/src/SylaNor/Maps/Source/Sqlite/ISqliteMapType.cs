@@ -20,9 +20,9 @@ namespace SylaNor.Maps.Source.Sqlite
 		bool ParseTablenames(List<TableItem> tables);
 
 		/// <summary>
-		/// Releases resources held by the handler.
+		/// Reads the map description (MapInfo) from the database.
 		/// </summary>
-		void Release();
+		void LoadMapInfo();
 
 		/// <summary>
 		/// Map description of the database.

@@ -96,7 +96,7 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
     /// There must be exactly these two tables, in this order. Any extra table makes this reader
     /// decline the file.
     /// </summary>
-    public bool MatchesTableSchema(List<TableItem> tables)
+    public bool ParseTablenames(List<TableItem> tables)
     {
         return tables.Count == 2 && tables[0].name == "android_metadata" && tables[1].name == "tiles";
     }

@@ -72,7 +72,7 @@ namespace SylaNor.Maps.Source.Sqlite
                 // Each candidate gets a fresh instance, and only the matching one receives the
                 // connection.
                 var reader = Activator.CreateInstance(t) as ISqliteMapType;
-                if (reader.MatchesTableSchema(tables))
+                if (reader.ParseTablenames(tables))
                 {
                     reader.Connection = connection;
                     return reader;
