@@ -1,5 +1,6 @@
 using LanraVia.Cyterix;
 using System.Drawing;
+using Bitmap = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {
