@@ -127,6 +127,15 @@ namespace SylaNor.Maps.World.Draw
 		}
 
 
+		/// <summary>
+		/// Acts once on the objects at coo, as moving onto them and clicking would.
+		/// </summary>
+		public async Task Mousemove(List<IMarkEx> objects, Rubberband rubberband, Magnet magnet, Coordinate coo)
+		{
+			await Mousedown(new CurrentMouseKeysStatus { state = eMouseStatus.Moving }, coo, objects, rubberband, magnet);
+			await Mousedown(new CurrentMouseKeysStatus { state = eMouseStatus.ButtonLeftUp }, coo, objects, rubberband, magnet);
+		}
+
 		public async Task<bool> Mousedown(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
 		{
 			if (IsActive)
