@@ -16,9 +16,10 @@ namespace kG
     /// <summary>
     /// A map layer held by the map control: one map source (raster, tile, vector, POI, drawing
     /// ...) with its mark, its projection between coordinates and map pixels, and its tiles.
-    /// The files name it ScreenProjector, Layer, MapLayer, IMapControl, MarkLayerObject and the like.
+    /// The files name it ScreenProjector, Layer, MapLayer, IMapControl, MarkLayerObject and the like;
+    /// its ConvertToPixel comes from ScreenProjector.
     /// </summary>
-    public interface S77 : IDisposable
+    public interface S77 : ScreenProjector, IDisposable
     {
         IMarkEx MarkEx { get; }
 
@@ -53,11 +54,6 @@ namespace kG
         /// True when the mark is this layer's mark or drawn by it.
         /// </summary>
         bool Contains(IMarkEx markEx);
-
-        /// <summary>
-        /// Coordinate to pixel of the layer's map.
-        /// </summary>
-        void ConvertToPixel(Coordinate coordinate, out float x, out float y);
 
         /// <summary>
         /// Pixel of the layer's map (rows counted from the bottom) to coordinate.

@@ -9,7 +9,7 @@ using LanraVia.Db.Style;
 using System.Linq;
 using System.Windows.Forms;
 using Imaging;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.ScreenProjector;
 
 namespace SylaNor.Maps.Scene
 {

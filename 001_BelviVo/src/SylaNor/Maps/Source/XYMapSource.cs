@@ -12,7 +12,7 @@ using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
 using Imaging;
 using Eto.Drawing;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.ScreenProjector;
 
 
 
