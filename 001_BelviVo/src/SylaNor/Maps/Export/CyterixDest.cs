@@ -82,7 +82,7 @@ namespace SylaNor.Maps.Export
                 }
 
                 // If the path is rejected, the export stops here without creating a file.
-                if (!_filePicker.UsePath(filename, out var actualsavepath))
+                if (!_filePicker.CheckForOverwrite(filename, out var actualsavepath))
                     return;
 
                 // create cyterix in database

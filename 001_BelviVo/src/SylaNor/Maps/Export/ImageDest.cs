@@ -82,7 +82,7 @@ namespace SylaNor.Maps.Export
                     _parameter.ReportProgress("Save to disk...", eReportStatus.New_Time, 0);
                     // The file is written only if the picker yields a target name; otherwise the
                     // raster is thrown away without error.
-                    if (_filePicker.ExportInBackup(filename, out var fname))
+                    if (_filePicker.CheckForOverwrite(filename, out var fname))
                     {
                         dest.GetBitmap().Save(fname);
                     }
