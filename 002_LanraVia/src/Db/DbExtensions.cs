@@ -4,7 +4,6 @@ using LanraVia.Db.Statistic;
 using LanraVia.Db.Style;
 using LanraVia.Localization;
 using System.Linq;
-using HelperWeb;
 using LanraVia.Portal;
 
 namespace LanraVia.Db
@@ -65,10 +64,8 @@ namespace LanraVia.Db
             if (mark is Waypoint) return (mark as Waypoint).ToRwp;
             var mp = mark as IMarkPoint;
             if (mp == null) return null;
-            // Flags is assigned, not copied, so clearing Internal below may also alter the source
-            // mark's flags if Flags is a reference type.
             var rwp = new RouteWaypoint() { Coordinate = mp.Coordinate, Info = mark.Info, Links = mark.Links, Flags = mark.Flags };
-            rwp.Flags.FlagClear(EnumsConsts.AppInfoFlags.Internal);
+            rwp.Flags = HelperX.FlagClear(rwp.Flags, EnumsConsts.AppInfoFlags.Internal);
             // we dont clone PoiTags stuff
             if (mark is IMarkStyle) (mark as IMarkStyle).CopyStyleToStyle(rwp);
             return rwp;
@@ -85,6 +82,14 @@ namespace LanraVia.Db
             var trp = new Trackpoint() { Coordinate = mp.Coordinate, Info = mark.Info, Links = mark.Links, Flags = mark.Flags };
             return trp;
         }
+
+        public static EnumsConsts.eDatatypes Datatype(this IMark mark) { return DbHelper.Datatype(mark); }
+
+        public static IMarkEx NewMarkEx(this IMark mark, ViewModel viewmodel = null) { return DbHelper.NewMarkEx(mark, viewmodel); }
+
+        public static bool IsInternalCursor(this IMark mark) { return DbHelper.IsInternalCursor(mark); }
+
+        public static IMarkEx GetParent(this IMarkEx markex) { return DbHelper.GetParent(markex); }
 
         public static Coordinate Coordinate(this IMark mark)
         {
@@ -375,7 +380,7 @@ namespace LanraVia.Db
             {
                 progress?.Invoke(AppResources.MessageDownloadFull + " " + markex.Mark.Name, eReportStatus.Busy, 0);
                 // Source is used as the download address for the full tour data.
-                var res = await HelperWeb.HelperWeb.DownloadAsyncResult(markex.Mark.Source, HelperWeb.HelperWeb.eWhat.text);
+                var res = await HelperWeb.DownloadAsyncResult(markex.Mark.Source, HelperWeb.eWhat.text);
                 if (res.IsOk)
                     await OnlinePortal.FullDataDownloaded(markex, res.ResultAsString, progress);
                 else

@@ -11,6 +11,7 @@ namespace LanraVia.Db
             /// 0
             /// </summary>
             None = 0,
+            Unknown = None,
             /// <summary>
             /// Bit 0 is left unassigned, so every real data kind starts at 2.
             /// </summary>
@@ -43,6 +44,23 @@ namespace LanraVia.Db
             TrackFitness = 1 << 26,
             TrackpointFitness = 1 << 27,
             DbFolderDrawerSubcategorie = 1 << 28,
+            /// <summary>
+            /// Files to import: a map of the QV9 format, routing data.
+            /// </summary>
+            QV9 = 1 << 29,
+            Itinero = 1 << 30,
+            /// <summary>
+            /// What a database file holds (the datatype it is opened with).
+            /// </summary>
+            NONE = None,
+            USER = Database,
+            POI = Poi,
+            MAPS = Map,
+            FULLMAP = Map,
+            ORIENTATION = ProjParams,
+            POI_TRACK = Poi | Track,
+            POI_CACHE = Poi | MapTile,
+            MAP_CACHE = Map | MapTile,
             /// <summary>
             /// Waypoint | Route | Track | Map | Drawing | Project | Photo
             /// </summary>
@@ -82,6 +100,10 @@ namespace LanraVia.Db
             OnlineDataSource = 1 << 16,//65536
             SharedNewLocationSayName = 1 << 17,//131072
             RouteWPDontShow = 1 << 18,//262144
+            /// <summary>
+            /// A direction of a navigation result, not a station of the route.
+            /// </summary>
+            IsNaviDirection = RouteWPDontShow,
             SharedShowSpeed = 1 << 19,//524288
             RouteDontAutoCalc = 1 << 20,//1048576
             AlternativeRoute = 1 << 21,//2097152
@@ -219,6 +241,59 @@ namespace LanraVia.Db
             Area = 1 << 24,
         }
 
+        /// <summary>
+        /// Flags of map layers that are not map files: a layer shown under the others after a
+        /// restart, one that only gives information, one read for its text content only (bits
+        /// left free in eFlagsMap).
+        /// </summary>
+        [Flags]
+        public enum eMapFlags
+        {
+            None = 0,
+            ShowInBackgroundOnReboot = 1 << 3,
+            UseInformationOnly = 1 << 4,
+            OnlyLoadAndProcessTextualContent = 1 << 5,
+        }
+        /// <summary>
+        /// How a new waypoint (man overboard, shared location) is named.
+        /// </summary>
+        public enum eNameOpts
+        {
+            NoName = 0,
+            NumberOnly = 1,
+            AddressOnline = 2,
+        }
+        /// <summary>
+        /// Marks that the program itself puts into the map; the values are their Flags.
+        /// </summary>
+        public enum eMarkGPSEnum
+        {
+            eInternalLayer = InternalLayer.Internal,
+            eIniCrosshair = InternalLayer.Cursor,
+            eINIMyLocation = InternalLayer.MyLocation,
+        }
+        public static int GetFlag(eMarkGPSEnum mark)
+        {
+            return (int)mark;
+        }
+        /// <summary>
+        /// Values of a mark's Flags, to test with IsFlagSet: the internal marks share the bits of
+        /// InternalLayer; ShowOnMap is the active route (eFlags.ActiveRoute), Predefined a map the
+        /// program brings (eFlagsMap.Predefined).
+        /// </summary>
+        public class AppInfoFlags
+        {
+            public const int Internal = (int)InternalLayer.Internal;
+            public const int Cursor = (int)InternalLayer.Cursor;
+            public const int MyLocation = (int)InternalLayer.MyLocation;
+            public const int Measurement = (int)InternalLayer.Measurement;
+            public const int ShowOnMap = (int)eFlags.ActiveRoute;
+            public const int Predefined = (int)eFlagsMap.Predefined;
+            /// <summary>
+            /// A tour of an online portal of which only the summary is loaded yet.
+            /// </summary>
+            public const int NeedDownloadingFullData = (int)eFlags.OnlineDataSource;
+        }
         /// <summary>
         /// c-tor
         /// </summary>

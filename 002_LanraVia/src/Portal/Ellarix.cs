@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
-using HelperWeb;
+using static LanraVia.HelperWeb;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Navi.Profiles;
 using LanraVia.Xml;
-using LanraVia.Portal.Xml;
 using static LanraVia.Db.EnumsConsts;
 
 namespace LanraVia.Portal
@@ -87,7 +86,7 @@ namespace LanraVia.Portal
 			}
 
 			thissearch.Url = Uri.EscapeUriString(url);
-			var data = await HelperWeb.HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
+			var data = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 			SearchResults results;
 			if (data.IsOk)
 			{

@@ -1,160 +1,71 @@
-using System;
 using System.Collections.Generic;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Index.Quadtree;
 
 namespace LanraVia.Geo.RTree
 {
     /// <summary>
-    /// R-tree of screen rectangles (labels, icons) that answers whether a new rectangle would
-    /// overlap one already placed, and places it when it is free.
+    /// Rectangles placed so far (labels, symbols on screen), kept in a spatial index so that a
+    /// new one can be tested against them; used to leave out what would cover something drawn.
     /// </summary>
     public class RTreeOverlap
     {
         public enum eCheckMode
         {
             /// <summary>
-            /// Rectangles that share any area overlap; touching edges do not.
+            /// Overlapping: the new rectangle shares area with one placed before.
             /// </summary>
             Intersects,
+
+            /// <summary>
+            /// Overlapping: the new rectangle lies completely inside one placed before.
+            /// </summary>
+            Inside
         }
 
-        const int MaxEntries = 8;
+        private readonly Quadtree<Entry> _index = new Quadtree<Entry>();
 
-        class Node
+        private class Entry
         {
-            internal float MinX, MinY, MaxX, MaxY;
-            internal bool IsLeaf = true;
-            internal string Group;
-            internal List<Node> Children = new List<Node>();
-
-            internal float Area => (MaxX - MinX) * (MaxY - MinY);
-
-            internal void Extend(Node n)
-            {
-                MinX = Math.Min(MinX, n.MinX);
-                MinY = Math.Min(MinY, n.MinY);
-                MaxX = Math.Max(MaxX, n.MaxX);
-                MaxY = Math.Max(MaxY, n.MaxY);
-            }
-
-            internal void Refit()
-            {
-                MinX = MinY = float.MaxValue;
-                MaxX = MaxY = float.MinValue;
-                foreach (var c in Children)
-                    Extend(c);
-            }
-
-            internal bool Intersects(Node n)
-            {
-                return n.MinX < MaxX && n.MaxX > MinX && n.MinY < MaxY && n.MaxY > MinY;
-            }
-        }
-
-        Node _root = new Node();
-
-        /// <summary>
-        /// True when the rectangle at x, y with the given size overlaps a placed rectangle. With
-        /// sameGroupOnly only rectangles placed with the same group count. When it does not
-        /// overlap and insert is set, the rectangle is placed.
-        /// </summary>
-        public bool IsOverlapping(float x, float y, float width, float height, string group, eCheckMode mode, bool insert, bool sameGroupOnly)
-        {
-            var item = new Node { MinX = x, MinY = y, MaxX = x + width, MaxY = y + height, Group = group ?? "" };
-
-            if (Search(_root, item, sameGroupOnly))
-                return true;
-
-            if (insert)
-                Insert(item);
-            return false;
-        }
-
-        bool Search(Node node, Node item, bool sameGroupOnly)
-        {
-            foreach (var c in node.Children)
-            {
-                if (!c.Intersects(item))
-                    continue;
-                if (!node.IsLeaf)
-                {
-                    if (Search(c, item, sameGroupOnly))
-                        return true;
-                }
-                else if (!sameGroupOnly || c.Group == item.Group)
-                    return true;
-            }
-            return false;
-        }
-
-        void Insert(Node item)
-        {
-            var split = Insert(_root, item);
-            if (split != null)
-            {
-                var root = new Node { IsLeaf = false };
-                root.Children.Add(_root);
-                root.Children.Add(split);
-                root.Refit();
-                _root = root;
-            }
+            public Envelope Box;
+            public string Id;
         }
 
         /// <summary>
-        /// Returns the new sibling when node had to be split.
+        /// Tests the rectangle at x, y (left, top) of the given size against the rectangles
+        /// placed before; id, when given, excludes those added with the same id. With check false
+        /// nothing is tested. With add set the rectangle is placed when it does not overlap.
         /// </summary>
-        Node Insert(Node node, Node item)
+        public bool IsOverlapping(float x, float y, float width, float height, string id, eCheckMode mode, bool add, bool check)
         {
-            if (node.Children.Count == 0)
+            var box = new Envelope(x, x + width, y, y + height);
+            bool overlapping = false;
+            if (check)
             {
-                node.MinX = item.MinX; node.MinY = item.MinY; node.MaxX = item.MaxX; node.MaxY = item.MaxY;
-            }
-            else
-                node.Extend(item);
-
-            if (node.IsLeaf)
-                node.Children.Add(item);
-            else
-            {
-                // Descend into the child that grows least, the smaller one on a tie.
-                Node best = null;
-                float bestGrowth = float.MaxValue;
-                foreach (var c in node.Children)
+                foreach (var entry in _index.Query(box))
                 {
-                    float area = (Math.Max(c.MaxX, item.MaxX) - Math.Min(c.MinX, item.MinX)) * (Math.Max(c.MaxY, item.MaxY) - Math.Min(c.MinY, item.MinY));
-                    float growth = area - c.Area;
-                    if (growth < bestGrowth || (growth == bestGrowth && c.Area < best.Area))
+                    if (!string.IsNullOrEmpty(id) && entry.Id == id)
+                        continue;
+                    if (mode == eCheckMode.Intersects ? IntersectsWithArea(entry.Box, box) : entry.Box.Contains(box))
                     {
-                        best = c;
-                        bestGrowth = growth;
+                        overlapping = true;
+                        break;
                     }
                 }
-                var split = Insert(best, item);
-                if (split != null)
-                    node.Children.Add(split);
             }
-
-            return node.Children.Count > MaxEntries ? Split(node) : null;
+            if (add && !overlapping)
+            {
+                _index.Insert(box, new Entry { Box = box, Id = id });
+            }
+            return overlapping;
         }
 
         /// <summary>
-        /// Splits along the longer side of the node: the children sorted by their centre, the
-        /// upper half moves into the returned sibling.
+        /// Rectangles that only touch at an edge do not overlap.
         /// </summary>
-        Node Split(Node node)
+        private static bool IntersectsWithArea(Envelope a, Envelope b)
         {
-            bool alongX = node.MaxX - node.MinX >= node.MaxY - node.MinY;
-            if (alongX)
-                node.Children.Sort((a, b) => (a.MinX + a.MaxX).CompareTo(b.MinX + b.MaxX));
-            else
-                node.Children.Sort((a, b) => (a.MinY + a.MaxY).CompareTo(b.MinY + b.MaxY));
-
-            int half = node.Children.Count / 2;
-            var sibling = new Node { IsLeaf = node.IsLeaf };
-            sibling.Children.AddRange(node.Children.GetRange(half, node.Children.Count - half));
-            node.Children.RemoveRange(half, node.Children.Count - half);
-            node.Refit();
-            sibling.Refit();
-            return sibling;
+            return a.MinX < b.MaxX && b.MinX < a.MaxX && a.MinY < b.MaxY && b.MinY < a.MaxY;
         }
     }
 }
