@@ -67,7 +67,7 @@ namespace SylaNor.Maps.Scene {
                 arrows.AddRange(seg.SubDivideDegree(len));
             }
 
-            _newVA = VboGeometries.Polylines.OnWorldSegment(arrows, _mapControl.WorldShape);
+            _newVA = VboGeometries.Polylines.GetVboUniPolygonArrowsFromCoords(arrows, _mapControl.WorldShape);
         }
         /// <summary>
         /// Swaps in a vertex array built by the last update, on the render thread, before drawing.
@@ -99,7 +99,7 @@ namespace SylaNor.Maps.Scene {
             var shaderParams = new Tuple<string, object>("WorldOffset", _mapControl.WorldShape.Offset);
             _shader.SetUniformVariables(shader_params, shaderParams);
 
-            VboGeometries.Polylines.Render(_shader, _vertexArray, _style, 1f, 3f);
+            VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style, 1f, 3f);
         }
 
         public void Dispose() {

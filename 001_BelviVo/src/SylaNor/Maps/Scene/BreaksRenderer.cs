@@ -86,7 +86,7 @@ namespace SylaNor.Maps.Scene
                     data.AddRange(a);
             }
             _newVA = VboGeometries.Polylines
-                .bKx(data.AsSegments(), _mapControl.WorldShape);
+                .GetVboUniPolygonDotsFromCoords(data.AsSegments(), _mapControl.WorldShape);
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace SylaNor.Maps.Scene
                 return;
             var Offset = new Tuple<string, object>("offset", _mapControl.WorldShape.Offset);
             _shader.SetUniformVariables(shader_params, Offset);
-            VboGeometries.Polylines.RK0(_shader, _vertexArray, _style, 1, 3);
+            VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style, 1, 3);
         }
 
         public void Dispose()

@@ -63,7 +63,7 @@ namespace SylaNor.Maps.Scene
             // and 0.0001 deg/px gives 0.001 deg.
             double dt = _resolutionDP*st;
             var seg = _segments.ReducedSimple(dt, out var _);
-            _newVA = VboGeometries.Polylines.bKx(seg, _mapControl.WorldShape);
+            _newVA = VboGeometries.Polylines.GetVboUniPolygonDotsFromCoords(seg, _mapControl.WorldShape);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace SylaNor.Maps.Scene
                 return;
             var Offset = new Tuple<string, object>("offset", _mapControl.WorldShape.Offset);
             _shader.SetUniformVariables(shader_params, Offset);
-            VboGeometries.Polylines.RK0(_shader, _vertexArray, _style, 1, 3);
+            VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style, 1, 3);
         }
 
         public void Dispose()

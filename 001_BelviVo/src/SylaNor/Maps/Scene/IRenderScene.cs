@@ -76,6 +76,12 @@ namespace SylaNor.Maps.Scene
 		void DrawBitmapSymbol(int boxradius, float latitudeMiddle, float longitudeMittle, float deltaY, float deltaX, Bitmap32 thumb, bool overrideSize = false);
 
 		/// <summary>
+		/// A line through the points (x[i], y[i]) on level, or an area when fill is set; indize
+		/// holds first and last index of each part, label is drawn along it.
+		/// </summary>
+		void DrawPolygon(int level, float[] x, float[] y, SingleStyle style, string label = null, int[] indize = null, bool fill = false);
+
+		/// <summary>
 		/// Polygon, line, text
 		/// </summary>
 		void DrawGeometryType(int boxradius, float[] x, float[] y, SingleStyle defaultstyle, SingleStyle einzelstyle, DrawingEntityType typ);

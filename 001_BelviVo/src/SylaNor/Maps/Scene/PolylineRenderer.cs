@@ -102,23 +102,23 @@ namespace SylaNor.Maps.Scene {
             // Compact, Sparse and Dashed are checked in that order, so the first flag found wins.
             // Per-segment colours are only tried when none of them is set.
             if (flags.HasFlag(EnumsConsts.eFlagsStyle.Compact)) {
-                _newVA = VboGeometries.Polylines.OnWorldSegment(seg, this._mapControl.WorldShape, false);
+                _newVA = VboGeometries.Polylines.GetVboUniDashedPolylinesFromCoords(seg, this._mapControl.WorldShape, false);
             }
             else if (flags.HasFlag(EnumsConsts.eFlagsStyle.Sparse)) {
-                _newVA = VboGeometries.Polylines.OnWorldSegment(seg, this._mapControl.WorldShape, true);
+                _newVA = VboGeometries.Polylines.GetVboUniDashedPolylinesFromCoords(seg, this._mapControl.WorldShape, true);
             }
             else if (flags.HasFlag(EnumsConsts.eFlagsStyle.Dashed)) {
                 _isDashed = true;
-                _newVA = VboGeometries.Polylines.OnScreenSegmentDashed(seg, this._mapControl.WorldShape);
+                _newVA = VboGeometries.Polylines.GetVboUniPolylinesFromCoords(seg, this._mapControl.WorldShape);
             }
             else {
                 ISegmentColors segColor = null;
                 _segmentedColors = SegmentColors.Create(mark, seg, true, ref segColor);
                 if (_segmentedColors) {
-                    _newVA = VboGeometries.Polylines.OnWorldSegment(seg, this._mapControl.WorldShape, segColor);
+                    _newVA = VboGeometries.Polylines.GetVboColouredPolylinesFromCoords(seg, this._mapControl.WorldShape, segColor);
                 }
                 else {
-                    _newVA = VboGeometries.Polylines.OnScreenSegment(seg, this._mapControl.WorldShape);
+                    _newVA = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(seg, this._mapControl.WorldShape);
                 }
             }
 
@@ -191,10 +191,10 @@ namespace SylaNor.Maps.Scene {
                 }
             }
             else if (_isDashed) {
-                VboGeometries.Polylines.RenderDotted(_shader, _vertexArray, _style, widthFactor, _mapControl.ViewportSize);
+                VboGeometries.Polylines.RenderPolylineDashed(_shader, _vertexArray, _style, widthFactor, _mapControl.ViewportSize);
             }
             else {
-                VboGeometries.Polylines.Render(_shader, _vertexArray, _style,widthFactor, 4f);
+                VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style,widthFactor, 4f);
             }
 
             if (_arrowsRenderer != null)

@@ -58,7 +58,7 @@ namespace SylaNor.Maps.Scene
             if (mark.RenderOuterColor())
             {
                 var outerStyle = mark.ToOutlineLineStyle(1f);
-                mapPrinterControl.HBJ1(glpoly, xy, yx, outerStyle, null, indices, false);
+                mapPrinterControl.DrawPolygon(glpoly, xy, yx, outerStyle, null, indices, false);
             }
 
             // Per-segment colours take the inner layer's place at glpoly+1, so the plain inner
@@ -66,14 +66,14 @@ namespace SylaNor.Maps.Scene
             if (segmentColors == null && mark.RenderInnerColor())
             {
                 var innerStyle = mark.ToInnerLineStyle(1f);
-                mapPrinterControl.HBJ1(glpoly + 1, xy, yx, innerStyle, null, indices, false);
+                mapPrinterControl.DrawPolygon(glpoly + 1, xy, yx, innerStyle, null, indices, false);
             }
 
             // The label is printed unless flag 2 is set in Flagstyle.
             if (HelperX.IsFlagNotSet((mark as IMarkStyle).Flagstyle, 2))
             {
                 var style = mark.ToLabelStyleExtra(150001, 1f);
-                mapPrinterControl.HBJ1(glpoly + 2, xy, yx, style, mark.Name, indices, false);
+                mapPrinterControl.DrawPolygon(glpoly + 2, xy, yx, style, mark.Name, indices, false);
             }
 
             if (segmentColors != null)
@@ -90,7 +90,7 @@ namespace SylaNor.Maps.Scene
                     var style = segmentColors.Styles[i];
                     // Segments without a style are left undrawn.
                     if (style != null)
-                        mapPrinterControl.HBJ1(glpoly + 1, xyz, yxz, style, null, null, false);
+                        mapPrinterControl.DrawPolygon(glpoly + 1, xyz, yxz, style, null, null, false);
 
                 }
             }

@@ -93,7 +93,7 @@ namespace SylaNor.Maps.World
         /// </summary>
         public void AddEntity(DrawingEntity de, float linewidth = 1, int draworder = 0)
         {
-            var va = VboGeometries.Polylines.BuildConsecutiveLines(de.SegmentFullGeometrie().AsSegments(), _mapControl.WorldShape);
+            var va = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(de.SegmentFullGeometrie().AsSegments(), _mapControl.WorldShape);
             var ds = de as IMarkStyle;
             Way way = new Way
             {
@@ -119,7 +119,7 @@ namespace SylaNor.Maps.World
             // share one by chance.
             if (wayid == 0) wayid = segment.GetHashCode();
 
-            var va = VboGeometries.Polylines.BuildConsecutiveLines(segment, _mapControl.WorldShape);
+            var va = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(segment, _mapControl.WorldShape);
             Way way = new Way
             {
                 col = HelperOGL.ToVector4(HelperOGL.ToColor4(stil.Color)),
@@ -185,7 +185,7 @@ namespace SylaNor.Maps.World
                 if (stil.Dashes != null)
                 {
                     if (va_dashed == null)
-                        va_dashed = VboGeometries.Polylines.BuildPolylineDashed(pl, _mapControl.WorldShape);
+                        va_dashed = VboGeometries.Polylines.GetVboUniPolylinesFromCoords(pl, _mapControl.WorldShape);
 
                     way.va = va_dashed;
                     way.dashes = stil.Dashes;
@@ -193,7 +193,7 @@ namespace SylaNor.Maps.World
                 else
                 {
                     if (va_straight == null)
-                        va_straight = VboGeometries.Polylines.BuildPolyline(pl, _mapControl.WorldShape);
+                        va_straight = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(pl, _mapControl.WorldShape);
 
                     way.va = va_straight;
                 }
