@@ -348,7 +348,7 @@ namespace SylaNor.Maps.Dashboard
             // That size also sets the extra margin: width plus num/2 and height plus num/4.
             int num = (int)((float)FontSize * QvxApp.Settings.Maps.RenderScaleFactor);
             _labelRender.QwM(num, 0, 0f);
-            Vi text = _labelRender.hw3(_text1, _foreColor);
+            Vi text = _labelRender.RenderString(_text1, _foreColor);
             
             if (text == null)
             {
@@ -360,11 +360,11 @@ namespace SylaNor.Maps.Dashboard
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.DynamicHeight))
             {
-                Height = text.yxV() + num / 4;
+                Height = text.Height + num / 4;
             }
             if (Height == 0)
             {
-                Height = text.yxV();
+                Height = text.Height;
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.Top))
             {
@@ -384,13 +384,13 @@ namespace SylaNor.Maps.Dashboard
             PrepareBitmap();
             if (_icon != null)
             {
-                _bmpTexture.jx0(_icon, 0, 0, false);
+                _bmpTexture.DrawOverlayAt(_icon, 0, 0, false);
             }
             int num2 = (((Enum)Allign).HasFlag((Enum)PanelAllign.CenterTextHorizontally) ? ((Width - text.Width) / 2) : 0);
             // Text is vertically centred, placed at the bottom with 2 px spare, or otherwise 1 px
             // from the edge. The padding is added on top of this.
-            int num3 = (((Enum)Allign).HasFlag((Enum)PanelAllign.CenterTextVertically) ? ((Height - text.yxV()) / 2) : (((Enum)Allign).HasFlag((Enum)PanelAllign.AllignTextBottom) ? (Height - text.yxV() - 2) : 1));
-            _bmpTexture.jx0(text, num2 + _padding, num3 + _padding, false);
+            int num3 = (((Enum)Allign).HasFlag((Enum)PanelAllign.CenterTextVertically) ? ((Height - text.Height) / 2) : (((Enum)Allign).HasFlag((Enum)PanelAllign.AllignTextBottom) ? (Height - text.Height - 2) : 1));
+            _bmpTexture.DrawOverlayAt(text, num2 + _padding, num3 + _padding, false);
             // The old GL texture is freed before the new one is uploaded, so textures do not build
             // up on each change.
             mKW();
@@ -410,7 +410,7 @@ namespace SylaNor.Maps.Dashboard
             {
                 _bmpTexture = new Vi(Width, Height);
             }
-            else if (_bmpTexture.Width != Width || _bmpTexture.yxV() != Height)
+            else if (_bmpTexture.Width != Width || _bmpTexture.Height != Height)
             {
                 ReleaseBitmap();
                 _bmpTexture = new Vi(Width, Height);

@@ -153,7 +153,7 @@ namespace SylaNor.Maps.Export
                         if (factor == 0.0)
                         {
                             area = item2.Tiles[0];
-                            await new GlobeTile(area, QvxApp.Settings.Maps.TileSegmentCount, _mapControl).Wtj(parameter, true);
+                            await new GlobeTile(area, QvxApp.Settings.Maps.TileSegmentCount, _mapControl).GetImageForExport(parameter, true);
                             factor = area.Factor;
                             Prepare.level = area.Level;
                             // A zero factor would make every offset and size zero, so it falls
@@ -196,7 +196,7 @@ namespace SylaNor.Maps.Export
                     var onlyone = Prepare.Pages[0];
                     // Without a cursor tile, the preview uses a tile near the middle of the first
                     // page; e.g. 3 rows by 4 columns gives index 12/2 - 4/2 = 4.
-                    var image = await new GlobeTile(prior_area ?? onlyone.Tiles[onlyone.Rows * onlyone.Columns / 2 - onlyone.Columns / 2], QvxApp.Settings.Maps.TileSegmentCount, _mapControl).Wtj(parameter, false);
+                    var image = await new GlobeTile(prior_area ?? onlyone.Tiles[onlyone.Rows * onlyone.Columns / 2 - onlyone.Columns / 2], QvxApp.Settings.Maps.TileSegmentCount, _mapControl).GetImageForExport(parameter, false);
 
                     parameter.Prepare.TestImage = image.Image.fxv(Prepare.out_exportscale, true);
                     parameter.LKv();
@@ -239,7 +239,7 @@ namespace SylaNor.Maps.Export
                     {
                         int q = y * ppp.Columns + x;
                         GlobeTile item = new GlobeTile(ppp.Tiles[q], QvxApp.Settings.Maps.TileSegmentCount, _mapControl);
-                        var imgdata = await item.Wtj(parameter, false);
+                        var imgdata = await item.GetImageForExport(parameter, false);
                        
                             // A tile without its own web tile gets one derived from the first
                             // tile's coordinates plus its grid offset, assuming the grid is

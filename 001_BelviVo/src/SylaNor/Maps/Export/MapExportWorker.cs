@@ -49,7 +49,7 @@ namespace SylaNor.Maps.Export
         public bool ParameterExport(IDestination destination, MapExportParameter parameter)
         {
             string error;
-            if (!destination.tBJw(out error))
+            if (!destination.ValidateParameter(out error))
             {
                 Eto.Forms.MessageBox.Show(error, Eto.Forms.MessageBoxType.Error);
                 return false;
