@@ -347,7 +347,7 @@ namespace SylaNor.Maps.Dashboard
             // Font pixel size scaled by the render setting. For example, 11 at scale 1.5 gives 16.
             // That size also sets the extra margin: width plus num/2 and height plus num/4.
             int num = (int)((float)FontSize * QvxApp.Settings.Maps.RenderScaleFactor);
-            _labelRender.QwM(num, 0, 0f);
+            _labelRender.PrepareScene(num, 0, 0f);
             Vi text = _labelRender.RenderString(_text1, _foreColor);
             
             if (text == null)
@@ -394,7 +394,7 @@ namespace SylaNor.Maps.Dashboard
             // The old GL texture is freed before the new one is uploaded, so textures do not build
             // up on each change.
             mKW();
-            _textureId = _bmpTexture.Nxo(true, false);
+            _textureId = _bmpTexture.CreateTexture(true, false);
             _needTextureUpdate = false;
             debugpaneltextureid = _textureId;
         }

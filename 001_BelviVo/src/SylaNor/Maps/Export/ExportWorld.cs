@@ -46,7 +46,7 @@ namespace SylaNor.Maps.Export
             if (baselayer != null)
             {
 
-                parameter.jKf(baselayer);
+                parameter.BuildPages(baselayer);
 
                 Preparation Prepare = parameter.Prepare;
                 if (Prepare.Pages.Count > 0)
@@ -187,7 +187,7 @@ namespace SylaNor.Maps.Export
                             prior_area = item2.Tiles.FirstOrDefault((LocationArea t) => t.IsPointIn(baselayer.BitmapSizePixel.Height - y, x, 0.0));
                         }
 
-                        if (!Prepare.sKu())
+                        if (!Prepare.CheckLimits())
                         {
                             break;
                         }
@@ -198,7 +198,7 @@ namespace SylaNor.Maps.Export
                     // page; e.g. 3 rows by 4 columns gives index 12/2 - 4/2 = 4.
                     var image = await new GlobeTile(prior_area ?? onlyone.Tiles[onlyone.Rows * onlyone.Columns / 2 - onlyone.Columns / 2], QvxApp.Settings.Maps.TileSegmentCount, _mapControl).GetImageForExport(parameter, false);
 
-                    parameter.Prepare.TestImage = image.Image.fxv(Prepare.out_exportscale, true);
+                    parameter.Prepare.TestImage = image.Image.Scale(Prepare.out_exportscale, true);
                     parameter.LKv();
 
                     parameter.PreviewDrawing.ClearPoints();

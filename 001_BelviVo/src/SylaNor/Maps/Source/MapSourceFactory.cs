@@ -130,7 +130,7 @@ namespace SylaNor.Maps.Source
 				}
 				else if (extension == kG.lyn.QeBC(10720))
 				{
-					result = CalConverter.VIz(mapfile);
+					result = CalConverter.LoadMapItem(mapfile);
 					new QbrMapReader().Xur(mapfile, result);
 					// Raster formats share one path: calibration from the converter, details from
 					// the format reader, then Layer 10.
@@ -138,23 +138,23 @@ namespace SylaNor.Maps.Source
 				}
 				else if (extension == kG.lyn.QeBC(12656))
 				{
-					result = CalConverter.VIz(mapfile);
+					result = CalConverter.LoadMapItem(mapfile);
 					new EcwMapReader(mapfile).eua(result);
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12680) || extension == kG.lyn.QeBC(12692))
 				{
-					result = CalConverter.VIz(mapfile);
+					result = CalConverter.LoadMapItem(mapfile);
 					using (TiffMapReader tiffMapReader = new TiffMapReader(mapfile))
 					{
-						tiffMapReader.IIe(result);
+						tiffMapReader.CreateMapItem(result);
 					}
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12668) || extension == kG.lyn.QeBC(3430) || extension == kG.lyn.QeBC(3338) || extension == kG.lyn.QeBC(12706))
 				{
-					result = CalConverter.VIz(mapfile);
-					new StandardRasterMapReader(mapfile, 0).Ru3(result);
+					result = CalConverter.LoadMapItem(mapfile);
+					new StandardRasterMapReader(mapfile, 0).AutoCalibrate(result);
 					result.Layer = 10;
 				}
 				else
@@ -169,7 +169,7 @@ namespace SylaNor.Maps.Source
 					}
 					else if (DemTools.IsDem(mapfile))
 					{
-						result = DemManager.FKZ(mapfile, reportprogress);
+						result = DemManager.FillDemInfos(mapfile, reportprogress);
 					}
 					if (result == null)
 					{
@@ -349,7 +349,7 @@ namespace SylaNor.Maps.Source
 				}
 				else if (extension == kG.lyn.QeBC(12680) || extension == kG.lyn.QeBC(12692))
 				{
-					mapControl = TiffMapReader.hIh(text);
+					mapControl = TiffMapReader.Create(text);
 				}
 				else if (extension == kG.lyn.QeBC(12632))
 				{

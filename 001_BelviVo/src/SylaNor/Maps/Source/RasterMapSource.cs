@@ -184,8 +184,8 @@ namespace SylaNor.Maps.Source {
                     }
                 }
 
-                dst.Qxw(_transparentColors);
-                graphics.Image.Fxe(dst);
+                dst.MakeTransparent(_transparentColors);
+                graphics.Image.DrawOverlay(dst);
             }
 
         }
@@ -314,7 +314,7 @@ namespace SylaNor.Maps.Source {
                     
                     if (cal.MapPoint.IsOk) {
                         var wv = cal.CreateCalWaypoint(number++);
-                        wv.Coordinate = this.EIS(cal.MapPoint);
+                        wv.Coordinate = this.PixelToCoordinate(cal.MapPoint);
                         var calx = new CalpointEx(wv, MarkEx);
                         _calpointsRenderer.AddMark(calx, false, true);
                     }
@@ -346,7 +346,7 @@ namespace SylaNor.Maps.Source {
                 }
 
 
-            } else if (this.iIE(parameter))
+            } else if (this.IsChildOfMark(parameter))
                 hits.Add(MarkEx);
 
         }

@@ -98,7 +98,7 @@ namespace SylaNor.Maps.Source
 
 
             var txt = _sourceRect.Left + "/" + _sourceRect.Top + " =>" + _sourceRect.Width;
-            DebugInfoLayer.Cuu(OriginalTilePixelSize.Width, txt, graphics.Image);
+            DebugInfoLayer.Cross(OriginalTilePixelSize.Width, txt, graphics.Image);
 
             tile.Factor = levelScale;
 
