@@ -66,6 +66,23 @@ namespace SylaNor.Maps.OTK
             return MemoryMarshal.Read<Vector3>(MemoryMarshal.AsBytes(span));
         }
 
+        /// <summary>
+        /// Sets the texture coordinates of a TextureVertex buffer: vertex i gets (uv[0, i], uv[1, i]).
+        /// </summary>
+        public void SetUV(float[,] uv)
+        {
+            if (!((object)_vertices is List<TextureVertex> vertices))
+                throw new InvalidOperationException(typeof(T).Name + " has no texture coordinates to set");
+
+            for (int i = 0; i < vertices.Count; i++)
+            {
+                var v = vertices[i];
+                v.TexCoord = new Vector2(uv[0, i], uv[1, i]);
+                vertices[i] = v;
+            }
+            _dirty = true;
+        }
+
         public void SetIndices(ushort[] indices, BeginMode mode)
         {
             _indices16 = indices;

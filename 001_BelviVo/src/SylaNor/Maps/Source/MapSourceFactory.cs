@@ -340,7 +340,7 @@ namespace SylaNor.Maps.Source
 					{
 						mapControl = childReader;
 					}
-					((ICyterixReader)multiReader).GBEf(childReader);
+					((ICyterixReader)multiReader).OpenMapIfRequired(childReader);
 					return mapControl;
 				}
 				if (extension == kG.lyn.QeBC(3430) || extension == kG.lyn.QeBC(3338) || extension == kG.lyn.QeBC(12706))

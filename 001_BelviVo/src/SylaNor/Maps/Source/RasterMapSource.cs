@@ -84,7 +84,7 @@ namespace SylaNor.Maps.Source {
             if (_reprojector == null) {
                 _reprojector = new LoopActionReprojectTexture();
             }
-            _reprojector.Epl(width, height, segments);
+            _reprojector.SetSize(width, height, segments);
 
             return _reprojector;
         }
