@@ -7,7 +7,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Db.Style;
 using System.Linq;
-using System.Windows.Forms;
 using Imaging;
 using ScreenProjector = kG.ScreenProjector;
 
