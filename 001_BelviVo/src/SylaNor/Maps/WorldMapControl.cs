@@ -4,7 +4,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps;
 using BelviVo;
-using BelviVo.QvxApp;
 using BelviVo.UI.Xplorer;
 using SylaNor.Maps.Source;
 using SylaNor.Maps.World;
