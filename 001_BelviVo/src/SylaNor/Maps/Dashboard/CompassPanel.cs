@@ -7,6 +7,7 @@ using LanraVia.Geo;
 using LanraVia.Navi;
 using SylaNor.Maps.World;
 using BelviVo;
+using Image = kG.RasterImage;
 
 namespace SylaNor.Maps.Dashboard
 {
@@ -88,7 +89,7 @@ namespace SylaNor.Maps.Dashboard
             var fnc = new Func<MarkStyle, double, Image>((a, rot) =>
             {
                 Image img = new Image(SkiaHelper.SKBitmapToBitmap(BelviVo.LanraviaApp.StyleFactory.GetBitmap(a)));
-                img = img.ResizeQuality(IconSize, IconSize, true);
+                img = img.Resize(IconSize, IconSize, true);
 
                 if (rot != 0)
                     img = img.Rotate(rot);
@@ -111,13 +112,13 @@ namespace SylaNor.Maps.Dashboard
                 else
                     imgPointToNavi = imgPointToNavi.Rotate(360 - course + mapviewrotation);
 
-                imgRouteBack.AddImage(imgPointToNavi);
+                imgRouteBack.DrawOverlay(imgPointToNavi);
 
                 // Needle on lost route back:
                 if (maneuver != eManeuver.LostRouteStraight && shouldgo != null && Math.Abs(shouldgo.Value - course) > 5)
                 {
                     var imgRouteBackNeedle = fnc(new MarkStyle("Explorer/Navigation/All/lost_route_needle"), 360 - course + mapviewrotation);
-                    imgRouteBack.AddImage(imgRouteBackNeedle);
+                    imgRouteBack.DrawOverlay(imgRouteBackNeedle);
                 }
 
                 return imgRouteBack;
