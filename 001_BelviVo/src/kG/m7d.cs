@@ -22,7 +22,7 @@ namespace kG
         /// Images are cached per LevelKey, up to 500 entries; auto-server maps also get a refresh
         /// every 120 000 ms (2 minutes) that redoes all tiles.
         /// </summary>
-        public m7d(S77 layer, IMapControlQvx1 mapControl)
+        public m7d(IMapRenderer layer, IMapControlQvx1 mapControl)
         {
             this.layer = layer;
             this.mapControl = mapControl;
@@ -87,10 +87,10 @@ namespace kG
                     Eto.Drawing.Size tileSize = mapControl.Layer.Basemap.OriginalTilePixelSize;
                     GraphicsRendererImg32OpenCv renderer = new GraphicsRendererImg32OpenCv(tileSize.Width, tileSize.Height, 
                         BelviVo.QvxApp.Settings.Maps.TileSegmentCount, true);
-                    renderer.NeedBackground = MapSourceExtensions.yIV(layer);
+                    renderer.NeedBackground = MapSourceExtensions.IsBaseLayer(layer);
                     try
                     {
-                        await layer.mBE5(job.pcI(), renderer, null, job.pcm().Token).ConfigureAwait(false);
+                        await layer.RenderAsync(job.pcI(), renderer, null, job.pcm().Token).ConfigureAwait(false);
                         if (layer.MarkEx is MapEx)
                         {
                             byte alpha = (layer.MarkEx.Mark as MapItem).OverlayAlpha;
@@ -133,7 +133,7 @@ namespace kG
                 changed = job.Image != null;
             }
 
-            if(changed) mapControl.WB06(eRenderLoopFlags.LayerDirty | eRenderLoopFlags.Delayed);
+            if(changed) mapControl.RenderLoopController(eRenderLoopFlags.LayerDirty | eRenderLoopFlags.Delayed);
 
             // Covered is set even on failure or an empty result; yB4P clears it to force new
             // rendering.
@@ -174,7 +174,7 @@ namespace kG
             if (inserted>0) 
             { 
                 // The layer is notified only when no render is running and something was inserted.
-                if (gB40() == 0) layer.FBEZ();
+                if (gB40() == 0) layer.Invalidate();
                 TriggerJobLoop();
             }
         }
@@ -188,7 +188,7 @@ namespace kG
                 job.Lci(false);          // ganz Neu machen
             }
             tB4m(false);
-            layer.FBEZ();
+            layer.Invalidate();
             TriggerJobLoop();
         }
 
@@ -211,7 +211,7 @@ namespace kG
         bool coveringFlag;
         ConcurrentDictionary<string, C7k> jobs = new ConcurrentDictionary<string, C7k>();
         System.Threading.Timer refreshTimer;
-        S77 layer;
+        IMapRenderer layer;
         IMapControlQvx1 mapControl;
         LanraVia.ObjectCache<string, Vi> imageCache;
     }

@@ -57,8 +57,8 @@ namespace kG
 
                     // Highest draw order first, so a tile fully covered by an upper layer is
                     // recorded before lower layers render the same LevelKey.
-                    IOrderedEnumerable<S77> maps = mapControl.Layer.OrderByDescending(l => l.DrawOrder);
-                    foreach (S77 layer in maps)
+                    IOrderedEnumerable<IMapRenderer> maps = mapControl.Layer.OrderByDescending(l => l.DrawOrder);
+                    foreach (IMapRenderer layer in maps)
                     {
                         if (layer.TilePreparer.dB4S() > 0)
                         {
@@ -86,8 +86,8 @@ namespace kG
                             // a render is requested.
                             if (layer.TilePreparer.dB4S() == 0)
                             {
-                                layer.VBEs();
-                                mapControl.WB06(eRenderLoopFlags.Render);
+                                layer.Refresh();
+                                mapControl.RenderLoopController(eRenderLoopFlags.Render);
                             }
                         }
                     }

@@ -13,7 +13,7 @@ using SylaNor.Maps.World;
 using SylaNor.Maps.World.Draw;
 using SylaNor.Maps.World.Shape;
 using Internals;
-using MapLayer = kG.S77;
+using MapLayer = kG.IMapRenderer;
 
 // MapControl only, basic interface
 namespace SylaNor.Maps

@@ -182,7 +182,7 @@ namespace SylaNor.Maps
             }
             else
             {
-                S77 s = MapSourceFactory.CreateMapControl(map, this._mapControlQvx1);
+                IMapRenderer s = MapSourceFactory.CreateMapControl(map, this._mapControlQvx1);
                 if (s != null)
                 {
                     // A hidden map is still added, only as an invisible layer; its draw order
@@ -234,10 +234,10 @@ namespace SylaNor.Maps
             }
             else
             {
-                S77 s = FindLayer(mark);
+                IMapRenderer s = FindLayer(mark);
                 if (s != null)
                 {
-                    s.ApplyChanges(mark, changing);
+                    s.MarkChanged(mark, changing);
                 }
             }
         }
@@ -247,10 +247,10 @@ namespace SylaNor.Maps
         /// </summary>
         void UpdateSharedLocationMark(IMarkEx mark, WhatsChanging changing)
         {
-            S77 s = FindLayer(mark);
+            IMapRenderer s = FindLayer(mark);
             if (s != null)
             {
-                s.ApplyChanges(mark, changing);
+                s.MarkChanged(mark, changing);
 
                 // Assumes every shared-location mark is a WaypointEx; if it is not, the cast gives
                 // null and this line throws.
@@ -265,7 +265,7 @@ namespace SylaNor.Maps
                 }
             }
         }
-        S77 FindLayer(IMarkEx mark)
+        IMapRenderer FindLayer(IMarkEx mark)
         {
             var layer = this._mapControlQvx1.Layer;
             var x = layer.FindLayer(mark);
@@ -289,8 +289,8 @@ namespace SylaNor.Maps
                 W70.o6H(W70.Qe6.QvMapControl79, selection.ToString(), 0, "");
                 this._mapControlQvx1.ReportProgress("Showing " + selection.ToString(), LanraVia.eReportStatus.Scanning, 0);
                 bool flag = true;
-                List<S77> list = new List<S77>();
-                List<S77> list2 = new List<S77>();
+                List<IMapRenderer> list = new List<IMapRenderer>();
+                List<IMapRenderer> list2 = new List<IMapRenderer>();
                 List<IMarkEx> list3 = new List<IMarkEx>();
                 List<IMarkEx> list4 = new List<IMarkEx>();
                 // A selection carrying a drop point is handled as a drop onto the world shape at
@@ -319,7 +319,7 @@ namespace SylaNor.Maps
                             // stacking a second copy.
                             if (iMarkEx.Datatype == EnumsConsts.eDatatypes.db || iMarkEx.Datatype == EnumsConsts.eDatatypes.Track || iMarkEx.Datatype == EnumsConsts.eDatatypes.Map || iMarkEx.Datatype == EnumsConsts.eDatatypes.DrawingPublic)
                             {
-                                S77 s = this.FindLayer(iMarkEx);
+                                IMapRenderer s = this.FindLayer(iMarkEx);
                                 if (s != null)
                                 {
                                     list.Add(s);
@@ -336,7 +336,7 @@ namespace SylaNor.Maps
                                     break;
                                 case EnumsConsts.eDatatypes.db:
                                     list2.Add(new RouteLayerVbo());
-                                    list2.Last<S77>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
+                                    list2.Last<IMapRenderer>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
                                     break;
                                 case EnumsConsts.eDatatypes.Category:
                                 case EnumsConsts.eDatatypes.Db:
@@ -356,7 +356,7 @@ namespace SylaNor.Maps
                                     }
                                 case EnumsConsts.eDatatypes.Track:
                                     list2.Add(new TrackLayerVbo());
-                                    list2.Last<S77>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
+                                    list2.Last<IMapRenderer>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
                                     break;
                                 case EnumsConsts.eDatatypes.Wp:
                                     list3.Add(iMarkEx);
@@ -409,7 +409,7 @@ namespace SylaNor.Maps
                         this._mapControlQvx1.AddPois(list4.ToArray());
                     }
                     bool flag2;
-                    this._mapControlQvx1.Layer.Basemap?.GetDirtyState(out flag2);
+                    this._mapControlQvx1.Layer.Basemap?.CheckState(out flag2);
 
                     // Clears the progress text that was set as the selection started to load.
                     this._mapControlQvx1.ReportProgress("", LanraVia.eReportStatus.ScanningReady, 0);
@@ -461,11 +461,11 @@ namespace SylaNor.Maps
                 // separately per item.
                 foreach (IMarkEx eMarkEx in selection)
                 {
-                    foreach (S77 s in this._mapControlQvx1.Layer)
+                    foreach (IMapRenderer s in this._mapControlQvx1.Layer)
                     {
 
                         var layerexistingmarks = new List<IMarkEx>();
-                        await s.HitTestAsync(eMarkEx, layerexistingmarks);
+                        await s.UpdateMarksAsync(eMarkEx, layerexistingmarks);
 
                         if (layerexistingmarks.Count > 0)
                         {
@@ -480,7 +480,7 @@ namespace SylaNor.Maps
             {
                 // Remaining datatypes, such as tracks and routes, are removed by their layers;
                 // items that have no layer are skipped.
-                var layers = new List<S77>();
+                var layers = new List<IMapRenderer>();
 
                 foreach (IMarkEx eMarkEx in selection)
                 {

@@ -5,7 +5,7 @@ using LanraVia.Geo;
 using LanraVia.Tiles;
 using System.Collections.Generic;
 using System.Linq;
-using MarkExSaved = kG.S77;
+using MarkExSaved = kG.IMapRenderer;
 using Vi = kG.RasterImage;
 
 namespace SylaNor.Maps.Export

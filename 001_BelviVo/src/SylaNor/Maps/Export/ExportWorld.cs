@@ -60,7 +60,7 @@ namespace SylaNor.Maps.Export
                     int num4 = 30;
                     Preparation.Page e = Prepare.Pages.First();
                     Dictionary<int, List<LocationArea>> areaArr = new Dictionary<int, List<LocationArea>>();
-                    List<LocationArea> mapSourceAreaByProjectArea = baselayer.GetGlobeTiles();
+                    List<LocationArea> mapSourceAreaByProjectArea = baselayer.GetTileAreas();
                     for (int level = parameter.QmzMinLevel; level <= parameter.ExportLevel; level++)
                     {
                         List<LocationArea> list = new List<LocationArea>();
@@ -122,7 +122,7 @@ namespace SylaNor.Maps.Export
                     foreach (var item2 in Prepare.Pages)
                     {
                         List<LocationArea> list = new List<LocationArea>();
-                        foreach (var item3 in baselayer.GetGlobeTiles())
+                        foreach (var item3 in baselayer.GetTileAreas())
                         {
                             CollectTilesByLevel(item3, item2.areapixel, eZ, ref list, maxtiles2);
                         }
@@ -183,7 +183,7 @@ namespace SylaNor.Maps.Export
                         // the test.
                         if (prior_area == null)
                         {
-                            baselayer.ConvertToPixel(_mapControl.GeoCursor, out var x, out var y);
+                            baselayer.CoordinateToPixel(_mapControl.GeoCursor, out var x, out var y);
                             prior_area = item2.Tiles.FirstOrDefault((LocationArea t) => t.IsPointIn(baselayer.BitmapSizePixel.Height - y, x, 0.0));
                         }
 
@@ -210,7 +210,7 @@ namespace SylaNor.Maps.Export
                     }
 
                     var imagelayer = _mapControl.Layer.FindLayer(parameter.PreviewDrawing);
-                    imagelayer?.ApplyChanges(parameter.PreviewDrawing, WhatsChanging.Changing);
+                    imagelayer?.MarkChanged(parameter.PreviewDrawing, WhatsChanging.Changing);
                 }
 
             }

@@ -8,7 +8,7 @@ using SylaNor.Maps.Source;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
-using MarkExSaved = kG.S77;
+using MarkExSaved = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Export
 {

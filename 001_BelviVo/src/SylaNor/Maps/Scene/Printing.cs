@@ -34,7 +34,7 @@ namespace SylaNor.Maps.Scene
                 indices[idx += 1] = ccount;
                 for (int i = 0; i < seg.Count; i++)
                 {
-                    xyc.ConvertToPixel(seg[i].Coordinate, out var a, out var b);
+                    xyc.CoordinateToPixel(seg[i].Coordinate, out var a, out var b);
                     xlist.Add(a);
                     ylist.Add(b);
                 }
@@ -84,7 +84,7 @@ namespace SylaNor.Maps.Scene
                     var yxz = new float[seg.Count];
                     for (var j = 0; j < seg.Count; j++)
                     {
-                        xyc.ConvertToPixel(seg[j].Coordinate, out xyz[j], out yxz[j]);
+                        xyc.CoordinateToPixel(seg[j].Coordinate, out xyz[j], out yxz[j]);
                     }
                     var style = segmentColors.Styles[i];
                     // Segments without a style are left undrawn.

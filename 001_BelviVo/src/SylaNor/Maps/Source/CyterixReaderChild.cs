@@ -63,7 +63,7 @@ namespace SylaNor.Maps.Source
         {
             return MarkEx.IsSame(markEx);
         }
-        public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatChanged)
+        public override void MarkChanged(IMarkEx markEx, WhatsChanging whatChanged)
         {
             MarkEx = markEx;
             _map = MarkEx.Mark as MapItem;
@@ -74,7 +74,7 @@ namespace SylaNor.Maps.Source
                 _renderThemeName = "";                  // force update
 
             LoadRenderThemeStuff();
-            PoisLayer.ApplyChanges(markEx, whatChanged);
+            PoisLayer.MarkChanged(markEx, whatChanged);
         }
 
         private void LoadRenderThemeStuff()
@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Source
         }
 
         // necessary to find polygons which has no labels
-        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             try
             {
@@ -143,7 +143,7 @@ namespace SylaNor.Maps.Source
 
                 else if (parameter is LocationArea)
                 {
-                    await PoisLayer?.HitTestAsync(parameter, hits);
+                    await PoisLayer?.UpdateMarksAsync(parameter, hits);
 
                     if (QvxApp.Settings.Maps.CyterixExpertEditMode)
                     {

@@ -86,9 +86,9 @@ namespace SylaNor.Maps.Source
             TilePreparer.Cancel();
         }
 
-        public override void ApplyChanges(IMarkEx mapitem, WhatsChanging whatschanging)
+        public override void MarkChanged(IMarkEx mapitem, WhatsChanging whatschanging)
         {
-            base.ApplyChanges(mapitem, whatschanging);
+            base.MarkChanged(mapitem, whatschanging);
         }
         protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {

@@ -33,12 +33,12 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void ApplyChanges(IMarkEx g, WhatsChanging whatsnew)
+        public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.Geometry)
                 _manager.CreateAsync(g.Mark as MapItem, whatsnew);
 
-            base.ApplyChanges(g, whatsnew);
+            base.MarkChanged(g, whatsnew);
         }
 
         public IDemReader DemReader { get; private set; }

@@ -35,10 +35,10 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void ApplyChanges(IMarkEx g, WhatsChanging whatsnew)
+        public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             MarkEx = g; // MarkEx is in now new version
-            base.ApplyChanges(g, whatsnew);
+            base.MarkChanged(g, whatsnew);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace SylaNor.Maps.Source
         /// <param name="parameter"></param>
         /// <param name="hits"></param>
         /// <returns></returns>
-        public async override Task HitTestAsync(object parameter, List<IMarkEx> hits)
+        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
             {
@@ -187,11 +187,11 @@ namespace SylaNor.Maps.Source
                 await MakeDegreeGrid(cancellationtoken, QvxApp.Settings.Units.DegreeGrid);
         }
 
-        public override void ApplyChanges(IMarkEx g, WhatsChanging whatsnew)
+        public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.CoordinateSystem)
                 _currentMapDetailBig = null; // Force recreation of the grid
-            base.ApplyChanges(g, whatsnew);
+            base.MarkChanged(g, whatsnew);
         }
 
         private DrawingEntity GetClassicGridDrawingEntity(string name, Segment grid, double latitude, GridSettings settings)
@@ -290,7 +290,7 @@ namespace SylaNor.Maps.Source
             }
             // Registering the new geometry triggers redrawing of the grid lines.
             drawingex.DREs = gridlist;
-            ApplyChanges(drawingex, WhatsChanging.Geometry);
+            MarkChanged(drawingex, WhatsChanging.Geometry);
         }
 
         /// <summary>
@@ -358,7 +358,7 @@ namespace SylaNor.Maps.Source
                 }
             }
             drawingex.DREs = gridlist;
-            ApplyChanges(drawingex, WhatsChanging.Geometry);
+            MarkChanged(drawingex, WhatsChanging.Geometry);
         }
     }
 }

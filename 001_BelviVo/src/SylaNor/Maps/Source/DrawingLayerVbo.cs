@@ -37,10 +37,10 @@ namespace SylaNor.Maps.Source
 
             base.Init(markEx, mapcontrol, progress);
 
-            ApplyChanges(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
+            MarkChanged(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
         }
 
-        public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatsChanged)
+        public override void MarkChanged(IMarkEx markEx, WhatsChanging whatsChanged)
         {
             this.Visible = !markEx.Hidden;
 
@@ -66,13 +66,13 @@ namespace SylaNor.Maps.Source
             }
 
 
-            base.ApplyChanges(markEx, whatsChanged);
+            base.MarkChanged(markEx, whatsChanged);
 
             // A render is requested after every change, even when no buffers were rebuilt.
             this._mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
 
-        public async override Task HitTestAsync(object parameter, List<IMarkEx> hits)
+        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea area)
             {

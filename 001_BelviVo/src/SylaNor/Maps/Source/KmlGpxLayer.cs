@@ -93,7 +93,7 @@ namespace SylaNor.Maps.Source {
         /// tolerance is a fifth of the area width, so a 100 m wide click area accepts points within
         /// 20 m of its center.
         /// </summary>
-        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits) {
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits) {
             if(parameter is LocationArea area) {
                 foreach(IMarkEx track in _tracks) {
                     if(area.IsIntersecting(track.BoundingBox)) {

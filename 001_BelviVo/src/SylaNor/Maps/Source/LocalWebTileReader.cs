@@ -26,12 +26,12 @@ namespace SylaNor.Maps.Source {
         /// Only a changed URL rebuilds the tile manager. Other changes go straight to the base
         /// class.
         /// </summary>
-        public override void ApplyChanges(IMarkEx markex, WhatsChanging msg) {
+        public override void MarkChanged(IMarkEx markex, WhatsChanging msg) {
             if((markex.Mark as MapItem).Url != _url) { // url changed again
                 _url = (markex.Mark as MapItem).Url;
                 StartManager((MapItem)markex.Mark);
             }
-            base.ApplyChanges(markex, msg);
+            base.MarkChanged(markex, msg);
         }
 
         private void StartManager(MapItem map) {

@@ -13,7 +13,7 @@ using SylaNor.Maps.World;
 using Directory = System.IO.Directory;
 using File = System.IO.File;
 using Path = System.IO.Path;
-using IMapControl = kG.S77;
+using IMapControl = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Source
 			{
 				return 1.0;
 			}
-			LocationArea area = layer.GetGlobeTiles().First();
+			LocationArea area = layer.GetTileAreas().First();
 			double ratio = area.Height / area.Width;
 			if (area.Unit == eUnits.Pixel)
 			{
@@ -198,7 +198,7 @@ namespace SylaNor.Maps.Source
 		{
 			// Pixel Y counts from the top, while the coordinate counts from the bottom: in a
 			// 1000-pixel-high bitmap, Y 200 becomes 800.
-			return layer.ConvertToLatLon(new Coordinate(layer.BitmapSizePixel.Height - point.Y.Value, point.X.Value, eUnits.Pixel));
+			return layer.ProjectCoordinate(new Coordinate(layer.BitmapSizePixel.Height - point.Y.Value, point.X.Value, eUnits.Pixel));
 		}
 
 		public static LocationArea ToPixelArea(this IMapControl layer, LocationArea area)
@@ -220,14 +220,14 @@ namespace SylaNor.Maps.Source
 			// the bounding box stays wide enough.
 			float[] xs = new float[8];
 			float[] ys = new float[8];
-			layer.ConvertToPixel(area.Northwest, out xs[0], out ys[0]);
-			layer.ConvertToPixel(area.NortCenter, out xs[1], out ys[1]);
-			layer.ConvertToPixel(area.Northeast, out xs[2], out ys[2]);
-			layer.ConvertToPixel(area.WestCenter, out xs[3], out ys[3]);
-			layer.ConvertToPixel(area.EastCenter, out xs[4], out ys[4]);
-			layer.ConvertToPixel(area.Southwest, out xs[5], out ys[5]);
-			layer.ConvertToPixel(area.SouthCenter, out xs[6], out ys[6]);
-			layer.ConvertToPixel(area.Southeast, out xs[7], out ys[7]);
+			layer.CoordinateToPixel(area.Northwest, out xs[0], out ys[0]);
+			layer.CoordinateToPixel(area.NortCenter, out xs[1], out ys[1]);
+			layer.CoordinateToPixel(area.Northeast, out xs[2], out ys[2]);
+			layer.CoordinateToPixel(area.WestCenter, out xs[3], out ys[3]);
+			layer.CoordinateToPixel(area.EastCenter, out xs[4], out ys[4]);
+			layer.CoordinateToPixel(area.Southwest, out xs[5], out ys[5]);
+			layer.CoordinateToPixel(area.SouthCenter, out xs[6], out ys[6]);
+			layer.CoordinateToPixel(area.Southeast, out xs[7], out ys[7]);
 			// Casting to int truncates toward zero, so fractional pixel edges are cut.
 			int minX = (int)xs.Min();
 			int maxX = (int)xs.Max();
@@ -244,14 +244,14 @@ namespace SylaNor.Maps.Source
 		{
 			if (area.Unit == eUnits.Pixel)
 			{
-				Coordinate northwest = layer.ConvertToLatLon(area.Northwest);
-				Coordinate southwest = layer.ConvertToLatLon(area.Southwest);
-				Coordinate northeast = layer.ConvertToLatLon(area.Northeast);
-				Coordinate southeast = layer.ConvertToLatLon(area.Southeast);
-				Coordinate northCenter = layer.ConvertToLatLon(area.NortCenter);
-				Coordinate southCenter = layer.ConvertToLatLon(area.SouthCenter);
-				Coordinate westCenter = layer.ConvertToLatLon(area.WestCenter);
-				Coordinate eastCenter = layer.ConvertToLatLon(area.EastCenter);
+				Coordinate northwest = layer.ProjectCoordinate(area.Northwest);
+				Coordinate southwest = layer.ProjectCoordinate(area.Southwest);
+				Coordinate northeast = layer.ProjectCoordinate(area.Northeast);
+				Coordinate southeast = layer.ProjectCoordinate(area.Southeast);
+				Coordinate northCenter = layer.ProjectCoordinate(area.NortCenter);
+				Coordinate southCenter = layer.ProjectCoordinate(area.SouthCenter);
+				Coordinate westCenter = layer.ProjectCoordinate(area.WestCenter);
+				Coordinate eastCenter = layer.ProjectCoordinate(area.EastCenter);
 				LocationArea geoArea = new LocationArea();
 				geoArea.North = new List<double> { northwest.Latitude, northeast.Latitude, northCenter.Latitude }.Max();
 				geoArea.South = new List<double> { southwest.Latitude, southeast.Latitude, southCenter.Latitude }.Min();

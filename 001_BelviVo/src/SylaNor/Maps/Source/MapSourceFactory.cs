@@ -17,7 +17,7 @@ using Directory = System.IO.Directory;
 using File = System.IO.File;
 using Path = System.IO.Path;
 using MessageBoxType = Eto.Forms.MessageBoxType;
-using IMapControl = kG.S77;
+using IMapControl = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {

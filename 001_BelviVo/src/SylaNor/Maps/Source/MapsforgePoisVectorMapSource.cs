@@ -148,12 +148,12 @@ CREATE TABLE IF NOT EXISTS poi_categories
             _mapex.PoiSource = _poiSource;
 
             base.Init(markEx, mapControl, reportprogress);
-            OnUpdate();
+            Refresh();
         }
 
-        public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatschanging)
+        public override void MarkChanged(IMarkEx markEx, WhatsChanging whatschanging)
         {
-            base.ApplyChanges(markEx, whatschanging);
+            base.MarkChanged(markEx, whatschanging);
 
             _mapItem = (MapItem)markEx.Mark;
             _vmapSettings = _mapItem.Vecmapsettings;
@@ -173,7 +173,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             }
         }
 
-        public override void OnUpdate()
+        public override void Refresh()
         {
             RenderStatistic = "(" + _poisRenderer.Count + " POI)";
         }
@@ -191,7 +191,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             Clear();
         }
 
-        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             _poisRenderer.CollectMarksAtPoint(parameter, hits);
         }

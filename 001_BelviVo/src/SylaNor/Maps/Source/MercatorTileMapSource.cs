@@ -16,7 +16,7 @@ using LanraVia.Tiles;
 using static LanraVia.Tiles.WebTiles;
 
 using DirectBitmap = kG.RasterImage;
-using MapLayer = kG.S77;
+using MapLayer = kG.IMapRenderer;
 using BelviVo.UI;
 
 namespace SylaNor.Maps.Source
@@ -78,7 +78,7 @@ namespace SylaNor.Maps.Source
             _calPointInterpolator = new CalibrationPointInterpolation(calibration, ProjectionMap, MarkEx.Mark.Name);
         }
 
-        public override List<LocationArea> GetGlobeTiles()
+        public override List<LocationArea> GetTileAreas()
         {
             return _globe;
         }
@@ -88,9 +88,9 @@ namespace SylaNor.Maps.Source
             _tileLoader?.Dispose();
         }
 
-        public override async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, MapLayer mainlayer, CancellationToken cancellationtoken)
+        public override async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, MapLayer mainlayer, CancellationToken cancellationtoken)
         {
-            if (! await base.RenderTileAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
+            if (! await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
             if (null == _tileLoader) return true;
             double _opacity = ((MapItem) MarkEx.Mark).OverlayAlpha;
 
@@ -129,8 +129,8 @@ namespace SylaNor.Maps.Source
                 if (tile.Unit == Units.eUnits.PixelMercator)
                 {
                     var tile_latlon = new LocationArea(tile.North, tile.West, tile.South, tile.East) { Unit = Units.eUnits.PixelMercator };
-                    var north = _mainLayer.ConvertToLatLon(tile_latlon.Northwest);
-                    var south = _mainLayer.ConvertToLatLon(tile_latlon.Southeast);
+                    var north = _mainLayer.ProjectCoordinate(tile_latlon.Northwest);
+                    var south = _mainLayer.ProjectCoordinate(tile_latlon.Southeast);
                     tile_src = new LocationArea(north.Latitude, north.Longitude, south.Latitude, south.Longitude);
                 }
                 else tile_src = tile;

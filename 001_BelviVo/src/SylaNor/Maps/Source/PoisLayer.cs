@@ -67,7 +67,7 @@ namespace SylaNor.Maps.Source
 			_cache?.Dispose();
 		}
 
-		public override void ApplyChanges(IMarkEx markEx, WhatsChanging whatsChanged)
+		public override void MarkChanged(IMarkEx markEx, WhatsChanging whatsChanged)
 		{
 			MarkEx = markEx;  //just for a certainity
 
@@ -111,10 +111,10 @@ namespace SylaNor.Maps.Source
 				}
 			}
 
-			base.ApplyChanges(markEx, whatsChanged);
+			base.MarkChanged(markEx, whatsChanged);
 		}
 
-		public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
+		public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
 		{
 			_poisRenderer.CollectMarksAtPoint(parameter, hits);
 		}

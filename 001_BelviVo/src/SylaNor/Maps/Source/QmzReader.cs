@@ -32,8 +32,8 @@ namespace SylaNor.Maps.Source {
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override List<LocationArea> GetGlobeTiles() {
-            return base.GetGlobeTiles();
+        public override List<LocationArea> GetTileAreas() {
+            return base.GetTileAreas();
         }
     }
 }

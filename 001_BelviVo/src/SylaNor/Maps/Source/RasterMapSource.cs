@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.IMapRenderer;
 using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source {
@@ -50,8 +50,8 @@ namespace SylaNor.Maps.Source {
 
         protected IMapControlQvx1 _mapControl;
 
-        public virtual void OnActivated() { }
-        public virtual void OnDeactivated() { }
+        public virtual void Invalidate() { }
+        public virtual void Clear() { }
         public virtual string RenderStatistic { get; internal set; }
 
         public Size OriginalTilePixelSize { get; protected set; }
@@ -110,10 +110,10 @@ namespace SylaNor.Maps.Source {
                 for (int xWest = 0; xWest <= segments; xWest++) {
                     double geoLonWest = coords.West + xWest * segmentWidth;
                     var source = new Coordinate(geoLatNorth, geoLonWest) { Unit = coords.Unit };
-                    Coordinate target = _mainLayer.ConvertToLatLon(source);
+                    Coordinate target = _mainLayer.ProjectCoordinate(source);
                     float xOnBmp, yOnBmp;
 
-                    ConvertToPixel(target, out xOnBmp, out yOnBmp);
+                    CoordinateToPixel(target, out xOnBmp, out yOnBmp);
                     
                     // For example, xOnBmp 150 with Left 100 and Width 200 gives 0.25; points
                     // outside the cut rect are pinned to 0 or 1 below.
@@ -242,17 +242,17 @@ namespace SylaNor.Maps.Source {
 
             if (Boundingbox.IsGlobal) return;
 
-            var vectors = GetGlobeTiles();
+            var vectors = GetTileAreas();
             if (vectors == null) return;
 
             var renderer = new WaysRenderer(_mapControl);
             RenderObjectTools.AddUnique(RenderObjectsWorld, renderer);
 
             LocationArea abb = new LocationArea(vectors);
-            Coordinate c = ConvertToLatLon(abb.Northwest);
-            Coordinate d = ConvertToLatLon(abb.Southwest);
-            Coordinate a = ConvertToLatLon(abb.Northeast);
-            Coordinate b = ConvertToLatLon(abb.Southeast);
+            Coordinate c = ProjectCoordinate(abb.Northwest);
+            Coordinate d = ProjectCoordinate(abb.Southwest);
+            Coordinate a = ProjectCoordinate(abb.Northeast);
+            Coordinate b = ProjectCoordinate(abb.Southeast);
             
             ListLatLon lle = new ListLatLon() {
                 new LatLon(){Lat = (float)c.Latitude, Lon = (float)c.Longitude},
@@ -330,7 +330,7 @@ namespace SylaNor.Maps.Source {
         /// For an area, a map showing calpoints reports only the calpoints inside it, not the map
         /// itself. Nothing here is awaited, so it completes synchronously.
         /// </summary>
-        public async Task HitTestAsync(object parameter, List<IMarkEx> hits) {
+        public async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits) {
 
             if (parameter is LocationArea) {
 
@@ -355,7 +355,7 @@ namespace SylaNor.Maps.Source {
         /// DrawOrder is only updated when the change is neither calibration nor calpoint
         /// visibility; the tile preparer is told in every case.
         /// </summary>
-        public virtual void ApplyChanges(IMarkEx imark, WhatsChanging reason) {
+        public virtual void MarkChanged(IMarkEx imark, WhatsChanging reason) {
             
             MarkEx = imark;
             Visible = !MarkEx.Hidden;
@@ -387,7 +387,7 @@ namespace SylaNor.Maps.Source {
             Disposed?.Invoke(this, null);
         }
 
-        public virtual void ConvertToPixel(Coordinate source, out float xOnBmp, out float yOnBmp) {
+        public virtual void CoordinateToPixel(Coordinate source, out float xOnBmp, out float yOnBmp) {
             double x, y;
 
             // hier musst du ggf.  'Calibration.MapPixelOffsetInverted = true' im projection objekt setzen
@@ -410,7 +410,7 @@ namespace SylaNor.Maps.Source {
 
         }
         
-        public virtual Coordinate ConvertToLatLon(Coordinate source) {
+        public virtual Coordinate ProjectCoordinate(Coordinate source) {
 
             double x =  source.Longitude;
             // Flips y from bottom-based to top-based: with height 1000, latitude 250 becomes 750.
@@ -443,7 +443,7 @@ namespace SylaNor.Maps.Source {
         /// coordinate tiles are tested against the bounding box enlarged by 1.2 as a margin; any
         /// other unit returns false.
         /// </summary>
-        public virtual async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector reprojectLayer, CancellationToken cancellationToken) {
+        public virtual async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector reprojectLayer, CancellationToken cancellationToken) {
 
             if (tile.FullyCovering)
                 return false;
@@ -473,7 +473,7 @@ namespace SylaNor.Maps.Source {
             return false;
         }
 
-        public virtual void GetDirtyState(out bool IsStaticLayout) {
+        public virtual void CheckState(out bool IsStaticLayout) {
             IsStaticLayout = false;
         }
 
@@ -483,7 +483,7 @@ namespace SylaNor.Maps.Source {
         /// is split along its longer side into whole-number parts: 3000x1000 gives three tiles 1000
         /// wide, 2500x1000 gives two tiles 1250 wide, and a ratio below 2 gives one tile.
         /// </summary>
-        public virtual List<LocationArea> GetGlobeTiles() {
+        public virtual List<LocationArea> GetTileAreas() {
 
             if (_globeTiles == null) {
                 _globeTiles = new List<LocationArea>();
@@ -514,7 +514,7 @@ namespace SylaNor.Maps.Source {
         /// <summary>
         /// Order is NE, NW, SE, SW.
         /// </summary>
-        public List<LocationArea> SplitIntoQuads(LocationArea tile) {
+        public List<LocationArea> GetTileAreas(LocationArea tile) {
             List<LocationArea> tiles = new List<LocationArea>();
             tiles.Add(tile.QuadNorthEast);
             tiles.Add(tile.QuadNorthWest);

@@ -58,7 +58,7 @@ namespace SylaNor.Maps.Source
       return;
     }
 
-    public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
+    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
     {
       if (parameter is LocationArea loc)
       {
@@ -158,7 +158,7 @@ namespace SylaNor.Maps.Source
     /// <summary>
     /// called each time the route changes
     /// </summary>
-    public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void MarkChanged(IMarkEx mark, WhatsChanging whatsChanged)
     {
       if (mark is RouteWaypointEx) // nur Rwp hat sich geaendert
       {
@@ -166,7 +166,7 @@ namespace SylaNor.Maps.Source
         // events only touch the marker.
         if (whatsChanged == WhatsChanging.Changed)
         {
-          ApplyChanges((mark as IMarkPointEx).Parent, whatsChanged);
+          MarkChanged((mark as IMarkPointEx).Parent, whatsChanged);
         }
         else
         {

@@ -6,7 +6,7 @@ using SylaNor.Maps.Scene;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using RectangleLayer = kG.S77;
+using RectangleLayer = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -77,10 +77,10 @@ namespace SylaNor.Maps.Source
             base.Init(map, mapControlQvx, progressfunc);
         }
 
-        public override async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics,
+        public override async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics,
             RectangleLayer mainlayer, CancellationToken cancellationtoken)
         {
-            if (!await base.RenderTileAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
+            if (!await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
 
             // _sourceRect, _isOverlay and _needReproject are used only after the base Draw has
             // returned true for this tile.

@@ -13,7 +13,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using S77Img32 = kG.S77;
+using S77Img32 = kG.IMapRenderer;
 using Img = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
@@ -70,9 +70,9 @@ namespace SylaNor.Maps.Source
             _cache = new ObjectCache<long, Img>(50, "MapTile");
             base.Init(markEx, ctrl, _bw);
         }
-        public override async Task<bool> RenderTileAsync(LanraVia.Geo.LocationArea tile, IGraphicsRendererImg32 graphics, S77Img32 mainlayer, CancellationToken cancellationtoken)
+        public override async Task<bool> RenderAsync(LanraVia.Geo.LocationArea tile, IGraphicsRendererImg32 graphics, S77Img32 mainlayer, CancellationToken cancellationtoken)
         {
-            var areaok = await base.RenderTileAsync(tile, graphics, mainlayer, cancellationtoken);
+            var areaok = await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken);
             if (!areaok)
                 return false;
 

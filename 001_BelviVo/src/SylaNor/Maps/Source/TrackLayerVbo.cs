@@ -36,7 +36,7 @@ namespace SylaNor.Maps.Source
             Refresh();
         }
 
-        public override Task HitTestAsync(object a, List<IMarkEx> b)
+        public override Task UpdateMarksAsync(object a, List<IMarkEx> b)
         {
             if (a is LocationArea area)
             {
@@ -97,7 +97,7 @@ namespace SylaNor.Maps.Source
             set => base.DrawOrder = value;
         }
 
-        public override void ApplyChanges(IMarkEx a, WhatsChanging b)
+        public override void MarkChanged(IMarkEx a, WhatsChanging b)
         {
             // A point edit is forwarded as a change of its parent track, so the line is rebuilt
             // for the whole track; other point changes are ignored.
@@ -105,7 +105,7 @@ namespace SylaNor.Maps.Source
             {
                 if (b == WhatsChanging.Points)
                 {
-                    ApplyChanges((a as IMarkPointEx).Parent, b);
+                    MarkChanged((a as IMarkPointEx).Parent, b);
                     return;
                 }
             }

@@ -15,7 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Eto.Drawing;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -204,23 +204,23 @@ namespace SylaNor.Maps.Source
             }
         }
 
-        public void OnInitialized()
+        public void Clear()
         {
         }
 
         /// <summary>
         /// to be overriden by the actual source
         /// </summary>
-        public virtual void GetDirtyState(out bool needRerender)
+        public virtual void CheckState(out bool needRerender)
         {
             needRerender = false;
         }
 
-        public virtual void OnUpdate()
+        public virtual void Refresh()
         {
         }
 
-        public virtual void OnSceneChanged()
+        public virtual void Invalidate()
         {
         }
 
@@ -236,7 +236,7 @@ namespace SylaNor.Maps.Source
         /// called from the mewreader and probably also after
         /// different mark actions in the maps datatreeview
         /// </summary>
-        public virtual async Task HitTestAsync(object caller, List<IMarkEx> marks)
+        public virtual async Task UpdateMarksAsync(object caller, List<IMarkEx> marks)
         {
         }
 
@@ -245,7 +245,7 @@ namespace SylaNor.Maps.Source
             return mark.IsSame(MarkEx);
         }
 
-        public virtual void ApplyChanges(IMarkEx mark, WhatsChanging e)
+        public virtual void MarkChanged(IMarkEx mark, WhatsChanging e)
         {
             // A coordinate change swaps only the Mark inside the existing MarkEx; any other change
             // replaces MarkEx itself.
@@ -275,7 +275,7 @@ namespace SylaNor.Maps.Source
         /// restores from the cache or renders if cache is empty
         /// cache is not yet supported
         /// </summary>
-        public async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector renderer, CancellationToken cancellationtoken)
+        public async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector renderer, CancellationToken cancellationtoken)
         {
             // A hidden source returns false without touching the tile.
             if (!Visible)
@@ -313,8 +313,8 @@ namespace SylaNor.Maps.Source
                 height = tile.Height;
                 // _tile is rebuilt in latitude and longitude through the main layer, so WebTile
                 // and the scene level work in geographic coordinates.
-                var nw0 = _mainLayer.ConvertToLatLon(tile.Northwest);
-                var se0 = _mainLayer.ConvertToLatLon(tile.Southeast);
+                var nw0 = _mainLayer.ProjectCoordinate(tile.Northwest);
+                var se0 = _mainLayer.ProjectCoordinate(tile.Southeast);
                 _tile = new LocationArea(nw0.Latitude, nw0.Longitude, se0.Latitude, se0.Longitude) { Level = tile.Level };
             }
             else
@@ -375,7 +375,7 @@ namespace SylaNor.Maps.Source
         /// possible level
         /// </summary>
         /// <returns></returns>
-        public virtual List<LocationArea> GetGlobeTiles()
+        public virtual List<LocationArea> GetTileAreas()
         {
             if (_noproj)
             {
@@ -394,7 +394,7 @@ namespace SylaNor.Maps.Source
             return _globeTiles;
         }
 
-        public List<LocationArea> SplitIntoQuads(LocationArea boundingbox)
+        public List<LocationArea> GetTileAreas(LocationArea boundingbox)
         {
             return new List<LocationArea>
             {
@@ -405,14 +405,14 @@ namespace SylaNor.Maps.Source
             };
         }
 
-        public void ConvertToPixel(Coordinate latlong, out float screenx, out float screeny)
+        public void CoordinateToPixel(Coordinate latlong, out float screenx, out float screeny)
         {
             if (_noproj)
             {
                 // A source that needs reprojection uses the main layer's pixel space instead.
                 if (_needReproject)
                 {
-                    _mainLayer.ConvertToPixel(latlong, out screenx, out screeny);
+                    _mainLayer.CoordinateToPixel(latlong, out screenx, out screeny);
                     return;
                 }
                 ProjectionMap.LatLon2XY(latlong.Latitude, latlong.Longitude, out var x, out var y);
@@ -438,7 +438,7 @@ namespace SylaNor.Maps.Source
         }
 
 
-        public Coordinate ConvertToLatLon(Coordinate screenPos)
+        public Coordinate ProjectCoordinate(Coordinate screenPos)
         {
             if (_noproj)
             {
@@ -499,7 +499,7 @@ namespace SylaNor.Maps.Source
             ys = new float[size];
             for (int i = 0; i < size; i++)
             {
-                ConvertToPixel(new Coordinate(points[i].Lat, points[i].Lon), out xs[i], out ys[i]);
+                CoordinateToPixel(new Coordinate(points[i].Lat, points[i].Lon), out xs[i], out ys[i]);
             }
         }
 
@@ -510,7 +510,7 @@ namespace SylaNor.Maps.Source
             ys = new float[size];
             for (int i = 0; i < size; i++)
             {
-                ConvertToPixel(new Coordinate(points[i]), out xs[i], out ys[i]);
+                CoordinateToPixel(new Coordinate(points[i]), out xs[i], out ys[i]);
             }
         }
 
@@ -525,12 +525,12 @@ namespace SylaNor.Maps.Source
             if (isarea)
             {
                 var center = points.Center;
-                ConvertToPixel(new Coordinate(center), out xtext, out ytext);
+                CoordinateToPixel(new Coordinate(center), out xtext, out ytext);
                 return true;
             }
             else
             {
-                ConvertToPixel(new Coordinate(points[size / 2]), out xtext, out ytext);
+                CoordinateToPixel(new Coordinate(points[size / 2]), out xtext, out ytext);
                 // type must be non-null on this path. "street" must match exactly apart from case,
                 // while "mountainpass" may appear anywhere in type. xtext and ytext stay set even
                 // when false is returned.

@@ -46,12 +46,12 @@ namespace SylaNor.Maps.Source
     {
       return MapmarksRenderer.ContainsMark(clickedwp);
     }
-    public override void ApplyChanges(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void MarkChanged(IMarkEx mark, WhatsChanging whatsChanged)
     {
       MapmarksRenderer.Update(mark, whatsChanged);
       _mapControl.RenderLoopController(eRenderLoopFlags.Render);
     }
-    public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
+    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
     {
       MapmarksRenderer.CollectMarksInArea(parameter, hits);
     }

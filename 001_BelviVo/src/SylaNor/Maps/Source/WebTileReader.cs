@@ -23,14 +23,14 @@ namespace SylaNor.Maps.Source {
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void ApplyChanges(IMarkEx markex, WhatsChanging msg) {
+        public override void MarkChanged(IMarkEx markex, WhatsChanging msg) {
             // A new manager is built only when the flags change, because the cache choice is made
             // from the map when the manager is created.
             if(markex.Mark.Flags != _flags) {
                 _flags = (int)markex.Mark.Flags;
                 StartManager((MapItem)markex.Mark);
             }
-            base.ApplyChanges(markex, msg);
+            base.MarkChanged(markex, msg);
 
 
         }

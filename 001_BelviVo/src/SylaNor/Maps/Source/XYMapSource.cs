@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Source
                 for (int i = 0; i < segment.Count; i++)
                 {
                     float x, y;
-                    mapsource.ConvertToPixel(segment[i].Coordinate, out x, out y);
+                    mapsource.CoordinateToPixel(segment[i].Coordinate, out x, out y);
 
                     xlist.Add(x);
                     ylist.Add(y);
@@ -180,7 +180,7 @@ namespace SylaNor.Maps.Source
                 }
             }
         }
-        public void ConvertToPixel(Coordinate coordinat, out float x, out float y)
+        public void CoordinateToPixel(Coordinate coordinat, out float x, out float y)
         {
             // The chart maps Latitude to height above the baseline _heightGraph, with y growing
             // downward. For example, baseline 200 and value 50 give y 150.

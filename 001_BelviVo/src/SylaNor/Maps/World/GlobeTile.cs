@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using TileMap2Maps = kG.S77;
+using TileMap2Maps = kG.IMapRenderer;
 using static OpenTK.Graphics.OpenGL.GL;
 using Img32 = kG.RasterImage;
 
@@ -237,7 +237,7 @@ namespace SylaNor.Maps.World
 					// FullyCovering is reset before each layer, since a layer's RenderTileAsync may
 					// change it.
 					_area.FullyCovering = false;
-					await layer.RenderTileAsync(_area, ir, null, CancellationToken.None);
+					await layer.RenderAsync(_area, ir, null, CancellationToken.None);
 
 					// Raster overlays get their alpha applied for every format except JPEG.
 					if (layer is RasterMapSource && exportparameter.Format != MapExportFormat.Raster_Jpg)

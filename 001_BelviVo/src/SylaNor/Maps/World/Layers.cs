@@ -3,7 +3,7 @@ using LanraVia.Db;
 using LanraVia.Dems;
 using SylaNor.Maps.Source;
 using System.Linq;
-using Layer = kG.S77;
+using Layer = kG.IMapRenderer;
 
 namespace SylaNor.Maps.World
 {

@@ -16,7 +16,7 @@ using System.Threading;
 using OpenTK.Graphics.OpenGL;
 using LanraVia.Db.Style;
 using Imaging;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.IMapRenderer;
 using SceneImage = kG.RasterImage;
 using SizeF = Eto.Drawing.SizeF;
 
@@ -703,7 +703,7 @@ namespace SylaNor.Maps.World
 					if (mm.Markex.Mark.IsInternalCursor())
 						return;
 					IMark mark = mm.Markex.Mark;
-					bm.ConvertToPixel((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
+					bm.CoordinateToPixel((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
 
 					foreach (var tx in mm.Textures) {
 						if (tx.Flag == TextureType.IconMarkStyle) {

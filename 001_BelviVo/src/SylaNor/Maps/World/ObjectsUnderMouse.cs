@@ -8,7 +8,7 @@ using SylaNor.Maps.Source;
 using OpenTK;
 using System.Linq;
 using System.Threading.Tasks;
-using MarkLayerObject = kG.S77;
+using MarkLayerObject = kG.IMapRenderer;
 
 namespace SylaNor.Maps.World {
     public class ObjectsUnderMouse {
@@ -56,7 +56,7 @@ namespace SylaNor.Maps.World {
             _found = new List<IMarkEx>();
             foreach (MarkLayerObject w in _mapControlQvx1.Layer) {
                 if (w.Visible) {
-                    await w.HitTestAsync(l, _found);
+                    await w.UpdateMarksAsync(l, _found);
                 }
             }
             OnFoundObjects?.Invoke(_found);
@@ -68,7 +68,7 @@ namespace SylaNor.Maps.World {
         /// </summary>
         public void CheckMaps(Coordinate coordinate, List<IMarkEx> found) {        //Testet ob man auf einem Filter klickt
             foreach (var m in _mapControlQvx1.Layer.Where((m) => m.MarkEx is MapEx).ToList()) {
-                m.HitTestAsync(coordinate, found);
+                m.UpdateMarksAsync(coordinate, found);
             }
             if (!(found.Contains(_mapControlQvx1.Layer.Basemap.MarkEx))
                 && !(_mapControlQvx1.Layer.Basemap is CyterixReaderMultiSkia)  //Es darf nicht die OtkMap sein, nur Filter anprüfen bei QMVs, ansonsten friert alles ein, weil ziemlich viele Dateien
@@ -121,7 +121,7 @@ namespace SylaNor.Maps.World {
                         }
                         int count = found.Count;
                         if (w.Visible) {
-                            await w.HitTestAsync(l, found);
+                            await w.UpdateMarksAsync(l, found);
                         }
                         // Each layer is flagged with whether it added at least one hit in this
                         // pass.

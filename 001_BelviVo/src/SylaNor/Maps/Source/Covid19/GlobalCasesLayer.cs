@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Source.Covid19
             base.Init(marke, mapControl, report);
         }
 
-        public override void ApplyChanges(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
+        public override void MarkChanged(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
         {
             // Only a centre change rebuilds the markers; other changes are ignored.
             if (whatwaschanged == WhatsChanging.Center)
@@ -506,7 +506,7 @@ namespace SylaNor.Maps.Source.Covid19
         /// <summary>
         /// Clicks are forwarded to the marker renderer only when the parameter is a LocationArea.
         /// </summary>
-        public override async Task HitTestAsync(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
                 _iconRenderer.CollectMarksInArea(parameter, hits);

@@ -14,7 +14,7 @@ using LanraVia.Maps.Projection;
 using LanraVia.Tiles;
 using SylaNor.Maps.Scene;
 using SQLite;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.IMapRenderer;
 using SceneImage = kG.RasterImage;
 
 #nullable enable
@@ -120,9 +120,9 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
     /// Draws the 512-pixel tiles that cover _sourceRect at the tile's level. They go into graphics
     /// directly, or into a scratch image that RenderTile reprojects.
     /// </summary>
-    public override async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector mainlayer, CancellationToken cancellationtoken)
+    public override async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector mainlayer, CancellationToken cancellationtoken)
     {
-        if (!await base.RenderTileAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
+        if (!await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
         try
         {
             // A level outside MinLevel..MaxLevel has no page entry, and the catch then turns the

@@ -9,7 +9,7 @@ using LanraVia.Tiles;
 using Imaging;
 using OpenTK.Graphics.ES11;
 using SylaNor.Maps.Source;
-using ScreenProjector = kG.S77;
+using ScreenProjector = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source.Sqlite
 {
