@@ -21,6 +21,7 @@ using SylaNor.Maps.Source;
 using Newtonsoft.Json.Linq;
 using LanraVia.Gps;
 using Internals;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Dashboard
 {

@@ -42,7 +42,7 @@ namespace SylaNor.Maps.Dashboard
         private int _i;
         private int _ty;
         private int _alpha;
-        private ScreenVector _r;
+        private IntRectangle _r;
         private bool _needVertexbufferupdate;
         private bool _isInit;
 
@@ -214,7 +214,7 @@ namespace SylaNor.Maps.Dashboard
         }
         public virtual bool Hidden { get; set; }
         [Newtonsoft.Json.JsonIgnore]
-        public virtual ScreenVector ViewportSize
+        public virtual IntRectangle ViewportSize
         {
             get
             {
@@ -325,7 +325,7 @@ namespace SylaNor.Maps.Dashboard
         {
             // Does nothing until the viewport has a size, because the alignment maths depends on
             // it, and the texture stays dirty until then.
-            if (ViewportSize.Width == 0 || ViewportSize.Height == 0)
+            if (ViewportSize.Width == 0 || ViewportSize.GetHeight() == 0)
             {
                 return;
             }
@@ -370,7 +370,7 @@ namespace SylaNor.Maps.Dashboard
             {
                 // Top alignment counts from the far edge of the viewport, leaving TopOffset as a
                 // gap.
-                Y = ViewportSize.Height - Height - TopOffset;
+                Y = ViewportSize.GetHeight() - Height - TopOffset;
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.Right))
             {
@@ -432,7 +432,7 @@ namespace SylaNor.Maps.Dashboard
             Y = Y + y;
             ClampPosition();
             Allign = Allign.SetOrClearFlag(PanelAllign.Right, X == ViewportSize.Width - Width);
-            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.Height - Height);
+            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.GetHeight() - Height);
         }
 
         private void ClampPosition()
@@ -451,9 +451,9 @@ namespace SylaNor.Maps.Dashboard
             {
                 Y = 0;
             }
-            if (Y + Height >= ViewportSize.Height)
+            if (Y + Height >= ViewportSize.GetHeight())
             {
-                Y = ViewportSize.Height - Height;
+                Y = ViewportSize.GetHeight() - Height;
             }
         }
 

@@ -16,6 +16,7 @@ using BelviVo.Settings;
 using BelviVo.UI.Icons;
 using LanraVia.Localization;
 using Newtonsoft.Json.Linq;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Dashboard
 {

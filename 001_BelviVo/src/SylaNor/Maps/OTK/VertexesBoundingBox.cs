@@ -23,11 +23,11 @@ namespace SylaNor.Maps.OTK
         /// nothing of it can be drawn. An empty box is outside; with no viewport known yet (size 0)
         /// nothing is.
         /// </summary>
-        public bool IsOutsideViewport(IMapControlQvx1 mapControl, ScreenVector viewport)
+        public bool IsOutsideViewport(IMapControlQvx1 mapControl, kG.IntRectangle viewport)
         {
             if (_isEmpty)
                 return true;
-            if (viewport.Width == 0 && viewport.Height == 0)
+            if (viewport.Width == 0 && viewport.GetHeight() == 0)
                 return false;
 
             float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
@@ -42,7 +42,7 @@ namespace SylaNor.Maps.OTK
             }
 
             return maxX < viewport.X || minX > viewport.X + viewport.Width
-                || maxY < viewport.Y || minY > viewport.Y + viewport.Height;
+                || maxY < viewport.Y || minY > viewport.Y + viewport.GetHeight();
         }
     }
 }

@@ -8,6 +8,7 @@ using SylaNor.Maps.World;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene {
     /// <summary>

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using LanraVia.Geo;
 using LanraVia.Db;
 using Imaging;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene
 {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using LanraVia.Geo;
 using Imaging;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene
 {

@@ -5,6 +5,7 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Primitives;
 using Internals;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {

@@ -19,6 +19,7 @@ using Imaging;
 using ScreenProjector = kG.IMapRenderer;
 using SceneImage = kG.RasterImage;
 using SizeF = Eto.Drawing.SizeF;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {
@@ -865,12 +866,12 @@ namespace SylaNor.Maps.World
 				// Pixels to clip units, where the viewport spans 2: 32 px on an 800 px wide
 				// viewport gives 0.08. A uniform is sent only when the value changes.
 				if (!lastSizePixel.Equals(tx.SizePixel)) {
-					_shader.SetUniform("sizePx", new Vector2(tx.SizePixel.Width / _vpRect.Width * scale, tx.SizePixel.Height / _vpRect.Height * scale));
+					_shader.SetUniform("sizePx", new Vector2(tx.SizePixel.Width / _vpRect.Width * scale, tx.SizePixel.Height / _vpRect.GetHeight() * scale));
 					lastSizePixel = tx.SizePixel;
 				}
 
 				if (!lastOffsetPixel.Equals(tx.OffsetPixel)) {
-					_shader.SetUniform("offsetPx", new Vector2(tx.OffsetPixel.Width / _vpRect.Width * scale, tx.OffsetPixel.Height / _vpRect.Height * scale));
+					_shader.SetUniform("offsetPx", new Vector2(tx.OffsetPixel.Width / _vpRect.Width * scale, tx.OffsetPixel.Height / _vpRect.GetHeight() * scale));
 					lastOffsetPixel = tx.OffsetPixel;
 				}
 				vertexcounter++;

@@ -2,6 +2,7 @@ using LanraVia.Db;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {

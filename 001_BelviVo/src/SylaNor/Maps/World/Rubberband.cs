@@ -9,6 +9,7 @@ using SylaNor.Maps.OTK;
 using System.Collections.Generic;
 using System.Linq;
 using SylaNor.Maps.World.Shape;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World {
     // der Gummizug

@@ -11,6 +11,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using static SylaNor.Maps.OTK.HelperOGL;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {

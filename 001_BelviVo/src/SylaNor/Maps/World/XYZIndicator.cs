@@ -7,6 +7,7 @@ using SylaNor.Maps.OTK;
 using System;
 using System.Collections.Generic;
 using static OpenTK.Graphics.OpenGL.GL;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {

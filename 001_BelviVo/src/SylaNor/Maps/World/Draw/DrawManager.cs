@@ -16,6 +16,7 @@ using SylaNor.Maps.World.Shape;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World.Draw
 {

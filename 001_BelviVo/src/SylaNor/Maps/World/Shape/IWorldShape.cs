@@ -8,6 +8,7 @@ using SylaNor.Maps.OTK;
 
 using Qv7;
 using Internals;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World.Shape
 {
