@@ -41,6 +41,7 @@ namespace SylaNor.Maps
 		void AddPois(params LanraVia.Db.IMarkEx[] pois);
 		void RemovePois(params LanraVia.Db.IMarkEx[] pois);
 		void AddMaps(params LanraVia.Db.IMarkEx[] maps);
+		void RemoveMaps(params LanraVia.Db.IMarkEx[] maps);
 		/// <summary>
 		/// Marks already loaded into the map, filtered by data type.
 		/// </summary>

@@ -452,7 +452,7 @@ namespace SylaNor.Maps
             }
             else if (selection.Datatype == EnumsConsts.eDatatypes.Map)
             {
-                this._mapControlQvx1.lB0O(selection.ToArray());
+                this._mapControlQvx1.RemoveMaps(selection.ToArray());
             }
             else if (selection.IsCategories || selection.IsDbs)
             {

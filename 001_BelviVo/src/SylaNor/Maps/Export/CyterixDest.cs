@@ -41,7 +41,7 @@ namespace SylaNor.Maps.Export
             _parameter.Prepare.MaxAreaPixelPage = LocationArea.MaxPixel;
             _parameter.Prepare.SizeOnePageMM = null;
 
-            await mapcontrol.PreparePagesAndMapInfo(parameter, true);
+            await mapcontrol.ExportMap(parameter, true);
         }
 
         bool IDestination.ValidateParameter(out string a)
@@ -183,8 +183,8 @@ namespace SylaNor.Maps.Export
                         // Pages are prepared twice per level: first with the flag set (as in
                         // PrepareExport), then with it cleared, which is the pass expected to hand
                         // tiles to ProcessTileAction.
-                        await mapcontrol.PreparePagesAndMapInfo(_parameter, true);
-                        await mapcontrol.PreparePagesAndMapInfo(_parameter, false);
+                        await mapcontrol.ExportMap(_parameter, true);
+                        await mapcontrol.ExportMap(_parameter, false);
 
                         vecMap.Connection.Execute("COMMIT;");
 

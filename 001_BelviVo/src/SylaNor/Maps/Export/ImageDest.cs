@@ -76,7 +76,7 @@ namespace SylaNor.Maps.Export
                     var dy = (y * img.GetHeight()) - firstPage.out_offset_y;
                     dest.Paste(img, (int)dx, (int)dy, false);
                 };
-                await mapcontrol.PrepareExport(_parameter, false);
+                await mapcontrol.ExportMap(_parameter, false);
                 if (_parameter.Status == ExportStatus.Success)
                 {
                     _parameter.ReportProgress("Save to disk...", eReportStatus.New_Time, 0);

@@ -77,7 +77,7 @@ namespace SylaNor.Maps.Export
                 var bm = image.GetBitmap().ToEtoBitmap();
                 cache.Add(new Tuple<Bitmap, int, int, int>(bm, x, y, page));
             };
-            await Task.Run(() => mapcontrol.PrepareExport(this._parameter, false));
+            await Task.Run(() => mapcontrol.ExportMap(this._parameter, false));
 
             var doc = new PrintDocument();
             doc.PrintSettings = this._settings;

@@ -41,7 +41,7 @@ namespace SylaNor.Maps.Export
       _parameter.Prepare.MaxAreaPixelPage = LanraVia.Geo.LocationArea.MaxPixel;
       _parameter.Prepare.SizeOnePageMM = null;
 
-      await mapcontrol.PrepareCutRangeCalculations(param, true);
+      await mapcontrol.ExportMap(param, true);
     }
 
     bool IDestination.ValidateParameter(out string message)
@@ -142,10 +142,10 @@ namespace SylaNor.Maps.Export
               // ExportLevel is overwritten on each pass and restored after the loop, so later
               // reads see the user's chosen level.
               _parameter.ExportLevel = maxZoom;
-              await mapcontrol.PrepareCutRangeCalculations(_parameter, true);
+              await mapcontrol.ExportMap(_parameter, true);
               // The first call recomputes the cut ranges for the new level and the second renders
               // it; each pass feeds tiles through ProcessTileAction into the open package.
-              await mapcontrol.PrepareCutRangeCalculations(_parameter, false);
+              await mapcontrol.ExportMap(_parameter, false);
               // Cancellation is only checked after a full level, so a started level always
               // finishes before the loop stops.
               if (_parameter.Status == ExportStatus.Cancelled)
