@@ -79,7 +79,7 @@ namespace SylaNor.Maps.Source
 
         private void LoadRenderThemeStuff()
         {
-            // The theme is reloaded only when its name changes. ApplyChanges clears the stored name
+            // The theme is reloaded only when its name changes. MarkChanged clears the stored name
             // to force a reload.
             var renderThemeName = _map.Vecmapsettings.RenderTheme;
             if (_renderThemeName != renderThemeName)

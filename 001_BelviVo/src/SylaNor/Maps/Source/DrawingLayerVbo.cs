@@ -32,7 +32,7 @@ namespace SylaNor.Maps.Source
         public override void Init(IMarkEx markEx, IMapControlQvx1 mapcontrol, ReportProgressDelegate progress)
         {
             this._renderer = new WaysRenderer(mapcontrol);
-            // The renderer must exist before the base Init runs, because ApplyChanges below uses it.
+            // The renderer must exist before the base Init runs, because MarkChanged below uses it.
             RenderObjectTools.AddUnique(RenderObjectsWorld, _renderer);
 
             base.Init(markEx, mapcontrol, progress);

@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Source
             if (null == _tileLoader) return true;
             double _opacity = ((MapItem) MarkEx.Mark).OverlayAlpha;
 
-            // here no overlays, this done in base.RenderTileAsync, here only standard tiles source
+            // here no overlays, this done in base.RenderAsync, here only standard tiles source
             int x = (int)(tile.West / tile.Width);
             // Pixel north grows upward from the bitmap bottom while web tile Y counts down from
             // the top, so the row is measured from BitmapSizePixel.Height.

@@ -170,7 +170,7 @@ namespace SylaNor.Maps.Source {
             // A null result draws nothing for this tile.
             if (dst != null) {
 
-                // The list is built once and cached until ApplyChanges clears it. The first entry
+                // The list is built once and cached until MarkChanged clears it. The first entry
                 // is always Pixel(0,0,0,255); the configured replacement colour is added only when
                 // enabled and nonzero.
                 if (_transparentColors == null) {
@@ -400,7 +400,7 @@ namespace SylaNor.Maps.Source {
                 double preprojectedX, preprojectedY;
                 ProjectionMap.LatLon2XY(source.Latitude, source.Longitude, out preprojectedX, out preprojectedY);
 
-                // The projected pair is passed Y first here and in ConvertToLatLon; both
+                // The projected pair is passed Y first here and in ProjectCoordinate; both
                 // directions must keep the same order.
                 _calPointInterpolator.ProjectionXY2MappixelXY(preprojectedY, preprojectedX, out x, out y);
             }

@@ -299,7 +299,7 @@ namespace SylaNor.Maps.Source
 
             double west, north, width, height;
             // These flags are recomputed on every render because the main layer's projection can
-            // differ between calls, and ConvertToPixel depends on them.
+            // differ between calls, and CoordinateToPixel depends on them.
             _needReproject = !ProjectionMap.IsSame(_mainLayer.ProjectionMap);
             _isOverlay = !this.IsBaseMap();
             if (tile.Unit == eUnits.MapPixel)

@@ -234,7 +234,7 @@ namespace SylaNor.Maps.World
 			{
 				foreach (var layer in GetLayersNeededForTile(onlymainmap))
 				{
-					// FullyCovering is reset before each layer, since a layer's RenderTileAsync may
+					// FullyCovering is reset before each layer, since a layer's RenderAsync may
 					// change it.
 					_area.FullyCovering = false;
 					await layer.RenderAsync(_area, ir, null, CancellationToken.None);
