@@ -4,7 +4,6 @@ using LanraVia.Geo;
 using OpenTK.Graphics.OpenGL;
 using OpenTK;
 using SylaNor.Maps.World.Shape;
-using Color = LanraVia.Cyterix.Color;
 using Line = LanraVia.Cyterix.Line;
 
 namespace SylaNor.Maps.OTK.VboGeometries
