@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using OpenTK;
 using LanraVia;
-using QvX.AppBase;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps;
@@ -14,6 +13,7 @@ using SylaNor.Maps.World;
 using SylaNor.Maps.World.Draw;
 using SylaNor.Maps.World.Shape;
 using Internals;
+using MapLayer = kG.IMapRenderer;
 
 // MapControl only, basic interface
 namespace SylaNor.Maps
@@ -41,6 +41,7 @@ namespace SylaNor.Maps
 		void AddPois(params LanraVia.Db.IMarkEx[] pois);
 		void RemovePois(params LanraVia.Db.IMarkEx[] pois);
 		void AddMaps(params LanraVia.Db.IMarkEx[] maps);
+		void RemoveMaps(params LanraVia.Db.IMarkEx[] maps);
 		/// <summary>
 		/// Marks already loaded into the map, filtered by data type.
 		/// </summary>

@@ -4,13 +4,11 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Tiles;
-using SylaNor.Maps.PrintSettings;
 using SylaNor.Maps.Source;
 using Newtonsoft.Json;
-using LanraVia.Geo.Utilities;
 using System.Collections.Generic;
 using System.Linq;
-using QvX.PropertyHelper;
+using MarkExSaved = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Export
 {
@@ -138,7 +136,7 @@ namespace SylaNor.Maps.Export
                 foreach (var e in PreviewDrawing.DREs)
                 {
                     var area = new LocationArea(e.Segment);
-                    var areaWgs = mapSource.uIr(area);
+                    var areaWgs = mapSource.ToGeoArea(area);
                     AddPages(areaWgs, area, newPages, true);
                 }
                 Prepare.Pages = newPages;
@@ -146,7 +144,7 @@ namespace SylaNor.Maps.Export
             else
             {
                 Prepare.Pages = new List<Preparation.Page>();
-                var areaWgs = mapSource.uIr(AreaWgs);
+                var areaWgs = mapSource.ToGeoArea(AreaWgs);
                 AddPages(areaWgs,  AreaWgs, Prepare.Pages,false);
             }
         }

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using LanraVia.Geo;
 using Imaging;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene
 {
@@ -31,7 +32,7 @@ namespace SylaNor.Maps.Scene
             _pixel = 20;
             _mapControl = mapControl;
         }
-        public void HandleWhatsChanging(object what, LanraVia.Db.WhatsChanging wc)
+        public void Update(object what, LanraVia.Db.WhatsChanging wc)
         {
             var params1 = what as List<object>;
 
@@ -45,7 +46,7 @@ namespace SylaNor.Maps.Scene
             PrepareShader();
         }
 
-        public void HandleViewChanged(IRenderObject _, RenderContext context, bool __)
+        public void Place(IRenderObject _, ScreenVector context, bool __)
         {
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel)
             {
@@ -55,7 +56,7 @@ namespace SylaNor.Maps.Scene
 
         void PrepareShader()
         {
-            // Stored so HandleViewChanged rebuilds only when the zoom resolution changes.
+            // Stored so OnViewChanged rebuilds only when the zoom resolution changes.
             _resolutionDP = _mapControl.ResolutionDegreePerPixel;
             float st = _style.Size1.StyleSizeToLinePixel()*QvxApp.Settings.Maps.RenderScaleFactor;
             st *= 5;
@@ -63,7 +64,7 @@ namespace SylaNor.Maps.Scene
             // and 0.0001 deg/px gives 0.001 deg.
             double dt = _resolutionDP*st;
             var seg = _segments.ReducedSimple(dt, out var _);
-            _newVA = VboGeometries.Polylines.bKx(seg, _mapControl.WorldShape);
+            _newVA = VboGeometries.Polylines.GetVboUniPolygonDotsFromCoords(seg, _mapControl.WorldShape);
         }
 
         /// <summary>
@@ -74,17 +75,17 @@ namespace SylaNor.Maps.Scene
         {
             if (_newVA != null)
             {
-                _shader = ShaderCache.i2p(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 _vertexArray?.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.pB0B(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
 
             if (_vertexArray != null)
             {
-                _shader = ShaderCache.i2p(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
 
@@ -97,17 +98,17 @@ namespace SylaNor.Maps.Scene
             if (!PrepareVertexArray())
                 return;
             var Offset = new Tuple<string, object>("offset", _mapControl.WorldShape.Offset);
-            _shader.e2P(shader_params, Offset);
-            VboGeometries.Polylines.RK0(_shader, _vertexArray, _style, 1, 3);
+            _shader.SetUniformVariables(shader_params, Offset);
+            VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style, 1, 3);
         }
 
         public void Dispose()
         {
             if (_vertexArray != null)
-                _mapControl.xB0k(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
         }
 
-        public bool TryHitTest(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
+        public bool CanInteract(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
 
         public Vector3 Size { get; set; }
         public bool Hidden { get; set; }

@@ -17,7 +17,7 @@ using Directory = System.IO.Directory;
 using File = System.IO.File;
 using Path = System.IO.Path;
 using MessageBoxType = Eto.Forms.MessageBoxType;
-using IMapControl = kG.S77;
+using IMapControl = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -130,7 +130,7 @@ namespace SylaNor.Maps.Source
 				}
 				else if (extension == kG.lyn.QeBC(10720))
 				{
-					result = CalConverter.VIz(mapfile);
+					result = CalConverter.LoadMapItem(mapfile);
 					new QbrMapReader().Xur(mapfile, result);
 					// Raster formats share one path: calibration from the converter, details from
 					// the format reader, then Layer 10.
@@ -138,23 +138,23 @@ namespace SylaNor.Maps.Source
 				}
 				else if (extension == kG.lyn.QeBC(12656))
 				{
-					result = CalConverter.VIz(mapfile);
+					result = CalConverter.LoadMapItem(mapfile);
 					new EcwMapReader(mapfile).eua(result);
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12680) || extension == kG.lyn.QeBC(12692))
 				{
-					result = CalConverter.VIz(mapfile);
+					result = CalConverter.LoadMapItem(mapfile);
 					using (TiffMapReader tiffMapReader = new TiffMapReader(mapfile))
 					{
-						tiffMapReader.IIe(result);
+						tiffMapReader.CreateMapItem(result);
 					}
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12668) || extension == kG.lyn.QeBC(3430) || extension == kG.lyn.QeBC(3338) || extension == kG.lyn.QeBC(12706))
 				{
-					result = CalConverter.VIz(mapfile);
-					new StandardRasterMapReader(mapfile, 0).Ru3(result);
+					result = CalConverter.LoadMapItem(mapfile);
+					new StandardRasterMapReader(mapfile, 0).AutoCalibrate(result);
 					result.Layer = 10;
 				}
 				else
@@ -163,13 +163,13 @@ namespace SylaNor.Maps.Source
 					// Files with no known extension are probed as a SQLite map first, then as
 					// elevation data; the order decides which reader wins for a file matching
 					// both.
-					if (SqliteMapManager.MIM(mapfile))
+					if (SqliteMapManager.IsSqliteFile(mapfile))
 					{
-						result = SqliteMapManager.cIN(mapfile, reportprogress);
+						result = SqliteMapManager.OpenMapInfo(mapfile, reportprogress);
 					}
 					else if (DemTools.IsDem(mapfile))
 					{
-						result = DemManager.FKZ(mapfile, reportprogress);
+						result = DemManager.FillDemInfos(mapfile, reportprogress);
 					}
 					if (result == null)
 					{
@@ -319,11 +319,11 @@ namespace SylaNor.Maps.Source
 					vectorMap.OpenForRead(mapItem, reportProgress);
 					// Vector maps are drawn by one shared multi-reader holding a child per map.
 					IMapControl multiReader = mapHost.Layer.Find((IMapControl x) => x is ICyterixReader);
-					// A map on layer 0 replaces the existing multi-reader through xB0m, so a new
+					// A map on layer 0 replaces the existing multi-reader through RemoveLayers, so a new
 					// multi-reader is created for it.
 					if (multiReader != null && mapItem.Layer == 0)
 					{
-						mapHost.xB0m(new IMapControl[] { multiReader });
+						mapHost.RemoveLayers(new IMapControl[] { multiReader });
 						multiReader = null;
 					}
 					CyterixReaderChild childReader = new CyterixReaderChild(vectorMap, mapEx, mapHost);
@@ -340,7 +340,7 @@ namespace SylaNor.Maps.Source
 					{
 						mapControl = childReader;
 					}
-					((ICyterixReader)multiReader).GBEf(childReader);
+					((ICyterixReader)multiReader).OpenMapIfRequired(childReader);
 					return mapControl;
 				}
 				if (extension == kG.lyn.QeBC(3430) || extension == kG.lyn.QeBC(3338) || extension == kG.lyn.QeBC(12706))
@@ -349,7 +349,7 @@ namespace SylaNor.Maps.Source
 				}
 				else if (extension == kG.lyn.QeBC(12680) || extension == kG.lyn.QeBC(12692))
 				{
-					mapControl = TiffMapReader.hIh(text);
+					mapControl = TiffMapReader.Create(text);
 				}
 				else if (extension == kG.lyn.QeBC(12632))
 				{
@@ -371,9 +371,9 @@ namespace SylaNor.Maps.Source
 				{
 					mapControl = new QmzReader();
 				}
-				else if (SqliteMapManager.MIM(text))
+				else if (SqliteMapManager.IsSqliteFile(text))
 				{
-					mapControl = SqliteMapManager.bIb(mapItem);
+					mapControl = SqliteMapManager.OpenMapLayer(mapItem);
 				}
 				else if (DemTools.IsDem(text))
 				{

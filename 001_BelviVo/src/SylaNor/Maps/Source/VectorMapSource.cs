@@ -3,9 +3,7 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using LanraVia.Geo.Units;
-using LanraVia.Maps.Mapframework;
-using LanraVia.Maps.Mapframework.Marks;
+using static LanraVia.Geo.Units;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;
 using LanraVia.Tiles;
@@ -17,6 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Eto.Drawing;
+using ScreenProjector = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -117,12 +116,12 @@ namespace SylaNor.Maps.Source
         {
             get
             {
-                return !RenderObjectTools.AreScreenVisible(RenderObjectsWorld);
+                return !RenderObjectTools.GetListVisibility(RenderObjectsWorld);
             }
 
             set
             {
-                RenderObjectTools.SetWorldVisibility(RenderObjectsWorld, !value);
+                RenderObjectTools.SetListVisibility(RenderObjectsWorld, !value);
             }
         }
 
@@ -205,23 +204,23 @@ namespace SylaNor.Maps.Source
             }
         }
 
-        public void OnInitialized()
+        public void Clear()
         {
         }
 
         /// <summary>
         /// to be overriden by the actual source
         /// </summary>
-        public virtual void GetDefaultFlag(out bool needRerender)
+        public virtual void CheckState(out bool needRerender)
         {
             needRerender = false;
         }
 
-        public virtual void OnUpdate()
+        public virtual void Refresh()
         {
         }
 
-        public virtual void OnSceneChanged()
+        public virtual void Invalidate()
         {
         }
 
@@ -246,7 +245,7 @@ namespace SylaNor.Maps.Source
             return mark.IsSame(MarkEx);
         }
 
-        public virtual void ApplyChange(IMarkEx mark, WhatsChanging e)
+        public virtual void MarkChanged(IMarkEx mark, WhatsChanging e)
         {
             // A coordinate change swaps only the Mark inside the existing MarkEx; any other change
             // replaces MarkEx itself.
@@ -266,7 +265,7 @@ namespace SylaNor.Maps.Source
             // last, after the render objects are released.
             TilePreparer.Dispose();
             RenderObjectScreen?.Dispose();
-            RenderObjectTools.Dispose(RenderObjectsWorld);
+            RenderObjectTools.DisposeList(RenderObjectsWorld);
             Disposed?.Invoke(this, null);
         }
 
@@ -276,7 +275,7 @@ namespace SylaNor.Maps.Source
         /// restores from the cache or renders if cache is empty
         /// cache is not yet supported
         /// </summary>
-        public async Task<bool> RenderTileAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector renderer, CancellationToken cancellationtoken)
+        public async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector renderer, CancellationToken cancellationtoken)
         {
             // A hidden source returns false without touching the tile.
             if (!Visible)
@@ -300,7 +299,7 @@ namespace SylaNor.Maps.Source
 
             double west, north, width, height;
             // These flags are recomputed on every render because the main layer's projection can
-            // differ between calls, and ToMapPixel depends on them.
+            // differ between calls, and CoordinateToPixel depends on them.
             _needReproject = !ProjectionMap.IsSame(_mainLayer.ProjectionMap);
             _isOverlay = !this.IsBaseMap();
             if (tile.Unit == eUnits.MapPixel)
@@ -314,8 +313,8 @@ namespace SylaNor.Maps.Source
                 height = tile.Height;
                 // _tile is rebuilt in latitude and longitude through the main layer, so WebTile
                 // and the scene level work in geographic coordinates.
-                var nw0 = _mainLayer.ToLatLon(tile.Northwest);
-                var se0 = _mainLayer.ToLatLon(tile.Southeast);
+                var nw0 = _mainLayer.ProjectCoordinate(tile.Northwest);
+                var se0 = _mainLayer.ProjectCoordinate(tile.Southeast);
                 _tile = new LocationArea(nw0.Latitude, nw0.Longitude, se0.Latitude, se0.Longitude) { Level = tile.Level };
             }
             else
@@ -376,7 +375,7 @@ namespace SylaNor.Maps.Source
         /// possible level
         /// </summary>
         /// <returns></returns>
-        public virtual List<LocationArea> GetGlobeTiles()
+        public virtual List<LocationArea> GetTileAreas()
         {
             if (_noproj)
             {
@@ -395,7 +394,7 @@ namespace SylaNor.Maps.Source
             return _globeTiles;
         }
 
-        public List<LocationArea> SplitIntoQuads(LocationArea boundingbox)
+        public List<LocationArea> GetTileAreas(LocationArea boundingbox)
         {
             return new List<LocationArea>
             {
@@ -406,14 +405,14 @@ namespace SylaNor.Maps.Source
             };
         }
 
-        public void ToMapPixel(Coordinate latlong, out float screenx, out float screeny)
+        public void CoordinateToPixel(Coordinate latlong, out float screenx, out float screeny)
         {
             if (_noproj)
             {
                 // A source that needs reprojection uses the main layer's pixel space instead.
                 if (_needReproject)
                 {
-                    _mainLayer.ToMapPixel(latlong, out screenx, out screeny);
+                    _mainLayer.CoordinateToPixel(latlong, out screenx, out screeny);
                     return;
                 }
                 ProjectionMap.LatLon2XY(latlong.Latitude, latlong.Longitude, out var x, out var y);
@@ -439,7 +438,7 @@ namespace SylaNor.Maps.Source
         }
 
 
-        public Coordinate ToLatLon(Coordinate screenPos)
+        public Coordinate ProjectCoordinate(Coordinate screenPos)
         {
             if (_noproj)
             {
@@ -500,7 +499,7 @@ namespace SylaNor.Maps.Source
             ys = new float[size];
             for (int i = 0; i < size; i++)
             {
-                ToMapPixel(new Coordinate(points[i].Lat, points[i].Lon), out xs[i], out ys[i]);
+                CoordinateToPixel(new Coordinate(points[i].Lat, points[i].Lon), out xs[i], out ys[i]);
             }
         }
 
@@ -511,7 +510,7 @@ namespace SylaNor.Maps.Source
             ys = new float[size];
             for (int i = 0; i < size; i++)
             {
-                ToMapPixel(new Coordinate(points[i]), out xs[i], out ys[i]);
+                CoordinateToPixel(new Coordinate(points[i]), out xs[i], out ys[i]);
             }
         }
 
@@ -526,12 +525,12 @@ namespace SylaNor.Maps.Source
             if (isarea)
             {
                 var center = points.Center;
-                ToMapPixel(new Coordinate(center), out xtext, out ytext);
+                CoordinateToPixel(new Coordinate(center), out xtext, out ytext);
                 return true;
             }
             else
             {
-                ToMapPixel(new Coordinate(points[size / 2]), out xtext, out ytext);
+                CoordinateToPixel(new Coordinate(points[size / 2]), out xtext, out ytext);
                 // type must be non-null on this path. "street" must match exactly apart from case,
                 // while "mountainpass" may appear anywhere in type. xtext and ytext stay set even
                 // when false is returned.

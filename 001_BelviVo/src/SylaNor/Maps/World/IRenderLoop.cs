@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using OpenTK;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.Primitives;
+using LanraVia.Primitives;
 using Internals;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {

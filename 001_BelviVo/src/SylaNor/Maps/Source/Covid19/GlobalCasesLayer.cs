@@ -9,11 +9,9 @@ using LanraVia;
 using LanraVia.Db;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using QvX.Import;
 using SylaNor.Maps.World;
 using SylaNor.Maps.Scene;
 using LanraVia.Geo;
-using LanraVia.Geo.Countries;
 using LanraVia.Xy;
 
 namespace SylaNor.Maps.Source.Covid19
@@ -96,9 +94,9 @@ namespace SylaNor.Maps.Source.Covid19
             MaxLevel = 32;
 
             _renderer = new WaysRenderer(mapControl);
-            RenderObjectTools.AddRenderer(RenderObjectsWorld, _renderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _renderer);
             _iconRenderer = new MapmarksRendererWorld(mapControl, "Epi-demic (Johns Hopkins)");
-            RenderObjectTools.AddRenderer(RenderObjectsWorld, _iconRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _iconRenderer);
 
 
             // Stored in a static property, so the last initialised instance wins.
@@ -106,7 +104,7 @@ namespace SylaNor.Maps.Source.Covid19
             base.Init(marke, mapControl, report);
         }
 
-        public override void ChangeNotification(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
+        public override void MarkChanged(IMarkEx mark, LanraVia.Db.WhatsChanging whatwaschanged)
         {
             // Only a centre change rebuilds the markers; other changes are ignored.
             if (whatwaschanged == WhatsChanging.Center)
@@ -115,7 +113,7 @@ namespace SylaNor.Maps.Source.Covid19
             }
         }
 
-        protected async override Task Import(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected async override Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
             // Downloading only happens while no data is held, so later imports reuse the parsed
             // rows.
@@ -128,7 +126,7 @@ namespace SylaNor.Maps.Source.Covid19
                 // failure too.
                 _reportProgress("", LanraVia.eReportStatus.UnBlockProgress, 0);
             }
-            await base.Import(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
         }
 
         async Task DownloadAndImport()
@@ -444,10 +442,10 @@ namespace SylaNor.Maps.Source.Covid19
 
                 // The marker list is replaced in one call after all countries are built, then a
                 // render is requested so the map redraws.
-                _iconRenderer.Clear();
-                _iconRenderer.AddMapmarkRange(waypoints.ToArray());
+                _iconRenderer.ClearAll();
+                _iconRenderer.AddMarks(waypoints.ToArray());
                 _renderer.Invalidate();
-                _mapControl.RenderRequest(eRenderLoopFlags.Render);
+                _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
         }
 
@@ -498,20 +496,20 @@ namespace SylaNor.Maps.Source.Covid19
 
                 }
 
-                _iconRenderer.Clear();
-                _iconRenderer.AddMapmarkRange(waypoints.ToArray());
+                _iconRenderer.ClearAll();
+                _iconRenderer.AddMarks(waypoints.ToArray());
                 _renderer.Invalidate();
-                _mapControl.RenderRequest(eRenderLoopFlags.Render);
+                _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
         }
 
         /// <summary>
         /// Clicks are forwarded to the marker renderer only when the parameter is a LocationArea.
         /// </summary>
-        public override async Task OnClick(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
-                _iconRenderer.OnClick(parameter, hits);
+                _iconRenderer.CollectMarksInArea(parameter, hits);
         }
     }
 }
