@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Declares.Clouds;
+using static LanraVia.Declares.Clouds;
 using LanraVia.Files;
 using LanraVia.Live.Cloud;
 using ZensaLix.Cloud.OneDriveJson;
