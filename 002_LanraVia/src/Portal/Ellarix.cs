@@ -9,6 +9,7 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Navi.Profiles;
 using LanraVia.Xml;
+using LanraVia.Portal.Xml;
 using static LanraVia.Db.EnumsConsts;
 
 namespace LanraVia.Portal

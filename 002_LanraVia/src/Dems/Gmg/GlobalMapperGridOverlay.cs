@@ -442,6 +442,51 @@ namespace LanraVia.Dems.Gmg
             }
         }
 
+        /// <summary>
+        /// Reads tile tileIdx into aDataBuf. A tile starts with its type byte; constant and
+        /// delta-packed tiles follow it with an int value, float tiles with the raw samples. Empty
+        /// tiles, and tiles of the other types, give no value (int.MinValue) for every sample.
+        /// </summary>
+        private unsafe void LoadTile(uint tileIdx, float* aDataBuf)
+        {
+            for (uint i = 0; i < mTileSamples; i++)
+            {
+                aDataBuf[i] = int.MinValue;
+            }
+            if (tileIdx >= mTileInfoList.Count)
+            {
+                return;
+            }
+            var tileInfo = mTileInfoList[(int)tileIdx];
+            var tileBytes = new byte[tileInfo.Item2];
+            mFile.ReadBytes(tileInfo.Item1, tileBytes);
+            fixed (byte* tileData = &tileBytes[0])
+            {
+                var tileType = (TileType_t8)tileData[0];
+                int value = 0;
+                switch (tileType)
+                {
+                    case TileType_t8.eTileConstant:
+                        Memcpy(&value, tileData + 1, sizeof(int));
+                        for (uint i = 0; i < mTileSamples; i++)
+                        {
+                            aDataBuf[i] = value;
+                        }
+                        break;
+                    case TileType_t8.eTileDeltaPacked:
+                        Memcpy(&value, tileData + 1, sizeof(int));
+                        LoadDeltaPackedTile(tileData + 1 + sizeof(int), aDataBuf, value);
+                        break;
+                    case TileType_t8.eTile32BitFloat:
+                        if (tileBytes.Length >= 1 + mTileSamples * sizeof(float))
+                        {
+                            Memcpy(aDataBuf, tileData + 1, (int)mTileSamples * sizeof(float));
+                        }
+                        break;
+                }
+            }
+        }
+
         private void LoadTileIndex(PackedHeader_t aHdr, List<Tuple<uint, int>> aTileInfoList)
         {
             uint numTiles = 0;

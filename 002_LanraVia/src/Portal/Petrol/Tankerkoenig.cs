@@ -101,7 +101,7 @@ namespace LanraVia.Portal.Petrol
                 this._initTask = Task.Run(() =>
                 {
                     progress("Tankerkoenig", eReportStatus.Busy, 0);
-                    var root = HelperX.DeserialiseJsonString<RootobjectTk>(HelperX.ReadTextFromResource(nameof(QvX) + ".Portal.Petrol." + LATEST + ".json"));
+                    var root = HelperX.DeserialiseJsonString<RootobjectTk>(HelperX.ReadTextFromResource("QvX" + ".Portal.Petrol." + LATEST + ".json"));
                     var allstations = root?.AllStations?.ToList();
 
                     _rtree = new RTreePointInsideRect();
