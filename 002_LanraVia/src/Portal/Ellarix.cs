@@ -9,7 +9,6 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Navi.Profiles;
 using LanraVia.Xml;
-using LanraVia.Portal.Xml;
 using static LanraVia.Db.EnumsConsts;
 
 namespace LanraVia.Portal
