@@ -8,6 +8,7 @@ namespace LanraVia.Portal.Weather
 		Today_at_my_location,
 		Five_days_at_my_location,
 		Today_at_mapcursor,
-		Five_days_at_mapcorsor
+		Five_days_at_mapcorsor,
+		None
 	}
 }
