@@ -172,7 +172,7 @@ namespace LanraVia.Cyterix
             var cachesize = PlatformDependant.IsQVM ? "PRAGMA cache_size = 1000" : "PRAGMA cache_size = 5000";
             _connection.Execute(cachesize);
             _connection.Execute("PRAGMA temp_store = MEMORY");
-            _connection.Execute("PRAGMA threads=8");
+            _connection.ExecuteScalar<int>("PRAGMA threads=8");
         }
 
         /// <summary>

@@ -30,7 +30,12 @@ namespace SQLite
             : base(Open(path, readOnly, storeDateTimeAsTicks))
         {
             IsReadOnly = readOnly;
+            // The program's SQL writes text in double quotes (Label LIKE "%...%"); SQLite builds
+            // that default to taking those as column names are set back to reading them as text.
+            SQLitePCL.raw.sqlite3_db_config(Handle, SQLITE_DBCONFIG_DQS_DML, 1, out int _);
         }
+
+        private const int SQLITE_DBCONFIG_DQS_DML = 1013;
 
         private static SQLiteConnectionString Open(string path, bool readOnly, bool storeDateTimeAsTicks)
         {
