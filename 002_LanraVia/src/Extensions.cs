@@ -641,37 +641,5 @@ namespace LanraVia
 
             return (T)Enum.ToObject(typeof(T), valNum);
         }
-
-        // HelperX's range and flag tests, in the form the callers write them: value.IsBetween(a, b),
-        // flags.IsFlagSet(flag).
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsBetween(this double x, double xu, double xo)
-        {
-            return HelperX.IsBetween(x, xu, xo);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsBetween(this int x, int xu, int xo)
-        {
-            return HelperX.IsBetween(x, xu, xo);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsFlagSet(this int v, int flag)
-        {
-            return HelperX.IsFlagSet(v, flag);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsFlagNotSet(this int v, int flag)
-        {
-            return HelperX.IsFlagNotSet(v, flag);
-        }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void FlagSet(this ref int v, int flag, bool setflag)
-        {
-            HelperX.FlagSet(ref v, flag, setflag);
-        }
     }
 }

@@ -17,7 +17,7 @@ using LanraVia;
 
 namespace LanraVia
 {
-    public class HelperX
+    public static class HelperX
     {
         static List<string> _allResourceNames = null;
 
@@ -70,7 +70,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static byte[] ReadImageFromResource(string resourcename, System.Reflection.Assembly assembly = null)
+        public static byte[] ReadImageFromResource(this string resourcename, System.Reflection.Assembly assembly = null)
         {
             try
             {
@@ -334,7 +334,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsSvg(byte[] bytes)
+        public static bool IsSvg(this byte[] bytes)
         {
             if (bytes == null)
                 return false;
@@ -647,7 +647,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static double ArrayGetClosest(List<double> array_of_values, double d)
+        public static double ArrayGetClosest(this List<double> array_of_values, double d)
         {
             for (int i = 0; i <= array_of_values.Count - 1; i++)
             {
@@ -716,7 +716,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string HtmlLink(string link, string name = null, bool always = false)
+        public static string HtmlLink(this string link, string name = null, bool always = false)
         {
             if (name == null)
                 name = link;
@@ -924,7 +924,7 @@ namespace LanraVia
         /// simple hash, 8 hex digits
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetHash8(string text)
+        public static string GetHash8(this string text)
         {
             int sum = 123456789;
             foreach (var b in Encoding.UTF8.GetBytes(text))
@@ -964,7 +964,7 @@ namespace LanraVia
         #region Json-Text serialization
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static T DeserialiseXmlString<T>(string xml, out Exception exception)
+        public static T DeserialiseXmlString<T>(this string xml, out Exception exception)
         {
             try
             {
@@ -984,7 +984,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string SerialiseXmlString<T>(T data, out Exception exception)
+        public static string SerialiseXmlString<T>(this T data, out Exception exception)
         {
             try
             {
@@ -1085,7 +1085,7 @@ namespace LanraVia
         #region Json-Text serialization
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static T DeserialiseJsonString<T>(string json, bool ignoredatetimeparsingerrors = false)
+        public static T DeserialiseJsonString<T>(this string json, bool ignoredatetimeparsingerrors = false)
         {
             try
             {
@@ -1238,13 +1238,13 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void Clip(ref int n, int minValue, int maxValue)
+        public static void Clip(this ref int n, int minValue, int maxValue)
         {
             n = Math.Min(Math.Max(n, minValue), maxValue);
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static int MinIfNotNull(int v1, int v2)
+        public static int MinIfNotNull(this int v1, int v2)
         {
             if (v1 == 0)
                 return v2;
@@ -1254,7 +1254,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static double MinIfNotNull(double v1, double v2)
+        public static double MinIfNotNull(this double v1, double v2)
         {
             if (v1 == 0)
                 return v2;
@@ -1302,7 +1302,7 @@ namespace LanraVia
             return x >= xu && x <= xo;
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsBetween(double x, double xu, double xo)
+        public static bool IsBetween(this double x, double xu, double xo)
         {
             if (xu > xo)
                 return x <= xu && x >= xo;
@@ -1338,7 +1338,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string CreateExeptionMessage(Exception ex, bool incl_stacktrace = true, string title = null)
+        public static string CreateExeptionMessage(this Exception ex, bool incl_stacktrace = true, string title = null)
         {
             if (ex == null) return string.Empty;
             StringBuilder sb = new StringBuilder();
@@ -1387,7 +1387,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void FlagClear(ref int v, int flag)
+        public static void FlagClear(this ref int v, int flag)
         {
             v = v | flag;
             v = v ^ flag;
@@ -1397,7 +1397,7 @@ namespace LanraVia
         /// sicherstellen dass es gesetzt ist
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void FlagSet(ref int v, int flag)
+        public static void FlagSet(this ref int v, int flag)
         {
             v = v | flag;
         }
@@ -1409,7 +1409,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void FlagSet(ref int v, int flag, bool setflag)
+        public static void FlagSet(this ref int v, int flag, bool setflag)
         {
             v = v | flag;
             if (!setflag)
@@ -1425,7 +1425,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsFlagSet(int v, int flag)
+        public static bool IsFlagSet(this int v, int flag)
         {
             return (v & flag) == flag;
         }
@@ -1437,7 +1437,7 @@ namespace LanraVia
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsFlagNotSet(int v, int flag)
+        public static bool IsFlagNotSet(this int v, int flag)
         {
             return (v & flag) == 0;
         }

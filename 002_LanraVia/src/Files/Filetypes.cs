@@ -172,7 +172,7 @@ namespace LanraVia.Files
         /// Unlike the overload above, any single shared bit with subtype is enough (bitwise AND,
         /// not HasFlag).
         /// </summary>
-        public static bool MatchContent(string file, Subtype subtype)
+        public static bool MatchContent(this string file, Subtype subtype)
         {
             // Nothing 
             if (String.IsNullOrEmpty(file))
@@ -195,7 +195,7 @@ namespace LanraVia.Files
         /// <param name="file"></param>
         /// <param name="extensions"></param>
         /// <returns></returns>
-        public static bool MatchExtension(string file, params string[] extensions)
+        public static bool MatchExtension(this string file, params string[] extensions)
         {
             // Suffix test only, so a filter "pbf" also matches "x.osmpbf"; a null file or
             // extensions array throws here.

@@ -29,7 +29,7 @@ namespace LanraVia.Geo
             /// <summary>
             /// The steps a grid may be drawn with, in Unit.
             /// </summary>
-            double[] GridSíze { get; }
+            List<double> GridSíze { get; }
 
             /// <summary>
             /// The projection from WGS84 into the system's grid; for the systems in zones (UTM,
@@ -125,9 +125,9 @@ namespace LanraVia.Geo
             }
         }
 
-        private static readonly double[] MeterGridSteps = { 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000 };
+        private static readonly List<double> MeterGridSteps = new List<double> { 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000 };
 
-        private static readonly double[] DegreeGridSteps = { 1 / 3600.0, 5 / 3600.0, 10 / 3600.0, 30 / 3600.0, 1 / 60.0, 5 / 60.0, 10 / 60.0, 0.5, 1, 2, 5, 10, 15, 30 };
+        private static readonly List<double> DegreeGridSteps = new List<double> { 1 / 3600.0, 5 / 3600.0, 10 / 3600.0, 30 / 3600.0, 1 / 60.0, 5 / 60.0, 10 / 60.0, 0.5, 1, 2, 5, 10, 15, 30 };
 
         private static readonly Regex MeterPair = new Regex(@"^([-+]?\d+(?:[.,]\d+)?)\s*[mE]?\s*[,;\s]\s*([-+]?\d+(?:[.,]\d+)?)\s*[mN]?$", RegexOptions.IgnoreCase);
 
@@ -158,7 +158,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Degree;
 
-            public double[] GridSíze => DegreeGridSteps;
+            public List<double> GridSíze => DegreeGridSteps;
 
             public Proj4 Proj4 => Proj4.CreateProj4("+proj=longlat +datum=WGS84 +no_defs");
 
@@ -388,7 +388,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public virtual string ToString(Coordinate coo)
             {
@@ -503,7 +503,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4
             {
@@ -577,7 +577,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4 => new Utm().Proj4;
 
@@ -642,7 +642,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4 => Proj4.CreateProj4("+proj=somerc +lat_0=46.95240555555556 +lon_0=7.439583333333333 +k_0=1 +x_0=600000 +y_0=200000 +ellps=bessel +towgs84=674.374,15.056,405.346,0,0,0,0 +units=m +no_defs");
 
@@ -701,7 +701,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4 => Proj4.CreateProj4("+proj=lcc +lat_1=49 +lat_2=44 +lat_0=46.5 +lon_0=3 +x_0=700000 +y_0=6600000 +ellps=GRS80 +towgs84=0,0,0,0,0,0,0 +units=m +no_defs");
 

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 namespace LanraVia.Geo
 {
   // -------------------------------------
-  public class Units
+  public static class Units
   {
     [Flags]
     public enum eUnits
@@ -302,7 +302,7 @@ namespace LanraVia.Geo
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringDist(double s_meter, bool no_unit = false, bool meter_below_1km = false, bool empty_if_0 = false, bool dont_round_meter = false)
+    public static string ToStringDist(this double s_meter, bool no_unit = false, bool meter_below_1km = false, bool empty_if_0 = false, bool dont_round_meter = false)
     {
       // The distance is converted into the chosen display unit: meters to km, then divided by the
       // km size of one display unit.
@@ -461,7 +461,7 @@ namespace LanraVia.Geo
 
     // ToStringSpeed
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringSpeed(double s_kmh, bool no_unit = false, bool speed_is_metersecond = false)
+    public static string ToStringSpeed(this double s_kmh, bool no_unit = false, bool speed_is_metersecond = false)
     {
       if (Double.IsNaN(s_kmh))
         s_kmh = 0;
@@ -569,7 +569,7 @@ namespace LanraVia.Geo
 
     // ToStringLocation
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringLocation(Coordinate coo)
+    public static string ToStringLocation(this Coordinate coo)
     {
       if (!coo.IsOk)
       {
@@ -617,7 +617,7 @@ namespace LanraVia.Geo
 
     // ToStringAlt
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringAlt(double s_meter, bool no_unit = false, bool no_fractions = false)
+    public static string ToStringAlt(this double s_meter, bool no_unit = false, bool no_fractions = false)
     {
       if (Double.IsNaN(s_meter))
         return "0";
@@ -749,7 +749,7 @@ namespace LanraVia.Geo
 
     // ToStringDuration
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringDuration(TimeSpan t)
+    public static string ToStringDuration(this TimeSpan t)
     {
       // The TimeSpan format prints days, hours and minutes without zero padding, e.g. 1 day 3 h 5
       // min gives "1d-3h5m".
@@ -763,7 +763,7 @@ namespace LanraVia.Geo
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringDuration(double seconds, bool today = true)
+    public static string ToStringDuration(this double seconds, bool today = true)
     {
       // Fractional seconds are cut off by the int cast. The today parameter is not read.
       return ToStringDuration(new TimeSpan(0, 0, (int)seconds));
@@ -820,7 +820,7 @@ namespace LanraVia.Geo
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToStringAge(DateTime date_utc)
+    public static string ToStringAge(this DateTime date_utc)
     {
       // The phrase tables are loaded from resources on first use and then reused for later calls.
       if (time_phrases == null)
@@ -965,7 +965,7 @@ namespace LanraVia.Geo
 
     // FormatLeadingZeros
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string FormatLeadingZeros(int count)
+    public static string FormatLeadingZeros(this int count)
     {
       // Builds a numeric format with one digit slot per digit of count, e.g. 1234 gives "D4".
       // Count must be positive for Log10 to give a usable result.
@@ -989,7 +989,7 @@ namespace LanraVia.Geo
 
     // FormatDouble5US
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string FormatDouble5US(double d)
+    public static string FormatDouble5US(this double d)
     {
       // The en-US culture always gives a dot as the decimal separator, whatever the device
       // culture.
@@ -1025,7 +1025,7 @@ namespace LanraVia.Geo
 
     // FormatDoubleUS
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string FormatDoubleUS(double d)
+    public static string FormatDoubleUS(this double d)
     {
       return d.ToString(Units.ci_us);
     }
@@ -1046,7 +1046,7 @@ namespace LanraVia.Geo
 
     // FormatDouble2US
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string FormatDouble2US(double d)
+    public static string FormatDouble2US(this double d)
     {
       return d.ToString("F2", Units.ci_us);
     }
