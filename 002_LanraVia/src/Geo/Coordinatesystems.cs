@@ -116,6 +116,8 @@ namespace LanraVia.Geo
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 577.326, 90.129, 463.919 }, 13 + 1 / 3.0, 1.0, 450000, -5000000);
                 case Units.eCoordinatesystem.AustriaM34:
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 577.326, 90.129, 463.919 }, 16 + 1 / 3.0, 1.0, 750000, -5000000);
+                case Units.eCoordinatesystem.DK:
+                    return new TransverseMercator(id, Ellipsoid.Grs80, null, 9, 0.9996, 500000, 0);
                 case Units.eCoordinatesystem.NZ:
                     return new TransverseMercator(id, Ellipsoid.Grs80, null, 173, 0.9996, 1600000, 10000000);
                 case Units.eCoordinatesystem.French:

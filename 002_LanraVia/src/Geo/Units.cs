@@ -76,6 +76,7 @@ namespace LanraVia.Geo
       AustriaM31 = 10,
       AustriaM34 = 11,
       NZ = 12,
+      DK = 13,
       // The names the program uses for the same systems.
       WGS84 = DDMMM,
       Wgs1984 = DDMMM,
