@@ -81,7 +81,7 @@ namespace LanraVia.Cyterix
                 _connection.Dispose();
                 _connection = null;
             }
-            LanraviaGeneralEventNotifier.OnLanraviaGeneralEvent -= LanraviaGeneralEventNotifier_OnLanraviaGeneralEvent;
+            QvxGeneralEventNotifier.OnQvxGeneralEvent -= LanraviaGeneralEventNotifier_OnLanraviaGeneralEvent;
         }
 
         public SQLiteConnectionEx Connection
@@ -129,7 +129,7 @@ namespace LanraVia.Cyterix
                     _map = mapitem_overide_from_db;
                     // Throws if MapInfo has no rows, because mapitem_internal is then null.
                     _map.Source = mapitem_internal.Source;
-                    LanraviaGeneralEventNotifier.OnLanraviaGeneralEvent += LanraviaGeneralEventNotifier_OnLanraviaGeneralEvent;
+                    QvxGeneralEventNotifier.OnQvxGeneralEvent += LanraviaGeneralEventNotifier_OnLanraviaGeneralEvent;
                 }
                 else
                 {
@@ -148,11 +148,11 @@ namespace LanraVia.Cyterix
         /// events are ignored.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        void LanraviaGeneralEventNotifier_OnLanraviaGeneralEvent(LanraviaGeneralEvent whatchanged, object data)
+        void LanraviaGeneralEventNotifier_OnLanraviaGeneralEvent(QvxGeneralEvent whatchanged, object data)
         {
             switch (whatchanged)
             {
-                case LanraviaGeneralEvent.IosMemoryWarningReceived:
+                case QvxGeneralEvent.IosMemoryWarningReceived:
                     _connection.ReleaseMemory();
                     break;
                 default:
