@@ -9,6 +9,12 @@ namespace LanraVia.Declares
         /// the dot.
         /// </summary>
         public static List<string> MAP_DOT_EXTENSIONS = new List<string>() { ".qmz", ".cyterix", ".mbtiles" };
+
+        public const string DOT_GPX = ".gpx";
+        public const string DOT_KML = ".kml";
+        public const string DOT_QMP = ".qmp";
+        public const string DOT_QMR = ".qmr";
+        public const string DOT_ZIP = ".zip";
     }
 
     public class Clouds

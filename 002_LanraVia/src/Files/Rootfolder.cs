@@ -10,14 +10,14 @@ namespace LanraVia.Files
   /// Maps paths between the "{qvdata}" notation and real paths under the platform app-data root,
   /// and searches that root for local files.
   /// </summary>
-  public class Rootfolder
+  public static class Rootfolder
   {
     static readonly string _rootFolder = PlatformDependant.AppDataRootFolder;
     static readonly string _rootFolderMap = Path.Combine(PlatformDependant.AppDataRootFolder, "Maps");
     static readonly string _rootFolderRouting = Path.Combine(PlatformDependant.AppDataRootFolder, "Routing");
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static string ToRealPath(string qvmpath)
+    public static string ToRealPath(this string qvmpath)
     {
       if (string.IsNullOrEmpty(qvmpath)) return qvmpath;
       if (!qvmpath.ContainsCaseInvariant("{qvdata}")) return qvmpath; ;

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Numerics;
 using System.Text;
 
@@ -8,7 +7,7 @@ namespace LanraVia.Crypt.Blowfish
     /// <summary>
     /// Blowfish (B. Schneier, 1993) in ECB mode, for short texts such as the module id of a map.
     /// The Quick methods take the password as UTF-8 key (at most 56 bytes are used) and the text
-    /// as UTF-8, zero-padded to whole 8-byte blocks; the cipher text is written as hex digits.
+    /// as UTF-8, zero-padded to whole 8-byte blocks.
     /// </summary>
     public class BlowfishECB
     {
@@ -130,7 +129,7 @@ namespace LanraVia.Crypt.Blowfish
             }
         }
 
-        public static string EncryptQuick(string password, string plaintext)
+        public static byte[] EncryptQuick(string password, string plaintext)
         {
             if (plaintext == null)
                 return null;
@@ -138,25 +137,17 @@ namespace LanraVia.Crypt.Blowfish
             var data = new byte[(text.Length + 7) / 8 * 8];
             Array.Copy(text, data, text.Length);
             new BlowfishECB(Encoding.UTF8.GetBytes(password ?? "")).Encrypt(data);
-            return Convert.ToHexString(data);
+            return data;
         }
 
         /// <summary>
-        /// Null for a cipher text that is no hex of whole blocks.
+        /// Null for no cipher text or one that is not whole blocks.
         /// </summary>
-        public static string DecryptQuickToString(string password, string ciphertext)
+        public static string DecryptQuickToString(string password, byte[] ciphertext)
         {
-            if (string.IsNullOrEmpty(ciphertext) || ciphertext.Length % 16 != 0)
+            if (ciphertext == null || ciphertext.Length == 0 || ciphertext.Length % 8 != 0)
                 return null;
-            byte[] data;
-            try
-            {
-                data = Convert.FromHexString(ciphertext);
-            }
-            catch (FormatException)
-            {
-                return null;
-            }
+            var data = (byte[])ciphertext.Clone();
             new BlowfishECB(Encoding.UTF8.GetBytes(password ?? "")).Decrypt(data);
             int end = data.Length;
             while (end > 0 && data[end - 1] == 0)
