@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static LanraVia.LibraryX;
 using global::LanraVia.Geo;
 using global::LanraVia.Db;
 using LanraVia.Localization;

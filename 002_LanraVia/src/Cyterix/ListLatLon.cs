@@ -52,6 +52,26 @@ namespace LanraVia.Cyterix
         /// </summary>
         public bool IsClosed => Count > 2 && this[0].Equals(this[Count - 1]);
 
+        /// <summary>
+        /// The distance in degrees (Calculations.CalcDistDegreeQuick) from the point to the nearest
+        /// point of the list, with that point's index; -1 and MaxValue for an empty list.
+        /// </summary>
+        public double GetClosestPointDistance(double lat, double lon, out int index)
+        {
+            index = -1;
+            var closest = double.MaxValue;
+            for (var i = 0; i < Count; i++)
+            {
+                var d = Geo.Calculations.CalcDistDegreeQuick(this[i].Lat, this[i].Lon, lat, lon);
+                if (d < closest)
+                {
+                    closest = d;
+                    index = i;
+                }
+            }
+            return closest;
+        }
+
         public void AddList(ListLatLon list)
         {
             if (list != null)

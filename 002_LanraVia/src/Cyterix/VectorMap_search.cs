@@ -175,6 +175,15 @@ namespace LanraVia.Cyterix
             return _poiFilterIdsCache[tagstring];
         }
 
+        public List<Category> Categories
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return RenderThemeForPois.GetPoiCategories();
+            }
+        }
+
         public List<Category> Categories2
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

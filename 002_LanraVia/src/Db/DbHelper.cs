@@ -1,7 +1,6 @@
 namespace LanraVia.Db
 {
     using LanraVia.Declares;
-    using QvX.GeoTools;
     using LanraVia.Portal;
     using SQLite;
     using System;
@@ -13,11 +12,7 @@ namespace LanraVia.Db
     using Newtonsoft.Json;
     using static EnumsConsts;
     using LanraVia.Geo;
-    using QvX.GeoJson;
     using LanraVia.Localization;
-    using QvX.Crs;
-    using QvX.Kml;
-    using QvX.Gpx;
 
     public class DbHelper
     {                
@@ -64,7 +59,7 @@ namespace LanraVia.Db
                 {
                     // The online address lookup may fail or return null. In either case the
                     // waypoint keeps its old name, and the finally block can still number it.
-                    Address address = await LanraVia.Portal.MultiSearch.SearchAddress(Wpmark.Coordinate);
+                    Address address = await LanraVia.Portal.MultiSearch.SearchAddress(Wpmark.Coordinate, 18);
                     if (address != null)
                     {
                         address.ApplyToMark(Wpmark);

@@ -7,7 +7,6 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps;
 using LanraVia.Cyterix;
-using QvX.Tms;
 
 namespace LanraVia.Db
 {

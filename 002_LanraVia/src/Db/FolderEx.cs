@@ -4,7 +4,6 @@ using System.IO;
 using LanraVia.Geo;
 using LanraVia.Maps;
 using LanraVia.Cyterix;
-using QvX.Formats;
 using LanraVia.Localization;
 using System.Runtime.CompilerServices;
 

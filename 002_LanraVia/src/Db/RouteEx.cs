@@ -968,7 +968,7 @@ namespace LanraVia.Db
       // The traffic option is toggled off on the clone's profile, so the comparison is against a
       // traffic-free calculation.
       profile.MoreOptions = profile.MoreOptions ^ MoreOptionFlags.OptionAvoidTraffic;
-      LanraVia.Navi.NaviStatus noTimeoutNoTraffic = await clone.Navi.CalcRouteAsync((IReadOnlyList<RouteWaypoint>) clone.RWPs, profile, (ReportProgressDelegate) null);
+      LanraVia.Navi.NaviStatus noTimeoutNoTraffic = await clone.Navi.CalcRouteAsync(clone.RWPs, profile, (ReportProgressDelegate) null);
       if (!noTimeoutNoTraffic.ResultOk)
         return;
       double d1 = result.DurationSeconds - noTimeoutNoTraffic.DurationSeconds;

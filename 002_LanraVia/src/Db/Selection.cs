@@ -1,12 +1,9 @@
 using Newtonsoft.Json;
 
-using QvX.Extensions;
 using LanraVia.Files;
 using LanraVia.Geo;
 using LanraVia.Gps;
-using QvX.Logging;
 using LanraVia.Maps;
-using QvX.Tours;
 
 using System;
 using System.Collections.Generic;

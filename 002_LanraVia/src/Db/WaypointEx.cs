@@ -89,7 +89,7 @@ namespace LanraVia.Db
         {
         }
 
-        public WaypointEx(IMark wp, ViewModel viewmodel)
+        public WaypointEx(IMark wp, ViewModel viewmodel = null)
         {
             Viewmodel = viewmodel;
             Mark = wp;

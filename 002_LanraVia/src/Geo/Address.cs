@@ -47,6 +47,17 @@ namespace LanraVia.Geo
             }
         }
 
+        /// <summary>
+        /// Names the mark after the address (Short) and puts the full text (Long) into its info.
+        /// </summary>
+        public void ApplyToMark(LanraVia.Db.IMark mark)
+        {
+            if (!string.IsNullOrWhiteSpace(Short))
+                mark.Name = Short;
+            if (!string.IsNullOrWhiteSpace(Long))
+                mark.Info = Long;
+        }
+
         public override string ToString() => Long;
     }
 }

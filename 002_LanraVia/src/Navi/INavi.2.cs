@@ -42,43 +42,8 @@ namespace LanraVia.Navi
 	/// <summary>
 	/// Routing engine that calculates routes and follows positions along them.
 	/// </summary>
-	public interface INavi : IDisposable
+	public partial interface INavi : IDisposable
 	{
-		/// <summary>
-		/// Engine flags; test against OptionFlags.EngineMask.
-		/// </summary>
-		OptionFlags Engine { get; }
-		/// <summary>
-		/// Called with each new status.
-		/// </summary>
-		Action<NaviStatus> StatusAction { get; set; }
-
-		[Obsolete("13.8.23, use ProcessNewLocation")]
-		void NewLocation(Coordinate newlocation, Action<NaviStatus> locationaction);
-		/// <summary>
-		/// Synchronous calculation; CalcRouteAsync reports progress.
-		/// </summary>
-		void CalcRoute(List<RouteWaypoint> rwps, Profile profile);
-		Task<NaviStatus> CalcRouteAsync(List<RouteWaypoint> rwps, Profile profile, ReportProgressDelegate progress);
-		/// <summary>
-		/// Route points with turn instructions from the last calculation.
-		/// </summary>
-		List<RouteWaypoint> ResultDirectons { get; set; }
-		Segment ResultTrack { get; }
-		NaviStatus Status { get; }
-		/// <summary>
-		/// Makes the route at index in AlternativeSegments the active one.
-		/// </summary>
-		void SetAlternativeRoute(int index);
-		Segments AlternativeSegments { get; }
-		/// <summary>
-		/// Updates guidance for a new position and returns the resulting status.
-		/// </summary>
-		NaviStatus ProcessNewLocation(Coordinate newlocation);
-		List<Profile> GetSupportedProfiles();
-		/// <summary>
-		/// Options the given profile supports.
-		/// </summary>
-		List<MoreOptionFlags> GetSupportedOptions(Profile profile);
+		// The members stand once, in INavi.cs.
 	}
 }

@@ -8,18 +8,12 @@ using LanraVia.Navi.Profiles;
 
 namespace LanraVia.Navi
 {
-    /// <summary>
-    /// Progress callback; page defaults to -1, and CalcRouteAsync passes 0 when it reports the
-    /// start of a calculation.
-    /// </summary>
-    public delegate void ReportProgressDelegate(string report, eReportStatus status, int page = -1);
     public delegate void LogMessageDelegate(string log);
-    public enum eReportStatus { Normal, Busy, Warning, Error };
 
     /// <summary>
     /// Routing engine interface.
     /// </summary>
-    public interface INavi : IDisposable
+    public partial interface INavi : IDisposable
     {
         // Eventhändler für Fehler.
         Action<NaviStatus> StatusAction { get; set; }

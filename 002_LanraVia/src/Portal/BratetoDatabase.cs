@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using static LanraVia.Db.Common;
 
 namespace LanraVia.Portal
 {

@@ -54,7 +54,7 @@ namespace LanraVia.Db.Style
                 newstyle = new SingleStyle()
                 {
                     Size = markstyle.Size1.StyleSizeToLinePixel(),
-                    Flagstyle = Path.LineCap.Round,
+                    Linecap = 1,
                 };
             };
             Action<int> set_both = (col_) =>

@@ -32,6 +32,9 @@ namespace LanraVia.Db.Style
 			// Throws if the mark does not implement IMarkStyle. When several colour flags are set,
 			// the first in this order wins: altitude, speed, pace, heart rate, cadence, surface.
 			var flagsstyle = (EnumsConsts.eFlagsStyle)(mark as IMarkStyle).Flagstyle;
+			// Pace, heart rate and cadence are scaled between the mark's own statistic minimum and
+			// maximum (pace from the fastest to the slowest speed).
+			var stats = (mark as Statistic.IStatistic)?.Statistics ?? new Statistic.Statistics();
 			if (flagsstyle.HasFlag(EnumsConsts.eFlagsStyle.SegmentcolorsAltitude))
 			{
 				segmentcolors = new AltitudeColors(mark, segments, render_ogl_context);
@@ -44,17 +47,17 @@ namespace LanraVia.Db.Style
 			}
 			if (flagsstyle.HasFlag(EnumsConsts.eFlagsStyle.SegmentcolorsPace))
 			{
-				segmentcolors = new PaceColors(mark, segments, render_ogl_context);
+				segmentcolors = new PaceColors(mark, segments, render_ogl_context, (float)Units.SpeedToPace(stats.SpeedMax), (float)Units.SpeedToPace(stats.SpeedMin));
 				return true;
 			}
 			if (flagsstyle.HasFlag(EnumsConsts.eFlagsStyle.SegmentcolorsHeartbeats))
 			{
-				segmentcolors = new HeartbeatsColors(mark, segments, render_ogl_context);
+				segmentcolors = new HeartbeatsColors(mark, segments, render_ogl_context, stats.HeartbeatsMin, stats.HeartbeatsMax);
 				return true;
 			}
 			if (flagsstyle.HasFlag(EnumsConsts.eFlagsStyle.SegmentcolorsCadence))
 			{
-				segmentcolors = new CadenceColors(mark, segments, render_ogl_context);
+				segmentcolors = new CadenceColors(mark, segments, render_ogl_context, stats.StepsMin, stats.StepsMax);
 				return true;
 			}
 			if (flagsstyle.HasFlag(EnumsConsts.eFlagsStyle.SegmentcolorsSurface))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanraVia.Geo;
 using LanraVia.Cyterix;
+using LanraVia.Osm;
 
 namespace LanraVia.Db.Style
 {
@@ -41,7 +42,7 @@ namespace LanraVia.Db.Style
                 newstyle = new SingleStyle()
                 {
                     Size = markstyle.Size1.StyleSizeToLinePixel(),
-                    Flagstyle = Path.LineCap.Round,
+                    Linecap = 1,
                 };
             };
             Action<int> set_both = (col_) =>
