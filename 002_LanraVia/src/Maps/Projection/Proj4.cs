@@ -2,7 +2,7 @@ using Proj4CSharp;
 namespace LanraVia.Maps.Projection
 {
     using LanraVia.Geo;
-    using LanraVia.Geo.Coordinatesystems;
+    using static LanraVia.Geo.Coordinatesystems;
     using static LanraVia.Geo.Units;
     using System;
     using System.Collections.Generic;
