@@ -275,11 +275,11 @@ namespace LanraVia.Xml
             // Times with a year of 2000 or earlier are treated as unset and omitted, which keeps
             // default DateTime values out of the file.
             gwpt.timeSpecified = trp.Datetime.Year > 2000;
-            // The time is rebuilt from its parts, so sub-second precision is dropped and the
-            // result has DateTimeKind.Unspecified no matter what kind the source had.
+            // The time is rebuilt from its parts, so sub-second precision is dropped; the kind is
+            // kept, so a UTC time is written as UTC.
             if (gwpt.timeSpecified)
                 gwpt.time = new DateTime(trp.Datetime.Year, trp.Datetime.Month, trp.Datetime.Day,
-                                               trp.Datetime.Hour, trp.Datetime.Minute, trp.Datetime.Second);
+                                               trp.Datetime.Hour, trp.Datetime.Minute, trp.Datetime.Second, trp.Datetime.Kind);
             return gwpt;
         }
 
