@@ -31,6 +31,14 @@ namespace LanraVia.Db
             return links ?? new Links();
         }
 
+        /// <summary>
+        /// A list of one link.
+        /// </summary>
+        public static Links Create(string text, string address)
+        {
+            return new Links { Link.Create(text, address) };
+        }
+
         public static Links Create(IEnumerable<Link> links)
         {
             return new Links(links.Where(l => l != null));

@@ -109,10 +109,12 @@ namespace LanraVia.Db
         #region Waypoint
 
         /// <summary>
-        /// Bits of Flags that a shared location (live waypoint) reads.
+        /// Bits of Flags that a shared location (live waypoint) reads, and the mark of a map's
+        /// calibration point.
         /// </summary>
         public class eWaypointFlags
         {
+            public const int CalPoint = (int)EnumsConsts.InternalLayer.Calpoint;
             public const int ShowOnMap = (int)EnumsConsts.eFlags.CenterLocation;
             public const int Speak = (int)EnumsConsts.eFlags.SharedNewLocationSayName;
         }

@@ -133,6 +133,16 @@ namespace LanraVia.Geo
 
         private static readonly Regex MeterPair = new Regex(@"^([-+]?\d+(?:[.,]\d+)?)\s*[mE]?\s*[,;\s]\s*([-+]?\d+(?:[.,]\d+)?)\s*[mN]?$", RegexOptions.IgnoreCase);
 
+        private static readonly Regex Number = new Regex(@"[-+]?(?:\d+(?:\.\d*)?|\.\d+)(?:[eE][-+]?\d+)?");
+
+        /// <summary>
+        /// Every number in the text in its order, e.g. the six values of a world file.
+        /// </summary>
+        public static List<double> ParseNumbers(string text)
+        {
+            return Number.Matches(text ?? "").Cast<Match>().Select(m => double.Parse(m.Value, CultureInfo.InvariantCulture)).ToList();
+        }
+
         private static double ToDouble(string s)
         {
             return double.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture);

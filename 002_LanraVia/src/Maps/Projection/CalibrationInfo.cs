@@ -119,7 +119,7 @@ namespace LanraVia.Maps.Projection
                 // Native mode always gets a lat/lon WGS84 string unless one is already present;
                 // the check includes the trailing space, so "proj=latlon" at the very end of the
                 // string is replaced too.
-                if (this._projParams == null || this.CalMode == CalMode.Native && !this._projParams.Contains("proj=latlon "))
+                if (this._projParams == null || this.CalMode == CalMode.SimpleLatLon && !this._projParams.Contains("proj=latlon "))
                     this._projParams = "+proj=latlon +datum=WGS84";
                 else if (this.CalMode == CalMode.Proj4 && !this._projParams.Contains("proj="))
                     this._projParams = "+proj=merc +datum=WGS84";
@@ -349,7 +349,7 @@ namespace LanraVia.Maps.Projection
                     HelperX.AddToString(ref str, ", ", "No cal-points defined");
                 else if (Enumerable.Any<CalibrationPoint>((IEnumerable<CalibrationPoint>)this.CalibrationPoints, (Func<CalibrationPoint, bool>)(p => !p.IsOk)))
                     HelperX.AddToString(ref str, ", ", "Some cal-points not ok");
-                if (this.CalMode == CalMode.Native)
+                if (this.CalMode == CalMode.SimpleLatLon)
                 {
                     nullable = count;
                     int num2 = 4;
@@ -648,7 +648,7 @@ namespace LanraVia.Maps.Projection
             {
                 // The waypoint name is one-based ("P 1" for index 0) while Pos keeps the
                 // zero-based index.
-                Waypoint waypoint = new Waypoint() { Name = "P " + (index + 1).ToString(), Pos = index, Flags = WaypointFlags.CalPoint };
+                Waypoint waypoint = new Waypoint() { Name = "P " + (index + 1).ToString(), Pos = index, Flags = Waypoint.eWaypointFlags.CalPoint };
                 DefaultStyles.ApplyDefaultStyle(DefaultStyles.StyleTypes.CalpointStyle, (IMark)waypoint);
                 return waypoint;
             }

@@ -481,7 +481,7 @@ namespace LanraVia.Maps.Projection
         }
         public Worldfile(string file_content)
         {
-            List<double> numbers = Coordinatesystem.ParseNumbers(file_content);
+            List<double> numbers = Coordinatesystems.ParseNumbers(file_content);
             // Anything other than exactly six numbers leaves every field at 0, so IsValid is
             // false.
             if (numbers.Count == 6)
