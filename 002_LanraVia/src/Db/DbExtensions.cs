@@ -91,6 +91,8 @@ namespace LanraVia.Db
 
         public static IMarkEx GetParent(this IMarkEx markex) { return DbHelper.GetParent(markex); }
 
+        public static System.Collections.Generic.List<RouteWaypoint> JustStations(this System.Collections.Generic.List<RouteWaypoint> rwps) { return RouteEx.JustStations(rwps); }
+
         public static Coordinate Coordinate(this IMark mark)
         {
             return (mark as IMarkPoint)?.Coordinate;

@@ -510,7 +510,7 @@ namespace LanraVia.Geo
       return _trprwpidx;
     }
 
-    public void RecalcTrpIdx2RwpIdx(List<RouteWaypoint> rwps)
+    public void RecalcTrpIdx2RwpIdx(List<RouteWaypoint> rwps = null)
     {
       if (rwps == null)
       {

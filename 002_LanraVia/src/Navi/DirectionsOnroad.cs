@@ -480,7 +480,7 @@ namespace LanraVia.Navi
                 }
                 else if (_nextSeconds < 15)
                 {
-                    bla = "In " + Geo.Units.ToStringDistSpeech(_status.NextDistMeter, highlightunits: false) + " " + _currentManeuver.Info;
+                    bla = "In " + Geo.Units.ToStringDistSpeech(_status.NextDistMeter, short_units: false) + " " + _currentManeuver.Info;
                     yes = (!_status.bs_100 || _status.SayitNow);
                     _status.bs_100 = true;
                     if (!_status.bs_closetodest && _status.NextManeuverIndex == _maneuvers.Count - 1)
@@ -490,13 +490,13 @@ namespace LanraVia.Navi
                 }
                 else if (_nextSeconds < 60 && speed_kmh > 100f)
                 {
-                    bla = "In " + Geo.Units.ToStringDistSpeech(_status.NextDistMeter, highlightunits: false) + " " + _currentManeuver.Info;
+                    bla = "In " + Geo.Units.ToStringDistSpeech(_status.NextDistMeter, short_units: false) + " " + _currentManeuver.Info;
                     yes = (!_status.bs_2000 || _status.SayitNow);
                     _status.bs_2000 = true;
                 }
                 else if (_status.SayitNow)
                 {
-                    bla = "In " + Geo.Units.ToStringDistSpeech(_status.NextDistMeter, highlightunits: false) + " " + _currentManeuver.Info;
+                    bla = "In " + Geo.Units.ToStringDistSpeech(_status.NextDistMeter, short_units: false) + " " + _currentManeuver.Info;
                     yes = true;
                 }
             }

@@ -656,7 +656,7 @@ namespace LanraVia.Navi
                                     Name = string.Intern("rwp_" + (l).ToString()),
                                     Lat = _routingResult.paths[_alternativeRoute].points.coordinates[inst.interval[0]][1],
                                     Lon = _routingResult.paths[_alternativeRoute].points.coordinates[inst.interval[0]][0],
-                                    Flags = (uint)CacheflagRWP.Directon
+                                    Flags = (int)EnumsConsts.eFlags.IsNaviDirection
                                 };
                             }
                             // Totals are assigned before adding this instruction's own distance

@@ -146,7 +146,7 @@ namespace LanraVia.Navi
 				{
 					// QuickCalc fills status, directions and track directly and takes the full
 					// list rather than just the stations.
-					NaviOffroad.QuickCalc(rwps, profile, progress, out _status, out _resultDirectons, out _resultTrack);
+					NaviOffroad.QuickCalc(rwps, profile, progress, ref _status, ref _resultDirectons, ref _resultTrack);
 				}
 				else
 				{
