@@ -110,11 +110,14 @@ namespace LanraVia.Db
 
         /// <summary>
         /// Bits of Flags that a shared location (live waypoint) reads, and the mark of a map's
-        /// calibration point.
+        /// calibration point. A live server's waypoint is a shared location (Source); a moving one
+        /// shows its speed.
         /// </summary>
         public class eWaypointFlags
         {
             public const int CalPoint = (int)EnumsConsts.InternalLayer.Calpoint;
+            public const int Source = (int)EnumsConsts.eFlags.SharedLocation;
+            public const int Moving = (int)EnumsConsts.eFlags.SharedShowSpeed;
             public const int ShowOnMap = (int)EnumsConsts.eFlags.CenterLocation;
             public const int Speak = (int)EnumsConsts.eFlags.SharedNewLocationSayName;
         }

@@ -8,6 +8,7 @@ namespace LanraVia.Portal
 	[Flags]
 	public enum eSearchDbFieldsFlags
 	{
+		None = 0,
 		Name = 0x01,
 		Info = 0x02,
 		SqlWhere = 0x04,

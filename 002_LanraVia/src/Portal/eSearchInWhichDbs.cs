@@ -9,6 +9,7 @@ namespace LanraVia.Portal
 	[Flags]
 	public enum eSearchInWhichDbs
 	{
+		None = 0,
 		Destinations = 0x01,
 		Favourites = 0x02,
 		Wps = 0x04,

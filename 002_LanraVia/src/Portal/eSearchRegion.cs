@@ -6,6 +6,7 @@ namespace LanraVia.Portal
 	public enum eSearchRegion
 	{
 		World,
+		All = World,
 		RadiusAroundMapCursor,
 		RadiusAroundMyLocation,
 		RadiusAroundMapCenter,

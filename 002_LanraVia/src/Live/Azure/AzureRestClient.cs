@@ -131,7 +131,7 @@ namespace LanraVia.Live.Azure
                     Info = r.Message,
                     Datetime = r.Updated,
                     Source = eLiveLocationServer.QVM_Azure.ToString() + "," + r.Name,
-                    Flags = (int)(eWaypoint.Source | eWaypoint.Moving)
+                    Flags = (int)(Waypoint.eWaypointFlags.Source | Waypoint.eWaypointFlags.Moving)
                 };
                 FromLocation(r.Location, wp);
                 return wp;
