@@ -118,6 +118,14 @@ namespace LanraVia.Db
             public const int CalPoint = (int)EnumsConsts.InternalLayer.Calpoint;
             public const int Source = (int)EnumsConsts.eFlags.SharedLocation;
             public const int Moving = (int)EnumsConsts.eFlags.SharedShowSpeed;
+            /// <summary>
+            /// A live waypoint that the next update of its server replaces.
+            /// </summary>
+            public const int GetsDeleted = Source;
+            /// <summary>
+            /// The waypoint carries its server's record in Tag (bit 14, unassigned in eFlags).
+            /// </summary>
+            public const int HasTag = 1 << 14;
             public const int ShowOnMap = (int)EnumsConsts.eFlags.CenterLocation;
             public const int Speak = (int)EnumsConsts.eFlags.SharedNewLocationSayName;
         }

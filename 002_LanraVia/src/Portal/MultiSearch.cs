@@ -468,7 +468,7 @@ namespace LanraVia.Portal
       else if (job.SearchWhere == eSearchWhere.Database) server = new LocalDatabaseSearch();
       else if (job.SearchWhere == eSearchWhere.OsmOverpass) server = new OsmPoisOverpass();
       else if (job.SearchWhere == eSearchWhere.GPSies) server = new GPSies();
-      else if (job.SearchWhere == eSearchWhere.easyROUTES) server = new EasyRoutes();
+      else if (job.SearchWhere == eSearchWhere.easyROUTES) server = new EllaRix();
       else if (job.SearchWhere == eSearchWhere.BratetoDB) server = new BratetoDatabase();
       else if (job.SearchWhere == eSearchWhere.Wikidata) server = new Wikidata();
       else if (job.SearchWhere == eSearchWhere.GeoNamesOrg) server = new GeoNamesOrg();

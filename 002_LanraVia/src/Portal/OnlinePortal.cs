@@ -41,7 +41,7 @@ namespace LanraVia.Portal {
                     break;
 
                 case eServer.easyROUTES:
-                    onlinePortal = new EasyRoutes();
+                    onlinePortal = new EllaRix();
                     searchwhere = eSearchWhere.easyROUTES;
                     break;
 
@@ -125,7 +125,7 @@ namespace LanraVia.Portal {
                 markex.Mark.Flags = 0;
             }
             else if (markex.Mark.Source.ToLower().Contains("brateto.de")) {
-                await EasyRoutes.FullDataDownloaded(markex as RouteEx, data);
+                await EllaRix.FullDataDownloaded(markex as RouteEx, data);
             }
         }
 
@@ -142,7 +142,7 @@ namespace LanraVia.Portal {
             if (markex.Mark.Source.ToLower().Contains("gpsies.com")) {
                 errormessage = GPSies.FullDataDownloaded(markex, data);
             } else if (markex.Mark.Source.ToLower().Contains("brateto.de")) {
-                errormessage = await EasyRoutes.FullDataDownloaded(markex as RouteEx, data);
+                errormessage = await EllaRix.FullDataDownloaded(markex as RouteEx, data);
             }
 
             if (string.IsNullOrEmpty(errormessage)) {

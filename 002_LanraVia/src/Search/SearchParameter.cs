@@ -496,7 +496,7 @@ namespace LanraVia.Search
          {
             case eWhere.OsmOverpass: return new OsmPoisOverpass();
             case eWhere.GPSies: return new GPSies();
-            case eWhere.easyROUTES: return new EasyRoutes();
+            case eWhere.easyROUTES: return new EllaRix();
             case eWhere.GeoNamesOrg: return new LanraVia.Portal.Geonames.GeoNamesOrg();
             case eWhere.GooglePlaces: return new GooglePlaces();
 

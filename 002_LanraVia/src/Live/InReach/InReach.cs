@@ -329,7 +329,7 @@ namespace LanraVia.Live.InReach
 			Waypoint Wp = new Waypoint
 			              {
 				              IdCat    = idcat,
-				              Flags    = eWpFlags.GetsDeleted | eWpFlags.HasTag,
+				              Flags    = Waypoint.eWaypointFlags.GetsDeleted | Waypoint.eWaypointFlags.HasTag,
 				              Symbol   = "g16a_arrow2",
 				              Source   = GetInReachSource( key ).Source,
 				              Color1   = HelperX.Argb2Color( 255, 255, 0, 0 ),
