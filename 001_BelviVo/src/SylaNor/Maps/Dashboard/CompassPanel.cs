@@ -6,8 +6,8 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Navi;
 using SylaNor.Maps.World;
-using SylaNor.UI;
 using BelviVo;
+using Image = kG.RasterImage;
 
 namespace SylaNor.Maps.Dashboard
 {
@@ -89,7 +89,7 @@ namespace SylaNor.Maps.Dashboard
             var fnc = new Func<MarkStyle, double, Image>((a, rot) =>
             {
                 Image img = new Image(SkiaHelper.SKBitmapToBitmap(BelviVo.LanraviaApp.StyleFactory.GetBitmap(a)));
-                img = img.ResizeQuality(IconSize, IconSize, true);
+                img = img.Resize(IconSize, IconSize, true);
 
                 if (rot != 0)
                     img = img.Rotate(rot);
@@ -112,13 +112,13 @@ namespace SylaNor.Maps.Dashboard
                 else
                     imgPointToNavi = imgPointToNavi.Rotate(360 - course + mapviewrotation);
 
-                imgRouteBack.AddImage(imgPointToNavi);
+                imgRouteBack.DrawOverlay(imgPointToNavi);
 
                 // Needle on lost route back:
                 if (maneuver != eManeuver.LostRouteStraight && shouldgo != null && Math.Abs(shouldgo.Value - course) > 5)
                 {
                     var imgRouteBackNeedle = fnc(new MarkStyle("Explorer/Navigation/All/lost_route_needle"), 360 - course + mapviewrotation);
-                    imgRouteBack.AddImage(imgRouteBackNeedle);
+                    imgRouteBack.DrawOverlay(imgRouteBackNeedle);
                 }
 
                 return imgRouteBack;
@@ -127,7 +127,7 @@ namespace SylaNor.Maps.Dashboard
                 return imgPointToNavi;
         }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             // Keeps room for two text lines under the square icon.
             Height = Width + 2 * FontSize;

@@ -3,10 +3,10 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Tiles;
-using SylaNor.Maps.PrintSettings;
 using System.Collections.Generic;
 using System.Linq;
-using QvX.PropertyHelper;
+using MarkExSaved = kG.IMapRenderer;
+using Vi = kG.RasterImage;
 
 namespace SylaNor.Maps.Export
 {

@@ -5,7 +5,6 @@ using Eto.Drawing;
 using System.Collections.Generic;
 using LanraVia;
 using LanraVia.Geo;
-using SylaNor.Imaging;
 using BelviVo;
 using BelviVo.UI;
 
@@ -50,7 +49,7 @@ namespace SylaNor.Maps.Export
 			await b.PrepareExport(a, true);
 		}
 
-		bool IDestination.CheckExportParameters(out string report)
+		bool IDestination.ValidateParameter(out string report)
         {
             report = string.Empty;
 
@@ -78,7 +77,7 @@ namespace SylaNor.Maps.Export
                 var bm = image.GetBitmap().ToEtoBitmap();
                 cache.Add(new Tuple<Bitmap, int, int, int>(bm, x, y, page));
             };
-            await Task.Run(() => mapcontrol.PrepareExport(this._parameter, false));
+            await Task.Run(() => mapcontrol.ExportMap(this._parameter, false));
 
             var doc = new PrintDocument();
             doc.PrintSettings = this._settings;
@@ -178,7 +177,7 @@ namespace SylaNor.Maps.Export
 			}
 		}
 
-		bool IDestination.DisplayingMapExportParameters(IMapControlQvx1 mapcontrol, out string report)
+		bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string report)
 		{
 			report = "";
 			if (_settings == null)

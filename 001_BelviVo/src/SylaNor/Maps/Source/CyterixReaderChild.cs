@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Cyterix;
-using QvX.Tags;
 using LanraVia.Pois;
 using SylaNor.Maps.World;
 using BelviVo;
@@ -64,7 +63,7 @@ namespace SylaNor.Maps.Source
         {
             return MarkEx.IsSame(markEx);
         }
-        public override void UpdateMarks(IMarkEx markEx, WhatsChanging whatChanged)
+        public override void MarkChanged(IMarkEx markEx, WhatsChanging whatChanged)
         {
             MarkEx = markEx;
             _map = MarkEx.Mark as MapItem;
@@ -75,12 +74,12 @@ namespace SylaNor.Maps.Source
                 _renderThemeName = "";                  // force update
 
             LoadRenderThemeStuff();
-            PoisLayer.UpdateMarks(markEx, whatChanged);
+            PoisLayer.MarkChanged(markEx, whatChanged);
         }
 
         private void LoadRenderThemeStuff()
         {
-            // The theme is reloaded only when its name changes. UpdateMarks clears the stored name
+            // The theme is reloaded only when its name changes. MarkChanged clears the stored name
             // to force a reload.
             var renderThemeName = _map.Vecmapsettings.RenderTheme;
             if (_renderThemeName != renderThemeName)
@@ -130,7 +129,7 @@ namespace SylaNor.Maps.Source
         }
 
         // necessary to find polygons which has no labels
-        public override async Task Search(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             try
             {
@@ -144,7 +143,7 @@ namespace SylaNor.Maps.Source
 
                 else if (parameter is LocationArea)
                 {
-                    await PoisLayer?.Search(parameter, hits);
+                    await PoisLayer?.UpdateMarksAsync(parameter, hits);
 
                     if (QvxApp.Settings.Maps.CyterixExpertEditMode)
                     {

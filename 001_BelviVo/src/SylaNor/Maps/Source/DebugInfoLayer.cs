@@ -4,11 +4,10 @@ using Eto.Drawing;
 using LanraVia;
 using LanraVia.Geo;
 using BelviVo;
-using SylaNor.Maps.Framework;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
-using SylaNor.MapUi;
 using static SylaNor.Maps.Source.SampleStyles;
+using RgbaImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {
@@ -58,9 +57,9 @@ namespace SylaNor.Maps.Source
 
         public override LocationArea Boundingbox => _mainLayer.Boundingbox;
 
-        protected async override Task Repaint(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected async override Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.Repaint(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
             var onepixel = _mainLayer.OriginalTilePixelSize;
 

@@ -5,7 +5,6 @@ using LanraVia.Geo;
 using LanraVia.Maps;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;
-using QvXeto;
 using BelviVo;
 using SylaNor.Maps.Scene;
 using SkiaSharp;
@@ -13,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 
 namespace SylaNor.Maps.Source
 {
@@ -37,10 +35,10 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void RegisterPoi(IMarkEx g, WhatsChanging whatsnew)
+        public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             MarkEx = g; // MarkEx is in now new version
-            base.RegisterPoi(g, whatsnew);
+            base.MarkChanged(g, whatsnew);
         }
 
         /// <summary>
@@ -49,7 +47,7 @@ namespace SylaNor.Maps.Source
         /// <param name="parameter"></param>
         /// <param name="hits"></param>
         /// <returns></returns>
-        public async override Task GetHits(object parameter, List<IMarkEx> hits)
+        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea)
             {
@@ -104,9 +102,9 @@ namespace SylaNor.Maps.Source
             return base.Contains(markex);
         }
 
-        protected override async Task RenderSkiaLayer(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderSkiaLayer(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
             if (!cancellationtoken.IsCancellationRequested)
             {
                 // The tile is rendered at the size of the target graphics, so the image covers the
@@ -142,7 +140,7 @@ namespace SylaNor.Maps.Source
 
             // 7.5. Rendern nach Bitmap 
             GraphicsRendererImg32OpenCv graphicsHitTestTarget = new GraphicsRendererImg32OpenCv(width, height, 8, true);
-            graphicsHitTestTarget.NeedBackground = this.NeedBackground();
+            graphicsHitTestTarget.NeedBackground = this.IsBaseLayer();
             // Rendering is not cancelled here even if the token fires; the caller checks the token
             // only before starting.
             await renderer.RenderAsync(graphicsHitTestTarget, CancellationToken.None);
@@ -175,9 +173,9 @@ namespace SylaNor.Maps.Source
         }
         int _level = 0;
 
-        protected override async Task RenderSkiaLayer(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderSkiaLayer(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
             // Rebuilding is skipped only while the tile still lies inside the enlarged area and
             // the zoom level has not changed.
@@ -189,11 +187,11 @@ namespace SylaNor.Maps.Source
                 await MakeDegreeGrid(cancellationtoken, QvxApp.Settings.Units.DegreeGrid);
         }
 
-        public override void RegisterPoi(IMarkEx g, WhatsChanging whatsnew)
+        public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.CoordinateSystem)
                 _currentMapDetailBig = null; // Force recreation of the grid
-            base.RegisterPoi(g, whatsnew);
+            base.MarkChanged(g, whatsnew);
         }
 
         private DrawingEntity GetClassicGridDrawingEntity(string name, Segment grid, double latitude, GridSettings settings)
@@ -292,7 +290,7 @@ namespace SylaNor.Maps.Source
             }
             // Registering the new geometry triggers redrawing of the grid lines.
             drawingex.DREs = gridlist;
-            RegisterPoi(drawingex, WhatsChanging.Geometry);
+            MarkChanged(drawingex, WhatsChanging.Geometry);
         }
 
         /// <summary>
@@ -360,7 +358,7 @@ namespace SylaNor.Maps.Source
                 }
             }
             drawingex.DREs = gridlist;
-            RegisterPoi(drawingex, WhatsChanging.Geometry);
+            MarkChanged(drawingex, WhatsChanging.Geometry);
         }
     }
 }

@@ -4,7 +4,6 @@ using LanraVia.Db;
 using LanraVia.Layer.Maps.Scene;
 using LanraVia.Layer.Maps.Vector;
 using LanraVia.Cyterix;
-using LanraviaApp;
 using SylaNor.Maps.World;
 using SQLite;
 using System;
@@ -15,8 +14,6 @@ using System.Collections.Concurrent;
 using Eto.Drawing;
 using Eto.Forms;
 using OpenTK;
-using LanraviaMapsforge;
-using LanraviaMapsforge.MapsforgeObjects;
 using MapsforgeSharp.Core.Model;
 using MapsforgeSharp.Reader;
 
@@ -180,7 +177,7 @@ namespace SylaNor.Maps.Source
         }
 
 
-        public static bool RenderFeature(PointOfInterest feature, float zoom, float iconfactor, float fontfactor, ObjectCache<int, bool> cache, RenderThemeEx renderThemeEx, IMapControlLanravia1 mapcontrol, MapmarksRendererWorld poisrenderer, string tagsstring)
+        public static bool RenderFeature(PointOfInterest feature, float zoom, float iconfactor, float fontfactor, ObjectCache<int, bool> cache, RenderThemeEx renderThemeEx, IMapControlQvx1 mapcontrol, MapmarksRendererWorld poisrenderer, string tagsstring)
         {
             var key = 0;
             if (cache != null)
@@ -199,7 +196,7 @@ namespace SylaNor.Maps.Source
             if (node != null || line != null)
             {
                 var coord = new Coordinate(feature.Position.Latitude, feature.Position.Longitude);
-                var pos = mapcontrol.WorldShape.WorldToGLPos(coord);
+                var pos = mapcontrol.WorldShape.GeoToWorld(coord);
 
                 poisrenderer.Add2(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
 

@@ -16,6 +16,10 @@ using System.Threading;
 using OpenTK.Graphics.OpenGL;
 using LanraVia.Db.Style;
 using Imaging;
+using ScreenProjector = kG.IMapRenderer;
+using SceneImage = kG.RasterImage;
+using SizeF = Eto.Drawing.SizeF;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {
@@ -212,7 +216,7 @@ namespace SylaNor.Maps.World
 						_newTexturesForRender.Add(tx);
 				}
 
-				_mapControl.Render(eRenderLoopFlags.Render);
+				_mapControl.RenderLoopController(eRenderLoopFlags.Render);
 
 				// The render list is swapped in one call at the end, never filled item by item.
 				_texturesForRender.Recreate(_newTexturesForRender);
@@ -401,7 +405,7 @@ namespace SylaNor.Maps.World
 				UpdateLocationWorld(mm);
 
 			// Also stores ScreenPixel, which the overlap test and ScreenRect read later.
-			var vec = _mapControl.World2Viewport(mm.LocationWorld - _mapControl.WorldShape.Offset);
+			var vec = _mapControl.WorldToScreen(mm.LocationWorld - _mapControl.WorldShape.Offset);
 			mm.ScreenPixel = vec;
 
 			return _vpRect.Contains((int)mm.ScreenPixel.X, (int)mm.ScreenPixel.Y);
@@ -410,7 +414,7 @@ namespace SylaNor.Maps.World
 		private void UpdateLocationWorld(Mapmark mm) {
 			// The stored location includes the shape offset; projection and rendering subtract it
 			// again.
-			mm.LocationWorld = _mapControl.WorldShape.FromCoordinate(mm.Markex.Mark.Coordinate()) + _mapControl.WorldShape.Offset;
+			mm.LocationWorld = _mapControl.WorldShape.GeoToWorld(mm.Markex.Mark.Coordinate()) + _mapControl.WorldShape.Offset;
 		}
 		
 		#endregion
@@ -418,7 +422,7 @@ namespace SylaNor.Maps.World
 			Name = name;
 			_mapControl = control;
 			var size = _mapControl.ViewportSize;
-			_vpRect = new RenderContext(0, 0, (int)size.X, (int)size.Y);
+			_vpRect = new ScreenVector(0, 0, (int)size.X, (int)size.Y);
 		}
 		~MapmarksRendererWorld() {
 		}
@@ -700,7 +704,7 @@ namespace SylaNor.Maps.World
 					if (mm.Markex.Mark.IsInternalCursor())
 						return;
 					IMark mark = mm.Markex.Mark;
-					bm.GeoToBasemap((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
+					bm.CoordinateToPixel((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
 
 					foreach (var tx in mm.Textures) {
 						if (tx.Flag == TextureType.IconMarkStyle) {
@@ -722,7 +726,7 @@ namespace SylaNor.Maps.World
 		}
 		#endregion
 
-		public void OnMarkChanged(object o, WhatsChanging whatsChanging) {
+		public void Update(object o, WhatsChanging whatsChanging) {
 			if (whatsChanging == WhatsChanging.ReimportBase) {
 				// After a base reimport every world location is cleared and recomputed on the next
 				// check.
@@ -771,12 +775,12 @@ namespace SylaNor.Maps.World
 					new VertexAttribute("texCoord", 2, VertexAttribPointerType.Float, 20, 3 * sizeof(float), false)
 				};
 				_vertexArray = new VertexArray<TextureVertex>(_vertexBuffer, attrs);
-				_vertexArray.SetShader(_shader);
+				_vertexArray.Update(_shader);
 			}
 		}
 
-		RenderContext _vpRect;
-		public void OnViewportChanged(IRenderObject l, RenderContext vp, bool islayerchange) {
+		ScreenVector _vpRect;
+		public void Place(IRenderObject l, ScreenVector vp, bool islayerchange) {
 			_vpRect = vp;
 			_needVisibleCheck = true;
 		}
@@ -824,12 +828,12 @@ namespace SylaNor.Maps.World
 			shader_params.Add(Tuple.Create<string, object>("sizePx", Vector2.Zero));
 			shader_params.Add(Tuple.Create<string, object>("offsetPx", Vector2.Zero));
 
-			_shader.Render(shader_params);
+			_shader.SetUniformVariables(shader_params);
 
 			// Depth testing is off so markers always draw over the terrain; it is turned back on
 			// after the loop.
 			GL.Disable(EnableCap.DepthTest);
-			_vertexArray.Bind();
+			_vertexArray.Enable();
 
 			// Kicks off a background update when needed; this frame draws the current list.
 			RefreshVisibleMarks();
@@ -862,18 +866,18 @@ namespace SylaNor.Maps.World
 				// Pixels to clip units, where the viewport spans 2: 32 px on an 800 px wide
 				// viewport gives 0.08. A uniform is sent only when the value changes.
 				if (!lastSizePixel.Equals(tx.SizePixel)) {
-					_shader.SetUniform("sizePx", new Vector2(tx.SizePixel.Width / _vpRect.Width * scale, tx.SizePixel.Height / _vpRect.Height * scale));
+					_shader.SetUniform("sizePx", new Vector2(tx.SizePixel.Width / _vpRect.Width * scale, tx.SizePixel.Height / _vpRect.GetHeight() * scale));
 					lastSizePixel = tx.SizePixel;
 				}
 
 				if (!lastOffsetPixel.Equals(tx.OffsetPixel)) {
-					_shader.SetUniform("offsetPx", new Vector2(tx.OffsetPixel.Width / _vpRect.Width * scale, tx.OffsetPixel.Height / _vpRect.Height * scale));
+					_shader.SetUniform("offsetPx", new Vector2(tx.OffsetPixel.Width / _vpRect.Width * scale, tx.OffsetPixel.Height / _vpRect.GetHeight() * scale));
 					lastOffsetPixel = tx.OffsetPixel;
 				}
 				vertexcounter++;
 				_vertexBuffer.Render();
 			}
-			_vertexArray.Unbind();
+			_vertexArray.Disable();
 
 			GL.BindTexture(TextureTarget.Texture2D, 0);
 			GL.Enable(EnableCap.DepthTest);
@@ -882,7 +886,7 @@ namespace SylaNor.Maps.World
 			foreach (var mm in _mapmarks) {
 				foreach (var tx in mm.Textures) {
 					// GL textures are handed to the control's dispose queue, not deleted directly.
-					_mapControl.EnqueueDispose(tx);
+					_mapControl.AddDisposable(tx);
 				}
 			}
 			_mapmarks.Clear();
@@ -915,7 +919,7 @@ namespace SylaNor.Maps.World
 		public void Dispose() {
 			ClearAll();
 			if (_vertexArray != null)
-				_mapControl.EnqueueDispose(_vertexArray);
+				_mapControl.AddDisposable(_vertexArray);
 		}
 
 		public OpenTK.Vector3 Location { get; set; }
@@ -929,7 +933,7 @@ namespace SylaNor.Maps.World
 		public bool IsMouseOver { get; set; }
 		public void HandleRenderLoopFlags(eRenderLoopFlags renderloopflags) {
 		}
-		public bool TryHitTest(Vector3 rayloc, Coordinate coordinate, ref List<object> picked) {
+		public bool CanInteract(Vector3 rayloc, Coordinate coordinate, ref List<object> picked) {
 			return false;
 		}
 
@@ -944,7 +948,7 @@ namespace SylaNor.Maps.World
 				// A repaint is requested only when the value actually changes.
 				if (_suspended != value) {
 					_suspended = value;
-					_mapControl.Render(eRenderLoopFlags.Render);
+					_mapControl.RenderLoopController(eRenderLoopFlags.Render);
 				}
 				} }
 		#endregion

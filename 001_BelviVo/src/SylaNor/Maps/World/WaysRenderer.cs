@@ -6,12 +6,12 @@ using LanraVia.Db.Style;
 using LanraVia.Geo;
 using LanraVia.Cyterix;
 using SylaNor.Maps.OTK;
-using SylaNor.Maps.World.Renderer;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using static SylaNor.Maps.OTK.HelperOGL;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {
@@ -30,7 +30,7 @@ namespace SylaNor.Maps.World
         /// </summary>
         ShaderProgram _shaderDashed;
         IMapControlQvx1 _mapControl;
-        RectangleD _viewportRect;
+        ScreenVector _viewportRect;
         /// <summary>
         /// Holds only the ids of lines added through AddPolyline(Line, ...), so Contains answers
         /// false for lines added by AddEntity.
@@ -81,7 +81,7 @@ namespace SylaNor.Maps.World
             if (way != null)
             {
                 var de2 = de as IMarkStyle;
-                way.col = HelperOGL.ToVector4(HelperOGL.HexToColor(de2.Color1));
+                way.col = HelperOGL.ToVector4(HelperOGL.ToColor4(de2.Color1));
                 way.width = de2.Size1.StyleSizeToLinePixel() * linewidth;
                 way.draworder = draworder;
                 // A new draw order only takes effect when setupShader re-sorts on the next render.
@@ -94,11 +94,11 @@ namespace SylaNor.Maps.World
         /// </summary>
         public void AddEntity(DrawingEntity de, float linewidth = 1, int draworder = 0)
         {
-            var va = VboGeometries.Polylines.BuildConsecutiveLines(de.SegmentFullGeometrie().AsSegments(), _mapControl.WorldShape);
+            var va = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(de.SegmentFullGeometrie().AsSegments(), _mapControl.WorldShape);
             var ds = de as IMarkStyle;
             Way way = new Way
             {
-                col = HelperOGL.ToVector4(HelperOGL.HexToColor(ds.Color1)),
+                col = HelperOGL.ToVector4(HelperOGL.ToColor4(ds.Color1)),
                 width = ds.Size1.StyleSizeToLinePixel() * linewidth,
                 va = va,
                 draworder = draworder,
@@ -120,10 +120,10 @@ namespace SylaNor.Maps.World
             // share one by chance.
             if (wayid == 0) wayid = segment.GetHashCode();
 
-            var va = VboGeometries.Polylines.BuildConsecutiveLines(segment, _mapControl.WorldShape);
+            var va = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(segment, _mapControl.WorldShape);
             Way way = new Way
             {
-                col = HelperOGL.ToVector4(HelperOGL.HexToColor(stil.Color)),
+                col = HelperOGL.ToVector4(HelperOGL.ToColor4(stil.Color)),
                 width = stil.Size * linewidth,
                 va = va,
                 draworder = stil.Draworder,
@@ -176,7 +176,7 @@ namespace SylaNor.Maps.World
             {
                 Way way = new Way
                 {
-                    col = HelperOGL.ToVector4(HelperOGL.HexToColor(stil.Color)),
+                    col = HelperOGL.ToVector4(HelperOGL.ToColor4(stil.Color)),
                     width = stil.Size * linewidth,
                     draworder = stil.Draworder,
                     id = pl.Id,
@@ -186,7 +186,7 @@ namespace SylaNor.Maps.World
                 if (stil.Dashes != null)
                 {
                     if (va_dashed == null)
-                        va_dashed = VboGeometries.Polylines.BuildPolylineDashed(pl, _mapControl.WorldShape);
+                        va_dashed = VboGeometries.Polylines.GetVboUniPolylinesFromCoords(pl, _mapControl.WorldShape);
 
                     way.va = va_dashed;
                     way.dashes = stil.Dashes;
@@ -194,7 +194,7 @@ namespace SylaNor.Maps.World
                 else
                 {
                     if (va_straight == null)
-                        va_straight = VboGeometries.Polylines.BuildPolyline(pl, _mapControl.WorldShape);
+                        va_straight = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(pl, _mapControl.WorldShape);
 
                     way.va = va_straight;
                 }
@@ -218,7 +218,7 @@ namespace SylaNor.Maps.World
             // Vertex arrays are released before the collections are replaced, because shared
             // arrays from AddPolyline are reachable only through the old bag.
             foreach (var way in _ways)
-                _mapControl.CleanUp(way.va);
+                _mapControl.AddDisposable(way.va);
 
             _ways = new ConcurrentBag<Way>();
             _index = new ConcurrentDictionary<long, byte>();
@@ -232,7 +232,7 @@ namespace SylaNor.Maps.World
                 way.outsideview = false;
         }
 
-        public void Update(IRenderObject o, RectangleD viewportRect, bool async)
+        public void Place(IRenderObject o, ScreenVector viewportRect, bool async)
         {
             // The rectangle is kept so that lines added later are tested against the same view.
             _viewportRect = viewportRect;
@@ -244,10 +244,10 @@ namespace SylaNor.Maps.World
         void setupShader()
         {
             if (_shader == null)
-                _shader = ShaderCache.Get(_mapControl.UniqueId, typeof(ShaderPolylinesUni));
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, typeof(ShaderPolylinesUni));
 
             if (_shaderDashed == null)
-                _shaderDashed = ShaderCache.Get(_mapControl.UniqueId, typeof(ShaderDashedLinePlain));
+                _shaderDashed = ShaderCache.GetCachedShader(_mapControl.UniqueId, typeof(ShaderDashedLinePlain));
 
             // The bag has no order, so it is copied and sorted by draworder before drawing; lower
             // values are drawn first and end up underneath.
@@ -289,7 +289,7 @@ namespace SylaNor.Maps.World
                     // and not again on later frames.
                     if (!way.ready)
                     {
-                        way.va.PositionAttribute(way.HasDashes ? _shaderDashed : _shader);
+                        way.va.Update(way.HasDashes ? _shaderDashed : _shader);
                         way.ready = true;
                     }
 
@@ -300,7 +300,7 @@ namespace SylaNor.Maps.World
 
                     if (way.HasDashes)
                     {
-                        _shaderDashed.UseShaderEx(shader_params, p1);
+                        _shaderDashed.SetUniformVariables(shader_params, p1);
                         _shaderDashed.SetUniform("ViewportSize", _mapControl.ViewportSize);
                         // Only the first two dash values are used; HasDashes guarantees there are
                         // at least two.
@@ -311,7 +311,7 @@ namespace SylaNor.Maps.World
                     }
                     else
                     {
-                        _shader.UseShaderEx(shader_params, p1, p2);
+                        _shader.SetUniformVariables(shader_params, p1, p2);
                         _shader.SetUniform("color", way.col);
                         _shader.SetUniform("Thickness", w);
                     }
@@ -343,9 +343,9 @@ namespace SylaNor.Maps.World
             public override string ToString() => $"{draworder}, id: {id}";
         }
 
-        public bool CtrlRay(Vector3 start, Coordinate currentPosition, ref List<object> ray_results) => false;
+        public bool CanInteract(Vector3 start, Coordinate currentPosition, ref List<object> ray_results) => false;
 
-        public void Highlight(object mark, WhatsChanging what)
+        public void Update(object mark, WhatsChanging what)
         {
             if (what == WhatsChanging.Visibility)
             {

@@ -10,12 +10,12 @@ using System.Xml.Serialization;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.Json;
 using LanraVia.Maps.Projection;
 using LanraVia.Tiles;
-using QvXControl.Support;
 using SylaNor.Maps.Scene;
 using SQLite;
+using ScreenProjector = kG.IMapRenderer;
+using SceneImage = kG.RasterImage;
 
 #nullable enable
 
@@ -96,7 +96,7 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
     /// There must be exactly these two tables, in this order. Any extra table makes this reader
     /// decline the file.
     /// </summary>
-    public bool MatchesTableSchema(List<TableItem> tables)
+    public bool ParseTablenames(List<TableItem> tables)
     {
         return tables.Count == 2 && tables[0].name == "android_metadata" && tables[1].name == "tiles";
     }
@@ -120,9 +120,9 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
     /// Draws the 512-pixel tiles that cover _sourceRect at the tile's level. They go into graphics
     /// directly, or into a scratch image that RenderTile reprojects.
     /// </summary>
-    public override async Task<bool> IsTileNeededAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector mainlayer, CancellationToken cancellationtoken)
+    public override async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector mainlayer, CancellationToken cancellationtoken)
     {
-        if (!await base.IsTileNeededAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
+        if (!await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
         try
         {
             // A level outside MinLevel..MaxLevel has no page entry, and the catch then turns the

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Eto.Forms;
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Graphics;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
@@ -82,7 +83,7 @@ namespace SylaNor.Maps.World.Draw
 		{
 			o = null;
 			g = 0;
-			if (GetUpdatedParent(objects))
+			if (IsPossibleNextPoint(objects))
 			{
 				IMarkEx c1 = _parent.FirstPoint();
 				IMarkEx c2 = _parent.LastPoint();
@@ -105,7 +106,7 @@ namespace SylaNor.Maps.World.Draw
 		/// Takes the first editable route or track whose parent has the same type, so plain points
 		/// under the cursor are skipped.
 		/// </summary>
-		public bool GetUpdatedParent(List<IMarkEx> objs)
+		public bool IsPossibleNextPoint(List<IMarkEx> objs)
 		{
 			if (objs == null)
 				return false;
@@ -126,7 +127,16 @@ namespace SylaNor.Maps.World.Draw
 		}
 
 
-		public async Task<bool> MouseEvent(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
+		/// <summary>
+		/// Acts once on the objects at coo, as moving onto them and clicking would.
+		/// </summary>
+		public async Task Mousemove(List<IMarkEx> objects, Rubberband rubberband, Magnet magnet, Coordinate coo)
+		{
+			await Mousedown(new CurrentMouseKeysStatus { state = eMouseStatus.Moving }, coo, objects, rubberband, magnet);
+			await Mousedown(new CurrentMouseKeysStatus { state = eMouseStatus.ButtonLeftUp }, coo, objects, rubberband, magnet);
+		}
+
+		public async Task<bool> Mousedown(CurrentMouseKeysStatus mouse, Coordinate coo, List<IMarkEx> objects, Rubberband rubberband, Magnet magnet)
 		{
 			if (IsActive)
 			{

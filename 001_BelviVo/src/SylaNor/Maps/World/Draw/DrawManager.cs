@@ -8,8 +8,6 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps;
 using BelviVo;
-using BelviVo.Geo;
-using BelviVo.Maps.World;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
@@ -18,6 +16,7 @@ using SylaNor.Maps.World.Shape;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World.Draw
 {
@@ -94,7 +93,7 @@ namespace SylaNor.Maps.World.Draw
 				// Snap candidates are rebuilt on every event, so hits left over from the previous
 				// mouse position never carry over.
 				_magnet.ClearAll ();
-				bool handled=await _active.ProcessMouseInMap(mouse, c, _objectsUnderMouse._found, _rubberBand, _magnet);
+				bool handled=await _active.Mousedown(mouse, c, _objectsUnderMouse._found, _rubberBand, _magnet);
 				// Escape ends the active tool only if the tool itself did not consume the key. The
 				// call is marshalled to the UI thread because this method is async.
 				if(handled == false && mouse.Key(27) && _active.IsActive)
@@ -119,7 +118,7 @@ namespace SylaNor.Maps.World.Draw
 		/// </summary>
 		public void SetCoordinate(Coordinate c)
 		{
-			_active.ProcessMouseInMap (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, c, null, _rubberBand, _magnet);
+			_active.Mousedown (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, c, null, _rubberBand, _magnet);
 		}
 
 
@@ -199,8 +198,8 @@ namespace SylaNor.Maps.World.Draw
 						IDrawInMap il = _active;
 						// The down event is sent with a null rubber band so that only the up event
 						// draws feedback. Together the two events simulate a click on the point.
-						await il.ProcessMouseInMap (new CurrentMouseKeysStatus { state = eMouseStatus.MouseDown }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, null, _magnet);
-						await _active.ProcessMouseInMap (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, _rubberBand, _magnet);
+						await il.Mousedown (new CurrentMouseKeysStatus { state = eMouseStatus.MouseDown }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, null, _magnet);
+						await _active.Mousedown (new CurrentMouseKeysStatus { state = eMouseStatus.MouseUp }, p.Coordinate, new List<IMarkEx> { DbHelper.NewMarkEx (m) }, _rubberBand, _magnet);
 					}
 					catch (Exception)
 					{
@@ -342,14 +341,14 @@ namespace SylaNor.Maps.World.Draw
 			{
 				return false;
 			}
-			if (_drawMove.CanMove (s))
+			if (_drawMove.IsPossibleNextPoint (s))
 			{
 				PopupMenuCommandEx p = new PopupMenuCommandEx ((se,ev) =>
 				{
 					// The tool is activated before the selected object is handed to it, because
 					// Activate clears the rubber band and the magnet.
 					Activate (_drawMove, true);
-					_drawMove.GetObject(s,_rubberBand, _magnet, c);
+					_drawMove.Mousemove(s,_rubberBand, _magnet, c);
 				}) {MenuText = AppResources.DrawMove, Image = IconFactory.GetImage(kG.lyn.QeBC(6220), 0, 2), AllowedInitially=Features.EditInMap};
 				ruldchangeItem = p.CreateMenuItem();
 				return true;
@@ -361,11 +360,11 @@ namespace SylaNor.Maps.World.Draw
 		}
 
 		#region unused
-		public void Attach(IRenderObject owner, RenderLayer layer, bool flag)
+		public void Place(IRenderObject owner, ScreenVector layer, bool flag)
 		{
 		}
 
-		public bool GetCursor(Vector3 m, Coordinate c, ref List<object> f)
+		public bool CanInteract(Vector3 m, Coordinate c, ref List<object> f)
 		{
 			return false;
 		}
@@ -378,7 +377,7 @@ namespace SylaNor.Maps.World.Draw
 		{
 		}
 
-		public void ObjectChanging(object sender, WhatsChanging what)
+		public void Update(object sender, WhatsChanging what)
 		{
 		}
 

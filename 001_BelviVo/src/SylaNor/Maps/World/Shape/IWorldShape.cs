@@ -3,14 +3,12 @@ using System;
 using OpenTK;
 
 using LanraVia.Geo;
-using LanraVia.Geo.Snippets;
-using QvX.MathProjections;
 
 using SylaNor.Maps.OTK;
 
-using QvX.Shaders;
 using Qv7;
 using Internals;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World.Shape
 {
