@@ -649,13 +649,13 @@ namespace LanraVia
 			set => AddOrUpdateValue("FindDbFilter", (int) value);
 			// The default is a combination of flags ORed together. Stored values are raw integers,
 			// so any combination, including 0, reads back unchanged.
-			get => (eSearchInWhichDbs) GetValueOrDefault("FindDbFilter", (int) (eSearchInWhichDbs.Qv | eSearchInWhichDbs.Qvdl | eSearchInWhichDbs.Online));
+			get => (eSearchInWhichDbs) GetValueOrDefault("FindDbFilter", (int) eSearchInWhichDbs.All);
 		}
 
 		public eSearchInWhichDbsMappage FindDbFilterMappage
 		{
 			set => AddOrUpdateValue("FindDbFilterMappage", (int) value);
-			get => (eSearchInWhichDbsMappage) GetValueOrDefault("FindDbFilterMappage", (int) (eSearchInWhichDbsMappage.Regionview | eSearchInWhichDbsMappage.Qve | eSearchInWhichDbsMappage.Qvd));
+			get => (eSearchInWhichDbsMappage) GetValueOrDefault("FindDbFilterMappage", (int) eSearchInWhichDbsMappage.All);
 		}
 
 		public int FindSearchTab
@@ -673,7 +673,7 @@ namespace LanraVia
 		public eSearchRegion FindRegionFilterMap
 		{ 
 			set => AddOrUpdateValue("FindRegionFilterMap", (int) value);
-			get => (eSearchRegion) GetValueOrDefault("FindRegionFilterMap", (int) eSearchRegion.Inline);
+			get => (eSearchRegion) GetValueOrDefault("FindRegionFilterMap", (int) eSearchRegion.CurrentMapDetail);
 		}
 
 		public string FindEasyroutesAbos
