@@ -8,6 +8,7 @@ using SylaNor.Maps.Scene;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Vi = kG.RasterImage;
 
 namespace SylaNor.Maps.Dashboard
 {
@@ -41,7 +42,7 @@ namespace SylaNor.Maps.Dashboard
         private int _i;
         private int _ty;
         private int _alpha;
-        private XdQ _r;
+        private IntRectangle _r;
         private bool _needVertexbufferupdate;
         private bool _isInit;
 
@@ -213,7 +214,7 @@ namespace SylaNor.Maps.Dashboard
         }
         public virtual bool Hidden { get; set; }
         [Newtonsoft.Json.JsonIgnore]
-        public virtual XdQ ViewportSize
+        public virtual IntRectangle ViewportSize
         {
             get
             {
@@ -259,7 +260,7 @@ namespace SylaNor.Maps.Dashboard
         /// Makes a new panel of the same runtime type, which needs a parameterless constructor, and
         /// copies the settings and position into it.
         /// </summary>
-        public IDashPanel GB41()
+        public IDashPanel Clone()
         {
             IDashPanel dashPanel = (IDashPanel)Activator.CreateInstance(GetType());
             LKQ(this, dashPanel, addPosition: true);
@@ -284,7 +285,7 @@ namespace SylaNor.Maps.Dashboard
         /// Hit test in panel coordinates, including the padding. Hidden or non-rendering panels
         /// never report a hit.
         /// </summary>
-        public virtual bool AB0S(int x, int y, ref List<object> result)
+        public virtual bool CanInteract(int x, int y, ref List<object> result)
         {
             if (Hidden || _dontRender)
             {
@@ -298,7 +299,7 @@ namespace SylaNor.Maps.Dashboard
             return false;
         }
 
-        public async virtual Task HBJb(params object[] parameter)
+        public async virtual Task RefreshData(params object[] parameter)
         {
 
         }
@@ -324,7 +325,7 @@ namespace SylaNor.Maps.Dashboard
         {
             // Does nothing until the viewport has a size, because the alignment maths depends on
             // it, and the texture stays dirty until then.
-            if (ViewportSize.Width == 0 || ViewportSize.wvy() == 0)
+            if (ViewportSize.Width == 0 || ViewportSize.GetHeight() == 0)
             {
                 return;
             }
@@ -346,8 +347,8 @@ namespace SylaNor.Maps.Dashboard
             // Font pixel size scaled by the render setting. For example, 11 at scale 1.5 gives 16.
             // That size also sets the extra margin: width plus num/2 and height plus num/4.
             int num = (int)((float)FontSize * QvxApp.Settings.Maps.RenderScaleFactor);
-            _labelRender.QwM(num, 0, 0f);
-            Vi text = _labelRender.hw3(_text1, _foreColor);
+            _labelRender.PrepareScene(num, 0, 0f);
+            Vi text = _labelRender.RenderString(_text1, _foreColor);
             
             if (text == null)
             {
@@ -359,17 +360,17 @@ namespace SylaNor.Maps.Dashboard
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.DynamicHeight))
             {
-                Height = text.yxV() + num / 4;
+                Height = text.Height + num / 4;
             }
             if (Height == 0)
             {
-                Height = text.yxV();
+                Height = text.Height;
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.Top))
             {
                 // Top alignment counts from the far edge of the viewport, leaving TopOffset as a
                 // gap.
-                Y = ViewportSize.wvy() - Height - TopOffset;
+                Y = ViewportSize.GetHeight() - Height - TopOffset;
             }
             if (((Enum)Allign).HasFlag((Enum)PanelAllign.Right))
             {
@@ -383,17 +384,17 @@ namespace SylaNor.Maps.Dashboard
             PrepareBitmap();
             if (_icon != null)
             {
-                _bmpTexture.jx0(_icon, 0, 0, false);
+                _bmpTexture.DrawOverlayAt(_icon, 0, 0, false);
             }
             int num2 = (((Enum)Allign).HasFlag((Enum)PanelAllign.CenterTextHorizontally) ? ((Width - text.Width) / 2) : 0);
             // Text is vertically centred, placed at the bottom with 2 px spare, or otherwise 1 px
             // from the edge. The padding is added on top of this.
-            int num3 = (((Enum)Allign).HasFlag((Enum)PanelAllign.CenterTextVertically) ? ((Height - text.yxV()) / 2) : (((Enum)Allign).HasFlag((Enum)PanelAllign.AllignTextBottom) ? (Height - text.yxV() - 2) : 1));
-            _bmpTexture.jx0(text, num2 + _padding, num3 + _padding, false);
+            int num3 = (((Enum)Allign).HasFlag((Enum)PanelAllign.CenterTextVertically) ? ((Height - text.Height) / 2) : (((Enum)Allign).HasFlag((Enum)PanelAllign.AllignTextBottom) ? (Height - text.Height - 2) : 1));
+            _bmpTexture.DrawOverlayAt(text, num2 + _padding, num3 + _padding, false);
             // The old GL texture is freed before the new one is uploaded, so textures do not build
             // up on each change.
             mKW();
-            _textureId = _bmpTexture.Nxo(true, false);
+            _textureId = _bmpTexture.CreateTexture(true, false);
             _needTextureUpdate = false;
             debugpaneltextureid = _textureId;
         }
@@ -409,7 +410,7 @@ namespace SylaNor.Maps.Dashboard
             {
                 _bmpTexture = new Vi(Width, Height);
             }
-            else if (_bmpTexture.Width != Width || _bmpTexture.yxV() != Height)
+            else if (_bmpTexture.Width != Width || _bmpTexture.Height != Height)
             {
                 ReleaseBitmap();
                 _bmpTexture = new Vi(Width, Height);
@@ -424,14 +425,14 @@ namespace SylaNor.Maps.Dashboard
         /// stays only when the panel ends up touching that edge, so dragging away from an edge
         /// clears it.
         /// </summary>
-        public void CB4I(int x, int y)
+        public void Resize(int x, int y)
         {
 
             X = X + x;
             Y = Y + y;
             ClampPosition();
             Allign = Allign.SetOrClearFlag(PanelAllign.Right, X == ViewportSize.Width - Width);
-            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.wvy() - Height);
+            Allign = Allign.SetOrClearFlag(PanelAllign.Top, Y == ViewportSize.GetHeight() - Height);
         }
 
         private void ClampPosition()
@@ -450,9 +451,9 @@ namespace SylaNor.Maps.Dashboard
             {
                 Y = 0;
             }
-            if (Y + Height >= ViewportSize.wvy())
+            if (Y + Height >= ViewportSize.GetHeight())
             {
-                Y = ViewportSize.wvy() - Height;
+                Y = ViewportSize.GetHeight() - Height;
             }
         }
 
@@ -463,11 +464,11 @@ namespace SylaNor.Maps.Dashboard
         private void UpdateVertexBuffer()
         {
             ClampPosition();
-            _vertexBuffer.boc(0, new Vector3(X, Y, 0f));
-            _vertexBuffer.boc(1, new Vector3(X + Width, Y, 0f));
-            _vertexBuffer.boc(2, new Vector3(X + Width, Y + Height, 0f));
-            _vertexBuffer.boc(3, new Vector3(X, Y + Height, 0f));
-            _vertexArray.pB0B(_shader);
+            _vertexBuffer.SetPosition(0, new Vector3(X, Y, 0f));
+            _vertexBuffer.SetPosition(1, new Vector3(X + Width, Y, 0f));
+            _vertexBuffer.SetPosition(2, new Vector3(X + Width, Y + Height, 0f));
+            _vertexBuffer.SetPosition(3, new Vector3(X, Y + Height, 0f));
+            _vertexArray.Update(_shader);
             _needVertexbufferupdate = false;
         }
 
@@ -485,17 +486,17 @@ namespace SylaNor.Maps.Dashboard
                 _vertexBuffer = new VertexBuffer<TextureVertex>(20, 4, 2);
                 // The V coordinate is flipped, with the bottom row at 1, so the bitmap is not
                 // drawn upside down.
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X, Y, 0f), new Vector2(0f, 1f)));
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X + Width, Y, 0f), new Vector2(1f, 1f)));
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X + Width, Y + Height, 0f), new Vector2(1f, 0f)));
-                _vertexBuffer.Io2(new TextureVertex(new Vector3(X, Y + Height, 0f), new Vector2(0f, 0f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X, Y, 0f), new Vector2(0f, 1f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X + Width, Y, 0f), new Vector2(1f, 1f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X + Width, Y + Height, 0f), new Vector2(1f, 0f)));
+                _vertexBuffer.AddVertex(new TextureVertex(new Vector3(X, Y + Height, 0f), new Vector2(0f, 0f)));
                 _needVertexbufferupdate = false;
                 // A strip order of 0, 3, 1, 2 makes two triangles covering the quad.
-                _vertexBuffer.LoU(new ushort[4] { 0, 3, 1, 2 }, BeginMode.TriangleStrip);
+                _vertexBuffer.SetIndices(new ushort[4] { 0, 3, 1, 2 }, BeginMode.TriangleStrip);
                 _vertexArray = new VertexArray<TextureVertex>(_vertexBuffer, new VertexAttribute("vertexPos_in", 3, VertexAttribPointerType.Float, 20, 0, false), new VertexAttribute("vertexTCoord_in", 2, VertexAttribPointerType.Float, 20, 12, false));
-                _vertexArray.pB0B(_shader);
+                _vertexArray.Update(_shader);
             }
-            HelperOGL.soD();
+            HelperOGL.CheckGLErrors();
         }
 
         public void Render(List<Tuple<string, object>> shader_params)
@@ -507,7 +508,7 @@ namespace SylaNor.Maps.Dashboard
             // GL objects are created lazily here, so the panel can be built before a GL context
             // exists.
             EnsureRenderResources();
-            _shader.e2P(shader_params);
+            _shader.SetUniformVariables(shader_params);
             if (_needTextureUpdate)
             {
                 UpdateTexture();
@@ -517,7 +518,7 @@ namespace SylaNor.Maps.Dashboard
                 UpdateVertexBuffer();
             }
             GL.BindTexture(TextureTarget.Texture2D, _textureId);
-            HelperOGL.soD();
+            HelperOGL.CheckGLErrors();
             _vertexArray.Render();
         }
 
@@ -529,9 +530,9 @@ namespace SylaNor.Maps.Dashboard
             ReleaseBitmap();
             mKW();
             _needTextureUpdate = true;
-            _shader?.G29();
+            _shader?.Dispose();
             _shader = null;
-            HelperOGL.So0(ref _vertexArray);
+            HelperOGL.DeleteVertexArray(ref _vertexArray);
             _vertexBuffer = null;
             _needVertexbufferupdate = true;
         }
@@ -546,7 +547,7 @@ namespace SylaNor.Maps.Dashboard
 
         protected void mKW()
         {
-            HelperOGL.iox(ref _textureId);
+            HelperOGL.DeleteTexture(ref _textureId);
         }
 
         public DashTextPanel()

@@ -7,7 +7,6 @@ using LanraVia.Localization;
 using LanraVia.Db;
 using LanraVia.Cyterix;
 using LanraVia.Tiles;
-using QvXApp.UI;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -42,10 +41,10 @@ namespace SylaNor.Maps.Export
             _parameter.Prepare.MaxAreaPixelPage = LocationArea.MaxPixel;
             _parameter.Prepare.SizeOnePageMM = null;
 
-            await mapcontrol.PreparePagesAndMapInfo(parameter, true);
+            await mapcontrol.ExportMap(parameter, true);
         }
 
-        bool IDestination.IsValidPageConfig(out string a)
+        bool IDestination.ValidateParameter(out string a)
         {
             // The page configuration counts as valid when an image can be created for the pixel
             // size of the first page; any exception becomes the returned message.
@@ -83,7 +82,7 @@ namespace SylaNor.Maps.Export
                 }
 
                 // If the path is rejected, the export stops here without creating a file.
-                if (!_filePicker.UsePath(filename, out var actualsavepath))
+                if (!_filePicker.CheckForOverwrite(filename, out var actualsavepath))
                     return;
 
                 // create cyterix in database
@@ -184,8 +183,8 @@ namespace SylaNor.Maps.Export
                         // Pages are prepared twice per level: first with the flag set (as in
                         // PrepareExport), then with it cleared, which is the pass expected to hand
                         // tiles to ProcessTileAction.
-                        await mapcontrol.PreparePagesAndMapInfo(_parameter, true);
-                        await mapcontrol.PreparePagesAndMapInfo(_parameter, false);
+                        await mapcontrol.ExportMap(_parameter, true);
+                        await mapcontrol.ExportMap(_parameter, false);
 
                         vecMap.Connection.Execute("COMMIT;");
 
@@ -260,7 +259,7 @@ namespace SylaNor.Maps.Export
             }
         }
 
-        bool IDestination.CheckDestinationParameter(IMapControlQvx1 mapcontrol, out string msg)
+        bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string msg)
         {
             // Without a chosen file name the destination parameters are cleared and the export is
             // not started.

@@ -6,7 +6,6 @@ using QvLoc.Resources;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Tiles;
-using QvX.Za;
 using BelviVo;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
@@ -42,10 +41,10 @@ namespace SylaNor.Maps.Export
       _parameter.Prepare.MaxAreaPixelPage = LanraVia.Geo.LocationArea.MaxPixel;
       _parameter.Prepare.SizeOnePageMM = null;
 
-      await mapcontrol.PrepareCutRangeCalculations(param, true);
+      await mapcontrol.ExportMap(param, true);
     }
 
-    bool IDestination.TestParamsLocalOnly(out string message)
+    bool IDestination.ValidateParameter(out string message)
     {
       message = string.Empty;
       try
@@ -143,10 +142,10 @@ namespace SylaNor.Maps.Export
               // ExportLevel is overwritten on each pass and restored after the loop, so later
               // reads see the user's chosen level.
               _parameter.ExportLevel = maxZoom;
-              await mapcontrol.PrepareCutRangeCalculations(_parameter, true);
+              await mapcontrol.ExportMap(_parameter, true);
               // The first call recomputes the cut ranges for the new level and the second renders
               // it; each pass feeds tiles through ProcessTileAction into the open package.
-              await mapcontrol.PrepareCutRangeCalculations(_parameter, false);
+              await mapcontrol.ExportMap(_parameter, false);
               // Cancellation is only checked after a full level, so a started level always
               // finishes before the loop stops.
               if (_parameter.Status == ExportStatus.Cancelled)
@@ -237,7 +236,7 @@ namespace SylaNor.Maps.Export
       }
     }
 
-    bool IDestination.CheckUserParams(IMapControlQvx1 mapcontrol, out string message)
+    bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string message)
     {
       // Each failing check clears DestParams, so a stale destination is never left from an earlier
       // valid state.

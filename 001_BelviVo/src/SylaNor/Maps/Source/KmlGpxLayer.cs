@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
-using QvX.Json;
 using LanraVia.Cyterix;
 using LanraVia.Files;
 using SylaNor.Maps.World;
@@ -44,9 +43,9 @@ namespace SylaNor.Maps.Source {
             MinLevel = 0;
             MaxLevel = 32;
             _renderer = new WaysRenderer(mapcontrol);
-            RenderObjectsWorld.AddRenderObject(_renderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _renderer);
             _iconRenderer = new MapmarksRendererWorld(mapcontrol, markex.Mark.Name);
-            RenderObjectsWorld.AddRenderObject(_iconRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _iconRenderer);
             base.Init(markex, mapcontrol, reportprogress);
             // Fire-and-forget, so Init returns before any download or import. LadeLaden catches
             // its own exceptions, which keeps failures from being lost in the discarded task.
@@ -62,20 +61,20 @@ namespace SylaNor.Maps.Source {
         /// </summary>
         private void SetzeDaten() {
             LocationArea area;
-            _renderer.Clear();
+            _renderer.CleanUp();
             area = new LocationArea();
             foreach(IMarkEx track in _tracks) {
                 area.Join(track.BoundingBox);
                 if(track.Mark.RenderInnerColor()) {
                     SingleStyle innerstyle = track.Mark.ToInnerLineStyle(1);
-                    _renderer.AddWay(track.Track, innerstyle, 1);
+                    _renderer.AddEntity(track.Track, innerstyle, 1);
                 }
             }
             foreach(RouteEx routex in _routes) {
                 area.Join(routex.BoundingBox);
                 if(routex.Mark.RenderInnerColor()) {
                     SingleStyle innerstyle = routex.Mark.ToInnerLineStyle(1);
-                    _renderer.AddWay(routex.Track, innerstyle, 1);
+                    _renderer.AddEntity(routex.Track, innerstyle, 1);
                 }
                 // Route waypoints are wrapped with their parent route, so each icon knows which
                 // route it belongs to.
@@ -94,7 +93,7 @@ namespace SylaNor.Maps.Source {
         /// tolerance is a fifth of the area width, so a 100 m wide click area accepts points within
         /// 20 m of its center.
         /// </summary>
-        public override async Task CollectHitsAsync(object parameter, List<IMarkEx> hits) {
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits) {
             if(parameter is LocationArea area) {
                 foreach(IMarkEx track in _tracks) {
                     if(area.IsIntersecting(track.BoundingBox)) {

@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.GsonExtractions;
 using LanraVia.Portal;
 using LanraVia.Pois;
 using LanraVia.Cyterix;
@@ -9,7 +8,6 @@ using BelviVo;
 using BelviVo.Renderthemes;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
-using SylaNor.Utils;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -43,7 +41,7 @@ namespace SylaNor.Maps.Source
 		public override void Init(IMarkEx layerItem, IMapControlQvx1 mapControl, ReportProgressDelegate progress)
 		{
 			_poisRenderer = new MapmarksRendererWorld(mapControl, layerItem.Mark.Name);
-			RenderObjectTools.AddBatchRenderer(RenderObjectsWorld, _poisRenderer);
+			RenderObjectTools.AddUnique(RenderObjectsWorld, _poisRenderer);
 
 			layerItem.Mark.Layer = 70000;
 			_mapex = layerItem as MapEx;
@@ -69,7 +67,7 @@ namespace SylaNor.Maps.Source
 			_cache?.Dispose();
 		}
 
-		public override void SetMarkEx(IMarkEx markEx, WhatsChanging whatsChanged)
+		public override void MarkChanged(IMarkEx markEx, WhatsChanging whatsChanged)
 		{
 			MarkEx = markEx;  //just for a certainity
 
@@ -91,7 +89,7 @@ namespace SylaNor.Maps.Source
 				{
 					if (newcats.Find(c => c.Key == cat.Key) == null)  //not in lst
 					{
-						_poisRenderer.DeleteCategory(cat.Key);
+						_poisRenderer.RemoveMarksByKey(cat.Key);
 
 						//delete from cache
 						foreach (var j in _jobCache.Where(j => j.Key.Contains(cat.Key)))
@@ -103,7 +101,7 @@ namespace SylaNor.Maps.Source
 			{
 				// A style change drops all drawn POIs and all job keys so every tile is reloaded
 				// and redrawn with the new theme.
-				_poisRenderer.Dispose_();
+				_poisRenderer.ClearAll();
 				_jobCache?.Clear();
 
 				if (_renderThemeEx?.Name != _mapItem.Vecmapsettings.RenderTheme)
@@ -113,12 +111,12 @@ namespace SylaNor.Maps.Source
 				}
 			}
 
-			base.SetMarkEx(markEx, whatsChanged);
+			base.MarkChanged(markEx, whatsChanged);
 		}
 
-		public override async Task AfterSelect(object parameter, List<IMarkEx> hits)
+		public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
 		{
-			_poisRenderer.KnockdownFromAfterSelect(parameter, hits);
+			_poisRenderer.CollectMarksAtPoint(parameter, hits);
 		}
 
 		protected virtual async Task<SearchResults> LoadPoisAndAddToCacheAsync(LocationArea tile1, string lockey, int scenelevel, Category cat)
@@ -140,14 +138,14 @@ namespace SylaNor.Maps.Source
 			throw new Exception("Server implementation not available.");
 		}
 
-		protected override async Task LoadAndRender(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+		protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
 		{
-			await base.LoadAndRender(cancellationtoken, graphics);
+			await base.PrepareZoomAsync(cancellationtoken, graphics);
 
 			// Printing draws what the renderer already holds and loads nothing new.
 			if (graphics.IsPrinting)
 			{
-				_poisRenderer.RenderForPrinting(this._scene, this._tile, graphics.ExportParameter);
+				_poisRenderer.ExportMarks(this._scene, this._tile, graphics.ExportParameter);
 				return;
 			}
 			if (cancellationtoken.IsCancellationRequested)
@@ -159,7 +157,7 @@ namespace SylaNor.Maps.Source
 		{
 			if (graphics.IsPrinting)
 			{
-				_poisRenderer.RenderForPrinting(scene, this._tile, graphics.ExportParameter);
+				_poisRenderer.ExportMarks(scene, this._tile, graphics.ExportParameter);
 				return;
 			}
 

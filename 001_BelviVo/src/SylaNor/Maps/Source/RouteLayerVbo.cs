@@ -5,15 +5,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using LanraVia;
-using QvX.Common;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
-using QvxPlatform.Shared.Geography;
 using LanraVia.Maps;
-using QvxPlatform.Std2;
 
 namespace SylaNor.Maps.Source
 {
@@ -41,11 +38,11 @@ namespace SylaNor.Maps.Source
       _lineRenderer = new PolylineRenderer(_mapControl);
       // Feeds the line renderer before it joins the render list, so the first frame already has
       // the track.
-      _lineRenderer.MarkdChanged(MarkEx, WhatsChanging.Changed);
-      RenderObjectTools.AddRenderObject(RenderObjectsWorld, _lineRenderer);
+      _lineRenderer.Update(MarkEx, WhatsChanging.Changed);
+      RenderObjectTools.AddUnique(RenderObjectsWorld, _lineRenderer);
       // The suffix keeps the waypoint renderer's name apart from the route's own name.
       _rwpRenderer = new MapmarksRendererWorld(_mapControl, markex.Mark.Name + "_RWPs");
-      RenderObjectTools.AddRenderObject(RenderObjectsWorld, _rwpRenderer);
+      RenderObjectTools.AddUnique(RenderObjectsWorld, _rwpRenderer);
       CreateRwps();
       Visible = !MarkEx.Hidden;
       _rwpRenderer.Hidden = markex.Hidden;
@@ -61,14 +58,14 @@ namespace SylaNor.Maps.Source
       return;
     }
 
-    public override async Task OnMouseClick(object parameter, List<IMarkEx> hits)
+    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
     {
       if (parameter is LocationArea loc)
       {
         if (loc.IsIntersecting(Boundingbox))
         {
           List<IMarkEx> hitspts = new List<IMarkEx>();
-          if (_rwpRenderer.OnMouseClick(parameter, hitspts))
+          if (_rwpRenderer.CollectMarksInArea(parameter, hitspts))
           {
             // Only relevant stations count; a hit on any other point falls through to the line
             // test.
@@ -103,7 +100,7 @@ namespace SylaNor.Maps.Source
           }
         }
       }
-      else if (MapSourceExtensions.HitTest(this, parameter)) // passiert haeufig bei free-dragging, nur 1x am Anfang richtig
+      else if (MapSourceExtensions.IsChildOfMark(this, parameter)) // passiert haeufig bei free-dragging, nur 1x am Anfang richtig
         hits.Add(MarkEx); // ist bei LayerPois eleganter geloest
     }
     public override bool Contains(IMarkEx clickedwp)
@@ -121,8 +118,8 @@ namespace SylaNor.Maps.Source
     /// </summary>
     public override bool Visible
     {
-      get { return !RenderObjectsWorld.IsHidden(); }
-      set { RenderObjectsWorld.hide(!value); }
+      get { return !RenderObjectTools.GetListVisibility(RenderObjectsWorld); }
+      set { RenderObjectTools.SetListVisibility(RenderObjectsWorld, !value); }
     }
 
     PolylineRenderer _lineRenderer;
@@ -147,13 +144,13 @@ namespace SylaNor.Maps.Source
           RenderObjectsWorld.Insert(idx, _lineRendererAlternatives);
 
         }
-        _lineRendererAlternatives.MarkdChanged(_routex.TrackAlternatives, WhatsChanging.Changed);
+        _lineRendererAlternatives.Update(_routex.TrackAlternatives, WhatsChanging.Changed);
       }
       else
       {
         if (_lineRendererAlternatives != null)
         {
-          RenderObjectTools.RemoveRenderObject(RenderObjectsWorld, _lineRendererAlternatives);
+          RenderObjectTools.Remove(RenderObjectsWorld, _lineRendererAlternatives);
           _lineRendererAlternatives = null;
         }
       }
@@ -161,7 +158,7 @@ namespace SylaNor.Maps.Source
     /// <summary>
     /// called each time the route changes
     /// </summary>
-    public override void MarkdChanged(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void MarkChanged(IMarkEx mark, WhatsChanging whatsChanged)
     {
       if (mark is RouteWaypointEx) // nur Rwp hat sich geaendert
       {
@@ -169,12 +166,12 @@ namespace SylaNor.Maps.Source
         // events only touch the marker.
         if (whatsChanged == WhatsChanging.Changed)
         {
-          MarkdChanged((mark as IMarkPointEx).Parent, whatsChanged);
+          MarkChanged((mark as IMarkPointEx).Parent, whatsChanged);
         }
         else
         {
-          _rwpRenderer.MarkdChanged(mark, whatsChanged);
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _rwpRenderer.Update(mark, whatsChanged);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
       }
       else
@@ -185,19 +182,19 @@ namespace SylaNor.Maps.Source
 
         if (whatsChanged == WhatsChanging.Resorted) // object order changed
         {
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
           return;
         }
         if (whatsChanged == WhatsChanging.MouseEnter)
         {
           _lineRenderer.IsMouseOver = true;
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
           return;
         }
         if (whatsChanged == WhatsChanging.MouseLeave)
         {
           _lineRenderer.IsMouseOver = false;
-          _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+          _mapControl.RenderLoopController(eRenderLoopFlags.Render);
           return;
         }
 
@@ -210,18 +207,18 @@ namespace SylaNor.Maps.Source
         // This runs after CreateRwps; it adds, updates or removes the alternatives renderer to
         // match HasAlternatives.
         CreateAlternativesLayerVbo();
-        _lineRenderer.MarkdChanged(MarkEx, whatsChanged);
+        _lineRenderer.Update(MarkEx, whatsChanged);
       }
     }
 
-    protected override async Task Render(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+    protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
     {
       if (graphics.IsPrinting)
       {
-        await base.Render(cancellationtoken, graphics);
+        await base.PrepareZoomAsync(cancellationtoken, graphics);
         SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
         Printing.PrintRoute(MarkEx.Mark, MarkEx.Track, _segmentColors, _scene, this, 0, _tile, graphics.ExportParameter);
-        _rwpRenderer.Print(_scene, _tile, graphics.ExportParameter);
+        _rwpRenderer.ExportMarks(_scene, _tile, graphics.ExportParameter);
       }
     }
 
@@ -229,14 +226,14 @@ namespace SylaNor.Maps.Source
     {
       // The renderer is cleared on every rebuild; when the flag below is set, the route shows no
       // station markers at all.
-      _rwpRenderer.Clear();
+      _rwpRenderer.ClearAll();
 
       if (HelperX.IsFlagNotSet(_routex.Mark.Flags, 8388608))
       {
-        _rwpRenderer.CreateTab(_routex);
+        _rwpRenderer.AddTrackLabel(_routex);
         foreach (var rwp in _routex.RWPs)
           if (rwp.IsRelevant)
-            _rwpRenderer.CreateWp(new RouteWaypointEx(rwp, _routex), false, false);
+            _rwpRenderer.AddMark(new RouteWaypointEx(rwp, _routex), false, false);
       }
     }
 

@@ -6,6 +6,7 @@ using SylaNor.Maps.Scene;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using RectangleLayer = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -76,10 +77,10 @@ namespace SylaNor.Maps.Source
             base.Init(map, mapControlQvx, progressfunc);
         }
 
-        public override async Task<bool> Draw(LocationArea tile, IGraphicsRendererImg32 graphics,
+        public override async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics,
             RectangleLayer mainlayer, CancellationToken cancellationtoken)
         {
-            if (!await base.Draw(tile, graphics, mainlayer, cancellationtoken)) return false;
+            if (!await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
 
             // _sourceRect, _isOverlay and _needReproject are used only after the base Draw has
             // returned true for this tile.
@@ -97,7 +98,7 @@ namespace SylaNor.Maps.Source
 
 
             var txt = _sourceRect.Left + "/" + _sourceRect.Top + " =>" + _sourceRect.Width;
-            DebugInfoLayer.Cuu(OriginalTilePixelSize.Width, txt, graphics.Image);
+            DebugInfoLayer.Cross(OriginalTilePixelSize.Width, txt, graphics.Image);
 
             tile.Factor = levelScale;
 

@@ -37,7 +37,7 @@ namespace SylaNor.Maps.Source
         public override void Init(IMarkEx markEx, IMapControlQvx1 mcrt, ReportProgressDelegate reportProgress)
         {
             _iconsRenderer = new MapmarksRendererWorld(mcrt, markEx.Mark.Name);
-            RenderObjectTools.Xq0(RenderObjectsWorld, _iconsRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _iconsRenderer);
             DrawOrder = 1001;
             _iconCache = new ObjectCache<string, bool>();
             _rnd = new Random();
@@ -48,15 +48,15 @@ namespace SylaNor.Maps.Source
         public override void Dispose()
         {
             base.Dispose();
-            _iconsRenderer.JtR();
+            _iconsRenderer.ClearAll();
             _iconCache.Clear();
             _autorefreshTimer.Dispose();
 
         }
 
-        protected override void OnColorModeChanged()
+        protected override void OnZoomChanged()
         {
-            base.OnColorModeChanged();
+            base.OnZoomChanged();
             StartAutoupdate();
         }
 
@@ -66,7 +66,7 @@ namespace SylaNor.Maps.Source
         /// </summary>
         private void StartAutoupdate()
         {
-            _iconsRenderer.JtR();
+            _iconsRenderer.ClearAll();
             _iconCache.Clear();
 
             // One hour in milliseconds, used as both first delay and period.
@@ -87,15 +87,15 @@ namespace SylaNor.Maps.Source
         private void AutorefreshTimerTick(object parameter)
         {
             // kill the renderers
-            _iconsRenderer.JtR();
+            _iconsRenderer.ClearAll();
             _iconCache.Clear();
             // trigger job
             TilePreparer.yB4P();
         }
 
-        protected override async Task OnRenderTile(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.OnRenderTile(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
             var tileCache = _tile.LevelKey;
             if (!_iconCache.ContainsKey(tileCache))
             {
@@ -109,7 +109,7 @@ namespace SylaNor.Maps.Source
                 var res = await OpenWeather.Instance().Search(job);
                 if (res.HasResult)
                 {
-                    _iconsRenderer.Btx(res.Marks.FirstOrDefault(), false, true);
+                    _iconsRenderer.AddMark(res.Marks.FirstOrDefault(), false, true);
                 }
 
                 // The key is stored even when the search found nothing, so a tile is asked only

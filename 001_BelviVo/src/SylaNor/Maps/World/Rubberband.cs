@@ -9,6 +9,7 @@ using SylaNor.Maps.OTK;
 using System.Collections.Generic;
 using System.Linq;
 using SylaNor.Maps.World.Shape;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World {
     // der Gummizug
@@ -69,7 +70,7 @@ namespace SylaNor.Maps.World {
             // The vertex colour is fixed when the buffer is built. Release the old array and drop
             // the buffer so Render rebuilds both with the new colour. Update does nothing until
             // that has happened.
-            if (_vertexArray != null) _mapControl.ReleaseVertexArray(_vertexArray);
+            if (_vertexArray != null) _mapControl.AddDisposable(_vertexArray);
             _vertexBuffer = null;   //Beim nächsten Rendern einen neuen bauen
 
             _color = color;
@@ -201,10 +202,10 @@ namespace SylaNor.Maps.World {
                     if (_drawMode == DrawingEntityType.Rectangle) {
                         Coordinate a0 = new Coordinate(_c0.Latitude, origin.Longitude);
                         Coordinate b0 = new Coordinate(origin.Latitude, _c0.Longitude);
-                        Vector3 f = WorldShape.ToWorld(_c0);
-                        Vector3 s = WorldShape.ToWorld(a0);
-                        Vector3 t = WorldShape.ToWorld(origin);
-                        Vector3 fo = WorldShape.ToWorld(b0);
+                        Vector3 f = WorldShape.GeoToWorld(_c0);
+                        Vector3 s = WorldShape.GeoToWorld(a0);
+                        Vector3 t = WorldShape.GeoToWorld(origin);
+                        Vector3 fo = WorldShape.GeoToWorld(b0);
 
                         _vertexBuffer.SetPosition(0, f);
                         _vertexBuffer.SetPosition(1, s);
@@ -217,17 +218,17 @@ namespace SylaNor.Maps.World {
 
                         List<Coordinate> circlePoints = Calculations.CalcCirclePoints(p0, p1, 8);
                         for (int i = 0; i < circlePoints.Count; i++) {
-                            Vector3 p = WorldShape.ToWorld(circlePoints[i]);
+                            Vector3 p = WorldShape.GeoToWorld(circlePoints[i]);
                             _vertexBuffer.SetPosition(i, p);
                         }
                     } else if (_boundingBox != null) {
                         // The offset from the grab point to the mouse is applied to all four box
                         // corners, so the outline follows the drag.
                         var translation = origin - _c0;
-                        Vector3 nw = WorldShape.ToWorld(_boundingBox.Northwest + translation);
-                        Vector3 ne = WorldShape.ToWorld(_boundingBox.Northeast + translation);
-                        Vector3 se = WorldShape.ToWorld(_boundingBox.Southeast + translation);
-                        Vector3 sw = WorldShape.ToWorld(_boundingBox.Southwest + translation);
+                        Vector3 nw = WorldShape.GeoToWorld(_boundingBox.Northwest + translation);
+                        Vector3 ne = WorldShape.GeoToWorld(_boundingBox.Northeast + translation);
+                        Vector3 se = WorldShape.GeoToWorld(_boundingBox.Southeast + translation);
+                        Vector3 sw = WorldShape.GeoToWorld(_boundingBox.Southwest + translation);
                         _vertexBuffer.SetPosition(0, nw);
                         _vertexBuffer.SetPosition(1, ne);
                         _vertexBuffer.SetPosition(2, se);
@@ -237,9 +238,9 @@ namespace SylaNor.Maps.World {
                         // Strip order is anchor 0, mouse, anchor 1. The last three vertices all
                         // sit on anchor 1, so the remaining segments have zero length and draw
                         // nothing.
-                        Vector3 f = WorldShape.ToWorld(_c0);
-                        Vector3 fo = WorldShape.ToWorld(_c1);
-                        Vector3 s = WorldShape.ToWorld(origin);
+                        Vector3 f = WorldShape.GeoToWorld(_c0);
+                        Vector3 fo = WorldShape.GeoToWorld(_c1);
+                        Vector3 s = WorldShape.GeoToWorld(origin);
                         _vertexBuffer.SetPosition(0, f);
                         _vertexBuffer.SetPosition(1, s);
                         _vertexBuffer.SetPosition(2, fo);
@@ -262,11 +263,11 @@ namespace SylaNor.Maps.World {
                 // Five vertices drawn as one line strip, enough for a closed four-corner outline.
                 _vertexBuffer = new VertexBuffer<ColouredVertex>(28, 8, 2);
 
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
-                _vertexBuffer.Add(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
+                _vertexBuffer.AddVertex(new ColouredVertex(Vector3.Zero, _color));
 
                 ushort[] indices = { 0, 1, 2, 3, 4 };
                 _vertexBuffer.SetIndices(indices, OpenTK.Graphics.OpenGL.BeginMode.LineStrip);
@@ -289,7 +290,7 @@ namespace SylaNor.Maps.World {
 
             EnsureBuffers();
 
-            _shader.SetParameters(shader_params);
+            _shader.SetUniformVariables(shader_params);
             // Depth testing is off only for this draw, so the band stays visible over terrain and
             // other objects. It is turned back on for everything rendered after it.
             OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.DepthTest);
@@ -307,14 +308,14 @@ namespace SylaNor.Maps.World {
             if (_vertexArray != null) _vertexArray.Dispose();
         }
 
-        public void OnCursorChanged(IRenderObject renderObject, CursorState state, bool value) {
+        public void Place(IRenderObject renderObject, ScreenVector state, bool value) {
         }
 
         public int GetOrder() {
             return 0;
         }
 
-        public bool HitTest(OpenTK.Vector3 screenPosition, Coordinate coordinate, ref List<object> found) {
+        public bool CanInteract(OpenTK.Vector3 screenPosition, Coordinate coordinate, ref List<object> found) {
             return false;
         }
 

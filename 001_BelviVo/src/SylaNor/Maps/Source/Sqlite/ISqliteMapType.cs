@@ -1,17 +1,9 @@
 using System.Collections.Generic;
 
 using LanraVia.Db;
-using QvX.Directories;
 using LanraVia.Geo;
-using LanraVia.Navi.Geo2Tree;
-using QvX.Properties;
-using QvX.Snippets;
-using QvX.Snippets.Funcs;
-using QvX.UDBC;
 using SQLite;
 
-using Example;
-using QvXMapProvidersCore;
 
 namespace SylaNor.Maps.Source.Sqlite
 {
@@ -28,9 +20,9 @@ namespace SylaNor.Maps.Source.Sqlite
 		bool ParseTablenames(List<TableItem> tables);
 
 		/// <summary>
-		/// Releases resources held by the handler.
+		/// Reads the map description (MapInfo) from the database.
 		/// </summary>
-		void Release();
+		void LoadMapInfo();
 
 		/// <summary>
 		/// Map description of the database.
