@@ -107,7 +107,8 @@ namespace LanraVia.Geo
                 case Units.eCoordinatesystem.MGRS:
                     return new Mgrs();
                 case Units.eCoordinatesystem.CH1903:
-                    return new Swiss();
+                case Units.eCoordinatesystem.Swiss_Grid:
+                    return new Swiss(id);
                 case Units.eCoordinatesystem.GaussKrueger3:
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 582.0, 105.0, 414.0 }, 0, 1.0, 0, 0);
                 case Units.eCoordinatesystem.AustriaM28:
@@ -636,17 +637,30 @@ namespace LanraVia.Geo
         }
 
         /// <summary>
-        /// The Swiss grid CH1903 (LV03), with swisstopo's approximate formulas (about 1 m).
+        /// The Swiss grid CH1903 (LV03) or, as Swiss_Grid, its successor LV95 (2 000 km east and
+        /// 1 000 km north more), with swisstopo's approximate formulas (about 1 m).
         /// </summary>
         private class Swiss : ICoordinatesystem
         {
-            public Units.eCoordinatesystem Id => Units.eCoordinatesystem.CH1903;
+            private readonly double _east;
+            private readonly double _north;
+
+            public Swiss(Units.eCoordinatesystem id)
+            {
+                Id = id;
+                bool lv95 = id == Units.eCoordinatesystem.Swiss_Grid;
+                _east = lv95 ? 2000000 : 0;
+                _north = lv95 ? 1000000 : 0;
+            }
+
+            public Units.eCoordinatesystem Id { get; }
 
             public eUnit Unit => eUnit.Meter;
 
             public List<double> GridSíze => MeterGridSteps;
 
-            public Proj4 Proj4 => Proj4.CreateProj4("+proj=somerc +lat_0=46.95240555555556 +lon_0=7.439583333333333 +k_0=1 +x_0=600000 +y_0=200000 +ellps=bessel +towgs84=674.374,15.056,405.346,0,0,0,0 +units=m +no_defs");
+            public Proj4 Proj4 => Proj4.CreateProj4("+proj=somerc +lat_0=46.95240555555556 +lon_0=7.439583333333333 +k_0=1 +x_0=" + (600000 + _east).ToString(CultureInfo.InvariantCulture)
+                                                    + " +y_0=" + (200000 + _north).ToString(CultureInfo.InvariantCulture) + " +ellps=bessel +towgs84=674.374,15.056,405.346,0,0,0,0 +units=m +no_defs");
 
             public string ToString(Coordinate coo)
             {
@@ -654,7 +668,7 @@ namespace LanraVia.Geo
                 var l = (coo.Longitude * 3600 - 26782.5) / 10000;
                 var y = 600072.37 + 211455.93 * l - 10938.51 * l * p - 0.36 * l * p * p - 44.54 * l * l * l;
                 var x = 200147.07 + 308807.95 * p + 3745.25 * l * l + 76.63 * p * p - 194.56 * l * l * p + 119.79 * p * p * p;
-                return Meters(y) + " / " + Meters(x);
+                return Meters(y + _east) + " / " + Meters(x + _north);
             }
 
             public bool TryParse(string text, out Coordinate coo)
@@ -663,8 +677,8 @@ namespace LanraVia.Geo
                 var m = MeterPair.Match(text.Replace("/", " "));
                 if (!m.Success)
                     return false;
-                var y = (ToDouble(m.Groups[1].Value) - 600000) / 1000000;
-                var x = (ToDouble(m.Groups[2].Value) - 200000) / 1000000;
+                var y = (ToDouble(m.Groups[1].Value) - _east - 600000) / 1000000;
+                var x = (ToDouble(m.Groups[2].Value) - _north - 200000) / 1000000;
                 var l = 2.6779094 + 4.728982 * y + 0.791484 * y * x + 0.1306 * y * x * x - 0.0436 * y * y * y;
                 var p = 16.9023892 + 3.238272 * x - 0.270978 * y * y - 0.002528 * x * x - 0.0447 * y * y * x - 0.0140 * x * x * x;
                 coo = new Coordinate(p * 100 / 36, l * 100 / 36);

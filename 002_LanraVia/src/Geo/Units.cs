@@ -77,14 +77,14 @@ namespace LanraVia.Geo
       AustriaM34 = 11,
       NZ = 12,
       DK = 13,
+      Swiss_Grid = 14,
       // The names the program uses for the same systems.
       WGS84 = DDMMM,
       Wgs1984 = DDMMM,
       Metric = Metergrid,
       Gauss_Krueger = GaussKrueger3,
       DHDN = GaussKrueger3,
-      NATO_MGRS = MGRS,
-      Swiss_Grid = CH1903
+      NATO_MGRS = MGRS
     }
 
     public enum eSizeUnit
