@@ -109,10 +109,23 @@ namespace LanraVia.Db
         #region Waypoint
 
         /// <summary>
-        /// Bits of Flags that a shared location (live waypoint) reads.
+        /// Bits of Flags that a shared location (live waypoint) reads, and the mark of a map's
+        /// calibration point. A live server's waypoint is a shared location (Source); a moving one
+        /// shows its speed.
         /// </summary>
         public class eWaypointFlags
         {
+            public const int CalPoint = (int)EnumsConsts.InternalLayer.Calpoint;
+            public const int Source = (int)EnumsConsts.eFlags.SharedLocation;
+            public const int Moving = (int)EnumsConsts.eFlags.SharedShowSpeed;
+            /// <summary>
+            /// A live waypoint that the next update of its server replaces.
+            /// </summary>
+            public const int GetsDeleted = Source;
+            /// <summary>
+            /// The waypoint carries its server's record in Tag (bit 14, unassigned in eFlags).
+            /// </summary>
+            public const int HasTag = 1 << 14;
             public const int ShowOnMap = (int)EnumsConsts.eFlags.CenterLocation;
             public const int Speak = (int)EnumsConsts.eFlags.SharedNewLocationSayName;
         }

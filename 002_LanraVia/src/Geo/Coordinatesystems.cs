@@ -29,7 +29,7 @@ namespace LanraVia.Geo
             /// <summary>
             /// The steps a grid may be drawn with, in Unit.
             /// </summary>
-            double[] GridSíze { get; }
+            List<double> GridSíze { get; }
 
             /// <summary>
             /// The projection from WGS84 into the system's grid; for the systems in zones (UTM,
@@ -107,7 +107,8 @@ namespace LanraVia.Geo
                 case Units.eCoordinatesystem.MGRS:
                     return new Mgrs();
                 case Units.eCoordinatesystem.CH1903:
-                    return new Swiss();
+                case Units.eCoordinatesystem.Swiss_Grid:
+                    return new Swiss(id);
                 case Units.eCoordinatesystem.GaussKrueger3:
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 582.0, 105.0, 414.0 }, 0, 1.0, 0, 0);
                 case Units.eCoordinatesystem.AustriaM28:
@@ -116,6 +117,8 @@ namespace LanraVia.Geo
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 577.326, 90.129, 463.919 }, 13 + 1 / 3.0, 1.0, 450000, -5000000);
                 case Units.eCoordinatesystem.AustriaM34:
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 577.326, 90.129, 463.919 }, 16 + 1 / 3.0, 1.0, 750000, -5000000);
+                case Units.eCoordinatesystem.DK:
+                    return new TransverseMercator(id, Ellipsoid.Grs80, null, 9, 0.9996, 500000, 0);
                 case Units.eCoordinatesystem.NZ:
                     return new TransverseMercator(id, Ellipsoid.Grs80, null, 173, 0.9996, 1600000, 10000000);
                 case Units.eCoordinatesystem.French:
@@ -125,11 +128,21 @@ namespace LanraVia.Geo
             }
         }
 
-        private static readonly double[] MeterGridSteps = { 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000 };
+        private static readonly List<double> MeterGridSteps = new List<double> { 100, 200, 500, 1000, 2000, 5000, 10000, 20000, 50000, 100000 };
 
-        private static readonly double[] DegreeGridSteps = { 1 / 3600.0, 5 / 3600.0, 10 / 3600.0, 30 / 3600.0, 1 / 60.0, 5 / 60.0, 10 / 60.0, 0.5, 1, 2, 5, 10, 15, 30 };
+        private static readonly List<double> DegreeGridSteps = new List<double> { 1 / 3600.0, 5 / 3600.0, 10 / 3600.0, 30 / 3600.0, 1 / 60.0, 5 / 60.0, 10 / 60.0, 0.5, 1, 2, 5, 10, 15, 30 };
 
         private static readonly Regex MeterPair = new Regex(@"^([-+]?\d+(?:[.,]\d+)?)\s*[mE]?\s*[,;\s]\s*([-+]?\d+(?:[.,]\d+)?)\s*[mN]?$", RegexOptions.IgnoreCase);
+
+        private static readonly Regex Number = new Regex(@"[-+]?(?:\d+(?:\.\d*)?|\.\d+)(?:[eE][-+]?\d+)?");
+
+        /// <summary>
+        /// Every number in the text in its order, e.g. the six values of a world file.
+        /// </summary>
+        public static List<double> ParseNumbers(string text)
+        {
+            return Number.Matches(text ?? "").Cast<Match>().Select(m => double.Parse(m.Value, CultureInfo.InvariantCulture)).ToList();
+        }
 
         private static double ToDouble(string s)
         {
@@ -158,7 +171,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Degree;
 
-            public double[] GridSíze => DegreeGridSteps;
+            public List<double> GridSíze => DegreeGridSteps;
 
             public Proj4 Proj4 => Proj4.CreateProj4("+proj=longlat +datum=WGS84 +no_defs");
 
@@ -388,7 +401,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public virtual string ToString(Coordinate coo)
             {
@@ -503,7 +516,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4
             {
@@ -577,7 +590,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4 => new Utm().Proj4;
 
@@ -634,17 +647,30 @@ namespace LanraVia.Geo
         }
 
         /// <summary>
-        /// The Swiss grid CH1903 (LV03), with swisstopo's approximate formulas (about 1 m).
+        /// The Swiss grid CH1903 (LV03) or, as Swiss_Grid, its successor LV95 (2 000 km east and
+        /// 1 000 km north more), with swisstopo's approximate formulas (about 1 m).
         /// </summary>
         private class Swiss : ICoordinatesystem
         {
-            public Units.eCoordinatesystem Id => Units.eCoordinatesystem.CH1903;
+            private readonly double _east;
+            private readonly double _north;
+
+            public Swiss(Units.eCoordinatesystem id)
+            {
+                Id = id;
+                bool lv95 = id == Units.eCoordinatesystem.Swiss_Grid;
+                _east = lv95 ? 2000000 : 0;
+                _north = lv95 ? 1000000 : 0;
+            }
+
+            public Units.eCoordinatesystem Id { get; }
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
-            public Proj4 Proj4 => Proj4.CreateProj4("+proj=somerc +lat_0=46.95240555555556 +lon_0=7.439583333333333 +k_0=1 +x_0=600000 +y_0=200000 +ellps=bessel +towgs84=674.374,15.056,405.346,0,0,0,0 +units=m +no_defs");
+            public Proj4 Proj4 => Proj4.CreateProj4("+proj=somerc +lat_0=46.95240555555556 +lon_0=7.439583333333333 +k_0=1 +x_0=" + (600000 + _east).ToString(CultureInfo.InvariantCulture)
+                                                    + " +y_0=" + (200000 + _north).ToString(CultureInfo.InvariantCulture) + " +ellps=bessel +towgs84=674.374,15.056,405.346,0,0,0,0 +units=m +no_defs");
 
             public string ToString(Coordinate coo)
             {
@@ -652,7 +678,7 @@ namespace LanraVia.Geo
                 var l = (coo.Longitude * 3600 - 26782.5) / 10000;
                 var y = 600072.37 + 211455.93 * l - 10938.51 * l * p - 0.36 * l * p * p - 44.54 * l * l * l;
                 var x = 200147.07 + 308807.95 * p + 3745.25 * l * l + 76.63 * p * p - 194.56 * l * l * p + 119.79 * p * p * p;
-                return Meters(y) + " / " + Meters(x);
+                return Meters(y + _east) + " / " + Meters(x + _north);
             }
 
             public bool TryParse(string text, out Coordinate coo)
@@ -661,8 +687,8 @@ namespace LanraVia.Geo
                 var m = MeterPair.Match(text.Replace("/", " "));
                 if (!m.Success)
                     return false;
-                var y = (ToDouble(m.Groups[1].Value) - 600000) / 1000000;
-                var x = (ToDouble(m.Groups[2].Value) - 200000) / 1000000;
+                var y = (ToDouble(m.Groups[1].Value) - _east - 600000) / 1000000;
+                var x = (ToDouble(m.Groups[2].Value) - _north - 200000) / 1000000;
                 var l = 2.6779094 + 4.728982 * y + 0.791484 * y * x + 0.1306 * y * x * x - 0.0436 * y * y * y;
                 var p = 16.9023892 + 3.238272 * x - 0.270978 * y * y - 0.002528 * x * x - 0.0447 * y * y * x - 0.0140 * x * x * x;
                 coo = new Coordinate(p * 100 / 36, l * 100 / 36);
@@ -701,7 +727,7 @@ namespace LanraVia.Geo
 
             public eUnit Unit => eUnit.Meter;
 
-            public double[] GridSíze => MeterGridSteps;
+            public List<double> GridSíze => MeterGridSteps;
 
             public Proj4 Proj4 => Proj4.CreateProj4("+proj=lcc +lat_1=49 +lat_2=44 +lat_0=46.5 +lon_0=3 +x_0=700000 +y_0=6600000 +ellps=GRS80 +towgs84=0,0,0,0,0,0,0 +units=m +no_defs");
 

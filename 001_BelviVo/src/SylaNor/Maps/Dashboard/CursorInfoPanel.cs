@@ -6,8 +6,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Portal;
-using LanraVia.Portal.Geonames;
-using SylaNor.UI;
 using SylaNor.Maps.World;
 using BelviVo;
 using LanraVia.Dems;
@@ -54,7 +52,7 @@ namespace SylaNor.Maps.Dashboard
 
         public override List<DashElementInfos> AvailableInfos { get; }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             // A hide request only flags the texture for rebuilding and leaves the text as it is.
             if (parameter.Contains("hide_layer"))

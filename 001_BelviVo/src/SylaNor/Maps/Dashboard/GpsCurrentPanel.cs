@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using LanraVia;
 using LanraVia.Db;
-using SylaNor.UI;
 using BelviVo;
 using LanraVia.Geo;
 
@@ -60,7 +59,7 @@ namespace SylaNor.Maps.Dashboard
 
         public override List<DashElementInfos> AvailableInfos { get; }
 
-        public override async Task UpdateTextPanel(params object[] parameter)
+        public override async Task RefreshData(params object[] parameter)
         {
             if(parameter[0] is Coordinate)
             {

@@ -5,7 +5,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using LanraVia;
 using LanraVia.Geo;
-using SylaNor.Imaging;
 using BelviVo;
 using BelviVo.UI;
 
@@ -33,7 +32,7 @@ namespace SylaNor.Maps.Export
             await b.PrepareExport(a, true);
         }
 
-        bool IDestination.CheckExportParameters(out string report)
+        bool IDestination.ValidateParameter(out string report)
         {
             report = string.Empty;
 
@@ -77,13 +76,13 @@ namespace SylaNor.Maps.Export
                     var dy = (y * img.GetHeight()) - firstPage.out_offset_y;
                     dest.Paste(img, (int)dx, (int)dy, false);
                 };
-                await mapcontrol.PrepareExport(_parameter, false);
+                await mapcontrol.ExportMap(_parameter, false);
                 if (_parameter.Status == ExportStatus.Success)
                 {
                     _parameter.ReportProgress("Save to disk...", eReportStatus.New_Time, 0);
                     // The file is written only if the picker yields a target name; otherwise the
                     // raster is thrown away without error.
-                    if (_filePicker.ExportInBackup(filename, out var fname))
+                    if (_filePicker.CheckForOverwrite(filename, out var fname))
                     {
                         dest.GetBitmap().Save(fname);
                     }
@@ -120,7 +119,7 @@ namespace SylaNor.Maps.Export
             }
         }
 
-        bool IDestination.DisplayingMapExportParameters(IMapControlQvx1 mapcontrol, out string report)
+        bool IDestination.OnThumbSizeChanged(IMapControlQvx1 mapcontrol, out string report)
         {
             // An empty file name clears the destination parameters, so no export runs without a
             // target.

@@ -8,6 +8,7 @@ using SylaNor.Maps.World;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene {
     /// <summary>
@@ -48,7 +49,7 @@ namespace SylaNor.Maps.Scene {
             createArrows();
         }
 
-        public void OnViewChanged(IRenderObject renderObject, ViewportRect viewportRect, bool matrixChanged) {
+        public void Place(IRenderObject renderObject, ScreenVector viewportRect, bool matrixChanged) {
             // Rebuilding only when degrees-per-pixel changes keeps plain panning cheap. Zooming
             // changes the spacing in degrees, so it forces a rebuild.
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel) {
@@ -67,7 +68,7 @@ namespace SylaNor.Maps.Scene {
                 arrows.AddRange(seg.SubDivideDegree(len));
             }
 
-            _newVA = VboGeometries.Polylines.OnWorldSegment(arrows, _mapControl.WorldShape);
+            _newVA = VboGeometries.Polylines.GetVboUniPolygonArrowsFromCoords(arrows, _mapControl.WorldShape);
         }
         /// <summary>
         /// Swaps in a vertex array built by the last update, on the render thread, before drawing.
@@ -75,18 +76,18 @@ namespace SylaNor.Maps.Scene {
         /// </summary>
         bool beta() {
             if (_newVA != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 // The previous array is released before it is replaced, so each swap leaves only
                 // one live array.
                 if (_vertexArray != null)
                     _vertexArray.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.BeforeRender(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
             else if (_vertexArray != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
             return false;
@@ -97,14 +98,14 @@ namespace SylaNor.Maps.Scene {
                 return;
 
             var shaderParams = new Tuple<string, object>("WorldOffset", _mapControl.WorldShape.Offset);
-            _shader.Activate(shader_params, shaderParams);
+            _shader.SetUniformVariables(shader_params, shaderParams);
 
-            VboGeometries.Polylines.Render(_shader, _vertexArray, _style, 1f, 3f);
+            VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style, 1f, 3f);
         }
 
         public void Dispose() {
             if (_vertexArray != null) {
-                _mapControl.DisposeVertexArray(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
             }
         }
 
@@ -117,7 +118,7 @@ namespace SylaNor.Maps.Scene {
 
         public string Name { get; set; }
 
-        public bool PickShape(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
+        public bool CanInteract(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
             return false;
         }
     }

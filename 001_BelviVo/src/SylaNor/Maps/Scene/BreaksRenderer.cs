@@ -1,5 +1,5 @@
 using OpenTK;
-using LanraVia.Db.MarkStyleEx;
+using static LanraVia.Db.MarkStyleEx;
 using SylaNor.Maps.OTK;
 using SylaNor.Maps.World;
 using System;
@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using LanraVia.Geo;
 using LanraVia.Db;
 using Imaging;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene
 {
@@ -32,7 +33,7 @@ namespace SylaNor.Maps.Scene
             _pixel = 200;
             _mapControl = mapControl;
         }
-        public void HandleWhatsChanging(object what, LanraVia.Db.WhatsChanging wc)
+        public void Update(object what, LanraVia.Db.WhatsChanging wc)
         {
             var params1 = what as List<object>;
 
@@ -62,7 +63,7 @@ namespace SylaNor.Maps.Scene
             }
         }
 
-        public void HandleViewChanged(IRenderObject _, RenderContext context, bool __)
+        public void Place(IRenderObject _, ScreenVector context, bool __)
         {
             if (_resolutionDP != _mapControl.ResolutionDegreePerPixel)
             {
@@ -86,7 +87,7 @@ namespace SylaNor.Maps.Scene
                     data.AddRange(a);
             }
             _newVA = VboGeometries.Polylines
-                .bKx(data.AsSegments(), _mapControl.WorldShape);
+                .GetVboUniPolygonDotsFromCoords(data.AsSegments(), _mapControl.WorldShape);
         }
 
         /// <summary>
@@ -97,19 +98,19 @@ namespace SylaNor.Maps.Scene
         {
             if (_newVA != null)
             {
-                _shader = ShaderCache.i2p(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 // The replaced array is disposed before the staged one takes its place, so only
                 // one array is held at a time.
                 _vertexArray?.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.pB0B(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
 
             if (_vertexArray != null)
             {
-                _shader = ShaderCache.i2p(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
 
@@ -122,18 +123,18 @@ namespace SylaNor.Maps.Scene
             if (!PrepareVertexArray())
                 return;
             var Offset = new Tuple<string, object>("offset", _mapControl.WorldShape.Offset);
-            _shader.e2P(shader_params, Offset);
-            VboGeometries.Polylines.RK0(_shader, _vertexArray, _style, 1, 3);
+            _shader.SetUniformVariables(shader_params, Offset);
+            VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style, 1, 3);
         }
 
         public void Dispose()
         {
             // Only the active array is handed to the map control. A staged _newVA is not.
             if (_vertexArray != null)
-                _mapControl.xB0k(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
         }
 
-        public bool TryHitTest(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
+        public bool CanInteract(Vector3 _, global::LanraVia.Geo.Coordinate __, ref List<object> ___) => false;
 
         public Vector3 Size { get; set; }
         public bool Hidden { get; set; }

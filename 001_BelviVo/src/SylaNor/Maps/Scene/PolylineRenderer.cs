@@ -7,10 +7,10 @@ using LanraVia.Navi;
 using BelviVo;
 using SylaNor.Maps.OTK;
 using SylaNor.Maps.World;
-using SylaNor.Shape;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Scene {
     /// <summary>
@@ -27,7 +27,7 @@ namespace SylaNor.Maps.Scene {
         bool _isOutside;
         bool _segmentedColors;
         bool _isDashed;
-        ViewportRect _viewportRect;
+        ScreenVector _viewportRect;
 
         ArrowsRenderer _arrowsRenderer;
         DotsRenderer _dotsRenderer;
@@ -103,45 +103,45 @@ namespace SylaNor.Maps.Scene {
             // Compact, Sparse and Dashed are checked in that order, so the first flag found wins.
             // Per-segment colours are only tried when none of them is set.
             if (flags.HasFlag(EnumsConsts.eFlagsStyle.Compact)) {
-                _newVA = VboGeometries.Polylines.OnWorldSegment(seg, this._mapControl.WorldShape, false);
+                _newVA = VboGeometries.Polylines.GetVboUniDashedPolylinesFromCoords(seg, this._mapControl.WorldShape, false);
             }
             else if (flags.HasFlag(EnumsConsts.eFlagsStyle.Sparse)) {
-                _newVA = VboGeometries.Polylines.OnWorldSegment(seg, this._mapControl.WorldShape, true);
+                _newVA = VboGeometries.Polylines.GetVboUniDashedPolylinesFromCoords(seg, this._mapControl.WorldShape, true);
             }
             else if (flags.HasFlag(EnumsConsts.eFlagsStyle.Dashed)) {
                 _isDashed = true;
-                _newVA = VboGeometries.Polylines.OnScreenSegmentDashed(seg, this._mapControl.WorldShape);
+                _newVA = VboGeometries.Polylines.GetVboUniPolylinesFromCoords(seg, this._mapControl.WorldShape);
             }
             else {
                 ISegmentColors segColor = null;
                 _segmentedColors = SegmentColors.Create(mark, seg, true, ref segColor);
                 if (_segmentedColors) {
-                    _newVA = VboGeometries.Polylines.OnWorldSegment(seg, this._mapControl.WorldShape, segColor);
+                    _newVA = VboGeometries.Polylines.GetVboColouredPolylinesFromCoords(seg, this._mapControl.WorldShape, segColor);
                 }
                 else {
-                    _newVA = VboGeometries.Polylines.OnScreenSegment(seg, this._mapControl.WorldShape);
+                    _newVA = VboGeometries.Polylines.GetVboUniPolylines2FromCoords(seg, this._mapControl.WorldShape);
                 }
             }
 
             // The bounding box is reset to visible until the next view change recomputes it. A
             // redraw is then requested so the new array is swapped in.
             _isOutside = false;
-            _mapControl.SendRedraw(eRenderLoopFlags.Render);
+            _mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
 
-        public void OnViewChanged(IRenderObject renderObject, ViewportRect viewportRect, bool matrixChanged) {
+        public void Place(IRenderObject renderObject, ScreenVector viewportRect, bool matrixChanged) {
             _viewportRect = viewportRect;
             // A pending array is preferred, so visibility is judged on the geometry that will
             // actually be drawn next.
             IVertexArray va = _newVA != null ? _newVA : _vertexArray;
             if (va != null) {
-                _isOutside = va.BoundingBox.IsOutside(_mapControl, viewportRect);
+                _isOutside = va.BoundingBox.IsOutsideViewport(_mapControl, viewportRect);
                 if (_arrowsRenderer != null)
-                    _arrowsRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
+                    _arrowsRenderer.Place(renderObject, viewportRect, matrixChanged);
                 if (_dotsRenderer != null)
-                    _dotsRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
+                    _dotsRenderer.Place(renderObject, viewportRect, matrixChanged);
                 if (_breaksRenderer != null)
-                    _breaksRenderer.OnViewChanged(renderObject, viewportRect, matrixChanged);
+                    _breaksRenderer.Place(renderObject, viewportRect, matrixChanged);
             }
         }
 
@@ -151,16 +151,16 @@ namespace SylaNor.Maps.Scene {
         /// </summary>
         bool beta() {
             if (_newVA != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _newVA.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _newVA.IShaderType);
                 if (_vertexArray != null)
                     _vertexArray.Dispose();
                 _vertexArray = _newVA;
-                _vertexArray.BeforeRender(_shader);
+                _vertexArray.Update(_shader);
                 _newVA = null;
                 return true;
             }
             else if (_vertexArray != null) {
-                _shader = ShaderCache.Matching(_mapControl.UniqueId, _vertexArray.IShaderType);
+                _shader = ShaderCache.GetCachedShader(_mapControl.UniqueId, _vertexArray.IShaderType);
                 return true;
             }
             return false;
@@ -179,7 +179,7 @@ namespace SylaNor.Maps.Scene {
 
             var shaderParams = new Tuple<string, object>("WorldOffset", _mapControl.WorldShape.Offset);
             var shaderParams2 = new Tuple<string, object>("LatScale", 0.5f);
-            _shader.Activate(shader_params, shaderParams, shaderParams2);
+            _shader.SetUniformVariables(shader_params, shaderParams, shaderParams2);
             // Depth testing is turned off so the line and its decorations are not hidden by
             // terrain or other depth-written layers. It is turned back on at the end.
             GL.Disable(EnableCap.DepthTest);
@@ -192,10 +192,10 @@ namespace SylaNor.Maps.Scene {
                 }
             }
             else if (_isDashed) {
-                VboGeometries.Polylines.RenderDotted(_shader, _vertexArray, _style, widthFactor, _mapControl.ViewportSize);
+                VboGeometries.Polylines.RenderPolylineDashed(_shader, _vertexArray, _style, widthFactor, _mapControl.ViewportSize);
             }
             else {
-                VboGeometries.Polylines.Render(_shader, _vertexArray, _style,widthFactor, 4f);
+                VboGeometries.Polylines.RenderPolyline(_shader, _vertexArray, _style,widthFactor, 4f);
             }
 
             if (_arrowsRenderer != null)
@@ -213,7 +213,7 @@ namespace SylaNor.Maps.Scene {
             if (_dotsRenderer != null)
                 _dotsRenderer.Dispose();
             if (_vertexArray != null) {
-                _mapControl.DisposeVertexArray(_vertexArray);
+                _mapControl.AddDisposable(_vertexArray);
             }
         }
 
@@ -234,7 +234,7 @@ namespace SylaNor.Maps.Scene {
 
         public string Name { get; set; }
 
-        public bool PickShape(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
+        public bool CanInteract(OpenTK.Vector3 _target, Coordinate target, ref List<object> map_object) {
             return false;
         }
 

@@ -3,13 +3,12 @@ using SylaNor.Maps.OTK;
 using SkiaSharp;
 using System.Collections.Generic;
 using LanraVia;
-using QvX.Env.Exceptionator;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Db.Style;
 using System.Linq;
-using System.Windows.Forms;
 using Imaging;
+using ScreenProjector = kG.ScreenProjector;
 
 namespace SylaNor.Maps.Scene
 {
@@ -35,7 +34,7 @@ namespace SylaNor.Maps.Scene
                 indices[idx += 1] = ccount;
                 for (int i = 0; i < seg.Count; i++)
                 {
-                    xyc.mBEe(seg[i].Coordinate, out var a, out var b);
+                    xyc.CoordinateToPixel(seg[i].Coordinate, out var a, out var b);
                     xlist.Add(a);
                     ylist.Add(b);
                 }
@@ -58,7 +57,7 @@ namespace SylaNor.Maps.Scene
             if (mark.RenderOuterColor())
             {
                 var outerStyle = mark.ToOutlineLineStyle(1f);
-                mapPrinterControl.HBJ1(glpoly, xy, yx, outerStyle, null, indices, false);
+                mapPrinterControl.DrawPolygon(glpoly, xy, yx, outerStyle, null, indices, false);
             }
 
             // Per-segment colours take the inner layer's place at glpoly+1, so the plain inner
@@ -66,14 +65,14 @@ namespace SylaNor.Maps.Scene
             if (segmentColors == null && mark.RenderInnerColor())
             {
                 var innerStyle = mark.ToInnerLineStyle(1f);
-                mapPrinterControl.HBJ1(glpoly + 1, xy, yx, innerStyle, null, indices, false);
+                mapPrinterControl.DrawPolygon(glpoly + 1, xy, yx, innerStyle, null, indices, false);
             }
 
             // The label is printed unless flag 2 is set in Flagstyle.
             if (HelperX.IsFlagNotSet((mark as IMarkStyle).Flagstyle, 2))
             {
                 var style = mark.ToLabelStyleExtra(150001, 1f);
-                mapPrinterControl.HBJ1(glpoly + 2, xy, yx, style, mark.Name, indices, false);
+                mapPrinterControl.DrawPolygon(glpoly + 2, xy, yx, style, mark.Name, indices, false);
             }
 
             if (segmentColors != null)
@@ -85,12 +84,12 @@ namespace SylaNor.Maps.Scene
                     var yxz = new float[seg.Count];
                     for (var j = 0; j < seg.Count; j++)
                     {
-                        xyc.mBEe(seg[j].Coordinate, out xyz[j], out yxz[j]);
+                        xyc.CoordinateToPixel(seg[j].Coordinate, out xyz[j], out yxz[j]);
                     }
                     var style = segmentColors.Styles[i];
                     // Segments without a style are left undrawn.
                     if (style != null)
-                        mapPrinterControl.HBJ1(glpoly + 1, xyz, yxz, style, null, null, false);
+                        mapPrinterControl.DrawPolygon(glpoly + 1, xyz, yxz, style, null, null, false);
 
                 }
             }

@@ -1,5 +1,4 @@
 using Eto.Drawing;
-using LibTiffNet;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
@@ -14,6 +13,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using S77Img32 = kG.IMapRenderer;
+using Img = kG.RasterImage;
 
 namespace SylaNor.Maps.Source
 {
@@ -69,9 +70,9 @@ namespace SylaNor.Maps.Source
             _cache = new ObjectCache<long, Img>(50, "MapTile");
             base.Init(markEx, ctrl, _bw);
         }
-        public override async Task<bool> Draw(LanraVia.Geo.LocationArea tile, IGraphicsRendererImg32 graphics, S77Img32 mainlayer, CancellationToken cancellationtoken)
+        public override async Task<bool> RenderAsync(LanraVia.Geo.LocationArea tile, IGraphicsRendererImg32 graphics, S77Img32 mainlayer, CancellationToken cancellationtoken)
         {
-            var areaok = await base.Draw(tile, graphics, mainlayer, cancellationtoken);
+            var areaok = await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken);
             if (!areaok)
                 return false;
 
@@ -225,7 +226,7 @@ namespace SylaNor.Maps.Source
             return _cache.GetItem(id);
         }
 
-        private void CopyRGBA(Pixel<byte> source, ref Pixel<byte> destination)
+        private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
         {
             destination.B = source.R;
             destination.G = source.G;

@@ -40,29 +40,29 @@ namespace SylaNor.Maps.Source
       // this layer is not tied to one mark.
       base.Init(_dummy, mapcontrol, reportProgressDelegate);
       MapmarksRenderer = new MapmarksRendererWorld(_mapControl, _name);
-      RenderObjectTools.AddRenderObject(RenderObjectsWorld, MapmarksRenderer);
+      RenderObjectTools.AddUnique(RenderObjectsWorld, MapmarksRenderer);
     }
     public override bool Contains(IMarkEx clickedwp)
     {
-      return MapmarksRenderer.Contains(clickedwp);
+      return MapmarksRenderer.ContainsMark(clickedwp);
     }
-    public override void MarkdChanged(IMarkEx mark, WhatsChanging whatsChanged)
+    public override void MarkChanged(IMarkEx mark, WhatsChanging whatsChanged)
     {
-      MapmarksRenderer.MarkdChanged(mark, whatsChanged);
-      _mapControl.InvalidateAndRender(eRenderLoopFlags.Render);
+      MapmarksRenderer.Update(mark, whatsChanged);
+      _mapControl.RenderLoopController(eRenderLoopFlags.Render);
     }
-    public override async Task OnMouseClick(object parameter, List<IMarkEx> hits)
+    public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
     {
-      MapmarksRenderer.OnMouseClick(parameter, hits);
+      MapmarksRenderer.CollectMarksInArea(parameter, hits);
     }
-    protected override async Task Render(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+    protected override async Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
     {
       // On screen the render objects draw themselves, so this only adds output when printing or
       // exporting.
       if (graphics.IsPrinting)
       {
-        await base.Render(cancellationtoken, graphics);
-        MapmarksRenderer.Print(_scene, _tile, graphics.ExportParameter);
+        await base.PrepareZoomAsync(cancellationtoken, graphics);
+        MapmarksRenderer.ExportMarks(_scene, _tile, graphics.ExportParameter);
       }
     }
   }

@@ -1,11 +1,13 @@
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
+using OpenTK.Graphics;
 using LanraVia.Db;
 using LanraVia.Geo;
 using SylaNor.Maps.OTK;
 using System;
 using System.Collections.Generic;
 using static OpenTK.Graphics.OpenGL.GL;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.World
 {
@@ -29,8 +31,8 @@ namespace SylaNor.Maps.World
 		{
 			set
 			{
-				_vertexBuffer.ChangeVertex(7, value);
-				_vertexArray.Prime(_shader);
+				_vertexBuffer.SetPosition(7, value);
+				_vertexArray.Update(_shader);
 			}
 		}
 
@@ -61,7 +63,7 @@ namespace SylaNor.Maps.World
 				// Eight indices drawn as lines give four segments: the X, Y and Z axes and the
 				// magenta cursor line.
 				var indices = new ushort[] { 0, 1, 2, 3, 4, 5, 6, 7 };
-				_vertexBuffer.BufferIndices(indices, BeginMode.Lines);
+				_vertexBuffer.SetIndices(indices, BeginMode.Lines);
 
 				_vertexArray = new VertexArray<ColouredVertex>(_vertexBuffer, new[]
 				{
@@ -69,11 +71,11 @@ namespace SylaNor.Maps.World
 					new VertexAttribute("vertexColour", 4, VertexAttribPointerType.Float, 28, 12)
 				});
 
-				_vertexArray.Prime(_shader);
+				_vertexArray.Update(_shader);
 			}
 		}
 
-		public void ApplyMapTransformation(IRenderObject r, Matrix4dX m, bool b = true)
+		public void Place(IRenderObject r, ScreenVector m, bool b = true)
 		{ }
 		public void Render(Matrix4 projection_matrix, Matrix4 view_matrix) { }
 
@@ -83,7 +85,7 @@ namespace SylaNor.Maps.World
 				return;
 
 			EnsureBuffers();
-			_shader.UseShaders(shader_params);
+			_shader.SetUniformVariables(shader_params);
 			_vertexArray.Render();
 		}
 
@@ -101,7 +103,7 @@ namespace SylaNor.Maps.World
 			return 0;
 		}
 
-		public bool FindFirstIntersection(Vector3 ray, Coordinate coord, ref List<object> list) { return false; }
+		public bool CanInteract(Vector3 ray, Coordinate coord, ref List<object> list) { return false; }
 
 		public bool IsMouseOver { get; set; }
 
@@ -109,7 +111,7 @@ namespace SylaNor.Maps.World
 		{
 		}
 
-		public void ApplyPatches(object o, WhatsChanging w)
+		public void Update(object o, WhatsChanging w)
 		{
 		}
 
