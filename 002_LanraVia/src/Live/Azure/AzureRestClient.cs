@@ -28,7 +28,7 @@ namespace LanraVia.Live.Azure
         /// <summary>
         /// Updates my existing record with location and message.
         /// </summary>
-        public async Task<bool> ShareMyLocation(string recordid, Coordinate location, int dummy, string message)
+        public async Task<bool> ShareMyLocation(string recordid, Coordinate location, int unused, string message)
         {
             if (string.IsNullOrEmpty(recordid))
             {
