@@ -332,7 +332,7 @@ namespace SylaNor.Maps
                                     // map processed decides it; failures of other datatypes leave
                                     // it true.
                                     flag = await this.AddMap((MapEx)iMarkEx);
-                                    MapLegend.uCd(iMarkEx);
+                                    MapLegend.ShowIfRequired(iMarkEx);
                                     break;
                                 case EnumsConsts.eDatatypes.db:
                                     list2.Add(new RouteLayerVbo());
@@ -380,7 +380,7 @@ namespace SylaNor.Maps
                                             drawingLayer.Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
                                             list2.Add(drawingLayer);
 
-                                            MapLegend.uCd(iMarkEx);
+                                            MapLegend.ShowIfRequired(iMarkEx);
                                         }
                                         break;
                                     }
