@@ -3,7 +3,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps.Projection;
 using Eto.Drawing;
-using System.Collections.Generic;
 
 namespace SylaNor.Maps.Source
 {
@@ -25,11 +24,6 @@ namespace SylaNor.Maps.Source
             DrawOrder = 0;
             ProjectionMap = new SimpleLatLon();
             OriginalTilePixelSize = new Size(256, 256);
-
-            var globeTile = Boundingbox.Clone();
-            globeTile.Level = MinLevel;
-            globeTile.Unit = Units.eUnits.LatLng;
-            _globeTiles = new List<LocationArea> { globeTile };
         }
     }
 }

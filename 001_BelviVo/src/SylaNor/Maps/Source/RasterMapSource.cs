@@ -24,7 +24,7 @@ namespace SylaNor.Maps.Source {
         public ITilePreparer                        TilePreparer        { get; private set; }
 
         public IRenderObject            RenderObjectScreen  { get; set; }
-        public List<IRenderObject>      RenderObjectsWorld 	{ get; set; }
+        public List<IRenderObject>      RenderObjectsWorld 	{ get; set; } = new List<IRenderObject>();
 
         public string       MetaInfo            { get; internal set; }
         public string       Copyright           { get; internal set; }

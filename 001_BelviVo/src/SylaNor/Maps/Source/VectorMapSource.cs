@@ -72,7 +72,7 @@ namespace SylaNor.Maps.Source
         public List<IRenderObject> RenderObjectsWorld
         {
             get; set;
-        }
+        } = new List<IRenderObject>();
 
         /// <summary>
         /// call back to report progress 
@@ -174,7 +174,7 @@ namespace SylaNor.Maps.Source
 
         protected List<LocationArea> _globeTiles;
         public virtual Size OriginalTilePixelSize { get; protected set; }
-        private bool _noproj;
+        private bool _noproj = true;
         protected ScreenProjector _mainLayer => _mapControl.Layer.Basemap;
         protected bool _isOverlay;
         protected bool _needReproject;
@@ -186,7 +186,7 @@ namespace SylaNor.Maps.Source
             _reportProgress = reportProgress;
             MarkEx = mark;
             TilePreparer = new DefaultTilePreparer(this, _mapControl);
-            _isOverlay = !this.IsBaseMap();
+            _isOverlay = !this.IsBaseLayer();
 
             if (mark != null)
             {
@@ -301,7 +301,7 @@ namespace SylaNor.Maps.Source
             // These flags are recomputed on every render because the main layer's projection can
             // differ between calls, and CoordinateToPixel depends on them.
             _needReproject = !ProjectionMap.IsSame(_mainLayer.ProjectionMap);
-            _isOverlay = !this.IsBaseMap();
+            _isOverlay = !this.IsBaseLayer();
             if (tile.Unit == eUnits.MapPixel)
             {
                 west = tile.West;
