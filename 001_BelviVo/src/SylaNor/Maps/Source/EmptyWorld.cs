@@ -16,7 +16,7 @@ namespace SylaNor.Maps.Source
         {
             base.Init(mark, mapcontrol, reportProgress);
 
-            // The mark spans the world from its map item; levels come from the map item as well.
+            // The whole world; the levels come from the map item.
             var map = mark.Mark as MapItem;
             Boundingbox = LocationArea.World;
             MinLevel = map.MinZoomLevel;
