@@ -50,6 +50,27 @@ namespace SylaNor.Maps.Source
             MetaInfo = $"ECW {NCSFunctions.GetLibVersion()}: {info.nSizeX}x{info.nSizeY}, {info.nBands} bands, {info.eColorSpace}, {info.szProjection}/{info.szDatum}";
         }
 
+        /// <summary>
+        /// Completes a map item imported from the file: name and info from the file, and the pixel
+        /// size where the item is not calibrated yet.
+        /// </summary>
+        public void eua(MapItem mapItem)
+        {
+            if (string.IsNullOrEmpty(mapItem.Name))
+                mapItem.Name = System.IO.Path.GetFileNameWithoutExtension(mapItem.Url);
+
+            if (string.IsNullOrEmpty(mapItem.Info))
+                mapItem.Info = MetaInfo;
+            else mapItem.Info = mapItem.Info + Environment.NewLine + MetaInfo;
+
+            if (!mapItem.Calibration.IsCalibrated)
+            {
+                mapItem.Calibration.PixelWidth = BitmapSizePixel.Width;
+                mapItem.Calibration.PixelHeight = BitmapSizePixel.Height;
+                mapItem.GetBoundsPixels();
+            }
+        }
+
         public override void Dispose()
         {
             base.Dispose();
