@@ -36,7 +36,7 @@ namespace SylaNor.Maps.Source {
 
         private void StartManager(MapItem map) {
             var man = new LocalWebTileManager(map);
-            SetTiles(man);
+            SetTileLoader(man);
         }
     }
 

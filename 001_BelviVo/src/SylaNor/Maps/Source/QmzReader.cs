@@ -25,10 +25,10 @@ namespace SylaNor.Maps.Source {
         public override void Init(IMarkEx markex, IMapControlQvx1 mapcontrol, ReportProgressDelegate reportprogress) {
             MapItem map = (MapItem)markex.Mark;
             string key = QvxApp.Settings.Maps.QmzKey;
-            // This manager and file stream are handed to SetTiles and not disposed here, so they
+            // This manager and file stream are handed to SetTileLoader and not disposed here, so they
             // stay open for the layer's lifetime.
             var man = new QmzManager(File.OpenRead(map.Url), null, key, reportprogress);
-            SetTiles(man);
+            SetTileLoader(man);
             base.Init(markex, mapcontrol, reportprogress);
         }
 

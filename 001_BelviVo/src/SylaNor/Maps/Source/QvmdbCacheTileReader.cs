@@ -106,7 +106,7 @@ namespace SylaNor.Maps.Source
 			// The tile manager must be in place before the base initialisation starts loading
 			// tiles.
 			var imagecache = new WebTileManager(Connection);
-			DecorateImageCacheMemory(imagecache);
+			SetTileLoader(imagecache);
 			base.Init(markEx, mcrt, reportProgress);
 		}
 	}

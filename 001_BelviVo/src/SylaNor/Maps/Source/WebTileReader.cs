@@ -40,11 +40,11 @@ namespace SylaNor.Maps.Source {
             if(map.UseCache) {
                 ViewModel cache = QvxApp.DatabaseFactory.GetTileCache(map);
                 var man = new WebTileManager(map, cache, _reportProgress);
-                SetTiles(man);
+                SetTileLoader(man);
             }
             else {
                 var man = new WebTileManager(map, null, _reportProgress);
-                SetTiles(man);
+                SetTileLoader(man);
             }
         }
     }
