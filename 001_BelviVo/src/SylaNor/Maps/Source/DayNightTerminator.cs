@@ -109,7 +109,7 @@ namespace SylaNor.Maps.Source
                 // can lead the cache key by up to 59 seconds.
                 var pp = LanraVia.Geo.Astro.DayNightTerminator.CalcTerminator(DateTime.UtcNow, out _sunZenith, out _moonZenith);
 
-                // Sun and moon are single-point arrays, so DrawLines draws them as icons in their
+                // Sun and moon are single-point arrays, so DrawPolygon draws them as icons in their
                 // styles rather than as lines.
                 _sx = new float[1];
                 _sy = new float[1];
@@ -138,9 +138,9 @@ namespace SylaNor.Maps.Source
                 }
             }
 
-            _scene.DrawLines(0, _sx, _sy, sunstyle, null, null);
-            _scene.DrawLines(0, _mx, _my, moonstyle, null, null);
-            _scene.DrawLines(0, _x, _y, blacklinestyle, null, null);
+            _scene.DrawPolygon(0, _sx, _sy, sunstyle, null, null);
+            _scene.DrawPolygon(0, _mx, _my, moonstyle, null, null);
+            _scene.DrawPolygon(0, _x, _y, blacklinestyle, null, null);
         }
     }
 }

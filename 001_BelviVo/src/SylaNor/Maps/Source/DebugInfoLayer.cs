@@ -73,7 +73,7 @@ namespace SylaNor.Maps.Source
             var paint_x = new[] { cx, px, px, cx, cx };
             var paint_y = new[] { cx, cx, py, py, cx };
 
-            _scene.AddPolyline(0, paint_x, paint_y, _styleMagenta, null, null, true);
+            _scene.DrawPolygon(0, paint_x, paint_y, _styleMagenta, null, null, true);
         }
 
 

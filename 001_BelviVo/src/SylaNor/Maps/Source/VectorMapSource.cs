@@ -332,9 +332,9 @@ namespace SylaNor.Maps.Source
 
             // Order matters here: PrepareZoomAsync updates _degPerPixel and the zoom state before
             // the segments are processed and labels placed.
-            _scene.SetMapControlInfo(_tile.Level, _vmapSettings);
+            _scene.UpdateVectorSettings(_tile.Level, _vmapSettings);
             await PrepareZoomAsync(cancellationtoken, graphics);
-            await _scene.ProcessSegmentsAsync(graphics, cancellationtoken);
+            await _scene.RenderAsync(graphics, cancellationtoken);
             return true;
         }
 
