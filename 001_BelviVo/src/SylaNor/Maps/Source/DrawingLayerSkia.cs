@@ -128,14 +128,14 @@ namespace SylaNor.Maps.Source
 
             // Apply Settings to manipulate rendering
             VecmapSettings settings = new VecmapSettings();
-            renderer.ApplySettings(_tile.Level, settings);
+            renderer.UpdateVectorSettings(_tile.Level, settings);
 
             // 7.4. Setze alle Formen, die innerhalb des Bereiches liegen, auf die Zeichenfläche
             foreach (var item in (MarkEx as DrawingEx).DREs)
             {
                 item.GetStyles(out SingleStyle linestyle, out SingleStyle areastyle);
                 ToPixelArrays(item.Segment, out float[] lonpx, out float[] latpy);
-                renderer.AddShape(1, lonpx, latpy, linestyle, areastyle, item.EntityType);
+                renderer.DrawGeometryType(1, lonpx, latpy, linestyle, areastyle, item.EntityType);
             }
 
             // 7.5. Rendern nach Bitmap 
