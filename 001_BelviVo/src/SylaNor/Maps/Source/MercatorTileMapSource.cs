@@ -42,6 +42,15 @@ namespace SylaNor.Maps.Source
             _tileLoader = _tiles;
         }
 
+        /// <summary>
+        /// Pixels along one side of the whole tile grid at a level: the tile size doubled per
+        /// level.
+        /// </summary>
+        private static int GetPixelSize(int level, int tileSize)
+        {
+            return tileSize << level;
+        }
+
         public override void Init(IMarkEx item, IMapControlQvx1 map_control, ReportProgressDelegate prgEvent)
         {
             MapItem mi = (MapItem)item.Mark;
@@ -112,7 +121,7 @@ namespace SylaNor.Maps.Source
                 var bits = await _tileLoader.GetTile(tile.WebTile.X, tile.WebTile.Y, tile.WebTile.Z, cancellationtoken, false).ConfigureAwait(false);
                 if (null != bits)
                 {
-                    graphics.SetImage(bits);
+                    graphics.SetPixels(bits);
                 }
                 else
                 {
@@ -182,10 +191,10 @@ namespace SylaNor.Maps.Source
                         }
 
                         // Each tile is copied at its offset, so the stitched bitmap holds the
-                        // whole source area before Reproject maps it onto the target tile.
+                        // whole source area before RenderTile maps it onto the target tile.
                         bitsall.CopyFrom(bits2, rect);
                     }
-                    Reproject(tile, graphics, rect_source, bitsall);
+                    RenderTile(tile, graphics, rect_source, bitsall);
                 }
 
                 SetTileSize(256, 256); // original size back!

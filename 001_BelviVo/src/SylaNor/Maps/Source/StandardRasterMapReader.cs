@@ -91,7 +91,7 @@ namespace SylaNor.Maps.Source
 
             if (_needReproject)
             {
-                ReprojectImageBitmap(tile, graphics, _sourceRect, res);
+                RenderTile(tile, graphics, _sourceRect, res);
             }
             else
                 graphics.Image.DrawBitmap(res);

@@ -166,7 +166,7 @@ namespace SylaNor.Maps.Source
             }
 
             if (_needReproject)
-                ReProject(tile, graphics, _sourceRect, bmp);
+                RenderTile(tile, graphics, _sourceRect, bmp);
 
             return true;
         }

@@ -225,7 +225,7 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
     }
 
     /// <summary>
-    /// When the row is missing, EmptyBitmap.Get supplies the image instead of the database.
+    /// When the row is missing, EmptyBitmap.CreateTile supplies the image instead of the database.
     /// </summary>
     private SceneImage GetImage(int ix, int iy, int z)
     {
@@ -238,7 +238,7 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
         }
         else
         {
-            return EmptyBitmap.Get(ix, iy, z);
+            return EmptyBitmap.CreateTile(ix, iy, z);
         }
     }
 
