@@ -52,7 +52,7 @@ namespace SylaNor.Maps.Source.Cal
 					using (FileStream fileStream = File.OpenRead(text))
 					{
 						BinaryFormatter binaryFormatter = new BinaryFormatter();
-						binaryFormatter.Binder = new CalibrationBinder();
+						binaryFormatter.Binder = new Imaging.CalibrationTypeBinder();
 						CalibrationInfo calibrationInfo = (CalibrationInfo)binaryFormatter.Deserialize(fileStream);
 						LanraVia.Maps.Projection.CalibrationInfo calibrationInfo2 = new LanraVia.Maps.Projection.CalibrationInfo();
 						foreach (CalibrationPoint cp in calibrationInfo.c)
