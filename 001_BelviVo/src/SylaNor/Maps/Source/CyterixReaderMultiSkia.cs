@@ -48,13 +48,13 @@ namespace SylaNor.Maps.Source
         }
 
         /// <summary>
-        /// Called with no mark: the maps come through OpenMapIfRequired.
+        /// Called with no mark: the maps, and with the first the tile preparer, come through
+        /// OpenMapIfRequired.
         /// </summary>
         public override void Init(IMarkEx mark, IMapControlQvx1 mapcontrol, ReportProgressDelegate reportProgress)
         {
             _mapControl = mapcontrol;
             _reportProgress = reportProgress;
-            TilePreparer = new DefaultTilePreparer(this, _mapControl);
             ModuleIds = new List<string>();
         }
 
@@ -83,6 +83,9 @@ namespace SylaNor.Maps.Source
                 _vmapSettings = map.Vecmapsettings;
                 _isOverlay = !this.IsBaseLayer();
                 InitProjection();
+                // The tile preparer names its cache after the layer's map, so it comes with the
+                // first map.
+                TilePreparer = new kG.m7d(this, _mapControl);
             }
         }
 

@@ -29,7 +29,7 @@ namespace SylaNor.Maps.Source
             _mapControl = mapcontrol;
             _reportProgress = reportprogress;
             MarkEx = markex;
-            TilePreparer = new TilePreparer(); // This will create webtiles
+            TilePreparer = new kG.m7d(this, mapcontrol); // This will create webtiles
             Visible = MarkEx.Hidden ? false : true;
             DrawOrder = 12000; // Shortly before symbol
             base.Init(markex, mapcontrol, reportprogress);

@@ -204,7 +204,7 @@ namespace SylaNor.Maps.Source {
             _reportProgress = reportProgress;
             
             MarkEx          = imark;
-            TilePreparer   = new DefaultTilePreparer(this, _mapControl);
+            TilePreparer   = new kG.m7d(this, _mapControl);
             Visible = !MarkEx.Hidden;
             
 

@@ -32,7 +32,7 @@ namespace SylaNor.Maps.Source
       _mapControl = mapcontrol;
       _reportProgress = reportProgressDelegate;
       MarkEx = markex;
-      TilePreparer = new TilePreparer_Static(); // all layers with vbo have a fixed data source 
+      TilePreparer = new kG.x7T(); // all layers with vbo have a fixed data source 
       (MarkEx.Mark as IMarkStyle).SetDefaultStyle(false);
       _routex = MarkEx as RouteEx;
       _lineRenderer = new PolylineRenderer(_mapControl);

@@ -22,7 +22,7 @@ namespace SylaNor.Maps.Source
             _mapControl = b;
             _reportProgress = c;
             MarkEx = a;
-            TilePreparer = new TilePreparerVbo();
+            TilePreparer = new kG.x7T();
             ((MarkEx.Mark) as IMarkStyle).SetDefaultStyle(false);
             _lineRenderer = new PolylineRenderer(_mapControl);
             RenderObjectTools.AddUnique(RenderObjectsWorld, _lineRenderer);

@@ -185,7 +185,7 @@ namespace SylaNor.Maps.Source
             _mapControl = mapcontrol;
             _reportProgress = reportProgress;
             MarkEx = mark;
-            TilePreparer = new DefaultTilePreparer(this, _mapControl);
+            TilePreparer = new kG.m7d(this, _mapControl);
             _isOverlay = !this.IsBaseLayer();
 
             if (mark != null)
