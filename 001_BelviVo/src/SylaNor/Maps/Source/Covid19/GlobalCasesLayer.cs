@@ -25,13 +25,13 @@ namespace SylaNor.Maps.Source.Covid19
         List<Tuple<string, string>> JH_CsvToMarkMapping = new List<Tuple<string, string>>
         {
             new Tuple<string, string>("Country/Region", nameof(CovidData.CountryRegions)),
-            new Tuple<string, string>("Province/State",nameof(CovidData.State)),
+            new Tuple<string, string>("Province/State",nameof(CovidData.ProvinceState)),
             new Tuple<string, string>("Latitude", nameof(CovidData.Lat)),
             new Tuple<string, string>("Confirmed", nameof(CovidData.Confirmed)),
             new Tuple<string, string>("Longitude",nameof(CovidData.Lon)),
             new Tuple<string, string>("Deaths", nameof(CovidData.Deaths)),
             new Tuple<string, string>("Recovered", nameof(CovidData.Recovered)),
-            new Tuple<string, string>("Last_Update", nameof(CovidData.Last_Update)),
+            new Tuple<string, string>("Last_Update", nameof(CovidData.Datetime)),
         };
 
         WaysRenderer _renderer = null;
