@@ -29,7 +29,7 @@ namespace SylaNor.Maps.Source
             _mapControl = mapcontrol;
             _reportProgress = reportprogress;
             MarkEx = markex;
-            TilePreparer = new TilePreparer(); // This will create webtiles
+            TilePreparer = new kG.m7d(this, mapcontrol); // This will create webtiles
             Visible = MarkEx.Hidden ? false : true;
             DrawOrder = 12000; // Shortly before symbol
             base.Init(markex, mapcontrol, reportprogress);
@@ -110,7 +110,7 @@ namespace SylaNor.Maps.Source
                 // The tile is rendered at the size of the target graphics, so the image covers the
                 // scene one to one.
                 var quadrat = await GetImageTileNoCollapse(_tile, _tile.Level, graphics.Width, graphics.Height, cancellationtoken);
-                _scene.AddImage(1, 0, 0, quadrat.Image.GetHeight(), quadrat.Image.Width, quadrat.Image, true);
+                _scene.DrawBitmapSymbol(1, 0, 0, quadrat.Image.GetHeight(), quadrat.Image.Width, quadrat.Image, true);
             }
         }
 
@@ -128,14 +128,14 @@ namespace SylaNor.Maps.Source
 
             // Apply Settings to manipulate rendering
             VecmapSettings settings = new VecmapSettings();
-            renderer.ApplySettings(_tile.Level, settings);
+            renderer.UpdateVectorSettings(_tile.Level, settings);
 
             // 7.4. Setze alle Formen, die innerhalb des Bereiches liegen, auf die Zeichenfläche
             foreach (var item in (MarkEx as DrawingEx).DREs)
             {
                 item.GetStyles(out SingleStyle linestyle, out SingleStyle areastyle);
                 ToPixelArrays(item.Segment, out float[] lonpx, out float[] latpy);
-                renderer.AddShape(1, lonpx, latpy, linestyle, areastyle, item.EntityType);
+                renderer.DrawGeometryType(1, lonpx, latpy, linestyle, areastyle, item.EntityType);
             }
 
             // 7.5. Rendern nach Bitmap 
