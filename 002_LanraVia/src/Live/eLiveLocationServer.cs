@@ -11,6 +11,8 @@ namespace LanraVia.Live
 		QV_TrackingGateway,
 		InReach,
 		GPS_Server,
-		Flightradar24
+		Flightradar24,
+		Traccar,
+		Azure = QVM_Azure
 	}
 }
