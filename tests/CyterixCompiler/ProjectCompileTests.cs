@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using CyterixCompiler;
 using LanraVia;
 using LanraVia.Cyterix;
+using OsmSharp.Streams;
 using SQLite;
 using Xunit;
 
@@ -26,19 +28,19 @@ namespace Tests.CyterixCompiler
 
         const string Osm = @"<?xml version=""1.0"" encoding=""UTF-8""?>
 <osm version=""0.6"" generator=""test"">
-  <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" />
-  <node id=""2"" lat=""49.01"" lon=""8.01"" version=""1"" />
-  <node id=""3"" lat=""49.02"" lon=""8.0"" version=""1"" />
-  <node id=""4"" lat=""49.005"" lon=""8.005"" version=""1"">
+  <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"" />
+  <node id=""2"" lat=""49.01"" lon=""8.01"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"" />
+  <node id=""3"" lat=""49.02"" lon=""8.0"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"" />
+  <node id=""4"" lat=""49.005"" lon=""8.005"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"">
     <tag k=""amenity"" v=""cafe"" />
     <tag k=""name"" v=""Cafe Rosa"" />
   </node>
-  <way id=""10"" version=""1"">
+  <way id=""10"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"">
     <nd ref=""1"" /><nd ref=""2"" /><nd ref=""3"" />
     <tag k=""highway"" v=""primary"" />
     <tag k=""name"" v=""Main Street"" />
   </way>
-  <way id=""11"" version=""1"">
+  <way id=""11"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"">
     <nd ref=""1"" /><nd ref=""3"" />
     <tag k=""building"" v=""yes"" />
   </way>
@@ -67,6 +69,22 @@ namespace Tests.CyterixCompiler
         {
             var path = Path.Combine(_dir, name);
             File.WriteAllText(path, text);
+            return path;
+        }
+
+        /// <summary>
+        /// The OSM data as a .pbf file, written by OsmSharp.
+        /// </summary>
+        string WritePbf(string name, string osmxml)
+        {
+            var path = Path.Combine(_dir, name);
+            using (var file = File.Create(path))
+            {
+                var target = new PBFOsmStreamTarget(file);
+                target.RegisterSource(new XmlOsmStreamSource(new MemoryStream(Encoding.UTF8.GetBytes(osmxml))));
+                target.Pull();
+                target.Close();
+            }
             return path;
         }
 
@@ -112,12 +130,12 @@ namespace Tests.CyterixCompiler
         }
 
         [Fact]
-        public async Task LandPolygonsAreClippedToTheMapBounds()
+        public async Task PbfWithLandPolygonsGivesLandClippedToTheMapBounds()
         {
             var shp = Path.Combine(_dir, "land_polygons.shp");
             // One square from 7.9/48.9 to 8.1/49.1, larger than the OSM data's bounds.
             ShapeFile.WritePolygon(shp, new[] { (7.9, 48.9), (7.9, 49.1), (8.1, 49.1), (8.1, 48.9), (7.9, 48.9) });
-            var project = NewProject(Write("tiny.osm", Osm), shp);
+            var project = NewProject(WritePbf("tiny.pbf", Osm), shp);
 
             Assert.True(await project.Compile(Progress, _dir, _dir));
 
