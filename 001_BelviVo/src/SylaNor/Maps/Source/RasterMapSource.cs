@@ -24,7 +24,7 @@ namespace SylaNor.Maps.Source {
         public ITilePreparer                        TilePreparer        { get; private set; }
 
         public IRenderObject            RenderObjectScreen  { get; set; }
-        public List<IRenderObject>      RenderObjectsWorld 	{ get; set; }
+        public List<IRenderObject>      RenderObjectsWorld 	{ get; set; } = new List<IRenderObject>();
 
         public string       MetaInfo            { get; internal set; }
         public string       Copyright           { get; internal set; }
@@ -204,7 +204,7 @@ namespace SylaNor.Maps.Source {
             _reportProgress = reportProgress;
             
             MarkEx          = imark;
-            TilePreparer   = new DefaultTilePreparer(this, _mapControl);
+            TilePreparer   = new kG.m7d(this, _mapControl);
             Visible = !MarkEx.Hidden;
             
 
