@@ -170,7 +170,7 @@ namespace ZensaLix.Usb
 
         #region Member: Download
 
-        public Task<bool> Download(Files.FileProperties file, string localpath)
+        public Task<bool> Download(LanraVia.Files.FileProperties file, string localpath)
         {
             throw new NotImplementedException();
         }
