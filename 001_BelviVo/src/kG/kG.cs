@@ -246,7 +246,7 @@ namespace kG
 		{
 			try
 			{
-				HelperWeb.DownloadResult result = await HelperWeb.DownloadAsyncResult(lyn.QeBC(178532), HelperWeb.eWhat.HttpDownloadFile);
+				HelperWeb.DownloadResult result = await HelperWeb.DownloadAsyncResult(lyn.QeBC(178532), HelperWeb.eWhat.json);
 				if (result.IsOk)
 				{
 					ModuleCatalog downloaded = HelperX.DeserialiseJsonString<ModuleCatalog>(result.ResultAsString, false);
