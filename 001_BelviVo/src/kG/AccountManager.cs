@@ -92,7 +92,7 @@ namespace kG
         }
 
         /// <summary>
-        /// Sets the tier from the active licence, and hands a new tier to every licensed command.
+        /// Sets the tier from the active licence; QvxApp hands a new tier to every licensed command.
         /// </summary>
         private void UpdateVersion()
         {
@@ -100,7 +100,6 @@ namespace kG
             if (!KJF.eEz(version, BelviVo.QvxApp.ActualVersion))
             {
                 BelviVo.QvxApp.ActualVersion = version;
-                qJp.SET(version);
             }
         }
 

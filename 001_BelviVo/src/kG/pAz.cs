@@ -20,6 +20,7 @@ namespace kG
         bool ShowControlsNotAllowed { get; }
         bool FullAccountDialog { get; }
         string AppName { get; }
+        string RootFolder { get; }
         string Impressum { get; }
         string WikiBase { get; }
         string UpdateXml { get; }
