@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using Eto.Forms;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using LanraVia.Navi.Profiles;
 using LanraVia.Search;
-using QvX.Packages.QvFiles;
-using QvX.User;
+using static LanraVia.Packages.QvFiles;
+using LanraVia.User;
 
 namespace kG
 {

@@ -1,12 +1,10 @@
-using easyGPS_MultiplyXS4wineUwpUnoWasmSkia;
 using Newtonsoft.Json;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Declares.Clouds;
+using static LanraVia.Declares.Clouds;
 using LanraVia.Files;
 using LanraVia.Live.Cloud;
 using ZensaLix.Cloud.OneDriveJson;
-using ZensaLix.Common;
 using SimpleAuth;
 using System;
 using System.Collections.Generic;
