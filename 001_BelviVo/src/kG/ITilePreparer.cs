@@ -1,4 +1,5 @@
 using System;
+using Vi = kG.RasterImage;
 using System.Collections.Generic;
 
 namespace kG
