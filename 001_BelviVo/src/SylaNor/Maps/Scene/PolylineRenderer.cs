@@ -68,7 +68,7 @@ namespace SylaNor.Maps.Scene {
 
             // Each sub-renderer is created on first need and disposed and set to null when its
             // flag is cleared. Render and view callbacks then simply skip it.
-            if (flags.HasFlag(EnumsConsts.eFlagsStyle.Arrows)) {
+            if (flags.HasFlag(EnumsConsts.eFlagsStyle.DirectionArrows)) {
                 if (_arrowsRenderer == null)
                     _arrowsRenderer = new ArrowsRenderer(_mapControl);
                 _arrowsRenderer.Update(new List<object> { seg, _style }, what);
@@ -78,7 +78,7 @@ namespace SylaNor.Maps.Scene {
                 _arrowsRenderer = null;
             }
 
-            if (flags.HasFlag(EnumsConsts.eFlagsStyle.CrossingBreak)) {
+            if (flags.HasFlag(EnumsConsts.eFlagsStyle.Breaks)) {
                 if (_breaksRenderer == null)
                     _breaksRenderer = new BreaksRenderer(_mapControl);
                 _breaksRenderer.Update(new List<object> { seg, _style }, what);
@@ -88,7 +88,7 @@ namespace SylaNor.Maps.Scene {
                 _breaksRenderer = null;
             }
 
-            if (flags.HasFlag(EnumsConsts.eFlagsStyle.Dots)) {
+            if (flags.HasFlag(EnumsConsts.eFlagsStyle.TrpDots)) {
                 if (_dotsRenderer == null)
                     _dotsRenderer = new DotsRenderer(_mapControl);
                 _dotsRenderer.Update(new List<object> { seg, _style }, what);
@@ -100,12 +100,12 @@ namespace SylaNor.Maps.Scene {
 
             _isDashed = false;
 
-            // Compact, Sparse and Dashed are checked in that order, so the first flag found wins.
+            // PlainLine, PlainPoints and Dashed are checked in that order, so the first flag found wins.
             // Per-segment colours are only tried when none of them is set.
-            if (flags.HasFlag(EnumsConsts.eFlagsStyle.Compact)) {
+            if (flags.HasFlag(EnumsConsts.eFlagsStyle.PlainLine)) {
                 _newVA = VboGeometries.Polylines.GetVboUniDashedPolylinesFromCoords(seg, this._mapControl.WorldShape, false);
             }
-            else if (flags.HasFlag(EnumsConsts.eFlagsStyle.Sparse)) {
+            else if (flags.HasFlag(EnumsConsts.eFlagsStyle.PlainPoints)) {
                 _newVA = VboGeometries.Polylines.GetVboUniDashedPolylinesFromCoords(seg, this._mapControl.WorldShape, true);
             }
             else if (flags.HasFlag(EnumsConsts.eFlagsStyle.Dashed)) {

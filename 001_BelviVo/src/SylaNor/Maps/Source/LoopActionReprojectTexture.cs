@@ -84,13 +84,13 @@ namespace SylaNor.Maps.Source
             HelperOGL.CheckGLErrors();
 
             //create FrameBuffer for rendering
-            fb = GLX.GenFramebuffer();
-            GLX.BindFramebuffer(FramebufferTarget.Framebuffer, fb);
+            fb = GLX.GenFrameBuffer();
+            GLX.BindFrameBuffer(FramebufferTarget.Framebuffer, fb);
             HelperOGL.CheckGLErrors();
 
 
-            rb = GLX.GenRenderbuffer();
-            GLX.BindRenderbuffer(RenderbufferTarget.Renderbuffer, rb);
+            rb = GLX.GenRenderBuffer();
+            GLX.BindRenderBuffer(RenderbufferTarget.Renderbuffer, rb);
             HelperOGL.CheckGLErrors();
             GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, _bmpWidth, _bmpHeight);
             HelperOGL.CheckGLErrors();
@@ -116,11 +116,11 @@ namespace SylaNor.Maps.Source
         protected override void CancelLoop() {
             base.CancelLoop();
             //cleanup
-            GLX.BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
+            GLX.BindRenderBuffer(RenderbufferTarget.Renderbuffer, 0);
             // The renderbuffer is unbound before it is deleted. The window context is disposed
             // last, after its GL objects are gone.
-            GLX.DeleteRenderbuffer(rb);
-            GLX.DeleteFramebuffer(fb);
+            GLX.DeleteRenderBuffer(rb);
+            GLX.DeleteFrameBuffer(fb);
 
             HelperOGL.DeleteVertexArray(ref _vertexArray);
             windowcleanup.Dispose();

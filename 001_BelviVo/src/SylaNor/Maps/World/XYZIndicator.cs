@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using static OpenTK.Graphics.OpenGL.GL;
 using ScreenVector = kG.IntRectangle;
+using Color4 = OpenTK.Graphics.Color4;
 
 namespace SylaNor.Maps.World
 {

@@ -93,7 +93,7 @@ namespace SylaNor.Maps.World.Draw
 
             // A snap onto a line returns a position on the hit segment between point li and point
             // li+1. It does not set _snappedPoint, so ApplySnappedPoint copies nothing afterwards.
-            IMarkEx mark = objects.Find(o => (o is TrackEx) && o.MouseHit.HasLineIdx());
+            IMarkEx mark = objects.Find(o => (o is TrackEx) && LanraVia.Maps.MouseHit.HasLineIdx(o.MouseHit));
             if (mark != null)
             {
                 var li = mark.MouseHit.LineIdx.Value;
