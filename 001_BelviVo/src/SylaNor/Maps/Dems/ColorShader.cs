@@ -425,7 +425,7 @@ namespace SylaNor.Maps.Dems
             using (var lck = LanraVia.PixelToSKImageConverter.LockPixelArray(pix.GetBits()))
             {
                 // On Mac the pixel buffer is treated as RGBA, and everywhere else as BGRA.
-                var ct = PlatformDependant.OS_Platform == PlatformDependant.OS.Mac ? SkiaSharp.SKColorType.Rgba8888 : SkiaSharp.SKColorType.Bgra8888;
+                var ct = PlatformDependant.OS_Platform == PlatformDependant.OS.MacOS ? SkiaSharp.SKColorType.Rgba8888 : SkiaSharp.SKColorType.Bgra8888;
                 using (var s = SkiaSharp.SKSurface.Create(new SkiaSharp.SKImageInfo(pix.Width, pix.GetHeight(), ct,   SkiaSharp.SKAlphaType.Premul), lck.ImageData, pix.Width * 4))
                 {
                     SkiaSharp.SKCanvas c = s.Canvas;

@@ -1,0 +1,8 @@
+namespace LanraVia
+{
+    public enum FlipMode
+    {
+        Horizontal,
+        Vertical
+    }
+}
