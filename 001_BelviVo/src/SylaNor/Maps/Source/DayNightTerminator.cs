@@ -6,7 +6,7 @@ using Eto.Forms;
 using Eto.Mac.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Layer.Maps.Scene;
+using SylaNor.Maps.Scene;
 using LanraVia.Cyterix;
 using SylaNor.Maps.World;
 using LanraVia.Geo;
