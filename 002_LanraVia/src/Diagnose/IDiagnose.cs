@@ -12,7 +12,14 @@ namespace LanraVia.Diagnose
 		Info = 1,
 		Warning = 2,
 		Error = 4,
-		Auto = 32
+		NonCriticalError = 8,
+		Fatal = 16,
+		Auto = 32,
+		// The names the program uses for the same levels, and the filter of all of them.
+		Information = Info,
+		Failure = Error,
+		Exception = Error,
+		All = Info | Warning | Error | NonCriticalError | Fatal
 	}
 
 	public interface IDiagnose
