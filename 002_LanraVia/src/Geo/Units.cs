@@ -253,6 +253,16 @@ namespace LanraVia.Geo
         // One hectare is 0.01 km², so 2.5 km² shows as 250 ha.
         Units.area_fact = 0.01f;
       }
+      if (HelperX.IsFlagSet((int)current_units, (int)eUnits.AreaSquareMiles))
+      {
+        Units.area_text = "mi^2";
+        Units.area_fact = 2.589988110336;
+      }
+      if (HelperX.IsFlagSet((int)current_units, (int)eUnits.AreaSquareInch))
+      {
+        Units.area_text = "in^2";
+        Units.area_fact = 6.4516e-10;
+      }
     }
 
     public static string DistText { [MethodImpl(MethodImplOptions.NoInlining)] get { return Units.dist_text; } }
