@@ -28,7 +28,7 @@ namespace LanraVia.Live.Azure
         /// <summary>
         /// Updates my existing record with location and message.
         /// </summary>
-        public async Task<bool> ShareMyLocation(string recordid, Coordinate location, int dummy, string message)
+        public async Task<bool> ShareMyLocation(string recordid, Coordinate location, int unused, string message)
         {
             if (string.IsNullOrEmpty(recordid))
             {
@@ -131,7 +131,7 @@ namespace LanraVia.Live.Azure
                     Info = r.Message,
                     Datetime = r.Updated,
                     Source = eLiveLocationServer.QVM_Azure.ToString() + "," + r.Name,
-                    Flags = (int)(eWaypoint.Source | eWaypoint.Moving)
+                    Flags = (int)(Waypoint.eWaypointFlags.Source | Waypoint.eWaypointFlags.Moving)
                 };
                 FromLocation(r.Location, wp);
                 return wp;
