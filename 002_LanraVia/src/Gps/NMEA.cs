@@ -1,17 +1,21 @@
 using System;
 using System.Globalization;
+using System.IO;
+using LanraVia.Db;
 using LanraVia.Geo;
 
 namespace LanraVia.Gps
 {
 	/// <summary>
-	/// Reads NMEA 0183 sentences of a GPS receiver: RMC and GGA give the position, GSA the kind of fix.
+	/// Reads NMEA 0183 sentences of GPS receivers: RMC (position, speed, course, date), GGA
+	/// (position, altitude, fix quality) and GSA (fix type); other sentences are recognised but
+	/// change nothing.
 	/// </summary>
 	public static class NMEA
 	{
 		/// <summary>
-		/// What a line gave, from worst to best: from GpsFix on the receiver has a fix, Valid means
-		/// the position was updated.
+		/// Result of one sentence, worst to best: from GpsFix on the receiver has a fix, and Valid
+		/// means a complete new position.
 		/// </summary>
 		public enum eStatus
 		{
@@ -24,133 +28,141 @@ namespace LanraVia.Gps
 		}
 
 		/// <summary>
-		/// A line that starts like an NMEA sentence: '$', a two letter talker and a three letter type.
+		/// Whether the line is an NMEA sentence: "$", a talker and sentence id, fields and, when
+		/// given, a matching "*hh" checksum.
 		/// </summary>
 		public static bool IsNmea(string line)
 		{
-			if (string.IsNullOrEmpty(line))
-				return false;
+			var status = Check(line, true, out _);
+			return status != eStatus.NoNmea && status != eStatus.ChecksumError;
+		}
+
+		static eStatus Check(string line, bool checkchecksum, out string[] fields)
+		{
+			fields = null;
+			if (string.IsNullOrEmpty(line)) return eStatus.NoNmea;
 			line = line.Trim();
-			return line.Length > 6 && line[0] == '$' && line.IndexOf(',') == 6;
+			if (line.Length < 7 || line[0] != '$') return eStatus.NoNmea;
+			var star = line.LastIndexOf('*');
+			var body = star > 0 ? line.Substring(1, star - 1) : line.Substring(1);
+			if (checkchecksum && star > 0)
+			{
+				if (!int.TryParse(line.Substring(star + 1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var expected)) return eStatus.ChecksumError;
+				var sum = 0;
+				foreach (var ch in body) sum ^= ch;
+				if (sum != expected) return eStatus.ChecksumError;
+			}
+			fields = body.Split(',');
+			if (fields[0].Length != 5) return eStatus.NoNmea;
+			return eStatus.Unknown;
 		}
 
 		/// <summary>
-		/// Puts what the sentence tells into c; fields a sentence does not carry keep their values.
-		/// sentence is the sentence type, for example "RMC".
+		/// Takes the values of one sentence into the coordinate, which collects them from sentence
+		/// to sentence. sentence is the sentence id, e.g. "RMC". Speed is in km/h.
 		/// </summary>
-		public static eStatus ParseCoo(Coordinate c, string line, out string sentence, bool checkChecksum)
+		public static eStatus ParseCoo(Coordinate c, string line, out string sentence, bool checkchecksum)
 		{
-			sentence = string.Empty;
-			if (!IsNmea(line))
-				return eStatus.NoNmea;
-			line = line.Trim();
-			int star = line.IndexOf('*');
-			if (star > 0)
+			sentence = null;
+			var status = Check(line, checkchecksum, out var f);
+			if (status != eStatus.Unknown) return status;
+			sentence = f[0].Substring(2);
+			try
 			{
-				if (checkChecksum && !ChecksumOk(line, star))
-					return eStatus.ChecksumError;
-				line = line.Substring(0, star);
+				switch (sentence)
+				{
+					case "RMC":
+						if (f.Length < 10) return eStatus.Unknown;
+						if (f[2] != "A") return eStatus.NoFix;
+						c.Latitude = Degrees(f[3], f[4]);
+						c.Longitude = Degrees(f[5], f[6]);
+						c.Speed = Number(f[7]) * 1.852;
+						c.Course = Number(f[8]);
+						if (DateTime.TryParseExact(f[9] + Time(f[1]), "ddMMyyHHmmss.FFF", CultureInfo.InvariantCulture,
+							DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var dt))
+						{
+							c.Datetime = dt;
+						}
+						if (c.More.Fix < Fix.Fix2D) c.More.Fix = Fix.Fix2D;
+						return eStatus.Valid;
+					case "GGA":
+						if (f.Length < 10) return eStatus.Unknown;
+						var quality = (int)Number(f[6]);
+						if (quality == 0)
+						{
+							c.More.Fix = Fix.NoFix;
+							return eStatus.NoFix;
+						}
+						c.Latitude = Degrees(f[2], f[3]);
+						c.Longitude = Degrees(f[4], f[5]);
+						c.Altitude = Number(f[9]);
+						// A horizontal dilution of 1 is taken as about 5 m.
+						c.More.HorizontalAccuracy = Number(f[8]) * 5;
+						if (quality == 2 && c.More.Fix < Fix.Diff2D) c.More.Fix = Fix.Diff3D;
+						else if (c.More.Fix < Fix.Fix2D) c.More.Fix = Fix.Fix3D;
+						return eStatus.GpsFix;
+					case "GSA":
+						if (f.Length < 3) return eStatus.Unknown;
+						var mode = (int)Number(f[2]);
+						c.More.Fix = mode == 3 ? Fix.Fix3D : mode == 2 ? Fix.Fix2D : Fix.NoFix;
+						return mode >= 2 ? eStatus.GpsFix : eStatus.NoFix;
+					default:
+						return eStatus.Unknown;
+				}
 			}
-			string[] f = line.Split(',');
-			sentence = f[0].Substring(3);
-			switch (sentence)
+			catch (FormatException)
 			{
-				case "RMC":
-					return ParseRmc(c, f);
-				case "GGA":
-					return ParseGga(c, f);
-				case "GSA":
-					return ParseGsa(c, f);
-				default:
-					return eStatus.Unknown;
-			}
-		}
-
-		private static bool ChecksumOk(string line, int star)
-		{
-			int sum = 0;
-			for (int i = 1; i < star; i++)
-				sum ^= line[i];
-			return int.TryParse(line.Substring(star + 1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int given) && given == sum;
-		}
-
-		// $GPRMC,time,status,lat,N/S,lon,E/W,speed in knots,course,date,...
-		private static eStatus ParseRmc(Coordinate c, string[] f)
-		{
-			if (f.Length < 10)
 				return eStatus.Unknown;
-			if (f[2] != "A")
-				return eStatus.NoFix;
-			if (!ReadLatLon(c, f[3], f[4], f[5], f[6]))
-				return eStatus.NoFix;
-			if (TryDouble(f[7], out double knots))
-				c.Speed = knots * 1.852;
-			if (TryDouble(f[8], out double course))
-				c.Course = course;
-			if (DateTime.TryParseExact(f[9] + f[1].Split('.')[0], "ddMMyyHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime time))
-				c.Datetime = time;
-			return eStatus.Valid;
-		}
-
-		// $GPGGA,time,lat,N/S,lon,E/W,quality,satellites,hdop,altitude,M,...
-		private static eStatus ParseGga(Coordinate c, string[] f)
-		{
-			if (f.Length < 10)
-				return eStatus.Unknown;
-			int.TryParse(f[6], NumberStyles.Integer, CultureInfo.InvariantCulture, out int quality);
-			if (quality == 0)
-			{
-				c.More.Fix = Fix.NoFix;
-				return eStatus.NoFix;
-			}
-			if (!ReadLatLon(c, f[2], f[3], f[4], f[5]))
-				return eStatus.NoFix;
-			if (TryDouble(f[9], out double altitude))
-				c.Altitude = altitude;
-			// Quality 2 is a differential fix; others keep the kind GSA told.
-			if (quality == 2)
-				c.More.Fix = Fix.Diff;
-			else if (c.More.Fix <= Fix.NoFix)
-				c.More.Fix = Fix.FixOk;
-			return eStatus.Valid;
-		}
-
-		// $GPGSA,mode,fix type (1 none, 2 2D, 3 3D),...
-		private static eStatus ParseGsa(Coordinate c, string[] f)
-		{
-			if (f.Length < 3)
-				return eStatus.Unknown;
-			switch (f[2])
-			{
-				case "2":
-					c.More.Fix = Fix.Fix2D;
-					return eStatus.GpsFix;
-				case "3":
-					c.More.Fix = Fix.Fix3D;
-					return eStatus.GpsFix;
-				default:
-					c.More.Fix = Fix.NoFix;
-					return eStatus.NoFix;
 			}
 		}
 
 		/// <summary>
-		/// NMEA writes latitude as ddmm.mmmm and longitude as dddmm.mmmm, with the hemisphere apart.
+		/// A track of the RMC positions of an NMEA log; null when it holds none.
 		/// </summary>
-		private static bool ReadLatLon(Coordinate c, string lat, string ns, string lon, string ew)
+		public static TrackEx Import(Stream stream, string name)
 		{
-			if (!TryDouble(lat, out double la) || !TryDouble(lon, out double lo))
-				return false;
-			double latitude = Math.Floor(la / 100) + (la % 100) / 60;
-			double longitude = Math.Floor(lo / 100) + (lo % 100) / 60;
-			c.Latitude = ns == "S" ? -latitude : latitude;
-			c.Longitude = ew == "W" ? -longitude : longitude;
-			return true;
+			var track = new TrackEx(new Track { Name = name, Info = "" }, null);
+			var c = new Coordinate();
+			var count = 0;
+			using (var reader = new StreamReader(stream))
+			{
+				string line;
+				while ((line = reader.ReadLine()) != null)
+				{
+					if (ParseCoo(c, line, out _, true) == eStatus.Valid)
+					{
+						track.Track.AddPoint(new Trackpoint { Info = "", Lat = c.Latitude, Lon = c.Longitude, Alt = c.Altitude, Speed = c.Speed, Course = c.Course, Datetime = c.Datetime });
+						count++;
+					}
+				}
+			}
+			return count > 0 ? track : null;
 		}
 
-		private static bool TryDouble(string s, out double d)
+		/// <summary>
+		/// "ddmm.mmmm" or "dddmm.mmmm" with its hemisphere as signed degrees: "4807.038","N" is
+		/// 48.1173.
+		/// </summary>
+		static double Degrees(string value, string hemisphere)
 		{
-			return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d);
+			var v = Number(value);
+			var degrees = Math.Floor(v / 100);
+			var result = degrees + (v - degrees * 100) / 60;
+			return hemisphere == "S" || hemisphere == "W" ? -result : result;
+		}
+
+		static double Number(string value)
+		{
+			if (string.IsNullOrEmpty(value)) return 0;
+			return double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// hhmmss or hhmmss.sss as hhmmss.sss.
+		/// </summary>
+		static string Time(string value)
+		{
+			return value.Contains(".") ? value : value + ".0";
 		}
 	}
 }
