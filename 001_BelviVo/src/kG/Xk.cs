@@ -3,14 +3,15 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Vi = kG.RasterImage;
 
 namespace kG
 {
     /// <summary>
-    /// Inert implementation of h7G: every count stays zero, the job collection stays null and the
+    /// Inert implementation of ITilePreparer: every count stays zero, the job collection stays null and the
     /// job and image calls do nothing.
     /// </summary>
-    public class x7T : h7G, IDisposable
+    public class x7T : ITilePreparer, IDisposable
     {
         private readonly int tileCount;
         private readonly int pendingCount;

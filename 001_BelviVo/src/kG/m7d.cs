@@ -11,10 +11,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Vi = kG.RasterImage;
 
 namespace kG
 {
-    public class m7d : h7G, IDisposable
+    public class m7d : ITilePreparer, IDisposable
     {
         /// <summary>
         /// Images are cached per LevelKey, up to 500 entries; auto-server maps also get a refresh
