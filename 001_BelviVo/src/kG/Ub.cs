@@ -1,0 +1,24 @@
+namespace kG
+{
+    public static class Ub
+    {
+        /// <summary>
+        /// The grid resampled to size: each new pixel is the source pixel nearest its centre.
+        /// </summary>
+        public static T[,] PR<T>(T[,] source, SdK size, Xe mode) where T : struct
+        {
+            int height = source.GetLength(0);
+            int width = source.GetLength(1);
+            T[,] result = new T[size.TlI(), size.Width];
+            for (int y = 0; y < size.TlI(); y++)
+            {
+                int sy = (int)((y + 0.5) * height / size.TlI());
+                for (int x = 0; x < size.Width; x++)
+                {
+                    result[y, x] = source[sy, (int)((x + 0.5) * width / size.Width)];
+                }
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace kG
+{
+    /// <summary>
+    /// How Ub.PR picks the pixels of the new size: Default takes the nearest source pixel.
+    /// </summary>
+    public enum Xe
+    {
+        Default
+    }
+}
