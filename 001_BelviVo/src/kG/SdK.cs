@@ -21,6 +21,11 @@ namespace kG
 			return this.height;
 		}
 
+		public void Ulw(int value)
+		{
+			this.height = value;
+		}
+
 		public bool Slq()
 		{
 			return this.Width == 0 && this.height == 0;

@@ -8,7 +8,7 @@ namespace kG
     /// An image of T pixels in memory that does not move: rows of Width pixels, Stride bytes apart.
     /// Disposing it releases what holds the memory.
     /// </summary>
-    public class mCw<T> : IDisposable where T : struct
+    public class mCw<T> : IImageShared where T : struct
     {
         private object owner;
         private Action<object> release;
@@ -30,6 +30,27 @@ namespace kG
         public int Height { get; }
         public int Stride { get; }
         public uGo ColorInfo { get; }
+        public SdK Size => new SdK(Width, Height);
+
+        public IntPtr GetData(int x, int y)
+        {
+            return ImageData + y * Stride + x * ColorInfo.z0A();
+        }
+
+        public IntPtr GetData(int y)
+        {
+            return ImageData + y * Stride;
+        }
+
+        public IImageShared GetSubRect(IntRectangle rect)
+        {
+            return y50(rect);
+        }
+
+        public bool Equals(IImageShared other)
+        {
+            return other != null && other.ImageData == ImageData && other.Width == Width && other.Height == Height && other.Stride == Stride;
+        }
 
         /// <summary>
         /// Pins the array (rows first) for as long as the image lives.

@@ -399,7 +399,7 @@ namespace Imaging
                 }
                 else if (x.Contains(StringDecoder.QeBC(750)))
                 {
-                    type = typeof(yd);
+                    type = typeof(CalibrationInfo.reA);
                 }
             }
             // Anything that neither resolves nor matches a mapping is rejected here, so the
@@ -486,6 +486,12 @@ namespace Imaging
 {
     using System;
     using System.Collections.Generic;
+    using kG;
+    using ImageBuffer = kG.IImageShared;
+    using BufferFactory = kG.DkF;
+    using ParallelRunner = kG.dCU;
+    using ThreadRange = kG.jCa;
+    using ResampleSize = kG.SdK;
 
     public static partial class ResizeExtensions
     {
@@ -496,9 +502,9 @@ namespace Imaging
         public static tTJ<float>[,] Resize(this tTJ<float>[,] source, Viewport view)
         {
             tTJ<float>[,] result = new tTJ<float>[(int)view.gfz(), (int)view.Width];
-            using (INativeBuffer<tTJ<float>> tree = BufferFactory.GHq<tTJ<float>>(source))
+            using (mCw<tTJ<float>> tree = BufferFactory.GHq<tTJ<float>>(source))
             {
-                using (INativeBuffer<tTJ<float>> tree2 = BufferFactory.GHq<tTJ<float>>(result))
+                using (mCw<tTJ<float>> tree2 = BufferFactory.GHq<tTJ<float>>(result))
                 {
                     R7<tTJ<float>>(tree, view.Location, tree2);
                 }
@@ -509,9 +515,9 @@ namespace Imaging
         public static T[,] ResizeGeneric<T>(this T[,] source, Viewport view) where T : struct, zTn<float>
         {
             T[,] result = new T[(int)view.gfz(), (int)view.Width];
-            using (INativeBuffer<T> tree = BufferFactory.GHq<T>(source))
+            using (mCw<T> tree = BufferFactory.GHq<T>(source))
             {
-                using (INativeBuffer<T> tree2 = BufferFactory.GHq<T>(result))
+                using (mCw<T> tree2 = BufferFactory.GHq<T>(result))
                 {
                     R7<T>(tree, view.Location, tree2);
                 }
@@ -522,10 +528,10 @@ namespace Imaging
         /// <summary>
         /// The source buffer stays owned by the caller and is not disposed here.
         /// </summary>
-        public static T[,] ResizeFromView<T>(this INativeBuffer<T> source, Viewport view) where T : struct, zTn<float>
+        public static T[,] ResizeFromView<T>(this mCw<T> source, Viewport view) where T : struct, zTn<float>
         {
             T[,] array = new T[(int)view.gfz(), (int)view.Width];
-            using (INativeBuffer<T> tree = BufferFactory.GHq<T>(array))
+            using (mCw<T> tree = BufferFactory.GHq<T>(array))
             {
                 R7<T>(source, view.Location, tree);
             }
@@ -626,9 +632,9 @@ namespace Imaging
         /// <summary>
         /// The returned buffer is not disposed here; the caller owns it.
         /// </summary>
-        internal static INativeBuffer<T> CreateBilinearCopy<T>(INativeBuffer<T> image, ResampleSize size) where T : struct, hT3
+        internal static mCw<T> CreateBilinearCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            INativeBuffer<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
+            mCw<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
 
             ResampleInto(image, result);
 
@@ -639,9 +645,9 @@ namespace Imaging
         internal static T[,] ResampleBilinear<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
             T[,] array = new T[size.TlI(), size.Width];
-            using (INativeBuffer<T> image = BufferFactory.GHq<T>(source))
+            using (mCw<T> image = BufferFactory.GHq<T>(source))
             {
-                using (INativeBuffer<T> destImage = BufferFactory.GHq<T>(array))
+                using (mCw<T> destImage = BufferFactory.GHq<T>(array))
                 {
                     ResampleInto(image, destImage);
                 }
@@ -685,7 +691,7 @@ namespace Imaging
             state.SourcePointer = image.ImageData;
             state.SourceStride = image.Stride;
             state.BytesPerPixel = image.ColorInfo.z0A();
-            state.SampleFunc = new Func<int, int, Pixel<byte>>(state.ReadPixel);
+            state.SampleFunc = new Func<int, int, VGP<byte>>(state.ReadPixel);
             // Each call to ProcessThreadBlock computes and writes one destination pixel, with AgO
             // as its row and Qg9 as its column.
             ParallelRunner.vgG(new Action<ThreadRange>(state.ProcessThreadBlock), height, width);
@@ -700,16 +706,16 @@ namespace Imaging
             public int Channels;            // 3 or 4
             public float ScaleX;
             public float ScaleY;
-            public Func<int, int, Pixel<byte>> SampleFunc;
+            public Func<int, int, VGP<byte>> SampleFunc;
             public IntPtr DestPointer;
             public int DestStride;
 
-            internal unsafe Pixel<byte> ReadPixel(int row, int col)
+            internal unsafe VGP<byte> ReadPixel(int row, int col)
             {
                 // Rows are addressed through the stride, so padding at the end of a row is
                 // skipped. Only the first three bytes are read unless Channels is 4.
                 byte* p = (byte*)(void*)(this.SourcePointer + row * this.SourceStride + col * this.BytesPerPixel);
-                Pixel<byte> result = default(Pixel<byte>);
+                VGP<byte> result = default(VGP<byte>);
                 result.V7A = p[0];
                 result.n71 = p[1];
                 result.I7Q = p[2];
@@ -729,12 +735,12 @@ namespace Imaging
                 float xdiff = (ScaleX * curBitmapCol) - x;
                 float ydiff = (ScaleY * curBitmapRow) - y;
 
-                Pixel<byte> p1 = SampleFunc(y, x);
-                Pixel<byte> p2 = SampleFunc(y, x + 1);
-                Pixel<byte> p3 = SampleFunc(y + 1, x);
-                Pixel<byte> p4 = SampleFunc(y + 1, x + 1);
+                VGP<byte> p1 = SampleFunc(y, x);
+                VGP<byte> p2 = SampleFunc(y, x + 1);
+                VGP<byte> p3 = SampleFunc(y + 1, x);
+                VGP<byte> p4 = SampleFunc(y + 1, x + 1);
 
-                Pixel<byte> pixel_value = default(Pixel<byte>);
+                VGP<byte> pixel_value = default(VGP<byte>);
                 // The four weights always sum to 1. With xdiff 0.25 and ydiff 0.5 they are 0.375,
                 // 0.125, 0.375 and 0.125. The byte cast truncates rather than rounds.
                 pixel_value.I7Q = (byte)(p1.I7Q * (1 - xdiff) * (1 - ydiff) + p2.I7Q * xdiff * (1 - ydiff) + p3.I7Q * ydiff * (1 - xdiff) + p4.I7Q * (xdiff * ydiff));
@@ -775,9 +781,9 @@ namespace Imaging
             dictionary.Add(typeof(double), HJ);
         }
 
-        internal static INativeBuffer<T> CreateNearestCopy<T>(INativeBuffer<T> image, ResampleSize size) where T : struct, hT3
+        internal static mCw<T> CreateNearestCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            INativeBuffer<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
+            mCw<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
             ResampleNearestInto(image, result);
             return result;
         }
@@ -785,9 +791,9 @@ namespace Imaging
         internal static T[,] ResampleNearest<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
             T[,] array = new T[size.TlI(), size.Width];
-            using (INativeBuffer<T> image = BufferFactory.GHq<T>(source))
+            using (mCw<T> image = BufferFactory.GHq<T>(source))
             {
-                using (INativeBuffer<T> destImage = BufferFactory.GHq<T>(array))
+                using (mCw<T> destImage = BufferFactory.GHq<T>(array))
                 {
                     ResampleNearestInto(image, destImage);
                     return array;

@@ -1,0 +1,46 @@
+using System;
+using ImageBuffer = kG.IImageShared;
+
+namespace Imaging
+{
+    internal static partial class NearestResampler
+    {
+        // The kernels for pixels of short, int, float and double channels: each destination pixel
+        // is a copy of the source pixel at the truncated ratio position, as CopyNearestBytes does.
+        static void SK(ImageBuffer image, ImageBuffer destImage)
+        {
+            CopyNearest(image, destImage);
+        }
+
+        static void Pc(ImageBuffer image, ImageBuffer destImage)
+        {
+            CopyNearest(image, destImage);
+        }
+
+        static void ki(ImageBuffer image, ImageBuffer destImage)
+        {
+            CopyNearest(image, destImage);
+        }
+
+        static void HJ(ImageBuffer image, ImageBuffer destImage)
+        {
+            CopyNearest(image, destImage);
+        }
+
+        unsafe static void CopyNearest(ImageBuffer image, ImageBuffer destImage)
+        {
+            float sizex_ratio = (float)image.Width / (float)destImage.Width;
+            float sizey_ratio = (float)image.Height / (float)destImage.Height;
+            int pixelBytes = image.ColorInfo.z0A();
+            for (int destRow = 0; destRow < destImage.Height; destRow++)
+            {
+                byte* src = (byte*)image.GetData((int)(destRow * sizey_ratio));
+                byte* dest = (byte*)destImage.GetData(destRow);
+                for (int destCol = 0; destCol < destImage.Width; destCol++)
+                {
+                    Buffer.MemoryCopy(src + pixelBytes * (int)(destCol * sizex_ratio), dest + pixelBytes * destCol, pixelBytes, pixelBytes);
+                }
+            }
+        }
+    }
+}
