@@ -7,7 +7,7 @@ namespace kG
         /// <summary>
         /// A new grid of the same size, each pixel made by convert from the source pixel at its place.
         /// </summary>
-        public static TDst[,] dHn<TSrc, TDst>(TSrc[,] source, eCg<TSrc, TDst> convert)
+        public static TDst[,] dHn<TSrc, TDst>(TSrc[,] source, PixelConverter<TSrc, TDst> convert) where TSrc : struct where TDst : struct
         {
             int height = source.GetLength(0);
             int width = source.GetLength(1);

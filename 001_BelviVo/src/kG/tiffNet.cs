@@ -62,7 +62,7 @@ namespace kG
 
             if (flipY)
             {
-                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new eCg<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
+                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new PixelConverter<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
             }
         }
 
