@@ -18,6 +18,7 @@ namespace kG
         bool IsAllowed(kG.Feature feature);
 
         bool HasFeature(kG.Feature feature);
+        bool CanSee(kG.Feature feature);
 
 
         int MaxCountDbs { get; }

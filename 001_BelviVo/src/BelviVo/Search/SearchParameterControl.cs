@@ -4,6 +4,7 @@ using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 using BelviVo.UI;
+using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
 using LanraVia;
 using LanraVia.Localization;

@@ -15,8 +15,8 @@ namespace BelviVo.Settings
 		public eCoordinatesystem CoordinateUnits { get; set; }
 		public eUnits GeneralUnits { get; set; }
 		public eUnits AreaUnits { get; set; }
-		public GridSettings DegreeGrid { get; set; }
-		public GridSettings MeterGrid { get; set; }
+		public GridSettings DegreeGrid { get; set; } = new GridSettings(eGridUnit.Degree);
+		public GridSettings MeterGrid { get; set; } = new GridSettings(eGridUnit.Meter);
 
 		public Control UnitControl()
 		{

@@ -4,7 +4,6 @@ using LanraVia;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static LanraVia.IVersion;
 
 namespace BelviVo.UI
 {

@@ -116,7 +116,7 @@ namespace BelviVo.UI
     /// Tab page whose content is built by CreateContentFunc on first load and which is disabled and
     /// marked when the licence does not allow it.
     /// </summary>
-    public class LazyTabPage : TabPage, IPermissions
+    public class LazyTabPage : TabPage, kG.IFeatureFlags
     {
         internal int _index { get; set; }
         bool _ok;
@@ -181,9 +181,9 @@ namespace BelviVo.UI
             SetAllowed(QvxApp.ActualVersion);
         }
 
-        public Permissions Allowed { get; set; }
+        public kG.Feature Allowed { get; set; }
 
-        public Permissions AllowedInitially
+        public kG.Feature AllowedInitially
         {
             set
             {
@@ -193,10 +193,10 @@ namespace BelviVo.UI
             }
         }
 
-        public void SetAllowed(QvxVersion ver)
+        public void SetAllowed(kG.IVersion ver)
         {
             // None means no restriction, and the page keeps its current state.
-            if (Allowed == Permissions.None) return;
+            if (Allowed == kG.Feature.None) return;
                 _ok = ver.IsAllowed(Allowed);
 
             if (Content != null)

@@ -9,7 +9,7 @@ namespace BelviVo.UI
     /// Menu item whose enabled state is capped by the licence edition; SetAllowed also marks child
     /// commands that implement IButtonEx.
     /// </summary>
-    public class MainMenuItemEx : ButtonMenuItem, IButtonEx
+    public class MainMenuItemEx : ButtonMenuItem, kG.IFeatureFlags
     {
         public MainMenuItemEx() : base() {  _ok = true;ControlTagger.AddTag(this); }
 
@@ -50,16 +50,16 @@ namespace BelviVo.UI
 
         #region IButtonEx Members
 
-        public IVersion Allowed { get; set; }
-        public IVersion AllowedInitially { set => Allowed = value; }
+        public kG.Feature Allowed { get; set; }
+        public kG.Feature AllowedInitially { set => Allowed = value; }
 
-        public void SetAllowed(IVersionBase h)
+        public void SetAllowed(kG.IVersion h)
         {
             // ToList copies the matching items first, so the loop does not walk the live
             // collection while it changes them.
-            foreach (var eitem in Items.Where(m => m.Command is IButtonEx).ToList())
+            foreach (var eitem in Items.Where(m => m.Command is kG.IFeatureFlags).ToList())
             {
-                var item = eitem.Command as IButtonEx;
+                var item = eitem.Command as kG.IFeatureFlags;
                 var show = h.IsAllowed(item.Allowed);
                 eitem.Enabled = show;
                 // Adds the no-entry prefix when not allowed and removes it when allowed, so
@@ -69,7 +69,7 @@ namespace BelviVo.UI
 
             // None means no restriction: child commands are still updated, but the item itself is
             // left as it is.
-            if (Allowed == IVersion.None) { return; }
+            if (Allowed == kG.Feature.None) { return; }
             _ok = h.IsAllowed(Allowed);
             // Assigned after _ok so the guarded setter sees the new state.
             Enabled = _ok;

@@ -10,7 +10,7 @@ namespace BelviVo.UI
     /// Check command for popup menus that logs each change of its checked state and follows the
     /// licence edition.
     /// </summary>
-    public class PopupMenuCheckCommand : CheckCommand, IButtonEx
+    public class PopupMenuCheckCommand : CheckCommand, kG.IFeatureFlags
     {
         public PopupMenuCheckCommand(EventHandler<EventArgs> executed) : base(executed) { }
 
@@ -25,16 +25,16 @@ namespace BelviVo.UI
 
         #region IButtonEx Members
 
-        public IVersion Allowed { get; set; }
+        public kG.Feature Allowed { get; set; }
         /// <summary>
         /// Setting this applies the current edition at once, so the command starts in the right
         /// state.
         /// </summary>
-        public IVersion AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
+        public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
 
-        public void SetAllowed(IVersionBase h)
+        public void SetAllowed(kG.IVersion h)
         {
-            if (Allowed == IVersion.None) { return; }
+            if (Allowed == kG.Feature.None) { return; }
             var show = h.IsAllowed(Allowed);
             Enabled = show;
             // MenuText may be null before a text is set; the null check skips the prefix then.

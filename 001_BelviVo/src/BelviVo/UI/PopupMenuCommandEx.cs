@@ -10,7 +10,7 @@ namespace BelviVo.UI
     /// Popup menu command with the same edition lock as MainMenuItemEx: once forbidden, Enabled
     /// stays false.
     /// </summary>
-    public class PopupMenuCommandEx : Command, IButtonEx
+    public class PopupMenuCommandEx : Command, kG.IFeatureFlags
     {
         public PopupMenuCommandEx(EventHandler<EventArgs> executed) : base(executed) { _ok = true; }
 
@@ -46,15 +46,15 @@ namespace BelviVo.UI
 
         #region IButtonEx Members
 
-        public IVersion Allowed { get; set; }
+        public kG.Feature Allowed { get; set; }
         /// <summary>
         /// Applies the current edition as soon as the restriction is assigned.
         /// </summary>
-        public IVersion AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
+        public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
 
-        public void SetAllowed(IVersionBase h)
+        public void SetAllowed(kG.IVersion h)
         {
-            if (Allowed == IVersion.None) { return; }
+            if (Allowed == kG.Feature.None) { return; }
             // Must be set before Enabled so the guarded setter takes the new value.
             _ok = h.IsAllowed(Allowed);
             Enabled = _ok;

@@ -11,7 +11,7 @@ namespace BelviVo.UI
     /// Toolbar command that owns a StatusButton, keeps its enabled and visible state in step, and
     /// follows the licence edition.
     /// </summary>
-    public class StatusButtonEx : Command, IButtonEx
+    public class StatusButtonEx : Command, kG.IFeatureFlags
     {
         private StatusButton _button;
         public StatusButton Button { get; set; }
@@ -105,17 +105,17 @@ namespace BelviVo.UI
 
         #region IButtonEx Members
 
-        public IVersion Allowed { get; set; }
+        public kG.Feature Allowed { get; set; }
         /// <summary>
         /// Outside editions that allow OnlyQvNotEr the button tag is cleared after the edition is
         /// applied.
         /// </summary>
-        public IVersion AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); if (Button != null && !QvxApp.ActualVersion.IsAllowed(IVersion.OnlyQvNotEr)) { Button.Tag = null; } } }
+        public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); if (Button != null && !QvxApp.ActualVersion.IsAllowed(kG.Feature.OnlyQvNotEr)) { Button.Tag = null; } } }
 
         private bool _visible = true;
-        public void SetAllowed(IVersionBase h)
+        public void SetAllowed(kG.IVersion h)
         {
-            if (Allowed == IVersion.None) { return; }
+            if (Allowed == kG.Feature.None) { return; }
             // Visibility and enabled state are separate: an edition may show the button but keep
             // it disabled.
             _visible = h.CanSee(Allowed);

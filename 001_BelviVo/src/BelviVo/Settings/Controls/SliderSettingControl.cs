@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using Eto.Forms;
 using BelviVo.UI;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.Settings.Controls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using AppKit;
 using Eto.Forms;
-using EtoStuff;
 using Foundation;
 using LanraVia.Db;
 using LanraVia.DragDrop;

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using BelviVo.Planning;
+using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer;
 

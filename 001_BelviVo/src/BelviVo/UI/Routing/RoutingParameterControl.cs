@@ -1,12 +1,12 @@
 using Eto;
 using Eto.Drawing;
 using Eto.Forms;
-using EtoStuff;
 using LanraVia.Db;
 using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
 using BelviVo.Settings;
+using BelviVo.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

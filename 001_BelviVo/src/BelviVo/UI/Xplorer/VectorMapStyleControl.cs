@@ -16,6 +16,7 @@ using QvxApp.Properties;
 using BelviVo;
 using BelviVo.Renderthemes;
 using BelviVo.UI;
+using BelviVo.UI.Controls;
 using BelviVo.UI.Helpers;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer;

@@ -239,7 +239,7 @@ namespace SylaNor.Maps.Source
             List<DrawingEntity> gridlist = new List<DrawingEntity>();
             // A zero factor is stored back as 1 in the settings so later divisions by the factor
             // never see zero.
-            float factor = settings.Factor; if (settings.Factor == 0) settings.Factor = factor = 1; // Typically 1, but may be more with increased resolution
+            float factor = settings.LineScaleFactor; if (settings.LineScaleFactor == 0) settings.LineScaleFactor = factor = 1; // Typically 1, but may be more with increased resolution
             double gridstep = settings.Width > 0 ? settings.Width : Coordinatesystems.Current.GridSíze.ArrayGetClosest(_tile.Width / factor);  // Has usually only one value
             int xygridchange = 14;
             // Each grid line is built from 15 points, 14 equal steps across the enlarged area, so
@@ -314,7 +314,7 @@ namespace SylaNor.Maps.Source
             LocationArea requiredarea = proj.ProjectedArea(_tile);
             DrawingEx drawingex = MarkEx as DrawingEx;
             List<DrawingEntity> gridlist = new List<DrawingEntity>();
-            float factor = settings.Factor; if (settings.Factor == 0) settings.Factor = factor = 1; // Typically 1, but may be more with increased resolution
+            float factor = settings.LineScaleFactor; if (settings.LineScaleFactor == 0) settings.LineScaleFactor = factor = 1; // Typically 1, but may be more with increased resolution
             double gridstep = settings.Width > 0 ? settings.Width : Coordinatesystems.Current.GridSíze.ArrayGetClosest(requiredarea.Width / factor);  // Has usually only one value
             int xygridchange = 14; // Approx number of line (in lon and lat direction
             double xstep = (area.East - area.West) / xygridchange;
