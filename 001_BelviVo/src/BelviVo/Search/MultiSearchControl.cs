@@ -19,7 +19,7 @@ using LanraVia.Localization;
 
 namespace BelviVo.Search
 {
-    public partial class MultiSearchControl : TableLayout, ISearchControl, IControl, IPresenterExtra, IDragDrop
+    public partial class MultiSearchControl : TableLayout, kG.ISelectionUpdater, IControl, IPresenterExtra, IDragDrop
     {
         private static Selection _currentSelection; // Selection aus ShowInMap
         internal ReportProgressControl _status;

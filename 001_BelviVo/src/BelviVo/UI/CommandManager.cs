@@ -30,7 +30,7 @@ using BelviVo.UI;
 
 namespace BelviVo.UI
 {
-  public class CommandManager : IUpdater
+  public class CommandManager : kG.ISelectionUpdater
   {
     #region static
 
@@ -697,9 +697,9 @@ namespace BelviVo.UI
 
     #region UpdateChange, UpdateNew, Unit changed
 
-    List<IUpdater> _moreUpdater = new List<IUpdater>();
+    List<kG.ISelectionUpdater> _moreUpdater = new List<kG.ISelectionUpdater>();
 
-    public void AddUpdater(IUpdater updater)
+    public void AddUpdater(kG.ISelectionUpdater updater)
     {
       // Registering the same updater twice has no effect, so each updater is notified once per
       // change.
@@ -708,7 +708,7 @@ namespace BelviVo.UI
         _moreUpdater.Add(updater);
       }
     }
-    public void RemoveUpdater(IUpdater updater)
+    public void RemoveUpdater(kG.ISelectionUpdater updater)
     {
       if (_moreUpdater.Contains(updater))
       {

@@ -24,7 +24,7 @@ using ShowInMapParameters = BelviVo.Settings.MapSettings.ShowInMapParameters;
 
 namespace BelviVo.UI.Maps
 {
-	public class MapControlWithToolbar : TableLayout, IControl, IMapsManagerItem, IDragDrop
+	public class MapControlWithToolbar : TableLayout, IControl, kG.ISelectionUpdater, IDragDrop
 	{
 		public int UniqueId { get; private set; }
 

@@ -21,19 +21,19 @@ namespace BelviVo.UI.Xplorer
     /// Tree node for one category. Lists the category's records of a single datatype, restricted to
     /// what the running edition covers.
     /// </summary>
-    public class Table : ListPresenterTreeItem, ITreeItemsSort, IGetLink
+    public class Table : ListPresenterTreeItem, ITreeItemsSort, kG.IFeatureFlags
     {
         bool _allowed;
         static Eto.Drawing.Color _backColor;
         static Eto.Drawing.Color _foreColor;
-        public VersionLevel Allowed { get; set; }
-        public VersionLevel AllowedInitially { get; set; }
+        public kG.Feature Allowed { get; set; }
+        public kG.Feature AllowedInitially { get; set; }
         /// <summary>
         /// Sets whether this node is usable under the given version. Allowed == 0 means no edition
         /// restriction. Only tracks, routes, projects, drawings and maps may expand, and a
         /// disallowed node never expands. The property change lets the tree redraw it.
         /// </summary>
-        public void SetAllowed(AppVersion qvversion)
+        public void SetAllowed(kG.IVersion qvversion)
         {
             CanHaveTreeChildren = Datatype == eDatatypes.Track || Datatype == eDatatypes.Route || Datatype == eDatatypes.Project || Datatype == eDatatypes.Drawing || Datatype == eDatatypes.MapEx;
             _allowed = Allowed == 0 || qvversion.Perpetual(Allowed);
@@ -135,7 +135,7 @@ namespace BelviVo.UI.Xplorer
         {
             if (!_allowed)
             {
-                AppVersion ver = VersionInfo.GetVersions().FirstOrDefault(v => v.Perpetual(Allowed));
+                kG.IVersion ver = VersionInfo.GetVersions().FirstOrDefault(v => v.Perpetual(Allowed));
                 string s = string.Format(StringTable.Get(188522), Datatype, ver.Name);
                 return new List<string>() { s };
             }

@@ -17,7 +17,7 @@ using SylaNor.Maps.Source;
 
 namespace BelviVo.UI.Maps.Dialogs
 {
-    public class MapExportControl : Scrollable, IControlWithUpdateFunctions	
+    public class MapExportControl : Scrollable, kG.ISelectionUpdater	
 	{
 	    static FormEx _dialog;
 	    static bool _dialogLoaded;
