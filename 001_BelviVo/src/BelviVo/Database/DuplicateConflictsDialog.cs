@@ -8,7 +8,6 @@ using BelviVo.Settings.Controls;
 using BelviVo.UI;
 using System;
 using System.Collections.Generic;
-using BelviVo.Theming;
 using Resources = QvLoc.Resources.Resources7;
 
 namespace BelviVo.Database

@@ -10,8 +10,6 @@ using LanraVia.Localization;
 using LanraVia.Xml;
 using QvxApp.StyleFactory;
 using BelviVo.UI;
-using BelviVo.UI.Cloud;
-using BelviVo.UI.Xplorer.Authorization;
 using BelviVo.UI.Xplorer.Dialogs;
 using System.Threading.Tasks;
 using QvX.Packages;

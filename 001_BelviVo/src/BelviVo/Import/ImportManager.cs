@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using LanraVia.Db.Statistic;
 using LanraVia.Exif;
 using LanraVia.Files;

@@ -8,7 +8,6 @@ using QvX.Directories;
 
 using SylaNor.Maps;
 
-using BelviVo.Workflows;
 
 using QvxUserShared.User;
 using BelviVo.UI.Xplorer;

@@ -11,7 +11,7 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 
 using BelviVo.Settings.Controls;
-using BelviVo.UI.Xplorer.ListColumns;
+using static BelviVo.UI.Xplorer.ListColumns;
 
 namespace BelviVo.Settings {
     public class SettingsUser {

@@ -11,7 +11,7 @@ using LanraVia.Localization;
 
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
-using BelviVo.UI.Xplorer.ListColumns;
+using static BelviVo.UI.Xplorer.ListColumns;
 
 using QvxApp;
 namespace BelviVo.Settings {

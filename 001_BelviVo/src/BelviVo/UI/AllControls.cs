@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LanraVia.Db;
-using BelviVo.Localization.Resources;
 
 namespace BelviVo.UI
 {

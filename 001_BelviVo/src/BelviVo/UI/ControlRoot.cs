@@ -14,7 +14,6 @@ using Eto.Drawing;
 using Formatting = Newtonsoft.Json.Formatting;
 using Newtonsoft.Json;
 
-using BelviVo.Workflows;
 using QvX.Directories;
 using LanraVia.Navi.Geo2Tree;
 using QvX.Snippets.Funcs;

@@ -16,9 +16,8 @@ using QvxApp;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI.Xplorer.Dialogs;
 using LanraVia.Localization;
-using BelviVo.UI.Xplorer.PresenterExtensions;
+using static BelviVo.UI.Xplorer.PresenterExtensions;
 using BelviVo.UI.Icons;
-using Eto.Serialization.Xaml;
 
 namespace BelviVo.UI
 {

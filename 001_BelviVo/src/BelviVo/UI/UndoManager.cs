@@ -6,7 +6,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using BelviVo.UI.Icons;
 using QvxApp;
-using BelviVo.Base;
 using BelviVo.UI.Dialogs;
 
 namespace BelviVo.UI

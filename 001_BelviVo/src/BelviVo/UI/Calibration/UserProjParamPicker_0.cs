@@ -2,7 +2,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using Proj4CSharp;
 using static Proj4CSharp.Parameters;
-using BelviVo.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

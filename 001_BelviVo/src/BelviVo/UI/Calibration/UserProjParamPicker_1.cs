@@ -1,7 +1,6 @@
 using MapsForge;
 using Proj4CSharp;
 using static Proj4CSharp.Parameters;
-using BelviVo.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.DefaultDbs;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Portal;

@@ -21,14 +21,12 @@ using static LanraVia.Db.DbExtensions;
 using Command = Eto.Forms.Command;
 using MenuItem = Eto.Forms.MenuItem;
 using SeparatorMenuItem = Eto.Forms.SeparatorMenuItem;
-using Graphics = System.Drawing.Graphics;
 using static BelviVo.UI.Xplorer.PresenterExtensions;
-using BelviVo.UI.Xplorer.Forms;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 
 namespace BelviVo.UI.Maps
 {
-  public partial class ProjectManagerControl : TableLayout, IPresenter, IPresenterExtra, IControl, IDragDrop
+  public partial class ProjectManagerControl : TableLayout, kG.ISelectionUpdater, IPresenterExtra, IControl, IDragDrop
   {
     internal static string _internal = "#Internal#";
     public static ProjectManagerControl Instance  { get; set; }

@@ -12,7 +12,6 @@ using LanraVia.Live.Cloud;
 using LanraVia.Files;
 using BelviVo.UI.Icons;
 using System.Threading;
-using BelviVo.Kompetenz;
 
 namespace BelviVo.UI.Xplorer
 {

@@ -8,13 +8,11 @@ using LanraVia;
 using LanraVia.Files;
 using LanraVia.Db;
 using BelviVo.Database;
-using LanraVia.Db.EnumsConsts;
-using Eto.CustomControls;
+using static LanraVia.Db.EnumsConsts;
 using System.Threading;
 using System.Threading.Tasks;
 using SkiaSharp;
 using System.Collections.ObjectModel;
-using Eto.ExtendedControls;
 using kG;
 
 namespace BelviVo.UI.Xplorer

@@ -4,7 +4,7 @@ using Eto;
 using LanraVia;
 using LanraVia.Files;
 using LanraVia.Db;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using QvX.Dbf;
 using QvX.Erg;
 using LanraVia.Gps;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.DragDrop;
-using BelviVo.UI.Xplorer.Defaults;
 
 #endregion
 
@@ -21,6 +20,65 @@ namespace BelviVo.UI.Xplorer {
 
 		public ListPresenter(SelectionCreator control) : this(control, null, null, false, false, false, null, null) {
 		}
+
+		/// <summary>
+		/// extra gets the selection, double click and context menu of the grid; dragdrop makes the
+		/// grid a drop target and reorderable lets its rows be dragged. sortColumnClicked refills
+		/// the grid after a header click.
+		/// </summary>
+		public ListPresenter(SelectionCreator selectionCreator, IPresenterExtra extra = null, IDragDrop dragdrop = null,
+			bool multiselect = false, bool reorderable = false, bool reordercolumnenabled = false,
+			System.Action<PresenterExtensions.PresenterGridColumn> sortColumnClicked = null,
+			EventHandler<GridCellFormatEventArgs> cellformatting = null) {
+			_control = selectionCreator;
+			_extra = extra;
+			_refillGridAction = sortColumnClicked;
+			FillColumn = -1;
+			AllowMultipleSelection = multiselect;
+			AllowColumnReordering = reordercolumnenabled;
+			DataStore = new TreeGridItemCollection();
+			ContextMenu = new ContextMenu();
+
+			if (sortColumnClicked != null)
+				ColumnHeaderClick += ListPresenter_ColumnHeaderClick;
+			if (cellformatting != null)
+				CellFormatting += cellformatting;
+			SizeChanged += ListPresenter_SizeChanged;
+			MouseUp += ListPresenter_CellMouseUp;
+			KeyDown += ListPresenter_KeyDown;
+			CellDoubleClick += ListPresenter_CellMouseDoubleClick;
+			SelectedItemChanged += ListPresenter_SelectedItemChanged;
+			ContextMenu.Opening += ListPresenter_ContextMenuOpening;
+			GotFocus += (s, e) => _extra?.GotFocus();
+
+			if (dragdrop != null || reorderable)
+				BelviVo.UI.DragDrop.DragDropManager.HookDragDrop(dragdrop, this, selectionCreator, reorderable, dragdrop != null);
+		}
+
+		#region Cell bindings
+
+		// Control properties bound by the explorer cells, and the row properties of
+		// ListPresenterItem they show.
+		public const string ImagePropertyName = nameof(ImageView.Image);
+		public const string ItemImagePropertyName = nameof(ListPresenterItem.ItemImage);
+		public const string IsCheckedPropertyName = nameof(CheckBox.Checked);
+		public const string ItemIsCheckedPropertyName = nameof(ListPresenterItem.ItemIsChecked);
+		public const string IsRunningPropertyName = nameof(Spinner.Enabled);
+		public const string IsBlinkingPropertyName = nameof(ListPresenterItem.IsBlinking);
+		public const string IsVisiblePropertyName = nameof(Control.Visible);
+		public const string ColumnTextPropertyName = nameof(Label.Text);
+		public const string DescriptionPropertyName = "CheckBoxVisible";
+
+		#endregion
+
+		public GridColumn IconColumn => PresenterExtensions.ImageColumn;
+
+		public GridColumn CreateColumn(string id, string header, string property) => PresenterExtensions.CreateColumn(id, header, property);
+
+		/// <summary>
+		/// The column at index i, null when there is none.
+		/// </summary>
+		public GridColumn GetColumn(int i) => i >= 0 && i < Columns.Count ? Columns[i] : null;
 
 		public async Task SelectSelection(Selection selection) {
 			// Row updates must run on the UI thread. The awaited task ends once the invoked
@@ -285,14 +343,14 @@ namespace BelviVo.UI.Xplorer {
 				return;
 
 			// Listener hasn't handled the doubleclick
-			LanraviaApp.CommandManager.ExecuteCommand(LanraviaApp.CommandManager.ShowInMapCommand);
+			QvxApp.CommandManager.ExecuteCommand(QvxApp.CommandManager.ShowInMapCommand);
 
 			// Then we do the default
 			if (SetCursorOnDoubleClick) {
 				IMarkPoint item = (e.Item as ListPresenterItem)?.Mark as IMarkPoint;
 				if (item == null) return;
 
-				LanraviaApp.MapsManager.Active._mapControlQvm3.CursorLocation = item.Coordinate;
+				QvxApp.MapsManager.Active._mapControlQvm3.CursorLocation = item.Coordinate;
 			}
 		}
 
@@ -315,18 +373,18 @@ namespace BelviVo.UI.Xplorer {
 				Sub_HandleSingleNode(SelectedItem as ListPresenterItem, ref selection);
 
 			Selection = selection;
-			LanraviaApp.CommandManager.Process_CommandManager_Selection(Selection, this, _control);
+			QvxApp.CommandManager.Process_CommandManager_Selection(Selection, this, _control);
 			_extra?.ProcessSelectionChanged(Selection);
 		}
 
 		private void Procsess_CommandManagerSelection() {
 			// Reference check: the command manager is only notified when it holds a different
 			// Selection object.
-			if (Selection == LanraviaApp.CommandManager.Selection)
+			if (Selection == QvxApp.CommandManager.Selection)
 				return;
 			
 			if (Selection != null)
-				LanraviaApp.CommandManager.Process_CommandManager_Selection(Selection, this, _control);
+				QvxApp.CommandManager.Process_CommandManager_Selection(Selection, this, _control);
 		}
 
 		private void Sub_HandleSingleNode(ListPresenterItem item, ref Selection selection) {
@@ -362,10 +420,10 @@ namespace BelviVo.UI.Xplorer {
 				_extra?.ContextmenuOpening(col, item);
 
 				SylaNor.Maps.IMapControlLanravia1 abstractMap =
-					LanraviaApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetAbstractMap) as
+					QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetAbstractMap) as
 						SylaNor.Maps.IMapControlLanravia1;
 				abstractMap.DrawInMap?.AddContextMenuItems(col,
-					LanraviaApp.CommandManager.Selection.MarkFirstItem, true, true);
+					QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 			} catch (Exception) {
 			}
 		}

@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using BelviVo.UI.Elements;
 using BelviVo.UI.Icons;
 using SylaNor.Maps.Dems;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using BelviVo.Database;
 using BelviVo.Import;
-using BelviVo.Xplorer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@ using Eto.Forms;
 
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.Schema;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
 using LanraVia.Localization.LocalizationManager;

@@ -5,8 +5,6 @@ using LanraVia.Db;
 using LanraVia.Db.Queries;
 using BelviVo.Export;
 using BelviVo.Settings;
-using BelviVo.UI.Key;
-using BelviVo.UI.MessageBoxes;
 using SylaNor.Maps.Export;
 using QvxUserShared.User;
 
