@@ -4,7 +4,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using QvX.ViewModels;
 using SylaNor.Maps;
-using SylaNor.UI;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer;
 

@@ -7,7 +7,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Portal;
 using LanraVia.Portal.Geonames;
-using SylaNor.UI;
 using SylaNor.Maps.World;
 using BelviVo;
 using LanraVia.Dems;

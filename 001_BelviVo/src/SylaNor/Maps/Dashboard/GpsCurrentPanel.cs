@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using LanraVia;
 using LanraVia.Db;
-using SylaNor.UI;
 using BelviVo;
 using LanraVia.Geo;
 
