@@ -332,7 +332,7 @@ namespace BelviVo.UI.Xplorer
                 if (CanHaveTreeChildren && !ContentUnknown)         // maybe it's not tree at all, but locations, placemarks etc
                 {
                     await AddChildren();
-                    tree.RefreshItem(this, true);
+                    tree.ReloadItem(this, true);
                 }
             }
             catch(Exception ex)

@@ -91,7 +91,7 @@ namespace BelviVo.UI.Xplorer {
 						continue;
 					treeitem.MarkEx = markex;
 
-					EtoHelper.Trigger_UI_Update_for_TreeGridItem(this, treeitem, false);
+					ReloadItem(treeitem, false);
 				}
 
 				// Updating the rows can disturb the grid's current item, so the selection taken
@@ -173,7 +173,7 @@ namespace BelviVo.UI.Xplorer {
 					foreach (ListPresenterItem item in items) {
 						item.MarkEx = markex;
 						
-						EtoHelper.Trigger_UI_Update_for_TreeGridItem(this, item, false);
+						ReloadItem(item, false);
 					}
 				}
 				// The selection taken before the loop is put back after the rows are refreshed.
@@ -457,10 +457,10 @@ namespace BelviVo.UI.Xplorer {
 				else
 					OnCollapsing(new TreeGridViewItemCancelEventArgs(item));
 
-				this.Trigger_UI_Update_for_TreeGridItem(item, recurse:true);
+				ReloadItem(item, true);
 			}
 			else
-				this.Trigger_UI_Update_for_TreeGridItem(item, recurse:expanded);
+				ReloadItem(item, expanded);
 		}
 
 		#endregion

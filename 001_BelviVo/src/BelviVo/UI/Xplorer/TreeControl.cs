@@ -45,7 +45,7 @@ namespace BelviVo.UI.Xplorer
 
         public async Task<bool> hTh(UID uid, IMarkEx selectinlist = null, bool expand = false)
         {
-            ListPresenterItem item = await _tree.KsS(uid, false, false);
+            ListPresenterItem item = await _tree.GetListPresenterItemFromUID(uid, false, false);
             if (item != null)
 			{
 				if (_tree.SelectedItem != item || _xplorer.ListControl._list == null)
@@ -55,8 +55,8 @@ namespace BelviVo.UI.Xplorer
 					_onceoffSelectInList = selectinlist;
 					_tree.SelectedItem = item;
 				}
-				else _xplorer.ListControl.wTS(selectinlist);
-                if (expand) _tree.bsT(item, expand);
+				else _xplorer.ListControl.SelectIndexInList(selectinlist);
+                if (expand) _tree.SetNodeExpansion(item, expand);
 				return true;
 			}
 			return false;
@@ -66,10 +66,10 @@ namespace BelviVo.UI.Xplorer
 		{
 			TreeGridItemCollection collection = new TreeGridItemCollection();
 
-			ListPresenterTreeItem cloudItem = QvxApp.ConnectionManager.G1Q(ConnectionManager.RootConnection);
+			ListPresenterTreeItem cloudItem = QvxApp.ConnectionManager.CreateTreeItem(ConnectionManager.RootConnection);
 			collection.Add(cloudItem);
 
-			QvxApp.ConnectionManager.P11(_tree,collection);
+			QvxApp.ConnectionManager.PopulateTree(_tree,collection);
 
 			GpsDeviceList gps = new GpsDeviceList(new GpsDeviceListItem() { Name = ConnectionManager.DeviceListConnection.Name, Source = ConnectionManager.DeviceListConnection.Source }, _tree);
 			collection.Add(gps);
@@ -84,8 +84,8 @@ namespace BelviVo.UI.Xplorer
 			// Children are loaded once, only while their content is unknown; branches already
 			// loaded expand without a reload.
 			if (!item.ContentUnknown) return;
-			await item.usL();
-			_tree.b9x( e.Item, true);
+			await item.LoadUnknownContent();
+			_tree.ReloadItem( e.Item, true);
 		}
 
 		void _tree_Collapsing(object sender, TreeGridViewItemCancelEventArgs e)
@@ -99,7 +99,7 @@ namespace BelviVo.UI.Xplorer
 			//selection is not the full selection. use _tree.Selection
 			_selection = _tree.Selection;
 
-			await _xplorer.ListControl.wTu(_tree.SelectedItem as ListPresenterTreeItem, _onceoffSelectInList);
+			await _xplorer.ListControl.UpdateDisplay(_tree.SelectedItem as ListPresenterTreeItem, _onceoffSelectInList);
 
 			// Cleared so that only the selection change set off by hTh applies the mark, not later
 			// user clicks.
@@ -208,7 +208,7 @@ namespace BelviVo.UI.Xplorer
 		{
 			foreach (IMarkEx markEx in selection)
 			{
-				ListPresenterItem item = await _tree.usE(markEx, true);
+				ListPresenterItem item = await _tree.GetTreeItemFromMarkEx(markEx, true);
 				// The tree is changed inside Application.Instance.Invoke, on the UI thread,
 				// because this method awaits lookups first.
 				if (item != null) await Application.Instance.Invoke<Task>(async () => {
@@ -227,7 +227,7 @@ namespace BelviVo.UI.Xplorer
 						if (selected != null)
 							index = parent.Children.IndexOf(selected);
 							
-						await parent.ysp(_tree);
+						await parent.Refresh(_tree);
 
 						// Example: index 4 selected, 3 children after reload, so the last child
 						// (index 2) is selected; with 0 children the parent itself is selected.
@@ -247,7 +247,7 @@ namespace BelviVo.UI.Xplorer
 						{
 							parent.Expanded = false;
 							parent.Fsq();
-							_tree.b9x(parent, true);
+							_tree.ReloadItem(parent, true);
 						}
 					}
 					});
@@ -287,7 +287,7 @@ namespace BelviVo.UI.Xplorer
 		async Task IDragDrop.DropFiles(string[] files, IMarkEx destination)
 		{
 			Selection selection = new Selection(destination);
-			await ImportDialogs.wA4(files, selection);
+			await ImportDialogs.ImportFilesInto(files, selection);
 		}
 	}
 }
