@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Eto.Forms;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using LanraVia.Navi.Profiles;
 using LanraVia.Search;
 using QvX.Packages.QvFiles;

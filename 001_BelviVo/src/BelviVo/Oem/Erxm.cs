@@ -1,7 +1,7 @@
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;

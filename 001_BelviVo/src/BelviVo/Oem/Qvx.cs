@@ -3,7 +3,7 @@ using kG;
 using MapsUI;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using LanraVia.Db.Update;
 using QvX.Geodetics;
 using LanraVia.Localization;

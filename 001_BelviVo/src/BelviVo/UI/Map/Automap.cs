@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using static LanraVia.Db.EnumsConsts;
 using LanraVia.Geo;
 using LanraVia.Localization;
