@@ -19,6 +19,8 @@ namespace BelviVo.UI.Calibration
 			tab.Pages.Add(new TabPage() { Text = LanraVia.Localization.AppResources.TextPredefined, Content = _proj.PickerControl });
 			tab.Pages.Add(new TabPage() { Text = LanraVia.Localization.AppResources.TextUservalues, Content = _user.PickerControl });
 			_tab = tab;
+			_proj.OnNewValue += v => OnNewValue?.Invoke(v);
+			_user.OnNewValue += v => OnNewValue?.Invoke(v);
 		}
 		public Control PickerControl => _tab;
 

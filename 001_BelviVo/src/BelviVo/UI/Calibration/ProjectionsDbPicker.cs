@@ -30,7 +30,7 @@ namespace BelviVo.UI.Calibration
 			_counts = new Eto.Forms.Label();
 			var textfilter = new LabelTextbox(LanraVia.Localization.AppResources.ColumnProj4, "");
 			var pickerType = new OptionPicker<string>("Filter");
-			if(mode == ParameterMode.Params)
+			if(mode == ParameterMode.All)
 			{
 				pickerType.ValueLabels = new List<string>() { LanraVia.Localization.AppResources.FindAll, QvxEpsgImport.NameLocalized, QvLoc.Resources.Resources7.r1827 };
 				// Each value is the filter text that starts the query; the text search is appended

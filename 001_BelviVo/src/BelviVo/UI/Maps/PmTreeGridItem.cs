@@ -13,6 +13,10 @@ namespace BelviVo.UI.Maps
 {
     public class PmTreeGridItem : ListPresenterTreeItem
     {
+        public PmTreeGridItem(IMarkEx markEx) : base(markEx)
+        {
+        }
+
         protected override Image Icon
         {
             get => GridImages.Mark(MarkEx.Mark);
