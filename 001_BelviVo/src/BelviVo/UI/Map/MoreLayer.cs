@@ -27,7 +27,7 @@ namespace BelviVo.UI.Map
 
         public static IMarkEx ItlPoi( string idf)
         {
-            ViewModel maindb = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Pois);
+            ViewModel maindb = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Poi);
             return new MapEx(maindb.FindFirstMark(idf, EnumsConsts.eDatatypes.eInternalPoi) as MapItem, maindb);
         }
 
