@@ -13,8 +13,6 @@ using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Xml;
 using BelviVo.Packages;
-using QvxItinero;
-using QvxMapsforge;
 using SylaNor.Maps.Source;
 using QvxPhotos;
 

@@ -9,7 +9,6 @@ using QvLoc;
 using Eto.Forms;
 using System.Diagnostics.Contracts;
 using ReportProgressDelegate = QvX.ReportProgressDelegate;
-using LanraVia.Db.Extensions;
 using QvX.Const;
 using Eto.Drawing;
 

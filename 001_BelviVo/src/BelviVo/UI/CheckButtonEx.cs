@@ -1,7 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using kG;
-using MapsUI;
 using LanraVia;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;

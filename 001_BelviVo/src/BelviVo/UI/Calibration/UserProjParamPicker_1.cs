@@ -1,4 +1,3 @@
-using MapsForge;
 using Proj4CSharp;
 using static Proj4CSharp.Parameters;
 using System;

@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.MetaTags;
 using LanraVia.Localization;
 using BelviVo;
 using SylaNor.Maps;

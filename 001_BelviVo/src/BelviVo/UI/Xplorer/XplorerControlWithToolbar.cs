@@ -9,7 +9,6 @@ using BelviVo.UI.Controls;
 using BelviVo.UI.Dialogs;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer.Dialogs;
-using QvxImporterShared.ImportSources;
 using System;
 using System.Collections.Generic;
 using System.Linq;

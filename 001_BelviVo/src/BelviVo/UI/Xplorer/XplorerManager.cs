@@ -4,9 +4,7 @@ using Eto.Drawing;
 using Eto.Forms;
 
 using LanraVia.Db;
-using QvxLib;
 
-using QvxApp = SystemQlikViewDocumentationMapNavigator.QvxApp;
 
 namespace BelviVo.UI.Xplorer
 {

@@ -1,13 +1,10 @@
 using LanraVia.Db;
 using LanraVia.Files;
-using LanraVia.Live.Wms;
 using LanraVia.Localization;
 using LanraVia.Tiles;
 using QvxApp;
 using BelviVo.Settings.Controls;
 using ZensaLix.Cloud;
-using QvxManager;
-using SylaNor.Enums;
 using SylaNor.Maps;
 using SylaNor.Maps.Source;
 using System;

@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.Queries;
 using BelviVo.Export;
 using BelviVo.Settings;
 using SylaNor.Maps.Export;

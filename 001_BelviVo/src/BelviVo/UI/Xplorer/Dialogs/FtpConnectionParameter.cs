@@ -1,7 +1,6 @@
 using LanraVia.Localization;
 using QvxApp;
 using ZensaLix.Cloud;
-using QvxMobileControls;
 using System;
 using System.Linq;
 

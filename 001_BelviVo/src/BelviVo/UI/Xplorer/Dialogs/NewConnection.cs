@@ -9,6 +9,7 @@ using LanraVia;
 using LanraVia.Localization;
 using Provider = LanraVia.Live.Cloud.Providers;
 using LanraVia.Db;
+using Db = LanraVia.Db;
 
 namespace BelviVo.UI.Xplorer.Dialogs
 {

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using Eto.Forms;
 using BelviVo.UI;
-using QvxLib.Helper;
 
 namespace BelviVo.UI.Xplorer.Dialogs
 {

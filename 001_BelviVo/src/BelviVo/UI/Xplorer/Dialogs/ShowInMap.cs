@@ -5,7 +5,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Localization;
 using BelviVo.UI.Maps;
-using QvxLib.Settings;
 using SylaNor.Maps.Source;
 
 namespace BelviVo.UI.Xplorer.Dialogs
