@@ -1,4 +1,4 @@
-using LanraVia.Geo;
+using static LanraVia.Geo.Units;
 
 namespace BelviVo
 {

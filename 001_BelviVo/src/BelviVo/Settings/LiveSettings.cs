@@ -3,7 +3,7 @@ using Eto.Drawing;
 using SimpleAuth;
 using LanraVia.Localization;
 using BelviVo.UI;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 
 namespace BelviVo.Settings
 {

@@ -6,7 +6,7 @@ using LanraVia.Geo;
 using BelviVo.UI;
 using BelviVo.Settings.Controls;
 using LanraVia.Localization;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 
 namespace BelviVo.Settings
 {
