@@ -5,7 +5,6 @@ using QvLoc.Resources;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Diagnose;
-using QvX.DotNetCore;
 using LanraVia.Localization;
 using BelviVo.UI;
 using System;

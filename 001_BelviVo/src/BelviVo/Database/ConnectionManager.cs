@@ -6,7 +6,6 @@ using Eto.Forms;
 using Imaging;
 using LanraVia;
 using LanraVia.Db;
-using QvX.Extensions;
 using LanraVia.Files;
 using LanraVia.Localization;
 using LanraVia.Search;

@@ -1,6 +1,5 @@
 using Eto.Forms;
 using LanraVia;
-using QvX.DataBuildClient;
 using LanraVia.Db;
 using LanraVia.Export;
 using LanraVia.Xml;

@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using StandardLayouts = BelviVo.UI.StandardLayouts;
 using LanraVia;
-using QvX.DataBuildClient;
 using LanraVia.Db;
 using LanraVia.Export;
 using LanraVia.Gps;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using QvX.Zip;
 using BelviVo;
 using BelviVo.Import;
 

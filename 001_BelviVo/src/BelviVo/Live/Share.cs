@@ -1,5 +1,4 @@
 using System;
-using QvX.Settings;
 using BelviVo.Settings;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;

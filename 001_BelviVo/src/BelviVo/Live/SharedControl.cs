@@ -8,7 +8,6 @@ using LanraVia.Live;
 using LanraVia.Localization;
 using LanraVia.Portal;
 using LanraVia.Search;
-using QvX.Settings;
 using BelviVo.Search;
 using BelviVo.Settings;
 using BelviVo.Settings.Controls;
@@ -17,7 +16,6 @@ using BelviVo.UI.Xplorer;
 using System.Linq;
 using Eto.Forms;
 using kG;
-using QvX.ObjectCollections;
 
 namespace BelviVo.Live
 {

@@ -3,8 +3,6 @@ using Eto.Forms;
 
 using LanraVia;
 using LanraVia.Db;
-using QvX.Qmz;
-using QvX.Directories;
 
 using SylaNor.Maps;
 

@@ -2,14 +2,11 @@ using System;
 using System.Threading.Tasks;
 using LanraVia.Db;
 using LanraVia.Db.Style;
-using QvX.Imaging;
 using LanraVia.Localization;
-using QvX.Locs;
 using QvLoc;
 using Eto.Forms;
 using System.Diagnostics.Contracts;
 using ReportProgressDelegate = QvX.ReportProgressDelegate;
-using QvX.Const;
 using Eto.Drawing;
 
 namespace BelviVo.Planning

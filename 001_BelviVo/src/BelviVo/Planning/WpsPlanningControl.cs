@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia.Db;
-using QvX.ViewModels;
 using SylaNor.Maps;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer;

@@ -1,6 +1,5 @@
 using Eto.Forms;
 using Eto.Drawing;
-using QvX.Tooling;
 using BelviVo.UI;
 using BelviVo.Settings.Controls;
 

@@ -1,6 +1,5 @@
 using LanraVia;
 using LanraVia.Db;
-using QvX.Snippets;
 using SylaNor.Maps;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI.Xplorer.Dialogs;
@@ -14,11 +13,7 @@ using Eto.Drawing;
 using Formatting = Newtonsoft.Json.Formatting;
 using Newtonsoft.Json;
 
-using QvX.Directories;
 using LanraVia.Navi.Geo2Tree;
-using QvX.Snippets.Funcs;
-using QvX.Qmz;
-using QvX.Snippets.log;
 using LanraVia.Cyterix;
 using LanraVia.Maps;
 

@@ -7,7 +7,6 @@ namespace BelviVo.UI
     using Eto.Drawing;
     using Eto.Forms;
     using LanraVia.Localization;
-    using QvX.Services.GeoSearch;
     using BelviVo.Settings;
     using BelviVo.Settings.Controls;
     using BelviVo.UI.Routing;

@@ -2,7 +2,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.DragDrop;
-using QvX.Tools;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using QvXLib;
 using System;
 using System.ComponentModel;
 

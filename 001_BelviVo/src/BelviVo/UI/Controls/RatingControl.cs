@@ -2,12 +2,9 @@ using Eto.Forms;
 using LanraVia.Db;
 using BelviVo.UI.Icons;
 using LanraVia.Localization;
-using QvXLib;
-using SecuritySchema;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SecuritySchema.Apps;
 using Eto.Drawing;
 
 namespace BelviVo.UI.Controls

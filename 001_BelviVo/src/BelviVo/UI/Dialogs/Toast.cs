@@ -3,8 +3,6 @@ using Eto.Drawing;
 using System.Security.Policy;
 using LanraVia.Localization;
 using Color = System.Drawing.Color;
-using SecuritySchema;
-using QvXLib;
 
 namespace BelviVo.UI.Dialogs
 {

@@ -1,7 +1,6 @@
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using QvX.Drawing;
 using LanraVia.Localization;
 using LanraVia.Maps;
 using System;

@@ -9,7 +9,6 @@ using BelviVo;
 using SylaNor.Maps;
 using BelviVo.UI.Xplorer;
 using LanraVia.Pois;
-using QvX.MetaData;
 
 namespace BelviVo.UI.Maps
 {

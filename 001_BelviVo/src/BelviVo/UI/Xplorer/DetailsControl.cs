@@ -6,8 +6,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Localization;
-using QvX.UI;
-using QvX.UI.EtoForms;
 using BelviVo.Database;
 using BelviVo.Settings;
 using BelviVo.UI.Controls;

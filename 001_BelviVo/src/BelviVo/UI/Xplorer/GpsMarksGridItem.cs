@@ -2,8 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Gps;
-using QvX.Statistics.Geometry;
-using QvXLib;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Dialogs;
 using BelviVo.UI.Icons;

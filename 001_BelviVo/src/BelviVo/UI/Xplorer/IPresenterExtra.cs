@@ -7,12 +7,9 @@ using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Maps;
-using QvX.Snippets;
-using QvX.Snippets.Funcs.Colors;
 using SylaNor.Maps;
 using BelviVo.UI.Xplorer.Dialogs;
 using QvxUserShared.User;
-using QvX.Task;
 
 namespace BelviVo.UI.Xplorer
 {

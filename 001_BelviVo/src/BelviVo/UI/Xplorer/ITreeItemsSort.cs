@@ -4,7 +4,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using QvxUserShared.User;
 using LanraVia;
-using QvX.Qmz;
 using LanraVia.Cyterix;
 
 namespace BelviVo.UI.Xplorer

@@ -9,9 +9,7 @@ using System.Threading.Tasks;
 using static LanraVia.HelperX;
 using static LanraVia.Extensions;
 using LanraVia;
-using QvX.Utilities.WebServices;
 using System.Threading;
-using QvX.Forms;
 
 #pragma warning disable CS1591
 

@@ -1,6 +1,5 @@
 using Eto.Forms;
 using LanraVia.Db;
-using QvX.Snippets;
 using System.Collections.Generic;
 
 namespace BelviVo.UI.Xplorer

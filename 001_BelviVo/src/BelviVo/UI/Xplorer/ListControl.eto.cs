@@ -9,7 +9,6 @@ using System.IO;
 using System.Collections;
 using LanraVia.Db;
 using LanraVia;
-using QvX.UI;
 using LanraVia.DragDrop;
 using LanraVia.Files;
 

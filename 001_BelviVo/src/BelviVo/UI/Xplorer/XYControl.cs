@@ -11,7 +11,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using QvX.Loctite.SAreas;
 using LanraVia.Maps;
 using LanraVia.Cyterix;
 using LanraVia.Xy;

@@ -3,7 +3,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Localization;
 using LanraVia.Navi.Profiles;
-using QvX.WebServer.ApiClients;
 using BelviVo.Import;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Dialogs;
