@@ -32,7 +32,7 @@ namespace BelviVo.UI
                 _toolbargroup = value;
                 // Creating the button replaces any earlier one; the tooltip saved before the
                 // button existed is copied onto it.
-                Button = this.CreateToolbarButton(_toolbargroup);
+                Button = this.CreateStatusButton(_toolbargroup);
                 Button.ToolTip = _tmpToooltip;
                 //must do as command text is bound to label event if we use images
                 if (Image == null) { Button.Text = Text; }
