@@ -3,7 +3,7 @@ using Eto.Forms;
 using Newtonsoft.Json;
 using QvLoc.Resources;
 using LanraVia.Db;
-using LanraVia.Db.DuplicateConflicts;
+using static LanraVia.Db.DuplicateConflicts;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
 using System;

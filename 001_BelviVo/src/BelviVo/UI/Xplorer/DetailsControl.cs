@@ -488,7 +488,7 @@ namespace BelviVo.UI.Xplorer
                         if (!isnew && !_selection.HasUndoPoint)
                             QvxApp.UndoManager.AddPointBeforeChange(_selection, whatschanging, _actionAfterSave);
                         bool saveAll = isnew || whatschanging == WhatsChanging.All;
-                        _selection.Save(saveAll, DuplicateConflictsDialog.HandleDuplicate);
+                        _selection.Save(saveAll, DuplicateConflictsDialog.Ask);
                         if (isnew && !_selection.HasUndoPoint)
                             QvxApp.UndoManager.AddPointBeforeChange(_selection, WhatsChanging.New, _actionAfterSave);
                     });
