@@ -3,7 +3,6 @@ using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Localization;
-using static LanraVia.Db.StatHelper;
 using static LanraVia.Db.EnumsConsts;
 using static LanraVia.Maps.MapHelpers;
 

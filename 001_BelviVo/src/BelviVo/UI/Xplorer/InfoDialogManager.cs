@@ -13,7 +13,7 @@ namespace BelviVo.UI.Xplorer
     /// Keeps every open details control so windows can be found, reused, refreshed or closed by the
     /// items they show.
     /// </summary>
-    public class InfoDialogManager : AppManager
+    public class InfoDialogManager : kG.ISelectionUpdater
     {
         List<DetailsControl> _allDetailInfos;
         public DetailsControl GetInfo(IMarkEx m)

@@ -1,7 +1,6 @@
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Localization;
-using static LanraVia.Db.StatHelper;
 using static LanraVia.Db.EnumsConsts;
 using Eto.Forms;
 using Eto.Drawing;
