@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using Qv3App;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Export;

@@ -23,7 +23,7 @@ namespace BelviVo.Import
         public NetDropWorkerQvx(DropSettings instance)
         {
             this.SettingsInstance = instance;
-            this.AllowedInitially = IAP.IAP.NetDrop;
+            this.AllowedInitially = kG.Feature.NetDrop;
             NetDropWorker.Register(this);
         }
 
@@ -149,9 +149,9 @@ namespace BelviVo.Import
             return lbl;
         }
         private bool _ok;
-        public IAP.IAP Allowed { get; set; }
+        public kG.Feature Allowed { get; set; }
 
-        public IAP.IAP AllowedInitially
+        public kG.Feature AllowedInitially
         {
             set
             {
@@ -160,9 +160,9 @@ namespace BelviVo.Import
             }
         }
 
-        public void SetAllowed(IAP.v v)
+        public void SetAllowed(kG.IVersion v)
         {
-            _ok = v.IapItem(Allowed);
+            _ok = v.IsAllowed(Allowed);
             // Listening is forced off so a build without the feature never keeps listening from an
             // earlier setting.
             if (!_ok)

@@ -11,7 +11,6 @@ using QvxUserShared.User;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI;
 using BelviVo.Planning;
-using LanraVia.Navi.Planning;
 using LanraVia.Maps.Projection;
 
 namespace BelviVo.Planning

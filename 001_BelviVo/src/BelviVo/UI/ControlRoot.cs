@@ -13,7 +13,6 @@ using Eto.Drawing;
 using Formatting = Newtonsoft.Json.Formatting;
 using Newtonsoft.Json;
 
-using LanraVia.Navi.Geo2Tree;
 using LanraVia.Cyterix;
 using LanraVia.Maps;
 

@@ -7,7 +7,6 @@ using LanraVia.Db;
 using Eto.Forms;
 using LanraVia.Localization;
 using LanraVia;
-using LanraVia.Db.Maps;
 using LanraVia.Pois;
 using LanraVia.Cyterix;
 using QvxApp;
