@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LanraVia.Db;
-using LanraVia.Db.EnumsConsts;
+using static LanraVia.Db.EnumsConsts;
 using LanraVia.Localization;
 using static LanraVia.Db.EnumsConsts.eDatatypes;
 
@@ -83,6 +82,21 @@ namespace LanraVia.Files
             new Filetype(".srw", "Samsung Raw format",Subtype.Photo | Subtype.RAW,Photo),
             new Filetype(".mp4", "Video",Subtype.Video,Photo),
         };
+
+        /// <summary>
+        /// The extension of the program's own databases and the ending of its map tile caches,
+        /// as DbHelper names and recognises them.
+        /// </summary>
+        public const string Qvf = ".qvf";
+        public const string MapCache = "_cache.qvmdb";
+
+        /// <summary>
+        /// Extensions of a render theme and of the images it names.
+        /// </summary>
+        public const string RenderTheme = ".xml";
+        public const string Png = ".png";
+        public const string Jpg = ".jpg";
+        public const string Svg = ".svg";
 
         /// <summary>
         /// Wildcard filter for dialogs that accept any file; it is not derived from the catalog.
