@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using QuickIcons;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Localization;
@@ -52,13 +51,13 @@ namespace BelviVo.UI.Xplorer.Dialogs
         {
             selection.SentOk = false;
 
-            var btnSend = new ButtomEx { Text = AppResources.TextSend };
+            var btnSend = new Button { Text = AppResources.TextSend };
             var btnRefresh = new Button
             {
                 ToolTip = AppResources.TextRefresh,
                 Image = IconFactory.GetSvgIcon("Sync.svg", 0, 2),
                 Size = EtoHelper.ButtomImageSize,
-                Style = Globals.BtnStyleLine,
+                Style = "small",
                 Visible = dest == null
             };
 
@@ -191,7 +190,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             var description = selection.ToString();
             var downloadhelp = "TextDownload" + Environment.NewLine + description + Environment.NewLine + "&Destination" + Environment.NewLine + destpath;
 
-            var btnDownload = new ButtomEx { Text = "TextDownload" };
+            var btnDownload = new Button { Text = "TextDownload" };
 
             var l = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, Items = { downloadhelp, progress } };
             dialog = new DialogEx(AppResources.Global_Export, title, l, AppResources.DialogButtonCancel);
