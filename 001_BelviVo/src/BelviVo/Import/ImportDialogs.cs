@@ -76,7 +76,7 @@ namespace BelviVo.Import
         {
             if (!device.CanDownload || device.MarkExFirstItem.Viewmodel == null)
             {
-                Helper.mYq("The data of this device cannot be imported.", MessageBoxType.Information);
+                Helper.ShowMessageBox("The data of this device cannot be imported.", MessageBoxType.Information);
                 return;
             }
 

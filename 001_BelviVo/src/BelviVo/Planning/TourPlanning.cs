@@ -66,7 +66,7 @@ namespace BelviVo.Planning
             DefaultTables.AssignDefaultViewmodelAndCat(selection);
             selection.Save(true);
             await QvxApp.CommandManager.UpdateAfterNew(selection);
-            QvxApp.MapsManager.ActiveInstance?.T4i(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            QvxApp.MapsManager.ActiveInstance?.ShowInMap(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
             return selection;
         }
 

@@ -74,7 +74,7 @@ namespace BelviVo.QmvrCompiler
 			txtResults = new TextBoxReadonly();
 			if (!await RenderThemeFactory.RZj(start.ReportProgress))
 			{
-				Helper.mYq(kG.lyn.QeBC(183326), MessageBoxType.Information);
+				Helper.ShowMessageBox(kG.lyn.QeBC(183326), MessageBoxType.Information);
 				return;
 			}
 

@@ -47,7 +47,7 @@ namespace BelviVo.Settings {
         /// </summary>
         void ValueChangedAction(object arg1, object arg2) {
             QvxApp.QvxApp.Settings.SetCulture(Culture);
-            Helper.mYq(string.Format(AppResources.PleaseRestartAppSetting, AppResources.Language+": "+Culture), MessageBoxType.Information);
+            Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, AppResources.Language+": "+Culture), MessageBoxType.Information);
         }
 
         public LanraVia.NetDrop.DropSettings NetDropSettings { get; set; }

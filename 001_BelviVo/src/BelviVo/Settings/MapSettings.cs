@@ -108,7 +108,7 @@ namespace BelviVo.Settings {
             // The reset handler rebuilds the style control after resetting, because the panel
             // would otherwise keep showing the old user styles.
             reset.Click += (a, b) => {
-                if (Helper.kYf("Reset user defined styles to default?")) {
+                if (Helper.AskCancel("Reset user defined styles to default?")) {
                     DefaultStyles.ResetUserStyles();
                     control = StyleControl.AWt(picker.SelectedValue);
                     panel.Content = control;

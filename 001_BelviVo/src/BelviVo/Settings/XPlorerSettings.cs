@@ -45,7 +45,7 @@ namespace BelviVo.Settings {
             bool restartmessage = false;
             Action<object, object> a = (s, v) => {
                 if (!restartmessage) {
-                    Helper.mYq(string.Format(AppResources.PleaseRestartAppSetting, nameof(ListTreeTextWrap)), MessageBoxType.Information);
+                    Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, nameof(ListTreeTextWrap)), MessageBoxType.Information);
                 }
                 restartmessage = true;
             };

@@ -303,7 +303,7 @@ namespace BelviVo.UI
 
                 resetButton.Click += (object s, EventArgs e) =>
                 {
-                    var confirmed = Helper.kYf(resetButton.Text + "\n" + string.Format(AppResources.PleaseRestartAppSetting, ""), null, MessageBoxDefaultButton.OK);
+                    var confirmed = Helper.AskCancel(resetButton.Text + "\n" + string.Format(AppResources.PleaseRestartAppSetting, ""), null, MessageBoxDefaultButton.OK);
 
                     // Only an explicit true counts as confirmation; false or null leaves the
                     // dashboards unchanged.

@@ -120,7 +120,7 @@ namespace BelviVo.UI.Map
                             // Equal indexes mean no step was possible, so the main map is not
                             // reloaded.
                             if (newindex != oldindex)
-                                QvxApp.MapsManager.Active.T4i(new Selection(result.Marks[newindex]), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+                                QvxApp.MapsManager.Active.ShowInMap(new Selection(result.Marks[newindex]), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
                         }
                     }
                 }

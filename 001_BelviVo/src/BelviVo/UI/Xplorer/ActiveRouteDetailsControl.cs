@@ -37,7 +37,7 @@ namespace BelviVo.UI.Xplorer
         {
             if (!_selection.Dirty)
                 return false;
-            if (UI.Helper.kYf(LanraVia.Localization.AppResources.NaviCancelRecalc, null, MessageBoxDefaultButton.OK))
+            if (Helper.AskCancel(LanraVia.Localization.AppResources.NaviCancelRecalc, null, MessageBoxDefaultButton.OK))
             {
                 _selection.Dirty = false;
                 _selection.Reload();

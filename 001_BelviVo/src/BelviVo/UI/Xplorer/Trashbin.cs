@@ -140,7 +140,7 @@ namespace BelviVo.UI.Xplorer
 
 		async void OnDelete(object sender, EventArgs e)
 		{
-			if (Helper.JYv(AppResources.TextDeleteQuestion + ": " + _selection.ToString(), null, MessageBoxDefaultButton.Yes))
+			if (Helper.AskYesNo(AppResources.TextDeleteQuestion + ": " + _selection.ToString(), null, MessageBoxDefaultButton.Yes))
 			{
 				_search._status.ReportProgress(AppResources.TextDelete + ": " + _selection.ToString(), eReportStatus.Busy);
 				// The search is disabled so the list cannot be used while the delete runs; the
@@ -170,7 +170,7 @@ namespace BelviVo.UI.Xplorer
 			// selection.
 			var delObjects = new Selection(_search._results.Marks);
 			if (delObjects == null) return;
-			if (Helper.JYv(string.Format(AppResources.TextEmptyTrashQuestion, delObjects.Count), null, MessageBoxDefaultButton.Yes))
+			if (Helper.AskYesNo(string.Format(AppResources.TextEmptyTrashQuestion, delObjects.Count), null, MessageBoxDefaultButton.Yes))
 			{
 				_search._status.ReportProgress(AppResources.TextDelete + ": " + delObjects.ToString(), eReportStatus.Busy);
 				_search.Enabled = false;

@@ -48,7 +48,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             // a map source.
             if (!MapSourceFactory.NI2(selection, out errorreason))
             {
-                Helper.mYq(errorreason, MessageBoxType.Warning);
+                Helper.ShowMessageBox(errorreason, MessageBoxType.Warning);
                 return;
             }
             BelviVo.UI.Maps.MapsManager qmman = QvxApp.MapsManager;
@@ -82,7 +82,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     qmman.CreateNew();
                 }
 
-                qmman.Active.T4i(selection, qsds);
+                qmman.Active.ShowInMap(selection, qsds);
             };
 
             // With asking switched off the action runs at once and no dialog is shown.
@@ -122,7 +122,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 Action ac = delegate
                 {
-                    qmman.Active.T4i(selection, qsds);
+                    qmman.Active.ShowInMap(selection, qsds);
                 };
 
                 DialogEx de = new DialogEx(kG.lyn.QeBC(184504) + AppResources.TextShowInMap, QvLoc.Resources.Resources7.r2202, stc1, kG.lyn.QeBC(189722), ac);
