@@ -183,27 +183,35 @@ namespace BelviVo.UI.Xplorer
 
             foreach (var alternative in path.Split('|'))
             {
-                var parts = alternative.Split('.');
-                if (FindProperty(item.GetType(), parts[0], true) != null)
-                    return GetPath(item, parts, 0, true);
+                var value = GetAlternative(item, alternative.Split('.'));
+                if (value != null)
+                    return value;
+            }
+            return null;
+        }
 
-                var holders = new List<object>();
-                if (item is ListPresenterItem lpi)
-                    holders.Add(lpi.Mark);
-                if (item is ListPresenterGridItem lpgi)
-                    holders.Add(lpgi.Mark);
-                foreach (var p in item.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
-                {
-                    if (p.GetIndexParameters().Length > 0 || p.DeclaringType.Assembly == typeof(GridItem).Assembly)
-                        continue;
-                    holders.Add(p.GetValue(item));
-                }
+        static object GetAlternative(object item, string[] parts)
+        {
+            if (FindProperty(item.GetType(), parts[0], true) != null)
+                return GetPath(item, parts, 0, true);
 
-                foreach (var holder in holders.Where(h => h != null && !(h is string) && !h.GetType().IsValueType))
-                {
-                    if (FindProperty(holder.GetType(), parts[0], false) != null)
-                        return GetPath(holder, parts, 0, false);
-                }
+            var holders = new List<object>();
+            if (item is ListPresenterItem lpi)
+                holders.Add(lpi.Mark);
+            if (item is ListPresenterGridItem lpgi)
+                holders.Add(lpgi.Mark);
+            foreach (var p in item.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (p.GetIndexParameters().Length > 0 || p.DeclaringType.Assembly == typeof(GridItem).Assembly
+                    || p.PropertyType.IsValueType || p.PropertyType == typeof(string) || typeof(Image).IsAssignableFrom(p.PropertyType))
+                    continue;
+                holders.Add(p.GetValue(item));
+            }
+
+            foreach (var holder in holders.Where(h => h != null && !(h is string) && !h.GetType().IsValueType))
+            {
+                if (FindProperty(holder.GetType(), parts[0], false) != null)
+                    return GetPath(holder, parts, 0, false);
             }
             return null;
         }
