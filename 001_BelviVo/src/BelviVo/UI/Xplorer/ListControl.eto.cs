@@ -287,7 +287,7 @@ namespace BelviVo.UI.Xplorer
 
             // Sorting is done by the query, so a header click reloads the data instead of sorting
             // rows in the grid.
-            _treeItem.SetSortColumn(e.Column as PresenterExtensions.PresenterGridColumn);
+            _treeItem.SortingReset(e.Column as PresenterExtensions.PresenterGridColumn);
 
             LoadData(null);
         }

@@ -42,6 +42,19 @@ namespace BelviVo.UI.Xplorer
 
         public IMark Mark => MarkEx?.Mark;
 
+        private EnumsConsts.eDatatypes? _datatype;
+
+        /// <summary>
+        /// The kind of the item's mark unless the item sets its own.
+        /// </summary>
+        public EnumsConsts.eDatatypes Datatype
+        {
+            get => _datatype ?? MarkEx?.Datatype ?? EnumsConsts.eDatatypes.None;
+            protected set => _datatype = value;
+        }
+
+        public UID Uid => MarkEx == null ? UID.Empty : UID.Create(MarkEx);
+
         public virtual ViewModel Viewmodel => MarkEx?.Viewmodel;
 
         /// <summary>
