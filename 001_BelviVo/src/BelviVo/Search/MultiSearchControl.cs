@@ -243,9 +243,9 @@ namespace BelviVo.Search
             // Column rules: Location is shown when not ordered by distance. Distance is shown when
             // ordered by distance and not CYTERIX. Info is shown only for CYTERIX.
             bool infoColumn = parameter.Where == TextEndings.CYTERIX;
-            _resultList.EnableColumn(AppResources.TextLocation, !_results.OrderByDist);
-            _resultList.EnableColumn(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
-            _resultList.EnableColumn(AppResources.Info, infoColumn);
+            _resultList.SetColumnVisibility(AppResources.TextLocation, !_results.OrderByDist);
+            _resultList.SetColumnVisibility(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
+            _resultList.SetColumnVisibility(AppResources.Info, infoColumn);
             if (_results.HasResult)
             {
                 PresentListSelection();
@@ -398,7 +398,7 @@ namespace BelviVo.Search
         {
             // After a change, only the given selection is reloaded in the list, not the whole
             // search.
-            await _resultList.reload(selection);
+            await _resultList.Refresh_First_Level_Nodes_From_Markex_List(selection);
         }
 
         public async Task UpdateAfterNew(Selection selection, bool fullDownload)

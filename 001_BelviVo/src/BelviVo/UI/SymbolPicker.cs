@@ -162,7 +162,7 @@ namespace BelviVo.UI
 
 			// Show/hide import icons button
 			(_list.Columns[2] as GridColumn).Visible = _currentSymbolSet is FolderSymbolSet;
-			_list.ListStore();
+			_list.Clear();
 
 			progress2.ReportProgress("", eReportStatus.InfiniteDeterminatedProgress);
 			Task.Run(() =>

@@ -80,13 +80,13 @@ namespace BelviVo.UI.Maps
       }
       else if (selection.IsBasicDatabaseMark || QvxApp.Settings.Maps.PMTreemodeDatatype)
       {
-        await _tree.SelectItems(selection);
+        await _tree.SelectSelection(selection);
 
         // POI source children are category rows that keep a reference to their source; they are
         // pointed at the updated mark.
         foreach (var markEx in selection.Where(m => m.IsPoiSource()))
         {
-          var pmItem = _tree.GetPresenterItem(markEx, false)?.Result;
+          var pmItem = _tree.GetTreeItemFromMarkEx(markEx, false)?.Result;
           if (pmItem != null)
             foreach (ListPresenterItem child in pmItem.Children)
               child.MarkEx = markEx;
@@ -334,7 +334,7 @@ namespace BelviVo.UI.Maps
         };
         menu.Items.Add(byDatasource);
         var collapseproject = new ButtonMenuItem() { Text = AppResources.TextCollapseAll };
-        collapseproject.Click += (object sender, EventArgs e) => _tree.CollapseAll();
+        collapseproject.Click += (object sender, EventArgs e) => _tree.CollapseAllFirstLevelItems();
 
         menu.Items.Add(new SeparatorMenuItem());
         menu.Items.Add(collapseproject);

@@ -46,7 +46,7 @@ namespace BelviVo.UI.Xplorer
             await AddChildren();
 
             Expand();
-            _ownerTree.RefreshGridSorting(this, true);
+            _ownerTree.ReloadItem(this, true);
             await QvxApp.CommandManager.UpdateAfterChange(new Selection(MarkEx));
         }
 
