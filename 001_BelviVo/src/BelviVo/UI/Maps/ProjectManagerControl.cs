@@ -48,6 +48,19 @@ namespace BelviVo.UI.Maps
     ProjectEx _project = null;
     private bool _dirty = false;
 
+    /// <summary>
+    /// The panel: its button bar above the tree of the map windows and their layers.
+    /// </summary>
+    public ProjectManagerControl(MapsManager mapsManager)
+    {
+      _mapsManager = mapsManager;
+      _tree = new ListPresenter(SelectionCreator.TreegridView, this, this, true, true, false, null, _tree_DataStoreChanged) { ShowHeader = false };
+      _tree.Columns.Add(new PresenterGridColumn { DataCell = new CheckboxImageTextCell(), HeaderText = "Data" });
+      Rows.Add(new TableRow(CreateButtons()));
+      Rows.Add(new TableRow(_tree) { ScaleHeight = true });
+      RefreshDisplay();
+    }
+
     private void _tree_DataStoreChanged(object sender, GridCellFormatEventArgs e)
     {
       // Selected rows keep their selection colours; other rows from maps other than the active one
