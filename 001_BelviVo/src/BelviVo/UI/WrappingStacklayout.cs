@@ -16,6 +16,14 @@ namespace BelviVo.UI
 
         public List<Control> Items { get; set; }
 
+        public WrappingStacklayout(int controlsPerLine)
+        {
+            _controlsPerLine = controlsPerLine;
+            Items = new List<Control>();
+            _layout = new StackLayout() { Orientation = Orientation.Vertical, Padding = 0, Spacing = 6 };
+            Content = _layout;
+        }
+
         public void AddControl(Control c)
         {
             //wrap every nn items to a new line
