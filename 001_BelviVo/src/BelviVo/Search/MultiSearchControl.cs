@@ -63,6 +63,30 @@ namespace BelviVo.Search
                 _instance.SetDatabase(null);
         }
 
+        /// <summary>
+        /// parameter gives the first search (the app's search settings without it); panel adds the
+        /// search menu of the search panel; db restricts the search to that database; extra
+        /// takes the result list's selection and menu instead of this control.
+        /// </summary>
+        public MultiSearchControl(SearchParameter parameter, bool panel = false, ViewModel db = null, IPresenterExtra extra = null, Control extraButton = null, EventHandler<GridCellFormatEventArgs> formatCell = null)
+        {
+            var p = parameter ?? QvxApp.Settings.Search.Parameter;
+            Title = AppResources.TextSearch;
+            _cellFormatHandler = formatCell;
+
+            _options = new SearchParameterControl(p, extraButton);
+            _options._searchButton.Click += ShowButton_Click;
+            CreateResultList(p, extra);
+            SetDatabase(db);
+
+            Spacing = new Size(0, 3);
+            if (panel)
+                Rows.Add(new TableRow(CreateSearchButton()));
+            Rows.Add(new TableRow(_options.UiControl));
+            Rows.Add(new TableRow(_resultList) { ScaleHeight = true });
+            Rows.Add(new TableRow(CreateStatus()));
+        }
+
         internal SearchResults _results { get; private set; }
         private ViewModel _currDb = null; // für Suche einschränken
         private int _currCatid = 0; // für Suche einschränken
