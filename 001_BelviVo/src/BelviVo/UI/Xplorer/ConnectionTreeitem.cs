@@ -36,7 +36,7 @@ namespace BelviVo.UI.Xplorer
             _conn = a.Mark as Connection;
             _cloudService = (ICloudServices)a.ExternalDataProvider;
             CanHaveTreeChildren = false;
-            _init();
+            Expand();
         }
         List<IMark> _cloudFiles;
         protected override Image Icon => GridImages.FromConnectionState((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);

@@ -22,6 +22,16 @@ namespace BelviVo.UI.Xplorer
         private LanraVia.Db.FileItem _fileItem;
 
         /// <summary>
+        /// Tree node of a database file; its tables are loaded when it is expanded.
+        /// </summary>
+        public Database(LanraVia.Db.FileItem fileitem) : base(new FileEx(fileitem, null, QvxApp.DatabaseFactory))
+        {
+            _fileItem = fileitem;
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
+        /// <summary>
         /// A view model that reports it cannot be used shows the closed icon, which takes priority
         /// over the expanded state.
         /// </summary>
@@ -95,7 +105,7 @@ namespace BelviVo.UI.Xplorer
                     // so the order of these two steps does not change the result.
                     if (_sortColumn != null)
                     {
-                        cats = _sortColumn.SortListByColumn(cats);
+                        cats = _sortColumn.Sort(cats);
                     }
                     if (!string.IsNullOrEmpty(QueryFilter))
                     {
@@ -151,6 +161,19 @@ namespace BelviVo.UI.Xplorer
     public partial class Folder : ListPresenterTreeItem, ITreeItemsSort
     {
         private FolderItem _folderItem;
+
+        /// <summary>
+        /// Tree node of a folder; its subfolders and database files are loaded when it is
+        /// expanded.
+        /// </summary>
+        public Folder(FolderItem folderitem) : base(new FolderEx(folderitem, QvxApp.DatabaseFactory))
+        {
+            _folderItem = folderitem;
+            _folderFound = Directory.Exists(folderitem.Source);
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
         public override string SortKey => lyn.QeBC(168972) + (_folderItem.Name == ConnectionManager.RootConnection.Name ? "" : _folderItem.Name);
 
         private bool _folderFound;
@@ -230,7 +253,7 @@ namespace BelviVo.UI.Xplorer
                     // they can be mixed rather than folders first.
                     if (_sortColumn != null)
                     {
-                        lst = _sortColumn.SortListByColumn(lst).ToList();
+                        lst = _sortColumn.Sort(lst).ToList();
                     }
                     if (!string.IsNullOrEmpty(QueryFilter))
                     {

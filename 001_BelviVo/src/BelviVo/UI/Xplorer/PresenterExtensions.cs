@@ -324,7 +324,7 @@ namespace BelviVo.UI.Xplorer
         /// </summary>
         public static ListPresenterItem Unkown => new ListPresenterItem(null);
 
-        public static PresenterGridColumn ImageTextIconNameColumn => ImageTextColumn("Name", AppResources.Name, "Icon", "Name", "Name");
+        public static PresenterGridColumn ImageTextIconNameColumn => ImageTextColumn("Name", AppResources.Name, "Icon", "NameStatus|Name", "Name");
         public static PresenterGridColumn ImageTextIconNameStatusColumn => ImageTextColumn("NameStatus", AppResources.Name, "Icon", "NameStatus|Name", "Name");
         public static PresenterGridColumn ImageColumn => ImageCellColumn("Icon", string.Empty, "Icon");
         public static PresenterGridColumn ThumbColumn => ImageCellColumn(kG.lyn.QeBC(166930), AppResources.TextPhoto, "Icon");
