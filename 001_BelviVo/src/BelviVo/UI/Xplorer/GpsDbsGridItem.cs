@@ -15,6 +15,13 @@ namespace BelviVo.UI.Xplorer
     {
         GpsDevice _device;
 
+        public GpsDbsGridItem(GpsDevice device) : base(new GpsDeviceEx(device))
+        {
+            _device = device;
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
         public override string SortKey
         {
             get

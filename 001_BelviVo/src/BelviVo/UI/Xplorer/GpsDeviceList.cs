@@ -23,6 +23,18 @@ namespace BelviVo.UI.Xplorer
         public override string SortKey => "0";
 
         ListPresenter _ownerTree;
+
+        /// <summary>
+        /// Node of the connected GPS devices; it follows the device manager's list.
+        /// </summary>
+        public GpsDeviceList(GpsDeviceListItem item, ListPresenter ownertree) : base(new GpsDeviceListEx(item))
+        {
+            _ownerTree = ownertree;
+            CanHaveTreeChildren = true;
+            QvxApp.DeviceManager.OnDeviceListChanged += OnGpsProvidersChanged;
+            Expand();
+        }
+
         protected override async Task RefreshThis()
         {
             QvxApp.Diagnose.AddEvent("GpsDeviceList", LanraVia.Diagnose.EventType.Information, "Refreshing GPS devices", false);
@@ -36,7 +48,7 @@ namespace BelviVo.UI.Xplorer
             try
             {
                 // Collapse failures are ignored so the refresh below still runs.
-                Collapse();
+                Expanded = false;
             }
             catch (Exception)
             {

@@ -23,6 +23,13 @@ namespace BelviVo.UI.Xplorer
     {
         private GpsDevice _device;
 
+        public GpsMarksGridItem(GpsDevice device) : base(new GpsDeviceEx(device))
+        {
+            _device = device;
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
         List<Categorie> _cats;
         EnumsConsts.eDatatypes _dt;
         protected override Image Icon => IconFactory.GetImage("GpsWaypoint");
