@@ -44,6 +44,14 @@ namespace BelviVo.UI
 
         private partial class PreviousState
         {
+            public PreviousState(UndoAction undoaction, WhatsChanging whatschanging, Action<Selection> afterundoaction)
+            {
+                UndoAction = undoaction;
+                WhatsChanging = whatschanging;
+                AfterUndoAction = afterundoaction;
+                Selection = new Selection();
+            }
+
             public Selection Selection { get; set; }
             public UndoAction UndoAction{ get; set; }
             public WhatsChanging WhatsChanging { get; set; }
