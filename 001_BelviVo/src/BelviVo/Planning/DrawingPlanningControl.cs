@@ -21,6 +21,24 @@ namespace BelviVo.Planning
         private DetailsControl _details;
 
         /// <summary>
+        /// The planning panel: the details of the mark being planned.
+        /// </summary>
+        public DrawingPlanningControl()
+        {
+            Title = AppResources.TextNewDrawing;
+            _details = new DetailsControl(null, null, null);
+            Rows.Add(new TableRow(_details) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Planner of an existing drawing, as the drawings toolbox uses it.
+        /// </summary>
+        public DrawingPlanningControl(IMarkEx drawing) : this()
+        {
+            MarkEx = drawing;
+        }
+
+        /// <summary>
         /// Shared across activations so each new drawing gets a distinct suffix: first "…1", then
         /// "…2", and so on; it is never reset.
         /// </summary>

@@ -20,6 +20,16 @@ namespace BelviVo.Planning
     public class RoutePlanningControl : TableLayout, IControl, ITourPlanner
     {
         private DetailsControl _details;
+
+        /// <summary>
+        /// The planning panel: the details of the mark being planned.
+        /// </summary>
+        public RoutePlanningControl()
+        {
+            Title = AppResources.TextNewRoute;
+            _details = new DetailsControl(null, null, null);
+            Rows.Add(new TableRow(_details) { ScaleHeight = true });
+        }
         private MainWindowLayoutCenterMapOrDb _centerMapOrDb;
 
         private static RoutePlanningControl _instance { get; set; }

@@ -28,6 +28,16 @@ namespace BelviVo.Planning
 
 		DetailsControl  _details;
 
+		/// <summary>
+		/// The planning panel: the details of the mark being planned.
+		/// </summary>
+		public RouteRoundtripControl()
+		{
+			Title = LanraVia.Localization.AppResources.TextNewRoundtrip;
+			_details = new DetailsControl(null, null, null);
+			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+		}
+
 
 		// IControl
 		public string  AddCommandText => LanraVia.Localization.AppResources.RoundtripSetStart;

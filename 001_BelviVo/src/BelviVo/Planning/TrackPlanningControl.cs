@@ -26,6 +26,16 @@ namespace BelviVo.Planning
 
 		DetailsControl  _details;
 
+		/// <summary>
+		/// The planning panel: the details of the mark being planned.
+		/// </summary>
+		public TrackPlanningControl()
+		{
+			Title = LanraVia.Localization.AppResources.TextNewTrack;
+			_details = new DetailsControl(null, null, null);
+			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+		}
+
 
 		// IControl
 		public string  AddCommandText => LanraVia.Localization.AppResources.AddToTrack;

@@ -28,6 +28,16 @@ namespace BelviVo.Planning
 
 		DetailsControl  _details;
 
+		/// <summary>
+		/// The planning panel: the details of the mark being planned.
+		/// </summary>
+		public WpsPlanningControl()
+		{
+			Title = LanraVia.Localization.AppResources.TextNewWp;
+			_details = new DetailsControl(null, null, null);
+			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+		}
+
 
 		// IControl
 		public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, LanraVia.ReportProgressDelegate progress)
