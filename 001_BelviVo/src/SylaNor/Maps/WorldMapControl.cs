@@ -4,7 +4,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps;
 using BelviVo;
-using BelviVo.QvxApp;
 using BelviVo.UI.Xplorer;
 using SylaNor.Maps.Source;
 using SylaNor.Maps.World;
@@ -176,21 +175,21 @@ namespace SylaNor.Maps
 
             string text;
             bool flag;
-            if (!MapSourceFactory.wIo(map.Mark as MapItem, out text))
+            if (!MapSourceFactory.CheckMapAvailable(map.Mark as MapItem, out text))
             {
                 Helper.mYq(text, Eto.Forms.MessageBoxType.Information);
                 flag = false;
             }
             else
             {
-                S77 s = MapSourceFactory.eIK(map, this._mapControlQvx1);
+                IMapRenderer s = MapSourceFactory.CreateMapControl(map, this._mapControlQvx1);
                 if (s != null)
                 {
                     // A hidden map is still added, only as an invisible layer; its draw order
                     // follows the mark's layer value.
                     s.Visible = (map.Hidden ? false : true);
                     s.DrawOrder = map.Mark.Layer;
-                    this._mapControlQvx1.TB0Y(s);
+                    this._mapControlQvx1.AddLayers(s);
                     flag = true;
                 }
                 else
@@ -223,7 +222,7 @@ namespace SylaNor.Maps
             }
             if (selection.Where(m => !m.IsSharedLocation()).Count() > 0)
             {
-                this._mapControlQvx1.yB0x(changing, selection);
+                this._mapControlQvx1.UpdateLayers(changing, selection);
             }
         }
 
@@ -235,10 +234,10 @@ namespace SylaNor.Maps
             }
             else
             {
-                S77 s = FindLayer(mark);
+                IMapRenderer s = FindLayer(mark);
                 if (s != null)
                 {
-                    s.pB0B(mark, changing);
+                    s.MarkChanged(mark, changing);
                 }
             }
         }
@@ -248,10 +247,10 @@ namespace SylaNor.Maps
         /// </summary>
         void UpdateSharedLocationMark(IMarkEx mark, WhatsChanging changing)
         {
-            S77 s = FindLayer(mark);
+            IMapRenderer s = FindLayer(mark);
             if (s != null)
             {
-                s.pB0B(mark, changing);
+                s.MarkChanged(mark, changing);
 
                 // Assumes every shared-location mark is a WaypointEx; if it is not, the cast gives
                 // null and this line throws.
@@ -266,10 +265,10 @@ namespace SylaNor.Maps
                 }
             }
         }
-        S77 FindLayer(IMarkEx mark)
+        IMapRenderer FindLayer(IMarkEx mark)
         {
             var layer = this._mapControlQvx1.Layer;
-            var x = layer.OtU(mark);
+            var x = layer.FindLayer(mark);
             return x;
 
         }
@@ -280,7 +279,7 @@ namespace SylaNor.Maps
             string text;
             // Validation runs before anything is shown; on failure the user sees the message as a
             // warning and nothing is added to the map.
-            if (!MapSourceFactory.NI2(selection, out text))
+            if (!MapSourceFactory.CheckMapsAvailable(selection, out text))
             {
                 Helper.mYq(text, Eto.Forms.MessageBoxType.Warning);
                 result = false;
@@ -290,15 +289,15 @@ namespace SylaNor.Maps
                 W70.o6H(W70.Qe6.QvMapControl79, selection.ToString(), 0, "");
                 this._mapControlQvx1.ReportProgress("Showing " + selection.ToString(), LanraVia.eReportStatus.Scanning, 0);
                 bool flag = true;
-                List<S77> list = new List<S77>();
-                List<S77> list2 = new List<S77>();
+                List<IMapRenderer> list = new List<IMapRenderer>();
+                List<IMapRenderer> list2 = new List<IMapRenderer>();
                 List<IMarkEx> list3 = new List<IMarkEx>();
                 List<IMarkEx> list4 = new List<IMarkEx>();
                 // A selection carrying a drop point is handled as a drop onto the world shape at
                 // that screen position; none of its items are added and the call reports false.
                 if (selection.DropPointInMap != null)
                 {
-                    Vector3 vector = this._mapControlQvx1.tB0a(selection.DropPointInMap.x, selection.DropPointInMap.y);
+                    Vector3 vector = this._mapControlQvx1.ScreenToWorld(selection.DropPointInMap.x, selection.DropPointInMap.y);
                     this._mapControlQvx1.WorldShape.RB7o(vector);
                     result = false;
                 }
@@ -320,7 +319,7 @@ namespace SylaNor.Maps
                             // stacking a second copy.
                             if (iMarkEx.Datatype == EnumsConsts.eDatatypes.db || iMarkEx.Datatype == EnumsConsts.eDatatypes.Track || iMarkEx.Datatype == EnumsConsts.eDatatypes.Map || iMarkEx.Datatype == EnumsConsts.eDatatypes.DrawingPublic)
                             {
-                                S77 s = this.FindLayer(iMarkEx);
+                                IMapRenderer s = this.FindLayer(iMarkEx);
                                 if (s != null)
                                 {
                                     list.Add(s);
@@ -337,7 +336,7 @@ namespace SylaNor.Maps
                                     break;
                                 case EnumsConsts.eDatatypes.db:
                                     list2.Add(new RouteLayerVbo());
-                                    list2.Last<S77>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
+                                    list2.Last<IMapRenderer>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
                                     break;
                                 case EnumsConsts.eDatatypes.Category:
                                 case EnumsConsts.eDatatypes.Db:
@@ -357,7 +356,7 @@ namespace SylaNor.Maps
                                     }
                                 case EnumsConsts.eDatatypes.Track:
                                     list2.Add(new TrackLayerVbo());
-                                    list2.Last<S77>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
+                                    list2.Last<IMapRenderer>().Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);
                                     break;
                                 case EnumsConsts.eDatatypes.Wp:
                                     list3.Add(iMarkEx);
@@ -395,22 +394,22 @@ namespace SylaNor.Maps
                     // freshly added layer for a re-shown track, map or db item.
                     if (list.Count > 0)
                     {
-                        this._mapControlQvx1.xB0m(list.ToArray());
+                        this._mapControlQvx1.RemoveLayers(list.ToArray());
                     }
                     if (list2.Count > 0)
                     {
-                        this._mapControlQvx1.XB04(list2.ToArray());
+                        this._mapControlQvx1.AddLayers(list2.ToArray());
                     }
                     if (list3.Count > 0)
                     {
-                        this._mapControlQvx1.AB0d(list3.ToArray());
+                        this._mapControlQvx1.AddPois(list3.ToArray());
                     }
                     if (list4.Count > 0)
                     {
-                        this._mapControlQvx1.AB0d(list4.ToArray());
+                        this._mapControlQvx1.AddPois(list4.ToArray());
                     }
                     bool flag2;
-                    this._mapControlQvx1.Layer.Basemap?.CBE8(out flag2);
+                    this._mapControlQvx1.Layer.Basemap?.CheckState(out flag2);
 
                     // Clears the progress text that was set as the selection started to load.
                     this._mapControlQvx1.ReportProgress("", LanraVia.eReportStatus.ScanningReady, 0);
@@ -448,12 +447,12 @@ namespace SylaNor.Maps
                 selection.Datatype == EnumsConsts.eDatatypes.Drawing ||
                 selection.Datatype == EnumsConsts.eDatatypes.DbMap)
             {
-                this._mapControlQvx1.sB0H(selection.ToArray());
+                this._mapControlQvx1.RemovePois(selection.ToArray());
 
             }
             else if (selection.Datatype == EnumsConsts.eDatatypes.Map)
             {
-                this._mapControlQvx1.lB0O(selection.ToArray());
+                this._mapControlQvx1.RemoveMaps(selection.ToArray());
             }
             else if (selection.IsCategories || selection.IsDbs)
             {
@@ -462,11 +461,11 @@ namespace SylaNor.Maps
                 // separately per item.
                 foreach (IMarkEx eMarkEx in selection)
                 {
-                    foreach (S77 s in this._mapControlQvx1.Layer)
+                    foreach (IMapRenderer s in this._mapControlQvx1.Layer)
                     {
 
                         var layerexistingmarks = new List<IMarkEx>();
-                        await s.AB0S(eMarkEx, layerexistingmarks);
+                        await s.UpdateMarksAsync(eMarkEx, layerexistingmarks);
 
                         if (layerexistingmarks.Count > 0)
                         {
@@ -481,7 +480,7 @@ namespace SylaNor.Maps
             {
                 // Remaining datatypes, such as tracks and routes, are removed by their layers;
                 // items that have no layer are skipped.
-                var layers = new List<S77>();
+                var layers = new List<IMapRenderer>();
 
                 foreach (IMarkEx eMarkEx in selection)
                 {
@@ -492,7 +491,7 @@ namespace SylaNor.Maps
 
                     }
                 }
-                this._mapControlQvx1.xB0m(layers.ToArray());
+                this._mapControlQvx1.RemoveLayers(layers.ToArray());
             }
 
             // Runs for every removed item, whichever branch handled it.
@@ -521,7 +520,7 @@ namespace SylaNor.Maps
         /// </summary>
         public void Resume()
         {
-            this._mapControlQvx1.WB06(eRenderLoopFlags.CamChanged);
+            this._mapControlQvx1.RenderLoopController(eRenderLoopFlags.CamChanged);
         }
 
         /// <summary>

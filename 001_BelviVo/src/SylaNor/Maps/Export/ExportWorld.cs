@@ -46,7 +46,7 @@ namespace SylaNor.Maps.Export
             if (baselayer != null)
             {
 
-                parameter.jKf(baselayer);
+                parameter.BuildPages(baselayer);
 
                 Preparation Prepare = parameter.Prepare;
                 if (Prepare.Pages.Count > 0)
@@ -60,7 +60,7 @@ namespace SylaNor.Maps.Export
                     int num4 = 30;
                     Preparation.Page e = Prepare.Pages.First();
                     Dictionary<int, List<LocationArea>> areaArr = new Dictionary<int, List<LocationArea>>();
-                    List<LocationArea> mapSourceAreaByProjectArea = baselayer.wBEE();
+                    List<LocationArea> mapSourceAreaByProjectArea = baselayer.GetTileAreas();
                     for (int level = parameter.QmzMinLevel; level <= parameter.ExportLevel; level++)
                     {
                         List<LocationArea> list = new List<LocationArea>();
@@ -122,7 +122,7 @@ namespace SylaNor.Maps.Export
                     foreach (var item2 in Prepare.Pages)
                     {
                         List<LocationArea> list = new List<LocationArea>();
-                        foreach (var item3 in baselayer.wBEE())
+                        foreach (var item3 in baselayer.GetTileAreas())
                         {
                             CollectTilesByLevel(item3, item2.areapixel, eZ, ref list, maxtiles2);
                         }
@@ -153,7 +153,7 @@ namespace SylaNor.Maps.Export
                         if (factor == 0.0)
                         {
                             area = item2.Tiles[0];
-                            await new GlobeTile(area, QvxApp.Settings.Maps.TileSegmentCount, _mapControl).Wtj(parameter, true);
+                            await new GlobeTile(area, QvxApp.Settings.Maps.TileSegmentCount, _mapControl).GetImageForExport(parameter, true);
                             factor = area.Factor;
                             Prepare.level = area.Level;
                             // A zero factor would make every offset and size zero, so it falls
@@ -183,11 +183,11 @@ namespace SylaNor.Maps.Export
                         // the test.
                         if (prior_area == null)
                         {
-                            baselayer.mBEe(_mapControl.GeoCursor, out var x, out var y);
+                            baselayer.CoordinateToPixel(_mapControl.GeoCursor, out var x, out var y);
                             prior_area = item2.Tiles.FirstOrDefault((LocationArea t) => t.IsPointIn(baselayer.BitmapSizePixel.Height - y, x, 0.0));
                         }
 
-                        if (!Prepare.sKu())
+                        if (!Prepare.CheckLimits())
                         {
                             break;
                         }
@@ -196,21 +196,21 @@ namespace SylaNor.Maps.Export
                     var onlyone = Prepare.Pages[0];
                     // Without a cursor tile, the preview uses a tile near the middle of the first
                     // page; e.g. 3 rows by 4 columns gives index 12/2 - 4/2 = 4.
-                    var image = await new GlobeTile(prior_area ?? onlyone.Tiles[onlyone.Rows * onlyone.Columns / 2 - onlyone.Columns / 2], QvxApp.Settings.Maps.TileSegmentCount, _mapControl).Wtj(parameter, false);
+                    var image = await new GlobeTile(prior_area ?? onlyone.Tiles[onlyone.Rows * onlyone.Columns / 2 - onlyone.Columns / 2], QvxApp.Settings.Maps.TileSegmentCount, _mapControl).GetImageForExport(parameter, false);
 
-                    parameter.Prepare.TestImage = image.Image.fxv(Prepare.out_exportscale, true);
+                    parameter.Prepare.TestImage = image.Image.Scale(Prepare.out_exportscale, true);
                     parameter.LKv();
 
                     parameter.PreviewDrawing.ClearPoints();
 
                     for (int i = 0; i < Prepare.Pages.Count; i++)
                     {
-                        LocationArea aa = baselayer.eIZ(Prepare.Pages[i].areapixel);
+                        LocationArea aa = baselayer.ToGeoArea(Prepare.Pages[i].areapixel);
                         parameter.PreviewDrawing.AddEntity(DrawingEntity.CreatePrintPage(aa, $"Page {i + 1 } / {Prepare.Pages.Count}"));
                     }
 
-                    var imagelayer = _mapControl.Layer.OtU(parameter.PreviewDrawing);
-                    imagelayer?.pB0B(parameter.PreviewDrawing, WhatsChanging.Changing);
+                    var imagelayer = _mapControl.Layer.FindLayer(parameter.PreviewDrawing);
+                    imagelayer?.MarkChanged(parameter.PreviewDrawing, WhatsChanging.Changing);
                 }
 
             }
@@ -239,7 +239,7 @@ namespace SylaNor.Maps.Export
                     {
                         int q = y * ppp.Columns + x;
                         GlobeTile item = new GlobeTile(ppp.Tiles[q], QvxApp.Settings.Maps.TileSegmentCount, _mapControl);
-                        var imgdata = await item.Wtj(parameter, false);
+                        var imgdata = await item.GetImageForExport(parameter, false);
                        
                             // A tile without its own web tile gets one derived from the first
                             // tile's coordinates plus its grid offset, assuming the grid is

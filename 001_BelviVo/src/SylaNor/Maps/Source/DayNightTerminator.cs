@@ -70,7 +70,7 @@ namespace SylaNor.Maps.Source
             };
         }
 
-        public override void Init(IMarkEx mapitem, IMapControlLanravia1 mapcontrol, ReportProgressDelegate reportprogress)
+        public override void Init(IMarkEx mapitem, IMapControlQvx1 mapcontrol, ReportProgressDelegate reportprogress)
         {
             base.Init(mapitem, mapcontrol, reportprogress);
 
@@ -86,13 +86,13 @@ namespace SylaNor.Maps.Source
             TilePreparer.Cancel();
         }
 
-        public override void Notify(IMarkEx mapitem, WhatsChanging whatschanging)
+        public override void MarkChanged(IMarkEx mapitem, WhatsChanging whatschanging)
         {
-            base.Notify(mapitem, whatschanging);
+            base.MarkChanged(mapitem, whatschanging);
         }
-        protected override async Task RenderAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderAsync(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
 
             var dtt = DateTime.UtcNow;

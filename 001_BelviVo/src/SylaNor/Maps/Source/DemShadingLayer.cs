@@ -3,7 +3,6 @@ using SylaNor.Maps.Dems;
 using SkiaSharp;
 using System;
 using LanraVia.Db;
-using QvXeto;
 using LanraVia;
 using LanraVia.Dems;
 using SylaNor.Maps.Scene;
@@ -34,12 +33,12 @@ namespace SylaNor.Maps.Source
             base.Init(markex, mapcontrol, reportprogress);
         }
 
-        public override void RegisterPoi(IMarkEx g, WhatsChanging whatsnew)
+        public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.Geometry)
                 _manager.CreateAsync(g.Mark as MapItem, whatsnew);
 
-            base.RegisterPoi(g, whatsnew);
+            base.MarkChanged(g, whatsnew);
         }
 
         public IDemReader DemReader { get; private set; }

@@ -4,14 +4,8 @@ using LanraVia.Geo;
 using LanraVia.Maps;
 using LanraVia.Cyterix;
 using BelviVo;
-using SylaNor.Algos.Geo;
-using SylaNor.FilesAndFolders;
-using SylaNor.Geo.Drawing;
-using SylaNor.Maps.Forms;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.World;
-using SylaNor.Maps.Write.FqMap;
-using SylaNor.MapUi;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -38,15 +32,15 @@ namespace SylaNor.Maps.Source
         public override void Init(IMarkEx markEx, IMapControlQvx1 mapcontrol, ReportProgressDelegate progress)
         {
             this._renderer = new WaysRenderer(mapcontrol);
-            // The renderer must exist before the base Init runs, because SetMarkEx below uses it.
-            RenderObjectTools.RefreshBmpSize(RenderObjectsWorld, _renderer);
+            // The renderer must exist before the base Init runs, because MarkChanged below uses it.
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _renderer);
 
             base.Init(markEx, mapcontrol, progress);
 
-            SetMarkEx(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
+            MarkChanged(MarkEx, WhatsChanging.ItemsInvalidatedLoadEveryThingAgain);
         }
 
-        public override void SetMarkEx(IMarkEx markEx, WhatsChanging whatsChanged)
+        public override void MarkChanged(IMarkEx markEx, WhatsChanging whatsChanged)
         {
             this.Visible = !markEx.Hidden;
 
@@ -54,11 +48,11 @@ namespace SylaNor.Maps.Source
             // change only restyles the existing ones.
             if (whatsChanged == WhatsChanging.ItemsInvalidatedLoadEveryThingAgain)
             {
-                this._renderer.init();
+                this._renderer.CleanUp();
 
                 // erstelle alle vbos im vbo-manager
                 foreach (var item in (markEx as DrawingEx).DREs)
-                    this._renderer.Add(item, 1f, 0);
+                    this._renderer.AddEntity(item, 1f, 0);
 
                 // Buffer is called after all entities have been added, so the buffers are uploaded
                 // once per rebuild.
@@ -68,23 +62,23 @@ namespace SylaNor.Maps.Source
             if (whatsChanged == WhatsChanging.StyleWithSelectedchanged)//Style or Selected
             {
                 foreach (var item in (markEx as DrawingEx).DREs)
-                    this._renderer.ChangeStyle(item, 1f, 0);
+                    this._renderer.ChangeEntity(item, 1f, 0);
             }
 
 
-            base.SetMarkEx(markEx, whatsChanged);
+            base.MarkChanged(markEx, whatsChanged);
 
             // A render is requested after every change, even when no buffers were rebuilt.
-            this._mapControl.WriteRenderFlags(eRenderLoopFlags.Render);
+            this._mapControl.RenderLoopController(eRenderLoopFlags.Render);
         }
 
-        public async override Task GetHit(object parameter, List<IMarkEx> hits)
+        public async override Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
             if (parameter is LocationArea area)
             {
                 // Any earlier selection is cleared before testing, so only the entities hit this
                 // time stay selected.
-                _renderer.SetMarkViewChanged(null, WhatsChanging.SelectionCleared);
+                _renderer.Update(null, WhatsChanging.SelectionCleared);
                 LocationArea lq = area;//visibile rect
                 // The whole drawing is skipped when the query area misses its bounding box.
                 if (lq.IsIntersecting(this.Boundingbox))
@@ -100,7 +94,7 @@ namespace SylaNor.Maps.Source
                             var hitpointindex = item.Segment.HitPoint(lq.Center, lq.Width / 5);//hit point, no line hit
                             if (hitpointindex >= 0)
                             {
-                                _renderer.SetMarkViewChanged(item, WhatsChanging.Selected);
+                                _renderer.Update(item, WhatsChanging.Selected);
 
                                 hits.Add(new DrawingEntityEx (item, drawwingEx));
                                 // A point hit ends the search at once, so points take priority
@@ -115,7 +109,7 @@ namespace SylaNor.Maps.Source
                             var linehitpoint = item.Segment.HitLine(lq.Center, lq.Width / 5, true);
                             if (linehitpoint >= 0)
                             {                                                                          // test line hit
-                                _renderer.SetMarkViewChanged(item, WhatsChanging.Selected);
+                                _renderer.Update(item, WhatsChanging.Selected);
 
                                 MarkEx.MouseHit = new MouseHit() { LineIdx = linehitpoint };
 
@@ -126,13 +120,13 @@ namespace SylaNor.Maps.Source
 
                 }
             }
-            else if (MapSourceExtensions.IsHit(this, parameter))
+            else if (MapSourceExtensions.IsChildOfMark(this, parameter))
             {
                 hits.Add(this.MarkEx);
             }
         }
 
-        protected async override Task Repaint(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected async override Task PrepareZoomAsync(System.Threading.CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
             // Nothing is painted here, since the entities are drawn through the renderer's
             // buffers. Printing returns early as well.

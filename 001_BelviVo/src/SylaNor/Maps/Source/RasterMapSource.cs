@@ -3,7 +3,6 @@ using Imaging;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.GUI.Common;
 using LanraVia.Maps;
 using LanraVia.Maps.Projection;
 using LanraVia.Cyterix;
@@ -15,6 +14,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ScreenProjector = kG.IMapRenderer;
+using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source {
     public class RasterMapSource : ScreenProjector, IDisposable {
@@ -49,8 +50,8 @@ namespace SylaNor.Maps.Source {
 
         protected IMapControlQvx1 _mapControl;
 
-        public virtual void OnActivated() { }
-        public virtual void OnDeactivated() { }
+        public virtual void Invalidate() { }
+        public virtual void Clear() { }
         public virtual string RenderStatistic { get; internal set; }
 
         public Size OriginalTilePixelSize { get; protected set; }
@@ -83,7 +84,7 @@ namespace SylaNor.Maps.Source {
             if (_reprojector == null) {
                 _reprojector = new LoopActionReprojectTexture();
             }
-            _reprojector.Epl(width, height, segments);
+            _reprojector.SetSize(width, height, segments);
 
             return _reprojector;
         }
@@ -109,10 +110,10 @@ namespace SylaNor.Maps.Source {
                 for (int xWest = 0; xWest <= segments; xWest++) {
                     double geoLonWest = coords.West + xWest * segmentWidth;
                     var source = new Coordinate(geoLatNorth, geoLonWest) { Unit = coords.Unit };
-                    Coordinate target = _mainLayer.ConvertToLatLon(source);
+                    Coordinate target = _mainLayer.ProjectCoordinate(source);
                     float xOnBmp, yOnBmp;
 
-                    ConvertToPixel(target, out xOnBmp, out yOnBmp);
+                    CoordinateToPixel(target, out xOnBmp, out yOnBmp);
                     
                     // For example, xOnBmp 150 with Left 100 and Width 200 gives 0.25; points
                     // outside the cut rect are pinned to 0 or 1 below.
@@ -138,7 +139,7 @@ namespace SylaNor.Maps.Source {
             if (!_needReproject)
                 return targetLocation;
 
-            return  _mainLayer.eIZ(targetLocation);
+            return  _mainLayer.ToGeoArea(targetLocation);
         }
 
         /// <summary>
@@ -153,7 +154,7 @@ namespace SylaNor.Maps.Source {
             if (location.Unit == Units.eUnits.Pixel) {
                 if (!_needReproject)
                     source = new Rectangle((int)location.West, BitmapSizePixel.Height - (int)location.North, (int)location.Width, (int)location.Height);
-            } else source = this.YIY(location);
+            } else source = this.ToPixelRectangle(location);
 
             return source;
         }
@@ -169,27 +170,27 @@ namespace SylaNor.Maps.Source {
             // A null result draws nothing for this tile.
             if (dst != null) {
 
-                // The list is built once and cached until ApplyChanges clears it. The first entry
+                // The list is built once and cached until MarkChanged clears it. The first entry
                 // is always Pixel(0,0,0,255); the configured replacement colour is added only when
                 // enabled and nonzero.
                 if (_transparentColors == null) {
-                    _transparentColors = new List<Pixel<byte>>() { new Pixel<byte>(0, 0, 0, 255) };
+                    _transparentColors = new List<kG.VGP<byte>>() { new kG.VGP<byte>(0, 0, 0, 255) };
                     var mc = (MarkEx.Mark as MapItem).Vecmapsettings;
                     if (mc.DoReplaceColorTransparent &&
                         mc.ReplaceColorTransparent != 0)
                     {
-                        var vgp = Pixel<byte>.y7v(mc.ReplaceColorTransparent);
+                        var vgp = kG.VGP<byte>.y7v(mc.ReplaceColorTransparent);
                         _transparentColors.Add(vgp);
                     }
                 }
 
-                dst.Qxw(_transparentColors);
-                graphics.Image.Fxe(dst);
+                dst.MakeTransparent(_transparentColors);
+                graphics.Image.DrawOverlay(dst);
             }
 
         }
 
-        protected List<Pixel<byte>> _transparentColors;
+        protected List<kG.VGP<byte>> _transparentColors;
 
         /// <summary>
         /// Order matters: MarkEx is set before the tile preparer gets this instance, and
@@ -241,17 +242,17 @@ namespace SylaNor.Maps.Source {
 
             if (Boundingbox.IsGlobal) return;
 
-            var vectors = GetGlobeTiles();
+            var vectors = GetTileAreas();
             if (vectors == null) return;
 
             var renderer = new WaysRenderer(_mapControl);
-            RenderObjectTools.Xq0(RenderObjectsWorld, renderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, renderer);
 
             LocationArea abb = new LocationArea(vectors);
-            Coordinate c = ConvertToLatLon(abb.Northwest);
-            Coordinate d = ConvertToLatLon(abb.Southwest);
-            Coordinate a = ConvertToLatLon(abb.Northeast);
-            Coordinate b = ConvertToLatLon(abb.Southeast);
+            Coordinate c = ProjectCoordinate(abb.Northwest);
+            Coordinate d = ProjectCoordinate(abb.Southwest);
+            Coordinate a = ProjectCoordinate(abb.Northeast);
+            Coordinate b = ProjectCoordinate(abb.Southeast);
             
             ListLatLon lle = new ListLatLon() {
                 new LatLon(){Lat = (float)c.Latitude, Lon = (float)c.Longitude},
@@ -301,24 +302,24 @@ namespace SylaNor.Maps.Source {
         /// </summary>
         private void createCalPointsRendererWorld() {
             
-            RenderObjectTools.dqx(RenderObjectsWorld);
+            RenderObjectTools.DisposeList(RenderObjectsWorld);
 
             if ((MarkEx as MapEx).ShowCalpoints) {
 
                 _calpointsRenderer = new MapmarksRendererWorld(_mapControl, MarkEx.Mark.Name);
-                RenderObjectTools.Xq0(RenderObjectsWorld, _calpointsRenderer);
+                RenderObjectTools.AddUnique(RenderObjectsWorld, _calpointsRenderer);
 
                 int number = 0;
                 foreach (var cal in (MarkEx.Mark as MapItem).Calibration.CalibrationPoints) {
                     
                     if (cal.MapPoint.IsOk) {
                         var wv = cal.CreateCalWaypoint(number++);
-                        wv.Coordinate = this.EIS(cal.MapPoint);
+                        wv.Coordinate = this.PixelToCoordinate(cal.MapPoint);
                         var calx = new CalpointEx(wv, MarkEx);
                         _calpointsRenderer.AddMark(calx, false, true);
                     }
                 }
-                _mapControl.WB06(eRenderLoopFlags.TileMeshCreated);
+                _mapControl.RenderLoopController(eRenderLoopFlags.TileMeshCreated);
             }
         }
         
@@ -329,7 +330,7 @@ namespace SylaNor.Maps.Source {
         /// For an area, a map showing calpoints reports only the calpoints inside it, not the map
         /// itself. Nothing here is awaited, so it completes synchronously.
         /// </summary>
-        public async Task HitTestAsync(object parameter, List<IMarkEx> hits) {
+        public async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits) {
 
             if (parameter is LocationArea) {
 
@@ -345,7 +346,7 @@ namespace SylaNor.Maps.Source {
                 }
 
 
-            } else if (this.iIE(parameter))
+            } else if (this.IsChildOfMark(parameter))
                 hits.Add(MarkEx);
 
         }
@@ -354,7 +355,7 @@ namespace SylaNor.Maps.Source {
         /// DrawOrder is only updated when the change is neither calibration nor calpoint
         /// visibility; the tile preparer is told in every case.
         /// </summary>
-        public virtual void ApplyChanges(IMarkEx imark, WhatsChanging reason) {
+        public virtual void MarkChanged(IMarkEx imark, WhatsChanging reason) {
             
             MarkEx = imark;
             Visible = !MarkEx.Hidden;
@@ -364,7 +365,7 @@ namespace SylaNor.Maps.Source {
             if (reason == WhatsChanging.Calibration) {
                 InitProjection();
                 createCalPointsRendererWorld();
-                _mapControl.WB06(eRenderLoopFlags.CaliOrShapeChanged);
+                _mapControl.RenderLoopController(eRenderLoopFlags.CaliOrShapeChanged);
 
             } else if (reason == WhatsChanging.ShowCalPoints) {
                 createCalPointsRendererWorld();
@@ -382,11 +383,11 @@ namespace SylaNor.Maps.Source {
             _reprojector?.Dispose();
             TilePreparer?.Dispose();
             RenderObjectScreen?.Dispose();
-            RenderObjectTools.dqx(RenderObjectsWorld);
+            RenderObjectTools.DisposeList(RenderObjectsWorld);
             Disposed?.Invoke(this, null);
         }
 
-        public virtual void ConvertToPixel(Coordinate source, out float xOnBmp, out float yOnBmp) {
+        public virtual void CoordinateToPixel(Coordinate source, out float xOnBmp, out float yOnBmp) {
             double x, y;
 
             // hier musst du ggf.  'Calibration.MapPixelOffsetInverted = true' im projection objekt setzen
@@ -399,7 +400,7 @@ namespace SylaNor.Maps.Source {
                 double preprojectedX, preprojectedY;
                 ProjectionMap.LatLon2XY(source.Latitude, source.Longitude, out preprojectedX, out preprojectedY);
 
-                // The projected pair is passed Y first here and in ConvertToLatLon; both
+                // The projected pair is passed Y first here and in ProjectCoordinate; both
                 // directions must keep the same order.
                 _calPointInterpolator.ProjectionXY2MappixelXY(preprojectedY, preprojectedX, out x, out y);
             }
@@ -409,7 +410,7 @@ namespace SylaNor.Maps.Source {
 
         }
         
-        public virtual Coordinate ConvertToLatLon(Coordinate source) {
+        public virtual Coordinate ProjectCoordinate(Coordinate source) {
 
             double x =  source.Longitude;
             // Flips y from bottom-based to top-based: with height 1000, latitude 250 becomes 750.
@@ -432,7 +433,7 @@ namespace SylaNor.Maps.Source {
                 if (_mapControl.Worldmode != Worldmodes.Off) // globe or map overlay
                     return _mapControl.Layer.Count > 1 && this == _mapControl.Layer.ElementAt(1);
 
-                return this.yIV(); // first element, global or not doesnt matter
+                return this.IsBaseLayer(); // first element, global or not doesnt matter
             }
         }
 
@@ -442,7 +443,7 @@ namespace SylaNor.Maps.Source {
         /// coordinate tiles are tested against the bounding box enlarged by 1.2 as a margin; any
         /// other unit returns false.
         /// </summary>
-        public virtual async Task<bool> IsTileNeededAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector reprojectLayer, CancellationToken cancellationToken) {
+        public virtual async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, ScreenProjector reprojectLayer, CancellationToken cancellationToken) {
 
             if (tile.FullyCovering)
                 return false;
@@ -472,7 +473,7 @@ namespace SylaNor.Maps.Source {
             return false;
         }
 
-        public virtual void GetDirtyState(out bool IsStaticLayout) {
+        public virtual void CheckState(out bool IsStaticLayout) {
             IsStaticLayout = false;
         }
 
@@ -482,7 +483,7 @@ namespace SylaNor.Maps.Source {
         /// is split along its longer side into whole-number parts: 3000x1000 gives three tiles 1000
         /// wide, 2500x1000 gives two tiles 1250 wide, and a ratio below 2 gives one tile.
         /// </summary>
-        public virtual List<LocationArea> GetGlobeTiles() {
+        public virtual List<LocationArea> GetTileAreas() {
 
             if (_globeTiles == null) {
                 _globeTiles = new List<LocationArea>();
@@ -513,7 +514,7 @@ namespace SylaNor.Maps.Source {
         /// <summary>
         /// Order is NE, NW, SE, SW.
         /// </summary>
-        public List<LocationArea> SplitIntoQuads(LocationArea tile) {
+        public List<LocationArea> GetTileAreas(LocationArea tile) {
             List<LocationArea> tiles = new List<LocationArea>();
             tiles.Add(tile.QuadNorthEast);
             tiles.Add(tile.QuadNorthWest);

@@ -25,18 +25,18 @@ namespace SylaNor.Maps.Source
             TilePreparer = new TilePreparerVbo();
             ((MarkEx.Mark) as IMarkStyle).SetDefaultStyle(false);
             _lineRenderer = new PolylineRenderer(_mapControl);
-            RenderObjectsWorld.AddRenderObject(_lineRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _lineRenderer);
             _labelRenderer = new MapmarksRendererWorld(_mapControl, (a.Mark.Name));
-            RenderObjectsWorld.AddRenderObject(_labelRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _labelRenderer);
             // The line renderer must get the points once at start, before the first draw.
-            _lineRenderer.OnMarkChanged(MarkEx, WhatsChanging.Points);
+            _lineRenderer.Update(MarkEx, WhatsChanging.Points);
 
             Visible = !MarkEx.Hidden;
             DrawOrder = 40000;
             Refresh();
         }
 
-        public override Task IMapSource_GetAtAsync(object a, List<IMarkEx> b)
+        public override Task UpdateMarksAsync(object a, List<IMarkEx> b)
         {
             if (a is LocationArea area)
             {
@@ -97,7 +97,7 @@ namespace SylaNor.Maps.Source
             set => base.DrawOrder = value;
         }
 
-        public override void OnMarkChanged(IMarkEx a, WhatsChanging b)
+        public override void MarkChanged(IMarkEx a, WhatsChanging b)
         {
             // A point edit is forwarded as a change of its parent track, so the line is rebuilt
             // for the whole track; other point changes are ignored.
@@ -105,7 +105,7 @@ namespace SylaNor.Maps.Source
             {
                 if (b == WhatsChanging.Points)
                 {
-                    OnMarkChanged((a as IMarkPointEx).Parent, b);
+                    MarkChanged((a as IMarkPointEx).Parent, b);
                     return;
                 }
             }
@@ -115,19 +115,19 @@ namespace SylaNor.Maps.Source
                 _labelRenderer.Hidden = a.Hidden;
                 if (b == WhatsChanging.Zoompix)
                 {
-                    _mapControl.SetRenderLoopFlags(eRenderLoopFlags.Render);
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
 
                 else if (b == WhatsChanging.MouseEnter)
                 {
                     _lineRenderer.IsMouseOver = true;
-                    _mapControl.SetRenderLoopFlags(eRenderLoopFlags.Render);
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
 
                 else if (b == WhatsChanging.MouseLeft)
                 {
                     _lineRenderer.IsMouseOver = false;
-                    _mapControl.SetRenderLoopFlags(eRenderLoopFlags.Render);
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
                 else
                 {
@@ -140,7 +140,7 @@ namespace SylaNor.Maps.Source
                     else
                         MarkEx = a;
 
-                    _lineRenderer.OnMarkChanged(MarkEx, b);
+                    _lineRenderer.Update(MarkEx, b);
                     Refresh();
                 }
             }
@@ -148,19 +148,19 @@ namespace SylaNor.Maps.Source
 
         void Refresh()
         {
-            _labelRenderer.Clear();
+            _labelRenderer.ClearAll();
             // Flag 8388608 set means the label is left off; the renderer is cleared first so a
             // stale label never stays.
             if (HelperX.IsFlagNotSet(MarkEx.Mark.Flags, 8388608))
-                _labelRenderer.Add(MarkEx);
+                _labelRenderer.AddTrackLabel(MarkEx);
         }
 
-        protected override async Task RenderAsync(System.Threading.CancellationToken a, IGraphicsRendererImg32 b)
+        protected override async Task PrepareZoomAsync(System.Threading.CancellationToken a, IGraphicsRendererImg32 b)
         {
             // Only printing and export draw here; on screen the world renderers draw the track.
             if (b.IsPrinting)
             {
-                await base.RenderAsync(a, b);
+                await base.PrepareZoomAsync(a, b);
                 SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
                 Printing.PrintTrack(MarkEx.Mark, (MarkEx.Track), this._segmentColors, _scene, this, 0, _tile, b.ExportParameter);
             }

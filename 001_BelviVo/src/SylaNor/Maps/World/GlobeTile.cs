@@ -12,7 +12,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using TileMap2Maps = kG.IMapRenderer;
 using static OpenTK.Graphics.OpenGL.GL;
+using Img32 = kG.RasterImage;
 
 namespace SylaNor.Maps.World
 {
@@ -52,8 +54,8 @@ namespace SylaNor.Maps.World
 
 		public void Dispose()
 		{
-			HelperOGL.ODispose_VertexArray(ref _vertexArray);
-			HelperOGL.DeleteTextureId(ref _textureId);
+			HelperOGL.DeleteVertexArray(ref _vertexArray);
+			HelperOGL.DeleteTexture(ref _textureId);
 		}
 
 		public string Key
@@ -217,7 +219,7 @@ namespace SylaNor.Maps.World
 						// exists.
 						_textureIdOld = _textureId;
 						_textureId = 0;
-						_mapControlQvx1.RenderTrigger(eRenderLoopFlags.Render);
+						_mapControlQvx1.RenderLoopController(eRenderLoopFlags.Render);
 					}
 				});
 			}
@@ -232,10 +234,10 @@ namespace SylaNor.Maps.World
 			{
 				foreach (var layer in GetLayersNeededForTile(onlymainmap))
 				{
-					// FullyCovering is reset before each layer, since a layer's GetImage may
+					// FullyCovering is reset before each layer, since a layer's RenderAsync may
 					// change it.
 					_area.FullyCovering = false;
-					await layer.GetImage(_area, ir);
+					await layer.RenderAsync(_area, ir, null, CancellationToken.None);
 
 					// Raster overlays get their alpha applied for every format except JPEG.
 					if (layer is RasterMapSource && exportparameter.Format != MapExportFormat.Raster_Jpg)
@@ -292,7 +294,7 @@ namespace SylaNor.Maps.World
 			{
 				_textureId = _image.GetTextureId(
 					QvxApp.Settings.Maps.TextureQualityLinear, mipmaps: false);
-				HelperOGL.DeleteTextureId(ref _textureIdOld);
+				HelperOGL.DeleteTexture(ref _textureIdOld);
 			}
 
 			if (_textureId != 0)
@@ -343,7 +345,7 @@ namespace SylaNor.Maps.World
 						_hasNewVertexBuffer = true;
 						_vertexBuffer = task.Result;
 
-						_mapControlQvx1.RenderTrigger(eRenderLoopFlags.TileMeshCreated);
+						_mapControlQvx1.RenderLoopController(eRenderLoopFlags.TileMeshCreated);
 					}
 				});
 			}
@@ -354,7 +356,7 @@ namespace SylaNor.Maps.World
 			if (_hasNewVertexBuffer)
 			{
 				_hasNewVertexBuffer = false;
-				HelperOGL.ODispose_VertexArray(ref _vertexArray);
+				HelperOGL.DeleteVertexArray(ref _vertexArray);
 			}
 
 			if (_vertexArray == null)
@@ -367,7 +369,7 @@ namespace SylaNor.Maps.World
 					new VertexAttribute("vertexNormal", 3, VertexAttribPointerType.Float, 32, 12),
 					new VertexAttribute("vertexTexture", 2, VertexAttribPointerType.Float, 32, 24)
 				});
-				_vertexArray.Prime(a);
+				_vertexArray.Update(a);
 			}
 		}
 	}

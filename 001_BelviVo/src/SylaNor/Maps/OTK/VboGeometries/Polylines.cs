@@ -4,7 +4,6 @@ using LanraVia.Geo;
 using OpenTK.Graphics.OpenGL;
 using OpenTK;
 using SylaNor.Maps.World.Shape;
-using Color = LanraVia.Cyterix.Color;
 using Line = LanraVia.Cyterix.Line;
 
 namespace SylaNor.Maps.OTK.VboGeometries
@@ -104,7 +103,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
                     pos++;
                     index.Add((uint)pos);
@@ -116,7 +115,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             }
 
 
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.Lines);
+            vb.SetIndices(index.ToArray(), BeginMode.Lines);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderDashedLinePlain) };
@@ -152,7 +151,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
                     // A one-point segment adds four indices of 0, which is the first vertex of the
                     // whole buffer and not this point.
@@ -187,7 +186,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 }
             }
 
-            vb.AddIndexToBuffer(index.ToArray(), start);
+            vb.SetIndices(index.ToArray(), start);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderPolylinesUni) };
@@ -219,7 +218,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
                     pos++;
                     index.Add((uint)pos);
@@ -229,7 +228,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 }
             }
 
-            vb.AddIndexToBuffer(index.ToArray(), connect ? BeginMode.Points : BeginMode.LineStrip);
+            vb.SetIndices(index.ToArray(), connect ? BeginMode.Points : BeginMode.LineStrip);
 
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPointsLinesPlain.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
@@ -258,10 +257,10 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 int max = s.Count - 1;
                 for (int i = 0; i <= max; i++)
                 {
-                    var vertex = (worldShape.GetPosition(s[i].Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(s[i].Coordinate) + worldShape.Offset);
                     // The colour index pos + 1 is the running vertex number across all segments,
                     // not the index inside the current segment.
-                    var oglcolor = HelperOGL.ColorToColorF(colors.GetColor1(pos + 1));
+                    var oglcolor = HelperOGL.ToColor4(colors.GetColor1(pos + 1));
                     vb.AddVertex(new ColouredVertex(vertex, oglcolor));
 
                     if (max == 0) // this is just a point, only one points
@@ -288,7 +287,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 }
             }
 
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.LinesAdjacency);
+            vb.SetIndices(index.ToArray(), BeginMode.LinesAdjacency);
             var va = new VertexArray<ColouredVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesColors.a_position, 3, VertexAttribPointerType.Float, ColouredVertex.Size, 0, false),
                new VertexAttribute (ShaderPolylinesColors.a_color, 4, VertexAttribPointerType.Float, ColouredVertex.Size, Vector3.SizeInBytes, false)}
@@ -313,10 +312,10 @@ namespace SylaNor.Maps.OTK.VboGeometries
             foreach (var t in coords)
             {
 
-                var vertex = (worldShape.GetPosition(t.Item1) + worldShape.Offset);
+                var vertex = (worldShape.GeoToWorld(t.Item1) + worldShape.Offset);
                 vb.AddVertex(new UniVertex(vertex));
 
-                var vertex2 = (worldShape.GetPosition(t.Item2) + worldShape.Offset);
+                var vertex2 = (worldShape.GeoToWorld(t.Item2) + worldShape.Offset);
                 vb.AddVertex(new UniVertex(vertex2));
 
                 index.Add(pos);
@@ -325,7 +324,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             }
 
 
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.Lines);
+            vb.SetIndices(index.ToArray(), BeginMode.Lines);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderPolylineArrows) };
@@ -349,14 +348,14 @@ namespace SylaNor.Maps.OTK.VboGeometries
             {
                 foreach (var sp in s)
                 {
-                    var vertex = (worldShape.GetPosition(sp.Coordinate) + worldShape.Offset);
+                    var vertex = (worldShape.GeoToWorld(sp.Coordinate) + worldShape.Offset);
                     vb.AddVertex(new UniVertex(vertex));
 
                     index.Add(pos);
                     pos++;
                 }
             }
-            vb.AddIndexToBuffer(index.ToArray(), BeginMode.Points);
+            vb.SetIndices(index.ToArray(), BeginMode.Points);
             var va = new VertexArray<UniVertex>(vb, new[] {
                new VertexAttribute (OTK.ShaderPolylinesUni.a_position, 3, VertexAttribPointerType.Float, UniVertex.Size, 0, false)}
                ) { IShaderType = typeof(OTK.ShaderPolylineDots) };
@@ -383,7 +382,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
 
             if (style.RenderOuterColor())
             {
-                var outercolor = HelperOGL.ColorF4(HelperOGL.ColorToColorF(style.Color2));
+                var outercolor = HelperOGL.ToVector4(HelperOGL.ToColor4(style.Color2));
                 shader.SetUniformF(ShaderPolylineDots.u_outlinewidth, outlinewidth * BelviVo.QvxApp.Settings.Maps.RenderScaleFactor * scale);
                 shader.SetUniformF(ShaderPolylineDots.u_color, outercolor);
                 va.Draw();
@@ -391,7 +390,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
 
             if (style.RenderInnerColor())
             {
-                var innercolor = HelperOGL.ColorF4(HelperOGL.ColorToColorF(style.Color1));
+                var innercolor = HelperOGL.ToVector4(HelperOGL.ToColor4(style.Color1));
                 shader.SetUniformF(ShaderPolylineDots.u_outlinewidth, 0f);
                 shader.SetUniformF(ShaderPolylineDots.u_color, innercolor);
                 va.Draw();
@@ -411,7 +410,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
             float width = style.Size1.StyleSizeToLinePixel() * BelviVo.QvxApp.Settings.Maps.RenderScaleFactor * scale;
 
             if (width == 0) return;
-            Vector4 color = HelperOGL.ColorF4(HelperOGL.ColorToColorF(style.Color1));
+            Vector4 color = HelperOGL.ToVector4(HelperOGL.ToColor4(style.Color1));
 
             if (color.W > 0)
                 GL.LineWidth(width);
