@@ -12,6 +12,7 @@ using BelviVo.UI.Xplorer.Dialogs;
 using System.Text;
 using System.Threading.Tasks;
 using System.IO;
+using BelviVo.UI.Controls;
 namespace BelviVo.Export
 {
     /// <summary>

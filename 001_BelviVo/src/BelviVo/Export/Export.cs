@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using BelviVo.UI.Controls;
 
 //! \brief           Bedienprozeduren zum exportieren nach GPX
 

@@ -6,7 +6,7 @@ using LanraVia.Localization;
 using QvLoc;
 using Eto.Forms;
 using System.Diagnostics.Contracts;
-using ReportProgressDelegate = QvX.ReportProgressDelegate;
+using ReportProgressDelegate = LanraVia.ReportProgressDelegate;
 using Eto.Drawing;
 
 namespace BelviVo.Planning

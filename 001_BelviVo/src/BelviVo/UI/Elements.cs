@@ -6,13 +6,13 @@ using DbHelper = LanraVia.Db.DbHelper;
 using eDatatypes = LanraVia.Db.EnumsConsts.eDatatypes;
 using Eto.Drawing;
 using Eto.Forms;
-using HelperX = QvX.HelperX;
+using HelperX = LanraVia.HelperX;
 using Resources = LanraVia.Localization.AppResources;
 using Resources7 = QvLoc.Resources.Resources7;
 using StandardLayouts = BelviVo.UI.StandardLayouts;
 using Units = LanraVia.Geo.Units;
 using GlobalConst = LanraVia.Db.GlobalConst;
-using Extensions = QvX.Extensions;
+using Extensions = LanraVia.Extensions;
 
 namespace BelviVo.UI
 {

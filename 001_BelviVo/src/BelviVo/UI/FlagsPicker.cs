@@ -7,7 +7,7 @@ using System.Linq;
 using Label = Eto.Forms.Label;
 using Pos = LanraVia.Localization.AppResources;
 using LocalXtra = LanraVia.Localization.LocalizedStrings;
-using HelperX = QvX.HelperX;
+using HelperX = LanraVia.HelperX;
 using BelviVo.UI.Icons;
 
 namespace BelviVo.UI

@@ -8,10 +8,10 @@ using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 
-using HelperAssemblies = QvX.HelperAssemblies;
-using HelperX = QvX.HelperX;
-using HelperWeb = QvX.HelperWeb;
-using eReportStatus = QvX.eReportStatus;
+using HelperAssemblies = BelviVo.HelperAssemblies;
+using HelperX = LanraVia.HelperX;
+using HelperWeb = LanraVia.HelperWeb;
+using eReportStatus = LanraVia.eReportStatus;
 using BelviVo.UI;
 
 namespace BelviVo.Update

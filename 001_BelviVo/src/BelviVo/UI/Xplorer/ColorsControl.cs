@@ -8,6 +8,7 @@ namespace BelviVo.UI.Xplorer
     using LanraVia.Db;
     using LanraVia.Db.Style;
     using LanraVia.Localization;
+using BelviVo.UI.Controls;
     public class ColorsControl
     {
         DetailsControl _details;

@@ -9,6 +9,7 @@ using BelviVo.Planning;
 using QvLoc.Resources;
 using SylaNor.Maps;
 using LanraVia.Maps;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {

@@ -11,6 +11,7 @@ using LanraVia.Db.Style;
 using BelviVo.Planning;
 using SylaNor.Maps;
 using LanraVia.Maps;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {

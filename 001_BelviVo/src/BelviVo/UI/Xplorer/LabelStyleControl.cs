@@ -7,6 +7,7 @@ using Eto.Drawing;
 using System;
 using LanraVia.Db.Statistic;
 using System.Linq;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {

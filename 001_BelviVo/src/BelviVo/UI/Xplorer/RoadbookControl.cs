@@ -6,6 +6,7 @@ using LanraVia.Localization;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {

@@ -5,6 +5,7 @@ using SylaNor.Maps.Dems;
 using System.Threading.Tasks;
 using static LanraVia.Db.DbExtensions;
 using Keys = QvX.Settings.Keys;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {
