@@ -34,7 +34,7 @@ namespace BelviVo.UI.Xplorer
         public void SetAllowed(kG.IVersion qvversion)
         {
             CanHaveTreeChildren = Datatype == eDatatypes.Track || Datatype == eDatatypes.Route || Datatype == eDatatypes.Project || Datatype == eDatatypes.Drawing || Datatype == eDatatypes.MapEx;
-            _allowed = Allowed == 0 || qvversion.Perpetual(Allowed);
+            _allowed = Allowed == 0 || qvversion.IsAllowed(Allowed);
             if (!_allowed)
             {
                 CanHaveTreeChildren = false;
@@ -133,7 +133,7 @@ namespace BelviVo.UI.Xplorer
         {
             if (!_allowed)
             {
-                kG.IVersion ver = VersionInfo.GetVersions().FirstOrDefault(v => v.Perpetual(Allowed));
+                kG.IVersion ver = VersionInfo.GetVersions().FirstOrDefault(v => v.IsAllowed(Allowed));
                 string s = string.Format(StringTable.Get(188522), Datatype, ver.Name);
                 return new List<string>() { s };
             }
