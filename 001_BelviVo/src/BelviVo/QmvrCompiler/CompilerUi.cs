@@ -16,7 +16,6 @@ using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer.Dialogs;
-using QvxItinero;
 
 namespace BelviVo.QmvrCompiler
 {

@@ -17,7 +17,6 @@ using BelviVo.Settings;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Maps;
 using BelviVo.UI.Xplorer;
-using QvxItinero.Db;
 using SylaNor.Maps;
 using SylaNor.Maps.Source;
 

@@ -1,6 +1,5 @@
 using LanraVia.Localization;
 using QvxApp;
-using QvxMapsforge.Tiles;
 using Eto.Forms;
 
 namespace BelviVo.UI.Xplorer.Dialogs
