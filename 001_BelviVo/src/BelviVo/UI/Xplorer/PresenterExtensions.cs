@@ -26,6 +26,11 @@ namespace BelviVo.UI.Xplorer
         const string TrackBased = "TrackBased.";
 
         /// <summary>
+        /// Columns every mark table has, which a query can order by.
+        /// </summary>
+        static readonly string[] DbColumns = { "Name", "Info", "Source" };
+
+        /// <summary>
         /// Grid column that knows the values it shows and sorts by them; one column at a time
         /// carries an order.
         /// </summary>
@@ -261,7 +266,7 @@ namespace BelviVo.UI.Xplorer
                 Editable = editable,
                 Expand = expand,
             };
-            column.SortColumn = sortcolumn ?? column.Properties[0];
+            column.SortColumn = sortcolumn ?? (DbColumns.Contains(column.Properties[0]) ? column.Properties[0] : TrackBased + column.Properties[0]);
             if (width > 0)
             {
                 column.AutoSize = false;
