@@ -91,7 +91,7 @@ namespace BelviVo
     
             // DefaultButton is used here, so the constructor must set it before calling
             // CreateContentControl.
-            var controlbox = StandardLayouts.StackLayout(viewoption, null, DefaultButton);
+            var controlbox = StandardLayouts.StdLayoutV(viewoption, null, DefaultButton);
 
             var layout = new TableLayout();
             layout.Padding = 6;

@@ -38,7 +38,7 @@ namespace BelviVo
             titleLabel.Text = HelperAssemblies.AssemblyVersionString;
 
             // _label must exist before this runs, or the stack layout receives null in its place.
-            var layoutProjects = StandardLayouts.StackLayout(_label,
+            var layoutProjects = StandardLayouts.StdLayoutVLRStd(_label,
                 null,
                 titleLabel);
 

@@ -69,7 +69,7 @@ namespace BelviVo.Database
                  newnametextbox.Enabled = solution.Action == eAction.eActionRename;
              };
 
-            var c = StandardLayouts.VerticalSpacer(
+            var c = StandardLayouts.StdLayoutVLRStd(
                 
                 new Label() { Text= Resources.r0468 },
                 new Label() { Text = mark.Name },

@@ -96,8 +96,8 @@ namespace BelviVo.Export
             _txtPreview = new TextArea() { ReadOnly = true, Height = 250 };
             // Must run after both pickers exist, because CreateText reads their values.
             CreateText();
-            ExpanderEx ee = new ExpanderEx("csvoptions", false, true) { Header = AppResources.TextColumns + " " + AppResources.AppBarOptionsText, Content = StandardLayouts.GetStackPanelVert(_headerPicker, _pointsPicker) };
-            return StandardLayouts.GetStackPanelVert(ee, new StackLayoutItem(_txtPreview, HorizontalAlignment.Stretch, true), VerticalAlignment.Stretch);
+            ExpanderEx ee = new ExpanderEx("csvoptions", false, true) { Header = AppResources.TextColumns + " " + AppResources.AppBarOptionsText, Content = StandardLayouts.StdLayoutVLRStd(_headerPicker, _pointsPicker) };
+            return StandardLayouts.StdLayoutVLRStd(ee, new StackLayoutItem(_txtPreview, HorizontalAlignment.Stretch, true), VerticalAlignment.Stretch);
         }
         /// <summary>
         /// Rebuilds the preview and output from the current picker values and stores the flags back

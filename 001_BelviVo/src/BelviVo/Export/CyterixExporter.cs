@@ -67,7 +67,7 @@ namespace BelviVo.Export
             minlevelpicker.OnNewValue += (v) => { _minLevel = (int)minlevelpicker.Value; };
             var info = new LabelTextbox(AppResources.TextMapInfo, "", h);
             info.OnNewValue += tb => { _info = info.Text; };
-            StackLayout sl = StandardLayouts.GetStackPanelVert(minlevelpicker, StandardLayouts.GetStackPanelHorz(info));
+            StackLayout sl = StandardLayouts.StdLayoutVLRStd(minlevelpicker, StandardLayouts.StdLayoutV(info));
             sl.HorizontalContentAlignment = HorizontalAlignment.Stretch;
             var groupBox = new GroupBox() { Text = AppResources.TextVectorMap + " " + AppResources.AppBarOptionsText, Content=sl};
             return groupBox;

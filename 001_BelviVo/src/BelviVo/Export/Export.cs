@@ -110,21 +110,21 @@ namespace BelviVo.Export
 
             // layout formatting ----------------------------------------------------------------------
 
-            var exportControlLayout = StandardLayouts.CreateHorizontalLayout(
+            var exportControlLayout = StandardLayouts.StdLayoutV(
 
                 btnExport,
                 progress,
                 new Padding(6, 0, 0, 0)
             );
 
-            var printLayout = StandardLayouts.CreateHorizontalLayout(
+            var printLayout = StandardLayouts.StdLayoutV(
 
                 printerSettings,
                 new Padding(6, 10 + 0, 0, 0)
             );
 
 
-            TableLayout dlgLayout = StandardLayouts.CreateVerticalLayout(
+            TableLayout dlgLayout = StandardLayouts.Table(
 
                 exportControlLayout,
                 printLayout,
@@ -240,7 +240,7 @@ namespace BelviVo.Export
                 // that.
                 btnOpenResult.Enabled = false;
 
-                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.CreateVerticalLayout(filePicker, stackGlebuPlatsbergen, btnOpenResult) };
+                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.StdLayoutVLRStd(filePicker, stackGlebuPlatsbergen, btnOpenResult) };
 
             }
             else
@@ -268,7 +268,7 @@ namespace BelviVo.Export
 
                 formatPicker.SelectedItem = parameter.Format;
 
-                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.CreateVerticalLayout(formatPicker, filePicker, stackGlebuPlatsbergen, btnOpenResult) };
+                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.StdLayoutVLRStd(formatPicker, filePicker, stackGlebuPlatsbergen, btnOpenResult) };
             }
 
             ButtonWithEnableControl btnExport = new ButtonWithEnableControl() { Text = StringTable.Get(184374) };
@@ -359,13 +359,13 @@ namespace BelviVo.Export
                 }
             };
 
-            var exportingControlPanel = StandardLayouts.CreateHorizontalLayout(
+            var exportingControlPanel = StandardLayouts.StdLayoutV(
                 btnExport,
                 progress,
                 new Padding(6)
             );
 
-            var finalPanel = StandardLayouts.CreateVerticalLayout(
+            var finalPanel = StandardLayouts.StdLayoutVLRStd(
                     fileExportOptionStack,
                     exportingControlPanel,
                     grpExportOptions,

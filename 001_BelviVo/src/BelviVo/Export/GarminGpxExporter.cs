@@ -107,9 +107,9 @@ namespace BelviVo.Export
 			// anything else profile 2.
 			_modelPicker.SelectedItem = (_parameter.GarminMaxShapingPtsBetweenVias == 0) ? 1 : 2;
 
-			StackLayout st = StandardLayouts.VStack(6, _chkFillupPoints, _modelPicker, null);
+			StackLayout st = StandardLayouts.StdLayoutVLRStd(6, _chkFillupPoints, _modelPicker, null);
 			var gb = new GroupBox() { Text = "Garmin" };
-			gb.Content = StandardLayouts.VStack(st);
+			gb.Content = StandardLayouts.StdLayoutVLRStd(st);
 
 			return gb;
 

@@ -49,8 +49,8 @@ namespace BelviVo.Export
             // Writes to the shared parameter at once, so the choice takes effect on the next
             // export.
             _chkReducePoints.CheckedChanged +=(s,e)=> { _parameter.TomTomReducePoints = _chkReducePoints.Checked.Value; };
-            var sl = StandardLayouts.GetStackPanelVert(6, _chkReducePoints, null);
-            return new GroupBox() { Text = AppResources.Options2,Content=StandardLayouts.GetStackPanelVert( sl) };
+            var sl = StandardLayouts.StdLayoutVLRStd(6, _chkReducePoints, null);
+            return new GroupBox() { Text = AppResources.Options2,Content=StandardLayouts.StdLayoutVLRStd( sl) };
         }
 
         public FileDialogPurpose FileDialogPurpose => FileDialogPurpose.ExportGpx;

@@ -95,7 +95,7 @@ namespace BelviVo.Import
 
             #region dialog
             var labelresult = new TextBoxReadonly();
-            var layout = StandardLayouts.k9r(progress, labelresult);
+            var layout = StandardLayouts.Table(progress, labelresult);
             var dialog = new DialogEx(QvLoc.Resources.Resources7.r4150, AppResources.Importing + AppResources.TextFiles, layout, AppResources.TextClose);
             #endregion
 
@@ -278,25 +278,25 @@ namespace BelviVo.Import
             // ones keep their state, and Select All still checks them, so they are searched too.
             if (QvxApp.ActualVersion.tBxI(kG.IJv.ImportOther))
             {
-                layout = StandardLayouts.U9A(
+                layout = StandardLayouts.StdLayoutVLRStd(
                     new Label {Text = info},
-                    StandardLayouts.g9S(bChooseFolder, lblFolder),
-                    StandardLayouts.e9F(chkAll[0], chkAll[1]),
-                    StandardLayouts.e9F(chkAll[2], chkAll[3], chkAll[4]),
-                    StandardLayouts.e9F(chkAll[5], chkAll[6], chkAll[7]),
-                    StandardLayouts.e9F(chkAll[8], chkSelectAll),
-                    StandardLayouts.g9S(bSearch, lblSearch),
+                    StandardLayouts.StdLayoutV(bChooseFolder, lblFolder),
+                    StandardLayouts.StdLayoutV(chkAll[0], chkAll[1]),
+                    StandardLayouts.StdLayoutV(chkAll[2], chkAll[3], chkAll[4]),
+                    StandardLayouts.StdLayoutV(chkAll[5], chkAll[6], chkAll[7]),
+                    StandardLayouts.StdLayoutV(chkAll[8], chkSelectAll),
+                    StandardLayouts.StdLayoutV(bSearch, lblSearch),
                     progress,
                     new StackLayoutItem(txtResults, HorizontalAlignment.Stretch, true));
             }
             else
             {
-                layout = StandardLayouts.U9A(
+                layout = StandardLayouts.StdLayoutVLRStd(
                     new Label {Text = info},
-                    StandardLayouts.g9S(bChooseFolder, lblFolder),
-                    StandardLayouts.e9F(chkAll[0], chkAll[1]),
-                    StandardLayouts.e9F(chkAll[8]),
-                    StandardLayouts.g9S(bSearch, lblSearch),
+                    StandardLayouts.StdLayoutV(bChooseFolder, lblFolder),
+                    StandardLayouts.StdLayoutV(chkAll[0], chkAll[1]),
+                    StandardLayouts.StdLayoutV(chkAll[8]),
+                    StandardLayouts.StdLayoutV(bSearch, lblSearch),
                     progress,
                     new StackLayoutItem(txtResults, HorizontalAlignment.Stretch, true));
             }

@@ -97,8 +97,8 @@ namespace BelviVo.Live
             // Sets the button state once for the starting values, since the change handlers only
             // run on later edits.
             updateaction();
-            return StandardLayouts.Vertical(boolshare, new Eto.Forms.Label(), value1, value2, value3, value4,
-                new Eto.Forms.Label(), StandardLayouts.Centered(btnSendNow), progress);
+            return StandardLayouts.StdLayoutVLRStd(boolshare, new Eto.Forms.Label(), value1, value2, value3, value4,
+                new Eto.Forms.Label(), StandardLayouts.StdLayoutV(null, btnSendNow, null), progress);
         }
     }
 

@@ -115,7 +115,7 @@ namespace BelviVo.Live
 
             Rows.Add(opickServer);
             Rows.Add(txtId);
-            Rows.Add(StandardLayouts.Horizontal(btnQuery, 0));
+            Rows.Add(StandardLayouts.StdLayoutV(btnQuery, 0));
             Rows.Add(progress);
             Rows.Add(_list);
         }

@@ -144,7 +144,7 @@ namespace BelviVo.Packages
 			Padding = new Padding(6);
 			Spacing = new Size(6, 6);
 
-			Rows.Add(StandardLayouts.HorizontalStack(_pickServer, btnReload, btnItemclick, null));
+			Rows.Add(StandardLayouts.StdLayoutV(_pickServer, btnReload, btnItemclick, null));
 			Rows.Add(_pickCat);
 			Rows.Add(_filter);
 			Rows.Add(_progress);

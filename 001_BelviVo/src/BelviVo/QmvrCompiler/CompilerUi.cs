@@ -131,12 +131,12 @@ namespace BelviVo.QmvrCompiler
 
 			txtResults.Text = string.Join(Environment.NewLine, files);
 
-			StackLayout layout = StandardLayouts.U9A(
+			StackLayout layout = StandardLayouts.StdLayoutVLRStd(
 				new StackLayoutItem(txtName, HorizontalAlignment.Stretch, false),
 				new StackLayoutItem(txtInfo, HorizontalAlignment.Stretch, false),
-				StandardLayouts.e9F(tmPicker, tmButton.Button),
-				StandardLayouts.e9F(rtPicker, rtButton.Button),
-				StandardLayouts.e9F(shps, delabels, enlabels, 5),
+				StandardLayouts.StdLayoutV(tmPicker, tmButton.Button),
+				StandardLayouts.StdLayoutV(rtPicker, rtButton.Button),
+				StandardLayouts.StdLayoutV(shps, delabels, enlabels, 5),
 				start,
 				new StackLayoutItem(txtResults, HorizontalAlignment.Stretch, true));
 

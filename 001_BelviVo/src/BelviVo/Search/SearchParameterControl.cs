@@ -125,7 +125,7 @@ namespace BelviVo.Search
             _expander = new ExpanderEx("Blendet alle Suchoptionen aus/ein", false, true)
             {
                 Header = new Label { Text = AppResources.FindOptions },
-                Content = StandardLayouts.CreateStackLayout(new Padding(0), 0, _pickWhat, _pickWhere, _pickCategorie, _pickCategorie2, new StackLayoutItem(_pickFilter, true), _radius)
+                Content = StandardLayouts.StdLayoutVLRStd(new Padding(0), 0, _pickWhat, _pickWhere, _pickCategorie, _pickCategorie2, new StackLayoutItem(_pickFilter, true), _radius)
             };
 
             UiControl = new TableLayout
@@ -135,7 +135,7 @@ namespace BelviVo.Search
                 Rows =
                 {
                     _expander,
-					StandardLayouts.CreateHStackLayout(new Padding(0), StandardLayouts.CreateVStackLayout(_searchterm), _searchButton, _extraButton, Colors.Yellow)
+					StandardLayouts.StdLayoutV(new Padding(0), StandardLayouts.StdLayoutVLRStd(_searchterm), _searchButton, _extraButton, Colors.Yellow)
                 }
             };
         }

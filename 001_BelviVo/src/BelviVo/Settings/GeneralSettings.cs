@@ -24,7 +24,7 @@ namespace BelviVo.Settings {
             if (Culture == null)
                 Culture = "";
             PickerSettingControl<string> languagecontrol = new PickerSettingControl<string>(AppResources.UILanguage, this, nameof(Culture), LanraVia.Localization.LocalizedStrings.AllSupportedCultures, LanraVia.Localization.LocalizedStrings.AllSupportedCulturesNames, 0, buttonHeight, width * 2, valuechangedAction, false, LanraVia.Localization.LocalizedStrings.AllSupportedCultureFlagResources);
-            return StandardLayouts.e9F(languagecontrol, new Padding(0), Colors.LightYellow);
+            return StandardLayouts.StdLayoutV(languagecontrol, new Padding(0), Colors.LightYellow);
         }
 
         public Control CreateUpdatesControl() {
@@ -36,7 +36,7 @@ namespace BelviVo.Settings {
 
             GroupBox gb = new GroupBox() { Text = QvLoc.Resources.Resources7.r0753 };
             // The usage statistics control is created but not added to the group.
-            gb.Content = StandardLayouts.U9A(updatecheckdev, updatecheck, net, span, Colors.LightSteelBlue);
+            gb.Content = StandardLayouts.StdLayoutVLRStd(updatecheckdev, updatecheck, net, span, Colors.LightSteelBlue);
 
             return gb;
         }

@@ -130,10 +130,10 @@ namespace BelviVo.Settings
             GroupBox tracklogsection = new GroupBox()
             {
                 Text = AppResources.TracklogSection,
-                Content = StandardLayouts.GetVerticalStackLayout(tracklogsaveindbparameter, tracklogshowinmapparameter, tracklogshowinmapresolution),
+                Content = StandardLayouts.StdLayoutVLRStd(tracklogsaveindbparameter, tracklogshowinmapparameter, tracklogshowinmapresolution),
                 Padding = new Padding(6)
             };
-            return StandardLayouts.GetVerticalStackLayout(gpsactivealwaysparameter, touchscreenmodeparameter, tracklogsection);
+            return StandardLayouts.StdLayoutVLRStd(gpsactivealwaysparameter, touchscreenmodeparameter, tracklogsection);
         }
 
         public StackLayout GetSerialPortSection()
@@ -222,7 +222,7 @@ namespace BelviVo.Settings
 
             // The same progress control is added twice: once next to the auto-scan switch and once
             // at the end.
-            return StandardLayouts.GetVerticalStackLayout(ignorewindows, StandardLayouts.GetHorizontalStackLayout(auto, progress), comportpicker, combaudpicker, logger, progress);
+            return StandardLayouts.StdLayoutVLRStd(ignorewindows, StandardLayouts.StdLayoutV(auto, progress), comportpicker, combaudpicker, logger, progress);
         }
 
         public StackLayout GetMapSection()
@@ -237,7 +237,7 @@ namespace BelviVo.Settings
             var centerparameter = new PickerSettingControl<MapCenter>(AppResources.TextCenter, this, MAP_CENTER_PARAM,
             Enumerable.ToList((MapCenter[])Enum.GetValues(typeof(MapCenter))), null, 0, picw, pich);
 
-            return StandardLayouts.GetVerticalStackLayout(autocenterparameter,orientationparameter,centerparameter);
+            return StandardLayouts.StdLayoutVLRStd(autocenterparameter,orientationparameter,centerparameter);
         }
 
         public StackLayout GetMyLocationNameSection()
@@ -257,7 +257,7 @@ namespace BelviVo.Settings
             var mobnamemode = new PickerSettingControl<int>(QvLoc.Resources.Resources7.r0189, this, MOB_NAME_MODE_PARAM, new List<int>() { 0, 1, 2 },
                 new List<string>() { AppResources.ParameterDate, AppResources.ParamNumber, AppResources.Address }, 0, wpl, wpw, bsc);
 
-            return StandardLayouts.GetVerticalStackLayout(mobnamemode, mobnamenextnr, mobnameformat);
+            return StandardLayouts.StdLayoutVLRStd(mobnamemode, mobnamenextnr, mobnameformat);
         }
     }
 }

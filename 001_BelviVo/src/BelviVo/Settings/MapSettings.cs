@@ -123,7 +123,7 @@ namespace BelviVo.Settings {
             // fills the panel with its first style control.
             picker.SelectedValue = _choice;
 
-            return StandardLayouts.U9A(l, picker, new Label(), panel, reset);
+            return StandardLayouts.StdLayoutVLRStd(l, picker, new Label(), panel, reset);
         }
 
         public Control CreateUserStylesPickerControl() {
@@ -175,7 +175,7 @@ namespace BelviVo.Settings {
                 // The height model group is hidden unless the account check returns true, but its
                 // controls are still created and bound.
                 GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.GXT() };
-                gb.Content = StandardLayouts.k9r(segmentstep, altfactorstep);
+                gb.Content = StandardLayouts.Table(segmentstep, altfactorstep);
                 return gb;
             }
         }

@@ -78,7 +78,7 @@ namespace BelviVo.Settings
             var autorecalcparameter = new BoolSettingControl(AppResources.SettingsNaviAutoRecalc, this, AUTO_RECALC_PARAM);
             var autozoomparameter = new BoolSettingControl(QvLoc.Resources.Resources7.r0857, this, AUTO_ZOOM_PARAM);
 
-            return StandardLayouts.GetVerticalStackLayout(autorecalcparameter, autozoomparameter, speechinstructionsparameter, voicepicker);
+            return StandardLayouts.StdLayoutVLRStd(autorecalcparameter, autozoomparameter, speechinstructionsparameter, voicepicker);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace BelviVo.Settings
 				, 0, leftWidth, 90, null, true, null);
 			// The stepper is bound to ExportSize and runs from -12 to 12 in steps of 1.
 			var sp3 = new NumericStepperSettingControl(AppResources.FullscreenImage, this, nameof(ExportSize), -12, 12, 1, 1, 0, leftWidth, 0);
-			return StandardLayouts.GridVertical(cb1, pp1, sp3);
+			return StandardLayouts.Table(cb1, pp1, sp3);
 		}
 
 		public Control FAb(int leftWidth = 0)
@@ -52,7 +52,7 @@ namespace BelviVo.Settings
 			};
 			// This panel embeds the PAN controls above the thumbnail picker, passing the same left
 			// width through.
-			return StandardLayouts.GridVertical(PAN(leftWidth), pl);
+			return StandardLayouts.Table(PAN(leftWidth), pl);
 		}
 		public Control sAj(int leftWidth = 0)
 		{
@@ -64,7 +64,7 @@ namespace BelviVo.Settings
 				new List<int>() { 0, 512, 1024, 1280, 1600, 1920, -1 },
 				new List<string>() { AppResources.OriginalPhoto, "512", "1024", "1280", "1600", "1920", @"1920✕1080" },
 				0, 0, 0, null, true, null); 
-			return StandardLayouts.GridVertical(cb, pp, pp2);
+			return StandardLayouts.Table(cb, pp, pp2);
 		}
 
 	}

@@ -33,7 +33,7 @@ namespace BelviVo.Settings {
             BoolSettingControl crypt = new BoolSettingControl(AppResources.SettingsCloudKeepCredentials, this, "SaveCloudCredentials");
 
             GroupBox gb = new GroupBox() { Text = "Cloud" };
-            gb.Content = BelviVo.UI.StandardLayouts.U9A(crypt);
+            gb.Content = BelviVo.UI.StandardLayouts.StdLayoutVLRStd(crypt);
             return gb;
         }
         // defaults and saving...

@@ -72,7 +72,7 @@ namespace BelviVo.Settings
 				}, null, 0, wl, wr * 2, ValChangedAction, false, null);
 			// DegreeGrid and MeterGrid must be non-null here, since gridPanel reads gs.Unit
 			// straight away.
-			return StandardLayouts.GridVertical(pkrCoordinateSystems, 
+			return StandardLayouts.Table(pkrCoordinateSystems, 
 				pkrGeneral, pkrAreaUnits,
 				gridPanel(DegreeGrid), 
 				gridPanel(MeterGrid), new Padding(0), Colors.LightYellow);
@@ -114,7 +114,7 @@ namespace BelviVo.Settings
 			{ Enabled = gs.Width == 0 };
 			var gb = new GroupBox();
 			gb.Text = $"{AppResources.TextGrid}{ " / "}{unit}";
-			gb.Content = StandardLayouts.GridVertical(StandardLayouts.GridHorizontal(nsMax, factor, new Padding(0)),
+			gb.Content = StandardLayouts.Table(StandardLayouts.StdLayoutV(nsMax, factor, new Padding(0)),
 				colSt, new Padding(0));
 			return gb;
 		}

@@ -60,7 +60,7 @@ namespace BelviVo.Settings {
             GroupBox gb = new GroupBox() { Text = "Xplorer" };
             // The wrap control is created and wired to the restart notice but not placed in the
             // layout.
-            gb.Content = StandardLayouts.U9A(backup, vacuum);
+            gb.Content = StandardLayouts.StdLayoutVLRStd(backup, vacuum);
 
             return gb;
 

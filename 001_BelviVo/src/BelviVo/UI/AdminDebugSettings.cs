@@ -63,7 +63,7 @@ namespace BelviVo.UI
                 if (s == values[5]) { var v = new IVersionGroup(); v.SetVersion(clsUtilities.GetWinUIVersion()); QvxApp.ActualVersion = v; return; }
             };
             // The label says a restart is needed for the edition change to fully apply.
-            return StandardLayouts.Layout(StandardLayouts.LabelLeft(Helper._RequireRestart, 0), opt, et3);
+            return StandardLayouts.StdLayoutVLRStd(StandardLayouts.Label(Helper._RequireRestart), opt, et3);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace BelviVo.UI
                 Padding = Padding.Empty
             };
 
-            st.Rows.Add(new TableRow(StandardLayouts.GetNiceSectionTitle(description)));
+            st.Rows.Add(new TableRow(StandardLayouts.Control(description)));
             // Only the content row scales, so resizing grows the content while the heading and
             // button bar keep their height.
             st.Rows.Add(new TableRow(content) { ScaleHeight = true });

@@ -87,11 +87,11 @@ namespace BelviVo.UI
       _coordinateCheckAction = coordinateCheckAction;
 
       // Init controls
-      lblLabel = StandardLayouts.SmallLabel(label);
+      lblLabel = StandardLayouts.Label(label);
       if (widthLabel > 0)
         lblLabel.Width = widthLabel;
 
-      lblPreview = StandardLayouts.SmallLabel(string.Empty);
+      lblPreview = StandardLayouts.Label(string.Empty);
 
       textboxCoo = new TextBox();
       // The handler is attached before Text is set, so the initial value is already parsed,

@@ -25,7 +25,7 @@ namespace BelviVo.UI
 
 		public LabelCheckbox(string text, int width, bool checkBefore = false)
 		{
-			var label = StandardLayouts.NewLabel(text);
+			var label = StandardLayouts.Label(text);
 			if (width > 0)
 			{
 				label.Width = width;

@@ -20,7 +20,7 @@ namespace BelviVo.UI
 
 		public LabelNumericStepper(string text, double initial, double minv, double maxv, double increment, int widthLabel = 0, int widthNumeric = 0, string hint = "", int decimalPlaces = 0, string formatting = null)
 		{
-			label = StandardLayouts.NewLabel(text);
+			label = StandardLayouts.Label(text);
 			if (widthLabel > 0)
 			{
 				label.Width = widthLabel;

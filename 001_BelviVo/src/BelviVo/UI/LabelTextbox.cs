@@ -91,7 +91,7 @@ namespace BelviVo.UI
     /// <param name="rightLabel">Text to be displayed on right side of input box</param>
     public LabelTextbox(string label, string text = "", int widthLabel = 0, int width = 0, bool multiline = false, bool writeable = true, string rightLabel = "")
     {
-      _label = StandardLayouts.SmallLabel(label);
+      _label = StandardLayouts.Label(label);
       if (widthLabel > 0)
         _label.Width = widthLabel;
 

@@ -91,7 +91,7 @@ namespace BelviVo.UI
                 var generalOptions = settings.General.G1o();
 
                 var appGroup = new GroupBox { Text = LanraVia.Localization.AppResources.AppUI };
-                appGroup.Content = StandardLayouts.U9A(
+                appGroup.Content = StandardLayouts.StdLayoutVLRStd(
                     settings.MainWindowLayout.B9m(labelWidth, controlWidth),
                     generalControl);
 
@@ -100,8 +100,8 @@ namespace BelviVo.UI
 
                 var extraControl = kG.wA1.Cav();
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.TextGeneral),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.TextGeneral),
                     appGroup,
                     QvxApp.NetDropManager.SettingsControl,
                     generalOptions,
@@ -117,8 +117,8 @@ namespace BelviVo.UI
             {
                 var unitsControl = settings.Units.jAM();
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.SettingUnits),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.SettingUnits),
                     unitsControl,
                     null
                     );
@@ -129,8 +129,8 @@ namespace BelviVo.UI
             {
                 var marksControl = settings.Maps.z1v();
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.MarksDefault),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.MarksDefault),
                     marksControl,
                     null
                     );
@@ -162,8 +162,8 @@ namespace BelviVo.UI
 
                 var desc = new Label { Text = AppResources.CyterixExpertModeTooltip };
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.TextRendertheme),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.TextRendertheme),
                     e1, e2, null);
             }, AppResources.TextRendertheme, 360);
 
@@ -181,23 +181,23 @@ namespace BelviVo.UI
                     QvxApp.Settings.Navi.u1d(p);
                 });
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.NaviPageTitle),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.NaviPageTitle),
                     parameterControl.YNz(true),
                     settings.Navi.G1B());
             }, AppResources.NaviPageTitle, 500);
 
             var searching = new SettingsTreeGridItem(delegate
             {
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.FindOptions),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.FindOptions),
                     settings.Search.R1t());
             }, AppResources.TextSearch, 400);
 
             var camerasphoto = new SettingsTreeGridItem(delegate
             {
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.TextDbPhotos),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.TextDbPhotos),
                     settings.PhotoSettings.FAb(0),
                     null);
             }, AppResources.TextDbPhotos, 160);
@@ -209,12 +209,12 @@ namespace BelviVo.UI
                 var m3 = settings.Gps.j1D();
                 settings.Gps.D17();
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n("Down load"),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control("Down load"),
                     m1,
-                    StandardLayouts.X9n(AppResources.MapPageTitle),
+                    StandardLayouts.Control(AppResources.MapPageTitle),
                     m2,
-                    StandardLayouts.X9n(AppResources.TextNewWp),
+                    StandardLayouts.Control(AppResources.TextNewWp),
                     m3);
             }, "GPS-Live", 600);
 
@@ -228,8 +228,8 @@ namespace BelviVo.UI
                     QvxApp.MainWindow.IFt();
                 });
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.TextToolbar, 200),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.TextToolbar, 200),
                     new Label { Text = "(Might need some restart)" },
                     new BoolSettingControl(AppResources.TextPlanning, settings.Toolbars, nameof(settings.Toolbars.Planning), 10) { ValueChangedAction = resetmaps },
                     new BoolSettingControl(AppResources.MenuEdit, settings.Toolbars, nameof(settings.Toolbars.EditMenu), 10) { ValueChangedAction = resetmaps },
@@ -284,11 +284,11 @@ namespace BelviVo.UI
                 // runs on each toggle.
                 setmenu.Invoke(null, null);
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.TextShowInMap + "..."),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.TextShowInMap + "..."),
                     bool1,
-                    StandardLayouts.e9F(zoomcontrol, wincontrol, VerticalAlignment.Stretch),
-                    StandardLayouts.X9n(AppResources.TextGeneral),
+                    StandardLayouts.StdLayoutV(zoomcontrol, wincontrol, VerticalAlignment.Stretch),
+                    StandardLayouts.Control(AppResources.TextGeneral),
                     bool2,
                     bool3,
                     bool4,
@@ -325,10 +325,10 @@ namespace BelviVo.UI
                 var c1 = new Panel { Content = MapWindowDashboard.rKk(settings.Maps.MapDashbord) };
                 var c2 = new Panel { Content = MapWindowDashboard.oKs(settings.Maps.NaviDashbord) };
 
-                return StandardLayouts.k9r(
-                    StandardLayouts.X9n(AppResources.Dashboard),
+                return StandardLayouts.Table(
+                    StandardLayouts.Control(AppResources.Dashboard),
                     c1, c2,
-                    StandardLayouts.B9E(resetButton)
+                    StandardLayouts.DVBox(resetButton)
                     );
             }, AppResources.Dashboard, 710);
 

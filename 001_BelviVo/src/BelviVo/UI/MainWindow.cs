@@ -527,7 +527,7 @@ public class MainWindow : Form
         _statusOffline = new Label() { Text = BuildInfo.Info };
 
         _status1 = new ReportProgressControl(false, false, true);
-        _mainStatusbar = StandardLayouts.HorizontalRow(new object[]
+        _mainStatusbar = StandardLayouts.StdLayoutV(new object[]
         {
             _statusSelection,
             _status1,

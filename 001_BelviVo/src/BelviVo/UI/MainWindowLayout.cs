@@ -77,7 +77,7 @@ namespace BelviVo.UI
         ,  0, // Value to use if nothing else was set by user.
         widthview, heightview, act);
 
-      var panel = StandardLayouts.Horizontal(pickerbuttonsize, previewbutton, new Padding(0), Colors.GreenYellow);
+      var panel = StandardLayouts.StdLayoutV(pickerbuttonsize, previewbutton, new Padding(0), Colors.GreenYellow);
       // A fixed height keeps the row from growing when the preview button grows to the largest
       // size.
       panel.Height = 36;

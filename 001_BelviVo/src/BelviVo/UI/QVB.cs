@@ -103,7 +103,7 @@ namespace BelviVo.UI
 			var rpc = new ReportProgressControl(false,false,false);
 			rpc.ReportProgress(message, eReportStatus.RUNNING);
 
-			Panel content = new Panel { Content = StandardLayouts.CreateCenter( rpc, null, new Padding(12) ) };
+			Panel content = new Panel { Content = StandardLayouts.StdLayoutVLRStd( rpc, null, new Padding(12) ) };
 			_modalDialog = new DialogEx( "", AppResources.TextPleaseWait, content, "", null, false, false, true );
 			_modalDialog.MustCancel();
 			_modalDialog.ShowModalAsync();

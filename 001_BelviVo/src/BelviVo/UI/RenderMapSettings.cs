@@ -41,12 +41,12 @@ namespace BelviVo.UI
             // The range is 0.1 to 3 in 0.1 steps, for example 0.1, 0.2 … 3.0. The handler stores
             // the value as float.
             numScaleFactor = new NumericStepper() { Increment = 0.1, MinValue = 0.1, MaxValue = 3, DecimalPlaces = 1 };
-            var scalefactorrow = StandardLayouts.CreateRow(new Label() { Text = LanraVia.Localization.AppResources.MapSettingGlobalScalefactor, Width = w }, numScaleFactor);
+            var scalefactorrow = StandardLayouts.StdLayoutV(new Label() { Text = LanraVia.Localization.AppResources.MapSettingGlobalScalefactor, Width = w }, numScaleFactor);
 
             // Whole sample counts from 0 to 8. A change is saved but needs a restart, so no render
             // action is queued.
             numMultipassSamples = new NumericStepper() { Increment = 1, MinValue = 0, MaxValue = 8 };
-            var multipasssamplesrow = StandardLayouts.CreateRow(new Label() { Text = KeyBy[13213], Width = w }, numMultipassSamples);
+            var multipasssamplesrow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13213], Width = w }, numMultipassSamples);
 
             // The labels and Values lists pair by index, so Low maps to -2, Med to -1, Normal to 0
             // and High to 1. Both lists must keep the same length and order. The picked value is
@@ -59,7 +59,7 @@ namespace BelviVo.UI
 
             GroupBox mapgroup = new GroupBox() {
                 Text = KeyBy[13233],
-                Content = StandardLayouts.DockVertical(new object[]{
+                Content = StandardLayouts.StdLayoutVLRStd(new object[]{
                 tileresolutionpicker, scalefactorrow, multipasssamplesrow,3
             })
             };
@@ -67,14 +67,14 @@ namespace BelviVo.UI
             // The increment equals the minimum, so the reachable sizes are multiples of 128 from
             // 128 to 1024: 128, 256, 384 … 1024.
             numTextureSize = new NumericStepper() { Increment = 128, MinValue = 128, MaxValue = 1024 };
-            var texturesizerow = StandardLayouts.CreateRow(new Label() { Text = KeyBy[13251], Width = w }, numTextureSize);
+            var texturesizerow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13251], Width = w }, numTextureSize);
 
             numTileSegments = new NumericStepper() { Increment = 1, MinValue = 4, MaxValue = 32 };
-            var tilesegmentsrow = StandardLayouts.CreateRow(new Label() { Text = KeyBy[13277], Width = w }, numTileSegments);
+            var tilesegmentsrow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13277], Width = w }, numTileSegments);
 
             var qualitygroup = new GroupBox() {
                 Text = KeyBy[13317],
-                Content = StandardLayouts.DockVertical(new object[]{
+                Content = StandardLayouts.StdLayoutVLRStd(new object[]{
                 chkQuality, texturesizerow,
                 3
             })
@@ -91,12 +91,12 @@ namespace BelviVo.UI
 
             // The job count ranges from 1 to 16, so the stored limit is never below one job.
             numMaxJobs = new NumericStepper() { Increment = 1, MinValue = 1, MaxValue = 16 };
-            var maxjobsrow = StandardLayouts.CreateRow(new Label() { Text = KeyBy[13679], Width = w }, numMaxJobs);
+            var maxjobsrow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13679], Width = w }, numMaxJobs);
 
             var debuggroup = new GroupBox() {
                 Text = KeyBy[13715],
                 Visible = true,
-                Content = StandardLayouts.DockVertical(new object[]{
+                Content = StandardLayouts.StdLayoutVLRStd(new object[]{
                 chkDebugNoTileupdate, chkDebugRects, chkDebugNoLevelChange,chkNoRtreeCheck,
                 maxjobsrow,
 
@@ -117,8 +117,8 @@ namespace BelviVo.UI
 
             UpdateFromSettings();
 
-            return StandardLayouts.DockVertical(new object[]{
-                StandardLayouts.CreateHeader(KeyBy[13789],0),
+            return StandardLayouts.StdLayoutVLRStd(new object[]{
+                StandardLayouts.GArea(KeyBy[13789],0),
                 mapgroup, 
                 debuggroup,
                 demsettings

@@ -243,9 +243,9 @@ namespace BelviVo.UI
 			// Create progress bar
 			progress2 = new ReportProgressControl(false);
 
-			StackLayout toprow = StandardLayouts.MakeHorizontalLayout(_filter, null, progress2);
+			StackLayout toprow = StandardLayouts.StdLayoutV(_filter, null, progress2);
 
-			StackLayout firstrow = StandardLayouts.MakeHorizontalLayout(new StackLayoutItem(picker, true), symbolsetoptions);
+			StackLayout firstrow = StandardLayouts.StdLayoutV(new StackLayoutItem(picker, true), symbolsetoptions);
 
 			// Create content
 			StackLayout layout = new StackLayout

@@ -84,7 +84,7 @@ namespace BelviVo.Update
 
 			var ui = new TableLayout { Padding = 6, Spacing = new Size(6, 6) };
 			ui.Rows.Add(new TableRow(_txtReadme) {ScaleHeight = true});
-			ui.Rows.Add(StandardLayouts.CreateHorizontal(_btnDownload, _btnUpdate, null));
+			ui.Rows.Add(StandardLayouts.StdLayoutV(_btnDownload, _btnUpdate, null));
 			ui.Rows.Add(_progress);
 
             _ui = ui;

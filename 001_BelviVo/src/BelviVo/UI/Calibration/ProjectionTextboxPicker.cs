@@ -38,9 +38,9 @@ namespace BelviVo.UI.Calibration
 				info.Text = "";
 				OnNewValue?.Invoke(Value);
 			};
-			var check_panel = StandardLayouts.HMarginStackLayout(check, info, VerticalAlignment.Center, Padding.Empty);
+			var check_panel = StandardLayouts.StdLayoutV(check, info, VerticalAlignment.Center, Padding.Empty);
 
-			PickerControl = StandardLayouts.VMarginStackLayout(_textBox, check_panel,HorizontalAlignment.Left,new Padding(0,20,0,0));
+			PickerControl = StandardLayouts.StdLayoutVLRStd(_textBox, check_panel,HorizontalAlignment.Left,new Padding(0,20,0,0));
 		}
 
 		public Control PickerControl { get; private set; }

@@ -52,7 +52,7 @@ namespace BelviVo.UI.Calibration
 			{
 				DissplayRecords(pickerType.SelectedItem, textfilter.Text);
 			};
-			_table = StandardLayouts.VSplitter(StandardLayouts.HMarginStackLayout(pickerType, textfilter, null, _counts, 6), new TableRow(_list) { ScaleHeight = true }, new Eto.Drawing.Size(6, 6));
+			_table = StandardLayouts.Table(StandardLayouts.StdLayoutV(pickerType, textfilter, null, _counts, 6), new TableRow(_list) { ScaleHeight = true }, new Eto.Drawing.Size(6, 6));
 		}
 		void DissplayRecords(string filter, string text)
 		{

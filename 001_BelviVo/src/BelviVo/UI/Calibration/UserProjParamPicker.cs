@@ -116,7 +116,7 @@ namespace BelviVo.UI.Calibration
         {
             allfields = new Dictionary<string, PPP>();
 
-            _paramsStack = StandardLayouts.VerticalStackLayout(3, new Padding(0, 0, 0, 0));
+            _paramsStack = StandardLayouts.StdLayoutVLRStd(3, new Padding(0, 0, 0, 0));
 
             _textParams = new ProjectionTextboxPicker();
 
@@ -129,7 +129,7 @@ namespace BelviVo.UI.Calibration
             //this will set update the control to show the parameters of the chosen projection
             _projPicker.OnNewValue += _projPicker_OnNewValue;
 
-            StackLayout st = StandardLayouts.VerticalStackLayout(_projPicker.PickerControl, _paramsStack, _textParams.PickerControl);
+            StackLayout st = StandardLayouts.StdLayoutVLRStd(_projPicker.PickerControl, _paramsStack, _textParams.PickerControl);
             _scrollable = new Scrollable { Content = st, Border = BorderType.None };
         }
 

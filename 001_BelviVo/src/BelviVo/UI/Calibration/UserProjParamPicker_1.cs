@@ -108,7 +108,7 @@ namespace BelviVo.UI.Calibration
         {
             allfields = new Dictionary<string, LabelTextbox>();
 
-            _paramsStack = StandardLayouts.VerticalStackLayout(3, new Padding(0, 0, 0, 0));
+            _paramsStack = StandardLayouts.StdLayoutVLRStd(3, new Padding(0, 0, 0, 0));
 
             //the extra info only for debug purposes.
             _info = new Label { Width = 350 };
@@ -123,7 +123,7 @@ namespace BelviVo.UI.Calibration
             //this will set update the control to show the parameters of the chosen projection
             _projPicker.OnNewValue += _projPicker_OnNewValue;
 
-            StackLayout st = StandardLayouts.VerticalStackLayout(_projPicker.PickerControl, _paramsStack, _info, _check);
+            StackLayout st = StandardLayouts.StdLayoutVLRStd(_projPicker.PickerControl, _paramsStack, _info, _check);
             _scrollable = new Scrollable { Content = st };
         }
 

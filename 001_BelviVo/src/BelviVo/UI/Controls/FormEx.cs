@@ -81,7 +81,7 @@ namespace BelviVo.UI.Controls
             {
                 Padding = 0,
             };
-            table.Rows.Add(new TableRow(StandardLayouts.HeaderLabel(header)));
+            table.Rows.Add(new TableRow(StandardLayouts.Control(header)));
             table.Rows.Add(new TableRow(content) { ScaleHeight = true });
             table.Rows.Add(new TableRow(bottombuttons));
 

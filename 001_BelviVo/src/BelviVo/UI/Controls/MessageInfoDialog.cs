@@ -10,7 +10,7 @@ namespace BelviVo.UI.Controls
             // A read-only text area lets long messages be scrolled and copied.
             var labelWithMessage = new TextArea { ReadOnly = true, Text = info };
 
-            var l2 = StandardLayouts.Vertical(labelWithMessage);
+            var l2 = StandardLayouts.StdLayoutVLRStd(labelWithMessage);
             var f = new FormEx(t, l2);
             // Non-modal, so the call returns at once.
             f.Show();

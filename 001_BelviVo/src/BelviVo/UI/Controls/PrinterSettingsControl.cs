@@ -27,8 +27,8 @@ namespace BelviVo.UI.Controls
             _printerButton = new ButtonEx() { Text = LanraVia.Localization.AppResources.Printersettings };
             _printerButton.Click += _printSettings_Click;
 
-            var layout = maxWidth ? StandardLayouts.Horizontal(_printerButton, _printSettings, new Eto.Drawing.Padding(0)) :
-                StandardLayouts.Vertical(_printerButton, _printSettings, new Eto.Drawing.Padding(0));
+            var layout = maxWidth ? StandardLayouts.StdLayoutV(_printerButton, _printSettings, new Eto.Drawing.Padding(0)) :
+                StandardLayouts.StdLayoutVLRStd(_printerButton, _printSettings, new Eto.Drawing.Padding(0));
 
             Content = layout;
         }

@@ -23,7 +23,7 @@ namespace BelviVo.UI.Controls
 
         public WrappingGroupedButtonToolbar(float bgcolor, params Control[] controls)
         {
-            _stack = StandardLayouts.StackV(padding: padding);
+            _stack = StandardLayouts.StdLayoutVLRStd(padding);
             _stack.BackgroundColor = bgcolor > 0 ? Color.FromGrayscale(bgcolor) : Colors.Transparent;
             Content = _stack;
             _buttons = new List<Control>();

@@ -104,16 +104,16 @@ namespace BelviVo.UI.Routing
             // The full tool set needs the PlanningRtsEx edition. Other editions get only reverse
             // and the status display.
             if (QvxApp.ActualVersion.IsOr(IPA.PlanningRtsEx))
-                expTools.Content=StandardLayouts.Stacked(StandardLayouts.PackHorizontal(btnRename, btnRenumber), reverse, optimize, elevationonlineButton, btnSave, toolsstatus, new Padding(0));
+                expTools.Content=StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnRename, btnRenumber), reverse, optimize, elevationonlineButton, btnSave, toolsstatus, new Padding(0));
             else
-                expTools.Content=StandardLayouts.Stacked(              reverse,                                                                                             toolsstatus, new Padding(0));
+                expTools.Content=StandardLayouts.StdLayoutVLRStd(              reverse,                                                                                             toolsstatus, new Padding(0));
 
             _stations       = new ListPresenter(LanraVia.Db.SelectionCreator.ExchangePoints, this, this, true, true, true){Width = 250, ShowHeader = true, SetCursorOnDoubleClick = true };
             var imageNameColumn = PresenterExtensions.ImageTextIconNameColumn;
             imageNameColumn.HeaderText = _roundTrip ? AppResources.NaviStartpoint : AppResources.NaviStations;
             _stations.Columns.Add(imageNameColumn);
 
-            var grpStations = StandardLayouts.Stacked(_stations, null, new Padding(0));
+            var grpStations = StandardLayouts.StdLayoutVLRStd(_stations, null, new Padding(0));
 
             Control rndControl = null;
             if (_roundTrip)
@@ -151,7 +151,7 @@ namespace BelviVo.UI.Routing
                     OnRoutePointsChanged(true);
                     };
 
-                rndControl = StandardLayouts.Stacked(grpStations, distance, StandardLayouts.PackHorizontal(chkDirection,direction), btnCreate, new Padding(0));
+                rndControl = StandardLayouts.StdLayoutVLRStd(grpStations, distance, StandardLayouts.StdLayoutV(chkDirection,direction), btnCreate, new Padding(0));
                 }   // if roundtrip
 
             // A route with a planner shows its stations directly above the links. Without a

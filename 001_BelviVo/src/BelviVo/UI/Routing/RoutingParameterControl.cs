@@ -193,7 +193,7 @@ namespace BelviVo.UI.Routing
             _stack.Items.Add(_pickEngine);
             _stack.Items.Add(_pickRoutingfile);
 
-            _stack.Items.Add(StandardLayouts.HorizontalStack(_pickProfile, _help));
+            _stack.Items.Add(StandardLayouts.StdLayoutV(_pickProfile, _help));
 
             _stack.Items.Add(_truckParamsControl);
             _stack.Items.Add(_pickOptions);

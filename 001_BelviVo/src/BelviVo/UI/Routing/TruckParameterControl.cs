@@ -26,7 +26,7 @@ namespace BelviVo.UI.Routing
             _btnEdit.Text = AppResources.MenuEdit;
             _btnEdit.Click += OnEditClick;
 
-            Content = StandardLayouts.e9F(_label, 12, _btnEdit);
+            Content = StandardLayouts.StdLayoutV(_label, 12, _btnEdit);
         }
 
         public delegate void ValueChangedDelegate(Truck truckparameter);
@@ -51,7 +51,7 @@ namespace BelviVo.UI.Routing
             parameterHeightTextbox = new LabelTextbox(AppResources.Height, Units.ToStringUnit(_parameter.Height, kG.lyn.QeBC(189766)), labelWidth, 70, false, true);
             parameterWeightTextbox = new LabelTextbox(AppResources.Weight, Units.ToStringUnit(_parameter.Weight, kG.lyn.QeBC(189772)), labelWidth, 70, false, true);
 
-            StackLayout sl = StandardLayouts.U9A(parameterLengthTextbox, parameterWidthTextbox, parameterHeightTextbox, parameterWeightTextbox);
+            StackLayout sl = StandardLayouts.StdLayoutVLRStd(parameterLengthTextbox, parameterWidthTextbox, parameterHeightTextbox, parameterWeightTextbox);
             // Each field is applied only if it parses; a field that fails keeps its old value
             // while the others still change, and the event fires either way.
             System.Action ok = delegate

@@ -46,7 +46,7 @@ using BelviVo.UI.Controls;
             _color1.OnNewValue += (v) => { onnewvalueaction(); };
             _color2 = new LabelCheckboxColorpicker(AppResources.TextOutline, 0, true);
             _color2.OnNewValue += (v) => { onnewvalueaction(); };
-            layout.Rows.Add(StandardLayouts.StackHorizontalCentered(_rbColors1, _color1, _color2));
+            layout.Rows.Add(StandardLayouts.StdLayoutV(_rbColors1, _color1, _color2));
 
             if (_hasDataColors)
             {
@@ -100,7 +100,7 @@ using BelviVo.UI.Controls;
                     onnewvalueaction();
                 };
 
-                var s = StandardLayouts.StackHorizontalCentered( _rbColors2, _pickerSegmentColors, _segmentColorsLegend   );
+                var s = StandardLayouts.StdLayoutV( _rbColors2, _pickerSegmentColors, _segmentColorsLegend   );
                 layout.Rows.Add(s);
             }
             else

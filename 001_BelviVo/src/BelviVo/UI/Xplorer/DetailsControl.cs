@@ -313,10 +313,10 @@ namespace BelviVo.UI.Xplorer
            
             initCommands(); // saveButton
 
-            Eto.Forms.StackLayout fl = StandardLayouts.Layout(_optionsButton, _saveButton.Button,
+            Eto.Forms.StackLayout fl = StandardLayouts.StdLayoutV(_optionsButton, _saveButton.Button,
                 new StackLayoutItem(_txtName, true),
                 _ratingControl,
-                StandardLayouts.Layout(_previousCommand.Button, _nextCommand.Button, 0, new Padding(0)),
+                StandardLayouts.StdLayoutV(_previousCommand.Button, _nextCommand.Button, 0, new Padding(0)),
                 new Padding(3), 0.85f);
             _table.Add(fl, 0, 1, true, false);
         }

@@ -47,10 +47,10 @@ namespace BelviVo.UI.Xplorer
                 _chkTrpBreaks.OnNewValue += (e) => { onnewvalueaction(); _extraBreaks.IsEnabledOrVisible = _chkTrpBreaks.Value.Value; };
                 _extraBreaks = new ExtraStyleControl(details, onnewvalueaction, MarkStyleEx.WhichExtra.Breaks, 20);
 
-                trkcontent = StandardLayouts.LayoutVertical(_chkTrpDots, _extraDots.Control, _chkDirectionArrows, _extraArrows.Control, _chkTrpBreaks, _extraBreaks.Control);
+                trkcontent = StandardLayouts.StdLayoutVLRStd(_chkTrpDots, _extraDots.Control, _chkDirectionArrows, _extraArrows.Control, _chkTrpBreaks, _extraBreaks.Control);
             }
             else
-                trkcontent = StandardLayouts.LayoutVertical(_chkDirectionArrows, _extraArrows.Control);
+                trkcontent = StandardLayouts.StdLayoutVLRStd(_chkDirectionArrows, _extraArrows.Control);
 
             var content = new ExpanderEx("162672".e_300_0(), false)
             {

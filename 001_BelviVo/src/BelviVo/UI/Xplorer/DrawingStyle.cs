@@ -40,9 +40,9 @@ namespace BelviVo.UI.Xplorer
             _symbolPicker = new SymbolPicker(width, 24);
             _symbolPicker.OnNewValue += (e) => SymRaiseValueChanged(e);
             {
-                Control = StandardLayouts.LayoutVertical(
+                Control = StandardLayouts.StdLayoutVLRStd(
                     _symbolPicker, _size1, _size2,
-                    StandardLayouts.LayoutHorizontal(_color1, _color2));
+                    StandardLayouts.StdLayoutV(_color1, _color2));
             }
         }
 

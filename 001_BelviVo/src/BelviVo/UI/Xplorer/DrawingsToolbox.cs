@@ -118,7 +118,7 @@ namespace BelviVo.UI.Xplorer
             var local_main_layout = new ExpanderEx("162950".e_300_0(), true)
             {
                 Header = AppResources.DrawingToolboxNewEntities,
-                Content = StandardLayouts.LayoutVertical( _toolBar, _styleControl.Control, new Padding(0)),
+                Content = StandardLayouts.StdLayoutVLRStd( _toolBar, _styleControl.Control, new Padding(0)),
             };
 
 

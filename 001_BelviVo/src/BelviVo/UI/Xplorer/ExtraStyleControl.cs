@@ -42,7 +42,7 @@ namespace BelviVo.UI.Xplorer
             _color1.OnNewValue += (v) => { onnewvalueaction(); };
             _color2 = new LabelCheckboxColorpicker("", 0, false);
             _color2.OnNewValue += (v) => { onnewvalueaction(); };
-            var cc = StandardLayouts.StackHorizontalCentered(_color1, _color2);
+            var cc = StandardLayouts.StdLayoutV(_color1, _color2);
 
             if (_whichExtra == MarkStyleEx.WhichExtra.Breaks)
             {
@@ -58,14 +58,14 @@ namespace BelviVo.UI.Xplorer
                 _unitPicker.Values = new List<int> { 0, 1, 2 };
                 _unitPicker.OnNewValue += (v) => { onnewvalueaction(); };
 
-                var unit = StandardLayouts.StackHorizontalCentered(_breakDurationMin, _unitPicker);
+                var unit = StandardLayouts.StdLayoutV(_breakDurationMin, _unitPicker);
 
                 // The padding indents the block by the label column width.
-                Control = StandardLayouts.StackVerticalExpander(unit,
+                Control = StandardLayouts.StdLayoutVLRStd(unit,
                             _breakDurationMax   , _size1, cc, new Eto.Drawing.Padding(colw, 0, 0, 0)); // indentation
             }
             else
-                Control = StandardLayouts.StackVerticalExpander(_size1, cc, new Eto.Drawing.Padding(colw, 0, 0, 0)); // indentation
+                Control = StandardLayouts.StdLayoutVLRStd(_size1, cc, new Eto.Drawing.Padding(colw, 0, 0, 0)); // indentation
         }
 
         public bool IsEnabledOrVisible

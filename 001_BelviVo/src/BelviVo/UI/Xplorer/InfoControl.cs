@@ -76,7 +76,7 @@ namespace BelviVo.UI.Xplorer
                 _moreInfo = new MoreInfoNone();
             }
 
-            var layout = StandardLayouts.V(_moreInfo, lblComment, new StackLayoutItem(_info, HorizontalAlignment.Stretch, true), _htmlCommand);
+            var layout = StandardLayouts.StdLayoutVLRStd(_moreInfo, lblComment, new StackLayoutItem(_info, HorizontalAlignment.Stretch, true), _htmlCommand);
             Text = LanraVia.Localization.AppResources.Info;
             Content = layout;
         }

@@ -53,12 +53,12 @@ namespace BelviVo.UI.Xplorer
 				};
 				_statFlags.OnNewValue += (e) => { onnewvalueaction(); };
 
-				labelContent = StandardLayouts.LayoutHorizontal(_chkShowStatistics, _statFlags);
+				labelContent = StandardLayouts.StdLayoutV(_chkShowStatistics, _statFlags);
 
 				content = new ExpanderEx("163004".e_300_0(), false)
 				{
 					Header = new Label { Text = AppResources.TextLabel },
-					Content = StandardLayouts.LayoutVertical(_chkShowName, labelContent, _extraFont.Control),
+					Content = StandardLayouts.StdLayoutVLRStd(_chkShowName, labelContent, _extraFont.Control),
 				};
 			}
 			else
@@ -66,7 +66,7 @@ namespace BelviVo.UI.Xplorer
 				content = new ExpanderEx("163004".e_300_0(), false)
 				{
 					Header = new Label { Text = AppResources.Label },
-					Content = StandardLayouts.LayoutVertical(_chkShowName,  _extraFont.Control),
+					Content = StandardLayouts.StdLayoutVLRStd(_chkShowName,  _extraFont.Control),
 
 				};
 			}

@@ -343,7 +343,7 @@ namespace BelviVo.UI.Xplorer
                         stepperMinLevel,
                         stepperMaxLevel,
                         stepperRadius,
-                        StandardLayouts.HCenter(_startcachefillButton),
+                        StandardLayouts.StdLayoutV(null, _startcachefillButton, null),
                         _progress
                     }
                 }
@@ -379,7 +379,7 @@ namespace BelviVo.UI.Xplorer
                     Spacing = 3,
                     Items = {
                         pickCache,
-                        StandardLayouts.HCenter(_cacheinfoButton, _deletecacheButton, 6) ,
+                        StandardLayouts.StdLayoutV(null, _cacheinfoButton, _deletecacheButton, 6, null) ,
                         _cacheinfoLabel
                     }
                 }

@@ -62,7 +62,7 @@ namespace BelviVo.UI.Xplorer
                     QvxApp.CommandManager.ShowInFileExplorer(path);
                 };
                 // The left padding of label width plus 6 lines the link up under the text boxes.
-                var row2 = StandardLayouts.Horizontal(_btnShowOnDisc, 0, new Padding(wLabel + 6, 0, 0, 0));
+                var row2 = StandardLayouts.StdLayoutV(_btnShowOnDisc, 0, new Padding(wLabel + 6, 0, 0, 0));
 
                 _txtUrl = new LabelTextbox(AppResources.MapUrlPattern1, "", wLabel);
                 _txtUrl.OnNewValue += (w) => _details.TriggerChange(true, false);

@@ -249,7 +249,7 @@ namespace BelviVo.UI.Xplorer
             _showOnOpenCommand = new LabelCheckbox(AppResources.LegendShowOnLoad);
             _showOnOpenCommand.OnNewValue += OnShow;
 
-            return StandardLayouts.CreateVerticalLayout(
+            return StandardLayouts.StdLayoutVLRStd(
                 new StackLayoutItem(_panel, HorizontalAlignment.Stretch, true),
                 _showOnOpenCommand
              );

@@ -65,7 +65,7 @@ namespace BelviVo.UI.Xplorer
       };
       _txtAlt = new LabelTextbox(AppResources.ParameterAlt, "", w, 70);
       _txtAlt.OnNewValue += (s) => _details.RefreshCards(true);
-      layoutTable.Rows.Add(StandardLayouts.FullHorizontalWithRemainder(_txtAlt, elevationonlineButton));
+      layoutTable.Rows.Add(StandardLayouts.StdLayoutV(_txtAlt, elevationonlineButton));
 
       _syncGeoJpg = new LabelCheckbox(Qv2Localizations.Attributes.GetAttribute(Qv2AttributeFlags.MarkSyncGeoJpgWithMap), w);
       // Hidden until Refresh finds JPG links in the selection; SaveChanges ignores it while

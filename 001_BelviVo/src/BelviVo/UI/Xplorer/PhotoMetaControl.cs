@@ -125,7 +125,7 @@ namespace BelviVo.UI.Xplorer
             txtFile.OnNewValue += onValueChanged;
             btnShowOnDisc = new LinkButton() { Text = LanraVia.Localization.AppResources.TextShowOnDisc };
             btnShowOnDisc.Click += OnShowOnDiscClick;
-            var ly = StandardLayouts.e9F(new StackLayoutItem(txtFile, HorizontalAlignment.Stretch, false), btnShowOnDisc);
+            var ly = StandardLayouts.StdLayoutV(new StackLayoutItem(txtFile, HorizontalAlignment.Stretch, false), btnShowOnDisc);
 
             txtTags = new LabelTextbox( LanraVia.hxK.JDk, "", LeftWidth ,0,false,true);
             txtTags.OnNewValue += onValueChanged;
@@ -134,7 +134,7 @@ namespace BelviVo.UI.Xplorer
 
             lblComment = new Label { Text =  LanraVia.hxK.JDz };
             
-            return StandardLayouts.U9A(
+            return StandardLayouts.StdLayoutVLRStd(
                       new StackLayoutItem(txtPath, HorizontalAlignment.Stretch, false),
                       new StackLayoutItem(ly, HorizontalAlignment.Stretch, false),
                       new StackLayoutItem(txtTags, HorizontalAlignment.Stretch, false),

@@ -50,7 +50,7 @@ namespace BelviVo.UI.Xplorer
                 var lay = new TableLayout{ Padding=0, Spacing=new Eto.Drawing.Size(3,6) };
 				lay.Rows.Add(new TableRow(_status));
 				lay.Rows.Add(new TableRow(_alternativeRoutesSelectorPanel));
-				lay.Rows.Add(new TableRow(StandardLayouts.LineH( _recalcButton, _chkAutorecalc )));
+				lay.Rows.Add(new TableRow(StandardLayouts.StdLayoutV( _recalcButton, _chkAutorecalc )));
 				_rwpsControl.InitLook(lay, _parameter.Details(true));
 				lay.Rows.Add(null);
 

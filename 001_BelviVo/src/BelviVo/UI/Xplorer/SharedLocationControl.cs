@@ -103,11 +103,11 @@ namespace BelviVo.UI.Xplorer
 
 
 
-            return StandardLayouts.GetStandardLayout(chkSavetracklog,
+            return StandardLayouts.StdLayoutVLRStd(chkSavetracklog,
                                                      chkCenter,
                                                      chkSpeed,
                                                      chkSayName,
-                                                     StandardLayouts.GetLayoutInHorizontal(btnUpdate, btnDownloadTrack, _progress, 6, new Eto.Drawing.Padding(0, 6, 0, 6)),
+                                                     StandardLayouts.StdLayoutV(btnUpdate, btnDownloadTrack, _progress, 6, new Eto.Drawing.Padding(0, 6, 0, 6)),
                                                      txtInfo);
         }
 

@@ -209,8 +209,8 @@ namespace BelviVo.UI.Xplorer {
             }
 
             content.Rows.Add(new Label());
-            content.Rows.Add(StandardLayouts.H9B(btnApplyDefault));
-            content.Rows.Add(StandardLayouts.H9B(btnSetDefault));
+            content.Rows.Add(StandardLayouts.DVBox(btnApplyDefault));
+            content.Rows.Add(StandardLayouts.DVBox(btnSetDefault));
             content.Rows.Add(null);
             return content;
         }

@@ -241,7 +241,7 @@ namespace BelviVo.UI.Xplorer
                         _status.ReportProgress("", LanraVia.eReportStatus.Ready);
                         Refresh();
                     };
-                    return StandardLayouts.VerticalRight(6,
+                    return StandardLayouts.StdLayoutVLRStd(HorizontalAlignment.Right, 6,
                         reduceButton,
                         reducemodePicker,
                         pointsStepper,
@@ -252,7 +252,7 @@ namespace BelviVo.UI.Xplorer
 
                 ExpanderEx expBezier = new ExpanderEx(Keys.TrackExpBezier, false, true);
                 expBezier.Header = LanraVia.Localization.AppResources.TextTools + " ...";
-                expBezier.Content = StandardLayouts.VerticalContent(
+                expBezier.Content = StandardLayouts.StdLayoutVLRStd(
                     tracksimplyControl(),
                     elevationonlineButton,
                     _joinButton,
@@ -264,7 +264,7 @@ namespace BelviVo.UI.Xplorer
                 //Main
                 var tlp = new TableLayout() { Padding = 0, Spacing = new Size(3, 6) };
                 tlp.Rows.Add(new TableRow(_status));
-                tlp.Rows.Add(new TableRow(StandardLayouts.VerticalRight(_recalcButton, null)));
+                tlp.Rows.Add(new TableRow(StandardLayouts.StdLayoutVLRStd(HorizontalAlignment.Right, _recalcButton, null)));
                 tlp.Rows.Add(new TableRow(expBezier));
                 //Spacer
                 tlp.Rows.Add(null);

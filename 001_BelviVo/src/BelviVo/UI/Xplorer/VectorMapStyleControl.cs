@@ -315,7 +315,7 @@ namespace BelviVo.UI.Xplorer {
 
             grpTransparency = new GroupBox {
                 Text = AppResources.TextTransparency,
-                Content = StandardLayouts.V9B(sliderTransparency, transparenceColorPicker),
+                Content = StandardLayouts.StdLayoutVLRStd(sliderTransparency, transparenceColorPicker),
             };
 
             const int LWS = 100;
@@ -330,7 +330,7 @@ namespace BelviVo.UI.Xplorer {
             var helpButton = new WikiHelpButton(Resources.url_help_details_style);
             grpDem = new GroupBox {
                 Text = Resources.TextHillshade,
-                Content = StandardLayouts.V9B(StandardLayouts.H9F(_shaderPicker, helpButton), _demZFactor, _demSunAngle),
+                Content = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(_shaderPicker, helpButton), _demZFactor, _demSunAngle),
             };
 
             chkCyterixRenderAreasWhenOverlay = new LabelCheckbox(Resources.TextRenderAreasOverlays, LS, false) { Visible = false };
@@ -349,10 +349,10 @@ namespace BelviVo.UI.Xplorer {
             _renderThemePicker.OnNewValue += renderThemePicker_OnNewValue;
 
             if (_renderThemeEdit != null) {
-                content.Rows.Add(StandardLayouts.H9F(StandardLayouts.H9Q(_renderThemePicker), _renderThemeEdit.Button, _renderThemeReload.Button));
+                content.Rows.Add(StandardLayouts.StdLayoutV(StandardLayouts.StretchV(_renderThemePicker), _renderThemeEdit.Button, _renderThemeReload.Button));
             }
             else {
-                content.Rows.Add(StandardLayouts.H9F(StandardLayouts.H9Q(_renderThemePicker)));
+                content.Rows.Add(StandardLayouts.StdLayoutV(StandardLayouts.StretchV(_renderThemePicker)));
             }
 
             content.Rows.Add(stepperZoomoffset);

@@ -293,7 +293,7 @@ namespace BelviVo.UI.Xplorer
       #endregion
 
 
-      tableLayout.Rows.Add(StandardLayouts.DetailsRow(CreateOptionsButton()));
+      tableLayout.Rows.Add(StandardLayouts.DVBox(CreateOptionsButton()));
 
       tableLayout.Rows.Add(new TableRow(
                         new TableCell(_panelGraph, true)

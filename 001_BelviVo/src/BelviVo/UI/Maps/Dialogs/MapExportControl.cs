@@ -97,7 +97,7 @@ namespace BelviVo.UI.Maps.Dialogs
             _exportProgress = new ReportProgressControl(true, true);
 	        _results = new TextBoxReadonly { Width = 250, Height = 65 };
 
-		    var layoutExport = StandardLayouts.Vertical(StandardLayouts.Horizontal(btnStart, _exportProgress), StandardLayouts.AutoSize(_results));
+		    var layoutExport = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnStart, _exportProgress), StandardLayouts.StretchV(_results));
 
 
             Panel layoutComputeMapDetail;
@@ -137,7 +137,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				layoutComputeMapDetail=new ExpanderEx("MapDetail",true, true)
 				{
 					Header=LanraVia.Localization.AppResources.TextMapDetail1,
-					Content =  StandardLayouts.Vertical(where, StandardLayouts.Horizontal(btnRefresh,_refereshProgress))
+					Content =  StandardLayouts.StdLayoutVLRStd(where, StandardLayouts.StdLayoutV(btnRefresh,_refereshProgress))
 				};
             
             }
@@ -258,7 +258,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				layoutPoiFactors = new ExpanderEx("Size", true, true)
 				{
 					Header = LanraVia.Localization.AppResources.TextSize,
-					Content = StandardLayouts.Vertical(printscalepicker, exportscalepicker, exportlevelpicker, slider,slider2,slider3)
+					Content = StandardLayouts.StdLayoutVLRStd(printscalepicker, exportscalepicker, exportlevelpicker, slider,slider2,slider3)
 				};
 
 			}
@@ -299,7 +299,7 @@ namespace BelviVo.UI.Maps.Dialogs
 					{
 						await UpdateResults();
 					};
-					layoutFile.Content = StandardLayouts.Vertical(formatpicker, VerticalAlignment.Top, _dest.ParameterControl, HorizontalAlignment.Stretch);
+					layoutFile.Content = StandardLayouts.StdLayoutVLRStd(formatpicker, VerticalAlignment.Top, _dest.ParameterControl, HorizontalAlignment.Stretch);
 					Helper_SetUnitsVisibility();
 					await UpdateResults();
 				};
@@ -332,10 +332,10 @@ namespace BelviVo.UI.Maps.Dialogs
 				var sampleResolutionLayout = new ExpanderEx("Sampleimage", !toprinter, true)
 				{
 					Header = LanraVia.Localization.AppResources.TextSampleResolution,
-					Content = StandardLayouts.Vertical(this._image, Eto.Forms.HorizontalAlignment.Stretch)
+					Content = StandardLayouts.StdLayoutVLRStd(this._image, Eto.Forms.HorizontalAlignment.Stretch)
 				};
 
-				layoutAndSave = StandardLayouts.Vertical(new Padding(6),layoutExport, layoutFile, layoutComputeMapDetail, layoutPoiFactors, sampleResolutionLayout);
+				layoutAndSave = StandardLayouts.StdLayoutVLRStd(new Padding(6),layoutExport, layoutFile, layoutComputeMapDetail, layoutPoiFactors, sampleResolutionLayout);
             }
 
 

@@ -50,7 +50,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             // Only read for the local tile folder option; it is passed to the import as the
             // direct-to-mbtiles flag.
             var chk = new Eto.Forms.CheckBox { Text = "Direct to mbtiles", Checked = false, ToolTip = "if you want to create mbtiles database, Please ensure that the folder contains the tilemapresource.xml file!" };
-            var cont = StandardLayouts.Around(p, chk);
+            var cont = StandardLayouts.StdLayoutVLRStd(p, chk);
 
             // All work happens in the Ok callback, so cancelling returns an empty selection.
             await new DialogEx(AppResources.CreateNewMap, AppResources.SelectTypeOfMap, cont, AppResources.Ok, () =>

@@ -16,7 +16,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             StackLayout holder = new StackLayout() { Orientation = Orientation.Vertical, Padding = 6, Spacing = 6, HorizontalContentAlignment = HorizontalAlignment.Stretch };
             Label messagelabel = new Label { Text = message };
             holder.Items.Add(messagelabel);
-            holder.Items.Add(StandardLayouts.e9F(new StackLayoutItem(txtName, true)));
+            holder.Items.Add(StandardLayouts.StdLayoutV(new StackLayoutItem(txtName, true)));
             string newname = null;
 
             System.Action action = delegate

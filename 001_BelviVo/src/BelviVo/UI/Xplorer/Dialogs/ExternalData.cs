@@ -169,8 +169,8 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
             btnSend.Click += btnSend_Click;
 
-            var bottom = StandardLayouts.VerticalTable(StandardLayouts.AlignRight(btnSend), progress);
-            var l = StandardLayouts.VerticalTable(StandardLayouts.HorizontalStack(destpicker, btnRefresh), destoptionspanel, bottom, padding: 6, itemspacing: new Size(6, 6));
+            var bottom = StandardLayouts.Table(StandardLayouts.StdLayoutV(null, btnSend), progress);
+            var l = StandardLayouts.Table(StandardLayouts.StdLayoutV(destpicker, btnRefresh), destoptionspanel, bottom, new Padding(6), new Size(6, 6));
 
             var title = " — " + AppResources.TextSend;
             var description = string.Format("{0}", selection.ToString());

@@ -57,7 +57,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 _valuechanged?.Invoke(this);
             };
 
-            var content = StandardLayouts.Around(textboxIp, textboxPort, Eto.Drawing.Padding.Empty, StandardLayouts.Side(testconnection, report));
+            var content = StandardLayouts.StdLayoutVLRStd(textboxIp, textboxPort, Eto.Drawing.Padding.Empty, StandardLayouts.StdLayoutV(testconnection, report));
 
             Content = content;
         }

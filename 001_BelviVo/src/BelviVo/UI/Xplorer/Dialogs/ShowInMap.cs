@@ -65,9 +65,9 @@ namespace BelviVo.UI.Xplorer.Dialogs
             Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.NM;
 
 
-            StackLayout stc1 = StandardLayouts.e9F(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);
+            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);
 
-            TableLayout tlMain = StandardLayouts.k9r(label1, stc1);
+            TableLayout tlMain = StandardLayouts.Table(label1, stc1);
             // Captured before the dialog opens, so a new map gets the detail that was visible when
             // the user asked, even if the view moves meanwhile.
             LanraVia.Geo.LocationArea currentmapdetail = qmman.Active._mapControlQvm3.CurrentVisibleMapDetail;
@@ -113,7 +113,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 String label1t = selection.ToString();
                 // Starts empty; it sits below the options as a spare line in the layout.
-                Label label1 = StandardLayouts.A9Y("");
+                Label label1 = StandardLayouts.Label("");
 
                 StackLayout stc1 = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, };
                 stc1.Items.Add(label1t);
