@@ -405,7 +405,7 @@ namespace BelviVo.Gps
             if (naviStatusText1 != naviStatusText2)
             {
                 this._lastname = naviStatusText2;
-                Application.Instance.Invoke<Image>((Func<Image>)(() => this.CenterLocatonCommand.Button.Image = (Image)IconFactory.T9T(naviStatusText2, 0, 2)));
+                Application.Instance.Invoke<Image>((Func<Image>)(() => this.CenterLocatonCommand.Button.Image = (Image)IconFactory.GetToolbarIcon(naviStatusText2, 0, 2)));
             }
         }
 
@@ -493,7 +493,7 @@ namespace BelviVo.Gps
                 Text = Resources7.r0897,
                 ToolTip = Resources7.r0897 + QeBC(143342),
                 Shortcut = Keys.F4,
-                Image = (Image)IconFactory.T9T(QeBC(143356), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(143356), 0, 2),
                 ToolbarGroup = QeBC(143366),
                 Allowed = kG.IJv.GpsOnline
             };
@@ -502,45 +502,45 @@ namespace BelviVo.Gps
                 MenuText = QeBC(143386) + Resources7.r1591,
                 ToolTip = QeBC(143386) + Resources7.r1591 + QeBC(143402),
                 Shortcut = Keys.F6,
-                Image = (Image)IconFactory.T9T(QeBC(116464), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(116464), 0, 2),
                 ToolbarGroup = QeBC(143366),
                 Allowed = kG.IJv.GpsOnline
             };
             this.CenterLocatonCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnZentraMapCommand))
             {
                 Text = Resources7.r0113,
-                Image = (Image)IconFactory.T9T(QeBC(116426), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(116426), 0, 2),
                 ToolbarGroup = QeBC(143366),
                 Allowed = kG.IJv.GpsOnline
             };
             this.GpsInfosCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGpsInfosCommand))
             {
                 Text = AppResources.Properties + QeBC(143416),
-                Image = (Image)IconFactory.T9T(QeBC(14110), 0, 2)
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(14110), 0, 2)
             };
             this.ActivelogInfoCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnActivelogInfoCommand))
             {
                 Text = AppResources.Properties + QeBC(143428),
-                Image = (Image)IconFactory.T9T(QeBC(14110), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(14110), 0, 2),
                 Enabled = false
             };
             this.StartNaviCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnStartNaviCommand))
             {
                 Text = AppResources.NaviStartDest,
-                Image = (Image)IconFactory.T9T(QeBC(143450), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(143450), 0, 2),
                 ToolbarGroup = QeBC(143366),
                 Allowed = kG.IJv.Navi
             };
             this.GotoCursorCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGotoCursorCommand))
             {
                 Text = AppResources.NaviStartDest + QeBC(143462),
-                Image = (Image)IconFactory.T9T(QeBC(143450), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(143450), 0, 2),
                 Allowed = kG.IJv.Navi
             };
             this.GotoSelectionCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnGotoSelectionCommand))
             {
                 Text = AppResources.NaviStartDest,
-                Image = (Image)IconFactory.T9T(QeBC(143450), 0, 2),
+                Image = (Image)IconFactory.GetToolbarIcon(QeBC(143450), 0, 2),
                 Allowed = kG.IJv.Navi
             };
             this.ToggleAutocenterCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.OnToggleAutocenterCommand))

@@ -56,7 +56,7 @@ namespace BelviVo.QmvrCompiler
 		{
 			StatusButtonEx button = new StatusButtonEx((s, e) => Helper.oY0(picker.SelectedItem))
 			{
-				Image = IconFactory.T9T(kG.lyn.QeBC(144158), 0, 2),
+				Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(144158), 0, 2),
 				ToolbarGroup = "",
 				ToolTip = AppResources.OpenXmlExtern,
 				Allowed = kG.IJv.QmvrCompiler

@@ -45,7 +45,7 @@ namespace BelviVo.UI
             Shortcut = shortcut;
             MenuText = caption;
             ToolTip = caption;
-            Image = IconFactory.T9T(usvg);
+            Image = IconFactory.GetToolbarIcon(usvg);
             // Button is made after the handler above is attached, so the handler must not run
             // during construction, or Button would still be null.
             Button = ToolbarExExtensions.hyw(this, buttonTxt);

@@ -147,7 +147,7 @@ namespace BelviVo.UI
             {
                 Text = Localizations.Localizer.PUndo.Text,
                 Shortcut = CommandManager.ControlKey | Keys.Z,
-                Image = IconFactory.Get24x24PngIcon("Undo24", 0, 2),
+                Image = IconFactory.GetToolbarIcon("Undo24", 0, 2),
                 ToolbarGroup = Localizations.Localizer.HeaderEdit,
                 Enabled = false,
                 Allowed = QvxApp.QvxApp.MapsManager.WriteableDbs,

@@ -39,7 +39,7 @@ namespace BelviVo.UI.Controls
             Button button = new Button();
             button.Text = ShortText;
             button.ToolTip = LongText;
-            button.Image = IconFactory.LoadImage(Icon);
+            button.Image = IconFactory.GetToolbarIcon(Icon);
             button.Style = "altbutton";
             button.Size = EtoHelper.ButtomImageSize;
 

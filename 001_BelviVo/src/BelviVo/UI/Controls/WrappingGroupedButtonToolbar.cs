@@ -165,7 +165,7 @@ namespace BelviVo.UI.Controls
             new ImageView
             {
                 BackgroundColor = Colors.Transparent,
-                Image = IconFactory.LoadImage(IconFactory.Icons.toolbarseparator),
+                Image = IconFactory.GetToolbarIcon(IconFactory.Icons.toolbarseparator),
                 Size = EtoHelper.ButtomImageSize,
                 Tag = tag
             };

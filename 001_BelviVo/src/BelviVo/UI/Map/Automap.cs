@@ -139,7 +139,7 @@ namespace BelviVo.UI.Map
             parameter.Filter = QvxApp.Settings.Search.AutoMapFilter;
             parameter.SelectInResults = mapex;
 
-            this.btnItemclick = new Button() { Image = IconFactory.T9T(LanraVia.hxK.gRK, 0, 2), Size = EtoHelper.ButtomImageSize, Style = LanraVia.hxK.QvP91b, Enabled = false };
+            this.btnItemclick = new Button() { Image = IconFactory.GetToolbarIcon(LanraVia.hxK.gRK, 0, 2), Size = EtoHelper.ButtomImageSize, Style = LanraVia.hxK.QvP91b, Enabled = false };
             btnItemclick.Click += OnItemButtonClick;
 
             // Without a loaded map, the standard map database is searched instead.

@@ -210,7 +210,7 @@ namespace BelviVo.UI.Maps
             ShowRecentCommand = new StatusButtonEx((s, e) => QvxApp.MapsManager._ShowRecent())
             {
                 Text = AppResources.RecentItems + q5e.SpY,
-                Image = IconFactory.GetImage(fi21._9VA, 0, 2),
+                Image = IconFactory.GetToolbarIcon(fi21._9VA, 0, 2),
                 ToolbarGroup = fi21.Am6,
                 AllowedInitially = AppEditions.OnlyQvNotEr
 
@@ -220,7 +220,7 @@ namespace BelviVo.UI.Maps
                 Text = QvLoc.Resources.Resources7.r3426 + q5e.SpY,
                 ToolTip = QvLoc.Resources.Resources7.r3426 + q5e.RH_,
                 Shortcut = Keys.F5,
-                Image = IconFactory.GetImage(fi21.Q9D, 0, 2),
+                Image = IconFactory.GetToolbarIcon(fi21.Q9D, 0, 2),
                 ToolbarGroup = fi21.Am6,
             };
 

@@ -305,14 +305,14 @@ namespace BelviVo.UI.Routing
                 {
                 var selectedpoints  = new Selection(_stations.SelectedItems.Cast<RwpTreeGridItem>().Select(i => i.MarkEx));
 
-                var mi = new ButtonMenuItem { Text = AppResources.RouteStatistic + selectedpoints.ToString().Ellipse(40), Image = IconFactory.GetSvgIconImage("statistics.svg", 0, 2) };
+                var mi = new ButtonMenuItem { Text = AppResources.RouteStatistic + selectedpoints.ToString().Ellipse(40), Image = IconFactory.GetToolbarIcon("statistics", 0, 2) };
                 mi.Click += (s,e) =>
                     {
                     Action<Selection> PointsChanged = SelectedPointsChanged;
                     QvxApp.XplorerManager.InfoDialogs.Show(selectedpoints, PointsChanged, infoPresenter: _routeControl._details);
                     };
 
-                var miRemove = new ButtonMenuItem { Text = AppResources.AppBarDeleteButtonText, Image = IconFactory.GetSvgIconImage("trash.svg", 0, 2) };
+                var miRemove = new ButtonMenuItem { Text = AppResources.AppBarDeleteButtonText, Image = IconFactory.GetToolbarIcon("trash", 0, 2) };
                 miRemove.Click += (s, e) =>
                     {
                     RouteEx route = _selection[0] as RouteEx;
@@ -326,13 +326,13 @@ namespace BelviVo.UI.Routing
                     OnRoutePointsChanged();      // Update Track
                     };
 
-                var miZoomIn = new ButtonMenuItem { Text = AppResources.TextZoomInMap, Image = IconFactory.GetSvgIconImage("dir_right.svg", 0, 2) };
+                var miZoomIn = new ButtonMenuItem { Text = AppResources.TextZoomInMap, Image = IconFactory.GetToolbarIcon("dir_right", 0, 2) };
                 miZoomIn.Click += (s, e) =>
                     {
                     QvxApp.MapsManager.Active._mapControlQvm3.CurrentVisibleMapDetail = selectedpoints.BoundingBox;
                     };
 
-                var miGo = new ButtonMenuItem { Text = AppResources.TextShowInMap, Image = IconFactory.GetSvgIconImage("lens.svg", 0, 2) };
+                var miGo = new ButtonMenuItem { Text = AppResources.TextShowInMap, Image = IconFactory.GetToolbarIcon("lens", 0, 2) };
                 miGo.Click += (s, e) =>
                     {
                     QvxApp.MapsManager.Active._mapControlQvm3.Center = selectedpoints.Startpoint;
@@ -353,7 +353,7 @@ namespace BelviVo.UI.Routing
             // always add an entry for manual paste, no mather, if the multiselect was used
             bool pasteAllowed = (this as IDragDrop).DropAllowSelection(CopyPasteSelections.SourceSelection,null,DropAction.Copy)== DropAction.Copy;
 
-            var miPaste = new ButtonMenuItem { Text = AppResources.AppBarPaste, Image = IconFactory.GetSvgIconImage("paste.svg", 0, 2), Enabled  = pasteAllowed };
+            var miPaste = new ButtonMenuItem { Text = AppResources.AppBarPaste, Image = IconFactory.GetToolbarIcon("paste", 0, 2), Enabled  = pasteAllowed };
             miPaste.Click += async (a, b) => 
                 {
                 // The index 99999 is passed as the insert position so pasted points go at the end

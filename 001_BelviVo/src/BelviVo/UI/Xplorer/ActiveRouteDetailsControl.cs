@@ -22,7 +22,7 @@ namespace BelviVo.UI.Xplorer
             _lazyTabControl.t9C(typeof(InfoControl),false);
             _lazyTabControl.t9C(typeof(LinksControl), false);
             _lazyTabControl.t9C(typeof(StyleControl), false);
-            _saveButton.Button.Image = Icons.IconFactory.T9T(LanraVia.hxK.QwF,0,2);
+            _saveButton.Button.Image = Icons.IconFactory.GetToolbarIcon(LanraVia.hxK.QwF,0,2);
             _saveButton.Button.Text = LanraVia.hxK.QvPqW + selection.MarkFirstItem.Name;
             _optionsButton.Visible = false;
             _txtName.Visible = false;

@@ -36,7 +36,7 @@ namespace BelviVo.UI.Xplorer
         {
             get
             {
-                return IconFactory.GetImage(IconFactory.Gui.GpsReceiver);
+                return IconFactory.GetXplorerBitmap(IconFactory.Gui.GpsReceiver);
             }
         }
 

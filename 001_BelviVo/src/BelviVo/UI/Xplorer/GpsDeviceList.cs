@@ -62,7 +62,7 @@ namespace BelviVo.UI.Xplorer
             await QvxApp.CommandManager.UpdateAfterChange(new Selection(MarkEx));
         }
 
-        protected override Image Icon => BelviVo.UI.Icons.IconFactory.GetImage("GpsDevice");
+        protected override Image Icon => BelviVo.UI.Icons.IconFactory.GetXplorerBitmap("GpsDevice");
 
         bool _hasqvma;
         protected override async Task AddChildren()

@@ -32,7 +32,7 @@ namespace BelviVo.UI.Xplorer
 
         List<Categorie> _cats;
         EnumsConsts.eDatatypes _dt;
-        protected override Image Icon => IconFactory.GetImage("GpsWaypoint");
+        protected override Image Icon => IconFactory.GetXplorerBitmap("GpsWaypoint");
         protected override async Task AddChildren()
         {
             try

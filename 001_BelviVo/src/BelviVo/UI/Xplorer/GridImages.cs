@@ -28,7 +28,7 @@ namespace BelviVo.UI.Xplorer
         public static Image GetImageFromState(IMark listDataItem, string overlayicon)
         {
             Image icon = GetDefaultImageIfNoIconOrExt(listDataItem);
-            Bitmap statusimage = IconFactory.GetImage(overlayicon);
+            Bitmap statusimage = IconFactory.GetXplorerBitmap(overlayicon);
             // The overlay icon is merged on top of the item's default icon; the cast gives null
             // when that icon is not a Bitmap.
             return StyleFactory.MergeIconOnImage(icon as Bitmap, statusimage);
@@ -42,9 +42,9 @@ namespace BelviVo.UI.Xplorer
             // extension falls back to the generic "fi:" icon.
             string ext = Path.GetExtension(file.Name).Replace(Consts.DOT, "");
 
-            var image = IconFactory.GetImage("fi:" + ext);
+            var image = IconFactory.GetXplorerBitmap("fi:" + ext);
             if (image == null)
-                image = IconFactory.GetImage("fi:");
+                image = IconFactory.GetXplorerBitmap("fi:");
             return image;
 
         }
@@ -63,7 +63,7 @@ namespace BelviVo.UI.Xplorer
                 return GetImageForFileItem(DbItemState.Normal, item, null);
 
             if (item is Route && HelperX.IsFlagSet(item.Flags, 4096))
-                return IconFactory.GetImage("md:ic_api_24px.png");
+                return IconFactory.GetXplorerBitmap("md:ic_api_24px.png");
 
             if (item is Waypoint || item is Route || item is Track)
             {
@@ -82,7 +82,7 @@ namespace BelviVo.UI.Xplorer
 
             if (item is IGpsDataProvider)
             {
-                return IconFactory.GetImage("md:ic_gps_24px.png");
+                return IconFactory.GetXplorerBitmap("md:ic_gps_24px.png");
             }
 
             return GridImages.GetDefaultImageForDataType(DbItemState.Normal, item);
@@ -97,31 +97,31 @@ namespace BelviVo.UI.Xplorer
 
                 if ((item as MapItem).IsCyterix)
                 {
-                    return IconFactory.GetImage("md:map_small.png");
+                    return IconFactory.GetXplorerBitmap("md:map_small.png");
                 }
                 if (DemTools.IsDem(item))
                 {
-                    return IconFactory.GetImage("md:ic_grid_on_24px.png");
+                    return IconFactory.GetXplorerBitmap("md:ic_grid_on_24px.png");
                 }
                 if (PoiManager.IsPoi(item))
                 {
-                    return IconFactory.GetImage("md:ic_place_white.png");
+                    return IconFactory.GetXplorerBitmap("md:ic_place_white.png");
                 }
                 
 
-                return IconFactory.GetImage("md:md_map.png");
+                return IconFactory.GetXplorerBitmap("md:md_map.png");
             }
             else if (item is Waypoint)
-                return IconFactory.GetImage("md:md_place.png");
+                return IconFactory.GetXplorerBitmap("md:md_place.png");
             else if (item is Route)
-                return IconFactory.GetImage("md:md_linear.png");
+                return IconFactory.GetXplorerBitmap("md:md_linear.png");
             else if (item is Track)
-                return IconFactory.GetImage("md:md_tracks.png");
+                return IconFactory.GetXplorerBitmap("md:md_tracks.png");
             else if (item is Drawing)
-                return IconFactory.GetImage("md:md_image.png");
+                return IconFactory.GetXplorerBitmap("md:md_image.png");
             else if (item is Project)
-                return IconFactory.GetImage("md:md_project.png");
-            return IconFactory.GetImage("md:md_marker.png");
+                return IconFactory.GetXplorerBitmap("md:md_project.png");
+            return IconFactory.GetXplorerBitmap("md:md_marker.png");
 
         }
 
@@ -134,23 +134,23 @@ namespace BelviVo.UI.Xplorer
             switch (datatype)
             {
                 case eDatatypes.Mapitem:
-                    return IconFactory.GetImage("md:md_map.png");
+                    return IconFactory.GetXplorerBitmap("md:md_map.png");
                 case eDatatypes.Waypoint:
-                    return IconFactory.GetImage("md:md_place.png");
+                    return IconFactory.GetXplorerBitmap("md:md_place.png");
                 case eDatatypes.Route:
-                    return IconFactory.GetImage("md:md_linear.png");
+                    return IconFactory.GetXplorerBitmap("md:md_linear.png");
                 case eDatatypes.Track:
-                    return IconFactory.GetImage("md:md_tracks.png");
+                    return IconFactory.GetXplorerBitmap("md:md_tracks.png");
                 case eDatatypes.Project:
-                    return IconFactory.GetImage("md:md_project.png");
+                    return IconFactory.GetXplorerBitmap("md:md_project.png");
                 case eDatatypes.Drawing:
-                    return IconFactory.GetImage("md:md_image.png");
+                    return IconFactory.GetXplorerBitmap("md:md_image.png");
                 case eDatatypes.Photo:
-                    return IconFactory.GetImage("md:md_photo.png");
+                    return IconFactory.GetXplorerBitmap("md:md_photo.png");
                 case eDatatypes.FileItem:
-                    return IconFactory.GetImage("md:md_place.png");
+                    return IconFactory.GetXplorerBitmap("md:md_place.png");
                 default:
-                    return IconFactory.GetImage("md:md_marker.png");
+                    return IconFactory.GetXplorerBitmap("md:md_marker.png");
             }
         }
 
@@ -159,23 +159,23 @@ namespace BelviVo.UI.Xplorer
             switch (datatype)
             {
                 case eDatatypes.Mapitem:
-                    return IconFactory.GetImage("md:md_map.png");
+                    return IconFactory.GetXplorerBitmap("md:md_map.png");
                 case eDatatypes.Waypoint:
-                    return IconFactory.GetImage("md:md_place.png");
+                    return IconFactory.GetXplorerBitmap("md:md_place.png");
                 case eDatatypes.Route:
-                    return IconFactory.GetImage("md:md_linear.png");
+                    return IconFactory.GetXplorerBitmap("md:md_linear.png");
                 case eDatatypes.Track:
-                    return IconFactory.GetImage("md:md_tracks.png");
+                    return IconFactory.GetXplorerBitmap("md:md_tracks.png");
                 case eDatatypes.Project:
-                    return IconFactory.GetImage("md:md_project.png");
+                    return IconFactory.GetXplorerBitmap("md:md_project.png");
                 case eDatatypes.Drawing:
-                    return IconFactory.GetImage("md:md_image.png");
+                    return IconFactory.GetXplorerBitmap("md:md_image.png");
                 case eDatatypes.Photo:
-                    return IconFactory.GetImage("md:md_photo.png");
+                    return IconFactory.GetXplorerBitmap("md:md_photo.png");
                 case eDatatypes.FileItem:
-                    return IconFactory.GetImage("md:md_sdcard.png");
+                    return IconFactory.GetXplorerBitmap("md:md_sdcard.png");
                 default:
-                    return IconFactory.GetImage("md:md_marker.png");
+                    return IconFactory.GetXplorerBitmap("md:md_marker.png");
             }
         }
 
@@ -209,11 +209,11 @@ namespace BelviVo.UI.Xplorer
 
             if (!_cache.ContainsKey(drawiconkey))
             {
-                Bitmap icondraw = IconFactory.GetImage(drawicon);
+                Bitmap icondraw = IconFactory.GetXplorerBitmap(drawicon);
 
                 if (!string.IsNullOrEmpty(iconname))
                 {
-                    Bitmap overlayimage = IconFactory.GetImage(iconname);
+                    Bitmap overlayimage = IconFactory.GetXplorerBitmap(iconname);
                     Bitmap mergedimage = QvxApp.StyleFactory.MergeIconOnImage(icondraw, overlayimage);
 
                     _cache.AddItem(drawiconkey, mergedimage);
@@ -260,7 +260,7 @@ namespace BelviVo.UI.Xplorer
 
             string iconfilename = pre_iconstart + pre_isro + pre_isopen;
 
-            return IconFactory.GetImage(iconfilename);
+            return IconFactory.GetXplorerBitmap(iconfilename);
         }
     }
 }

@@ -55,7 +55,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             var btnRefresh = new Button
             {
                 ToolTip = AppResources.TextRefresh,
-                Image = IconFactory.GetSvgIcon("Sync.svg", 0, 2),
+                Image = IconFactory.GetToolbarIcon("Sync", 0, 2),
                 Size = EtoHelper.ButtomImageSize,
                 Style = "small",
                 Visible = dest == null
