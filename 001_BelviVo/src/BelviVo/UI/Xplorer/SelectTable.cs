@@ -96,7 +96,7 @@ namespace BelviVo.UI.Xplorer
 					QvxApp.XplorerManager.ActiveInstance?.tTP(cat);
 				}
 			};
-			dialog = new DialogEx(title, hint, content, okAction: afterShow, enableSizableResize:true, beforeShow:false) { Size = new Size(350, 400) };
+			dialog = new DialogEx(title, hint, content, null, okaction: afterShow, resizable: true, restoreposition: false) { Size = new Size(350, 400) };
 			dialog.zON();
 
 			// Set after the dialog is built so that the selection handler can reach the dialog's
