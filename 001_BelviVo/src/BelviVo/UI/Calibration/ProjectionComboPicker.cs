@@ -7,7 +7,7 @@ using LanraVia.Db;
 namespace BelviVo.UI.Calibration
 {
     /// <summary>
-    /// Chooses a projection definition from the Proj4CSharp tables; in Params mode only projections
+    /// Chooses a projection definition from the Proj4CSharp tables; in All mode only projections
     /// with an inverse are offered, sorted by name.
     /// </summary>
     public class ProjectionComboPicker : IProjParamsPicker<Projdef>
