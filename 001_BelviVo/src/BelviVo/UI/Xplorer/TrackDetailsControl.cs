@@ -4,7 +4,6 @@ using BelviVo.UI.Icons;
 using SylaNor.Maps.Dems;
 using System.Threading.Tasks;
 using static LanraVia.Db.DbExtensions;
-using Keys = QvX.Settings.Keys;
 using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
@@ -44,7 +43,7 @@ namespace BelviVo.UI.Xplorer
                     ToolTip = LanraVia.Localization.AppResources.TextRefresh,
                     Image = IconFactory.Get("refresh", false, 16),
                     Size = EtoHelper.ButtomImageSize,
-                    Style = Keys.STYLE_DontUndo
+                    Style = "DontUndo"
                 };
                 _recalcButton.Click += async (sender, e) =>
                 {
@@ -250,7 +249,7 @@ namespace BelviVo.UI.Xplorer
                         );
                 }
 
-                ExpanderEx expBezier = new ExpanderEx(Keys.TrackExpBezier, false, true);
+                ExpanderEx expBezier = new ExpanderEx("TrackExpBezier", false, true);
                 expBezier.Header = LanraVia.Localization.AppResources.TextTools + " ...";
                 expBezier.Content = StandardLayouts.StdLayoutVLRStd(
                     tracksimplyControl(),
