@@ -85,7 +85,7 @@ namespace BelviVo.Export
         /// Builds the option pickers and preview; every picker change rebuilds the text, so the
         /// preview and the output stay in step.
         /// </summary>
-        public Control FillControl()
+        public Control GetOptionControl()
         {
              _headerPicker = new FlagsPicker<MarkExportFlags>(AppResources.TextHeader, 0, 0) { Values = new List<MarkExportFlags>() { MarkExportFlags.Names, MarkExportFlags.Profile, MarkExportFlags.Summary } };
             _headerPicker.Value = _parameter.MarkFlags;

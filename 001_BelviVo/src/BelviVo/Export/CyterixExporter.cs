@@ -59,7 +59,7 @@ namespace BelviVo.Export
             cyterix.Dispose();
         }
 
-        public Control FillControl()
+        public Control GetOptionControl()
         {
             int h = 80;
             // Zoom level limited to 0 through 18 in steps of 1.

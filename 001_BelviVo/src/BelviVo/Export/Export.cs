@@ -80,7 +80,7 @@ namespace BelviVo.Export
             parameter.Format = MarksExportFormat.Image;
 
             // Created once when the dialog opens, and every print click reuses this destination.
-            dest = DbExportWorker.CreateDestination(parameter, progress.ReportProgress, selection);
+            dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
 
             btnExport.Click += async (s, e) =>
             {
@@ -128,7 +128,7 @@ namespace BelviVo.Export
 
                 exportControlLayout,
                 printLayout,
-                dest.CreateOptionsControl(),
+                dest.GetOptionControl(),
                 new Padding(6)
             );
 
@@ -231,8 +231,8 @@ namespace BelviVo.Export
             {
                 // Photos always export as QVD and get no format picker.
                 parameter.Format = MarksExportFormat.QVD;
-                dest = DbExportWorker.CreateDestination(parameter, progress.ReportProgress, selection);
-                grpExportOptions.Content = dest.CreateOptionsControl();
+                dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
+                grpExportOptions.Content = dest.GetOptionControl();
 
                 filePicker.Purpose = dest.FileDialogPurpose;
 
@@ -255,8 +255,8 @@ namespace BelviVo.Export
                 formatPicker.OnNewValue += (MarksExportFormat v) =>
                 {
                     parameter.Format = formatPicker.SelectedItem;
-                    dest = DbExportWorker.CreateDestination(parameter, progress.ReportProgress, selection);
-                    grpExportOptions.Content = dest.CreateOptionsControl();
+                    dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
+                    grpExportOptions.Content = dest.GetOptionControl();
 
                     filePicker.Purpose = dest.FileDialogPurpose;
 

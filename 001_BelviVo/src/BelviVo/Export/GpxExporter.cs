@@ -32,7 +32,7 @@ namespace BelviVo.Export
             }
         }
 
-        public Control FillControl()
+        public Control GetOptionControl()
         {
             return new Label();
         }

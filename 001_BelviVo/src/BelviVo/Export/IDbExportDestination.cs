@@ -16,12 +16,12 @@ namespace BelviVo.Export
 		/// </summary>
 		/// <param name="selection">Selected items to get exported</param>
 		/// <param name="moreparameter">Further parameter from GUI</param>
-		Task Export(Selection selection, object moreparameter);
+		Task Export(Selection selection, object moreparameter = null);
 
 		/// <summary>
 		/// The GUI parameter control is optional.
 		/// </summary>
-		Control GetParameterControl();
+		Control GetOptionControl();
 
 		/// <summary>
 		/// The purpose of the file dialog

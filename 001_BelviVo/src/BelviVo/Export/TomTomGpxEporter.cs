@@ -43,7 +43,7 @@ namespace BelviVo.Export
             await ge.Export(track, null);
         }
 
-        public Control FillControl()
+        public Control GetOptionControl()
         {
             _chkReducePoints = new CheckBox() { Text = AppResources.TextMaxRoutepoints + _max.ToString(), Checked = _parameter.TomTomReducePoints};
             // Writes to the shared parameter at once, so the choice takes effect on the next
