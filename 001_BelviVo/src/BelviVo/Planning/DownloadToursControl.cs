@@ -1,5 +1,6 @@
 namespace BelviVo.Planning
 {
+    using System.Threading.Tasks;
     using Eto.Drawing;
     using Eto.Forms;
     using LanraVia;
@@ -17,6 +18,15 @@ namespace BelviVo.Planning
         private static DownloadToursControl _instance { get; set; }
         public static DownloadToursControl Instance => _instance = _instance == null ? new DownloadToursControl() : _instance;
 
+        /// <summary>
+        /// The panel: a search for tours.
+        /// </summary>
+        public DownloadToursControl()
+        {
+            Title = LanraVia.Localization.AppResources.DownloadTours;
+            Rows.Add(new TableRow(FormSearch()) { ScaleHeight = true });
+        }
+
 
         private Control FormSearch()
         {
@@ -27,6 +37,19 @@ namespace BelviVo.Planning
         public string Title { get; set; }
         public int Order { get; set; }
         public UID Content { get; }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
 
         public void SetFocus()
         {

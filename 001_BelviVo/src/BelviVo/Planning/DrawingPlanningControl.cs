@@ -94,6 +94,19 @@ namespace BelviVo.Planning
         public int Order { get; set; }
         public UID Content { get; }
 
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
+
         public void SetFocus()
         {
 

@@ -19,6 +19,25 @@ namespace BelviVo.Planning
         private static PrintMapControl _instance { get; set; }
         public static PrintMapControl Instance => _instance = _instance == null ? new PrintMapControl() : _instance;
 
+        /// <summary>
+        /// The panel: the map export control for the active map window.
+        /// </summary>
+        public PrintMapControl()
+        {
+            Title = LanraVia.Localization.AppResources.TextPrint;
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.Active._mapControlQvm3, QvxApp.Settings.MapExportParameter);
+            Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Printing plans no mark, so it takes no points from the map.
+        /// </summary>
+        public IMarkEx MarkEx => null;
+
+        public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+        {
+        }
+
 
         async public Task SetActive(bool active)
 		{
@@ -36,6 +55,19 @@ namespace BelviVo.Planning
         public string Title { get; set; }
         public int Order { get; set; }
         public UID Content { get; }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
 
         public void SetFocus()
         {

@@ -22,6 +22,25 @@ namespace BelviVo.Planning
         private static PrintMapControlExport _instance { get; set; }
         public static PrintMapControlExport Instance => _instance = _instance == null ? new PrintMapControlExport() : _instance;
 
+        /// <summary>
+        /// The panel: the map export control for the active map window.
+        /// </summary>
+        public PrintMapControlExport()
+        {
+            Title = LanraVia.Localization.AppResources.TextExport;
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.Active._mapControlQvm3, QvxApp.Settings.MapExportParameterExport);
+            Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Printing plans no mark, so it takes no points from the map.
+        /// </summary>
+        public IMarkEx MarkEx => null;
+
+        public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+        {
+        }
+
 
         async public Task SetActive(bool active)
         {
@@ -41,6 +60,19 @@ namespace BelviVo.Planning
         public string Title { get; set; }
         public int Order { get; set; }
         public UID Content { get; }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
 
         public void SetFocus()
         {
