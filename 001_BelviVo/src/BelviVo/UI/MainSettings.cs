@@ -63,7 +63,7 @@ namespace BelviVo.UI
             QvxApp.NrF(false);
         }
 
-        public MainSettings(Settings.Settings settings, int tabindex)
+        public MainSettings(BelviVo.Settings.Settings settings, int tabindex)
         {
             var scroll = new Scrollable { Border = BorderType.None };
             this.tree = new TreeGridView { Width = 160, ShowHeader = true };

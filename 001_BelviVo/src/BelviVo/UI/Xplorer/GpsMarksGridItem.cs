@@ -1,5 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
+using LanraVia;
 using LanraVia.Db;
 using LanraVia.Gps;
 using BelviVo.UI.Controls;
