@@ -690,12 +690,12 @@ namespace BelviVo.Gps
 
         private void ShowGpsInfos(object a, EventArgs b)
         {
-            QvxApp.XplorerManager.InfoDialogs.Show((IMarkEx) new GpsDeviceEx(this._gps));
+            QvxApp.XplorerManager.InfoDialogs.NewInfo((IMarkEx) new GpsDeviceEx(this._gps));
         }
 
         private void ShowActiveLogInfos(object a, EventArgs b)
         {
-            QvxApp.XplorerManager.InfoDialogs.Show((IMarkEx) this.TrackLog);
+            QvxApp.XplorerManager.InfoDialogs.NewInfo((IMarkEx) this.TrackLog);
         }
 
         private bool IsNavigating => this._naviManager != null && this._naviManager.IsNavigating;

@@ -188,7 +188,7 @@ namespace BelviVo.QmvrCompiler
 					{
 						MapItem map = project._map;
 						map.Url = project.DbFile;
-						QvxApp.XplorerManager.InfoDialogs.fWT(new MapEx(map, null), null, kG.lyn.QeBC(191270), null, null, null);
+						QvxApp.XplorerManager.InfoDialogs.NewInfo(new MapEx(map, null), null, kG.lyn.QeBC(191270), null, null, null);
 					}
 				}
 				catch (Exception ex)
