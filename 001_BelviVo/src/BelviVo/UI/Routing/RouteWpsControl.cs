@@ -433,7 +433,7 @@ namespace BelviVo.UI.Routing
             if (tracker.Count > 0)
                 {
                 DefaultTables.AssignDefaultViewmodelAndCat(tracker);
-                QvxApp.XplorerManager.InfoDialogs.NewInfo(tracker);
+                QvxApp.XplorerManager.InfoDialogs.ShowInfo(tracker);
                 }
             }
 
