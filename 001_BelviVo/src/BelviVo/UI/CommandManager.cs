@@ -842,7 +842,7 @@ namespace BelviVo.UI
 
       ReportProgressDelegate prog = progress ?? QvxApp.MainWindow.ReportProgress;
 
-      QvxApp.XplorerManager.InfoDialogs.NewInfo(markex);
+      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
       bool force = allincl || !routex.AutoCalcRoute;
       var res = await routex.CalculateAsync(prog, force);
 
@@ -896,7 +896,7 @@ namespace BelviVo.UI
 
     public async void SaveTrackAndUpdate(IMarkEx markex, bool fullsavenotrequired = false, bool forcefullsave = false)
     {
-      QvxApp.XplorerManager.InfoDialogs.NewInfo(markex);
+      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
       // The cast assumes a track. For a mark that is not a TrackEx the track argument is null.
       bool statschanged = StatsManager.UpdateTrackStatistic(markex.Mark, (markex as TrackEx).Track);
       // && binds tighter than ||: the full save runs when forcefullsave is set, or when the
@@ -924,7 +924,7 @@ namespace BelviVo.UI
 
     public void SaveAndUpdate(IMarkEx markex)
     {
-      QvxApp.XplorerManager.InfoDialogs.NewInfo(markex);
+      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
       markex.Save(true);
       // The returned task is not awaited, so this method returns before the views are updated.
       Application.Instance.Invoke<Task>(async () =>
