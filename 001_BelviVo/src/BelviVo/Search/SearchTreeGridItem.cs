@@ -17,7 +17,7 @@ namespace BelviVo.Search
         public SearchTreeGridItem(IMarkEx a) : base(a)
         {
         }
-        protected override Image Icon => GridImages.GetImageFromMark(MarkEx.Mark);
+        protected override Image Icon => GridImages.GetDefaultImageIfNoIconOrExt(MarkEx.Mark);
         // marks items that are new:
         public override string NameStatus => (DbHelper.IsNewMark(Mark) ? $"*{AppResources.AppBarNewText} " : string.Empty) + Mark.Name;
         // database info:

@@ -519,7 +519,7 @@ namespace BelviVo.UI.Maps
                     Text = recentshown.Item2,
                     Tag = recentshown
                 };
-                item.Image = GridImages.GetDetailsImage((EnumsConsts.eDatatypes)recentshown.Item3);
+                item.Image = GridImages.GetDefaultImageForDataType((EnumsConsts.eDatatypes)recentshown.Item3);
                 item.Click += async (s, e) =>
                 {
                     var item2 = item.Tag as Tuple<string, string, int>;

@@ -18,7 +18,7 @@ namespace BelviVo.UI.Maps
 
         protected override Image Icon
         {
-            get => GridImages.Mark(MarkEx.Mark);
+            get => GridImages.GetDefaultImageIfNoIconOrExt(MarkEx.Mark);
         }
 
         public override bool CanHaveTreeChildren

@@ -28,7 +28,7 @@ namespace BelviVo.UI.Xplorer
         public class ConnectionTreeGridItem : ListPresenterGridItem
         {
             public ConnectionTreeGridItem(IMark a) : base(a) { }
-            protected override Image Icon => GridImages.FromFileProperty((Mark as FileItem).Properties);
+            protected override Image Icon => GridImages.GetImageFromExt((Mark as FileItem).Properties);
         }
 
         public ConnectionTreeitem(ConnectionEx a) : base(a)
@@ -39,7 +39,7 @@ namespace BelviVo.UI.Xplorer
             Expand();
         }
         List<IMark> _cloudFiles;
-        protected override Image Icon => GridImages.FromConnectionState((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);
+        protected override Image Icon => GridImages.GetImageForLacation((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);
 
         protected override async Task AddChildren()
         {

@@ -35,7 +35,7 @@ namespace BelviVo.UI.Xplorer
         /// A view model that reports it cannot be used shows the closed icon, which takes priority
         /// over the expanded state.
         /// </summary>
-        protected override Image Icon => GridImages.GetFileItemImage(MarkEx.Viewmodel != null && MarkEx.Viewmodel.CantUse ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal, _fileItem, _fileItem.IsStandardDb ? lyn.QeBC(166558) : "");
+        protected override Image Icon => GridImages.GetImageForFileItem(MarkEx.Viewmodel != null && MarkEx.Viewmodel.CantUse ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal, _fileItem, _fileItem.IsStandardDb ? lyn.QeBC(166558) : "");
         /// <summary>
         /// The prefix is added only for standard databases, so they sort apart from the other
         /// databases of the same folder.
@@ -184,8 +184,8 @@ namespace BelviVo.UI.Xplorer
                 // A folder whose path did not exist at the last cursor load shows as closed,
                 // whatever its expanded state.
                 var state = !_folderFound ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal;
-                if (_folderItem.Connection != null) return GridImages.GetConnectionImage(state, _folderItem.Connection);
-                return GridImages.GetFileItemImage(state,
+                if (_folderItem.Connection != null) return GridImages.GetImageForLacation(state, _folderItem.Connection);
+                return GridImages.GetImageForFileItem(state,
                     _folderItem, null);
             }
         }
@@ -290,7 +290,7 @@ namespace BelviVo.UI.Xplorer
 
         private IMark _record;
         private eDatatypes _parentDatatype;
-        protected override Image Icon => GridImages.GetMarkImage(DbItemState.Normal, MarkEx.Mark);
+        protected override Image Icon => GridImages.GetDefaultImageForDataType(DbItemState.Normal, MarkEx.Mark);
 
         public override List<GridColumn> GetColumns()
         {

@@ -242,15 +242,15 @@ namespace BelviVo.UI.Xplorer
                 // refers to.
                 if (Original != null)
                 {
-                    return GridImages.FromMark(Original.Mark, "icon");
+                    return GridImages.GetImageFromState(Original.Mark, "icon");
                 }
 
                 if (Mark.IsStandardDb())
                 {
-                    return GridImages.Table(DbItemState.Closed, Mark, "standarddbnew");
+                    return GridImages.GetImageForFileItem(DbItemState.Closed, Mark, "standarddbnew");
                 }
 
-                return GridImages.FromMark(Mark);
+                return GridImages.GetDefaultImageIfNoIconOrExt(Mark);
             }
         }
 

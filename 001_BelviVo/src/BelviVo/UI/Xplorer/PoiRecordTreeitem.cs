@@ -47,7 +47,7 @@ namespace BelviVo.UI.Xplorer
         {
             get
             {
-                return GridImages.ConvertToIcon(DbItemState.Normal, MarkEx.Mark);
+                return GridImages.GetDefaultImageForDataType(DbItemState.Normal, MarkEx.Mark);
             }
         }
 

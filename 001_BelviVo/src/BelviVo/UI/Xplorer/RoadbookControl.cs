@@ -173,7 +173,7 @@ namespace BelviVo.UI.Xplorer
         {
         }
 
-        protected override Eto.Drawing.Image Icon => GridImages.Get(MarkEx.Mark);
+        protected override Eto.Drawing.Image Icon => GridImages.GetDefaultImageIfNoIconOrExt(MarkEx.Mark);
 
     }
 }

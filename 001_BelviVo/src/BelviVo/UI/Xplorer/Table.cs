@@ -62,7 +62,7 @@ namespace BelviVo.UI.Xplorer
             RaisePropertyChanged();
         }
 
-        protected override Eto.Drawing.Image Icon => GridImages.GetImage(DbItemState.Normal, Datatype);
+        protected override Eto.Drawing.Image Icon => GridImages.GetDefaultImageForDataType(DbItemState.Normal, Datatype);
 
         /// <summary>
         /// An active category gets the active mark in front of its name. A disallowed one gets the
