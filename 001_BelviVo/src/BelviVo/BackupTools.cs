@@ -39,7 +39,7 @@ namespace BelviVo
 
                 await Task.Run(async () =>
                  {
-                     Helper.CreateDir(folder);
+                     Helper.CreateDirectory(folder);
 
                      // Process - Output fileName!
                      foreach (IMarkEx db in selection)
@@ -95,7 +95,7 @@ namespace BelviVo
                     if (!Directory.Exists(dir))
                     {
                         // Create and UpdateAfterNew
-                        Helper.CreateDir(dir);
+                        Helper.CreateDirectory(dir);
                         await QvxApp.CommandManager.UpdateAfterNew(select2);
                     }
 
@@ -245,7 +245,7 @@ namespace BelviVo
                     string dir = System.IO.Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
                     // The zip is created in the backup folder inside the home directory, which is
                     // a different folder from the one the home files are read from.
-                    Helper.CreateDir(dir);
+                    Helper.CreateDirectory(dir);
 
                     string fileName = "Backup_" + HelperX.NowToString() + ".zip";
                     string outputfile = System.IO.Path.Combine(dir, fileName);

@@ -81,7 +81,7 @@ namespace BelviVo
             if (popup)
             {
                 var messageboxtype = e.EventType == EventType.Warning ? MessageBoxType.Warning : e.EventType == EventType.NonCriticalError ? MessageBoxType.Error : MessageBoxType.Information;
-                Helper.ShowMessage(e.ToStringFull(), messageboxtype);
+                Helper.ShowMessageBox(e.ToStringFull(), messageboxtype);
             }
 
         }

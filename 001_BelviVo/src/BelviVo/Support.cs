@@ -22,7 +22,7 @@ namespace BelviVo
         /// F1 opens the online manual.
         /// </summary>
         internal static StatusButtonEx WikiCommand { get; } =
-          new StatusButtonEx((s, e) => Helper.OpenUrl(@"https://docs.example/en/XPlorer/Manual/"))
+          new StatusButtonEx((s, e) => Helper.OpenApp(@"https://docs.example/en/XPlorer/Manual/"))
           {
               Text = AppResources.OnlineManual + " / " + AppResources.OnlineManualPdf + AppResources.More,
               Shortcut = Keys.F1

@@ -458,7 +458,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex);
+        Helper.ExceptionHandler(ex);
       }
     }
 
@@ -520,7 +520,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex);
+        Helper.ExceptionHandler(ex);
         return false;
       }
     }
@@ -618,7 +618,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex.Message, MessageBoxType.Error);
+        Helper.ShowMessageBox(ex.Message, MessageBoxType.Error);
       }
     }
 
@@ -825,7 +825,7 @@ namespace BelviVo.UI
       var ok = LanraVia.Navi.Profiles.Profile.IsOk(routex.Profile, out error);
       if (!ok)
       {
-        Helper.ShowMessage(markex.Mark.Name + ": " + error, MessageBoxType.Warning);
+        Helper.ShowMessageBox(markex.Mark.Name + ": " + error, MessageBoxType.Warning);
         return;
       }
 
@@ -861,9 +861,9 @@ namespace BelviVo.UI
       else
       {
         if (res.IsError)
-          Helper.ShowMessage(markex.Mark.Name + ": " + res.Error.Message, MessageBoxType.Warning);
+          Helper.ShowMessageBox(markex.Mark.Name + ": " + res.Error.Message, MessageBoxType.Warning);
         else
-          Helper.ShowMessage(markex.Mark.Name + ": " + res.ResultSummary, MessageBoxType.Warning);
+          Helper.ShowMessageBox(markex.Mark.Name + ": " + res.ResultSummary, MessageBoxType.Warning);
         // On failure the last undo entry is applied. For RemoveRouteWaypoints this is the snapshot
         // taken before the waypoints were removed.
         Application.Instance.Invoke(() =>

@@ -89,7 +89,7 @@ namespace BelviVo.UI
         }
 
         public void ShowExtraLink(string text, string link) { 
-            _extraLink.Click += (s, e1) => Helper.OpenUrl(link);
+            _extraLink.Click += (s, e1) => Helper.OpenApp(link);
             _extraLink.Text = text;
             _extraLink.Visible = true;
         }

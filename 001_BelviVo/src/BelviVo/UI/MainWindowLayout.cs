@@ -68,7 +68,7 @@ namespace BelviVo.UI
          // for the button border. Example: 32 at a factor of 1.5 gives 52.
          previewbutton.Size = new Eto.Drawing.Size((int) ((int) v * EtoHelper.ScreenDpiFactor + 4f), (int)((int)v * EtoHelper.ScreenDpiFactor + 4f));
          if (!restartmessage)
-         Helper.ShowMessage(string.Format(AppResources.PleaseRestartAppSetting, StaticSettings.ToolbarButtonSizeTag));
+         Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, StaticSettings.ToolbarButtonSizeTag));
          restartmessage = true;
        };
       var pickerbuttonsize = new PickerSettingControl<int>(AppResources.SizeToolbarButtons, this, StaticSettings.ToolbarButtonSizeTag,

@@ -126,7 +126,7 @@ namespace BelviVo.Update
 			}
 			catch (Exception ex)
 			{
-				Helper.MessageBox(HelperX.CreateExeptionMessage(ex));
+				Helper.ShowMessageBox(HelperX.CreateExeptionMessage(ex));
 			}
 			finally
 			{

@@ -63,7 +63,7 @@ namespace BelviVo.UI.Calibration
 			// The link is built from the selected projection's Proj name, so nothing opens while
 			// no projection is selected.
 			if (v!=null)
-			Helper.OpenUrl($"https://spatialreference.org/ref/sr-org/{v.Proj}");
+			Helper.OpenApp($"https://spatialreference.org/ref/sr-org/{v.Proj}");
 		}
     }
 }

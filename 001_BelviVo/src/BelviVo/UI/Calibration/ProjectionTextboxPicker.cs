@@ -29,7 +29,7 @@ namespace BelviVo.UI.Calibration
 				catch (Exception ex)
 				{
 					info.Text = LanraVia.Localization.AppResources.TextInvalid;
-					Helper.ShowMessage(LanraVia.Localization.AppResources.TextException + ex.Message, MessageBoxType.Error);
+					Helper.ShowMessageBox(LanraVia.Localization.AppResources.TextException + ex.Message, MessageBoxType.Error);
 				}
 			};
 			_textBox.TextChanged += (s, e) =>

@@ -140,11 +140,11 @@ namespace BelviVo.UI.Calibration
                 // Only the Proj4 constructor's exception is used as the check; the created object
                 // is discarded.
                 Proj4 P = new Proj4(Value.Source);
-                Helper.Message("The projection parameters are valid", MessageBoxType.Information);
+                Helper.ShowMessageBox("The projection parameters are valid", MessageBoxType.Information);
             }
             catch (Exception ex)
             {
-                Helper.Message("Proj.4 error message: " + ex.Message, MessageBoxType.Warning);
+                Helper.ShowMessageBox("Proj.4 error message: " + ex.Message, MessageBoxType.Warning);
             }
         }
 

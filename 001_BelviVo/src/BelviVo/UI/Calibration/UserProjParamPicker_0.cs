@@ -123,11 +123,11 @@ namespace BelviVo.UI.Calibration
             try
             {
                Proj4 P =  new Proj4(Value.Source);
-                Helper.Message("The projection parameters are valid", MessageBoxType.Information);
+                Helper.ShowMessageBox("The projection parameters are valid", MessageBoxType.Information);
             }
             catch (Exception ex)
             {
-                Helper.Message("Proj.4 error message: " + ex.Message, MessageBoxType.Warning);
+                Helper.ShowMessageBox("Proj.4 error message: " + ex.Message, MessageBoxType.Warning);
             }
         }
 

@@ -67,7 +67,7 @@ namespace BelviVo.UI.Controls
 
             // The help link is hidden when no chapter is given.
             infobutton.Visible = !string.IsNullOrEmpty(wikichapter);
-            infobutton.Click += (s, e) => { Helper.OpenURL(wikichapter); };
+            infobutton.Click += (s, e) => { Helper.OpenApp(wikichapter); };
 
             var bottombuttons = new TableLayout
             {

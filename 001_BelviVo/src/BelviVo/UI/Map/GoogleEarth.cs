@@ -92,7 +92,7 @@ namespace BelviVo.UI.Map
                 this._mapControl.Center = coordinateSpherical;
             }
             else
-                Helper.ShowMessage(AppResources.GECopyFirst);
+                Helper.ShowMessageBox(AppResources.GECopyFirst);
         }
 
         private void Export(Selection selection)
@@ -115,7 +115,7 @@ namespace BelviVo.UI.Map
             {
                 // Every failure, from writing the KML or from launching the viewer, ends here. The
                 // user is asked whether to open the help page, and Yes is the default.
-                if (Helper.ShowQuestion("export error: " + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + AppResources.HelpPageTitle + "?", defaultButton: MessageBoxDefaultButton.Yes))
+                if (Helper.AskYesNo("export error: " + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + AppResources.HelpPageTitle + "?", defaultButton: MessageBoxDefaultButton.Yes))
                     Helper.ShowHelp("googleearth");
             }
         }

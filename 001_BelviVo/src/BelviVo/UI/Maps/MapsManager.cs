@@ -60,7 +60,7 @@ namespace BelviVo.UI.Maps
             }
             catch (Exception e)
             {
-                Helper.ShowMessage(e.CreateExeptionMessage(), MessageBoxType.Error);
+                Helper.ShowMessageBox(e.CreateExeptionMessage(), MessageBoxType.Error);
                 return null;
             }
         }
@@ -352,7 +352,7 @@ namespace BelviVo.UI.Maps
                     // same warning several times.
                     if (!string.IsNullOrEmpty(projectex.LoadError))
                     {
-                        Helper.ShowMessage(projectex.LoadError + " ", MessageBoxType.Warning);
+                        Helper.ShowMessageBox(projectex.LoadError + " ", MessageBoxType.Warning);
                     }
                 }
 
@@ -558,7 +558,7 @@ namespace BelviVo.UI.Maps
             clearlistcommand.Click +=
                 (_s, _e) =>
                 {
-                    if (Helper.ShowQuestion(clearlistcommand.Text, null, MessageBoxDefaultButton.OK))
+                    if (Helper.AskCancel(clearlistcommand.Text, null, MessageBoxDefaultButton.OK))
                     {
                         QvxApp.Settings.Maps.RecentShown.Clear();
                     }

@@ -132,18 +132,18 @@ namespace BelviVo.UI.Routing
 
                 if (RouterDbFactory.CheckDeleteOldQmr(out var defilename))
                 {
-                    if (Helper.ShowQuestion(defilename, null, MessageBoxDefaultButton.OK))
+                    if (Helper.AskCancel(defilename, null, MessageBoxDefaultButton.OK))
                     {
                         string errormsg;
 
                         RouterDbFactory.DeleteOldQmr(out errormsg);
-                        Helper.ShowWarning(errormsg);
+                        Helper.ShowMessageBox(errormsg, MessageBoxType.Warning);
                     }
                 }
 
                 if (!RouterDbFactory.CheckIsThereAnyQmr(out var errormsg2))
                 {
-                    Helper.ShowWarning(errormsg2);
+                    Helper.ShowMessageBox(errormsg2, MessageBoxType.Warning);
                 }
             };
 

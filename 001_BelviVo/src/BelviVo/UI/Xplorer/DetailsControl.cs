@@ -501,7 +501,7 @@ namespace BelviVo.UI.Xplorer
             }
             catch (Exception ex)
             {
-                Helper.ReportException(ex);
+                Helper.ExceptionHandler(ex);
             }
             finally
             {
@@ -622,7 +622,7 @@ namespace BelviVo.UI.Xplorer
                 // the user must save manually.
                 _save = false;
                 afterChange(true, false);
-                Helper.ReportException(ex);
+                Helper.ExceptionHandler(ex);
             }
             finally { setDirty(_selection.Dirty); }
         }

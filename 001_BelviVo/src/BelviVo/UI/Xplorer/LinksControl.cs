@@ -110,7 +110,7 @@ namespace BelviVo.UI.Xplorer
         {
             if (_list.SelectedItem is LinkTreeGridItem gi)
             {
-                Helper.OpenUrl(gi.Link.Address);
+                Helper.OpenApp(gi.Link.Address);
                 return true;
             }
 
@@ -144,7 +144,7 @@ namespace BelviVo.UI.Xplorer
 
         void OpenLink(ListPresenterItem a)
         {
-            if (a is LinkTreeGridItem gi) Helper.OpenUrl(gi.Link.Address);
+            if (a is LinkTreeGridItem gi) Helper.OpenApp(gi.Link.Address);
         }
         
         void ShowInFolder(ListPresenterItem a)

@@ -125,7 +125,7 @@ namespace BelviVo.UI.Xplorer
             // is refused, and the user is told to close the preview first.
             if (_mapLayer != null)
             {
-                Helper.MsgBox( AppResources.ParameterMapCacheClosePreview, Eto.Forms.MessageBoxType.Warning);
+                Helper.ShowMessageBox( AppResources.ParameterMapCacheClosePreview, Eto.Forms.MessageBoxType.Warning);
                 return;
             }
 
@@ -172,7 +172,7 @@ namespace BelviVo.UI.Xplorer
         {
             var path = QvxApp.DatabaseFactory.GetTileCache(_map).GetConenction().DatabasePath;
             CopyPasteSelections.Init(FileEx.Create(path, QvxApp.DatabaseFactory), LanraVia.DragDrop.DropAction.Copy);
-            Helper.MsgBox("Map cache copied to clipboard.", Eto.Forms.MessageBoxType.Information);
+            Helper.ShowMessageBox("Map cache copied to clipboard.", Eto.Forms.MessageBoxType.Information);
         }
 
         async void startcachefillButton_Click(object sender, EventArgs e)

@@ -56,7 +56,7 @@ namespace BelviVo.UI.Xplorer
                     // is shown instead.
                     if (String.IsNullOrEmpty(path))
                     {
-                        Helper.ShowMessage(error, MessageBoxType.Warning);
+                        Helper.ShowMessageBox(error, MessageBoxType.Warning);
                         return;
                     }
                     QvxApp.CommandManager.ShowInFileExplorer(path);

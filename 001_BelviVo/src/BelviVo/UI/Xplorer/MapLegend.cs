@@ -102,13 +102,13 @@ namespace BelviVo.UI.Xplorer
                 if (url != e.Uri.OriginalString)
                 {
                     e.Cancel = true;
-                    Helper.OpenBrowser(e.Uri.AbsoluteUri);
+                    Helper.OpenApp(e.Uri.AbsoluteUri);
                 }
             };
             wv.OpenNewWindow += (s, e) =>
             {
                 e.Cancel = true;
-                Helper.OpenBrowser(e.Uri.AbsoluteUri);
+                Helper.OpenApp(e.Uri.AbsoluteUri);
             };
 
             return wv;

@@ -541,7 +541,7 @@ namespace BelviVo.UI.Xplorer
       }
       catch (Exception e)
       {
-        Helper.ShowErrorMessage(e, true);
+        Helper.ExceptionHandler(e, true);
       }
 
     }

@@ -384,7 +384,7 @@ namespace BelviVo.UI.Maps.Dialogs
 
 		        var text = LanraVia.Localization.AppResources.SelectTwoPointsInMap;
 
-				if (!Helper.Confirm(text, null, MessageBoxDefaultButton.OK))
+				if (!Helper.AskCancel(text, null, MessageBoxDefaultButton.OK))
 					return;
 				
 				_mapControl.DrawInMap.SelectRectangle(ac);

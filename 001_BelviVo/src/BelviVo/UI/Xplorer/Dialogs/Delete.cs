@@ -62,7 +62,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             if (QvxApp.MyLocationManager.IsActive)
                 if (selection.Any(m => m == QvxApp.MyLocationManager.TrackLog))
                 {
-                    Helper.ShowErrorMessage("it is not possible to delete the trace the locator is currently recording" + Environment.NewLine + Environment.NewLine + selection);
+                    Helper.ShowMessageBox("it is not possible to delete the trace the locator is currently recording" + Environment.NewLine + Environment.NewLine + selection, MessageBoxType.Error);
                     return;
                 }
 
@@ -145,7 +145,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             }
             catch (Exception excp)
             {
-                Helper.ReportException(excp, false);
+                Helper.ExceptionHandler(excp, false);
             }
             finally
             {

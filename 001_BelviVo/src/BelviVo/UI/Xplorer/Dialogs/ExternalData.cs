@@ -146,7 +146,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 // successful send within the same dialog.
                 if (selection.SentOk)
                 {
-                    if (!Helper.ShowQuestion(AppResources.DataWasSentAlready + Environment.NewLine + AppResources.QuestionSendAgain, null, MessageBoxDefaultButton.OK))
+                    if (!Helper.AskCancel(AppResources.DataWasSentAlready + Environment.NewLine + AppResources.QuestionSendAgain, null, MessageBoxDefaultButton.OK))
                         return;
                 }
 
