@@ -193,11 +193,11 @@ namespace BelviVo.UI
             }
         }
 
-        public void SetAllowed(kG.IVersion ver)
+        public void SetAllowed(kG.gJ0 ver)
         {
             // None means no restriction, and the page keeps its current state.
             if (Allowed == kG.Feature.None) return;
-                _ok = ver.IsAllowed(Allowed);
+                _ok = ver.tBxI(Allowed);
 
             if (Content != null)
                 Content.Enabled = _ok;

@@ -32,10 +32,10 @@ namespace BelviVo.UI
         /// </summary>
         public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
 
-        public void SetAllowed(kG.IVersion h)
+        public void SetAllowed(kG.gJ0 h)
         {
             if (Allowed == kG.Feature.None) { return; }
-            var show = h.IsAllowed(Allowed);
+            var show = h.tBxI(Allowed);
             Enabled = show;
             // MenuText may be null before a text is set; the null check skips the prefix then.
             MenuText = MenuText?.TogglePrefix(Helper._NoEntrySign, !show);

@@ -52,11 +52,11 @@ namespace BelviVo.UI
         /// </summary>
         public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); } }
 
-        public void SetAllowed(kG.IVersion h)
+        public void SetAllowed(kG.gJ0 h)
         {
             if (Allowed == kG.Feature.None) { return; }
             // Must be set before Enabled so the guarded setter takes the new value.
-            _ok = h.IsAllowed(Allowed);
+            _ok = h.tBxI(Allowed);
             Enabled = _ok;
             MenuText = MenuText?.TogglePrefix(Helper._NoEntrySign, !_ok);
         }

@@ -5,9 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using LanraVia;
 using LanraVia.Db;
 using Newtonsoft.Json;
+using BelviVo.UI.Common.Helper;
 using SylaNor.Maps.Source;
 using LanraVia.Pois;
 using LanraVia.Localization;
@@ -19,22 +21,22 @@ namespace BelviVo.UI.Xplorer
     /// Tree node for one category. Lists the category's records of a single datatype, restricted to
     /// what the running edition covers.
     /// </summary>
-    public class Table : ListPresenterTreeItem, ITreeItemsSort, kG.IFeatureFlags
+    public class Table : ListPresenterTreeItem, ITreeItemsSort, IGetLink
     {
         bool _allowed;
         static Eto.Drawing.Color _backColor;
         static Eto.Drawing.Color _foreColor;
-        public kG.Feature Allowed { get; set; }
-        public kG.Feature AllowedInitially { get; set; }
+        public Feature Allowed { get; set; }
+        public Feature AllowedInitially { get; set; }
         /// <summary>
         /// Sets whether this node is usable under the given version. Allowed == 0 means no edition
         /// restriction. Only tracks, routes, projects, drawings and maps may expand, and a
         /// disallowed node never expands. The property change lets the tree redraw it.
         /// </summary>
-        public void SetAllowed(kG.IVersion qvversion)
+        public void SetAllowed(gJ0 qvversion)
         {
             CanHaveTreeChildren = Datatype == eDatatypes.Track || Datatype == eDatatypes.Route || Datatype == eDatatypes.Project || Datatype == eDatatypes.Drawing || Datatype == eDatatypes.MapEx;
-            _allowed = Allowed == 0 || qvversion.IsAllowed(Allowed);
+            _allowed = Allowed == 0 || qvversion.tBxI(Allowed);
             if (!_allowed)
             {
                 CanHaveTreeChildren = false;
@@ -62,7 +64,7 @@ namespace BelviVo.UI.Xplorer
             RaisePropertyChanged();
         }
 
-        protected override Eto.Drawing.Image Icon => GridImages.GetDefaultImageForDataType(DbItemState.Normal, Datatype);
+        protected override Eto.Drawing.Image Icon => GridImages.GetImage(DbItemState.Normal, Datatype);
 
         /// <summary>
         /// An active category gets the active mark in front of its name. A disallowed one gets the
@@ -133,7 +135,7 @@ namespace BelviVo.UI.Xplorer
         {
             if (!_allowed)
             {
-                kG.IVersion ver = VersionInfo.GetVersions().FirstOrDefault(v => v.IsAllowed(Allowed));
+                gJ0 ver = KJF.USh().FirstOrDefault(v => v.tBxI(Allowed));
                 string s = string.Format(StringTable.Get(188522), Datatype, ver.Name);
                 return new List<string>() { s };
             }
