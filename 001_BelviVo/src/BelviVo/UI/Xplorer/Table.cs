@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using LanraVia;
 using LanraVia.Db;
 using Newtonsoft.Json;
-using BelviVo.UI.Common.Helper;
 using SylaNor.Maps.Source;
 using LanraVia.Pois;
 using LanraVia.Localization;
@@ -21,7 +19,7 @@ namespace BelviVo.UI.Xplorer
     /// Tree node for one category. Lists the category's records of a single datatype, restricted to
     /// what the running edition covers.
     /// </summary>
-    public class Table : ListPresenterTreeItem, ITreeItemsSort, IGetLink
+    public class Table : ListPresenterTreeItem, ITreeItemsSort, kG.IFeatureFlags
     {
         bool _allowed;
         static Eto.Drawing.Color _backColor;
@@ -64,7 +62,7 @@ namespace BelviVo.UI.Xplorer
             RaisePropertyChanged();
         }
 
-        protected override Eto.Drawing.Image Icon => GridImages.GetImage(DbItemState.Normal, Datatype);
+        protected override Eto.Drawing.Image Icon => GridImages.GetDefaultImageForDataType(DbItemState.Normal, Datatype);
 
         /// <summary>
         /// An active category gets the active mark in front of its name. A disallowed one gets the
