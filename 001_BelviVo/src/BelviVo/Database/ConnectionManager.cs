@@ -6,7 +6,6 @@ using Eto.Forms;
 using Imaging;
 using LanraVia;
 using LanraVia.Db;
-using QvX.Extensions;
 using LanraVia.Files;
 using LanraVia.Localization;
 using LanraVia.Search;
@@ -391,7 +390,7 @@ namespace BelviVo.Database
             // Set by UpdateRemoveButton to the top-level node of the selected connection.
             var node = RemoveConnectionCommand.CommandParameter as ListPresenterTreeItem;
 
-            if (Helper.Confirm(System.String.Format(AppResources.ConnRemove, node.Mark.Name), null, MessageBoxDefaultButton.OK))
+            if (Helper.AskCancel(System.String.Format(AppResources.ConnRemove, node.Mark.Name), null, MessageBoxDefaultButton.OK))
             {
                 //remove connection from all visible grids
                 foreach (XplorerControlWithToolbar xplorer in QvxApp.XplorerManager)

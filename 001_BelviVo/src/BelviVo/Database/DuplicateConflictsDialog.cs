@@ -3,12 +3,11 @@ using Eto.Forms;
 using Newtonsoft.Json;
 using QvLoc.Resources;
 using LanraVia.Db;
-using LanraVia.Db.DuplicateConflicts;
+using static LanraVia.Db.DuplicateConflicts;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
 using System;
 using System.Collections.Generic;
-using BelviVo.Theming;
 using Resources = QvLoc.Resources.Resources7;
 
 namespace BelviVo.Database
@@ -70,7 +69,7 @@ namespace BelviVo.Database
                  newnametextbox.Enabled = solution.Action == eAction.eActionRename;
              };
 
-            var c = StandardLayouts.VerticalSpacer(
+            var c = StandardLayouts.StdLayoutVLRStd(
                 
                 new Label() { Text= Resources.r0468 },
                 new Label() { Text = mark.Name },

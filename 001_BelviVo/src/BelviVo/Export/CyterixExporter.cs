@@ -59,7 +59,7 @@ namespace BelviVo.Export
             cyterix.Dispose();
         }
 
-        public Control FillControl()
+        public Control GetOptionControl()
         {
             int h = 80;
             // Zoom level limited to 0 through 18 in steps of 1.
@@ -67,7 +67,7 @@ namespace BelviVo.Export
             minlevelpicker.OnNewValue += (v) => { _minLevel = (int)minlevelpicker.Value; };
             var info = new LabelTextbox(AppResources.TextMapInfo, "", h);
             info.OnNewValue += tb => { _info = info.Text; };
-            StackLayout sl = StandardLayouts.GetStackPanelVert(minlevelpicker, StandardLayouts.GetStackPanelHorz(info));
+            StackLayout sl = StandardLayouts.StdLayoutVLRStd(minlevelpicker, StandardLayouts.StdLayoutV(info));
             sl.HorizontalContentAlignment = HorizontalAlignment.Stretch;
             var groupBox = new GroupBox() { Text = AppResources.TextVectorMap + " " + AppResources.AppBarOptionsText, Content=sl};
             return groupBox;

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using BelviVo.UI.Controls;
 
 //! \brief           Bedienprozeduren zum exportieren nach GPX
 
@@ -79,7 +80,7 @@ namespace BelviVo.Export
             parameter.Format = MarksExportFormat.Image;
 
             // Created once when the dialog opens, and every print click reuses this destination.
-            dest = DbExportWorker.CreateDestination(parameter, progress.ReportProgress, selection);
+            dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
 
             btnExport.Click += async (s, e) =>
             {
@@ -109,25 +110,25 @@ namespace BelviVo.Export
 
             // layout formatting ----------------------------------------------------------------------
 
-            var exportControlLayout = StandardLayouts.CreateHorizontalLayout(
+            var exportControlLayout = StandardLayouts.StdLayoutV(
 
                 btnExport,
                 progress,
                 new Padding(6, 0, 0, 0)
             );
 
-            var printLayout = StandardLayouts.CreateHorizontalLayout(
+            var printLayout = StandardLayouts.StdLayoutV(
 
                 printerSettings,
                 new Padding(6, 10 + 0, 0, 0)
             );
 
 
-            TableLayout dlgLayout = StandardLayouts.CreateVerticalLayout(
+            TableLayout dlgLayout = StandardLayouts.Table(
 
                 exportControlLayout,
                 printLayout,
-                dest.CreateOptionsControl(),
+                dest.GetOptionControl(),
                 new Padding(6)
             );
 
@@ -230,8 +231,8 @@ namespace BelviVo.Export
             {
                 // Photos always export as QVD and get no format picker.
                 parameter.Format = MarksExportFormat.QVD;
-                dest = DbExportWorker.CreateDestination(parameter, progress.ReportProgress, selection);
-                grpExportOptions.Content = dest.CreateOptionsControl();
+                dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
+                grpExportOptions.Content = dest.GetOptionControl();
 
                 filePicker.Purpose = dest.FileDialogPurpose;
 
@@ -239,7 +240,7 @@ namespace BelviVo.Export
                 // that.
                 btnOpenResult.Enabled = false;
 
-                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.CreateVerticalLayout(filePicker, stackGlebuPlatsbergen, btnOpenResult) };
+                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.StdLayoutVLRStd(filePicker, stackGlebuPlatsbergen, btnOpenResult) };
 
             }
             else
@@ -254,8 +255,8 @@ namespace BelviVo.Export
                 formatPicker.OnNewValue += (MarksExportFormat v) =>
                 {
                     parameter.Format = formatPicker.SelectedItem;
-                    dest = DbExportWorker.CreateDestination(parameter, progress.ReportProgress, selection);
-                    grpExportOptions.Content = dest.CreateOptionsControl();
+                    dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
+                    grpExportOptions.Content = dest.GetOptionControl();
 
                     filePicker.Purpose = dest.FileDialogPurpose;
 
@@ -267,7 +268,7 @@ namespace BelviVo.Export
 
                 formatPicker.SelectedItem = parameter.Format;
 
-                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.CreateVerticalLayout(formatPicker, filePicker, stackGlebuPlatsbergen, btnOpenResult) };
+                fileExportOptionStack = new GroupBox() { Text = AppResources.MenuFile, Content = StandardLayouts.StdLayoutVLRStd(formatPicker, filePicker, stackGlebuPlatsbergen, btnOpenResult) };
             }
 
             ButtonWithEnableControl btnExport = new ButtonWithEnableControl() { Text = StringTable.Get(184374) };
@@ -358,13 +359,13 @@ namespace BelviVo.Export
                 }
             };
 
-            var exportingControlPanel = StandardLayouts.CreateHorizontalLayout(
+            var exportingControlPanel = StandardLayouts.StdLayoutV(
                 btnExport,
                 progress,
                 new Padding(6)
             );
 
-            var finalPanel = StandardLayouts.CreateVerticalLayout(
+            var finalPanel = StandardLayouts.StdLayoutVLRStd(
                     fileExportOptionStack,
                     exportingControlPanel,
                     grpExportOptions,

@@ -1,5 +1,4 @@
 using System;
-using QvX.Settings;
 using BelviVo.Settings;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
@@ -98,8 +97,8 @@ namespace BelviVo.Live
             // Sets the button state once for the starting values, since the change handlers only
             // run on later edits.
             updateaction();
-            return StandardLayouts.Vertical(boolshare, new Eto.Forms.Label(), value1, value2, value3, value4,
-                new Eto.Forms.Label(), StandardLayouts.Centered(btnSendNow), progress);
+            return StandardLayouts.StdLayoutVLRStd(boolshare, new Eto.Forms.Label(), value1, value2, value3, value4,
+                new Eto.Forms.Label(), StandardLayouts.StdLayoutV(null, btnSendNow, null), progress);
         }
     }
 

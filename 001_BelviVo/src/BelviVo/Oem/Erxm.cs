@@ -1,13 +1,11 @@
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
-using QvX.Packages.QvFiles;
 using LanraVia.Search;
-using QvX.User;
 using BelviVo.Device.Retrieve;
 using BelviVo.Qvx;
 using BelviVo.UI.Map;

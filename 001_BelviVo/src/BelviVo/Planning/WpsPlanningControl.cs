@@ -2,9 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia.Db;
-using QvX.ViewModels;
 using SylaNor.Maps;
-using SylaNor.UI;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer;
 
@@ -29,6 +27,16 @@ namespace BelviVo.Planning
 		public IMarkEx MarkEx   { get; private set; }
 
 		DetailsControl  _details;
+
+		/// <summary>
+		/// The planning panel: the details of the mark being planned.
+		/// </summary>
+		public WpsPlanningControl()
+		{
+			Title = LanraVia.Localization.AppResources.TextNewWp;
+			_details = new DetailsControl(null, null, null);
+			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+		}
 
 
 		// IControl

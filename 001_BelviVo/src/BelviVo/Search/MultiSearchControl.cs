@@ -9,7 +9,6 @@ using LanraVia.Db;
 using LanraVia.Portal;
 using LanraVia.DragDrop;
 using LanraVia.Search;
-using QvXApp;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Xplorer;
@@ -19,7 +18,7 @@ using LanraVia.Localization;
 
 namespace BelviVo.Search
 {
-    public partial class MultiSearchControl : TableLayout, ISearchControl, IControl, IPresenterExtra, IDragDrop
+    public partial class MultiSearchControl : TableLayout, kG.ISelectionUpdater, IControl, IPresenterExtra, IDragDrop
     {
         private static Selection _currentSelection; // Selection aus ShowInMap
         internal ReportProgressControl _status;
@@ -62,6 +61,30 @@ namespace BelviVo.Search
             _currentSelection = selection;
             if (_instance != null)
                 _instance.SetDatabase(null);
+        }
+
+        /// <summary>
+        /// parameter gives the first search (the app's search settings without it); panel adds the
+        /// search menu of the search panel; db restricts the search to that database; extra
+        /// takes the result list's selection and menu instead of this control.
+        /// </summary>
+        public MultiSearchControl(SearchParameter parameter, bool panel = false, ViewModel db = null, IPresenterExtra extra = null, Control extraButton = null, EventHandler<GridCellFormatEventArgs> formatCell = null)
+        {
+            var p = parameter ?? QvxApp.Settings.Search.Parameter;
+            Title = AppResources.TextSearch;
+            _cellFormatHandler = formatCell;
+
+            _options = new SearchParameterControl(p, extraButton);
+            _options._searchButton.Click += ShowButton_Click;
+            CreateResultList(p, extra);
+            SetDatabase(db);
+
+            Spacing = new Size(0, 3);
+            if (panel)
+                Rows.Add(new TableRow(CreateSearchButton()));
+            Rows.Add(new TableRow(_options.UiControl));
+            Rows.Add(new TableRow(_resultList) { ScaleHeight = true });
+            Rows.Add(new TableRow(CreateStatus()));
         }
 
         internal SearchResults _results { get; private set; }
@@ -244,9 +267,9 @@ namespace BelviVo.Search
             // Column rules: Location is shown when not ordered by distance. Distance is shown when
             // ordered by distance and not CYTERIX. Info is shown only for CYTERIX.
             bool infoColumn = parameter.Where == TextEndings.CYTERIX;
-            _resultList.EnableColumn(AppResources.TextLocation, !_results.OrderByDist);
-            _resultList.EnableColumn(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
-            _resultList.EnableColumn(AppResources.Info, infoColumn);
+            _resultList.SetColumnVisibility(AppResources.TextLocation, !_results.OrderByDist);
+            _resultList.SetColumnVisibility(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
+            _resultList.SetColumnVisibility(AppResources.Info, infoColumn);
             if (_results.HasResult)
             {
                 PresentListSelection();
@@ -399,7 +422,7 @@ namespace BelviVo.Search
         {
             // After a change, only the given selection is reloaded in the list, not the whole
             // search.
-            await _resultList.reload(selection);
+            await _resultList.Refresh_First_Level_Nodes_From_Markex_List(selection);
         }
 
         public async Task UpdateAfterNew(Selection selection, bool fullDownload)

@@ -108,7 +108,7 @@ namespace BelviVo.Settings {
             // The reset handler rebuilds the style control after resetting, because the panel
             // would otherwise keep showing the old user styles.
             reset.Click += (a, b) => {
-                if (Helper.kYf("Reset user defined styles to default?")) {
+                if (Helper.AskCancel("Reset user defined styles to default?")) {
                     DefaultStyles.ResetUserStyles();
                     control = StyleControl.AWt(picker.SelectedValue);
                     panel.Content = control;
@@ -123,7 +123,7 @@ namespace BelviVo.Settings {
             // fills the panel with its first style control.
             picker.SelectedValue = _choice;
 
-            return StandardLayouts.U9A(l, picker, new Label(), panel, reset);
+            return StandardLayouts.StdLayoutVLRStd(l, picker, new Label(), panel, reset);
         }
 
         public Control CreateUserStylesPickerControl() {
@@ -175,7 +175,7 @@ namespace BelviVo.Settings {
                 // The height model group is hidden unless the account check returns true, but its
                 // controls are still created and bound.
                 GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.GXT() };
-                gb.Content = StandardLayouts.k9r(segmentstep, altfactorstep);
+                gb.Content = StandardLayouts.Table(segmentstep, altfactorstep);
                 return gb;
             }
         }
@@ -215,7 +215,7 @@ namespace BelviVo.Settings {
 
                 // A null list leaves both choices available; otherwise the first choice (New) is
                 // disabled and only the current map window can be picked.
-                List<bool> supported = QvxApp.ActualVersion.tBxI(kG.IJv.MultiMapwindows) ? null : new List<bool> { false, true };
+                List<bool> supported = QvxApp.ActualVersion.tBxI(kG.Feature.MultiMapwindows) ? null : new List<bool> { false, true };
                 var gr = new EnumSettingGroupboxControl<WhichWinEnum>(QvLoc.Resources.Resources7.r3403, this, nameof(WhichWin), new List<WhichWinEnum> { WhichWinEnum.New, WhichWinEnum.CurrentOverlay }, new List<string> { QvLoc.Resources.Resources7.r3405, AppResources.SettingCurrentMapwindow }, supported, Orientation.Vertical, wwcaction);
                 (gr.Content as StackLayout).Items.Add(ReplaceMainmapControl);
                 return gr;

@@ -1,7 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using kG;
-using MapsUI;
 using LanraVia;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
@@ -28,7 +27,7 @@ namespace BelviVo.UI
         /// <param name="usvg">Icon name from toolicons folder.</param>
         /// <param name="buttonTxt">Button-caption.</param>
         /// <param name="allowed">Level of allowance.</param>
-        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt, IJv allowed = IJv.None)
+        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt, Feature allowed = Feature.None)
         {
             kG.pya.KLDsXz();
             _ok = true;
@@ -41,12 +40,12 @@ namespace BelviVo.UI
                 checkedaction?.Invoke(Checked);
                 Button.Checked = Checked;
                 // Reports the menu text with 1 for checked and 0 for unchecked.
-                W70.o6H(W70.Qe6.Execute, MenuText, Checked ? 1 : 0);
+                UsageTracker.Track(UsageTracker.Category.Execute, MenuText, Checked ? 1 : 0);
             };
             Shortcut = shortcut;
             MenuText = caption;
             ToolTip = caption;
-            Image = IconFactory.T9T(usvg);
+            Image = IconFactory.GetToolbarIcon(usvg);
             // Button is made after the handler above is attached, so the handler must not run
             // during construction, or Button would still be null.
             Button = ToolbarExExtensions.hyw(this, buttonTxt);
@@ -91,9 +90,9 @@ namespace BelviVo.UI
             }
         }
 
-        public IJv Allowed { get; set; }
+        public Feature Allowed { get; set; }
 
-        public IJv AllowedInitially
+        public Feature AllowedInitially
         {
             set { Allowed = value; }
         }
@@ -103,7 +102,7 @@ namespace BelviVo.UI
         /// </summary>
         public void SetAllowed(gJ0 Membership)
         {
-            if (Allowed == IJv.None) return;
+            if (Allowed == Feature.None) return;
             _visible = Membership.fBxf(Allowed);
             _ok = Membership.tBxI(Allowed);
             Enabled = _ok;

@@ -391,7 +391,7 @@ public class MainWindow : Form
 
         // The OEM configuration is applied after all main menus are in place, so it sees the final
         // item list.
-        QvxApp.OemConfig.ApplyMenu(_mainMenu.Items);
+        QvxApp.OemConfig.CBxG(_mainMenu.Items);
 
         Menu = _mainMenu;
     }
@@ -527,7 +527,7 @@ public class MainWindow : Form
         _statusOffline = new Label() { Text = BuildInfo.Info };
 
         _status1 = new ReportProgressControl(false, false, true);
-        _mainStatusbar = StandardLayouts.HorizontalRow(new object[]
+        _mainStatusbar = StandardLayouts.StdLayoutV(new object[]
         {
             _statusSelection,
             _status1,

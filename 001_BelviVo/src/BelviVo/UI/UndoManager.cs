@@ -6,7 +6,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using BelviVo.UI.Icons;
 using QvxApp;
-using BelviVo.Base;
 using BelviVo.UI.Dialogs;
 
 namespace BelviVo.UI
@@ -45,6 +44,14 @@ namespace BelviVo.UI
 
         private partial class PreviousState
         {
+            public PreviousState(UndoAction undoaction, WhatsChanging whatschanging, Action<Selection> afterundoaction)
+            {
+                UndoAction = undoaction;
+                WhatsChanging = whatschanging;
+                AfterUndoAction = afterundoaction;
+                Selection = new Selection();
+            }
+
             public Selection Selection { get; set; }
             public UndoAction UndoAction{ get; set; }
             public WhatsChanging WhatsChanging { get; set; }
@@ -140,7 +147,7 @@ namespace BelviVo.UI
             {
                 Text = Localizations.Localizer.PUndo.Text,
                 Shortcut = CommandManager.ControlKey | Keys.Z,
-                Image = IconFactory.Get24x24PngIcon("Undo24", 0, 2),
+                Image = IconFactory.GetToolbarIcon("Undo24", 0, 2),
                 ToolbarGroup = Localizations.Localizer.HeaderEdit,
                 Enabled = false,
                 Allowed = QvxApp.QvxApp.MapsManager.WriteableDbs,

@@ -29,7 +29,7 @@ namespace BelviVo.UI.Calibration
 				catch (Exception ex)
 				{
 					info.Text = LanraVia.Localization.AppResources.TextInvalid;
-					Helper.ShowMessage(LanraVia.Localization.AppResources.TextException + ex.Message, MessageBoxType.Error);
+					Helper.ShowMessageBox(LanraVia.Localization.AppResources.TextException + ex.Message, MessageBoxType.Error);
 				}
 			};
 			_textBox.TextChanged += (s, e) =>
@@ -38,9 +38,9 @@ namespace BelviVo.UI.Calibration
 				info.Text = "";
 				OnNewValue?.Invoke(Value);
 			};
-			var check_panel = StandardLayouts.HMarginStackLayout(check, info, VerticalAlignment.Center, Padding.Empty);
+			var check_panel = StandardLayouts.StdLayoutV(check, info, VerticalAlignment.Center, Padding.Empty);
 
-			PickerControl = StandardLayouts.VMarginStackLayout(_textBox, check_panel,HorizontalAlignment.Left,new Padding(0,20,0,0));
+			PickerControl = StandardLayouts.StdLayoutVLRStd(_textBox, check_panel,HorizontalAlignment.Left,new Padding(0,20,0,0));
 		}
 
 		public Control PickerControl { get; private set; }

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.DefaultDbs;
+using static LanraVia.Db.DefaultDbs;
 using static LanraVia.Db.EnumsConsts;
 using LanraVia.Geo;
 using LanraVia.Localization;
@@ -17,7 +17,6 @@ using BelviVo.Settings;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Maps;
 using BelviVo.UI.Xplorer;
-using QvxItinero.Db;
 using SylaNor.Maps;
 using SylaNor.Maps.Source;
 
@@ -43,7 +42,7 @@ namespace BelviVo.UI.Map
                 MapControlWithToolbar mapsmanager = QvxApp.MapsManager.Active;
                 // Without the ChooseMaps feature the call falls back to MoreLayer.Gym and no
                 // search runs.
-                if (QvxApp.ActualVersion.tBxI(kG.IJv.ChooseMaps))
+                if (QvxApp.ActualVersion.tBxI(kG.Feature.ChooseMaps))
                 {
                     // Only the first loaded full map is used as the reference; it may be null,
                     // which the callees tolerate.
@@ -120,7 +119,7 @@ namespace BelviVo.UI.Map
                             // Equal indexes mean no step was possible, so the main map is not
                             // reloaded.
                             if (newindex != oldindex)
-                                QvxApp.MapsManager.Active.T4i(new Selection(result.Marks[newindex]), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+                                QvxApp.MapsManager.Active.ShowInMap(new Selection(result.Marks[newindex]), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
                         }
                     }
                 }
@@ -140,7 +139,7 @@ namespace BelviVo.UI.Map
             parameter.Filter = QvxApp.Settings.Search.AutoMapFilter;
             parameter.SelectInResults = mapex;
 
-            this.btnItemclick = new Button() { Image = IconFactory.T9T(LanraVia.hxK.gRK, 0, 2), Size = EtoHelper.ButtomImageSize, Style = LanraVia.hxK.QvP91b, Enabled = false };
+            this.btnItemclick = new Button() { Image = IconFactory.GetToolbarIcon(LanraVia.hxK.gRK, 0, 2), Size = EtoHelper.ButtomImageSize, Style = LanraVia.hxK.QvP91b, Enabled = false };
             btnItemclick.Click += OnItemButtonClick;
 
             // Without a loaded map, the standard map database is searched instead.

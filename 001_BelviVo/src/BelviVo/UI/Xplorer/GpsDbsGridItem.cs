@@ -15,6 +15,13 @@ namespace BelviVo.UI.Xplorer
     {
         GpsDevice _device;
 
+        public GpsDbsGridItem(GpsDevice device) : base(new GpsDeviceEx(device))
+        {
+            _device = device;
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
         public override string SortKey
         {
             get
@@ -29,7 +36,7 @@ namespace BelviVo.UI.Xplorer
         {
             get
             {
-                return IconFactory.GetImage(IconFactory.Gui.GpsReceiver);
+                return IconFactory.GetXplorerBitmap(IconFactory.Gui.GpsReceiver);
             }
         }
 

@@ -23,6 +23,18 @@ namespace BelviVo.UI.Xplorer
         public override string SortKey => "0";
 
         ListPresenter _ownerTree;
+
+        /// <summary>
+        /// Node of the connected GPS devices; it follows the device manager's list.
+        /// </summary>
+        public GpsDeviceList(GpsDeviceListItem item, ListPresenter ownertree) : base(new GpsDeviceListEx(item))
+        {
+            _ownerTree = ownertree;
+            CanHaveTreeChildren = true;
+            QvxApp.DeviceManager.OnDeviceListChanged += OnGpsProvidersChanged;
+            Expand();
+        }
+
         protected override async Task RefreshThis()
         {
             QvxApp.Diagnose.AddEvent("GpsDeviceList", LanraVia.Diagnose.EventType.Information, "Refreshing GPS devices", false);
@@ -36,7 +48,7 @@ namespace BelviVo.UI.Xplorer
             try
             {
                 // Collapse failures are ignored so the refresh below still runs.
-                Collapse();
+                Expanded = false;
             }
             catch (Exception)
             {
@@ -46,11 +58,11 @@ namespace BelviVo.UI.Xplorer
             await AddChildren();
 
             Expand();
-            _ownerTree.RefreshGridSorting(this, true);
+            _ownerTree.ReloadItem(this, true);
             await QvxApp.CommandManager.UpdateAfterChange(new Selection(MarkEx));
         }
 
-        protected override Image Icon => BelviVo.UI.Icons.IconFactory.GetImage("GpsDevice");
+        protected override Image Icon => BelviVo.UI.Icons.IconFactory.GetXplorerBitmap("GpsDevice");
 
         bool _hasqvma;
         protected override async Task AddChildren()

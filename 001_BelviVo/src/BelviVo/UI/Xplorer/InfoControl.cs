@@ -9,9 +9,7 @@ using System.Threading.Tasks;
 using static LanraVia.HelperX;
 using static LanraVia.Extensions;
 using LanraVia;
-using QvX.Utilities.WebServices;
 using System.Threading;
-using QvX.Forms;
 
 #pragma warning disable CS1591
 
@@ -78,7 +76,7 @@ namespace BelviVo.UI.Xplorer
                 _moreInfo = new MoreInfoNone();
             }
 
-            var layout = StandardLayouts.V(_moreInfo, lblComment, new StackLayoutItem(_info, HorizontalAlignment.Stretch, true), _htmlCommand);
+            var layout = StandardLayouts.StdLayoutVLRStd(_moreInfo, lblComment, new StackLayoutItem(_info, HorizontalAlignment.Stretch, true), _htmlCommand);
             Text = LanraVia.Localization.AppResources.Info;
             Content = layout;
         }
@@ -244,15 +242,15 @@ namespace BelviVo.UI.Xplorer
                 // refers to.
                 if (Original != null)
                 {
-                    return GridImages.FromMark(Original.Mark, "icon");
+                    return GridImages.GetImageFromState(Original.Mark, "icon");
                 }
 
                 if (Mark.IsStandardDb())
                 {
-                    return GridImages.Table(DbItemState.Closed, Mark, "standarddbnew");
+                    return GridImages.GetImageForFileItem(DbItemState.Closed, Mark, "standarddbnew");
                 }
 
-                return GridImages.FromMark(Mark);
+                return GridImages.GetDefaultImageIfNoIconOrExt(Mark);
             }
         }
 
@@ -332,7 +330,7 @@ namespace BelviVo.UI.Xplorer
                 if (CanHaveTreeChildren && !ContentUnknown)         // maybe it's not tree at all, but locations, placemarks etc
                 {
                     await AddChildren();
-                    tree.RefreshItem(this, true);
+                    tree.ReloadItem(this, true);
                 }
             }
             catch(Exception ex)

@@ -102,13 +102,13 @@ namespace BelviVo.UI.Xplorer
                 if (url != e.Uri.OriginalString)
                 {
                     e.Cancel = true;
-                    Helper.OpenBrowser(e.Uri.AbsoluteUri);
+                    Helper.OpenApp(e.Uri.AbsoluteUri);
                 }
             };
             wv.OpenNewWindow += (s, e) =>
             {
                 e.Cancel = true;
-                Helper.OpenBrowser(e.Uri.AbsoluteUri);
+                Helper.OpenApp(e.Uri.AbsoluteUri);
             };
 
             return wv;
@@ -249,7 +249,7 @@ namespace BelviVo.UI.Xplorer
             _showOnOpenCommand = new LabelCheckbox(AppResources.LegendShowOnLoad);
             _showOnOpenCommand.OnNewValue += OnShow;
 
-            return StandardLayouts.CreateVerticalLayout(
+            return StandardLayouts.StdLayoutVLRStd(
                 new StackLayoutItem(_panel, HorizontalAlignment.Stretch, true),
                 _showOnOpenCommand
              );

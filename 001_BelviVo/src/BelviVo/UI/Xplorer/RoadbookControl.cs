@@ -6,6 +6,7 @@ using LanraVia.Localization;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {
@@ -172,7 +173,7 @@ namespace BelviVo.UI.Xplorer
         {
         }
 
-        protected override Eto.Drawing.Image Icon => GridImages.Get(MarkEx.Mark);
+        protected override Eto.Drawing.Image Icon => GridImages.GetDefaultImageIfNoIconOrExt(MarkEx.Mark);
 
     }
 }

@@ -9,10 +9,8 @@ using Eto.Forms;
 
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.Schema;
 using LanraVia.Db.Style;
 using LanraVia.Geo;
-using QvX.Loctite.SAreas;
 using LanraVia.Maps;
 using LanraVia.Cyterix;
 using LanraVia.Xy;
@@ -295,7 +293,7 @@ namespace BelviVo.UI.Xplorer
       #endregion
 
 
-      tableLayout.Rows.Add(StandardLayouts.DetailsRow(CreateOptionsButton()));
+      tableLayout.Rows.Add(StandardLayouts.DVBox(CreateOptionsButton()));
 
       tableLayout.Rows.Add(new TableRow(
                         new TableCell(_panelGraph, true)
@@ -543,7 +541,7 @@ namespace BelviVo.UI.Xplorer
       }
       catch (Exception e)
       {
-        Helper.ShowErrorMessage(e, true);
+        Helper.ExceptionHandler(e, true);
       }
 
     }

@@ -5,7 +5,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Localization;
 using BelviVo.UI.Maps;
-using QvxLib.Settings;
 using SylaNor.Maps.Source;
 
 namespace BelviVo.UI.Xplorer.Dialogs
@@ -49,7 +48,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             // a map source.
             if (!MapSourceFactory.NI2(selection, out errorreason))
             {
-                Helper.mYq(errorreason, MessageBoxType.Warning);
+                Helper.ShowMessageBox(errorreason, MessageBoxType.Warning);
                 return;
             }
             BelviVo.UI.Maps.MapsManager qmman = QvxApp.MapsManager;
@@ -66,9 +65,9 @@ namespace BelviVo.UI.Xplorer.Dialogs
             Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.NM;
 
 
-            StackLayout stc1 = StandardLayouts.e9F(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);
+            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);
 
-            TableLayout tlMain = StandardLayouts.k9r(label1, stc1);
+            TableLayout tlMain = StandardLayouts.Table(label1, stc1);
             // Captured before the dialog opens, so a new map gets the detail that was visible when
             // the user asked, even if the view moves meanwhile.
             LanraVia.Geo.LocationArea currentmapdetail = qmman.Active._mapControlQvm3.CurrentVisibleMapDetail;
@@ -83,7 +82,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     qmman.CreateNew();
                 }
 
-                qmman.Active.T4i(selection, qsds);
+                qmman.Active.ShowInMap(selection, qsds);
             };
 
             // With asking switched off the action runs at once and no dialog is shown.
@@ -114,7 +113,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 String label1t = selection.ToString();
                 // Starts empty; it sits below the options as a spare line in the layout.
-                Label label1 = StandardLayouts.A9Y("");
+                Label label1 = StandardLayouts.Label("");
 
                 StackLayout stc1 = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, };
                 stc1.Items.Add(label1t);
@@ -123,7 +122,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 Action ac = delegate
                 {
-                    qmman.Active.T4i(selection, qsds);
+                    qmman.Active.ShowInMap(selection, qsds);
                 };
 
                 DialogEx de = new DialogEx(kG.lyn.QeBC(184504) + AppResources.TextShowInMap, QvLoc.Resources.Resources7.r2202, stc1, kG.lyn.QeBC(189722), ac);
