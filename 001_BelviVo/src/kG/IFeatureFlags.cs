@@ -10,7 +10,7 @@ namespace kG
         /// This property is write-only, so the initial value cannot be read back through it.
         /// </summary>
         Feature AllowedInitially { set; }
-        void SetAllowed(kG.IVersion version);
+        void SetAllowed(kG.gJ0 version);
     }
 
     /// <summary>

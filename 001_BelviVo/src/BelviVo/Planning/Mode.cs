@@ -3,18 +3,14 @@ using Eto.Forms;
 
 using LanraVia;
 using LanraVia.Db;
-using QvX.Qmz;
-using QvX.Directories;
 
 using SylaNor.Maps;
 
-using BelviVo.Workflows;
 
 using QvxUserShared.User;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI;
 using BelviVo.Planning;
-using LanraVia.Navi.Planning;
 using LanraVia.Maps.Projection;
 
 namespace BelviVo.Planning

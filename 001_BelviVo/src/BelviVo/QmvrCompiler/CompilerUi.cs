@@ -16,7 +16,6 @@ using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer.Dialogs;
-using QvxItinero;
 
 namespace BelviVo.QmvrCompiler
 {
@@ -57,7 +56,7 @@ namespace BelviVo.QmvrCompiler
 		{
 			StatusButtonEx button = new StatusButtonEx((s, e) => Helper.oY0(picker.SelectedItem))
 			{
-				Image = IconFactory.T9T(kG.lyn.QeBC(144158), 0, 2),
+				Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(144158), 0, 2),
 				ToolbarGroup = "",
 				ToolTip = AppResources.OpenXmlExtern,
 				Allowed = kG.Feature.QmvrCompiler
@@ -74,7 +73,7 @@ namespace BelviVo.QmvrCompiler
 			txtResults = new TextBoxReadonly();
 			if (!await RenderThemeFactory.RZj(start.ReportProgress))
 			{
-				Helper.mYq(kG.lyn.QeBC(183326), MessageBoxType.Information);
+				Helper.ShowMessageBox(kG.lyn.QeBC(183326), MessageBoxType.Information);
 				return;
 			}
 
@@ -132,12 +131,12 @@ namespace BelviVo.QmvrCompiler
 
 			txtResults.Text = string.Join(Environment.NewLine, files);
 
-			StackLayout layout = StandardLayouts.U9A(
+			StackLayout layout = StandardLayouts.StdLayoutVLRStd(
 				new StackLayoutItem(txtName, HorizontalAlignment.Stretch, false),
 				new StackLayoutItem(txtInfo, HorizontalAlignment.Stretch, false),
-				StandardLayouts.e9F(tmPicker, tmButton.Button),
-				StandardLayouts.e9F(rtPicker, rtButton.Button),
-				StandardLayouts.e9F(shps, delabels, enlabels, 5),
+				StandardLayouts.StdLayoutV(tmPicker, tmButton.Button),
+				StandardLayouts.StdLayoutV(rtPicker, rtButton.Button),
+				StandardLayouts.StdLayoutV(shps, delabels, enlabels, 5),
 				start,
 				new StackLayoutItem(txtResults, HorizontalAlignment.Stretch, true));
 
@@ -189,7 +188,7 @@ namespace BelviVo.QmvrCompiler
 					{
 						MapItem map = project._map;
 						map.Url = project.DbFile;
-						QvxApp.XplorerManager.InfoDialogs.fWT(new MapEx(map, null), null, kG.lyn.QeBC(191270), null, null, null);
+						QvxApp.XplorerManager.InfoDialogs.NewInfo(new MapEx(map, null), null, kG.lyn.QeBC(191270), null, null, null);
 					}
 				}
 				catch (Exception ex)

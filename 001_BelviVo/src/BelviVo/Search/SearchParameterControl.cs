@@ -4,6 +4,7 @@ using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 using BelviVo.UI;
+using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
 using LanraVia;
 using LanraVia.Localization;
@@ -124,7 +125,7 @@ namespace BelviVo.Search
             _expander = new ExpanderEx("Blendet alle Suchoptionen aus/ein", false, true)
             {
                 Header = new Label { Text = AppResources.FindOptions },
-                Content = StandardLayouts.CreateStackLayout(new Padding(0), 0, _pickWhat, _pickWhere, _pickCategorie, _pickCategorie2, new StackLayoutItem(_pickFilter, true), _radius)
+                Content = StandardLayouts.StdLayoutVLRStd(new Padding(0), 0, _pickWhat, _pickWhere, _pickCategorie, _pickCategorie2, new StackLayoutItem(_pickFilter, true), _radius)
             };
 
             UiControl = new TableLayout
@@ -134,7 +135,7 @@ namespace BelviVo.Search
                 Rows =
                 {
                     _expander,
-					StandardLayouts.CreateHStackLayout(new Padding(0), StandardLayouts.CreateVStackLayout(_searchterm), _searchButton, _extraButton, Colors.Yellow)
+					StandardLayouts.StdLayoutV(new Padding(0), StandardLayouts.StdLayoutVLRStd(_searchterm), _searchButton, _extraButton, Colors.Yellow)
                 }
             };
         }

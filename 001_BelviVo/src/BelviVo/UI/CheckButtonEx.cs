@@ -1,7 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using kG;
-using MapsUI;
 using LanraVia;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
@@ -46,7 +45,7 @@ namespace BelviVo.UI
             Shortcut = shortcut;
             MenuText = caption;
             ToolTip = caption;
-            Image = IconFactory.T9T(usvg);
+            Image = IconFactory.GetToolbarIcon(usvg);
             // Button is made after the handler above is attached, so the handler must not run
             // during construction, or Button would still be null.
             Button = ToolbarExExtensions.hyw(this, buttonTxt);

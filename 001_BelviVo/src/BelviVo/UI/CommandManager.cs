@@ -30,7 +30,7 @@ using BelviVo.UI;
 
 namespace BelviVo.UI
 {
-  public class CommandManager : IUpdater
+  public class CommandManager : kG.ISelectionUpdater
   {
     #region static
 
@@ -458,7 +458,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex);
+        Helper.ExceptionHandler(ex);
       }
     }
 
@@ -520,7 +520,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex);
+        Helper.ExceptionHandler(ex);
         return false;
       }
     }
@@ -572,7 +572,7 @@ namespace BelviVo.UI
     {
       if (Selection.IsInternalLayer)
       {
-        QvxApp.XplorerManager.InfoDialogs.Edit(Selection);
+        QvxApp.XplorerManager.InfoDialogs.ShowInfo(Selection);
       }
       else if (_focussedControl == SelectionCreator.MapSelectionCreator && Selection.IsNewMark)
       {
@@ -583,11 +583,11 @@ namespace BelviVo.UI
           QvxApp.MapsManager.Active.ShowInMap(s, Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
         };
         var ss = Selection.ToWaypointsIfPois();
-        QvxApp.XplorerManager.InfoDialogs.Edit(ss, aftersave);
+        QvxApp.XplorerManager.InfoDialogs.ShowInfo(ss, aftersave);
       }
       else
       {
-        QvxApp.XplorerManager.InfoDialogs.Edit(Selection);
+        QvxApp.XplorerManager.InfoDialogs.ShowInfo(Selection);
       }
 
     }
@@ -618,7 +618,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex.Message, MessageBoxType.Error);
+        Helper.ShowMessageBox(ex.Message, MessageBoxType.Error);
       }
     }
 
@@ -697,9 +697,9 @@ namespace BelviVo.UI
 
     #region UpdateChange, UpdateNew, Unit changed
 
-    List<IUpdater> _moreUpdater = new List<IUpdater>();
+    List<kG.ISelectionUpdater> _moreUpdater = new List<kG.ISelectionUpdater>();
 
-    public void AddUpdater(IUpdater updater)
+    public void AddUpdater(kG.ISelectionUpdater updater)
     {
       // Registering the same updater twice has no effect, so each updater is notified once per
       // change.
@@ -708,7 +708,7 @@ namespace BelviVo.UI
         _moreUpdater.Add(updater);
       }
     }
-    public void RemoveUpdater(IUpdater updater)
+    public void RemoveUpdater(kG.ISelectionUpdater updater)
     {
       if (_moreUpdater.Contains(updater))
       {
@@ -825,7 +825,7 @@ namespace BelviVo.UI
       var ok = LanraVia.Navi.Profiles.Profile.IsOk(routex.Profile, out error);
       if (!ok)
       {
-        Helper.ShowMessage(markex.Mark.Name + ": " + error, MessageBoxType.Warning);
+        Helper.ShowMessageBox(markex.Mark.Name + ": " + error, MessageBoxType.Warning);
         return;
       }
 
@@ -861,9 +861,9 @@ namespace BelviVo.UI
       else
       {
         if (res.IsError)
-          Helper.ShowMessage(markex.Mark.Name + ": " + res.Error.Message, MessageBoxType.Warning);
+          Helper.ShowMessageBox(markex.Mark.Name + ": " + res.Error.Message, MessageBoxType.Warning);
         else
-          Helper.ShowMessage(markex.Mark.Name + ": " + res.ResultSummary, MessageBoxType.Warning);
+          Helper.ShowMessageBox(markex.Mark.Name + ": " + res.ResultSummary, MessageBoxType.Warning);
         // On failure the last undo entry is applied. For RemoveRouteWaypoints this is the snapshot
         // taken before the waypoints were removed.
         Application.Instance.Invoke(() =>

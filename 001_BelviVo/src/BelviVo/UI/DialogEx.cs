@@ -79,7 +79,7 @@ namespace BelviVo.UI
                 Padding = Padding.Empty
             };
 
-            st.Rows.Add(new TableRow(StandardLayouts.GetNiceSectionTitle(description)));
+            st.Rows.Add(new TableRow(StandardLayouts.Control(description)));
             // Only the content row scales, so resizing grows the content while the heading and
             // button bar keep their height.
             st.Rows.Add(new TableRow(content) { ScaleHeight = true });
@@ -89,7 +89,7 @@ namespace BelviVo.UI
         }
 
         public void ShowExtraLink(string text, string link) { 
-            _extraLink.Click += (s, e1) => Helper.OpenUrl(link);
+            _extraLink.Click += (s, e1) => Helper.OpenApp(link);
             _extraLink.Text = text;
             _extraLink.Visible = true;
         }

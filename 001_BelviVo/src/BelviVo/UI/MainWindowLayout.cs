@@ -68,7 +68,7 @@ namespace BelviVo.UI
          // for the button border. Example: 32 at a factor of 1.5 gives 52.
          previewbutton.Size = new Eto.Drawing.Size((int) ((int) v * EtoHelper.ScreenDpiFactor + 4f), (int)((int)v * EtoHelper.ScreenDpiFactor + 4f));
          if (!restartmessage)
-         Helper.ShowMessage(string.Format(AppResources.PleaseRestartAppSetting, StaticSettings.ToolbarButtonSizeTag));
+         Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, StaticSettings.ToolbarButtonSizeTag));
          restartmessage = true;
        };
       var pickerbuttonsize = new PickerSettingControl<int>(AppResources.SizeToolbarButtons, this, StaticSettings.ToolbarButtonSizeTag,
@@ -77,7 +77,7 @@ namespace BelviVo.UI
         ,  0, // Value to use if nothing else was set by user.
         widthview, heightview, act);
 
-      var panel = StandardLayouts.Horizontal(pickerbuttonsize, previewbutton, new Padding(0), Colors.GreenYellow);
+      var panel = StandardLayouts.StdLayoutV(pickerbuttonsize, previewbutton, new Padding(0), Colors.GreenYellow);
       // A fixed height keeps the row from growing when the preview button grows to the largest
       // size.
       panel.Height = 36;

@@ -2,7 +2,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using BelviVo.UI.Icons;
 using LanraVia.Localization;
-using QvXLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -21,14 +21,12 @@ using static LanraVia.Db.DbExtensions;
 using Command = Eto.Forms.Command;
 using MenuItem = Eto.Forms.MenuItem;
 using SeparatorMenuItem = Eto.Forms.SeparatorMenuItem;
-using Graphics = System.Drawing.Graphics;
 using static BelviVo.UI.Xplorer.PresenterExtensions;
-using BelviVo.UI.Xplorer.Forms;
 using static LanraVia.Db.EnumsConsts;
 
 namespace BelviVo.UI.Maps
 {
-  public partial class ProjectManagerControl : TableLayout, IPresenter, IPresenterExtra, IControl, IDragDrop
+  public partial class ProjectManagerControl : TableLayout, kG.ISelectionUpdater, IPresenterExtra, IControl, IDragDrop
   {
     internal static string _internal = "#Internal#";
     public static ProjectManagerControl Instance  { get; set; }
@@ -49,6 +47,19 @@ namespace BelviVo.UI.Maps
     private Label _projectLabel;
     ProjectEx _project = null;
     private bool _dirty = false;
+
+    /// <summary>
+    /// The panel: its button bar above the tree of the map windows and their layers.
+    /// </summary>
+    public ProjectManagerControl(MapsManager mapsManager)
+    {
+      _mapsManager = mapsManager;
+      _tree = new ListPresenter(SelectionCreator.TreegridView, this, this, true, true, false, null, _tree_DataStoreChanged) { ShowHeader = false };
+      _tree.Columns.Add(new PresenterGridColumn { DataCell = new CheckboxImageTextCell(), HeaderText = "Data" });
+      Rows.Add(new TableRow(CreateButtons()));
+      Rows.Add(new TableRow(_tree) { ScaleHeight = true });
+      RefreshDisplay();
+    }
 
     private void _tree_DataStoreChanged(object sender, GridCellFormatEventArgs e)
     {
@@ -82,13 +93,13 @@ namespace BelviVo.UI.Maps
       }
       else if (selection.IsBasicDatabaseMark || QvxApp.Settings.Maps.PMTreemodeDatatype)
       {
-        await _tree.SelectItems(selection);
+        await _tree.SelectSelection(selection);
 
         // POI source children are category rows that keep a reference to their source; they are
         // pointed at the updated mark.
         foreach (var markEx in selection.Where(m => m.IsPoiSource()))
         {
-          var pmItem = _tree.GetPresenterItem(markEx, false)?.Result;
+          var pmItem = _tree.GetTreeItemFromMarkEx(markEx, false)?.Result;
           if (pmItem != null)
             foreach (ListPresenterItem child in pmItem.Children)
               child.MarkEx = markEx;
@@ -336,7 +347,7 @@ namespace BelviVo.UI.Maps
         };
         menu.Items.Add(byDatasource);
         var collapseproject = new ButtonMenuItem() { Text = AppResources.TextCollapseAll };
-        collapseproject.Click += (object sender, EventArgs e) => _tree.CollapseAll();
+        collapseproject.Click += (object sender, EventArgs e) => _tree.CollapseAllFirstLevelItems();
 
         menu.Items.Add(new SeparatorMenuItem());
         menu.Items.Add(collapseproject);

@@ -9,12 +9,10 @@ using LanraVia.Files;
 using LanraVia.Db;
 using BelviVo.Database;
 using static LanraVia.Db.EnumsConsts;
-using Eto.CustomControls;
 using System.Threading;
 using System.Threading.Tasks;
 using SkiaSharp;
 using System.Collections.ObjectModel;
-using Eto.ExtendedControls;
 using kG;
 
 namespace BelviVo.UI.Xplorer
@@ -24,10 +22,20 @@ namespace BelviVo.UI.Xplorer
         private LanraVia.Db.FileItem _fileItem;
 
         /// <summary>
+        /// Tree node of a database file; its tables are loaded when it is expanded.
+        /// </summary>
+        public Database(LanraVia.Db.FileItem fileitem) : base(new FileEx(fileitem, null, QvxApp.DatabaseFactory))
+        {
+            _fileItem = fileitem;
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
+        /// <summary>
         /// A view model that reports it cannot be used shows the closed icon, which takes priority
         /// over the expanded state.
         /// </summary>
-        protected override Image Icon => GridImages.GetFileItemImage(MarkEx.Viewmodel != null && MarkEx.Viewmodel.CantUse ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal, _fileItem, _fileItem.IsStandardDb ? lyn.QeBC(166558) : "");
+        protected override Image Icon => GridImages.GetImageForFileItem(MarkEx.Viewmodel != null && MarkEx.Viewmodel.CantUse ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal, _fileItem, _fileItem.IsStandardDb ? lyn.QeBC(166558) : "");
         /// <summary>
         /// The prefix is added only for standard databases, so they sort apart from the other
         /// databases of the same folder.
@@ -97,7 +105,7 @@ namespace BelviVo.UI.Xplorer
                     // so the order of these two steps does not change the result.
                     if (_sortColumn != null)
                     {
-                        cats = _sortColumn.SortListByColumn(cats);
+                        cats = _sortColumn.Sort(cats);
                     }
                     if (!string.IsNullOrEmpty(QueryFilter))
                     {
@@ -153,6 +161,19 @@ namespace BelviVo.UI.Xplorer
     public partial class Folder : ListPresenterTreeItem, ITreeItemsSort
     {
         private FolderItem _folderItem;
+
+        /// <summary>
+        /// Tree node of a folder; its subfolders and database files are loaded when it is
+        /// expanded.
+        /// </summary>
+        public Folder(FolderItem folderitem) : base(new FolderEx(folderitem, QvxApp.DatabaseFactory))
+        {
+            _folderItem = folderitem;
+            _folderFound = Directory.Exists(folderitem.Source);
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
         public override string SortKey => lyn.QeBC(168972) + (_folderItem.Name == ConnectionManager.RootConnection.Name ? "" : _folderItem.Name);
 
         private bool _folderFound;
@@ -163,8 +184,8 @@ namespace BelviVo.UI.Xplorer
                 // A folder whose path did not exist at the last cursor load shows as closed,
                 // whatever its expanded state.
                 var state = !_folderFound ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal;
-                if (_folderItem.Connection != null) return GridImages.GetConnectionImage(state, _folderItem.Connection);
-                return GridImages.GetFileItemImage(state,
+                if (_folderItem.Connection != null) return GridImages.GetImageForLacation(state, _folderItem.Connection);
+                return GridImages.GetImageForFileItem(state,
                     _folderItem, null);
             }
         }
@@ -232,7 +253,7 @@ namespace BelviVo.UI.Xplorer
                     // they can be mixed rather than folders first.
                     if (_sortColumn != null)
                     {
-                        lst = _sortColumn.SortListByColumn(lst).ToList();
+                        lst = _sortColumn.Sort(lst).ToList();
                     }
                     if (!string.IsNullOrEmpty(QueryFilter))
                     {
@@ -269,7 +290,7 @@ namespace BelviVo.UI.Xplorer
 
         private IMark _record;
         private eDatatypes _parentDatatype;
-        protected override Image Icon => GridImages.GetMarkImage(DbItemState.Normal, MarkEx.Mark);
+        protected override Image Icon => GridImages.GetDefaultImageForDataType(DbItemState.Normal, MarkEx.Mark);
 
         public override List<GridColumn> GetColumns()
         {

@@ -125,7 +125,7 @@ namespace BelviVo.UI.Xplorer
             // is refused, and the user is told to close the preview first.
             if (_mapLayer != null)
             {
-                Helper.MsgBox( AppResources.ParameterMapCacheClosePreview, Eto.Forms.MessageBoxType.Warning);
+                Helper.ShowMessageBox( AppResources.ParameterMapCacheClosePreview, Eto.Forms.MessageBoxType.Warning);
                 return;
             }
 
@@ -172,7 +172,7 @@ namespace BelviVo.UI.Xplorer
         {
             var path = QvxApp.DatabaseFactory.GetTileCache(_map).GetConenction().DatabasePath;
             CopyPasteSelections.Init(FileEx.Create(path, QvxApp.DatabaseFactory), LanraVia.DragDrop.DropAction.Copy);
-            Helper.MsgBox("Map cache copied to clipboard.", Eto.Forms.MessageBoxType.Information);
+            Helper.ShowMessageBox("Map cache copied to clipboard.", Eto.Forms.MessageBoxType.Information);
         }
 
         async void startcachefillButton_Click(object sender, EventArgs e)
@@ -343,7 +343,7 @@ namespace BelviVo.UI.Xplorer
                         stepperMinLevel,
                         stepperMaxLevel,
                         stepperRadius,
-                        StandardLayouts.HCenter(_startcachefillButton),
+                        StandardLayouts.StdLayoutV(null, _startcachefillButton, null),
                         _progress
                     }
                 }
@@ -379,7 +379,7 @@ namespace BelviVo.UI.Xplorer
                     Spacing = 3,
                     Items = {
                         pickCache,
-                        StandardLayouts.HCenter(_cacheinfoButton, _deletecacheButton, 6) ,
+                        StandardLayouts.StdLayoutV(null, _cacheinfoButton, _deletecacheButton, 6, null) ,
                         _cacheinfoLabel
                     }
                 }

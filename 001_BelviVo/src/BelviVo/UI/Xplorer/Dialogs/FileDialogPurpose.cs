@@ -2,11 +2,8 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.Queries;
 using BelviVo.Export;
 using BelviVo.Settings;
-using BelviVo.UI.Key;
-using BelviVo.UI.MessageBoxes;
 using SylaNor.Maps.Export;
 using QvxUserShared.User;
 
