@@ -357,6 +357,45 @@ namespace kG
             return newBmp;
         }
 
+        /// <summary>
+        /// The image scaled so that its longer side is size pixels.
+        /// </summary>
+        public global::kG.RasterImage mS(int size)
+        {
+            return this.Scale((double)size / global::System.Math.Max(this.Width, this.Height));
+        }
+
+        /// <summary>
+        /// The image turned counter-clockwise by angle degrees in quarter turns (90, 180, 270);
+        /// width and height change places for 90 and 270.
+        /// </summary>
+        public global::kG.RasterImage OY(double angle)
+        {
+            int turns = ((int)global::System.Math.Round(angle / 90.0) % 4 + 4) % 4;
+            if (turns == 0)
+            {
+                return this;
+            }
+
+            int w = this.Width;
+            int h = this.Height;
+            global::kG.VGP<byte>[,] turned = turns == 2 ? new global::kG.VGP<byte>[h, w] : new global::kG.VGP<byte>[w, h];
+            for (int y = 0; y < h; y++)
+            {
+                for (int x = 0; x < w; x++)
+                {
+                    if (turns == 1)
+                        turned[w - 1 - x, y] = this.Pixels[y, x];
+                    else if (turns == 2)
+                        turned[h - 1 - y, w - 1 - x] = this.Pixels[y, x];
+                    else
+                        turned[x, h - 1 - y] = this.Pixels[y, x];
+                }
+            }
+
+            return new global::kG.RasterImage(turned);
+        }
+
         public global::kG.RasterImage Rotate(double angle)
         {
             // The output keeps the source size, so content rotated outside this size is not kept.

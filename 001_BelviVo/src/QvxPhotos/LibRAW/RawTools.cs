@@ -47,7 +47,7 @@ namespace QvxPhotos.LibRAW
                 }
 
                 rimage = new RasterImage((int)image.width, (int)image.height);
-                using (INativeBuffer<BufferPointer<byte>> dBmp = BufferFactory.GHq<BufferPointer<byte>>(rimage.TP()))
+                using (INativeBuffer<BufferPointer<byte>> dBmp = BufferFactory.GHq<BufferPointer<byte>>(rimage.Pixels))
                 {
                     IntPtr bmpData = dBmp.ImageData;
                     System.Runtime.InteropServices.Marshal.Copy(bytes.ToArray(), 0, bmpData, (int)image.data_size);

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Text;
 using Imaging;
 using kG;
+using MetadataExtractor;
+using JpegEncoder = kG.tdm;
 
 namespace QvxPhotos.MediaDataExtractor
 {
@@ -100,16 +102,16 @@ namespace QvxPhotos.MediaDataExtractor
                         }
                     }
                     RasterImage q = array != null ? new RasterImage(array) : null;
-                    if (q != null && q.TP() != null)
+                    if (q != null && q.Pixels != null)
                     {
                         if (thumbDir.TryGetInt32(MetadataExtractor.Formats.Exif.ExifDirectoryBase.TagOrientation, out int orient))
                         {
                             photo.PhotoDataEx.Rotation = orient == 8 ? 90 : orient == 6 ? 270 : orient == 3 ? 180 : 0;
                             q = q.OY(photo.PhotoDataEx.Rotation);
                         }
-                        photo.Thumb512 = JpegEncoder.odR(q.TP(), 95);
-                        photo.Thumb128 = JpegEncoder.odR(q.mS(128).TP(), 95);
-                        photo.Thumb32 = JpegEncoder.odR(q.mS(32).TP(), 95);
+                        photo.Thumb512 = JpegEncoder.odR(q.Pixels, 95);
+                        photo.Thumb128 = JpegEncoder.odR(q.mS(128).Pixels, 95);
+                        photo.Thumb32 = JpegEncoder.odR(q.mS(32).Pixels, 95);
                         photo.Symbol = LanraVia.Extensions.ArrayToBase64String(photo.Thumb128);
                     }
                 }
