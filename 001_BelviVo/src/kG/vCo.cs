@@ -8,8 +8,8 @@ namespace kG
     {
         /// <summary>
         /// A new grid of TDst from source: mirrored for Vertical and Horizontal; for Format32bppArgb
-        /// each pixel of byte channels (grey, red-green-blue as oGH, or four channels) becomes
-        /// blue, green, red, alpha, opaque where the source has no alpha.
+        /// each pixel of byte channels (grey, three or four) becomes 32 bits with its bytes in the
+        /// same order (blue, green, red as in a 24-bit bitmap), opaque where the source has no alpha.
         /// </summary>
         public static TDst[,] AHb<TDst>(Array source, sC4 mode) where TDst : struct
         {
@@ -52,7 +52,7 @@ namespace kG
                     if (channels == 1)
                         pixels[y, x] = new VGP<byte>(raw[i], raw[i], raw[i], 255);
                     else if (channels == 3)
-                        pixels[y, x] = new VGP<byte>(raw[i + 2], raw[i + 1], raw[i], 255);
+                        pixels[y, x] = new VGP<byte>(raw[i], raw[i + 1], raw[i + 2], 255);
                     else
                         pixels[y, x] = new VGP<byte>(raw[i], raw[i + 1], raw[i + 2], raw[i + 3]);
                 }
