@@ -288,7 +288,7 @@ namespace SylaNor.Maps.Export
         {
             get
             {
-                if (What == ExportWhat.NoArea) return true;
+                if (What == ExportWhat.Screenshot) return true;
                 if (What == ExportWhat.CurrentMapDetail) return true;
                 if (What == ExportWhat.CurrentSelection) return true;
                 if (What == ExportWhat.SelectWithRectangle) return true;
