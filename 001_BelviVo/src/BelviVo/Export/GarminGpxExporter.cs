@@ -4,7 +4,7 @@ using LanraVia.Db;
 using ZensaLix.Usb;
 using LanraVia.Localization;
 using LanraVia.Gps;
-using QvxApp;
+using static BelviVo.QvxApp;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
 using System;

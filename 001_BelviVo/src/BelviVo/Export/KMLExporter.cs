@@ -4,7 +4,6 @@ using QvX.DataBuildClient;
 using LanraVia.Db;
 using LanraVia.Export;
 using LanraVia.Xml;
-using QvxApp;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
 using System;

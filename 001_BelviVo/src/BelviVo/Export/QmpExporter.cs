@@ -8,7 +8,6 @@ using LanraVia.Export;
 using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Xml;
-using QvxApp.StyleFactory;
 using BelviVo.UI;
 using BelviVo.UI.Cloud;
 using BelviVo.UI.Xplorer.Authorization;

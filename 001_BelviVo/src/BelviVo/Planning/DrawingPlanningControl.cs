@@ -7,7 +7,6 @@ namespace BelviVo.Planning
     using LanraVia;
     using LanraVia.Db;
     using LanraVia.Localization;
-    using QvxApp.UI.Xplorer;
     using BelviVo.UI;
     using BelviVo.UI.Xplorer;
 

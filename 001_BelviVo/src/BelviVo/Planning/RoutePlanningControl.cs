@@ -8,8 +8,6 @@ namespace BelviVo.Planning
     using LanraVia.Db;
     using LanraVia.Localization;
     using LanraVia.Navi.Profiles;
-    using QvxApp.UI.Xplorer;
-    using QvxApp;
     using BelviVo.UI.Xplorer;
     using BelviVo.UI;
 

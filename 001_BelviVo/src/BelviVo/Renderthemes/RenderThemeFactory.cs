@@ -10,7 +10,7 @@ namespace BelviVo.Renderthemes
     using System.IO;
     using LanraVia.Db;
     using LanraVia.Files;
-    using QvxApp;
+    using static BelviVo.QvxApp;
     using LanraVia;
     using System.Linq;
     using System.IO.Compression;

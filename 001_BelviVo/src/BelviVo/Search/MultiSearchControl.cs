@@ -9,7 +9,6 @@ using LanraVia.Db;
 using LanraVia.Portal;
 using LanraVia.DragDrop;
 using LanraVia.Search;
-using QvXApp;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Xplorer;

@@ -46,7 +46,7 @@ namespace BelviVo.Settings {
         /// changes only after the app restarts.
         /// </summary>
         void ValueChangedAction(object arg1, object arg2) {
-            QvxApp.QvxApp.Settings.SetCulture(Culture);
+            QvxApp.Settings.SetCulture(Culture);
             Helper.mYq(string.Format(AppResources.PleaseRestartAppSetting, AppResources.Language+": "+Culture), MessageBoxType.Information);
         }
 

@@ -16,7 +16,6 @@ using LanraVia.Localization;
 using LanraVia.Maps;
 using LanraVia.Portal;
 
-using QvxApp;
 
 using BelviVo.Settings.Controls;
 using BelviVo.UI;

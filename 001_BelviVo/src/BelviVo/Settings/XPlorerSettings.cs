@@ -13,7 +13,6 @@ using BelviVo.Settings.Controls;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.ListColumns;
 
-using QvxApp;
 namespace BelviVo.Settings {
     public class XPlorerSettings {
         public List<string> Connections { get; set; }

@@ -14,7 +14,6 @@ using LanraVia.Dems;
 using LanraVia.Maps;
 using LanraVia.Db.Statistic;
 using LanraVia.Localization;
-using QvxApp = BelviVo.UI.QvxApp;
 using qa = BelviVo;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Maps;

@@ -61,7 +61,7 @@ namespace BelviVo.UI
         /// </summary>
         private static void OnDialogClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            QvxApp.NrF(false);
+            QvxApp.SaveSettings(false);
         }
 
         public MainSettings(Settings.Settings settings, int tabindex)

@@ -12,7 +12,7 @@ using Eto.Forms;
 using System.Threading.Tasks;
 using Eto.Drawing;
 using LanraVia.Files;
-using QvxApp;
+using static BelviVo.QvxApp;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI.Xplorer.Dialogs;
 using LanraVia.Localization;
@@ -189,7 +189,7 @@ namespace BelviVo.UI
 				foreach (string filename in filenames)
 				{
 					// Copy to relevant import folder
-					string targetfile = Path.Combine(App.SymbolsDir, Path.GetFileName(filename));
+					string targetfile = Path.Combine(SymbolsDir, Path.GetFileName(filename));
 					// Files go into the shared symbols folder under their own file names. The set
 					// is then refreshed and redrawn so the new files appear.
 					FileOperations.CopyFile(filename, targetfile, false, false);

@@ -5,7 +5,6 @@ using LanraVia.Db;
 using Eto.Drawing;
 using Eto.Forms;
 using BelviVo.UI.Icons;
-using QvxApp;
 using BelviVo.Base;
 using BelviVo.UI.Dialogs;
 
@@ -78,11 +77,11 @@ namespace BelviVo.UI
 
                     case UndoAction.Delete:
                         sel.Delete(DeleteMode.Complete);
-                        await QvxApp.QvxApp.CommandManager.UpdateAfterDelete(sel);
+                        await QvxApp.CommandManager.UpdateAfterDelete(sel);
                         break;
                     case UndoAction.UnmarkDelete:
                         sel.Restore();
-                        await QvxApp.QvxApp.CommandManager.UpdateAfterNew(sel, false);
+                        await QvxApp.CommandManager.UpdateAfterNew(sel, false);
                         break;
 
                     case UndoAction.SaveAsNew:
@@ -91,11 +90,11 @@ namespace BelviVo.UI
                         // overwriting existing rows.
                         sel.ForEach(m => m.Mark.Id = 0);
                         await sel.Save(true);
-                        await QvxApp.QvxApp.CommandManager.UpdateAfterNew(sel, false);
+                        await QvxApp.CommandManager.UpdateAfterNew(sel, false);
 
                         if (pt.UndoAction == UndoAction.SaveAsNewAndShowInMap)
                         {
-                            QvxApp.QvxApp.MapsManager.Active.ShowInMap(sel, Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                            QvxApp.MapsManager.Active.ShowInMap(sel, Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
                         }
 
                         break;
@@ -107,12 +106,12 @@ namespace BelviVo.UI
                         {
                             await sel.Save(true);
                         }
-                        await QvxApp.QvxApp.CommandManager.UpdateAfterChange(sel, null, WhatsChanging.GeometryEdit);
+                        await QvxApp.CommandManager.UpdateAfterChange(sel, null, WhatsChanging.GeometryEdit);
                         break;
 
                     case UndoAction.RestoreInfo:
                         await sel.Save(false);
-                        await QvxApp.QvxApp.CommandManager.UpdateAfterChange(sel, null, WhatsChanging.Info);
+                        await QvxApp.CommandManager.UpdateAfterChange(sel, null, WhatsChanging.Info);
                         break;
 
                 }
@@ -143,7 +142,7 @@ namespace BelviVo.UI
                 Image = IconFactory.Get24x24PngIcon("Undo24", 0, 2),
                 ToolbarGroup = Localizations.Localizer.HeaderEdit,
                 Enabled = false,
-                Allowed = QvxApp.QvxApp.MapsManager.WriteableDbs,
+                Allowed = QvxApp.MapsManager.WriteableDbs,
             };
         }
 

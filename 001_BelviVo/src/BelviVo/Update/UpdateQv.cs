@@ -145,7 +145,7 @@ namespace BelviVo.Update
 			if (Helper.OkCancelQuestion(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
 			{
 				Helper.OpenFile(_update.UpdateFile);
-				QvxApp.Exit(true);
+				QvxApp.Quit(true);
 			}
 		}
 

@@ -4,7 +4,6 @@ using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps;
 using BelviVo;
-using BelviVo.QvxApp;
 using BelviVo.UI.Xplorer;
 using SylaNor.Maps.Source;
 using SylaNor.Maps.World;
@@ -498,7 +497,7 @@ namespace SylaNor.Maps
             // Runs for every removed item, whichever branch handled it.
             foreach (var i in selection)
             {
-                XplorerManager.InfoDialogs.kWN(i);
+                QvxApp.XplorerManager.InfoDialogs.kWN(i);
             }
         }
         public void HideMark(IMarkEx mark)

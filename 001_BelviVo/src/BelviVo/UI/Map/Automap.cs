@@ -11,7 +11,6 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Portal;
 using LanraVia.Search;
-using QvxApp;
 using BelviVo.Search;
 using BelviVo.Settings;
 using BelviVo.UI.Icons;

@@ -7,10 +7,8 @@ using Eto.Forms;
 
 using Eto.Drawing;
 using LanraVia.Db;
-using QvxApp1;
 using LanraVia.Geo;
 using LanraVia.Localization;
-using QvxApp.SettingsNS;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Xplorer;
 using SylaNor.Maps;

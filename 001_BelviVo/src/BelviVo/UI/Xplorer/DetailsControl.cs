@@ -12,7 +12,6 @@ using BelviVo.Database;
 using BelviVo.Settings;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
-using QvxApp;
 using static LanraVia.Db.DefaultTables;
 using static LanraVia.Db.EnumsConsts;
 using BelviVo;
@@ -56,7 +55,7 @@ namespace BelviVo.UI.Xplorer
                         return;
 
                 if (!_selection.IsBasicDatabaseMarkNew)
-                    CommandManager.SetSelection(_selection, this, SelectionCreator.DetailsControl);
+                    QvxApp.CommandManager.SetSelection(_selection, this, SelectionCreator.DetailsControl);
             };
 
             MouseDown += async (s, e) =>
@@ -70,7 +69,7 @@ namespace BelviVo.UI.Xplorer
                         return;
 
                 if (!_selection.IsBasicDatabaseMarkNew)
-                    CommandManager.SetSelection(_selection, this, SelectionCreator.DetailsControl);
+                    QvxApp.CommandManager.SetSelection(_selection, this, SelectionCreator.DetailsControl);
 
             };
 
@@ -308,9 +307,9 @@ namespace BelviVo.UI.Xplorer
             // Escape is consumed without reverting the text.
             _txtName.OnEscPressed += async a => { };
 
-            _nextCommand = new StatusButtonEx(async (s, e) => { XplorerManager.Active.ListControl.JumpRecord(1); })
+            _nextCommand = new StatusButtonEx(async (s, e) => { QvxApp.XplorerManager.Active.ListControl.JumpRecord(1); })
             { Text = AppResources.NextViewCommand, ToolTip = AppResources.NextViewCommandToolTip, Enabled = true, ToolbarGroup = "" };
-            _previousCommand = new StatusButtonEx(async (s, e) => { XplorerManager.Active.ListControl.JumpRecord(-1); })
+            _previousCommand = new StatusButtonEx(async (s, e) => { QvxApp.XplorerManager.Active.ListControl.JumpRecord(-1); })
             { Text = AppResources.PreviousViewCommand, ToolTip = AppResources.PreviousViewCommandToolTip, Enabled = true, ToolbarGroup = "" };
            
             initCommands(); // saveButton
@@ -517,11 +516,11 @@ namespace BelviVo.UI.Xplorer
         async void showInXplorer()
         {
             if (_selection.IsBasicDatabaseMarkNew)
-                await XplorerManager.OpenInXplorer(_selection.Parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.OpenInXplorer(_selection.Parent.MarkExFirstItem);
             else if (_selection.IsBasicDatabaseMark)
-                await XplorerManager.ShowInXplorer(_selection.MarkExFirstItem);
+                await QvxApp.XplorerManager.ShowInXplorer(_selection.MarkExFirstItem);
             else
-                await XplorerManager.OpenInXplorer(_selection.Parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.OpenInXplorer(_selection.Parent.MarkExFirstItem);
         }
 
         async void changeTable()

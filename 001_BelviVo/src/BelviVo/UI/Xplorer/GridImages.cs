@@ -12,7 +12,7 @@ using QvX.Kml;
 using QvX.MBTiles;
 using QvX.Srtm;
 using QvX.TripLogger;
-using QvxApp;
+using static BelviVo.QvxApp;
 using BelviVo.UI.Icons;
 using LanraVia.Dems;
 using QvX.Gsak;

@@ -4,7 +4,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.DragDrop;
 using LanraVia.Localization;
-using QvxApp;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer.Dialogs;
 using System;

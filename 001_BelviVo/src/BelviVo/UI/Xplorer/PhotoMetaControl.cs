@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Localization;
-using QvxApp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,7 @@ namespace BelviVo.UI.Xplorer
 {
 	using LanraVia.Db;
 	using LanraVia.Localization;
-	using QvxApp;
+	using static BelviVo.QvxApp;
 	using LanraVia.Portal;
 
 	/// <summary>

@@ -7,7 +7,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Localization;
 using LanraVia.Search;
-using QvxApp;
 using BelviVo.Search;
 using LanraVia.Portal;
 
@@ -126,7 +125,7 @@ namespace BelviVo.UI.Xplorer
 		{
 			return Task.Run(() =>
 			{
-				if (sel.Delete(DeleteMode.Force) && Settings.XPlorer.VacuumAfterEmptyTrash)
+				if (sel.Delete(DeleteMode.Force) && QvxApp.Settings.XPlorer.VacuumAfterEmptyTrash)
 				{
 					_search._status.ReportProgress("optimizing database", eReportStatus.Busy);
 					var viewlist = sel.DistinctViewmodels;

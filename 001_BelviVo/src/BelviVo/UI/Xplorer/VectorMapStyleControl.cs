@@ -11,7 +11,6 @@ using QvX.SqlHelper;
 using LanraVia.Db.Maps;
 using LanraVia.Pois;
 using LanraVia.Cyterix;
-using QvxApp;
 using QvxApp.Properties;
 using BelviVo;
 using BelviVo.Renderthemes;

@@ -6,7 +6,6 @@ using Eto.Forms;
 using LanraVia.Db;
 using QvxLib;
 
-using QvxApp = SystemQlikViewDocumentationMapNavigator.QvxApp;
 
 namespace BelviVo.UI.Xplorer
 {

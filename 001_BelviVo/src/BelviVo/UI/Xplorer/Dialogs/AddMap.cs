@@ -3,7 +3,6 @@ using LanraVia.Files;
 using LanraVia.Live.Wms;
 using LanraVia.Localization;
 using LanraVia.Tiles;
-using QvxApp;
 using BelviVo.Settings.Controls;
 using ZensaLix.Cloud;
 using QvxManager;
@@ -64,7 +63,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     {
                         // The file import runs through its own command and adds nothing to
                         // newmaps, so this option returns an empty selection.
-                        XplorerManager.Active.ImportCommand.Execute();
+                        QvxApp.XplorerManager.Active.ImportCommand.Execute();
                     }
                     else if (settings.Option == NewMapOtion.WebTileMapLocalFolder)
                     {

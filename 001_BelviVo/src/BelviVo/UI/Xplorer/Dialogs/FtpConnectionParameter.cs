@@ -1,5 +1,4 @@
 using LanraVia.Localization;
-using QvxApp;
 using ZensaLix.Cloud;
 using QvxMobileControls;
 using System;

@@ -2,7 +2,6 @@ using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Live.Ftp;
 using LanraVia.Localization;
-using QvxApp;
 using BelviVo.UI.Controls;
 using ZensaLix.Cloud;
 using System;

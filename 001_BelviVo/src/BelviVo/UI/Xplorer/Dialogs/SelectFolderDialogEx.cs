@@ -1,5 +1,4 @@
 using LanraVia.Localization;
-using QvxApp;
 using QvxMapsforge.Tiles;
 using Eto.Forms;
 
