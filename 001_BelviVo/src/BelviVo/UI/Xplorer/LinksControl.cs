@@ -121,7 +121,7 @@ namespace BelviVo.UI.Xplorer
             if (a == null) return;
             // The undo state is captured before the row is removed so the deletion can be undone
             // as a links change.
-            UndoManager.PreNewUndo(_details._selection, WhatsChanging.Links, null);
+            QvxApp.UndoManager.PreNewUndo(_details._selection, WhatsChanging.Links, null);
             (_list.DataStore as TreeGridItemCollection).Remove(a);
             _list.ReloadData();
             _details.MarkChanged();
@@ -148,7 +148,7 @@ namespace BelviVo.UI.Xplorer
         
         void ShowInFolder(ListPresenterItem a)
         {
-            if (a is LinkTreeGridItem gi && gi.Link != null) CommandManager.ShowFileInFolder(gi.Link.Address);
+            if (a is LinkTreeGridItem gi && gi.Link != null) QvxApp.CommandManager.ShowFileInFolder(gi.Link.Address);
         }
 
         void DeleteAll(object s, EventArgs e)

@@ -100,7 +100,7 @@ namespace BelviVo.UI.Xplorer
 				// Each restored item is passed on its own as a single-item selection.
 				foreach (var i in _selection)
 				{
-					await CommandManager.UpdateAfterNew(new Selection(i), false);
+					await QvxApp.CommandManager.UpdateAfterNew(new Selection(i), false);
 				}
 			}
 			catch (Exception ex)
