@@ -32,7 +32,6 @@ namespace BelviVo
     /// </summary>
     public class QvxApp : Application
     {
-        private static string _homeDir;
         private static gJ0 _actualVersion;
         private static string _exitMessage;
 
@@ -54,6 +53,11 @@ namespace BelviVo
 
         private static void InitQv()
         {
+            // Without a licence the program runs as the edition's None version; the account
+            // manager sets the licensed version once it has verified the account.
+            OemConfig = new Qvx();
+            ActualVersion = OemConfig.None;
+
             foreach (var dir in new[] { HomeDir, DbRoot, MapsRoot, RoutingRoot, MapCacheRoot, PackageRoot, SymbolsDir, DownloadsDir, ExportRoot, ImportRoot, TempDir })
                 Helper.CreateDirectory(dir);
             PlatformDependant.AppDataRootFolder = HomeDir;
@@ -63,11 +67,6 @@ namespace BelviVo
             Settings = BelviVo.Settings.Settings.Load(ReadIni(QvxIni));
             Settings.InitAfterLoad();
             SettingsUser = SettingsUser.Load(ReadIni(SettingsUserIni));
-
-            // Without a licence the program runs as the edition's None version; the account
-            // manager sets the licensed version once it has verified the account.
-            OemConfig = new Qvx();
-            ActualVersion = OemConfig.None;
 
             Diagnose = new BelviVo.Diagnose();
             FileOperations = new Native.FileOperations();
@@ -91,9 +90,10 @@ namespace BelviVo
         #region Folders
 
         /// <summary>
-        /// The user's data folder; the environment variable BELVIVO_HOME puts it elsewhere.
+        /// The edition's folder in the user's data folder; the environment variable BELVIVO_HOME
+        /// puts it elsewhere.
         /// </summary>
-        public static string HomeDir => _homeDir ??= Environment.GetEnvironmentVariable("BELVIVO_HOME") is string home && home != "" ? home : Native.FileSystem.GetUserDataPath();
+        public static string HomeDir => Environment.GetEnvironmentVariable("BELVIVO_HOME") is string home && home != "" ? home : Path.Combine(Native.FileSystem.GetUserDataPath(), OemConfig.RootFolder);
 
         public static string DbRoot => Path.Combine(HomeDir, "Databases");
 
