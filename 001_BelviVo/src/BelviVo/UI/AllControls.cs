@@ -46,7 +46,7 @@ namespace BelviVo.UI
         // Update all controls
         foreach (var control in this)
           control.ActiveChanged(control.Equals(_active));
-        Helper.Log(QvxApp.ActiveChanged + $"{_active?.Title}");
+        Helper.Log(nameof(IControl.ActiveChanged) + $"{_active?.Title}");
       }
     }
 
