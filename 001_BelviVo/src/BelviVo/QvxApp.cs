@@ -229,8 +229,7 @@ namespace BelviVo
         }
 
         /// <summary>
-        /// Closes the main window, which shuts the program down unless the window's closing is
-        /// cancelled; closing the window ends the program.
+        /// Closes the main window; unless its closing is cancelled, the program shuts down and ends.
         /// </summary>
         public static void Quit(bool noquestions)
         {
