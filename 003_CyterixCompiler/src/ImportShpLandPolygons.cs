@@ -2,7 +2,6 @@ using ClipperLib;
 using NetTopologySuite.Geometries;
 using LanraVia;
 using LanraVia.Geo;
-using QvX.Map;
 using LanraVia.Cyterix;
 using System;
 using System.Collections.Generic;
@@ -127,7 +126,7 @@ namespace CyterixCompiler
 								int numPoints = geom.NumPoints;
 								for (int np = 0; np < numPoints; ++np)
 								{
-									Coordinate coordN = geom.Coordinates[np];
+									NetTopologySuite.Geometries.Coordinate coordN = geom.Coordinates[np];
 									LatLon latLon = new LatLon();
 									if (bclip)
 									{

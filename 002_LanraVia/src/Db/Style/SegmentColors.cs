@@ -4,8 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using LanraVia.Geo;
-using LanraVia.Interfaces;
-using EnumsConsts = LanraVia.EnumsConsts;
+using EnumsConsts = LanraVia.Db.EnumsConsts;
 
 namespace LanraVia.Db.Style
 {
@@ -90,7 +89,7 @@ namespace LanraVia.Db.Style
 		public static bool HasSegmentColor(IMark mark)
 		{
 			// True if any colouring kind bit is set, independent of the UseSegmentcolors switch.
-			return ((mark as IMarkStyle).Flagstyle & (int)EnumsConsts.eFlagsStyle.SegmentcolorsMask) != 0;
+			return ((mark as IMarkStyle).Flagstyle & (int)EnumsConsts.eFlagsStyle.Segmentcolors) != 0;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
