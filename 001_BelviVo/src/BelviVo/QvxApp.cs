@@ -176,7 +176,7 @@ namespace BelviVo
 
         public static IFileOperations FileOperations { get; private set; }
 
-        public static DbOperations DatabaseFactory { get; private set; }
+        public static IDbOperations DatabaseFactory { get; private set; }
 
         public static MarkStyleFactory<Bitmap> StyleFactory { get; private set; }
 
