@@ -5,25 +5,22 @@ using OpenTK;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
-using QvX.Fitting;
 using BelviVo;
 using SylaNor.Maps.World;
 using Eto.Forms;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
 using System.Threading.Tasks;
-using SylaNor.Controls;
 using Newtonsoft.Json;
 using BelviVo.Settings;
 using BelviVo.UI.Icons;
 using LanraVia.Localization;
-using QvX.Items;
-using SylaNor.Maps.Mapbox;
-using SylaNor.Maps.Items;
 using Newtonsoft.Json.Linq;
+using ScreenVector = kG.IntRectangle;
 
 namespace SylaNor.Maps.Dashboard
 {
+#if false // DashElement and DashElementInfos build from their copy in DashPanelContent.cs
 	public enum DashElement
 	{
 		CursorInfo,
@@ -58,6 +55,7 @@ namespace SylaNor.Maps.Dashboard
         InstructionShort,
         Trip
     }
+#endif
 
     public class MapWindowDashboard : IRenderObject
 	{
@@ -357,7 +355,7 @@ namespace SylaNor.Maps.Dashboard
 			set {
 				// The viewport always starts at the origin. Only X and Y become width and height,
 				// and Z is ignored.
-				_vp = new Rectangle(0, 0, (int)value.X, (int)value.Y);
+				_vp = new ScreenVector(0, 0, (int)value.X, (int)value.Y);
 				Panels.ForEach(p => p.ViewportSize = _vp);
 			}
 		}
@@ -380,7 +378,7 @@ namespace SylaNor.Maps.Dashboard
 			// The last arguments are kept per element so RefreshParameter and CopySettingsFrom can
 			// push them again after settings change.
 			_lastParameter [element] = parameter;
-			panel.SetParameters(parameter);
+			panel.RefreshData(parameter);
 		}
 
 		/// <summary>
@@ -436,7 +434,7 @@ namespace SylaNor.Maps.Dashboard
 		/// Every panel is tested, even after a hit, so a later panel can still change
 		/// popupFuncParams. The result is true if any panel reported a hit.
 		/// </summary>
-		public bool HitTest(OpenTK.Vector3 mousePosition, Coordinate mouseCoordinate, ref List<Object> popupFuncParams) {
+		public bool CanInteract(OpenTK.Vector3 mousePosition, Coordinate mouseCoordinate, ref List<Object> popupFuncParams) {
 			if (this.Hidden) {
 				return false;
 			}
@@ -445,7 +443,7 @@ namespace SylaNor.Maps.Dashboard
 			bool ok = false;
 			foreach (IDashPanel panel in Panels)
 			{
-				if (panel.HitTest(x, y, ref popupFuncParams))
+				if (panel.CanInteract(x, y, ref popupFuncParams))
 				{
 					ok = true;
 				}
@@ -461,14 +459,14 @@ namespace SylaNor.Maps.Dashboard
 			}
 		}
 
-		public void UpdateFrom(IRenderObject from, Rectangle actualViewport, bool animationNow) {
+		public void Place(IRenderObject from, ScreenVector actualViewport, bool animationNow) {
 		}
 
 		public void OnRenderLoop(eRenderLoopFlags flag) {
 			throw new NotImplementedException();
 		}
 
-		public void OnChanging(Object sender, WhatsChanging whatsChanging) {
+		public void Update(Object sender, WhatsChanging whatsChanging) {
 			throw new NotImplementedException();
 		}
 
@@ -507,7 +505,7 @@ namespace SylaNor.Maps.Dashboard
 		const int FONT_MIN_SIZE = 4;
 		const int FONT_MAX_SIZE = 44;
 		static int ALPHA_DEFAULT;
-		private Rectangle _vp;
+		private ScreenVector _vp;
 		private Dictionary<DashElement, Object[]> _lastParameter; 
 	}
 
@@ -539,7 +537,7 @@ namespace SylaNor.Maps.Dashboard
 		public override DashElement Element { get; }
 		public override List<DashElementInfos> AvailableInfos { get; }
 
-		public async override Task SetParameters(params Object[] parameter) {
+		public async override Task RefreshData(params Object[] parameter) {
 			// Only a TrackEx whose Mark is a Track updates the text. Any other argument leaves the
 			// previous text unchanged.
 			Track tr = (parameter [0] as TrackEx)?.Mark as Track;
@@ -562,9 +560,9 @@ namespace SylaNor.Maps.Dashboard
 		public override DashElement Element { get; }
 		public override List<DashElementInfos> AvailableInfos { get; }
 
-		public override bool HitTest(int x, int y, ref List<Object> popupFuncParams) {
+		public override bool CanInteract(int x, int y, ref List<Object> popupFuncParams) {
 			PopupFuncParams = null;
-			if (base.HitTest(x, y, ref popupFuncParams))
+			if (base.CanInteract(x, y, ref popupFuncParams))
 			{
 				// find command with relative y
 				int command_index = (Height - (y - Y)) / (_size + _pad * 2);
@@ -616,7 +614,7 @@ namespace SylaNor.Maps.Dashboard
 			Width = each.Width;
 			Height = each.GetHeight();
 
-			// The order must match the drawing order above, because HitTest maps a slot index
+			// The order must match the drawing order above, because CanInteract maps a slot index
 			// straight to this array.
 			_command = new String [] { "show_info", "show_last", "zoom_in", "zoom_out", "stop" };
 

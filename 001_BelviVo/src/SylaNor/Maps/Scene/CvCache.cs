@@ -1,12 +1,12 @@
 using Newtonsoft.Json;
 using LanraVia;
 using LanraVia.Cyterix;
-using QvxDbShared;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq.Expressions;
+using Img32 = kG.RasterImage;
 
 namespace SylaNor.Maps.Scene {
     public class CvCache : IDisposable {

@@ -5,7 +5,7 @@ using Eto.Drawing;
 using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Geo;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 using LanraVia.Localization;
 using LanraVia.Maps.Projection;
 using BelviVo;
@@ -13,7 +13,7 @@ using SylaNor.Maps.World;
 using Directory = System.IO.Directory;
 using File = System.IO.File;
 using Path = System.IO.Path;
-using IMapControl = kG.S77;
+using IMapControl = kG.IMapRenderer;
 
 namespace SylaNor.Maps.Source
 {
@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Source
 			{
 				return 1.0;
 			}
-			LocationArea area = layer.wBEE().First();
+			LocationArea area = layer.GetTileAreas().First();
 			double ratio = area.Height / area.Width;
 			if (area.Unit == eUnits.Pixel)
 			{
@@ -179,7 +179,7 @@ namespace SylaNor.Maps.Source
 			{
 				layer.RenderObjectScreen.IsMouseOver = isMouseOver;
 			}
-			RenderObjectTools.rqg(layer.RenderObjectsWorld, isMouseOver);
+			RenderObjectTools.SetListMouseOver(layer.RenderObjectsWorld, isMouseOver);
 		}
 
 		public static bool IsChildOfMark(this IMapControl layer, object mark)
@@ -198,7 +198,7 @@ namespace SylaNor.Maps.Source
 		{
 			// Pixel Y counts from the top, while the coordinate counts from the bottom: in a
 			// 1000-pixel-high bitmap, Y 200 becomes 800.
-			return layer.pBEj(new Coordinate(layer.BitmapSizePixel.Height - point.Y.Value, point.X.Value, eUnits.Pixel));
+			return layer.ProjectCoordinate(new Coordinate(layer.BitmapSizePixel.Height - point.Y.Value, point.X.Value, eUnits.Pixel));
 		}
 
 		public static LocationArea ToPixelArea(this IMapControl layer, LocationArea area)
@@ -220,14 +220,14 @@ namespace SylaNor.Maps.Source
 			// the bounding box stays wide enough.
 			float[] xs = new float[8];
 			float[] ys = new float[8];
-			layer.mBEe(area.Northwest, out xs[0], out ys[0]);
-			layer.mBEe(area.NortCenter, out xs[1], out ys[1]);
-			layer.mBEe(area.Northeast, out xs[2], out ys[2]);
-			layer.mBEe(area.WestCenter, out xs[3], out ys[3]);
-			layer.mBEe(area.EastCenter, out xs[4], out ys[4]);
-			layer.mBEe(area.Southwest, out xs[5], out ys[5]);
-			layer.mBEe(area.SouthCenter, out xs[6], out ys[6]);
-			layer.mBEe(area.Southeast, out xs[7], out ys[7]);
+			layer.CoordinateToPixel(area.Northwest, out xs[0], out ys[0]);
+			layer.CoordinateToPixel(area.NortCenter, out xs[1], out ys[1]);
+			layer.CoordinateToPixel(area.Northeast, out xs[2], out ys[2]);
+			layer.CoordinateToPixel(area.WestCenter, out xs[3], out ys[3]);
+			layer.CoordinateToPixel(area.EastCenter, out xs[4], out ys[4]);
+			layer.CoordinateToPixel(area.Southwest, out xs[5], out ys[5]);
+			layer.CoordinateToPixel(area.SouthCenter, out xs[6], out ys[6]);
+			layer.CoordinateToPixel(area.Southeast, out xs[7], out ys[7]);
 			// Casting to int truncates toward zero, so fractional pixel edges are cut.
 			int minX = (int)xs.Min();
 			int maxX = (int)xs.Max();
@@ -244,14 +244,14 @@ namespace SylaNor.Maps.Source
 		{
 			if (area.Unit == eUnits.Pixel)
 			{
-				Coordinate northwest = layer.pBEj(area.Northwest);
-				Coordinate southwest = layer.pBEj(area.Southwest);
-				Coordinate northeast = layer.pBEj(area.Northeast);
-				Coordinate southeast = layer.pBEj(area.Southeast);
-				Coordinate northCenter = layer.pBEj(area.NortCenter);
-				Coordinate southCenter = layer.pBEj(area.SouthCenter);
-				Coordinate westCenter = layer.pBEj(area.WestCenter);
-				Coordinate eastCenter = layer.pBEj(area.EastCenter);
+				Coordinate northwest = layer.ProjectCoordinate(area.Northwest);
+				Coordinate southwest = layer.ProjectCoordinate(area.Southwest);
+				Coordinate northeast = layer.ProjectCoordinate(area.Northeast);
+				Coordinate southeast = layer.ProjectCoordinate(area.Southeast);
+				Coordinate northCenter = layer.ProjectCoordinate(area.NortCenter);
+				Coordinate southCenter = layer.ProjectCoordinate(area.SouthCenter);
+				Coordinate westCenter = layer.ProjectCoordinate(area.WestCenter);
+				Coordinate eastCenter = layer.ProjectCoordinate(area.EastCenter);
 				LocationArea geoArea = new LocationArea();
 				geoArea.North = new List<double> { northwest.Latitude, northeast.Latitude, northCenter.Latitude }.Max();
 				geoArea.South = new List<double> { southwest.Latitude, southeast.Latitude, southCenter.Latitude }.Min();

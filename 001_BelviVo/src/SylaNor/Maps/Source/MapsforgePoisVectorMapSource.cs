@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using Eto.Forms;
 using Eto.Drawing;
-using LanraVia.ItineroX;
 using LanraVia.Db;
 using LanraVia.Cyterix;
 using LanraVia;
@@ -20,13 +19,10 @@ using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source.Sqlite;
 using LanraVia.Portal;
 using SQLite;
-using LanraviaMapsforge;
-using LanraviaMapsforge.MapsforgeObjects;
 using MapsforgeSharp.Reader;
 using MapsforgeSharp.Core.Model;
 using MapsforgeSharp.Core.Datastore;
 #if MAC
-using LanraVia.MacShared;
 #endif
 
 namespace SylaNor.Maps.Source
@@ -102,7 +98,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
 
         ObjectCache<int, bool> _cache;
 
-        public void RenewMetadata()
+        public void LoadMapInfo()
         {
             var metadatas = Connection.Query<metadata>("SELECT * FROM metadata", false);
             MapInfo = new MapItem()
@@ -118,7 +114,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             PoiManager.Create(MapInfo);
         }
 
-        public bool IsCompatible(List<TableItem> tables)
+        public bool ParseTablenames(List<TableItem> tables)
         {
             var tp = tables.FirstOrDefault(t => t.name == "poi_categories");
             if (tp != null)
@@ -136,10 +132,10 @@ CREATE TABLE IF NOT EXISTS poi_categories
             return false;
         }
 
-        public override void Init(IMarkEx markEx, IMapControlLanravia1 mapControl, ReportProgressDelegate reportprogress)
+        public override void Init(IMarkEx markEx, IMapControlQvx1 mapControl, ReportProgressDelegate reportprogress)
         {
             _poisRenderer = new MapmarksRendererWorld(mapControl, markEx.Mark.Name);
-            RenderObjectTools.Add(RenderObjectsWorld, _poisRenderer);
+            RenderObjectTools.AddUnique(RenderObjectsWorld, _poisRenderer);
 
             _mapItem = (MapItem)markEx.Mark;
             _mapex = markEx as MapEx;
@@ -152,12 +148,12 @@ CREATE TABLE IF NOT EXISTS poi_categories
             _mapex.PoiSource = _poiSource;
 
             base.Init(markEx, mapControl, reportprogress);
-            CheckStatus();
+            Refresh();
         }
 
-        public override void Notify(IMarkEx markEx, WhatsChanging whatschanging)
+        public override void MarkChanged(IMarkEx markEx, WhatsChanging whatschanging)
         {
-            base.Notify(markEx, whatschanging);
+            base.MarkChanged(markEx, whatschanging);
 
             _mapItem = (MapItem)markEx.Mark;
             _vmapSettings = _mapItem.Vecmapsettings;
@@ -177,7 +173,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             }
         }
 
-        public override void CheckStatus()
+        public override void Refresh()
         {
             RenderStatistic = "(" + _poisRenderer.Count + " POI)";
         }
@@ -186,23 +182,23 @@ CREATE TABLE IF NOT EXISTS poi_categories
         {
             RenderStatistic = "";
             _cache.Clear();
-            _poisRenderer.CleanUp();
+            _poisRenderer.ClearAll();
         }
 
-        protected override void OnMapMoved()
+        protected override void OnZoomChanged()
         {
-            base.OnMapMoved();
+            base.OnZoomChanged();
             Clear();
         }
 
-        public override async Task CheckCollisionsAsync(object parameter, List<IMarkEx> hits)
+        public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)
         {
-            _poisRenderer.CheckCollisions(parameter, hits);
+            _poisRenderer.CollectMarksAtPoint(parameter, hits);
         }
 
-        protected override async Task RenderAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
+        protected override async Task PrepareZoomAsync(CancellationToken cancellationtoken, IGraphicsRendererImg32 graphics)
         {
-            await base.RenderAsync(cancellationtoken, graphics);
+            await base.PrepareZoomAsync(cancellationtoken, graphics);
 
             var zoom = _currentZoom + _vmapSettings.ZoomOffsetPois;
             foreach (var category in _mapex.VisiblePoiCategories)

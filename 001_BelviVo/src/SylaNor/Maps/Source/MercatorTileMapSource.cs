@@ -10,14 +10,13 @@ using LanraVia.Db;
 using SylaNor.Maps.Scene;
 using static LanraVia.Db.EnumsConsts;
 using LanraVia.Maps.Projection;
-using QvX.Services;
 using Eto.Drawing;
 using LanraVia.Localization;
 using LanraVia.Tiles;
 using static LanraVia.Tiles.WebTiles;
 
-using DirectBitmap = kG.Vi;
-using MapLayer = kG.S77;
+using DirectBitmap = kG.RasterImage;
+using MapLayer = kG.IMapRenderer;
 using BelviVo.UI;
 
 namespace SylaNor.Maps.Source
@@ -60,7 +59,7 @@ namespace SylaNor.Maps.Source
             this.BitmapSizePixel = new Rectangle(0, 0, GetPixelSize(MaxLevel, OriginalTilePixelSize.Width), GetPixelSize(MaxLevel, OriginalTilePixelSize.Height));
 
             // BitmapSizePixel must be set before base.Init, which builds the coordinate system
-            // from it through CreateInternalCoordinateSystem.
+            // from it through InitProjection.
             base.Init(item, map_control, prgEvent);
 
             Boundingbox = LocationArea.World;
@@ -72,14 +71,14 @@ namespace SylaNor.Maps.Source
 
         }
 
-        protected override void CreateInternalCoordinateSystem()
+        protected override void InitProjection()
         {
             var calibration = CalibrationInfo.CreateMercator(BitmapSizePixel.Width, BitmapSizePixel.Height);
             ProjectionMap = new Proj4(calibration, 0);
             _calPointInterpolator = new CalibrationPointInterpolation(calibration, ProjectionMap, MarkEx.Mark.Name);
         }
 
-        public override List<LocationArea> GetTiledData()
+        public override List<LocationArea> GetTileAreas()
         {
             return _globe;
         }
@@ -89,13 +88,13 @@ namespace SylaNor.Maps.Source
             _tileLoader?.Dispose();
         }
 
-        public override async Task<bool> PaintTile(LocationArea tile, IGraphicsRendererImg32 graphics, MapLayer mainlayer, CancellationToken cancellationtoken)
+        public override async Task<bool> RenderAsync(LocationArea tile, IGraphicsRendererImg32 graphics, MapLayer mainlayer, CancellationToken cancellationtoken)
         {
-            if (! await base.PaintTile(tile, graphics, mainlayer, cancellationtoken)) return false;
+            if (! await base.RenderAsync(tile, graphics, mainlayer, cancellationtoken)) return false;
             if (null == _tileLoader) return true;
             double _opacity = ((MapItem) MarkEx.Mark).OverlayAlpha;
 
-            // here no overlays, this done in base.PaintTile, here only standard tiles source
+            // here no overlays, this done in base.RenderAsync, here only standard tiles source
             int x = (int)(tile.West / tile.Width);
             // Pixel north grows upward from the bitmap bottom while web tile Y counts down from
             // the top, so the row is measured from BitmapSizePixel.Height.
@@ -130,8 +129,8 @@ namespace SylaNor.Maps.Source
                 if (tile.Unit == Units.eUnits.PixelMercator)
                 {
                     var tile_latlon = new LocationArea(tile.North, tile.West, tile.South, tile.East) { Unit = Units.eUnits.PixelMercator };
-                    var north = _mainLayer.GetAsLatLng(tile_latlon.Northwest);
-                    var south = _mainLayer.GetAsLatLng(tile_latlon.Southeast);
+                    var north = _mainLayer.ProjectCoordinate(tile_latlon.Northwest);
+                    var south = _mainLayer.ProjectCoordinate(tile_latlon.Southeast);
                     tile_src = new LocationArea(north.Latitude, north.Longitude, south.Latitude, south.Longitude);
                 }
                 else tile_src = tile;

@@ -10,7 +10,6 @@ using BelviVo;
 using Eto.Forms;
 using SylaNor.Maps.Dashboard;
 using OpenTK;
-using MapBoxVectorTileSource;
 using BelviVo.UI.Maps;
 
 namespace SylaNor.Maps.World.Draw
@@ -80,7 +79,7 @@ namespace SylaNor.Maps.World.Draw
         /// </summary>
         /// <param name="objs"></param>
         /// <returns></returns>
-        public bool MovePoint(List<IMarkEx> objs)
+        public bool IsPossibleNextPoint(List<IMarkEx> objs)
             {
             // An empty or null hit list means nothing is under the cursor.
             if (objs == null || objs.Count == 0)
@@ -121,7 +120,7 @@ namespace SylaNor.Maps.World.Draw
         /// <param name="rubberband"></param>
         /// <param name="magnet"></param>
         /// <param name="coo"></param>
-        async public Task MouseAt(
+        async public Task Mousemove(
             List<IMarkEx> objects,
             Rubberband rubberband,
             Magnet magnet,
@@ -132,7 +131,7 @@ namespace SylaNor.Maps.World.Draw
             // tool.
             _drawOnce = true;
 
-            await MouseAt(
+            await Mousedown(
                 new CurrentMouseKeysStatus { state = eMouseStatus.Drag },
                 coo,
                 objects,
@@ -151,7 +150,7 @@ namespace SylaNor.Maps.World.Draw
         /// <param name="objects"></param>
         /// <param name="rubberband"></param>
         /// <param name="magnet"></param>
-        async public Task<bool> MouseAt(
+        async public Task<bool> Mousedown(
                 CurrentMouseKeysStatus mouse,
                 Coordinate coo,
                 List<IMarkEx> objects,
@@ -162,7 +161,7 @@ namespace SylaNor.Maps.World.Draw
                 {
                 if (mouse.state == eMouseStatus.Hover)
                     {
-                    if (MovePoint(objects))
+                    if (IsPossibleNextPoint(objects))
                         {
                         CursorName = AppResources.FindCursor;
 
@@ -211,7 +210,7 @@ namespace SylaNor.Maps.World.Draw
                     {
                     // Only dashboards react to continuous dragging. Map points move by hover and
                     // drop instead.
-                    if (MovePoint(objects) && _movableObject is IWorld)
+                    if (IsPossibleNextPoint(objects) && _movableObject is IWorld)
                             {
                             var dash = (_movableObject as IWorld).GetDashboard();
                             dash.Mouse(mouse.Dx, mouse.Dy);
@@ -231,7 +230,7 @@ namespace SylaNor.Maps.World.Draw
                 else if (mouse.state == eMouseStatus.Drag)
                     {
                     //show it as drag
-                    if (MovePoint(objects))
+                    if (IsPossibleNextPoint(objects))
                         {
                         _movingObject = _movableObject;
                         // Cleared so that a drop with no hover move in between changes nothing. It
@@ -306,7 +305,7 @@ namespace SylaNor.Maps.World.Draw
                                 var cp = _movingObject as CalpointEx;
                                 // The drop coordinate goes through world space to image XY,
                                 // because the calibration point is defined in map image pixels.
-                                var world = rubberband.WorldShape.CoordinateToWorld(_newCoordinate);
+                                var world = rubberband.WorldShape.GeoToWorld(_newCoordinate);
                                 var xy = rubberband.WorldShape.WorldToXY(world);
                                 cp.PointMoved(xy);
                                 // The calibration update runs on the UI thread and is awaited, so
