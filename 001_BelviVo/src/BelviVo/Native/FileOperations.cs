@@ -13,7 +13,7 @@ namespace BelviVo.Native
     {
         public string CopyFile(string sourcepathfile, string destpathfile, bool movefile, bool overwrite_if_exists)
         {
-            Helper.CreateDirectory(Path.GetDirectoryName(destpathfile));
+            Directory.CreateDirectory(Path.GetDirectoryName(destpathfile));
             if (movefile)
                 File.Move(sourcepathfile, destpathfile, overwrite_if_exists);
             else
