@@ -7,7 +7,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Localization;
 using LanraVia.Search;
-using QvxApp;
 using BelviVo.Search;
 using LanraVia.Portal;
 
@@ -101,7 +100,7 @@ namespace BelviVo.UI.Xplorer
 				// Each restored item is passed on its own as a single-item selection.
 				foreach (var i in _selection)
 				{
-					await CommandManager.UpdateAfterNew(new Selection(i), false);
+					await QvxApp.CommandManager.UpdateAfterNew(new Selection(i), false);
 				}
 			}
 			catch (Exception ex)
@@ -126,7 +125,7 @@ namespace BelviVo.UI.Xplorer
 		{
 			return Task.Run(() =>
 			{
-				if (sel.Delete(DeleteMode.Force) && Settings.XPlorer.VacuumAfterEmptyTrash)
+				if (sel.Delete(DeleteMode.Force) && QvxApp.Settings.XPlorer.VacuumAfterEmptyTrash)
 				{
 					_search._status.ReportProgress("optimizing database", eReportStatus.Busy);
 					var viewlist = sel.DistinctViewmodels;
