@@ -12,6 +12,7 @@ using BelviVo.UI.Xplorer.Dialogs;
 using System.Text;
 using System.Threading.Tasks;
 using System.IO;
+using BelviVo.UI.Controls;
 namespace BelviVo.Export
 {
     /// <summary>
@@ -84,7 +85,7 @@ namespace BelviVo.Export
         /// Builds the option pickers and preview; every picker change rebuilds the text, so the
         /// preview and the output stay in step.
         /// </summary>
-        public Control FillControl()
+        public Control GetOptionControl()
         {
              _headerPicker = new FlagsPicker<MarkExportFlags>(AppResources.TextHeader, 0, 0) { Values = new List<MarkExportFlags>() { MarkExportFlags.Names, MarkExportFlags.Profile, MarkExportFlags.Summary } };
             _headerPicker.Value = _parameter.MarkFlags;
@@ -95,8 +96,8 @@ namespace BelviVo.Export
             _txtPreview = new TextArea() { ReadOnly = true, Height = 250 };
             // Must run after both pickers exist, because CreateText reads their values.
             CreateText();
-            ExpanderEx ee = new ExpanderEx("csvoptions", false, true) { Header = AppResources.TextColumns + " " + AppResources.AppBarOptionsText, Content = StandardLayouts.GetStackPanelVert(_headerPicker, _pointsPicker) };
-            return StandardLayouts.GetStackPanelVert(ee, new StackLayoutItem(_txtPreview, HorizontalAlignment.Stretch, true), VerticalAlignment.Stretch);
+            ExpanderEx ee = new ExpanderEx("csvoptions", false, true) { Header = AppResources.TextColumns + " " + AppResources.AppBarOptionsText, Content = StandardLayouts.StdLayoutVLRStd(_headerPicker, _pointsPicker) };
+            return StandardLayouts.StdLayoutVLRStd(ee, new StackLayoutItem(_txtPreview, HorizontalAlignment.Stretch, true), VerticalAlignment.Stretch);
         }
         /// <summary>
         /// Rebuilds the preview and output from the current picker values and stores the flags back

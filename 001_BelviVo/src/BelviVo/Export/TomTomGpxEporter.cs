@@ -43,14 +43,14 @@ namespace BelviVo.Export
             await ge.Export(track, null);
         }
 
-        public Control FillControl()
+        public Control GetOptionControl()
         {
             _chkReducePoints = new CheckBox() { Text = AppResources.TextMaxRoutepoints + _max.ToString(), Checked = _parameter.TomTomReducePoints};
             // Writes to the shared parameter at once, so the choice takes effect on the next
             // export.
             _chkReducePoints.CheckedChanged +=(s,e)=> { _parameter.TomTomReducePoints = _chkReducePoints.Checked.Value; };
-            var sl = StandardLayouts.GetStackPanelVert(6, _chkReducePoints, null);
-            return new GroupBox() { Text = AppResources.Options2,Content=StandardLayouts.GetStackPanelVert( sl) };
+            var sl = StandardLayouts.StdLayoutVLRStd(6, _chkReducePoints, null);
+            return new GroupBox() { Text = AppResources.Options2,Content=StandardLayouts.StdLayoutVLRStd( sl) };
         }
 
         public FileDialogPurpose FileDialogPurpose => FileDialogPurpose.ExportGpx;

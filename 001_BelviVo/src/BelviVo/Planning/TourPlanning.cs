@@ -2,15 +2,11 @@ using System;
 using System.Threading.Tasks;
 using LanraVia.Db;
 using LanraVia.Db.Style;
-using QvX.Imaging;
 using LanraVia.Localization;
-using QvX.Locs;
 using QvLoc;
 using Eto.Forms;
 using System.Diagnostics.Contracts;
-using ReportProgressDelegate = QvX.ReportProgressDelegate;
-using LanraVia.Db.Extensions;
-using QvX.Const;
+using ReportProgressDelegate = LanraVia.ReportProgressDelegate;
 using Eto.Drawing;
 
 namespace BelviVo.Planning
@@ -70,7 +66,7 @@ namespace BelviVo.Planning
             DefaultTables.AssignDefaultViewmodelAndCat(selection);
             selection.Save(true);
             await QvxApp.CommandManager.UpdateAfterNew(selection);
-            QvxApp.MapsManager.ActiveInstance?.T4i(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            QvxApp.MapsManager.ActiveInstance?.ShowInMap(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
             return selection;
         }
 

@@ -107,7 +107,7 @@ namespace BelviVo.Settings {
             // The reset handler rebuilds the style control after resetting, because the panel
             // would otherwise keep showing the old user styles.
             reset.Click += (a, b) => {
-                if (Helper.kYf("Reset user defined styles to default?")) {
+                if (Helper.AskCancel("Reset user defined styles to default?")) {
                     DefaultStyles.ResetUserStyles();
                     control = StyleControl.AWt(picker.SelectedValue);
                     panel.Content = control;
@@ -122,7 +122,7 @@ namespace BelviVo.Settings {
             // fills the panel with its first style control.
             picker.SelectedValue = _choice;
 
-            return StandardLayouts.U9A(l, picker, new Label(), panel, reset);
+            return StandardLayouts.StdLayoutVLRStd(l, picker, new Label(), panel, reset);
         }
 
         public Control CreateUserStylesPickerControl() {
@@ -174,7 +174,7 @@ namespace BelviVo.Settings {
                 // The height model group is hidden unless the account check returns true, but its
                 // controls are still created and bound.
                 GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.GXT() };
-                gb.Content = StandardLayouts.k9r(segmentstep, altfactorstep);
+                gb.Content = StandardLayouts.Table(segmentstep, altfactorstep);
                 return gb;
             }
         }

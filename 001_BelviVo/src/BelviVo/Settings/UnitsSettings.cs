@@ -6,7 +6,7 @@ using LanraVia.Geo;
 using BelviVo.UI;
 using BelviVo.Settings.Controls;
 using LanraVia.Localization;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 
 namespace BelviVo.Settings
 {
@@ -15,8 +15,8 @@ namespace BelviVo.Settings
 		public eCoordinatesystem CoordinateUnits { get; set; }
 		public eUnits GeneralUnits { get; set; }
 		public eUnits AreaUnits { get; set; }
-		public GridSettings DegreeGrid { get; set; }
-		public GridSettings MeterGrid { get; set; }
+		public GridSettings DegreeGrid { get; set; } = new GridSettings(eGridUnit.Degree);
+		public GridSettings MeterGrid { get; set; } = new GridSettings(eGridUnit.Meter);
 
 		public Control UnitControl()
 		{
@@ -72,7 +72,7 @@ namespace BelviVo.Settings
 				}, null, 0, wl, wr * 2, ValChangedAction, false, null);
 			// DegreeGrid and MeterGrid must be non-null here, since gridPanel reads gs.Unit
 			// straight away.
-			return StandardLayouts.GridVertical(pkrCoordinateSystems, 
+			return StandardLayouts.Table(pkrCoordinateSystems, 
 				pkrGeneral, pkrAreaUnits,
 				gridPanel(DegreeGrid), 
 				gridPanel(MeterGrid), new Padding(0), Colors.LightYellow);
@@ -114,7 +114,7 @@ namespace BelviVo.Settings
 			{ Enabled = gs.Width == 0 };
 			var gb = new GroupBox();
 			gb.Text = $"{AppResources.TextGrid}{ " / "}{unit}";
-			gb.Content = StandardLayouts.GridVertical(StandardLayouts.GridHorizontal(nsMax, factor, new Padding(0)),
+			gb.Content = StandardLayouts.Table(StandardLayouts.StdLayoutV(nsMax, factor, new Padding(0)),
 				colSt, new Padding(0));
 			return gb;
 		}

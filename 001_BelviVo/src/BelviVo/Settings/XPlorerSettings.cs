@@ -11,7 +11,7 @@ using LanraVia.Localization;
 
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
-using BelviVo.UI.Xplorer.ListColumns;
+using static BelviVo.UI.Xplorer.ListColumns;
 
 namespace BelviVo.Settings {
     public class XPlorerSettings {
@@ -44,7 +44,7 @@ namespace BelviVo.Settings {
             bool restartmessage = false;
             Action<object, object> a = (s, v) => {
                 if (!restartmessage) {
-                    Helper.mYq(string.Format(AppResources.PleaseRestartAppSetting, nameof(ListTreeTextWrap)), MessageBoxType.Information);
+                    Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, nameof(ListTreeTextWrap)), MessageBoxType.Information);
                 }
                 restartmessage = true;
             };
@@ -59,7 +59,7 @@ namespace BelviVo.Settings {
             GroupBox gb = new GroupBox() { Text = "Xplorer" };
             // The wrap control is created and wired to the restart notice but not placed in the
             // layout.
-            gb.Content = StandardLayouts.U9A(backup, vacuum);
+            gb.Content = StandardLayouts.StdLayoutVLRStd(backup, vacuum);
 
             return gb;
 

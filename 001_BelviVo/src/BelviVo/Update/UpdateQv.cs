@@ -8,10 +8,10 @@ using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 
-using HelperAssemblies = QvX.HelperAssemblies;
-using HelperX = QvX.HelperX;
-using HelperWeb = QvX.HelperWeb;
-using eReportStatus = QvX.eReportStatus;
+using HelperAssemblies = BelviVo.HelperAssemblies;
+using HelperX = LanraVia.HelperX;
+using HelperWeb = LanraVia.HelperWeb;
+using eReportStatus = LanraVia.eReportStatus;
 using BelviVo.UI;
 
 namespace BelviVo.Update
@@ -84,7 +84,7 @@ namespace BelviVo.Update
 
 			var ui = new TableLayout { Padding = 6, Spacing = new Size(6, 6) };
 			ui.Rows.Add(new TableRow(_txtReadme) {ScaleHeight = true});
-			ui.Rows.Add(StandardLayouts.CreateHorizontal(_btnDownload, _btnUpdate, null));
+			ui.Rows.Add(StandardLayouts.StdLayoutV(_btnDownload, _btnUpdate, null));
 			ui.Rows.Add(_progress);
 
             _ui = ui;

@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Db.MetaTags;
 using LanraVia.Localization;
 using BelviVo;
 using SylaNor.Maps;
@@ -13,6 +12,10 @@ namespace BelviVo.UI.Maps
 {
     public class PmTreeGridItem : ListPresenterTreeItem
     {
+        public PmTreeGridItem(IMarkEx markEx) : base(markEx)
+        {
+        }
+
         protected override Image Icon
         {
             get => GridImages.Mark(MarkEx.Mark);

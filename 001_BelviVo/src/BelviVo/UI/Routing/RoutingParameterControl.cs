@@ -1,12 +1,12 @@
 using Eto;
 using Eto.Drawing;
 using Eto.Forms;
-using EtoStuff;
 using LanraVia.Db;
 using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
 using BelviVo.Settings;
+using BelviVo.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -193,7 +193,7 @@ namespace BelviVo.UI.Routing
             _stack.Items.Add(_pickEngine);
             _stack.Items.Add(_pickRoutingfile);
 
-            _stack.Items.Add(StandardLayouts.HorizontalStack(_pickProfile, _help));
+            _stack.Items.Add(StandardLayouts.StdLayoutV(_pickProfile, _help));
 
             _stack.Items.Add(_truckParamsControl);
             _stack.Items.Add(_pickOptions);

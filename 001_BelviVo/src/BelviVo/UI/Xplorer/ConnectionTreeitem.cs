@@ -12,7 +12,6 @@ using LanraVia.Live.Cloud;
 using LanraVia.Files;
 using BelviVo.UI.Icons;
 using System.Threading;
-using BelviVo.Kompetenz;
 
 namespace BelviVo.UI.Xplorer
 {
@@ -37,7 +36,7 @@ namespace BelviVo.UI.Xplorer
             _conn = a.Mark as Connection;
             _cloudService = (ICloudServices)a.ExternalDataProvider;
             CanHaveTreeChildren = false;
-            _init();
+            Expand();
         }
         List<IMark> _cloudFiles;
         protected override Image Icon => GridImages.FromConnectionState((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);

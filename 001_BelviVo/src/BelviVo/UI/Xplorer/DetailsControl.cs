@@ -6,8 +6,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Localization;
-using QvX.UI;
-using QvX.UI.EtoForms;
 using BelviVo.Database;
 using BelviVo.Settings;
 using BelviVo.UI.Controls;
@@ -314,10 +312,10 @@ namespace BelviVo.UI.Xplorer
            
             initCommands(); // saveButton
 
-            Eto.Forms.StackLayout fl = StandardLayouts.Layout(_optionsButton, _saveButton.Button,
+            Eto.Forms.StackLayout fl = StandardLayouts.StdLayoutV(_optionsButton, _saveButton.Button,
                 new StackLayoutItem(_txtName, true),
                 _ratingControl,
-                StandardLayouts.Layout(_previousCommand.Button, _nextCommand.Button, 0, new Padding(0)),
+                StandardLayouts.StdLayoutV(_previousCommand.Button, _nextCommand.Button, 0, new Padding(0)),
                 new Padding(3), 0.85f);
             _table.Add(fl, 0, 1, true, false);
         }
@@ -489,7 +487,7 @@ namespace BelviVo.UI.Xplorer
                         if (!isnew && !_selection.HasUndoPoint)
                             QvxApp.UndoManager.AddPointBeforeChange(_selection, whatschanging, _actionAfterSave);
                         bool saveAll = isnew || whatschanging == WhatsChanging.All;
-                        _selection.Save(saveAll, DuplicateConflictsDialog.HandleDuplicate);
+                        _selection.Save(saveAll, DuplicateConflictsDialog.Ask);
                         if (isnew && !_selection.HasUndoPoint)
                             QvxApp.UndoManager.AddPointBeforeChange(_selection, WhatsChanging.New, _actionAfterSave);
                     });

@@ -1,6 +1,5 @@
 using LanraVia.Localization;
 using ZensaLix.Cloud;
-using QvxMobileControls;
 using System;
 using System.Linq;
 
@@ -57,7 +56,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 _valuechanged?.Invoke(this);
             };
 
-            var content = StandardLayouts.Around(textboxIp, textboxPort, Eto.Drawing.Padding.Empty, StandardLayouts.Side(testconnection, report));
+            var content = StandardLayouts.StdLayoutVLRStd(textboxIp, textboxPort, Eto.Drawing.Padding.Empty, StandardLayouts.StdLayoutV(testconnection, report));
 
             Content = content;
         }
