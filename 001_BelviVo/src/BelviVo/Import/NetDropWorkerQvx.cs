@@ -160,9 +160,9 @@ namespace BelviVo.Import
             }
         }
 
-        public void SetAllowed(kG.IVersion v)
+        public void SetAllowed(kG.gJ0 v)
         {
-            _ok = v.IsAllowed(Allowed);
+            _ok = v.tBxI(Allowed);
             // Listening is forced off so a build without the feature never keeps listening from an
             // earlier setting.
             if (!_ok)

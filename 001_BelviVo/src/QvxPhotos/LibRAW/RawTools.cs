@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
 using Imaging;
+using kG;
 
 namespace QvxPhotos.LibRAW
 {
