@@ -10,7 +10,7 @@ using LanraVia.Xml;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
 using System.Threading.Tasks;
-using QvX.Packages;
+using LanraVia.Packages;
 
 namespace BelviVo.Export
 {

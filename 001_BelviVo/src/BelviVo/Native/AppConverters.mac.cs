@@ -4,7 +4,6 @@ using Foundation;
 using kG;
 using LanraVia;
 using LanraVia.Geo;
-using QvX.Geodetics;
 using System;
 using AppKit;
 

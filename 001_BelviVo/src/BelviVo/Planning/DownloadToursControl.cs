@@ -4,6 +4,7 @@ namespace BelviVo.Planning
     using Eto.Forms;
     using LanraVia;
     using LanraVia.Db;
+    using System.Threading.Tasks;
     using LanraVia.Search;
     using BelviVo.Search;
     using BelviVo.UI;
@@ -18,6 +19,15 @@ namespace BelviVo.Planning
         public static DownloadToursControl Instance => _instance = _instance == null ? new DownloadToursControl() : _instance;
 
 
+        /// <summary>
+        /// The panel holds the tour search.
+        /// </summary>
+        public DownloadToursControl()
+        {
+            Title = LanraVia.Localization.AppResources.DownloadTours;
+            Rows.Add(new TableRow(FormSearch()) { ScaleHeight = true });
+        }
+
         private Control FormSearch()
         {
             // A new search control limited to tours is built on every call.
@@ -30,6 +40,19 @@ namespace BelviVo.Planning
 
         public void SetFocus()
         {
+        }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID content)
+        {
+            return Task.CompletedTask;
         }
 
 

@@ -19,6 +19,27 @@ namespace BelviVo.Planning
         private static PrintMapControl _instance { get; set; }
         public static PrintMapControl Instance => _instance = _instance == null ? new PrintMapControl() : _instance;
 
+        /// <summary>
+        /// The export panel of the active map window, with the parameters kept in the settings.
+        /// </summary>
+        public PrintMapControl()
+        {
+            var _parameter = QvxApp.Settings.MapExportParameter;
+            _parameter.Format = SylaNor.Maps.Export.MapExportFormat.Printer;
+            Title = LanraVia.Localization.AppResources.TextPrint;
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.ActiveInstance._mapControlQvm3, _parameter);
+            Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Printing and exporting plan no mark and take no points.
+        /// </summary>
+        public IMarkEx MarkEx => null;
+        public Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+        {
+            return Task.CompletedTask;
+        }
+
 
         async public Task SetActive(bool active)
 		{
@@ -28,7 +49,7 @@ namespace BelviVo.Planning
 			}
 			else
 			{
-				_mapExportControl.Close();
+				_mapExportControl.CancelDialog();
 			}
 		}
 
@@ -39,6 +60,20 @@ namespace BelviVo.Planning
 
         public void SetFocus()
         {
+        }
+
+        public void Close()
+        {
+            _mapExportControl.CancelDialog();
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID content)
+        {
+            return Task.CompletedTask;
         }
 
 

@@ -20,6 +20,26 @@ namespace BelviVo.Planning
         private static PrintMapControlExport _instance { get; set; }
         public static PrintMapControlExport Instance => _instance = _instance == null ? new PrintMapControlExport() : _instance;
 
+        /// <summary>
+        /// The export panel of the active map window, with the parameters kept in the settings.
+        /// </summary>
+        public PrintMapControlExport()
+        {
+            var _parameter = QvxApp.Settings.MapExportParameterExport;
+            Title = LanraVia.Localization.AppResources.MapExport;
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.ActiveInstance._mapControlQvm3, _parameter);
+            Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Printing and exporting plan no mark and take no points.
+        /// </summary>
+        public IMarkEx MarkEx => null;
+        public Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+        {
+            return Task.CompletedTask;
+        }
+
 
         async public Task SetActive(bool active)
         {
@@ -31,7 +51,7 @@ namespace BelviVo.Planning
             }
             else
             {
-                _mapExportControl.Close();
+                _mapExportControl.CancelDialog();
             }
         }
 
@@ -42,6 +62,20 @@ namespace BelviVo.Planning
 
         public void SetFocus()
         {
+        }
+
+        public void Close()
+        {
+            _mapExportControl.CancelDialog();
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID content)
+        {
+            return Task.CompletedTask;
         }
 
 

@@ -5,7 +5,7 @@ namespace BelviVo.Renderthemes
     using System;
     using LanraVia.Cyterix;
     using LanraVia.Localization;
-    using QvX.Packages;
+    using LanraVia.Packages;
     using BelviVo.Skia;
     using System.IO;
     using LanraVia.Db;
