@@ -74,14 +74,14 @@ namespace BelviVo
             if (Loggable(type))
             {
                 _events.Add(e);
-                _log.Write(e.ToStringFull());
+                _log.Log(e.ToStringFull());
             }
 
             // The popup is shown even when the event type is not logged.
             if (popup)
             {
                 var messageboxtype = e.EventType == EventType.Warning ? MessageBoxType.Warning : e.EventType == EventType.NonCriticalError ? MessageBoxType.Error : MessageBoxType.Information;
-                Helper.ShowMessage(e.ToStringFull(), messageboxtype);
+                Helper.ShowMessageBox(e.ToStringFull(), messageboxtype);
             }
 
         }

@@ -24,7 +24,7 @@ namespace BelviVo
                 var name = a.FullName.Split(',')[0] + " " + a.FullName.Split(',')[1];
                 var os = System.Runtime.InteropServices.RuntimeInformation.OSArchitecture.ToString();
                 var osdesc = System.Runtime.InteropServices.RuntimeInformation.OSDescription;
-                var i = Native.Hardware.GetPlatform() +" "+ os;
+                var i = Native.Hardware.GetPlatformName() +" "+ os;
                 
                 var copyright = (a.GetCustomAttribute(typeof(System.Reflection.AssemblyCopyrightAttribute))
                              as System.Reflection.AssemblyCopyrightAttribute).Copyright;

@@ -22,7 +22,7 @@ namespace BelviVo
         /// F1 opens the online manual.
         /// </summary>
         internal static StatusButtonEx WikiCommand { get; } =
-          new StatusButtonEx((s, e) => Helper.OpenUrl(@"https://docs.example/en/XPlorer/Manual/"))
+          new StatusButtonEx((s, e) => Helper.OpenApp(@"https://docs.example/en/XPlorer/Manual/"))
           {
               Text = AppResources.OnlineManual + " / " + AppResources.OnlineManualPdf + AppResources.More,
               Shortcut = Keys.F1
@@ -35,7 +35,7 @@ namespace BelviVo
             if (!XC.HasGui)
                 return;
 
-            if (Helper.ShowYesNo(AppResources.SupportEmailHint, null, MessageBoxDefaultButton.Yes))
+            if (Helper.AskYesNo(AppResources.SupportEmailHint, null, MessageBoxDefaultButton.Yes))
             {
                 // The mail body collects assembly, about and account information, so the support
                 // team gets the environment along with the problem text.
@@ -50,7 +50,7 @@ namespace BelviVo
                 Environment.NewLine +
                   QvxApp.AccountManager.GetAccountSummary()
                   ;
-                Helper.OpenEmail("support@helpdesk.example", "Support Problem QV-XPlorer", body);
+                Helper.mailto("support@helpdesk.example", "Support Problem QV-XPlorer", body);
             }
         }
     }

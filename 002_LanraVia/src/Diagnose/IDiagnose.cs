@@ -32,7 +32,7 @@ namespace LanraVia.Diagnose
 		/// <summary>
 		/// Records an event; showmessagebox requests that it also be shown to the user.
 		/// </summary>
-		void AddEvent(string source, EventType whichtype, string message, bool showmessagebox);
+		void AddEvent(string source, EventType whichtype, string message, bool showmessagebox = false);
 		string LogFile { get; }
 	}
 }

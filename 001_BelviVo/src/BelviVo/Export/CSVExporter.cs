@@ -87,10 +87,10 @@ namespace BelviVo.Export
         /// </summary>
         public Control GetOptionControl()
         {
-             _headerPicker = new FlagsPicker<MarkExportFlags>(AppResources.TextHeader, 0, 0) { Values = new List<MarkExportFlags>() { MarkExportFlags.Names, MarkExportFlags.Profile, MarkExportFlags.Summary } };
+             _headerPicker = new FlagsPicker<MarkExportFlags>(AppResources.TextHeader, 0, 0) { Values = new List<MarkExportFlags>() { MarkExportFlags.Name, MarkExportFlags.Profile, MarkExportFlags.Summary } };
             _headerPicker.Value = _parameter.MarkFlags;
             _headerPicker.OnNewValue += (d) => { CreateText(); };
-            _pointsPicker = new FlagsPicker<MarkExportFlags>(AppResources.TextColumns, 0, 0) { Values = new List<MarkExportFlags>() { MarkExportFlags.ColPos, MarkExportFlags.Names, MarkExportFlags.ColSym, MarkExportFlags.ColDist, MarkExportFlags.ColSegDist, MarkExportFlags.ColTime, MarkExportFlags.Comment, MarkExportFlags.ColCoo, MarkExportFlags.FlagYard } };
+            _pointsPicker = new FlagsPicker<MarkExportFlags>(AppResources.TextColumns, 0, 0) { Values = new List<MarkExportFlags>() { MarkExportFlags.Pos, MarkExportFlags.PointName, MarkExportFlags.Symbol, MarkExportFlags.TotalDist, MarkExportFlags.PartDist, MarkExportFlags.Time, MarkExportFlags.Info, MarkExportFlags.Coordinate, MarkExportFlags.Values } };
             _pointsPicker.Value = _parameter.MarkpointFlags;
             _pointsPicker.OnNewValue += (d) => { CreateText(); };
             _txtPreview = new TextArea() { ReadOnly = true, Height = 250 };
@@ -126,40 +126,40 @@ namespace BelviVo.Export
                 // When this is set, numbers are written raw in metres, seconds and decimal
                 // degrees, and coordinates take two columns, Latitude and Longitude, instead of
                 // one formatted column.
-                bool v = ppv.HasFlag(MarkExportFlags.FlagYard);
+                bool v = ppv.HasFlag(MarkExportFlags.Values);
 
                 foreach (IMarkEx m in _selection)
                 {
                     if (m is RouteEx)
                     {
                         RouteEx r = m as RouteEx;
-                        if (flags.HasFlag(MarkExportFlags.Names))
+                        if (flags.HasFlag(MarkExportFlags.Name))
                             sb.AppendLine(r.Mark.Name);
                         if (flags.HasFlag(MarkExportFlags.Profile))
                             sb.AppendLine(r.Profile.ToString());
                         if (flags.HasFlag(MarkExportFlags.Summary))
                             sb.AppendLine(r.Mark.Summary);
-                        if (flags.HasFlag(MarkExportFlags.Comment))
+                        if (flags.HasFlag(MarkExportFlags.Info))
                             sb.AppendLine(r.Mark.Info);
 
                         // The column order here must match the field order in the row builder
                         // below, or headers and values shift.
                         string head = "";
-                        if (ppv.HasFlag(MarkExportFlags.ColPos))
+                        if (ppv.HasFlag(MarkExportFlags.Pos))
                             HelperX.AddToString(ref head, separator, "Pos");
-                        if (ppv.HasFlag(MarkExportFlags.ColName))
+                        if (ppv.HasFlag(MarkExportFlags.PointName))
                             HelperX.AddToString(ref head, separator, "Name");
-                        if (ppv.HasFlag(MarkExportFlags.ColSym))
+                        if (ppv.HasFlag(MarkExportFlags.Symbol))
                             HelperX.AddToString(ref head, separator, "Symbol");
-                        if (ppv.HasFlag(MarkExportFlags.ColDist))
+                        if (ppv.HasFlag(MarkExportFlags.TotalDist))
                             HelperX.AddToString(ref head, separator, v ? "Distance_m" : "Distance");
-                        if (ppv.HasFlag(MarkExportFlags.ColSegDist))
+                        if (ppv.HasFlag(MarkExportFlags.PartDist))
                             HelperX.AddToString(ref head, separator, v ? "Segmentdistance_m" : "Diff. Distance");
-                        if (ppv.HasFlag(MarkExportFlags.ColTime))
+                        if (ppv.HasFlag(MarkExportFlags.Time))
                             HelperX.AddToString(ref head, separator, v ? "Time_s" : LanraVia.Localization.AppResources.ParameterTime);
-                        if (ppv.HasFlag(MarkExportFlags.ColCoo))
+                        if (ppv.HasFlag(MarkExportFlags.Coordinate))
                             HelperX.AddToString(ref head, separator, v ? "Latitude"+separator+"Longitude":AppResources.TextCoordinate);
-                        if (ppv.HasFlag(MarkExportFlags.Comment))
+                        if (ppv.HasFlag(MarkExportFlags.Info))
                             HelperX.AddToString(ref head, separator, AppResources.Comment);
                         sb.AppendLine(head);
 
@@ -170,21 +170,21 @@ namespace BelviVo.Export
                              // 1200 and 1500 m the second row shows 300.
                              double deltad=rwp.TotalMeters - lasttd; lasttd = rwp.TotalMeters;
 
-                             if (ppv.HasFlag(MarkExportFlags.ColPos))
+                             if (ppv.HasFlag(MarkExportFlags.Pos))
                                  HelperX.AddToString(ref row, separator, rwp.Pos.ToString());
-                             if (ppv.HasFlag(MarkExportFlags.ColName))
+                             if (ppv.HasFlag(MarkExportFlags.PointName))
                                  HelperX.AddToString(ref row, separator, rwp.Name);
-                             if (ppv.HasFlag(MarkExportFlags.ColSym))
+                             if (ppv.HasFlag(MarkExportFlags.Symbol))
                                  HelperX.AddToString(ref row, separator, rwp.Symbol);
-                             if (ppv.HasFlag(MarkExportFlags.ColDist))
+                             if (ppv.HasFlag(MarkExportFlags.TotalDist))
                                  HelperX.AddToString(ref row, separator, v ? rwp.TotalMeters.ToString(Helper.DisplayformatSignifkant2to5) : Units.ToStringDist(rwp.TotalMeters, false, false, false, false));
-                             if (ppv.HasFlag(MarkExportFlags.ColSegDist))
+                             if (ppv.HasFlag(MarkExportFlags.PartDist))
                                  HelperX.AddToString(ref row, separator, v ? deltad.ToString(Helper.DisplayformatSignifkant2to5) : Units.ToStringDist(deltad, false, false, false, false));
-                             if (ppv.HasFlag(MarkExportFlags.ColTime))
+                             if (ppv.HasFlag(MarkExportFlags.Time))
                                  HelperX.AddToString(ref row, separator, v ? rwp.TotalSeconds.ToString(Helper.DisplayformatSignifkant2to5) : Units.ToStringDuration(rwp.TotalSeconds));
-                             if (ppv.HasFlag(MarkExportFlags.ColCoo))
+                             if (ppv.HasFlag(MarkExportFlags.Coordinate))
                                  HelperX.AddToString(ref row, separator, v ? rwp.Lat.ToString(Helper.DisplayformatDouble) + separator + rwp.Lon.ToString(Helper.DisplayformatDouble) : Units.ToStringCoo(rwp.Coordinate));
-                             if (ppv.HasFlag(MarkExportFlags.Comment))
+                             if (ppv.HasFlag(MarkExportFlags.Info))
                                  HelperX.AddToString(ref row, separator, rwp.Info);
                              return row;
                          };
@@ -202,13 +202,13 @@ namespace BelviVo.Export
                         if (!didWaypointHeader)
                         {
                             string head = "";
-                            if (ppv.HasFlag(MarkExportFlags.Names))
+                            if (ppv.HasFlag(MarkExportFlags.PointName))
                                 HelperX.AddToString(ref head, separator, "Name");
-                            if (ppv.HasFlag(MarkExportFlags.ColSym))
+                            if (ppv.HasFlag(MarkExportFlags.Symbol))
                                 HelperX.AddToString(ref head, separator, "Symbol");
-                            if (ppv.HasFlag(MarkExportFlags.ColCoo))
+                            if (ppv.HasFlag(MarkExportFlags.Coordinate))
                                 HelperX.AddToString(ref head, separator, v ? "Latitude" + separator + "Longitude" : AppResources.TextCoordinate);
-                            if (ppv.HasFlag(MarkExportFlags.Comment))
+                            if (ppv.HasFlag(MarkExportFlags.Info))
                                 HelperX.AddToString(ref head, separator, AppResources.Comment);
                             sb.AppendLine(head);
                             didWaypointHeader = true;
@@ -216,13 +216,13 @@ namespace BelviVo.Export
                         Func<Waypoint, string> f = wp =>
                         {
                             string row = "";
-                            if (ppv.HasFlag(MarkExportFlags.Names))
+                            if (ppv.HasFlag(MarkExportFlags.PointName))
                                 HelperX.AddToString(ref row, separator, wp.Name);
-                            if (ppv.HasFlag(MarkExportFlags.ColSym))
+                            if (ppv.HasFlag(MarkExportFlags.Symbol))
                                 HelperX.AddToString(ref row, separator, wp.Symbol.IsBase64()?"Img":wp.Symbol);
-                            if (ppv.HasFlag(MarkExportFlags.ColCoo))
+                            if (ppv.HasFlag(MarkExportFlags.Coordinate))
                                 HelperX.AddToString(ref row, separator,v? wp.Lat.ToString(Helper.DisplayformatDouble) + separator + wp.Lon.ToString(Helper.DisplayformatDouble):Units.ToStringCoo(wp.Coordinate));
-                            if (ppv.HasFlag(MarkExportFlags.Comment))
+                            if (ppv.HasFlag(MarkExportFlags.Info))
                                 HelperX.AddToString(ref row, separator, wp.Info);
                             return row;
                         };
@@ -233,11 +233,11 @@ namespace BelviVo.Export
                     if (m is TrackEx)
                     {
                         TrackEx t = m as TrackEx;
-                        if (flags.HasFlag(MarkExportFlags.Names))
+                        if (flags.HasFlag(MarkExportFlags.Name))
                             sb.AppendLine(t.Mark.Name);
                         if (flags.HasFlag(MarkExportFlags.Summary))
                             sb.AppendLine(t.Mark.Summary);
-                        if (flags.HasFlag(MarkExportFlags.Comment))
+                        if (flags.HasFlag(MarkExportFlags.Info))
                             sb.AppendLine(t.Mark.Info);
 
                         Func<Trackpoint, string> f = trp =>
@@ -245,17 +245,17 @@ namespace BelviVo.Export
                              string row = "";
                              double deltad = trp.TotalMeters - lasttd; lasttd = trp.TotalMeters;
 
-                             if (ppv.HasFlag(MarkExportFlags.ColPos))
+                             if (ppv.HasFlag(MarkExportFlags.Pos))
                                  HelperX.AddToString(ref row, separator, trp.Pos.ToString());
-                             if (ppv.HasFlag(MarkExportFlags.ColDist))
+                             if (ppv.HasFlag(MarkExportFlags.TotalDist))
                                  HelperX.AddToString(ref row, separator, v ? trp.TotalMeters.ToString(Helper.DisplayformatSignifkant2to5) : Units.ToStringDist(trp.TotalMeters, false, false, false, false));
-                             if (ppv.HasFlag(MarkExportFlags.ColSegDist))
+                             if (ppv.HasFlag(MarkExportFlags.PartDist))
                                  HelperX.AddToString(ref row, separator, v ? deltad.ToString(Helper.DisplayformatSignifkant2to5) : Units.ToStringDist(deltad, false, false, false, false));
-                             if (ppv.HasFlag(MarkExportFlags.ColTime))
+                             if (ppv.HasFlag(MarkExportFlags.Time))
                                  HelperX.AddToString(ref row, separator, v ? trp.TotalSeconds.ToString(Helper.DisplayformatSignifkant2to5) : Units.ToStringDuration(trp.TotalSeconds));
-                             if (ppv.HasFlag(MarkExportFlags.ColCoo))
+                             if (ppv.HasFlag(MarkExportFlags.Coordinate))
                                  HelperX.AddToString(ref row, separator, v ?trp.Lat.ToString(Helper.DisplayformatDouble) + separator + trp.Lon.ToString(Helper.DisplayformatDouble) :Units.ToStringCoo(trp.Coordinate));
-                             if (ppv.HasFlag(MarkExportFlags.Comment))
+                             if (ppv.HasFlag(MarkExportFlags.Info))
                                  HelperX.AddToString(ref row, separator, trp.Info);
                              return row;
                          };

@@ -26,35 +26,35 @@ namespace BelviVo.Export
 		/// </summary>
 		public static IDbExportDestination Create(MarksExportParameter para, ReportProgressDelegate progress, LanraVia.Db.Selection selection = null)
         {
-        	if ( para.Format == MarksExportFormat.gpxExport)
+        	if ( para.Format == MarksExportFormat.GPX)
         	{
         		return new GpxExporter(para, progress);
           }
-        	if ( para.Format == MarksExportFormat.GarminGpx)
+        	if ( para.Format == MarksExportFormat.GPX_Garmin)
         	{
         		return new GarminGpxExporter(para, progress);
           }
-            if ( para.Format == MarksExportFormat.TomTomGpx)
+            if ( para.Format == MarksExportFormat.GPX_TomTom)
             {
                 return new TomTomGpxEporter(para, progress);
             }
-            if (para.Format == MarksExportFormat.TomTomRoute)
+            if (para.Format == MarksExportFormat.ITN_TomTom)
             {
                 return new TomTomItnExporter(para, progress);
             }
-            else if (para.Format == MarksExportFormat.Kmz || para.Format == MarksExportFormat.Kml)
+            else if (para.Format == MarksExportFormat.KMZ || para.Format == MarksExportFormat.KML)
         	{
             		return new KMLExporter(para, progress);
         	}
-        	else if (para.Format == MarksExportFormat.csvExport)
+        	else if (para.Format == MarksExportFormat.CSV)
         	{
         		return new CSVExporter(para, progress, selection);
         	}
-          else if (para.Format == MarksExportFormat.QvxPackage)
+          else if (para.Format == MarksExportFormat.QMP)
           {
             return new QmpExporter(para, progress);
           }
-          else if (para.Format == MarksExportFormat.QvxVectorPackage)
+          else if (para.Format == MarksExportFormat.CYTERIX)
           {
             return new CyterixExporter(para, progress);
           }

@@ -57,7 +57,7 @@ namespace BelviVo.Export
 		{
 			get
 			{
-				if (_parameter.Format == MarksExportFormat.Kml)
+				if (_parameter.Format == MarksExportFormat.KML)
 				{
 					return FileDialogPurpose.ExportKml;
 				}

@@ -32,7 +32,7 @@ namespace BelviVo.Native
             }
             else
             {
-                Helper.mYq(AppResources.MessageFileNotFound + Environment.NewLine + path);
+                Helper.ShowMessageBox(AppResources.MessageFileNotFound + Environment.NewLine + path);
             }
         }
         public static string GetUserDataPath()

@@ -28,7 +28,7 @@ namespace BelviVo.Native
             }
             catch (Exception e)
             {
-                Helper.mYq(HelperX.CreateExeptionMessage(e));
+                Helper.ShowMessageBox(HelperX.CreateExeptionMessage(e));
             }
         }
     }

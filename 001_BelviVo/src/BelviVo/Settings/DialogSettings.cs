@@ -21,7 +21,7 @@ namespace BelviVo.Settings {
         public Dictionary<string, int[]> PositionOnScreen { get; set; }
 
         public Dictionary<string, bool> Expanded { get; set; }
-        public TrackProzessor.ReduceMode TrackreduceMode { get; set; } = TrackProzessor.ReduceMode.FixedSteps;
+        public TrackProzessor.ReduceMode TrackreduceMode { get; set; } = TrackProzessor.ReduceMode.Points;
         /// <summary>
         /// Point count is used by the fixed-steps reduce mode and the meter distance by the
         /// user-meter mode.

@@ -63,7 +63,7 @@ namespace BelviVo.Settings
         public void InitAfterLoad()
         {
             SetCulture(General.Culture);
-            Live.F1h();
+            Live.ClearIfNoID();
 
             // A three-panel dashboard gets the toolbar as its fourth panel, and the check below
             // then adds the trip panel as its fifth, so an old layout is upgraded in one call.

@@ -47,7 +47,7 @@ namespace BelviVo.Settings
 					eCoordinatesystem.DK,
 					eCoordinatesystem.NATO_MGRS,
 					eCoordinatesystem.Swiss_Grid,
-					eCoordinatesystem.SpecialGrid
+					eCoordinatesystem.Metergrid
 				}, null, 0, wl, wr * 2, ValChangedAction, false, null);
 			var pkrGeneral = new PickerSettingControl<eUnits>(
 				AppResources.SettingUnits,
@@ -100,7 +100,7 @@ namespace BelviVo.Settings
 				gs.Unit == eGridUnit.Degree ? 45 : 10000000,
 				gs.Unit == eGridUnit.Degree ? 4 : 0,
 				gs.Unit == eGridUnit.Degree ? 1 : 500,
-				0, wl, TagMinWidth: wr){ValueChangedAction = ValChangedAction};
+				0, wl, stepperwith: wr){ValueChangedAction = ValChangedAction};
 			var colSt = new ColorSettingControl(AppResources.ParameterColor, gs, nameof(GridSettings.Color),
 				0, wl){ValueChangedAction = ValChangedAction};
 
@@ -110,7 +110,7 @@ namespace BelviVo.Settings
 				nameof(GridSettings.LineScaleFactor),
 				new List<float>() { 2f, 1f, 0.5f },
 				new List<string>() { AppResources.TextFine, "Normal", AppResources.TextWide },
-				next:ValChangedAction)
+				valueAction:ValChangedAction)
 			{ Enabled = gs.Width == 0 };
 			var gb = new GroupBox();
 			gb.Text = $"{AppResources.TextGrid}{ " / "}{unit}";
