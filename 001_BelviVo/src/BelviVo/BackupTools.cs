@@ -31,7 +31,7 @@ namespace BelviVo
         {
             try
             {
-                QvxApp.MainWindow.MF("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
+                QvxApp.MainWindow.ReportStatus("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
 
                 // Output directory
                 string dir = Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
@@ -39,7 +39,7 @@ namespace BelviVo
 
                 await Task.Run(async () =>
                  {
-                     Helper.CreateDir(folder);
+                     Helper.CreateDirectory(folder);
 
                      // Process - Output fileName!
                      foreach (IMarkEx db in selection)
@@ -69,7 +69,7 @@ namespace BelviVo
             }
             finally
             {
-                QvxApp.MainWindow.MF("", eReportStatus.ProgressEnd);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.ProgressEnd);
             }
         }
 
@@ -81,7 +81,7 @@ namespace BelviVo
         {
             try
             {
-                QvxApp.MainWindow.MF("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
+                QvxApp.MainWindow.ReportStatus("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
 
                 await Task.Run(async () =>
                 {
@@ -95,7 +95,7 @@ namespace BelviVo
                     if (!Directory.Exists(dir))
                     {
                         // Create and UpdateAfterNew
-                        Helper.CreateDir(dir);
+                        Helper.CreateDirectory(dir);
                         await QvxApp.CommandManager.UpdateAfterNew(select2);
                     }
 
@@ -127,7 +127,7 @@ namespace BelviVo
             }
             finally
             {
-                QvxApp.MainWindow.MF("", eReportStatus.ProgressEnd);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.ProgressEnd);
             }
         }
 
@@ -156,7 +156,7 @@ namespace BelviVo
                     // cancel.
                     if (lastBackupDelta.TotalDays > QvxApp.Settings.XPlorer.BackupWarningDays) // Backup every n Days
                     {
-                        DialogResult dlgR = Helper.YesNoCancel(string.Format(Resources7.r6180, QvxApp.Settings.XPlorer.LastBackup.ToShortDateString()), AppResources.Backup, MessageBoxDefaultButton.Yes);
+                        DialogResult dlgR = Helper.AskYesNoCancel(string.Format(Resources7.r6180, QvxApp.Settings.XPlorer.LastBackup.ToShortDateString()), AppResources.Backup, MessageBoxDefaultButton.Yes);
                         if (dlgR == DialogResult.Cancel)
                         {
                             cancel = true;
@@ -245,7 +245,7 @@ namespace BelviVo
                     string dir = System.IO.Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
                     // The zip is created in the backup folder inside the home directory, which is
                     // a different folder from the one the home files are read from.
-                    Helper.CreateDir(dir);
+                    Helper.CreateDirectory(dir);
 
                     string fileName = "Backup_" + HelperX.NowToString() + ".zip";
                     string outputfile = System.IO.Path.Combine(dir, fileName);

@@ -30,6 +30,12 @@ namespace BelviVo
 
 
         /// <summary>
+        /// Number formats for raw values: two to five decimals, and full precision for degrees.
+        /// </summary>
+        public const string DisplayformatSignifkant2to5 = "0.00###";
+        public const string DisplayformatDouble = "0.0#############";
+
+        /// <summary>
         /// is the process (currently running) in 64 bit mode?
         /// </summary>
         public static bool Is64 { get { return IntPtr.Size == 8; } }

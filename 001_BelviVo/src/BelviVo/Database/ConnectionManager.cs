@@ -390,7 +390,7 @@ namespace BelviVo.Database
             // Set by UpdateRemoveButton to the top-level node of the selected connection.
             var node = RemoveConnectionCommand.CommandParameter as ListPresenterTreeItem;
 
-            if (Helper.Confirm(System.String.Format(AppResources.ConnRemove, node.Mark.Name), null, MessageBoxDefaultButton.OK))
+            if (Helper.AskCancel(System.String.Format(AppResources.ConnRemove, node.Mark.Name), null, MessageBoxDefaultButton.OK))
             {
                 //remove connection from all visible grids
                 foreach (XplorerControlWithToolbar xplorer in QvxApp.XplorerManager)

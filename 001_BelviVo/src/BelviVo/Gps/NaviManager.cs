@@ -127,7 +127,7 @@ namespace BelviVo.Gps
             // cancel, which leaves everything unchanged and returns false.
             var mark = _active != null ? _active : _pendingDest;
             var title = AppResources.NaviStop;
-            if (!Helper.ShowQuestion(title + ": " + mark.Mark.Name + moreInfo, title)) 
+            if (!Helper.AskYesNo(title + ": " + mark.Mark.Name + moreInfo, title)) 
                 return false;
 
             if (_originalDest != null)
@@ -173,7 +173,7 @@ namespace BelviVo.Gps
             if (_active.Navi.Status.IsBusy) return;
             if (_active.Mark.Flags.IsFlagSet(QueryFlags.BackTour))
             {
-                Helper.MessageBox(AppResources.NaviBackAlready);
+                Helper.ShowMessageBox(AppResources.NaviBackAlready);
                 return;
             }
             RouteEx route = null;
@@ -189,7 +189,7 @@ namespace BelviVo.Gps
             // within 100 m of the current position.
             if (route.RWPs.Count == 0 || route.RWPs[route.RWPs.Count - 1].Coordinate.CalcDistanceMeter(_location) < 100)
             {
-                Helper.MessageBox(AppResources.NaviBackStillAtStart);
+                Helper.ShowMessageBox(AppResources.NaviBackStillAtStart);
                 return;
             }
             // The flag prevents going back again from a route that is already a way back.
@@ -296,7 +296,7 @@ namespace BelviVo.Gps
                 }
                 if (routeex.PointsCount == 0)
                 {
-                    Helper.MessageBox("(181552)" + AppResources.MessNoPointsNav);
+                    Helper.ShowMessageBox("(181552)" + AppResources.MessNoPointsNav);
                     return;
                 }
                 // Without a position fix the destination becomes pending; NewCalcPendingNavi

@@ -25,12 +25,12 @@ namespace BelviVo.Import
             var args = @"-t -i DL300AR -f """ + file + @""" -o GeoJSON -F """ + tmp1 + @""" ";
             // A nonzero exit code is still accepted if stderr reports that output was written. The
             // output file must exist either way.
-            if (Helper.RunGpsBabel(fn, out var std_out, out var std_err, args, true, true, null) != 0 && !std_err.ContainsCaseInvariant("wrote") ||
+            if (Helper.StartProcessHidden(fn, out var std_out, out var std_err, args, true, true, null) != 0 && !std_err.ContainsCaseInvariant("wrote") ||
                 !System.IO.File.Exists(tmp1)) { Error = std_err; return al; }
             Result = std_out;
             var im = new ImportManager(null);
             var newfile1 = false;
-            newfile1 = await im.ImportRouteFile(tmp1, datatype, null, null, false);
+            newfile1 = await im.ImportFile(tmp1, datatype, null, null, false);
             if (newfile1) { al = im.ImportedMarks; } else Error = im.Error;
             try
             {
@@ -53,9 +53,9 @@ namespace BelviVo.Import
         {
             fullname = @"ApkAppxForm4/gpsbabel.exe";
             if (System.IO.File.Exists(fullname)) return true;
-            if (QvLoc.Resources.Resources7.r6157.AsYesNoQuestion(null, MessageBoxDefaultButton.OK))
+            if (Helper.AskYesNo(QvLoc.Resources.Resources7.r6157, null, MessageBoxDefaultButton.OK))
                 // Open Update web site to browse for gpsbabel.exe
-                "http://www.vendor.example/update.php?add-ons".OpenUrl();
+                Helper.OpenApp("http://www.vendor.example/update.php?add-ons");
             return false;
         }
     }

@@ -165,7 +165,7 @@ namespace BelviVo.Live
                 }
 
                 // Without a caller-supplied reporter, progress goes to the main window.
-                var report = reportprogress ?? QvxApp.MainWindow.ReportProgress;
+                var report = reportprogress ?? QvxApp.MainWindow.ReportStatus;
 
                 var statustext = r.Status;
                 if ( ! r.Done)
@@ -262,13 +262,13 @@ namespace BelviVo.Live
 
             if (Networking.Disabled)
             {
-                QvxApp.MainWindow.ReportProgress("", eReportStatus.Ready);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.Ready);
                 return;
             }
 
             if (!Network.IsAvailable())
             {
-                QvxApp.MainWindow.ReportProgress(AppResources.TextNoInternet, eReportStatus.Error);
+                QvxApp.MainWindow.ReportStatus(AppResources.TextNoInternet, eReportStatus.Error);
                 return;
             }
 
@@ -279,7 +279,7 @@ namespace BelviVo.Live
                 try
                 {                    
                     var wp = _wps[i];
-                    await UpdateWaypoint(wp, QvxApp.MainWindow.ReportProgress);
+                    await UpdateWaypoint(wp, QvxApp.MainWindow.ReportStatus);
 
                     // ensure we don't hang on closing if task is in Thread.Sleep
                     if (_pollTimer == null)
@@ -295,7 +295,7 @@ namespace BelviVo.Live
                     
                 }
             }
-            QvxApp.MainWindow.ReportProgress("", eReportStatus.WorkDone);
+            QvxApp.MainWindow.ReportStatus("", eReportStatus.WorkDone);
         }
 
         public async Task UpdateWaypoint (WaypointEx wpex,  ReportProgressDelegate reportprogress)

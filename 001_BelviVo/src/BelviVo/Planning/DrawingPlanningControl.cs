@@ -69,7 +69,7 @@ namespace BelviVo.Planning
 					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
 					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
 				};
-                Selection s = await TourPlanning.OpenTour(MarkEx);
+                Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(DrawingDetailsControl));
             }
             else
@@ -77,7 +77,7 @@ namespace BelviVo.Planning
                 // Details are cleared and the tour closed before MarkEx is detached and nulled,
                 // because both calls still receive the current MarkEx.
                 await _details.ClearDetails();
-                await TourPlanning.CloseTour(MarkEx);
+                await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
             }

@@ -56,7 +56,7 @@ namespace BelviVo.Planning
             if (active)
             {
                 MarkEx = new RouteEx(new Route { Name = AppResources.TextNewRoute, Profile = new Profile(QvxApp.Settings.Navi.ProfileFlags, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck) }) { TourPlanner = this };
-                Selection s = await TourPlanning.OpenTour(MarkEx);
+                Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(RouteControl));
             }
             else
@@ -66,7 +66,7 @@ namespace BelviVo.Planning
                 // starts with the profile the user last used.
                 Profile profile =(MarkEx.Mark as Route).Profile;
 				QvxApp.Settings.Navi.SaveProfile(profile);
-				await TourPlanning.CloseTour(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
                 // Runs only on deactivation; MarkEx is already null at this point.

@@ -66,7 +66,7 @@ namespace BelviVo.Planning
 				// profile used last time.
 				MarkEx = new RouteEx(new Route() { Name = LanraVia.Localization.AppResources.TextNewRoundtrip, Profile = new LanraVia.Navi.Profiles.Profile(QvxApp.Settings.Navi.RoundtripProfileFlags, "", null) }, null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, typeof(BelviVo.UI.Xplorer.RouteControl));
 			}
@@ -77,7 +77,7 @@ namespace BelviVo.Planning
 				// them. This must run before MarkEx is cleared below.
 				LanraVia.Navi.Profiles.Profile profile = (MarkEx.Mark as Route).Profile;
 				QvxApp.Settings.Navi.RoundtripProfileFlags = (int)profile.Flags;
-				await TourPlanning.RestoreXX(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
 
 				(MarkEx as RouteEx).TourPlanner = null;
 				// The planner link is removed first so the route no longer points back to this

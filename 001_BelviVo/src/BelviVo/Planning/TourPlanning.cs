@@ -17,28 +17,28 @@ namespace BelviVo.Planning
         {  
                     
             PlanNewRouteCommand = new UI.CheckButtonEx(onoff =>  {  SetPlanningMode(Mode.NewRoute, onoff); }, AppResources.PlanNewRoute,
-                Keys.None,  FileResources.Planning_RouteHollow, FileResources.Planning_Route, UsageInfo.Shared.PlanningRts);
+                Keys.None,  FileResources.Planning_RouteHollow, FileResources.Planning_Route, kG.Feature.PlanningRts);
 
             PlanNewRoundTripCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.Roundtrip, onoff); }, AppResources.CreateRoundTrip,
-                Keys.None, FileResources.Planning_RouteRoundTripOutline, FileResources.Planning_Route, UsageInfo.Shared.PlanningRts);
+                Keys.None, FileResources.Planning_RouteRoundTripOutline, FileResources.Planning_Route, kG.Feature.PlanningRts);
 
             DownloadToursCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.Download, onoff); }, AppResources.DownloadTours,
-                Keys.None, FileResources.Planning_DownloadToursOutline, FileResources.Planning_Route, UsageInfo.Shared.DownloadTours);
+                Keys.None, FileResources.Planning_DownloadToursOutline, FileResources.Planning_Route, kG.Feature.DownloadTours);
 
             PlanNewTrackCommand = new UI.CheckButtonEx(onoff =>  {  SetPlanningMode(Mode.NewTrack, onoff); }, AppResources.PlanNewTrack,
-                Keys.None, FileResources.Planning_TrackHollow, FileResources.Planning_Route, UsageInfo.Shared.PlanningTrsWps);
+                Keys.None, FileResources.Planning_TrackHollow, FileResources.Planning_Route, kG.Feature.PlanningTrsWps);
 
             PlanNewDrawingCommand = new UI.CheckButtonEx(onoff =>  { SetPlanningMode(Mode.NewDrawing, onoff); }, "Draw " + AppResources.PlanNewDrawing,
-                Keys.None, FileResources.Planning_DrawingOutline, FileResources.Planning_Route, UsageInfo.Shared.Drawings);
+                Keys.None, FileResources.Planning_DrawingOutline, FileResources.Planning_Route, kG.Feature.Drawings);
 
             PlanNewWpsCommand = new UI.CheckButtonEx(onoff =>  { SetPlanningMode(Mode.NewWps, onoff); }, AppResources.PlanNewWps,
-                Keys.None, FileResources.Planning_PinHollow, FileResources.Planning_Route, UsageInfo.Shared.PlanningTrsWps);
+                Keys.None, FileResources.Planning_PinHollow, FileResources.Planning_Route, kG.Feature.PlanningTrsWps);
 
             PrintMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.PrintMap, onoff); }, Resources.Resources7.r0177,
-                UI.CommandManager.ControlKey | Keys.P, FileResources.Planning_PrintOutline, FileResources.Planning_Print, UsageInfo.Shared.Print);
+                UI.CommandManager.ControlKey | Keys.P, FileResources.Planning_PrintOutline, FileResources.Planning_Print, kG.Feature.Print);
 
             ExportMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.ExportMap, onoff); }, AppResources.MapExport + " (beta)",
-                Keys.None, FileResources.Planning_ExportMapOutline, FileResources.Planning_Print, UsageInfo.Shared.MapExport);
+                Keys.None, FileResources.Planning_ExportMapOutline, FileResources.Planning_Print, kG.Feature.MapExport);
         }
 
         private static Mode _mode;
@@ -191,7 +191,7 @@ namespace BelviVo.Planning
                     })
                     {
                         Text = string.Format(AppResources.StartNewRouteHere, rwp.Name),
-                        AllowedInitially = UsageInfo.Shared.EditInMap
+                        AllowedInitially = kG.Feature.EditInMap
                     };
                     items.Add(new SeparatorMenuItem());
                     // The item goes to the top of the menu, while the separator is appended at the
@@ -209,7 +209,7 @@ namespace BelviVo.Planning
                     })
                     {
                         Text = string.Format(AppResources.AppendToRoute, rwp.Name),
-                        AllowedInitially = UsageInfo.Shared.EditInMap
+                        AllowedInitially = kG.Feature.EditInMap
                     };
                     items.Add(new SeparatorMenuItem());
                     items.Add(menuItem, 0);

@@ -58,7 +58,7 @@ namespace BelviVo.Planning
 				// Each activation starts a new, empty track linked back to this planner.
 				MarkEx = new TrackEx(new Track() { Name = LanraVia.Localization.AppResources.TextNewTrack }, null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, typeof(BelviVo.UI.Xplorer.TrackDetailsControl));
 			}
@@ -67,7 +67,7 @@ namespace BelviVo.Planning
 				// The details panel closes before the track is restored, so the panel never shows
 				// a track that is being torn down.
 				await _details.CloseDetails();
-				await TourPlanning.RestoreXX(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
 
 				(MarkEx as TrackEx).TourPlanner = null;
 				// The planner link is removed before MarkEx is dropped. After this, AddPoint needs

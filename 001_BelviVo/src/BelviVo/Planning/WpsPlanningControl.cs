@@ -61,7 +61,7 @@ namespace BelviVo.Planning
 				// it.
 				MarkEx = new WaypointEx(new Waypoint(), null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, null);
 			}

@@ -120,7 +120,7 @@ namespace BelviVo.Renderthemes
 
             var url = "https://downloads.example/cyterix-shapes.zip";
             // Returns null when the user declines the download.
-            if (!Helper.QuestionMsgs(AppResources.CyterixShpnotfoundDownload, null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (!Helper.AskYesNo(AppResources.CyterixShpnotfoundDownload, null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
                 return null;
             }
@@ -376,7 +376,7 @@ namespace BelviVo.Renderthemes
             {
                 // Failures are reported to the user, progress is closed as finished, and false is
                 // returned.
-                Helper.ErrorMsgs(HelperX.CreateExeptionMessage(ex), Eto.Forms.MessageBoxType.Information);
+                Helper.ShowMessageBox(HelperX.CreateExeptionMessage(ex), Eto.Forms.MessageBoxType.Information);
                 reportprogress?.Invoke("", eReportStatus.Finished);
             }
             return false;

@@ -106,7 +106,7 @@ namespace BelviVo.Settings
             {
                 ValueChangedAction = (s, v) => 
                 {
-                    AlnoRo.MyLocationManager.UpdateTracklog(TRACKLOG_SHOW_IN_MAP_PARAM);
+                    QvxApp.MyLocationManager.UpdateTracklog(TRACKLOG_SHOW_IN_MAP_PARAM);
                 }
             };
         
@@ -142,7 +142,7 @@ namespace BelviVo.Settings
 
             // This handler is added every time the section is built and is never removed, so
             // building the page again adds another one.
-            AlnoRo.DeviceManager.OnDeviceListChanging += (busy, name) => 
+            QvxApp.DeviceManager.OnDeviceListChanging += (busy, name) => 
             {
                 if (busy)
                 {
@@ -152,15 +152,15 @@ namespace BelviVo.Settings
                 {
                     // In auto-scan mode there is no chosen port to look for, so the status is
                     // simply cleared.
-                    if(AlnoRo.Settings.Gps.AutoScanPorts)
+                    if(QvxApp.Settings.Gps.AutoScanPorts)
                     {
                         progress.ReportProgress("", eReportStatus.Default);
                         return;
                     }
-                    var com = AlnoRo.Settings.Gps.ManualName;
+                    var com = QvxApp.Settings.Gps.ManualName;
                     // Matching uses Contains, so a shorter name can match a longer one, e.g. a
                     // port ending in "1" at 4800 inside one ending in "11" at 4800.
-                    var found = AlnoRo.DeviceManager.Providers.FirstOrDefault(p => p.Name.Contains(com));
+                    var found = QvxApp.DeviceManager.Providers.FirstOrDefault(p => p.Name.Contains(com));
                     if (found == null)
                     {
                         progress.ReportProgress(QvLoc.Resources.Resources7.r5535 + com + " " + AppResources.TextNotFound, eReportStatus.Warning);
@@ -194,7 +194,7 @@ namespace BelviVo.Settings
                 // list-changed handler above then reports whether it was found.
                 ValueChangedAction = async (s, v) =>
                 {
-                    await AlnoRo.DeviceManager.Refresh();
+                    await QvxApp.DeviceManager.Refresh();
                 }
             };
             // Manual port and baud only apply when auto-scan is off.
@@ -205,7 +205,7 @@ namespace BelviVo.Settings
             {
                 ValueChangedAction = async (s, v) =>
                 {
-                    await AlnoRo.DeviceManager.Refresh();
+                    await QvxApp.DeviceManager.Refresh();
                 }
             };
             combaudpicker.Enabled = !AutoScanPorts;
@@ -216,7 +216,7 @@ namespace BelviVo.Settings
             {
                 comportpicker.Enabled = !AutoScanPorts;
                 combaudpicker.Enabled = !AutoScanPorts;
-                await AlnoRo.DeviceManager.Refresh();
+                await QvxApp.DeviceManager.Refresh();
             }
             auto.ValueChangedAction = bscc;
 

@@ -38,9 +38,9 @@ namespace BelviVo.Settings
             get
             {
                 // Without version or license info the stored flags are returned unchanged.
-                if (AlnoRo.ActualVersion != null && AlnoRo.ActualVersion.GetLicenseInfo() != null && AlnoRo.ActualVersion.GetLicenseInfo().IsFreeUser())
+                if (QvxApp.ActualVersion != null && QvxApp.ActualVersion.GetLicenseInfo() != null && QvxApp.ActualVersion.GetLicenseInfo().IsFreeUser())
                 {
-                    var allowed = AlnoRo.OemConfig.RoutingProfilesNoSubscription;
+                    var allowed = QvxApp.OemConfig.RoutingProfilesNoSubscription;
                     if(!allowed.Any(a => HelperX.IsFlagSet(_flags, (int)a.Flags)))
                     {
                         // First() throws if the allowed list is empty, so that configuration must

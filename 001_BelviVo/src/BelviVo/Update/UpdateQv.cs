@@ -100,7 +100,7 @@ namespace BelviVo.Update
 				var file = Path.Combine(QvxApp.DownloadsDir, Path.GetFileName(_update.Download));
 				if (File.Exists(file) && QvxApp.FileOperations.GetSize(file) == _update.Filesize)
 				{
-					if (!(Helper.YesNoQuestion(string.Format(LanraVia.Localization.AppResources.MessageExistsOverwrite, file))))
+					if (!(Helper.AskYesNo(string.Format(LanraVia.Localization.AppResources.MessageExistsOverwrite, file))))
 					{
 						_update.UpdateFile = file;
 						return;
@@ -126,7 +126,7 @@ namespace BelviVo.Update
 			}
 			catch (Exception ex)
 			{
-				Helper.MessageBox(HelperX.CreateExeptionMessage(ex));
+				Helper.ShowMessageBox(HelperX.CreateExeptionMessage(ex));
 			}
 			finally
 			{
@@ -142,9 +142,9 @@ namespace BelviVo.Update
 
 		private void _btnUpdate_Click(object sender, EventArgs e)
 		{
-			if (Helper.OkCancelQuestion(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
+			if (Helper.AskCancel(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
 			{
-				Helper.OpenFile(_update.UpdateFile);
+				Helper.OpenApp(_update.UpdateFile);
 				QvxApp.Quit(true);
 			}
 		}
