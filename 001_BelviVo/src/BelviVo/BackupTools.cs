@@ -96,7 +96,7 @@ namespace BelviVo
                     {
                         // Create and UpdateAfterNew
                         Helper.CreateDirectory(dir);
-                        await QvxApp.CommandManager.UpdateAfterNew(select2);
+                        await QvxApp.CommandManager.UpdateAfterNew(select2, false);
                     }
 
                     foreach (IMarkEx selectedDb in selection)

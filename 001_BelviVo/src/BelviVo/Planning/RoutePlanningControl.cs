@@ -45,7 +45,7 @@ namespace BelviVo.Planning
             // After an undo, MarkEx is reset to the restored route, so later points go to the
             // restored object rather than the replaced one.
             Action<Selection> doafterwundo = (s) => { MarkEx = s.MarkExFirstItem as RouteEx; afterundoaction?.Invoke(s); };
-            QvxApp.UndoManager.AddForUndo(MarkEx, WhatsChanging.UnsertMark, doafterwundo);
+            QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.UnsertMark, doafterwundo);
             (MarkEx as IMarkWithPointsEx).AddPoint(point, int.MaxValue);
             // The walk route is recalculated after every added point, so each addition waits for
             // routing to finish.

@@ -47,7 +47,7 @@ namespace BelviVo.Planning
 			// Registers the undo entry before the points are cleared and replaced, so undo brings
 			// back the earlier start point. The callback rebinds MarkEx to the restored route,
 			// because undo hands back a different object.
-			QvxApp.UndoManager.AddForRedo(MarkEx, WhatsChanging.Content, s =>
+			QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.Content, s =>
 			{
 				MarkEx = s.MarkExFirstItem as RouteEx;
 				afterundoaction?.Invoke(s);

@@ -65,7 +65,7 @@ namespace BelviVo.Planning
             var selection = new Selection(tour);
             DefaultTables.AssignDefaultViewmodelAndCat(selection);
             selection.Save(true);
-            await QvxApp.CommandManager.UpdateAfterNew(selection);
+            await QvxApp.CommandManager.UpdateAfterNew(selection, false);
             QvxApp.MapsManager.ActiveInstance?.ShowInMap(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
             return selection;
         }

@@ -44,7 +44,7 @@ namespace BelviVo.Planning
 		{
 			// The undo entry is recorded before the point is added, so undo returns the track
 			// without it. The callback rebinds MarkEx to the track the undo restores.
-			QvxApp.UndoManager.AddForRedo(MarkEx, WhatsChanging.Content, s =>
+			QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.Content, s =>
 			{
 				MarkEx = s.MarkExFirstItem as TrackEx;
 				afterundoaction?.Invoke(s);

@@ -35,7 +35,7 @@ namespace BelviVo.Planning
 		{
 			Title = LanraVia.Localization.AppResources.TextNewWp;
 			_details = new DetailsControl(null, null, null);
-			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+			Content = _details;
 		}
 
 
