@@ -82,7 +82,7 @@ namespace BelviVo.Gps
     public void AppIsQuiting()
     {
       if (this._naviManager != null)
-        this._naviManager.CancelNavi();
+        this._naviManager.cleanup();
       this.DisconnectGps();
       this.RunLoop(MyLocationManager.RunLoopFlags.QuitApp);
     }
@@ -133,13 +133,13 @@ namespace BelviVo.Gps
       {
         // Touchscreen mode is switched on while the worker runs and switched off again in the
         // continuation, whether the worker ends normally or by an exception.
-        Touchscreenmode.in5(true);
+        Touchscreenmode.GpsStateChanged(true);
         this._isRunning = true;
         this._signalLoop = new AutoResetEvent(false);
         // Clears any flags left from an earlier session before the new request is posted.
         this._runLoopFlags = MyLocationManager.RunLoopFlags.None;
         this.RunLoop(flags);
-        Task.Run(new Func<Task>(this.RunLoopWorker)).ContinueWith((Action<Task>) (t => Touchscreenmode.in5(false)));
+        Task.Run(new Func<Task>(this.RunLoopWorker)).ContinueWith((Action<Task>) (t => Touchscreenmode.GpsStateChanged(false)));
       }
     }
 
@@ -291,7 +291,7 @@ namespace BelviVo.Gps
           // meet a null.
           this._hasLocation = new bool?(hasLocation);
           if (this.Location.More.Fix > 0 && this._naviManager != null)
-            await this._naviManager.RecalcMover();
+            await this._naviManager.NewLocation();
           this.RunLoop(MyLocationManager.RunLoopFlags.UpdateUI);
         }
         if (QvxApp.Settings.Gps.TracklogSaveInDb)
@@ -343,7 +343,7 @@ namespace BelviVo.Gps
         {
           foreach (MapControlWithToolbar controlWithToolbar in QvxApp.MapsManager)
             controlWithToolbar._mapControlQvm3.MyLocation = this.Location;
-          QvxApp.LiveManager.oZv(this.Location);
+          QvxApp.LiveManager.SetLocation(this.Location);
           this.CenterLocationDone();
         }
       }
@@ -440,16 +440,16 @@ namespace BelviVo.Gps
 
                 // Heading-up uses the course over ground. RoutePointer needs a NaviManager; Normal
                 // leaves the direction at 0, north up.
-                if (QvxApp.Settings.Gps.MapOrientation == MapOrientation.Direction)
+                if (QvxApp.Settings.Gps.MapOrientation == MapOrientation.HeadingUp)
                     dir = (float)this.Location.Course;
-                else if (QvxApp.Settings.Gps.MapOrientation == MapOrientation.RoutePointer)
-                    dir = this._naviManager.ForwardPoint();
+                else if (QvxApp.Settings.Gps.MapOrientation == MapOrientation.NextStationUp)
+                    dir = this._naviManager.GetVirtualTargetAngle();
 
                 QvxApp.MapsManager.ActiveInstance._mapControlQvm3.ViewDirection = (int)dir;
                 LocationArea visibleMapDetail = QvxApp.MapsManager.ActiveInstance._mapControlQvm3.CurrentVisibleMapDetail;
 
                 Coordinate coordinate1 = this.Location;
-                if (QvxApp.Settings.Gps.MapCenter == MapCenter.Forward)
+                if (QvxApp.Settings.Gps.MapCenter == MapCenter.HeadingForward)
                     coordinate1 = Calculations.CenterForward(this.Location, this.Location.Course, visibleMapDetail);
 
                 if (this.IsNavigating && this._naviManager.IsInAutoZoom)
@@ -670,7 +670,7 @@ namespace BelviVo.Gps
                       Datetime = DateTime.UtcNow
                 };
                 Waypoint waypoint2 = waypoint1;
-                await QvxApp.Settings.Gps.b1e(waypoint2);
+                await QvxApp.Settings.Gps.StoreLastLocation(waypoint2);
                 DefaultStyles.ApplyDefaultStyle(DefaultStyles.StyleTypes.Waypoint, (IMark) waypoint2);
                 WaypointEx waypointEx = new WaypointEx((IMark) waypoint2, (ViewModel) null);
                 await QvxApp.DatabaseFactory.CheckStandardDbAndTable((IMarkEx) waypointEx, DefaultDbs.DbType.TrackLogDb, DefaultDbs.GetTable(DefaultDbs.TableType.CurrentLocationDb));
@@ -719,7 +719,7 @@ namespace BelviVo.Gps
 
         private void StartNavi(object a, EventArgs b)
         {
-            this.NaviManagerCreate.LAh((IMarkEx)null);
+            this.NaviManagerCreate.StartStop((IMarkEx)null);
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace BelviVo.Gps
             string errmsg;
             if ((imarkEx = QvxApp.DatabaseFactory.CreateFromUid(UID.Create(QvxApp.Settings.Navi.ActiveRouteUid, QvxApp.DatabaseFactory), out errmsg)) != null)
             {
-                await this.NaviManagerCreate.QA5(imarkEx);
+                await this.NaviManagerCreate.Calculate(imarkEx);
             }
         }
 
@@ -813,7 +813,7 @@ namespace BelviVo.Gps
         private void OnStopGpsCommand(object a, EventArgs b)
         {
             // While navigating, the user must confirm ending the navigation before GPS stops.
-            if (this.IsNavigating && !this._naviManager.AAx("terminate <strong>Navigation</strong>"))
+            if (this.IsNavigating && !this._naviManager.StopNavigationAndMaps("terminate <strong>Navigation</strong>"))
                 return;
             this.RunLoop(MyLocationManager.RunLoopFlags.UpdateUI | MyLocationManager.RunLoopFlags.Stop);
         }
@@ -855,7 +855,7 @@ namespace BelviVo.Gps
                 Waypoint waypoint1 = QvxApp.MapsManager.Active._mapControlQvm3.CursorLocation.ToWp(AppResources.Cursorlocation);
                 DefaultStyles.ApplyDefaultStyle(DefaultStyles.StyleTypes.Cursor, (IMark) waypoint1);
                 Waypoint waypoint2 = waypoint1;
-                await this.NaviManagerCreate.QA5((IMarkEx) new WaypointEx((IMark) waypoint2, (ViewModel) null));
+                await this.NaviManagerCreate.Calculate((IMarkEx) new WaypointEx((IMark) waypoint2, (ViewModel) null));
             }
             catch (Exception)
             {
@@ -866,7 +866,7 @@ namespace BelviVo.Gps
         {
             try
             {
-                await this.NaviManagerCreate.QA5(QvxApp.CommandManager.Selection.MarkExFirstItem);
+                await this.NaviManagerCreate.Calculate(QvxApp.CommandManager.Selection.MarkExFirstItem);
             }
             catch (Exception)
             {

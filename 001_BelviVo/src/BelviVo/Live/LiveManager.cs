@@ -51,8 +51,8 @@ namespace BelviVo.Live
             {
                 Text = AppResources.TextShare,
                 ToolTip = AppResources.TextShare,
-                Image = IconFactory.Share,
-                Allowed = Platform.Instance.IsFullVersion,
+                Image = IconFactory.GetToolbarIcon("Share"),
+                Allowed = kG.Feature.ShareLocation,
             };
 
             // Show shared locations dialog
@@ -60,19 +60,19 @@ namespace BelviVo.Live
             {
                 Text = AppResources.TextShared,
                 ToolTip = AppResources.TextShared,
-                Image = IconFactory.Shared,
-                Allowed = Platform.Instance.IsFullVersion,
+                Image = IconFactory.GetToolbarIcon("Shared"),
+                Allowed = kG.Feature.Live,
             };
         }
 
         private void ShareDialogCommand_Clicked(object sender, EventArgs e)
         {
-            ShareControl.LocationSharingDialog();         
+            ShareControl.ShowDialog();         
         }
        
         private void SharedDialogCommand_Clicked(object sender, EventArgs e)
         {
-            SharedControl.SharedLocationsDialog();
+            SharedControl.ShowDialogShare();
         }
 
         /// <summary>
@@ -260,13 +260,13 @@ namespace BelviVo.Live
         async void PollSharedLocations(object state)
         {
 
-            if (Networking.Disabled)
+            if (PlatformDependant.Offline)
             {
                 QvxApp.MainWindow.ReportStatus("", eReportStatus.Ready);
                 return;
             }
 
-            if (!Network.IsAvailable())
+            if (!Network.IsNetworkAvailable())
             {
                 QvxApp.MainWindow.ReportStatus(AppResources.TextNoInternet, eReportStatus.Error);
                 return;

@@ -18,7 +18,7 @@ namespace BelviVo.Live
         {
             // Edits go to a clone, and the action below only replaces and saves the app settings
             // through that delegate, so edits are not stored in the app settings unless it runs.
-            var livesettings = QvxApp.Settings.Live.Clone();
+            var livesettings = QvxApp.Settings.Live.Copy();
             Action del = () =>
             {
                 QvxApp.Settings.Live = livesettings;
@@ -79,7 +79,7 @@ namespace BelviVo.Live
                 {
                     // Sends with the settings being edited, so a test send uses values that are
                     // not saved yet.
-                    await QvxApp.LiveManager.SendLocation(QvxApp.MyLocationManager.Location, livesettings, progress.ReportProgress);
+                    await QvxApp.LiveManager.ShareLocation(QvxApp.MyLocationManager.Location, livesettings, progress.ReportProgress);
                 }
                 else
                 {
