@@ -48,7 +48,7 @@ namespace BelviVo.Database
         }
 
         public Selection RootAsSelection => new Selection(_rootFolder);
-        public UID RootNodeUid => new UID { Path = QvxApp.DbRoot, Datatype = eDatatypes.DatabaseSettings,};
+        public UID RootNodeUid => new UID { Path = QvxApp.DbRoot, Datatype = eDatatypes.Folder,};
 
         public void PopulateTree(ListPresenter tree, TreeGridItemCollection collection)
         {
@@ -254,23 +254,23 @@ namespace BelviVo.Database
             }
             else
             {
-                if (where.HasFlag(SearchParameter.eWhere.Databse))
+                if (where.HasFlag(SearchParameter.eWhere.DbCurrent))
                     return new List<ViewModel> { currdb };
 
-                if (where.HasFlag(SearchParameter.eWhere.SubFolder))
+                if (where.HasFlag(SearchParameter.eWhere.TableCurrent))
                 {
                     return new List<ViewModel> { currdb };
                 }
 
-                if (where.HasFlag(SearchParameter.eWhere.Folder))
+                if (where.HasFlag(SearchParameter.eWhere.CurrentFolder))
                 {
                     dbs = await GetDirectoryDatabasesAsync(currdb);
                 }
-                else if (where.HasFlag(SearchParameter.eWhere.ParentFolder))
+                else if (where.HasFlag(SearchParameter.eWhere.DbsCurrentConnection))
                 {
                     dbs = await FindConnectedDatabasesAsync(currdb);
                 }
-                else if (where.HasFlag(SearchParameter.eWhere.AllConnections))
+                else if (where.HasFlag(SearchParameter.eWhere.DbsAllConnections))
                 {
                     dbs = await GetAllDatabasesAsync();
                 }
@@ -322,35 +322,35 @@ namespace BelviVo.Database
             AddFolderConnectionCommand = new StatusButtonEx(ExecuteAddFolderConnection)
             {
                 Text = AppResources.ConnNewFolder + "...",
-                Image = IconFactory.Get(IconNames.Folder, 0,2),
-                Allowed = Authorized.Connections
+                Image = IconFactory.GetToolbarIcon("Folder", 0, 2),
+                Allowed = kG.Feature.Connections
             };
 
             AddCloudConnectionCommand = new StatusButtonEx(ExecuteAddCloudConnection)
             {
                 Text = AppResources.ConnNewCloud + "...",
-                Image = IconFactory.Get(IconNames.Weather, 0, 2),
-                Allowed = Authorized.Connections
+                Image = IconFactory.GetToolbarIcon("Weather", 0, 2),
+                Allowed = kG.Feature.Connections
             };
 
             AddFtpConnectionCommand = new StatusButtonEx(ExecuteAddFtpConnection)
             {
                 Text = AppResources.ConnNewQvmFtp+ "...",
-                Image = IconFactory.Get(IconNames.NetworkServer, 0, 2),
-                Allowed = Authorized.Connections
+                Image = IconFactory.GetToolbarIcon("NetworkServer", 0, 2),
+                Allowed = kG.Feature.Connections
             };
 
             RemoveConnectionCommand = new StatusButtonEx(ExecuteRemoveConnection)
             {
                 Text = "Remove connection",
-                Allowed = Authorized.Connections
+                Allowed = kG.Feature.Connections
             };
 
             FtpServerCommand = new StatusButtonEx(ExecuteFtpServer)
             {
                 Text = "Start FTP server",
-                Image = IconFactory.Get(IconNames.CloudServer, 0, 2),
-                Allowed = Authorized.Connections
+                Image = IconFactory.GetToolbarIcon("CloudServer", 0, 2),
+                Allowed = kG.Feature.Connections
             };
         }
 
@@ -376,12 +376,12 @@ namespace BelviVo.Database
         /// </summary>
         async void ExecuteAddCloudConnection(object sender, EventArgs e)
         {
-            await NewConnection.ShowAsync(ConnectionType.cloudconnection, OnCloudConnectionCreated);
+            await NewConnection.Run(ConnectionType.cloudconnection, OnCloudConnectionCreated);
         }
 
         async void ExecuteAddFtpConnection(object sender, EventArgs e)
         {
-            await NewConnection.ShowAsync(ConnectionType.ftpconnection, OnFtpConnectionCreated);
+            await NewConnection.Run(ConnectionType.ftpconnection, OnFtpConnectionCreated);
         }
 
 
@@ -419,7 +419,7 @@ namespace BelviVo.Database
             var root = FolderEx.Create(QvxApp.DbRoot, QvxApp.DatabaseFactory);
             // After an import the root folder is refreshed, and each deleted selection is passed
             // on for removal from the views.
-            await FtpImport.ShowAsync(root, async () => { await QvxApp.CommandManager.UpdateAfterNew(root, true); }, async (s) => { await QvxApp.CommandManager.UpdateAfterDelete(s); });
+            await FtpImport.FtpSetup(root, async () => { await QvxApp.CommandManager.UpdateAfterNew(root, true); }, async (s) => { await QvxApp.CommandManager.UpdateAfterDelete(s); });
         }
 
         void OnCloudConnectionCreated(Connection connection)

@@ -64,7 +64,7 @@ namespace BelviVo.Import
 
         public static async Task ImportGps()
         {
-            var files = OpenFileDialogEx.GNa(FileDialogPurpose.ImportGpsData, AppResources.ImportSelectFile, "", QvxApp.MainWindow);
+            var files = OpenFileDialogEx.GetOpenFilenames(FileDialogPurpose.ImportGpsData, AppResources.ImportSelectFile, "", QvxApp.MainWindow);
             if (files == null)
                 return;
 
@@ -115,7 +115,7 @@ namespace BelviVo.Import
                             break;
                         foreach (var dt in datatypes)
                         {
-                            if (await factory.IAS(filepath, dt, null, null, false))
+                            if (await factory.ImportFile(filepath, dt, null, null, false))
                             {
                                 // With no destination the marks from the last successful IAS are
                                 // collected. With a destination, TA8 builds one mark for the file
@@ -128,7 +128,7 @@ namespace BelviVo.Import
                                 }
                                 else
                                 {
-                                    var f = factory.TA8(filepath, createdbindestfolder, null);
+                                    var f = factory.CreateNewMarkEx(filepath, createdbindestfolder, null);
                                     if (f != null)
                                     {
                                         newmarks.Add(f);
@@ -220,7 +220,7 @@ namespace BelviVo.Import
             }
             catch (Exception e)
             {
-                Helper.cYt(e);
+                Helper.ExceptionHandler(e);
             }
         }
 
@@ -228,8 +228,8 @@ namespace BelviVo.Import
         {
             // The file dialog choices follow the category's datatype, so only matching files are
             // offered.
-            var fc = FileDialogChoices.KNV(destination.CategorieDatatype);
-            var files = OpenFileDialogEx.GNa(fc, AppResources.ImportSelectFile, "", QvxApp.MainWindow);
+            var fc = FileDialogChoices.DatatypeToPurpose(destination.CategorieDatatype);
+            var files = OpenFileDialogEx.GetOpenFilenames(fc, AppResources.ImportSelectFile, "", QvxApp.MainWindow);
             if (files == null)
                 return;
 
@@ -305,7 +305,7 @@ namespace BelviVo.Import
             #region choose folder
             bChooseFolder.Click += async (s1, e1) =>
             {
-                var folderpath = SelectFolderDialogEx.sN5(FileDialogPurpose.ImportDbs, AppResources.ImportSelectFolder, null, dialog);
+                var folderpath = SelectFolderDialogEx.Show(FileDialogPurpose.ImportDbs, AppResources.ImportSelectFolder, null, dialog);
                 if (folderpath != null)
                 {
                     startfolder = folderpath;
@@ -391,23 +391,23 @@ namespace BelviVo.Import
                     // Each migration writes into a new folder under the root, named Import_ plus
                     // the current date string.
                     folderpath = Path.Combine(ConnectionManager.RootConnection.Source, "Import_" + HelperX.DateToString(DateTime.Now, false));
-                    Helper.wY5(folderpath, "");
+                    Helper.CreateDirectory(folderpath, "");
                     folder = DbHelper.NewMarkEx(new FolderItem {Source = folderpath}, null, QvxApp.DatabaseFactory, null);
 
                     // The database files are imported first, as whole databases into the new
                     // folder, and the per-file imports follow.
-                    await factory.PAV(files.Where(f => f.EndsWithCaseInvariant(".ext_db1")).ToList(), folderpath);
-                    await factory.PAV(files.Where(f => f.EndsWithCaseInvariant(".ext_db2")).ToList(), folderpath);
+                    await factory.ImportPackages(files.Where(f => f.EndsWithCaseInvariant(".ext_db1")).ToList(), folderpath);
+                    await factory.ImportPackages(files.Where(f => f.EndsWithCaseInvariant(".ext_db2")).ToList(), folderpath);
 
                     foreach (var ext in new List<string> {".ext_a", ".ext_b", ".ext_c", ".ext_d"})
                     {
                         foreach (var file in files.Where(f => f.EndsWithCaseInvariant(ext)).ToList())
                         {
-                            await factory.rAE(file, null, null);
+                            await factory.ImportToNewMap(file, null, null);
                             // Here each file gets its own target named after the file, with dots
                             // replaced, for example a.ext_a becomes a_ext_a.
                             var name = Path.GetFileName(file).Replace(".", "_");
-                            factory.TA8(name, new Selection(folder), null);
+                            factory.CreateNewMarkEx(name, new Selection(folder), null);
                         }
                     }
 
@@ -418,8 +418,8 @@ namespace BelviVo.Import
                         var target = Path.Combine(folderpath, "Import_" + ext.Replace(".", "_"));
                         foreach (var file in files.Where(f => f.EndsWithCaseInvariant(ext)).ToList())
                         {
-                            await factory.rAE(file, null, null);
-                            factory.TA8(target, new Selection(folder), null);
+                            await factory.ImportToNewMap(file, null, null);
+                            factory.CreateNewMarkEx(target, new Selection(folder), null);
                         }
                     }
                 }
@@ -431,8 +431,8 @@ namespace BelviVo.Import
                 // Connections are refreshed before showing the folder, so the new databases are
                 // known when the explorer opens it. folder can be null if the exception came
                 // before it was created.
-                await QvxApp.ConnectionManager.Y1A();
-                await QvxApp.XplorerManager.nTg(folder);
+                await QvxApp.ConnectionManager.RefreshRootAsync();
+                await QvxApp.XplorerManager.ShowSomething(folder);
                 progress.ReportProgress("", eReportStatus.REMOVE_LASTINFO);
                 txtResults.Text = progress.Summary;
                 // Start is disabled after a run. A new search is needed before importing again.
@@ -474,7 +474,7 @@ namespace BelviVo.Import
             {
                 progress.ReportProgress("", eReportStatus.REMOVE_LASTINFO);
 
-                var files = OpenFileDialogEx.GNa(FileDialogPurpose.ImportDbs, AppResources.ImportSelectFile, "", dialog);
+                var files = OpenFileDialogEx.GetOpenFilenames(FileDialogPurpose.ImportDbs, AppResources.ImportSelectFile, "", dialog);
                 if (files == null)
                     return;
 
@@ -485,7 +485,7 @@ namespace BelviVo.Import
                 // single-folder selections here.
                 var path = ((FolderItem) destination.MarkFirstItem).Source;
 
-                var ret = await factory.PAV(files, path);
+                var ret = await factory.ImportPackages(files, path);
 
                 // ret is the number of databases imported. Success is reported and the tree
                 // refreshed only when it is above zero.

@@ -102,7 +102,7 @@ namespace BelviVo.Import
                         }
                         if (ok)
                         {
-                            await QvxApp.ConnectionManager.RefreshDatabaseInfoAsync();
+                            await QvxApp.ConnectionManager.RefreshRootAsync();
                         }
                         s = up.Summary;
                     }

@@ -163,10 +163,10 @@ namespace BelviVo.Search
             if (_cellFormatHandler != null)
                 _resultList.CellFormatting += _cellFormatHandler;
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Image))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.IconName))
                 _resultList.Columns.Add(PresenterExtensions.ImageTextIconNameStatusColumn);
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Detail))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Info))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("a", AppResources.Info, "a", TextAlignment.Left, false, 0, true));
 
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Location))
@@ -183,7 +183,7 @@ namespace BelviVo.Search
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.DateDeleted))
                 _resultList.Columns.Add(PresenterExtensions.DateDeletedColumn);
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Source))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.DbSource))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("Source", AppResources.TextSource, "Source", TextAlignment.Left, false, 0, false));
 
             _resultList.SetCursorOnDoubleClick = true;

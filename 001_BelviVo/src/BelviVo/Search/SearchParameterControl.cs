@@ -45,11 +45,11 @@ namespace BelviVo.Search
             get
             {
                 SearchParameter sp;
-                if (_pickWhat.SelectedItem == SearchParameter.eWhat.PlacesSmartSearch)
+                if (_pickWhat.SelectedItem == SearchParameter.eWhat.PlaceOrAddress)
                     sp = SearchParameter.PlacesSmartSearch;
                 else if (_pickWhat.SelectedItem == SearchParameter.eWhat.MyDataSmartSearch)
                     sp = SearchParameter.MyDataSmartSearch;
-                else if (_pickFilter.Value == SearchParameter.eFilter.DeletedItems)
+                else if (_pickFilter.Value == SearchParameter.eFilter.DeletedObjects)
                 {
                     sp = SearchParameter.DeletedItems;
                     sp.What = _pickWhat.SelectedItem;
@@ -77,7 +77,7 @@ namespace BelviVo.Search
             set
             {
                 // fixes a bug with empty settings
-                if (value.What == 0) value.What = SearchParameter.eWhat.PlacesSmartSearch;
+                if (value.What == 0) value.What = SearchParameter.eWhat.PlaceOrAddress;
 
                 _pickWhat.SelectValue(value.What);
                 _pickWhere.SelectValue(value.Where);
@@ -160,8 +160,8 @@ namespace BelviVo.Search
         {
             // The radius is shown only when a location filter is offered and also selected; once
             // no location filter is selected it is hidden and disabled.
-            bool available = _pickFilter.Values.Contains(SearchParameter.eFilter.NearCurrentLocation) || _pickFilter.Values.Contains(SearchParameter.eFilter.NearLastClickedLocation);
-            bool active = _pickFilter.Value.HasFlag(SearchParameter.eFilter.NearLastClickedLocation) || _pickFilter.Value.HasFlag(SearchParameter.eFilter.NearCurrentLocation);
+            bool available = _pickFilter.Values.Contains(SearchParameter.eFilter.MyLocation) || _pickFilter.Values.Contains(SearchParameter.eFilter.Cursor);
+            bool active = _pickFilter.Value.HasFlag(SearchParameter.eFilter.Cursor) || _pickFilter.Value.HasFlag(SearchParameter.eFilter.MyLocation);
             _radius.Enabled = active;
             _radius.Visible = available && active;
         }
@@ -191,7 +191,7 @@ namespace BelviVo.Search
         {
             // With no applicable "where", the hint shows only the "what"; otherwise both are
             // formatted into the hint text.
-            if (_pickWhere.SelectedItem == SearchParameter.eWhere.NotApplicable)
+            if (_pickWhere.SelectedItem == SearchParameter.eWhere.None)
                 return _pickWhat.SelectedItem.ToString();
             else
                 return string.Format(AppResources.FindHintWhatWhere, _pickWhat.SelectedItem.ToString(), _pickWhere.SelectedItem.ToString());
@@ -201,7 +201,7 @@ namespace BelviVo.Search
         {
             // When the filter list starts with DeletedItems, the where and filter pickers keep
             // their options, and only the placeholder text is refreshed.
-            if (_pickFilter.Values.FirstOrDefault() != SearchParameter.eFilter.DeletedItems)
+            if (_pickFilter.Values.FirstOrDefault() != SearchParameter.eFilter.DeletedObjects)
             {
                 var currvalue = _pickWhere.SelectedItem;
 

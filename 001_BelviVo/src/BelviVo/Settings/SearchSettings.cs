@@ -30,8 +30,8 @@ namespace BelviVo.Settings {
         public Phx.eSearchInWhichDbsMappage FindDbFilterMappage { get; set; } = Phx.eSearchInWhichDbsMappage.All;
 
         public Phx.eSearchInWhichDbs FindDbFilter { get; set; } = Phx.eSearchInWhichDbs.All;
-        public Phx.eSearchDbFieldsFlags SearchDbFlags { get; set; } = Phx.eSearchDbFieldsFlags.Properities | Phx.eSearchDbFieldsFlags.Names;
-        public Phx.eSearchRegion FindRegionFilterMap { get; set; } = Phx.eSearchRegion.ScreenCenter;
+        public Phx.eSearchDbFieldsFlags SearchDbFlags { get; set; } = Phx.eSearchDbFieldsFlags.Info | Phx.eSearchDbFieldsFlags.Name;
+        public Phx.eSearchRegion FindRegionFilterMap { get; set; } = Phx.eSearchRegion.RadiusAroundMapCenter;
          public int FindRadiusMeter { get; set; } = 1000;
         public int AutoStartSearchCharacters { get; set; } = 3;
 
@@ -52,15 +52,15 @@ namespace BelviVo.Settings {
         public Control CreateSearchFieldsControl() {
             // The third choice combines both flags, matching the default of Names together with
             // Properties.
-            return new EnumSettingGroupboxControl<eSearchDbFieldsFlags>(AppResources.FindWhichFields, this, nameof(SearchDbFlags), new List<eSearchDbFieldsFlags> { eSearchDbFieldsFlags.Names, eSearchDbFieldsFlags.Properities, eSearchDbFieldsFlags.Names | eSearchDbFieldsFlags.Properities }, new List<string> { AppResources.Names, AppResources.Properties, AppResources.Name+" + "+AppResources.Properties });
+            return new EnumSettingGroupboxControl<eSearchDbFieldsFlags>(AppResources.FindWhichFields, this, nameof(SearchDbFlags), new List<eSearchDbFieldsFlags> { eSearchDbFieldsFlags.Name, eSearchDbFieldsFlags.Info, eSearchDbFieldsFlags.Name | eSearchDbFieldsFlags.Info }, new List<string> { AppResources.Names, AppResources.Properties, AppResources.Name+" + "+AppResources.Properties });
         }
 
         public Control CreateSearchWhereControl() {
-            return new EnumSettingGroupboxControl<eSearchInWhichDbsMappage>(AppResources.FindWhere, this, nameof(FindDbFilterMappage), new List<eSearchInWhichDbsMappage> { eSearchInWhichDbsMappage.All, eSearchInWhichDbsMappage.Databases, eSearchInWhichDbsMappage.Internet, eSearchInWhichDbsMappage.Currentmap },new List<string>{AppResources.TextAll, AppResources.DatabasesText, @"Internet / "+AppResources.Web, AppResources.CurrentMap });
+            return new EnumSettingGroupboxControl<eSearchInWhichDbsMappage>(AppResources.FindWhere, this, nameof(FindDbFilterMappage), new List<eSearchInWhichDbsMappage> { eSearchInWhichDbsMappage.All, eSearchInWhichDbsMappage.LocalDbs, eSearchInWhichDbsMappage.OnlinePortal, eSearchInWhichDbsMappage.CurrentMap },new List<string>{AppResources.TextAll, AppResources.DatabasesText, @"Internet / "+AppResources.Web, AppResources.CurrentMap });
         }
 
         public Control CreateSearchRegionControl() {
-            return new EnumSettingGroupboxControl<eSearchRegion>(AppResources.FindRegion, this, nameof(FindRegionFilterMap), new List<eSearchRegion> { eSearchRegion.Nearby, eSearchRegion.ScreenCenter, eSearchRegion.JustOnScreen, eSearchRegion.OffScreenOkay },new List<string> { AppResources.FindAreaMapdetail, AppResources.FindAreaCursor, AppResources.FindAreaLocation, AppResources.FindAreaWorld });
+            return new EnumSettingGroupboxControl<eSearchRegion>(AppResources.FindRegion, this, nameof(FindRegionFilterMap), new List<eSearchRegion> { eSearchRegion.RadiusAroundMyLocation, eSearchRegion.RadiusAroundMapCenter, eSearchRegion.CurrentMapDetail, eSearchRegion.World },new List<string> { AppResources.FindAreaMapdetail, AppResources.FindAreaCursor, AppResources.FindAreaLocation, AppResources.FindAreaWorld });
         }
     }
 }
