@@ -35,7 +35,7 @@ namespace BelviVo.Planning
 		{
 			Title = LanraVia.Localization.AppResources.TextNewWp;
 			_details = new DetailsControl(null, null, null);
-			Content = _details;
+			base.Content = _details;
 		}
 
 

@@ -147,7 +147,7 @@ namespace BelviVo.Search
             }
             // Options are refreshed only after the fields are final, so they see the new db name
             // and table name.
-            _options.UpdateOnDbChange();
+            _options.OssEnableUse();
         }
         public void StartSearchAutomated()
         {
@@ -209,7 +209,7 @@ namespace BelviVo.Search
                     // "New" clears the list, the options and the status text together, so no stale
                     // hits remain next to empty options.
                     _resultList.Clear();
-                    _options.Reset();
+                    _options.Clear();
                     _status.ReportProgress("", eReportStatus.None, 0);
                 };
                 menu.Items.Add(newItem);
@@ -237,7 +237,7 @@ namespace BelviVo.Search
 
             // Online connections are fetched only for local-mark searches. Otherwise the worker
             // gets null.
-            List<ViewModel> onlineConnections = parameter.IsLocalMarks ? await QvxApp.ConnectionManager.GetOnlineConnectionsAsync(parameter.Where, _currDb) : null;
+            List<ViewModel> onlineConnections = parameter.IsLocalMarks ? await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(parameter.Where, _currDb) : null;
 
             // The account is queried only when GoogleMaps, MyTours or Feed is requested. Any other
             // search runs without premium.
