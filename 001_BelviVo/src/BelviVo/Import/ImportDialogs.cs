@@ -215,7 +215,7 @@ namespace BelviVo.Import
                             }
                         }
                     };
-                    QvxApp.XplorerManager.InfoDialogs.lWj(nn, refresher, string.Format(AppResources.ImportSaveHint, nn.ToString(), destination.ToString()));
+                    QvxApp.XplorerManager.InfoDialogs.ShowInfo(nn, refresher, string.Format(AppResources.ImportSaveHint, nn.ToString(), destination.ToString()));
                 }
             }
             catch (Exception e)

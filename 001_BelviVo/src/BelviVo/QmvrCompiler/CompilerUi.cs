@@ -54,7 +54,7 @@ namespace BelviVo.QmvrCompiler
 
 		private static StatusButtonEx CreateOpenExternButton(OptionPicker<string> picker)
 		{
-			StatusButtonEx button = new StatusButtonEx((s, e) => Helper.oY0(picker.SelectedItem))
+			StatusButtonEx button = new StatusButtonEx((s, e) => Helper.OpenApp(picker.SelectedItem))
 			{
 				Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(144158), 0, 2),
 				ToolbarGroup = "",
@@ -71,7 +71,7 @@ namespace BelviVo.QmvrCompiler
 			// already reports progress through the start button.
 			start = new ButtonWithProgress(kG.lyn.QeBC(118370), 0, true, true) { Padding = new Padding(0, 6) };
 			txtResults = new TextBoxReadonly();
-			if (!await RenderThemeFactory.RZj(start.ReportProgress))
+			if (!await RenderThemeFactory.GetCyterixRtTm(start.ReportProgress))
 			{
 				Helper.ShowMessageBox(kG.lyn.QeBC(183326), MessageBoxType.Information);
 				return;
@@ -89,14 +89,14 @@ namespace BelviVo.QmvrCompiler
 			OptionPicker<string> rtPicker = new OptionPicker<string>(kG.lyn.QeBC(183456), labelWidth, pickerWidth, 0);
 			rtPicker.ValueLabels = RenderThemeFactory.NamesRt;
 			rtPicker.Values = RenderThemeFactory.FilesRt;
-			rtPicker.SelectedItem = settings.AAy(RenderThemeFactory.FilesRt);
+			rtPicker.SelectedItem = settings.ResolveDefaultRt(RenderThemeFactory.FilesRt);
 			rtPicker.OnNewValue += v => settings.DefaultRt = v;
 			StatusButtonEx rtButton = CreateOpenExternButton(rtPicker);
 
 			OptionPicker<string> tmPicker = new OptionPicker<string>(kG.lyn.QeBC(183482), labelWidth, pickerWidth, 0);
 			tmPicker.ValueLabels = RenderThemeFactory.NamesTm;
 			tmPicker.Values = RenderThemeFactory.FilesTm;
-			tmPicker.SelectedItem = settings.EAC(RenderThemeFactory.FilesTm);
+			tmPicker.SelectedItem = settings.ResolveDefaultTm(RenderThemeFactory.FilesTm);
 			tmPicker.OnNewValue += v => settings.DefaultTm = v;
 			StatusButtonEx tmButton = CreateOpenExternButton(tmPicker);
 
@@ -114,7 +114,7 @@ namespace BelviVo.QmvrCompiler
 
 			List<string> landshapes = null;
 			LabelCheckbox shps = new LabelCheckbox(kG.lyn.QeBC(183562) + AppResources.TextArea);
-			shps.AFZ(false);
+			shps.SetState(false);
 			// When the box is ticked, the land polygon files are fetched right away. If that
 			// returns null, the box is unticked again.
 			shps.OnNewValue += async v =>
@@ -122,9 +122,9 @@ namespace BelviVo.QmvrCompiler
 				settings.UseLandPolygons = shps.IsChecked;
 				if (shps.IsChecked)
 				{
-					landshapes = await RenderThemeFactory.BZM(false, start.ReportProgress);
+					landshapes = await RenderThemeFactory.GetCyterixShapefiles(false, start.ReportProgress);
 					if (landshapes == null)
-						shps.AFZ(false);
+						shps.SetState(false);
 				}
 			};
 			shps.Value = settings.UseLandPolygons;
@@ -188,7 +188,7 @@ namespace BelviVo.QmvrCompiler
 					{
 						MapItem map = project._map;
 						map.Url = project.DbFile;
-						QvxApp.XplorerManager.InfoDialogs.fWT(new MapEx(map, null), null, kG.lyn.QeBC(191270), null, null, null);
+						QvxApp.XplorerManager.InfoDialogs.NewInfo(new MapEx(map, null), null, kG.lyn.QeBC(191270), null, null, null);
 					}
 				}
 				catch (Exception ex)
@@ -249,14 +249,14 @@ namespace BelviVo.QmvrCompiler
 					Units.FormatSizeMem(estimatedSize, Units.eSizeUnit.Auto, false));
 			};
 
-			Profile profile = new Profile(OptionFlags.Car | OptionFlags.Fastest);
+			Profile profile = new Profile(OptionFlags.VehicleCar | OptionFlags.VehicleFastest);
 			// The entries are picked by position: 2 is car, 3 is foot and 4 is bicycle.
 			string[] naviOptions = AppResources.NaviOptions.Split('|');
 
 			chkDriving = new CheckBox
 			{
 				Text = naviOptions[2],
-				Checked = profile.HasFlag(OptionFlags.Car)
+				Checked = profile.HasFlag(OptionFlags.VehicleCar)
 			};
 			// The overland box is never added to the layout, so it stays unticked. Even so, it is
 			// counted in the estimate and passed to the compiler.
@@ -269,12 +269,12 @@ namespace BelviVo.QmvrCompiler
 			chkBicycle = new CheckBox
 			{
 				Text = naviOptions[4],
-				Checked = profile.HasFlag(OptionFlags.Bicycle)
+				Checked = profile.HasFlag(OptionFlags.VehicleBicycle)
 			};
 			chkWalking = new CheckBox
 			{
 				Text = naviOptions[3],
-				Checked = profile.HasFlag(OptionFlags.Foot)
+				Checked = profile.HasFlag(OptionFlags.VehicleWalking)
 			};
 			chkContract = new CheckBox
 			{
