@@ -167,7 +167,7 @@ namespace BelviVo.Import
             if (progress == null)
                 progress = _reportProgress;
             if (progress == null)
-                progress = QvxApp.MainWindow.SetStatus;
+                progress = QvxApp.MainWindow.ReportStatus;
 
             try
             {
@@ -272,7 +272,7 @@ namespace BelviVo.Import
                             _reportProgress?.Invoke("PNA " + file, eReportStatus.Working);
                             // use gpsbabel to transform PNAs poi data to gpx
                             gpsBabelManager = new GpsBabelManager();
-                            ImportedMarks = await gpsBabelManager.ImportFromPna(file, datatype);
+                            ImportedMarks = await gpsBabelManager.ImportFileThroughGpsBabel(file, datatype);
                             ShowGpsBabelListErrors(gpsBabelManager.Error, file);
                             break;
                         }

@@ -78,7 +78,7 @@ namespace BelviVo.QmvrCompiler
 			}
 
 			CompilerSettings settings = QvxApp.Settings.CompilerSettings;
-			List<string> files = OpenFileDialogEx.GNa(FileDialogPurpose.ImportPbf, AppResources.QmrSelectPbf, "", QvxApp.MainWindow);
+			List<string> files = OpenFileDialogEx.GetOpenFilenames(FileDialogPurpose.ImportPbf, AppResources.QmrSelectPbf, "", QvxApp.MainWindow);
 			// A null list means the file dialog was cancelled, and nothing else is built then.
 			if (files == null)
 				return;
@@ -218,7 +218,7 @@ namespace BelviVo.QmvrCompiler
 			// never touches the fields used by ReportProgress.
 			ButtonWithProgress start = null;
 			TextBoxReadonly txtResults = new TextBoxReadonly();
-			List<string> files = OpenFileDialogEx.GNa(FileDialogPurpose.ImportPbf, AppResources.QmrSelectPbf, "", QvxApp.MainWindow);
+			List<string> files = OpenFileDialogEx.GetOpenFilenames(FileDialogPurpose.ImportPbf, AppResources.QmrSelectPbf, "", QvxApp.MainWindow);
 			if (files == null)
 				return;
 
