@@ -257,7 +257,7 @@ namespace BelviVo.Gps
       QvxApp.Settings.Gps.LastLocLat = this.Location.Latitude;
       QvxApp.Settings.Gps.LastLocLon = this.Location.Longitude;
       QvxApp.Settings.Gps.LastLocDate = this.Location.Datetime;
-      this.Dashboard.Show(DashElement.NaviCurrent, (object) Coordinate.Empty);
+      this.Dashboard.SetParameter(DashElement.NaviCurrent, (object) Coordinate.Empty);
       if (this.TrackLog == null)
         return;
       StatsManager.UpdateTrackStatistic((IMarkEx) this.TrackLog);
@@ -329,16 +329,16 @@ namespace BelviVo.Gps
         }
         else
           this._nextIsFP = true;
-        this.Dashboard.Show(DashElement.NaviCurrent, (object) this.Location);
-        this.Dashboard.Show(DashElement.GpsTrip, (object) this.TrackLog);
+        this.Dashboard.SetParameter(DashElement.NaviCurrent, (object) this.Location);
+        this.Dashboard.SetParameter(DashElement.GpsTrip, (object) this.TrackLog);
         if (this.IsNavigating)
           this._naviManager.RecalcAutozoom();
         else
-          this.Dashboard.Show(DashElement.Compass, (object) this.Location, (object) null, (object) this.Dashboard.Parent.ViewDirection);
+          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) this.Dashboard.Parent.ViewDirection);
         // On a lost fix, only a repaint is done. With a fix, every map gets the position and
         // centring is checked.
         if (!this._hasLocation.Value)
-          QvxApp.MapsManager.RepaintAll(eRenderLoopFlags.Render);
+          QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
         if (this._hasLocation.Value)
         {
           foreach (MapControlWithToolbar controlWithToolbar in QvxApp.MapsManager)
@@ -368,8 +368,8 @@ namespace BelviVo.Gps
 
     private void ShowGpsStatus(string status)
     {
-      this.Dashboard.Show(DashElement.NaviCurrent, (object) status);
-      QvxApp.MapsManager.RepaintAll(eRenderLoopFlags.Render);
+      this.Dashboard.SetParameter(DashElement.NaviCurrent, (object) status);
+      QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
     }
 
     private void InvokeUpdateDashboard() => Application.Instance.Invoke(new Action(this.UpdateDashboard));
@@ -384,11 +384,11 @@ namespace BelviVo.Gps
       {
         if (this._dashboard == null)
         {
-          this._dashboard = MapWindowDashboard.qKb(QvxApp.Settings.Maps);
+          this._dashboard = MapWindowDashboard.GetNaviDashboard(QvxApp.Settings.Maps);
           this._dashboard.Hidden = true;
-          this._dashboard.Show(DashElement.NaviCurrent, (object) new DashPopupDelegate(this.OnDashboardNaviBoardClicked));
-          this._dashboard.Show(DashElement.Toolbar, (object) new DashPopupDelegate(this.OnDashboardToolbarClick));
-          QvxApp.MapsManager.RepaintAll(eRenderLoopFlags.MapWindowCountChanged);
+          this._dashboard.SetParameter(DashElement.NaviCurrent, (object) new DashPopupDelegate(this.OnDashboardNaviBoardClicked));
+          this._dashboard.SetParameter(DashElement.Toolbar, (object) new DashPopupDelegate(this.OnDashboardToolbarClick));
+          QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.MapWindowCountChanged);
         }
         return this._dashboard;
       }
@@ -807,7 +807,7 @@ namespace BelviVo.Gps
             // The dashboard is hidden only when it has neither GPS data nor navigation
             // instructions to show.
             this.Dashboard.Hidden = !this.Dashboard.ShowGpsCurrent && !this.Dashboard.ShowNaviInstructions;
-            QvxApp.MapsManager.RepaintAll(eRenderLoopFlags.Render);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
         }
 
         private void OnStopGpsCommand(object a, EventArgs b)

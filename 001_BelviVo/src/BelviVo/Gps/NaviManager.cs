@@ -64,9 +64,9 @@ namespace BelviVo.Gps
             // The dashboard is hidden only when neither the GPS readout nor the navigation
             // instructions are shown.
             _dashboard.Hidden = !_dashboard.ShowGpsCurrent && !_dashboard.ShowNaviInstructions;
-            _dashboard.UpdateElement(DashElement.NaviInstructions, new DashPopupDelegate(OnDashClick_NaviInstructions));
+            _dashboard.SetParameter(DashElement.NaviInstructions, new DashPopupDelegate(OnDashClick_NaviInstructions));
 
-            QvxApp.MapsManager.UpdateOldMaps(eRenderLoopFlags.Render);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
         }
 
         public void OnDashClick_NaviInstructions(object a)
@@ -147,7 +147,7 @@ namespace BelviVo.Gps
             _gobackRoute = null;
             UpdateNaviButton();
             QvxApp.Settings.Navi.ActiveRouteUid = "";
-            _dashboard.UpdateElement(DashElement.Compass, _locationManager.Location, null, _dashboard.Parent.ViewDirection);
+            _dashboard.SetParameter(DashElement.Compass, _locationManager.Location, null, _dashboard.Parent.ViewDirection);
             return true;
         }
 
@@ -255,7 +255,7 @@ namespace BelviVo.Gps
         {
             _pendingDest = dest;
             _locationManager.StopGpsPauseMode();
-            _dashboard.UpdateElement(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
+            _dashboard.SetParameter(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
             UpdateNaviButton();
             ShowArrow(true);
         }
@@ -356,8 +356,8 @@ namespace BelviVo.Gps
 
         bool ReportProgress(string a, eReportStatus b = default, int c = 0)
         {
-            _dashboard.UpdateElement(DashElement.NaviInstructions, a);
-            QvxApp.MapsManager.UpdateOldMaps(eRenderLoopFlags.Render);
+            _dashboard.SetParameter(DashElement.NaviInstructions, a);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
             return true;
         }
 
@@ -411,8 +411,8 @@ namespace BelviVo.Gps
             {
                 a.NextInfo2 = AppResources.TextNoGpsPosition;
             }
-            _dashboard.UpdateElement(DashElement.NaviInstructions, a, _location);
-            _dashboard.UpdateElement(DashElement.Compass, _location, a, _dashboard.Parent.ViewDirection);
+            _dashboard.SetParameter(DashElement.NaviInstructions, a, _location);
+            _dashboard.SetParameter(DashElement.Compass, _location, a, _dashboard.Parent.ViewDirection);
         }
 
         bool AcceptNewLocation
