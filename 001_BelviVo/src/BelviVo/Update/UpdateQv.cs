@@ -178,7 +178,7 @@ namespace BelviVo.Update
 					var xml = QvxApp.OemConfig.UpdateXml;
 					var update2 = QvxApp.OemConfig.UpdateTxt;
 
-					var result = await HelperWeb.DownloadAsyncResult(xml);
+					var result = await HelperWeb.DownloadAsyncResult(xml, HelperWeb.eWhat.text);
 					if (!result.IsOk)
 						throw new Exception(result.ErrorMessage);
 
@@ -198,7 +198,7 @@ namespace BelviVo.Update
 					else
 					{
 						// get Readme
-						result = await HelperWeb.DownloadAsyncResult(update2);
+						result = await HelperWeb.DownloadAsyncResult(update2, HelperWeb.eWhat.text);
 						if (!result.IsOk)
 							throw new Exception(result.ErrorMessage);
 
