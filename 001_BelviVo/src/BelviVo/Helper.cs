@@ -36,6 +36,11 @@ namespace BelviVo
         public const string DisplayformatDouble = "0.0#############";
 
         /// <summary>
+        /// Put before the text of a command the licence does not allow.
+        /// </summary>
+        public const string _NoEntrySign = "\u26D4 ";
+
+        /// <summary>
         /// is the process (currently running) in 64 bit mode?
         /// </summary>
         public static bool Is64 { get { return IntPtr.Size == 8; } }
