@@ -198,7 +198,7 @@ namespace BelviVo.Settings {
             public bool AlwaysAskParameter { get; set; } = true;
             public bool ReplaceMainmap { get; set; }
 
-            public Worldmodes OpenNewMapWorldmode { get { return Worldmodes.WebMercator; } }
+            public Worldmodes OpenNewMapWorldmode { get { return Worldmodes.Flat; } }
             public bool Globe { get; set; } = false;
 
             public GroupBox CreateWhichWindowGroupBox(bool isglobe = false) {
