@@ -188,7 +188,7 @@ namespace BelviVo.Export
 
             // Tiers are checked from the richest edition down. An edition with none of these
             // features gets an empty format list.
-            if (QvxApp.ActualVersion.CanDo(VersionFeature.ExportOther))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.ExportOther))
             {
                 portable_collection = new List<MarksExportFormat>() {
                         MarksExportFormat.Gpx10,
@@ -201,7 +201,7 @@ namespace BelviVo.Export
                         MarksExportFormat.GeoJson,
                         MarksExportFormat.Kmz,};
             }
-            else if (QvxApp.ActualVersion.CanDo(VersionFeature.ExportGpx))
+            else if (QvxApp.ActualVersion.tBxI(kG.Feature.ExportGpx))
             {
                 portable_collection = new List<MarksExportFormat>() {
                         MarksExportFormat.Gpx10,
@@ -210,7 +210,7 @@ namespace BelviVo.Export
                         MarksExportFormat.Tcx
                     };
             }
-            else if (QvxApp.ActualVersion.CanDo(VersionFeature.Basic))
+            else if (QvxApp.ActualVersion.tBxI(kG.Feature.Basic))
             {
                 portable_collection = new List<MarksExportFormat>() {
                         MarksExportFormat.Gpx10

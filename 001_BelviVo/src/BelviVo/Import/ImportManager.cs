@@ -76,13 +76,13 @@ namespace BelviVo.Import
                 {
                     // The ZIP packages are skipped completely when the API files check fails. Only
                     // the error is reported.
-                    if (!HelperQv7.CheckApiFiles(out string msg))
+                    if (!HelperQv7.IsAvailable(out string msg))
                     {
                         _reportProgress(msg, eReportStatus.Error);
                     }
                     else
                     {
-                        count += HelperQv7.ImportPackages(zips, destpath, _reportProgress);
+                        count += HelperQv7.Run(zips, destpath, _reportProgress);
                     }
                 }
             }
@@ -235,8 +235,8 @@ namespace BelviVo.Import
             // unsupported ones, needs ImportOther.
             return extension switch
             {
-                FileFormats.GPX or FileFormats.ZIP => QvxApp.AccountManager.HasFuncAccess(eAccountFunction.ImportGpx),
-                _ => QvxApp.AccountManager.HasFuncAccess(eAccountFunction.ImportOther)
+                FileFormats.GPX or FileFormats.ZIP => QvxApp.ActualVersion.tBxI(kG.Feature.ImportGpx),
+                _ => QvxApp.ActualVersion.tBxI(kG.Feature.ImportOther)
             };
         }
 
