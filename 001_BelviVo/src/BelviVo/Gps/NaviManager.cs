@@ -310,7 +310,7 @@ namespace BelviVo.Gps
 
                 // The start is adjusted before the current position is inserted at index 0 as the
                 // new first waypoint.
-                routeex.ModifyStartIfAlreadyHalfway(dest, _locationManager.Location);
+                routeex.ModifyStartIfAlreadyHalfway(dest, _locationManager.Location, Network.IsNetworkAvailable());
                 routeex.RWPs.Insert(0, sp);
                 routeex.SetStartInstruction();
                 // The way back is captured only once per navigation, from the first calculated
@@ -381,7 +381,7 @@ namespace BelviVo.Gps
                 QvxApp.Settings.Navi.ActiveRouteUid = "";
             if (a.LostRoute)
             {
-                a.Symbol = eManeuver.destination;
+                a.Symbol = eManeuver.Destination;
                 a.NextInfo2 = AppResources.NaviMessRouteLost;
                 a.NextInfo3 = "";
                 a.DestDistanceText = string.Empty;
