@@ -193,7 +193,7 @@ namespace BelviVo.Renderthemes
                                 // SVG symbols are rasterised to PNG at size 40, because the
                                 // renderer is only given PNG or JPG bytes. Other extensions yield
                                 // null.
-                                return SkiaConversions.GetPng(res.ReadImageFromResource(), 40, 1);
+                                return SkiaConversions.LoadSvgBytes(res.ReadImageFromResource(), 40, 1);
                             }
                         }
                         return null;
@@ -234,7 +234,7 @@ namespace BelviVo.Renderthemes
                                 }
                                 else if (res.MatchExtension(Filetypes.Svg))
                                 {
-                                    return SkiaConversions.GetPng(res, 40);
+                                    return SkiaConversions.ReadSvgBytes(res, 40);
                                 }
                             }
                             return null;
