@@ -49,7 +49,7 @@ namespace BelviVo.Planning
             (MarkEx as IMarkWithPointsEx).AddPoint(point, int.MaxValue);
             // The walk route is recalculated after every added point, so each addition waits for
             // routing to finish.
-            await QvxApp.CommandManager.CalculateWalkRoute(MarkEx, progress, false);
+            await QvxApp.CommandManager.CalculateRouteCmd(MarkEx, progress, false);
         }
         async public Task SetActive(bool active)
         {

@@ -56,7 +56,7 @@ namespace BelviVo.Planning
 			(MarkEx as IMarkWithPointsEx).AddPoint(point, int.MaxValue);
 			// A round trip holds exactly one point, the start, so the route is recalculated from
 			// that point alone after any earlier point is cleared.
-			await QvxApp.CommandManager.RecalculateRoute(MarkEx, progress, false);
+			await QvxApp.CommandManager.CalculateRouteCmd(MarkEx, progress, false);
 		}
 		public async Task SetActive(bool active)
 		{

@@ -89,7 +89,7 @@ namespace BelviVo.Planning
                 _activePlanner = null;
             }
 
-            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
+            QvxApp.MapsManager.SuspendRendering(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
             
             // Panel name shown or hidden for the mode. Mode.Off and any unlisted mode map to an
             // empty name.
@@ -107,7 +107,7 @@ namespace BelviVo.Planning
             // planner is cleared.
             if (!active)
             {
-                QvxApp.MainWindow.AFw(UI.MainWindowLayoutPosition.Left, name, active);
+                QvxApp.MainWindow.ShowPanel(UI.MainWindowLayoutPosition.Left, name, active);
                     
                 if (_activePlanner != null)
                 {
@@ -160,7 +160,7 @@ namespace BelviVo.Planning
                                     mode == Mode.ExportMap ?     (ITourPlanner)PrintMapControlExport.Instance : 
                                     null;
 
-                QvxApp.MainWindow.AFw(UI.MainWindowLayoutPosition.Left, name, active);
+                QvxApp.MainWindow.ShowPanel(UI.MainWindowLayoutPosition.Left, name, active);
 
                 if (_activePlanner != null)
                     await (_activePlanner?.SetActive(active));
