@@ -236,7 +236,7 @@ namespace BelviVo.Gps
             {
                 OnInfoSelected(s.MarkExFirstItem as RouteEx);
                 if (closeonsuccess)
-                    QvxApp.XplorerManager.InfoDialogs.Close(s.MarkExFirstItem);
+                    QvxApp.XplorerManager.InfoDialogs.CloseMarkInfos(s.MarkExFirstItem);
             };
             QvxApp.XplorerManager.InfoDialogs.ShowRouteInfo(routeex, action, infomessage, selectedtab, null).ShowModalAsync();
         }

@@ -80,7 +80,7 @@ namespace BelviVo.Import
                 return;
             }
 
-            if (await QvxApp.CommandManager.NPF(device, DefaultDest, DropAction.Copy))
+            if (await QvxApp.CommandManager.Execute_pasteaction(device, DefaultDest, DropAction.Copy))
             {
                 var db = QvxApp.DatabaseFactory.AllDbs.Find(d => d.Name == device.MarkExFirstItem.Viewmodel.Name && !d.IsTemp);
                 var uid = new UID {Datatype = EnumsConsts.eDatatypes.Md4, Path = db.Path};

@@ -179,7 +179,7 @@ namespace BelviVo.Import
                     {
                         case eDatatypes.QV9:
                             {
-                                MapItem mapItem = await MapSourceFactory.ImportMap(file, progress);
+                                MapItem mapItem = MapSourceFactory.ImportMap(file, progress);
                                 if (mapItem != null)
                                 {
                                     ImportedMarks = new List<IMarkEx> {new MapEx(mapItem, null)};
@@ -284,7 +284,7 @@ namespace BelviVo.Import
                             {
                                 Photo photo = await HelperPhotos.CreatePhotoFull(file);
                                 if(photo != null)
-                                    ImportedMarks = new List<IMarkEx> {new PhotoEx(photo)};
+                                    ImportedMarks = new List<IMarkEx> {new PhotoEx(photo, null)};
                             }
                             else
                             {

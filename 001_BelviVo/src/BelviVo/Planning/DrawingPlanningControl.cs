@@ -64,7 +64,7 @@ namespace BelviVo.Planning
 				// Prefix increment runs before concatenation, so the first drawing is numbered 1,
 				// not 0.
 				Drawing drawing = new LanraVia.Db.Drawing { Name = AppResources.TextNewDrawing + ++_newDrawingCount } ;
-				MarkEx = new DrawingEx(drawing) { 
+				MarkEx = new DrawingEx(drawing, null) { 
 					TourPlanner = this,
 					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
 					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
