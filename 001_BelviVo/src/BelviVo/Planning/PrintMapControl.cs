@@ -20,24 +20,22 @@ namespace BelviVo.Planning
         public static PrintMapControl Instance => _instance = _instance == null ? new PrintMapControl() : _instance;
 
         /// <summary>
-        /// The export panel of the active map window, with the parameters kept in the settings.
+        /// The panel: the map export control for the active map window.
         /// </summary>
         public PrintMapControl()
         {
-            var _parameter = QvxApp.Settings.MapExportParameter;
-            _parameter.Format = SylaNor.Maps.Export.MapExportFormat.Printer;
             Title = LanraVia.Localization.AppResources.TextPrint;
-            _mapExportControl = new MapExportControl(QvxApp.MapsManager.ActiveInstance._mapControlQvm3, _parameter);
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.Active._mapControlQvm3, QvxApp.Settings.MapExportParameter);
             Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
         }
 
         /// <summary>
-        /// Printing and exporting plan no mark and take no points.
+        /// Printing plans no mark, so it takes no points from the map.
         /// </summary>
         public IMarkEx MarkEx => null;
-        public Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+
+        public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
         {
-            return Task.CompletedTask;
         }
 
 
@@ -58,22 +56,21 @@ namespace BelviVo.Planning
         public int Order { get; set; }
         public UID Content { get; }
 
-        public void SetFocus()
-        {
-        }
-
         public void Close()
         {
-            _mapExportControl.CancelDialog();
         }
 
         public void ActiveChanged(bool active)
         {
         }
 
-        public Task Init(UID content)
+        public Task Init(UID uid)
         {
             return Task.CompletedTask;
+        }
+
+        public void SetFocus()
+        {
         }
 
 

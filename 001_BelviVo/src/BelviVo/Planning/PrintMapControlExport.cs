@@ -7,6 +7,8 @@ namespace BelviVo.Planning
 
 	using LanraVia;
 	using LanraVia.Db;
+	using QvxApp;
+	using QvxApp.UI.Xplorer;
 	using BelviVo.UI;
 	using BelviVo.UI.Maps.Dialogs;
     /// <summary>
@@ -21,23 +23,22 @@ namespace BelviVo.Planning
         public static PrintMapControlExport Instance => _instance = _instance == null ? new PrintMapControlExport() : _instance;
 
         /// <summary>
-        /// The export panel of the active map window, with the parameters kept in the settings.
+        /// The panel: the map export control for the active map window.
         /// </summary>
         public PrintMapControlExport()
         {
-            var _parameter = QvxApp.Settings.MapExportParameterExport;
-            Title = LanraVia.Localization.AppResources.MapExport;
-            _mapExportControl = new MapExportControl(QvxApp.MapsManager.ActiveInstance._mapControlQvm3, _parameter);
+            Title = LanraVia.Localization.AppResources.TextExport;
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.Active._mapControlQvm3, QvxApp.Settings.MapExportParameterExport);
             Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
         }
 
         /// <summary>
-        /// Printing and exporting plan no mark and take no points.
+        /// Printing plans no mark, so it takes no points from the map.
         /// </summary>
         public IMarkEx MarkEx => null;
-        public Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+
+        public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
         {
-            return Task.CompletedTask;
         }
 
 
@@ -60,22 +61,21 @@ namespace BelviVo.Planning
         public int Order { get; set; }
         public UID Content { get; }
 
-        public void SetFocus()
-        {
-        }
-
         public void Close()
         {
-            _mapExportControl.CancelDialog();
         }
 
         public void ActiveChanged(bool active)
         {
         }
 
-        public Task Init(UID content)
+        public Task Init(UID uid)
         {
             return Task.CompletedTask;
+        }
+
+        public void SetFocus()
+        {
         }
 
 

@@ -457,7 +457,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex);
+        Helper.ExceptionHandler(ex);
       }
     }
 
@@ -519,7 +519,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex);
+        Helper.ExceptionHandler(ex);
         return false;
       }
     }
@@ -571,7 +571,7 @@ namespace BelviVo.UI
     {
       if (Selection.IsInternalLayer)
       {
-        QvxApp.XplorerManager.InfoDialogs.Edit(Selection);
+        QvxApp.XplorerManager.InfoDialogs.ShowInfo(Selection);
       }
       else if (_focussedControl == SelectionCreator.MapSelectionCreator && Selection.IsNewMark)
       {
@@ -582,11 +582,11 @@ namespace BelviVo.UI
           QvxApp.MapsManager.Active.ShowInMap(s, Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
         };
         var ss = Selection.ToWaypointsIfPois();
-        QvxApp.XplorerManager.InfoDialogs.Edit(ss, aftersave);
+        QvxApp.XplorerManager.InfoDialogs.ShowInfo(ss, aftersave);
       }
       else
       {
-        QvxApp.XplorerManager.InfoDialogs.Edit(Selection);
+        QvxApp.XplorerManager.InfoDialogs.ShowInfo(Selection);
       }
 
     }
@@ -617,7 +617,7 @@ namespace BelviVo.UI
       }
       catch (Exception ex)
       {
-        Helper.ShowMessage(ex.Message, MessageBoxType.Error);
+        Helper.ShowMessageBox(ex.Message, MessageBoxType.Error);
       }
     }
 
@@ -824,7 +824,7 @@ namespace BelviVo.UI
       var ok = LanraVia.Navi.Profiles.Profile.IsOk(routex.Profile, out error);
       if (!ok)
       {
-        Helper.ShowMessage(markex.Mark.Name + ": " + error, MessageBoxType.Warning);
+        Helper.ShowMessageBox(markex.Mark.Name + ": " + error, MessageBoxType.Warning);
         return;
       }
 
@@ -860,9 +860,9 @@ namespace BelviVo.UI
       else
       {
         if (res.IsError)
-          Helper.ShowMessage(markex.Mark.Name + ": " + res.Error.Message, MessageBoxType.Warning);
+          Helper.ShowMessageBox(markex.Mark.Name + ": " + res.Error.Message, MessageBoxType.Warning);
         else
-          Helper.ShowMessage(markex.Mark.Name + ": " + res.ResultSummary, MessageBoxType.Warning);
+          Helper.ShowMessageBox(markex.Mark.Name + ": " + res.ResultSummary, MessageBoxType.Warning);
         // On failure the last undo entry is applied. For RemoveRouteWaypoints this is the snapshot
         // taken before the waypoints were removed.
         Application.Instance.Invoke(() =>

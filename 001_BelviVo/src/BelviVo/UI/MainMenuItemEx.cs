@@ -53,14 +53,14 @@ namespace BelviVo.UI
         public kG.Feature Allowed { get; set; }
         public kG.Feature AllowedInitially { set => Allowed = value; }
 
-        public void SetAllowed(kG.IVersion h)
+        public void SetAllowed(kG.gJ0 h)
         {
             // ToList copies the matching items first, so the loop does not walk the live
             // collection while it changes them.
             foreach (var eitem in Items.Where(m => m.Command is kG.IFeatureFlags).ToList())
             {
                 var item = eitem.Command as kG.IFeatureFlags;
-                var show = h.IsAllowed(item.Allowed);
+                var show = h.tBxI(item.Allowed);
                 eitem.Enabled = show;
                 // Adds the no-entry prefix when not allowed and removes it when allowed, so
                 // repeated calls do not stack prefixes.
@@ -70,7 +70,7 @@ namespace BelviVo.UI
             // None means no restriction: child commands are still updated, but the item itself is
             // left as it is.
             if (Allowed == kG.Feature.None) { return; }
-            _ok = h.IsAllowed(Allowed);
+            _ok = h.tBxI(Allowed);
             // Assigned after _ok so the guarded setter sees the new state.
             Enabled = _ok;
             base.Text = base.Text.TogglePrefix(Helper._NoEntrySign, !_ok);

@@ -110,16 +110,16 @@ namespace BelviVo.UI
         /// Outside editions that allow OnlyQvNotEr the button tag is cleared after the edition is
         /// applied.
         /// </summary>
-        public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); if (Button != null && !QvxApp.ActualVersion.IsAllowed(kG.Feature.OnlyQvNotEr)) { Button.Tag = null; } } }
+        public kG.Feature AllowedInitially { set { Allowed = value; SetAllowed(QvxApp.ActualVersion); if (Button != null && !QvxApp.ActualVersion.tBxI(kG.Feature.OnlyQvNotEr)) { Button.Tag = null; } } }
 
         private bool _visible = true;
-        public void SetAllowed(kG.IVersion h)
+        public void SetAllowed(kG.gJ0 h)
         {
             if (Allowed == kG.Feature.None) { return; }
             // Visibility and enabled state are separate: an edition may show the button but keep
             // it disabled.
-            _visible = h.CanSee(Allowed);
-            _ok = h.IsAllowed(Allowed);
+            _visible = h.fBxf(Allowed);
+            _ok = h.tBxI(Allowed);
             Enabled = _ok;
             MenuText = MenuText?.TogglePrefix(Helper._NoEntrySign, !_ok);
             ToolTip = ToolTip?.TogglePrefix(Helper._NoEntrySign, !_ok);

@@ -60,7 +60,7 @@ namespace BelviVo.UI.Maps
             }
             catch (Exception e)
             {
-                Helper.ShowMessage(e.CreateExeptionMessage(), MessageBoxType.Error);
+                Helper.ShowMessageBox(e.CreateExeptionMessage(), MessageBoxType.Error);
                 return null;
             }
         }
@@ -352,7 +352,7 @@ namespace BelviVo.UI.Maps
                     // same warning several times.
                     if (!string.IsNullOrEmpty(projectex.LoadError))
                     {
-                        Helper.ShowMessage(projectex.LoadError + " ", MessageBoxType.Warning);
+                        Helper.ShowMessageBox(projectex.LoadError + " ", MessageBoxType.Warning);
                     }
                 }
 
@@ -519,7 +519,7 @@ namespace BelviVo.UI.Maps
                     Text = recentshown.Item2,
                     Tag = recentshown
                 };
-                item.Image = GridImages.GetDetailsImage((EnumsConsts.eDatatypes)recentshown.Item3);
+                item.Image = GridImages.GetDefaultImageForDataType((EnumsConsts.eDatatypes)recentshown.Item3);
                 item.Click += async (s, e) =>
                 {
                     var item2 = item.Tag as Tuple<string, string, int>;
@@ -558,7 +558,7 @@ namespace BelviVo.UI.Maps
             clearlistcommand.Click +=
                 (_s, _e) =>
                 {
-                    if (Helper.ShowQuestion(clearlistcommand.Text, null, MessageBoxDefaultButton.OK))
+                    if (Helper.AskCancel(clearlistcommand.Text, null, MessageBoxDefaultButton.OK))
                     {
                         QvxApp.Settings.Maps.RecentShown.Clear();
                     }

@@ -500,7 +500,7 @@ namespace BelviVo.UI.Xplorer
             }
             catch (Exception ex)
             {
-                Helper.ReportException(ex);
+                Helper.ExceptionHandler(ex);
             }
             finally
             {
@@ -621,7 +621,7 @@ namespace BelviVo.UI.Xplorer
                 // the user must save manually.
                 _save = false;
                 afterChange(true, false);
-                Helper.ReportException(ex);
+                Helper.ExceptionHandler(ex);
             }
             finally { setDirty(_selection.Dirty); }
         }
