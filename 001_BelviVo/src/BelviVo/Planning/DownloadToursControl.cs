@@ -5,7 +5,6 @@ namespace BelviVo.Planning
     using Eto.Forms;
     using LanraVia;
     using LanraVia.Db;
-    using System.Threading.Tasks;
     using LanraVia.Search;
     using BelviVo.Search;
     using BelviVo.UI;
@@ -28,15 +27,6 @@ namespace BelviVo.Planning
             Rows.Add(new TableRow(FormSearch()) { ScaleHeight = true });
         }
 
-
-        /// <summary>
-        /// The panel holds the tour search.
-        /// </summary>
-        public DownloadToursControl()
-        {
-            Title = LanraVia.Localization.AppResources.DownloadTours;
-            Rows.Add(new TableRow(FormSearch()) { ScaleHeight = true });
-        }
 
         private Control FormSearch()
         {
@@ -63,19 +53,6 @@ namespace BelviVo.Planning
 
         public void SetFocus()
         {
-        }
-
-        public void Close()
-        {
-        }
-
-        public void ActiveChanged(bool active)
-        {
-        }
-
-        public Task Init(UID content)
-        {
-            return Task.CompletedTask;
         }
 
 

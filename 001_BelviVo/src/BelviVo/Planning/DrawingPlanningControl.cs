@@ -110,24 +110,5 @@ namespace BelviVo.Planning
         {
 
         }
-
-        /// <summary>
-        /// Closing the panel ends the planning that is still open.
-        /// </summary>
-        public void Close()
-        {
-            if (MarkEx != null)
-                _ = SetActive(false);
-        }
-
-        public void ActiveChanged(bool active)
-        {
-        }
-
-        public Task Init(UID content)
-        {
-            return Task.CompletedTask;
-        }
-
     }
 }
