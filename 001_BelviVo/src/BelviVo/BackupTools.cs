@@ -31,7 +31,7 @@ namespace BelviVo
         {
             try
             {
-                QvxApp.MainWindow.MF("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
+                QvxApp.MainWindow.ReportStatus("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
 
                 // Output directory
                 string dir = Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
@@ -69,7 +69,7 @@ namespace BelviVo
             }
             finally
             {
-                QvxApp.MainWindow.MF("", eReportStatus.ProgressEnd);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.ProgressEnd);
             }
         }
 
@@ -81,7 +81,7 @@ namespace BelviVo
         {
             try
             {
-                QvxApp.MainWindow.MF("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
+                QvxApp.MainWindow.ReportStatus("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
 
                 await Task.Run(async () =>
                 {
@@ -96,7 +96,7 @@ namespace BelviVo
                     {
                         // Create and UpdateAfterNew
                         Helper.CreateDirectory(dir);
-                        await QvxApp.CommandManager.UpdateAfterNew(select2);
+                        await QvxApp.CommandManager.UpdateAfterNew(select2, false);
                     }
 
                     foreach (IMarkEx selectedDb in selection)
@@ -127,7 +127,7 @@ namespace BelviVo
             }
             finally
             {
-                QvxApp.MainWindow.MF("", eReportStatus.ProgressEnd);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.ProgressEnd);
             }
         }
 
@@ -156,7 +156,7 @@ namespace BelviVo
                     // cancel.
                     if (lastBackupDelta.TotalDays > QvxApp.Settings.XPlorer.BackupWarningDays) // Backup every n Days
                     {
-                        DialogResult dlgR = Helper.YesNoCancel(string.Format(Resources7.r6180, QvxApp.Settings.XPlorer.LastBackup.ToShortDateString()), AppResources.Backup, MessageBoxDefaultButton.Yes);
+                        DialogResult dlgR = Helper.AskYesNoCancel(string.Format(Resources7.r6180, QvxApp.Settings.XPlorer.LastBackup.ToShortDateString()), AppResources.Backup, MessageBoxDefaultButton.Yes);
                         if (dlgR == DialogResult.Cancel)
                         {
                             cancel = true;

@@ -74,7 +74,7 @@ namespace BelviVo
             if (Loggable(type))
             {
                 _events.Add(e);
-                _log.Write(e.ToStringFull());
+                _log.Log(e.ToStringFull());
             }
 
             // The popup is shown even when the event type is not logged.

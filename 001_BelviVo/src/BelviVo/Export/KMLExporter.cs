@@ -3,7 +3,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Export;
 using LanraVia.Xml;
-using QvxApp;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
 using System;
@@ -58,7 +57,7 @@ namespace BelviVo.Export
 		{
 			get
 			{
-				if (_parameter.Format == MarksExportFormat.Kml)
+				if (_parameter.Format == MarksExportFormat.KML)
 				{
 					return FileDialogPurpose.ExportKml;
 				}

@@ -7,11 +7,10 @@ using LanraVia.Export;
 using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Xml;
-using QvxApp.StyleFactory;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
 using System.Threading.Tasks;
-using QvX.Packages;
+using LanraVia.Packages;
 
 namespace BelviVo.Export
 {

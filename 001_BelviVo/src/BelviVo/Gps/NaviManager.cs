@@ -64,9 +64,9 @@ namespace BelviVo.Gps
             // The dashboard is hidden only when neither the GPS readout nor the navigation
             // instructions are shown.
             _dashboard.Hidden = !_dashboard.ShowGpsCurrent && !_dashboard.ShowNaviInstructions;
-            _dashboard.UpdateElement(DashElement.NaviInstructions, new DashPopupDelegate(OnDashClick_NaviInstructions));
+            _dashboard.SetParameter(DashElement.NaviInstructions, new DashPopupDelegate(OnDashClick_NaviInstructions));
 
-            QvxApp.MapsManager.UpdateOldMaps(eRenderLoopFlags.Render);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
         }
 
         public void OnDashClick_NaviInstructions(object a)
@@ -147,7 +147,7 @@ namespace BelviVo.Gps
             _gobackRoute = null;
             UpdateNaviButton();
             QvxApp.Settings.Navi.ActiveRouteUid = "";
-            _dashboard.UpdateElement(DashElement.Compass, _locationManager.Location, null, _dashboard.Parent.ViewDirection);
+            _dashboard.SetParameter(DashElement.Compass, _locationManager.Location, null, _dashboard.Parent.ViewDirection);
             return true;
         }
 
@@ -236,7 +236,7 @@ namespace BelviVo.Gps
             {
                 OnInfoSelected(s.MarkExFirstItem as RouteEx);
                 if (closeonsuccess)
-                    QvxApp.XplorerManager.InfoDialogs.Close(s.MarkExFirstItem);
+                    QvxApp.XplorerManager.InfoDialogs.CloseMarkInfos(s.MarkExFirstItem);
             };
             QvxApp.XplorerManager.InfoDialogs.ShowRouteInfo(routeex, action, infomessage, selectedtab, null).ShowModalAsync();
         }
@@ -255,7 +255,7 @@ namespace BelviVo.Gps
         {
             _pendingDest = dest;
             _locationManager.StopGpsPauseMode();
-            _dashboard.UpdateElement(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
+            _dashboard.SetParameter(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
             UpdateNaviButton();
             ShowArrow(true);
         }
@@ -310,7 +310,7 @@ namespace BelviVo.Gps
 
                 // The start is adjusted before the current position is inserted at index 0 as the
                 // new first waypoint.
-                routeex.ModifyStartIfAlreadyHalfway(dest, _locationManager.Location);
+                routeex.ModifyStartIfAlreadyHalfway(dest, _locationManager.Location, Network.IsNetworkAvailable());
                 routeex.RWPs.Insert(0, sp);
                 routeex.SetStartInstruction();
                 // The way back is captured only once per navigation, from the first calculated
@@ -356,8 +356,8 @@ namespace BelviVo.Gps
 
         bool ReportProgress(string a, eReportStatus b = default, int c = 0)
         {
-            _dashboard.UpdateElement(DashElement.NaviInstructions, a);
-            QvxApp.MapsManager.UpdateOldMaps(eRenderLoopFlags.Render);
+            _dashboard.SetParameter(DashElement.NaviInstructions, a);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
             return true;
         }
 
@@ -381,7 +381,7 @@ namespace BelviVo.Gps
                 QvxApp.Settings.Navi.ActiveRouteUid = "";
             if (a.LostRoute)
             {
-                a.Symbol = eManeuver.destination;
+                a.Symbol = eManeuver.Destination;
                 a.NextInfo2 = AppResources.NaviMessRouteLost;
                 a.NextInfo3 = "";
                 a.DestDistanceText = string.Empty;
@@ -411,8 +411,8 @@ namespace BelviVo.Gps
             {
                 a.NextInfo2 = AppResources.TextNoGpsPosition;
             }
-            _dashboard.UpdateElement(DashElement.NaviInstructions, a, _location);
-            _dashboard.UpdateElement(DashElement.Compass, _location, a, _dashboard.Parent.ViewDirection);
+            _dashboard.SetParameter(DashElement.NaviInstructions, a, _location);
+            _dashboard.SetParameter(DashElement.Compass, _location, a, _dashboard.Parent.ViewDirection);
         }
 
         bool AcceptNewLocation

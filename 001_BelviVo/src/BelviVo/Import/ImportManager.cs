@@ -76,13 +76,13 @@ namespace BelviVo.Import
                 {
                     // The ZIP packages are skipped completely when the API files check fails. Only
                     // the error is reported.
-                    if (!HelperQv7.CheckApiFiles(out string msg))
+                    if (!HelperQv7.IsAvailable(out string msg))
                     {
                         _reportProgress(msg, eReportStatus.Error);
                     }
                     else
                     {
-                        count += HelperQv7.ImportPackages(zips, destpath, _reportProgress);
+                        count += HelperQv7.Run(zips, destpath, _reportProgress);
                     }
                 }
             }
@@ -167,7 +167,7 @@ namespace BelviVo.Import
             if (progress == null)
                 progress = _reportProgress;
             if (progress == null)
-                progress = QvxApp.MainWindow.SetStatus;
+                progress = QvxApp.MainWindow.ReportStatus;
 
             try
             {
@@ -179,7 +179,7 @@ namespace BelviVo.Import
                     {
                         case eDatatypes.QV9:
                             {
-                                MapItem mapItem = await MapSourceFactory.ImportMap(file, progress);
+                                MapItem mapItem = MapSourceFactory.ImportMap(file, progress);
                                 if (mapItem != null)
                                 {
                                     ImportedMarks = new List<IMarkEx> {new MapEx(mapItem, null)};
@@ -235,8 +235,8 @@ namespace BelviVo.Import
             // unsupported ones, needs ImportOther.
             return extension switch
             {
-                FileFormats.GPX or FileFormats.ZIP => QvxApp.AccountManager.HasFuncAccess(eAccountFunction.ImportGpx),
-                _ => QvxApp.AccountManager.HasFuncAccess(eAccountFunction.ImportOther)
+                FileFormats.GPX or FileFormats.ZIP => QvxApp.ActualVersion.tBxI(kG.Feature.ImportGpx),
+                _ => QvxApp.ActualVersion.tBxI(kG.Feature.ImportOther)
             };
         }
 
@@ -272,7 +272,7 @@ namespace BelviVo.Import
                             _reportProgress?.Invoke("PNA " + file, eReportStatus.Working);
                             // use gpsbabel to transform PNAs poi data to gpx
                             gpsBabelManager = new GpsBabelManager();
-                            ImportedMarks = await gpsBabelManager.ImportFromPna(file, datatype);
+                            ImportedMarks = await gpsBabelManager.ImportFileThroughGpsBabel(file, datatype);
                             ShowGpsBabelListErrors(gpsBabelManager.Error, file);
                             break;
                         }
@@ -284,7 +284,7 @@ namespace BelviVo.Import
                             {
                                 Photo photo = await HelperPhotos.CreatePhotoFull(file);
                                 if(photo != null)
-                                    ImportedMarks = new List<IMarkEx> {new PhotoEx(photo)};
+                                    ImportedMarks = new List<IMarkEx> {new PhotoEx(photo, null)};
                             }
                             else
                             {

@@ -7,7 +7,6 @@ namespace BelviVo.Planning
     using LanraVia;
     using LanraVia.Db;
     using LanraVia.Localization;
-    using QvxApp.UI.Xplorer;
     using BelviVo.UI;
     using BelviVo.UI.Xplorer;
 
@@ -65,12 +64,12 @@ namespace BelviVo.Planning
 				// Prefix increment runs before concatenation, so the first drawing is numbered 1,
 				// not 0.
 				Drawing drawing = new LanraVia.Db.Drawing { Name = AppResources.TextNewDrawing + ++_newDrawingCount } ;
-				MarkEx = new DrawingEx(drawing) { 
+				MarkEx = new DrawingEx(drawing, null) { 
 					TourPlanner = this,
 					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
 					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
 				};
-                Selection s = await TourPlanning.OpenTour(MarkEx);
+                Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(DrawingDetailsControl));
             }
             else
@@ -78,7 +77,7 @@ namespace BelviVo.Planning
                 // Details are cleared and the tour closed before MarkEx is detached and nulled,
                 // because both calls still receive the current MarkEx.
                 await _details.ClearDetails();
-                await TourPlanning.CloseTour(MarkEx);
+                await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
             }

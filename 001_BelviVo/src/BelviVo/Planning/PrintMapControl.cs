@@ -47,7 +47,7 @@ namespace BelviVo.Planning
 			}
 			else
 			{
-				_mapExportControl.Close();
+				_mapExportControl.CancelDialog();
 			}
 		}
 

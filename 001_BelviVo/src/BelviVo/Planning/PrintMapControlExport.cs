@@ -52,7 +52,7 @@ namespace BelviVo.Planning
             }
             else
             {
-                _mapExportControl.Close();
+                _mapExportControl.CancelDialog();
             }
         }
 

@@ -8,8 +8,6 @@ namespace BelviVo.Planning
     using LanraVia.Db;
     using LanraVia.Localization;
     using LanraVia.Navi.Profiles;
-    using QvxApp.UI.Xplorer;
-    using QvxApp;
     using BelviVo.UI.Xplorer;
     using BelviVo.UI;
 
@@ -47,18 +45,18 @@ namespace BelviVo.Planning
             // After an undo, MarkEx is reset to the restored route, so later points go to the
             // restored object rather than the replaced one.
             Action<Selection> doafterwundo = (s) => { MarkEx = s.MarkExFirstItem as RouteEx; afterundoaction?.Invoke(s); };
-            QvxApp.UndoManager.AddForUndo(MarkEx, WhatsChanging.UnsertMark, doafterwundo);
+            QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.UnsertMark, doafterwundo);
             (MarkEx as IMarkWithPointsEx).AddPoint(point, int.MaxValue);
             // The walk route is recalculated after every added point, so each addition waits for
             // routing to finish.
-            await QvxApp.CommandManager.CalculateWalkRoute(MarkEx, progress, false);
+            await QvxApp.CommandManager.CalculateRouteCmd(MarkEx, progress, false);
         }
         async public Task SetActive(bool active)
         {
             if (active)
             {
                 MarkEx = new RouteEx(new Route { Name = AppResources.TextNewRoute, Profile = new Profile(QvxApp.Settings.Navi.ProfileFlags, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck) }) { TourPlanner = this };
-                Selection s = await TourPlanning.OpenTour(MarkEx);
+                Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(RouteControl));
             }
             else
@@ -68,7 +66,7 @@ namespace BelviVo.Planning
                 // starts with the profile the user last used.
                 Profile profile =(MarkEx.Mark as Route).Profile;
 				QvxApp.Settings.Navi.SaveProfile(profile);
-				await TourPlanning.CloseTour(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
                 // Runs only on deactivation; MarkEx is already null at this point.

@@ -47,7 +47,7 @@ namespace BelviVo.Planning
 			// Registers the undo entry before the points are cleared and replaced, so undo brings
 			// back the earlier start point. The callback rebinds MarkEx to the restored route,
 			// because undo hands back a different object.
-			QvxApp.UndoManager.AddForRedo(MarkEx, WhatsChanging.Content, s =>
+			QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.Content, s =>
 			{
 				MarkEx = s.MarkExFirstItem as RouteEx;
 				afterundoaction?.Invoke(s);
@@ -56,7 +56,7 @@ namespace BelviVo.Planning
 			(MarkEx as IMarkWithPointsEx).AddPoint(point, int.MaxValue);
 			// A round trip holds exactly one point, the start, so the route is recalculated from
 			// that point alone after any earlier point is cleared.
-			await QvxApp.CommandManager.RecalculateRoute(MarkEx, progress, false);
+			await QvxApp.CommandManager.CalculateRouteCmd(MarkEx, progress, false);
 		}
 		public async Task SetActive(bool active)
 		{
@@ -66,7 +66,7 @@ namespace BelviVo.Planning
 				// profile used last time.
 				MarkEx = new RouteEx(new Route() { Name = LanraVia.Localization.AppResources.TextNewRoundtrip, Profile = new LanraVia.Navi.Profiles.Profile(QvxApp.Settings.Navi.RoundtripProfileFlags, "", null) }, null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, typeof(BelviVo.UI.Xplorer.RouteControl));
 			}
@@ -77,7 +77,7 @@ namespace BelviVo.Planning
 				// them. This must run before MarkEx is cleared below.
 				LanraVia.Navi.Profiles.Profile profile = (MarkEx.Mark as Route).Profile;
 				QvxApp.Settings.Navi.RoundtripProfileFlags = (int)profile.Flags;
-				await TourPlanning.RestoreXX(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
 
 				(MarkEx as RouteEx).TourPlanner = null;
 				// The planner link is removed first so the route no longer points back to this

@@ -35,7 +35,7 @@ namespace BelviVo.Planning
 		{
 			Title = LanraVia.Localization.AppResources.TextNewWp;
 			_details = new DetailsControl(null, null, null);
-			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+			base.Content = _details;
 		}
 
 
@@ -61,7 +61,7 @@ namespace BelviVo.Planning
 				// it.
 				MarkEx = new WaypointEx(new Waypoint(), null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, null);
 			}

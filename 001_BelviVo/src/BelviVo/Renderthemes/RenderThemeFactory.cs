@@ -5,12 +5,12 @@ namespace BelviVo.Renderthemes
     using System;
     using LanraVia.Cyterix;
     using LanraVia.Localization;
-    using QvX.Packages;
+    using LanraVia.Packages;
     using BelviVo.Skia;
     using System.IO;
     using LanraVia.Db;
     using LanraVia.Files;
-    using QvxApp;
+    using static BelviVo.QvxApp;
     using LanraVia;
     using System.Linq;
     using System.IO.Compression;
@@ -120,7 +120,7 @@ namespace BelviVo.Renderthemes
 
             var url = "https://downloads.example/cyterix-shapes.zip";
             // Returns null when the user declines the download.
-            if (!Helper.QuestionMsgs(AppResources.CyterixShpnotfoundDownload, null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (!Helper.AskYesNo(AppResources.CyterixShpnotfoundDownload, null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
                 return null;
             }
@@ -193,7 +193,7 @@ namespace BelviVo.Renderthemes
                                 // SVG symbols are rasterised to PNG at size 40, because the
                                 // renderer is only given PNG or JPG bytes. Other extensions yield
                                 // null.
-                                return SkiaConversions.GetPng(res.ReadImageFromResource(), 40, 1);
+                                return SkiaConversions.LoadSvgBytes(res.ReadImageFromResource(), 40, 1);
                             }
                         }
                         return null;
@@ -234,7 +234,7 @@ namespace BelviVo.Renderthemes
                                 }
                                 else if (res.MatchExtension(Filetypes.Svg))
                                 {
-                                    return SkiaConversions.GetPng(res, 40);
+                                    return SkiaConversions.ReadSvgBytes(res, 40);
                                 }
                             }
                             return null;
@@ -376,7 +376,7 @@ namespace BelviVo.Renderthemes
             {
                 // Failures are reported to the user, progress is closed as finished, and false is
                 // returned.
-                Helper.ErrorMsgs(HelperX.CreateExeptionMessage(ex), Eto.Forms.MessageBoxType.Information);
+                Helper.ShowMessageBox(HelperX.CreateExeptionMessage(ex), Eto.Forms.MessageBoxType.Information);
                 reportprogress?.Invoke("", eReportStatus.Finished);
             }
             return false;

@@ -147,7 +147,7 @@ namespace BelviVo.Search
             }
             // Options are refreshed only after the fields are final, so they see the new db name
             // and table name.
-            _options.UpdateOnDbChange();
+            _options.OssEnableUse();
         }
         public void StartSearchAutomated()
         {
@@ -163,10 +163,10 @@ namespace BelviVo.Search
             if (_cellFormatHandler != null)
                 _resultList.CellFormatting += _cellFormatHandler;
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Image))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.IconName))
                 _resultList.Columns.Add(PresenterExtensions.ImageTextIconNameStatusColumn);
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Detail))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Info))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("a", AppResources.Info, "a", TextAlignment.Left, false, 0, true));
 
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Location))
@@ -183,7 +183,7 @@ namespace BelviVo.Search
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.DateDeleted))
                 _resultList.Columns.Add(PresenterExtensions.DateDeletedColumn);
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Source))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.DbSource))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("Source", AppResources.TextSource, "Source", TextAlignment.Left, false, 0, false));
 
             _resultList.SetCursorOnDoubleClick = true;
@@ -209,7 +209,7 @@ namespace BelviVo.Search
                     // "New" clears the list, the options and the status text together, so no stale
                     // hits remain next to empty options.
                     _resultList.Clear();
-                    _options.Reset();
+                    _options.Clear();
                     _status.ReportProgress("", eReportStatus.None, 0);
                 };
                 menu.Items.Add(newItem);
@@ -237,7 +237,7 @@ namespace BelviVo.Search
 
             // Online connections are fetched only for local-mark searches. Otherwise the worker
             // gets null.
-            List<ViewModel> onlineConnections = parameter.IsLocalMarks ? await QvxApp.ConnectionManager.GetOnlineConnectionsAsync(parameter.Where, _currDb) : null;
+            List<ViewModel> onlineConnections = parameter.IsLocalMarks ? await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(parameter.Where, _currDb) : null;
 
             // The account is queried only when GoogleMaps, MyTours or Feed is requested. Any other
             // search runs without premium.

@@ -16,7 +16,6 @@ using LanraVia.Localization;
 using LanraVia.Maps;
 using LanraVia.Portal;
 
-using QvxApp;
 
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
@@ -199,7 +198,7 @@ namespace BelviVo.Settings {
             public bool AlwaysAskParameter { get; set; } = true;
             public bool ReplaceMainmap { get; set; }
 
-            public Worldmodes OpenNewMapWorldmode { get { return Worldmodes.WebMercator; } }
+            public Worldmodes OpenNewMapWorldmode { get { return Worldmodes.Flat; } }
             public bool Globe { get; set; } = false;
 
             public GroupBox CreateWhichWindowGroupBox(bool isglobe = false) {

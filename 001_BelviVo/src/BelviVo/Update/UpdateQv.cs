@@ -100,7 +100,7 @@ namespace BelviVo.Update
 				var file = Path.Combine(QvxApp.DownloadsDir, Path.GetFileName(_update.Download));
 				if (File.Exists(file) && QvxApp.FileOperations.GetSize(file) == _update.Filesize)
 				{
-					if (!(Helper.YesNoQuestion(string.Format(LanraVia.Localization.AppResources.MessageExistsOverwrite, file))))
+					if (!(Helper.AskYesNo(string.Format(LanraVia.Localization.AppResources.MessageExistsOverwrite, file))))
 					{
 						_update.UpdateFile = file;
 						return;
@@ -142,10 +142,10 @@ namespace BelviVo.Update
 
 		private void _btnUpdate_Click(object sender, EventArgs e)
 		{
-			if (Helper.OkCancelQuestion(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
+			if (Helper.AskCancel(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
 			{
-				Helper.OpenFile(_update.UpdateFile);
-				QvxApp.Exit(true);
+				Helper.OpenApp(_update.UpdateFile);
+				QvxApp.Quit(true);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace BelviVo.Update
 					var xml = QvxApp.OemConfig.UpdateXml;
 					var update2 = QvxApp.OemConfig.UpdateTxt;
 
-					var result = await HelperWeb.DownloadAsyncResult(xml);
+					var result = await HelperWeb.DownloadAsyncResult(xml, HelperWeb.eWhat.text);
 					if (!result.IsOk)
 						throw new Exception(result.ErrorMessage);
 
@@ -198,7 +198,7 @@ namespace BelviVo.Update
 					else
 					{
 						// get Readme
-						result = await HelperWeb.DownloadAsyncResult(update2);
+						result = await HelperWeb.DownloadAsyncResult(update2, HelperWeb.eWhat.text);
 						if (!result.IsOk)
 							throw new Exception(result.ErrorMessage);
 

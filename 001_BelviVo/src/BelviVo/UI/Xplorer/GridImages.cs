@@ -6,7 +6,7 @@ using LanraVia.Files;
 using LanraVia.Db;
 using static LanraVia.Db.EnumsConsts;
 using LanraVia.Gps;
-using QvxApp;
+using static BelviVo.QvxApp;
 using BelviVo.UI.Icons;
 using LanraVia.Dems;
 using LanraVia.Pois;

@@ -9,7 +9,6 @@ using LanraVia.Localization;
 using LanraVia;
 using LanraVia.Pois;
 using LanraVia.Cyterix;
-using QvxApp;
 using QvxApp.Properties;
 using BelviVo;
 using BelviVo.Renderthemes;

@@ -2,7 +2,6 @@ using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Localization;
 using LanraVia.Tiles;
-using QvxApp;
 using BelviVo.Settings.Controls;
 using ZensaLix.Cloud;
 using SylaNor.Maps;
@@ -61,7 +60,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     {
                         // The file import runs through its own command and adds nothing to
                         // newmaps, so this option returns an empty selection.
-                        XplorerManager.Active.ImportCommand.Execute();
+                        QvxApp.XplorerManager.Active.ImportCommand.Execute();
                     }
                     else if (settings.Option == NewMapOtion.WebTileMapLocalFolder)
                     {

@@ -1,5 +1,4 @@
 using LanraVia.Localization;
-using QvxApp;
 using Eto.Forms;
 
 namespace BelviVo.UI.Xplorer.Dialogs
