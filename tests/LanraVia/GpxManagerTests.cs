@@ -44,5 +44,22 @@ namespace Tests.LanraVia
             Assert.Equal(47.41, points[1].Lat, 6);
             Assert.Equal(new DateTime(2024, 7, 1, 6, 0, 0, DateTimeKind.Utc), points[1].Datetime.ToUniversalTime());
         }
+
+        [Fact]
+        public async Task RouteReadFromGpxGetsTheOffroadProfile()
+        {
+            const string gpx = "<?xml version=\"1.0\"?><gpx version=\"1.1\" creator=\"tests\" xmlns=\"http://www.topografix.com/GPX/1/1\">"
+                + "<rte><name>Hut tour</name><rtept lat=\"47.40\" lon=\"10.98\"><name>Start</name></rtept>"
+                + "<rtept lat=\"47.42\" lon=\"10.99\"><name>Hut</name></rtept></rte></gpx>";
+            using var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(gpx));
+            var reader = new GpxManager();
+            await reader.Read(stream);
+
+            Assert.Null(reader.Error);
+            var route = reader.Marks.OfType<RouteEx>().Single();
+            Assert.Equal("Hut tour", route.Mark.Name);
+            Assert.NotNull(route.Profile);
+            Assert.Equal(new[] { "Start", "Hut" }, route.RWPs.Where(r => !string.IsNullOrEmpty(r.Name)).Select(r => r.Name));
+        }
     }
 }

@@ -1159,7 +1159,7 @@ namespace LanraVia.Db
       {
         // An identical profile changes nothing. Any other profile drops the engine instance, so
         // the next Navi access builds one for the new flags.
-        if (this.Route.Profile.EqualsFull(value))
+        if (this.Route.Profile != null && this.Route.Profile.EqualsFull(value))
           return;
         this.Route.Profile = value;
         this.NeedRecalc = true;
