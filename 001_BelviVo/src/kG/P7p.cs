@@ -8,7 +8,7 @@ namespace kG
     {
         static bool changed;
         static BelviVo.UI.DialogEx dialog;
-        static BelviVo.UI.ButtonWithProgress activateButton;
+        static BelviVo.UI.Controls.ButtonWithProgress activateButton;
         static int DialogWidth;
         static int TextWidth;
         static int lastNewModuleCount;
@@ -34,7 +34,7 @@ namespace kG
                     tabs.Pages.Add(CreateActivationRequestTab());
                 }
             }
-            tabs.q9O(0);
+            tabs.SelectTabIndex(0);
             this.Content = tabs;
             this.Padding = new Eto.Drawing.Padding(6);
         }
@@ -55,32 +55,32 @@ namespace kG
 
         private BelviVo.UI.LazyTabPage CreateAccountTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateAccountPage, LanraVia.Localization.AppResources.TextAccount, true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateAccountPage, LanraVia.Localization.AppResources.TextAccount, true);
         }
 
         private BelviVo.UI.LazyTabPage CreateLicensesTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateLicensesPage, LanraVia.Localization.AppResources.AccountMyLicenses, false);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateLicensesPage, LanraVia.Localization.AppResources.AccountMyLicenses, false);
         }
 
         private BelviVo.UI.LazyTabPage CreateManualImportTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateManualImportPage, LanraVia.Localization.AppResources.AccountManualImport, true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateManualImportPage, LanraVia.Localization.AppResources.AccountManualImport, true);
         }
 
         private BelviVo.UI.LazyTabPage CreateLegacyImportTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateLegacyImportPage, lyn.QeBC(135004), true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateLegacyImportPage, lyn.QeBC(135004), true);
         }
 
         private BelviVo.UI.LazyTabPage CreateSubscriptionTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateSubscriptionPage, lyn.QeBC(135028), true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateSubscriptionPage, lyn.QeBC(135028), true);
         }
 
         private BelviVo.UI.LazyTabPage CreateActivationRequestTab()
         {
-            return BelviVo.UI.LazyTabPage.F9k(CreateActivationRequestPage, lyn.QeBC(135052), true);
+            return BelviVo.UI.LazyTabPage.LazyCreate(CreateActivationRequestPage, lyn.QeBC(135052), true);
         }
 
         private Eto.Forms.Control CreateAccountPage()
@@ -91,7 +91,7 @@ namespace kG
             // verifyButton and updateState are declared before the lambdas that use them, because
             // those lambdas are created before the values are assigned. They must be assigned
             // before any handler runs.
-            BelviVo.UI.ButtonWithProgress verifyButton = null;
+            BelviVo.UI.Controls.ButtonWithProgress verifyButton = null;
             Action<bool> updateState = null;
             Action<object, object> onLoginChanged = (s, v) =>
             {
@@ -110,7 +110,7 @@ namespace kG
                 BelviVo.QvxApp.AccountManager.GXT().Mashinename = System.Environment.MachineName;
             }
             BelviVo.UI.LabelTextbox deviceNameBox = new BelviVo.UI.LabelTextbox(LanraVia.Localization.AppResources.TextDeviceName, BelviVo.QvxApp.AccountManager.GXT().Mashinename, labelWidth, inputWidth, false, false, "");
-            verifyButton = new BelviVo.UI.ButtonWithProgress(
+            verifyButton = new BelviVo.UI.Controls.ButtonWithProgress(
                 LanraVia.Localization.AppResources.AccountVerify, buttonWidth, true, false)
             {
                 Enabled = BelviVo.QvxApp.AccountManager.DXG().IsOk
@@ -126,14 +126,14 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.mYq(ex.Message, Eto.Forms.MessageBoxType.Warning);
+                    BelviVo.Helper.ShowMessageBox(ex.Message, Eto.Forms.MessageBoxType.Warning);
                     verifyButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                     // After a failure, updateState(false) puts all buttons back into their idle
                     // state.
                     updateState(false);
                 }
             };
-            BelviVo.UI.ButtonWithProgress demoButton = new BelviVo.UI.ButtonWithProgress(
+            BelviVo.UI.Controls.ButtonWithProgress demoButton = new BelviVo.UI.Controls.ButtonWithProgress(
                 LanraVia.Localization.AppResources.AccountActivateDemo, buttonWidth, true, false)
             {
                 Visible = false
@@ -153,14 +153,14 @@ namespace kG
                     {
                         // A report is sent only if the user allows bug reports in the general
                         // settings. The error is shown to the user either way.
-                        d7F.G6g(LanraVia.HelperX.CreateExeptionMessage(ex, true, null), lyn.QeBC(190518), true);
+                        ErrorReporter.SendErrorReport(LanraVia.HelperX.CreateExeptionMessage(ex, true, null), lyn.QeBC(190518), true);
                     }
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     demoButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                     updateState(false);
                 }
             };
-            activateButton = new BelviVo.UI.ButtonWithProgress(
+            activateButton = new BelviVo.UI.Controls.ButtonWithProgress(
                 LanraVia.Localization.AppResources.ActivateAppTitle, buttonWidth, true, false)
             {
                 Visible = false
@@ -175,7 +175,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     activateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                     updateState(false);
                 }
@@ -209,13 +209,13 @@ namespace kG
             // The current verifying state is applied once at build time, so the page starts
             // correct before any event arrives.
             updateState(BelviVo.QvxApp.AccountManager.gXO());
-            return BelviVo.UI.StandardLayouts.U9A(welcomeLabel, emailControl, passwordControl, verifyButton, statusLabel, deviceNameBox, demoButton, activateButton);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(welcomeLabel, emailControl, passwordControl, verifyButton, statusLabel, deviceNameBox, demoButton, activateButton);
         }
 
         private Eto.Forms.Control CreateLicensesPage()
         {
             // The context menu is rebuilt on every click, so each menu gets its own item handlers.
-            BelviVo.UI.ButtonWithProgress deactivateButton = new BelviVo.UI.ButtonWithProgress(QvLoc.Resources.Resources7.r6130 + lyn.QeBC(120522), 0, true, false);
+            BelviVo.UI.Controls.ButtonWithProgress deactivateButton = new BelviVo.UI.Controls.ButtonWithProgress(QvLoc.Resources.Resources7.r6130 + lyn.QeBC(120522), 0, true, false);
             deactivateButton.Click += (s, e) =>
             {
                 Eto.Forms.ButtonMenuItem thisDeviceItem = new Eto.Forms.ButtonMenuItem { Text = LanraVia.Localization.AppResources.LicDeactivateMenuThis };
@@ -223,7 +223,7 @@ namespace kG
                 {
                     // Both deactivation choices ask first, with Cancel as the default button.
                     // Nothing happens unless the user confirms.
-                    if (BelviVo.Helper.JYv(LanraVia.Localization.AppResources.LicDeactivateAllThisDevice, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
+                    if (BelviVo.Helper.AskYesNo(LanraVia.Localization.AppResources.LicDeactivateAllThisDevice, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
                     {
                         try
                         {
@@ -237,7 +237,7 @@ namespace kG
                         }
                         catch (Exception ex)
                         {
-                            BelviVo.Helper.cYt(ex, false, null);
+                            BelviVo.Helper.ExceptionHandler(ex, false, null);
                             deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                         }
                     }
@@ -245,7 +245,7 @@ namespace kG
                 Eto.Forms.ButtonMenuItem allDevicesItem = new Eto.Forms.ButtonMenuItem { Text = LanraVia.Localization.AppResources.LicDeactivateMenuAll };
                 allDevicesItem.Click += async (sender, args) =>
                 {
-                    if (BelviVo.Helper.JYv(LanraVia.Localization.AppResources.LicDeactivateAllDevices, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
+                    if (BelviVo.Helper.AskYesNo(LanraVia.Localization.AppResources.LicDeactivateAllDevices, null, Eto.Forms.MessageBoxDefaultButton.Cancel))
                     {
                         try
                         {
@@ -256,7 +256,7 @@ namespace kG
                         }
                         catch (Exception ex)
                         {
-                            BelviVo.Helper.cYt(ex, false, null);
+                            BelviVo.Helper.ExceptionHandler(ex, false, null);
                             deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                         }
                     }
@@ -264,7 +264,7 @@ namespace kG
                 BelviVo.UI.ContextMenuEx menu = new BelviVo.UI.ContextMenuEx();
                 menu.Items.Add(thisDeviceItem);
                 menu.Items.Add(allDevicesItem);
-                menu.vQE(deactivateButton);
+                menu.Show(deactivateButton);
             };
             // This is an async lambda stored as an Action, so callers cannot await it. Every
             // exception must therefore be caught inside it, as done here.
@@ -279,12 +279,12 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     deactivateButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
-            o7Z licenses = new o7Z(deactivateButton, onModuleActivation);
-            licenses.kmJ(null);
+            QvEx.ModulesPresenter licenses = new QvEx.ModulesPresenter(deactivateButton, onModuleActivation);
+            licenses.Refresh(null);
             return licenses;
         }
 
@@ -299,7 +299,7 @@ namespace kG
             Eto.Forms.Label resultLabel = new Eto.Forms.Label { Text = "" };
             Eto.Forms.Label articleNameLabel = new Eto.Forms.Label { Text = "" };
             int labelWidth = 80;
-            BelviVo.UI.ButtonWithProgress importButton = new BelviVo.UI.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 0, true, false);
+            BelviVo.UI.Controls.ButtonWithProgress importButton = new BelviVo.UI.Controls.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 0, true, false);
             // The placeholders state the expected lengths: 6 characters for the article number and
             // 35 for the serial number.
             BelviVo.UI.LabelTextbox articleNoBox = new BelviVo.UI.LabelTextbox(LanraVia.Localization.AppResources.ArticleNo, "", labelWidth, 130, false, true, "")
@@ -315,8 +315,8 @@ namespace kG
                 string articleName = uAF.Fae(articleNoBox.Text);
                 articleNameLabel.Text = articleName;
                 // Import needs three things: a verified account, an article number that uAF.Fae
-                // resolves to a non-empty name, and a serial number accepted by u7o.V6F.
-                importButton.Enabled = BelviVo.QvxApp.AccountManager.GXT().Verified && !string.IsNullOrEmpty(articleName) && u7o.V6F(serialNoBox.Text);
+                // resolves to a non-empty name, and a serial number accepted by RegionIds.IsRegionId.
+                importButton.Enabled = BelviVo.QvxApp.AccountManager.GXT().Verified && !string.IsNullOrEmpty(articleName) && RegionIds.IsRegionId(serialNoBox.Text);
                 resultLabel.Text = BelviVo.QvxApp.AccountManager.GXT().Verified ? "" : LanraVia.Localization.AppResources.AccountVerifyHint1;
             };
             Action updateState = () =>
@@ -361,11 +361,11 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     importButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
-            return BelviVo.UI.StandardLayouts.U9A(hintLabel, BelviVo.UI.StandardLayouts.e9F(articleNoBox, articleNameLabel), serialNoBox, importButton, resultLabel);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(hintLabel, BelviVo.UI.StandardLayouts.StdLayoutV(articleNoBox, articleNameLabel), serialNoBox, importButton, resultLabel);
         }
 
         private Eto.Forms.Control CreateLegacyImportPage()
@@ -384,7 +384,7 @@ namespace kG
             // This stays null until a read succeeds. The null-conditional Count check treats null
             // as "nothing found", which keeps the import button disabled.
             List<W7r> foundModules = null;
-            BelviVo.UI.ButtonWithProgress importButton = new BelviVo.UI.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 150, false, false);
+            BelviVo.UI.Controls.ButtonWithProgress importButton = new BelviVo.UI.Controls.ButtonWithProgress(LanraVia.Localization.AppResources.AccountImportLic, 150, false, false);
             importButton.Click += async (s, e) =>
             {
                 try
@@ -400,7 +400,7 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     importButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
@@ -421,16 +421,16 @@ namespace kG
                 }
             };
             refresh();
-            BelviVo.UI.ButtonWithProgress readButton = new BelviVo.UI.ButtonWithProgress(LanraVia.Localization.AppResources.AccountReadLic7, 150, true, false);
+            BelviVo.UI.Controls.ButtonWithProgress readButton = new BelviVo.UI.Controls.ButtonWithProgress(LanraVia.Localization.AppResources.AccountReadLic7, 150, true, false);
             readButton.Click += async (s, e) =>
             {
                 try
                 {
                     string message;
                     readButton.ReportProgress.Invoke("", LanraVia.eReportStatus.Busy, 0);
-                    // YrW decides whether a legacy installation can be read. If not, its message
+                    // IsAvailable decides whether a legacy installation can be read. If not, its message
                     // is shown as an error and nothing is changed.
-                    if (BelviVo.HelperQv7.YrW(out message))
+                    if (BelviVo.HelperQv7.IsAvailable(out message))
                     {
                         readButton.Enabled = false;
                         importButton.Enabled = false;
@@ -477,11 +477,11 @@ namespace kG
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     readButton.ReportProgress.Invoke(lyn.QeBC(162430), LanraVia.eReportStatus.Error, 0);
                 }
             };
-            return BelviVo.UI.StandardLayouts.U9A(hintLabel, new Eto.Forms.Label(), readButton, foundLabel, new Eto.Forms.Label(), importButton, verifyLabel);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(hintLabel, new Eto.Forms.Label(), readButton, foundLabel, new Eto.Forms.Label(), importButton, verifyLabel);
         }
 
         private Eto.Forms.Control CreateSubscriptionPage()
@@ -499,10 +499,10 @@ namespace kG
             infoLink.Text = System.Environment.NewLine + lyn.QeBC(135278);
             infoLink.Click += new System.EventHandler<System.EventArgs>((object sender, System.EventArgs args) =>
             {
-                BelviVo.Helper.oY0(lyn.QeBC(177960));
+                BelviVo.Helper.OpenApp(lyn.QeBC(177960));
             });
 
-            return BelviVo.UI.StandardLayouts.U9A(infoLabel, userControl, passwordControl, infoLink);
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(infoLabel, userControl, passwordControl, infoLink);
         }
 
         private void OnSubscriptionChanged(object sender, object value)
@@ -544,7 +544,7 @@ namespace kG
                 Eto.Forms.Clipboard.Instance.Text = requestBox.Text;
                 // The message box shows the text read back from the clipboard, so the user sees
                 // what was actually copied.
-                BelviVo.Helper.mYq(lyn.QeBC(178272) + System.Environment.NewLine + System.Environment.NewLine + Eto.Forms.Clipboard.Instance.Text, Eto.Forms.MessageBoxType.Information);
+                BelviVo.Helper.ShowMessageBox(lyn.QeBC(178272) + System.Environment.NewLine + System.Environment.NewLine + Eto.Forms.Clipboard.Instance.Text, Eto.Forms.MessageBoxType.Information);
             };
             applyButton.Click += async (s, e) =>
             {
@@ -553,21 +553,21 @@ namespace kG
                     resultLabel.Text = "";
                     // The reply is applied with the name from the name control and the answer text
                     // exactly as entered. An empty answer is passed on unchanged.
-                    string result = await BelviVo.QvxApp.AccountManager.oXK(nameControl.N1i(), answerBox.Text);
+                    string result = await BelviVo.QvxApp.AccountManager.oXK(nameControl.GetText(), answerBox.Text);
                     resultLabel.Text = result;
                     MarkChanged();
                 }
                 catch (Exception ex)
                 {
-                    BelviVo.Helper.cYt(ex, false, null);
+                    BelviVo.Helper.ExceptionHandler(ex, false, null);
                     resultLabel.Text = lyn.QeBC(162430);
                 }
             };
 
-            return BelviVo.UI.StandardLayouts.U9A(
+            return BelviVo.UI.StandardLayouts.StdLayoutVLRStd(
                 introLabel, nameControl, emailControl, createRequestButton, requestLabel, requestBox,
                 copyButton, answerLabel, answerBox,
-                BelviVo.UI.StandardLayouts.e9F(applyButton, resultLabel));
+                BelviVo.UI.StandardLayouts.StdLayoutV(applyButton, resultLabel));
         }
 
         private void OnSettingChanged(object sender, object value)
@@ -575,24 +575,24 @@ namespace kG
             MarkChanged();
         }
 
-        internal static void lmQ(string articleNo, string articleName, QvxUserShared.User.ModuleUsageAllowed usage, IJv variant = IJv.Navi)
+        internal static void lmQ(string articleNo, string articleName, QvxUserShared.User.ModuleUsageAllowed usage, Feature variant = Feature.Navi)
         {
             // The message concatenates two resource texts and formats them with article number,
             // name, usage and variant. The Navi variant is shown as an empty string.
-            if (BelviVo.Helper.kYf(string.Format($"{LanraVia.Localization.AppResources.AccountArticleNoLicFound}{lyn.QeBC(134832)}{LanraVia.Localization.AppResources.AccountAskGotoShop}{lyn.QeBC(134862)}", articleNo, articleName, usage.ToString(), variant == IJv.Navi ? "" : variant.ToString()), null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (BelviVo.Helper.AskCancel(string.Format($"{LanraVia.Localization.AppResources.AccountArticleNoLicFound}{lyn.QeBC(134832)}{LanraVia.Localization.AppResources.AccountAskGotoShop}{lyn.QeBC(134862)}", articleNo, articleName, usage.ToString(), variant == Feature.Navi ? "" : variant.ToString()), null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
                 // Confirming opens the shop link with the article number appended.
-                BelviVo.Helper.oY0($"{lyn.QeBC(134892)}{articleNo}");
+                BelviVo.Helper.OpenApp($"{lyn.QeBC(134892)}{articleNo}");
             }
         }
 
-        internal static void DmF(string articleNo, string articleName, IJv variant = IJv.Navi)
+        internal static void DmF(string articleNo, string articleName, Feature variant = Feature.Navi)
         {
             // Formatting arguments are the variant, the article number and the article name, in
             // that order. The resource text must match this order.
-            if (BelviVo.Helper.kYf(string.Format($"{LanraVia.Localization.AppResources.AccountQvxVersionNeededForFunktion}{lyn.QeBC(13086)}{LanraVia.Localization.AppResources.AccountAskGotoShop}", variant, articleNo, articleName), null, Eto.Forms.MessageBoxDefaultButton.OK))
+            if (BelviVo.Helper.AskCancel(string.Format($"{LanraVia.Localization.AppResources.AccountQvxVersionNeededForFunktion}{lyn.QeBC(13086)}{LanraVia.Localization.AppResources.AccountAskGotoShop}", variant, articleNo, articleName), null, Eto.Forms.MessageBoxDefaultButton.OK))
             {
-                BelviVo.Helper.oY0($"{lyn.QeBC(134892)}{articleNo}");
+                BelviVo.Helper.OpenApp($"{lyn.QeBC(134892)}{articleNo}");
             }
         }
 
@@ -624,7 +624,7 @@ namespace kG
             dialog = new BelviVo.UI.DialogEx(
                             title, header, panel,
                             lyn.QeBC(178488));
-            dialog.EOW(string.Format(LanraVia.Localization.AppResources.TextVisitQvShop, BelviVo.QvxApp.OemConfig.ShopName),
+            dialog.ShowExtraLink(string.Format(LanraVia.Localization.AppResources.TextVisitQvShop, BelviVo.QvxApp.OemConfig.ShopName),
                     BelviVo.QvxApp.OemConfig.NBml(null));
             dialog.Size = new Eto.Drawing.Size(DialogWidth, 600);
             dialog.Resizable = true;
@@ -671,7 +671,7 @@ namespace kG
                 string articlesText = newCount == 1 ? LanraVia.Localization.AppResources.AccountThisArticleIsNew :
                                                 string.Format(LanraVia.Localization.AppResources.AccountTheseArticlesAreNew, newCount);
 
-                if (BelviVo.Helper.kYf(string.Format(LanraVia.Localization.AppResources.AccountNewArticleNotActivated, articlesText, BelviVo.QvxApp.AccountManager.sXS()), null, Eto.Forms.MessageBoxDefaultButton.OK))
+                if (BelviVo.Helper.AskCancel(string.Format(LanraVia.Localization.AppResources.AccountNewArticleNotActivated, articlesText, BelviVo.QvxApp.AccountManager.sXS()), null, Eto.Forms.MessageBoxDefaultButton.OK))
                 {
                     JmA();
                 }
@@ -689,7 +689,7 @@ namespace kG
                 // call.
                 string message = string.Format(LanraVia.Localization.AppResources.AccountNotActivatedHint, BelviVo.QvxApp.AccountManager.Em5(),
                     LanraVia.Localization.AppResources.DialogCancel);
-                e.Cancel = !BelviVo.Helper.JYv(message, null, Eto.Forms.MessageBoxDefaultButton.OK);
+                e.Cancel = !BelviVo.Helper.AskYesNo(message, null, Eto.Forms.MessageBoxDefaultButton.OK);
             }
         }
 
@@ -707,9 +707,9 @@ namespace kG
             if (!BelviVo.QvxApp.AccountManager.EmH())
             {
                 string page = lyn.QeBC(134980);
-                if (BelviVo.Helper.kYf(string.Format(LanraVia.Localization.AppResources.NoLicenceViewerHint, BelviVo.QvxApp.OemConfig.AppName, BelviVo.QvxApp.OemConfig.ShopName), null, Eto.Forms.MessageBoxDefaultButton.OK))
+                if (BelviVo.Helper.AskCancel(string.Format(LanraVia.Localization.AppResources.NoLicenceViewerHint, BelviVo.QvxApp.OemConfig.AppName, BelviVo.QvxApp.OemConfig.ShopName), null, Eto.Forms.MessageBoxDefaultButton.OK))
                 {
-                    BelviVo.Helper.oY0(BelviVo.QvxApp.OemConfig.NBml(page));
+                    BelviVo.Helper.OpenApp(BelviVo.QvxApp.OemConfig.NBml(page));
                 }
             }
 

@@ -1,8 +1,6 @@
 using LanraVia.Db;
 using LanraVia.Geo;
 using BelviVo;
-using BelviVo.QueryX;
-using SylaNor.Items;
 using SylaNor.Maps;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
@@ -13,10 +11,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Vi = kG.RasterImage;
 
 namespace kG
 {
-    public class m7d : h7G, IDisposable
+    public class m7d : ITilePreparer, IDisposable
     {
         /// <summary>
         /// Images are cached per LevelKey, up to 500 entries; auto-server maps also get a refresh

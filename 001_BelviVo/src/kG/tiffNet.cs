@@ -62,7 +62,7 @@ namespace kG
 
             if (flipY)
             {
-                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new eCg<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
+                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new PixelConverter<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
             }
         }
 
@@ -97,7 +97,7 @@ namespace kG
             this.DrawOverlayScaled(overlay, new Eto.Drawing.RectangleF(0f, 0f, (float)this.Width, (float)this.Height));
         }
 
-        public void DrawOverlayAt(global::kG.RasterImage overlay, global::kG.Mdh pos, bool centered = false)
+        public void DrawOverlayAt(global::kG.RasterImage overlay, global::kG.IntPoint pos, bool centered = false)
         {
             this.DrawOverlayAt(overlay, pos.X, pos.Y, centered);
         }
@@ -357,6 +357,45 @@ namespace kG
             return newBmp;
         }
 
+        /// <summary>
+        /// The image scaled so that its longer side is size pixels.
+        /// </summary>
+        public global::kG.RasterImage mS(int size)
+        {
+            return this.Scale((double)size / global::System.Math.Max(this.Width, this.Height));
+        }
+
+        /// <summary>
+        /// The image turned counter-clockwise by angle degrees in quarter turns (90, 180, 270);
+        /// width and height change places for 90 and 270.
+        /// </summary>
+        public global::kG.RasterImage OY(double angle)
+        {
+            int turns = ((int)global::System.Math.Round(angle / 90.0) % 4 + 4) % 4;
+            if (turns == 0)
+            {
+                return this;
+            }
+
+            int w = this.Width;
+            int h = this.Height;
+            global::kG.VGP<byte>[,] turned = turns == 2 ? new global::kG.VGP<byte>[h, w] : new global::kG.VGP<byte>[w, h];
+            for (int y = 0; y < h; y++)
+            {
+                for (int x = 0; x < w; x++)
+                {
+                    if (turns == 1)
+                        turned[w - 1 - x, y] = this.Pixels[y, x];
+                    else if (turns == 2)
+                        turned[h - 1 - y, w - 1 - x] = this.Pixels[y, x];
+                    else
+                        turned[x, h - 1 - y] = this.Pixels[y, x];
+                }
+            }
+
+            return new global::kG.RasterImage(turned);
+        }
+
         public global::kG.RasterImage Rotate(double angle)
         {
             // The output keeps the source size, so content rotated outside this size is not kept.
@@ -374,7 +413,7 @@ namespace kG
             return newBmp;
         }
 
-        public global::kG.RasterImage Warp(ydL[] a, ydL[] b)
+        public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
             using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
@@ -392,10 +431,10 @@ namespace kG
 
         public global::kG.RasterImage Crop(int left, int top, int width, int height)
         {
-            global::kG.XdQ rect = new global::kG.XdQ(left, top, width, height);
+            global::kG.IntRectangle rect = new global::kG.IntRectangle(left, top, width, height);
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
-            global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.wvy());
+            global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
             using (mCw<VGP<byte>> Imb = kG.DkF.vHL<VGP<byte>>(Pixels, rect))
             using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(cropped.Pixels))
             {
@@ -716,29 +755,29 @@ namespace kG
 
     public static class DrawingExtensions
     {
-        public static Mdh ToIntPoint(this Point which)
+        public static IntPoint ToIntPoint(this Point which)
         {
-            return new Mdh(which.X, which.Y);
+            return new IntPoint(which.X, which.Y);
         }
-        public static ydL ToFloatPoint(this PointF which)
+        public static FloatPoint ToFloatPoint(this PointF which)
         {
-            return new ydL(which.X, which.Y);
+            return new FloatPoint(which.X, which.Y);
         }
-        public static Point ToDrawingPoint(this Mdh which)
+        public static Point ToDrawingPoint(this IntPoint which)
         {
             return new Point(which.X, which.Y);
         }
-        public static PointF ToDrawingPointF(this ydL which)
+        public static PointF ToDrawingPointF(this FloatPoint which)
         {
             return new PointF(which.X, which.Y);
         }
-        public static XdQ ToIntRect(this Rectangle which)
+        public static IntRectangle ToIntRect(this Rectangle which)
         {
-            return new XdQ(which.X, which.Y, which.Width, which.Height);
+            return new IntRectangle(which.X, which.Y, which.Width, which.Height);
         }
-        public static Rectangle ToDrawingRectangle(this XdQ which)
+        public static Rectangle ToDrawingRectangle(this IntRectangle which)
         {
-            return new Rectangle(which.X, which.Y, which.Width, which.wvy());
+            return new Rectangle(which.X, which.Y, which.Width, which.GetHeight());
         }
         public static RectangleF ToDrawingRectangleF(this odf which)
         {

@@ -1,6 +1,5 @@
 using Eto.Forms;
 using LanraVia;
-using QvX.DataBuildClient;
 using LanraVia.Db;
 using LanraVia.Export;
 using LanraVia.Xml;
@@ -58,7 +57,7 @@ namespace BelviVo.Export
 		{
 			get
 			{
-				if (_parameter.Format == MarksExportFormat.Kml)
+				if (_parameter.Format == MarksExportFormat.KML)
 				{
 					return FileDialogPurpose.ExportKml;
 				}

@@ -2,18 +2,15 @@ using Eto.Drawing;
 using Eto.Forms;
 using StandardLayouts = BelviVo.UI.StandardLayouts;
 using LanraVia;
-using QvX.DataBuildClient;
 using LanraVia.Db;
 using LanraVia.Export;
 using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Xml;
 using BelviVo.UI;
-using BelviVo.UI.Cloud;
-using BelviVo.UI.Xplorer.Authorization;
 using BelviVo.UI.Xplorer.Dialogs;
 using System.Threading.Tasks;
-using QvX.Packages;
+using LanraVia.Packages;
 
 namespace BelviVo.Export
 {

@@ -64,9 +64,9 @@ namespace BelviVo.Gps
             // The dashboard is hidden only when neither the GPS readout nor the navigation
             // instructions are shown.
             _dashboard.Hidden = !_dashboard.ShowGpsCurrent && !_dashboard.ShowNaviInstructions;
-            _dashboard.UpdateElement(DashElement.NaviInstructions, new DashPopupDelegate(OnDashClick_NaviInstructions));
+            _dashboard.SetParameter(DashElement.NaviInstructions, new DashPopupDelegate(OnDashClick_NaviInstructions));
 
-            QvxApp.MapsManager.UpdateOldMaps(eRenderLoopFlags.Render);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
         }
 
         public void OnDashClick_NaviInstructions(object a)
@@ -127,7 +127,7 @@ namespace BelviVo.Gps
             // cancel, which leaves everything unchanged and returns false.
             var mark = _active != null ? _active : _pendingDest;
             var title = AppResources.NaviStop;
-            if (!Helper.ShowQuestion(title + ": " + mark.Mark.Name + moreInfo, title)) 
+            if (!Helper.AskYesNo(title + ": " + mark.Mark.Name + moreInfo, title)) 
                 return false;
 
             if (_originalDest != null)
@@ -147,7 +147,7 @@ namespace BelviVo.Gps
             _gobackRoute = null;
             UpdateNaviButton();
             QvxApp.Settings.Navi.ActiveRouteUid = "";
-            _dashboard.UpdateElement(DashElement.Compass, _locationManager.Location, null, _dashboard.Parent.ViewDirection);
+            _dashboard.SetParameter(DashElement.Compass, _locationManager.Location, null, _dashboard.Parent.ViewDirection);
             return true;
         }
 
@@ -173,7 +173,7 @@ namespace BelviVo.Gps
             if (_active.Navi.Status.IsBusy) return;
             if (_active.Mark.Flags.IsFlagSet(QueryFlags.BackTour))
             {
-                Helper.MessageBox(AppResources.NaviBackAlready);
+                Helper.ShowMessageBox(AppResources.NaviBackAlready);
                 return;
             }
             RouteEx route = null;
@@ -189,7 +189,7 @@ namespace BelviVo.Gps
             // within 100 m of the current position.
             if (route.RWPs.Count == 0 || route.RWPs[route.RWPs.Count - 1].Coordinate.CalcDistanceMeter(_location) < 100)
             {
-                Helper.MessageBox(AppResources.NaviBackStillAtStart);
+                Helper.ShowMessageBox(AppResources.NaviBackStillAtStart);
                 return;
             }
             // The flag prevents going back again from a route that is already a way back.
@@ -236,7 +236,7 @@ namespace BelviVo.Gps
             {
                 OnInfoSelected(s.MarkExFirstItem as RouteEx);
                 if (closeonsuccess)
-                    QvxApp.XplorerManager.InfoDialogs.Close(s.MarkExFirstItem);
+                    QvxApp.XplorerManager.InfoDialogs.CloseMarkInfos(s.MarkExFirstItem);
             };
             QvxApp.XplorerManager.InfoDialogs.ShowRouteInfo(routeex, action, infomessage, selectedtab, null).ShowModalAsync();
         }
@@ -255,7 +255,7 @@ namespace BelviVo.Gps
         {
             _pendingDest = dest;
             _locationManager.StopGpsPauseMode();
-            _dashboard.UpdateElement(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
+            _dashboard.SetParameter(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
             UpdateNaviButton();
             ShowArrow(true);
         }
@@ -296,7 +296,7 @@ namespace BelviVo.Gps
                 }
                 if (routeex.PointsCount == 0)
                 {
-                    Helper.MessageBox("(181552)" + AppResources.MessNoPointsNav);
+                    Helper.ShowMessageBox("(181552)" + AppResources.MessNoPointsNav);
                     return;
                 }
                 // Without a position fix the destination becomes pending; NewCalcPendingNavi
@@ -310,7 +310,7 @@ namespace BelviVo.Gps
 
                 // The start is adjusted before the current position is inserted at index 0 as the
                 // new first waypoint.
-                routeex.ModifyStartIfAlreadyHalfway(dest, _locationManager.Location);
+                routeex.ModifyStartIfAlreadyHalfway(dest, _locationManager.Location, Network.IsNetworkAvailable());
                 routeex.RWPs.Insert(0, sp);
                 routeex.SetStartInstruction();
                 // The way back is captured only once per navigation, from the first calculated
@@ -356,8 +356,8 @@ namespace BelviVo.Gps
 
         bool ReportProgress(string a, eReportStatus b = default, int c = 0)
         {
-            _dashboard.UpdateElement(DashElement.NaviInstructions, a);
-            QvxApp.MapsManager.UpdateOldMaps(eRenderLoopFlags.Render);
+            _dashboard.SetParameter(DashElement.NaviInstructions, a);
+            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
             return true;
         }
 
@@ -381,7 +381,7 @@ namespace BelviVo.Gps
                 QvxApp.Settings.Navi.ActiveRouteUid = "";
             if (a.LostRoute)
             {
-                a.Symbol = eManeuver.destination;
+                a.Symbol = eManeuver.Destination;
                 a.NextInfo2 = AppResources.NaviMessRouteLost;
                 a.NextInfo3 = "";
                 a.DestDistanceText = string.Empty;
@@ -411,8 +411,8 @@ namespace BelviVo.Gps
             {
                 a.NextInfo2 = AppResources.TextNoGpsPosition;
             }
-            _dashboard.UpdateElement(DashElement.NaviInstructions, a, _location);
-            _dashboard.UpdateElement(DashElement.Compass, _location, a, _dashboard.Parent.ViewDirection);
+            _dashboard.SetParameter(DashElement.NaviInstructions, a, _location);
+            _dashboard.SetParameter(DashElement.Compass, _location, a, _dashboard.Parent.ViewDirection);
         }
 
         bool AcceptNewLocation

@@ -51,8 +51,8 @@ namespace BelviVo.Live
             {
                 Text = AppResources.TextShare,
                 ToolTip = AppResources.TextShare,
-                Image = IconFactory.Share,
-                Allowed = Platform.Instance.IsFullVersion,
+                Image = IconFactory.GetToolbarIcon("Share"),
+                Allowed = kG.Feature.ShareLocation,
             };
 
             // Show shared locations dialog
@@ -60,19 +60,19 @@ namespace BelviVo.Live
             {
                 Text = AppResources.TextShared,
                 ToolTip = AppResources.TextShared,
-                Image = IconFactory.Shared,
-                Allowed = Platform.Instance.IsFullVersion,
+                Image = IconFactory.GetToolbarIcon("Shared"),
+                Allowed = kG.Feature.Live,
             };
         }
 
         private void ShareDialogCommand_Clicked(object sender, EventArgs e)
         {
-            ShareControl.LocationSharingDialog();         
+            ShareControl.ShowDialog();         
         }
        
         private void SharedDialogCommand_Clicked(object sender, EventArgs e)
         {
-            SharedControl.SharedLocationsDialog();
+            SharedControl.ShowDialogShare();
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace BelviVo.Live
                 }
 
                 // Without a caller-supplied reporter, progress goes to the main window.
-                var report = reportprogress ?? QvxApp.MainWindow.ReportProgress;
+                var report = reportprogress ?? QvxApp.MainWindow.ReportStatus;
 
                 var statustext = r.Status;
                 if ( ! r.Done)
@@ -260,15 +260,15 @@ namespace BelviVo.Live
         async void PollSharedLocations(object state)
         {
 
-            if (Networking.Disabled)
+            if (PlatformDependant.Offline)
             {
-                QvxApp.MainWindow.ReportProgress("", eReportStatus.Ready);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.Ready);
                 return;
             }
 
-            if (!Network.IsAvailable())
+            if (!Network.IsNetworkAvailable())
             {
-                QvxApp.MainWindow.ReportProgress(AppResources.TextNoInternet, eReportStatus.Error);
+                QvxApp.MainWindow.ReportStatus(AppResources.TextNoInternet, eReportStatus.Error);
                 return;
             }
 
@@ -279,7 +279,7 @@ namespace BelviVo.Live
                 try
                 {                    
                     var wp = _wps[i];
-                    await UpdateWaypoint(wp, QvxApp.MainWindow.ReportProgress);
+                    await UpdateWaypoint(wp, QvxApp.MainWindow.ReportStatus);
 
                     // ensure we don't hang on closing if task is in Thread.Sleep
                     if (_pollTimer == null)
@@ -295,7 +295,7 @@ namespace BelviVo.Live
                     
                 }
             }
-            QvxApp.MainWindow.ReportProgress("", eReportStatus.WorkDone);
+            QvxApp.MainWindow.ReportStatus("", eReportStatus.WorkDone);
         }
 
         public async Task UpdateWaypoint (WaypointEx wpex,  ReportProgressDelegate reportprogress)

@@ -1,5 +1,4 @@
 using System;
-using QvX.Settings;
 using BelviVo.Settings;
 using BelviVo.Settings.Controls;
 using BelviVo.UI;
@@ -19,7 +18,7 @@ namespace BelviVo.Live
         {
             // Edits go to a clone, and the action below only replaces and saves the app settings
             // through that delegate, so edits are not stored in the app settings unless it runs.
-            var livesettings = QvxApp.Settings.Live.Clone();
+            var livesettings = QvxApp.Settings.Live.Copy();
             Action del = () =>
             {
                 QvxApp.Settings.Live = livesettings;
@@ -80,7 +79,7 @@ namespace BelviVo.Live
                 {
                     // Sends with the settings being edited, so a test send uses values that are
                     // not saved yet.
-                    await QvxApp.LiveManager.SendLocation(QvxApp.MyLocationManager.Location, livesettings, progress.ReportProgress);
+                    await QvxApp.LiveManager.ShareLocation(QvxApp.MyLocationManager.Location, livesettings, progress.ReportProgress);
                 }
                 else
                 {
@@ -98,8 +97,8 @@ namespace BelviVo.Live
             // Sets the button state once for the starting values, since the change handlers only
             // run on later edits.
             updateaction();
-            return StandardLayouts.Vertical(boolshare, new Eto.Forms.Label(), value1, value2, value3, value4,
-                new Eto.Forms.Label(), StandardLayouts.Centered(btnSendNow), progress);
+            return StandardLayouts.StdLayoutVLRStd(boolshare, new Eto.Forms.Label(), value1, value2, value3, value4,
+                new Eto.Forms.Label(), StandardLayouts.StdLayoutV(null, btnSendNow, null), progress);
         }
     }
 

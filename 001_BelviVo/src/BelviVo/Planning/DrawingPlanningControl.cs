@@ -20,6 +20,24 @@ namespace BelviVo.Planning
         private DetailsControl _details;
 
         /// <summary>
+        /// The planning panel: the details of the mark being planned.
+        /// </summary>
+        public DrawingPlanningControl()
+        {
+            Title = AppResources.TextNewDrawing;
+            _details = new DetailsControl(null, null, null);
+            Rows.Add(new TableRow(_details) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Planner of an existing drawing, as the drawings toolbox uses it.
+        /// </summary>
+        public DrawingPlanningControl(IMarkEx drawing) : this()
+        {
+            MarkEx = drawing;
+        }
+
+        /// <summary>
         /// Shared across activations so each new drawing gets a distinct suffix: first "…1", then
         /// "…2", and so on; it is never reset.
         /// </summary>
@@ -46,12 +64,12 @@ namespace BelviVo.Planning
 				// Prefix increment runs before concatenation, so the first drawing is numbered 1,
 				// not 0.
 				Drawing drawing = new LanraVia.Db.Drawing { Name = AppResources.TextNewDrawing + ++_newDrawingCount } ;
-				MarkEx = new DrawingEx(drawing) { 
+				MarkEx = new DrawingEx(drawing, null) { 
 					TourPlanner = this,
 					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
 					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
 				};
-                Selection s = await TourPlanning.OpenTour(MarkEx);
+                Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(DrawingDetailsControl));
             }
             else
@@ -59,7 +77,7 @@ namespace BelviVo.Planning
                 // Details are cleared and the tour closed before MarkEx is detached and nulled,
                 // because both calls still receive the current MarkEx.
                 await _details.ClearDetails();
-                await TourPlanning.CloseTour(MarkEx);
+                await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
             }
@@ -74,6 +92,19 @@ namespace BelviVo.Planning
         public string Title { get; set; }
         public int Order { get; set; }
         public UID Content { get; }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
 
         public void SetFocus()
         {

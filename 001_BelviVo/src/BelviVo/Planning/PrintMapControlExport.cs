@@ -7,6 +7,8 @@ namespace BelviVo.Planning
 
 	using LanraVia;
 	using LanraVia.Db;
+	using QvxApp;
+	using QvxApp.UI.Xplorer;
 	using BelviVo.UI;
 	using BelviVo.UI.Maps.Dialogs;
     /// <summary>
@@ -20,6 +22,25 @@ namespace BelviVo.Planning
         private static PrintMapControlExport _instance { get; set; }
         public static PrintMapControlExport Instance => _instance = _instance == null ? new PrintMapControlExport() : _instance;
 
+        /// <summary>
+        /// The panel: the map export control for the active map window.
+        /// </summary>
+        public PrintMapControlExport()
+        {
+            Title = LanraVia.Localization.AppResources.TextExport;
+            _mapExportControl = new MapExportControl(QvxApp.MapsManager.Active._mapControlQvm3, QvxApp.Settings.MapExportParameterExport);
+            Rows.Add(new TableRow(_mapExportControl) { ScaleHeight = true });
+        }
+
+        /// <summary>
+        /// Printing plans no mark, so it takes no points from the map.
+        /// </summary>
+        public IMarkEx MarkEx => null;
+
+        public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)
+        {
+        }
+
 
         async public Task SetActive(bool active)
         {
@@ -31,7 +52,7 @@ namespace BelviVo.Planning
             }
             else
             {
-                _mapExportControl.Close();
+                _mapExportControl.CancelDialog();
             }
         }
 
@@ -39,6 +60,19 @@ namespace BelviVo.Planning
         public string Title { get; set; }
         public int Order { get; set; }
         public UID Content { get; }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
 
         public void SetFocus()
         {

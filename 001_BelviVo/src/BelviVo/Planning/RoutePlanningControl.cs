@@ -18,6 +18,16 @@ namespace BelviVo.Planning
     public class RoutePlanningControl : TableLayout, IControl, ITourPlanner
     {
         private DetailsControl _details;
+
+        /// <summary>
+        /// The planning panel: the details of the mark being planned.
+        /// </summary>
+        public RoutePlanningControl()
+        {
+            Title = AppResources.TextNewRoute;
+            _details = new DetailsControl(null, null, null);
+            Rows.Add(new TableRow(_details) { ScaleHeight = true });
+        }
         private MainWindowLayoutCenterMapOrDb _centerMapOrDb;
 
         private static RoutePlanningControl _instance { get; set; }
@@ -35,18 +45,18 @@ namespace BelviVo.Planning
             // After an undo, MarkEx is reset to the restored route, so later points go to the
             // restored object rather than the replaced one.
             Action<Selection> doafterwundo = (s) => { MarkEx = s.MarkExFirstItem as RouteEx; afterundoaction?.Invoke(s); };
-            QvxApp.UndoManager.AddForUndo(MarkEx, WhatsChanging.UnsertMark, doafterwundo);
+            QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.UnsertMark, doafterwundo);
             (MarkEx as IMarkWithPointsEx).AddPoint(point, int.MaxValue);
             // The walk route is recalculated after every added point, so each addition waits for
             // routing to finish.
-            await QvxApp.CommandManager.CalculateWalkRoute(MarkEx, progress, false);
+            await QvxApp.CommandManager.CalculateRouteCmd(MarkEx, progress, false);
         }
         async public Task SetActive(bool active)
         {
             if (active)
             {
                 MarkEx = new RouteEx(new Route { Name = AppResources.TextNewRoute, Profile = new Profile(QvxApp.Settings.Navi.ProfileFlags, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck) }) { TourPlanner = this };
-                Selection s = await TourPlanning.OpenTour(MarkEx);
+                Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(RouteControl));
             }
             else
@@ -56,7 +66,7 @@ namespace BelviVo.Planning
                 // starts with the profile the user last used.
                 Profile profile =(MarkEx.Mark as Route).Profile;
 				QvxApp.Settings.Navi.SaveProfile(profile);
-				await TourPlanning.CloseTour(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
                 // Runs only on deactivation; MarkEx is already null at this point.
@@ -73,6 +83,19 @@ namespace BelviVo.Planning
         public string Title { get; set; }
         public int Order { get; set; }
         public UID Content { get; }
+
+        public void Close()
+        {
+        }
+
+        public void ActiveChanged(bool active)
+        {
+        }
+
+        public Task Init(UID uid)
+        {
+            return Task.CompletedTask;
+        }
 
         public void SetFocus()
         {

@@ -2,15 +2,11 @@ using System;
 using System.Threading.Tasks;
 using LanraVia.Db;
 using LanraVia.Db.Style;
-using QvX.Imaging;
 using LanraVia.Localization;
-using QvX.Locs;
 using QvLoc;
 using Eto.Forms;
 using System.Diagnostics.Contracts;
-using ReportProgressDelegate = QvX.ReportProgressDelegate;
-using LanraVia.Db.Extensions;
-using QvX.Const;
+using ReportProgressDelegate = LanraVia.ReportProgressDelegate;
 using Eto.Drawing;
 
 namespace BelviVo.Planning
@@ -21,28 +17,28 @@ namespace BelviVo.Planning
         {  
                     
             PlanNewRouteCommand = new UI.CheckButtonEx(onoff =>  {  SetPlanningMode(Mode.NewRoute, onoff); }, AppResources.PlanNewRoute,
-                Keys.None,  FileResources.Planning_RouteHollow, FileResources.Planning_Route, UsageInfo.Shared.PlanningRts);
+                Keys.None,  FileResources.Planning_RouteHollow, FileResources.Planning_Route, kG.Feature.PlanningRts);
 
             PlanNewRoundTripCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.Roundtrip, onoff); }, AppResources.CreateRoundTrip,
-                Keys.None, FileResources.Planning_RouteRoundTripOutline, FileResources.Planning_Route, UsageInfo.Shared.PlanningRts);
+                Keys.None, FileResources.Planning_RouteRoundTripOutline, FileResources.Planning_Route, kG.Feature.PlanningRts);
 
             DownloadToursCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.Download, onoff); }, AppResources.DownloadTours,
-                Keys.None, FileResources.Planning_DownloadToursOutline, FileResources.Planning_Route, UsageInfo.Shared.DownloadTours);
+                Keys.None, FileResources.Planning_DownloadToursOutline, FileResources.Planning_Route, kG.Feature.DownloadTours);
 
             PlanNewTrackCommand = new UI.CheckButtonEx(onoff =>  {  SetPlanningMode(Mode.NewTrack, onoff); }, AppResources.PlanNewTrack,
-                Keys.None, FileResources.Planning_TrackHollow, FileResources.Planning_Route, UsageInfo.Shared.PlanningTrsWps);
+                Keys.None, FileResources.Planning_TrackHollow, FileResources.Planning_Route, kG.Feature.PlanningTrsWps);
 
             PlanNewDrawingCommand = new UI.CheckButtonEx(onoff =>  { SetPlanningMode(Mode.NewDrawing, onoff); }, "Draw " + AppResources.PlanNewDrawing,
-                Keys.None, FileResources.Planning_DrawingOutline, FileResources.Planning_Route, UsageInfo.Shared.Drawings);
+                Keys.None, FileResources.Planning_DrawingOutline, FileResources.Planning_Route, kG.Feature.Drawings);
 
             PlanNewWpsCommand = new UI.CheckButtonEx(onoff =>  { SetPlanningMode(Mode.NewWps, onoff); }, AppResources.PlanNewWps,
-                Keys.None, FileResources.Planning_PinHollow, FileResources.Planning_Route, UsageInfo.Shared.PlanningTrsWps);
+                Keys.None, FileResources.Planning_PinHollow, FileResources.Planning_Route, kG.Feature.PlanningTrsWps);
 
             PrintMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.PrintMap, onoff); }, Resources.Resources7.r0177,
-                UI.CommandManager.ControlKey | Keys.P, FileResources.Planning_PrintOutline, FileResources.Planning_Print, UsageInfo.Shared.Print);
+                UI.CommandManager.ControlKey | Keys.P, FileResources.Planning_PrintOutline, FileResources.Planning_Print, kG.Feature.Print);
 
             ExportMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.ExportMap, onoff); }, AppResources.MapExport + " (beta)",
-                Keys.None, FileResources.Planning_ExportMapOutline, FileResources.Planning_Print, UsageInfo.Shared.MapExport);
+                Keys.None, FileResources.Planning_ExportMapOutline, FileResources.Planning_Print, kG.Feature.MapExport);
         }
 
         private static Mode _mode;
@@ -69,8 +65,8 @@ namespace BelviVo.Planning
             var selection = new Selection(tour);
             DefaultTables.AssignDefaultViewmodelAndCat(selection);
             selection.Save(true);
-            await QvxApp.CommandManager.UpdateAfterNew(selection);
-            QvxApp.MapsManager.ActiveInstance?.T4i(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            await QvxApp.CommandManager.UpdateAfterNew(selection, false);
+            QvxApp.MapsManager.ActiveInstance?.ShowInMap(selection, BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
             return selection;
         }
 
@@ -93,7 +89,7 @@ namespace BelviVo.Planning
                 _activePlanner = null;
             }
 
-            QvxApp.MapsManager.nGD(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
+            QvxApp.MapsManager.SuspendRendering(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
             
             // Panel name shown or hidden for the mode. Mode.Off and any unlisted mode map to an
             // empty name.
@@ -111,7 +107,7 @@ namespace BelviVo.Planning
             // planner is cleared.
             if (!active)
             {
-                QvxApp.MainWindow.AFw(UI.MainWindowLayoutPosition.Left, name, active);
+                QvxApp.MainWindow.ShowPanel(UI.MainWindowLayoutPosition.Left, name, active);
                     
                 if (_activePlanner != null)
                 {
@@ -164,7 +160,7 @@ namespace BelviVo.Planning
                                     mode == Mode.ExportMap ?     (ITourPlanner)PrintMapControlExport.Instance : 
                                     null;
 
-                QvxApp.MainWindow.AFw(UI.MainWindowLayoutPosition.Left, name, active);
+                QvxApp.MainWindow.ShowPanel(UI.MainWindowLayoutPosition.Left, name, active);
 
                 if (_activePlanner != null)
                     await (_activePlanner?.SetActive(active));
@@ -195,7 +191,7 @@ namespace BelviVo.Planning
                     })
                     {
                         Text = string.Format(AppResources.StartNewRouteHere, rwp.Name),
-                        AllowedInitially = UsageInfo.Shared.EditInMap
+                        AllowedInitially = kG.Feature.EditInMap
                     };
                     items.Add(new SeparatorMenuItem());
                     // The item goes to the top of the menu, while the separator is appended at the
@@ -213,7 +209,7 @@ namespace BelviVo.Planning
                     })
                     {
                         Text = string.Format(AppResources.AppendToRoute, rwp.Name),
-                        AllowedInitially = UsageInfo.Shared.EditInMap
+                        AllowedInitially = kG.Feature.EditInMap
                     };
                     items.Add(new SeparatorMenuItem());
                     items.Add(menuItem, 0);

@@ -2,9 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia.Db;
-using QvX.ViewModels;
 using SylaNor.Maps;
-using SylaNor.UI;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer;
 
@@ -28,6 +26,16 @@ namespace BelviVo.Planning
 
 		DetailsControl  _details;
 
+		/// <summary>
+		/// The planning panel: the details of the mark being planned.
+		/// </summary>
+		public TrackPlanningControl()
+		{
+			Title = LanraVia.Localization.AppResources.TextNewTrack;
+			_details = new DetailsControl(null, null, null);
+			Rows.Add(new TableRow(_details) { ScaleHeight = true });
+		}
+
 
 		// IControl
 		public string  AddCommandText => LanraVia.Localization.AppResources.AddToTrack;
@@ -36,7 +44,7 @@ namespace BelviVo.Planning
 		{
 			// The undo entry is recorded before the point is added, so undo returns the track
 			// without it. The callback rebinds MarkEx to the track the undo restores.
-			QvxApp.UndoManager.AddForRedo(MarkEx, WhatsChanging.Content, s =>
+			QvxApp.UndoManager.AddHistory(MarkEx, WhatsChanging.Content, s =>
 			{
 				MarkEx = s.MarkExFirstItem as TrackEx;
 				afterundoaction?.Invoke(s);
@@ -50,7 +58,7 @@ namespace BelviVo.Planning
 				// Each activation starts a new, empty track linked back to this planner.
 				MarkEx = new TrackEx(new Track() { Name = LanraVia.Localization.AppResources.TextNewTrack }, null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, typeof(BelviVo.UI.Xplorer.TrackDetailsControl));
 			}
@@ -59,7 +67,7 @@ namespace BelviVo.Planning
 				// The details panel closes before the track is restored, so the panel never shows
 				// a track that is being torn down.
 				await _details.CloseDetails();
-				await TourPlanning.RestoreXX(MarkEx);
+				await TourPlanning.DeleteIfEmpty(MarkEx);
 
 				(MarkEx as TrackEx).TourPlanner = null;
 				// The planner link is removed before MarkEx is dropped. After this, AddPoint needs

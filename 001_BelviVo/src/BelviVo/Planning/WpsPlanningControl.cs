@@ -2,9 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Eto.Forms;
 using LanraVia.Db;
-using QvX.ViewModels;
 using SylaNor.Maps;
-using SylaNor.UI;
 using BelviVo.UI;
 using BelviVo.UI.Xplorer;
 
@@ -30,6 +28,16 @@ namespace BelviVo.Planning
 
 		DetailsControl  _details;
 
+		/// <summary>
+		/// The planning panel: the details of the mark being planned.
+		/// </summary>
+		public WpsPlanningControl()
+		{
+			Title = LanraVia.Localization.AppResources.TextNewWp;
+			_details = new DetailsControl(null, null, null);
+			base.Content = _details;
+		}
+
 
 		// IControl
 		public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, LanraVia.ReportProgressDelegate progress)
@@ -53,7 +61,7 @@ namespace BelviVo.Planning
 				// it.
 				MarkEx = new WaypointEx(new Waypoint(), null) { TourPlanner = this };
 
-				Selection selection = await TourPlanning.PlanNow(MarkEx);
+				Selection selection = await TourPlanning.CreateTourSelection(MarkEx);
 				// Show details
 				await _details.ShowDetails(selection, null);
 			}

@@ -18,7 +18,7 @@ using LanraVia.Localization;
 
 namespace BelviVo.Search
 {
-    public partial class MultiSearchControl : TableLayout, ISearchControl, IControl, IPresenterExtra, IDragDrop
+    public partial class MultiSearchControl : TableLayout, kG.ISelectionUpdater, IControl, IPresenterExtra, IDragDrop
     {
         private static Selection _currentSelection; // Selection aus ShowInMap
         internal ReportProgressControl _status;
@@ -61,6 +61,30 @@ namespace BelviVo.Search
             _currentSelection = selection;
             if (_instance != null)
                 _instance.SetDatabase(null);
+        }
+
+        /// <summary>
+        /// parameter gives the first search (the app's search settings without it); panel adds the
+        /// search menu of the search panel; db restricts the search to that database; extra
+        /// takes the result list's selection and menu instead of this control.
+        /// </summary>
+        public MultiSearchControl(SearchParameter parameter, bool panel = false, ViewModel db = null, IPresenterExtra extra = null, Control extraButton = null, EventHandler<GridCellFormatEventArgs> formatCell = null)
+        {
+            var p = parameter ?? QvxApp.Settings.Search.Parameter;
+            Title = AppResources.TextSearch;
+            _cellFormatHandler = formatCell;
+
+            _options = new SearchParameterControl(p, extraButton);
+            _options._searchButton.Click += ShowButton_Click;
+            CreateResultList(p, extra);
+            SetDatabase(db);
+
+            Spacing = new Size(0, 3);
+            if (panel)
+                Rows.Add(new TableRow(CreateSearchButton()));
+            Rows.Add(new TableRow(_options.UiControl));
+            Rows.Add(new TableRow(_resultList) { ScaleHeight = true });
+            Rows.Add(new TableRow(CreateStatus()));
         }
 
         internal SearchResults _results { get; private set; }
@@ -123,7 +147,7 @@ namespace BelviVo.Search
             }
             // Options are refreshed only after the fields are final, so they see the new db name
             // and table name.
-            _options.UpdateOnDbChange();
+            _options.OssEnableUse();
         }
         public void StartSearchAutomated()
         {
@@ -139,10 +163,10 @@ namespace BelviVo.Search
             if (_cellFormatHandler != null)
                 _resultList.CellFormatting += _cellFormatHandler;
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Image))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.IconName))
                 _resultList.Columns.Add(PresenterExtensions.ImageTextIconNameStatusColumn);
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Detail))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Info))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("a", AppResources.Info, "a", TextAlignment.Left, false, 0, true));
 
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Location))
@@ -159,7 +183,7 @@ namespace BelviVo.Search
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.DateDeleted))
                 _resultList.Columns.Add(PresenterExtensions.DateDeletedColumn);
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Source))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.DbSource))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("Source", AppResources.TextSource, "Source", TextAlignment.Left, false, 0, false));
 
             _resultList.SetCursorOnDoubleClick = true;
@@ -185,7 +209,7 @@ namespace BelviVo.Search
                     // "New" clears the list, the options and the status text together, so no stale
                     // hits remain next to empty options.
                     _resultList.Clear();
-                    _options.Reset();
+                    _options.Clear();
                     _status.ReportProgress("", eReportStatus.None, 0);
                 };
                 menu.Items.Add(newItem);
@@ -213,7 +237,7 @@ namespace BelviVo.Search
 
             // Online connections are fetched only for local-mark searches. Otherwise the worker
             // gets null.
-            List<ViewModel> onlineConnections = parameter.IsLocalMarks ? await QvxApp.ConnectionManager.GetOnlineConnectionsAsync(parameter.Where, _currDb) : null;
+            List<ViewModel> onlineConnections = parameter.IsLocalMarks ? await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(parameter.Where, _currDb) : null;
 
             // The account is queried only when GoogleMaps, MyTours or Feed is requested. Any other
             // search runs without premium.
@@ -243,9 +267,9 @@ namespace BelviVo.Search
             // Column rules: Location is shown when not ordered by distance. Distance is shown when
             // ordered by distance and not CYTERIX. Info is shown only for CYTERIX.
             bool infoColumn = parameter.Where == TextEndings.CYTERIX;
-            _resultList.EnableColumn(AppResources.TextLocation, !_results.OrderByDist);
-            _resultList.EnableColumn(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
-            _resultList.EnableColumn(AppResources.Info, infoColumn);
+            _resultList.SetColumnVisibility(AppResources.TextLocation, !_results.OrderByDist);
+            _resultList.SetColumnVisibility(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
+            _resultList.SetColumnVisibility(AppResources.Info, infoColumn);
             if (_results.HasResult)
             {
                 PresentListSelection();
@@ -398,7 +422,7 @@ namespace BelviVo.Search
         {
             // After a change, only the given selection is reloaded in the list, not the whole
             // search.
-            await _resultList.reload(selection);
+            await _resultList.Refresh_First_Level_Nodes_From_Markex_List(selection);
         }
 
         public async Task UpdateAfterNew(Selection selection, bool fullDownload)

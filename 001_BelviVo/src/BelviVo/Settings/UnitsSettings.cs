@@ -6,7 +6,7 @@ using LanraVia.Geo;
 using BelviVo.UI;
 using BelviVo.Settings.Controls;
 using LanraVia.Localization;
-using LanraVia.Geo.Units;
+using static LanraVia.Geo.Units;
 
 namespace BelviVo.Settings
 {
@@ -15,8 +15,8 @@ namespace BelviVo.Settings
 		public eCoordinatesystem CoordinateUnits { get; set; }
 		public eUnits GeneralUnits { get; set; }
 		public eUnits AreaUnits { get; set; }
-		public GridSettings DegreeGrid { get; set; }
-		public GridSettings MeterGrid { get; set; }
+		public GridSettings DegreeGrid { get; set; } = new GridSettings(eGridUnit.Degree);
+		public GridSettings MeterGrid { get; set; } = new GridSettings(eGridUnit.Meter);
 
 		public Control UnitControl()
 		{
@@ -47,7 +47,7 @@ namespace BelviVo.Settings
 					eCoordinatesystem.DK,
 					eCoordinatesystem.NATO_MGRS,
 					eCoordinatesystem.Swiss_Grid,
-					eCoordinatesystem.SpecialGrid
+					eCoordinatesystem.Metergrid
 				}, null, 0, wl, wr * 2, ValChangedAction, false, null);
 			var pkrGeneral = new PickerSettingControl<eUnits>(
 				AppResources.SettingUnits,
@@ -72,7 +72,7 @@ namespace BelviVo.Settings
 				}, null, 0, wl, wr * 2, ValChangedAction, false, null);
 			// DegreeGrid and MeterGrid must be non-null here, since gridPanel reads gs.Unit
 			// straight away.
-			return StandardLayouts.GridVertical(pkrCoordinateSystems, 
+			return StandardLayouts.Table(pkrCoordinateSystems, 
 				pkrGeneral, pkrAreaUnits,
 				gridPanel(DegreeGrid), 
 				gridPanel(MeterGrid), new Padding(0), Colors.LightYellow);
@@ -100,7 +100,7 @@ namespace BelviVo.Settings
 				gs.Unit == eGridUnit.Degree ? 45 : 10000000,
 				gs.Unit == eGridUnit.Degree ? 4 : 0,
 				gs.Unit == eGridUnit.Degree ? 1 : 500,
-				0, wl, TagMinWidth: wr){ValueChangedAction = ValChangedAction};
+				0, wl, stepperwith: wr){ValueChangedAction = ValChangedAction};
 			var colSt = new ColorSettingControl(AppResources.ParameterColor, gs, nameof(GridSettings.Color),
 				0, wl){ValueChangedAction = ValChangedAction};
 
@@ -110,11 +110,11 @@ namespace BelviVo.Settings
 				nameof(GridSettings.LineScaleFactor),
 				new List<float>() { 2f, 1f, 0.5f },
 				new List<string>() { AppResources.TextFine, "Normal", AppResources.TextWide },
-				next:ValChangedAction)
+				valueAction:ValChangedAction)
 			{ Enabled = gs.Width == 0 };
 			var gb = new GroupBox();
 			gb.Text = $"{AppResources.TextGrid}{ " / "}{unit}";
-			gb.Content = StandardLayouts.GridVertical(StandardLayouts.GridHorizontal(nsMax, factor, new Padding(0)),
+			gb.Content = StandardLayouts.Table(StandardLayouts.StdLayoutV(nsMax, factor, new Padding(0)),
 				colSt, new Padding(0));
 			return gb;
 		}

@@ -6,13 +6,13 @@ using DbHelper = LanraVia.Db.DbHelper;
 using eDatatypes = LanraVia.Db.EnumsConsts.eDatatypes;
 using Eto.Drawing;
 using Eto.Forms;
-using HelperX = QvX.HelperX;
+using HelperX = LanraVia.HelperX;
 using Resources = LanraVia.Localization.AppResources;
 using Resources7 = QvLoc.Resources.Resources7;
 using StandardLayouts = BelviVo.UI.StandardLayouts;
 using Units = LanraVia.Geo.Units;
 using GlobalConst = LanraVia.Db.GlobalConst;
-using Extensions = QvX.Extensions;
+using Extensions = LanraVia.Extensions;
 
 namespace BelviVo.UI
 {
@@ -87,11 +87,11 @@ namespace BelviVo.UI
       _coordinateCheckAction = coordinateCheckAction;
 
       // Init controls
-      lblLabel = StandardLayouts.SmallLabel(label);
+      lblLabel = StandardLayouts.Label(label);
       if (widthLabel > 0)
         lblLabel.Width = widthLabel;
 
-      lblPreview = StandardLayouts.SmallLabel(string.Empty);
+      lblPreview = StandardLayouts.Label(string.Empty);
 
       textboxCoo = new TextBox();
       // The handler is attached before Text is set, so the initial value is already parsed,

@@ -2,7 +2,6 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Db.Style;
 using LanraVia.DragDrop;
-using QvX.Tools;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,9 +15,8 @@ using static BelviVo.QvxApp;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI.Xplorer.Dialogs;
 using LanraVia.Localization;
-using BelviVo.UI.Xplorer.PresenterExtensions;
+using static BelviVo.UI.Xplorer.PresenterExtensions;
 using BelviVo.UI.Icons;
-using Eto.Serialization.Xaml;
 
 namespace BelviVo.UI
 {
@@ -164,7 +162,7 @@ namespace BelviVo.UI
 
 			// Show/hide import icons button
 			(_list.Columns[2] as GridColumn).Visible = _currentSymbolSet is FolderSymbolSet;
-			_list.ListStore();
+			_list.Clear();
 
 			progress2.ReportProgress("", eReportStatus.InfiniteDeterminatedProgress);
 			Task.Run(() =>
@@ -245,9 +243,9 @@ namespace BelviVo.UI
 			// Create progress bar
 			progress2 = new ReportProgressControl(false);
 
-			StackLayout toprow = StandardLayouts.MakeHorizontalLayout(_filter, null, progress2);
+			StackLayout toprow = StandardLayouts.StdLayoutV(_filter, null, progress2);
 
-			StackLayout firstrow = StandardLayouts.MakeHorizontalLayout(new StackLayoutItem(picker, true), symbolsetoptions);
+			StackLayout firstrow = StandardLayouts.StdLayoutV(new StackLayoutItem(picker, true), symbolsetoptions);
 
 			// Create content
 			StackLayout layout = new StackLayout

@@ -8,10 +8,10 @@ using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 
-using HelperAssemblies = QvX.HelperAssemblies;
-using HelperX = QvX.HelperX;
-using HelperWeb = QvX.HelperWeb;
-using eReportStatus = QvX.eReportStatus;
+using HelperAssemblies = BelviVo.HelperAssemblies;
+using HelperX = LanraVia.HelperX;
+using HelperWeb = LanraVia.HelperWeb;
+using eReportStatus = LanraVia.eReportStatus;
 using BelviVo.UI;
 
 namespace BelviVo.Update
@@ -84,7 +84,7 @@ namespace BelviVo.Update
 
 			var ui = new TableLayout { Padding = 6, Spacing = new Size(6, 6) };
 			ui.Rows.Add(new TableRow(_txtReadme) {ScaleHeight = true});
-			ui.Rows.Add(StandardLayouts.CreateHorizontal(_btnDownload, _btnUpdate, null));
+			ui.Rows.Add(StandardLayouts.StdLayoutV(_btnDownload, _btnUpdate, null));
 			ui.Rows.Add(_progress);
 
             _ui = ui;
@@ -100,7 +100,7 @@ namespace BelviVo.Update
 				var file = Path.Combine(QvxApp.DownloadsDir, Path.GetFileName(_update.Download));
 				if (File.Exists(file) && QvxApp.FileOperations.GetSize(file) == _update.Filesize)
 				{
-					if (!(Helper.YesNoQuestion(string.Format(LanraVia.Localization.AppResources.MessageExistsOverwrite, file))))
+					if (!(Helper.AskYesNo(string.Format(LanraVia.Localization.AppResources.MessageExistsOverwrite, file))))
 					{
 						_update.UpdateFile = file;
 						return;
@@ -126,7 +126,7 @@ namespace BelviVo.Update
 			}
 			catch (Exception ex)
 			{
-				Helper.MessageBox(HelperX.CreateExeptionMessage(ex));
+				Helper.ShowMessageBox(HelperX.CreateExeptionMessage(ex));
 			}
 			finally
 			{
@@ -142,9 +142,9 @@ namespace BelviVo.Update
 
 		private void _btnUpdate_Click(object sender, EventArgs e)
 		{
-			if (Helper.OkCancelQuestion(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
+			if (Helper.AskCancel(LanraVia.Localization.AppResources.UpdateEndAndInstall, null, MessageBoxDefaultButton.OK))
 			{
-				Helper.OpenFile(_update.UpdateFile);
+				Helper.OpenApp(_update.UpdateFile);
 				QvxApp.Quit(true);
 			}
 		}
@@ -178,7 +178,7 @@ namespace BelviVo.Update
 					var xml = QvxApp.OemConfig.UpdateXml;
 					var update2 = QvxApp.OemConfig.UpdateTxt;
 
-					var result = await HelperWeb.DownloadAsyncResult(xml);
+					var result = await HelperWeb.DownloadAsyncResult(xml, HelperWeb.eWhat.text);
 					if (!result.IsOk)
 						throw new Exception(result.ErrorMessage);
 
@@ -198,7 +198,7 @@ namespace BelviVo.Update
 					else
 					{
 						// get Readme
-						result = await HelperWeb.DownloadAsyncResult(update2);
+						result = await HelperWeb.DownloadAsyncResult(update2, HelperWeb.eWhat.text);
 						if (!result.IsOk)
 							throw new Exception(result.ErrorMessage);
 

@@ -8,13 +8,12 @@ using Foundation;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Diagnose;
+using LanraVia.Files;
 using LanraVia.Gps;
 using LanraVia.Live;
 using LanraVia.Live.Cloud;
-using QvX.Si;
 using BelviVo;
 using BelviVo.Native;
-using QvxMapsforge.Helper.SkiaSharp;
 using Environment = System.Environment;
 
 namespace ZensaLix.Usb
@@ -262,9 +261,9 @@ namespace ZensaLix.Usb
                 Log(loc);
 
                 var coordinate = AppConverters.Cord2Cord(loc);
-                // A horizontal accuracy under 50 m counts as a standard fix; 50 m or more is
-                // marked Investigate.
-                coordinate.More.Fix = coordinate.More.HorizontalAccuracy < 50 ? Fix.Standard : Fix.Investigate;
+                // A horizontal accuracy under 50 m counts as a good fix (FixOk); 50 m or more is
+                // marked PoorFix.
+                coordinate.More.Fix = coordinate.More.HorizontalAccuracy < 50 ? Fix.FixOk : Fix.PoorFix;
                 Status = coordinate.More.Fix.ToString();
 
 

@@ -1,7 +1,5 @@
-using MapsForge;
 using Proj4CSharp;
 using static Proj4CSharp.Parameters;
-using BelviVo.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +108,7 @@ namespace BelviVo.UI.Calibration
         {
             allfields = new Dictionary<string, LabelTextbox>();
 
-            _paramsStack = StandardLayouts.VerticalStackLayout(3, new Padding(0, 0, 0, 0));
+            _paramsStack = StandardLayouts.StdLayoutVLRStd(3, new Padding(0, 0, 0, 0));
 
             //the extra info only for debug purposes.
             _info = new Label { Width = 350 };
@@ -125,7 +123,7 @@ namespace BelviVo.UI.Calibration
             //this will set update the control to show the parameters of the chosen projection
             _projPicker.OnNewValue += _projPicker_OnNewValue;
 
-            StackLayout st = StandardLayouts.VerticalStackLayout(_projPicker.PickerControl, _paramsStack, _info, _check);
+            StackLayout st = StandardLayouts.StdLayoutVLRStd(_projPicker.PickerControl, _paramsStack, _info, _check);
             _scrollable = new Scrollable { Content = st };
         }
 
@@ -134,11 +132,11 @@ namespace BelviVo.UI.Calibration
             try
             {
                 Proj4 P = new Proj4(Value.Source);
-                Helper.Message("The projection parameters are valid", MessageBoxType.Information);
+                Helper.ShowMessageBox("The projection parameters are valid", MessageBoxType.Information);
             }
             catch (Exception ex)
             {
-                Helper.Message("Proj.4 error message: " + ex.Message, MessageBoxType.Warning);
+                Helper.ShowMessageBox("Proj.4 error message: " + ex.Message, MessageBoxType.Warning);
             }
         }
 

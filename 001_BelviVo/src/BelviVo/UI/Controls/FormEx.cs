@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using QvXLib;
 using System;
 using System.ComponentModel;
 
@@ -68,7 +67,7 @@ namespace BelviVo.UI.Controls
 
             // The help link is hidden when no chapter is given.
             infobutton.Visible = !string.IsNullOrEmpty(wikichapter);
-            infobutton.Click += (s, e) => { Helper.OpenURL(wikichapter); };
+            infobutton.Click += (s, e) => { Helper.OpenApp(wikichapter); };
 
             var bottombuttons = new TableLayout
             {
@@ -82,7 +81,7 @@ namespace BelviVo.UI.Controls
             {
                 Padding = 0,
             };
-            table.Rows.Add(new TableRow(StandardLayouts.HeaderLabel(header)));
+            table.Rows.Add(new TableRow(StandardLayouts.Control(header)));
             table.Rows.Add(new TableRow(content) { ScaleHeight = true });
             table.Rows.Add(new TableRow(bottombuttons));
 

@@ -12,7 +12,6 @@ using LanraVia.Live.Cloud;
 using LanraVia.Files;
 using BelviVo.UI.Icons;
 using System.Threading;
-using BelviVo.Kompetenz;
 
 namespace BelviVo.UI.Xplorer
 {
@@ -29,7 +28,7 @@ namespace BelviVo.UI.Xplorer
         public class ConnectionTreeGridItem : ListPresenterGridItem
         {
             public ConnectionTreeGridItem(IMark a) : base(a) { }
-            protected override Image Icon => GridImages.FromFileProperty((Mark as FileItem).Properties);
+            protected override Image Icon => GridImages.GetImageFromExt((Mark as FileItem).Properties);
         }
 
         public ConnectionTreeitem(ConnectionEx a) : base(a)
@@ -37,10 +36,10 @@ namespace BelviVo.UI.Xplorer
             _conn = a.Mark as Connection;
             _cloudService = (ICloudServices)a.ExternalDataProvider;
             CanHaveTreeChildren = false;
-            _init();
+            Expand();
         }
         List<IMark> _cloudFiles;
-        protected override Image Icon => GridImages.FromConnectionState((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);
+        protected override Image Icon => GridImages.GetImageForLacation((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);
 
         protected override async Task AddChildren()
         {

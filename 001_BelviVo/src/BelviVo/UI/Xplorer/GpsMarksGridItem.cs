@@ -1,15 +1,11 @@
 using Eto.Drawing;
 using Eto.Forms;
+using LanraVia;
 using LanraVia.Db;
 using LanraVia.Gps;
-using QvX.Statistics.Geometry;
-using QvXLib;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Dialogs;
 using BelviVo.UI.Icons;
-using BelviVo.UI.MapView;
-using BelviVo.UI.MapWindows;
-using BelviVo.UI.Xplorer.LibContextMenus;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -28,9 +24,16 @@ namespace BelviVo.UI.Xplorer
     {
         private GpsDevice _device;
 
+        public GpsMarksGridItem(GpsDevice device) : base(new GpsDeviceEx(device))
+        {
+            _device = device;
+            CanHaveTreeChildren = true;
+            Expand();
+        }
+
         List<Categorie> _cats;
         EnumsConsts.eDatatypes _dt;
-        protected override Image Icon => IconFactory.GetImage("GpsWaypoint");
+        protected override Image Icon => IconFactory.GetXplorerBitmap("GpsWaypoint");
         protected override async Task AddChildren()
         {
             try

@@ -1,11 +1,10 @@
 using Eto.Drawing;
 using Eto.Forms;
-using BelviVo.UI.Elements;
 using BelviVo.UI.Icons;
 using SylaNor.Maps.Dems;
 using System.Threading.Tasks;
 using static LanraVia.Db.DbExtensions;
-using Keys = QvX.Settings.Keys;
+using BelviVo.UI.Controls;
 
 namespace BelviVo.UI.Xplorer
 {
@@ -44,7 +43,7 @@ namespace BelviVo.UI.Xplorer
                     ToolTip = LanraVia.Localization.AppResources.TextRefresh,
                     Image = IconFactory.Get("refresh", false, 16),
                     Size = EtoHelper.ButtomImageSize,
-                    Style = Keys.STYLE_DontUndo
+                    Style = "DontUndo"
                 };
                 _recalcButton.Click += async (sender, e) =>
                 {
@@ -241,7 +240,7 @@ namespace BelviVo.UI.Xplorer
                         _status.ReportProgress("", LanraVia.eReportStatus.Ready);
                         Refresh();
                     };
-                    return StandardLayouts.VerticalRight(6,
+                    return StandardLayouts.StdLayoutVLRStd(HorizontalAlignment.Right, 6,
                         reduceButton,
                         reducemodePicker,
                         pointsStepper,
@@ -250,9 +249,9 @@ namespace BelviVo.UI.Xplorer
                         );
                 }
 
-                ExpanderEx expBezier = new ExpanderEx(Keys.TrackExpBezier, false, true);
+                ExpanderEx expBezier = new ExpanderEx("TrackExpBezier", false, true);
                 expBezier.Header = LanraVia.Localization.AppResources.TextTools + " ...";
-                expBezier.Content = StandardLayouts.VerticalContent(
+                expBezier.Content = StandardLayouts.StdLayoutVLRStd(
                     tracksimplyControl(),
                     elevationonlineButton,
                     _joinButton,
@@ -264,7 +263,7 @@ namespace BelviVo.UI.Xplorer
                 //Main
                 var tlp = new TableLayout() { Padding = 0, Spacing = new Size(3, 6) };
                 tlp.Rows.Add(new TableRow(_status));
-                tlp.Rows.Add(new TableRow(StandardLayouts.VerticalRight(_recalcButton, null)));
+                tlp.Rows.Add(new TableRow(StandardLayouts.StdLayoutVLRStd(HorizontalAlignment.Right, _recalcButton, null)));
                 tlp.Rows.Add(new TableRow(expBezier));
                 //Spacer
                 tlp.Rows.Add(null);

@@ -4,7 +4,6 @@ using Eto.Drawing;
 using Eto.Forms;
 
 using LanraVia.Db;
-using QvxLib;
 
 
 namespace BelviVo.UI.Xplorer

@@ -1,12 +1,9 @@
 using LanraVia.Db;
 using LanraVia.Files;
-using LanraVia.Live.Wms;
 using LanraVia.Localization;
 using LanraVia.Tiles;
 using BelviVo.Settings.Controls;
 using ZensaLix.Cloud;
-using QvxManager;
-using SylaNor.Enums;
 using SylaNor.Maps;
 using SylaNor.Maps.Source;
 using System;
@@ -52,7 +49,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             // Only read for the local tile folder option; it is passed to the import as the
             // direct-to-mbtiles flag.
             var chk = new Eto.Forms.CheckBox { Text = "Direct to mbtiles", Checked = false, ToolTip = "if you want to create mbtiles database, Please ensure that the folder contains the tilemapresource.xml file!" };
-            var cont = StandardLayouts.Around(p, chk);
+            var cont = StandardLayouts.StdLayoutVLRStd(p, chk);
 
             // All work happens in the Ok callback, so cancelling returns an empty selection.
             await new DialogEx(AppResources.CreateNewMap, AppResources.SelectTypeOfMap, cont, AppResources.Ok, () =>

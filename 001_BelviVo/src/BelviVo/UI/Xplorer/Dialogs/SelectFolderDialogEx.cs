@@ -1,5 +1,4 @@
 using LanraVia.Localization;
-using QvxMapsforge.Tiles;
 using Eto.Forms;
 
 namespace BelviVo.UI.Xplorer.Dialogs
