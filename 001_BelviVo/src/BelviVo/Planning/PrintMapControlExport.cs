@@ -7,8 +7,6 @@ namespace BelviVo.Planning
 
 	using LanraVia;
 	using LanraVia.Db;
-	using QvxApp;
-	using QvxApp.UI.Xplorer;
 	using BelviVo.UI;
 	using BelviVo.UI.Maps.Dialogs;
     /// <summary>
