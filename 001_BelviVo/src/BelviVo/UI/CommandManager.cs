@@ -57,6 +57,11 @@ namespace BelviVo.UI
 
     #endregion
 
+    public CommandManager()
+    {
+      InitXplorerCommands();
+    }
+
     #region New SelectionCreator
 
     public StatusButtonEx CopyCommand;
