@@ -84,7 +84,7 @@ namespace BelviVo.UI.Map
                 null;
             // The clipboard is expected to hold a view position copied from Google Earth. If it
             // does not parse, the map is left unchanged and the user is told to copy first.
-            if (Coordinatesystems.TryParse(Clipboard.Instance.Text, ref coordinateSpherical))
+            if (Coordinatesystems.TryParse(Clipboard.Instance.Text, out coordinateSpherical))
             {
                 // The cursor and the map center are set to the same coordinate so the imported
                 // position is both marked and shown.

@@ -123,7 +123,7 @@ namespace BelviVo.UI.Xplorer
         if (_txtCoordinate.HasValue == true)
         {
           Coordinate coo = null;
-          if (Coordinatesystems.TryParse(_txtCoordinate.Text, ref coo))
+          if (Coordinatesystems.TryParse(_txtCoordinate.Text, out coo))
           {
             if (Coordinate.IsCoordinatesClose(coo, point.Coordinate) == false)
             {

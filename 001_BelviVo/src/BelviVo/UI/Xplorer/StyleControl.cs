@@ -67,7 +67,7 @@ namespace BelviVo.UI.Xplorer {
             // this has to happen because before setting new selection i need to be sure there is no defaultstyleset from previous selection
             _details._selection.ForEach(s =>
             {
-                (s.Mark as IMarkStyle).SetDefaultStyle(isdefaultstyle: false); ;
+                (s.Mark as IMarkStyle).SetDefaultStyle(black_if_new: false); ;
             });
 
             // Each control gets all distinct values of the selection. More than one distinct value
