@@ -10,7 +10,6 @@ using LanraVia.Localization;
 using BelviVo.UI.Xplorer;
 using static BelviVo.UI.Xplorer.PresenterExtensions;
 using BelviVo.UI;
-using BelviVo.Packages;
 using BelviVo;
 using QvxUserShared.User;
 using kG;
@@ -94,7 +93,7 @@ namespace QvEx
             }
         }
 
-        public ModulesPresenter(ButtonWithProgress activationButton, Action<W7r, bool> actionButtonClicked)
+        public ModulesPresenter(BelviVo.UI.Controls.ButtonWithProgress activationButton, Action<W7r, bool> actionButtonClicked)
         {
             m_actionButtonClicked = actionButtonClicked;
 
@@ -117,7 +116,7 @@ namespace QvEx
             // account manager raises OnModuleListChanged.
             buttonReload.Click += async delegate
             {
-                await DownloadControl.UpdatePackagesOnServer();
+                await BelviVo.Packages.DownloadControl.UpdatePackagesOnServer();
             };
 
             Rows.Add(new TableRow(m_list) { ScaleHeight = true });

@@ -8,7 +8,7 @@ using Eto.Forms;
 using Eto.Drawing;
 using LanraVia;
 using LanraVia.Db.Style;
-using QvxApp.Properties;
+using Resources = LanraVia.Localization.AppResources;
 
 namespace BelviVo.UI.Xplorer {
     /// <summary>

@@ -9,7 +9,7 @@ using LanraVia.Localization;
 using LanraVia;
 using LanraVia.Pois;
 using LanraVia.Cyterix;
-using QvxApp.Properties;
+using Resources = LanraVia.Localization.AppResources;
 using BelviVo;
 using BelviVo.Renderthemes;
 using BelviVo.UI;

@@ -119,7 +119,7 @@ namespace SylaNor.Maps.Scene {
         /// Changing the rotation invalidates the face transform, so it is reset before the next
         /// glyph is loaded.
         /// </summary>
-        public Img32 RenderChar(char ch, kG.VGP<byte> color, float rotationDegree, out double diagonalLength, out IntPoint origin) {
+        public Img32 RenderChar(char ch, kG.VGP<byte> color, float rotationDegree, out double diagonalLength, out kG.IntPoint origin) {
             if (_rotationDegree != rotationDegree) {
                 _rotationDegree = rotationDegree;
                 _needSetProperties = true;

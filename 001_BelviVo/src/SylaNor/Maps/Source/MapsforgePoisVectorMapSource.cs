@@ -8,7 +8,6 @@ using Eto.Drawing;
 using LanraVia.Db;
 using LanraVia.Cyterix;
 using LanraVia;
-using LanraVia.Layer.Maps.Vector;
 using LanraVia.Geo;
 using SkiaSharp;
 using System.Diagnostics.Eventing.Reader;

@@ -1,8 +1,6 @@
 using MapsforgeSharp.Core.Datastore;
 using LanraVia;
 using LanraVia.Db;
-using LanraVia.Layer.Maps.Scene;
-using LanraVia.Layer.Maps.Vector;
 using LanraVia.Cyterix;
 using SylaNor.Maps.World;
 using SQLite;

@@ -21,7 +21,7 @@ namespace SylaNor.Maps.Source {
     public class RasterMapSource : ScreenProjector, IDisposable {
 
         // public properties
-        public ITilePreparer                        TilePreparer        { get; private set; }
+        public kG.ITilePreparer                        TilePreparer        { get; private set; }
 
         public IRenderObject            RenderObjectScreen  { get; set; }
         public List<IRenderObject>      RenderObjectsWorld 	{ get; set; } = new List<IRenderObject>();

@@ -167,7 +167,7 @@ namespace SylaNor.Maps.Source
         /// <summary>
         /// the object doing the rendering and displaying
         /// </summary>
-        public ITilePreparer TilePreparer
+        public kG.ITilePreparer TilePreparer
         {
             get; set;
         }
