@@ -3485,5 +3485,77 @@ namespace LanraVia.Localization {
                 return ResourceManager.GetString("ttxrPRD", resourceCulture);
             }
         }
+        
+        public static string StyleOnlyEntitiesSupported {
+            get {
+                return ResourceManager.GetString("StyleOnlyEntitiesSupported", resourceCulture);
+            }
+        }
+        
+        public static string TextFactor {
+            get {
+                return ResourceManager.GetString("TextFactor", resourceCulture);
+            }
+        }
+        
+        public static string simpleline_folder_add {
+            get {
+                return ResourceManager.GetString("simpleline_folder_add", resourceCulture);
+            }
+        }
+        
+        public static string simpleline_reload2 {
+            get {
+                return ResourceManager.GetString("simpleline_reload2", resourceCulture);
+            }
+        }
+        
+        public static string TextZoomoffset {
+            get {
+                return ResourceManager.GetString("TextZoomoffset", resourceCulture);
+            }
+        }
+        
+        public static string TextZoomoffsetPois {
+            get {
+                return ResourceManager.GetString("TextZoomoffsetPois", resourceCulture);
+            }
+        }
+        
+        public static string TextLayer {
+            get {
+                return ResourceManager.GetString("TextLayer", resourceCulture);
+            }
+        }
+        
+        public static string TextRelief {
+            get {
+                return ResourceManager.GetString("TextRelief", resourceCulture);
+            }
+        }
+        
+        public static string url_help_details_style {
+            get {
+                return ResourceManager.GetString("url_help_details_style", resourceCulture);
+            }
+        }
+        
+        public static string TextHillshade {
+            get {
+                return ResourceManager.GetString("TextHillshade", resourceCulture);
+            }
+        }
+        
+        public static string TextRenderAreasOverlays {
+            get {
+                return ResourceManager.GetString("TextRenderAreasOverlays", resourceCulture);
+            }
+        }
+        
+        public static string TextRenderPois {
+            get {
+                return ResourceManager.GetString("TextRenderPois", resourceCulture);
+            }
+        }
     }
 }

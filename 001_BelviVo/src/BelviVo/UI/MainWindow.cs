@@ -17,6 +17,7 @@ using BelviVo.UI.Maps;
 using BelviVo.UI.Xplorer;
 using BelviVo.Update;
 using SylaNor.Maps.World;
+using FeatureFlags = kG.Feature;
 namespace BelviVo.UI;
 
 public class MainWindow : Form

@@ -21,6 +21,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using eDatatypes = LanraVia.Db.EnumsConsts.eDatatypes;
 using ShowInMapParameters = BelviVo.Settings.MapSettings.ShowInMapParameters;
+using LicenseFeatures = kG.Feature;
 
 namespace BelviVo.UI.Maps
 {

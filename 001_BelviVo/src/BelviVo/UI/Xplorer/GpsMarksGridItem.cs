@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Features = kG.Feature;
 
 
 namespace BelviVo.UI.Xplorer

@@ -17,6 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using ScreenVector = kG.IntRectangle;
+using Features = kG.Feature;
 
 namespace SylaNor.Maps.World.Draw
 {
