@@ -237,47 +237,47 @@ namespace BelviVo.UI
       {
         Text = LanraVia.Localization.AppResources.AppBarCut,
         Shortcut = ControlKey | Keys.X,
-        Image = IconFactory.Embedded("cut.png"),
+        Image = IconFactory.GetWindowIcon("cut.png"),
         ToolbarGroup = "edit",
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
 
       CopyCommand = new StatusButtonEx((sender, e) => this.executeCopy(sender, e))
       {
         Text = LanraVia.Localization.AppResources.AppBarCopy,
         Shortcut = ControlKey | Keys.C,
-        Image = IconFactory.Embedded("copy.png"),
+        Image = IconFactory.GetWindowIcon("copy.png"),
         ToolbarGroup = "edit",
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
       PasteCommand = new StatusButtonEx((sender, e) => this.executePaste(sender, e))
       {
         Text = LanraVia.Localization.AppResources.AppBarPaste,
         Shortcut = ControlKey | Keys.V,
-        Image = IconFactory.Embedded("paste.png"),
+        Image = IconFactory.GetWindowIcon("paste.png"),
         ToolbarGroup = "edit",
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
       DeleteCommand = new StatusButtonEx((sender, e) => this.executeDelete(sender, e))
       {
         Text = LanraVia.Localization.AppResources.AppBarDeleteButtonText + Settings.SettingsAppGeneral.ContinueText,
         Shortcut = Keys.Delete,
-        Image = IconFactory.Embedded("delete.png"),
+        Image = IconFactory.GetWindowIcon("delete.png"),
         ToolbarGroup = "edit",
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
       RenameCommand = new StatusButtonEx((sender, e) => this.executeRename(sender, e))
       {
         Text = LanraVia.Localization.AppResources.RenameText + Settings.SettingsAppGeneral.ContinueText,
         ToolbarGroup = "edit",
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
       DuplicateCommand = new StatusButtonEx((sender, e) => this.executeDuplicate(sender, e))
       {
         Text = LanraVia.Localization.AppResources.AppBarDuplicate,
         Shortcut = ControlKey | Keys.D
         ,
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
 
       SelectAllCommand = new StatusButtonEx((sender, e) => this.executeSelectAll(sender, e))
@@ -289,9 +289,9 @@ namespace BelviVo.UI
       TrashbinCommand = new StatusButtonEx((sender, e) => this.executeTrashbin(sender, e))
       {
         Text = LanraVia.Localization.AppResources.TextTrashbin + Settings.SettingsAppGeneral.ContinueText,
-        Image = IconFactory.Embedded("trashbin.png"),
+        Image = IconFactory.GetWindowIcon("trashbin.png"),
         ToolbarGroup = "xplorer",
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
 
       QRefreshMapCommand = new StatusButtonEx((sender, e) => this.executeRefreshMapQ(sender, e))
@@ -307,14 +307,14 @@ namespace BelviVo.UI
       {
         Text = LanraVia.Localization.AppResources.TextShowInMap,
         Shortcut = CommandManager.ControlKey | Keys.M,
-        Image = IconFactory.Embedded("show.on.map.icon.png"),
+        Image = IconFactory.GetWindowIcon("show.on.map.icon.png"),
         ToolbarGroup = "map"
       };
       RemoveFromMapCommand = new StatusButtonEx((sender, e) => this.executeRemoveFromMap(sender, e))
       {
         Text = LanraVia.Localization.AppResources.TextRemoveFromMap,
         Shortcut = ControlKey | Keys.R,
-        Image = IconFactory.Embedded("remove.from.map.icon.png"),
+        Image = IconFactory.GetWindowIcon("remove.from.map.icon.png"),
         ToolbarGroup = "map"
       };
       RemoveAllFromMapCommand = new StatusButtonEx((sender, e) => this.executeRemoveAllFromMap(sender, e))
@@ -326,7 +326,7 @@ namespace BelviVo.UI
       {
         Text = LanraVia.Localization.AppResources.TextShowInDb,
         Shortcut = CommandManager.ControlKey | Keys.B,
-        Image = IconFactory.Embedded("show.in.db.icon.png"),
+        Image = IconFactory.GetWindowIcon("show.in.db.icon.png"),
         ToolbarGroup = "xplorer"
       };
 
@@ -334,14 +334,14 @@ namespace BelviVo.UI
       {
         Text = LanraVia.Localization.AppResources.Properties,
         Shortcut = Keys.Enter,
-        Image = IconFactory.Embedded("properties.icon.png"),
+        Image = IconFactory.GetWindowIcon("properties.icon.png"),
         ToolbarGroup = "xplorer"
       };
 
       SaveNewCommand = new StatusButtonEx((sender, e) => this.executeSaveNew(sender, e))
       {
         Text = AppResources.SaveInDbText,
-        Image = IconFactory.Embedded("save.icon.png"),
+        Image = IconFactory.GetWindowIcon("save.icon.png"),
         ToolbarGroup = "xplorer"
       };
 
@@ -352,20 +352,20 @@ namespace BelviVo.UI
       BackupGpsCommand = new StatusButtonEx((sender, e) => this.executeBackupGps(sender, e))
       {
         Text = AppResources.TextBackup,
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
       BackupDbCommand = new StatusButtonEx((sender, e) => this.executeBackupDatabase(sender, e))
       {
         Text = AppResources.TextBackup,
-        Allowed = qa.Permission.WriteableDbs
+        Allowed = kG.Feature.WriteableDbs
       };
       ImportPhotoCommand = new StatusButtonEx((sender, e) => this.executeImportPhoto(sender, e))
       {
         Text = AppResources.TextPhotoImport,
         Enabled = false,
-        Image = IconFactory.Embedded("photo-add.256.png"),
+        Image = IconFactory.GetWindowIcon("photo-add.256.png"),
         ToolbarGroup = AppBarPageGroup.Photo,
-        Allowed = qa.Permission.QvPhoto
+        Allowed = kG.Feature.QvPhoto
       };
 
       //Print & Export & Send
@@ -373,24 +373,24 @@ namespace BelviVo.UI
       {
         Text = LanraVia.Localization.AppResources.TextExport + "...",
         Enabled = false,
-        Image = IconFactory.Embedded("export.png"),
+        Image = IconFactory.GetWindowIcon("export.png"),
         ToolbarGroup = "export"
       };
       PrintListCommand = new StatusButtonEx((sender, e) => this.executePrintList(sender, e))
       {
         Text = LanraVia.Localization.AppResources.TextPrintLists + Settings.SettingsAppGeneral.ContinueText,
         Enabled = false,
-        Image = IconFactory.Embedded("printer.icon.png"),
+        Image = IconFactory.GetWindowIcon("printer.icon.png"),
         ToolbarGroup = "print",
-        Allowed = qa.Permission.Print
+        Allowed = kG.Feature.Print
       };
       SendCommand = new StatusButtonEx((sender, e) => this.executeSendToDevice(sender, e))
       {
         Text = LanraVia.Localization.AppResources.TextSend + Settings.SettingsAppGeneral.ContinueText,
         Enabled = false,
-        Image = IconFactory.Embedded("send.icon.png"),
+        Image = IconFactory.GetWindowIcon("send.icon.png"),
         ToolbarGroup = "export",
-        Allowed = qa.Permission.GpsSendReceive
+        Allowed = kG.Feature.GpsSendReceive
       };
     }
 

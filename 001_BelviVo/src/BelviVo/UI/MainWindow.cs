@@ -504,21 +504,21 @@ public class MainWindow : Form
     {
         var tbs = QvxApp.Settings.Toolbars;
 
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group1Planning, tbs.MainPlanning);
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group2PlanningOut, tbs.MainPlanning);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group1Planning, tbs.MainPlanning);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group2PlanningOut, tbs.MainPlanning);
 
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group3Edit, tbs.MainEdit);
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group4EditOut, tbs.MainEdit);
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group5Gps, tbs.MainEdit);
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group6GpsOut, tbs.MainEdit);
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group7EditOut, tbs.MainEdit);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group3Edit, tbs.MainEdit);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group4EditOut, tbs.MainEdit);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group5Gps, tbs.MainEdit);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group6GpsOut, tbs.MainEdit);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group7EditOut, tbs.MainEdit);
 
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group8NavigateOut, tbs.MainNavigate);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group8NavigateOut, tbs.MainNavigate);
 
-        tb1.SetButtons(BelviVo.Settings.ToolbarSettings.Group9Settings, tbs.MainSettings);
+        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group9Settings, tbs.MainSettings);
 
-        tb2.SetButtons(BelviVo.Settings.ToolbarSettings.GroupA1Windows, tbs.MainWindows);
-        tb2.SetButtons(BelviVo.Settings.ToolbarSettings.GroupA2PmSearch, tbs.MainSearchPM);
+        tb2.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.GroupA1Windows, tbs.MainWindows);
+        tb2.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.GroupA2PmSearch, tbs.MainSearchPM);
     }
 
     private void MainWindowFrmMainCreateStatusBar()

@@ -392,13 +392,13 @@ namespace BelviVo.UI.Maps
 		public void UpdateToolbarVisibility()
 		{
 			ToolbarSettings toolbars = QvxApp.Settings.Toolbars;
-			this.Toolbar.SetToolbarVisibilityForGroup("y4X", toolbars.MapDefault);
-			this.Toolbar.SetToolbarVisibilityForGroup("v4j", toolbars.MapDefault);
-			this.Toolbar.SetToolbarVisibilityForGroup("I4k", toolbars.MapZoom);
-			this.Toolbar.SetToolbarVisibilityForGroup("CdF", toolbars.MapEdit);
+			this.Toolbar.SetToolbarButtonVisibility("y4X", toolbars.MapDefault);
+			this.Toolbar.SetToolbarButtonVisibility("v4j", toolbars.MapDefault);
+			this.Toolbar.SetToolbarButtonVisibility("I4k", toolbars.MapZoom);
+			this.Toolbar.SetToolbarButtonVisibility("CdF", toolbars.MapEdit);
 			// This group is not assigned to any button in InitToolbar.
-			this.Toolbar.SetToolbarVisibilityForGroup("k4V", toolbars.MapGoogleEarthToolbar);
-			this.Toolbar.SetToolbarVisibilityForGroup("d4-", toolbars.MapMultimapToolbar);
+			this.Toolbar.SetToolbarButtonVisibility("k4V", toolbars.MapGoogleEarthToolbar);
+			this.Toolbar.SetToolbarButtonVisibility("d4-", toolbars.MapMultimapToolbar);
 		}
 
 		public MenuItem CreateSetCursorAllMapsMenuItem()

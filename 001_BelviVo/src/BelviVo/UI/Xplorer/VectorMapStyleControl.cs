@@ -285,14 +285,14 @@ namespace BelviVo.UI.Xplorer {
             // unless the compiler feature is available.
             if (QvxApp.Settings.Maps.CyterixExpertEditMode) {
                 _renderThemeEdit = new StatusButtonEx(renderThemePicker_Edit) {
-                    Image = IconFactory.Get(Resources.simpleline_folder_add, 0, 2),
+                    Image = IconFactory.GetToolbarIcon(Resources.simpleline_folder_add, 0, 2),
                     ToolbarGroup = "",
                     ToolTip = AppResources.RenderthemeExportEditTooltip,
                     Allowed = Statics.Features.QmvrCompiler
                 };
 
                 _renderThemeReload = new StatusButtonEx(renderThemePicker_RefreshTheme) {
-                    Image = IconFactory.Get(Resources.simpleline_reload2, 0, 2),
+                    Image = IconFactory.GetToolbarIcon(Resources.simpleline_reload2, 0, 2),
                     ToolbarGroup = "",
                     ToolTip = AppResources.RenderthemeReloadTooltip,
                     Allowed = Statics.Features.QmvrCompiler

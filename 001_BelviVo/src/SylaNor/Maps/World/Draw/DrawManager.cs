@@ -253,7 +253,7 @@ namespace SylaNor.Maps.World.Draw
 					QvxApp.MapsManager.Active = a;
 					Activate (_drawSelect, !_drawSelect.IsActive);
 				}) 
-			 { Image = IconFactory.GetImage(kG.lyn.QeBC (6252), 0, 2), ToolbarGroup = kG.lyn.QeBC (6276), ToolTip = kG.lyn.QeBC (6294), Allowed = Features.EditInMap2 };
+			 { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC (6252), 0, 2), ToolbarGroup = kG.lyn.QeBC (6276), ToolTip = kG.lyn.QeBC (6294), Allowed = Features.EditInMap2 };
 		}
 
 		public bool ProcessKeys(CurrentMouseKeysStatus a)
@@ -306,19 +306,19 @@ namespace SylaNor.Maps.World.Draw
 							QvxApp.MapsManager.Active = a;
 							Activate (_drawSelect, !_drawSelect.IsActive);
 						}) 
-					 { Image = IconFactory.GetImage(kG.lyn.QeBC(6442), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = kG.lyn.QeBC(6294), AllowedInitially = Features.EditInMap2, Shortcut = Keys.O };
+					 { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6442), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = kG.lyn.QeBC(6294), AllowedInitially = Features.EditInMap2, Shortcut = Keys.O };
 			_drawSelect = new SelectInMap (DrawSelectionCommand.Button);
-			DrawAppendCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawAppend, !_drawAppend.IsActive); }) { Image = IconFactory.GetImage(kG.lyn.QeBC(6468), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawAddPoints, Allowed = Features.EditInMap, Shortcut = Keys.A };
+			DrawAppendCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawAppend, !_drawAppend.IsActive); }) { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6468), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawAddPoints, Allowed = Features.EditInMap, Shortcut = Keys.A };
 			_drawAppend = new AppendPoints (DrawAppendCommand.Button,this);
-			DrawMoveCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawMove, !_drawMove.IsActive); }) { Image = IconFactory.GetImage(kG.lyn.QeBC(6220), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawMovePoints, AllowedInitially = Features.EditInMap, Shortcut = Keys.M };
+			DrawMoveCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawMove, !_drawMove.IsActive); }) { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6220), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawMovePoints, AllowedInitially = Features.EditInMap, Shortcut = Keys.M };
 			_drawMove = new MovePoints (DrawMoveCommand.Button,this);
-			DrawInsertCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawInsert, !_drawInsert.IsActive); }) { Image = IconFactory.GetImage(kG.lyn.QeBC(6194), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawInsert, AllowedInitially = Features.EditInMap, Shortcut = Keys.I };
+			DrawInsertCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawInsert, !_drawInsert.IsActive); }) { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6194), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawInsert, AllowedInitially = Features.EditInMap, Shortcut = Keys.I };
 			_drawInsert = new InsertPoints (DrawInsertCommand.Button, this);
-			DrawDeleteCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawDelete, !_drawDelete.IsActive); }) { Image = IconFactory.GetImage(kG.lyn.QeBC(6168), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawDeletePoints, AllowedInitially = Features.EditInMap, Shortcut = Keys.D };
+			DrawDeleteCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawDelete, !_drawDelete.IsActive); }) { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6168), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = LanraVia.Localization.AppResources.DrawDeletePoints, AllowedInitially = Features.EditInMap, Shortcut = Keys.D };
 			_drawDelete = new DeletePoints (DrawDeleteCommand.Button,this);
-			DrawCutCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawCut, !_drawCut.IsActive); }) { Image = IconFactory.GetImage(kG.lyn.QeBC(6494), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = Resources7.r3960, AllowedInitially = Features.EditInMap2, Shortcut = Keys.T };
+			DrawCutCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawCut, !_drawCut.IsActive); }) { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6494), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = Resources7.r3960, AllowedInitially = Features.EditInMap2, Shortcut = Keys.T };
 			_drawCut = new DrawCut (DrawCutCommand.Button,this);
-			DrawJoinCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawJoin, !_drawJoin.IsActive); }) { Image = IconFactory.GetImage(kG.lyn.QeBC(6528), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = Resources7.r3961, AllowedInitially = Features.EditInMap2, Shortcut = Keys.J };
+			DrawJoinCommand = new StatusButtonEx ((s, e) => { QvxApp.MapsManager.Active = a; Activate (_drawJoin, !_drawJoin.IsActive); }) { Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6528), 0, 2), ToolbarGroup = kG.lyn.QeBC(6378), ToolTip = Resources7.r3961, AllowedInitially = Features.EditInMap2, Shortcut = Keys.J };
 			_drawJoin = new DrawJoin (DrawJoinCommand.Button,this);
 			// ProcessKeys scans this list for shortcuts. The magnet and coordinate buttons are
 			// handled separately because they are check buttons.
@@ -350,7 +350,7 @@ namespace SylaNor.Maps.World.Draw
 					// Activate clears the rubber band and the magnet.
 					Activate (_drawMove, true);
 					_drawMove.Mousemove(s,_rubberBand, _magnet, c);
-				}) {MenuText = AppResources.DrawMove, Image = IconFactory.GetImage(kG.lyn.QeBC(6220), 0, 2), AllowedInitially=Features.EditInMap};
+				}) {MenuText = AppResources.DrawMove, Image = IconFactory.GetToolbarIcon(kG.lyn.QeBC(6220), 0, 2), AllowedInitially=Features.EditInMap};
 				ruldchangeItem = p.CreateMenuItem();
 				return true;
 			}
