@@ -456,7 +456,7 @@ namespace BelviVo.UI
         // A duplicate is a copy pasted into the selection's own parent.
         var destselection = Selection.Parent;
 
-        var pasteaction = await CopyPasteSelections.Paste(Selection, destselection, DropAction.Copy, -1, QvxApp.MainWindow.ReportProgress);
+        var pasteaction = await CopyPasteSelections.Paste(Selection, destselection, DropAction.Copy, -1, QvxApp.MainWindow.ReportStatus);
 
         await UpdateAfterPaste(null, destselection, pasteaction);
       }
@@ -507,7 +507,7 @@ namespace BelviVo.UI
         }
         else if (sourceselection.IsWaypoints && destselection.CategorieDatatype == EnumsConsts.eDatatypes.Photo)
         {                    
-          Selection photoselection = await HelperPhotos.SelectionFromWps(sourceselection, QvxApp.MainWindow.ReportProgress);
+          Selection photoselection = await HelperPhotos.SelectionFromWps(sourceselection, QvxApp.MainWindow.ReportStatus);
           if (photoselection?.Count>0)
           {
             // The recursive call passes a photo selection, which does not meet the waypoints test
@@ -517,7 +517,7 @@ namespace BelviVo.UI
         }
         else
         {
-          await CopyPasteSelections.Paste(sourceselection, destselection, pasteaction, -1, QvxApp.MainWindow.ReportProgress);
+          await CopyPasteSelections.Paste(sourceselection, destselection, pasteaction, -1, QvxApp.MainWindow.ReportStatus);
           await QvxApp.CommandManager.UpdateAfterPaste(sourceselection, destselection, pasteaction);
         }
         return true;
@@ -844,7 +844,7 @@ namespace BelviVo.UI
       // auto-calculate.
       routex.NeedRecalc = true;
 
-      ReportProgressDelegate prog = progress ?? QvxApp.MainWindow.ReportProgress;
+      ReportProgressDelegate prog = progress ?? QvxApp.MainWindow.ReportStatus;
 
       QvxApp.XplorerManager.InfoDialogs.Edit(markex);
       bool force = allincl || !routex.AutoCalcRoute;

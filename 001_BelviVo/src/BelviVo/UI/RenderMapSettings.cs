@@ -108,7 +108,7 @@ namespace BelviVo.UI
             // used.
             Action<object, object> DemSettingsChanged = (s, v) =>
             {
-                QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.MeshDirty);
+                QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.MeshDirty);
             };
 
             // The elevation settings build their own UI and call back through DemSettingsChanged
@@ -167,25 +167,25 @@ namespace BelviVo.UI
         private void Tileresolutionpicker_OnNewValue(int v)
         {
             QvxApp.Settings.Maps.LevelOffset = v;
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.UpdateVisibleTiles);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.UpdateVisibleTiles);
         }
 
         private void ChkDebugLightshader_CheckedChanged(object sender, EventArgs e)
         {
             QvxApp.Settings.Maps.TextureLightShader = chkDebugLightshader.Checked.Value;
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.LayerDirty);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.LayerDirty);
         }
 
         private void NumTextureSize_ValueChanged(object sender, EventArgs e)
         {
             QvxApp.Settings.Maps.TextureSizeOld = (int)numTextureSize.Value;
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.RedrawAllTiles);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.RedrawAllTiles);
         }
 
         private void NumMaxJobs_ValueChanged(object sender, EventArgs e)
         {
             QvxApp.Settings.Maps.MaxConcurrentTileJobs = (int)numMaxJobs.Value;
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.RedrawAllTiles);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.RedrawAllTiles);
         }
 
         private void NumScaleFactor_ValueChanged(object sender, EventArgs e)
@@ -193,7 +193,7 @@ namespace BelviVo.UI
             QvxApp.Settings.Maps.UserScaleFactor = (float)numScaleFactor.Value;
             // The scale factor also affects dash rendering, so both flags are combined into one
             // request.
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.ScaleFactorChanged|SylaNor.Maps.World.eRenderLoopFlags.DashSettingsChanged);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.ScaleFactorChanged|SylaNor.Maps.World.eRenderLoopFlags.DashSettingsChanged);
         }
 
         private void ChkDebugNoTileupdate_CheckedChanged(object sender, EventArgs e)
@@ -203,7 +203,7 @@ namespace BelviVo.UI
             // off leaves the current tiles as they are.
             if (QvxApp.Settings.Maps.TestDebug.AutoCreateTiles) // if we just switched on again, update visible tiles
             {
-                QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.UpdateVisibleTiles);
+                QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.UpdateVisibleTiles);
             }
         }
 
@@ -213,20 +213,20 @@ namespace BelviVo.UI
             // Visible tiles are refreshed only when level changes are allowed again.
             if (!QvxApp.Settings.Maps.TestDebug.NoLevelChange)
             {
-                QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.UpdateVisibleTiles);
+                QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.UpdateVisibleTiles);
             }
         }
 
         private void ChkNoRtreeCheck_CheckedChanged(object sender, EventArgs e)
         {
             QvxApp.Settings.Maps.TestDebug.NoRtreeChecks = chkNoRtreeCheck.Checked.Value;
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.ScaleFactorChanged);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.ScaleFactorChanged);
         }
 
         private void ChkQuality_CheckedChanged(object sender, EventArgs e)
         {
             QvxApp.Settings.Maps.TextureQualityLinear = chkQuality.Checked.Value;
-            QvxApp.MapsManager.TriggerRenderLoopAction(SylaNor.Maps.World.eRenderLoopFlags.RedrawAllTiles);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.RedrawAllTiles);
         }
 
         private void ChkDebug_CheckedChanged(object sender, EventArgs e)

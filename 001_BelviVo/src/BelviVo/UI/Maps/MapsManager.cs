@@ -384,7 +384,7 @@ namespace BelviVo.UI.Maps
             {
                 // Datatypes are saved in a fixed order. Maps must come first so that its first
                 // item carries the window position.
-                InsertMarkex(EnumsConsts.eDatatypes.Maps, mapcontrol, projectItems, id);
+                InsertMarkex(EnumsConsts.eDatatypes.Map, mapcontrol, projectItems, id);
                 InsertMarkex(EnumsConsts.eDatatypes.quicklinks, mapcontrol, projectItems, id);
                 InsertMarkex(EnumsConsts.eDatatypes.Routes, mapcontrol, projectItems, id);
                 InsertMarkex(EnumsConsts.eDatatypes.Trace, mapcontrol, projectItems, id);
@@ -452,7 +452,7 @@ namespace BelviVo.UI.Maps
                     // altitude and world mode, and CreateProjectInThread restores the view from
                     // that main map. Maps is inserted first in GetProjectExFromMaps, which makes
                     // this item the first of its window.
-                    if (datatype == EnumsConsts.eDatatypes.Maps && pos == 0) // restore last (map or project) position
+                    if (datatype == EnumsConsts.eDatatypes.Map && pos == 0) // restore last (map or project) position
                     {
                         projectitem.Coordinate = control._mapControlQvm3.Center;
                         projectitem.Alt = control._mapControlQvm3.AltWorld;
@@ -530,7 +530,7 @@ namespace BelviVo.UI.Maps
                     {
                         switch (markex01.Datatype)
                         {
-                            case EnumsConsts.eDatatypes.Maps:
+                            case EnumsConsts.eDatatypes.Map:
                                 await Dialogs.ShowInMap.ShowAsync(new Selection(markex01));
                                 break;
                             default:

@@ -293,7 +293,7 @@ namespace BelviVo.UI.Xplorer
                     , new Column(Type.CommentColumn, false)
                 }},
 
-                {EnumsConsts.eDatatypes.TrackPoint, new List<Column> {
+                {EnumsConsts.eDatatypes.Trackpoint, new List<Column> {
                     new Column(Type.StyleColumn, true)
                     , new Column(Type.LabelColumn, true)
                     , new Column(Type.AltitudeColumn, false)
@@ -353,7 +353,7 @@ namespace BelviVo.UI.Xplorer
                     , new Column(Type.CommentColumn, false)
                 }},
 
-                {EnumsConsts.eDatatypes.ProjItem, new List<Column> {
+                {EnumsConsts.eDatatypes.ProjectItem, new List<Column> {
                     new Column(Type.IconNameColumn, true)
                     , new Column(Type.ProjItemMapPos, true)               
                     , new Column(Type.CommentColumn, true)
@@ -391,11 +391,11 @@ namespace BelviVo.UI.Xplorer
                 // TrackPoint, ProjItem, TrackData, Waypoint, FigurePhoto, Track and Route are
                 // checked here. When the default list of any other kind gains or loses a column,
                 // saved lists of that kind keep their old length.
-                if (UserColumns.ContainsKey(EnumsConsts.eDatatypes.TrackPoint) && UserColumns[EnumsConsts.eDatatypes.TrackPoint].Count != _defaults[EnumsConsts.eDatatypes.TrackPoint].Count)
-                    UserColumns.Remove(EnumsConsts.eDatatypes.TrackPoint);
+                if (UserColumns.ContainsKey(EnumsConsts.eDatatypes.Trackpoint) && UserColumns[EnumsConsts.eDatatypes.Trackpoint].Count != _defaults[EnumsConsts.eDatatypes.Trackpoint].Count)
+                    UserColumns.Remove(EnumsConsts.eDatatypes.Trackpoint);
 
-                if (UserColumns.ContainsKey(EnumsConsts.eDatatypes.ProjItem) && UserColumns[EnumsConsts.eDatatypes.ProjItem].Count != _defaults[EnumsConsts.eDatatypes.ProjItem].Count)
-                    UserColumns.Remove(EnumsConsts.eDatatypes.ProjItem);
+                if (UserColumns.ContainsKey(EnumsConsts.eDatatypes.ProjectItem) && UserColumns[EnumsConsts.eDatatypes.ProjectItem].Count != _defaults[EnumsConsts.eDatatypes.ProjectItem].Count)
+                    UserColumns.Remove(EnumsConsts.eDatatypes.ProjectItem);
 
                 if (UserColumns.ContainsKey(EnumsConsts.eDatatypes.TrackData) && UserColumns[EnumsConsts.eDatatypes.TrackData].Count != _defaults[EnumsConsts.eDatatypes.TrackData].Count)
                     UserColumns.Remove(EnumsConsts.eDatatypes.TrackData);

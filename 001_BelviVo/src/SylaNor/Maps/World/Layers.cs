@@ -97,7 +97,7 @@ namespace SylaNor.Maps.World
 
             // The base map is only recomputed when a map layer is added; adding other layers
             // leaves Basemap and Dems unchanged.
-            if (layer.MarkEx.Datatype == EnumsConsts.eDatatypes.Maps)
+            if (layer.MarkEx.Datatype == EnumsConsts.eDatatypes.Map)
                 fillBaseLayer();
         }
 
@@ -112,7 +112,7 @@ namespace SylaNor.Maps.World
             clearCache();
             Insert(l, 0);
 
-            if (l.MarkEx.Datatype == EnumsConsts.eDatatypes.Maps)
+            if (l.MarkEx.Datatype == EnumsConsts.eDatatypes.Map)
                 fillBaseLayer();
         }
 

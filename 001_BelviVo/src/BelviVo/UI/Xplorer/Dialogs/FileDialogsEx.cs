@@ -221,7 +221,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             {
                 case EnumsConsts.eDatatypes.Databases:
                     return FileDialogPurpose.ImportDbs;
-                case EnumsConsts.eDatatypes.Maps:
+                case EnumsConsts.eDatatypes.Map:
                     return FileDialogPurpose.ImportMap;
                 case EnumsConsts.eDatatypes.Routes:
                 case EnumsConsts.eDatatypes.Tracks:
