@@ -37,7 +37,7 @@ namespace BelviVo.UI.Xplorer
 
         private void OnCalibrationChanged(LanraVia.Maps.Projection.CalibrationInfo calibrationinfo)
         {
-            _details.ValueChanged(true, true);
+            _details.afterChange(true, true);
             _caliChanged = true;
         }
 

@@ -67,7 +67,7 @@ namespace BelviVo.UI.Xplorer
             // Distinct values across the selection: one entry means all marks agree, two means the
             // checkbox shows a mixed state.
             var dotsarrows = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagSet(MarkStyleEx.MarkStyleFlags.ShowArrows)).Distinct().ToList();
-            _chkDirectionArrows.SetValues(dotsarrows);
+            _chkDirectionArrows.SetState(dotsarrows);
             _extraArrows.SetDetails(selection);
             // The extra arrow style is shown only when the checkbox has a definite true value; a
             // mixed selection hides it.
@@ -78,12 +78,12 @@ namespace BelviVo.UI.Xplorer
             {
                 // dots
                 var dots = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagSet(MarkStyleEx.MarkStyleFlags.ShowDots)).Distinct().ToList();
-                _chkTrpDots.SetValues(dots);
+                _chkTrpDots.SetState(dots);
                 _extraDots.SetDetails(selection);
                 _extraDots.IsEnabledOrVisible = _chkTrpDots.HasValue && _chkTrpDots.Value.Value;
 
                 var breaks = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagSet(MarkStyleEx.MarkStyleFlags.ShowBreaks)).Distinct().ToList();
-                _chkTrpBreaks.SetValues(breaks);
+                _chkTrpBreaks.SetState(breaks);
                 _extraBreaks.SetDetails(selection);
                 _extraBreaks.IsEnabledOrVisible = _chkTrpBreaks.HasValue && _chkTrpBreaks.Value.Value;
 

@@ -62,8 +62,8 @@ namespace BelviVo.UI.Xplorer
         {
             _drawingType = type;
             _style = style;
-            _size1.SetValue(style.Size1);
-            _size2.SetValue(style.Size2);
+            _size1.SetState(style.Size1);
+            _size2.SetState(style.Size2);
             _color1.Value = style.Color1;
             _color2.Value = style.Color2;
 

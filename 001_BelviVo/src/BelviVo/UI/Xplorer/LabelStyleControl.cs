@@ -83,13 +83,13 @@ namespace BelviVo.UI.Xplorer
 			// The checkbox shows "name visible", which is the inverse of the stored HideLabel
 			// flag.
 			var labels = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagNotSet(MarkStyleEx.MarkStyleFlags.HideLabel)).Distinct().ToList();
-			_chkShowName.SetValues(labels);
+			_chkShowName.SetState(labels);
             _extraFont.SetDetails(selection);
 
             if (_hasStats)
 			{
 				var stats = selection.Select(s => (s.Mark as IMarkStyle).MarkStyleEx.LabelStatsShow).Distinct().ToList();
-				_chkShowStatistics.SetValues(stats);
+				_chkShowStatistics.SetState(stats);
 
 				var flags = selection.Select(s => (s.Mark as IMarkStyle).MarkStyleEx.LabelStatsFlags).Distinct().ToList();
 				_statFlags.SetValues(flags);

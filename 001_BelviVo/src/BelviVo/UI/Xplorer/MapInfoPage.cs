@@ -40,10 +40,10 @@ namespace BelviVo.UI.Xplorer
 
                 _txtPath = new LabelTextbox(AppResources.TextDbFolder, "", wLabel);
 
-                _txtPath.OnNewValue += (w) => _details.TriggerChange(true, false);
+                _txtPath.OnNewValue += (w) => _details.afterChange(true, false);
 
                 _txtFile = new LabelTextbox(AppResources.MenuFile, "", wLabel);
-                _txtFile.OnNewValue += (w) => _details.TriggerChange(true, false);
+                _txtFile.OnNewValue += (w) => _details.afterChange(true, false);
 
                 _btnShowOnDisc = new LinkButton { Text = AppResources.TextShowOnDisc };
                 _btnShowOnDisc.Click += (s, e) => 
@@ -65,7 +65,7 @@ namespace BelviVo.UI.Xplorer
                 var row2 = StandardLayouts.StdLayoutV(_btnShowOnDisc, 0, new Padding(wLabel + 6, 0, 0, 0));
 
                 _txtUrl = new LabelTextbox(AppResources.MapUrlPattern1, "", wLabel);
-                _txtUrl.OnNewValue += (w) => _details.TriggerChange(true, false);
+                _txtUrl.OnNewValue += (w) => _details.afterChange(true, false);
 
                 _txtExtents = new LabelTextbox(AppResources.TextExtents, "", wLabel, isEditable: false);
 

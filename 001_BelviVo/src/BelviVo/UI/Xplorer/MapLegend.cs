@@ -85,7 +85,7 @@ namespace BelviVo.UI.Xplorer
             // SetValues gets one entry per distinct flag value, so a mixed selection yields two
             // values rather than one.
             if (enabled)
-                _showOnOpenCommand.SetValues(GetShowOnOpen(_details._selection));
+                _showOnOpenCommand.SetState(GetShowOnOpen(_details._selection));
             else
                 _showOnOpenCommand.SetValue(false);
         }

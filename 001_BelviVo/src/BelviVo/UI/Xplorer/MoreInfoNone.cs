@@ -80,7 +80,7 @@ namespace BelviVo.UI.Xplorer
                 return QvxApp.FileOperations.IsReadonly(m.Source);
             }).ToList().Distinct().ToList();
 
-            _chkReadonly.SetValues(readonlyvalues);
+            _chkReadonly.SetState(readonlyvalues);
 
             var vm = _details._selection.DestViewmodel;
             // When the destination cannot be used, its reason is shown under the controls.

@@ -32,7 +32,7 @@ namespace BelviVo.UI.Xplorer
 
       var w = 80;
       _txtCoordinate = new LabelCoordinatebox(AppResources.TextCoordinate, "", w, 170);
-      _txtCoordinate.OnNewValue += (s) => _details.RefreshCards(true);
+      _txtCoordinate.OnNewValue += (s) => _details.afterChange(true);
       layoutTable.Rows.Add(_txtCoordinate);
 
       // The flag checkbox depends on the datatype, so a panel built for one selection type must
@@ -40,13 +40,13 @@ namespace BelviVo.UI.Xplorer
       if (_details._selection.Datatype == EnumsConsts.eDatatypes.trackpoint)
       {
         _fp = new LabelCheckbox(Qv2Localizations.Attributes.GetAttribute(Qv2AttributeFlags.MarkIsTrackpointIsFirstInTrackpoints), w);
-        _fp.OnNewValue += (s) => _details.RefreshCards(true, true);
+        _fp.OnNewValue += (s) => _details.afterChange(true, true);
         layoutTable.Rows.Add(_fp);
       }
       else if (_details._selection.Datatype == EnumsConsts.eDatatypes.routepoint)
       {
         _garminShp = new LabelCheckbox(Qv2Localizations.Attributes.GetAttribute(Qv2AttributeFlags.MarkIsSpecialRouteIntermediatePoint), w);
-        _garminShp.OnNewValue += (s) => _details.RefreshCards(true, true);
+        _garminShp.OnNewValue += (s) => _details.afterChange(true, true);
         layoutTable.Rows.Add(_garminShp);
       }
 
@@ -60,11 +60,11 @@ namespace BelviVo.UI.Xplorer
         if (hasChanged)
         {
           this.Refresh();
-          _details.RefreshCards(true, true);
+          _details.afterChange(true, true);
         }
       };
       _txtAlt = new LabelTextbox(AppResources.ParameterAlt, "", w, 70);
-      _txtAlt.OnNewValue += (s) => _details.RefreshCards(true);
+      _txtAlt.OnNewValue += (s) => _details.afterChange(true);
       layoutTable.Rows.Add(StandardLayouts.StdLayoutV(_txtAlt, elevationonlineButton));
 
       _syncGeoJpg = new LabelCheckbox(Qv2Localizations.Attributes.GetAttribute(Qv2AttributeFlags.MarkSyncGeoJpgWithMap), w);
@@ -72,7 +72,7 @@ namespace BelviVo.UI.Xplorer
       // hidden.
       _syncGeoJpg.Visible = false;
       _syncGeoJpg.ToolTip = "";
-      _syncGeoJpg.OnNewValue += (s) => _details.RefreshCards(true, true);
+      _syncGeoJpg.OnNewValue += (s) => _details.afterChange(true, true);
       layoutTable.Rows.Add(_syncGeoJpg);
 
       Content = layoutTable;
@@ -223,7 +223,7 @@ namespace BelviVo.UI.Xplorer
       if (_isFtp == true)
       {
         _params = new FtpConnectionParameter();
-        _params.OnNewValue += (pl) => details.RefreshCards(true, true);
+        _params.OnNewValue += (pl) => details.afterChange(true, true);
         layoutTable.Rows.Add(_params);
       }
 

@@ -114,7 +114,7 @@ namespace BelviVo.UI.Xplorer
 
         void OnChkValueChanged(Control sender)
         {
-            _details.ValueChanged(true, true);
+            _details.afterChange(true, true);
         }
 
         internal override void LazyLoad()
@@ -127,17 +127,17 @@ namespace BelviVo.UI.Xplorer
 
         private void OnPositionChanged(Control sender)
         {
-            _details.ValueChanged(true, true);
+            _details.afterChange(true, true);
         }
 
         void OnNameChanged(string text)
         {
-            _details.ValueChanged(true, true);
+            _details.afterChange(true, true);
         }
 
         private void OnPoiGroupChanged(LanraVia.Cyterix.PoiGroup sender)
         {
-            _details.ValueChanged(true, true);
+            _details.afterChange(true, true);
         }
 
         public void Refresh()

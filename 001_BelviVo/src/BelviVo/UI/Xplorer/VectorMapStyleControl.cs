@@ -204,16 +204,16 @@ namespace BelviVo.UI.Xplorer {
                     transparenceColorPicker.Visible = true;
                 }
                 
-                stepperZoomoffset.SetValue(vs.ZoomOffset);
-                stepperZoomoffsetPois.SetValue(vs.ZoomOffsetPois);
+                stepperZoomoffset.SetState(vs.ZoomOffset);
+                stepperZoomoffsetPois.SetState(vs.ZoomOffsetPois);
                 // The slider uses 0..255 for transparency 0..1. For example, 0.5 gives 127 because
                 // of truncation.
                 sliderTransparency.SetValue((int)(vs.AreaTransparency * 255));
                 transparenceColorPicker.SetValues(new List<Tuple<bool, int>> { new Tuple<bool, int>(vs.DoReplaceColorTransparent, vs.ReplaceColorTransparent) });
-                stepperLevel.SetValue(_map.Layer);
-                stepperLineFactor.SetValue(Math.Round(vs.LineFactor, 1));
-                stepperIconFactor.SetValue(Math.Round(vs.IconFactor, 1));
-                stepperFontFactor.SetValue(Math.Round(vs.FontFactor, 1));
+                stepperLevel.SetState(_map.Layer);
+                stepperLineFactor.SetState(Math.Round(vs.LineFactor, 1));
+                stepperIconFactor.SetState(Math.Round(vs.IconFactor, 1));
+                stepperFontFactor.SetState(Math.Round(vs.FontFactor, 1));
                 chkMapsforgeRenderInternalPois.SetValue(vs.RenderMapsforgeInternalPois);
                 chkCyterixRenderAreasWhenOverlay.SetValue(vs.RenderAreasWhenOverlay);
 
