@@ -84,7 +84,7 @@ namespace BelviVo.Import
             {
                 var db = QvxApp.DatabaseFactory.AllDbs.Find(d => d.Name == device.MarkExFirstItem.Viewmodel.Name && !d.IsTemp);
                 var uid = new UID {Datatype = EnumsConsts.eDatatypes.Md4, Path = db.Path};
-                await QvxApp.XplorerManager.Active.TreeControl.hTh(uid, null, false);
+                await QvxApp.XplorerManager.Active.TreeControl.ExpandAndSelect(uid, null, false);
             }
         }
 

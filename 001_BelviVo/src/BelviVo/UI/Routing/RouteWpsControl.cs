@@ -387,7 +387,7 @@ namespace BelviVo.UI.Routing
             {
             // The undo backup is taken before any route is renamed, so that one undo restores all
             // of them.
-            QvxApp.UndoManager.Backup(_selection, WhatsChanging.Markup);
+            QvxApp.UndoManager.AddHistory(_selection, WhatsChanging.Markup);
             foreach (RouteEx route in _selection)
                 {
                 // A route whose first waypoint has no name keeps its current name. Otherwise it is

@@ -485,11 +485,11 @@ namespace BelviVo.UI.Xplorer
                         // Existing records record the undo point before saving; new records after,
                         // since until saved there is nothing to restore.
                         if (!isnew && !_selection.HasUndoPoint)
-                            QvxApp.UndoManager.AddPointBeforeChange(_selection, whatschanging, _actionAfterSave);
+                            QvxApp.UndoManager.AddHistory(_selection, whatschanging, _actionAfterSave);
                         bool saveAll = isnew || whatschanging == WhatsChanging.All;
                         _selection.Save(saveAll, DuplicateConflictsDialog.Ask);
                         if (isnew && !_selection.HasUndoPoint)
-                            QvxApp.UndoManager.AddPointBeforeChange(_selection, WhatsChanging.New, _actionAfterSave);
+                            QvxApp.UndoManager.AddHistory(_selection, WhatsChanging.New, _actionAfterSave);
                     });
                     if (isnew)
                         await QvxApp.CommandManager.UpdateAfterNew(_selection, false);
@@ -611,7 +611,7 @@ namespace BelviVo.UI.Xplorer
             {
                 getChanges(out WhatsChanging whatschanging);
                 if (!_selection.HasUndoPoint)
-                    QvxApp.UndoManager.AddPointBeforeChange(_selection, whatschanging, _actionAfterSave);
+                    QvxApp.UndoManager.AddHistory(_selection, whatschanging, _actionAfterSave);
                 _selection.Save(whatschanging == WhatsChanging.All);
                 await QvxApp.CommandManager.UpdateAfterChange(_selection, this, whatschanging);
             }

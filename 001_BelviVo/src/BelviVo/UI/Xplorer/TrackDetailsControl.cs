@@ -84,7 +84,7 @@ namespace BelviVo.UI.Xplorer
 
                     // The undo snapshot must be taken before CloseFpsAsync changes the features,
                     // otherwise undo would restore the already changed state.
-                    QvxApp.UndoManager.XSaveUndoIntelligently(_details._selection, LanraVia.Db.WhatsChanging.Features);
+                    QvxApp.UndoManager.AddHistory(_details._selection, LanraVia.Db.WhatsChanging.Features);
                     // Geometry is flagged only when the call returns a count above zero, i.e. when
                     // something was actually closed.
                     if (await LanraVia.Geo.TrackProzessor.CloseFpsAsync(_details._selection) > 0)
@@ -101,7 +101,7 @@ namespace BelviVo.UI.Xplorer
                 {
                     // The snapshot is taken before the download. When the retrieval returns false,
                     // neither the geometry flag nor Refresh is run.
-                    QvxApp.UndoManager.XSaveUndoIntelligently(_details._selection, LanraVia.Db.WhatsChanging.Features);
+                    QvxApp.UndoManager.AddHistory(_details._selection, LanraVia.Db.WhatsChanging.Features);
 
                     if (await elevationonlineButton.RetrieveElevationsFromOnline(_details._selection))
                     {
@@ -155,7 +155,7 @@ namespace BelviVo.UI.Xplorer
                     _status.ReportProgress((sender as Button).Text + " " + _details._selection.ToString(), LanraVia.eReportStatus.Title);
                     // Unlike the other tools, the title is shown before the undo snapshot here.
                     // The snapshot still comes before the tracks are changed.
-                    QvxApp.UndoManager.XSaveUndoIntelligently(_details._selection, LanraVia.Db.WhatsChanging.Features);
+                    QvxApp.UndoManager.AddHistory(_details._selection, LanraVia.Db.WhatsChanging.Features);
 
                     if(await LanraVia.Geo.TrackProzessor.CalcSpeedCourse(_details._selection))
                     {
@@ -224,7 +224,7 @@ namespace BelviVo.UI.Xplorer
                         // other tools.
                         _status.ReportProgress(text + _details._selection.ToString(), LanraVia.eReportStatus.Title);
 
-                        QvxApp.UndoManager.XSaveUndoIntelligently(_details._selection, LanraVia.Db.WhatsChanging.Features);
+                        QvxApp.UndoManager.AddHistory(_details._selection, LanraVia.Db.WhatsChanging.Features);
                         // The selection is reduced whatever the outcome. Both stepper values are
                         // passed, and ReduceAsync decides which one the mode uses.
                         await LanraVia.Geo.TrackProzessor.ReduceAsync(_details._selection, reducemodePicker.SelectedItem, (int)pointsStepper.Value, (int)usermeterStepper.Value);

@@ -43,7 +43,7 @@ namespace BelviVo.UI.Xplorer
 			this.Content = _tree;
 		}
 
-        public async Task<bool> hTh(UID uid, IMarkEx selectinlist = null, bool expand = false)
+        public async Task<bool> ExpandAndSelect(UID uid, IMarkEx selectinlist = null, bool expand = false)
         {
             ListPresenterItem item = await _tree.GetListPresenterItemFromUID(uid, false, false);
             if (item != null)
@@ -101,7 +101,7 @@ namespace BelviVo.UI.Xplorer
 
 			await _xplorer.ListControl.UpdateDisplay(_tree.SelectedItem as ListPresenterTreeItem, _onceoffSelectInList);
 
-			// Cleared so that only the selection change set off by hTh applies the mark, not later
+			// Cleared so that only the selection change set off by ExpandAndSelect applies the mark, not later
 			// user clicks.
 			_onceoffSelectInList = null;
 			return false;  //nicht in die Liste wechseln
@@ -199,12 +199,12 @@ namespace BelviVo.UI.Xplorer
 				});
 		}
 
-		public async Task iT7(Selection selection)
+		public async Task Refresh(Selection selection)
 		{
-			await MTD(selection, false);
+			await Refresh(selection, false);
 		}
 
-		public async Task MTD(Selection selection, bool selectionisparentofnewdata)
+		public async Task Refresh(Selection selection, bool selectionisparentofnewdata)
 		{
 			foreach (IMarkEx markEx in selection)
 			{

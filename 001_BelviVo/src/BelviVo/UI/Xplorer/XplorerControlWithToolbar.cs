@@ -123,8 +123,8 @@ namespace BelviVo.UI.Xplorer
         {
             var parentselection = selection.Parent;
             await TreeControl.Refresh(parentselection, true);
-            if (!await ListControl.Refresh(selection, null, true))
-                await ListControl.Refresh(parentselection, null, true);
+            if (!await ListControl.RefreshList(selection, null, true))
+                await ListControl.RefreshList(parentselection, null, true);
         }
         /// <summary>
         /// Skipped for new, unsaved marks and when the change came from the tree itself; the
@@ -137,7 +137,7 @@ namespace BelviVo.UI.Xplorer
                 await Eto.Forms.Application.Instance.Invoke(async () =>
                 {
                     await TreeControl.Refresh(selection);
-                    await ListControl.Refresh(selection);
+                    await ListControl.RefreshList(selection);
                     if (control != DetailsControl)
                         DetailsControl.SetItem(selection);
                 });
@@ -152,13 +152,13 @@ namespace BelviVo.UI.Xplorer
                 await TreeControl.Refresh(selection, true);
             else
                 await TreeControl.Refresh(selection.Parent, true);
-            if (!await ListControl.Refresh(selection, null, false))
-                await ListControl.Refresh(selection.Parent, null, true);
+            if (!await ListControl.RefreshList(selection, null, false))
+                await ListControl.RefreshList(selection.Parent, null, true);
         }
 
         public async Task UpdateAfterUnitsChange()
         {
-            await ListControl.Refresh(Selection, null, true);
+            await ListControl.RefreshList(Selection, null, true);
         }
 
         /// <summary>
@@ -259,7 +259,7 @@ namespace BelviVo.UI.Xplorer
                         from
                     };
                     await TreeControl.Refresh(sel);
-                    await ListControl.Refresh(sel, null, true);
+                    await ListControl.RefreshList(sel, null, true);
                 }
             }
             catch (Exception) { }

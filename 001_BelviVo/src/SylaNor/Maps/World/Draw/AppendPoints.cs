@@ -228,7 +228,7 @@ namespace SylaNor.Maps.World.Draw
                             tr = _parent as TrackEx;
                             // The undo snapshot is taken before the insert, so undo returns the
                             // track to its state before this point.
-                            QvxApp.UndoManager.Add(tr, WhatsChanging.Points, AddPointCall);
+                            QvxApp.UndoManager.AddHistory(tr, WhatsChanging.Points, AddPointCall);
                             tr.InsertPoint(p, _insertIdx);
                             QvxApp.CommandManager.UpdateTrack(tr, false, false);
                         }
@@ -238,7 +238,7 @@ namespace SylaNor.Maps.World.Draw
 
                             magnet.ApplySnappedPoint(p);
 
-                            QvxApp.UndoManager.Add(_parent, WhatsChanging.Points, AddPointCall);
+                            QvxApp.UndoManager.AddHistory(_parent, WhatsChanging.Points, AddPointCall);
 
                             haschanged = (_parent as IMarkWithPointsEx).AddPoint(p, _insertIdx);
                             QvxApp.CommandManager.UpdateDrawing(_parent);
@@ -255,7 +255,7 @@ namespace SylaNor.Maps.World.Draw
                             magnet.ApplySnappedPoint(pr);
                             var rt = _parent as RouteEx;
 
-                            QvxApp.UndoManager.Add(rt, WhatsChanging.Points, AddPointCall);
+                            QvxApp.UndoManager.AddHistory(rt, WhatsChanging.Points, AddPointCall);
                             // For a roundtrip, the route is cleared, so it holds only the newly
                             // clicked point.
                             if (isrouteroundtrip) rt.ClearPoints();
@@ -275,7 +275,7 @@ namespace SylaNor.Maps.World.Draw
                             await wpx.Save(true);
                             // A new waypoint is saved first and then registered as a "New" undo
                             // entry, with no callback to re-target the parent.
-                            QvxApp.UndoManager.Add(wpx, WhatsChanging.New, null);
+                            QvxApp.UndoManager.AddHistory(wpx, WhatsChanging.New, null);
 
                             await QvxApp.CommandManager.UpdateAfterNew(new Selection(wpx), false);
 

@@ -103,7 +103,7 @@ namespace SylaNor.Maps.World.Draw
                     else if (_deletableObject is LanraVia.Db.WaypointEx)
                     {
                         var w = _deletableObject;
-                        BelviVo.QvxApp.UndoManager.SaveInUndoStack(w, LanraVia.Db.WhatsChanging.Deleted);
+                        BelviVo.QvxApp.UndoManager.AddHistory(w, LanraVia.Db.WhatsChanging.Deleted);
                         _ = await BelviVo.UI.Xplorer.Dialogs.Delete.DeleteWaypoint(w); 
                     }
                     else if (_deletableObject is LanraVia.Db.CalpointEx  calpoint)

@@ -125,7 +125,7 @@ namespace SylaNor.Maps.World.Draw
 					if (_cutObject is RouteWaypointEx && p is RouteEx)
 					{
 						CursorName = Translator.LibMap.Cursor_Wait;
-						QvxApp.UndoManager.StartBlock(p, WhatsChanging.Moving, null);
+						QvxApp.UndoManager.AddHistory(p, WhatsChanging.Moving, null);
 						newObject = TrackProzessor.Cut((RouteEx) p, (RouteWaypoint) _cutObject.Mark);
 						// Both halves of a route are optimised after the cut.
 						await QvxApp.CommandManager.Optimize(p, _manager.ReportProgress, true);
@@ -134,7 +134,7 @@ namespace SylaNor.Maps.World.Draw
 					else if (_cutObject is TrackpointEx && p is TrackEx)
 					{
 						CursorName = Translator.LibMap.Cursor_Wait;
-						QvxApp.UndoManager.StartBlock(p, WhatsChanging.Moving, null);
+						QvxApp.UndoManager.AddHistory(p, WhatsChanging.Moving, null);
 						newObject = TrackProzessor.Cut((TrackEx) p, (Trackpoint) _cutObject.Mark);
 						QvxApp.CommandManager.FixParent(p, false, true);
 					}
@@ -149,7 +149,7 @@ namespace SylaNor.Maps.World.Draw
 					QvxApp.MapsManager.Active.ShowInMap(new Selection(newObject), MapSettings.ShowInMapParameters.JustAddToMapCurrent);
 					// Undo therefore has two blocks: changes to the original, then the creation of
 					// the new part.
-					QvxApp.UndoManager.StartBlock(newObject, WhatsChanging.Created, null);
+					QvxApp.UndoManager.AddHistory(newObject, WhatsChanging.Created, null);
 					await QvxApp.CommandManager.UpdateAfterNew(new Selection(newObject), false);
 
 					CursorName = _defaultCursor;

@@ -205,7 +205,7 @@ namespace SylaNor.Maps.World.Draw
 
 						// The undo block for the surviving object is opened before the join
 						// changes it, so undo can restore its old points.
-						QvxApp.UndoManager.StartBlock(p1, WhatsChanging.Moving, null);
+						QvxApp.UndoManager.AddHistory(p1, WhatsChanging.Moving, null);
 						if (p1 is TrackEx)
 						{
 							TrackProzessor.JoinTracks((TrackEx) p1, (Trackpoint) mx1.Mark, (TrackEx) p2, (Trackpoint) mx2.Mark);
@@ -219,7 +219,7 @@ namespace SylaNor.Maps.World.Draw
 
 						// A second undo block records the deletion of p2, so undo can bring the
 						// removed object back as well.
-						QvxApp.UndoManager.StartBlock(p2, WhatsChanging.Deleted, null);
+						QvxApp.UndoManager.AddHistory(p2, WhatsChanging.Deleted, null);
 
 						// p2 is deleted only after its points are merged into p1, with no prompt.
 						await Delete.NeverAsk(p2, DeleteMode.ForceDelete);

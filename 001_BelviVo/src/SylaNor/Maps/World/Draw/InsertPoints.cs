@@ -139,13 +139,13 @@ namespace SylaNor.Maps.World.Draw
 
                     if(_insertableObject is LanraVia.Db.RouteEx route)
                     {
-                        BelviVo.QvxApp.UndoManager.SaveInUndoStack(route, LanraVia.Db.WhatsChanging.Changed);
+                        BelviVo.QvxApp.UndoManager.AddHistory(route, LanraVia.Db.WhatsChanging.Changed);
                         route.InsertNewStation((_movingObject.Mark as LanraVia.Db.RouteWaypoint)!, _insertIdx, true);
                         await BelviVo.QvxApp.CommandManager.UpdateRouteJob(route, _manager.ReportProgress, true);
                     }
                     else if (_insertableObject is LanraVia.Db.TrackEx track)
                     {
-                        BelviVo.QvxApp.UndoManager.SaveInUndoStack(track, LanraVia.Db.WhatsChanging.Changed);
+                        BelviVo.QvxApp.UndoManager.AddHistory(track, LanraVia.Db.WhatsChanging.Changed);
                         track.InsertPoint(_movingObject.Mark as LanraVia.Db.Trackpoint, _insertIdx);
                         BelviVo.QvxApp.CommandManager.UpdateTrackJob(track, false, false); 
                     }

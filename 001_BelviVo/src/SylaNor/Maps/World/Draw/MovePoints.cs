@@ -275,7 +275,7 @@ namespace SylaNor.Maps.World.Draw
                                 var parent = (_movingObject as IMarkPointEx).Parent;
 
                                 //copy it
-                                QvxApp.UndoManager.ToStack(parent, WhatsChanging.Geometry, null);
+                                QvxApp.UndoManager.AddHistory(parent, WhatsChanging.Geometry, null);
 
                                 //move it
                                 (_movingObject.Mark as IMarkPoint).Move(_newCoordinate);
@@ -289,7 +289,7 @@ namespace SylaNor.Maps.World.Draw
                                 var parent = (_movingObject as IMarkPointEx).Parent;
 
                                 //copy it
-                                QvxApp.UndoManager.ToStack(parent, WhatsChanging.Geometry, null);
+                                QvxApp.UndoManager.AddHistory(parent, WhatsChanging.Geometry, null);
 
                                 //move it
                                 (_movingObject.Mark as IMarkPoint).Move(_newCoordinate);
@@ -321,7 +321,7 @@ namespace SylaNor.Maps.World.Draw
                                 {
                                 // The single object is put on the undo stack, because nothing else
                                 // depends on it.
-                                QvxApp.UndoManager.ToStack(_movingObject, WhatsChanging.Geometry, null);
+                                QvxApp.UndoManager.AddHistory(_movingObject, WhatsChanging.Geometry, null);
 
                                 //waypoint is a simple point
                                 (_movingObject.Mark as IMarkPoint).Coordinate += _newCoordinate - rubberband.InitPoint;
