@@ -341,9 +341,9 @@ namespace BelviVo.UI.Xplorer
         public void UpdateToolbarSettings()
         {
             var settings = QvxApp.Settings.Toolbars;
-            _toolbar.UpdateVisibleInToolbars("Table", settings.XplorerDefault);
-            _toolbar.UpdateVisibleInToolbars("Table List", settings.XplorerDefault);
-            _toolbar.UpdateVisibleInToolbars("Data", settings.XplorerDefault);
+            _toolbar.SetToolbarButtonVisibility("Table", settings.XplorerDefault);
+            _toolbar.SetToolbarButtonVisibility("Table List", settings.XplorerDefault);
+            _toolbar.SetToolbarButtonVisibility("Data", settings.XplorerDefault);
         }
         void ConnectedCheckCommand_Click(object sender, EventArgs e)
         {
@@ -480,7 +480,7 @@ namespace BelviVo.UI.Xplorer
                         ImportCommand.Enabled = isallowedwrite;
                         ImportCommand.ToolTip = AppResources.FillDatabase + AppResources.DatabaseText + ".";
                         AddCommand.Enabled = true;
-                        AddCommand.MenuText = DbHelper.NewRecord(EnumsConsts.eDatatypes.DataBase) + ".";
+                        AddCommand.MenuText = DbHelper.NewRecord(EnumsConsts.eDatatypes.Database) + ".";
                     }
                     else if (Selection.IsSingleDatabase)
                     {
