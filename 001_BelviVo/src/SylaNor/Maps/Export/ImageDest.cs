@@ -73,7 +73,7 @@ namespace SylaNor.Maps.Export
                     // so offsets use the scaled width and height.
                     var img = image.Resize(pp.out_exportscale, true);
                     var dx = (x * img.Width) - firstPage.out_offset_x;
-                    var dy = (y * img.GetHeight()) - firstPage.out_offset_y;
+                    var dy = (y * img.Height) - firstPage.out_offset_y;
                     dest.Paste(img, (int)dx, (int)dy, false);
                 };
                 await mapcontrol.ExportMap(_parameter, false);

@@ -63,7 +63,7 @@ namespace SylaNor.Maps.Scene {
                 return null;
 
             int width = strings.Max(o => o.Width);
-            int lineHeight = strings.Max(o => o.GetHeight());
+            int lineHeight = strings.Max(o => o.Height);
             // Multi-line text gets one third extra line spacing. For example, a 30 px line height
             // becomes 40 px, and three lines need 120 px.
             if (strings.Count > 1)
@@ -284,11 +284,11 @@ namespace SylaNor.Maps.Scene {
             if (back?.Bitmap == null)
                 return front;
 
-            Img32 r = new Img32(back.Bitmap.Width, back.Bitmap.GetHeight());
+            Img32 r = new Img32(back.Bitmap.Width, back.Bitmap.Height);
             r.CopyFrom(back.Bitmap);
 
             int left2 = (back.Bitmap.Width - front.Bitmap.Width) / 2;
-            int top2 = (back.Bitmap.GetHeight() - front.Bitmap.GetHeight()) / 2;
+            int top2 = (back.Bitmap.Height - front.Bitmap.Height) / 2;
             r.AddFrame(front.Bitmap, left2, top2, false);
 
             BitmapEx bmp = front.Clone() as BitmapEx;

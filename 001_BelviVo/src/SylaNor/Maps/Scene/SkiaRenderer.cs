@@ -127,7 +127,7 @@ namespace SylaNor.Maps.Scene
             else
             {
                 var p = ToPixel(longitudeMittle, latitudeMiddle);
-                rect = SKRect.Create(p.X - thumb.Width / 2f + deltaX, p.Y - thumb.GetHeight() / 2f + deltaY, thumb.Width, thumb.GetHeight());
+                rect = SKRect.Create(p.X - thumb.Width / 2f + deltaX, p.Y - thumb.Height / 2f + deltaY, thumb.Width, thumb.Height);
             }
             lock (_lock)
                 _elements.Add(new SceneElementSK { Draworder = boxradius, Image = thumb, Point1 = new SKPoint(rect.Left, rect.Top), Points = new List<SKPoint[]> { new[] { new SKPoint(rect.Right, rect.Bottom) } } });
@@ -385,7 +385,7 @@ namespace SylaNor.Maps.Scene
 
         private static SKBitmap FromRaster(Bitmap32 image)
         {
-            var info = new SKImageInfo(image.Width, image.GetHeight(), SKColorType.Rgba8888, SKAlphaType.Unpremul);
+            var info = new SKImageInfo(image.Width, image.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
             var bitmap = new SKBitmap(info);
             var pixels = image.PixelBytesRGBA();
             Marshal.Copy(pixels, 0, bitmap.GetPixels(), Math.Min(pixels.Length, info.BytesSize));

@@ -110,7 +110,7 @@ namespace SylaNor.Maps.Source
                 // The tile is rendered at the size of the target graphics, so the image covers the
                 // scene one to one.
                 var quadrat = await GetImageTileNoCollapse(_tile, _tile.Level, graphics.Width, graphics.Height, cancellationtoken);
-                _scene.DrawBitmapSymbol(1, 0, 0, quadrat.Image.GetHeight(), quadrat.Image.Width, quadrat.Image, true);
+                _scene.DrawBitmapSymbol(1, 0, 0, quadrat.Image.Height, quadrat.Image.Width, quadrat.Image, true);
             }
         }
 
