@@ -152,9 +152,9 @@ public class MainWindow : Form
             Height = Height,
         };
 
-        // CollectLayoutFromControl takes the layout by ref and may replace it. The center choice
+        // SaveSplitterPositionsToSettings takes the layout by ref and may replace it. The center choice
         // is written after this call so the collect cannot overwrite it.
-        _mainLayout.CollectLayoutFromControl(ref _layout);
+        _mainLayout.SaveSplitterPositionsToSettings(ref _layout);
 
         _layout.CenterMapOrDb = _centerMapOrDb;
         QvxApp.Settings.MainWindowLayout = _layout;
@@ -580,7 +580,7 @@ public class MainWindow : Form
             if (_isReady)
                 QvxApp.MapsManager.SuspendRendering(eRenderLoopFlags.RenderSuspendTillNextResize);
 
-            var mcp = _mainLayout.MultiControlPanelOfControl(position);
+            var mcp = _mainLayout.GetPanelFromPosition(position);
             mcp.Visible = visible;
 
             if (visible)
@@ -779,13 +779,13 @@ public class MainWindow : Form
 
                 if (_fullscreen)
                 {
-                    beforefullscreenvisibles = _mainLayout.CollectVisibles();
+                    beforefullscreenvisibles = _mainLayout.GetVisibilityFlags();
 
                     // The map panel is shown first so the one panel left visible by the list below
                     // has its content. The menu, toolbar and status bar are hidden separately
                     // because they are not part of the splitter layout.
                     ShowPanel(MainWindowLayoutPosition.CenterRight, nameof(MapControlWithToolbar), true);
-                    _mainLayout.SetVisibles(new List<bool>
+                    _mainLayout.Init(new List<bool>
                     {
                         false,
                         false,
@@ -812,7 +812,7 @@ public class MainWindow : Form
 
                     Menu = _mainMenu;
 
-                    _mainLayout.SetVisibles(beforefullscreenvisibles);
+                    _mainLayout.Init(beforefullscreenvisibles);
                     // Index 5 reads the window-state flag appended after the layout visibles. This
                     // holds only while CollectVisibles returns five entries, the same count as the
                     // list passed to SetVisibles on entry.
