@@ -590,12 +590,12 @@ public class MainWindow : Form
                     // Search and project manager are added as selectable instances. The matching
                     // check button is set here so it mirrors a panel that was opened by the layout
                     // restore or by code rather than by the button.
-                    mcp.AddClassInstanceAndSelect(MultiSearchControl.InstanceCreate, int.MaxValue);
+                    mcp.CacheAdd(MultiSearchControl.InstanceCreate, int.MaxValue);
                     SearchCheckButton.PseudoPressed(true);
                 }
                 else if (typeOfContent == nameof(ProjectManagerControl))
                 {
-                    mcp.AddClassInstanceAndSelect(ProjectManagerControl.InstanceCreate, int.MaxValue);
+                    mcp.CacheAdd(ProjectManagerControl.InstanceCreate, int.MaxValue);
                     ProjectManagerCheckButton.PseudoPressed(true);
                 }
                 else if (typeOfContent == nameof(RoutePlanningControl))
@@ -643,7 +643,7 @@ public class MainWindow : Form
             }
             else if (typeOfContent != nameof(MapControlWithToolbar) && typeOfContent != nameof(XplorerControlWithToolbar))
             {
-                mcp.RemoveClassInstance(typeOfContent);
+                mcp.RemoveControl(typeOfContent);
             }
 
             // This runs after every show or hide so the splitters match the new set of visible
