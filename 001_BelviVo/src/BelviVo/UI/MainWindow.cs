@@ -681,7 +681,7 @@ public class MainWindow : Form
             DownloadPackageCommand = new StatusButtonEx(async (s, e) => await BelviVo.Packages.DownloadControl.View())
             {
                 Text = AppResources.PackageDownload + AppResources.More,
-                Image = IconFactory.GetIcon("download", 0, 2),
+                Image = IconFactory.GetToolbarIcon("download", 0, 2),
                 ToolbarGroup = ToolbarSettings.Group1Planning,
                 Allowed = FeatureFlags.DownloadMaps
             };
@@ -689,7 +689,7 @@ public class MainWindow : Form
             SettingsCommand = new StatusButtonEx((s, e) => MainSettings.ShowDialog(MainSettings.InitTab.Default))
             {
                 Text = AppResources.MainSettingsPageTitle + AppResources.More,
-                Image = IconFactory.GetIcon("settings", 0, 2),
+                Image = IconFactory.GetToolbarIcon("settings", 0, 2),
                 ToolbarGroup = ToolbarSettings.Group9Settings,
                 AllowedInitially = FeatureFlags.OnlyQvNotEr,
                 Shortcut = Keys.Application | Keys.Comma
@@ -698,14 +698,14 @@ public class MainWindow : Form
             AccountSettingsCommand = new StatusButtonEx((s, e) => AccountActions.ShowAccount())
             {
                 Text = AppResources.TextAccount + AppResources.More,
-                Image = IconFactory.GetIcon("account", 0, 2)
+                Image = IconFactory.GetToolbarIcon("account", 0, 2)
             };
 
             LayoutDbMapCommand = new StatusButtonEx(LayoutDbMapExecuted)
             {
                 Text = $"{AppResources.TextDb}/{AppResources.MapPageTitle}",
                 Shortcut = CommandManager.ControlKey | Keys.Shift | Keys.A,
-                Image = IconFactory.GetIcon("image.layoutLMapR.jpg", 0, 2),
+                Image = IconFactory.GetToolbarIcon("image.layoutLMapR.jpg", 0, 2),
                 ToolbarGroup = ToolbarSettings.GroupA1Windows
             };
 
@@ -713,7 +713,7 @@ public class MainWindow : Form
             {
                 Text = $"{AppResources.MapPageTitle}",
                 Shortcut = CommandManager.ControlKey | Keys.Shift | Keys.M,
-                Image = IconFactory.GetIcon("image.layoutLr.jpg", 0, 2),
+                Image = IconFactory.GetToolbarIcon("image.layoutLr.jpg", 0, 2),
                 ToolbarGroup = ToolbarSettings.GroupA1Windows
             };
 
@@ -727,7 +727,7 @@ public class MainWindow : Form
             {
                 Text = $"{AppResources.TextDb}",
                 Shortcut = CommandManager.ControlKey | Keys.Shift | Keys.X,
-                Image = IconFactory.GetIcon("image.layoutLr.jpg", 0, 2),
+                Image = IconFactory.GetToolbarIcon("image.layoutLr.jpg", 0, 2),
                 ToolbarGroup = ToolbarSettings.GroupA1Windows
             };
 

@@ -266,7 +266,7 @@ namespace BelviVo.UI.Maps
 			this.SaveCursorCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.SaveCursorCommand_Click))
 			{
 				Text = AppResources.AppBarSaveText + ": {0}",
-				Image = IconFactory.GetIcon("S4Z", 0, 2),
+				Image = IconFactory.GetToolbarIcon("S4Z", 0, 2),
 				ToolbarGroup = "CdF",
 				AllowedInitially = LicenseFeatures.EditInMap
 			};
@@ -277,50 +277,50 @@ namespace BelviVo.UI.Maps
 			StatusButtonEx zoomSelection = new StatusButtonEx(new EventHandler<EventArgs>(this.ZoomSelection_Click))
 			{
 				ToolTip = "A4N" + AppResources.TextWindowSelection,
-				Image = IconFactory.GetIcon("m4G", 0, 2),
+				Image = IconFactory.GetToolbarIcon("m4G", 0, 2),
 				ToolbarGroup = "I4k"
 			};
 			StatusButtonEx zoomOriginal = new StatusButtonEx(new EventHandler<EventArgs>(this.ZoomOriginal_Click))
 			{
 				ToolTip = AppResources.ZoomOriginal + "\u0383",
-				Image = IconFactory.GetIcon("S4x", 0, 2),
+				Image = IconFactory.GetToolbarIcon("S4x", 0, 2),
 				ToolbarGroup = "I4k"
 			};
 			StatusButtonEx zoomIn = new StatusButtonEx(new EventHandler<EventArgs>(this.ZoomIn_Click))
 			{
 				ToolTip = AppResources.ZoomIn + ": LU3n",
-				Image = IconFactory.GetIcon("C4-", 0, 2),
+				Image = IconFactory.GetToolbarIcon("C4-", 0, 2),
 				ToolbarGroup = "I4k"
 			};
 			StatusButtonEx zoomOut = new StatusButtonEx(new EventHandler<EventArgs>(this.ZoomOut_Click))
 			{
 				ToolTip = AppResources.ZoomIn + ": WC3n",
-				Image = IconFactory.GetIcon("m4f", 0, 2),
+				Image = IconFactory.GetToolbarIcon("m4f", 0, 2),
 				ToolbarGroup = "I4k"
 			};
 			StatusButtonEx zoomMap = new StatusButtonEx(new EventHandler<EventArgs>(this.ZoomMap_Click))
 			{
 				ToolTip = AppResources.ZoomMap + "b4v",
-				Image = IconFactory.GetIcon("S4i", 0, 2),
+				Image = IconFactory.GetToolbarIcon("S4i", 0, 2),
 				ToolbarGroup = "I4k"
 			};
 			StatusButtonEx zoomMarks = new StatusButtonEx(new EventHandler<EventArgs>(this.ZoomMarks_Click))
 			{
 				ToolTip = AppResources.ZoomMarks + ": i4y",
-				Image = IconFactory.GetIcon("F4q", 0, 2),
+				Image = IconFactory.GetToolbarIcon("F4q", 0, 2),
 				ToolbarGroup = "I4k"
 			};
 			StatusButtonEx layers = new StatusButtonEx(new EventHandler<EventArgs>(this.Layers_Click))
 			{
 				ToolTip = "E4Q",
-				Image = IconFactory.GetIcon("v4o", 0, 2),
+				Image = IconFactory.GetToolbarIcon("v4o", 0, 2),
 				ToolbarGroup = "v4j",
 				AllowedInitially = LicenseFeatures.OnlyQvNotEr
 			};
 			StatusButtonEx more = new StatusButtonEx(new EventHandler<EventArgs>(this.More_Click))
 			{
 				ToolTip = "q4M",
-				Image = IconFactory.GetIcon("U2-v1-XF.svgc", 0, 2),
+				Image = IconFactory.GetToolbarIcon("U2-v1-XF.svgc", 0, 2),
 				ToolbarGroup = "v4j",
 				AllowedInitially = LicenseFeatures.OnlyQvNotEr
 			};
@@ -336,7 +336,7 @@ namespace BelviVo.UI.Maps
 			StatusButtonEx recentItems = new StatusButtonEx(new EventHandler<EventArgs>(this.RecentItems_Click))
 			{
 				Text = AppResources.RecentItems + ": wy0",
-				Image = IconFactory.GetIcon("t4r", 0, 2),
+				Image = IconFactory.GetToolbarIcon("t4r", 0, 2),
 				ToolbarGroup = "y4X",
 				AllowedInitially = LicenseFeatures.OnlyQvNotEr
 			};
@@ -345,20 +345,20 @@ namespace BelviVo.UI.Maps
 				Text = QvLoc.Resources.Resources7.r3426 + ": wy0",
 				ToolTip = QvLoc.Resources.Resources7.r3426 + ": H4C",
 				Shortcut = Keys.F5,
-				Image = IconFactory.GetIcon("F4H", 0, 2),
+				Image = IconFactory.GetToolbarIcon("F4H", 0, 2),
 				ToolbarGroup = "y4X"
 			};
 			StatusButtonEx setCursorAllMaps = new StatusButtonEx(new EventHandler<EventArgs>(this.SetCursorAllMaps_Click))
 			{
 				Text = AppResources.CursorSetAllMaps,
-				Image = IconFactory.GetIcon("K4Q", 0, 2),
+				Image = IconFactory.GetToolbarIcon("K4Q", 0, 2),
 				ToolbarGroup = "d4-",
 				AllowedInitially = LicenseFeatures.OnlyQvNotEr
 			};
 			StatusButtonEx copyMarksAllMaps = new StatusButtonEx(new EventHandler<EventArgs>(this.CopyMarksAllMaps_Click))
 			{
 				Text = QvLoc.Resources.Resources7.r0143,
-				Image = IconFactory.GetIcon("f4e", 0, 2),
+				Image = IconFactory.GetToolbarIcon("f4e", 0, 2),
 				ToolbarGroup = "d4-",
 				AllowedInitially = LicenseFeatures.OnlyQvNotEr
 			};

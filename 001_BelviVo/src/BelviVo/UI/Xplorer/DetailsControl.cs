@@ -651,7 +651,7 @@ namespace BelviVo.UI.Xplorer
             // Distinct values let the name and rating controls show a mixed state when the records
             // differ.
             var names = _selection.Select(s => s.Mark.Name).Distinct().ToList();
-            _txtName.SetValues(names);
+            _txtName.SetListValues(names);
 
             var rats = _selection.Select(s => s.Mark.Rating).Distinct().ToList();
             _ratingControl.SetValues(rats);

@@ -131,15 +131,15 @@ namespace BelviVo.UI.Xplorer
                     // Distinct values let one box show a shared value or several differing ones
                     // across the selection.
                     var urls = _details._selection.Select(s => Path.GetDirectoryName((s.Mark as MapItem).Url)).Distinct().ToList();
-                    _txtPath.SetItems(urls);
+                    _txtPath.SetListValues(urls);
 
                     var files = _details._selection.Select(s => Path.GetFileName((s.Mark as MapItem).Url)).Distinct().ToList();
-                    _txtFile.SetItems(files);
+                    _txtFile.SetListValues(files);
                 }
                 else
                 {
                     var urls = _details._selection.Select(s => (s.Mark as MapItem).Url).Distinct().ToList();
-                    _txtUrl.SetItems(urls);
+                    _txtUrl.SetListValues(urls);
                 }
 
                 var scales = _details._selection.Select(s => (double)(s.Mark as MapItem).Scale).Distinct().ToList();
@@ -151,7 +151,7 @@ namespace BelviVo.UI.Xplorer
 
             // The extents come from Area(0) and are read-only here.
             var extentslist = (from s in _details._selection select (s.Mark as MapItem).Area(0).ToStringInfo).Distinct().ToList();
-            _txtExtents.SetItems(extentslist);
+            _txtExtents.SetListValues(extentslist);
         }
 
         /// <summary>

@@ -86,19 +86,19 @@ namespace BelviVo.UI.Xplorer
       _txtCoordinate.SetValue(coordinates);
 
       var alts = _details._selection.Select((s) => Units.ToStringAlt(((IMarkPoint)s.Mark).Alt)).Distinct().ToList();
-      _txtAlt.SetValue(alts);
+      _txtAlt.SetListValues(alts);
 
       // At most one of _fp and _garminShp exists, chosen by the selection's datatype in the
       // constructor.
       if (_fp != null)
       {
         var fps = _details._selection.Select((s) => ((Trackpoint)s.Mark).Fp).Distinct().ToList();
-        _fp.SetChecked(fps);
+        _fp.SetState(fps);
       }
       else if (_garminShp != null)
       {
         var gshps = _details._selection.Select((s) => ((RouteWaypoint)s.Mark).IsIntermediatePoint).Distinct().ToList();
-        _garminShp.SetChecked(gshps);
+        _garminShp.SetState(gshps);
       }
 
       if (_details._selection.HasJpgLinks)
@@ -107,7 +107,7 @@ namespace BelviVo.UI.Xplorer
         // Flag 8192 is the photo-sync flag that SaveChanges writes, so the checkbox shows the same
         // bit it edits.
         var syncWithImage = _details._selection.Select((s) => HelperX.IsFlagSet(s.Mark.Flags, 8192)).Distinct().ToList();
-        _syncGeoJpg.SetChecked(syncWithImage);
+        _syncGeoJpg.SetState(syncWithImage);
       }
       else
         _syncGeoJpg.Visible = false;

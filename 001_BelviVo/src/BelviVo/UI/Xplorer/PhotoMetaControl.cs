@@ -40,15 +40,15 @@ namespace BelviVo.UI.Xplorer
         {
             // Links and new text mark the details dirty with the second flag set; plain value
             // edits pass false.
-            _details.Rkv(true, true);
+            _details.afterChange(true, true);
         }
         void onNewText(TextControl c)
         {
-            _details.Rkv(true, true);
+            _details.afterChange(true, true);
         }
         void onValueChanged(TextControl c)
         {
-            _details.Rkv(true, false);
+            _details.afterChange(true, false);
         }
 
         List<Command> IDetails.ToolbarCommands
@@ -76,19 +76,19 @@ namespace BelviVo.UI.Xplorer
                 Select(s => (s.Mark as Photo).Path).
                 Distinct().ToList();
 
-            txtPath.H96(paths);
+            txtPath.SetListValues(paths);
 
             List<string> files = _details._selection.
                 Select(s => (s.Mark as Photo).Filename).
                 Distinct().ToList();
 
-            txtFile.H96(files);
+            txtFile.SetListValues(files);
 
             List<string> tags = _details._selection.
                Select(s => (s.Mark as Photo).Tags).
                Distinct().ToList();
 
-            txtTags.H96(tags);
+            txtTags.SetListValues(tags);
 
             // EXIF data is loaded on demand and must be present before it is read below.
             _details._selection.MakeSureExif();
@@ -97,7 +97,7 @@ namespace BelviVo.UI.Xplorer
                 .Select(s => (s.Mark as Photo).Exif)
                 .Distinct().ToList();
 
-            txtExif.H96(exif);
+            txtExif.SetListValues(exif);
         }
 
         public void SaveChanges(ref WhatsChanging ct)

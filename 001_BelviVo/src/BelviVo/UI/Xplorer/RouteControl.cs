@@ -66,7 +66,7 @@ namespace BelviVo.UI.Xplorer
 				if (r.NeedRecalc)
 					await CalculateRoute(r);
 			}
-			_details.SelectionModified(true, true);
+			_details.afterChange(true, true);
 			_recalcButton.Enabled = !_chkAutorecalc.Value.Value;
 		}
 
@@ -111,7 +111,7 @@ namespace BelviVo.UI.Xplorer
 				r.AutoCalcRoute=_chkAutorecalc.Value.Value;
 			}
 			if (recalculated)
-				_details.SelectionModified(true, true);
+				_details.afterChange(true, true);
 		}
 
 		internal async Task DoCalculateRoute(bool force = false)
@@ -132,7 +132,7 @@ namespace BelviVo.UI.Xplorer
 			}
 			if (recalculated)
 			{
-				_details.SelectionModified(true, true);
+				_details.afterChange(true, true);
 				// With several routes selected, the joined summary shown in the status must be
 				// rebuilt.
 				if (_details._selection.Count>1)
@@ -203,7 +203,7 @@ namespace BelviVo.UI.Xplorer
 					{
 						((rbs.SelectedValue as ListItem).Tag as RouteEx).SetAlternativeRoute(rbs.SelectedIndex);
 						_geometryChanged=true;
-						_details.SelectionModified(true, true);
+						_details.afterChange(true, true);
 					};
 				// Setting the index raises SelectedIndexChanged, so the first alternative is
 				// applied and the geometry is flagged as changed straight away.

@@ -151,25 +151,25 @@ namespace BelviVo.UI.Xplorer
             btnDownloadTrack.Enabled = _details._selection.IsSingle;
 
             // Each checkbox gets the distinct values across the selection: one value when all
-            // items agree, both when they differ, which AssignValues can show as mixed.
+            // items agree, both when they differ, which SetState can show as mixed.
             var flagss = _details._selection.Select(s => HelperX.IsFlagSet(s.Mark.Flags, 8)).Distinct().ToList();
             // Mask 8 holds the centre-on-new-position option; the same masks must be used in
             // SaveChanges.
-            chkCenter.AssignValues(flagss);
+            chkCenter.SetState(flagss);
 
             flagss = _details._selection.Select(s => HelperX.IsFlagSet(s.Mark.Flags, 131072)).Distinct().ToList();
-            chkSayName.AssignValues(flagss);
+            chkSayName.SetState(flagss);
 
             flagss = _details._selection.Select(s => HelperX.IsFlagSet(s.Mark.Flags, 4)).Distinct().ToList();
-            chkSavetracklog.AssignValues(flagss);
+            chkSavetracklog.SetState(flagss);
 
             flagss = _details._selection.Select(s => HelperX.IsFlagSet(s.Mark.Flags, 524288)).Distinct().ToList();
-            chkSpeed.AssignValues(flagss);
+            chkSpeed.SetState(flagss);
 
             // Cast assumes every selected mark is a Waypoint; another type makes this a null
             // access.
             var txt = _details._selection.Select(s => (s.Mark as Waypoint).SharedStatus).Distinct().ToList();
-            txtInfo.AssignValues(txt);
+            txtInfo.SetListValues(txt);
 
         }
 
