@@ -127,9 +127,9 @@ using BelviVo.UI.Controls;
             // Distinct leaves one entry when every item agrees; more entries mean mixed values for
             // the picker to show.
             var col = sel.Select(s => (s.Mark as IMarkStyle).GetColorAndUse(1)).ToList().Distinct().ToList();
-            _color1.LoadData(col);
+            _color1.Init(col);
             col = sel.Select(s => (s.Mark as IMarkStyle).GetColorAndUse(2)).ToList().Distinct().ToList();
-            _color2.LoadData(col);
+            _color2.Init(col);
 
 
             if (_hasDataColors)

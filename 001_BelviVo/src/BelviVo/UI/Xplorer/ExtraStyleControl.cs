@@ -92,18 +92,18 @@ namespace BelviVo.UI.Xplorer
                 // Durations are widened to double for the stepper. Saving truncates them back to
                 // int.
                 var vals = sel.Select(s => (double)(GetExtra(s) as MarkStyleEx.BreaksStyle).Duration).ToList().Distinct().ToList();
-                _breakDurationMin.LoadData(vals);
+                _breakDurationMin.SetState(vals);
                 vals = sel.Select(s => (double)(GetExtra(s) as MarkStyleEx.BreaksStyle).DurationMax).ToList().Distinct().ToList();
-                _breakDurationMax.LoadData(vals);
+                _breakDurationMax.SetState(vals);
                 var vals3 = sel.Select(s => (GetExtra(s) as MarkStyleEx.BreaksStyle).Unit).ToList().Distinct().ToList();
                 _unitPicker.LoadData(vals3);
             }
             var val = sel.Select(s => (double)GetExtra(s).MarkStyle.Size1).ToList().Distinct().ToList();
-            _size1.LoadData(val);
+            _size1.SetState(val);
             var col = sel.Select(s => GetExtra(s).MarkStyle.GetColorAndUse(1)).ToList().Distinct().ToList();
-            _color1.LoadData(col);
+            _color1.Init(col);
             col = sel.Select(s => GetExtra(s).MarkStyle.GetColorAndUse(2)).ToList().Distinct().ToList();
-            _color2.LoadData(col);
+            _color2.Init(col);
         }
 
         /// <summary>

@@ -143,11 +143,11 @@ namespace BelviVo.UI.Xplorer
                 }
 
                 var scales = _details._selection.Select(s => (double)(s.Mark as MapItem).Scale).Distinct().ToList();
-                _stepperScale.SetItems(scales);
+                _stepperScale.SetState(scales);
             }
 
             var maxZooms = _details._selection.Select(s => (double)(s.Mark as MapItem).MaxZoomLevel).Distinct().ToList();
-            _stepperMaxlevel.SetItems(maxZooms);
+            _stepperMaxlevel.SetState(maxZooms);
 
             // The extents come from Area(0) and are read-only here.
             var extentslist = (from s in _details._selection select (s.Mark as MapItem).Area(0).ToStringInfo).Distinct().ToList();

@@ -82,7 +82,7 @@ namespace BelviVo.UI.Xplorer {
             }
 
             var sizes = sel.Select(s => (double)(s.Mark as IMarkStyle).Size1).Distinct().ToList();
-            _size1.SetValues(sizes);
+            _size1.SetState(sizes);
 
             _colorsControl.RefreshControls(sel);
             _labelStyleControl.Refresh(sel);

@@ -209,7 +209,7 @@ namespace BelviVo.UI.Xplorer {
                 // The slider uses 0..255 for transparency 0..1. For example, 0.5 gives 127 because
                 // of truncation.
                 sliderTransparency.SetValue((int)(vs.AreaTransparency * 255));
-                transparenceColorPicker.SetValues(new List<Tuple<bool, int>> { new Tuple<bool, int>(vs.DoReplaceColorTransparent, vs.ReplaceColorTransparent) });
+                transparenceColorPicker.Init(new List<Tuple<bool, int>> { new Tuple<bool, int>(vs.DoReplaceColorTransparent, vs.ReplaceColorTransparent) });
                 stepperLevel.SetState(_map.Layer);
                 stepperLineFactor.SetState(Math.Round(vs.LineFactor, 1));
                 stepperIconFactor.SetState(Math.Round(vs.IconFactor, 1));
