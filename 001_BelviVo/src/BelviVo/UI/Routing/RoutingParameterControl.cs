@@ -365,7 +365,7 @@ namespace BelviVo.UI.Routing
                     {
                         // The engine entry is picked by engine type only, and the rest of the
                         // profile is applied further down.
-                        _pickEngine.VPf(_pickEngine.Values.FirstOrDefault((x) => x.Engine == value.Engine));
+                        _pickEngine.SelectItemOrFirstIfnotExists(_pickEngine.Values.FirstOrDefault((x) => x.Engine == value.Engine));
                     }
 
                     db5();
@@ -425,10 +425,10 @@ namespace BelviVo.UI.Routing
 
                 // _p must already be set here; a null _p throws, and the exception is swallowed.
                 var n = !string.IsNullOrEmpty(_p.RouterDb) ? _p.RouterDb : (!string.IsNullOrEmpty(lastrdb) ? lastrdb : "");
-                if (!_pickRoutingfile.VPf(n))
+                if (!_pickRoutingfile.SelectItemOrFirstIfnotExists(n))
                 {
                     _p.RouterDb = RouterDbFactory.FindFile(_p.RouterDb, OptionFlags.Qmr, "");
-                    if (!_pickRoutingfile.VPf(_p.RouterDb))
+                    if (!_pickRoutingfile.SelectItemOrFirstIfnotExists(_p.RouterDb))
                         _pickRoutingfile.SelectedItem = null;
                 }
             }
@@ -472,7 +472,7 @@ namespace BelviVo.UI.Routing
                 // Keeps the selected vehicle by matching flags; if there is no match, nothing is
                 // selected.
                 var profile1 = profiles.FirstOrDefault(x => x.Flags == _p.Flags);
-                _pickProfile.VPf(profile1);
+                _pickProfile.SelectItemOrFirstIfnotExists(profile1);
 
             }
             catch (Exception ex)

@@ -19,9 +19,9 @@ namespace BelviVo.UI.Xplorer
         public override Task ShowDetails(Selection selection, Type showthisTab = null)
         {
             Task t = base.ShowDetails(selection, showthisTab);
-            _lazyTabControl.t9C(typeof(InfoControl),false);
-            _lazyTabControl.t9C(typeof(LinksControl), false);
-            _lazyTabControl.t9C(typeof(StyleControl), false);
+            _lazyTabControl.SetTabpageVisibility(typeof(InfoControl),false);
+            _lazyTabControl.SetTabpageVisibility(typeof(LinksControl), false);
+            _lazyTabControl.SetTabpageVisibility(typeof(StyleControl), false);
             _saveButton.Button.Image = Icons.IconFactory.GetToolbarIcon(LanraVia.hxK.QwF,0,2);
             _saveButton.Button.Text = LanraVia.hxK.QvPqW + selection.MarkFirstItem.Name;
             _optionsButton.Visible = false;

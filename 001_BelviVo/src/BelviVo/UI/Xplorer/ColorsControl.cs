@@ -139,7 +139,7 @@ using BelviVo.UI.Controls;
                 var flags = sel.Select(s => (EnumsConsts.eFlagsStyle)((s.Mark as IMarkStyle).Flagstyle & 0x1F800)).ToList().Distinct().ToList();
                 // If every item has no data colour set, the picker shows altitude by default.
                 if ((flags.Count == 1) && (flags[0] == 0)) flags = new List<EnumsConsts.eFlagsStyle> { EnumsConsts.eFlagsStyle.FSAlt };
-                _pickerSegmentColors.LoadData(flags);
+                _pickerSegmentColors.SetValue(flags);
                 _segmentColorsLegend.Image = null;
                 var stepcs = sel.Select(s => SegmentColors.UseSegmentColor(s.Mark)).ToList().Distinct().ToList();
                 // A mixed selection leaves both radio buttons unchecked so neither mode is

@@ -637,12 +637,12 @@ namespace BelviVo.UI.Xplorer
             // that needs it and can use it.
             if (_selection.Datatype == eDatatypes.Map)
             {
-                _lazyTabControl.SetTabVisible(typeof(MapCacheControl), _selection.IsSingleMap && (_selection.MarkFirstItem as MapItem).IsOnlineMap);
-                _lazyTabControl.SetTabVisible(typeof(CalibrationPage), _selection.IsSingleMap && !(_selection.MarkFirstItem as MapItem).Calibration.DontNeedThis && !(_selection.MarkFirstItem as MapItem).Qv7CantUse);
+                _lazyTabControl.SetTabpageVisibility(typeof(MapCacheControl), _selection.IsSingleMap && (_selection.MarkFirstItem as MapItem).IsOnlineMap);
+                _lazyTabControl.SetTabpageVisibility(typeof(CalibrationPage), _selection.IsSingleMap && !(_selection.MarkFirstItem as MapItem).Calibration.DontNeedThis && !(_selection.MarkFirstItem as MapItem).Qv7CantUse);
             }
             else if (_selection.Datatype == eDatatypes.SharedLocation)
             {
-                _lazyTabControl.SetTabVisible(typeof(SharedLocationControl), _selection.IsSharedLocation);
+                _lazyTabControl.SetTabpageVisibility(typeof(SharedLocationControl), _selection.IsSharedLocation);
             }           
 
             _txtName.Writable = !_selection.IsStandardDb && !_selection.IsFolders && (_selection.IsWritable || _selection.IsBasicDatabaseMarkNew);

@@ -96,7 +96,7 @@ namespace BelviVo.UI.Xplorer
                 vals = sel.Select(s => (double)(GetExtra(s) as MarkStyleEx.BreaksStyle).DurationMax).ToList().Distinct().ToList();
                 _breakDurationMax.SetState(vals);
                 var vals3 = sel.Select(s => (GetExtra(s) as MarkStyleEx.BreaksStyle).Unit).ToList().Distinct().ToList();
-                _unitPicker.LoadData(vals3);
+                _unitPicker.SetValue(vals3);
             }
             var val = sel.Select(s => (double)GetExtra(s).MarkStyle.Size1).ToList().Distinct().ToList();
             _size1.SetState(val);

@@ -172,7 +172,7 @@ namespace BelviVo.UI.Xplorer
 						routex.RWPs[0].IsStartpointRoundtrip = false; // it is not longer a roundtrip
 						routex.RWPs = RouteEx.JustStations(routex.Navi.ResultDirectons); // make it a simple segment
 					}
-					_details._lazyTabControl.SelectTabType(typeof (RoadbookControl));
+					_details._lazyTabControl.SelectTab(typeof (RoadbookControl));
 					ShowStaticsAndFuel(routex);
 				}
 				return nstat.ResultOk;
