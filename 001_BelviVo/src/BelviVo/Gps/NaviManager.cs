@@ -97,7 +97,7 @@ namespace BelviVo.Gps
             if (z.Items.Count == 1)
                 z.Items.First().Command.Execute(null);
             else
-                z.ShowContextMenu();
+                z.Show();
         }
 
         void UpdateNaviButton()

@@ -285,7 +285,7 @@ namespace BelviVo.Planning
                 };
                 menu.Items.Add(closeme);
 
-                menu.ShowBelow(burgerbutton);
+                menu.Show(burgerbutton);
             };
            
             return new UI.Controls.GroupedButtonToolbar(0.85f,  burgerbutton);

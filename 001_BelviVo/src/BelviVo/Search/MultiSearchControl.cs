@@ -217,7 +217,7 @@ namespace BelviVo.Search
                 ButtonMenuItem closeItem = new ButtonMenuItem() { Text = AppResources.CloseButton };
                 closeItem.Click += (s, args) => SetActive(false);
                 menu.Items.Add(closeItem);
-                menu.ShowAt(button);
+                menu.Show(button);
             };
             return new GroupedButtonToolbar(.85F, button);
         }

@@ -150,14 +150,14 @@ namespace BelviVo.UI
                 // refreshed on toggle.
                 e1.Checkbox.CheckedChanged += new System.EventHandler<EventArgs>((object s, System.EventArgs e) =>
                 {
-                    QvxApp.MapsManager.nGD(World.eRenderLoopFlags.RedrawAllTiles);
+                    QvxApp.MapsManager.NotifyUpdate(World.eRenderLoopFlags.RedrawAllTiles);
                     QvxApp.XplorerManager.Active.DetailsControl.jWz();
                 });
 
                 var e2 = new BoolSettingControl("Expert debugging tools", settings.Maps, "ExpertDebugTools", 0);
                 e2.Checkbox.CheckedChanged += new System.EventHandler<EventArgs>((object s, System.EventArgs e) =>
                 {
-                    QvxApp.MapsManager.nGD(World.eRenderLoopFlags.CyterixRefresh);
+                    QvxApp.MapsManager.NotifyUpdate(World.eRenderLoopFlags.CyterixRefresh);
                 });
 
                 var desc = new Label { Text = AppResources.CyterixExpertModeTooltip };
@@ -273,7 +273,7 @@ namespace BelviVo.UI
                 {
                     ValueChangedAction = new System.Action<object, object>(
                            delegate (object s, object v) {
-                           QvxApp.MapsManager.nGD(World.eRenderLoopFlags.DashSettingsChanged);
+                           QvxApp.MapsManager.NotifyUpdate(World.eRenderLoopFlags.DashSettingsChanged);
                        })
                 };
 

@@ -188,7 +188,7 @@ namespace BelviVo.UI.Map
         {
             ContextMenuEx cm = new ContextMenuEx();
             (this as IPresenterExtra).ContextmenuOpening(cm.Items, null);
-            cm.nQS();
+            cm.Show();
         }
 
         void IPresenterExtra.GotFocus()

@@ -74,7 +74,7 @@ namespace BelviVo.UI.Map
                 menu.Items.Add(checkCommand);
             }
 
-            menu.ShowMenu(container);
+            menu.Show(container);
         }
 
         /// <summary>

@@ -668,7 +668,7 @@ namespace BelviVo.UI.Maps
 
 		private void MapButton_Click(object sender, EventArgs e)
 		{
-			QvxApp.MapsManager.ShowMapMenu(this, this._mapButton);
+			QvxApp.MapsManager.ShowMapContextMenu(this, this._mapButton);
 		}
 
 		private void SaveCursorCommand_Click(object sender, EventArgs e)
@@ -732,7 +732,7 @@ namespace BelviVo.UI.Maps
 		private void RecentItems_Click(object sender, EventArgs e)
 		{
 			QvxApp.MapsManager.Active = this;
-			QvxApp.MapsManager.ShowRecentItems();
+			QvxApp.MapsManager._ShowRecent();
 		}
 
 		private async void Automap_Click(object sender, EventArgs e)

@@ -568,7 +568,7 @@ namespace BelviVo.UI.Maps
             list2.Add(clearlistcommand);
             var menucontexmenu = new ContextMenuEx();
             menucontexmenu.Items.AddRange(list2);
-            menucontexmenu.ShowAtCursor();
+            menucontexmenu.Show();
         }
 
         /// <summary>

@@ -473,7 +473,7 @@ namespace BelviVo.UI.Maps
         {
           await QvxApp.MapsManager.Active.UpdateAfterChange(selection, null, WhatsChanging.Location);
           // to get it to position_overlay thru touch changed (otherwise is missing above labels!)
-          var map = QvxApp.MapsManager.GetActiveMapQvx();
+          var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
           // Touching the layer moves the highlighted items to the position overlay so they draw
           // above labels.
           map.Layer.TouchLayer();

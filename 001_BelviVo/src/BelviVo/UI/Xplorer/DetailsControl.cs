@@ -479,7 +479,7 @@ namespace BelviVo.UI.Xplorer
                 else
                 {
                     var isnew = _selection.IsNewMark;
-                    QvxApp.MainWindow.SetStatus(AppResources.AppBarSaveText, LanraVia.eReportStatus.Busy, 0);
+                    QvxApp.MainWindow.ReportStatus(AppResources.AppBarSaveText, LanraVia.eReportStatus.Busy, 0);
                     await Task.Run(() =>
                     {
                         // Existing records record the undo point before saving; new records after,
@@ -507,7 +507,7 @@ namespace BelviVo.UI.Xplorer
                 // Runs even on failure so the save button and status bar return to the real dirty
                 // state.
                 afterChange(_selection.Dirty, false);
-                QvxApp.MainWindow.SetStatus("", LanraVia.eReportStatus.Ready, 0);
+                QvxApp.MainWindow.ReportStatus("", LanraVia.eReportStatus.Ready, 0);
             }
         }
 

@@ -301,7 +301,7 @@ namespace BelviVo.UI.Xplorer
             ListColumns.CreateMenuColumnManager(menu.Items, _treeItem.Datatype, useraction);
 
             if( menu.Items.Count > 0)
-                    menu.ShowLocatedAt();
+                    menu.Show();
         }
 
         void ContextMenu_Closed(object sender, EventArgs e)

@@ -378,7 +378,7 @@ namespace BelviVo.UI.Xplorer
                 var menuitem = new ButtonMenuItem { Text = kv.Item1, Command = new Command(kv_Command) };
                 menu.Items.Add(menuitem);
             }
-            menu.ShowInParent(sender as Control);
+            menu.Show(sender as Control);
         }
 
         /// <summary>
@@ -551,7 +551,7 @@ namespace BelviVo.UI.Xplorer
             contextmenu.Items.Add(arrangeLayoutLeftRight, 0);
             contextmenu.Items.Add(arrangeLayoutDetailsOnly, 0);
             contextmenu.Items.Add(arrangeLayoutTopLeft, 0);
-            contextmenu.ShowInParent(_arrangePanels.Button);
+            contextmenu.Show(_arrangePanels.Button);
         }
 
         private void ArrangeLayoutLeftRight_Click(object sender, EventArgs e)
@@ -594,7 +594,7 @@ namespace BelviVo.UI.Xplorer
             menuitem.Click += CollapseAll_Click;
             contextmenu.Items.Add(new SeparatorMenuItem());
             contextmenu.Items.Add(menuitem);
-            contextmenu.ShowInParent(b);
+            contextmenu.Show(b);
 
         }
 

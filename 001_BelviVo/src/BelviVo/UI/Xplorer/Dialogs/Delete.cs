@@ -81,7 +81,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
             try
             {
-                QvxApp.MainWindow.ReportAction(AppResources.TextDelete + " " + selection, eReportStatus.Busy);
+                QvxApp.MainWindow.ReportStatus(AppResources.TextDelete + " " + selection, eReportStatus.Busy);
 
                 // Returns early when the user cancels the related-files prompt. Nothing has been
                 // deleted by then, but finally still clears the busy status.
@@ -129,7 +129,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     // be restored. Both run off the UI thread.
                     await Task.Run(() =>
                     {
-                        QvxApp.MainWindow.ReportAction(AppResources.TextDelete + " tracks", eReportStatus.Busy);
+                        QvxApp.MainWindow.ReportStatus(AppResources.TextDelete + " tracks", eReportStatus.Busy);
                         QvxApp.UndoManager.Push(selection, WhatsChanging.Any);
                         selection.Delete(DeleteMode.Full, QvxApp.FileOperations);
                     });
@@ -149,7 +149,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             }
             finally
             {
-                QvxApp.MainWindow.ReportAction("", eReportStatus.Ready);
+                QvxApp.MainWindow.ReportStatus("", eReportStatus.Ready);
             }
         }
 
