@@ -168,7 +168,7 @@ namespace BelviVo.Export
             filePicker.InitFileName(parameter.File, selection.ToString());
 
             LinkButton btnOpenResult = new LinkButton { Text = AppResources.TextShowOnDisc };
-            btnOpenResult.Click += (object sender, EventArgs args) => { QvxApp.CommandManager.ShowInFileBrowser(parameter.File); };
+            btnOpenResult.Click += (object sender, EventArgs args) => { QvxApp.CommandManager.ShowOnDisk(parameter.File); };
 
             CheckBox chkEachMarkSeparateFile = new CheckBox()
             {

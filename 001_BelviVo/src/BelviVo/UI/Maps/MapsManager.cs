@@ -145,7 +145,7 @@ namespace BelviVo.UI.Maps
                 // the empty catch below, and no menu is shown.
                 var mapwindowfound = maprefreshed.Layer.Basemap;
                 var cmdrepo = QvxApp.CommandManager;
-                cmdrepo.SetSelection(new Selection(mapwindowfound.MarkEx), null, SelectionCreator.ContextMenu);
+                cmdrepo.UpdateAfterSelectionChanged(new Selection(mapwindowfound.MarkEx), null, SelectionCreator.ContextMenu);
 
                 // external commands
                 var count = mcmenu.Items.Count;

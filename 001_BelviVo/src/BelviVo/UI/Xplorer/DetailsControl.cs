@@ -53,7 +53,7 @@ namespace BelviVo.UI.Xplorer
                         return;
 
                 if (!_selection.IsBasicDatabaseMarkNew)
-                    QvxApp.CommandManager.SetSelection(_selection, this, SelectionCreator.DetailsControl);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, this, SelectionCreator.DetailsControl);
             };
 
             MouseDown += async (s, e) =>
@@ -67,7 +67,7 @@ namespace BelviVo.UI.Xplorer
                         return;
 
                 if (!_selection.IsBasicDatabaseMarkNew)
-                    QvxApp.CommandManager.SetSelection(_selection, this, SelectionCreator.DetailsControl);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, this, SelectionCreator.DetailsControl);
 
             };
 

@@ -148,7 +148,7 @@ namespace BelviVo.UI.Xplorer
         
         void ShowInFolder(ListPresenterItem a)
         {
-            if (a is LinkTreeGridItem gi && gi.Link != null) QvxApp.CommandManager.ShowFileInFolder(gi.Link.Address);
+            if (a is LinkTreeGridItem gi && gi.Link != null) QvxApp.CommandManager.ShowOnDisk(gi.Link.Address);
         }
 
         void DeleteAll(object s, EventArgs e)

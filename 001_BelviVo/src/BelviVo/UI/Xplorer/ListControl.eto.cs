@@ -117,7 +117,7 @@ namespace BelviVo.UI.Xplorer
             // markieungspfeil etc wurde bewegt
 
             if( _selection != null)
-                QvxApp.CommandManager.OnSelectionChanged(_selection, this, LanraVia.Db.SelectionCreator.ListControl);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, this, LanraVia.Db.SelectionCreator.ListControl);
         }
 
 
@@ -171,7 +171,7 @@ namespace BelviVo.UI.Xplorer
             if (item1 != null)
             {
                 if (item1.Mark is IMarkPoint || item1.Mark is MapItem || item1.Mark is ProjectItem)
-                    QvxApp.CommandManager.CmdRunSimpleNow(QvxApp.CommandManager.ShowInMapCommand);
+                    QvxApp.CommandManager.ExecuteCommandNonBlocking(QvxApp.CommandManager.ShowInMapCommand);
                 else
                     await _xplorer.TreeControl.SetSelectedNode(UID.Create(DbHelper.NewMarkEx(item1.Mark, _treeItem.Viewmodel, QvxApp.DatabaseFactory, _treeItem.MarkEx)), null, false);
             }
@@ -635,7 +635,7 @@ namespace BelviVo.UI.Xplorer
                 await _xplorer.DetailsControl.ShowDetails(_selection, null);
 
                 if (_reportSelectionChange)
-                    QvxApp.CommandManager.OnSelectionChanged(_selection, _list, LanraVia.Db.SelectionCreator.ListControl);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, _list, LanraVia.Db.SelectionCreator.ListControl);
             }
             catch (Exception)
             {

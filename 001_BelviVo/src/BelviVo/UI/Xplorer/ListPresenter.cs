@@ -343,7 +343,7 @@ namespace BelviVo.UI.Xplorer {
 				return;
 
 			// Listener hasn't handled the doubleclick
-			QvxApp.CommandManager.ExecuteCommand(QvxApp.CommandManager.ShowInMapCommand);
+			QvxApp.CommandManager.ExecuteCommandNonBlocking(QvxApp.CommandManager.ShowInMapCommand);
 
 			// Then we do the default
 			if (SetCursorOnDoubleClick) {

@@ -59,7 +59,7 @@ namespace BelviVo.UI.Xplorer
                         Helper.ShowMessageBox(error, MessageBoxType.Warning);
                         return;
                     }
-                    QvxApp.CommandManager.ShowInFileExplorer(path);
+                    QvxApp.CommandManager.ShowOnDisk(path);
                 };
                 // The left padding of label width plus 6 lines the link up under the text boxes.
                 var row2 = StandardLayouts.StdLayoutV(_btnShowOnDisc, 0, new Padding(wLabel + 6, 0, 0, 0));

@@ -51,7 +51,7 @@ namespace BelviVo.UI.Xplorer
                 // selection is a single database.
                 var item = _details._selection.MarkExFirstItem.Mark as FileItem;
                 var source = item.Source;
-                QvxApp.CommandManager.ShowInFileExplorer(source);
+                QvxApp.CommandManager.ShowOnDisk(source);
             };
 
             _error = new Label();
@@ -138,7 +138,7 @@ namespace BelviVo.UI.Xplorer
                 var item = _details._selection.MarkExFirstItem.Mark as FolderItem;
                 // The folder item is read as a FileItem to reach its Source path.
                 var source = (item as FileItem).Source;
-                QvxApp.CommandManager.ShowInFileExplorer(source);
+                QvxApp.CommandManager.ShowOnDisk(source);
             };
 
             var layout = new TableLayout

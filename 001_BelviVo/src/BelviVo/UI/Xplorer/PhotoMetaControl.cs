@@ -34,7 +34,7 @@ namespace BelviVo.UI.Xplorer
         private void OnShowOnDiscClick(object sender, EventArgs e)
         {
             string PathFile =  (_details._selection.MarkFirstItem as Photo).PathFile;
-            QvxApp.CommandManager.xPC(PathFile);
+            QvxApp.CommandManager.ShowOnDisk(PathFile);
         }
         void onByTheLInk(Control c)
         {

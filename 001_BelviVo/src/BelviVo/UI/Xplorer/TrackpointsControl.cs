@@ -40,7 +40,7 @@ namespace BelviVo.UI.Xplorer
                 // A count is never negative, so this condition holds whenever the cast succeeds
                 // and the selection is always forwarded.
                 if (((List<IMarkEx>)selection)?.Count >= 0)
-                    QvxApp.CommandManager.ShowSelection_queued(selection, null, SelectionCreator.Track);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(selection, null, SelectionCreator.Track);
                 return true;
             }
             return false;
