@@ -142,7 +142,7 @@ namespace BelviVo.UI.Xplorer
                     GetShowOnOpen(new Selection(markex)).First())
                     Application.Instance.Invoke<DetailsControl>(() =>
                     {
-                        return QvxApp.XplorerManager.InfoDialogs.Create(new Selection(markex), null, null, typeof(MapLegend), null, null, null);
+                        return QvxApp.XplorerManager.InfoDialogs.ShowInfo(new Selection(markex), null, null, typeof(MapLegend), null, null, null);
                     });
             });
         }

@@ -96,7 +96,7 @@ namespace BelviVo.UI.Xplorer
                     await QvxApp.LiveManager.DownloadDataOfWaypointAsync(wpex, newtrackex, fromdate, _progress.ReportProgress);
                 });
 
-                QvxApp.XplorerManager.InfoDialogs.ShowDialogForMarkEx(newtrackex, null, null, typeof(TrackDetailsControl));
+                QvxApp.XplorerManager.InfoDialogs.NewInfo(newtrackex, null, null, typeof(TrackDetailsControl));
             };
 
 

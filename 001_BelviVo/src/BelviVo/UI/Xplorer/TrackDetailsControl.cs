@@ -116,7 +116,7 @@ namespace BelviVo.UI.Xplorer
                     // Join takes no undo snapshot here. The joined track is shown in its own info
                     // dialog, and the current selection is not marked as changed.
                     var joined = await LanraVia.Geo.TrackProzessor.JoinTracksAsync(_details._selection);
-                    QvxApp.XplorerManager.InfoDialogs.ShowTrackInfo(joined);
+                    QvxApp.XplorerManager.InfoDialogs.NewInfo(joined);
                     _status.ReportProgress("", LanraVia.eReportStatus.Ready);
                 };
                 _toRouteButton = new Button() { Text = LanraVia.Localization.AppResources.CopyToNewRoute };
@@ -131,7 +131,7 @@ namespace BelviVo.UI.Xplorer
                     var routeSelection = await LanraVia.Geo.TrackProzessor.ToRoute(_details._selection);
 
                     LanraVia.Db.DefaultTables.AssignDefaultViewmodelAndCat(routeSelection);
-                    QvxApp.XplorerManager.InfoDialogs.ShowRoute(routeSelection);
+                    QvxApp.XplorerManager.InfoDialogs.ShowInfo(routeSelection);
 
                     _status.ReportProgress("", LanraVia.eReportStatus.Ready);
                 };

@@ -398,7 +398,7 @@ namespace BelviVo.UI.Xplorer
                         if (files?.Count > 0)
                         {
                             var s = string.Format(AppResources.NewMarkHint, DbHelper.DatatypeToString(Selection.CategorieDatatype));
-                            QvxApp.XplorerManager.InfoDialogs.SetValues(files, null, s, typeof(MapInfoPage), null, null, null);
+                            QvxApp.XplorerManager.InfoDialogs.ShowInfo(files, null, s, typeof(MapInfoPage), null, null, null);
                         }
                         return;
                     }
@@ -412,7 +412,7 @@ namespace BelviVo.UI.Xplorer
                         var name2 = string.Format(AppResources.NewMarkHint, DbHelper.DatatypeToString(sel.Datatype));
 
                         Action onClosingForm = () => { };
-                        QvxApp.XplorerManager.InfoDialogs.SetValues(sel, null, name2, null, null, onClosingForm);
+                        QvxApp.XplorerManager.InfoDialogs.NewInfo(sel, null, name2, null, null, onClosingForm);
                         return;
                     }
                 }
