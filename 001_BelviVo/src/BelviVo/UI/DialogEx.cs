@@ -60,7 +60,7 @@ namespace BelviVo.UI
 
             // The help link is hidden when no wiki chapter is given.
             var help = new LinkButton { Text = AppResources.HelpPageTitle, Visible = !string.IsNullOrEmpty(wikichapter) };
-            help.Click += (s, e) => Helper.ShowHelpPage(wikichapter);
+            help.Click += (s, e) => Helper.WikiPageBrowse(wikichapter);
 
             _extraLink = new LinkButton { Visible = false };
 

@@ -15,7 +15,7 @@ namespace BelviVo.UI
             Text = "?";
             Click += (s, e) => 
             {
-                Helper.OpenWiki(wikilink);
+                Helper.WikiPageBrowse(wikilink);
             };
             ToolTip = "Open Info-Webpage to " + AppResources.HelpPageTitle;
         }

@@ -116,7 +116,7 @@ namespace BelviVo.UI.Map
                 // Every failure, from writing the KML or from launching the viewer, ends here. The
                 // user is asked whether to open the help page, and Yes is the default.
                 if (Helper.AskYesNo("export error: " + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + AppResources.HelpPageTitle + "?", defaultButton: MessageBoxDefaultButton.Yes))
-                    Helper.ShowHelp("googleearth");
+                    Helper.WikiPageBrowse("googleearth");
             }
         }
     }

@@ -416,7 +416,7 @@ namespace BelviVo.UI.Maps
     void NewProject_clicked(object s, EventArgs e)
     {
       // The question carries "(*)" when unsaved changes would be lost.
-      if (Helper.YesNoQ(AppResources.AskNewProject + (Dirty ? "(*)" : ""), null, MessageBoxDefaultButton.Yes))
+      if (Helper.AskYesNo(AppResources.AskNewProject + (Dirty ? "(*)" : ""), null, MessageBoxDefaultButton.Yes))
       {
         QvxApp.MapsManager.CloseProject();
         CurrentProject = null;

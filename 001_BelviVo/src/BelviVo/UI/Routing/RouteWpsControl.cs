@@ -131,7 +131,7 @@ namespace BelviVo.UI.Routing
                     var rr = _selection[0] as RouteEx;
                     if (rr.RWPs.Count == 0)
                         {
-                        Helper.ErrorBox(AppResources.RoundtripNoStart, MessageBoxType.Information);
+                        Helper.ShowMessageBox(AppResources.RoundtripNoStart, MessageBoxType.Information);
                         return;
                         }
                     var point = rr.RWPs[0];

@@ -477,7 +477,7 @@ namespace BelviVo.UI.Routing
             }
             catch (Exception ex)
             {
-                Helper.ShowException(ex);
+                Helper.ExceptionHandler(ex);
             }
         }
 
@@ -523,7 +523,7 @@ namespace BelviVo.UI.Routing
         private void _help_Click(object sender, EventArgs e)
         {
             if (_help.Tag != null)
-                Helper.ShowWikiLink((string)_help.Tag);
+                Helper.WikiPageBrowse((string)_help.Tag);
         }
 
         private void _expander_ExpandedChanged(object sender, EventArgs e)

@@ -95,7 +95,7 @@ namespace BelviVo.UI.Xplorer
                     _webView = new WebView();
                     // Links that ask for a new window are cancelled here and opened in the
                     // external browser instead.
-                    _webView.OpenNewWindow += (s, e) => { e.Cancel = true; Helper.OpenWebsiteInBrowser(e.Uri.AbsoluteUri); };
+                    _webView.OpenNewWindow += (s, e) => { e.Cancel = true; Helper.OpenApp(e.Uri.AbsoluteUri); };
                 }
 
                 return _webView;

@@ -696,7 +696,7 @@ namespace BelviVo.UI.Xplorer
             }
             catch( Exception ex)
             {
-                Helper.ShowExceptionMessageBox(ex, false, null);
+                Helper.ExceptionHandler(ex, false, null);
             }
         }
 

@@ -105,7 +105,7 @@ namespace BelviVo.UI.Xplorer
 			}
 			catch (Exception ex)
 			{
-				Helper.cYt(ex, false, null);
+				Helper.ExceptionHandler(ex, false, null);
 			}
 
 			// The status is cleared even after a failure, because the exception is handled above.
@@ -153,7 +153,7 @@ namespace BelviVo.UI.Xplorer
 				}
 				catch (Exception ex)
 				{
-					Helper.cYt(ex, false, null);
+					Helper.ExceptionHandler(ex, false, null);
 				}
 				finally
 				{
@@ -181,7 +181,7 @@ namespace BelviVo.UI.Xplorer
 				}
 				catch (Exception ex)
 				{
-					Helper.cYt(ex, false, null);
+					Helper.ExceptionHandler(ex, false, null);
 				}
 				finally
 				{

@@ -95,7 +95,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 }
                 catch (Exception ex)
                 {
-                    Helper.ShowError(ex);
+                    Helper.ExceptionHandler(ex);
                 }
             }).ShowModalAsync();
 
