@@ -301,22 +301,22 @@ namespace BelviVo.UI.Xplorer
             if (_parentDatatype == eDatatypes.Track)
             {
                 Datatype = eDatatypes.Trackpoint;
-                _columns.AddRange(ListColumns.ForDatatype(Datatype));
+                _columns.AddRange(ListColumns.GetGridColumns(Datatype));
             }
             else if (_parentDatatype == eDatatypes.Route)
             {
                 Datatype = eDatatypes.RouteWaypoint;
-                _columns.AddRange(ListColumns.ForDatatype(Datatype));
+                _columns.AddRange(ListColumns.GetGridColumns(Datatype));
             }
             else if (_parentDatatype == eDatatypes.Project)
             {
                 Datatype = eDatatypes.ProjectItem;
-                _columns.AddRange(ListColumns.ForDatatype(Datatype));
+                _columns.AddRange(ListColumns.GetGridColumns(Datatype));
             }
             else if (_parentDatatype == eDatatypes.Drawing)
             {
                 Datatype = eDatatypes.DrawingEntity;
-                _columns.AddRange(ListColumns.ForDatatype(Datatype));
+                _columns.AddRange(ListColumns.GetGridColumns(Datatype));
             }
             else
             {

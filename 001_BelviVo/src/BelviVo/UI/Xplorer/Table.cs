@@ -275,7 +275,7 @@ namespace BelviVo.UI.Xplorer
             switch (Datatype)
             {
                 case eDatatypes.MapEx:
-                    _columns.AddRange(ListColumns.GetColumns(Datatype));
+                    _columns.AddRange(ListColumns.GetGridColumns(Datatype));
 
                     CellFormattingHandler = (object s, Eto.Forms.GridCellFormatEventArgs e) =>
                     {
@@ -338,10 +338,10 @@ namespace BelviVo.UI.Xplorer
                 case eDatatypes.Route:
                 case eDatatypes.Track:
                 case eDatatypes.ProjParams:
-                    _columns.AddRange(ListColumns.GetColumns(Datatype));
+                    _columns.AddRange(ListColumns.GetGridColumns(Datatype));
                     break;
                 case eDatatypes.Photo:
-                    _columns.AddRange(ListColumns.GetColumns(Datatype));
+                    _columns.AddRange(ListColumns.GetGridColumns(Datatype));
 
 
                     CellFormattingHandler = (object s, Eto.Forms.GridCellFormatEventArgs e) =>
