@@ -466,7 +466,7 @@ namespace BelviVo.Import
             layout.Rows.Add(new TableRow(file));
             layout.Rows.Add(new StackLayout {Items = {new StackLayoutItem(buttonToImport, HorizontalAlignment.Left)}});
             layout.Rows.Add(progress);
-            layout.Rows.Add(txtResults.yPL());
+            layout.Rows.Add(txtResults.defaultRow());
             #endregion
             #region start
 

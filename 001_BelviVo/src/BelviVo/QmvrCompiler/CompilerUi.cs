@@ -307,7 +307,7 @@ namespace BelviVo.QmvrCompiler
 			layout.Rows.Add(chkContract);
 			layout.Rows.Add(chkJoin);
 			layout.Rows.Add(start);
-			layout.Rows.Add(txtResults.yPL());
+			layout.Rows.Add(txtResults.defaultRow());
 
 			FormEx dialog = new FormEx(AppResources.QmrNew, AppResources.QmrHint, layout, kG.lyn.QeBC(183276), null, true, true)
 			{

@@ -84,7 +84,7 @@ namespace BelviVo.UI.Routing
         /// Hides first, so a non-truck profile leaves the control hidden with its old values still
         /// held.
         /// </summary>
-        public void HNP(Profile profile)
+        public void SetParameters(Profile profile)
         {
             Visible = false;
             if (!profile.IsTruck) { return; }
