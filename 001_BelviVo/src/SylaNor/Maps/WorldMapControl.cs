@@ -177,7 +177,7 @@ namespace SylaNor.Maps
             bool flag;
             if (!MapSourceFactory.CheckMapAvailable(map.Mark as MapItem, out text))
             {
-                Helper.mYq(text, Eto.Forms.MessageBoxType.Information);
+                Helper.ShowMessageBox(text, Eto.Forms.MessageBoxType.Information);
                 flag = false;
             }
             else
@@ -281,7 +281,7 @@ namespace SylaNor.Maps
             // warning and nothing is added to the map.
             if (!MapSourceFactory.CheckMapsAvailable(selection, out text))
             {
-                Helper.mYq(text, Eto.Forms.MessageBoxType.Warning);
+                Helper.ShowMessageBox(text, Eto.Forms.MessageBoxType.Warning);
                 result = false;
             }
             else

@@ -35,7 +35,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.DistLocationCursor,
             };
 
-            Text = LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong;
+            NKF(LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong);
             _foreColor = Colors.TextColor;
             _backColor = Colors.SettingsPageBgColorA;
 
@@ -103,7 +103,7 @@ namespace SylaNor.Maps.Dashboard
             }
 
             // The local part is shown before any await, so slow lookups do not delay it.
-            Text = text;
+            NKF(text);
 
             // Online searches - must be last
 
@@ -114,7 +114,7 @@ namespace SylaNor.Maps.Dashboard
                 if(d)
                 {
                     HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, Units.ToStringTimeOffset(hpos));
-                    Text = text;
+                    NKF(text);
                     BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
@@ -128,7 +128,7 @@ namespace SylaNor.Maps.Dashboard
                 {
                     hpos.More.Address = adr;
                     HelperX.AddLine(ref text, LanraVia.Extensions.Ellipse(hpos.More.Address.Long, 50, false, true));
-                    Text = text;
+                    NKF(text);
                     BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
@@ -144,7 +144,7 @@ namespace SylaNor.Maps.Dashboard
                     var adds2 = text.Contains(roadinfo.Name) ? "" : roadinfo.Name;
                     HelperX.AddToString(ref adds2, LanraVia.Localization.AppResources.Lab_scr_ProftTitle, roadinfo.Info);
                     HelperX.AddLine(ref text, adds2);
-                    Text = text;
+                    NKF(text);
                     BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
@@ -162,7 +162,7 @@ namespace SylaNor.Maps.Dashboard
                     // The first elevation label found in the text is replaced by the label plus
                     // the new altitude.
                     text = text.Replace(oldalt, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(hpos.Altitude));
-                    Text = text;
+                    NKF(text);
                     BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }

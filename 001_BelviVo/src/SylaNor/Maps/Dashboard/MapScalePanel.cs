@@ -69,14 +69,14 @@ namespace SylaNor.Maps.Dashboard
                         text = LanraVia.Localization.AppResources.MapScale1.Replace("(", "");
                     }
 
-                    Text = text;
+                    NKF(text);
                     _needUpdate = false;
                 }
 
             }
             else if ((int)parameter[0] == 2)
             {
-                Text = (string)parameter[1];
+                NKF((string)parameter[1]);
                 _needUpdate = true;
             }
 

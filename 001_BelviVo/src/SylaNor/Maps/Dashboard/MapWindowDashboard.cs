@@ -517,7 +517,7 @@ namespace SylaNor.Maps.Dashboard
 			textc = String.Empty;
 			texts = String.Empty;
 
-			SetText("track mark");
+			NKF("track mark");
 			_foreColor = Colors.White;
 			_backColor = Colors.Black;
 
@@ -547,7 +547,7 @@ namespace SylaNor.Maps.Dashboard
                 // duration.
                 double d = (DateTime.UtcNow - tr.Datetime).TotalSeconds;
 				string text = tr.LengthMeters.ToStringDist() + " • " + d.ToStringDuration(true);
-				this.SetText(text);
+				NKF(text);
 			}
 		}
 
@@ -618,8 +618,8 @@ namespace SylaNor.Maps.Dashboard
 			// straight to this array.
 			_command = new String [] { "show_info", "show_last", "zoom_in", "zoom_out", "stop" };
 
-			SetText("symbols");
-			SetImage(each);
+			NKF("symbols");
+			wKP(each);
 		}
 
 		public NaviToolbar() {

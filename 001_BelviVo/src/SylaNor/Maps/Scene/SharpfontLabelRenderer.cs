@@ -264,10 +264,10 @@ namespace SylaNor.Maps.Scene {
                         }
                         else {
                             float value = (float)data[pos++]/255;
-                            buffer[r, c].A = (byte)(value * color.A);
-                            buffer[r, c].R = (byte)(value * color.R);
-                            buffer[r, c].G = (byte)(value * color.G);
-                            buffer[r, c].B = (byte)(value * color.B);
+                            buffer[r, c].I7F = (byte)(value * color.I7F);
+                            buffer[r, c].I7Q = (byte)(value * color.I7Q);
+                            buffer[r, c].n71 = (byte)(value * color.n71);
+                            buffer[r, c].V7A = (byte)(value * color.V7A);
                         }
                     }
                 }

@@ -299,7 +299,7 @@ namespace SylaNor.Maps.Source
 				{
 					if (!mapItem.IsAvailable(out var _))
 					{
-						Helper.mYq(AppResources.MessageFileNotFound + ": " + mapItem.Url, MessageBoxType.Information);
+						Helper.ShowMessageBox(AppResources.MessageFileNotFound + ": " + mapItem.Url, MessageBoxType.Information);
 						return null;
 					}
 					mapControl = new LocalWebTileReader();
@@ -309,7 +309,7 @@ namespace SylaNor.Maps.Source
 				string text = mapItem.Url;
 				if (!File.Exists(text))
 				{
-					Helper.mYq(AppResources.MessageFileNotFound + ": " + mapItem.Url, MessageBoxType.Information);
+					Helper.ShowMessageBox(AppResources.MessageFileNotFound + ": " + mapItem.Url, MessageBoxType.Information);
 					return null;
 				}
 				string extension = Path.GetExtension(text).ToLower();
@@ -386,7 +386,7 @@ namespace SylaNor.Maps.Source
 					mapControl.Init(mapEx, mapHost, reportProgress);
 					return mapControl;
 				}
-				Helper.mYq(string.Format(AppResources.MapNotSupported, mapItem.Url), MessageBoxType.Warning);
+				Helper.ShowMessageBox(string.Format(AppResources.MapNotSupported, mapItem.Url), MessageBoxType.Warning);
 				return null;
 			}
 			catch (Exception ex)

@@ -228,10 +228,10 @@ namespace SylaNor.Maps.Source
 
         private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
         {
-            destination.B = source.R;
-            destination.G = source.G;
-            destination.R = source.B;
-            destination.A = source.A;
+            destination.V7A = source.I7Q;
+            destination.n71 = source.n71;
+            destination.I7Q = source.V7A;
+            destination.I7F = source.I7F;
         }
 
         private void LoadInfo()

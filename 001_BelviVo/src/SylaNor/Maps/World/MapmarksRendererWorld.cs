@@ -184,7 +184,7 @@ namespace SylaNor.Maps.World
 				foreach (var mm in _mapmarks.SaveList()) {
 					// Internal marks skip the hidden, viewport and overlap tests and are added
 					// before the cancellation check.
-					if (mm.Markex.Mark.IsInternal()) {
+					if (mm.Markex.IsInternal()) {
 						if (mm.LocationWorld == Vector3.Zero)
 							UpdateLocationWorld(mm);
 						AddTexturesUnchecked(mm);
@@ -438,7 +438,7 @@ namespace SylaNor.Maps.World
 			if (obj is LocationArea area) {
 				foreach (var tx in _texturesForRender.SaveList()) {
 					var m = tx.mm;
-					if (m.Markex.Hidden || m.Markex.Mark.IsInternal())
+					if (m.Markex.Hidden || m.Markex.IsInternal())
 						continue;
 					if (tx.ScreenRect.Intersects(area.Mx, area.My)) {
 						if (!pois.Contains(m.Markex)) {
@@ -467,7 +467,7 @@ namespace SylaNor.Maps.World
 
 			if (obj is LocationArea area) {
 				foreach (var m in _mapmarks.SaveList()) {
-					if (m.Markex.Hidden || m.Markex.Mark.IsInternal())
+					if (m.Markex.Hidden || m.Markex.IsInternal())
 						continue;
 					if (area.IsPointIn(m.Markex.Coordinate())) {
 						pois.Add(m.Markex);
@@ -497,7 +497,7 @@ namespace SylaNor.Maps.World
 		internal List<IMarkEx> GetUserMarks() {
 			List<IMarkEx> l = new List<IMarkEx>();
 			foreach (var r in _mapmarks) {
-				if (!r.Markex.Mark.IsInternal())
+				if (!r.Markex.IsInternal())
 					l.Add(r.Markex);
 			}
 			return l;

@@ -173,7 +173,7 @@ namespace SylaNor.Maps.World.Draw
                                         // marshalled to the UI thread, since Do may run off it.
                                         Application.Instance.Invoke(() =>
                                         {
-                                            Helper.ShowMessage(string.Format(AppResources.SelectedPointsFrom, sel.ToString(), tr.Mark.Name));
+                                            Helper.ShowMessageBox(string.Format(AppResources.SelectedPointsFrom, sel.ToString(), tr.Mark.Name));
                                             QvxApp.CommandManager.DropObjects(sel);
                                         });
                                     }
@@ -198,7 +198,7 @@ namespace SylaNor.Maps.World.Draw
                                         sel.AddRange(rws);
                                         Application.Instance.Invoke(() =>
                                         {
-                                            Helper.ShowMessage(string.Format(AppResources.SelectedPointsFrom, sel.ToString(), rt.Mark.Name));
+                                            Helper.ShowMessageBox(string.Format(AppResources.SelectedPointsFrom, sel.ToString(), rt.Mark.Name));
                                             QvxApp.CommandManager.DropObjects(sel);
                                         });
                                     }
@@ -219,7 +219,7 @@ namespace SylaNor.Maps.World.Draw
                                     Selection sel = new Selection(wp);
                                     Application.Instance.Invoke(() =>
                                     {
-                                        Helper.ShowMessage(string.Format(AppResources.SelectedPoints, sel.ToString()));
+                                        Helper.ShowMessageBox(string.Format(AppResources.SelectedPoints, sel.ToString()));
                                         QvxApp.CommandManager.DropObjects(sel);
                                     });
                                 }
