@@ -417,7 +417,7 @@ namespace SylaNor.Maps.Dashboard
             }
             VGP<byte> backColor = _backColor;
             backColor.I7F = (byte)Alpha;
-            _bmpTexture.wxu(backColor);
+            _bmpTexture.Fill(backColor);
         }
 
         /// <summary>

@@ -134,10 +134,10 @@ namespace SylaNor.Maps.Export
                     {
                         // Empty images are skipped so that no tile row is written for an area
                         // without content.
-                        if (image.IsEmpty())
+                        if (image.IsBlank)
                             return;
 
-                        var bmp = image.SaveAsByte(_parameter.QmzImageFormat.ToString());
+                        var bmp = image.ToBytes(_parameter.QmzImageFormat.ToString());
                         // Bounds are recalculated before they are read into the bounding box
                         // below.
                         webtile.RecalcBounds();

@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Export
             // package, encoded in the chosen image format.
             _parameter.Prepare.ProcessTileAction = (image, x, y, page, webtile) =>
             {
-              var bytes = image.SaveToMemory(_parameter.QmzImageFormat.ToString());
+              var bytes = image.ToBytes(_parameter.QmzImageFormat.ToString());
               qmzmanager.AddTile(bytes!, webtile!);
             };
 

@@ -24,7 +24,7 @@ namespace SylaNor.Maps.OTK
             if (!string.IsNullOrEmpty(_initError)) // this happens after building of Gl context  
             {
                 if (!_messageShown) {
-                    Helper.MsgBox("OpenGL Error:\r\n" + _initError, MessageBoxType.Error);
+                    Helper.ShowMessageBox("OpenGL Error:\r\n" + _initError, MessageBoxType.Error);
 
                 }
                 _messageShown = true;

@@ -73,7 +73,7 @@ namespace SylaNor.Maps.Scene {
 
             int top = 0;
             foreach (var line in strings) {
-                multiLine.AddFrame(line, 0, top, false);
+                multiLine.DrawOverlayAt(line, 0, top, false);
                 top += lineHeight;
             }
             return multiLine;
@@ -108,7 +108,7 @@ namespace SylaNor.Maps.Scene {
                 int l = left + bitmap.BitmapLeft;
                 int t = top - bitmap.BitmapTop;
                 if (bitmap.Bitmap != null)
-                    dst.AddFrame(bitmap.Bitmap, l, t, false);
+                    dst.DrawOverlayAt(bitmap.Bitmap, l, t, false);
                 left += bitmap.AdvanceX;
             }
 
@@ -289,7 +289,7 @@ namespace SylaNor.Maps.Scene {
 
             int left2 = (back.Bitmap.Width - front.Bitmap.Width) / 2;
             int top2 = (back.Bitmap.Height - front.Bitmap.Height) / 2;
-            r.AddFrame(front.Bitmap, left2, top2, false);
+            r.DrawOverlayAt(front.Bitmap, left2, top2, false);
 
             BitmapEx bmp = front.Clone() as BitmapEx;
             bmp.Bitmap = r;

@@ -329,7 +329,7 @@ namespace SylaNor.Maps.Source
             else
             {
                 if (!String.IsNullOrEmpty(info))
-                    BelviVo.Helper.ShowInformation("Could not find (geo) information in this file. Only TIFF and NTF are supported. Following information has been found: "
+                    BelviVo.Helper.ShowMessageBox("Could not find (geo) information in this file. Only TIFF and NTF are supported. Following information has been found: "
                         + Environment.NewLine + Environment.NewLine + info, Eto.Forms.MessageBoxType.Information);
             }
 

@@ -179,7 +179,7 @@ namespace SylaNor.Maps.World.Draw
 
 
                         var hypo = magnet.Snap(coo, objects);
-                        rubberband?.MoveEnd(hypo, WhatsChanging.Points);
+                        rubberband?.Update(hypo, WhatsChanging.Points);
                         CursorName = _defaultCursor;
                     }
                     else
@@ -230,7 +230,7 @@ namespace SylaNor.Maps.World.Draw
                             // track to its state before this point.
                             QvxApp.UndoManager.AddHistory(tr, WhatsChanging.Points, AddPointCall);
                             tr.InsertPoint(p, _insertIdx);
-                            QvxApp.CommandManager.UpdateTrack(tr, false, false);
+                            QvxApp.CommandManager.SaveTrackAndUpdate(tr, false, false);
                         }
                         else if (_parent is DrawingEx drawing)
                         {
@@ -241,7 +241,7 @@ namespace SylaNor.Maps.World.Draw
                             QvxApp.UndoManager.AddHistory(_parent, WhatsChanging.Points, AddPointCall);
 
                             haschanged = (_parent as IMarkWithPointsEx).AddPoint(p, _insertIdx);
-                            QvxApp.CommandManager.UpdateDrawing(_parent);
+                            QvxApp.CommandManager.SaveAndUpdate(_parent);
 
                             // In a drawing, the rubberband uses the style and type of the next
                             // entity rather than the parent's colour.

@@ -95,9 +95,9 @@ namespace SylaNor.Maps.World.Draw
                     CursorName = "HandCursor.cur";
 #endif
                     if (_deletableObject is LanraVia.Db.RouteWaypointEx)
-                        await BelviVo.QvxApp.CommandManager.DeleteStation(new LanraVia.Db.Selection(_deletableObject));
+                        await BelviVo.QvxApp.CommandManager.RemoveRouteWaypoints(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.TrackpointEx)
-                        BelviVo.QvxApp.CommandManager.DeleteTrackPoint(new LanraVia.Db.Selection(_deletableObject));
+                        BelviVo.QvxApp.CommandManager.RemovePoints(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.DrawingEntityEx)
                         await BelviVo.QvxApp.CommandManager.RemoveObj3(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.WaypointEx)

@@ -190,7 +190,7 @@ namespace SylaNor.Maps.World.Draw
 						// The rubberband takes its colour from the first object's style.
 						_col4 = HelperOGL.ToColor4((_parent.Mark as IMarkStyle).Color1);
 						var c = mx1.Coordinate();
-						rubberband?.AddStretch(_col4, c, c, DrawingEntityType.Point);
+						rubberband?.Start(_col4, c, c, DrawingEntityType.Point);
 						return true;
 					}
 
@@ -227,7 +227,7 @@ namespace SylaNor.Maps.World.Draw
 						CursorName = _defaultCursor;
 						mx1 = null;
 						mx2 = null;
-						rubberband?.AddStretch(_col4, coo, coo, DrawingEntityType.Point);
+						rubberband?.Start(_col4, coo, coo, DrawingEntityType.Point);
 						return true;
 					}
 				}

@@ -101,7 +101,7 @@ namespace SylaNor.Maps.World.Draw
                     else
                     {
                         var trackCoo = magnet.TrackObjectOffset(coo, objects);
-                        rubberband?.DrawTrkObject(trackCoo, LanraVia.Db.WhatsChanging.Changed);
+                        rubberband?.Update(trackCoo, LanraVia.Db.WhatsChanging.Changed);
                         ((LanraVia.Db.IMarkPoint)_movingObject.Mark).Coordinate = trackCoo;
                     }
                     return true;
@@ -125,7 +125,7 @@ namespace SylaNor.Maps.World.Draw
                         _movingObject = new LanraVia.Db.TrackpointEx(new LanraVia.Db.Trackpoint() { Pos = _insertIdx + 1 }, _insertableObject as LanraVia.Db.TrackEx);
                     }
 
-                    rubberband!.DrawVirtualTrkObject(_movingObject, true, null);
+                    rubberband!.StartMoving(_movingObject, true, null);
                     CursorName = _defaultCursor;
                     return true;
                 }
@@ -147,7 +147,7 @@ namespace SylaNor.Maps.World.Draw
                     {
                         BelviVo.QvxApp.UndoManager.AddHistory(track, LanraVia.Db.WhatsChanging.Changed);
                         track.InsertPoint(_movingObject.Mark as LanraVia.Db.Trackpoint, _insertIdx);
-                        BelviVo.QvxApp.CommandManager.UpdateTrackJob(track, false, false); 
+                        BelviVo.QvxApp.CommandManager.SaveTrackAndUpdate(track, false, false); 
                     }
 
                     CursorName = _defaultCursor;

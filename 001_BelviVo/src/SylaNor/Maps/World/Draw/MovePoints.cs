@@ -195,7 +195,7 @@ namespace SylaNor.Maps.World.Draw
                                     coo: coo,
                                     movingObjects: objects);
 
-                            rubberband?.SetTargetPoint(
+                            rubberband?.Update(
                                 _newCoordinate,
                                 WhatsChanging.Geometry   //force redraw
                                 );
@@ -236,7 +236,7 @@ namespace SylaNor.Maps.World.Draw
                         // Cleared so that a drop with no hover move in between changes nothing. It
                         // is set only by Magnetise_ft during hover.
                         _newCoordinate = null;
-                        rubberband.SourceObject(
+                        rubberband.StartMoving(
                             _movingObject,
                             false,
                             coo);
