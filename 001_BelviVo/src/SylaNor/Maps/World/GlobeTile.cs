@@ -171,7 +171,7 @@ namespace SylaNor.Maps.World
 						if (canceltoken.IsCancellationRequested)
 							return null;
 
-						var img = layer.TilePreparer.GetCachedImage(Key);
+						var img = layer.TilePreparer.EB47(Key);
 						if (img != null)
 							tiles.Add(img);
 					}

@@ -50,7 +50,7 @@ namespace SylaNor.Maps.World.Draw
             private set
             {
                 cursor = value;
-                _manager.UpdateCursor();
+                _manager.CursorChanged();
             }
         }
         public string UsePointCommandLabel => AppResources.DrawAddPoints;

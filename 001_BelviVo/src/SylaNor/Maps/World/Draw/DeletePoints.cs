@@ -15,7 +15,7 @@ namespace SylaNor.Maps.World.Draw
             private set 
             {
                 cursor = value;
-                _manager.CursorHasChanged();
+                _manager.CursorChanged();
             } 
         }
         private bool _isActive;

@@ -43,7 +43,7 @@ namespace SylaNor.Maps.World.Draw
 			private set
 			{
 				cursor = value;
-				_manager.RefreshCursor();
+				_manager.CursorChanged();
 			}
 		}
 
