@@ -85,7 +85,7 @@ namespace SylaNor.Maps.Dashboard
 
             if (ElementInfos.HasFlag(DashElementInfos.InstructionSpeech))
             {
-              if (BelviVo.LanraviaApp.Settings.Navi.SpeechInstructions)
+              if (BelviVo.QvxApp.Settings.Navi.SpeechInstructions)
                 BelviVo.Native.Speech.speak(status.Blabla, status.SayitNow);
               // Cleared even when speech is off in settings, so an urgent message is not held back
               // and spoken later when speech is turned on.

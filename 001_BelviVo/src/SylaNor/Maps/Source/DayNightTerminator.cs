@@ -61,7 +61,7 @@ namespace SylaNor.Maps.Source
                 Flagstyle = (int)SingleStyle.Flagstyles.DonotRaiseCollisionFlag,
                 ImageSrc = "sun-xxl.png",
                 Size = 34,
-                Image = BelviVo.LanraviaApp.StyleFactory.GetBitmapBytesResource("sun-xxl.png"),
+                Image = BelviVo.QvxApp.StyleFactory.GetBitmapBytesResource("sun-xxl.png"),
             };
             moonstyle = new SingleStyle()
             {
@@ -134,7 +134,7 @@ namespace SylaNor.Maps.Source
                 if (moontext != moonstyle.ImageSrc)
                 {
                     moonstyle.ImageSrc = moontext;
-                    moonstyle.Image = BelviVo.LanraviaApp.StyleFactory.GetBitmapBytesResource(moontext);
+                    moonstyle.Image = BelviVo.QvxApp.StyleFactory.GetBitmapBytesResource(moontext);
                 }
             }
 

@@ -162,7 +162,7 @@ namespace SylaNor.Maps.Source
             if (img == null)
             {
                 var markStyle = new MarkStyle() { Symbol = "placemarkgrey2" };
-                img = BelviVo.LanraviaApp.StyleFactory.GetBitmap(markStyle, size, "");
+                img = BelviVo.QvxApp.StyleFactory.GetBitmap(markStyle, size, "");
             }
 
             if (img != null)
