@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using ScreenVector = kG.IntRectangle;
+using VboGeometries = SylaNor.Maps.OTK.VboGeometries;
 
 namespace SylaNor.Maps.Scene {
     /// <summary>

@@ -8,6 +8,7 @@ using LanraVia.Geo;
 using LanraVia.Db;
 using Imaging;
 using ScreenVector = kG.IntRectangle;
+using VboGeometries = SylaNor.Maps.OTK.VboGeometries;
 
 namespace SylaNor.Maps.Scene
 {

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using LanraVia.Geo;
 using Imaging;
 using ScreenVector = kG.IntRectangle;
+using VboGeometries = SylaNor.Maps.OTK.VboGeometries;
 
 namespace SylaNor.Maps.Scene
 {

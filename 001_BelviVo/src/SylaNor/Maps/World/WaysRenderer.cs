@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static SylaNor.Maps.OTK.HelperOGL;
 using ScreenVector = kG.IntRectangle;
+using VboGeometries = SylaNor.Maps.OTK.VboGeometries;
 
 namespace SylaNor.Maps.World
 {
