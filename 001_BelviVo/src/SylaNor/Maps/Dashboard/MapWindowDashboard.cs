@@ -341,7 +341,7 @@ namespace SylaNor.Maps.Dashboard
 			this.Alpha = r.Alpha;
 			for (int i_ = 0; i_ < Panels.Count; i_++)
 			{
-				DashTextPanel.CopySettings(r.Panels [i_], this.Panels [i_], false);
+				DashTextPanel.LKQ(r.Panels [i_], this.Panels [i_], false);
 			}
 			RefreshParameters();
 		}
@@ -416,7 +416,7 @@ namespace SylaNor.Maps.Dashboard
 				return;
 			}
 
-			DashTextPanel.CopySettings(frompanel, panel, true);
+			DashTextPanel.LKQ(frompanel, panel, true);
 		}
 
 		public void Render(List<Tuple<string, object>> shader_params) {

@@ -46,6 +46,11 @@ namespace SylaNor.Maps.World
         /// </summary>
         long _isHighlight = 0;
 
+        public WaysRenderer(IMapControlQvx1 mapControl)
+        {
+            _mapControl = mapControl;
+        }
+
         public float LayerFactor { private get; set; } = 1f;
 
         public bool Contains(long id) => _index.ContainsKey(id);
