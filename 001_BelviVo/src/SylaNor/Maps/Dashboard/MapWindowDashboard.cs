@@ -64,7 +64,7 @@ namespace SylaNor.Maps.Dashboard
 			// Any setting change triggers the render loop with DashSettingsChanged, so the view
 			// redraws with the new values.
 			Action<Object, Object> action = (s, v) => {
-				BelviVo.QvxApp.MapsManager.TriggerRenderLoop(eRenderLoopFlags.DashSettingsChanged);
+				BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.DashSettingsChanged);
 			};
 
 			GroupBox box = new GroupBox();
@@ -92,7 +92,7 @@ namespace SylaNor.Maps.Dashboard
 		public static Control CreateNaviSettingsControl(MapWindowDashboard d) {
 
 			Action<Object, Object> action = (s, v) => {
-				BelviVo.QvxApp.MapsManager.TriggerRenderLoop(eRenderLoopFlags.DashSettingsChanged);
+				BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.DashSettingsChanged);
 			};
 
 			BoolSettingControl bscGps = new BoolSettingControl(AppResources.GpsInfo, d, "ShowGpsCurrent") { ValueChangedAction = action };

@@ -554,7 +554,7 @@ namespace SylaNor.Maps.World
 			_mapmarks.Add(mm);
 			
 			if (markex.IsSharedLocation()) {
-				QvxApp.LiveManager.RegisterLiveLocation(markex);
+				QvxApp.LiveManager.RegisterSharedLocation(markex);
 			}
 
 			if (observe && markex.Mark is INotifyPropertyChanged) {
@@ -594,7 +594,7 @@ namespace SylaNor.Maps.World
 				(poi.Mark as IMarkStyle).SetDefaultStyle();
 
 				if (poi.IsSharedLocation()) {
-					QvxApp.LiveManager.RegisterLiveLocation(poi);
+					QvxApp.LiveManager.RegisterSharedLocation(poi);
 				}
 				listmm.Add(mm);
 			}

@@ -89,7 +89,7 @@ namespace SylaNor.Maps.World.Draw
 		private void closing(object a, CancelEventArgs b)
 		{
 			_form = null;
-			_command.SetValue(false);
+			_command.VQU(false);
 		}
 
 	}

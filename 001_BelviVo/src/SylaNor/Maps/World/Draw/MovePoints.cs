@@ -219,7 +219,7 @@ namespace SylaNor.Maps.World.Draw
                             mouse.PutPrev();
                             // Forces a map render, then refreshes both dashboard panels that may
                             // show this dashboard.
-                            QvxApp.MapsManager.Changed(eRenderLoopFlags.Render);
+                            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                             QvxApp.Settings.Maps.MapDashbord.RefreshSingle(dash);
                             QvxApp.Settings.Maps.NaviDashbord.RefreshSingle(dash);
 
