@@ -165,13 +165,13 @@ namespace SylaNor.Maps.Source {
                     ImportManager im = new ImportManager(_reportProgress);
                     // The same file is imported three times, once per data type. A failed import
                     // keeps the previous list for that type.
-                    if(await im.ImportAsync(file, LanraVia.Db.EnumsConsts.eDatatypes.Marks)) {
+                    if(await im.ImportFile(file, LanraVia.Db.EnumsConsts.eDatatypes.Marks)) {
                         _wps = im.ImportedMarks;
                     }
-                    if(await im.ImportAsync(file, LanraVia.Db.EnumsConsts.eDatatypes.Tracks)) {
+                    if(await im.ImportFile(file, LanraVia.Db.EnumsConsts.eDatatypes.Tracks)) {
                         _tracks = im.ImportedMarks;
                     }
-                    if(await im.ImportAsync(file, LanraVia.Db.EnumsConsts.eDatatypes.Plans)) {
+                    if(await im.ImportFile(file, LanraVia.Db.EnumsConsts.eDatatypes.Plans)) {
                         _routes = im.ImportedMarks;
                     }
                     SetzeDaten();
