@@ -797,20 +797,20 @@ namespace SylaNor.Maps.World
 			} else if (tx.Flag == TextureType.IconMarkStyle) {
 				Eto.Drawing.SizeF size;
 				var markstyle = tx.mm.Markex.Mark as IMarkStyle;
-				tx.Id = TextureCache.GetMarkstyleTexture(markstyle, _mapControl.UniqueId, out size);
+				tx.Id = TextureCache.GetCachedMarkStyle(markstyle, _mapControl.UniqueId, out size);
 				tx.SizePixel = new SizeF(size.Width * adjust, size.Height * adjust);
 			} else if (tx.Flag == TextureType.IconSingleStylePoi) {
 				Eto.Drawing.SizeF size;
 				if (tx.mm.Poistyle.ImageSrc.IsSvgFile()) {
 					// SVG POIs are rasterised at the current pixel width.
-					tx.Id = TextureCache.GetSystylePoiTexture(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.SizePixel.Width, out size);
+					tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.SizePixel.Width, out size);
 				} else {
 					if (tx.mm.Poistyle.Size == 0) {
-						tx.Id = TextureCache.GetSystylePoiTexture(tx.mm.Poistyle, _mapControl.UniqueId, 0, out size);
+						tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, 0, out size);
 						tx.SizePixel = new SizeF(size.Width * adjust, size.Height * adjust);
 					} else {
 						Eto.Drawing.SizeF requestsize;
-						tx.Id = TextureCache.GetSystylePoiTexture(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.mm.Poistyle.Size, out requestsize);
+						tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.mm.Poistyle.Size, out requestsize);
 						tx.SizePixel = new SizeF(requestsize.Width, requestsize.Height);
 					}
 				}
