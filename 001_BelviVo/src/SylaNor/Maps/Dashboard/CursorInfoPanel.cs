@@ -35,7 +35,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.DistLocationCursor,
             };
 
-            Text = LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong;
+            NKF(LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong);
             _foreColor = Colors.TextColor;
             _backColor = Colors.SettingsPageBgColorA;
 
@@ -82,7 +82,7 @@ namespace SylaNor.Maps.Dashboard
 
                 // MAGNETIC
                 if (ElementInfos.HasFlag(DashElementInfos.MagneticVariation))
-                    HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, "MagVar: " + BelviVo.LanraviaApp.MagVarCalculator.SGMagVar(hpos.Latitude, hpos.Longitude).ToString("0.0"));
+                    HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, "MagVar: " + BelviVo.QvxApp.MagVarCalculator.SGMagVar(hpos.Latitude, hpos.Longitude).ToString("0.0"));
 
                 // DISTANCE
                 if (ElementInfos.HasFlag(DashElementInfos.DistLocationCursor))
@@ -103,7 +103,7 @@ namespace SylaNor.Maps.Dashboard
             }
 
             // The local part is shown before any await, so slow lookups do not delay it.
-            Text = text;
+            NKF(text);
 
             // Online searches - must be last
 
@@ -114,8 +114,8 @@ namespace SylaNor.Maps.Dashboard
                 if(d)
                 {
                     HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, Units.ToStringTimeOffset(hpos));
-                    Text = text;
-                    BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    NKF(text);
+                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
 
@@ -128,8 +128,8 @@ namespace SylaNor.Maps.Dashboard
                 {
                     hpos.More.Address = adr;
                     HelperX.AddLine(ref text, LanraVia.Extensions.Ellipse(hpos.More.Address.Long, 50, false, true));
-                    Text = text;
-                    BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    NKF(text);
+                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
 
@@ -144,8 +144,8 @@ namespace SylaNor.Maps.Dashboard
                     var adds2 = text.Contains(roadinfo.Name) ? "" : roadinfo.Name;
                     HelperX.AddToString(ref adds2, LanraVia.Localization.AppResources.Lab_scr_ProftTitle, roadinfo.Info);
                     HelperX.AddLine(ref text, adds2);
-                    Text = text;
-                    BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    NKF(text);
+                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
 
@@ -162,8 +162,8 @@ namespace SylaNor.Maps.Dashboard
                     // The first elevation label found in the text is replaced by the label plus
                     // the new altitude.
                     text = text.Replace(oldalt, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(hpos.Altitude));
-                    Text = text;
-                    BelviVo.LanraviaApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    NKF(text);
+                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
                 }
             }
         }

@@ -64,7 +64,7 @@ namespace SylaNor.Maps.Dashboard
 			// Any setting change triggers the render loop with DashSettingsChanged, so the view
 			// redraws with the new values.
 			Action<Object, Object> action = (s, v) => {
-				BelviVo.QvxApp.MapsManager.TriggerRenderLoop(eRenderLoopFlags.DashSettingsChanged);
+				BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.DashSettingsChanged);
 			};
 
 			GroupBox box = new GroupBox();
@@ -92,7 +92,7 @@ namespace SylaNor.Maps.Dashboard
 		public static Control CreateNaviSettingsControl(MapWindowDashboard d) {
 
 			Action<Object, Object> action = (s, v) => {
-				BelviVo.QvxApp.MapsManager.TriggerRenderLoop(eRenderLoopFlags.DashSettingsChanged);
+				BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.DashSettingsChanged);
 			};
 
 			BoolSettingControl bscGps = new BoolSettingControl(AppResources.GpsInfo, d, "ShowGpsCurrent") { ValueChangedAction = action };
@@ -341,7 +341,7 @@ namespace SylaNor.Maps.Dashboard
 			this.Alpha = r.Alpha;
 			for (int i_ = 0; i_ < Panels.Count; i_++)
 			{
-				DashTextPanel.CopySettings(r.Panels [i_], this.Panels [i_], false);
+				DashTextPanel.LKQ(r.Panels [i_], this.Panels [i_], false);
 			}
 			RefreshParameters();
 		}
@@ -416,7 +416,7 @@ namespace SylaNor.Maps.Dashboard
 				return;
 			}
 
-			DashTextPanel.CopySettings(frompanel, panel, true);
+			DashTextPanel.LKQ(frompanel, panel, true);
 		}
 
 		public void Render(List<Tuple<string, object>> shader_params) {
@@ -517,7 +517,7 @@ namespace SylaNor.Maps.Dashboard
 			textc = String.Empty;
 			texts = String.Empty;
 
-			SetText("track mark");
+			NKF("track mark");
 			_foreColor = Colors.White;
 			_backColor = Colors.Black;
 
@@ -547,7 +547,7 @@ namespace SylaNor.Maps.Dashboard
                 // duration.
                 double d = (DateTime.UtcNow - tr.Datetime).TotalSeconds;
 				string text = tr.LengthMeters.ToStringDist() + " • " + d.ToStringDuration(true);
-				this.SetText(text);
+				NKF(text);
 			}
 		}
 
@@ -618,8 +618,8 @@ namespace SylaNor.Maps.Dashboard
 			// straight to this array.
 			_command = new String [] { "show_info", "show_last", "zoom_in", "zoom_out", "stop" };
 
-			SetText("symbols");
-			SetImage(each);
+			NKF("symbols");
+			wKP(each);
 		}
 
 		public NaviToolbar() {

@@ -228,10 +228,10 @@ namespace SylaNor.Maps.Source
 
         private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
         {
-            destination.B = source.R;
-            destination.G = source.G;
-            destination.R = source.B;
-            destination.A = source.A;
+            destination.V7A = source.I7Q;
+            destination.n71 = source.n71;
+            destination.I7Q = source.V7A;
+            destination.I7F = source.I7F;
         }
 
         private void LoadInfo()
@@ -329,7 +329,7 @@ namespace SylaNor.Maps.Source
             else
             {
                 if (!String.IsNullOrEmpty(info))
-                    BelviVo.Helper.ShowInformation("Could not find (geo) information in this file. Only TIFF and NTF are supported. Following information has been found: "
+                    BelviVo.Helper.ShowMessageBox("Could not find (geo) information in this file. Only TIFF and NTF are supported. Following information has been found: "
                         + Environment.NewLine + Environment.NewLine + info, Eto.Forms.MessageBoxType.Information);
             }
 

@@ -184,7 +184,7 @@ namespace SylaNor.Maps.World
 				foreach (var mm in _mapmarks.SaveList()) {
 					// Internal marks skip the hidden, viewport and overlap tests and are added
 					// before the cancellation check.
-					if (mm.Markex.Mark.IsInternal()) {
+					if (mm.Markex.IsInternal()) {
 						if (mm.LocationWorld == Vector3.Zero)
 							UpdateLocationWorld(mm);
 						AddTexturesUnchecked(mm);
@@ -438,7 +438,7 @@ namespace SylaNor.Maps.World
 			if (obj is LocationArea area) {
 				foreach (var tx in _texturesForRender.SaveList()) {
 					var m = tx.mm;
-					if (m.Markex.Hidden || m.Markex.Mark.IsInternal())
+					if (m.Markex.Hidden || m.Markex.IsInternal())
 						continue;
 					if (tx.ScreenRect.Intersects(area.Mx, area.My)) {
 						if (!pois.Contains(m.Markex)) {
@@ -467,7 +467,7 @@ namespace SylaNor.Maps.World
 
 			if (obj is LocationArea area) {
 				foreach (var m in _mapmarks.SaveList()) {
-					if (m.Markex.Hidden || m.Markex.Mark.IsInternal())
+					if (m.Markex.Hidden || m.Markex.IsInternal())
 						continue;
 					if (area.IsPointIn(m.Markex.Coordinate())) {
 						pois.Add(m.Markex);
@@ -497,7 +497,7 @@ namespace SylaNor.Maps.World
 		internal List<IMarkEx> GetUserMarks() {
 			List<IMarkEx> l = new List<IMarkEx>();
 			foreach (var r in _mapmarks) {
-				if (!r.Markex.Mark.IsInternal())
+				if (!r.Markex.IsInternal())
 					l.Add(r.Markex);
 			}
 			return l;
@@ -554,7 +554,7 @@ namespace SylaNor.Maps.World
 			_mapmarks.Add(mm);
 			
 			if (markex.IsSharedLocation()) {
-				QvxApp.LiveManager.RegisterLiveLocation(markex);
+				QvxApp.LiveManager.RegisterSharedLocation(markex);
 			}
 
 			if (observe && markex.Mark is INotifyPropertyChanged) {
@@ -594,7 +594,7 @@ namespace SylaNor.Maps.World
 				(poi.Mark as IMarkStyle).SetDefaultStyle();
 
 				if (poi.IsSharedLocation()) {
-					QvxApp.LiveManager.RegisterLiveLocation(poi);
+					QvxApp.LiveManager.RegisterSharedLocation(poi);
 				}
 				listmm.Add(mm);
 			}
@@ -797,20 +797,20 @@ namespace SylaNor.Maps.World
 			} else if (tx.Flag == TextureType.IconMarkStyle) {
 				Eto.Drawing.SizeF size;
 				var markstyle = tx.mm.Markex.Mark as IMarkStyle;
-				tx.Id = TextureCache.GetMarkstyleTexture(markstyle, _mapControl.UniqueId, out size);
+				tx.Id = TextureCache.GetCachedMarkStyle(markstyle, _mapControl.UniqueId, out size);
 				tx.SizePixel = new SizeF(size.Width * adjust, size.Height * adjust);
 			} else if (tx.Flag == TextureType.IconSingleStylePoi) {
 				Eto.Drawing.SizeF size;
 				if (tx.mm.Poistyle.ImageSrc.IsSvgFile()) {
 					// SVG POIs are rasterised at the current pixel width.
-					tx.Id = TextureCache.GetSystylePoiTexture(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.SizePixel.Width, out size);
+					tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.SizePixel.Width, out size);
 				} else {
 					if (tx.mm.Poistyle.Size == 0) {
-						tx.Id = TextureCache.GetSystylePoiTexture(tx.mm.Poistyle, _mapControl.UniqueId, 0, out size);
+						tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, 0, out size);
 						tx.SizePixel = new SizeF(size.Width * adjust, size.Height * adjust);
 					} else {
 						Eto.Drawing.SizeF requestsize;
-						tx.Id = TextureCache.GetSystylePoiTexture(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.mm.Poistyle.Size, out requestsize);
+						tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.mm.Poistyle.Size, out requestsize);
 						tx.SizePixel = new SizeF(requestsize.Width, requestsize.Height);
 					}
 				}

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static SylaNor.Maps.OTK.HelperOGL;
 using ScreenVector = kG.IntRectangle;
+using VboGeometries = SylaNor.Maps.OTK.VboGeometries;
 
 namespace SylaNor.Maps.World
 {
@@ -44,6 +45,11 @@ namespace SylaNor.Maps.World
         /// widening applies to all lines.
         /// </summary>
         long _isHighlight = 0;
+
+        public WaysRenderer(IMapControlQvx1 mapControl)
+        {
+            _mapControl = mapControl;
+        }
 
         public float LayerFactor { private get; set; } = 1f;
 

@@ -195,7 +195,7 @@ namespace SylaNor.Maps.World.Draw
                                     coo: coo,
                                     movingObjects: objects);
 
-                            rubberband?.SetTargetPoint(
+                            rubberband?.Update(
                                 _newCoordinate,
                                 WhatsChanging.Geometry   //force redraw
                                 );
@@ -219,7 +219,7 @@ namespace SylaNor.Maps.World.Draw
                             mouse.PutPrev();
                             // Forces a map render, then refreshes both dashboard panels that may
                             // show this dashboard.
-                            QvxApp.MapsManager.Changed(eRenderLoopFlags.Render);
+                            QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                             QvxApp.Settings.Maps.MapDashbord.RefreshSingle(dash);
                             QvxApp.Settings.Maps.NaviDashbord.RefreshSingle(dash);
 
@@ -236,7 +236,7 @@ namespace SylaNor.Maps.World.Draw
                         // Cleared so that a drop with no hover move in between changes nothing. It
                         // is set only by Magnetise_ft during hover.
                         _newCoordinate = null;
-                        rubberband.SourceObject(
+                        rubberband.StartMoving(
                             _movingObject,
                             false,
                             coo);
