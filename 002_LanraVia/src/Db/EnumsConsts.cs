@@ -75,6 +75,94 @@ namespace LanraVia.Db
             /// Database | Folder | CloudFile
             /// </summary>
             Files = Database | Folder | CloudFile,
+            /// <summary>
+            /// The column layout of a track's data points that shows pace, heartbeats and steps
+            /// first (ListColumns); no record is of this kind. Bit 31, the last one free.
+            /// </summary>
+            TrackDataPoint = 1 << 31,
+            // Other names of the kinds above, as the program names them.
+            none = None,
+            memostuff = None,
+            Wp = Waypoint,
+            waypoint = Waypoint,
+            WayPoint = Waypoint,
+            eWayPoint = Waypoint,
+            Waypoints = Waypoint,
+            Marks = Waypoint,
+            Point = Waypoint,
+            ShpPoint = Waypoint,
+            Routepoint = Waypoint,
+            Trace = Waypoint,
+            route = Route,
+            Routes = Route,
+            Plans = Route,
+            db = Route,
+            Link = Route,
+            Polygon = Route,
+            Analysis = Route,
+            eMapObject = Route,
+            routepoint = RouteWP,
+            RouteWaypoint = RouteWP,
+            Roadbook = RouteWP,
+            Style = RouteWP,
+            MarkValue = RouteWP,
+            Category = RouteWP,
+            track = Track,
+            Tracks = Track,
+            Gps = Track,
+            Polyline = Track,
+            Line = Track,
+            ShpPolyl = Track,
+            eTrackPoint = Track,
+            sightingpoints = Track,
+            Extent = Track,
+            trackpoint = Trackpoint,
+            pois = Trackpoint,
+            Db = Trackpoint,
+            Mapitem = Map,
+            MapItem = Map,
+            MapEx = Map,
+            ProjMap = Map,
+            File = Map,
+            MapPart = Map,
+            MapPartitioning = Map,
+            WaypointCategory = Map,
+            eInternalPoi = Map,
+            Databases = Database,
+            Md4 = Database,
+            FileItem = Database,
+            Background = MapTile,
+            queryresult = Record,
+            poi = Poi,
+            PoiDb = Poi,
+            WaypointPoi = Poi,
+            DbMap = Poi,
+            selection = Table,
+            quicklinks = Drawing,
+            Area = Drawing,
+            ShpPolyg = Drawing,
+            MapPolygons = Drawing,
+            Legend = Drawing,
+            Mediaobjects = Folder,
+            projects = Project,
+            Places = Project,
+            Gadgets = MobileDevice,
+            Devicegps = GpsDevice,
+            GpsOnline = GpsDevice,
+            QlmLocationSet = GpsDevice,
+            ProjGroup = ProjParams,
+            waypoint_shared = SharedLocation,
+            Location = SharedLocation,
+            Points = DrawingEntity,
+            DrawingPublic = DrawingEntity,
+            FigureRenderElement = DrawingEntity,
+            photo = Photo,
+            Photos = Photo,
+            FigurePhoto = Photo,
+            Image = Photo,
+            LocationPoints = Photo,
+            TrackStats = TrackFitness,
+            TrackData = TrackpointFitness,
         }
         /// <summary>
         /// Flags Eigenschaften
@@ -191,6 +279,19 @@ namespace LanraVia.Db
             /// switches colouring on separately from choosing the kind.
             /// </summary>
             Segmentcolors = SegmentcolorsAltitude | SegmentcolorsSpeed | SegmentcolorsSurface | SegmentcolorsPace | SegmentcolorsHeartbeats | SegmentcolorsCadence,//129024
+            /// <summary>
+            /// Colours by the track points' temperature (bit 18, the first free after
+            /// UseSegmentcolors).
+            /// </summary>
+            SegmentcolorsTemperature = 1 << 18,//262144
+            // The names the colour picker gives the kinds.
+            FSAlt = SegmentcolorsAltitude,
+            FSSpeed = SegmentcolorsSpeed,
+            FSTemp = SegmentcolorsTemperature,
+            FSCadence = SegmentcolorsCadence,
+            FSHeartbeat = SegmentcolorsHeartbeats,
+            SPSurface = SegmentcolorsSurface,
+            StyleSegmentColorsOnly = UseSegmentcolors,
         }
         /// <summary>
         /// Flags Eigenschaften
@@ -205,6 +306,15 @@ namespace LanraVia.Db
             InfoTab = 1 << 4,
             XYTab = 1 << 5,
             LegendTab = 1 << 6,
+        }
+        /// <summary>
+        /// The tabs of eDetailsFlags as a mark's Flags carry them, to test with Selection.HasFlag.
+        /// </summary>
+        public static class eDatatypesUnionBits
+        {
+            public const int InfoDetails = (int)eDetailsFlags.InfoTab;
+            public const int LatLonDetails = (int)eDetailsFlags.XYTab;
+            public const int LegendDetails = (int)eDetailsFlags.LegendTab;
         }
         [Flags]
         public enum eStatisticFlags

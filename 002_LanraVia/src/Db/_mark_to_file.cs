@@ -12,7 +12,19 @@ namespace LanraVia.Db
             Arrows = 0,
             Dots = 1,
             Font = 2,
-            Breaks = 3
+            Breaks = 3,
+            Label = Font
+        }
+
+        /// <summary>
+        /// The bits of a mark's Flagstyle that switch its extras on and off.
+        /// </summary>
+        public static class MarkStyleFlags
+        {
+            public const int HideLabel = (int)EnumsConsts.eFlagsStyle.HideName;
+            public const int ShowArrows = (int)EnumsConsts.eFlagsStyle.DirectionArrows;
+            public const int ShowDots = (int)EnumsConsts.eFlagsStyle.TrpDots;
+            public const int ShowBreaks = (int)EnumsConsts.eFlagsStyle.Breaks;
         }
 
         public int LabelAnchor { get; set; }

@@ -13,7 +13,26 @@ namespace LanraVia.DragDrop
 		Move,
 		Open,
 		Import,
-		Link
+		Link,
+		/// <summary>
+		/// Cut to the clipboard: the paste moves the marks and empties the clipboard.
+		/// </summary>
+		Cut,
+		/// <summary>
+		/// The target chooses; 7 holds the bits of Copy and Move, so Copy | Move | Auto is Auto.
+		/// </summary>
+		Auto,
+		Ask,
+		Private,
+		/// <summary>
+		/// New marks pasted as new records; the Filter kinds also filter the target by them.
+		/// </summary>
+		PasteAsNewMeasure,
+		PasteAndFilter,
+		PasteAsNewMeasureAndFilter,
+		Cancel = None,
+		Paste = Copy,
+		Default = Copy
 	}
 
 	/// <summary>

@@ -258,6 +258,29 @@ namespace LanraVia.Db.Style
         }
     }
 
+    public class TemperatureColors : MinMaxRangeColors
+    {
+        public TemperatureColors(IMark mark, Segments segments, bool render_ogl_context)
+            : base(mark, segments, render_ogl_context)
+        {
+        }
+
+        protected override float GetMax(Segments segments)
+        {
+            return segments.Max(s => s.Max(p => GetValue(p)));
+        }
+
+        protected override float GetMin(Segments segments)
+        {
+            return segments.Min(s => s.Min(p => GetValue(p)));
+        }
+
+        protected override float GetValue(IMarkPoint point)
+        {
+            return (point as Trackpoint)?.Temperature ?? 0;
+        }
+    }
+
     public class PaceColors00 : MinMaxRangeColors
     {
         public PaceColors00(IMark mark, Segments segments, bool render_ogl_context)

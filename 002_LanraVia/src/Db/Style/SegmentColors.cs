@@ -65,6 +65,11 @@ namespace LanraVia.Db.Style
 				segmentcolors = new SurfaceColors(mark, segments, render_ogl_context);
 				return true;
 			}
+			if (flagsstyle.HasFlag(EnumsConsts.eFlagsStyle.SegmentcolorsTemperature))
+			{
+				segmentcolors = new TemperatureColors(mark, segments, render_ogl_context);
+				return true;
+			}
 			// The use flag is set but no colour kind is chosen.
 			return false;
 		}
