@@ -485,7 +485,7 @@ namespace BelviVo.UI.Xplorer
         Selection selection;
         // Routes and POI lists are drawn through the parent selection's curve, with the cursor
         // placed on the first selected point.
-        if (_selection.Datatype == EnumsConsts.eDatatypes.route || _selection.Datatype == EnumsConsts.eDatatypes.pois)
+        if (_selection.Datatype == EnumsConsts.eDatatypes.RouteWP || _selection.Datatype == EnumsConsts.eDatatypes.pois)
         {
           _pointsMode = true;
           selection = _selection.Parent;
