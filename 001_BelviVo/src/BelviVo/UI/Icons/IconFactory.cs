@@ -13,6 +13,18 @@ namespace BelviVo.UI.Icons
     /// </summary>
     public class IconFactory
     {
+        /// <summary>
+        /// Names of toolbar icons, as GetToolbarIcon takes them.
+        /// </summary>
+        public static class Icons
+        {
+            public const string sAddRecord = "addrecord";
+            public const string sSave = "save";
+            public const string sZoomToMap = "zoomtomap";
+            public const string sPadding = "padding";
+            public const string toolbarseparator = "toolbarseparator";
+        }
+
         static Dictionary<string, Bitmap> _cacheXplorer = new Dictionary<string, Bitmap>();
         private static List<string> _resources;
         private static Assembly _assembly;
