@@ -245,7 +245,7 @@ namespace QvxPhotos
                 else if(newdb!=null)
                 {
                     await QvxApp.ConnectionManager.ReloadConnectionsAsync();
-                    await QvxApp.XplorerManager.LoadConnectionAsync(newdb);
+                    await QvxApp.XplorerManager.ShowSomething(newdb);
                 }
 
 

@@ -73,7 +73,7 @@ namespace BelviVo.Import
                     // the map moves to it.
                     await QvxApp.CommandManager.UpdateAfterNew(sel, false);
                     // Zoom to newly imported dataset on map
-                    await QvxApp.XplorerManager.ZoomMarkEx(sel.MarkExFirstItem);
+                    await QvxApp.XplorerManager.ShowSomething(sel.MarkExFirstItem);
                 }
                 else
                 {

@@ -72,7 +72,7 @@ namespace BelviVo.Planning
 			}
 			else
 			{
-				await _details.CloseDetails();
+				await _details.ClearDetails();
 				// Saves the flags of the route's current profile so the next round trip reuses
 				// them. This must run before MarkEx is cleared below.
 				LanraVia.Navi.Profiles.Profile profile = (MarkEx.Mark as Route).Profile;

@@ -66,7 +66,7 @@ namespace BelviVo.Planning
 			{
 				// The details panel closes before the track is restored, so the panel never shows
 				// a track that is being torn down.
-				await _details.CloseDetails();
+				await _details.ClearDetails();
 				await TourPlanning.DeleteIfEmpty(MarkEx);
 
 				(MarkEx as TrackEx).TourPlanner = null;

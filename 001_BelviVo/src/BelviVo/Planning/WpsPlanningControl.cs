@@ -67,7 +67,7 @@ namespace BelviVo.Planning
 			}
 			else
 			{
-				await _details.CloseDetails();
+				await _details.ClearDetails();
 				// Unlike the route and track modes, deactivation neither restores the mark nor
 				// unlinks the planner.
 				MarkEx = null;

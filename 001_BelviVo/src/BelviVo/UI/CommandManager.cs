@@ -628,7 +628,7 @@ namespace BelviVo.UI
 
     private async void executeShowInXplorer(object sender, EventArgs e)
     {
-      await QvxApp.XplorerManager.ShowInDatabase(Selection.MarkExFirstItem);
+      await QvxApp.XplorerManager.ShowSomething(Selection.MarkExFirstItem);
     }
 
     private void executeRefreshMapQ(object sender, EventArgs e)

@@ -224,7 +224,7 @@ namespace BelviVo.UI
                 var resetmaps = new System.Action<object, object>(delegate(object s, object v)
                 {
                     QvxApp.MapsManager.uG7();
-                    QvxApp.XplorerManager.JT5();
+                    QvxApp.XplorerManager.RefreshAll();
                     QvxApp.MainWindow.IFt();
                 });
 

@@ -14,15 +14,15 @@ namespace BelviVo.UI.Icons
     public class IconFactory
     {
         /// <summary>
-        /// Names of toolbar icons, as GetToolbarIcon takes them.
+        /// Names of toolbar icons, as GetToolbarIcon takes them; each answers its own name.
         /// </summary>
         public static class Icons
         {
-            public const string sAddRecord = "addrecord";
-            public const string sSave = "save";
-            public const string sZoomToMap = "zoomtomap";
-            public const string sPadding = "padding";
-            public const string toolbarseparator = "toolbarseparator";
+            public const string sAddRecord = nameof(sAddRecord);
+            public const string sSave = nameof(sSave);
+            public const string sZoomToMap = nameof(sZoomToMap);
+            public const string sPadding = nameof(sPadding);
+            public const string toolbarseparator = nameof(toolbarseparator);
         }
 
         static Dictionary<string, Bitmap> _cacheXplorer = new Dictionary<string, Bitmap>();

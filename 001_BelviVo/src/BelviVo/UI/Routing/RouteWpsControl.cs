@@ -15,6 +15,8 @@ using BelviVo.Planning;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer;
+using IPA = kG.Feature;
+using AppStrings = LanraVia.Localization.AppResources;
 
 namespace BelviVo.UI.Routing
     {
@@ -103,7 +105,7 @@ namespace BelviVo.UI.Routing
             expTools        = new ExpanderEx(AppResources.TextTools, false, true) { Header = AppResources.TextTools };
             // The full tool set needs the PlanningRtsEx edition. Other editions get only reverse
             // and the status display.
-            if (QvxApp.ActualVersion.IsOr(IPA.PlanningRtsEx))
+            if (QvxApp.ActualVersion.tBxI(IPA.PlanningRtsEx))
                 expTools.Content=StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnRename, btnRenumber), reverse, optimize, elevationonlineButton, btnSave, toolsstatus, new Padding(0));
             else
                 expTools.Content=StandardLayouts.StdLayoutVLRStd(              reverse,                                                                                             toolsstatus, new Padding(0));
@@ -401,7 +403,7 @@ namespace BelviVo.UI.Routing
                     route.Save(false);
                     }
                 }
-            _routeControl._details.UpdateDetailsEx();
+            _routeControl._details.RefreshSelection();
             QvxApp.CommandManager.UpdateAfterChange(_selection, null, WhatsChanging.Markup);
             }
 
@@ -474,9 +476,9 @@ namespace BelviVo.UI.Routing
             QvxApp.UndoManager.Backup(_routeControl._details._selection);
             if (await elevationonlineButton.TryToQueryElevations(_routeControl._details._selection))
             {
-                _routeControl._details.PublishProperties(true, true);
+                _routeControl._details.afterChange(true, true);
             }
-            _routeControl._details.UpdateDetailsEx();
+            _routeControl._details.RefreshSelection();
         }
 
         #endregion

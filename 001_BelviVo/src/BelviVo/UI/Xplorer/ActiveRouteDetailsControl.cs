@@ -41,7 +41,7 @@ namespace BelviVo.UI.Xplorer
             {
                 _selection.Dirty = false;
                 _selection.Reload();
-                dkH();
+                unPreviewMap();
                 return false;
             }
             return true;

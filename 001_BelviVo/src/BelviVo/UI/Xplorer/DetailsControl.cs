@@ -14,6 +14,8 @@ using static LanraVia.Db.DefaultTables;
 using static LanraVia.Db.EnumsConsts;
 using BelviVo;
 using BelviVo.Planning;
+using IAllowed = kG.IFeatureFlags;
+using Allowed = kG.Feature;
 
 namespace BelviVo.UI.Xplorer
 {
@@ -269,7 +271,7 @@ namespace BelviVo.UI.Xplorer
         protected Button _optionsButton;
         void initControls()
         {
-            _optionsButton = ToolbarExExtensions.Button("", Icons.sAddRecord, Icons.sAddRecord, null);
+            _optionsButton = ToolbarExExtensions.CreateButton("", IconFactory.Icons.sAddRecord, IconFactory.Icons.sAddRecord, null);
             _optionsButton.Click += (s, e) =>
                 {
                     ContextMenuEx menu = new ContextMenuEx();
@@ -305,9 +307,9 @@ namespace BelviVo.UI.Xplorer
             // Escape is consumed without reverting the text.
             _txtName.OnEscPressed += async a => { };
 
-            _nextCommand = new StatusButtonEx(async (s, e) => { QvxApp.XplorerManager.Active.ListControl.JumpRecord(1); })
+            _nextCommand = new StatusButtonEx(async (s, e) => { QvxApp.XplorerManager.Active.ListControl.CursorSelectNext(1); })
             { Text = AppResources.NextViewCommand, ToolTip = AppResources.NextViewCommandToolTip, Enabled = true, ToolbarGroup = "" };
-            _previousCommand = new StatusButtonEx(async (s, e) => { QvxApp.XplorerManager.Active.ListControl.JumpRecord(-1); })
+            _previousCommand = new StatusButtonEx(async (s, e) => { QvxApp.XplorerManager.Active.ListControl.CursorSelectNext(-1); })
             { Text = AppResources.PreviousViewCommand, ToolTip = AppResources.PreviousViewCommandToolTip, Enabled = true, ToolbarGroup = "" };
            
             initCommands(); // saveButton
@@ -328,9 +330,9 @@ namespace BelviVo.UI.Xplorer
             // The state check runs after the awaited save so the menu commands reflect the saved
             // record.
             _saveButton = new StatusButtonEx(async (a, b) => { await save(); checkCommandState(); })
-            { ToolTip = AppResources.AppBarSaveText, Enabled = false, Image = IconFactory.CreateIcon(Icons.sSave, 0, 2), ToolbarGroup = "", AllowedInitially = Allowed.WriteableDbs };
-            _showInXplorerCommand = new Command((a, b) => { showInXplorer(); }) { Image = IconFactory.CreateIcon(Icons.sZoomToMap, 0, 2) };
-            _changeTableCommand = new Command((a, b) => { changeTable(); }) { MenuText = "", Image = IconFactory.CreateIcon(Icons.sPadding, 0, 2) };
+            { ToolTip = AppResources.AppBarSaveText, Enabled = false, Image = IconFactory.CreateIcon(IconFactory.Icons.sSave, 0, 2), ToolbarGroup = "", AllowedInitially = Allowed.WriteableDbs };
+            _showInXplorerCommand = new Command((a, b) => { showInXplorer(); }) { Image = IconFactory.CreateIcon(IconFactory.Icons.sZoomToMap, 0, 2) };
+            _changeTableCommand = new Command((a, b) => { changeTable(); }) { MenuText = "", Image = IconFactory.CreateIcon(IconFactory.Icons.sPadding, 0, 2) };
             _closeCommand = new Command((a, b) => { close(); }) { MenuText = AppResources.CloseButton };
         }
 
@@ -514,16 +516,16 @@ namespace BelviVo.UI.Xplorer
         async void showInXplorer()
         {
             if (_selection.IsBasicDatabaseMarkNew)
-                await QvxApp.XplorerManager.OpenInXplorer(_selection.Parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.Find(_selection.Parent.MarkExFirstItem);
             else if (_selection.IsBasicDatabaseMark)
-                await QvxApp.XplorerManager.ShowInXplorer(_selection.MarkExFirstItem);
+                await QvxApp.XplorerManager.ShowSomething(_selection.MarkExFirstItem);
             else
-                await QvxApp.XplorerManager.OpenInXplorer(_selection.Parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.Find(_selection.Parent.MarkExFirstItem);
         }
 
         async void changeTable()
         {
-            await SelectTable.ShowSelectTableDialogAsync(_selection);
+            await SelectTable.ShowAsync(_selection);
             checkCommandState();
         }
 
@@ -654,7 +656,7 @@ namespace BelviVo.UI.Xplorer
             _txtName.SetListValues(names);
 
             var rats = _selection.Select(s => s.Mark.Rating).Distinct().ToList();
-            _ratingControl.SetValues(rats);
+            _ratingControl.SetSelectedItems(rats);
 
             foreach (TabPage p in _lazyTabControl.Pages)
             {
@@ -665,7 +667,29 @@ namespace BelviVo.UI.Xplorer
         internal void jumpTrackpoint(int idx)
         {
             if (_xplorer != null && _selection.IsTrackpointOrRouteWp)
-                _xplorer.ListControl.ForceJumpTo(idx);
+                _xplorer.ListControl.SelectAndScrollToRow(idx);
+        }
+
+        /// <summary>
+        /// Empties the panel: the pages are unloaded and removed and no selection is shown.
+        /// </summary>
+        public Task ClearDetails()
+        {
+            Cancel();
+            LazyUnloadAllTabs();
+            _lazyTabControl.Pages.Clear();
+            _selection = new LanraVia.Db.Selection();
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Stops the pending autosave and removes the map preview, when the panel is closed.
+        /// </summary>
+        public void Cancel()
+        {
+            _timer?.Stop();
+            _save = false;
+            unPreviewMap();
         }
 
         internal void LazyUnloadAllTabs()

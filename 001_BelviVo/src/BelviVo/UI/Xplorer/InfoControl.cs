@@ -128,7 +128,7 @@ namespace BelviVo.UI.Xplorer
                 }
             }
 
-            _details.DetailsChanged(true, false);       // because info tab needs to be refreshed
+            _details.afterChange(true, false);       // because info tab needs to be refreshed
         }
 
         internal override void TabSelected()

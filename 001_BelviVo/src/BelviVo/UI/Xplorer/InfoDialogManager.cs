@@ -26,7 +26,7 @@ namespace BelviVo.UI.Xplorer
         {
             var i = GetInfo(m);
             if (i != null)
-                Application.Instance.Invoke(() => { i.RefreshContent(out var dc); });
+                Application.Instance.Invoke(() => { i.getChanges(out var dc); });
         }
 
         public DetailsControl NewInfo(IMarkEx m, Action<Selection> selectionChangedAction = null, string previewfilename = null, Type activateTab = null, Action cancelledstilldirtyaction = null, Action formclosedaction = null)
@@ -116,10 +116,10 @@ namespace BelviVo.UI.Xplorer
                     {
                         selection.Dirty = d._selection.Dirty;
                         d._selection = selection;
-                        d.RefreshDetails();
+                        d.RefreshSelection();
                     }
                     else
-                        d.OtherSelectionChanged(selection);
+                        d.UpdateSelection(selection);
                 }
         }
         public async Task UpdateAfterDelete(Selection selection)
@@ -144,7 +144,7 @@ namespace BelviVo.UI.Xplorer
         {
             foreach (var d in _allDetailInfos)
             {
-                d.RefreshDetails();
+                d.RefreshSelection();
             }
         }
 

@@ -6,6 +6,7 @@ using LanraVia.DragDrop;
 using LanraVia.Localization;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer.Dialogs;
+using Permissions = kG.Feature;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +39,7 @@ namespace BelviVo.UI.Xplorer
         System.Collections.Generic.List<Command> IDetails.ToolbarCommands => new List<Command>();
 
 
-        void OnTextChanged(TextControl a) => _details.MarkChanged();
+        void OnTextChanged(TextControl a) => _details.afterChange(true);
 
              
         internal override void LazyLoad()
@@ -124,7 +125,7 @@ namespace BelviVo.UI.Xplorer
             QvxApp.UndoManager.PreNewUndo(_details._selection, WhatsChanging.Links, null);
             (_list.DataStore as TreeGridItemCollection).Remove(a);
             _list.ReloadData();
-            _details.MarkChanged();
+            _details.afterChange(true);
         }
 
 
@@ -137,7 +138,7 @@ namespace BelviVo.UI.Xplorer
                 var link = Link.Create("", str);
                 (_list.DataStore as TreeGridItemCollection).Add(new LinkTreeGridItem(link));
                 _list.ReloadData();
-                _details.MarkChanged();
+                _details.afterChange(true);
             }
         }
 
@@ -155,7 +156,7 @@ namespace BelviVo.UI.Xplorer
         {
             (_list.DataStore as TreeGridItemCollection).Clear();
             _list.ReloadData();
-            _details.MarkChanged();
+            _details.afterChange(true);
         }
 
         void IPresenterExtra.ContextmenuOpening(MenuItemCollection a, ListPresenterItem b)
@@ -224,7 +225,7 @@ namespace BelviVo.UI.Xplorer
 
             // The grid is reloaded once after all files are added rather than per file.
             _list.ReloadData();
-            _details.MarkChanged();
+            _details.afterChange(true);
         }
 
         private Control CreateContent()

@@ -715,7 +715,7 @@ namespace BelviVo.UI.Xplorer
         {
             var parent = _selection.Parent;
             if (parent.Count > 0)
-                await QvxApp.XplorerManager.ShowInXplorer(parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.ShowSomething(parent.MarkExFirstItem);
         }
 
         private async void ResetDisplay()

@@ -413,7 +413,7 @@ namespace BelviVo.UI.Xplorer
         {
             // A new cache mode marks the details as changed. It is saved by SaveChanges, not
             // immediately.
-            _details.NotifyDetailsRevised(true, true);
+            _details.afterChange(true, true);
             SetMapCacheEnabled();
         }
 

@@ -72,11 +72,11 @@ namespace BelviVo.UI.Xplorer
                 // Value range 0 to 100000000, with 5000 as the definition value.
                 _stepperScale = new LabelNumericStepper(AppResources.MapScale1, 0, 0, 100000000, definitionValue: 5000, wLabel, wLabel2, "");
 
-                _stepperScale.OnNewValue += (w) => _details.TriggerChange();
+                _stepperScale.OnNewValue += (w) => _details.afterChange(true);
 
                 // Zoom levels run from 0 to 32.
                 _stepperMaxlevel = new LabelNumericStepper(AppResources.MaxZoomLevelUrl, 0, 0, 32, 1, wLabel, wLabel);
-                _stepperMaxlevel.OnNewValue += (w) => _details.TriggerChange();
+                _stepperMaxlevel.OnNewValue += (w) => _details.afterChange(true);
 
                 TableLayout layout = new TableLayout
                 {

@@ -267,7 +267,7 @@ namespace BelviVo.UI.Xplorer
                 SaveChanges(ref changes);
             }
             else
-                _details.UpdateState(true, true);
+                _details.afterChange(true, true);
         }
 
         #endregion

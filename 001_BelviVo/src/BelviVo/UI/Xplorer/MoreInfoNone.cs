@@ -116,7 +116,7 @@ namespace BelviVo.UI.Xplorer
             _readonlyChanged = true;
             // The selection has to be writable for the read-only flag itself to be changed.
             _details._selection.ForceWritable = true;
-            _details.TriggerChange();
+            _details.afterChange(true);
         }
 
     }

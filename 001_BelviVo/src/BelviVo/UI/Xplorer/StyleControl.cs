@@ -53,7 +53,7 @@ namespace BelviVo.UI.Xplorer {
                 ApplyDefaultstyle();
             }
             else {
-                _details.RefreshDetailsTabs2();
+                _details.afterChange(true);
             }
         }
 
@@ -157,7 +157,7 @@ namespace BelviVo.UI.Xplorer {
             var m = _details._selection.MarkFirstItem.Clone;
             DefaultStyles.ApplyDefaultStyle(m);
             RefreshAllControlls(new Selection(DbHelper.NewMarkEx(m)));
-            _details.RefreshDetailsTabs2();
+            _details.afterChange(true);
         }
 
         Control CreateContent() {

@@ -19,7 +19,7 @@ namespace BelviVo.UI.Xplorer
     /// Tree node for one category. Lists the category's records of a single datatype, restricted to
     /// what the running edition covers.
     /// </summary>
-    public class Table : ListPresenterTreeItem, ITreeItemsSort, kG.IFeatureFlags
+    public class Table : ListPresenterTreeItem, ITreeItemsSort, kG.IFeatureFlags, kG.kJm
     {
         bool _allowed;
         static Eto.Drawing.Color _backColor;
@@ -56,9 +56,9 @@ namespace BelviVo.UI.Xplorer
         public Table(CatEx c) : base(c)
         {
             Datatype = _cat.Datatype;
-            Allowed = VersionRules.GetAllowed(Datatype);
+            Allowed = qJp.DEN(Datatype);
             SetAllowed(QvxApp.ActualVersion);
-            VersionRules.Register(this);
+            qJp.nEs(this);
             RaisePropertyChanged();
         }
 

@@ -64,7 +64,7 @@ namespace BelviVo.UI.Xplorer
 
                     // DoReselect runs back on the UI thread after the await, so the selection is
                     // reloaded before the status text is reset.
-                    _details.DoReselect(true, true);
+                    _details.afterChange(true, true);
                     _status.ReportProgress("", LanraVia.eReportStatus.Ready);
 
                     // update lazyloadgecontrols
@@ -282,7 +282,7 @@ namespace BelviVo.UI.Xplorer
             _details._lazyTabControl.Remove(typeof(TrackpointsControl));
             _details._lazyTabControl.Remove(typeof(XYControl));
             _geometryChanged = true;
-            _details.DoReselect(true, true);
+            _details.afterChange(true, true);
         }
 
         #region Interface IDetails

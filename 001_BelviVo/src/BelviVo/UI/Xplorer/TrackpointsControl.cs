@@ -53,14 +53,14 @@ namespace BelviVo.UI.Xplorer
         private void SetPointsChanged()
         {
             _pointsChanged = true;
-            _details.RefreshAndMapSelection(true, true);
+            _details.afterChange(true, true);
         }
 
         List<Command> IDetails.ToolbarCommands => new List<Command>();
 
         private void cd_TrailpointDescriptionChanged(TextControl sender)
         {
-            _details.RefreshAndMapSelection(true, true);
+            _details.afterChange(true, true);
         }
 
         internal override void TabSelected()

@@ -65,12 +65,12 @@ namespace BelviVo.UI.Xplorer {
         }
 
         void renderThemePicker_OnNewValue(string n) {
-            _details.RefreshDetailsTabs2();
+            _details.afterChange(true);
             _geometryChanged = true;
         }
 
         void Stp_OnNewValue(Control arg1) {
-            _details.RefreshDetailsTabs2();
+            _details.afterChange(true);
             _geometryChanged = true;
         }
 
@@ -431,7 +431,7 @@ namespace BelviVo.UI.Xplorer {
 
         void stepperLevel_OnNewValue(Control arg1) {
             _draworderChanged = true;
-            _details.RefreshDetailsTabs2();
+            _details.afterChange(true);
         }
     }
 }

@@ -249,7 +249,7 @@ namespace BelviVo.UI.Xplorer
         _cursor = _diagram.GetCurvePointInfo(_curves, a.Location.X - _widthY - _offsetX, a.Location.Y);
         _cursor.UiX /= _zoom;
         if (_linkListPointCursor)
-          _details?.selectItemInList(_cursor.Pos1);
+          _details?.jumpTrackpoint(_cursor.Pos1);
         if (_linkMapCursor)
           SetCursorUsingBitmap(false);
         Render();
@@ -433,7 +433,7 @@ namespace BelviVo.UI.Xplorer
       {
         _cursor = _diagram.GetCurvePointInfo(_curves, location.X - _widthY - _offsetX, location.Y);
         _cursor.UiX /= _zoom;
-        _details?.selectItemInList(_cursor.Pos1);
+        _details?.jumpTrackpoint(_cursor.Pos1);
       }
     }
     #endregion

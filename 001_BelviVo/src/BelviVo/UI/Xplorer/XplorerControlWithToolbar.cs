@@ -8,6 +8,7 @@ using BelviVo.UI.Controls;
 using BelviVo.UI.Dialogs;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer.Dialogs;
+using IsAllowed = kG.Feature;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,7 +140,7 @@ namespace BelviVo.UI.Xplorer
                     await TreeControl.Refresh(selection);
                     await ListControl.RefreshList(selection);
                     if (control != DetailsControl)
-                        DetailsControl.SetItem(selection);
+                        DetailsControl.UpdateSelection(selection);
                 });
         }
         /// <summary>
@@ -374,7 +375,7 @@ namespace BelviVo.UI.Xplorer
                 if (kv == null) continue;
                 // A local function per loop item captures that item's own kv, so every entry
                 // activates its own table.
-                async void kv_Command(object s, EventArgs e1) => await QvxApp.XplorerManager.ActivateDefaultTable(kv.Item2);
+                async void kv_Command(object s, EventArgs e1) => await QvxApp.XplorerManager.ShowSomething(kv.Item2);
                 var menuitem = new ButtonMenuItem { Text = kv.Item1, Command = new Command(kv_Command) };
                 menu.Items.Add(menuitem);
             }
@@ -441,7 +442,7 @@ namespace BelviVo.UI.Xplorer
             if(TreeControl._tree.SelectedItem is ListPresenterTreeItem selected)
             {
                 selected.Children.Clear();
-                TreeControl._tree.RefreshChildren(selected, true);
+                TreeControl._tree.ReloadItem(selected, true);
                 await UpdateAfterNew(new Selection(selected.MarkEx), true);
             }
         }
@@ -600,7 +601,7 @@ namespace BelviVo.UI.Xplorer
 
         void CollapseAll_Click(object sender, EventArgs e)
         {
-            TreeControl._tree.CollapseAll();
+            TreeControl._tree.CollapseAllFirstLevelItems();
         }
     }
 }

@@ -16,7 +16,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
    {
     
        InfoDialogs = new InfoDialogManager();
-       ListColumns.LoadSettings(QvxApp.Settings.XPlorer.ListDatatypeColumns);
+       ListColumns.Initialize(QvxApp.Settings.XPlorer.ListDatatypeColumns);
    }
 
    public override async Task<XplorerControlWithToolbar> CreateNew(UID content)
@@ -57,7 +57,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
                if (IsEmpty)
                    await CreateNew(null);
 
-               await Active.Select_locate(markex);
+               await Active.SelectMark(markex);
                QvxApp.MainWindow.UpdateActiveTreeWindowTitle();
            }
        );
@@ -70,7 +70,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
        if (IsEmpty)
            await CreateNew(UID.Create(markex));
        else
-           await Active.Select_locate_with_find(markex);
+           await Active.SelectMarkInParent(markex);
 
        QvxApp.MainWindow.UpdateActiveTreeWindowTitle();
    }
@@ -79,7 +79,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
    public void RefreshAll()
    {
        foreach (var x in this)
-           x.RefreshControl();
+           x.UpdateToolbarSettings();
    }
 }
 
