@@ -113,7 +113,7 @@ namespace BelviVo
             // Without a window frame, the Close button is the way out.
             WindowStyle = WindowStyle.None;
             Owner = QvxApp.MainWindow;
-            DefaultButton = new StandardButton { Text = AppResources.CloseButton, Width=100 };
+            DefaultButton = new ButtonEx { Text = AppResources.CloseButton, Width=100 };
 #pragma warning restore BCL0010 // Boolean constants Wert Optional
             DefaultButton.Click += delegate (object sender, EventArgs e)
             {

@@ -13,7 +13,7 @@ namespace BelviVo.UI.Calibration
 		{
 			_textBox = new TextBox() { Width = 500};
 			var info = new Eto.Forms.Label() { Width = 50};
-			var check = new StyledButton() { Text=LanraVia.Localization.AppResources.TextCheck};
+			var check = new ButtonEx() { Text=LanraVia.Localization.AppResources.TextCheck};
 			check.Click += (s, e) =>
 			{
 				try

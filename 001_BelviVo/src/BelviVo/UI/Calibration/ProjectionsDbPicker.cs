@@ -64,7 +64,7 @@ namespace BelviVo.UI.Calibration
 			// Single quotes are doubled so search text with an apostrophe stays inside the SQL
 			// literal; an empty search lists everything the filter allows.
 			if (!string.IsNullOrEmpty(text))
-				q += $"\nwhere {nameof(ProjParams.Source)} like '%{text.Replace("'", "''")}%'\nor {nameof(ProjParams.Comment)} like '%{text.Replace("'", "''")}%'";
+				q += $"\nwhere {nameof(ProjParams.Source)} like '%{text.Replace("'", "''")}%'\nor {nameof(ProjParams.Info)} like '%{text.Replace("'", "''")}%'";
 
 			conn.SetQuery<ProjParams>(projdbViewModel.GetConenction(), nameof(ProjParams), 0, q, "", null);
 			_list.DataStore = conn;

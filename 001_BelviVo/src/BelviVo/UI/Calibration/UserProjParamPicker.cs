@@ -342,7 +342,7 @@ namespace BelviVo.UI.Calibration
                     {
                         // Any assignment ticks the box whatever the text, since the flag's
                         // presence in the source is what is being loaded.
-                        _boolPicker.SetValue(true);
+                        _boolPicker.SetState(true);
                     }
                 }
             }

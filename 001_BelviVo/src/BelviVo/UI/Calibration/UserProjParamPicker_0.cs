@@ -105,7 +105,7 @@ namespace BelviVo.UI.Calibration
             _info = new Label { Width = 350 };
 
             //internal button to check if parameters are valid. cant see a case to disable this..
-            _check = new StandardButton { Text = "Check Parameters" };
+            _check = new ButtonEx { Text = "Check Parameters" };
             _check.Click += _check_Click;
 
             _projPicker = new ProjectionComboPicker(_parametermode, w1, w2);

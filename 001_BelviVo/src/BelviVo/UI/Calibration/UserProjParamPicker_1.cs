@@ -114,7 +114,7 @@ namespace BelviVo.UI.Calibration
             _info = new Label { Width = 350 };
 
             //internal button #textdev. cant see a case to disable this..
-            _check = new StandardButton { Text = "Check Parameters" };
+            _check = new ButtonEx { Text = "Check Parameters" };
             _check.Click += _check_Click;
 
             _projPicker = new ProjectionComboPicker(_parametermode, w1, w2);

@@ -33,7 +33,7 @@ namespace BelviVo.UI.Controls
             get => _values;
             set
             {
-                _layout.ClearItems();
+                _layout.Empty();
                 _values = value;
                 // One checkbox for each listed value; the checkbox's Tag holds the enum value.
                 foreach (var v in _values)
@@ -47,7 +47,7 @@ namespace BelviVo.UI.Controls
                         OnNewValue?.Invoke(Value);
                     };
 
-                    _layout.Add(chk);
+                    _layout.AddControl(chk);
                 }
             }
         }

@@ -39,7 +39,7 @@ namespace BelviVo.UI.Xplorer
             Expand();
         }
         List<IMark> _cloudFiles;
-        protected override Image Icon => GridImages.GetImageForLacation((Connected ? DbItemState.Ready : DbItemState.Locked), Mark);
+        protected override Image Icon => GridImages.GetImageForLacation((Connected ? DbItemState.Open : DbItemState.Closed), Mark);
 
         protected override async Task AddChildren()
         {

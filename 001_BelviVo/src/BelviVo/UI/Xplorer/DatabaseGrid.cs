@@ -35,7 +35,7 @@ namespace BelviVo.UI.Xplorer
         /// A view model that reports it cannot be used shows the closed icon, which takes priority
         /// over the expanded state.
         /// </summary>
-        protected override Image Icon => GridImages.GetImageForFileItem(MarkEx.Viewmodel != null && MarkEx.Viewmodel.CantUse ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal, _fileItem, _fileItem.IsStandardDb ? lyn.QeBC(166558) : "");
+        protected override Image Icon => GridImages.GetImageForFileItem(MarkEx.Viewmodel != null && MarkEx.Viewmodel.CantUse ? DbItemState.Closed : Expanded ? DbItemState.Open : DbItemState.Normal, _fileItem, _fileItem.IsStandardDb ? lyn.QeBC(166558) : "");
         /// <summary>
         /// The prefix is added only for standard databases, so they sort apart from the other
         /// databases of the same folder.
@@ -183,7 +183,7 @@ namespace BelviVo.UI.Xplorer
             {
                 // A folder whose path did not exist at the last cursor load shows as closed,
                 // whatever its expanded state.
-                var state = !_folderFound ? DbItemState.IsClosed : Expanded ? DbItemState.Expanded : DbItemState.Normal;
+                var state = !_folderFound ? DbItemState.Closed : Expanded ? DbItemState.Open : DbItemState.Normal;
                 if (_folderItem.Connection != null) return GridImages.GetImageForLacation(state, _folderItem.Connection);
                 return GridImages.GetImageForFileItem(state,
                     _folderItem, null);
@@ -342,7 +342,7 @@ namespace BelviVo.UI.Xplorer
                 string query = "";
                 string cursorwhere = "";
                 int cat_id = _record.Id;
-                string sort = _sortColumn?.AddSort();
+                string sort = _sortColumn?.GetOrderBy();
                 // With no sort column, or one that returns no sort text, a default sort is used.
                 if (string.IsNullOrEmpty(sort))
                 {
@@ -390,7 +390,7 @@ namespace BelviVo.UI.Xplorer
 
         public override void CloseCursor()
         {
-            (_cursor as QueryCursor)?.CloseCursor();
+            (_cursor as QueryCursor)?.Cancel();
             base.CloseCursor();
         }
     }

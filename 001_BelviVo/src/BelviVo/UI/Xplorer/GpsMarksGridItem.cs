@@ -132,7 +132,7 @@ namespace BelviVo.UI.Xplorer
             {
                 // With an unknown data type the column list stays empty.
                 if (_dt != EnumsConsts.eDatatypes.Unknown)
-                    _columns = ListColumns.GetColumnsByType(_dt);
+                    _columns = ListColumns.GetGridColumns(_dt);
             }
             return _columns;
         }

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using static LanraVia.HelperX;
 using static LanraVia.Extensions;
 using LanraVia;
+using LanraVia.Diagnose;
 using System.Threading;
 
 #pragma warning disable CS1591
@@ -169,7 +170,7 @@ namespace BelviVo.UI.Xplorer
             }
 
             _info.Content = _txtInfo;
-            _txtInfo.HasValues(infos);
+            _txtInfo.SetListValues(infos);
         }
 
         public void SaveChanges(ref WhatsChanging whatIsChanging)

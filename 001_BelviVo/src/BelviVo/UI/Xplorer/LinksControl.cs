@@ -93,7 +93,7 @@ namespace BelviVo.UI.Xplorer
                 _details._selection.MarkExFirstItem.Mark.Links = links;
                 // The info tab is dropped from the cache after a real change so it is rebuilt from
                 // the updated mark next time it opens.
-                _details._lazyTabControl.Uncache(typeof(InfoControl));
+                _details._lazyTabControl.SetNeedRefresh(typeof(InfoControl));
             }
         }
 

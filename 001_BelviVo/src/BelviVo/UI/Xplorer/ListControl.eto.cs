@@ -298,7 +298,7 @@ namespace BelviVo.UI.Xplorer
 
             Action useraction = ResetDisplay;
 
-            ListColumns.CreateMenuColumnManager(menu.Items, _treeItem.Datatype, useraction);
+            ListColumns.BuildColumnMenu(menu.Items, _treeItem.Datatype, useraction);
 
             if( menu.Items.Count > 0)
                     menu.Show();
@@ -532,13 +532,13 @@ namespace BelviVo.UI.Xplorer
                 return;
             }
 
-            if (cursor.ContainsAny(selection))
+            if (cursor.BelongsToMe(selection))
             {
                 this._noEvents = true;
 
                 // rows muss immer eine kopie sein, sonst wird da eins rausgelöscht
                 var rows = this._list.SelectedRows.ToList();
-                var indexes = cursor.IndexesOf(selection);
+                var indexes = cursor.UpdateCache(selection);
                 _list.ReloadData(indexes);
                 // The selection from before the reload is put back while events are still muted,
                 // so no selection change is reported.

@@ -67,10 +67,10 @@ namespace BelviVo.UI.Xplorer
                 _txtUrl = new LabelTextbox(AppResources.MapUrlPattern1, "", wLabel);
                 _txtUrl.OnNewValue += (w) => _details.afterChange(true, false);
 
-                _txtExtents = new LabelTextbox(AppResources.TextExtents, "", wLabel, isEditable: false);
+                _txtExtents = new LabelTextbox(AppResources.TextExtents, "", wLabel, writeable: false);
 
                 // Value range 0 to 100000000, with 5000 as the definition value.
-                _stepperScale = new LabelNumericStepper(AppResources.MapScale1, 0, 0, 100000000, definitionValue: 5000, wLabel, wLabel2, "");
+                _stepperScale = new LabelNumericStepper(AppResources.MapScale1, 0, 0, 100000000, increment: 5000, wLabel, wLabel2, "");
 
                 _stepperScale.OnNewValue += (w) => _details.afterChange(true);
 

@@ -83,7 +83,7 @@ namespace BelviVo.UI.Xplorer
       // Distinct values let the box show one value when every selected point agrees and a mixed
       // state when they differ.
       var coordinates = _details._selection.Select((s) => Coordinatesystems.ToStringCoo(((IMarkPoint)s.Mark).Coordinate)).Distinct().ToList();
-      _txtCoordinate.SetValue(coordinates);
+      _txtCoordinate.SetListValues(coordinates);
 
       var alts = _details._selection.Select((s) => Units.ToStringAlt(((IMarkPoint)s.Mark).Alt)).Distinct().ToList();
       _txtAlt.SetListValues(alts);

@@ -55,7 +55,7 @@ namespace BelviVo.UI.Xplorer
         {
             _columns = new List<GridColumn>();
             Datatype = EnumsConsts.eDatatypes.POI;
-            _columns.AddRange(ListColumns.GetPreset(Datatype));
+            _columns.AddRange(ListColumns.GetGridColumns(Datatype));
             return _columns;
         }
 
@@ -68,7 +68,7 @@ namespace BelviVo.UI.Xplorer
             // or sort fills the list.
             QueryCursor job;
             while (_jobs.TryTake(out job))
-                job.Close();
+                job.Cancel();
 
             await Task.Run(() =>
             {
@@ -82,7 +82,7 @@ namespace BelviVo.UI.Xplorer
                     string sql, viewmodel_name, idlist;
                     _poiSource.GetQueryParams(QueryFilter, out sql, out viewmodel_name, out idlist);
 
-                    cursor.SetQuery<PoiMark>(_poiSource.Viewmodel.GetConenction(), sql, 0, idlist, viewmodel_name, _sortColumn?.ExpressionString());
+                    cursor.SetQuery<PoiMark>(_poiSource.Viewmodel.GetConenction(), sql, 0, idlist, viewmodel_name, _sortColumn?.GetOrderBy());
 
                     // A cursor closed by a newer request does not replace _cursor, so the older
                     // result stays until the newer one finishes.

@@ -75,7 +75,7 @@ namespace BelviVo.UI.Xplorer
 			// Distinct states of the selection; more than one value leaves the checkbox without a
 			// single value.
 			var st = _details._selection.Select(r => (r as RouteEx).AutoCalcRoute).Distinct().ToList();
-			_chkAutorecalc.SetEqual(st);
+			_chkAutorecalc.SetState(st);
 
 			bool isOffroad= _details._selection.Any(r => (r as RouteEx).Profile.IsOffroad);
 

@@ -147,7 +147,7 @@ namespace BelviVo.UI.Xplorer
         {
             _stations = new ListPresenter(LanraVia.Db.SelectionCreator.TrackPoint, this, null, reorderable: true, reordercolumnenabled: false) { ShowHeader = true, SetCursorOnDoubleClick = true };
 
-            var columns = ListColumns.GetTextColumns(EnumsConsts.eDatatypes.Trackpoint);
+            var columns = ListColumns.GetGridColumns(EnumsConsts.eDatatypes.Trackpoint);
 
             foreach (var c in columns)
                 _stations.Columns.Add(c);

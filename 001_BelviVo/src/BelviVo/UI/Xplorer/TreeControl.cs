@@ -246,7 +246,7 @@ namespace BelviVo.UI.Xplorer
 						if (parent.Children.Count == 0)
 						{
 							parent.Expanded = false;
-							parent.Fsq();
+							parent.CloseCursor();
 							_tree.ReloadItem(parent, true);
 						}
 					}

@@ -144,7 +144,7 @@ namespace BelviVo.UI.Xplorer {
                         _renderThemePicker.Values = new List<string>();
                     }
 
-                    _renderThemePicker.SetSelectedItem(vs.RenderTheme);
+                    _renderThemePicker.SelectValue(vs.RenderTheme);
                     if (_renderThemeEdit != null) {
                         _renderThemeEdit.Button.Visible = true;
                         _renderThemeReload.Button.Visible = true;
@@ -166,7 +166,7 @@ namespace BelviVo.UI.Xplorer {
                     }
                     // The stored theme may be a path that has to be fixed before it can match an
                     // entry of FilesRt.
-                    _renderThemePicker.SetSelectedItem(RenderThemeFactory.FixRenderthemePath(vs.RenderTheme));
+                    _renderThemePicker.SelectValue(RenderThemeFactory.FixRenderthemePath(vs.RenderTheme));
 
                     grpTransparency.Visible = true;
                     stepperLineFactor.Visible = true;
@@ -180,7 +180,7 @@ namespace BelviVo.UI.Xplorer {
                     if (string.IsNullOrEmpty(vs.RenderTheme)) {
                         vs.RenderTheme = RenderThemeFactory.DefaultRenderThemeName;
                     }
-                    _renderThemePicker.SetSelectedItem(RenderThemeFactory.FixRenderthemePath(vs.RenderTheme));
+                    _renderThemePicker.SelectValue(RenderThemeFactory.FixRenderthemePath(vs.RenderTheme));
 
                     stepperZoomoffsetPois.Visible = true;
                     stepperIconFactor.Visible = true;
@@ -193,7 +193,7 @@ namespace BelviVo.UI.Xplorer {
                     grpTransparency.Visible = true;
                     grpDem.Visible = true;
 
-                    _shaderPicker.SetSelectedItem((ColorShader.ShaderType)vs.DemShaderType);
+                    _shaderPicker.SelectValue((ColorShader.ShaderType)vs.DemShaderType);
                     _demSunAngle.Value = vs.HillShadeSunAngle;
                     // The z-factor slider works in tenths. For example, a factor of 1.5 is shown
                     // as 15. SaveChanges divides by 10 again.
@@ -208,14 +208,14 @@ namespace BelviVo.UI.Xplorer {
                 stepperZoomoffsetPois.SetState(vs.ZoomOffsetPois);
                 // The slider uses 0..255 for transparency 0..1. For example, 0.5 gives 127 because
                 // of truncation.
-                sliderTransparency.SetValue((int)(vs.AreaTransparency * 255));
+                sliderTransparency.AssignSingleValue((int)(vs.AreaTransparency * 255));
                 transparenceColorPicker.Init(new List<Tuple<bool, int>> { new Tuple<bool, int>(vs.DoReplaceColorTransparent, vs.ReplaceColorTransparent) });
                 stepperLevel.SetState(_map.Layer);
                 stepperLineFactor.SetState(Math.Round(vs.LineFactor, 1));
                 stepperIconFactor.SetState(Math.Round(vs.IconFactor, 1));
                 stepperFontFactor.SetState(Math.Round(vs.FontFactor, 1));
-                chkMapsforgeRenderInternalPois.SetValue(vs.RenderMapsforgeInternalPois);
-                chkCyterixRenderAreasWhenOverlay.SetValue(vs.RenderAreasWhenOverlay);
+                chkMapsforgeRenderInternalPois.SetState(vs.RenderMapsforgeInternalPois);
+                chkCyterixRenderAreasWhenOverlay.SetState(vs.RenderAreasWhenOverlay);
 
                 _renderThemePicker.OnNewValue += renderThemePicker_OnNewValue;
 

@@ -66,7 +66,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
             Control destoptions = null;
 
-            OptionPicker<IExternalDataProvider> destpicker = new OptionPicker<IExternalDataProvider>(AppResources.TextDevice, minwidth: 250);
+            OptionPicker<IExternalDataProvider> destpicker = new OptionPicker<IExternalDataProvider>(AppResources.TextDevice, pickerWidth: 250);
             destpicker.OnNewValue += (v) =>
             {
                 dest = v;
@@ -105,9 +105,9 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 // Selecting by name brings back the previous choice even after a rescan builds new
                 // provider objects; if no name matches, Find returns null and no destination is
                 // selected.
-                destpicker.SelectedValue = destpicker.Values.Find(d => d.Name == ExternalData._lastChoice);
+                destpicker.SelectedItem = destpicker.Values.Find(d => d.Name == ExternalData._lastChoice);
 
-                destpicker.Caption = DbHelper.CountRecords(eDatatypes.QlmLocationSet, alldevices.Count);
+                destpicker.SetLabel(DbHelper.CountRecords(eDatatypes.QlmLocationSet, alldevices.Count));
 
                 // The netdrop worker status is appended whenever the worker is inactive, even when
                 // devices were found, in which case the text starts with two blank lines.

@@ -78,8 +78,8 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 // Splitting on ':' takes the first and last parts, so "host:21" fills both fields
                 // and "host" alone fills both with "host".
                 var h = value.Split(':');
-                textboxIp.SetText(h.FirstOrDefault());
-                textboxPort.SetText(h.LastOrDefault());
+                textboxIp.SetSelectedValueNoEvent(h.FirstOrDefault());
+                textboxPort.SetSelectedValueNoEvent(h.LastOrDefault());
             }
         }
 
