@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using BelviVo;
 using Eto.Forms;
@@ -21,14 +22,16 @@ namespace Tests.Start
             Environment.SetEnvironmentVariable("BELVIVO_HOME", home);
             try
             {
-                // Quit as the menu's Quit does once the main window is up; after a minute in any case,
-                // so a start that hangs fails instead of blocking.
+                // The console's input ends (Ctrl-D) once the main window is up; after a minute in any
+                // case, so a start that hangs fails instead of blocking.
+                var stdin = new ConsoleInput();
+                Console.SetIn(stdin);
                 var quitter = Task.Run(async () =>
                 {
                     var until = DateTime.UtcNow.AddMinutes(1);
                     while (!(QvxApp.MainWindow?.Visible ?? false) && DateTime.UtcNow < until)
                         await Task.Delay(50);
-                    Application.Instance.AsyncInvoke(() => QvxApp.Quit(true));
+                    stdin.End();
                 });
 
                 BelviVo.Mac.Program.Main(new string[0]);
@@ -45,6 +48,20 @@ namespace Tests.Start
                 if (Directory.Exists(home))
                     Directory.Delete(home, true);
             }
+        }
+    }
+
+    // Standard input that stays open until the test ends it.
+    class ConsoleInput : TextReader
+    {
+        readonly ManualResetEventSlim ended = new ManualResetEventSlim();
+
+        public void End() => ended.Set();
+
+        public override string ReadLine()
+        {
+            ended.Wait();
+            return null;
         }
     }
 }

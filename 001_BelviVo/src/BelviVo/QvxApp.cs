@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using Eto;
 using Eto.Drawing;
@@ -235,6 +236,20 @@ namespace BelviVo
         {
             ShutDownNoQuestions = noquestions;
             MainWindow.Close();
+        }
+
+        /// <summary>
+        /// Quitting the application from outside the main window (the Mac application menu, the end
+        /// of the console's input) goes through Quit, so the main window closes and saves first.
+        /// </summary>
+        protected override void OnTerminating(CancelEventArgs e)
+        {
+            base.OnTerminating(e);
+            if (!ShutDownInProgress && MainWindow != null)
+            {
+                e.Cancel = true;
+                Quit(true);
+            }
         }
 
         /// <summary>

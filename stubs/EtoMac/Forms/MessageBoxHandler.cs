@@ -1,5 +1,5 @@
 // Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): a headless message box prints
-// its caption and text and answers its default button.
+// its caption and text and answers the button a caller gave UserAnswers, else its default button.
 using System;
 using Eto.Forms;
 
@@ -12,7 +12,7 @@ namespace Eto.Mac.Forms
 			var buttons = Value<MessageBoxButtons>("Buttons");
 			var yesNo = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel;
 			// Default and OK (the same value as Yes) answer the first button
-			var result = Value<MessageBoxDefaultButton>("DefaultButton") switch
+			var result = UserAnswers.Buttons.TryDequeue(out var given) ? given : Value<MessageBoxDefaultButton>("DefaultButton") switch
 			{
 				MessageBoxDefaultButton.Cancel => DialogResult.Cancel,
 				MessageBoxDefaultButton.No => DialogResult.No,

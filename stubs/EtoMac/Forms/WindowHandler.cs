@@ -1,6 +1,7 @@
 // Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): a headless form or dialog.
-// Showing one prints its title and its menu's items to the console; a modal dialog is shown and
-// closed at once, so it answers its default result.
+// Showing one prints its title and its menu's items to the console; a modal dialog is shown, takes
+// what a caller gave UserAnswers for it and is closed, so with nothing given it answers its default
+// result.
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -52,7 +53,10 @@ namespace Eto.Mac.Forms
 		public void ShowModal()
 		{
 			Show();
-			Close();
+			if (Window is Dialog dialog && UserAnswers.Dialogs.TryDequeue(out var answer))
+				answer(dialog);
+			if (Window.Visible)
+				Close();
 		}
 
 		public Task ShowModalAsync()
