@@ -249,7 +249,7 @@ namespace BelviVo.UI.Xplorer
         _cursor = _diagram.GetCurvePointInfo(_curves, a.Location.X - _widthY - _offsetX, a.Location.Y);
         _cursor.UiX /= _zoom;
         if (_linkListPointCursor)
-          _details?.selectItemInList(_cursor.Pos1);
+          _details?.jumpTrackpoint(_cursor.Pos1);
         if (_linkMapCursor)
           SetCursorUsingBitmap(false);
         Render();
@@ -433,7 +433,7 @@ namespace BelviVo.UI.Xplorer
       {
         _cursor = _diagram.GetCurvePointInfo(_curves, location.X - _widthY - _offsetX, location.Y);
         _cursor.UiX /= _zoom;
-        _details?.selectItemInList(_cursor.Pos1);
+        _details?.jumpTrackpoint(_cursor.Pos1);
       }
     }
     #endregion
@@ -485,7 +485,7 @@ namespace BelviVo.UI.Xplorer
         Selection selection;
         // Routes and POI lists are drawn through the parent selection's curve, with the cursor
         // placed on the first selected point.
-        if (_selection.Datatype == EnumsConsts.eDatatypes.route || _selection.Datatype == EnumsConsts.eDatatypes.pois)
+        if (_selection.Datatype == EnumsConsts.eDatatypes.RouteWP || _selection.Datatype == EnumsConsts.eDatatypes.pois)
         {
           _pointsMode = true;
           selection = _selection.Parent;
