@@ -113,7 +113,7 @@ namespace QvxPhotos
             StackLayout destinationpanel = StandardLayouts.VerticalStack(StandardLayouts.LabeledRow(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.ExportSettingsPanel(), StandardLayouts.ButtonRow(btnExport), progressbox);
 
             DialogEx dialog = new DialogEx(L.blk16, L.blk17 + selection, destinationpanel, AppResources.TextClose, null, true, true) { Size = new Eto.Drawing.Size(350, 350) };
-            dialog.SetAppIconOnMac();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
     }

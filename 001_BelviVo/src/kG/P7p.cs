@@ -628,7 +628,7 @@ namespace kG
                     BelviVo.QvxApp.OemConfig.NBml(null));
             dialog.Size = new Eto.Drawing.Size(DialogWidth, 600);
             dialog.Resizable = true;
-            dialog.zON();
+            dialog.HideKeepOpen();
             dialog.AbortButton.Text = LanraVia.Localization.AppResources.CloseButton;
 
             dialog.Closed += new System.EventHandler<System.EventArgs>(OnDialogClosed);

@@ -46,7 +46,7 @@ namespace BelviVo.Database
 
               
 
-                d.Theme();
+                d.HideKeepOpen();
                 d.ShowModal();
 
             });

@@ -139,7 +139,7 @@ namespace BelviVo.Export
             {
                 Size = new Eto.Drawing.Size(550, 450)
             };
-            dialog.Prepare();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
 
@@ -380,7 +380,7 @@ namespace BelviVo.Export
             {
                 Size = new Eto.Drawing.Size(550, 450)
             };
-            dialog.Prepare();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
     }

@@ -174,7 +174,7 @@ namespace BelviVo.Import
             #endregion
 
             #region start
-            dialog.zON();
+            dialog.HideKeepOpen();
 
             // The import starts only once the dialog is shown, so progress reports have a visible
             // control to write into.
@@ -447,7 +447,7 @@ namespace BelviVo.Import
             dialog = new DialogEx(AppResources.MigrateFrom, title, layout, "Cancel", startImport, true, true, true);
             dialog.Size = new Size(500, 550);
             dialog.DefaultButton.Text = AppResources.StartImport;
-            dialog.QOb();
+            dialog.ShowKeepOpen();
             await dialog.ShowModalAsync();
             #endregion
         }
@@ -497,12 +497,12 @@ namespace BelviVo.Import
 
                 progress.ReportProgress("", eReportStatus.REMOVE_LASTINFO);
                 txtResults.Text = progress.Summary;
-                dialog.uOs();
+                dialog.SetCloseCaption();
             };
             #endregion
             #region exec dialog
             dialog = new DialogEx(QvLoc.Resources.Resources7.r3200, "Import databases", layout, AppResources.TextClose);
-            dialog.zON();
+            dialog.HideKeepOpen();
             // Clicking the button before the modal opens shows the file picker right away. If the
             // picker is cancelled, the dialog opens empty and the button can be used again.
             buttonToImport.PerformClick();

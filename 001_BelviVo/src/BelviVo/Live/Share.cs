@@ -30,7 +30,7 @@ namespace BelviVo.Live
                 DefaultButton = null,
                 Size = new Eto.Drawing.Size(350, 400)
             };
-            dlg.Setup();
+            dlg.HideKeepOpen();
             dlg.ShowModal();
         }
 

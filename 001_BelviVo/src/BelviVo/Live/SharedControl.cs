@@ -39,8 +39,8 @@ namespace BelviVo.Live
             {
                 Size = new Eto.Drawing.Size(400, 450)
             };
-            dlg.Setup();
-            dlg.SetupCloseButton();
+            dlg.HideKeepOpen();
+            dlg.SetCloseCaption();
             dlg.ShowModal();
         }
 

@@ -15,6 +15,8 @@ namespace BelviVo.UI
         bool _restorePosition;
         LinkButton _extraLink;
 
+        public DialogEx(string title, string description, Control content) : this(title, description, content, null, null) { }
+
         public DialogEx(string title, string description, Control content, string wikichapter) : this(title, description, content, wikichapter, null) { }
 
         /// <summary>
@@ -125,6 +127,17 @@ namespace BelviVo.UI
             {
                 this.SavePosition();
             }
+        }
+
+        /// <summary>
+        /// Places the dialog in the middle of the main window.
+        /// </summary>
+        public void CenterOnRoot()
+        {
+            var root = QvxApp.MainWindow;
+            if (root == null)
+                return;
+            Location = new Point(root.Location.X + (root.Width - Width) / 2, root.Location.Y + (root.Height - Height) / 2);
         }
 
         public void SubscribeShownFocus() {

@@ -47,7 +47,7 @@ namespace BelviVo.UI
                 Resizable = true
             };
             // Called before the dialog is shown.
-            settingsDialog.zON();
+            settingsDialog.HideKeepOpen();
 
             settingsDialog.AbortButton.Text = AppResources.CloseButton;
             settingsDialog.Closing += OnDialogClosing;

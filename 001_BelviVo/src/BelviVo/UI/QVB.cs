@@ -105,7 +105,7 @@ namespace BelviVo.UI
 
 			Panel content = new Panel { Content = StandardLayouts.StdLayoutVLRStd( rpc, null, new Padding(12) ) };
 			_modalDialog = new DialogEx( "", AppResources.TextPleaseWait, content, "", null, false, false, true );
-			_modalDialog.MustCancel();
+			_modalDialog.HideKeepOpen();
 			_modalDialog.ShowModalAsync();
 		}
 

@@ -65,7 +65,7 @@ namespace BelviVo.Update
 			var title = HelperX.EasySystem;
 			var info = QvLoc.Resources.Resources7.r4046 + " - " + (QvxApp.Settings.General.UpdateCheckDevs ? QvLoc.Resources.Resources7.r0752 : QvLoc.Resources.Resources7.r0751);
 			var dlg = new DialogEx(title, info, _ui, HelperX.EasySystemFull) {Size = new Size(450, 450), Resizable = true};
-			dlg.ShowOkCancelButtons();
+			dlg.HideKeepOpen();
 			dlg.AbortButton.Text = LanraVia.Localization.AppResources.CloseButton;
 			dlg.Closed += Dlg_Closed;
 			dlg.ShowModalAsync();

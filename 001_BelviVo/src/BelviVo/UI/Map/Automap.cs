@@ -161,7 +161,7 @@ namespace BelviVo.UI.Map
             Panel _mapPanel = new Panel() { Padding = 6, Content = msc };
             dialog = new DialogEx(AppResources.SearchResults, parameter.Hint, _mapPanel, LanraVia.hxK.QvP7DC, null, true, true,true);
             dialog.Size = new Eto.Drawing.Size(500, 550);
-            dialog.zON();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
             // Where and filter choices made in the dialog are saved only after it closes, so the
             // next scale step uses them.

@@ -76,7 +76,7 @@ namespace BelviVo.UI.Routing
 
 
             DialogEx q = new DialogEx(AppResources.TruckDialog1, string.Empty, sl, kG.lyn.QeBC(184556), ok);
-            q.zON();
+            q.HideKeepOpen();
             await q.ShowModalAsync();
         }
 

@@ -97,7 +97,7 @@ namespace BelviVo.UI.Xplorer
 				}
 			};
 			dialog = new DialogEx(title, hint, content, null, okaction: afterShow, resizable: true, restoreposition: false) { Size = new Size(350, 400) };
-			dialog.zON();
+			dialog.HideKeepOpen();
 
 			// Set after the dialog is built so that the selection handler can reach the dialog's
 			// default button.

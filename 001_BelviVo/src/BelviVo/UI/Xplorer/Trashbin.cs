@@ -33,7 +33,7 @@ namespace BelviVo.UI.Xplorer
 
 			var dialog = new DialogEx(AppResources.TextTrashbin, param.Hint, _search);
 			dialog.Size = new Size(500, 400);
-			dialog.zON();
+			dialog.HideKeepOpen();
 			dialog.AbortButton.Text = AppResources.CloseButton;
 			dialog.Closing += delegate (object s, System.ComponentModel.CancelEventArgs e)
 			{

@@ -29,7 +29,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             };
 
             DialogEx v = new DialogEx(QvLoc.Resources.Resources7.r3859, QvLoc.Resources.Resources7.r3829, holder, string.Empty, action);
-            v.zON();
+            v.HideKeepOpen();
             await v.ShowModalAsync();
 
             return newname;

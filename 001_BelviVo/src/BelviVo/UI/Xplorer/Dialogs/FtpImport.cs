@@ -101,7 +101,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             cont.Items.Add(report);
 
             var dialog = new DialogEx(AppResources.FtpSetup, AppResources.FtpSetup_help, cont, "Schließen");
-            dialog.HideButtons();
+            dialog.HideKeepOpen();
             // Stops the server when the dialog closes, whether or not it was started.
             dialog.Closing += (s, e) => { _ftpServer?.Stop(); };
 

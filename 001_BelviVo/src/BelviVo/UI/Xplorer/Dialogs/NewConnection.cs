@@ -71,7 +71,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             {
                 Size = new Size(350, 300)
             };
-            dialog.FixDialogSize();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
 
@@ -143,7 +143,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 };
             // Add starts disabled, so a cloud connection can only be saved after a passing test.
             dialog.DefaultButton.Enabled = false;
-            dialog.FixDialogSize();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
 
@@ -205,7 +205,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     Size = new Size(350, 250)
                 };
             dialog.DefaultButton.Enabled = false;
-            dialog.FixDialogSize();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
     }

@@ -92,8 +92,8 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 string title = QvLoc.Resources.Resources7.r3400;
                 string desc = QvLoc.Resources.Resources7.r3402;
                 DialogEx de = new DialogEx(title, desc, tlMain, kG.lyn.QeBC(189722), ac) { Size = new Size(400, 300), };
-                de.BOT();
-                de.zON();
+                de.SubscribeShownFocus();
+                de.HideKeepOpen();
                 await de.ShowModalAsync();
             }
         }
@@ -127,8 +127,8 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 DialogEx de = new DialogEx(kG.lyn.QeBC(184504) + AppResources.TextShowInMap, QvLoc.Resources.Resources7.r2202, stc1, kG.lyn.QeBC(189722), ac);
 
-                de.zON();
-                de.BOT();
+                de.HideKeepOpen();
+                de.SubscribeShownFocus();
                 await de.ShowModalAsync();
             }
             catch (Exception)
