@@ -82,7 +82,7 @@ namespace BelviVo.Planning
                 MarkEx = null;
             }
             (
-                QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.DrawInMap)
+                QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)
                     as SylaNor.Maps.IMapControlQvx1
             )
             ?.DrawInMap?.DrawInMap(active, this);

@@ -13,6 +13,7 @@ namespace BelviVo.UI
     using BelviVo.UI.Xplorer;
     using SylaNor.Maps;
     using SylaNor.Maps.Dashboard;
+    using World = SylaNor.Maps.World;
 
     public class MainSettings : Panel
     {
@@ -87,16 +88,16 @@ namespace BelviVo.UI
             {
                 var labelWidth = 140;
                 var controlWidth = 80;
-                var generalControl = settings.General.Y12(labelWidth, controlWidth);
-                var generalOptions = settings.General.G1o();
+                var generalControl = settings.General.CreateLanguageControl(labelWidth, controlWidth);
+                var generalOptions = settings.General.CreateUpdatesControl();
 
                 var appGroup = new GroupBox { Text = LanraVia.Localization.AppResources.AppUI };
                 appGroup.Content = StandardLayouts.StdLayoutVLRStd(
-                    settings.MainWindowLayout.B9m(labelWidth, controlWidth),
+                    settings.MainWindowLayout.GetButtonSizeControl(labelWidth, controlWidth),
                     generalControl);
 
-                var xplorerControl = settings.XPlorer.b1w();
-                var userControl = QvxApp.SettingsUser.L1u();
+                var xplorerControl = settings.XPlorer.CreateControl();
+                var userControl = QvxApp.SettingsUser.CreateCloudControl();
 
                 var extraControl = kG.wA1.Cav();
 
@@ -115,7 +116,7 @@ namespace BelviVo.UI
 
             var units = new SettingsTreeGridItem(delegate
             {
-                var unitsControl = settings.Units.jAM();
+                var unitsControl = settings.Units.UnitControl();
 
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.SettingUnits),
@@ -127,7 +128,7 @@ namespace BelviVo.UI
 
             var marksdefalt = new SettingsTreeGridItem(delegate
             {
-                var marksControl = settings.Maps.z1v();
+                var marksControl = settings.Maps.CreateUserStylesControl();
 
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.MarksDefault),
@@ -140,18 +141,18 @@ namespace BelviVo.UI
             {
                 var rendersetings = new RenderMapSettings();
 
-                return rendersetings.sPp();
+                return rendersetings.CreateUI();
             }, "Rendering", 350);
 
             var expert = new SettingsTreeGridItem(delegate
             {
-                var e1 = new BoolSettingControl(AppResources.CyterixExpertMode, settings.Maps, nameof(settings.Maps.CyterixExpert), 0);
+                var e1 = new BoolSettingControl(AppResources.CyterixExpertMode, settings.Maps, nameof(settings.Maps.CyterixExpertEditMode), 0);
                 // Expert mode affects both the map tiles and the explorer details, so both are
                 // refreshed on toggle.
                 e1.Checkbox.CheckedChanged += new System.EventHandler<EventArgs>((object s, System.EventArgs e) =>
                 {
                     QvxApp.MapsManager.NotifyUpdate(World.eRenderLoopFlags.RedrawAllTiles);
-                    QvxApp.XplorerManager.Active.DetailsControl.jWz();
+                    QvxApp.XplorerManager.Active.DetailsControl.ReSelect();
                 });
 
                 var e2 = new BoolSettingControl("Expert debugging tools", settings.Maps, "ExpertDebugTools", 0);
@@ -169,7 +170,7 @@ namespace BelviVo.UI
 
             var routeing = new SettingsTreeGridItem(delegate
             {
-                var parameterControl = new RoutingParameterControl(QvxApp.Settings.Navi, openApp: false);
+                var parameterControl = new RoutingParameterControl(QvxApp.Settings.Navi, blank: false);
 
                 // These reads are evaluated only for their getters; the results are discarded.
                 _ = QvxApp.Settings.Navi.ProfileFlags;
@@ -178,13 +179,13 @@ namespace BelviVo.UI
                 // settings, with no confirm step.
                 parameterControl.OnParameterChanged += new ParameterChangedDelegate((p) =>
                 {
-                    QvxApp.Settings.Navi.u1d(p);
+                    QvxApp.Settings.Navi.SetRoutingParameter(p);
                 });
 
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.NaviPageTitle),
-                    parameterControl.YNz(true),
-                    settings.Navi.G1B());
+                    parameterControl.EtoGui(true),
+                    settings.Navi.GetSpeechInstructionSection());
             }, AppResources.NaviPageTitle, 500);
 
             var searching = new SettingsTreeGridItem(delegate
@@ -204,10 +205,10 @@ namespace BelviVo.UI
 
             var gpss = new SettingsTreeGridItem(delegate
             {
-                var m1 = settings.Gps.c1x();
-                var m2 = settings.Gps.m10();
-                var m3 = settings.Gps.j1D();
-                settings.Gps.D17();
+                var m1 = settings.Gps.GetTracklogSection();
+                var m2 = settings.Gps.GetMapSection();
+                var m3 = settings.Gps.GetMyLocationNameSection();
+                settings.Gps.GetSerialPortSection();
 
                 return StandardLayouts.Table(
                     StandardLayouts.Control("Down load"),
@@ -225,33 +226,33 @@ namespace BelviVo.UI
                 {
                     QvxApp.MapsManager.uG7();
                     QvxApp.XplorerManager.JT5();
-                    QvxApp.MainWindow.IFt();
+                    QvxApp.MainWindow.ApplyToolbarSettings();
                 });
 
                 return StandardLayouts.Table(
-                    StandardLayouts.Control(AppResources.TextToolbar, 200),
+                    StandardLayouts.GArea(AppResources.TextToolbar, 200),
                     new Label { Text = "(Might need some restart)" },
-                    new BoolSettingControl(AppResources.TextPlanning, settings.Toolbars, nameof(settings.Toolbars.Planning), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl(AppResources.MenuEdit, settings.Toolbars, nameof(settings.Toolbars.EditMenu), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl(AppResources.Navigate, settings.Toolbars, nameof(settings.Toolbars.Navi), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl(AppResources.MainSettingsPageTitle, settings.Toolbars, nameof(settings.Toolbars.Settings), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl(AppResources.TextWindow, settings.Toolbars, nameof(settings.Toolbars.Window), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl(AppResources.TextSearch + " & Geo-Tools", settings.Toolbars, nameof(settings.Toolbars.Xplorer), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.TextPlanning, settings.Toolbars, nameof(settings.Toolbars.MainPlanning), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.MenuEdit, settings.Toolbars, nameof(settings.Toolbars.MainEdit), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.Navigate, settings.Toolbars, nameof(settings.Toolbars.MainNavigate), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.MainSettingsPageTitle, settings.Toolbars, nameof(settings.Toolbars.MainSettings), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.TextWindow, settings.Toolbars, nameof(settings.Toolbars.MainWindows), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.TextSearch + " & Geo-Tools", settings.Toolbars, nameof(settings.Toolbars.MainSearchPM), 10) { ValueChangedAction = resetmaps },
                     new Label { Text = "Special for Xplorer" },
-                    new BoolSettingControl("Also in Flyout", settings.Toolbars, nameof(settings.Toolbars.FlyoutXplorer), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl("Also in Flyout", settings.Toolbars, nameof(settings.Toolbars.XplorerDefault), 10) { ValueChangedAction = resetmaps },
                     new Label { Text = "Special for Maps" },
-                    new BoolSettingControl(AppResources.TextDbMaps, settings.Toolbars, nameof(settings.Toolbars.Maplist), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl("Map List Information", settings.Toolbars, nameof(settings.Toolbars.WindowMaps), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl(AppResources.MenuEdit, settings.Toolbars, nameof(settings.Toolbars.MenuMaplist), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl("Tile fetch", settings.Toolbars, nameof(settings.Toolbars.TileFetching), 10) { ValueChangedAction = resetmaps },
-                    new BoolSettingControl("Map cache database", settings.Toolbars, nameof(settings.Toolbars.MapCacheDb), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.TextDbMaps, settings.Toolbars, nameof(settings.Toolbars.MapDefault), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl("Map List Information", settings.Toolbars, nameof(settings.Toolbars.MapZoom), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl(AppResources.MenuEdit, settings.Toolbars, nameof(settings.Toolbars.MapEdit), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl("Tile fetch", settings.Toolbars, nameof(settings.Toolbars.MapGoogleEarthToolbar), 10) { ValueChangedAction = resetmaps },
+                    new BoolSettingControl("Map cache database", settings.Toolbars, nameof(settings.Toolbars.MapMultimapToolbar), 10) { ValueChangedAction = resetmaps },
                     new Label());
             }, AppResources.TextToolbar, 700);
 
             var mapsettings = new SettingsTreeGridItem(delegate
             {
-                var zoomcontrol = settings.Maps.ShowInMap.Ve7I();
-                var wincontrol = settings.Maps.ShowInMap.ue7p(false);
+                var zoomcontrol = settings.Maps.ShowInMap.CreateInitialZoomGroupBoxWithFirstpoint();
+                var wincontrol = settings.Maps.ShowInMap.CreateWhichWindowGroupBox(false);
 
                 var setmenu =
                 new Action<object, object>(delegate (object s, object v)
@@ -269,7 +270,7 @@ namespace BelviVo.UI
                 var bool4 = new BoolSettingControl(AppResources.MapSettingZoomMarkAfterDrop, settings.Maps, "ShowZoomInMap", 0);
                 var bool5 = new BoolSettingControl(AppResources.MapSettingReverseMouseWheel, settings.Maps, "ReverseMouseWheel", 0);
 
-                var bool6 = new BoolSettingControl(AppResources.CrosshairInMap, settings.Maps, nameof(settings.Maps.CrosshairInMap), 0)
+                var bool6 = new BoolSettingControl(AppResources.CrosshairInMap, settings.Maps, nameof(settings.Maps.MouseCrosshair), 0)
                 {
                     ValueChangedAction = new System.Action<object, object>(
                            delegate (object s, object v) {
@@ -322,8 +323,8 @@ namespace BelviVo.UI
                 if (settings.Maps.MapDashbord == null) settings.Maps.MapDashbord = MapWindowDashboard._defaultMapDashboard;
                 if (settings.Maps.NaviDashbord == null) settings.Maps.NaviDashbord = MapWindowDashboard._defaultNaviDashboard;
 
-                var c1 = new Panel { Content = MapWindowDashboard.rKk(settings.Maps.MapDashbord) };
-                var c2 = new Panel { Content = MapWindowDashboard.oKs(settings.Maps.NaviDashbord) };
+                var c1 = new Panel { Content = MapWindowDashboard.CreateMapSettingsControl(settings.Maps.MapDashbord) };
+                var c2 = new Panel { Content = MapWindowDashboard.CreateNaviSettingsControl(settings.Maps.NaviDashbord) };
 
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.Dashboard),

@@ -125,7 +125,7 @@ namespace BelviVo.UI.Maps
 				else
 				{
 					QvxApp.MainWindow.ShowMaps();
-					bool isLastLayer = (bool)this._mapControlQvm3.PerformCommand(MapHelpers.Commands.IsLastLayer);
+					bool isLastLayer = (bool)this._mapControlQvm3.PerformCommand(MapHelpers.Commands.Is3D);
 					foreach (IMarkEx current in selection)
 					{
 						// Layer 0 holds the base map. Marks on it are raised to layer 1 when the
@@ -240,7 +240,7 @@ namespace BelviVo.UI.Maps
 
 		public async Task UpdateAfterUnitsChange()
 		{
-			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).Render(World.eRenderLoopFlags.UnitsChanged);
+			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).Render(World.eRenderLoopFlags.UnitsChanged);
 		}
 
 		internal IMapControlQvm3 _mapControlQvm3;
@@ -327,10 +327,10 @@ namespace BelviVo.UI.Maps
 			this.Globe3DCheckButton = new CheckButtonEx(new Action<bool>(this.Globe3D_Changed), AppResources.SettingGlobe, Keys.None, "Y4W", "Z4J", LicenseFeatures.None);
 			// The world mode must be set before this runs, because the check state is read from it
 			// once and is not refreshed later.
-			this.Globe3DCheckButton.SetChecked(this._mapControlQvm3.Worldmode == Worldmodes.globe);
+			this.Globe3DCheckButton.VQU(this._mapControlQvm3.Worldmode == Worldmodes.globe);
 			// The drawing commands belong to the world of the standard map. Attaching binds them
 			// to this control before their buttons are added below.
-			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).DrawInMap;
+			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap;
 			draw.Attach(this);
 			new GoogleEarth(this._mapControlQvm3);
 			StatusButtonEx recentItems = new StatusButtonEx(new EventHandler<EventArgs>(this.RecentItems_Click))

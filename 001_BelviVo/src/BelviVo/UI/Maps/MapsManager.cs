@@ -19,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AppEditions = kG.Feature;
 
 namespace BelviVo.UI.Maps
 {
@@ -36,7 +37,7 @@ namespace BelviVo.UI.Maps
 
         public MapsManager()
         {
-            GLDiagnose.Initialize(QvxApp.Diagnose);
+            GLDiagnose.InitOpenGl(QvxApp.Diagnose);
             InitializeCommands();
         }
 
@@ -44,7 +45,7 @@ namespace BelviVo.UI.Maps
         {
             // Without OpenGL support no window is created and null is returned; callers must
             // handle null.
-            if (!GLDiagnose.IsSupported()) { return null; }
+            if (!GLDiagnose.HasInitError()) { return null; }
 
             try
             {
@@ -55,7 +56,7 @@ namespace BelviVo.UI.Maps
                 newmap.Title = AppResources.TextDbMap + " " + (windowindex + 1);
                 NotifyTitleChanged();
                 NotifyMapWindowCountChanged(); // windowscount changed
-                ControlContainer.Activate(newmap, windowindex);
+                ControlContainer.CacheAdd(newmap, windowindex);
                 return newmap;
             }
             catch (Exception e)
@@ -135,12 +136,12 @@ namespace BelviVo.UI.Maps
             try
             {
                 var mcmenu = new ContextMenuEx();
-                ControlContainer.InitCommandsForMapView(mcmenu, 
+                ControlContainer.AddPopUpMenuItems(mcmenu, 
                     async external => { if (external) { await CreateNewTraceroute(); } else { await CreateNew(); } }, 
                     () => Close(mapcontrol), mapcontrol);
 
                 // select mapwindow markEx
-                var maprefreshed = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetRefreshed) as IMapControlQvx1;
+                var maprefreshed = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
                 // The refreshed map is cast without a null check. A failure here is swallowed by
                 // the empty catch below, and no menu is shown.
                 var mapwindowfound = maprefreshed.Layer.Basemap;
@@ -193,7 +194,7 @@ namespace BelviVo.UI.Maps
 	            {
                     // The first window that finds the mark wins, and the out parameter is set to
                     // null when no window finds it or the content is null.
-                    var result = mapcontrol2._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.FindOnMap, content) as MapItem;
+                    var result = mapcontrol2._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.FindLayer, content) as MapItem;
                     if (result != null)
                     {
                         mapcontrol = mapcontrol2._mapControlQvm3;
@@ -314,7 +315,7 @@ namespace BelviVo.UI.Maps
                     if (mainMap != null)
                     {
                         mapcontrol3._mapControlQvm3.Worldmode = mainMap.Worldmode;
-                        mapcontrol3.Globe3DCheckButton.UpdateCheckedValueWithoutEvent(mainMap.Worldmode == Worldmodes._3D);
+                        mapcontrol3.Globe3DCheckButton.VQU(mainMap.Worldmode == Worldmodes._3D);
 
                         var mapwindow_markEx = projectex.GetOriginalItem(mainMap);
                         if (mapwindow_markEx != null)
@@ -531,7 +532,7 @@ namespace BelviVo.UI.Maps
                         switch (markex01.Datatype)
                         {
                             case EnumsConsts.eDatatypes.Map:
-                                await Dialogs.ShowInMap.ShowAsync(new Selection(markex01));
+                                await Xplorer.Dialogs.ShowInMap.bNn(new Selection(markex01));
                                 break;
                             default:
                                 Active.ShowSelection(new Selection(markex01), Active.GetTarget());
@@ -586,7 +587,7 @@ namespace BelviVo.UI.Maps
         {
             foreach (var mapcontrol in this)
             {
-                var map = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetRefreshed) as IMapControlQvx1;
+                var map = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
                 // The result of GetRefreshed is used without a null check, so a map control that
                 // returns null makes this throw.
                 map.NotifyUpdate(flags);
@@ -595,7 +596,7 @@ namespace BelviVo.UI.Maps
 
         public IMapControlQvx1 GetCurrentMapControlQvx()
         {
-            return ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetRefreshed) as IMapControlQvx1;
+            return ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
         }
 
         public override void SaveSettings()

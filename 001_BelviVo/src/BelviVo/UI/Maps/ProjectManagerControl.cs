@@ -32,7 +32,7 @@ namespace BelviVo.UI.Maps
     /// Creates the pane once on first use and reuses it afterwards.
     /// </summary>
     public static ProjectManagerControl InstanceCreate { get => Instance ?? (Instance = new ProjectManagerControl(QvxApp.MapsManager)); }
-    public static void InstanceChange(bool b) { QvxApp.MainWindow.ShowPane(MainWindowLayoutPosition.Right, nameof(ProjectManagerControl), b); QvxApp.MainWindow.ProjectManagerCheckButton.IsCheckedWO(b); }
+    public static void InstanceChange(bool b) { QvxApp.MainWindow.ShowPanel(MainWindowLayoutPosition.Right, nameof(ProjectManagerControl), b); QvxApp.MainWindow.ProjectManagerCheckButton.VQU(b); }
     public int UniqueId { get; private set; }
 
     private ListPresenter _tree;
@@ -501,7 +501,7 @@ namespace BelviVo.UI.Maps
       }
       else
       {
-        var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.MapControlQvmInterface) as IMapControlQvx1;
+        var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
         mapQvx.DrawInMap?.RefreshHighligthedFeaturesInBitmap(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
         m.AddRange(new List<MenuItem> {

@@ -76,7 +76,7 @@ namespace BelviVo.UI.Xplorer
 
                     // The mouse mode of the active map is reset before map drawing is switched on
                     // or off; if there is no active map, nothing further happens.
-                    var map = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.Mouse_Reset) as IMapControlQvx1;
+                    var map = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
                     map?.DrawInMap?.ToggleDrawing(active, _planner);
 
                 });
@@ -149,7 +149,7 @@ namespace BelviVo.UI.Xplorer
                 // replaced, so map input is not left tied to the old drawing.
                 _checkAction(QvxApp.Settings.Maps.NewDrawingType, false);
 
-                var map = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.Mouse_Reset) as IMapControlQvx1;
+                var map = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
                 map?.DrawInMap?.ToggleDrawing(false, null);
 
 

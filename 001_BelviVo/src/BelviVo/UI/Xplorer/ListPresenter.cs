@@ -420,7 +420,7 @@ namespace BelviVo.UI.Xplorer {
 				_extra?.ContextmenuOpening(col, item);
 
 				SylaNor.Maps.IMapControlLanravia1 abstractMap =
-					QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetAbstractMap) as
+					QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as
 						SylaNor.Maps.IMapControlLanravia1;
 				abstractMap.DrawInMap?.AddContextMenuItems(col,
 					QvxApp.CommandManager.Selection.MarkFirstItem, true, true);

@@ -110,7 +110,7 @@ namespace BelviVo.UI.Xplorer
                 // This asks the active map for the selected item's tile source. If there is no
                 // active map or the command fails, _mapLayer stays null, because Refresh cleared
                 // it beforehand. Callers treat null as "no source".
-                _mapLayer = _activeMap._mapControlQvm3.PerformCommand(MapHelpers.Commands.ActiveLayerTileSource, _details._selection.MarkExFirstItem) as MercatorTileMapSource;
+                _mapLayer = _activeMap._mapControlQvm3.PerformCommand(MapHelpers.Commands.FindLayer, _details._selection.MarkExFirstItem) as MercatorTileMapSource;
             }
             catch (Exception)
             {

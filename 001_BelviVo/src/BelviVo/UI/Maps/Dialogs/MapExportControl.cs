@@ -83,7 +83,7 @@ namespace BelviVo.UI.Maps.Dialogs
             _loaded = false;
             _parameter = parameter;
             _mapControlQvm3 = mapControlQvm3;
-            _mapControl = mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetMapControl) as IMapControlQvx1;
+            _mapControl = mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
             _mapControl.ReportProgress("Indexing...", eReportStatus.Working, 0);
 
 			// The preview drawing is marked Dont_Save and placed on a high layer number, so it

@@ -65,7 +65,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.NM;
 
 
-            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);
+            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.CreateInitialZoomGroupBox(), qsds.CreateWhichWindowGroupBox(firstonly), VerticalAlignment.Top);
 
             TableLayout tlMain = StandardLayouts.Table(label1, stc1);
             // Captured before the dialog opens, so a new map gets the detail that was visible when
@@ -117,7 +117,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 StackLayout stc1 = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, };
                 stc1.Items.Add(label1t);
-                stc1.Items.Add(qsds.Ve7I());
+                stc1.Items.Add(qsds.CreateInitialZoomGroupBoxWithFirstpoint());
                 stc1.Items.Add(label1);
 
                 Action ac = delegate
