@@ -28,7 +28,7 @@ namespace QvxPhotos
             LabelNumericStepper offsetpicker;
             LanraVia.Db.Selection selection0 = selection;
             {
-                var foundtrackelement=(QvxApp.MapsManager.ActiveInstance?.GetMarks(eDatatypes.Track).Where(t=>t.Track.Count>3).ToList());
+                var foundtrackelement=(QvxApp.MapsManager.ActiveInstance?.GetLoadedMarks(eDatatypes.Track).Where(t=>t.Track.Count>3).ToList());
 
 
 

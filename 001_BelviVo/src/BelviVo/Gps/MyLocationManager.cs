@@ -315,7 +315,7 @@ namespace BelviVo.Gps
             }
             if (QvxApp.Settings.Gps.TracklogShowInMap)
             {
-              QvxApp.MapsManager.C9i();
+              await QvxApp.MapsManager.UpdateActiveControl();
               await (QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.AddMark((IMarkEx) this.TrackLog));
             }
           }

@@ -313,7 +313,7 @@ namespace BelviVo.Live
 
                 if (HelperX.IsFlagSet (wp.Flags, Waypoint.eWaypointFlags.ShowOnMap))
                 {
-                    QvxApp.MapsManager.CenterToWaypoint (wpex);
+                    QvxApp.MapsManager.ElementMarkex (wpex);
                 }
 
                 if (HelperX.IsFlagSet (wp.Flags, Waypoint.eWaypointFlags.Speak))

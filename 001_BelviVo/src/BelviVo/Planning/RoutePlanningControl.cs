@@ -70,7 +70,7 @@ namespace BelviVo.Planning
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;
                 // Runs only on deactivation; MarkEx is already null at this point.
-                QvxApp.MainWindow.ActivePlanningTabControl();
+                QvxApp.MainWindow.RestoreCenterLayout();
             }
             (
                 QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)

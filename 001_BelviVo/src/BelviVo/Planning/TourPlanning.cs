@@ -89,7 +89,7 @@ namespace BelviVo.Planning
                 _activePlanner = null;
             }
 
-            QvxApp.MapsManager.SuspendRendering(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
             
             // Panel name shown or hidden for the mode. Mode.Off and any unlisted mode map to an
             // empty name.

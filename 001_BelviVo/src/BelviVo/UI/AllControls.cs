@@ -63,6 +63,17 @@ namespace BelviVo.UI
     public bool IsEmpty => _active == null || Count == 0;
 
     /// <summary>
+    /// Shows the active control in the control container, creating one if there is none.
+    /// </summary>
+    public void Activate()
+    {
+      var active = Active;
+      if (active != null)
+        ControlContainer.CacheAdd(active);
+      ControlContainer.Visible = ControlContainer._controls.Count > 0;
+    }
+
+    /// <summary>
     /// Makes sure an active control exists, creating a new one if there is none.
     /// This method should be used after Controls.ControlContainer has been assigned.
     /// </summary>
@@ -119,7 +130,7 @@ namespace BelviVo.UI
     public virtual void Close(IControl control)
     {
       // Requires ControlContainer to be set; otherwise closing throws.
-      ControlContainer.RemoveChild(control);
+      ControlContainer.RemoveControl(control);
       this.Remove((T)control);
 
       control.Close();

@@ -155,7 +155,7 @@ namespace BelviVo.UI
       Application.Instance.Invoke(delegate ()
       {
         _status = selection.ToString() + " in " + focussedcontrol.ToString() + " selected";
-        QvxApp.MainWindow.SetStatusbar(_status);
+        QvxApp.MainWindow.SetSelectionText(_status);
 
         Selection = selection;
         // The creator is stamped onto the selection object itself, so other code holding the same
@@ -210,7 +210,7 @@ namespace BelviVo.UI
         RemoveFromMapCommand.Enabled = !iscloud && !isconnection && !isfoldersordbs && !selection.IsGpsDeviceList;
 
         //update wallpaper
-        QvxApp.MainWindow.SetWallpaperAsync();
+        QvxApp.MainWindow.UpdateMacCommandStates();
       });
     }
 
@@ -633,12 +633,12 @@ namespace BelviVo.UI
 
     private void executeRefreshMapQ(object sender, EventArgs e)
     {
-      QvxApp.MapsManager.UpdateAfterNewRoutesOrOtherData(eRenderLoopFlags.UpdateVisibleTiles|eRenderLoopFlags.RedrawAllTiles);
+      QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.UpdateVisibleTiles|eRenderLoopFlags.RedrawAllTiles);
     }
 
     private void executeRefreshMapQQ(object sender, EventArgs e)
     {
-      QvxApp.MapsManager.UpdateAfterNewRoutesOrOtherData(eRenderLoopFlags.QRefresh);
+      QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.QRefresh);
     }
 
     private async void executeShowInMap(object sender, EventArgs e)

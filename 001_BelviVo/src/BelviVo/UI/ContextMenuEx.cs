@@ -18,7 +18,7 @@ namespace BelviVo.UI
         {
             if (this.Items.Count == 0) { return; }
             // Updating tooltips may empty the menu, so the count is checked again after it.
-            ControlTagger.UpdateAllToolTipsInMenuItems(this.Items);
+            kG.qJp.SEj(this.Items);
             if (this.Items.Count == 0) { return; }
             base.Show(parent);
         }

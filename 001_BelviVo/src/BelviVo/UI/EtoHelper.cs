@@ -40,6 +40,16 @@ namespace BelviVo.UI
         public static bool IsNonZero(double value) => !double.IsNaN(value) && value != 0;
 
         /// <summary>
+        /// False for values that are not numbers or infinite.
+        /// </summary>
+        public static bool IsReal(this double value) => !double.IsNaN(value) && !double.IsInfinity(value);
+
+        /// <summary>
+        /// The value, or 0 where it is not a real number.
+        /// </summary>
+        public static double DecimalSafe(this double value) => value.IsReal() ? value : 0;
+
+        /// <summary>
         /// Places the window at the stored position if a screen shows it there, else on the main
         /// screen, and shrinks it to the working area of that screen.
         /// </summary>

@@ -8,6 +8,7 @@ using Label = Eto.Forms.Label;
 using Pos = LanraVia.Localization.AppResources;
 using LocalXtra = LanraVia.Localization.LocalizedStrings;
 using HelperX = LanraVia.HelperX;
+using LanraVia;
 using BelviVo.UI.Icons;
 
 namespace BelviVo.UI

@@ -33,9 +33,9 @@ namespace BelviVo.UI
 
             // Nesting order: left splitter holds left panel and right splitter, which holds the
             // centre splitter and right panel.
-            _centerSplitter = new Splitter() { Panel1 = QvxApp.XplorerManager.ControlContainer, Panel2 = QvxApp.MapsManager.ControlContainer, Orientation = Orientation.Horizontal, FixedPanel = SplitterFixedPanel.None, RelativePosition = _relPositions[1].Fix() };
-            _rightSplitter = new Splitter() { Panel1 = _centerSplitter, Panel2 = _right, Orientation = Orientation.Horizontal, FixedPanel = SplitterFixedPanel.None, RelativePosition = _relPositions[2].Fix() };
-            _leftSplitter = new Splitter() { Panel1 = _left, Panel2 = _rightSplitter, Orientation = Orientation.Horizontal, FixedPanel = SplitterFixedPanel.None, RelativePosition = _relPositions[0].Fix() };
+            _centerSplitter = new Splitter() { Panel1 = QvxApp.XplorerManager.ControlContainer, Panel2 = QvxApp.MapsManager.ControlContainer, Orientation = Orientation.Horizontal, FixedPanel = SplitterFixedPanel.None, RelativePosition = _relPositions[1].DecimalSafe() };
+            _rightSplitter = new Splitter() { Panel1 = _centerSplitter, Panel2 = _right, Orientation = Orientation.Horizontal, FixedPanel = SplitterFixedPanel.None, RelativePosition = _relPositions[2].DecimalSafe() };
+            _leftSplitter = new Splitter() { Panel1 = _left, Panel2 = _rightSplitter, Orientation = Orientation.Horizontal, FixedPanel = SplitterFixedPanel.None, RelativePosition = _relPositions[0].DecimalSafe() };
 
             this.SizeChanged += TheView_SizeChanged;
             this.Content = _leftSplitter;

@@ -224,7 +224,7 @@ namespace BelviVo.UI
                 // and main window toolbars right away.
                 var resetmaps = new System.Action<object, object>(delegate(object s, object v)
                 {
-                    QvxApp.MapsManager.uG7();
+                    QvxApp.MapsManager.UpdateToolbarVisibility();
                     QvxApp.XplorerManager.JT5();
                     QvxApp.MainWindow.ApplyToolbarSettings();
                 });

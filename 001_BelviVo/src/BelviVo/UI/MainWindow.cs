@@ -386,7 +386,7 @@ public class MainWindow : Form
             if (!QvxApp.ActualVersion.AllowedAll(mainCmd.Allowed))
                 continue;
 
-            MenuHelpers.AttachCommandsToHost(mainCmd.Items);
+            kG.qJp.SEj(mainCmd.Items);
             _mainMenu.Items.Add(mainCmd);
         }
 
@@ -525,7 +525,7 @@ public class MainWindow : Form
     {
         _statusSelection = new Label { Text = "" };
         // Until an offline status arrives, this label shows the build info.
-        _statusOffline = new Label() { Text = BuildInfo.Info };
+        _statusOffline = new Label() { Text = QvxApp.NameVersion };
 
         _status1 = new ReportProgressControl(false, false, true);
         _mainStatusbar = StandardLayouts.StdLayoutV(new object[]
@@ -578,7 +578,7 @@ public class MainWindow : Form
             // rendering is only suspended once the window is ready. Afterwards each panel change
             // suspends it until the next resize.
             if (_isReady)
-                QvxApp.MapsManager.SuspendRendering(eRenderLoopFlags.RenderSuspendTillNextResize);
+                QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.RenderSuspendTillNextResize);
 
             var mcp = _mainLayout.GetPanelFromPosition(position);
             mcp.Visible = visible;
@@ -648,7 +648,7 @@ public class MainWindow : Form
 
             // This runs after every show or hide so the splitters match the new set of visible
             // panels.
-            _mainLayout.ContainerSplitterUpdateVisibilityAll();
+            _mainLayout.ResetSplitterSizes();
         }
         catch (Exception)
         {
@@ -661,14 +661,14 @@ public class MainWindow : Form
         if (!_mainLayout.IsMapVisible)
         {
             QvxApp.MapsManager.Activate();
-            QvxApp.CommandManager.IsoHasPositionChanged(LayoutDbMapCommand);
+            QvxApp.CommandManager.ExecuteCommandNonBlocking(LayoutDbMapCommand);
         }
     }
     internal void ShowXplorerIfHidden()
     {
         if (!_mainLayout.IsXplorerVisible)
         {
-            QvxApp.CommandManager.IsoHasPositionChanged(LayoutDbMapCommand);
+            QvxApp.CommandManager.ExecuteCommandNonBlocking(LayoutDbMapCommand);
         }
     }
 
@@ -686,7 +686,7 @@ public class MainWindow : Form
                 Allowed = FeatureFlags.DownloadMaps
             };
 
-            SettingsCommand = new StatusButtonEx((s, e) => MainSettings.ShowDialog(MainSettings.InitTab.Default))
+            SettingsCommand = new StatusButtonEx((s, e) => MainSettings.ShowAsync(MainSettings.InitTab.Default))
             {
                 Text = AppResources.MainSettingsPageTitle + AppResources.More,
                 Image = IconFactory.GetToolbarIcon("settings", 0, 2),
@@ -695,7 +695,7 @@ public class MainWindow : Form
                 Shortcut = Keys.Application | Keys.Comma
             };
 
-            AccountSettingsCommand = new StatusButtonEx((s, e) => AccountActions.ShowAccount())
+            AccountSettingsCommand = new StatusButtonEx((s, e) => kG.P7p.JmA())
             {
                 Text = AppResources.TextAccount + AppResources.More,
                 Image = IconFactory.GetToolbarIcon("account", 0, 2)
@@ -731,14 +731,14 @@ public class MainWindow : Form
                 ToolbarGroup = ToolbarSettings.GroupA1Windows
             };
 
-            ProjectManagerCheckButton = new CheckButtonEx(b => ProjectManagerControl.ShowPanel(b),
+            ProjectManagerCheckButton = new CheckButtonEx(b => ProjectManagerControl.InstanceChange(b),
                 AppResources.TextTheme,
                 CommandManager.ControlKey | Keys.Shift | Keys.P,
                 AppResources.TextToolEnableTemeDisableMap,
                 ToolbarSettings.GroupA2PmSearch,
                 FeatureFlags.PM);
 
-            SearchCheckButton = new CheckButtonEx(b => MultiSearchControl.ShowPanel(b),
+            SearchCheckButton = new CheckButtonEx(b => MultiSearchControl.SetActive(b),
                 AppResources.TextSearch,
                 CommandManager.ControlKey | Keys.F,
                 AppResources.FrmFavoriteSearch,

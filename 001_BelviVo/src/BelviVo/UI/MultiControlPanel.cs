@@ -2,6 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using LanraVia.Localization;
 using BelviVo.UI.Maps;
+using FeatureManager = kG.Feature;
 
 using System;
 using System.Collections.Generic;

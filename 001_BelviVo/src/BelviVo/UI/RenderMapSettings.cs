@@ -234,7 +234,7 @@ namespace BelviVo.UI
             QvxApp.Settings.Maps.TestDebug.DebugRects = chkDebugRects.Checked.Value;
             // The setting is saved even when no map is active. The live map is updated only if one
             // exists.
-            QvxApp.MapsManager.Active?.SetDebugRects(chkDebugRects.Checked.Value);
+            QvxApp.MapsManager.Active?.ShowDebugTileInfo(chkDebugRects.Checked.Value);
         }
 
         private void ChkDebugShader150_CheckedChanged(object sender, EventArgs e)

@@ -149,7 +149,7 @@ namespace BelviVo.UI
                 Image = IconFactory.GetToolbarIcon("Undo24", 0, 2),
                 ToolbarGroup = Localizations.Localizer.HeaderEdit,
                 Enabled = false,
-                Allowed = QvxApp.MapsManager.WriteableDbs,
+                Allowed = kG.Feature.WriteableDbs,
             };
         }
 

@@ -59,7 +59,7 @@ namespace BelviVo.UI.Calibration
 
 			var projdbViewModel = QvxApp.DatabaseFactory.ProjectionsDb;
 
-			var conn = new QueryCursor(QvxApp.MainWindow.ProgressIndicator, CancellationToken.None);
+			var conn = new QueryCursor(QvxApp.MainWindow.ReportStatus, CancellationToken.None);
 			var q = filter;
 			// Single quotes are doubled so search text with an apostrophe stays inside the SQL
 			// literal; an empty search lists everything the filter allows.

@@ -97,7 +97,7 @@ namespace BelviVo.UI.Map
                         eSearchDbFieldsFlags.wal,
                         null /*locationArea*/, 0 /*maxresults*/);
 
-                    SearchResults result = await mps.AsyncSearchAllJobs(QvxApp.MainWindow.MFg);
+                    SearchResults result = await mps.AsyncSearchAllJobs(QvxApp.MainWindow.ReportStatus);
                     if (result.HasResult)
                     {
                         // The step logic relies on this sort: lower index means larger scale,

@@ -22,6 +22,7 @@ using System.Threading.Tasks;
 using eDatatypes = LanraVia.Db.EnumsConsts.eDatatypes;
 using ShowInMapParameters = BelviVo.Settings.MapSettings.ShowInMapParameters;
 using LicenseFeatures = kG.Feature;
+using World = SylaNor.Maps.World;
 
 namespace BelviVo.UI.Maps
 {
@@ -39,9 +40,9 @@ namespace BelviVo.UI.Maps
 			this._world.Active = active;
 			// A render is requested right away, so the active state shows without waiting for
 			// another redraw. The map button text turns gray while the map is inactive.
-			this._world.Render(World.eRenderLoopFlags.Render);
+			this._world.RenderLoopController(World.eRenderLoopFlags.Render);
 			this._mapButton.TextColor = (active ? Colors.Black : Colors.Gray);
-			QvxApp.MapsManager.ActiveChanged();
+			QvxApp.MapsManager.NotifyTitleChanged();
 		}
 
 		public async Task Init(UID content)
@@ -120,11 +121,11 @@ namespace BelviVo.UI.Maps
 			{
 				if (selection.IsSingleProject)
 				{
-					QvxApp.MapsManager.OpenProject(selection.MarkExFirstItem as ProjectEx);
+					QvxApp.MapsManager.CreateProject(selection.MarkExFirstItem as ProjectEx);
 				}
 				else
 				{
-					QvxApp.MainWindow.ShowMaps();
+					QvxApp.MainWindow.EnsureMapVisible();
 					bool isLastLayer = (bool)this._mapControlQvm3.PerformCommand(MapHelpers.Commands.Is3D);
 					foreach (IMarkEx current in selection)
 					{
@@ -138,7 +139,7 @@ namespace BelviVo.UI.Maps
 						}
 						else
 						{
-							bool raiseInMainWindow = parameter.WhichWin == ShowInMapParameters.WhichWinEnum.main && current.Mark.Layer == 0;
+							bool raiseInMainWindow = parameter.WhichWin == ShowInMapParameters.WhichWinEnum.CurrentOverlay && current.Mark.Layer == 0;
 							if (raiseInMainWindow)
 							{
 								current.Mark.Layer = 1;
@@ -159,12 +160,12 @@ namespace BelviVo.UI.Maps
 						{
 							item.Mark.Layer = 0;
 						}
-						QvxApp.MapsManager.SetMainMap(item);
+						QvxApp.MapsManager.AddTemporarySearch(item);
 					}
 					bool isSingleMark = selection.IsSingleTrack || selection.IsSingleRoute || selection.IsSingleWp;
 					if (isSingleMark)
 					{
-						QvxApp.MapsManager.SetMainMap(selection.MarkExFirstItem);
+						QvxApp.MapsManager.AddTemporarySearch(selection.MarkExFirstItem);
 					}
 					// Adding the marks runs on a worker task. The zoom steps below read the
 					// bounding box only after this completes.
@@ -179,7 +180,7 @@ namespace BelviVo.UI.Maps
 					}
 					else
 					{
-						bool showMarker = parameter.InitialZoom == ShowInMapParameters.InitialZoomEnum.ShowMarker;
+						bool showMarker = parameter.InitialZoom == ShowInMapParameters.InitialZoomEnum.Firstpoint;
 						if (showMarker)
 						{
 							// The map is recentred on the start point only when the selection lies
@@ -240,7 +241,7 @@ namespace BelviVo.UI.Maps
 
 		public async Task UpdateAfterUnitsChange()
 		{
-			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).Render(World.eRenderLoopFlags.UnitsChanged);
+			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).RenderLoopController(World.eRenderLoopFlags.UnitsChanged);
 		}
 
 		internal IMapControlQvm3 _mapControlQvm3;
@@ -493,6 +494,14 @@ namespace BelviVo.UI.Maps
 			// Downloaded files go through the same import path as files dropped directly, with no
 			// target mark.
 			await this.DropFiles(downloadedfiles.ToArray(), null);
+		}
+
+		/// <summary>
+		/// Redraws every tile of this map.
+		/// </summary>
+		public void RefreshMap()
+		{
+			this._world.RenderLoopController(World.eRenderLoopFlags.RedrawAllTiles);
 		}
 
 		public void ShowDebugTileInfo(bool show)

@@ -429,7 +429,7 @@ namespace BelviVo.UI.Maps
             try
             {
                 var pos = 0;
-                foreach (var markex in control.GetMarkex(datatype))
+                foreach (var markex in control.GetLoadedMarks(datatype))
                 {
                     // A mark with both Flags and Id equal to zero has no database record and
                     // cannot be turned into a relative UID.
@@ -535,7 +535,7 @@ namespace BelviVo.UI.Maps
                                 await Xplorer.Dialogs.ShowInMap.bNn(new Selection(markex01));
                                 break;
                             default:
-                                Active.ShowSelection(new Selection(markex01), Active.GetTarget());
+                                Active.ShowInMap(new Selection(markex01), Active.GetDropShowInMapParameters());
                                 break;
                         }
                     }
@@ -583,6 +583,26 @@ namespace BelviVo.UI.Maps
             }
         }
 
+        /// <summary>
+        /// Lets every map window draw its map sources again, once the account update may have
+        /// changed which of them the licence allows.
+        /// </summary>
+        public Task MapSourcesRefreshAsync()
+        {
+            return Application.Instance.InvokeAsync(RefreshMaps);
+        }
+
+        /// <summary>
+        /// Shows or hides the map windows' toolbar groups as the toolbar settings say.
+        /// </summary>
+        public void UpdateToolbarVisibility()
+        {
+            foreach (var mapcontrol in this)
+            {
+                mapcontrol.UpdateToolbarVisibility();
+            }
+        }
+
         public void NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags flags = eRenderLoopFlags.LayerDirty)
         {
             foreach (var mapcontrol in this)
@@ -590,7 +610,7 @@ namespace BelviVo.UI.Maps
                 var map = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
                 // The result of GetRefreshed is used without a null check, so a map control that
                 // returns null makes this throw.
-                map.NotifyUpdate(flags);
+                map.RenderLoopController(flags);
             }
         }
 

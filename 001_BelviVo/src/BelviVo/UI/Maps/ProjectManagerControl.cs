@@ -209,7 +209,7 @@ namespace BelviVo.UI.Maps
     {
       try
       {
-        var list = mapcontrol.GetLabelsByDatatype(datatype);
+        var list = mapcontrol.GetLoadedMarks(datatype);
         // Each datatype bucket is filtered so an item lands in one group: waypoints with Id 0 go
         // to query results, shared-location waypoints to their own group.
         if (datatype == (eDatatypes.waypoint))
@@ -418,7 +418,7 @@ namespace BelviVo.UI.Maps
       // The question carries "(*)" when unsaved changes would be lost.
       if (Helper.AskYesNo(AppResources.AskNewProject + (Dirty ? "(*)" : ""), null, MessageBoxDefaultButton.Yes))
       {
-        QvxApp.MapsManager.CloseProject();
+        QvxApp.MapsManager.CreateCurrentMap();
         CurrentProject = null;
       }
     }
@@ -430,7 +430,7 @@ namespace BelviVo.UI.Maps
       // dialog finishes; nothing is saved on this path.
       if (proj == null)
       {
-        proj = _mapsManager.FindCurrentProject();
+        proj = _mapsManager.GetProjectExFromMaps();
         // A null CurrentProject makes this comparison true in practice, so the dialog path is
         // taken.
         if (!proj.IsSame(CurrentProject))

@@ -401,7 +401,7 @@ namespace BelviVo.UI.Xplorer
             // The previewed selection is kept so unPreviewMap removes exactly what was added, even
             // if _selection changes meanwhile.
             _preview = _selection;
-            QvxApp.MapsManager.ActiveInstance?.showOnMapCurrent(_preview, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            QvxApp.MapsManager.ActiveInstance?.ShowInMap(_preview, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
         }
 
         protected void unPreviewMap()

@@ -330,7 +330,7 @@ namespace BelviVo.UI.Xplorer
                 return;
             }
 
-            SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetActiveMap()?.DrawInMap;
+            SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetCurrentMapControlQvx()?.DrawInMap;
             drawmanager?.AddContextMenuItems(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
             items.AddRange(new List<MenuItem>

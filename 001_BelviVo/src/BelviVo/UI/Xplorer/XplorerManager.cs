@@ -24,7 +24,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
        XplorerControlWithToolbar x = await base.CreateNew(content);
        // Panel titles are numbered from one, so the first panel in the list gets suffix 1.
        x.Title = "X_DASHBOARD_" + (this.IndexOf(x)+1).ToString();
-       ControlContainer.ContainDockable(x);
+       ControlContainer.CacheAdd(x);
 
        return x;
    }
@@ -58,7 +58,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
                    await CreateNew(null);
 
                await Active.Select_locate(markex);
-               QvxApp.MainWindow.UpdateActiveTreeWindowTitle();
+               QvxApp.MainWindow.SetWindowTitle();
            }
        );
    }
@@ -72,7 +72,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
        else
            await Active.Select_locate_with_find(markex);
 
-       QvxApp.MainWindow.UpdateActiveTreeWindowTitle();
+       QvxApp.MainWindow.SetWindowTitle();
    }
 
 

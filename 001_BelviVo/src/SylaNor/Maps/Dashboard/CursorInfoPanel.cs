@@ -115,7 +115,7 @@ namespace SylaNor.Maps.Dashboard
                 {
                     HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, Units.ToStringTimeOffset(hpos));
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
 
@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Dashboard
                     hpos.More.Address = adr;
                     HelperX.AddLine(ref text, LanraVia.Extensions.Ellipse(hpos.More.Address.Long, 50, false, true));
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
 
@@ -145,7 +145,7 @@ namespace SylaNor.Maps.Dashboard
                     HelperX.AddToString(ref adds2, LanraVia.Localization.AppResources.Lab_scr_ProftTitle, roadinfo.Info);
                     HelperX.AddLine(ref text, adds2);
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
 
@@ -163,7 +163,7 @@ namespace SylaNor.Maps.Dashboard
                     // the new altitude.
                     text = text.Replace(oldalt, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(hpos.Altitude));
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
         }

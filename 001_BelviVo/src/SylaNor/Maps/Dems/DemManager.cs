@@ -24,7 +24,7 @@ namespace SylaNor.Maps.Dems
                 
                 var s = new LanraVia.Portal.MultiSearch(null);
                 s.AddDatabaseSearch(dbs, "", null, null, LanraVia.Portal.eSearchInWhichDbs.MarksOnly, LanraVia.Portal.eSearchDbFieldsFlags.MenuData, null);
-                var txt = await s.AsyncSearchAllJobs(QvxApp.MainWindow.ShowProgress); 
+                var txt = await s.AsyncSearchAllJobs(QvxApp.MainWindow.ReportStatus); 
 
                 if (txt.HasResult)
                 {
