@@ -786,6 +786,18 @@ namespace LanraVia.Localization {
             }
         }
         
+        public static string GpsComBaud {
+            get {
+                return ResourceManager.GetString("GpsComBaud", resourceCulture);
+            }
+        }
+        
+        public static string GpsComPort {
+            get {
+                return ResourceManager.GetString("GpsComPort", resourceCulture);
+            }
+        }
+        
         public static string GpsDeviceDisconnected {
             get {
                 return ResourceManager.GetString("GpsDeviceDisconnected", resourceCulture);

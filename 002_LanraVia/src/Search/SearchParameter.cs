@@ -150,6 +150,10 @@ namespace LanraVia.Search
       /// In metres. The default is 1 km around Center.
       /// </summary>
       public int RadiusMeter { get; set; } = 1000;
+      /// <summary>
+      /// The most results a search is to give; 0 sets no limit.
+      /// </summary>
+      public int MaxResults { get; set; }
       public double Lat { get; set; }
       public double Lon { get; set; }
       public string PortalUser { get; set; }

@@ -10,6 +10,7 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 
 using BelviVo.Settings.Controls;
+using BelviVo.UI;
 using BelviVo.UI.Xplorer.Dialogs;
 
 namespace BelviVo.Settings {
@@ -19,6 +20,28 @@ namespace BelviVo.Settings {
         /// Stored per dialog as an int array of its screen position.
         /// </summary>
         public Dictionary<string, int[]> PositionOnScreen { get; set; }
+
+        /// <summary>
+        /// Places the window where it was when it last closed, if that position is stored.
+        /// </summary>
+        public void LoadPosition(Window window)
+        {
+            if (PositionOnScreen == null || !PositionOnScreen.TryGetValue(PositionKey(window), out int[] p) || p == null || p.Length < 4)
+                return;
+            EtoHelper.CorrectDisplay(window, p[0], p[1], p[2], p[3]);
+        }
+
+        /// <summary>
+        /// Stores the window's position and size for its next LoadPosition.
+        /// </summary>
+        public void SavePosition(Window window)
+        {
+            if (PositionOnScreen == null)
+                PositionOnScreen = new Dictionary<string, int[]>();
+            PositionOnScreen[PositionKey(window)] = new[] { window.Location.X, window.Location.Y, window.Width, window.Height };
+        }
+
+        static string PositionKey(Window window) => window.GetType().Name + ":" + window.Title;
 
         public Dictionary<string, bool> Expanded { get; set; }
         public TrackProzessor.ReduceMode TrackreduceMode { get; set; } = TrackProzessor.ReduceMode.Points;

@@ -180,7 +180,7 @@ namespace BelviVo.Settings
             int wpl = 20, wpw = 40, wph = 70;
             
             //fill in manual options, user may anyway select
-            var comportpicker = new PickerSettingControl<string>(AppLocalization.GpsComPort, this, MANUAL_COM_PORT_PARAM,            
+            var comportpicker = new PickerSettingControl<string>(AppResources.GpsComPort, this, MANUAL_COM_PORT_PARAM,            
             new List<string>(){
                     Qvx.System.DeviceFactory.ComPortPrefix + "0",Qvx.System.DeviceFactory.ComPortPrefix + "1", Qvx.System.DeviceFactory.ComPortPrefix + "2", Qvx.System.DeviceFactory.ComPortPrefix + "3",
                     Qvx.System.DeviceFactory.ComPortPrefix + "4",Qvx.System.DeviceFactory.ComPortPrefix + "5", Qvx.System.DeviceFactory.ComPortPrefix + "6", Qvx.System.DeviceFactory.ComPortPrefix + "7",
@@ -200,7 +200,7 @@ namespace BelviVo.Settings
             // Manual port and baud only apply when auto-scan is off.
             comportpicker.Enabled = !AutoScanPorts;
 
-            var combaudpicker = new PickerSettingControl<int>(AppLocalization.GpsComBaud, this, MANUAL_COM_BAUD_PARAM,
+            var combaudpicker = new PickerSettingControl<int>(AppResources.GpsComBaud, this, MANUAL_COM_BAUD_PARAM,
             new List<int>() { 4800, 9600, 19200, 38400 }, null, wpl, wpw, wph, null, true, null)
             {
                 ValueChangedAction = async (s, v) =>

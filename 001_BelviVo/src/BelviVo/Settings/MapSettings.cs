@@ -97,6 +97,11 @@ namespace BelviVo.Settings {
 
         public List<LocalDem> LocalDems { get; set; } = null;
 
+        /// <summary>
+        /// When set, an image export writes only files of this name.
+        /// </summary>
+        public string ImageExportWithThisNameOnly { get; set; }
+
         public Control CreateUserStylesControl() {
             Control control;
 
@@ -109,13 +114,13 @@ namespace BelviVo.Settings {
             reset.Click += (a, b) => {
                 if (Helper.AskCancel("Reset user defined styles to default?")) {
                     DefaultStyles.ResetUserStyles();
-                    control = StyleControl.AWt(picker.SelectedValue);
+                    control = StyleControl.CreateDefault(picker.SelectedValue);
                     panel.Content = control;
                 }
             };
             picker.SelectedValueChanged += (s, e) => {
                 _choice = picker.SelectedValue;
-                control = StyleControl.AWt(picker.SelectedValue);
+                control = StyleControl.CreateDefault(picker.SelectedValue);
                 panel.Content = control;
             };
             // Setting the value after the handler is attached fires SelectedValueChanged, which
@@ -173,7 +178,7 @@ namespace BelviVo.Settings {
                 NumericStepperSettingControl altfactorstep = new NumericStepperSettingControl(AppResources.SettingDemElevationFactor, this, "ElevationFactorPercent", 10, 1000, 0, 10, 0, 110, 60) { ValueChangedAction = a };
                 // The height model group is hidden unless the account check returns true, but its
                 // controls are still created and bound.
-                GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.GXT() };
+                GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.EmH() };
                 gb.Content = StandardLayouts.Table(segmentstep, altfactorstep);
                 return gb;
             }

@@ -24,8 +24,8 @@ namespace BelviVo.Settings {
 
         public SearchParameter Parameter { get; set; } = new SearchParameter();
 
-         public eWhere AutoMapWhere { set; get; } = eWhere.Auto;
-        public eFilter AutoMapFilter { set; get; } = eFilter.Auto;
+         public eWhere AutoMapWhere { set; get; } = SearchParameter.AutoMap.Where;
+        public eFilter AutoMapFilter { set; get; } = SearchParameter.AutoMap.Filter;
 
         public Phx.eSearchInWhichDbsMappage FindDbFilterMappage { get; set; } = Phx.eSearchInWhichDbsMappage.All;
 

@@ -111,7 +111,7 @@ namespace BelviVo.UI
             {
                 // Restoring in OnPreLoad applies the saved position before the window is shown;
                 // SavePosition in OnClosing pairs with it.
-                this.LoadPosition();
+                QvxApp.Settings.Dialogs.LoadPosition(this);
             }
         }
 
@@ -125,7 +125,7 @@ namespace BelviVo.UI
             base.OnClosing(e);
             if (_restorePosition)
             {
-                this.SavePosition();
+                QvxApp.Settings.Dialogs.SavePosition(this);
             }
         }
 

@@ -80,32 +80,6 @@ namespace BelviVo.UI
         }
 
         /// <summary>
-        /// Places the window where it was when it last closed, if that position is stored.
-        /// </summary>
-        public static void LoadPosition(this Window window)
-        {
-            var positions = QvxApp.Settings?.Dialogs?.PositionOnScreen;
-            if (positions == null || !positions.TryGetValue(PositionKey(window), out int[] p) || p == null || p.Length < 4)
-                return;
-            CorrectDisplay(window, p[0], p[1], p[2], p[3]);
-        }
-
-        /// <summary>
-        /// Stores the window's position and size for its next LoadPosition.
-        /// </summary>
-        public static void SavePosition(this Window window)
-        {
-            var dialogs = QvxApp.Settings?.Dialogs;
-            if (dialogs == null)
-                return;
-            if (dialogs.PositionOnScreen == null)
-                dialogs.PositionOnScreen = new System.Collections.Generic.Dictionary<string, int[]>();
-            dialogs.PositionOnScreen[PositionKey(window)] = new[] { window.Location.X, window.Location.Y, window.Width, window.Height };
-        }
-
-        static string PositionKey(Window window) => window.GetType().Name + ":" + window.Title;
-
-        /// <summary>
         /// The image stored in the bytes, scaled to size pixels on its longer side; null without
         /// bytes or for bytes that hold no image.
         /// </summary>

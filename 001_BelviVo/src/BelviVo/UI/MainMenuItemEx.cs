@@ -9,9 +9,9 @@ namespace BelviVo.UI
     /// Menu item whose enabled state is capped by the licence edition; SetAllowed also marks child
     /// commands that implement IButtonEx.
     /// </summary>
-    public class MainMenuItemEx : ButtonMenuItem, kG.IFeatureFlags
+    public class MainMenuItemEx : ButtonMenuItem, kG.IFeatureFlags, kG.kJm
     {
-        public MainMenuItemEx() : base() {  _ok = true;ControlTagger.AddTag(this); }
+        public MainMenuItemEx() : base() {  _ok = true;kG.qJp.nEs(this); }
 
         /// <summary>
         /// False once SetAllowed finds the edition not allowed; from then on every Enabled set
@@ -44,7 +44,7 @@ namespace BelviVo.UI
         /// </summary>
         protected override void OnClick(System.EventArgs e)
         {
-            clsWiki.LogButton(clsWiki.enuButtonTypes.MainMenu, Text, 0);
+            kG.UsageTracker.Track(kG.UsageTracker.Category.Execute, Text, 0);
             base.OnClick(e);
         }
 

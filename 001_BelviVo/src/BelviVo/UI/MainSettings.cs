@@ -192,7 +192,7 @@ namespace BelviVo.UI
             {
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.FindOptions),
-                    settings.Search.R1t());
+                    settings.Search.CreateSearchWhereControl());
             }, AppResources.TextSearch, 400);
 
             var camerasphoto = new SettingsTreeGridItem(delegate

@@ -19,7 +19,7 @@ namespace BelviVo.UI
         protected override void OnCheckedChanged(EventArgs e)
         {
             // Status logged is 1 when checked and 0 when not, taken after the change.
-            clsWiki.LogButton(clsWiki.enuButtonTypes.PopupMenuCheckButton, Text, Checked ? 1 : 0);
+            kG.UsageTracker.Track(kG.UsageTracker.Category.Execute, Text, Checked ? 1 : 0);
             base.OnCheckedChanged(e);
         }
 

@@ -39,7 +39,7 @@ namespace BelviVo.UI
 
         protected override void OnExecuted(System.EventArgs e)
         {
-            clsWiki.LogButton(clsWiki.enuButtonTypes.PopupMenuButton, Text, 0);
+            kG.UsageTracker.Track(kG.UsageTracker.Category.Execute, Text, 0);
             base.OnExecuted(e);
         }
 

@@ -11,7 +11,7 @@ namespace BelviVo.UI
     /// Toolbar command that owns a StatusButton, keeps its enabled and visible state in step, and
     /// follows the licence edition.
     /// </summary>
-    public class StatusButtonEx : Command, kG.IFeatureFlags
+    public class StatusButtonEx : Command, kG.IFeatureFlags, kG.kJm
     {
         private StatusButton _button;
         public StatusButton Button { get; set; }
@@ -19,7 +19,7 @@ namespace BelviVo.UI
         public StatusButtonEx(EventHandler<EventArgs> executed) : base(executed)
         {
             _ok = true; _visible = true;
-            ControlTagger.AddTag(this);
+            kG.qJp.nEs(this);
         }
         /// <summary>
         /// The text also becomes the tooltip, which is used as the log name when no text is set.
@@ -98,7 +98,7 @@ namespace BelviVo.UI
             // int, or 0 without a button.
             string sButton = !string.IsNullOrEmpty(Text) ? Text : ToolTip;
             if (string.IsNullOrEmpty(sButton)) { sButton = ""; }
-            clsWiki.LogButton(clsWiki.enuButtonTypes.StatusButton, sButton, status: (int?)Button?.Status ?? 0);
+            kG.UsageTracker.Track(kG.UsageTracker.Category.Execute, sButton, (int?)Button?.Status ?? 0);
             base.OnExecuted(e);
         }
 

@@ -265,7 +265,7 @@ namespace BelviVo.UI
 			dialog = new DialogEx(AppResources.TextSymbol,
 				AppResources.ChooseNewSymbol, layout, AppResources.TextSelected, SelectIcon, true, true, false)
 			{ Size = new Size(300, 500) };
-			dialog.LoadPosition(); // lets restore the size and position
+			QvxApp.Settings.Dialogs.LoadPosition(dialog); // lets restore the size and position
 
 			// The symbol set is chosen half a second after the dialog is created rather than
 			// before the modal call, and the timer stops on its first tick so this runs once.

@@ -93,7 +93,7 @@ namespace BelviVo.UI.Controls
             base.OnPreLoad(e);
             // Restores the saved position before the window is shown.
             if (_restorePosition)
-                this.LoadPosition();
+                QvxApp.Settings.Dialogs.LoadPosition(this);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -106,7 +106,7 @@ namespace BelviVo.UI.Controls
             base.OnClosing(e);
             // Position is saved on every close, including OK, when restoring is enabled.
             if (_restorePosition)
-                this.SavePosition();
+                QvxApp.Settings.Dialogs.SavePosition(this);
         }
     }
 }

@@ -176,7 +176,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             var description = string.Format("{0}", selection.ToString());
 
             var dlg = new DialogEx(title, description, l, AppResources.DialogButtonCancel) { Size = new Size(550, 450) };
-            dlg.LoadPosition();
+            QvxApp.Settings.Dialogs.LoadPosition(dlg);
 
             await dlg.ShowModalAsync();
         }
@@ -194,7 +194,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
             var l = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, Items = { downloadhelp, progress } };
             dialog = new DialogEx(AppResources.Global_Export, title, l, AppResources.DialogButtonCancel);
-            dialog.LoadPosition();
+            QvxApp.Settings.Dialogs.LoadPosition(dialog);
             dialog.AbortButton.Text = AppResources.CloseButton;
 
             async void btnDownload_clicl(object s, EventArgs e)
