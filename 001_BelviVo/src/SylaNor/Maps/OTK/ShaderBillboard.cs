@@ -51,5 +51,43 @@ namespace SylaNor.Maps.OTK
         {
             return new Shader(ShaderType.FragmentShader, fragmentShader);
         }
+
+        private const string vertexShader = @"
+in vec3 position;
+in vec2 texCoord;
+
+uniform mat4 ModelViewProjectionMatrix;
+uniform mat2 RotationMatrix;
+uniform mat4 ViewportMatrix;
+uniform vec2 SymbolSize;
+uniform float ScalingFactor;
+uniform vec2 AnchorPoint;
+
+out vec2 uv;
+
+void main()
+{
+    // The symbol's place in clip space; the quad corner is added in pixels turned into clip
+    // units by the viewport matrix, so the symbol keeps its size and faces the viewer.
+    vec4 center = ModelViewProjectionMatrix * vec4(0.0, 0.0, 0.0, 1.0);
+    vec2 corner = RotationMatrix * ((position.xy - AnchorPoint) * SymbolSize * ScalingFactor);
+    vec4 offset = ViewportMatrix * vec4(corner, 0.0, 0.0);
+    gl_Position = center + vec4(offset.xy * center.w, 0.0, 0.0);
+    uv = texCoord;
+}
+";
+
+        private const string fragmentShader = @"
+in vec2 uv;
+
+uniform sampler2D symbol;
+
+out vec4 fragColor;
+
+void main()
+{
+    fragColor = texture(symbol, uv);
+}
+";
     }
 }

@@ -41,5 +41,35 @@ namespace SylaNor.Maps.OTK
         {
             return new Shader(ShaderType.FragmentShader, fragmentShader2);
         }
+
+        private const string vertexShader = @"
+in vec3 vertexPosition;
+in vec4 vertexColour;
+
+uniform mat4 ModelViewProjection;
+
+out vec4 vColour;
+
+void main()
+{
+    gl_Position = ModelViewProjection * vec4(vertexPosition, 1.0);
+    vColour = vertexColour;
+}
+";
+
+        private const string fragmentShader2 = @"
+in vec4 vColour;
+
+uniform vec4 color;
+
+out vec4 fragColor;
+
+void main()
+{
+    // A colour set as uniform paints everything in it; left unset (all zero) the vertex colours
+    // show.
+    fragColor = color.a > 0.0 ? color : vColour;
+}
+";
     }
 }

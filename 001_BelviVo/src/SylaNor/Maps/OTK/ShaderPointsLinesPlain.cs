@@ -47,5 +47,51 @@ namespace SylaNor.Maps.OTK
         {
             return new Shader(ShaderType.FragmentShader, fragmentShader);
         }
+
+        public const string a_position = "Position";
+
+        private const string vertexShader = @"
+in vec3 Position;
+
+uniform mat4 ModelViewProjection;
+uniform float thickness;
+
+out vec4 clipPos;
+flat out vec4 clipStart;
+
+void main()
+{
+    gl_Position = ModelViewProjection * vec4(Position, 1.0);
+    gl_PointSize = thickness;
+    clipPos = gl_Position;
+    // Flat: every fragment of a line gets the provoking vertex, so the distance to it is the
+    // position along the line.
+    clipStart = gl_Position;
+}
+";
+
+        private const string fragmentShader = @"
+in vec4 clipPos;
+flat in vec4 clipStart;
+
+uniform vec2 pixelsize;   // viewport size in pixels
+uniform float linestyle;  // dash length in pixels, 0 draws a solid line
+uniform float dashoffset; // gap between dashes in pixels
+uniform vec4 color;
+
+out vec4 fragColor;
+
+void main()
+{
+    if (linestyle > 0.0)
+    {
+        vec2 a = clipPos.xy / clipPos.w * 0.5 * pixelsize;
+        vec2 b = clipStart.xy / clipStart.w * 0.5 * pixelsize;
+        if (mod(length(a - b), linestyle + dashoffset) > linestyle)
+            discard;
+    }
+    fragColor = color;
+}
+";
     }
 }

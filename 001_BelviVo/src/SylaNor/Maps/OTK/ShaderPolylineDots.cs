@@ -103,5 +103,9 @@ namespace SylaNor.Maps.OTK {
                     "    gl_Position = vec4(Position,1.0); \n" +
                     "}");
         }
+
+        public const string u_width = "thickness";
+        public const string u_outlinewidth = "border";
+        public const string u_color = "color";
     }
 }

@@ -45,5 +45,33 @@ namespace SylaNor.Maps.OTK
         {
             return new Shader(ShaderType.FragmentShader, fragmentShader);
         }
+
+        private const string vertexShader = @"
+in vec3 vertexPosition;
+in vec4 vertexColour;
+
+uniform mat4 ModelViewProjection;
+uniform float thickness;  // point size in pixels
+
+out vec4 vColour;
+
+void main()
+{
+    gl_Position = ModelViewProjection * vec4(vertexPosition, 1.0);
+    gl_PointSize = thickness;
+    vColour = vertexColour;
+}
+";
+
+        private const string fragmentShader = @"
+in vec4 vColour;
+
+out vec4 fragColor;
+
+void main()
+{
+    fragColor = vColour;
+}
+";
     }
 }
