@@ -64,6 +64,12 @@ namespace LanraVia.Navi
 		RoundAboutLeft1030 = 51,
 		RoundAboutLeft1200 = 52,
 
+		// lost route: the way back to the route, shown by the compass
+		LostRouteStraight = 54,
+		LostRouteRelativeLeft = 55,
+		LostRouteRelativeRight = 56,
+		LostRouteBack = 57,
+
 		/// <summary>
 		/// Placeholder maneuver, kept as the last value.
 		/// </summary>

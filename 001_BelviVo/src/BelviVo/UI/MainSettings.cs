@@ -322,8 +322,8 @@ namespace BelviVo.UI
                 if (settings.Maps.MapDashbord == null) settings.Maps.MapDashbord = MapWindowDashboard._defaultMapDashboard;
                 if (settings.Maps.NaviDashbord == null) settings.Maps.NaviDashbord = MapWindowDashboard._defaultNaviDashboard;
 
-                var c1 = new Panel { Content = MapWindowDashboard.rKk(settings.Maps.MapDashbord) };
-                var c2 = new Panel { Content = MapWindowDashboard.oKs(settings.Maps.NaviDashbord) };
+                var c1 = new Panel { Content = MapWindowDashboard.CreateMapSettingsControl(settings.Maps.MapDashbord) };
+                var c2 = new Panel { Content = MapWindowDashboard.CreateNaviSettingsControl(settings.Maps.NaviDashbord) };
 
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.Dashboard),

@@ -40,22 +40,22 @@ namespace SylaNor.Maps
             object obj;
             switch (command)
             {
-                case MapHelpers.Commands.WorldmodeSet:
+                case MapHelpers.Commands.Toggle2D3D:
                     // True selects the legacy world view and false selects the mapsforge view.
-                    this._mapControlQvx1.Worldmode = ((bool)args[0] ? Worldmodes.legacyworld : Worldmodes.mapsforge);
+                    this._mapControlQvx1.Worldmode = ((bool)args[0] ? Worldmodes.Globe : Worldmodes.Flat);
                     obj = null;
                     break;
                 // Returns at once with a boxed bool; it does not fall through to the shared
                 // return.
-                case MapHelpers.Commands.IsWorldmode:
-                    obj = (this._mapControlQvx1.Worldmode == Worldmodes.legacyworld);
+                case MapHelpers.Commands.Is3D:
+                    obj = (this._mapControlQvx1.Worldmode == Worldmodes.Globe);
                     return obj;
-                case MapHelpers.Commands.GetMapctrl:
+                case MapHelpers.Commands.GetIMapControlQvx1:
                     obj = this._mapControlQvx1;
                     break;
                 // Returns the layer that currently shows the mark passed in args[0], or null if
                 // there is none.
-                case MapHelpers.Commands.ClickHandler:
+                case MapHelpers.Commands.FindLayer:
                     obj = this.FindLayer(args[0] as IMarkEx);
                     break;
                 default:
@@ -298,7 +298,7 @@ namespace SylaNor.Maps
                 if (selection.DropPointInMap != null)
                 {
                     Vector3 vector = this._mapControlQvx1.ScreenToWorld(selection.DropPointInMap.x, selection.DropPointInMap.y);
-                    this._mapControlQvx1.WorldShape.RB7o(vector);
+                    this._mapControlQvx1.WorldShape.WorldToGeo(vector);
                     result = false;
                 }
                 else

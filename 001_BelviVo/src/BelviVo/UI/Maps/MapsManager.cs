@@ -314,7 +314,7 @@ namespace BelviVo.UI.Maps
                     if (mainMap != null)
                     {
                         mapcontrol3._mapControlQvm3.Worldmode = mainMap.Worldmode;
-                        mapcontrol3.Globe3DCheckButton.UpdateCheckedValueWithoutEvent(mainMap.Worldmode == Worldmodes._3D);
+                        mapcontrol3.Globe3DCheckButton.UpdateCheckedValueWithoutEvent(mainMap.Worldmode == Worldmodes.Globe);
 
                         var mapwindow_markEx = projectex.GetOriginalItem(mainMap);
                         if (mapwindow_markEx != null)

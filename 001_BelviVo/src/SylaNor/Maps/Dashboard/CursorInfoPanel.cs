@@ -6,6 +6,7 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Portal;
+using LanraVia.Portal.Geonames;
 using SylaNor.Maps.World;
 using BelviVo;
 using LanraVia.Dems;
@@ -67,7 +68,7 @@ namespace SylaNor.Maps.Dashboard
 
             // Coordinates are always shown when the position is not a valid lat/long, so the panel
             // never ends up empty.
-            var IsOk = hpos.Unit == eCoordinateUnit.IsCoordinate && hpos.IsOk;
+            var IsOk = hpos.Unit == Units.eUnits.CoordinateWgs84 && hpos.IsOk;
 
             var text = "";
 
@@ -115,7 +116,7 @@ namespace SylaNor.Maps.Dashboard
                 {
                     HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, Units.ToStringTimeOffset(hpos));
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
 
@@ -129,7 +130,7 @@ namespace SylaNor.Maps.Dashboard
                     hpos.More.Address = adr;
                     HelperX.AddLine(ref text, LanraVia.Extensions.Ellipse(hpos.More.Address.Long, 50, false, true));
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
 
@@ -145,7 +146,7 @@ namespace SylaNor.Maps.Dashboard
                     HelperX.AddToString(ref adds2, LanraVia.Localization.AppResources.Lab_scr_ProftTitle, roadinfo.Info);
                     HelperX.AddLine(ref text, adds2);
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
 
@@ -163,7 +164,7 @@ namespace SylaNor.Maps.Dashboard
                     // the new altitude.
                     text = text.Replace(oldalt, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(hpos.Altitude));
                     NKF(text);
-                    BelviVo.QvxApp.MapsManager.RenderMainMapDash(eRenderLoopFlags.Render);
+                    BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
         }

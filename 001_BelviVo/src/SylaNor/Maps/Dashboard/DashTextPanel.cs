@@ -293,7 +293,7 @@ namespace SylaNor.Maps.Dashboard
             }
             if (HelperX.IsBetween(x, X, X + Width) && HelperX.IsBetween(y, Y, Y + Height))
             {
-                result.Add(new w7E(this));
+                result.Add(new World.PanelEx(this));
                 return true;
             }
             return false;

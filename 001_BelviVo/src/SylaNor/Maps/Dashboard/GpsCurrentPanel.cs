@@ -84,7 +84,7 @@ namespace SylaNor.Maps.Dashboard
                 texts = posi.More.Fix.ToString();
                 // Fix values below Guessed also name the connected GPS source; for better fixes
                 // the status text is hidden unless GpsOkFix is selected.
-                if ((int)posi.More.Fix < (int)eGpsFix.Guessed)
+                if ((int)posi.More.Fix < (int)LanraVia.Gps.Fix.PoorFix)
                     texts += " " + LanraVia.Localization.AppResources.Lab_scr_navi_ConnectedWith + " " + posi.More.GpsName;
                 else if (!ElementInfos.HasFlag(DashElementInfos.GpsOkFix))
                     texts = "";

@@ -72,8 +72,8 @@ namespace SylaNor.Maps.Dashboard
 
 			// Only panels present in the default map dashboard are bound here. Each Show* property
 			// needs its panel to exist.
-			box.Content = (Control)StandardLayouts.Vertical(new object [] {
-					StandardLayouts.Horizontal(new object [] {
+			box.Content = (Control)StandardLayouts.StdLayoutVLRStd(new object [] {
+					StandardLayouts.StdLayoutV(new object [] {
 						new BoolSettingControl(AppResources.CursorInfo, d, "ShowCursor") { ValueChangedAction = action },
 						new FlagsSettingControl<DashElementInfos>("", d.CursorInfos, "CursorInfoLong", "CursorInfoShort") { ValueChangedAction = action },
 					}),
@@ -82,7 +82,7 @@ namespace SylaNor.Maps.Dashboard
 					new BoolSettingControl(AppResources.ScaleInfo, d, "ShowScale") { ValueChangedAction = action },
 					new BoolSettingControl(AppResources.Tooltips, d, "ShowTooltip") { ValueChangedAction = action },
 
-					new NumericStepperSettingControl(AppResources.FontSize, d, "FontSize", FONT_MIN_SIZE, FONT_MAX_SIZE, 0, 1, null, ALPHA_DEFAULT) { ValueChangedAction = action },
+					new NumericStepperSettingControl(AppResources.FontSize, d, "FontSize", FONT_MIN_SIZE, FONT_MAX_SIZE, 0, 1, 0, ALPHA_DEFAULT) { ValueChangedAction = action },
 					new SliderSettingControl(AppResources.TextTransparency, d, "Alpha", 0, 255, true, 0, ALPHA_DEFAULT) { ValueChangedAction = action },
 				});
 
@@ -108,18 +108,18 @@ namespace SylaNor.Maps.Dashboard
 
 			// These bindings need the navi panels, including GpsTripPanel, to be present in the
 			// dashboard passed in.
-			box.Content = (Control)StandardLayouts.Vertical(new object[] {
-					StandardLayouts.Horizontal(new object[] {
+			box.Content = (Control)StandardLayouts.StdLayoutVLRStd(new object[] {
+					StandardLayouts.StdLayoutV(new object[] {
 						bscGps,
 						fscGpsInfos
 					}),
-					StandardLayouts.Horizontal(new object[] {
+					StandardLayouts.StdLayoutV(new object[] {
 						bscNavi,
 						fscNaviInstructionInfos
 					}),
-					new NumericStepperSettingControl(AppResources.FontSize, d, "FontSize", FONT_MIN_SIZE, FONT_MAX_SIZE, 0, 1, null, ALPHA_DEFAULT) { ValueChangedAction = action },
+					new NumericStepperSettingControl(AppResources.FontSize, d, "FontSize", FONT_MIN_SIZE, FONT_MAX_SIZE, 0, 1, 0, ALPHA_DEFAULT) { ValueChangedAction = action },
 					bscCompass,
-					new NumericStepperSettingControl(AppResources.ParameterSymbolSize, d, "IconSize", 20, 400, 0, 5, null, ALPHA_DEFAULT) { ValueChangedAction = action },
+					new NumericStepperSettingControl(AppResources.ParameterSymbolSize, d, "IconSize", 20, 400, 0, 5, 0, ALPHA_DEFAULT) { ValueChangedAction = action },
 					bscNaviToolbar,
 					bscGpsTrip,
 					new SliderSettingControl(AppResources.TextTransparency, d, "Alpha", 0, 255, true, 0, ALPHA_DEFAULT) { ValueChangedAction = action },
@@ -590,11 +590,11 @@ namespace SylaNor.Maps.Dashboard
 
 			int scale = 40;
 
-			KItem info = ItemFactory.DecodeSvg(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_Info, scale, 1));
-			KItem course = ItemFactory.DecodeSvg(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_Gear, scale, 1));
-			KItem zoomin = ItemFactory.DecodeSvg(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_ZoomIn, scale, 1));
-			KItem zoomout = ItemFactory.DecodeSvg(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_ZoomOut, scale, 1));
-			KItem stop = ItemFactory.DecodeSvg(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_Stop, scale, 1));
+			kG.RasterImage info = new kG.RasterImage(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_Info, scale, 1));
+			kG.RasterImage course = new kG.RasterImage(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_Gear, scale, 1));
+			kG.RasterImage zoomin = new kG.RasterImage(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_ZoomIn, scale, 1));
+			kG.RasterImage zoomout = new kG.RasterImage(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_ZoomOut, scale, 1));
+			kG.RasterImage stop = new kG.RasterImage(IconFactory.LoadSvg(IconFactory.Dash_Toolbar_Stop, scale, 1));
 
 			// Padding and icon size scale with screen DPI, so the values set in the constructor
 			// only apply until Init runs. At a DPI factor of 1.5, _pad is 15 and _size is 60.
@@ -604,15 +604,15 @@ namespace SylaNor.Maps.Dashboard
 			// The strip holds five slots, each _size + 2 * _pad square, stacked in the same order
 			// as _command below. Adding an icon means updating the slot count here and the
 			// _command array together.
-			KItem each = new KItem(_size + _pad * 2, 5 * _size + 5 * _pad * 2);
+			kG.RasterImage each = new kG.RasterImage(_size + _pad * 2, 5 * _size + 5 * _pad * 2);
 			int i = -1;
-			each.DrawItem(info, _pad, ++i * (_size + _pad * 2) + _pad);
-			each.DrawItem(course, _pad, ++i * (_size + _pad * 2) + _pad);
-			each.DrawItem(zoomin, _pad, ++i * (_size + _pad * 2) + _pad);
-			each.DrawItem(zoomout, _pad, ++i * (_size + _pad * 2) + _pad);
-			each.DrawItem(stop, _pad, ++i * (_size + _pad * 2) + _pad);
+			each.DrawOverlayAt(info, _pad, ++i * (_size + _pad * 2) + _pad);
+			each.DrawOverlayAt(course, _pad, ++i * (_size + _pad * 2) + _pad);
+			each.DrawOverlayAt(zoomin, _pad, ++i * (_size + _pad * 2) + _pad);
+			each.DrawOverlayAt(zoomout, _pad, ++i * (_size + _pad * 2) + _pad);
+			each.DrawOverlayAt(stop, _pad, ++i * (_size + _pad * 2) + _pad);
 			Width = each.Width;
-			Height = each.GetHeight();
+			Height = each.Height;
 
 			// The order must match the drawing order above, because CanInteract maps a slot index
 			// straight to this array.

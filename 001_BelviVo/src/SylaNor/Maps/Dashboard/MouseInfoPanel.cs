@@ -45,7 +45,7 @@ namespace SylaNor.Maps.Dashboard
 
             if (gMouse == null)
                 return;
-            bool IsolineMa = gMouse.Unit == Coordinate.SetUnit.Isoline && gMouse.IsOk;
+            bool IsolineMa = gMouse.Unit == Units.eUnits.CoordinateWgs84 && gMouse.IsOk;
 
             string textCoord = "";
 

@@ -86,7 +86,7 @@ namespace SylaNor.Maps.Dashboard
             if (ElementInfos.HasFlag(DashElementInfos.InstructionSpeech))
             {
               if (BelviVo.QvxApp.Settings.Navi.SpeechInstructions)
-                BelviVo.Native.Speech.speak(status.Blabla, status.SayitNow);
+                BelviVo.Native.Speech.Speak(status.Blabla, status.SayitNow);
               // Cleared even when speech is off in settings, so an urgent message is not held back
               // and spoken later when speech is turned on.
               status.SayitNow = false;

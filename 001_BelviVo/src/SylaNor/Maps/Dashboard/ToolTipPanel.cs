@@ -117,7 +117,7 @@ namespace SylaNor.Maps.Dashboard
                 return string.Empty;
             if (f is TrackpointEx)
             {
-                string color = Style.SegmentColors.GetTooltipValue(f);
+                string color = LanraVia.Db.Style.SegmentColors.GetTooltipValue(f);
                 string targetinfo = ((TrackpointEx)f).PointDistInfo(_markAtCursor);
                 string compose = string.Empty;
                 LanraVia.HelperX.AddLine(ref compose, color);

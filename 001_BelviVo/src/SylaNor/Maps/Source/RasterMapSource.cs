@@ -430,7 +430,7 @@ namespace SylaNor.Maps.Source {
         /// </summary>
         virtual protected bool IsFirstMap {
             get {
-                if (_mapControl.Worldmode != Worldmodes.Off) // globe or map overlay
+                if (_mapControl.Worldmode != Worldmodes.Flat) // globe or map overlay
                     return _mapControl.Layer.Count > 1 && this == _mapControl.Layer.ElementAt(1);
 
                 return this.IsBaseLayer(); // first element, global or not doesnt matter

@@ -62,7 +62,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             label1.Text = kG.lyn.QeBC(189706) + selection.ToString();
 
             // In this world mode the options builder receives true, which limits what it offers.
-            Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.NM;
+            Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.Flat;
 
 
             StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);

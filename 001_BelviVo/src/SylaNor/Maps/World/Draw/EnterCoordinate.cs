@@ -30,10 +30,10 @@ namespace SylaNor.Maps.World.Draw
 				button1.Enabled = ok;
 			};
 			coobox = new CoordinateBox(AppResources.TextCoordinate, Coordinate.Empty, a, width, widthcol);
-			group1.Content = StandardLayouts.SingleColumnStackLayout (coobox, button1);
+			group1.Content = StandardLayouts.StdLayoutVLRStd (coobox, button1);
 
 			Padding = 6;
-			Content = StandardLayouts.SingleColumnStackLayout (group1);
+			Content = StandardLayouts.StdLayoutVLRStd (group1);
 		}
 	}
 	public class EnterCoordinate

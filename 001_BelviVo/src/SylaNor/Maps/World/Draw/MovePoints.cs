@@ -213,15 +213,15 @@ namespace SylaNor.Maps.World.Draw
                     if (IsPossibleNextPoint(objects) && _movableObject is IWorld)
                             {
                             var dash = (_movableObject as IWorld).GetDashboard();
-                            dash.Mouse(mouse.Dx, mouse.Dy);
+                            dash.Resize(mouse.Dx, mouse.Dy);
                             // Resets the delta base, so the next Dx/Dy is relative to this event
                             // rather than accumulating.
                             mouse.PutPrev();
                             // Forces a map render, then refreshes both dashboard panels that may
                             // show this dashboard.
                             QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
-                            QvxApp.Settings.Maps.MapDashbord.RefreshSingle(dash);
-                            QvxApp.Settings.Maps.NaviDashbord.RefreshSingle(dash);
+                            QvxApp.Settings.Maps.MapDashbord.ChainPanel(dash);
+                            QvxApp.Settings.Maps.NaviDashbord.ChainPanel(dash);
 
                             return true;
                             }

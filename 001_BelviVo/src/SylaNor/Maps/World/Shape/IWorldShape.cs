@@ -68,6 +68,11 @@ namespace SylaNor.Maps.World.Shape
 		Tuple<double, double> WorldToLonLat(Vector3 world);
 
 		/// <summary>
+		/// Transform world coordinates in the pixel position on a map image
+		/// </summary>
+		LanraVia.Maps.Projection.CalibrationInfo.Point WorldToXY(Vector3 world);
+
+		/// <summary>
 		/// Update matrix for given transition
 		/// </summary>
 		Matrix4 UpdateModelMatrix(ScreenVector transit);

@@ -34,6 +34,14 @@ namespace SylaNor.Maps.World.Shape
 			return Tuple.Create((double)world.X, (double)world.Y);
 		}
 
+		/// <summary>
+		/// On a map image longitude and latitude are its pixel column and row.
+		/// </summary>
+		public LanraVia.Maps.Projection.CalibrationInfo.Point WorldToXY(Vector3 world)
+		{
+			return new LanraVia.Maps.Projection.CalibrationInfo.Point { X = world.X, Y = world.Y };
+		}
+
 		public Matrix4 UpdateModelMatrix(ScreenVector transit)
 		{
 			return Matrix4.Identity;
