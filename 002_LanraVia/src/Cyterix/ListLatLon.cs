@@ -33,6 +33,12 @@ namespace LanraVia.Cyterix
             }
         }
 
+        /// <summary>
+        /// For an area with holes: the index where each ring (outer, then inner) starts, followed
+        /// by Count. Null for a single line or ring.
+        /// </summary>
+        public int[] OuterInnerIdx { get; set; }
+
         public LatLon FirstPoint => Count > 0 ? this[0] : LatLon.Empty;
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -60,6 +61,19 @@ namespace LanraVia
                 _list.RemoveAt(_list.Count - 1);
                 return true;
             }
+        }
+
+        /// <summary>
+        /// The first item that matches, or the default value.
+        /// </summary>
+        public T Find(Predicate<T> match)
+        {
+            lock (_lock) return _list.Find(match);
+        }
+
+        public void Sort(Comparison<T> comparison)
+        {
+            lock (_lock) _list.Sort(comparison);
         }
 
         /// <summary>

@@ -613,7 +613,7 @@ namespace BelviVo.UI.Xplorer
               // The first two drawn labels use left alignment so they do not run into the axis
               // strip; the rest are centered.
               var fs = index <= 2 ? labelfontleft : labelfontcenter;
-              _scene.AddText(labelfontcenter.Draworder, xLabel, yLabel, fs, l.Label);
+              _scene.DrawSign(labelfontcenter.Draworder, xLabel, yLabel, fs, l.Label);
             }
           }
           var yLabels = _diagram.GetLabelsY(curve);
@@ -623,7 +623,7 @@ namespace BelviVo.UI.Xplorer
             if (l.IsDescription)
             {
               yLable -= 15;
-              _scene.AddText(labelfontcenter.Draworder, 2, yLable, labelfontleft, l.Label);
+              _scene.DrawSign(labelfontcenter.Draworder, 2, yLable, labelfontleft, l.Label);
             }
             else
             {
@@ -632,7 +632,7 @@ namespace BelviVo.UI.Xplorer
                 yLable += 10;
               // Y labels too close to the top to fit the font size are skipped.
               if (yLable > labelfontcenter.Size)
-                _scene.AddText(labelfontcenter.Draworder, _widthY - 5, yLable, labelfontright, l.Label);
+                _scene.DrawSign(labelfontcenter.Draworder, _widthY - 5, yLable, labelfontright, l.Label);
             }
           }
 
@@ -671,7 +671,7 @@ namespace BelviVo.UI.Xplorer
               np += 2;
             }
           }
-          _scene.AddLines(gridlinestyle.Draworder, xa, ya, gridlinestyle, null, ga, true);
+          _scene.DrawPolygon(gridlinestyle.Draworder, xa, ya, gridlinestyle, null, ga, true);
         }
 
 
@@ -759,24 +759,24 @@ namespace BelviVo.UI.Xplorer
         xa.Offset(_offsetX + _widthY);
         // The cursor label sits halfway down the vertical cursor line.
         var y = _heightGraph / 2;
-        _scene.AddLines(cursorstyle.Draworder, xa, ya, cursorstyle);
-        _scene.AddText(cursorfont.Draworder, xa[0], y, cursorfont, _cursor.ToString());
+        _scene.DrawPolygon(cursorstyle.Draworder, xa, ya, cursorstyle);
+        _scene.DrawSign(cursorfont.Draworder, xa[0], y, cursorfont, _cursor.ToString());
 
         xa = new float[] { _widthY, _widthGraph + _widthY };
         ya = new float[] { _heightGraph - (float)_cursor.UiY, _heightGraph - (float)_cursor.UiY };
-        _scene.AddLines(cursorstyle.Draworder, xa, ya, cursorstyle);
+        _scene.DrawPolygon(cursorstyle.Draworder, xa, ya, cursorstyle);
       }
     }
     void DrawAxisBackground()
     {
       var xa = new float[] { 0, _widthY, _widthY, 0, 0 };
       var ya = new float[] { 0, 0, _heightGraph, _heightGraph, 0 };
-      _scene.AddLines(axisbackground.Draworder, xa, ya, axisbackground);
+      _scene.DrawPolygon(axisbackground.Draworder, xa, ya, axisbackground);
       xa = new float[] { 0, _widthGraph + _widthY, _widthGraph + _widthY, 0, 0 };
       ya = new float[] { 0, 0, _panelGraph.Height, _panelGraph.Height, 0 };
       // The lower background band starts at the X axis and covers the label area below the graph.
       ya.Offset(_heightGraph);
-      _scene.AddLines(axisbackground.Draworder, xa, ya, axisbackground);
+      _scene.DrawPolygon(axisbackground.Draworder, xa, ya, axisbackground);
     }
 
     #endregion

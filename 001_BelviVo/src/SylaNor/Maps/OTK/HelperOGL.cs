@@ -102,6 +102,28 @@ namespace SylaNor.Maps.OTK
             vertexArray = null;
         }
 
+        /// <summary>
+        /// Uploads the bitmap as a texture and returns its id; smooth filters linearly, otherwise
+        /// the nearest pixel is taken.
+        /// </summary>
+        public static int LoadTexture(Eto.Drawing.Bitmap bitmap, bool smooth)
+        {
+            return kG.tc.Ue1(bitmap).CreateTexture(smooth);
+        }
+
+        /// <summary>
+        /// Turns a symbol of size (in pixels) clockwise by angle degrees, for a billboard that is
+        /// scaled to size after the turn: the turn is done in pixels, so the symbol keeps its
+        /// shape.
+        /// </summary>
+        public static Matrix2 GetRotationMatrix2(double angle, Eto.Drawing.SizeF size)
+        {
+            var rotation = Matrix2.CreateRotation((float)(-angle * Math.PI / 180.0));
+            if (size.Width == 0 || size.Height == 0)
+                return rotation;
+            return Matrix2.CreateScale(size.Width, size.Height) * rotation * Matrix2.CreateScale(1 / size.Width, 1 / size.Height);
+        }
+
         private static int _emptyTexture;
 
         /// <summary>

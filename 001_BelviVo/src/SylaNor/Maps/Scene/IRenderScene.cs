@@ -97,6 +97,21 @@ namespace SylaNor.Maps.Scene
 		Task RenderAsync(IGraphicsRendererImg32 renderer, CancellationToken cancel);
 
 		/// <summary>
+		/// Renders into the renderer and returns when the image is drawn.
+		/// </summary>
+		void DrawAll(IGraphicsRendererImg32 renderer, CancellationToken cancel);
+
+		/// <summary>
+		/// The colour the image is cleared with before drawing (ARGB).
+		/// </summary>
+		void SetCleanupColor(int argb);
+
+		/// <summary>
+		/// Takes the line and label sizes of an export before its marks and lines are added.
+		/// </summary>
+		void StartExportMapmarks(MapExportParameter exportparam);
+
+		/// <summary>
 		/// Completes drawing after all elements are added.
 		/// </summary>
 		void FinishDrawingElements(MapExportParameter exportparam);

@@ -52,7 +52,7 @@ namespace SylaNor.Maps.Scene
             if (segments.Count == 1)
                 indices = null;
 
-            mapPrinterControl.rBJf(mep);
+            mapPrinterControl.StartExportMapmarks(mep);
 
             if (mark.RenderOuterColor())
             {

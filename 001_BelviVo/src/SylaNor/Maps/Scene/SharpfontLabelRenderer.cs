@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Scene {
             diagonalLength = Math.Sqrt(img.AdvanceX * img.AdvanceX + img.AdvanceY * img.AdvanceY);
             // The origin is shifted up by the glyph ascent minus half the font size, which puts
             // the anchor near the vertical middle of the text.
-            origin = new IntPoint(0, -(img.AboveBaseline- (int)_fontSize/2));
+            origin = new kG.IntPoint(0, -(img.AboveBaseline- (int)_fontSize/2));
             return img.Bitmap;
         }
 

@@ -34,6 +34,7 @@ namespace SylaNor.Maps.Scene
 
         private float _fontFactor = 1f;
         private float _iconFactor = 1f;
+        private float _lineFactor = 1f;
         private SKColor? _cleanupColor;
 
         /// <summary>
@@ -246,6 +247,21 @@ namespace SylaNor.Maps.Scene
                 renderer.Image = drawn;
             else
                 renderer.Image.DrawOverlay(drawn);
+        }
+
+        public void DrawAll(IGraphicsRendererImg32 renderer, CancellationToken cancel)
+        {
+            RenderAsync(renderer, cancel).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// LineFactor and LabelFactor are percentages: 150 draws lines and labels 1.5 times as
+        /// large.
+        /// </summary>
+        public void StartExportMapmarks(MapExportParameter exportparam)
+        {
+            _lineFactor = (float)(exportparam.LineFactor / 100);
+            _fontFactor = (float)(exportparam.LabelFactor / 100);
         }
 
         /// <summary>
@@ -472,7 +488,7 @@ namespace SylaNor.Maps.Scene
                             return;
                     }
                     paint.Style = SKPaintStyle.Stroke;
-                    paint.StrokeWidth = Math.Max(1f, e.Style.Size);
+                    paint.StrokeWidth = Math.Max(1f, e.Style.Size * _lineFactor);
                     paint.StrokeCap = e.Style.Linecap == 1 ? SKStrokeCap.Round : e.Style.Linecap == 2 ? SKStrokeCap.Square : SKStrokeCap.Butt;
                     paint.StrokeJoin = SKStrokeJoin.Round;
                     if (e.Style.IsDashed)

@@ -69,6 +69,23 @@ namespace SylaNor.Maps.World
             return null;
         }
 
+        /// <summary>
+        /// The drawing as the map holds it: the mark of the layer that shows it, or null.
+        /// </summary>
+        public IMarkEx GetDrawing(IMarkEx drawing)
+        {
+            return FindLayer(drawing)?.MarkEx;
+        }
+
+        /// <summary>
+        /// Marks every layer as changed, so the next render draws them anew.
+        /// </summary>
+        public void TouchLayer()
+        {
+            foreach (var layer in this)
+                layer.Invalidate();
+        }
+
         void clearCache()
         {
             _layerCache = null;
@@ -153,7 +170,7 @@ namespace SylaNor.Maps.World
             {
                 // The first layer in list order that is enabled for navigation becomes the base
                 // map, so list order decides between candidates.
-                if (layer.IsEnabedForNavigation())
+                if (layer.IsBaseLayer())
                 {
                     found = layer;
                     break;
@@ -163,7 +180,7 @@ namespace SylaNor.Maps.World
             Basemap = found;
 
             // Dems stays null until fillBaseLayer runs for the first time.
-            Dems = this.Where(l => l.IsShading4ThreeD()).Select(l => (l as DemShadingLayer).DemReader).ToList();
+            Dems = this.Where(l => l.IsDemShading()).Select(l => (l as DemShadingLayer).DemReader).ToList();
         }
 
         /// <summary>

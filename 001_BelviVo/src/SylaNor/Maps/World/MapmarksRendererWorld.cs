@@ -708,17 +708,17 @@ namespace SylaNor.Maps.World
 
 					foreach (var tx in mm.Textures) {
 						if (tx.Flag == TextureType.IconMarkStyle) {
-							SceneImage icon = new SceneImage(ImageFactory.FromBitmap(QvxApp.StyleFactory.GetBitmap(mark as IMarkStyle, 0f, ""))).Zoom(mapmarkicons_factor);
+							SceneImage icon = kG.tc.Ue1(QvxApp.StyleFactory.GetBitmap(mark as IMarkStyle, 0f, "")).Scale(mapmarkicons_factor);
 							var style = mark.ToIconStyle(DrawOrderExportIcon, icon, 1f);
-							scene.AddCachedPolygon(style.Draworder, x, y, style, null);
+							scene.DrawPolygon(style.Draworder, x, y, style, null);
 						} else if (tx.Flag == TextureType.IconSingleStylePoi) {
-							scene.AddCachedPolygon(DrawOrderExportIcon, x, y, mm.Poistyle, null);
+							scene.DrawPolygon(DrawOrderExportIcon, x, y, mm.Poistyle, null);
 						} else if (tx.Flag == TextureType.Label) {
 							SingleStyle style = mark.ToLabelStyle(DrawOrderExportLabel, 1f);
 							style.Dx = (int)(tx.OffsetPixel.Width * mapmarkicons_factor);
 							// The vertical offset is negated: -27 at factor 1.5 gives Dy 40.
 							style.Dy = -(int)(tx.OffsetPixel.Height * mapmarkicons_factor);
-							scene.AddCachedPolygon(style.Draworder, x, y, style, mark.Name);
+							scene.DrawPolygon(style.Draworder, x, y, style, mark.Name);
 						}
 					}
 				}

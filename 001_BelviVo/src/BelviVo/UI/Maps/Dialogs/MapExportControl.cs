@@ -50,7 +50,7 @@ namespace BelviVo.UI.Maps.Dialogs
             // Removes the preview marks added in Start, so the temporary export outline does not
             // stay in the map after the panel closes.
             var d=_mapControl.Layer.GetDrawing(_parameter.PreviewDrawing);
-            if (d != null) _mapControl.RemoveMarks(d);
+            if (d != null) _mapControl.RemovePois(d);
         }
 
         
