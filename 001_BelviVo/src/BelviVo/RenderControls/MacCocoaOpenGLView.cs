@@ -307,7 +307,7 @@ namespace BelviVo.RenderControls
 				return;
 			}
 			lastframe = Frame;
-            m_MapControl.InvokeRenderer(SylaNor.Maps.World.eRenderLoopFlags.Resize);
+            m_MapControl.RenderLoopController(SylaNor.Maps.World.eRenderLoopFlags.Resize);
         }
         public override bool WantsBestResolutionOpenGLSurface
 		{
@@ -337,13 +337,13 @@ namespace BelviVo.RenderControls
             // coordinates but compared against Frame, which is in superview coordinates.
             if (this.Frame.Contains(m_currMouseKeys.x, m_currMouseKeys.y))
             {
-                m_MapControl.InvokeRenderer(SylaNor.Maps.World.eRenderLoopFlags.MouseEvent, m_currMouseKeys);
+                m_MapControl.RenderLoopController(SylaNor.Maps.World.eRenderLoopFlags.MouseEvent, m_currMouseKeys);
             }
            
 
 		}
         private void InvokeKeyRenderer() {
-            m_MapControl.InvokeRenderer(SylaNor.Maps.World.eRenderLoopFlags.KeyEvent, m_currMouseKeys);
+            m_MapControl.RenderLoopController(SylaNor.Maps.World.eRenderLoopFlags.KeyEvent, m_currMouseKeys);
         }
         public override void MouseDown(NSEvent theEvent) {
 			Console.WriteLine("MacOpenGLView::MouseDown:" + theEvent);

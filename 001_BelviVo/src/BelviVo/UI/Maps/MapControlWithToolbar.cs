@@ -240,7 +240,7 @@ namespace BelviVo.UI.Maps
 
 		public async Task UpdateAfterUnitsChange()
 		{
-			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).Render(World.eRenderLoopFlags.UnitsChanged);
+			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).RenderLoopController(World.eRenderLoopFlags.UnitsChanged);
 		}
 
 		internal IMapControlQvm3 _mapControlQvm3;

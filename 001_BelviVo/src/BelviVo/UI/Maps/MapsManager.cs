@@ -589,7 +589,7 @@ namespace BelviVo.UI.Maps
                 var map = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetRefreshed) as IMapControlQvx1;
                 // The result of GetRefreshed is used without a null check, so a map control that
                 // returns null makes this throw.
-                map.NotifyUpdate(flags);
+                map.RenderLoopController(flags);
             }
         }
 

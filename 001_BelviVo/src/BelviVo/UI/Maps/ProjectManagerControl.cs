@@ -477,7 +477,7 @@ namespace BelviVo.UI.Maps
           // Touching the layer moves the highlighted items to the position overlay so they draw
           // above labels.
           map.Layer.TouchLayer();
-          map.WB06(World.eRenderLoopFlags.Render);
+          map.RenderLoopController(World.eRenderLoopFlags.Render);
         }
         _prevSelection = selection.Clone;
       }

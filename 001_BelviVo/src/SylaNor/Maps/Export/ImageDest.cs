@@ -29,7 +29,7 @@ namespace SylaNor.Maps.Export
             // applies.
             _parameter.Prepare.MaxAreaPixelPage = LocationArea.MaxPixel;
             _parameter.Prepare.SizeOnePageMM = null;
-            await b.PrepareExport(a, true);
+            await b.ExportMap(a, true);
         }
 
         bool IDestination.ValidateParameter(out string report)

@@ -46,7 +46,7 @@ namespace SylaNor.Maps.Export
 				Name = LanraVia.Localization.AppResources.PrintingPrintablePage,
 				Unit = global::LanraVia.Geo.Units.eUnits.eUnitMM
 			};
-			await b.PrepareExport(a, true);
+			await b.ExportMap(a, true);
 		}
 
 		bool IDestination.ValidateParameter(out string report)

@@ -162,7 +162,7 @@ namespace SylaNor.Maps.World.Draw
                         // the session closes only when it returns false.
                         if (mouse.Key(27))
                         {
-                            rubberband?.Stop();
+                            rubberband?.Hide();
 
                             if (!(_parent as IMarkWithPointsEx).AddPoint(null, int.MaxValue))
                             {
@@ -216,7 +216,7 @@ namespace SylaNor.Maps.World.Draw
                         void AddPointCall(Selection s)
                         {
                             _parent = s.MarkExFirstItem;
-                            rubberband?.Reset();
+                            rubberband?.Undo();
                             needrubberinit = false;
                         }
 
@@ -279,7 +279,7 @@ namespace SylaNor.Maps.World.Draw
 
                             await QvxApp.CommandManager.UpdateAfterNew(new Selection(wpx), false);
 
-                            QvxApp.MapsManager.ActiveInstance?.ShowInMap(new Selection(wpx), Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                            QvxApp.MapsManager.ActiveInstance?.ShowInMap(new Selection(wpx), BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
 
                             if (_tourPlanner != null)
                                 await _tourPlanner.AddPoint(wp, null, null);
@@ -291,7 +291,7 @@ namespace SylaNor.Maps.World.Draw
                         // When the drawing reports a change, the rubberband stops; otherwise it
                         // restarts from the new point, unless an undo callback has reset it.
                         if (haschanged)
-                            rubberband?.Stop();
+                            rubberband?.Hide();
                         else if (needrubberinit)
                             rubberband?.Start(_col4, coo, coo, newtype);
 

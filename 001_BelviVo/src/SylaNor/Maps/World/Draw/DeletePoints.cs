@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LanraVia.Db;
 using System.Threading.Tasks;
 
 namespace SylaNor.Maps.World.Draw
@@ -78,7 +79,7 @@ namespace SylaNor.Maps.World.Draw
 #if !WINDOWS
                     CursorName = "DeleteCursor.cur";
 #endif
-                    magnet.TrackObject(_deletableObject!.Coordinate());
+                    magnet.ShowHighlight(_deletableObject!.Coordinate());
                     return false;
                 }
                 else

@@ -106,7 +106,7 @@ namespace SylaNor.Maps.World.Draw
 					if (IsPossibleNextPoint(objects))
 					{
 						CursorName = Translator.LibMap.Cursor_Edit;
-						magnet.MagnetSet(_cutObject.Coordinate());
+						magnet.ShowHighlight(_cutObject.Coordinate());
 						return false;
 					}
 

@@ -148,7 +148,7 @@ namespace SylaNor.Maps.World.Draw
 						if (GetDist(objects, coo, out mx, out var g))
 						{
 							CursorName = Translator.LibMap.Cursor_Edit;
-							magnet.MagnetSet((mx.Mark as IMarkPoint).Coordinate);
+							magnet.ShowHighlight((mx.Mark as IMarkPoint).Coordinate);
 							return false;
 						}
 					}
@@ -160,19 +160,19 @@ namespace SylaNor.Maps.World.Draw
 						if (mouse.Key(27))
 						{
 							mx1 = null;
-							rubberband?.ClearList();
+							rubberband?.Hide();
 							return true;
 						}
 
-						rubberband?.AddPoint(coo, WhatsChanging.Moving);
+						rubberband?.Update(coo, WhatsChanging.Moving);
 						if (GetDist(objects, coo, out mx, out var g1))
 						{
 							// Snap only to an end of another object of the same kind, because a
 							// route cannot be joined to a track or to itself.
 							if (mx1.GetType() == mx.GetType() && !mx1.Parent().IsSame(mx.Parent()))
 							{
-								magnet.MagnetSet((mx.Mark as IMarkPoint).Coordinate);
-								rubberband?.AddPoint((mx.Mark as IMarkPoint).Coordinate, WhatsChanging.Moving);
+								magnet.ShowHighlight((mx.Mark as IMarkPoint).Coordinate);
+								rubberband?.Update((mx.Mark as IMarkPoint).Coordinate, WhatsChanging.Moving);
 								return true;
 							}
 						}

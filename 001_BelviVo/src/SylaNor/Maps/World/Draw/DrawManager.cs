@@ -93,7 +93,7 @@ namespace SylaNor.Maps.World.Draw
 			{
 				// Snap candidates are rebuilt on every event, so hits left over from the previous
 				// mouse position never carry over.
-				_magnet.ClearAll ();
+				_magnet.Hide ();
 				bool handled=await _active.Mousedown(mouse, c, _objectsUnderMouse._found, _rubberBand, _magnet);
 				// Escape ends the active tool only if the tool itself did not consume the key. The
 				// call is marshalled to the UI thread because this method is async.
@@ -134,8 +134,8 @@ namespace SylaNor.Maps.World.Draw
 		private void Activate(IDrawInMap a, bool b)
 		{
 			_active.IsActive = false;
-			_rubberBand.ClearAll ();
-			_magnet.ClearAll ();
+			_rubberBand.Hide ();
+			_magnet.Hide ();
 			a.IsActive = b;
 			_active = b ? a : _notDrawing;
 			if (b)
@@ -205,9 +205,9 @@ namespace SylaNor.Maps.World.Draw
 					catch (Exception)
 					{
 					}
-					_magnet.ClearAll ();
+					_magnet.Hide ();
 					_magnet.IsActive = magnetWasActive;
-					_mapControl.Refresh (eRenderLoopFlags.Render);
+					_mapControl.RenderLoopController (eRenderLoopFlags.Render);
 				})
 				{ MenuText = _active.UsePointCommandLabel + kG.lyn.QeBC (6242) + m.Name, AllowedInitially=Features.EditInMap };
 				// The first context menu puts the entry at the top, with its separator after it;
@@ -241,7 +241,7 @@ namespace SylaNor.Maps.World.Draw
 			Activate (_drawAppend, on);
 			if (on)
 			{
-				(_drawAppend as AppendPoints).SetTourPlanner(p);
+				(_drawAppend as AppendPoints).StartFromPlanner(p);
 				QvxApp.MapsManager.ActiveInstance?.SetFocus ();
 			}
 		}

@@ -83,7 +83,7 @@ namespace SylaNor.Maps.World.Draw
             {
                 if (IsPossibleNextPoint(objects))
                 {
-                    magnet.TrackObject(coo);
+                    magnet.ShowHighlight(coo);
 #if !WINDOWS
                     CursorName = "InsertCursor.cur";
 #endif
@@ -94,13 +94,13 @@ namespace SylaNor.Maps.World.Draw
                     if (mouse.Key(27))
                     {
                         _movingObject = null;
-                        rubberband?.ClearVirtualObjs();
+                        rubberband?.Hide();
                         if (_drawOnce)
                             IsActive = false;
                     }
                     else
                     {
-                        var trackCoo = magnet.TrackObjectOffset(coo, objects);
+                        var trackCoo = magnet.Snap(coo, objects);
                         rubberband?.Update(trackCoo, LanraVia.Db.WhatsChanging.Changed);
                         ((LanraVia.Db.IMarkPoint)_movingObject.Mark).Coordinate = trackCoo;
                     }
@@ -134,7 +134,7 @@ namespace SylaNor.Maps.World.Draw
 #if !WINDOWS
                     CursorName = "HandCursor.cur";
 #endif
-                    magnet.TrackObject(_movingObject.Mark);
+                    magnet.ApplySnappedPoint(_movingObject.Mark);
                     await LanraVia.Dems.DemTools.GetElevationIfZero(_movingObject.Mark);
 
                     if(_insertableObject is LanraVia.Db.RouteEx route)
@@ -152,7 +152,7 @@ namespace SylaNor.Maps.World.Draw
 
                     CursorName = _defaultCursor;
                     _movingObject = null;
-                    rubberband?.ClearVirtualObjs();
+                    rubberband?.Hide();
                     if(_drawOnce)
                         IsActive = false;
                     return true;

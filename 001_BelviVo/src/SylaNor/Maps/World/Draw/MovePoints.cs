@@ -172,7 +172,7 @@ namespace SylaNor.Maps.World.Draw
                             : (_movableObject.Mark as IMarkPoint).Coordinate
                             ;
 
-                        magnet.SetReferencePoint(coord);
+                        magnet.ShowHighlight(coord);
 
                         return false;
                         }
@@ -183,7 +183,7 @@ namespace SylaNor.Maps.World.Draw
                         if (mouse.Key(27))       //escape
                             {
                             _movingObject = null;
-                            rubberband?.Remove();
+                            rubberband?.Hide();
                             if (_drawOnce)
                                 IsActive = false;
                             }
@@ -191,9 +191,9 @@ namespace SylaNor.Maps.World.Draw
                             {
                             // Snaps to nearby geometry. The objects under the cursor are passed as
                             // the moving set.
-                            _newCoordinate = magnet.Magnetise_ft(
-                                    coo: coo,
-                                    movingObjects: objects);
+                            _newCoordinate = magnet.Snap(
+                                    coo,
+                                    objects);
 
                             rubberband?.Update(
                                 _newCoordinate,
@@ -338,7 +338,7 @@ namespace SylaNor.Maps.World.Draw
                         // Always cleared on drop, moved or not, so the next Drag starts a new
                         // pick.
                         _movingObject = null;
-                        rubberband?.Remove();
+                        rubberband?.Hide();
                         if (_drawOnce)
                             IsActive = false;
                         }

@@ -119,7 +119,7 @@ namespace SylaNor.Maps.World.Draw
                 // move is reported as not handled.
                 if (mouse.state == eMouseStatus.Move)
                 {
-                    rubberband.SetActivePos(coo);
+                    rubberband.Update(coo, WhatsChanging.Moving);
                 }
 
                 if (mouse.state == eMouseStatus.MouseDown)
@@ -129,7 +129,7 @@ namespace SylaNor.Maps.World.Draw
                     if (_c1 == null)
                     {
                         _c1 = coo;
-                        rubberband.SetMultiple(_color, coo, coo);
+                        rubberband.Start(_color, coo, coo, DrawingEntityType.Rectangle);
                     }
                     else
                     {
