@@ -1,4 +1,5 @@
 using Eto.Drawing;
+using LibTiffNet;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
@@ -318,7 +319,7 @@ namespace SylaNor.Maps.Source
 
                 var newCalib = new CalibrationInfo()
                 {
-                    CalMode = CalMode.Ignore,
+                    CalMode = CalMode.Proj4,
                     ProjParams = wkt,
                     CalibrationPoints = CalibrationInfo.Create4(lArea, width, height),
                     CalPointsAreLatLon = isLatLon
