@@ -16,6 +16,19 @@ namespace LanraVia.Maps.Projection
 			Rf = 298.257223563
 		};
 
+		public GeoDatum()
+		{
+		}
+
+		/// <summary>
+		/// A datum known only by its name, as calibration files name it; its ellipsoid and shift
+		/// stay unset, and GeoGrid hands the name on to proj4 where proj4 knows it.
+		/// </summary>
+		public GeoDatum(string name)
+		{
+			Name = name;
+		}
+
 		public string Name { get; set; }
 		/// <summary>Semi-major axis in metres.</summary>
 		public double Er { get; set; }
