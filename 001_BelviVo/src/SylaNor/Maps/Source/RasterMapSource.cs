@@ -278,9 +278,9 @@ namespace SylaNor.Maps.Source {
             var cal = (MarkEx.Mark as MapItem).Calibration;
             if (cal.IsCalibrated) {
 
-                if (cal.CalMode == CalMode.CalibrationAffine)
+                if (cal.CalMode == CalMode.Proj4)
                     ProjectionMap = new Proj4(cal, 0);
-                else if (cal.CalMode == CalMode.CalibrationTile)
+                else if (cal.CalMode == CalMode.SimpleLatLon)
                     ProjectionMap = new SimpleLatLon();
                 
             } else { // not calibrated anymore !!!

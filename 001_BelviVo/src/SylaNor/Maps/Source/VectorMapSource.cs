@@ -480,7 +480,7 @@ namespace SylaNor.Maps.Source
 
             var ci = new CalibrationInfo()
             {
-                CalMode = CalMode.LatLon,
+                CalMode = CalMode.Proj4,
                 ProjParams = ProjEPSG.MercatorPseudo,
                 CalibrationPoints = CalibrationInfo.Create4(Boundingbox, width, height)
             };

@@ -55,7 +55,7 @@ namespace SylaNor.Maps.Source.Cal
 						binaryFormatter.Binder = new Imaging.CalibrationTypeBinder();
 						CalibrationInfo calibrationInfo = (CalibrationInfo)binaryFormatter.Deserialize(fileStream);
 						LanraVia.Maps.Projection.CalibrationInfo calibrationInfo2 = new LanraVia.Maps.Projection.CalibrationInfo();
-						foreach (CalibrationPoint cp in calibrationInfo.c)
+						foreach (CalibrationPoint cp in calibrationInfo.CalibrationPoints)
 						{
 							if (!cp.IsEmpty)
 							{
@@ -68,8 +68,8 @@ namespace SylaNor.Maps.Source.Cal
 									},
 									MapPoint = new LanraVia.Maps.Projection.CalibrationInfo.Point
 									{
-										X = cp.x,
-										Y = cp.y
+										X = cp.X,
+										Y = cp.Y
 									}
 								});
 							}
@@ -77,20 +77,20 @@ namespace SylaNor.Maps.Source.Cal
 						calibrationInfo2.Datum7 = calibrationInfo.mapdatum.ToQvxGeoDatum();
 						if (calibrationInfo.proj_mode == "geo")
 						{
-							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.ProjParams;
+							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.Proj4;
 							calibrationInfo2.ProjParams = calibrationInfo.projparams;
 							calibrationInfo2.CalPointsAreLatLon = true;
 						}
 						else if (calibrationInfo.proj_mode == "simple")
 						{
-							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.WorldFile;
+							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.SimpleLatLon;
 							calibrationInfo2.CalPointsAreLatLon = true;
 						}
 						else if (calibrationInfo.proj_mode == "mapg")
 						{
-							if (calibrationInfo.mapgrid.epsg_no > 0)
+							if (calibrationInfo.mapgrid.EpsgCode > 0)
 							{
-								ProjParams projParams = new ProjParamsEx(null, QvxApp.DatabaseFactory.ProjectionsDb).FindEpsg(calibrationInfo.mapgrid.epsg_no);
+								ProjParams projParams = new ProjParamsEx(null, QvxApp.DatabaseFactory.ProjectionsDb).FindEpsg(calibrationInfo.mapgrid.EpsgCode);
 								if (!string.IsNullOrEmpty(projParams.Source))
 								{
 									calibrationInfo2.ProjParams = projParams.Source;
@@ -101,12 +101,12 @@ namespace SylaNor.Maps.Source.Cal
 								LanraVia.Maps.Projection.GeoGrid geoGrid = calibrationInfo.mapgrid.ToQvxGeoGrid();
 								calibrationInfo2.ProjParams = geoGrid.ProjParams;
 							}
-							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.ProjParams;
+							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.Proj4;
 							calibrationInfo2.CalPointsAreLatLon = false;
 						}
 						else if (calibrationInfo.proj_mode == "proj")
 						{
-							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.ProjParams;
+							calibrationInfo2.CalMode = LanraVia.Maps.Projection.CalMode.Proj4;
 							calibrationInfo2.ProjParams = calibrationInfo.projparams;
 							calibrationInfo2.CalPointsAreLatLon = false;
 						}
@@ -224,7 +224,7 @@ namespace SylaNor.Maps.Source.Cal
 					calibrationInfo.Datum7 = new LanraVia.Maps.Projection.GeoDatum((string)dictionary["alpha_datum"]);
 					if ((string)dictionary["proj_mode"] == "geo")
 					{
-						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.ProjParams;
+						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.Proj4;
 						calibrationInfo.ProjParams = (string)dictionary["geo_projstr"];
 						calibrationInfo.CalPointsAreLatLon = true;
 					}
@@ -232,7 +232,7 @@ namespace SylaNor.Maps.Source.Cal
 					{
 						LanraVia.Maps.Projection.GeoGrid geoGrid = new LanraVia.Maps.Projection.GeoGrid((string)dictionary["mapgrid_type"], (string)dictionary["alpha_datum"]);
 						calibrationInfo.ProjParams = geoGrid.ProjParams;
-						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.ProjParams;
+						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.Proj4;
 						calibrationInfo.CalPointsAreLatLon = false;
 						calibrationInfo.CalibrationPoints[1].GeoPoint.X = list[2].GeoPoint.X;
 						calibrationInfo.CalibrationPoints[2].GeoPoint.X = list[0].GeoPoint.X;
@@ -250,12 +250,12 @@ namespace SylaNor.Maps.Source.Cal
 					}
 					else if ((string)dictionary["proj_mode"] == "italy" || (string)dictionary["proj_mode"] == "simple")
 					{
-						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.WorldFile;
+						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.SimpleLatLon;
 						calibrationInfo.CalPointsAreLatLon = true;
 					}
 					else if ((string)dictionary["proj_mode"] == "france")
 					{
-						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.WorldFile;
+						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.SimpleLatLon;
 						calibrationInfo.CalPointsAreLatLon = true;
 						calibrationInfo.CalibrationPoints[3].GeoPoint.X = list[0].GeoPoint.X;
 						calibrationInfo.CalibrationPoints[4].GeoPoint.X = list[1].GeoPoint.X;
@@ -274,7 +274,7 @@ namespace SylaNor.Maps.Source.Cal
 					}
 					else if ((string)dictionary["proj_mode"] == "proj")
 					{
-						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.ProjParams;
+						calibrationInfo.CalMode = LanraVia.Maps.Projection.CalMode.Proj4;
 						calibrationInfo.ProjParams = "+proj=laea +lat_0=53.200 +lon_0=15.000 +x_0=376390.923082 +y_0=3005857.769492 +ellps=WGS84" + dictionary["alpha_tegen"].ToString();
 						calibrationInfo.CalibrationPoints[1].GeoPoint.X = list[2].GeoPoint.X;
 						calibrationInfo.CalibrationPoints[2].GeoPoint.X = list[0].GeoPoint.X;

@@ -66,8 +66,8 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
                 // and the width and height in pixels.
                 mapitem.Calibration = new CalibrationInfo()
                 {
-                    CalMode = CalMode.Projected4,
-                    ProjParams = ProjectionX.Epsg3857Pars,
+                    CalMode = CalMode.Proj4,
+                    ProjParams = ProjEPSG.MercatorPseudo,
                     CalibrationPoints = CalibrationInfo.Create4(mapitem.Area(), width, height),
                     CalPointsAreLatLon = true,
                     PixelHeight = height,
