@@ -15,6 +15,18 @@ namespace LanraVia.Cyterix
         }
 
         /// <summary>
+        /// Flag bits of a label's or an icon's Flagstyle: DisplayName with DonotDeactivateNames is
+        /// 5, the label that is drawn without the collision check (IsLabelNoRtreeCheck).
+        /// </summary>
+        [Flags]
+        public enum Flagstyles
+        {
+            DisplayName = 1,
+            DonotDeactivateNames = 4,
+            DonotRaiseCollisionFlag = 8
+        }
+
+        /// <summary>
         /// Shared instance: a label with size 0. Callers that change it change it for every user,
         /// so Clone it before editing.
         /// </summary>
