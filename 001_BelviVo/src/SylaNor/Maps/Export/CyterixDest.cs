@@ -17,6 +17,8 @@ using BelviVo;
 using BelviVo.UI;
 using SylaNor.Maps.Source;
 using BelviVo.UI.Xplorer.Dialogs;
+using QI = kG.RasterImage;
+using Padding = Eto.Drawing.Padding;
 
 namespace SylaNor.Maps.Export
 {

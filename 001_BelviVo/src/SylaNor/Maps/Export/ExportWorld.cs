@@ -199,7 +199,7 @@ namespace SylaNor.Maps.Export
                     var image = await new GlobeTile(prior_area ?? onlyone.Tiles[onlyone.Rows * onlyone.Columns / 2 - onlyone.Columns / 2], QvxApp.Settings.Maps.TileSegmentCount, _mapControl).GetImageForExport(parameter, false);
 
                     parameter.Prepare.TestImage = image.Image.Scale(Prepare.out_exportscale, true);
-                    parameter.LKv();
+                    parameter.CalculatePrintingScaleFactor();
 
                     parameter.PreviewDrawing.ClearPoints();
 

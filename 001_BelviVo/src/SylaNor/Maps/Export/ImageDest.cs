@@ -7,6 +7,8 @@ using LanraVia;
 using LanraVia.Geo;
 using BelviVo;
 using BelviVo.UI;
+using RasterImage = kG.RasterImage;
+using RasterBuffer = kG.RasterImage;
 
 namespace SylaNor.Maps.Export
 {
@@ -29,7 +31,7 @@ namespace SylaNor.Maps.Export
             // applies.
             _parameter.Prepare.MaxAreaPixelPage = LocationArea.MaxPixel;
             _parameter.Prepare.SizeOnePageMM = null;
-            await b.PrepareExport(a, true);
+            await b.ExportMap(a, true);
         }
 
         bool IDestination.ValidateParameter(out string report)
@@ -71,7 +73,7 @@ namespace SylaNor.Maps.Export
                 {
                     // Each tile is resized by the export scale before its position is worked out,
                     // so offsets use the scaled width and height.
-                    var img = image.Resize(pp.out_exportscale, true);
+                    var img = image.Scale(pp.out_exportscale, true);
                     var dx = (x * img.Width) - firstPage.out_offset_x;
                     var dy = (y * img.Height) - firstPage.out_offset_y;
                     dest.Paste(img, (int)dx, (int)dy, false);

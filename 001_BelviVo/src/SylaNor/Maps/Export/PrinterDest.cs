@@ -7,6 +7,7 @@ using LanraVia;
 using LanraVia.Geo;
 using BelviVo;
 using BelviVo.UI;
+using BelviVo.UI.Controls;
 
 namespace SylaNor.Maps.Export
 {
@@ -46,7 +47,7 @@ namespace SylaNor.Maps.Export
 				Name = LanraVia.Localization.AppResources.PrintingPrintablePage,
 				Unit = global::LanraVia.Geo.Units.eUnits.eUnitMM
 			};
-			await b.PrepareExport(a, true);
+			await b.ExportMap(a, true);
 		}
 
 		bool IDestination.ValidateParameter(out string report)
@@ -138,7 +139,7 @@ namespace SylaNor.Maps.Export
 					e.Graphics.FillRectangle(Brushes.White, new RectangleF(0, (float)page.out_pixel_h * fy, size.Width, size.Height));
 				}
 				var ft = new Font("Arial", (int)(9*mul));
-				var text = pp.PrepareReport();
+				var text = pp.GetMapScaleLegend();
 				var fs = Size.Round(e.Graphics.MeasureString(ft, text));
 				e.Graphics.DrawText(ft, Colors.Black, new Point(offsetorg, size.Height - fs.Height - offset), text);
 				// CurrentPage counts from zero, so 1 is added for the printed page number.

@@ -16,6 +16,7 @@ using System.IO;
 using System.Threading.Tasks;
 using static LanraVia.Localization.AppResources;
 using static LanraVia.Localization.Translation;
+using ImageCompat = kG.RasterImage;
 
 namespace SylaNor.Maps.Export
 {
@@ -247,7 +248,7 @@ namespace SylaNor.Maps.Export
         return false;
       }
 
-      if (!Limits.CheckParams(_parameter, out message))
+      if (!Limits.CheckQmzKey(_parameter, out message))
       {
         _parameter.DestParams = null;
         return false;

@@ -66,7 +66,7 @@ namespace BelviVo.UI.Maps.Dialogs
 			
 			// Limits are taken from the layer's current save list, so they match the map state at
 			// the moment the panel is started.
-			_parameter.Prepare.Limits = Limits.FromSaveList(_mapControl.Layer.SaveList());
+			_parameter.Prepare.Limits = Limits.GetLimits(_mapControl.Layer.SaveList());
 			
 
 			await UpdateResults();
@@ -294,7 +294,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				Action<MapExportFormat> formatchangedaction = async f =>
 				{
 					_parameter.Format = f;
-					_dest = MapExportWorker.CreateDestination(_parameter);
+					_dest = MapExportWorker.ProduceDestination(_parameter);
 					_dest.ParameterChangedAction = async () =>
 					{
 						await UpdateResults();
@@ -411,7 +411,7 @@ namespace BelviVo.UI.Maps.Dialogs
             _results.Text = _parameter.ToString();
             try
             {
-                await _worker.Start(_dest);
+                await _worker.CreateDocumentAsync(_dest);
             }
             catch (Exception e)
             {
@@ -458,12 +458,12 @@ namespace BelviVo.UI.Maps.Dialogs
             {
 				_busy = true;
 				btnStart.Enabled = false;
-				// CanWrite fills error only on failure. The else branch turns that message into an
+				// OnThumbSizeChanged fills error only on failure. The else branch turns that message into an
 				// exception, so both failure paths end in the same Status/Error handling below.
-				if (_parameter.ParameterIsOk && _dest.CanWrite(_mapControl, out error))
+				if (_parameter.ParameterIsOk && _dest.OnThumbSizeChanged(_mapControl, out error))
                 {
 
-					await _worker.PrepareExport(_dest, _parameter);
+					await _worker.PrepareExportAsync(_dest, _parameter);
 
 					_image.Image=null;
 					if (this._parameter.Prepare.TestImage!=null)
@@ -475,7 +475,7 @@ namespace BelviVo.UI.Maps.Dialogs
 
                     // Start is allowed only when the preparation reports a valid export. Any
                     // exception leaves it off, because it was disabled above.
-                    var enable = _parameter.Prepare.CanExport();
+                    var enable = _parameter.Prepare.CheckLimits();
                     btnStart.Enabled = enable;
                 }
                 else throw new Exception(error);
