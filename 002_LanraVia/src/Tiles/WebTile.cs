@@ -23,6 +23,29 @@ namespace LanraVia.Tiles
         public int Z { get; }
 
         /// <summary>
+        /// The tile's bounds in WGS84 degrees, as the last RecalcBounds computed them.
+        /// </summary>
+        public double West { get; private set; }
+
+        public double East { get; private set; }
+
+        public double South { get; private set; }
+
+        public double North { get; private set; }
+
+        /// <summary>
+        /// Computes West, East, South and North from the tile's zoom level, column and row.
+        /// </summary>
+        public void RecalcBounds()
+        {
+            var area = ToArea();
+            West = area.West;
+            East = area.East;
+            South = area.South;
+            North = area.North;
+        }
+
+        /// <summary>
         /// The tile's area in WGS84 degrees, with the zoom level as Level.
         /// </summary>
         public LocationArea ToArea()

@@ -64,6 +64,15 @@ namespace LanraVia.Tiles
             lat = Math.Atan(Math.Sinh(Math.PI * (1 - 2 * y / n))) * 180 / Math.PI;
         }
 
+        /// <summary>
+        /// The tile of the level that holds the place.
+        /// </summary>
+        public static WebTile FromLatLngToTile(double lat, double lon, int level)
+        {
+            TileOf(lat, lon, level, out int x, out int y);
+            return new WebTile(level, x, y);
+        }
+
         private static void TileOf(double lat, double lon, int level, out int x, out int y)
         {
             var pixel = FromLatLngToPixel(lat, lon, level);
