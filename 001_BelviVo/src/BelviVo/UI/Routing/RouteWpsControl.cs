@@ -472,7 +472,7 @@ namespace BelviVo.UI.Routing
             // elevations are filled in. The details are refreshed whether the query succeeds or
             // not.
             QvxApp.UndoManager.Backup(_routeControl._details._selection);
-            if (await elevationonlineButton.TryToQueryElevations(_routeControl._details._selection))
+            if (await elevationonlineButton.Elevate(_routeControl._details._selection))
             {
                 _routeControl._details.PublishProperties(true, true);
             }

@@ -56,7 +56,7 @@ namespace BelviVo.UI.Xplorer
       {
         // Refresh runs only on a reported change, so the box shows the fetched altitudes before
         // the cards redraw.
-        var hasChanged = await elevationonlineButton.Run(_details._selection);
+        var hasChanged = await elevationonlineButton.Elevate(_details._selection);
         if (hasChanged)
         {
           this.Refresh();

@@ -103,7 +103,7 @@ namespace BelviVo.UI.Xplorer
                     // neither the geometry flag nor Refresh is run.
                     QvxApp.UndoManager.AddHistory(_details._selection, LanraVia.Db.WhatsChanging.Features);
 
-                    if (await elevationonlineButton.RetrieveElevationsFromOnline(_details._selection))
+                    if (await elevationonlineButton.Elevate(_details._selection))
                     {
                         OnGeometryChanged();
                         Refresh();

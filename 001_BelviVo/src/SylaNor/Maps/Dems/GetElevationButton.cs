@@ -137,7 +137,7 @@ namespace SylaNor.Maps.Dems
       }
      async void OnScanLocalDems(object sender, EventArgs e)
       {
-         await DemManager.LoadDems(_progress.ReportProgress);
+         await DemManager.LoadDemsIntoZip(_progress.ReportProgress);
       }
 
       void OnBtnGetElevationClicked(object sender, EventArgs e)

@@ -19,9 +19,9 @@ namespace SylaNor.Maps.Source.Covid19
 				return string.Format("{0}{1}: {2}   {3}  {4}  {5}",
 					CountryRegions,
 					string.IsNullOrEmpty(ProvinceState) ? "" : "\r\n " + ProvinceState,
-					Units.FormatInt1000(GlobalCasesLayer.GetMode(this)),
-					GlobalCasesLayer.GetModePercent(this).ToString("F1") + "%",
-					GlobalCasesLayer.GetModeLabel()
+					Units.FormatInt1000(GlobalCasesLayer.CovidValue(this)),
+					GlobalCasesLayer.CovidPercent(this).ToString("F1") + "%",
+					GlobalCasesLayer.Mode_String()
 					);
 			}
 			set { }
