@@ -18,7 +18,7 @@ using ScreenProjector = kG.IMapRenderer;
 using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source {
-    public class RasterMapSource : ScreenProjector, IDisposable {
+    public class RasterMapSource : ScreenProjector, IDisposable, RepaintDelegate {
 
         // public properties
         public kG.ITilePreparer                        TilePreparer        { get; private set; }

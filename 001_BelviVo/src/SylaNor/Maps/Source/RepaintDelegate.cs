@@ -1,7 +1,11 @@
 namespace SylaNor.Maps.Source
 {
     /// <summary>
-    /// Asks the owner of a page cache to draw again, e.g. when a page has been loaded.
+    /// The owner of a page cache (the raster source that reads through it), asked to draw again,
+    /// e.g. when a page has been loaded.
     /// </summary>
-    public delegate void RepaintDelegate();
+    public interface RepaintDelegate
+    {
+        void Invalidate();
+    }
 }

@@ -44,7 +44,7 @@ namespace SylaNor.Maps.Source
             // pixel size.
             if (!item.Calibration.IsCalibrated)
             {
-                var bi = Eto.IO.Bitmaps.Bmp(_sourceBitmapPath);
+                var bi = Images.LoadAnyBitmap(_sourceBitmapPath);
                 item.Calibration.PixelWidth = bi.Width;
                 item.Calibration.PixelHeight = bi.Height;
                 item.GetBoundsPixels();
@@ -60,11 +60,11 @@ namespace SylaNor.Maps.Source
 
         public override void Init(IMarkEx map, IMapControlQvx1 mapControlQvx, ReportProgressDelegate progressfunc)
         {
-            // The cache must exist before BitmapSizePixel is read and before CreateTileAreas uses
+            // The cache must exist before BitmapSizePixel is read and before GetTileAreas uses
             // it, so this order matters.
             _cache = new BitmapPageCache(_sourceBitmapPath, mapControlQvx, progressfunc, this, _bpp,1000); 
             BitmapSizePixel = new Rectangle(_cache.BitmapSize);
-            var s = CreateTileAreas();
+            var s = GetTileAreas();
 
             OriginalTilePixelSize = new Size((int) s[0].Width, (int) s[0].Height);
             // Halving keeps the tile's aspect ratio and stops once both sides are at most 500
@@ -84,7 +84,7 @@ namespace SylaNor.Maps.Source
 
             // _sourceRect, _isOverlay and _needReproject are used only after the base Draw has
             // returned true for this tile.
-            var res = _cache.GetBitmapAsync32(_sourceRect, _isOverlay, out var levelScale);
+            var res = _cache.getOneImageRect(_sourceRect, _isOverlay, out var levelScale);
             // With no bitmap for the source rectangle, nothing is drawn and tile.Factor is left
             // unchanged.
             if (res == null) return false;
