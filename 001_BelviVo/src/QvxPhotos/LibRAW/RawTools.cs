@@ -47,12 +47,12 @@ namespace QvxPhotos.LibRAW
                 }
 
                 rimage = new RasterImage((int)image.width, (int)image.height);
-                using (INativeBuffer<BufferPointer<byte>> dBmp = BufferFactory.GHq<BufferPointer<byte>>(rimage.Pixels))
+                using (mCw<VGP<byte>> dBmp = DkF.GHq<VGP<byte>>(rimage.Pixels))
                 {
                     IntPtr bmpData = dBmp.ImageData;
                     System.Runtime.InteropServices.Marshal.Copy(bytes.ToArray(), 0, bmpData, (int)image.data_size);
                 }
-                rimage.e6(false, true);
+                rimage.Flip(false, true);
             }
             catch (Exception)
             {
