@@ -15,12 +15,12 @@ namespace QvEx
         /// </summary>
         static DeviceIdentity()
         {
-            var hardwareIds = Native.Hardware.GetBoardIds();
+            var hardwareIds = BelviVo.Native.Hardware.GetBoardIds();
             var systemIds = HelperSystem.SystemIds();
             var ids = new List<string>();
             ids.AddRange(systemIds);
             ids.AddRange(hardwareIds);
-            var deviceId = Native.Hardware.GetOsVersion();
+            var deviceId = BelviVo.Native.Hardware.GetOsVersion();
             var language = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
             Identity = new kG.IdGroup(ids, deviceId, language);
         }

@@ -34,7 +34,7 @@ namespace QvxPhotos
 
                 // This photo already has a coordinate, so it anchors the offset; it is left out of
                 // the later repositioning.
-                IMarkEx photowithcoordinate = selection.Find(p => p.Coordinate().IsCoordinateOk());
+                IMarkEx photowithcoordinate = selection.Find(p => Coordinate.IsCoordinateOk(p.Coordinate()));
 
                 Label description = new Label{Text=AppResources.PhotoAssign1};
                 offsetpicker = new LabelNumericStepper(AppResources.TimeDifference, 0, -10000000, 10000000, 10,0);
@@ -80,7 +80,7 @@ namespace QvxPhotos
                             await HelperPhotos.GetAddress(selected.Mark as Photo);
                         }
                         sel2.Save(true);
-                        await QvxApp.CommandManager.UpdateAfterChange(sel2);
+                        await QvxApp.CommandManager.UpdateAfterChange(sel2, null, WhatsChanging.Coordinates);
                     };
 
 
@@ -106,8 +106,8 @@ namespace QvxPhotos
                     offsetpicker.Value = smallestdist;
                  }
 
-                var dialogcontent = StandardLayouts.VerticalStack( description, offsetpicker);
-                new Controls.FormEx(AppResources.PhotoAssign2, L.blk1, dialogcontent, AppResources.TextClose, null, true) { Minimizable = false,ShowInTaskbar = false, Size = new Eto.Drawing.Size(300, 300) }.Show();
+                var dialogcontent = StandardLayouts.StdLayoutVLRStd( description, offsetpicker);
+                new BelviVo.UI.Controls.FormEx(AppResources.PhotoAssign2, L.blk1, dialogcontent, AppResources.TextClose, null, true) { Minimizable = false,ShowInTaskbar = false, Size = new Eto.Drawing.Size(300, 300) }.Show();
             }
         }
     }

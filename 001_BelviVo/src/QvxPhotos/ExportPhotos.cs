@@ -27,7 +27,7 @@ namespace QvxPhotos
             Label lblFolder;
             ReportProgressControl progress;
 
-            Commandbutton btnFolder = new Commandbutton() { Text = AppResources.ChooseFolder + L.blk3 };
+            Imaging.ActionButton btnFolder = new Imaging.ActionButton() { Text = AppResources.ChooseFolder + L.blk3 };
             // An empty export folder falls back to the export root, so the label and the existence
             // check always have a path.
             if (string.IsNullOrEmpty(QvxApp.Settings.PhotoSettings.ExportFolder)) { QvxApp.Settings.PhotoSettings.ExportFolder = QvxApp.ExportRoot; }
@@ -37,9 +37,9 @@ namespace QvxPhotos
             Eto.Forms.LinkButton lnkShowOnDisk= new Eto.Forms.LinkButton() { Text = AppResources.TextShowOnDisc };
             lnkShowOnDisk.Click += (s, e) =>
             {
-                QvxApp.CommandManager.ShowFolderOnDisk(QvxApp.Settings.PhotoSettings.ExportFolder);
+                QvxApp.CommandManager.ShowOnDisk(QvxApp.Settings.PhotoSettings.ExportFolder);
             };
-            Commandbutton btnExport = new Commandbutton() { Text = AppResources.Export };
+            Imaging.ActionButton btnExport = new Imaging.ActionButton() { Text = AppResources.Export };
             var progressbox = progress = new ReportProgressControl(true, true, false);
 
             btnFolder.Click += (s, e) =>
@@ -110,7 +110,7 @@ namespace QvxPhotos
                 }
             };
 
-            StackLayout destinationpanel = StandardLayouts.VerticalStack(StandardLayouts.LabeledRow(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.ExportSettingsPanel(), StandardLayouts.ButtonRow(btnExport), progressbox);
+            StackLayout destinationpanel = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.sAj(), StandardLayouts.StdLayoutV(btnExport), progressbox);
 
             DialogEx dialog = new DialogEx(L.blk16, L.blk17 + selection, destinationpanel, AppResources.TextClose, null, true, true) { Size = new Eto.Drawing.Size(350, 350) };
             dialog.SetAppIconOnMac();

@@ -202,11 +202,11 @@ namespace QvxPhotos
             try
             {
                 if (size <= 32)
-                    image = photo.Thumb32.ByteArrayToEtoImage1(scale: size);
+                    image = EtoHelper.ImageSmallFromImageBytes(photo.Thumb32, "", size);
                 else if (size <= 128)
-                    image = photo.Thumb128.ByteArrayToEtoImage1(scale: size);
+                    image = EtoHelper.ImageSmallFromImageBytes(photo.Thumb128, "", size);
                 else
-                    image = photo.Thumb512.ByteArrayToEtoImage1(scale: size);
+                    image = EtoHelper.ImageSmallFromImageBytes(photo.Thumb512, "", size);
             }
             catch (Exception)
             {

@@ -18,6 +18,7 @@ using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Xplorer.Dialogs;
+using kG;
 using Debug = System.Diagnostics.Debug;
 
 namespace QvxPhotos
@@ -51,14 +52,14 @@ namespace QvxPhotos
             // *** 3. Import source ***
             LabelTextbox dbnamecontrol = new LabelTextbox(L.blk2, "",labelwidth){Visible=!destisphototable};
 
-            var btnSelectFolder=new Commandbutton{Text = AppResources.ChooseFolder + L.blk3};
-            var btnSelectFiles=new Commandbutton{Text = AppResources.ImportSelectFile + L.blk3};
-            var sourcepanel = StandardLayouts.HorizontalStack(btnSelectFolder, btnSelectFiles, null);
+            var btnSelectFolder=new Imaging.ActionButton{Text = AppResources.ChooseFolder + L.blk3};
+            var btnSelectFiles=new Imaging.ActionButton{Text = AppResources.ImportSelectFile + L.blk3};
+            var sourcepanel = StandardLayouts.StdLayoutV(btnSelectFolder, btnSelectFiles, null);
 
             Label description = new Label { Text = AppResources.PhotoImport1 };
-            StackLayout clientcontent = StandardLayouts.VerticalStack( description, sourcepanel);
+            StackLayout clientcontent = StandardLayouts.StdLayoutVLRStd( description, sourcepanel);
 
-            var btnImport = new Commandbutton { Text = AppResources.StartImport, Enabled = false };
+            var btnImport = new Imaging.ActionButton { Text = AppResources.StartImport, Enabled = false };
             var progress = new ReportProgressControl(false,false,false){};
             var progresspanel = new Panel { Content = progress };
 
@@ -66,12 +67,12 @@ namespace QvxPhotos
             StackLayout dialogcontent = null;
             // Only versions with the ImportOther flag build the content; otherwise the dialog gets
             // null content.
-            if (QvxApp.ActualVersion.HasFlag(ApplicationVersion.ImportOther))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.ImportOther))
             {
-                dialogcontent= StandardLayouts.VerticalStack(clientcontent, 
-                    QvxApp.Settings.PhotoSettings.ImportSettingsPanel(labelwidth),
-                    StandardLayouts.HorizontalStack(new StackLayoutItem(dbnamecontrol, true)),
-                    StandardLayouts.ButtonRow(btnImport ),
+                dialogcontent= StandardLayouts.StdLayoutVLRStd(clientcontent, 
+                    QvxApp.Settings.PhotoSettings.PAN(labelwidth),
+                    StandardLayouts.StdLayoutV(new StackLayoutItem(dbnamecontrol, true)),
+                    StandardLayouts.StdLayoutV(btnImport ),
                     progresspanel,
                     new StackLayoutItem(txtResults, HorizontalAlignment.Stretch, true), HorizontalAlignment.Stretch);
             }
@@ -185,7 +186,7 @@ namespace QvxPhotos
                 IMarkEx newdb = null;
                 try
                 {
-                    ImportManager import = new ImportManager();
+                    ImportManager import = new ImportManager(progress.ReportProgress);
                     int totalcountdone = 0;
                     foreach (string path in _files)
                     {
@@ -202,7 +203,7 @@ namespace QvxPhotos
 
                         if (destisphototable)
                         {
-                            await import.ImportFileAsync(path, eDatatypes.Photo);
+                            await import.ImportFile(path, eDatatypes.Photo);
                             var processingsel = new Selection(import.ImportedMarks);
                             DefaultTables.AssignViewmodelAndCat(processingsel, destination);
                             await processingsel.Save(true);
@@ -213,10 +214,10 @@ namespace QvxPhotos
                             // photos from each subfolder go into their own table.
                             var tablename = HelperX.NameFromFilename(Path.GetDirectoryName(path).Replace(startfolder, ""));
                             var dbname = Path.Combine(dbpath, dbnamecontrol.Text);
-                            await import.ImportFileAsync(path, eDatatypes.Photo);
-                            // Each file is saved through SaveToNewDatabase with the same name;
+                            await import.ImportFile(path, eDatatypes.Photo);
+                            // Each file is saved through CreateNewMarkEx with the same name;
                             // only the last returned database is loaded below.
-                            newdb =import.SaveToNewDatabase(dbname, QvxApp.ConnectionManager.RootAsSelection,tablename);
+                            newdb =import.CreateNewMarkEx(dbname, QvxApp.ConnectionManager.RootAsSelection,tablename);
                         }
 
 
@@ -224,7 +225,7 @@ namespace QvxPhotos
                         // refresh the table in the xplorer after the second and then every fifth file
                         if (newdbstack==2 | newdbstack % 5 == 0)
                         {
-                            await QvxApp.CommandManager.UpdateAfterNew(destination);
+                            await QvxApp.CommandManager.UpdateAfterNew(destination, true);
                         }
                     }
                 }
@@ -240,12 +241,12 @@ namespace QvxPhotos
                 //refresh xplorer
                 if (destisphototable)
                 {
-                    await QvxApp.CommandManager.UpdateAfterNew(destination);
+                    await QvxApp.CommandManager.UpdateAfterNew(destination, true);
                 }
                 else if(newdb!=null)
                 {
-                    await QvxApp.ConnectionManager.ReloadConnectionsAsync();
-                    await QvxApp.XplorerManager.LoadConnectionAsync(newdb);
+                    await QvxApp.ConnectionManager.RefreshRootAsync();
+                    await QvxApp.XplorerManager.ShowSomething(newdb);
                 }
 
 

@@ -144,10 +144,10 @@ namespace QvxPhotos
             // Open-with needs one file, so it is disabled for a multi-photo selection.
             context.Items.Add(new PopupMenuCommandEx((s, e) => openwithaction()) { Text = AppResources.OpenWith + "...", Enabled = _photos.Count == 1 }, 0);
 
-            Action showondiscaction = () => QvxApp.CommandManager.ShowOnDisc((_photos.MarkFirstItem as Photo).PathFile);
+            Action showondiscaction = () => QvxApp.CommandManager.ShowOnDisk((_photos.MarkFirstItem as Photo).PathFile);
             context.Items.Add(new PopupMenuCommandEx((s, e) => showondiscaction()) { Text = AppResources.TextShowOnDisc }, 0);
 
-            context.Items.Add(new PopupMenuCommandEx(async (s, e) => await BelviVo.Export.Export.ExportSelectionsDialog(_photos, null)) { Text = AppResources.Export + "..." }, 0);
+            context.Items.Add(new PopupMenuCommandEx(async (s, e) => await BelviVo.Export.Export.DispatchExportAsync(_photos, null)) { Text = AppResources.Export + "..." }, 0);
 
             context.Items.Add(new SeparatorMenuItem());
 
@@ -161,7 +161,7 @@ namespace QvxPhotos
             {
                 await RefreshPhotos();
             })
-            { Text = AppResources.TextRefresh, Image = IconFactory.T9T("refresh") }, 0);
+            { Text = AppResources.TextRefresh, Image = IconFactory.GetToolbarIcon("refresh") }, 0);
 
             context.Items.Add(new SeparatorMenuItem());
 
@@ -276,10 +276,10 @@ namespace QvxPhotos
                     ZoomAll();
                     break;
                 case Keys.Left:
-                    QvxApp.XplorerManager.Active.ListControl.MoveItem(-1);
+                    QvxApp.XplorerManager.Active.ListControl.CursorSelectNext(-1);
                     break;
                 case Keys.Right:
-                    QvxApp.XplorerManager.Active.ListControl.MoveItem(1);
+                    QvxApp.XplorerManager.Active.ListControl.CursorSelectNext(1);
                     break;
             }
         }

@@ -480,6 +480,44 @@ namespace kG {
             return true;
         }
     }
+    /// <summary>
+    /// A licensed tier that KJF.BE3 picks only for a licence of its article number, which comes from the
+    /// licence server alone; it allows what VJV allows. The article number holds its place until such a licence names it.
+    /// </summary>
+    public class aJO : VJV {
+        public override string Name {
+            get {
+                return nameof(aJO);
+            }
+        }
+        public override string QvArticleNo {
+            get {
+                return nameof(aJO);
+            }
+        }
+        public override string ToString() {
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.ToIdentString());
+        }
+    }
+    /// <summary>
+    /// A licensed tier that KJF.BE3 picks only for a licence of its article number, which comes from the
+    /// licence server alone; it allows what VJV allows. The article number holds its place until such a licence names it.
+    /// </summary>
+    public class zJg : VJV {
+        public override string Name {
+            get {
+                return nameof(zJg);
+            }
+        }
+        public override string QvArticleNo {
+            get {
+                return nameof(zJg);
+            }
+        }
+        public override string ToString() {
+            return this.Name + string.Format(lyn.QeBC(138138), this.DBxr()?.ToIdentString());
+        }
+    }
     public class nJS : gJ0 {
         private W7r _License;
         private List<string> _PluginsNotAllowed = new List<string>();
