@@ -120,6 +120,10 @@ namespace LanraVia.Geo
     public static string LetterS = "S";
     public static string LetterO = LanraVia.Localization.AppResources.CoordinatesEast.Substring(0, 1).ToUpper();
     public static string LetterW = "W";
+    /// <summary>
+    /// Degrees to microdegrees, the whole-number unit of coordinates in Mapsforge files.
+    /// </summary>
+    public const int conv_fact = 1000000;
 
     // -----------------------
     static double               area_fact = 1.0;

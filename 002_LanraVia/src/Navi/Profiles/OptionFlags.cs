@@ -25,6 +25,8 @@ namespace LanraVia.Navi.Profiles
 		OptionAvoidBorderCrossing = 0x4000,
 		OptionAvoidTunnels = 0x8000,
 		OptionAvoidLowEmmisionZones = 0x10000,
+		SemanticMatching = 0x20000,
+		Offroad = 0x40000,
 
 		TempIsDestination = 0x200000,
 		TempFollowTrack = 0x400000,
