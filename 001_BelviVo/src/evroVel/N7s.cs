@@ -73,7 +73,7 @@ namespace evroVel
         public object GetListIcon(string symbol)
         {
             // This uses the public RenderthemeEx property, not the lazily built theme.
-            return MapsforgeHelpers.GetMFImage(symbol, RenderthemeEx, 16);
+            return MapsforgeHelpers.GetImageForList(symbol, RenderthemeEx, 16);
         
         }
 
@@ -130,7 +130,7 @@ namespace evroVel
             SingleStyle style;
             SingleStyle selectedStyle;
             string name;
-            MapsforgeHelpers.GetSinglestyle(MapsforgeHelpers.GetTagKey(m.Info), _RenderthemeEx, out style, out selectedStyle, out name, 0);
+            MapsforgeHelpers.GetTagRenderItem(MapsforgeHelpers.GetTaglist(m.Info), _RenderthemeEx, out style, out selectedStyle, out name, 0);
             mark.Name = name;
 
             // The mark must implement IMarkStyle whenever a style is found. Otherwise the cast

@@ -92,7 +92,7 @@ namespace kG {
                         "http://wiki.openstreetmap.org/wiki/Key:amenity" + Environment.NewLine +
                         "Facilities used by visitors and residents. Can be an entrance to health post or police station. Via Overpass API",
                     Flags = 98304, 
-                    Source = LanraVia.Portal.eSearchWhere.LOCATION.ToString(),
+                    Source = LanraVia.Portal.eSearchWhere.OsmOverpass.ToString(),
                     Url = @"https://overpass-api.de/api/interpreter",
                      Vecmapsettings = new VecmapSettings{
                                VisiblePoiCategories = new List<string> {"amenity"},
@@ -111,7 +111,7 @@ namespace kG {
                          "http://wiki.openstreetmap.org/wiki/Key:amenity" + Environment.NewLine +
                          "Facilities used by visitors and residents. Can be an entrance to health post or police station. Via Overpass API",
                      Flags = 98304,
-                     Source = LanraVia.Portal.eSearchWhere.LOCATION.ToString(),
+                     Source = LanraVia.Portal.eSearchWhere.OsmOverpass.ToString(),
                      Url = @"https://overpass-api.de/api/interpreter",
                      Vecmapsettings = new VecmapSettings
                      {
@@ -131,7 +131,7 @@ namespace kG {
                          "http://wiki.openstreetmap.org/wiki/Key:amenity" + Environment.NewLine +
                          "Facilities used by visitors and residents. Can be an entrance to health post or police station. Via Overpass API",
                      Flags = 98304,
-                     Source = LanraVia.Portal.eSearchWhere.LOCATION.ToString(),
+                     Source = LanraVia.Portal.eSearchWhere.OsmOverpass.ToString(),
                      Url = @"https://overpass-api.de/api/interpreter",
                      Vecmapsettings = new VecmapSettings
                                    {

@@ -25,7 +25,7 @@ namespace ZensaLix.Cloud
                 return new OneDriveProvider(parameter);
             }
 
-            if (whichone == Providers.GenericFtp)
+            if (whichone == Providers.Ftp)
             {
                 return new FtpClient(parameter);
             }

@@ -24,6 +24,15 @@ namespace ZensaLix.Cloud
     {
         private OAuthApi _provider;
         private OAuthAccount _account;
+
+        /// <summary>
+        /// source is the connection's source, shown as its name.
+        /// </summary>
+        public DropBoxProvider(string source)
+        {
+            Name = source;
+            _provider = new OAuthApi();
+        }
         public ConnectionStatus Status { get; private set; }
         public string StatusText { get; private set; }
         public string Name { get; set; }
@@ -43,13 +52,13 @@ namespace ZensaLix.Cloud
                 // listing and uploading find it. A failure here reports Error even though sign-in
                 // succeeded.
                 await CreateRoot();
-                Status = ConnectionStatus.Active;
+                Status = ConnectionStatus.Connected;
                 StatusText = "";
                 return true;
             }
             catch (TaskCanceledException)
             {
-                Status = ConnectionStatus.Inactive;
+                Status = ConnectionStatus.Disconnected;
                 StatusText = "User stopped login";
                 return false;
             }
@@ -62,7 +71,7 @@ namespace ZensaLix.Cloud
         }
         public void Disconnect()
         {
-            Status = ConnectionStatus.Inactive;
+            Status = ConnectionStatus.Disconnected;
             // Needs a prior successful Connect, since _account is dereferenced. The refresh token
             // is cleared before logout.
             _account.RefreshToken = string.Empty;

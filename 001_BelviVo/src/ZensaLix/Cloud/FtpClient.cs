@@ -27,6 +27,14 @@ namespace ZensaLix.Cloud
         string _ip_port;
         string _account;
 
+        /// <summary>
+        /// ip_port is the server's address and port, as the connection's source holds it.
+        /// </summary>
+        public FtpClient(string ip_port)
+        {
+            _ip_port = ip_port;
+        }
+
         public object SendParameterControl(Selection selection, ReportProgressDelegate progress)
         {
             return null;
@@ -42,7 +50,7 @@ namespace ZensaLix.Cloud
                 var answer = await SendCommandAndGetAnswers(request);
                 //success?
                 answer.Find(a => a.EndsWith("Operation successful")); //콯er ein vern³nftiger FTP-Server
-                Status = ConnectionStatus.Active;
+                Status = ConnectionStatus.Connected;
                 _account = _ip_port + " connected";
                 return true;
             }

@@ -30,6 +30,15 @@ namespace ZensaLix.Cloud
         /// </summary>
         private OAuthApi _provider;
         private OAuthAccount _account;
+
+        /// <summary>
+        /// source is the connection's source, shown as its name.
+        /// </summary>
+        public OneDriveProvider(string source)
+        {
+            Name = source;
+            _provider = new OAuthApi();
+        }
         public ConnectionStatus Status { get; private set; }
         public string StatusText { get; private set; }
         public string Name { get; set; }
@@ -64,7 +73,7 @@ namespace ZensaLix.Cloud
             catch (TaskCanceledException ex)
             {
                 Status = ConnectionStatus.Disconnected;
-                StatusText = Api.Res.Login_Failed;
+                StatusText = LanraVia.Localization.AppResources.TextCancelled;
                 return false;
             }
             catch (Exception e)
@@ -104,7 +113,7 @@ namespace ZensaLix.Cloud
                     var htresponse = await client.GetAsync(requestUri);
                     if (htresponse.IsSuccessStatusCode)
                     {
-                        var qvmroot = AppInfoQlikview.QvmRootFolder;
+                        var qvmroot = BelviVo.QvxApp.OemConfig.RootFolder;
                         var drivelist = JsonConvert.DeserializeObject<Rootobject>(await htresponse.Content.ReadAsStringAsync());
                         // Exact, case-sensitive name comparison.
                         var qvmdata = drivelist.value.FirstOrDefault(f => f.name == qvmroot);

@@ -111,7 +111,7 @@ namespace ZensaLix.Usb
 
                     var Portable = new PortableDevice
                     {
-                        Devicetype = DeviceType.MountedStorage,
+                        Devicetype = DeviceType.DriveLetter,
                         Source = drive.RootDirectory.FullName,
                         Name = drive.Name.Replace("/Volumes",""),
 
@@ -132,7 +132,7 @@ namespace ZensaLix.Usb
 
                     var Portable = new PortableDevice
                     {
-                            Devicetype = DeviceType.SerialPort,
+                            Devicetype = DeviceType.Serial,
                             Source = s,
                                             Name = s,
 
@@ -150,7 +150,7 @@ namespace ZensaLix.Usb
                 }
 
                 //allows fallback using CoreLocation only.
-                var Simulator = new PortableDevice() { Devicetype = DeviceType.LocationSimulator };
+                var Simulator = new PortableDevice() { Devicetype = DeviceType.WindowsLocation };
                 // This entry has no name or source and is always added, so the location-services
                 // provider is always probed even with no hardware attached.
                 devices.Add(Simulator);

@@ -113,7 +113,7 @@ namespace ZensaLix.Usb
                 var p = _cache.Find((c) => c.Source == device.Name);
                 if (p != null)
                 {
-                    QvxApp.Diagnose.AddEvent(Department.Cloud, EventType.Info,device.Name + ":" + p.Name+ " from cache", reportException: false);
+                    QvxApp.Diagnose.AddEvent(Department.Cloud, EventType.Info,device.Name + ":" + p.Name+ " from cache", showmessagebox: false);
                     Providers.Add(p);
                 }
                 else {
@@ -121,7 +121,7 @@ namespace ZensaLix.Usb
                     var newdp = await Find(device);
 
                     var message = device.Devicetype.ToString() + ":" + device.Name + ":" + (newdp == null ? "No connection" : newdp.Name);
-                    QvxApp.Diagnose.AddEvent(Department.Cloud, EventType.Info, message, reportException: false);
+                    QvxApp.Diagnose.AddEvent(Department.Cloud, EventType.Info, message, showmessagebox: false);
 
                     // A new provider is kept only if CheckNoDoubleCom accepts it against the
                     // providers already collected in this pass.
@@ -189,7 +189,7 @@ namespace ZensaLix.Usb
         private async Task<IGpsDataProvider> Find(IDevice device)
         {
             IGpsDataProvider provider;
-            if (QvxApp.ActualVersion.IsFlagSet(UpgradeFlags.GpsOnline))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.GpsOnline))
             {
 
                 provider = new NMEAReceiver(device);
@@ -200,7 +200,7 @@ namespace ZensaLix.Usb
                 }
             }
 
-            if (QvxApp.ActualVersion.IsFlagSet(UpgradeFlags.GpsSendReceive))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.GpsSendReceive))
             {
 
                 provider = new GarminGpx(device, QvxApp.FileOperations);
@@ -213,7 +213,7 @@ namespace ZensaLix.Usb
                 }
             }
 
-            if (QvxApp.ActualVersion.IsFlagSet(UpgradeFlags.GpsOnline))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.GpsOnline))
             {
                 provider = new MacLocationWatcher(device);
                 var x = await provider.CheckCapabilities();

@@ -34,14 +34,14 @@ namespace ZensaLix.Usb
             _fileOperations = fileoperations;
             // The route fill-up choice starts from the saved export setting; SendParameterControl
             // can change it later.
-            _fillupRoutepoints=LanraviaApp.Settings.MarksExportParameter.GarminRouteFillUp;
+            _fillupRoutepoints=QvxApp.Settings.MarksExportParameter.GarminRouteFillUp;
         }
         public GarminGpx(IDevice device,GarminDeviceXml gdx, IFileOperations fileoperations)
         {
             _device = device;
             _gdx = gdx;
             _fileOperations = fileoperations;
-            _fillupRoutepoints = LanraviaApp.Settings.MarksExportParameter.GarminRouteFillUp;
+            _fillupRoutepoints = QvxApp.Settings.MarksExportParameter.GarminRouteFillUp;
         }
         #endregion
 
@@ -99,7 +99,7 @@ namespace ZensaLix.Usb
                             // Each file is imported on its own, with the folder tag paired with
                             // its file list; only files whose import reports success add their
                             // marks.
-                            if (await factory.IAS(file.LocalPathFile, eDatatypes.Files, null, filetuple.Item2, false) == true)
+                            if (await factory.ImportFile(file.LocalPathFile, eDatatypes.Files, null, filetuple.Item2, false) == true)
                                 _marks.AddRange(factory.ImportedMarks);
                         }
                     }
@@ -116,7 +116,7 @@ namespace ZensaLix.Usb
                             if (String.IsNullOrEmpty(markstyle.Symbol))
                                 markstyle.Symbol = GarminHelper.RoutePointName;
                             else
-                                markstyle.Symbol = LanraviaApp.StyleFactory.GarminSymbolSet.NameToMarkstyle(markstyle.Symbol);
+                                markstyle.Symbol = QvxApp.StyleFactory.GarminSymbolSet.NameToMarkstyle(markstyle.Symbol);
                         }
                     }
                 }
@@ -146,7 +146,7 @@ namespace ZensaLix.Usb
                 try
                 {
                     Func<string, string> fromgrminsymbol = (string markstylesym) => { 
-                        return LanraviaApp.StyleFactory.GarminSymbolSet.MarkstyleToName(markstylesym);};
+                        return QvxApp.StyleFactory.GarminSymbolSet.MarkstyleToName(markstylesym);};
 
                     // Checked inside the task, so an empty selection only faults the returned task
                     // and no file is written.
@@ -159,12 +159,12 @@ namespace ZensaLix.Usb
                     var FileName = GarminHelper.FilePrefix + currentTime + FileExtensions.GPXExtWithDot;                
                     // The GPX is written to the temp folder first and the finished file is copied
                     // to the device, so the device only receives a fully written file.
-                    var tempLocalPathFile = System.IO.Path.Combine(LanraviaApp.TempDir, FileName);
+                    var tempLocalPathFile = System.IO.Path.Combine(QvxApp.TempDir, FileName);
                     using (var fs = System.IO.File.Create(tempLocalPathFile))
                     {
                       // Symbols are turned back from app mark styles into Garmin names on export,
                       // the reverse of the mapping done on import.
-                      new GpxManager().Export(fs, uploadedablemarks, LanraviaApp.NameVersion, false, fromgrminsymbol);
+                      new GpxManager().Export(fs, uploadedablemarks, QvxApp.NameVersion, false, fromgrminsymbol);
                     }
                     _fileOperations.CopyFile(tempLocalPathFile, System.IO.Path.Combine(_gdx.mUploadPath, FileName), true, true);
                 }
@@ -189,10 +189,10 @@ namespace ZensaLix.Usb
                 // The checkbox updates both this instance and the saved setting, so the choice
                 // applies to this send and to later sessions.
                 chkFillupPoints.CheckedChanged += (a, b) => { _fillupRoutepoints = chkFillupPoints.Checked.Value;
-                    LanraviaApp.Settings.MarksExportParameter.GarminRouteFillUp=_fillupRoutepoints;
+                    QvxApp.Settings.MarksExportParameter.GarminRouteFillUp=_fillupRoutepoints;
                 };
 
-                var layout = BelviVo.UI.StandardLayouts.VerticalStack(
+                var layout = BelviVo.UI.StandardLayouts.StdLayoutVLRStd(
                         new Label { Text = AppResources.MapPttGarminExportInfo + _gdx.mModel },
                         new Label { Text = Limits.ToString() },
                         0);
@@ -200,7 +200,7 @@ namespace ZensaLix.Usb
                 return new Eto.Forms.GroupBox()
                 {
                     Text = AppResources.GarminExportOptions,
-                    Content = BelviVo.UI.StandardLayouts.VerticalStack(
+                    Content = BelviVo.UI.StandardLayouts.StdLayoutVLRStd(
                                 chkFillupPoints,
                                 layout,
                                 new Eto.Drawing.Size(0, 12))  // Padding
@@ -272,7 +272,7 @@ namespace ZensaLix.Usb
         {
             // Only USB drives are probed, and Source is read as the drive path; for other device
             // types the capabilities from the constructor are returned unchanged.
-            if (_device.Devicetype == DeviceType.USBDrive)
+            if (_device.Devicetype == DeviceType.DriveLetter)
             {
                 var drive = _device.Source as string;
                 CheckGarminGPX(drive);

@@ -13,6 +13,36 @@ namespace ZensaLix.Usb
     public class GarminHelper
     {
         /// <summary>
+        /// The folder of a Garmin drive that holds the device description and the GPX folders.
+        /// </summary>
+        public const string PathGarmin = "Garmin";
+        public const string FileDeviceXml = "GarminDevice.xml";
+        /// <summary>
+        /// The GPX folder under PathGarmin, where a device without a description keeps its files.
+        /// </summary>
+        public const string FileDownloadPath = "GPX";
+        /// <summary>
+        /// The subfolder of the upload folder for files put there by other programs.
+        /// </summary>
+        public const string FolderOtherkml = "Other";
+        /// <summary>
+        /// The category prefixes of imported marks: the device's GPX files, its activities (TCX, FIT)
+        /// and the files of FolderOtherkml.
+        /// </summary>
+        public const string FolderTree = "Garmin";
+        public const string FolderPoi = "POI";
+        public const string FolderFromOtherSource = "Other";
+        /// <summary>
+        /// The symbol of a received waypoint that has none: a Garmin unit's default waypoint symbol.
+        /// </summary>
+        public const string RoutePointName = "Flag, Blue";
+
+        /// <summary>
+        /// The start of the name of each file sent to a device.
+        /// </summary>
+        public static string FilePrefix => QvxApp.OemConfig.AppName + "_";
+
+        /// <summary>
         /// The list order is the device colour index: 0 to 15 are colours and 16 is Transparent.
         /// </summary>
         private static List<Color> _trackColors;

@@ -225,7 +225,7 @@ namespace ZensaLix.Usb
             };
 
             StackLayout sl;
-            sl = StandardLayouts.U9A(startposbox, newposbox, speedbox, coursebox, buttonOne, cont, _fix);
+            sl = StandardLayouts.StdLayoutVLRStd(startposbox, newposbox, speedbox, coursebox, buttonOne, cont, _fix);
             _form = new FormEx("Location Simulator", sl, closewithNormalButton: true, enableserversettings: true);
 
             _form.Closing += delegate (object s, CancelEventArgs e)

@@ -28,6 +28,11 @@ namespace ZensaLix.Usb
 
         CLLocationManager _manager;
 
+        public MacLocationWatcher(IDevice device)
+        {
+            _device = device;
+        }
+
         public void Dispose()
         {
         }
@@ -36,7 +41,7 @@ namespace ZensaLix.Usb
         {
             // Only the location-services entry is probed. For any other device Capabilities stays
             // at its default, so DeviceManager will not pick this provider for real hardware.
-            if (_device.Devicetype == DeviceType.LocationSimulator)
+            if (_device.Devicetype == DeviceType.WindowsLocation)
             {
                 CheckSensor();
             }
@@ -301,7 +306,7 @@ namespace ZensaLix.Usb
                         _logging = new Logging("gps.txt", 50);
                     }
 
-                    _logging.AddLine(DateTime.Now.ToLongTimeString() + ": " + line, flushcache);
+                    _logging.Log(DateTime.Now.ToLongTimeString() + ": " + line, flushcache);
                 }
             }
             catch (Exception e)
