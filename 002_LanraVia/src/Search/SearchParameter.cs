@@ -46,6 +46,13 @@ namespace LanraVia.Search
          Packages = 1 << 25,
 
          /// <summary>
+         /// Kinds from accounts: Google Maps lists, the user's own tours, the portal's feed.
+         /// </summary>
+         GoogleMaps = 1 << 16,
+         MyTours = 1 << 17,
+         Feed = 1 << 18,
+
+         /// <summary>
          /// Places includes Routes, but PlacesSmart swaps Routes for Pois. The default What is
          /// PlacesSmart.
          /// </summary>
@@ -112,6 +119,15 @@ namespace LanraVia.Search
          DbsAllConnections = 1 << 3,
          TableCurrent = 1 << 4,
          CurrentFolder = 1 << 5,
+         InShapefiles = 1 << 6,
+         InMbTiles = 1 << 7,
+         MyFilesAndMylocation = 1 << 8,
+         Category = 1 << 9,
+
+         //position of the search
+         Auto = 1 << 12,
+         Here = 1 << 13,
+         AtPosition = 1 << 14,
 
          //qvmap
          CyterixCurrent = 1 << 10,
@@ -544,7 +560,7 @@ namespace LanraVia.Search
 
       public enum eSearchResult
       {
-         Ok, NoResults, InsufficentParameter, Cancelled
+         Ok, NoResults, InsufficentParameter, Cancelled, TooMuch
       }
 
 
