@@ -2,6 +2,7 @@ using AppKit;
 using Eto.Drawing;
 using Eto.Forms;
 using LanraVia;
+using LanraVia.Diagnose;
 using LanraVia.Localization;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
@@ -39,6 +40,11 @@ namespace BelviVo
         /// Put before the text of a command the licence does not allow.
         /// </summary>
         public const string _NoEntrySign = "\u26D4 ";
+
+        /// <summary>
+        /// Put after the text of a setting that takes effect only after a restart.
+        /// </summary>
+        public static string _RequireRestart => AppResources.PleaseRestartApp;
 
         /// <summary>
         /// is the process (currently running) in 64 bit mode?
@@ -263,6 +269,68 @@ namespace BelviVo
         }
 
         /// <summary>
+        /// Writes the text into the diagnose log.
+        /// </summary>
+        public static void Log(string text)
+        {
+            QvxApp.Diagnose?.AddEvent(nameof(Helper), EventType.Info, text);
+        }
+
+        /// <summary>
+        /// Writes the exception into the diagnose log; with showmessage it is shown to the user as
+        /// well, the info as the title of the box.
+        /// </summary>
+        public static void LogException(Exception e, bool showmessage = false, string info = null)
+        {
+            var text = HelperX.CreateExeptionMessage(e, false, null);
+            QvxApp.Diagnose?.AddEvent(nameof(Helper), EventType.NonCriticalError, string.IsNullOrEmpty(info) ? text : info + ": " + text);
+            if (showmessage)
+                ExceptionHandler(e, false, info);
+        }
+
+        /// <summary>
+        /// Tells the user that something failed.
+        /// </summary>
+        public static void ShowFailedNotice(string message)
+        {
+            ShowMessageBox(message, MessageBoxType.Error);
+        }
+
+        /// <summary>
+        /// Shows a message with the given buttons and waits for the answer; a shutdown without
+        /// questions answers Cancel.
+        /// </summary>
+        public static DialogResult ShowMessage(string message, string title, MessageBoxButtons buttons)
+        {
+            DialogResult answer = DialogResult.Cancel;
+
+            if (QvxApp.ShutDownNoQuestions)
+                return answer;
+
+            Application.Instance.Invoke(() =>
+            {
+                answer = MessageBox.Show(message, title ?? QvxApp.ActualVersion.Name, buttons, MessageBoxType.Question);
+            });
+            return answer;
+        }
+
+        /// <summary>
+        /// The file as a file:// url, for the web view.
+        /// </summary>
+        public static string GetFileUrl(string path)
+        {
+            return new Uri(Path.GetFullPath(path)).AbsoluteUri;
+        }
+
+        /// <summary>
+        /// True for a datatype the program knows as one kind of data.
+        /// </summary>
+        public static bool IsDatatypeType(LanraVia.Db.EnumsConsts.eDatatypes datatype)
+        {
+            return Enum.IsDefined(typeof(LanraVia.Db.EnumsConsts.eDatatypes), datatype);
+        }
+
+        /// <summary>
         /// shows a message for the user
         /// </summary>
         /// <param name="message"></param>
@@ -426,7 +494,7 @@ namespace BelviVo
             return true;
         }
 
-        static public void Todo(string message)
+        static public void Todo(string message = "")
         {
             Helper.ShowMessageBox(StringTable.Get(141796) + message);
         }

@@ -147,7 +147,7 @@ namespace QvxPhotos
             Action showondiscaction = () => QvxApp.CommandManager.ShowOnDisc((_photos.MarkFirstItem as Photo).PathFile);
             context.Items.Add(new PopupMenuCommandEx((s, e) => showondiscaction()) { Text = AppResources.TextShowOnDisc }, 0);
 
-            context.Items.Add(new PopupMenuCommandEx(async (s, e) => await BelviVo.Export.Export.ExportSelectionsDialog(_photos, null)) { Text = AppResources.Export + "..." }, 0);
+            context.Items.Add(new PopupMenuCommandEx(async (s, e) => await BelviVo.Export.Export.DispatchExportAsync(_photos, null)) { Text = AppResources.Export + "..." }, 0);
 
             context.Items.Add(new SeparatorMenuItem());
 

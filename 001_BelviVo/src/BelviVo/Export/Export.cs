@@ -77,7 +77,7 @@ namespace BelviVo.Export
 
             IDbExportDestination dest = null;
 
-            parameter.Format = MarksExportFormat.Image;
+            parameter.Format = MarksExportFormat.CSV;
 
             // Created once when the dialog opens, and every print click reuses this destination.
             dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
@@ -191,29 +191,29 @@ namespace BelviVo.Export
             if (QvxApp.ActualVersion.tBxI(kG.Feature.ExportOther))
             {
                 portable_collection = new List<MarksExportFormat>() {
-                        MarksExportFormat.Gpx10,
-                        MarksExportFormat.Gpx11,
+                        MarksExportFormat.GPX,
+                        MarksExportFormat.GPX_Garmin,
                         MarksExportFormat.KML,
-                        MarksExportFormat.Tcx,
-                        MarksExportFormat.Html,
-                        MarksExportFormat.NmeaCsv,
-                        MarksExportFormat.Image,
-                        MarksExportFormat.GeoJson,
-                        MarksExportFormat.Kmz,};
+                        MarksExportFormat.GPX_TomTom,
+                        MarksExportFormat.ITN_TomTom,
+                        MarksExportFormat.CSV,
+                        MarksExportFormat.QMP,
+                        MarksExportFormat.CYTERIX,
+                        MarksExportFormat.KMZ,};
             }
             else if (QvxApp.ActualVersion.tBxI(kG.Feature.ExportGpx))
             {
                 portable_collection = new List<MarksExportFormat>() {
-                        MarksExportFormat.Gpx10,
-                        MarksExportFormat.Gpx11,
+                        MarksExportFormat.GPX,
+                        MarksExportFormat.GPX_Garmin,
                         MarksExportFormat.KML,
-                        MarksExportFormat.Tcx
+                        MarksExportFormat.GPX_TomTom
                     };
             }
             else if (QvxApp.ActualVersion.tBxI(kG.Feature.Basic))
             {
                 portable_collection = new List<MarksExportFormat>() {
-                        MarksExportFormat.Gpx10
+                        MarksExportFormat.GPX
                 };
             }
             else
@@ -230,7 +230,7 @@ namespace BelviVo.Export
             if (selection.IsPhotos)
             {
                 // Photos always export as QVD and get no format picker.
-                parameter.Format = MarksExportFormat.QVD;
+                parameter.Format = MarksExportFormat.Photo;
                 dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
                 grpExportOptions.Content = dest.GetOptionControl();
 

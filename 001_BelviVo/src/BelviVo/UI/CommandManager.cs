@@ -421,13 +421,13 @@ namespace BelviVo.UI
 
     private async void executePrintList(object sender, EventArgs e)
     {
-      await BelviVo.Export.Export.DoPrintList(Selection);
+      await BelviVo.Export.Export.PrintSelectionAsync(Selection);
     }
 
     private async void executeExport(object sender, EventArgs e)
     {
       Action aftersave = () => { };
-      await BelviVo.Export.Export.ShowExportLocalDialogs(Selection, aftersave);
+      await BelviVo.Export.Export.DispatchExportAsync(Selection, aftersave);
     }
 
     private void executeSendToDevice(object sender, EventArgs e)

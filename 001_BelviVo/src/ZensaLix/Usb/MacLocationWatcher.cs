@@ -301,7 +301,7 @@ namespace ZensaLix.Usb
                         _logging = new Logging("gps.txt", 50);
                     }
 
-                    _logging.AddLine(DateTime.Now.ToLongTimeString() + ": " + line, flushcache);
+                    _logging.Log(DateTime.Now.ToLongTimeString() + ": " + line, flushcache);
                 }
             }
             catch (Exception e)

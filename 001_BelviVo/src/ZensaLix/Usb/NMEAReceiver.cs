@@ -363,7 +363,7 @@ namespace ZensaLix.Usb
                 {
                     _logging = new Logging("serial.log", 50);
                 }
-                _logging.WriteLine(DateTime.Now.ToLongTimeString() + "> " + line, flushcache);
+                _logging.Log(DateTime.Now.ToLongTimeString() + "> " + line, flushcache);
             }
         }
 

@@ -134,7 +134,7 @@ namespace BelviVo.UI.Xplorer
                 var s = QvxApp.DatabaseFactory.GetTileCacheName(_map);
                 if (QvxApp.FileOperations.FileExists(s))
                 {
-                    if (Helper.Question(AppResources.TextClearCache + "\n" + s, default, Eto.Forms.MessageBoxDefaultButton.OK))
+                    if (Helper.AskCancel(AppResources.TextClearCache + "\n" + s, default, Eto.Forms.MessageBoxDefaultButton.OK))
                     {
                         var ma = FileEx.Create(s, QvxApp.DatabaseFactory);
                         if (QvxApp.DatabaseFactory.DeleteDbs(ma))

@@ -389,7 +389,7 @@ namespace BelviVo.UI.Xplorer {
                         map.ExportRenderTheme(stream, _renderThemePicker.SelectedItem);
                     }
 
-                    Helper.StartProcessAndForget(fn);
+                    Helper.StartProcess(fn);
                 } 
             }
         }

@@ -391,7 +391,7 @@ namespace SylaNor.Maps.Source
 			}
 			catch (Exception ex)
 			{
-				Helper.cYt(ex, showmessage: false, kG.lyn.QeBC(12934) + mapItem.Url);
+				Helper.LogException(ex, showmessage: false, kG.lyn.QeBC(12934) + mapItem.Url);
 			}
 			return null;
 		}

@@ -76,7 +76,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
             var yes = AppResources.AppBarDeleteButtonText;
             // A new mark is deleted without asking.
-            if (!selection.IsNewMark && !Helper.AskMbYesNo(question, yes, Eto.Forms.MessageBoxDefaultButton.Yes))
+            if (!selection.IsNewMark && !Helper.AskYesNo(question, yes, Eto.Forms.MessageBoxDefaultButton.Yes))
                 return;
 
             try
@@ -190,7 +190,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 {
                     // No is the default button. Yes moves the files to the recycle bin, No keeps
                     // them and still deletes the items, and Cancel stops everything.
-                    var ans = Helper.QueryWindow(string.Format(AppResources.AskDeleteRelatedMapfiles, Units.FormatSizeMem(size)) + Environment.NewLine + Environment.NewLine + text, buttons: Eto.Forms.MessageBoxDefaultButton.No);
+                    var ans = Helper.AskYesNoCancel(string.Format(AppResources.AskDeleteRelatedMapfiles, Units.FormatSizeMem(size)) + Environment.NewLine + Environment.NewLine + text, defaultanswer: Eto.Forms.MessageBoxDefaultButton.No);
 
                     if (ans == Eto.Forms.DialogResult.Cancel)
                         return false;

@@ -161,7 +161,7 @@ namespace SylaNor.Maps.Source.Covid19
             {
                 // Errors are reported without rethrowing, leaving _data unset so the next import
                 // tries again.
-                Helper.Error(e, false, null);
+                Helper.ExceptionHandler(e, false, null);
             }
         }
 

@@ -108,7 +108,7 @@ namespace SylaNor.Maps.World.Draw
 			{
 				// Any tool exception is shown to the user and reported as handled, so the map does
 				// not process the same event again.
-				Helper.Show (ex,true);
+				Helper.ExceptionHandler (ex,true);
 				return true;
 			}
 		}
