@@ -77,6 +77,47 @@ namespace BelviVo
 
 
         /// <summary>
+        /// Reads the account of the legacy installation from its data folder. As with the
+        /// program's own account, only the login and the customer are taken from the file: the
+        /// client, the verified flag and the licences come from the licence server again. Null,
+        /// with the reason in message, when no account can be read.
+        /// </summary>
+        internal static kG.AAI yrk(out string message)
+        {
+            message = string.Empty;
+            try
+            {
+                string file = Path.Combine(QV7MyData ?? string.Empty, "Account.json");
+                if (!File.Exists(file))
+                {
+                    message = file;
+                    return null;
+                }
+                kG.AAI account = HelperX.DeserialiseJsonString<kG.AAI>(File.ReadAllText(file), false);
+                if (account == null)
+                {
+                    message = file;
+                    return null;
+                }
+                account.Modules = new List<kG.W7r>();
+                account.ClientId = 0;
+                account.Verified = false;
+                var login = new LanraVia.User.Authentification { UserPassword64 = account.Auth64 };
+                account.Verified = kG.h5G.U8t(account, login).GetAwaiter().GetResult();
+                if (account.Verified)
+                {
+                    account.Modules = kG.h5G.W8J(account.ClientId).GetAwaiter().GetResult();
+                }
+                return account;
+            }
+            catch (Exception e)
+            {
+                message = e.Message;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Returns the summed positive result of the tool run, or 0 when another instance is
         /// already running.
         /// </summary>

@@ -185,7 +185,7 @@ namespace QvxPhotos
                 IMarkEx newdb = null;
                 try
                 {
-                    ImportManager import = new ImportManager();
+                    ImportManager import = new ImportManager(null);
                     int totalcountdone = 0;
                     foreach (string path in _files)
                     {
@@ -202,7 +202,7 @@ namespace QvxPhotos
 
                         if (destisphototable)
                         {
-                            await import.ImportFileAsync(path, eDatatypes.Photo);
+                            await import.ImportFile(path, eDatatypes.Photo);
                             var processingsel = new Selection(import.ImportedMarks);
                             DefaultTables.AssignViewmodelAndCat(processingsel, destination);
                             await processingsel.Save(true);
@@ -213,10 +213,10 @@ namespace QvxPhotos
                             // photos from each subfolder go into their own table.
                             var tablename = HelperX.NameFromFilename(Path.GetDirectoryName(path).Replace(startfolder, ""));
                             var dbname = Path.Combine(dbpath, dbnamecontrol.Text);
-                            await import.ImportFileAsync(path, eDatatypes.Photo);
+                            await import.ImportFile(path, eDatatypes.Photo);
                             // Each file is saved through SaveToNewDatabase with the same name;
                             // only the last returned database is loaded below.
-                            newdb =import.SaveToNewDatabase(dbname, QvxApp.ConnectionManager.RootAsSelection,tablename);
+                            newdb =import.CreateNewMarkEx(dbname, QvxApp.ConnectionManager.RootAsSelection,tablename);
                         }
 
 

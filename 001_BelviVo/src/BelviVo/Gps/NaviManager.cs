@@ -254,7 +254,7 @@ namespace BelviVo.Gps
         public void StartStop(IMarkEx dest)
         {
             _pendingDest = dest;
-            _locationManager.StopGpsPauseMode();
+            _locationManager.StartGpsCommand();
             _dashboard.SetParameter(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
             UpdateNaviButton();
             ShowArrow(true);

@@ -72,6 +72,14 @@ namespace BelviVo.Import
             RefreshAction(DefaultDest);
         }
 
+        /// <summary>
+        /// Accounts and their licences are imported in the account dialog.
+        /// </summary>
+        public static async Task ImportAccountsView()
+        {
+            await kG.P7p.smn();
+        }
+
         public static async Task ImportFromDevice(Selection device)
         {
             if (!device.CanDownload || device.MarkExFirstItem.Viewmodel == null)

@@ -309,7 +309,7 @@ namespace BelviVo.Live
             if (success)
             {
                 // Saving, centring and speaking happen only when the server reported new data.
-                wpex.Save ();
+                wpex.Save (true);
 
                 if (HelperX.IsFlagSet (wp.Flags, Waypoint.eWaypointFlags.ShowOnMap))
                 {
@@ -321,11 +321,11 @@ namespace BelviVo.Live
                     Native.Speech.Speak (wp.Name, true);
                 }
                 // Command state belongs to the UI thread, so updates are marshalled there.
-                await Eto.Forms.Application.Instance.Invoke(() => QvxApp.CommandManager.UpdateAfterChange(new Selection(wpex)));
+                await Eto.Forms.Application.Instance.Invoke(() => QvxApp.CommandManager.UpdateAfterChange(new Selection(wpex), null, WhatsChanging.Any));
 
                 if (wpex.SharedLocationTrackEx != null)
                 {
-                    await Eto.Forms.Application.Instance.Invoke (() => QvxApp.CommandManager.UpdateAfterChange (new Selection (wpex.SharedLocationTrackEx)));
+                    await Eto.Forms.Application.Instance.Invoke (() => QvxApp.CommandManager.UpdateAfterChange (new Selection (wpex.SharedLocationTrackEx), null, WhatsChanging.Any));
                 }
             }
             else
@@ -335,7 +335,7 @@ namespace BelviVo.Live
                 var slabel = wpex.SharedLabel;
                 if (wpex.GetSharedLabel (server) != slabel)
                 {
-                    await Eto.Forms.Application.Instance.Invoke(() => QvxApp.CommandManager.UpdateAfterChange(new Selection(wpex)));
+                    await Eto.Forms.Application.Instance.Invoke(() => QvxApp.CommandManager.UpdateAfterChange(new Selection(wpex), null, WhatsChanging.Any));
                 }
             }
         }

@@ -106,7 +106,7 @@ namespace BelviVo.Settings
             {
                 ValueChangedAction = (s, v) => 
                 {
-                    QvxApp.MyLocationManager.UpdateTracklog(TRACKLOG_SHOW_IN_MAP_PARAM);
+                    QvxApp.MyLocationManager.SetLastState(TRACKLOG_SHOW_IN_MAP_PARAM);
                 }
             };
         

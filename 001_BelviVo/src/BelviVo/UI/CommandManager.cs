@@ -174,7 +174,7 @@ namespace BelviVo.UI
         var notinternallayer = !selection.IsInternalLayer && !selection.IsGpsDeviceList && !selection.IsGpsDevice;
         var sendable = selection.CanExportSend;
 
-        QvxApp.MyLocationManager.UpdateSelection(selection);
+        QvxApp.MyLocationManager.MenuShow(selection);
 
         CheckCommandStatus(selection);
 
@@ -396,7 +396,7 @@ namespace BelviVo.UI
 
     private async void executeBackupGps(object sender, EventArgs e)
     {
-      await ImportDialogs.BackupGpsDevice(Selection);
+      await ImportDialogs.ImportFromDevice(Selection);
     }
 
     private async void executeBackupDatabase(object sender, EventArgs e)
@@ -498,7 +498,7 @@ namespace BelviVo.UI
             if (destselection.IsSingleFolder)
               await QvxApp.CommandManager.UpdateAfterNew(destselection, true);
             else if (destselection.IsCategories)
-              await ImportDialogs.ImportAsync(downloadedfiles.ToArray(), destselection);
+              await ImportDialogs.ImportFilesInto(downloadedfiles.ToArray(), destselection);
           };
           // When the first destination mark has no Source, downloads go to the application
           // downloads folder.
@@ -560,7 +560,7 @@ namespace BelviVo.UI
 
     private void executeRemoveFromMap(object sender, EventArgs e)
     {
-      QvxApp.LiveManager.RemoveLayer(Selection);
+      QvxApp.LiveManager.UnregisterSharedLocations(Selection);
       QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.RemoveSelection(Selection);
     }
 

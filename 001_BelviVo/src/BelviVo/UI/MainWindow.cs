@@ -62,7 +62,7 @@ public class MainWindow : Form
         {
             // A cancel from the backup check keeps the window open. In that case the layout is not
             // saved and the shutdown flag stays unset.
-            BackupTools.BeforeClose(out var cancel);
+            BackupTools.CheckAutomaticBackupWarning(out var cancel);
             if (cancel)
             {
                 e.Cancel = true;
@@ -212,20 +212,20 @@ public class MainWindow : Form
             frm.ShowModalAsync();
         }) { Text = AppResources.MenuAbout + AppResources.More };
 
-        var cmdUpdate = new StatusButtonEx((s, e) => UpdateQv.CheckNow()) { Text = QvLoc.Resources.Resources7.r0079 + AppResources.More };
-        var cmdBackup = new StatusButtonEx((s, e) => BackupTools.BkpBackup(false)) { Text = AppResources.TextBackup + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
+        var cmdUpdate = new StatusButtonEx((s, e) => UpdateQv.CheckForNewVersion()) { Text = QvLoc.Resources.Resources7.r0079 + AppResources.More };
+        var cmdBackup = new StatusButtonEx((s, e) => BackupTools.BackupIt(false)) { Text = AppResources.TextBackup + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
 
         var cmdImport = new StatusButtonEx(async (s, e) => await BelviVo.Packages.Dialogs.ImportView()) { Text = AppResources.PackageImport + AppResources.More };
-        var cmdMigrate = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.MigrateView()) { Text = AppResources.MigrateFrom + AppResources.More };
-        var cmdImportA = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.ImportView()) { Text = AppResources.TextImport + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
+        var cmdMigrate = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.Migrate()) { Text = AppResources.MigrateFrom + AppResources.More };
+        var cmdImportA = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.ImportGps()) { Text = AppResources.TextImport + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
         var cmdImportB = new StatusButtonEx(async (s, e) =>
         {
             await BelviVo.Import.ImportDialogs.ImportAccountsView();
         }) { Text = AppResources.Accounts + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
 
-        var cmdCreateProject = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.Qmvr2()) { Text = AppResources.QmrNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
+        var cmdCreateProject = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.CompileRoutingAsync()) { Text = AppResources.QmrNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
 
-        var cmdCreateSet = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.Qms()) { Text = AppResources.CyterixNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
+        var cmdCreateSet = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.CompileMapAsync()) { Text = AppResources.CyterixNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
 
         // On Mac this fetches the system Cut/Copy/Paste/SelectAll commands. It must run before the
         // edit menu below adds those fields.
@@ -738,7 +738,7 @@ public class MainWindow : Form
                 ToolbarSettings.GroupA2PmSearch,
                 FeatureFlags.PM);
 
-            SearchCheckButton = new CheckButtonEx(b => MultiSearchControl.ShowPanel(b),
+            SearchCheckButton = new CheckButtonEx(b => MultiSearchControl.SetActive(b),
                 AppResources.TextSearch,
                 CommandManager.ControlKey | Keys.F,
                 AppResources.FrmFavoriteSearch,

@@ -42,7 +42,7 @@ namespace BelviVo.UI.Icons
                     // At DPI factor 1 the size is used as is; otherwise it is scaled by DPI and
                     // then by scale, e.g. 24 px at 1.5 with scale 2 gives 72.
                     int pixel = EtoHelper.ScreenDpiFactor == 1f ? h : (int)(h * EtoHelper.ScreenDpiFactor) * scale;
-                    bmp = SkiaConversions.GetBitmapFromSvg(s, pixel);
+                    bmp = SkiaConversions.LoadSvgBitmap(s, pixel);
                 }
             else
             {

@@ -364,7 +364,7 @@ namespace BelviVo.UI.Xplorer
 
         async void NewCommandHandler()
         {
-            await TourPlanning.AddTrackpoint(_selection.MarkExFirstItem);
+            await TourPlanning.RestartIfActive(_selection.MarkExFirstItem);
         }
 
         /// <summary>
@@ -529,7 +529,7 @@ namespace BelviVo.UI.Xplorer
 
         async void close()
         {
-            await TourPlanning.CloseTrackpoints(_selection.MarkExFirstItem);
+            await TourPlanning.CloseIfActive(_selection.MarkExFirstItem);
         }
         
         void _ratingControl_OnNewValue(int val)

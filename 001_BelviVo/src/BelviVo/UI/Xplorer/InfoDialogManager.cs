@@ -133,7 +133,7 @@ namespace BelviVo.UI.Xplorer
                     if (f != null)
                         f.Close();
                     else
-                        TourPlanning.CloseDetails(selection.MarkExFirstItem);
+                        TourPlanning.CloseIfActive(selection.MarkExFirstItem);
                     break;
                 }
         }

@@ -458,7 +458,7 @@ namespace BelviVo.UI.Xplorer
                         // selecting by index sees the new rows.
                         postloadaction?.Invoke();
 
-                        BelviVo.Search.MultiSearchControl.RefreshSearchResults( _treeSelection);
+                        BelviVo.Search.MultiSearchControl.SelectFromShowInMap( _treeSelection);
                     });
                 }
             });
@@ -703,7 +703,7 @@ namespace BelviVo.UI.Xplorer
         async Task IDragDrop.DropFiles(string[] files, IMarkEx targetmarker)
         {
             var targetselection = this._treeSelection;
-            await BelviVo.Import.ImportDialogs.AllFromDnd( files, targetselection);
+            await BelviVo.Import.ImportDialogs.ImportFilesInto( files, targetselection);
         }
 
         void SelectAll_Click(object sender, EventArgs e)

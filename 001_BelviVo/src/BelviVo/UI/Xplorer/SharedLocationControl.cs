@@ -70,7 +70,7 @@ namespace BelviVo.UI.Xplorer
                 // reporting into the same progress control.
                 foreach (var item in _details._selection)
                 {
-                    await QvxApp.LiveManager.UpdateWaypointOnServerAsync(item as LanraVia.Db.WaypointEx, _progress.ReportProgress);
+                    await QvxApp.LiveManager.UpdateWaypoint(item as LanraVia.Db.WaypointEx, _progress.ReportProgress);
                 }
             };
 
@@ -93,7 +93,7 @@ namespace BelviVo.UI.Xplorer
                 // opens only after it completes.
                 await Task.Run(async () =>
                 {
-                    await QvxApp.LiveManager.DownloadDataOfWaypointAsync(wpex, newtrackex, fromdate, _progress.ReportProgress);
+                    await QvxApp.LiveManager.DownloadTrack(wpex, newtrackex, fromdate, _progress.ReportProgress);
                 });
 
                 QvxApp.XplorerManager.InfoDialogs.NewInfo(newtrackex, null, null, typeof(TrackDetailsControl));

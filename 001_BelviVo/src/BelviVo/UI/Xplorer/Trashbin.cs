@@ -96,7 +96,7 @@ namespace BelviVo.UI.Xplorer
 				// The restore runs off the UI thread; the list is refreshed and each item updated
 				// only after it completes.
 				await Task.Run(() => RestoreSelection());
-				_search.IZ9();
+				_search.StartSearchAutomated();
 				// Each restored item is passed on its own as a single-item selection.
 				foreach (var i in _selection)
 				{
@@ -149,7 +149,7 @@ namespace BelviVo.UI.Xplorer
 				{
 					await DeleteForever(_selection);
 					_search.Enabled = true;
-					_search.IZ9();
+					_search.StartSearchAutomated();
 				}
 				catch (Exception ex)
 				{
@@ -177,7 +177,7 @@ namespace BelviVo.UI.Xplorer
 				{
 					await DeleteForever(delObjects);
 					_search.Enabled = true;
-					_search.IZ9();
+					_search.StartSearchAutomated();
 				}
 				catch (Exception ex)
 				{

@@ -166,7 +166,7 @@ namespace BelviVo.UI.Xplorer {
                     }
                     // The stored theme may be a path that has to be fixed before it can match an
                     // entry of FilesRt.
-                    _renderThemePicker.SetSelectedItem(RenderThemeFactory.FixRenderthemePath(vs.RenderTheme));
+                    _renderThemePicker.SetSelectedItem(RenderThemeFactory.GetRenderThemeName(vs.RenderTheme));
 
                     grpTransparency.Visible = true;
                     stepperLineFactor.Visible = true;
@@ -180,7 +180,7 @@ namespace BelviVo.UI.Xplorer {
                     if (string.IsNullOrEmpty(vs.RenderTheme)) {
                         vs.RenderTheme = RenderThemeFactory.DefaultRenderThemeName;
                     }
-                    _renderThemePicker.SetSelectedItem(RenderThemeFactory.FixRenderthemePath(vs.RenderTheme));
+                    _renderThemePicker.SetSelectedItem(RenderThemeFactory.GetRenderThemeName(vs.RenderTheme));
 
                     stepperZoomoffsetPois.Visible = true;
                     stepperIconFactor.Visible = true;

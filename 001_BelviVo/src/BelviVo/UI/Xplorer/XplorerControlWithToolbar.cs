@@ -428,7 +428,7 @@ namespace BelviVo.UI.Xplorer
 
         async void ImportCommand_Click(object sender, EventArgs e)
         {
-            await ImportDialogs.ShowDialog(Selection);
+            await ImportDialogs.Import(Selection);
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
             _mapItem = (MapItem)markEx.Mark;
             _mapex = markEx as MapEx;
 
-            _renderThemeEx = BelviVo.Renderthemes.RenderThemeFactory.InitRenderTheme(_mapItem);
+            _renderThemeEx = BelviVo.Renderthemes.RenderThemeFactory.GetRenderTheme(_mapItem);
             _vmapSettings = _mapItem.Vecmapsettings;
 
             _cache = new ObjectCache<int, bool>(10000, _mapItem.Name);
@@ -166,7 +166,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
                 Clear();
                 if (_renderThemeEx?.Name != _mapItem.Vecmapsettings.RenderTheme)
                 {
-                    _renderThemeEx = BelviVo.Renderthemes.RenderThemeFactory.InitRenderTheme(_mapItem);
+                    _renderThemeEx = BelviVo.Renderthemes.RenderThemeFactory.GetRenderTheme(_mapItem);
                     _poiSource.RenderthemeEx = _renderThemeEx;
                 }
             }

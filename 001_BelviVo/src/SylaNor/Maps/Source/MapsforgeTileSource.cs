@@ -37,7 +37,7 @@ namespace SylaNor.Maps.Source
 
         public static RenderThemeEx InitRenderTheme(MapItem renderthememapitem)
         {
-            return BelviVo.Renderthemes.RenderThemeFactory.InitRenderTheme(renderthememapitem);
+            return BelviVo.Renderthemes.RenderThemeFactory.GetRenderTheme(renderthememapitem);
         }
 
         public static LanraVia.Db.MapItem Import(string mapfile)

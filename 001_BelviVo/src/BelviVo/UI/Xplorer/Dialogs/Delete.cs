@@ -138,7 +138,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     // so it no longer holds the removed track. This is only reachable when the
                     // locator is inactive.
                     if (selection.Any(m => m == QvxApp.MyLocationManager.TrackLog))
-                        QvxApp.MyLocationManager.Reset();
+                        QvxApp.MyLocationManager.OnGpsResetRequested();
 
                     refresh_action();
                 }
