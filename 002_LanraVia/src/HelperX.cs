@@ -1550,5 +1550,15 @@ namespace LanraVia
         #endregion
         #endregion
 
+        /// <summary>
+        /// The program's short name, as the update dialog and its download button show it.
+        /// </summary>
+        public static string EasySystem => PlatformDependant.AppNameShort;
+
+        /// <summary>
+        /// The program's full title, the help page of the update dialog.
+        /// </summary>
+        public static string EasySystemFull => PlatformDependant.ApplicationTitle;
+
     }
 }
