@@ -139,7 +139,7 @@ namespace BelviVo.Gps
             // A pending destination is a user mark, not a generated route, so it is not deleted.
             if (!DbExtensions.IsSame(mark, _pendingDest))
             {
-                Delete.DeleteWithDialog(mark, DeleteMode.Silent);
+                Delete.EditX(mark, DeleteMode.Silent);
             }
             ShowArrow(false);
             _active = null;
@@ -182,12 +182,12 @@ namespace BelviVo.Gps
                 route = _gobackRoute;
             else if (_locationManager.TrackLog != null)
             {
-                route = new RouteEx(_locationManager.TrackLog.Mark, _locationManager.TrackLog.Viewmodel).GetBackRoute();
+                route = new RouteEx(_locationManager.TrackLog.Mark, _locationManager.TrackLog.Viewmodel, QvxApp.Settings.Navi.ProfileFlags, (int)QvxApp.Settings.Navi.ProfileMoreOptions, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck).GetBackRoute(true);
                 route.Destination = AppResources.NaviTrackBack;
             }
             // Going back is refused when there are no waypoints or when the last waypoint is
             // within 100 m of the current position.
-            if (route.RWPs.Count == 0 || route.RWPs[route.RWPs.Count - 1].Coordinate.CalcDistanceMeter(_location) < 100)
+            if (route.RWPs.Count == 0 || Calculations.CalcDistanceMeter(route.RWPs[route.RWPs.Count - 1].Coordinate, _location) < 100)
             {
                 Helper.ShowMessageBox(AppResources.NaviBackStillAtStart);
                 return;
@@ -208,7 +208,7 @@ namespace BelviVo.Gps
             // A different previous navigation route is deleted before the new one replaces it.
             if (_active != null && !_active.IsSame(active))
             {
-                await Delete.DeleteWithDialog(_active, DeleteMode.Silent);
+                await Delete.EditX(_active, DeleteMode.Silent);
             }
 
             if (_originalDest != null)
@@ -292,7 +292,7 @@ namespace BelviVo.Gps
                     // does not replace the mark that gets unhidden on stop.
                     if (_originalDest == null)
                         _originalDest = dest;
-                    routeex = dest is RouteEx ? (dest as RouteEx).Clone as RouteEx : new RouteEx(dest.Mark, dest.Viewmodel, QvxApp.Settings.Navi.ProfileFlags, QvxApp.Settings.Navi.ProfileMoreOptions, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck);
+                    routeex = dest is RouteEx ? (dest as RouteEx).Clone as RouteEx : new RouteEx(dest.Mark, dest.Viewmodel, QvxApp.Settings.Navi.ProfileFlags, (int)QvxApp.Settings.Navi.ProfileMoreOptions, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck);
                 }
                 if (routeex.PointsCount == 0)
                 {
@@ -488,6 +488,17 @@ namespace BelviVo.Gps
             {
                 autozoomResetTimer = new Timer(AutoZoomRestore, null, 2000, Timeout.Infinite);
             }
+        }
+
+        /// <summary>
+        /// Applies the auto-zoom for the active route's last status again, when the settings ask
+        /// for it; without an active route nothing changes.
+        /// </summary>
+        public void RecalcAutozoom()
+        {
+            if (_active == null || !QvxApp.Settings.Navi.AutoZoom)
+                return;
+            NewLocation_AutoZoom(_active.Navi.Status);
         }
 
         /// <summary>

@@ -246,7 +246,7 @@ namespace BelviVo.Planning
 
             // Set before the delete so the close request it may raise for this mark is ignored.
             skipcloseifactive = markex;
-            await UI.Xplorer.Dialogs.Delete.vNc(markex, LanraVia.Db.DeleteMode.CheckSplits);
+            await UI.Xplorer.Dialogs.Delete.EditX(markex, LanraVia.Db.DeleteMode.CheckSplits);
         }
 
         /// <summary>

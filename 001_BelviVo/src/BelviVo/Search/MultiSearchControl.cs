@@ -266,7 +266,7 @@ namespace BelviVo.Search
 
             // Column rules: Location is shown when not ordered by distance. Distance is shown when
             // ordered by distance and not CYTERIX. Info is shown only for CYTERIX.
-            bool infoColumn = parameter.Where == TextEndings.CYTERIX;
+            bool infoColumn = parameter.Where == SearchParameter.eWhere.CyterixCurrent;
             _resultList.SetColumnVisibility(AppResources.TextLocation, !_results.OrderByDist);
             _resultList.SetColumnVisibility(AppResources.NaviDistance, _results.OrderByDist && !infoColumn);
             _resultList.SetColumnVisibility(AppResources.Info, infoColumn);
@@ -334,7 +334,7 @@ namespace BelviVo.Search
                         if (markex.IsTourNeedFullDownload())
                         {
                             _status.ReportProgress($"{AppResources.MessageDownloadFull}: {markex.Mark.Name}", eReportStatus.Running, 0);
-                            DownloadResult dlr = await HelperWeb.DownloadAsyncResult(markex.Mark.Source, eWhat.Download);
+                            DownloadResult dlr = await HelperWeb.DownloadAsyncResult(markex.Mark.Source, eWhat.text);
                             if (dlr.IsOk)
                                 await OnlinePortal.FullDataDownloaded(markex, dlr.ResultAsString, _status.ReportProgress);
                             else
@@ -440,7 +440,7 @@ namespace BelviVo.Search
             try
             {
                 SearchParameter p = _options.Parameter;
-                if (await SearchAsync(p) == SearchParameter.eSearchResult.TooMuch && p.SecondTry) { }
+                if (await SearchAsync(p) == SearchParameter.eSearchResult.TooMuch && p.SecondTry != null) { }
             }
             catch (Exception) { }
             // The search button is enabled again even when the search throws, because the

@@ -47,7 +47,7 @@ namespace BelviVo.Search
                 SearchParameter sp;
                 if (_pickWhat.SelectedItem == SearchParameter.eWhat.PlaceOrAddress)
                     sp = SearchParameter.PlacesSmartSearch;
-                else if (_pickWhat.SelectedItem == SearchParameter.eWhat.MyDataSmartSearch)
+                else if (_pickWhat.SelectedItem == SearchParameter.eWhat.MyDataSmart)
                     sp = SearchParameter.MyDataSmartSearch;
                 else if (_pickFilter.Value == SearchParameter.eFilter.DeletedObjects)
                 {
