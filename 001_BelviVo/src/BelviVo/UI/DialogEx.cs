@@ -15,6 +15,8 @@ namespace BelviVo.UI
         bool _restorePosition;
         LinkButton _extraLink;
 
+        public DialogEx(string title, string description, Control content) : this(title, description, content, null, null) { }
+
         public DialogEx(string title, string description, Control content, string wikichapter) : this(title, description, content, wikichapter, null) { }
 
         /// <summary>
@@ -109,7 +111,7 @@ namespace BelviVo.UI
             {
                 // Restoring in OnPreLoad applies the saved position before the window is shown;
                 // SavePosition in OnClosing pairs with it.
-                this.LoadPosition();
+                QvxApp.Settings.Dialogs.LoadPosition(this);
             }
         }
 
@@ -123,8 +125,19 @@ namespace BelviVo.UI
             base.OnClosing(e);
             if (_restorePosition)
             {
-                this.SavePosition();
+                QvxApp.Settings.Dialogs.SavePosition(this);
             }
+        }
+
+        /// <summary>
+        /// Places the dialog in the middle of the main window.
+        /// </summary>
+        public void CenterOnRoot()
+        {
+            var root = QvxApp.MainWindow;
+            if (root == null)
+                return;
+            Location = new Point(root.Location.X + (root.Width - Width) / 2, root.Location.Y + (root.Height - Height) / 2);
         }
 
         public void SubscribeShownFocus() {

@@ -62,7 +62,7 @@ public class MainWindow : Form
         {
             // A cancel from the backup check keeps the window open. In that case the layout is not
             // saved and the shutdown flag stays unset.
-            BackupTools.BeforeClose(out var cancel);
+            BackupTools.CheckAutomaticBackupWarning(out var cancel);
             if (cancel)
             {
                 e.Cancel = true;
@@ -212,20 +212,20 @@ public class MainWindow : Form
             frm.ShowModalAsync();
         }) { Text = AppResources.MenuAbout + AppResources.More };
 
-        var cmdUpdate = new StatusButtonEx((s, e) => UpdateQv.CheckNow()) { Text = QvLoc.Resources.Resources7.r0079 + AppResources.More };
-        var cmdBackup = new StatusButtonEx((s, e) => BackupTools.BkpBackup(false)) { Text = AppResources.TextBackup + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
+        var cmdUpdate = new StatusButtonEx((s, e) => UpdateQv.CheckForNewVersion()) { Text = QvLoc.Resources.Resources7.r0079 + AppResources.More };
+        var cmdBackup = new StatusButtonEx((s, e) => BackupTools.BackupIt(false)) { Text = AppResources.TextBackup + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
 
         var cmdImport = new StatusButtonEx(async (s, e) => await BelviVo.Packages.Dialogs.ImportView()) { Text = AppResources.PackageImport + AppResources.More };
-        var cmdMigrate = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.MigrateView()) { Text = AppResources.MigrateFrom + AppResources.More };
-        var cmdImportA = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.ImportView()) { Text = AppResources.TextImport + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
+        var cmdMigrate = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.Migrate()) { Text = AppResources.MigrateFrom + AppResources.More };
+        var cmdImportA = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.ImportGps()) { Text = AppResources.TextImport + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
         var cmdImportB = new StatusButtonEx(async (s, e) =>
         {
             await BelviVo.Import.ImportDialogs.ImportAccountsView();
         }) { Text = AppResources.Accounts + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
 
-        var cmdCreateProject = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.Qmvr2()) { Text = AppResources.QmrNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
+        var cmdCreateProject = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.CompileRoutingAsync()) { Text = AppResources.QmrNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
 
-        var cmdCreateSet = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.Qms()) { Text = AppResources.CyterixNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
+        var cmdCreateSet = new StatusButtonEx(async (s, e) => await BelviVo.QmvrCompiler.CompilerUi.CompileMapAsync()) { Text = AppResources.CyterixNew + AppResources.More, Allowed = FeatureFlags.QmvrCompiler };
 
         // On Mac this fetches the system Cut/Copy/Paste/SelectAll commands. It must run before the
         // edit menu below adds those fields.
@@ -386,7 +386,7 @@ public class MainWindow : Form
             if (!QvxApp.ActualVersion.AllowedAll(mainCmd.Allowed))
                 continue;
 
-            MenuHelpers.AttachCommandsToHost(mainCmd.Items);
+            kG.qJp.SEj(mainCmd.Items);
             _mainMenu.Items.Add(mainCmd);
         }
 
@@ -525,7 +525,7 @@ public class MainWindow : Form
     {
         _statusSelection = new Label { Text = "" };
         // Until an offline status arrives, this label shows the build info.
-        _statusOffline = new Label() { Text = BuildInfo.Info };
+        _statusOffline = new Label() { Text = QvxApp.NameVersion };
 
         _status1 = new ReportProgressControl(false, false, true);
         _mainStatusbar = StandardLayouts.StdLayoutV(new object[]
@@ -578,7 +578,7 @@ public class MainWindow : Form
             // rendering is only suspended once the window is ready. Afterwards each panel change
             // suspends it until the next resize.
             if (_isReady)
-                QvxApp.MapsManager.SuspendRendering(eRenderLoopFlags.RenderSuspendTillNextResize);
+                QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.RenderSuspendTillNextResize);
 
             var mcp = _mainLayout.GetPanelFromPosition(position);
             mcp.Visible = visible;
@@ -591,12 +591,12 @@ public class MainWindow : Form
                     // check button is set here so it mirrors a panel that was opened by the layout
                     // restore or by code rather than by the button.
                     mcp.CacheAdd(MultiSearchControl.InstanceCreate, int.MaxValue);
-                    SearchCheckButton.PseudoPressed(true);
+                    SearchCheckButton.VQU(true);
                 }
                 else if (typeOfContent == nameof(ProjectManagerControl))
                 {
                     mcp.CacheAdd(ProjectManagerControl.InstanceCreate, int.MaxValue);
-                    ProjectManagerCheckButton.PseudoPressed(true);
+                    ProjectManagerCheckButton.VQU(true);
                 }
                 else if (typeOfContent == nameof(RoutePlanningControl))
                 {
@@ -648,7 +648,7 @@ public class MainWindow : Form
 
             // This runs after every show or hide so the splitters match the new set of visible
             // panels.
-            _mainLayout.ContainerSplitterUpdateVisibilityAll();
+            _mainLayout.ResetSplitterSizes();
         }
         catch (Exception)
         {
@@ -661,14 +661,14 @@ public class MainWindow : Form
         if (!_mainLayout.IsMapVisible)
         {
             QvxApp.MapsManager.Activate();
-            QvxApp.CommandManager.IsoHasPositionChanged(LayoutDbMapCommand);
+            QvxApp.CommandManager.ExecuteCommandNonBlocking(LayoutDbMapCommand);
         }
     }
     internal void ShowXplorerIfHidden()
     {
         if (!_mainLayout.IsXplorerVisible)
         {
-            QvxApp.CommandManager.IsoHasPositionChanged(LayoutDbMapCommand);
+            QvxApp.CommandManager.ExecuteCommandNonBlocking(LayoutDbMapCommand);
         }
     }
 
@@ -686,7 +686,7 @@ public class MainWindow : Form
                 Allowed = FeatureFlags.DownloadMaps
             };
 
-            SettingsCommand = new StatusButtonEx((s, e) => MainSettings.ShowDialog(MainSettings.InitTab.Default))
+            SettingsCommand = new StatusButtonEx((s, e) => MainSettings.ShowAsync(MainSettings.InitTab.Default))
             {
                 Text = AppResources.MainSettingsPageTitle + AppResources.More,
                 Image = IconFactory.GetToolbarIcon("settings", 0, 2),
@@ -695,7 +695,7 @@ public class MainWindow : Form
                 Shortcut = Keys.Application | Keys.Comma
             };
 
-            AccountSettingsCommand = new StatusButtonEx((s, e) => AccountActions.ShowAccount())
+            AccountSettingsCommand = new StatusButtonEx((s, e) => kG.P7p.JmA())
             {
                 Text = AppResources.TextAccount + AppResources.More,
                 Image = IconFactory.GetToolbarIcon("account", 0, 2)
@@ -731,14 +731,14 @@ public class MainWindow : Form
                 ToolbarGroup = ToolbarSettings.GroupA1Windows
             };
 
-            ProjectManagerCheckButton = new CheckButtonEx(b => ProjectManagerControl.ShowPanel(b),
+            ProjectManagerCheckButton = new CheckButtonEx(b => ProjectManagerControl.InstanceChange(b),
                 AppResources.TextTheme,
                 CommandManager.ControlKey | Keys.Shift | Keys.P,
                 AppResources.TextToolEnableTemeDisableMap,
                 ToolbarSettings.GroupA2PmSearch,
                 FeatureFlags.PM);
 
-            SearchCheckButton = new CheckButtonEx(b => MultiSearchControl.ShowPanel(b),
+            SearchCheckButton = new CheckButtonEx(b => MultiSearchControl.SetActive(b),
                 AppResources.TextSearch,
                 CommandManager.ControlKey | Keys.F,
                 AppResources.FrmFavoriteSearch,

@@ -366,7 +366,7 @@ namespace BelviVo.UI.Xplorer
 
         async void NewCommandHandler()
         {
-            await TourPlanning.AddTrackpoint(_selection.MarkExFirstItem);
+            await TourPlanning.RestartIfActive(_selection.MarkExFirstItem);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace BelviVo.UI.Xplorer
             // The previewed selection is kept so unPreviewMap removes exactly what was added, even
             // if _selection changes meanwhile.
             _preview = _selection;
-            QvxApp.MapsManager.ActiveInstance?.showOnMapCurrent(_preview, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            QvxApp.MapsManager.ActiveInstance?.ShowInMap(_preview, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
         }
 
         protected void unPreviewMap()
@@ -531,7 +531,7 @@ namespace BelviVo.UI.Xplorer
 
         async void close()
         {
-            await TourPlanning.CloseTrackpoints(_selection.MarkExFirstItem);
+            await TourPlanning.CloseIfActive(_selection.MarkExFirstItem);
         }
         
         void _ratingControl_OnNewValue(int val)

@@ -62,10 +62,10 @@ namespace BelviVo.UI.Xplorer.Dialogs
             label1.Text = kG.lyn.QeBC(189706) + selection.ToString();
 
             // In this world mode the options builder receives true, which limits what it offers.
-            Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.NM;
+            Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.Flat;
 
 
-            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.Re7u(), qsds.ue7p(firstonly), VerticalAlignment.Top);
+            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.CreateInitialZoomGroupBox(), qsds.CreateWhichWindowGroupBox(firstonly), VerticalAlignment.Top);
 
             TableLayout tlMain = StandardLayouts.Table(label1, stc1);
             // Captured before the dialog opens, so a new map gets the detail that was visible when
@@ -92,8 +92,8 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 string title = QvLoc.Resources.Resources7.r3400;
                 string desc = QvLoc.Resources.Resources7.r3402;
                 DialogEx de = new DialogEx(title, desc, tlMain, kG.lyn.QeBC(189722), ac) { Size = new Size(400, 300), };
-                de.BOT();
-                de.zON();
+                de.SubscribeShownFocus();
+                de.HideKeepOpen();
                 await de.ShowModalAsync();
             }
         }
@@ -117,7 +117,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 StackLayout stc1 = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, };
                 stc1.Items.Add(label1t);
-                stc1.Items.Add(qsds.Ve7I());
+                stc1.Items.Add(qsds.CreateInitialZoomGroupBoxWithFirstpoint());
                 stc1.Items.Add(label1);
 
                 Action ac = delegate
@@ -127,8 +127,8 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 DialogEx de = new DialogEx(kG.lyn.QeBC(184504) + AppResources.TextShowInMap, QvLoc.Resources.Resources7.r2202, stc1, kG.lyn.QeBC(189722), ac);
 
-                de.zON();
-                de.BOT();
+                de.HideKeepOpen();
+                de.SubscribeShownFocus();
                 await de.ShowModalAsync();
             }
             catch (Exception)
