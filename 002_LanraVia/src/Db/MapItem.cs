@@ -286,6 +286,28 @@ namespace LanraVia.Db
 			}
 		}
 
+		/// <summary>
+		/// The map's file on this computer; null, with the reason in error, for an online map or
+		/// a file that cannot be found.
+		/// </summary>
+		public string GetLocalFilename(out string error)
+		{
+			error = null;
+			var file = IsOnlineMap ? null : UrlLocal;
+			if (string.IsNullOrEmpty(file))
+				error = Localization.AppResources.MessageFileNotFound + " " + Url;
+			return file;
+		}
+
+		/// <summary>
+		/// False for a vector map whose file is not found; maps of other kinds need none.
+		/// </summary>
+		public bool TryGetMvtFile(out string mvtfile)
+		{
+			mvtfile = IsVectormap ? GetLocalFilename(out _) : null;
+			return !IsVectormap || mvtfile != null;
+		}
+
 		#endregion
 
 		#region params
@@ -446,6 +468,14 @@ namespace LanraVia.Db
 			AreaSouth = area.South;
 			AreaWest = area.West;
 			AreaEast = area.East;
+		}
+
+		/// <summary>
+		/// An uncalibrated map of known size spans its pixels: north is its height, east its width.
+		/// </summary>
+		public void InitBoundings()
+		{
+			SetArea(new LocationArea(Calibration.PixelHeight, 0, 0, Calibration.PixelWidth));
 		}
 
 		#endregion

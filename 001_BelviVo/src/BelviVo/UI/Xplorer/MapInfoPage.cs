@@ -50,7 +50,7 @@ namespace BelviVo.UI.Xplorer
                 {
                     // Only the first marked map is opened, even when several are selected.
                     var m = _details._selection.MarkFirstItem as MapItem;
-                    var path = m.GetListingInfo(out var error);
+                    var path = m.GetLocalFilename(out var error);
 
                     // An empty path means the map has no location on disk, and the out error text
                     // is shown instead.

@@ -67,7 +67,7 @@ namespace SylaNor.Maps.Source
             {
                 mapItem.Calibration.PixelWidth = BitmapSizePixel.Width;
                 mapItem.Calibration.PixelHeight = BitmapSizePixel.Height;
-                mapItem.GetBoundsPixels();
+                mapItem.InitBoundings();
             }
         }
 

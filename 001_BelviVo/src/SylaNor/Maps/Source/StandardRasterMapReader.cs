@@ -47,7 +47,7 @@ namespace SylaNor.Maps.Source
                 var bi = Images.LoadAnyBitmap(_sourceBitmapPath);
                 item.Calibration.PixelWidth = bi.Width;
                 item.Calibration.PixelHeight = bi.Height;
-                item.GetBoundsPixels();
+                item.InitBoundings();
             }
         }
 
