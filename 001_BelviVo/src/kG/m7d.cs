@@ -95,13 +95,13 @@ namespace kG
                             byte alpha = (layer.MarkEx.Mark as MapItem).OverlayAlpha;
                             if (alpha != 255)
                             {
-                                renderer.Image.CxI(alpha);
+                                renderer.Image.LimitAlpha(alpha);
                             }
                         }
 
                         // Fully covering only when the image is neither empty nor partially
                         // transparent, judging by the two checks used here.
-                        if(!renderer.Image.mxS() && !renderer.Image.LxY())
+                        if(!renderer.Image.IsBlank && !renderer.Image.LxY())
                         {
                             job.pcI().FullyCovering = true;
                         }
@@ -110,7 +110,7 @@ namespace kG
 
                     // An empty or cancelled result clears the tile; changed is set only if an
                     // image was shown before.
-                    if (renderer.Image.mxS() || job.pcm().Token.IsCancellationRequested) 
+                    if (renderer.Image.IsBlank || job.pcm().Token.IsCancellationRequested) 
                     {
                         changed = job.Image != null;
                         job.Image = null; 

@@ -477,6 +477,88 @@ namespace kG
             kG.DkF.CHi<VGP<byte>>(Pixels, color);
         }
 
+        /// <summary>
+        /// Whether a pixel lets what lies below show through (I7F below 255).
+        /// </summary>
+        public bool LxY()
+        {
+            global::kG.VGP<byte>[,] pixs = this.Pixels;
+            int maxY = pixs.GetUpperBound(0);
+            int maxX = pixs.GetUpperBound(1);
+            for (int y = 0; y <= maxY; y++)
+            {
+                for (int x = 0; x <= maxX; x++)
+                {
+                    if (pixs[y, x].I7F != byte.MaxValue)
+                    {
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// A copy of the pixels as bytes in the order red, green, blue, alpha, row by row. Changing
+        /// the copy does not change the image.
+        /// </summary>
+        public byte[] PixelBytesRGBA()
+        {
+            int w = this.Width;
+            int h = this.Height;
+            byte[] bytes = new byte[w * h * 4];
+            int i = 0;
+            for (int y = 0; y < h; y++)
+            {
+                for (int x = 0; x < w; x++)
+                {
+                    global::kG.VGP<byte> px = this.Pixels[y, x];
+                    bytes[i++] = px.I7Q;
+                    bytes[i++] = px.n71;
+                    bytes[i++] = px.V7A;
+                    bytes[i++] = px.I7F;
+                }
+            }
+
+            return bytes;
+        }
+
+        /// <summary>
+        /// The source's pixels replace this image's from its top left corner, without blending.
+        /// </summary>
+        public void CopyFrom(global::kG.RasterImage source)
+        {
+            this.CopyFrom(source, new Eto.Drawing.Rectangle(0, 0, source.Width, source.Height));
+        }
+
+        /// <summary>
+        /// The source's pixels replace this image's within rect, without blending; what falls
+        /// outside this image is left out.
+        /// </summary>
+        public void CopyFrom(global::kG.RasterImage source, Eto.Drawing.Rectangle rect)
+        {
+            int w = global::System.Math.Min(rect.Width, source.Width);
+            int h = global::System.Math.Min(rect.Height, source.Height);
+            for (int y = 0; y < h; y++)
+            {
+                int dy = rect.Y + y;
+                if (dy < 0 || dy >= this.Height)
+                {
+                    continue;
+                }
+
+                for (int x = 0; x < w; x++)
+                {
+                    int dx = rect.X + x;
+                    if (dx >= 0 && dx < this.Width)
+                    {
+                        this.Pixels[dy, dx] = source.Pixels[y, x];
+                    }
+                }
+            }
+        }
+
         public void LimitAlpha(byte alpha)
         {
             global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>

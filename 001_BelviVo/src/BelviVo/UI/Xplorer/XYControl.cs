@@ -682,7 +682,7 @@ namespace BelviVo.UI.Xplorer
       // A new token is used that is never cancelled, so the scene always draws completely.
       _scene.DrawAll(graphicsrenderer, new CancellationTokenSource().Token);
 
-      _imgGraph.Image = graphicsrenderer.Image.CxU().ToEto();
+      _imgGraph.Image = kG.tc.veC(graphicsrenderer.Image.Pixels);
     }
 
 

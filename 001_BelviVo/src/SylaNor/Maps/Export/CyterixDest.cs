@@ -271,7 +271,7 @@ namespace SylaNor.Maps.Export
             }
                 
             // Only a base map that can be exported as tiles is accepted.
-            if (!mapcontrol.Layer.Basemap.IsTileExportable())
+            if (!mapcontrol.Layer.Basemap.IsTileOrVectorSource())
             {
                 _parameter.DestParams = null;
                 msg = Resources7.r6164;

@@ -108,7 +108,7 @@ namespace SylaNor.Maps.Export
                         eZ = oz2;
                         parameter.PrintResolutionFactor = 1.0;
                     }
-                    else if (baselayer.XIa())
+                    else if (baselayer.IsRasterMap())
                     {
                         eZ = parameter.ExportLevel;
                     }

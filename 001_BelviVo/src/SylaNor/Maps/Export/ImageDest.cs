@@ -66,7 +66,7 @@ namespace SylaNor.Maps.Export
                 var firstPage = pp.Pages[0];
                 // The whole export is pasted into one raster the size of the first page; tile
                 // offsets are taken relative to that page.
-                var dest = new RasterImage((int)firstPage.out_pixel_w, (int)firstPage.out_pixel_h);
+                var dest = new kG.RasterImage((int)firstPage.out_pixel_w, (int)firstPage.out_pixel_h);
                 pp.ProcessTileAction = (image, x, y, page, webtile) =>
                 {
                     // Each tile is resized by the export scale before its position is worked out,

@@ -116,7 +116,7 @@ namespace SylaNor.Maps.Source
             if (child == null)
                 return;
             child.MarkChanged(mark, e);
-            TilePreparer?.MarkChangedHandlerPreparer();
+            TilePreparer?.yB4P();
         }
 
         public override async Task UpdateMarksAsync(object parameter, List<IMarkEx> hits)

@@ -83,7 +83,7 @@ namespace SylaNor.Maps.Source
 
         void OnTimerElapsed(object x)
         {
-            TilePreparer.Cancel();
+            TilePreparer.yB4P();
         }
 
         public override void MarkChanged(IMarkEx mapitem, WhatsChanging whatschanging)

@@ -42,7 +42,7 @@ namespace SylaNor.Maps.Source
             // 256-pixel tile that gives about 17.
             var sizefactor = pixelwidthHeight / 15f;
             var crossSky = SkiaRenderer.CreateSkiaImage(t, sizefactor, null);
-            vgp.Image(crossSky, pixelwidthHeight / 2, (int)sizefactor, true);
+            vgp.DrawOverlayAt(crossSky, pixelwidthHeight / 2, (int)sizefactor, true);
         }
         #endregion
 

@@ -112,7 +112,7 @@ namespace SylaNor.Maps.Source
             else
             {
                 var dest = new RectangleF((cut.Left - _sourceRect.Left) * scaleX, (cut.Top - _sourceRect.Top) * scaleY, cut.Width * scaleX, cut.Height * scaleY);
-                graphics.Image.DrawInto(image, dest);
+                graphics.Image.DrawOverlayScaled(image, dest);
             }
             return true;
         }

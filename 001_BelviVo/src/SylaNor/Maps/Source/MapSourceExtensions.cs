@@ -164,6 +164,22 @@ namespace SylaNor.Maps.Source
 			return layer is MercatorTileMapSource || layer is VectorMapSource;
 		}
 
+		/// <summary>
+		/// Raster maps, local or web tiles, as against vector sources.
+		/// </summary>
+		public static bool IsRasterMap(this IMapControl layer)
+		{
+			return layer is RasterMapSource;
+		}
+
+		/// <summary>
+		/// Whether the layer is shown in web Mercator, the grid that map tiles are cut on.
+		/// </summary>
+		public static bool CheckIsMercatorDisplay(this IMapControl layer)
+		{
+			return layer.ProjectionMap is WebMercator;
+		}
+
 		public static void SetMouseOver(this IMapControl layer, bool isMouseOver)
 		{
 			// When the highlight-selected setting is on, hover state is not changed.

@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Source
                 RenderTile(tile, graphics, _sourceRect, res);
             }
             else
-                graphics.Image.DrawBitmap(res);
+                graphics.Image.DrawOverlay(res);
 
 
             var txt = _sourceRect.Left + "/" + _sourceRect.Top + " =>" + _sourceRect.Width;

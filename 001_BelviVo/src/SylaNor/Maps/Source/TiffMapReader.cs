@@ -161,7 +161,7 @@ namespace SylaNor.Maps.Source
 
                     // A tile that could not be loaded is skipped, so the draw still completes and
                     // leaves a gap.
-                    bmp.DrawInto(subimage, destRect);
+                    bmp.DrawOverlayScaled(subimage, destRect);
                 }
             }
 
@@ -190,12 +190,12 @@ namespace SylaNor.Maps.Source
                 var height = _tiles[page].Height;
                 var img = new Img(width, height);
 
-                using (var minfo = DisposableManager.GetBitmapInfo(img.CxU()))
+                using (var minfo = kG.DkF.GHq(img.Pixels))
                     LibTIFF.ReadTileRGBA(_tiff, x * width, y * height, minfo.ImageData);
 
                 // Channel order and orientation of the RGBA read are converted into the image's
                 // own layout before the tile is cached.
-                img.ConvertRgba(true, true);
+                img.Flip(true, true);
                 _cache.AddItem(id, img);
             }
             return _cache.GetItem(id);

@@ -256,7 +256,7 @@ namespace SylaNor.Maps.Source
             Visible = !mark.Hidden;
             // Cleared so segment colors from the previous mark state are not kept.
             _segmentColors = null;
-            TilePreparer?.MarkChangedHandlerPreparer();
+            TilePreparer?.yB4P();
         }
 
         public virtual void Dispose()
@@ -356,7 +356,7 @@ namespace SylaNor.Maps.Source
             if (_currentZoom != _tile.Level)
             {
                 _currentZoom = _tile.Level;
-                TilePreparer.RemoveUnused();
+                TilePreparer.QB4Z();
                 OnZoomChanged();
             }
         }

@@ -105,7 +105,7 @@ namespace SylaNor.Maps.Source
                 var posLati = _tile.Center.Latitude + posrange * (_rnd.NextDouble() - 0.5);
                 var posLong = _tile.Center.Longitude + posrange * (_rnd.NextDouble() - 0.5);
 
-                var job = new SearchJob(eSearchWhere.AroundPoint) {Center = new Coordinate(posLati, posLong)};
+                var job = new SearchJob(eSearchWhere.OpenWeatherMapOrg) {Center = new Coordinate(posLati, posLong)};
                 var res = await OpenWeather.Instance().Search(job);
                 if (res.HasResult)
                 {

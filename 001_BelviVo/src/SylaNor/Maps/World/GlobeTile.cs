@@ -188,7 +188,7 @@ namespace SylaNor.Maps.World
 							// the result is null and the tile keeps the empty texture.
 							if (ir.Image == null)
 								ir.Image = new Img32(size.Width, size.Height, Dev.Image.OPF<byte>.ExceptionOnInvalidBytesLeftOver());
-							ir.Image.AlphaBlendFull(img);
+							ir.Image.DrawOverlay(img);
 						}
 
 						// Results are kept only when internal caches are switched on; otherwise
@@ -246,7 +246,7 @@ namespace SylaNor.Maps.World
 						var i = m.OverlayAlpha;
 
 						if (i != 255)
-							ir.Image.MultiplyChannelBy(i);
+							ir.Image.LimitAlpha(i);
 					}
 				}
 			}
@@ -292,8 +292,8 @@ namespace SylaNor.Maps.World
 			// is present.
 			if (_textureId == 0 && _image != null)
 			{
-				_textureId = _image.GetTextureId(
-					QvxApp.Settings.Maps.TextureQualityLinear, mipmaps: false);
+				_textureId = _image.CreateTexture(
+					QvxApp.Settings.Maps.TextureQualityLinear);
 				HelperOGL.DeleteTexture(ref _textureIdOld);
 			}
 

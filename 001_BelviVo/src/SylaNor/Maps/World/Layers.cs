@@ -153,7 +153,7 @@ namespace SylaNor.Maps.World
             {
                 // The first layer in list order that is enabled for navigation becomes the base
                 // map, so list order decides between candidates.
-                if (layer.IsEnabedForNavigation())
+                if (layer.IsBaseLayer())
                 {
                     found = layer;
                     break;
@@ -163,7 +163,7 @@ namespace SylaNor.Maps.World
             Basemap = found;
 
             // Dems stays null until fillBaseLayer runs for the first time.
-            Dems = this.Where(l => l.IsShading4ThreeD()).Select(l => (l as DemShadingLayer).DemReader).ToList();
+            Dems = this.Where(l => l.IsDemShading()).Select(l => (l as DemShadingLayer).DemReader).ToList();
         }
 
         /// <summary>

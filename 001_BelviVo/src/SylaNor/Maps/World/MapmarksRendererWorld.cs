@@ -793,7 +793,7 @@ namespace SylaNor.Maps.World
 		private void InitTexture(Texture tx) {
 			float adjust = tx.mm.VmsPoifactor * QvxApp.Settings.Maps.RenderScaleFactor;
 			if (tx.Flag == TextureType.Label) {
-				tx.Id = tx.GetLabelBitmap().GetTexture(true, tx.Rotate);
+				tx.Id = tx.GetLabelBitmap().CreateTexture(true, tx.Rotate);
 			} else if (tx.Flag == TextureType.IconMarkStyle) {
 				Eto.Drawing.SizeF size;
 				var markstyle = tx.mm.Markex.Mark as IMarkStyle;

@@ -272,7 +272,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				var formatpicker = new OptionPicker<MapExportFormat>(LanraVia.Localization.AppResources.Format, 45, 0, 0);
 
 				List<MapExportFormat> lres;
-				if (QvxApp.ActualVersion.HasFeature(VersionFeatures.MapExport))
+				if (QvxApp.ActualVersion.tBxI(kG.Feature.MapExport))
                     lres = new List<MapExportFormat>()
 					{
                         MapExportFormat.Raster_Png_32,
@@ -281,7 +281,7 @@ namespace BelviVo.UI.Maps.Dialogs
 						MapExportFormat.Raster_Cyterix,
 						MapExportFormat.Printer
 					};
-				else if (QvxApp.ActualVersion.HasFeature(VersionFeatures.Print))
+				else if (QvxApp.ActualVersion.tBxI(kG.Feature.Print))
 					lres = new List<MapExportFormat>()
 					{
 						MapExportFormat.Printer
@@ -468,7 +468,7 @@ namespace BelviVo.UI.Maps.Dialogs
 					_image.Image=null;
 					if (this._parameter.Prepare.TestImage!=null)
 					{
-						var b = BelviVo.ImageHelper.Helper_ImportImageToBitmap(this._parameter.Prepare.TestImage.ToByteArray());
+						var b = BelviVo.ImageHelper.Helper_ImportImageToBitmap(this._parameter.Prepare.TestImage.ToBytes());
 						_image.Image = b;
 					}
 				

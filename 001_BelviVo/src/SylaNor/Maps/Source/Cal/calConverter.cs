@@ -55,7 +55,7 @@ namespace SylaNor.Maps.Source.Cal
 						binaryFormatter.Binder = new Imaging.CalibrationTypeBinder();
 						CalibrationInfo calibrationInfo = (CalibrationInfo)binaryFormatter.Deserialize(fileStream);
 						LanraVia.Maps.Projection.CalibrationInfo calibrationInfo2 = new LanraVia.Maps.Projection.CalibrationInfo();
-						foreach (CalibrationPoint cp in calibrationInfo.c)
+						foreach (CalibrationPoint cp in calibrationInfo.CalibrationPoints)
 						{
 							if (!cp.IsEmpty)
 							{
@@ -68,8 +68,8 @@ namespace SylaNor.Maps.Source.Cal
 									},
 									MapPoint = new LanraVia.Maps.Projection.CalibrationInfo.Point
 									{
-										X = cp.x,
-										Y = cp.y
+										X = cp.X,
+										Y = cp.Y
 									}
 								});
 							}
@@ -88,9 +88,9 @@ namespace SylaNor.Maps.Source.Cal
 						}
 						else if (calibrationInfo.proj_mode == "mapg")
 						{
-							if (calibrationInfo.mapgrid.epsg_no > 0)
+							if (calibrationInfo.mapgrid.EpsgCode > 0)
 							{
-								ProjParams projParams = new ProjParamsEx(null, QvxApp.DatabaseFactory.ProjectionsDb).FindEpsg(calibrationInfo.mapgrid.epsg_no);
+								ProjParams projParams = new ProjParamsEx(null, QvxApp.DatabaseFactory.ProjectionsDb).FindEpsg(calibrationInfo.mapgrid.EpsgCode);
 								if (!string.IsNullOrEmpty(projParams.Source))
 								{
 									calibrationInfo2.ProjParams = projParams.Source;

@@ -190,7 +190,7 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
                         var x9 = (float)((x1 - _sourceRect.Left) / _sourceRect.Width * graphics.Width);
                         var y9 = (float)((y1 - _sourceRect.Top) / _sourceRect.Height * graphics.Height);
                         var destrect = new RectangleF(new PointF(x0, y0), new PointF(x9, y9));
-                        target.DrawImage(im, destrect);
+                        target.DrawOverlayScaled(im, destrect);
                     }
                 }
             }
