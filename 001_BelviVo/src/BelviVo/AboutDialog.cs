@@ -48,7 +48,7 @@ namespace BelviVo
         /// <returns></returns>
         Control CreateContentControl()
         {
-            var bitmap = BelviVo.UI.Icons.IconFactory.BitmapFromVersion(QvxApp.ActualVersion.Version);
+            var bitmap = BelviVo.UI.Icons.IconFactory.BitmapFromVersion(QvxApp.ActualVersion);
             var iconView = new ImageView { Image = bitmap };
             var txt = new TextBoxReadonly() { Wrap = true };
 

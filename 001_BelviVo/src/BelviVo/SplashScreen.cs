@@ -30,7 +30,7 @@ namespace BelviVo
 
         static Control CreateContentControl()
         {
-            var bitmap = IconFactory.BitmapFromVersion(QvxApp.ActualVersion.Version);
+            var bitmap = IconFactory.BitmapFromVersion(QvxApp.ActualVersion);
             var iconView = new ImageView { Image = bitmap };
 
             // title

@@ -120,7 +120,7 @@ namespace QvEx
             };
 
             Rows.Add(new TableRow(m_list) { ScaleHeight = true });
-            Rows.Add(new TableRow(StandardLayouts.BoxWithButtons(buttonReload, null, activationButton)) { ScaleHeight = false });
+            Rows.Add(new TableRow(StandardLayouts.StdLayoutV(buttonReload, null, activationButton)) { ScaleHeight = false });
 
             // The subscription is removed in OnUnLoad; without that the account manager would keep
             // this presenter alive and keep refreshing a closed view.

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using LanraVia;
 using LanraVia.Localization;
+using LanraVia.Navi.Profiles;
+using LanraVia.Portal;
+using LanraVia.Search;
 using LanraVia.User;
 
 namespace kG
@@ -21,6 +24,7 @@ namespace kG
         private readonly Authentification login;
         private readonly Authentification subscription;
         private bool verifying;
+        private bool simulation;
 
         public event Action<bool> OnVerifying;
         public event Action OnModuleListChanged;
@@ -344,6 +348,139 @@ namespace kG
                 P7p.DmF(needed.QvArticleNo, needed.Name, feature);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Whether the tier allows a feature, without telling the user.
+        /// </summary>
+        public bool HasFeature(Feature feature)
+        {
+            return BelviVo.QvxApp.ActualVersion.tBxI(feature);
+        }
+
+        /// <summary>
+        /// Whether the account holds a licence for each of these catalogue modules (null entries,
+        /// modules the catalogue does not know, are passed over); false when none is given.
+        /// </summary>
+        public bool HasGivenAccountsLicenses(List<W7r> modules)
+        {
+            List<W7r> known = modules?.Where(m => m != null).ToList();
+            if (known == null || known.Count == 0)
+            {
+                return false;
+            }
+            return known.All(m => uAF.jVy(m.QvArticleNo, account, BelviVo.QvxApp.ActualVersion) == QvxUserShared.User.ModuleUsageAllowed.Yes);
+        }
+
+        /// <summary>
+        /// Whether the licences cover the modules a profile's routing needs.
+        /// </summary>
+        private bool CoversProfile(Profile profile)
+        {
+            return profile != null && HasGivenAccountsLicenses(uAF.pV3(profile));
+        }
+
+        /// <summary>
+        /// Whether the licences cover every one of the profiles, so that each may be calculated
+        /// here rather than online.
+        /// </summary>
+        public bool CheckAllProfilesForCalcJobsLeftAsync(IEnumerable<Profile> profiles)
+        {
+            return profiles != null && profiles.All(CoversProfile);
+        }
+
+        /// <summary>
+        /// Whether the licences cover at least one of the profiles.
+        /// </summary>
+        public bool IsAccountAvalable(IEnumerable<Profile> profiles)
+        {
+            return profiles != null && profiles.Any(CoversProfile);
+        }
+
+        /// <summary>
+        /// Whether the account holds the licence of one of the search sources named in the key
+        /// (eWhere names, joined by commas).
+        /// </summary>
+        public bool HasPremiumAccess(string accountKey)
+        {
+            if (string.IsNullOrEmpty(accountKey))
+            {
+                return false;
+            }
+            foreach (string name in accountKey.Split(','))
+            {
+                if (Enum.TryParse(name.Trim(), out SearchParameter.eWhere where))
+                {
+                    W7r module = uAF.SVM(where);
+                    if (module != null && HasGivenAccountsLicenses(new List<W7r> { module }))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The user a search portal knows the account by: the login of a verified account, for the
+        /// portal that searches the user's own tours; empty otherwise.
+        /// </summary>
+        public string DX2(eSearchWhere portal)
+        {
+            return portal == eSearchWhere.easyROUTES && account.Verified ? login.Username : string.Empty;
+        }
+
+        /// <summary>
+        /// The name of the default project: this device as the account names it.
+        /// </summary>
+        public string Default
+        {
+            get
+            {
+                return string.IsNullOrEmpty(account.Mashinename) ? Environment.MachineName : account.Mashinename;
+            }
+        }
+
+        /// <summary>
+        /// Applies the answer to an activation request: the device takes the name given, and the
+        /// licences the answer lists (one a line, as W7r.ToIdentString writes them: article number,
+        /// serial, name) are imported through the licence server, which alone grants them. The
+        /// server's word on each, one a line.
+        /// </summary>
+        public async Task<string> oXK(string name, string answer)
+        {
+            if (!string.IsNullOrEmpty(name))
+            {
+                account.Mashinename = name;
+            }
+            List<Tuple<string, string>> licenses = new List<Tuple<string, string>>();
+            foreach (string line in (answer ?? string.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = line.Split(',');
+                if (parts.Length >= 2 && parts[0].Trim().Length > 0 && parts[1].Trim().Length > 0)
+                {
+                    licenses.Add(new Tuple<string, string>(parts[1].Trim(), parts[0].Trim()));
+                }
+            }
+            return await TXo(licenses);
+        }
+
+        /// <summary>
+        /// Whether the location simulator is offered as a GPS device.
+        /// </summary>
+        public bool IsSimulationActive()
+        {
+            return simulation;
+        }
+
+        /// <summary>
+        /// For tests of the account and the devices: switches simulation on, so that the location
+        /// simulator is offered as a GPS device. The licences are left as they are; they come from
+        /// the licence server alone.
+        /// </summary>
+        public void CreateSimulationAccounts()
+        {
+            simulation = true;
         }
 
         /// <summary>

@@ -303,6 +303,39 @@ namespace kG
         }
 
         /// <summary>
+        /// An active licence that runs for a time and has not run out.
+        /// </summary>
+        public bool IsSubscribed()
+        {
+            return IsActive() && !IsPerpetual() && !IsExpired();
+        }
+
+        /// <summary>
+        /// No paid licence: none, one not active here, one run out, or a free article.
+        /// </summary>
+        public bool IsFreeUser()
+        {
+            return string.IsNullOrEmpty(QvArticleNo) || !IsActive() || IsExpired() || uAF.Ya0(QvArticleNo);
+        }
+
+        /// <summary>
+        /// The activation of a device has been returned (a return entry, Status 6, waits to be purged).
+        /// </summary>
+        public bool IsSignedOff()
+        {
+            return Activations.Any(a => a.Status == 6);
+        }
+
+        /// <summary>
+        /// This device's activation may be returned: there is one, it is not returned yet, and the
+        /// licence is not the device's own demo.
+        /// </summary>
+        public bool IsOfflineSignOffAvailable()
+        {
+            return Activation != null && !IsSignedOff() && !uV5();
+        }
+
+        /// <summary>
         /// The device's own demo licence (VJM), which is dated from the device record and is never moved.
         /// </summary>
         public bool uV5()

@@ -378,4 +378,29 @@ namespace kG
 			return regionId.Length > 15 && regionId[5] == '-' && regionId[11] == '_';
 		}
 	}
+	/// <summary>
+	/// The activation of a device that has no network: the request the user sends on, from
+	/// another device, to have licences issued for this one.
+	/// </summary>
+	internal static class wA1
+	{
+		/// <summary>
+		/// Whether the account dialog offers the activation request in place of the online
+		/// imports: when this device has no network.
+		/// </summary>
+		internal static bool Baf()
+		{
+			return !System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+		}
+		/// <summary>
+		/// The request: this device's ids, its system, its name and the login, one a line, in
+		/// base64 so it is copied whole.
+		/// </summary>
+		internal static string pal()
+		{
+			AAI account = QvxApp.AccountManager.GXT();
+			string request = string.Join("\n", QvEx.DeviceIdentity.Identity.Joined, QvEx.DeviceIdentity.Identity.Name, account.Mashinename, QvxApp.AccountManager.DXG().Username);
+			return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(request));
+		}
+	}
 }

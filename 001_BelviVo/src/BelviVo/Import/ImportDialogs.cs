@@ -253,7 +253,7 @@ namespace BelviVo.Import
             // string, so every entry needs a string Tag.
             var chkAll = new List<CheckBox>
             {
-                new CheckBox { Text = AppResources.ttxrPRD, Tag = QvxApp.ActualVersion.hCFe },
+                new CheckBox { Text = AppResources.ttxrPRD, Tag = QvxApp.ActualVersion.Name },
                 new CheckBox { Text = AppResources.ImportGps, Tag = QvLoc.Resources.Resources6.r4200 },
                 new CheckBox { Text = AppResources.RoutesPins, Tag = AnlId.Resources.Resources6.l1312600 },
                 new CheckBox { Text = AppResources.ImportOtherTypes, Tag = AnlId.Resources.Resources6.it920922 },

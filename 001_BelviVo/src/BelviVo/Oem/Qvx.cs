@@ -113,7 +113,7 @@ namespace BelviVo.Oem
             QvShopCommercialMaps.SetAuthentification64(ret, a);
             return ret;
         }
-        public string GetTourenPortalUser => QvxApp.AccountManager.DX2(eSearchWhere.Basic);
+        public string GetTourenPortalUser => QvxApp.AccountManager.DX2(eSearchWhere.easyROUTES);
         /// <summary>
         /// Built on first read and then cached in the maps field, so callers that change the list
         /// change it for later callers as well.

@@ -94,7 +94,7 @@ namespace BelviVo.Search
             async Task<SearchResults> SearchAsync()
             {
                 var multisearch = new MultiSearch ();
-                multisearch.AddPortalSearch (eSearchWhere.Places | eSearchWhere.Wikidata, searchtermy);
+                multisearch.AddPortalSearch (eSearchWhere.GooglePlaces | eSearchWhere.Wikidata, searchtermy);
                 return await multisearch.AsyncSearchAllJobs (null, null);
             }
         }

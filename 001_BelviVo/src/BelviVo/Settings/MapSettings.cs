@@ -173,7 +173,7 @@ namespace BelviVo.Settings {
                 NumericStepperSettingControl altfactorstep = new NumericStepperSettingControl(AppResources.SettingDemElevationFactor, this, "ElevationFactorPercent", 10, 1000, 0, 10, 0, 110, 60) { ValueChangedAction = a };
                 // The height model group is hidden unless the account check returns true, but its
                 // controls are still created and bound.
-                GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.GXT() };
+                GroupBox gb = new GroupBox() { Text = AppResources.HeighModelMenu, Visible = QvxApp.AccountManager.GXT().Verified };
                 gb.Content = StandardLayouts.Table(segmentstep, altfactorstep);
                 return gb;
             }

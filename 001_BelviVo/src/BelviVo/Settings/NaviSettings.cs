@@ -38,7 +38,7 @@ namespace BelviVo.Settings
             get
             {
                 // Without version or license info the stored flags are returned unchanged.
-                if (QvxApp.ActualVersion != null && QvxApp.ActualVersion.GetLicenseInfo() != null && QvxApp.ActualVersion.GetLicenseInfo().IsFreeUser())
+                if (QvxApp.ActualVersion != null && QvxApp.ActualVersion.DBxr() != null && QvxApp.ActualVersion.DBxr().IsFreeUser())
                 {
                     var allowed = QvxApp.OemConfig.RoutingProfilesNoSubscription;
                     if(!allowed.Any(a => HelperX.IsFlagSet(_flags, (int)a.Flags)))

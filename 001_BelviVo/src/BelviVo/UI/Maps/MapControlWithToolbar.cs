@@ -579,7 +579,7 @@ namespace BelviVo.UI.Maps
 		{
 			// Without the licence feature, dropped files are refused before their content is
 			// checked.
-			bool notAllowed = !QvxApp.ActualVersion.IsAllowed(LicenseFeatures.PM);
+			bool notAllowed = !QvxApp.ActualVersion.tBxI(kG.Feature.PM);
 			DropAction result;
 			if (notAllowed)
 			{

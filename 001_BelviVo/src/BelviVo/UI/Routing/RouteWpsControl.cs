@@ -103,7 +103,7 @@ namespace BelviVo.UI.Routing
             expTools        = new ExpanderEx(AppResources.TextTools, false, true) { Header = AppResources.TextTools };
             // The full tool set needs the PlanningRtsEx edition. Other editions get only reverse
             // and the status display.
-            if (QvxApp.ActualVersion.IsOr(IPA.PlanningRtsEx))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.PlanningRtsEx))
                 expTools.Content=StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnRename, btnRenumber), reverse, optimize, elevationonlineButton, btnSave, toolsstatus, new Padding(0));
             else
                 expTools.Content=StandardLayouts.StdLayoutVLRStd(              reverse,                                                                                             toolsstatus, new Padding(0));
@@ -448,9 +448,9 @@ namespace BelviVo.UI.Routing
         {
                 // Without a route-optimisation license the click does nothing and no message is
                 // shown.
-                if (!QvxApp.AccountManager.HasLicense(IPA.RouteOptimization))
+                if (!QvxApp.AccountManager.HasFeature(kG.Feature.RouteOptimization))
                     return;
-                var pref = new LanraVia.Navi.Profiles.Profile(OptionFlags.ClosestStreet) { MoreOptions = MoreOptionFlags.UseTunnels };
+                var pref = new LanraVia.Navi.Profiles.Profile(OptionFlags.ClosestStreet) { MoreOptions = MoreOptionFlags.NoFlags };
                 var premods    = Collection<TourPlannerModule>.CreateList(pref);
                 if (QvxApp.AccountManager.HasGivenAccountsLicenses(premods))
                     {

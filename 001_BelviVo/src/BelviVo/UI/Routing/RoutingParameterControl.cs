@@ -67,7 +67,7 @@ namespace BelviVo.UI.Routing
             var options = AppResources.NaviProfile.Split('|');
 
             _pickEngine = new OptionPicker<Profile>(AppResources.RoutingProvider, _w1, _w2);
-            if (QvxApp.ActualVersion.GetLicense().IsSubscribed())
+            if (QvxApp.ActualVersion.DBxr().IsSubscribed())
             {
                 if (blank)
                 {

@@ -117,8 +117,8 @@ namespace BelviVo.UI.Xplorer
         async Task<List<IMark>> _getCloudDbs()
         {
             var lst = new List<IMark>();
-            // Connect is only attempted when the service is not already Ok.
-            if (_cloudService.Status == ConnectionStatus.Ok || await _cloudService.Connect())
+            // Connect is only attempted when the service is not already connected.
+            if (_cloudService.Status == ConnectionStatus.Connected || await _cloudService.Connect())
             {
                 var dbs = await _cloudService.GetFiles(Subtype.QvClouddb);
                 foreach (var d in dbs)
@@ -132,7 +132,7 @@ namespace BelviVo.UI.Xplorer
             }
             // Checked after the fetch too, so a connection lost during GetFiles also marks the
             // node disconnected.
-            if (_cloudService.Status != ConnectionStatus.Ok)
+            if (_cloudService.Status != ConnectionStatus.Connected)
                 Connected = false;
             return lst;
         }

@@ -88,7 +88,7 @@ namespace BelviVo.UI.Xplorer
                 try
                 {
                     var cats = Viewmodel?.GetCategories(true);
-                    if (!QvxApp.ActualVersion.Is(AppFeatures.DatatypesEx))
+                    if (!QvxApp.ActualVersion.tBxI(kG.Feature.DatatypesEx))
                     {
                         var alloweddatatypes = new List<eDatatypes>
                         {

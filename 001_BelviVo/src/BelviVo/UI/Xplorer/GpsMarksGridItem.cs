@@ -76,7 +76,7 @@ namespace BelviVo.UI.Xplorer
 
         private async Task _readGpsMarks()
         {
-            if (!QvxApp.AccountManager.HasFeature(Features.GpsSendReceive))
+            if (!QvxApp.AccountManager.HasFeature(kG.Feature.GpsSendReceive))
                 return;
             // Data already received into a temp database is reused; the device is not read twice.
             if (_device.Gps.DataAsTempViewmodel != null)

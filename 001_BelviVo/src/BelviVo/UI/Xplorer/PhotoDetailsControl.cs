@@ -67,7 +67,7 @@ namespace BelviVo.UI.Xplorer
 
             _status = new ReportProgressControl(false, false, false)
             { Width = 350 };
-            _photos = new PhotoViewerControl(null);
+            _photos = new PhotoViewerControl(toolbarcontrol: null);
 
             var layout = new Eto.Forms.TableLayout()
             {

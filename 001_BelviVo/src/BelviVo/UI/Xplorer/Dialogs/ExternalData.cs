@@ -37,7 +37,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
             // Netdrop devices are only added when the feature is licensed, and each call runs a
             // new scan for the selection's datatype.
-            if (QvxApp.ActualVersion.HasFeature(eFeature.NetDrop))
+            if (QvxApp.ActualVersion.tBxI(kG.Feature.NetDrop))
             {
                 //refresh netdrop
                 await QvxApp.NetDropManager.Scan(selection.Datatype);

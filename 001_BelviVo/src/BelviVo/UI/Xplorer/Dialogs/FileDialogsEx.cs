@@ -394,7 +394,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 case FileDialogPurpose.ImportDbs:
                     {
-                        if (QvxApp.ActualVersion.IsQvMapper)
+                        if (QvxApp.ActualVersion.tBxI(kG.Feature.OnlyQvNotEr))
                         {
                             filters.Add(new FileFilter("QVP or SQLite " + AppResources.DatabasesText, Filetypes.DialogExtensions(Subtype.QvDatabase)));
                             filters.Add(new FileFilter("SQLite " + AppResources.DatabasesText, Filetypes.DialogExtensions(Subtype.SqliteDatabase)));
