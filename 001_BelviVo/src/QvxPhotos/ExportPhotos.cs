@@ -113,7 +113,7 @@ namespace QvxPhotos
             StackLayout destinationpanel = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.sAj(), StandardLayouts.StdLayoutV(btnExport), progressbox);
 
             DialogEx dialog = new DialogEx(L.blk16, L.blk17 + selection, destinationpanel, AppResources.TextClose, null, true, true) { Size = new Eto.Drawing.Size(350, 350) };
-            dialog.SetAppIconOnMac();
+            dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
         }
     }

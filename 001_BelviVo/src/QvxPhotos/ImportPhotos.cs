@@ -245,7 +245,7 @@ namespace QvxPhotos
                 }
                 else if(newdb!=null)
                 {
-                    await QvxApp.ConnectionManager.RefreshRootAsync();
+                    await QvxApp.ConnectionManager.ReloadConnectionsAsync();
                     await QvxApp.XplorerManager.ShowSomething(newdb);
                 }
 

@@ -46,6 +46,13 @@ namespace LanraVia.Search
          Packages = 1 << 25,
 
          /// <summary>
+         /// Kinds from accounts: Google Maps lists, the user's own tours, the portal's feed.
+         /// </summary>
+         GoogleMaps = 1 << 16,
+         MyTours = 1 << 17,
+         Feed = 1 << 18,
+
+         /// <summary>
          /// Places includes Routes, but PlacesSmart swaps Routes for Pois. The default What is
          /// PlacesSmart.
          /// </summary>
@@ -112,6 +119,15 @@ namespace LanraVia.Search
          DbsAllConnections = 1 << 3,
          TableCurrent = 1 << 4,
          CurrentFolder = 1 << 5,
+         InShapefiles = 1 << 6,
+         InMbTiles = 1 << 7,
+         MyFilesAndMylocation = 1 << 8,
+         Category = 1 << 9,
+
+         //position of the search
+         Auto = 1 << 12,
+         Here = 1 << 13,
+         AtPosition = 1 << 14,
 
          //qvmap
          CyterixCurrent = 1 << 10,
@@ -150,6 +166,10 @@ namespace LanraVia.Search
       /// In metres. The default is 1 km around Center.
       /// </summary>
       public int RadiusMeter { get; set; } = 1000;
+      /// <summary>
+      /// The most results a search is to give; 0 sets no limit.
+      /// </summary>
+      public int MaxResults { get; set; }
       public double Lat { get; set; }
       public double Lon { get; set; }
       public string PortalUser { get; set; }
@@ -544,7 +564,7 @@ namespace LanraVia.Search
 
       public enum eSearchResult
       {
-         Ok, NoResults, InsufficentParameter, Cancelled
+         Ok, NoResults, InsufficentParameter, Cancelled, TooMuch
       }
 
 

@@ -89,7 +89,7 @@ namespace BelviVo.Planning
                 _activePlanner = null;
             }
 
-            QvxApp.MapsManager.SuspendRendering(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
+            QvxApp.MapsManager.NotifyUpdate(SylaNor.Maps.World.eRenderLoopFlags.RenderSuspendTillNextResize);
             
             // Panel name shown or hidden for the mode. Mode.Off and any unlisted mode map to an
             // empty name.
@@ -246,7 +246,7 @@ namespace BelviVo.Planning
 
             // Set before the delete so the close request it may raise for this mark is ignored.
             skipcloseifactive = markex;
-            await UI.Xplorer.Dialogs.Delete.vNc(markex, LanraVia.Db.DeleteMode.CheckSplits);
+            await UI.Xplorer.Dialogs.Delete.EditX(markex, LanraVia.Db.DeleteMode.CheckSplits);
         }
 
         /// <summary>

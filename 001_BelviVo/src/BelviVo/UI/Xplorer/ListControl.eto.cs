@@ -330,7 +330,7 @@ namespace BelviVo.UI.Xplorer
                 return;
             }
 
-            SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetActiveMap()?.DrawInMap;
+            SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetCurrentMapControlQvx()?.DrawInMap;
             drawmanager?.AddContextMenuItems(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
             items.AddRange(new List<MenuItem>
@@ -458,7 +458,7 @@ namespace BelviVo.UI.Xplorer
                         // selecting by index sees the new rows.
                         postloadaction?.Invoke();
 
-                        BelviVo.Search.MultiSearchControl.RefreshSearchResults( _treeSelection);
+                        BelviVo.Search.MultiSearchControl.SelectFromShowInMap( _treeSelection);
                     });
                 }
             });
@@ -703,7 +703,7 @@ namespace BelviVo.UI.Xplorer
         async Task IDragDrop.DropFiles(string[] files, IMarkEx targetmarker)
         {
             var targetselection = this._treeSelection;
-            await BelviVo.Import.ImportDialogs.AllFromDnd( files, targetselection);
+            await BelviVo.Import.ImportDialogs.ImportFilesInto( files, targetselection);
         }
 
         void SelectAll_Click(object sender, EventArgs e)
@@ -715,7 +715,7 @@ namespace BelviVo.UI.Xplorer
         {
             var parent = _selection.Parent;
             if (parent.Count > 0)
-                await QvxApp.XplorerManager.ShowInXplorer(parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.ShowSomething(parent.MarkExFirstItem);
         }
 
         private async void ResetDisplay()

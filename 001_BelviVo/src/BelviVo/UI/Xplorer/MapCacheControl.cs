@@ -110,7 +110,7 @@ namespace BelviVo.UI.Xplorer
                 // This asks the active map for the selected item's tile source. If there is no
                 // active map or the command fails, _mapLayer stays null, because Refresh cleared
                 // it beforehand. Callers treat null as "no source".
-                _mapLayer = _activeMap._mapControlQvm3.PerformCommand(MapHelpers.Commands.ActiveLayerTileSource, _details._selection.MarkExFirstItem) as MercatorTileMapSource;
+                _mapLayer = _activeMap._mapControlQvm3.PerformCommand(MapHelpers.Commands.FindLayer, _details._selection.MarkExFirstItem) as MercatorTileMapSource;
             }
             catch (Exception)
             {
@@ -134,7 +134,7 @@ namespace BelviVo.UI.Xplorer
                 var s = QvxApp.DatabaseFactory.GetTileCacheName(_map);
                 if (QvxApp.FileOperations.FileExists(s))
                 {
-                    if (Helper.Question(AppResources.TextClearCache + "\n" + s, default, Eto.Forms.MessageBoxDefaultButton.OK))
+                    if (Helper.AskCancel(AppResources.TextClearCache + "\n" + s, default, Eto.Forms.MessageBoxDefaultButton.OK))
                     {
                         var ma = FileEx.Create(s, QvxApp.DatabaseFactory);
                         if (QvxApp.DatabaseFactory.DeleteDbs(ma))
@@ -413,7 +413,7 @@ namespace BelviVo.UI.Xplorer
         {
             // A new cache mode marks the details as changed. It is saved by SaveChanges, not
             // immediately.
-            _details.NotifyDetailsRevised(true, true);
+            _details.afterChange(true, true);
             SetMapCacheEnabled();
         }
 

@@ -69,6 +69,23 @@ namespace SylaNor.Maps.World
             return null;
         }
 
+        /// <summary>
+        /// The drawing as the map holds it: the mark of the layer that shows it, or null.
+        /// </summary>
+        public IMarkEx GetDrawing(IMarkEx drawing)
+        {
+            return FindLayer(drawing)?.MarkEx;
+        }
+
+        /// <summary>
+        /// Marks every layer as changed, so the next render draws them anew.
+        /// </summary>
+        public void TouchLayer()
+        {
+            foreach (var layer in this)
+                layer.Invalidate();
+        }
+
         void clearCache()
         {
             _layerCache = null;

@@ -172,7 +172,7 @@ namespace SylaNor.Maps.World.Draw
                             : (_movableObject.Mark as IMarkPoint).Coordinate
                             ;
 
-                        magnet.SetReferencePoint(coord);
+                        magnet.ShowHighlight(coord);
 
                         return false;
                         }
@@ -183,7 +183,7 @@ namespace SylaNor.Maps.World.Draw
                         if (mouse.Key(27))       //escape
                             {
                             _movingObject = null;
-                            rubberband?.Remove();
+                            rubberband?.Hide();
                             if (_drawOnce)
                                 IsActive = false;
                             }
@@ -191,9 +191,9 @@ namespace SylaNor.Maps.World.Draw
                             {
                             // Snaps to nearby geometry. The objects under the cursor are passed as
                             // the moving set.
-                            _newCoordinate = magnet.Magnetise_ft(
-                                    coo: coo,
-                                    movingObjects: objects);
+                            _newCoordinate = magnet.Snap(
+                                    coo,
+                                    objects);
 
                             rubberband?.Update(
                                 _newCoordinate,
@@ -213,15 +213,15 @@ namespace SylaNor.Maps.World.Draw
                     if (IsPossibleNextPoint(objects) && _movableObject is IWorld)
                             {
                             var dash = (_movableObject as IWorld).GetDashboard();
-                            dash.Mouse(mouse.Dx, mouse.Dy);
+                            dash.Resize(mouse.Dx, mouse.Dy);
                             // Resets the delta base, so the next Dx/Dy is relative to this event
                             // rather than accumulating.
                             mouse.PutPrev();
                             // Forces a map render, then refreshes both dashboard panels that may
                             // show this dashboard.
                             QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
-                            QvxApp.Settings.Maps.MapDashbord.RefreshSingle(dash);
-                            QvxApp.Settings.Maps.NaviDashbord.RefreshSingle(dash);
+                            QvxApp.Settings.Maps.MapDashbord.ChainPanel(dash);
+                            QvxApp.Settings.Maps.NaviDashbord.ChainPanel(dash);
 
                             return true;
                             }
@@ -338,7 +338,7 @@ namespace SylaNor.Maps.World.Draw
                         // Always cleared on drop, moved or not, so the next Drag starts a new
                         // pick.
                         _movingObject = null;
-                        rubberband?.Remove();
+                        rubberband?.Hide();
                         if (_drawOnce)
                             IsActive = false;
                         }
