@@ -44,7 +44,7 @@ namespace QvxPhotos
 
             btnFolder.Click += (s, e) =>
             {
-                string selpath=Xplorer.Dialogs.SelectFolderDialogEx.SelectFolder(FileDialogPurpose.ExportPhotos, AppResources.ChooseFolder, QvxApp.Settings.PhotoSettings.ExportFolder, null);
+                string selpath=SelectFolderDialogEx.Show(FileDialogPurpose.ExportPhotos, AppResources.ChooseFolder, QvxApp.Settings.PhotoSettings.ExportFolder, null);
                 if (!string.IsNullOrEmpty(selpath))
                 {
                     QvxApp.Settings.PhotoSettings.ExportFolder = selpath;
@@ -92,12 +92,14 @@ namespace QvxPhotos
                         }
                         else
                         {
-                            ImageSharp image = (await HelperPhotos.LoadImage(photo, true)).Item1.GetImageSharp();
-                            image = image.GetResized(QvxApp.Settings.PhotoSettings.ExportSize);
+                            kG.RasterImage image = kG.tc.Ue1((await HelperPhotos.LoadImage(photo, true)).Item1);
+                            // -1 converts without resizing.
+                            if (QvxApp.Settings.PhotoSettings.ExportSize > 0)
+                                image = image.mS(QvxApp.Settings.PhotoSettings.ExportSize);
                             // Re-encoded images get a new extension, so the name can differ from
                             // the copied original.
                             outputfile = Path.ChangeExtension(outputfile, L.blk15);
-                            image.GetBitmap().Save(outputfile);
+                            kG.tdm.Save(image.Pixels, outputfile);
                         }
 
                     }

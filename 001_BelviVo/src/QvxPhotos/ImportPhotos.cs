@@ -139,7 +139,7 @@ namespace QvxPhotos
 
             btnSelectFolder.Click +=async (s1, b1) => 
             {
-                string path=Xplorer.Dialogs.SelectFolderDialogEx.SelectFolder(FileDialogPurpose.ImportPhotos, AppResources.PhotoImportSelectFolder, null, dialog);
+                string path=SelectFolderDialogEx.Show(FileDialogPurpose.ImportPhotos, AppResources.PhotoImportSelectFolder, null, dialog);
                 if (path != null)
                 {
                         startfolder = path;
@@ -153,7 +153,7 @@ namespace QvxPhotos
                 progress.Summary = "";
                 // Selecting files replaces any folder search result; the start folder moves to the
                 // first file's directory.
-                _files = OpenFileDialogEx.SelectFiles(FileDialogPurpose.ImportPhotos, AppResources.PhotoImportSelectPhotos, startfolder, dialog);
+                _files = OpenFileDialogEx.GetOpenFilenames(FileDialogPurpose.ImportPhotos, AppResources.PhotoImportSelectPhotos, startfolder, dialog) ?? new List<string>();
                 if (_files.Count>0)
                 {
                     startfolder = Path.GetDirectoryName(_files[0]);
@@ -245,7 +245,7 @@ namespace QvxPhotos
                 }
                 else if(newdb!=null)
                 {
-                    await QvxApp.ConnectionManager.ReloadConnectionsAsync();
+                    await QvxApp.ConnectionManager.RefreshRootAsync();
                     await QvxApp.XplorerManager.ShowSomething(newdb);
                 }
 

@@ -23,7 +23,7 @@ namespace SylaNor.Maps.Dashboard
         public BusyPanel()
         {
             Element = SylaNor.Maps.Dashboard.DashElement.Busy;
-            _backColor = VGP<byte>.S7Z();
+            _backColor = Colors.SettingsPageBgColor;
             Allign = PanelAllign.DynamicWidth | PanelAllign.DynamicHeight | PanelAllign.CenterHorizontally;
             X = 0;
             Y = 0;

@@ -28,7 +28,7 @@ namespace SylaNor.Maps.Dashboard
             text1 = string.Empty;
             text4 = string.Empty;
             NKF(Element.ToString());
-            _foreColor = VGP<byte>.h7t();
+            _foreColor = Colors.TextColor;
             Allign = PanelAllign.Right | PanelAllign.DynamicWidth | PanelAllign.DynamicHeight;
             ElementInfos = DashElementInfos.ViewAngles | DashElementInfos.Level | DashElementInfos.Fps | DashElementInfos.CamZ;
             X = 0;

@@ -553,7 +553,7 @@ namespace SylaNor.Maps.Dashboard
         public DashTextPanel()
         {
             _backColor = new VGP<byte>(255, 255, 255, 200);
-            _foreColor = VGP<byte>.h7t();
+            _foreColor = Colors.TextColor;
             _padding = 2;
             _alpha = 128;
         }

@@ -76,7 +76,7 @@ namespace SylaNor.Maps.Export
                     var img = image.Scale(pp.out_exportscale, true);
                     var dx = (x * img.Width) - firstPage.out_offset_x;
                     var dy = (y * img.Height) - firstPage.out_offset_y;
-                    dest.Paste(img, (int)dx, (int)dy, false);
+                    dest.DrawOverlayAt(img, (int)dx, (int)dy, false);
                 };
                 await mapcontrol.ExportMap(_parameter, false);
                 if (_parameter.Status == ExportStatus.Success)
@@ -86,7 +86,7 @@ namespace SylaNor.Maps.Export
                     // raster is thrown away without error.
                     if (_filePicker.CheckForOverwrite(filename, out var fname))
                     {
-                        dest.GetBitmap().Save(fname);
+                        kG.tdm.Save(dest.Pixels, fname);
                     }
                 }
             });
