@@ -150,6 +150,8 @@ namespace LanraVia.Db
             PrintPreview = 1 << 21 | Internal,//-2145386496
             DayNightTerminator = 1 << 20 | Internal,//-2146435072
             Measurement = 1 << 19 | Internal,//-2146959360
+            ScaleBar = 1 << 23 | Internal,
+            Tmp_Export = 1 << 18 | Internal,
             /// <summary>
             /// The low bits 0 and 1 are modifiers that share the value space with the internal
             /// layers above, so they can be OR-ed onto a layer id without clashing with bits 19 to
@@ -162,6 +164,18 @@ namespace LanraVia.Db
             /// check for either of them is true for NoContextmenu.
             /// </summary>
             NoContextmenu = 1 << 1 | 1,
+        }
+
+        /// <summary>
+        /// Flags of drawings that exist only while the program runs.
+        /// </summary>
+        [Flags]
+        public enum DrawingFlags
+        {
+            /// <summary>
+            /// The internal bit: the drawing is never written to a database or a project.
+            /// </summary>
+            Dont_Save = 1 << 31,
         }
         /// <summary>
         /// Style Eigenschaften

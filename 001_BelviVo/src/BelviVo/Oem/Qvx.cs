@@ -7,6 +7,7 @@ using LanraVia.Localization;
 using LanraVia.Navi;
 using LanraVia.Navi.Profiles;
 using static LanraVia.Packages.QvFiles;
+using LanraVia.Packages;
 using LanraVia.Portal;
 using LanraVia.User;
 using BelviVo.UI.Map;
@@ -63,7 +64,7 @@ namespace BelviVo.Oem
             DefaultSearchParameter = new LanraVia.Search.SearchParameter();
             // The Graphhopper key is set once per instance; creating a second instance sets it
             // again.
-            NaviGraphhopper.SetApiKey(NaviGraphhopper.eApiKey.easyROUTES, false, lyn.QeBC(153716));
+            NaviGraphhopper.SetApiKey(NaviGraphhopper.eApiKey.newqvx, false, lyn.QeBC(153716));
             // Bing receives an empty key.
             NaviBing.SetApiKey("", false);
         }
@@ -125,13 +126,13 @@ namespace BelviVo.Oem
                 // The null entry is kept on purpose as a slot in the list; code that walks this
                 // list has to allow for null. Both DrawingEx entries use Layer 10001.
                 if (maps == null) maps = new System.Collections.Generic.List<LanraVia.Db.IMarkEx>() {
-                    MoreLayer.jyX(lyn.QeBC(153842)),
-                    MoreLayer.jyX(lyn.QeBC(133552)),
-                    MoreLayer.jyX(lyn.QeBC(153882)),
-                    MoreLayer.jyX(lyn.QeBC(153910)),
+                    MoreLayer.ItlPoi(lyn.QeBC(153842)),
+                    MoreLayer.ItlPoi(lyn.QeBC(133552)),
+                    MoreLayer.ItlPoi(lyn.QeBC(153882)),
+                    MoreLayer.ItlPoi(lyn.QeBC(153910)),
                     new DrawingEx(new Drawing { Name = lyn.QeBC(152550), Info = lyn.QeBC(152608), Source = lyn.QeBC(152858), Layer = 10001, Flags = -2147483568 }, null) { LegendFile = lyn.QeBC(153938)},
                     null,
-                    MoreLayer.jyX(lyn.QeBC(154052)),
+                    MoreLayer.ItlPoi(lyn.QeBC(154052)),
                     new DrawingEx(new Drawing { Name = EnumsConsts.InternalLayer.ScaleBar.ToString(), Flags = -2143289328, Layer = 10001 }, null) };
                 return maps;
             }
@@ -146,12 +147,12 @@ namespace BelviVo.Oem
             {
                 return new List<Profile>
                 {
-                    new Profile(OptionFlags.Touren | OptionFlags.Auto),
-                    new Profile(OptionFlags.Touren | OptionFlags.Auto | OptionFlags.Trailer),
-                    new Profile(OptionFlags.Touren | OptionFlags.Bicycle),
-                    new Profile(OptionFlags.Touren | OptionFlags.Bicycle | OptionFlags.ScenicRoutes |OptionFlags.ScenicRoutes2),
-                    new Profile(OptionFlags.Touren | OptionFlags.Motorcycle),
-                    new Profile(OptionFlags.Touren | OptionFlags.Foot)
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleCar),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleCar | OptionFlags.Trailer),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleBicycle),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleBicycle | OptionFlags.ScenicRoutes |OptionFlags.ScenicRoutes2),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleMotorcycle),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleWalking)
                 };
             }
         }
@@ -165,9 +166,9 @@ namespace BelviVo.Oem
             {
                 return new List<Profile>
                 {
-                    new Profile(OptionFlags.Touren | OptionFlags.Auto),
-                    new Profile(OptionFlags.Touren | OptionFlags.Auto | OptionFlags.Trailer),
-                    new Profile(OptionFlags.Touren | OptionFlags.Foot)
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleCar),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleCar | OptionFlags.Trailer),
+                    new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleWalking)
                 };
             }
         }
@@ -179,7 +180,7 @@ namespace BelviVo.Oem
         {
             get
             {
-                return new Profile(OptionFlags.Touren | OptionFlags.Auto| OptionFlags.AddPreferredRoads);
+                return new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleCar| OptionFlags.AddPreferredRoads);
             }
         }
         public LanraVia.Search.SearchParameter DefaultSearchParameter { get; }

@@ -81,6 +81,15 @@ namespace LanraVia.Navi.Profiles
 		EngineMask = 0x4E05037,
 
 		/// <summary>
+		/// Choices of the edition's profiles on bits that are not engines or vehicles: a car with
+		/// trailer, scenic routes in two grades, and preferred roads added.
+		/// </summary>
+		Trailer = 0x08,
+		ScenicRoutes = 0x10000,
+		ScenicRoutes2 = 0x20000,
+		AddPreferredRoads = 0x40000,
+
+		/// <summary>
 		/// Reserved bits that are not engines or vehicles.
 		/// </summary>
 		unused_2 = 0x08,

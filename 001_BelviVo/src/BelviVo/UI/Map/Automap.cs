@@ -63,7 +63,7 @@ namespace BelviVo.UI.Map
                     }
                 }
                 else
-                    MoreLayer.Gym(null, mapsmanager._mapControlQvm3);
+                    MoreLayer.GetPopup(null, mapsmanager._mapControlQvm3);
             }
             catch (Exception) { }
         }

@@ -6,6 +6,7 @@ using LanraVia.Maps;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DataTypes = kG.Feature;
 
 namespace BelviVo.UI.Map
 {
@@ -62,8 +63,8 @@ namespace BelviVo.UI.Map
                 // All others are always enabled and treated as layers.
                 DataTypes dt = markex.Mark.Flags == unchecked((int)0xA0000000) || markex.Mark.Flags == unchecked((int)0x80400000)
                     // Mapparts and coordinates are not loadable, because they are not shared via mapcontrol so far.
-                    ? DataTypes.NotInitially :
-                    DataTypes.AlwaysEnabled | DataTypes.IsLayer;
+                    ? DataTypes.OnlyQvNotEr :
+                    DataTypes.None;
                 // The lambda captures this loop's markex, so each menu item toggles its own mark.
                 PopupMenuCheckCommand checkCommand = new PopupMenuCheckCommand((s, e) => ToggleMore(markex, mapcontrol))
                 {

@@ -722,12 +722,12 @@ namespace BelviVo.UI.Maps
 
 		private void Layers_Click(object sender, EventArgs e)
 		{
-			MoreLayer.ShowLayers(sender as Control, this._mapControlQvm3);
+			MoreLayer.GetPopup(sender as Control, this._mapControlQvm3);
 		}
 
 		private void More_Click(object sender, EventArgs e)
 		{
-			MoreLayer.ShowMore(sender as Control, this._mapControlQvm3);
+			MoreLayer.GetPopupInternal(sender as Control, this._mapControlQvm3);
 		}
 
 		private void Globe3D_Changed(bool isChecked)

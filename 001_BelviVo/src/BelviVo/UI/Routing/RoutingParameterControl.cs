@@ -81,7 +81,7 @@ namespace BelviVo.UI.Routing
             else
             {
                 if (blank)
-                    _pickEngine.Values = new List<Profile>() { new Profile(OptionFlags.Router) };
+                    _pickEngine.Values = new List<Profile>() { new Profile(OptionFlags.EngineNone) };
                 else
                     _pickEngine.Values = QvxApp.OemConfig.RoutingProfiles;
             }
@@ -359,7 +359,7 @@ namespace BelviVo.UI.Routing
 
                 try
                 {
-                    if ((_p.Engine == OptionFlags.None))
+                    if ((_p.Engine == OptionFlags.NoFlags))
                         _pickEngine.SelectedItem = null;
                     else
                     {
@@ -413,7 +413,7 @@ namespace BelviVo.UI.Routing
                     return;
 
 
-                if (engine.Engine == OptionFlags.Qmr)
+                if (engine.Engine == OptionFlags.EngineOnroadQMR)
                     CheckRouterDBFile();
 
                 _pickRoutingfile.ValueLabels = RouterDbFactory.GetNames(engine.Engine);
@@ -427,7 +427,7 @@ namespace BelviVo.UI.Routing
                 var n = !string.IsNullOrEmpty(_p.RouterDb) ? _p.RouterDb : (!string.IsNullOrEmpty(lastrdb) ? lastrdb : "");
                 if (!_pickRoutingfile.SelectItemOrFirstIfnotExists(n))
                 {
-                    _p.RouterDb = RouterDbFactory.FindFile(_p.RouterDb, OptionFlags.Qmr, "");
+                    _p.RouterDb = RouterDbFactory.FindFile(_p.RouterDb, OptionFlags.EngineOnroadQMR, "");
                     if (!_pickRoutingfile.SelectItemOrFirstIfnotExists(_p.RouterDb))
                         _pickRoutingfile.SelectedItem = null;
                 }
