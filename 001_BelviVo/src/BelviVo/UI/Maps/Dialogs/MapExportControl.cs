@@ -14,6 +14,7 @@ using BelviVo.UI.Maps;
 using SylaNor.Maps;
 using SylaNor.Maps.Export;
 using SylaNor.Maps.Source;
+using VersionFeatures = kG.Feature;
 
 namespace BelviVo.UI.Maps.Dialogs
 {
@@ -46,7 +47,7 @@ namespace BelviVo.UI.Maps.Dialogs
         {
             _mapControl.OnContentChanged -= MapChanged;
 
-            QvxApp.CommandManager.DeactivateNewCommand(this);
+            QvxApp.CommandManager.RemoveUpdater(this);
             // Removes the preview marks added in Start, so the temporary export outline does not
             // stay in the map after the panel closes.
             var d=_mapControl.Layer.GetDrawing(_parameter.PreviewDrawing);
@@ -75,7 +76,7 @@ namespace BelviVo.UI.Maps.Dialogs
 			// second concurrent update.
 			_mapControl.OnContentChanged += MapChanged;
 					
-			QvxApp.CommandManager.ActivateNewCommand(this);
+			QvxApp.CommandManager.AddUpdater(this);
         }
        
         public MapExportControl(IMapControlQvm3 mapControlQvm3, MapExportParameter parameter)
@@ -88,7 +89,7 @@ namespace BelviVo.UI.Maps.Dialogs
 
 			// The preview drawing is marked Dont_Save and placed on a high layer number, so it
 			// draws above the user's content and is never written to the map file.
-			_parameter.PreviewDrawing = new DrawingEx(new Drawing() { Name = EnumsConsts.InternalLayer.Tmp_Export.ToString(), Flags = (long)EnumsConsts.DrawingFlags.Dont_Save, Layer = 10001 }, null);
+			_parameter.PreviewDrawing = new DrawingEx(new Drawing() { Name = EnumsConsts.InternalLayer.Tmp_Export.ToString(), Flags = (int)EnumsConsts.DrawingFlags.Dont_Save, Layer = 10001 }, null);
 
             var toprinter = _parameter.Format == MapExportFormat.Printer;
 	        var text = LanraVia.Localization.AppResources.Start + " " + (toprinter ? LanraVia.Localization.AppResources.TextPrint : LanraVia.Localization.AppResources.MapExport);
@@ -123,7 +124,7 @@ namespace BelviVo.UI.Maps.Dialogs
 					// so it must not raise OnNewValue, or the click would hit null.
 					btnRefresh.PerformClick();
 				};
-				where.SetValue(_parameter.What);
+				where.SelectValue(_parameter.What);
 
 				btnRefresh = new Button()
 	            {
@@ -200,7 +201,7 @@ namespace BelviVo.UI.Maps.Dialogs
 	                    10000000
                     }
                 };
-                printscalepicker.SetValue(_parameter.PrintRealMapScale);
+                printscalepicker.SelectValue(_parameter.PrintRealMapScale);
 
 				printscalepicker.OnNewValue += async v =>
                 {
@@ -217,7 +218,7 @@ namespace BelviVo.UI.Maps.Dialogs
                     100, 75, 50,25,10,5
                 }
                 };
-                exportscalepicker.SetValue(_parameter.ExportScalePercent);
+                exportscalepicker.SelectValue(_parameter.ExportScalePercent);
                 exportscalepicker.OnNewValue += async v =>
                 {
                     this._parameter.ExportScalePercent = exportscalepicker.SelectedItem;
@@ -272,7 +273,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				var formatpicker = new OptionPicker<MapExportFormat>(LanraVia.Localization.AppResources.Format, 45, 0, 0);
 
 				List<MapExportFormat> lres;
-				if (QvxApp.ActualVersion.HasFeature(VersionFeatures.MapExport))
+				if (QvxApp.ActualVersion.tBxI(VersionFeatures.MapExport))
                     lres = new List<MapExportFormat>()
 					{
                         MapExportFormat.Raster_Png_32,
@@ -281,7 +282,7 @@ namespace BelviVo.UI.Maps.Dialogs
 						MapExportFormat.Raster_Cyterix,
 						MapExportFormat.Printer
 					};
-				else if (QvxApp.ActualVersion.HasFeature(VersionFeatures.Print))
+				else if (QvxApp.ActualVersion.tBxI(VersionFeatures.Print))
 					lres = new List<MapExportFormat>()
 					{
 						MapExportFormat.Printer
@@ -399,7 +400,7 @@ namespace BelviVo.UI.Maps.Dialogs
 
         private bool Thread_CanExport()
         {
-	        return this._exportProgress.IsWorking();
+	        return this._exportProgress.IsRunning;
         }
 
         async void OnStart(Object a, EventArgs b)
@@ -468,7 +469,7 @@ namespace BelviVo.UI.Maps.Dialogs
 					_image.Image=null;
 					if (this._parameter.Prepare.TestImage!=null)
 					{
-						var b = BelviVo.ImageHelper.Helper_ImportImageToBitmap(this._parameter.Prepare.TestImage.ToByteArray());
+						var b = EtoHelper.ImageSmallFromImageBytes(this._parameter.Prepare.TestImage.ToByteArray(), null, 0);
 						_image.Image = b;
 					}
 				
