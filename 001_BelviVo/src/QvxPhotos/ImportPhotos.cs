@@ -244,7 +244,7 @@ namespace QvxPhotos
                 }
                 else if(newdb!=null)
                 {
-                    await QvxApp.ConnectionManager.ReloadConnectionsAsync();
+                    await QvxApp.ConnectionManager.RefreshRootAsync();
                     await QvxApp.XplorerManager.LoadConnectionAsync(newdb);
                 }
 

@@ -95,7 +95,7 @@ namespace kG {
                 }
 
                 // Runs only when a standard database file was created now.
-                if (new_file_created) BelviVo.QvxApp.ConnectionManager?.Y1A();
+                if (new_file_created) BelviVo.QvxApp.ConnectionManager?.RefreshRootAsync();
             }
 
             return vm;

@@ -50,7 +50,7 @@ namespace BelviVo.UI
             if (string.IsNullOrEmpty(_lastChoice))
             { _lastChoice = values[0]; }
             var opt = new OptionPicker<string>("Try options!");
-            opt.Values = values; opt.InitThis(_lastChoice); opt.OnNewValue += (s) =>
+            opt.Values = values; opt.SelectValue(_lastChoice); opt.OnNewValue += (s) =>
             {
                 _lastChoice = s;
                 // Branches compare against list positions, so reordering values changes which

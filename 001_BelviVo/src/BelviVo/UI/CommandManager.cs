@@ -260,7 +260,7 @@ namespace BelviVo.UI
       };
       DeleteCommand = new StatusButtonEx((sender, e) => this.executeDelete(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.AppBarDeleteButtonText + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.AppBarDeleteButtonText + AppResources.More,
         Shortcut = Keys.Delete,
         Image = IconFactory.GetWindowIcon("delete.png"),
         ToolbarGroup = "edit",
@@ -268,7 +268,7 @@ namespace BelviVo.UI
       };
       RenameCommand = new StatusButtonEx((sender, e) => this.executeRename(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.RenameText + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.RenameText + AppResources.More,
         ToolbarGroup = "edit",
         Allowed = kG.Feature.WriteableDbs
       };
@@ -288,7 +288,7 @@ namespace BelviVo.UI
 
       TrashbinCommand = new StatusButtonEx((sender, e) => this.executeTrashbin(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.TextTrashbin + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.TextTrashbin + AppResources.More,
         Image = IconFactory.GetWindowIcon("trashbin.png"),
         ToolbarGroup = "xplorer",
         Allowed = kG.Feature.WriteableDbs
@@ -364,7 +364,7 @@ namespace BelviVo.UI
         Text = AppResources.TextPhotoImport,
         Enabled = false,
         Image = IconFactory.GetWindowIcon("photo-add.256.png"),
-        ToolbarGroup = AppBarPageGroup.Photo,
+        ToolbarGroup = "photo",
         Allowed = kG.Feature.QvPhoto
       };
 
@@ -378,7 +378,7 @@ namespace BelviVo.UI
       };
       PrintListCommand = new StatusButtonEx((sender, e) => this.executePrintList(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.TextPrintLists + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.TextPrintLists + AppResources.More,
         Enabled = false,
         Image = IconFactory.GetWindowIcon("printer.icon.png"),
         ToolbarGroup = "print",
@@ -386,7 +386,7 @@ namespace BelviVo.UI
       };
       SendCommand = new StatusButtonEx((sender, e) => this.executeSendToDevice(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.TextSend + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.TextSend + AppResources.More,
         Enabled = false,
         Image = IconFactory.GetWindowIcon("send.icon.png"),
         ToolbarGroup = "export",
@@ -618,7 +618,7 @@ namespace BelviVo.UI
     {
       try
       {
-        FileSystem.ShowInFileBrowser(path);
+        FileSystem.ShowInFileViewer(path);
       }
       catch (Exception ex)
       {
@@ -660,7 +660,7 @@ namespace BelviVo.UI
       {
         if (Selection.Datatype == EnumsConsts.eDatatypes.WaypointCategory && !DemTools.IsDem(Selection.First().Mark))
         {
-          await ShowInMap.DEM(Selection);
+          await ShowInMap.bNn(Selection);
         }
         else
         {

@@ -46,19 +46,19 @@ namespace BelviVo.UI
             // Whole sample counts from 0 to 8. A change is saved but needs a restart, so no render
             // action is queued.
             numMultipassSamples = new NumericStepper() { Increment = 1, MinValue = 0, MaxValue = 8 };
-            var multipasssamplesrow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13213], Width = w }, numMultipassSamples);
+            var multipasssamplesrow = StandardLayouts.StdLayoutV(new Label() { Text = StringTable.Get(13213), Width = w }, numMultipassSamples);
 
             // The labels and Values lists pair by index, so Low maps to -2, Med to -1, Normal to 0
             // and High to 1. Both lists must keep the same length and order. The picked value is
             // stored as LevelOffset.
             tileresolutionpicker = new OptionPicker<int>(AppResources.TextTileResolutionLevel, w, 0)
             {
-                ValueLabels = new List<string>() { AppResources.TextLow, AppResources.TracklogResolutionMed, AppResources.TextNormal, AppResources.TextHigh + KeyBy[13221] },
+                ValueLabels = new List<string>() { AppResources.TextLow, AppResources.TracklogResolutionMed, AppResources.TextNormal, AppResources.TextHigh + StringTable.Get(13221) },
                 Values = new List<int>() { -2, -1, 0, 1 }
             };
 
             GroupBox mapgroup = new GroupBox() {
-                Text = KeyBy[13233],
+                Text = StringTable.Get(13233),
                 Content = StandardLayouts.StdLayoutVLRStd(new object[]{
                 tileresolutionpicker, scalefactorrow, multipasssamplesrow,3
             })
@@ -67,34 +67,34 @@ namespace BelviVo.UI
             // The increment equals the minimum, so the reachable sizes are multiples of 128 from
             // 128 to 1024: 128, 256, 384 … 1024.
             numTextureSize = new NumericStepper() { Increment = 128, MinValue = 128, MaxValue = 1024 };
-            var texturesizerow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13251], Width = w }, numTextureSize);
+            var texturesizerow = StandardLayouts.StdLayoutV(new Label() { Text = StringTable.Get(13251), Width = w }, numTextureSize);
 
             numTileSegments = new NumericStepper() { Increment = 1, MinValue = 4, MaxValue = 32 };
-            var tilesegmentsrow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13277], Width = w }, numTileSegments);
+            var tilesegmentsrow = StandardLayouts.StdLayoutV(new Label() { Text = StringTable.Get(13277), Width = w }, numTileSegments);
 
             var qualitygroup = new GroupBox() {
-                Text = KeyBy[13317],
+                Text = StringTable.Get(13317),
                 Content = StandardLayouts.StdLayoutVLRStd(new object[]{
                 chkQuality, texturesizerow,
                 3
             })
             };
 
-            chkDebugRects = new CheckBox() { Text = KeyBy[13329] };
-            chkDebugShader150 = new CheckBox() { Text = KeyBy[13381] };
-            chkDebugNoTileupdate = new CheckBox() { Text = KeyBy[13443] };
-            chkDebugNoLevelChange = new CheckBox() { Text = KeyBy[13491] };
-            chkDebugLightshader = new CheckBox() { Text = KeyBy[13529] };
-            chkQuality = new CheckBox() { Text = KeyBy[13573] };
-            chkNoRtreeCheck = new CheckBox() { Text = KeyBy[13621] };
+            chkDebugRects = new CheckBox() { Text = StringTable.Get(13329) };
+            chkDebugShader150 = new CheckBox() { Text = StringTable.Get(13381) };
+            chkDebugNoTileupdate = new CheckBox() { Text = StringTable.Get(13443) };
+            chkDebugNoLevelChange = new CheckBox() { Text = StringTable.Get(13491) };
+            chkDebugLightshader = new CheckBox() { Text = StringTable.Get(13529) };
+            chkQuality = new CheckBox() { Text = StringTable.Get(13573) };
+            chkNoRtreeCheck = new CheckBox() { Text = StringTable.Get(13621) };
 
 
             // The job count ranges from 1 to 16, so the stored limit is never below one job.
             numMaxJobs = new NumericStepper() { Increment = 1, MinValue = 1, MaxValue = 16 };
-            var maxjobsrow = StandardLayouts.StdLayoutV(new Label() { Text = KeyBy[13679], Width = w }, numMaxJobs);
+            var maxjobsrow = StandardLayouts.StdLayoutV(new Label() { Text = StringTable.Get(13679), Width = w }, numMaxJobs);
 
             var debuggroup = new GroupBox() {
-                Text = KeyBy[13715],
+                Text = StringTable.Get(13715),
                 Visible = true,
                 Content = StandardLayouts.StdLayoutVLRStd(new object[]{
                 chkDebugNoTileupdate, chkDebugRects, chkDebugNoLevelChange,chkNoRtreeCheck,
@@ -113,12 +113,12 @@ namespace BelviVo.UI
 
             // The elevation settings build their own UI and call back through DemSettingsChanged
             // on each change.
-            var demsettings = QvxApp.Settings.Maps.Dem.CreateUI(DemSettingsChanged);
+            var demsettings = QvxApp.Settings.Maps.Dem.CreateGroupBox(DemSettingsChanged);
 
             UpdateFromSettings();
 
             return StandardLayouts.StdLayoutVLRStd(new object[]{
-                StandardLayouts.GArea(KeyBy[13789],0),
+                StandardLayouts.GArea(StringTable.Get(13789),0),
                 mapgroup, 
                 debuggroup,
                 demsettings
@@ -137,7 +137,7 @@ namespace BelviVo.UI
             chkQuality.Checked = QvxApp.Settings.Maps.TextureQualityLinear;
             numTextureSize.Value = QvxApp.Settings.Maps.TextureSizeOld;
             numScaleFactor.Value = QvxApp.Settings.Maps.UserScaleFactor;
-            tileresolutionpicker.SelectedValue = QvxApp.Settings.Maps.LevelOffset;
+            tileresolutionpicker.SelectedItem = QvxApp.Settings.Maps.LevelOffset;
             numMaxJobs.Value = QvxApp.Settings.Maps.MaxConcurrentTileJobs;
             numMultipassSamples.Value = QvxApp.Settings.Maps.MultipassSamples;
             chkDebugLightshader.Checked = QvxApp.Settings.Maps.TextureLightShader;
@@ -242,7 +242,7 @@ namespace BelviVo.UI
             QvxApp.Settings.Maps.UseShader150 = chkDebugShader150.Checked.Value;
             // The notice is shown only for the first change on this panel. The setting itself is
             // saved every time.
-            if (!restartmessage1) Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, KeyBy[13843]));
+            if (!restartmessage1) Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, StringTable.Get(13843)));
             restartmessage1 = true;
         }
 
@@ -250,7 +250,7 @@ namespace BelviVo.UI
         {
             QvxApp.Settings.Maps.MultipassSamples = (int)numMultipassSamples.Value;
             
-            if (!restartmessage2) Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting,KeyBy[13913]));
+            if (!restartmessage2) Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting,StringTable.Get(13913)));
             restartmessage2 = true;
         }
     }

@@ -97,7 +97,7 @@ namespace BelviVo.UI.DragDrop
                   // Holding Alt turns the default move into a copy.
                   var copyDrag = e.Modifiers.HasFlag(Keys.Alt);
 
-                  var xxx = e.Data.Uris?.Select(u => u.IsFile ? FileSystem.GetLocalPath(u.OriginalString) : u.OriginalString + " " + u.Host).ToArray();
+                  var xxx = e.Data.Uris?.Select(u => u.IsFile ? FileSystem.GetFilePathFromUrl(u.OriginalString) : u.OriginalString + " " + u.Host).ToArray();
 
                   action = DragDropManager.GetDropAction(dragdropcontrol, xxx, copyDrag ? LanraVia.DragDrop.DropAction.Copy : LanraVia.DragDrop.DropAction.Move, f, out insertindex);
 

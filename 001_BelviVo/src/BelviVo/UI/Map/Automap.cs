@@ -83,7 +83,7 @@ namespace BelviVo.UI.Map
             {
                 if (mapex?.Viewmodel != null)
                 {
-                    List<ViewModel> viewmodals = await QvxApp.ConnectionManager.H1k(QvxApp.Settings.Search.AutoMapWhere, mapex.Viewmodel);
+                    List<ViewModel> viewmodals = await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(QvxApp.Settings.Search.AutoMapWhere, mapex.Viewmodel);
                     // When searching by category, results are restricted to the current map's
                     // category; otherwise no query filter is applied.
                     string q = QvxApp.Settings.Search.AutoMapWhere != SearchParameter.eWhere.Category ? "" : "Idcat=" + mapex.Mark.IdCat.ToString();
@@ -93,8 +93,8 @@ namespace BelviVo.UI.Map
                         "",   // keyword
                         q,    // query
                         containspoint,
-                        eSearchInWhichDbs.this_vm_only,
-                        eSearchDbFieldsFlags.wal,
+                        eSearchInWhichDbs.Maps,
+                        eSearchDbFieldsFlags.SqlWhere,
                         null /*locationArea*/, 0 /*maxresults*/);
 
                     SearchResults result = await mps.AsyncSearchAllJobs(QvxApp.MainWindow.ReportStatus);
@@ -102,7 +102,7 @@ namespace BelviVo.UI.Map
                     {
                         // The step logic relies on this sort: lower index means larger scale,
                         // higher index smaller scale.
-                        SearchTools.SortResult(result, eSortResult.SelectedBrowserSorting);
+                        SearchTools.SortResult(result, eSortResult.Scale);
                         IMarkEx indexitem = result.Marks.Find(m => m.IsSame(mapex));
                         if (indexitem != null)
                         {

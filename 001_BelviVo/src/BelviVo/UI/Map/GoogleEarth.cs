@@ -13,6 +13,7 @@ using LanraVia.Localization;
 using LanraVia.Maps;
 using LanraVia.Xml;
 using BelviVo.UI.Icons;
+using Resources = QvLoc.Resources;
 
 namespace BelviVo.UI.Map
 {
@@ -31,21 +32,21 @@ namespace BelviVo.UI.Map
             ExportCursor = new StatusButtonEx(this.ExportCursorOnClick)
             {
                 ToolTip = Resources.Resources7.r0400 + "Google Earth...",
-                Image = IconFactory.LoadIcon("Googleearth.png", cacheIndex: 2),
+                Image = IconFactory.GetWindowIcon("Googleearth.png"),
                 ToolbarGroup = "Export",
                 Shortcut = Keys.Control | Keys.Shift | Keys.G
             };
             ExportMarks = new StatusButtonEx(this.ExportMarksOnClick)
             {
                 ToolTip = Resources.Resources7.r1549,
-                Image = IconFactory.LoadIcon(@"Googleearth marks.png", cacheIndex: 2),
+                Image = IconFactory.GetWindowIcon(@"Googleearth marks.png"),
                 ToolbarGroup = "Export",
                 Shortcut = Keys.Control | Keys.Shift | Keys.J
             };
             ImportView = new StatusButtonEx(this.ImportViewOnClick)
             {
                 ToolTip = Resources.Resources7.r0542,
-                Image = IconFactory.LoadIcon("import view marks.png", cacheIndex: 2),
+                Image = IconFactory.GetWindowIcon("import view marks.png"),
                 ToolbarGroup = "Export",
                 Shortcut = Keys.Control | Keys.Shift | Keys.H
             };
@@ -56,7 +57,7 @@ namespace BelviVo.UI.Map
         /// </summary>
         private async void ExportCursorOnClick(object sender, EventArgs e)
         {
-            var wp = this._mapControl.CursorLocation.ToWp();
+            var wp = this._mapControl.CursorLocation.ToWp(AppResources.Cursorlocation);
             // The cursor position is wrapped in a new one-mark selection so it goes through the
             // same KML export path as the loaded marks.
             Export(new Selection(DbHelper.NewMarkEx(wp)));
@@ -115,7 +116,7 @@ namespace BelviVo.UI.Map
             {
                 // Every failure, from writing the KML or from launching the viewer, ends here. The
                 // user is asked whether to open the help page, and Yes is the default.
-                if (Helper.AskYesNo("export error: " + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + AppResources.HelpPageTitle + "?", defaultButton: MessageBoxDefaultButton.Yes))
+                if (Helper.AskYesNo("export error: " + Environment.NewLine + Environment.NewLine + ex.Message + Environment.NewLine + Environment.NewLine + AppResources.HelpPageTitle + "?", defaultanswer: MessageBoxDefaultButton.Yes))
                     Helper.WikiPageBrowse("googleearth");
             }
         }

@@ -120,7 +120,7 @@ namespace BelviVo.UI.Maps
         /// </summary>
         public void NotifyTitleChanged()
         {
-            ProjectManagerControl.Instance?.BuildMapTitles();
+            ProjectManagerControl.Instance?.RefreshDisplay();
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace BelviVo.UI.Maps
         /// </summary>
         public void InMapManadgerUiSymbolWasChanged()
         {
-            ProjectManagerControl.Instance?.UpdateSymbols();
+            ProjectManagerControl.Instance?.TreeReload();
         }
 
         public void ShowMapContextMenu(MapControlWithToolbar mapcontrol, Control control)
@@ -287,7 +287,7 @@ namespace BelviVo.UI.Maps
         {
             try
             {
-                ProjectManagerControl.Instance?.SetProgressBarVisible(true);
+                ProjectManagerControl.Instance?.Suspend(true);
                 var mapwindowsIds = projectex.GetMapwindows();
                 foreach (var mapwindow in mapwindowsIds)
                 {
@@ -368,7 +368,7 @@ namespace BelviVo.UI.Maps
             {
                 // The progress bar is hidden on every path, including the early return and
                 // swallowed exceptions.
-                ProjectManagerControl.Instance?.SetProgressBarVisible(false);
+                ProjectManagerControl.Instance?.Suspend(false);
             }
         }
 

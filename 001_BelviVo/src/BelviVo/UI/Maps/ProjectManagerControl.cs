@@ -21,6 +21,8 @@ using MenuItem = Eto.Forms.MenuItem;
 using SeparatorMenuItem = Eto.Forms.SeparatorMenuItem;
 using static BelviVo.UI.Xplorer.PresenterExtensions;
 using static LanraVia.Db.EnumsConsts;
+using eToolbar = kG.Feature;
+using World = SylaNor.Maps.World;
 
 namespace BelviVo.UI.Maps
 {
@@ -188,7 +190,7 @@ namespace BelviVo.UI.Maps
           rootnode.Expanded = true;
         }
         if (this.HasFocus)
-          QvxApp.CommandManager.UpdateAfterChange(null, this, SelectionCreator.AppInterface);
+          QvxApp.CommandManager.UpdateAfterSelectionChanged(null, this, SelectionCreator.AppInterface);
         // Exceptions from assigning the data store are swallowed, so a failed refresh leaves the
         // previous tree shown.
         try
@@ -360,7 +362,7 @@ namespace BelviVo.UI.Maps
 
       _editSelectedInPmOnly = new CheckButtonEx(null, AppResources.PmDrawOnlySelected, Keys.None, "project_draw_selected", "check", eToolbar.None);
       var selectonlyinpm = new CheckButtonEx(b => { QvxApp.Settings.Maps.PMHighlightSelectedInMap = b; SetSelectionInMaps(_tree.Selection); }, AppResources.PmTextHighlightSelectedInMap, Keys.None, "project_highlight", "check", eToolbar.None);
-      selectonlyinpm.SetIsChecked(QvxApp.Settings.Maps.PMHighlightSelectedInMap);
+      selectonlyinpm.VQU(QvxApp.Settings.Maps.PMHighlightSelectedInMap);
       return new GroupedButtonToolbar(.85f, pmbutton, selectonlyinpm.Button, _editSelectedInPmOnly.Button,  _projectLabel=new Label() { Text="", VerticalAlignment = VerticalAlignment.Top});
     }
     /// <summary>
@@ -404,6 +406,14 @@ namespace BelviVo.UI.Maps
         Instance._projectLabel.Text = CurrentProject != null ? CurrentProject.Mark.Name + (Dirty ? "*" : "") : "";
       });
     }
+    /// <summary>
+    /// The hidden flags go with the project when it is saved; until then it counts as unsaved.
+    /// </summary>
+    internal void StoreMarkHiddenFlag()
+    {
+      Dirty = true;
+    }
+
     bool Dirty { 
       get => _dirty;
       set 
@@ -436,12 +446,12 @@ namespace BelviVo.UI.Maps
         if (!proj.IsSame(CurrentProject))
         {
           Action<Selection> ProjectEditorFinished = s => CurrentProject = s.MarkExFirstItem as ProjectEx;
-          proj.AssignDefaultViewmodelAndCat();
+          DefaultTables.AssignDefaultViewmodelAndCat(proj);
           QvxApp.XplorerManager.InfoDialogs.NewInfoDialog(proj, ProjectEditorFinished).Show(true, false);
           return;
         }
       }
-      proj.Save();
+      proj.Save(true);
       Dirty = false;
       await QvxApp.CommandManager.UpdateAfterChange(new Selection(CurrentProject), this, WhatsChanging.Nothing);
     }

@@ -73,7 +73,7 @@ namespace BelviVo.UI.Xplorer
                 Children.Clear();
                 // Connection entries are rebuilt together with the children so both reflect the
                 // same device list.
-                QvxApp.ConnectionManager.Clear(); _hasqvma = false;
+                QvxApp.ConnectionManager.RemoveGpsDbsItems(); _hasqvma = false;
 
                 foreach (ListPresenterGridItem i in lgp)
                 {
@@ -84,7 +84,7 @@ namespace BelviVo.UI.Xplorer
                         if (d.Gps.Capabilities.HasFlag(Capabilities.HasDb | Capabilities.HasLocation))
                         {
                             var cg = new GpsDbsGridItem(d);
-                            QvxApp.ConnectionManager.AddItem(cg);
+                            QvxApp.ConnectionManager.AddTreeItem(cg);
                             _hasqvma = true;
                         }
                         else

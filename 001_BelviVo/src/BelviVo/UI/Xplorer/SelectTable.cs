@@ -27,7 +27,7 @@ namespace BelviVo.UI.Xplorer
 			DialogEx dialog = null;
 			var treeItems = new TreeGridItemCollection();
 			TreeGridItem selectedItem = null;
-			var viewlist = await ConnectionManager.H1y(DatabaseFactory.StandardDb());
+			var viewlist = await QvxApp.ConnectionManager.FindConnectedDatabasesAsync(DatabaseFactory.StandardDb());
 			// Only views that have categories for the selection's data type get a parent node, so
 			// empty views never appear.
 			foreach (var view in viewlist)

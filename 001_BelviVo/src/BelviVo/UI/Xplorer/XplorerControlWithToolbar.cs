@@ -472,7 +472,7 @@ namespace BelviVo.UI.Xplorer
                     var isallowedwrite = Selection.IsWritable;
                     if (Selection.IsConnection)
                     {
-                        QvxApp.ConnectionManager.SetConnectedStatus(Selection.MarkExFirstItem);
+                        QvxApp.ConnectionManager.UpdateRemoveButton(Selection.MarkExFirstItem);
                     }
 
                     if (Selection.IsSingleFolder)

@@ -20,7 +20,7 @@ namespace SylaNor.Maps.Dems
             try
             {
                 reportprogress?.Invoke("Find localized Elevation files...", LanraVia.eReportStatus.Busy);
-                var dbs = await QvxApp.ConnectionManager.SearchInDatabases(SearchParameter.eWhere.MyFilesAndMylocation, null);
+                var dbs = await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(SearchParameter.eWhere.MyFilesAndMylocation, null);
                 
                 var s = new LanraVia.Portal.MultiSearch(null);
                 s.AddDatabaseSearch(dbs, "", null, null, LanraVia.Portal.eSearchInWhichDbs.MarksOnly, LanraVia.Portal.eSearchDbFieldsFlags.MenuData, null);

@@ -32,7 +32,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         {
             var alldevices = QvxApp.DeviceManager.GetProvidersForUpload(selection);
 
-            var connect = QvxApp.ConnectionManager.GetExternalDataProvider(selection);
+            var connect = QvxApp.ConnectionManager.GetUploadProviders(selection);
             alldevices.AddRange(connect);
 
             // Netdrop devices are only added when the feature is licensed, and each call runs a

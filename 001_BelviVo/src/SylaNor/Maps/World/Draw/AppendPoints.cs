@@ -120,7 +120,7 @@ namespace SylaNor.Maps.World.Draw
 
             _parent = objects.
                 Find(o => o.IsEditable() && (o is RouteEx || o is TrackEx || o is WaypointEx) &&
-                    ProjectManagerControl.IsNonPlanningProjectMark(o, o.Parent()));
+                    ProjectManagerControl.SelectableInPmUi(o, o.Parent()));
 
             return _parent != null;
         }

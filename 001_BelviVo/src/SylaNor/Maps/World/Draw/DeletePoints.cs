@@ -54,7 +54,7 @@ namespace SylaNor.Maps.World.Draw
             if (objects == null)
                 return false;
 
-            _deletableObject = objects.Find(o => o.IsEditable() && o.Mark is LanraVia.Db.IMarkPoint && BelviVo.UI.Maps.ProjectManagerControl.IsJobLoaded(o, o.Parent()));
+            _deletableObject = objects.Find(o => o.IsEditable() && o.Mark is LanraVia.Db.IMarkPoint && BelviVo.UI.Maps.ProjectManagerControl.SelectableInPmUi(o, o.Parent()));
 
             return _deletableObject != null;
         }

@@ -77,7 +77,7 @@ namespace SylaNor.Maps.World.Draw
 				{
 					if (o is TrackpointEx || o is RouteWaypointEx)
 					{
-						return ProjectManagerControl.IsSameType(o, o.Parent());
+						return ProjectManagerControl.SelectableInPmUi(o, o.Parent());
 					}
 				}
 

@@ -117,7 +117,7 @@ namespace SylaNor.Maps.World.Draw
 				{
 					if (o is RouteEx || o is TrackEx)
 					{
-						return ProjectManagerControl.IsSameType(o, o.Parent());
+						return ProjectManagerControl.SelectableInPmUi(o, o.Parent());
 					}
 				}
 

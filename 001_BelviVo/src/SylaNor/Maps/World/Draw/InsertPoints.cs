@@ -61,7 +61,7 @@ namespace SylaNor.Maps.World.Draw
             if (_movingObject != null)
                 return false;
 
-            _insertableObject = objects.Find(o => o.IsEditable() && LanraVia.Maps.MouseHit.HasLineIdx(o.MouseHit) && BelviVo.UI.Maps.ProjectManagerControl.IsJobLoaded(o, o.Parent() ));
+            _insertableObject = objects.Find(o => o.IsEditable() && LanraVia.Maps.MouseHit.HasLineIdx(o.MouseHit) && BelviVo.UI.Maps.ProjectManagerControl.SelectableInPmUi(o, o.Parent() ));
 
             return _insertableObject != null;
         }

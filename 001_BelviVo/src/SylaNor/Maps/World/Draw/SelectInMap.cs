@@ -159,7 +159,7 @@ namespace SylaNor.Maps.World.Draw
                                 // Only the first visible, unhidden track whose bounding box
                                 // touches the area is examined; if it holds no points inside the
                                 // area, the search moves to routes, not to other tracks.
-                                var tr = QvxApp.MapsManager.Active._mapControlQvm3.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Where(t => ProjectManagerControl.IsVisible(t)).Where(t => t.BoundingBox.IsIntersecting(area)).Where(t => t.Hidden == false).FirstOrDefault();
+                                var tr = QvxApp.MapsManager.Active._mapControlQvm3.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Where(t => ProjectManagerControl.SelectableInPmUi(t)).Where(t => t.BoundingBox.IsIntersecting(area)).Where(t => t.Hidden == false).FirstOrDefault();
                                 if (tr != null)
                                 {
 
@@ -187,7 +187,7 @@ namespace SylaNor.Maps.World.Draw
                                 // As with tracks, only the first matching route is examined; its
                                 // bounding box may intersect while none of its waypoints lie
                                 // inside.
-                                var rt = QvxApp.MapsManager.Active._mapControlQvm3.GetLoadedMarks(EnumsConsts.eDatatypes.Route).Where(r => ProjectManagerControl.IsVisible(r)).Where(r => r.BoundingBox.IsIntersecting(area)).Where(t => t.Hidden == false).FirstOrDefault();
+                                var rt = QvxApp.MapsManager.Active._mapControlQvm3.GetLoadedMarks(EnumsConsts.eDatatypes.Route).Where(r => ProjectManagerControl.SelectableInPmUi(r)).Where(r => r.BoundingBox.IsIntersecting(area)).Where(t => t.Hidden == false).FirstOrDefault();
                                 if (rt != null)
                                 {
                                     var rws = (rt as RouteEx).RWPs.Where(r => area.IsPointIn(r.Coordinate)).Select(r => new RouteWaypointEx(r, rt as RouteEx));
