@@ -3300,6 +3300,12 @@ namespace LanraVia.Localization {
             }
         }
         
+        public static string Undo {
+            get {
+                return ResourceManager.GetString("Undo", resourceCulture);
+            }
+        }
+        
         public static string UnitsDays {
             get {
                 return ResourceManager.GetString("UnitsDays", resourceCulture);

@@ -21,7 +21,7 @@ namespace BelviVo.UI
 			}
 			set
 			{
-				Value = Coordinatesystems.ToStringCoo(value);
+				Text = Coordinatesystems.ToStringCoo(value);
 			}
 		}
 

@@ -116,7 +116,7 @@ namespace BelviVo.UI
     /// Tab page whose content is built by CreateContentFunc on first load and which is disabled and
     /// marked when the licence does not allow it.
     /// </summary>
-    public class LazyTabPage : TabPage, kG.IFeatureFlags
+    public class LazyTabPage : TabPage, kG.IFeatureFlags, kG.kJm
     {
         internal int _index { get; set; }
         bool _ok;
@@ -189,7 +189,7 @@ namespace BelviVo.UI
             {
                 Allowed = value;
                 SetAllowed(QvxApp.ActualVersion);
-                companydata.CountryList.SetEnabled(this);
+                kG.qJp.nEs(this);
             }
         }
 
@@ -203,7 +203,7 @@ namespace BelviVo.UI
                 Content.Enabled = _ok;
             // Adds the not-available prefix to the title when disallowed and removes it when
             // allowed.
-            Text = Text?.TogglePrefix(LicenseChecks.NotAvailble, !_ok);
+            Text = Text?.TogglePrefix(Helper._NoEntrySign, !_ok);
         }
     }
 

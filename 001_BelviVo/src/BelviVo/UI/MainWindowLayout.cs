@@ -57,7 +57,7 @@ namespace BelviVo.UI
     {
       // The preview starts at the current button image size; it only changes size when the picker
       // changes.
-      Button previewbutton = new Button() {Size = EtoHelper.ButtomImageSize, Image = IconFactory.Get("x.png", 0, 2)};
+      Button previewbutton = new Button() {Size = EtoHelper.ButtomImageSize, Image = IconFactory.GetToolbarIcon("x.png", 0, 2)};
       // Captured by the lambda, so the restart notice appears at most once for each control built
       // here.
       bool restartmessage = false;
@@ -68,10 +68,10 @@ namespace BelviVo.UI
          // for the button border. Example: 32 at a factor of 1.5 gives 52.
          previewbutton.Size = new Eto.Drawing.Size((int) ((int) v * EtoHelper.ScreenDpiFactor + 4f), (int)((int)v * EtoHelper.ScreenDpiFactor + 4f));
          if (!restartmessage)
-         Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, StaticSettings.ToolbarButtonSizeTag));
+         Helper.ShowMessageBox(string.Format(AppResources.PleaseRestartAppSetting, nameof(ToolbarButtonImageSize)));
          restartmessage = true;
        };
-      var pickerbuttonsize = new PickerSettingControl<int>(AppResources.SizeToolbarButtons, this, StaticSettings.ToolbarButtonSizeTag,
+      var pickerbuttonsize = new PickerSettingControl<int>(AppResources.SizeToolbarButtons, this, nameof(ToolbarButtonImageSize),
         new List<int>() { 16, 20, 26, 32 },
         new List<String>() { AppResources.SizeSmall, AppResources.SizeNormal, AppResources.SizeLarge, AppResources.SizeExtraLarge }
         ,  0, // Value to use if nothing else was set by user.

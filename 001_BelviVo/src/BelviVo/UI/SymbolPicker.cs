@@ -75,7 +75,7 @@ namespace BelviVo.UI
 				// The multi-value marker and an empty value both leave the button without an
 				// image, so its previous size is kept.
 				_symbolButton.Image = (value == _multi || string.IsNullOrEmpty(value)) ? null : 
-					StyleFactory.GetBitmap(new MarkStyle { Symbol = value, Flagstyle = FlagStyle.Right }, 0);
+					StyleFactory.GetBitmap(new MarkStyle { Symbol = value, Flagstyle = (int)EnumsConsts.eFlagsStyle.UseBitmapColors }, 0);
 
 				if (_symbolButton.Image != null) // Adjust image button size according to the symbol aspect ratio
 				{
@@ -180,7 +180,7 @@ namespace BelviVo.UI
 
 		private void ImportIcons()
 		{
-			List<string> filenames = OpenFileDialogEx.Show(FileDialogPurpose.ImportIcons, AppResources.TextImportNewSymbolInAmen, null, this);
+			List<string> filenames = OpenFileDialogEx.GetOpenFilenames(FileDialogPurpose.ImportIcons, AppResources.TextImportNewSymbolInAmen, null, this);
 
 			if (filenames != null)
 			{
@@ -225,7 +225,7 @@ namespace BelviVo.UI
 
 			symbolsetoptions = new Button
 			{
-				Image = IconFactory.GetResourceImage("MapCreator.folder-import-2.png", 0, 2),
+				Image = IconFactory.GetWindowIcon("MapCreator.folder-import-2.png"),
 				Size = EtoHelper.ButtomImageSize
 			};
 			symbolsetoptions.Click += (s1, e1) =>

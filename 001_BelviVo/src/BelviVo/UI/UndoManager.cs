@@ -144,10 +144,10 @@ namespace BelviVo.UI
         {
             this.UndoCommand = new StatusButtonEx(Undo)
             {
-                Text = Localizations.Localizer.PUndo.Text,
+                Text = LanraVia.Localization.AppResources.Undo,
                 Shortcut = CommandManager.ControlKey | Keys.Z,
                 Image = IconFactory.GetToolbarIcon("Undo24", 0, 2),
-                ToolbarGroup = Localizations.Localizer.HeaderEdit,
+                ToolbarGroup = "edit",
                 Enabled = false,
                 Allowed = kG.Feature.WriteableDbs,
             };

@@ -588,7 +588,7 @@ namespace BelviVo.UI.Maps
 		{
 			// Without the licence feature, dropped files are refused before their content is
 			// checked.
-			bool notAllowed = !QvxApp.ActualVersion.IsAllowed(LicenseFeatures.PM);
+			bool notAllowed = !QvxApp.ActualVersion.tBxI(LicenseFeatures.PM);
 			DropAction result;
 			if (notAllowed)
 			{

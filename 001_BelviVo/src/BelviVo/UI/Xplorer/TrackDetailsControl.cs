@@ -41,7 +41,7 @@ namespace BelviVo.UI.Xplorer
                 _recalcButton = new Button()
                 {
                     ToolTip = LanraVia.Localization.AppResources.TextRefresh,
-                    Image = IconFactory.Get("refresh", false, 16),
+                    Image = IconFactory.GetToolbarIcon("refresh", 16),
                     Size = EtoHelper.ButtomImageSize,
                     Style = "DontUndo"
                 };
