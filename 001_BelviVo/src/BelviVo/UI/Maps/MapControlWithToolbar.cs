@@ -588,7 +588,7 @@ namespace BelviVo.UI.Maps
 		{
 			// Without the licence feature, dropped files are refused before their content is
 			// checked.
-			bool notAllowed = !QvxApp.ActualVersion.tBxI(kG.Feature.PM);
+			bool notAllowed = !QvxApp.ActualVersion.tBxI(LicenseFeatures.PM);
 			DropAction result;
 			if (notAllowed)
 			{
@@ -722,12 +722,12 @@ namespace BelviVo.UI.Maps
 
 		private void Layers_Click(object sender, EventArgs e)
 		{
-			MoreLayer.ShowLayers(sender as Control, this._mapControlQvm3);
+			MoreLayer.GetPopup(sender as Control, this._mapControlQvm3);
 		}
 
 		private void More_Click(object sender, EventArgs e)
 		{
-			MoreLayer.ShowMore(sender as Control, this._mapControlQvm3);
+			MoreLayer.GetPopupInternal(sender as Control, this._mapControlQvm3);
 		}
 
 		private void Globe3D_Changed(bool isChecked)
@@ -747,7 +747,7 @@ namespace BelviVo.UI.Maps
 		private async void Automap_Click(object sender, EventArgs e)
 		{
 			QvxApp.MapsManager.Active = this;
-			await BelviVo.UI.Map.Automap.Open(BelviVo.UI.Map.Automap.WhatMap.All);
+			await BelviVo.UI.Map.Automap.VyE(BelviVo.UI.Map.Automap.WhatMap.All);
 		}
 
 		private void SetCursorAllMaps_Click(object sender, EventArgs e)
