@@ -14,7 +14,7 @@ namespace kG
     /// Renderer for one map layer. It is disposable and also raises Disposed, so holders can drop
     /// their reference when another owner disposes it.
     /// </summary>
-    public interface IMapRenderer : System.IDisposable
+    public interface IMapRenderer : System.IDisposable, ScreenProjector
     {
         event System.EventHandler Disposed;
         System.Threading.Tasks.Task UpdateMarksAsync(object sender, System.Collections.Generic.List<LanraVia.Db.IMarkEx> marks);

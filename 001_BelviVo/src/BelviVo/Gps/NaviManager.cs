@@ -187,7 +187,7 @@ namespace BelviVo.Gps
             }
             // Going back is refused when there are no waypoints or when the last waypoint is
             // within 100 m of the current position.
-            if (route.RWPs.Count == 0 || route.RWPs[route.RWPs.Count - 1].Coordinate.CalcDistanceMeter(_location) < 100)
+            if (route.RWPs.Count == 0 || Calculations.CalcDistanceMeter(route.RWPs[route.RWPs.Count - 1].Coordinate, _location) < 100)
             {
                 Helper.ShowMessageBox(AppResources.NaviBackStillAtStart);
                 return;

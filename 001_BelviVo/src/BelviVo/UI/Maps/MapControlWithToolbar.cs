@@ -331,7 +331,7 @@ namespace BelviVo.UI.Maps
 			// The drawing commands belong to the world of the standard map. Attaching binds them
 			// to this control before their buttons are added below.
 			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).DrawInMap;
-			draw.Attach(this);
+			draw.CreateDrawingCommands(this);
 			new GoogleEarth(this._mapControlQvm3);
 			StatusButtonEx recentItems = new StatusButtonEx(new EventHandler<EventArgs>(this.RecentItems_Click))
 			{

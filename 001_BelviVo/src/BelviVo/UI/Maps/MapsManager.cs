@@ -36,7 +36,7 @@ namespace BelviVo.UI.Maps
 
         public MapsManager()
         {
-            GLDiagnose.Initialize(QvxApp.Diagnose);
+            GLDiagnose.InitOpenGl(QvxApp.Diagnose);
             InitializeCommands();
         }
 
@@ -44,7 +44,7 @@ namespace BelviVo.UI.Maps
         {
             // Without OpenGL support no window is created and null is returned; callers must
             // handle null.
-            if (!GLDiagnose.IsSupported()) { return null; }
+            if (!GLDiagnose.HasInitError()) { return null; }
 
             try
             {

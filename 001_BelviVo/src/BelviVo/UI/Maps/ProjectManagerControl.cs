@@ -502,7 +502,7 @@ namespace BelviVo.UI.Maps
       else
       {
         var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.MapControlQvmInterface) as IMapControlQvx1;
-        mapQvx.DrawInMap?.RefreshHighligthedFeaturesInBitmap(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
+        mapQvx.DrawInMap?.NewContextMenu(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
         m.AddRange(new List<MenuItem> {
           QvxApp.CommandManager.InfoCommand.CreateMenuItem(),

@@ -77,7 +77,7 @@ namespace BelviVo.UI.Xplorer
                     // The mouse mode of the active map is reset before map drawing is switched on
                     // or off; if there is no active map, nothing further happens.
                     var map = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.Mouse_Reset) as IMapControlQvx1;
-                    map?.DrawInMap?.ToggleDrawing(active, _planner);
+                    map?.DrawInMap?.SetMagnetActive(active, _planner);
 
                 });
 
@@ -150,7 +150,7 @@ namespace BelviVo.UI.Xplorer
                 _checkAction(QvxApp.Settings.Maps.NewDrawingType, false);
 
                 var map = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.Mouse_Reset) as IMapControlQvx1;
-                map?.DrawInMap?.ToggleDrawing(false, null);
+                map?.DrawInMap?.SetMagnetActive(false, null);
 
 
                 // This becomes null when the first item is not a DrawingEx; the toolbar is

@@ -331,7 +331,7 @@ namespace BelviVo.UI.Xplorer
             }
 
             SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetActiveMap()?.DrawInMap;
-            drawmanager?.AddContextMenuItems(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
+            drawmanager?.NewContextMenu(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
             items.AddRange(new List<MenuItem>
             {

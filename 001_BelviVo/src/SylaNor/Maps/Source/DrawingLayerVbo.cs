@@ -56,7 +56,7 @@ namespace SylaNor.Maps.Source
 
                 // Buffer is called after all entities have been added, so the buffers are uploaded
                 // once per rebuild.
-                this._renderer.Buffer();
+                this._renderer.Invalidate();
             }
             else 
             if (whatsChanged == WhatsChanging.StyleWithSelectedchanged)//Style or Selected

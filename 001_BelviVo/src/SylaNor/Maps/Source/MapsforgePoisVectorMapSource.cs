@@ -231,7 +231,7 @@ CREATE TABLE IF NOT EXISTS poi_categories
                 if (graphics.IsPrinting)
                 {
                     _scene.UpdateVectorSettings(_tile.Level, _vmapSettings);
-                    _poisRenderer?.RenderToGraphics(_scene, _tile, graphics.ExportParameter);
+                    _poisRenderer?.ExportMarks(_scene, _tile, graphics.ExportParameter);
                 }
             }
         }

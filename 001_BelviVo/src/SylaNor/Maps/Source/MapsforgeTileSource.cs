@@ -196,7 +196,7 @@ namespace SylaNor.Maps.Source
                 var coord = new Coordinate(feature.Position.Latitude, feature.Position.Longitude);
                 var pos = mapcontrol.WorldShape.GeoToWorld(coord);
 
-                poisrenderer.Add2(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
+                poisrenderer.AddPoiWithLabel(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
 
                 // The key is stored only when something was added, so features without a visible
                 // style are retried on the next call.

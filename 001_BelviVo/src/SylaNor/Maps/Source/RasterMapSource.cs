@@ -264,7 +264,7 @@ namespace SylaNor.Maps.Source {
 
             var ss = new SingleStyle() { Color = LanraVia.HelperX.Rgb2Color(0, 150, 0), Size = 2f, Flagstyle = 0 };
 
-            renderer.ptw(lle, ss, 1f);
+            renderer.AddPolyline(lle, ss, 1f);
 
         }
 

@@ -217,7 +217,7 @@ namespace SylaNor.Maps.Source
       {
         await base.PrepareZoomAsync(cancellationtoken, graphics);
         SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
-        Printing.PrintRoute(MarkEx.Mark, MarkEx.Track, _segmentColors, _scene, this, 0, _tile, graphics.ExportParameter);
+        Printing.DrawSegments(MarkEx.Mark, MarkEx.Track, _segmentColors, _scene, this, 0, _tile, graphics.ExportParameter);
         _rwpRenderer.ExportMarks(_scene, _tile, graphics.ExportParameter);
       }
     }

@@ -162,7 +162,7 @@ namespace SylaNor.Maps.Source
             {
                 await base.PrepareZoomAsync(a, b);
                 SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
-                Printing.PrintTrack(MarkEx.Mark, (MarkEx.Track), this._segmentColors, _scene, this, 0, _tile, b.ExportParameter);
+                Printing.DrawSegments(MarkEx.Mark, (MarkEx.Track), this._segmentColors, _scene, this, 0, _tile, b.ExportParameter);
             }
         }
     }

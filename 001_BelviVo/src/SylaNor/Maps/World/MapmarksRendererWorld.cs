@@ -695,7 +695,7 @@ namespace SylaNor.Maps.World
 			float[] y = new float[1];
 
 			// PoiFactor is a percentage: 150 gives 1.5.
-			float mapmarkicons_factor = para.PoiFactor / 100f;
+			float mapmarkicons_factor = (float)para.PoiFactor / 100f;
 
 			scene.StartExportMapmarks(para);
 

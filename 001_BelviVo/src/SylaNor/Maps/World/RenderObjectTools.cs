@@ -105,7 +105,7 @@ namespace SylaNor.Maps.World
 
 			foreach (var mv in a.Where(r => r is MapmarksRendererWorld))
 			{
-				((MapmarksRendererWorld)mv).UpdateMapmarksList();
+				((MapmarksRendererWorld)mv).ResetMarks();
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace SylaNor.Maps.World
 			if (a != null)
 				foreach (var mv in a.Where(r => r is MapmarksRendererWorld))
 				{
-					l.AddRange(((MapmarksRendererWorld)mv).GetMarkEx());
+					l.AddRange(((MapmarksRendererWorld)mv).GetUserMarks());
 				}
 
 			return l;

@@ -232,6 +232,17 @@ namespace SylaNor.Maps.World
             Hidden = false;
         }
 
+        /// <summary>
+        /// After lines were added or changed: they are sorted again and their buffers bound anew
+        /// on the next render.
+        /// </summary>
+        public void Invalidate()
+        {
+            foreach (var way in _ways)
+                way.ready = false;
+            _needsort = true;
+        }
+
         public void ClearOutsideFlags()
         {
             foreach (var way in _ways)
@@ -355,7 +366,7 @@ namespace SylaNor.Maps.World
         {
             if (what == WhatsChanging.Visibility)
             {
-                if ((mark as IMark).Flags.IsFlagNotSet((int)MarkFlags.Hidden))
+                if ((mark as IMark).Flags.IsFlagNotSet((int)RouteWaypoint.eFlags.Notvisible))
                 {
                     // Highlighting applies only while the mark is not hidden; a hidden mark leaves
                     // the previous highlight in place.

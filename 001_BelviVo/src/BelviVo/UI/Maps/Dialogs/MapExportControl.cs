@@ -387,7 +387,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				if (!Helper.AskCancel(text, null, MessageBoxDefaultButton.OK))
 					return;
 				
-				_mapControl.DrawInMap.SelectRectangle(ac);
+				_mapControl.DrawInMap.SelectArea(ac);
 				return;
 			}
 			 // A null area makes the preparation derive the extent from the chosen ExportWhat

@@ -383,7 +383,7 @@ namespace SylaNor.Maps.Source.Covid19
 
                 // Existing render objects are cleared before the new set is built so markers from
                 // an earlier run do not stay on the map.
-                _renderer.Clear();
+                _renderer.CleanUp();
 
                 waypoints = new List<LanraVia.Db.WaypointEx>();
 
@@ -457,7 +457,7 @@ namespace SylaNor.Maps.Source.Covid19
         {
             Task.Run(() =>
             {
-                _renderer.Clear();
+                _renderer.CleanUp();
 
                 // Find Latest Data
                 var currentdate = _data.Max(d => d.Datetime);

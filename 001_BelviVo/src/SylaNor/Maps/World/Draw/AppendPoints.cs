@@ -209,7 +209,7 @@ namespace SylaNor.Maps.World.Draw
 
                         // The elevation is filled in before the point is built, so the stored
                         // point carries an altitude.
-                        await coo.GetElevationIfZero();
+                        await DemTools.GetElevationIfZero(coo);
 
                         // Runs from the undo manager. It re-targets _parent to the restored object
                         // and stops the rubberband from restarting at the clicked spot.
