@@ -72,7 +72,7 @@ namespace BelviVo.Planning
 			}
 			else
 			{
-				await _details.CloseDetails();
+				await _details.ClearDetails();
 				// Saves the flags of the route's current profile so the next round trip reuses
 				// them. This must run before MarkEx is cleared below.
 				LanraVia.Navi.Profiles.Profile profile = (MarkEx.Mark as Route).Profile;
@@ -84,7 +84,7 @@ namespace BelviVo.Planning
 				// control.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.RepaintNow)  as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
 		}
 
 		// ITourPlanner

@@ -13,6 +13,18 @@ namespace BelviVo.UI.Icons
     /// </summary>
     public class IconFactory
     {
+        /// <summary>
+        /// Names of toolbar icons, as GetToolbarIcon takes them; each answers its own name.
+        /// </summary>
+        public static class Icons
+        {
+            public const string sAddRecord = nameof(sAddRecord);
+            public const string sSave = nameof(sSave);
+            public const string sZoomToMap = nameof(sZoomToMap);
+            public const string sPadding = nameof(sPadding);
+            public const string toolbarseparator = nameof(toolbarseparator);
+        }
+
         static Dictionary<string, Bitmap> _cacheXplorer = new Dictionary<string, Bitmap>();
         private static List<string> _resources;
         private static Assembly _assembly;

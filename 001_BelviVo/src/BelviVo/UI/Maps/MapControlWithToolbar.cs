@@ -22,6 +22,7 @@ using System.Threading.Tasks;
 using eDatatypes = LanraVia.Db.EnumsConsts.eDatatypes;
 using ShowInMapParameters = BelviVo.Settings.MapSettings.ShowInMapParameters;
 using LicenseFeatures = kG.Feature;
+using World = SylaNor.Maps.World;
 
 namespace BelviVo.UI.Maps
 {
@@ -39,9 +40,9 @@ namespace BelviVo.UI.Maps
 			this._world.Active = active;
 			// A render is requested right away, so the active state shows without waiting for
 			// another redraw. The map button text turns gray while the map is inactive.
-			this._world.Render(World.eRenderLoopFlags.Render);
+			this._world.RenderLoopController(World.eRenderLoopFlags.Render);
 			this._mapButton.TextColor = (active ? Colors.Black : Colors.Gray);
-			QvxApp.MapsManager.ActiveChanged();
+			QvxApp.MapsManager.NotifyTitleChanged();
 		}
 
 		public async Task Init(UID content)
@@ -120,12 +121,12 @@ namespace BelviVo.UI.Maps
 			{
 				if (selection.IsSingleProject)
 				{
-					QvxApp.MapsManager.OpenProject(selection.MarkExFirstItem as ProjectEx);
+					QvxApp.MapsManager.CreateProject(selection.MarkExFirstItem as ProjectEx);
 				}
 				else
 				{
-					QvxApp.MainWindow.ShowMaps();
-					bool isLastLayer = (bool)this._mapControlQvm3.PerformCommand(MapHelpers.Commands.IsLastLayer);
+					QvxApp.MainWindow.EnsureMapVisible();
+					bool isLastLayer = (bool)this._mapControlQvm3.PerformCommand(MapHelpers.Commands.Is3D);
 					foreach (IMarkEx current in selection)
 					{
 						// Layer 0 holds the base map. Marks on it are raised to layer 1 when the
@@ -138,7 +139,7 @@ namespace BelviVo.UI.Maps
 						}
 						else
 						{
-							bool raiseInMainWindow = parameter.WhichWin == ShowInMapParameters.WhichWinEnum.main && current.Mark.Layer == 0;
+							bool raiseInMainWindow = parameter.WhichWin == ShowInMapParameters.WhichWinEnum.CurrentOverlay && current.Mark.Layer == 0;
 							if (raiseInMainWindow)
 							{
 								current.Mark.Layer = 1;
@@ -159,12 +160,12 @@ namespace BelviVo.UI.Maps
 						{
 							item.Mark.Layer = 0;
 						}
-						QvxApp.MapsManager.SetMainMap(item);
+						QvxApp.MapsManager.AddTemporarySearch(item);
 					}
 					bool isSingleMark = selection.IsSingleTrack || selection.IsSingleRoute || selection.IsSingleWp;
 					if (isSingleMark)
 					{
-						QvxApp.MapsManager.SetMainMap(selection.MarkExFirstItem);
+						QvxApp.MapsManager.AddTemporarySearch(selection.MarkExFirstItem);
 					}
 					// Adding the marks runs on a worker task. The zoom steps below read the
 					// bounding box only after this completes.
@@ -179,7 +180,7 @@ namespace BelviVo.UI.Maps
 					}
 					else
 					{
-						bool showMarker = parameter.InitialZoom == ShowInMapParameters.InitialZoomEnum.ShowMarker;
+						bool showMarker = parameter.InitialZoom == ShowInMapParameters.InitialZoomEnum.Firstpoint;
 						if (showMarker)
 						{
 							// The map is recentred on the start point only when the selection lies
@@ -240,7 +241,7 @@ namespace BelviVo.UI.Maps
 
 		public async Task UpdateAfterUnitsChange()
 		{
-			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).RenderLoopController(World.eRenderLoopFlags.UnitsChanged);
+			(this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).RenderLoopController(World.eRenderLoopFlags.UnitsChanged);
 		}
 
 		internal IMapControlQvm3 _mapControlQvm3;
@@ -327,10 +328,10 @@ namespace BelviVo.UI.Maps
 			this.Globe3DCheckButton = new CheckButtonEx(new Action<bool>(this.Globe3D_Changed), AppResources.SettingGlobe, Keys.None, "Y4W", "Z4J", LicenseFeatures.None);
 			// The world mode must be set before this runs, because the check state is read from it
 			// once and is not refreshed later.
-			this.Globe3DCheckButton.SetChecked(this._mapControlQvm3.Worldmode == Worldmodes.Globe);
+			this.Globe3DCheckButton.VQU(this._mapControlQvm3.Worldmode == Worldmodes.Globe);
 			// The drawing commands belong to the world of the standard map. Attaching binds them
 			// to this control before their buttons are added below.
-			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.WorldIfStandardmap) as IMapControlQvx1).DrawInMap;
+			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap;
 			draw.CreateDrawingCommands(this);
 			new GoogleEarth(this._mapControlQvm3);
 			StatusButtonEx recentItems = new StatusButtonEx(new EventHandler<EventArgs>(this.RecentItems_Click))
@@ -493,6 +494,14 @@ namespace BelviVo.UI.Maps
 			// Downloaded files go through the same import path as files dropped directly, with no
 			// target mark.
 			await this.DropFiles(downloadedfiles.ToArray(), null);
+		}
+
+		/// <summary>
+		/// Redraws every tile of this map.
+		/// </summary>
+		public void RefreshMap()
+		{
+			this._world.RenderLoopController(World.eRenderLoopFlags.RedrawAllTiles);
 		}
 
 		public void ShowDebugTileInfo(bool show)

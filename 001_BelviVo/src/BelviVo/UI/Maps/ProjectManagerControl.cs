@@ -32,7 +32,7 @@ namespace BelviVo.UI.Maps
     /// Creates the pane once on first use and reuses it afterwards.
     /// </summary>
     public static ProjectManagerControl InstanceCreate { get => Instance ?? (Instance = new ProjectManagerControl(QvxApp.MapsManager)); }
-    public static void InstanceChange(bool b) { QvxApp.MainWindow.ShowPane(MainWindowLayoutPosition.Right, nameof(ProjectManagerControl), b); QvxApp.MainWindow.ProjectManagerCheckButton.IsCheckedWO(b); }
+    public static void InstanceChange(bool b) { QvxApp.MainWindow.ShowPanel(MainWindowLayoutPosition.Right, nameof(ProjectManagerControl), b); QvxApp.MainWindow.ProjectManagerCheckButton.VQU(b); }
     public int UniqueId { get; private set; }
 
     private ListPresenter _tree;
@@ -209,7 +209,7 @@ namespace BelviVo.UI.Maps
     {
       try
       {
-        var list = mapcontrol.GetLabelsByDatatype(datatype);
+        var list = mapcontrol.GetLoadedMarks(datatype);
         // Each datatype bucket is filtered so an item lands in one group: waypoints with Id 0 go
         // to query results, shared-location waypoints to their own group.
         if (datatype == (eDatatypes.waypoint))
@@ -418,7 +418,7 @@ namespace BelviVo.UI.Maps
       // The question carries "(*)" when unsaved changes would be lost.
       if (Helper.AskYesNo(AppResources.AskNewProject + (Dirty ? "(*)" : ""), null, MessageBoxDefaultButton.Yes))
       {
-        QvxApp.MapsManager.CloseProject();
+        QvxApp.MapsManager.CreateCurrentMap();
         CurrentProject = null;
       }
     }
@@ -430,7 +430,7 @@ namespace BelviVo.UI.Maps
       // dialog finishes; nothing is saved on this path.
       if (proj == null)
       {
-        proj = _mapsManager.FindCurrentProject();
+        proj = _mapsManager.GetProjectExFromMaps();
         // A null CurrentProject makes this comparison true in practice, so the dialog path is
         // taken.
         if (!proj.IsSame(CurrentProject))
@@ -501,7 +501,7 @@ namespace BelviVo.UI.Maps
       }
       else
       {
-        var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.MapControlQvmInterface) as IMapControlQvx1;
+        var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
         mapQvx.DrawInMap?.NewContextMenu(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
         m.AddRange(new List<MenuItem> {
