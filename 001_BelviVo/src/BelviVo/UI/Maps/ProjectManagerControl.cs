@@ -280,7 +280,7 @@ namespace BelviVo.UI.Maps
               }
               else
               {
-                var catname = markex.Viewmodel != null ? markex.GetDatabaseName(false) : markex.Mark.Source + ": " + AppResources.AppBarNewText;
+                var catname = markex.Viewmodel != null ? DbHelper.GetDatabaseName(markex, false) : markex.Mark.Source + ": " + AppResources.AppBarNewText;
                 // Labels without a viewmodel are grouped under one "source: new" node typed
                 // memostuff, so no database is shown for them.
                 var catdatatype = markex.Viewmodel != null ? markex.Datatype : eDatatypes.memostuff; // only for labels with viewmodel we want to indicate the database

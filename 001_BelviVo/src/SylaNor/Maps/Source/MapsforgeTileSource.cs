@@ -193,7 +193,7 @@ namespace SylaNor.Maps.Source
 
             if (node != null || line != null)
             {
-                var coord = new Coordinate(feature.Position.Latitude, feature.Position.Longitude);
+                var coord = new LanraVia.Geo.Coordinate(feature.Position.Latitude, feature.Position.Longitude);
                 var pos = mapcontrol.WorldShape.GeoToWorld(coord);
 
                 poisrenderer.AddPoiWithLabel(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
