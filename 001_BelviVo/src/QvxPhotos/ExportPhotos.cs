@@ -27,7 +27,7 @@ namespace QvxPhotos
             Label lblFolder;
             ReportProgressControl progress;
 
-            Commandbutton btnFolder = new Commandbutton() { Text = AppResources.ChooseFolder + L.blk3 };
+            Imaging.ActionButton btnFolder = new Imaging.ActionButton() { Text = AppResources.ChooseFolder + L.blk3 };
             // An empty export folder falls back to the export root, so the label and the existence
             // check always have a path.
             if (string.IsNullOrEmpty(QvxApp.Settings.PhotoSettings.ExportFolder)) { QvxApp.Settings.PhotoSettings.ExportFolder = QvxApp.ExportRoot; }
@@ -37,14 +37,14 @@ namespace QvxPhotos
             Eto.Forms.LinkButton lnkShowOnDisk= new Eto.Forms.LinkButton() { Text = AppResources.TextShowOnDisc };
             lnkShowOnDisk.Click += (s, e) =>
             {
-                QvxApp.CommandManager.ShowFolderOnDisk(QvxApp.Settings.PhotoSettings.ExportFolder);
+                QvxApp.CommandManager.ShowOnDisk(QvxApp.Settings.PhotoSettings.ExportFolder);
             };
-            Commandbutton btnExport = new Commandbutton() { Text = AppResources.Export };
+            Imaging.ActionButton btnExport = new Imaging.ActionButton() { Text = AppResources.Export };
             var progressbox = progress = new ReportProgressControl(true, true, false);
 
             btnFolder.Click += (s, e) =>
             {
-                string selpath=Xplorer.Dialogs.SelectFolderDialogEx.SelectFolder(FileDialogPurpose.ExportPhotos, AppResources.ChooseFolder, QvxApp.Settings.PhotoSettings.ExportFolder, null);
+                string selpath=SelectFolderDialogEx.Show(FileDialogPurpose.ExportPhotos, AppResources.ChooseFolder, QvxApp.Settings.PhotoSettings.ExportFolder, null);
                 if (!string.IsNullOrEmpty(selpath))
                 {
                     QvxApp.Settings.PhotoSettings.ExportFolder = selpath;
@@ -92,12 +92,14 @@ namespace QvxPhotos
                         }
                         else
                         {
-                            ImageSharp image = (await HelperPhotos.LoadImage(photo, true)).Item1.GetImageSharp();
-                            image = image.GetResized(QvxApp.Settings.PhotoSettings.ExportSize);
+                            kG.RasterImage image = kG.tc.Ue1((await HelperPhotos.LoadImage(photo, true)).Item1);
+                            // -1 converts without resizing.
+                            if (QvxApp.Settings.PhotoSettings.ExportSize > 0)
+                                image = image.mS(QvxApp.Settings.PhotoSettings.ExportSize);
                             // Re-encoded images get a new extension, so the name can differ from
                             // the copied original.
                             outputfile = Path.ChangeExtension(outputfile, L.blk15);
-                            image.GetBitmap().Save(outputfile);
+                            kG.tdm.Save(image.Pixels, outputfile);
                         }
 
                     }
@@ -110,7 +112,7 @@ namespace QvxPhotos
                 }
             };
 
-            StackLayout destinationpanel = StandardLayouts.VerticalStack(StandardLayouts.LabeledRow(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.ExportSettingsPanel(), StandardLayouts.ButtonRow(btnExport), progressbox);
+            StackLayout destinationpanel = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.sAj(), StandardLayouts.StdLayoutV(btnExport), progressbox);
 
             DialogEx dialog = new DialogEx(L.blk16, L.blk17 + selection, destinationpanel, AppResources.TextClose, null, true, true) { Size = new Eto.Drawing.Size(350, 350) };
             dialog.HideKeepOpen();

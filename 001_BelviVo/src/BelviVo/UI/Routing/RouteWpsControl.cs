@@ -450,9 +450,9 @@ namespace BelviVo.UI.Routing
         {
                 // Without a route-optimisation license the click does nothing and no message is
                 // shown.
-                if (!QvxApp.AccountManager.HasLicense(IPA.RouteOptimization))
+                if (!QvxApp.AccountManager.HasFeature(kG.Feature.RouteOptimization))
                     return;
-                var pref = new LanraVia.Navi.Profiles.Profile(OptionFlags.ClosestStreet) { MoreOptions = MoreOptionFlags.UseTunnels };
+                var pref = new LanraVia.Navi.Profiles.Profile(OptionFlags.ClosestStreet) { MoreOptions = MoreOptionFlags.NoFlags };
                 var premods    = Collection<TourPlannerModule>.CreateList(pref);
                 if (QvxApp.AccountManager.HasGivenAccountsLicenses(premods))
                     {
