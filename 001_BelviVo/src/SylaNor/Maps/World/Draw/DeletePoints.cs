@@ -100,7 +100,7 @@ namespace SylaNor.Maps.World.Draw
                     else if (_deletableObject is LanraVia.Db.TrackpointEx)
                         BelviVo.QvxApp.CommandManager.RemovePoints(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.DrawingEntityEx)
-                        await BelviVo.QvxApp.CommandManager.RemoveObj3(new LanraVia.Db.Selection(_deletableObject));
+                        await BelviVo.QvxApp.CommandManager.RemovePointsAsync(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.WaypointEx)
                     {
                         var w = _deletableObject;
@@ -110,7 +110,7 @@ namespace SylaNor.Maps.World.Draw
                     else if (_deletableObject is LanraVia.Db.CalpointEx  calpoint)
                     {
                         calpoint.DeletePoint();
-                        await Eto.Forms.Application.Instance.Invoke(async () => await BelviVo.QvxApp.CommandManager.UpdateAfterChange(new LanraVia.Db.Selection(calpoint.ParentMap)));
+                        await Eto.Forms.Application.Instance.Invoke(async () => await BelviVo.QvxApp.CommandManager.UpdateAfterChange(new LanraVia.Db.Selection(calpoint.ParentMap), null, LanraVia.Db.WhatsChanging.Calibration));
                     }
                     else
                         BelviVo.Helper.Todo("Object deleting unknown: " + _deletableObject);
