@@ -282,7 +282,7 @@ namespace BelviVo.UI.Maps
               }
               else
               {
-                var catname = markex.Viewmodel != null ? markex.GetDatabaseName(false) : markex.Mark.Source + ": " + AppResources.AppBarNewText;
+                var catname = markex.Viewmodel != null ? DbHelper.GetDatabaseName(markex, false) : markex.Mark.Source + ": " + AppResources.AppBarNewText;
                 // Labels without a viewmodel are grouped under one "source: new" node typed
                 // memostuff, so no database is shown for them.
                 var catdatatype = markex.Viewmodel != null ? markex.Datatype : eDatatypes.memostuff; // only for labels with viewmodel we want to indicate the database
@@ -512,7 +512,7 @@ namespace BelviVo.UI.Maps
       else
       {
         var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
-        mapQvx.DrawInMap?.RefreshHighligthedFeaturesInBitmap(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
+        mapQvx.DrawInMap?.NewContextMenu(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
         m.AddRange(new List<MenuItem> {
           QvxApp.CommandManager.InfoCommand.CreateMenuItem(),

@@ -209,7 +209,7 @@ namespace SylaNor.Maps.World.Draw
 
                         // The elevation is filled in before the point is built, so the stored
                         // point carries an altitude.
-                        await coo.GetElevationIfZero();
+                        await DemTools.GetElevationIfZero(coo);
 
                         // Runs from the undo manager. It re-targets _parent to the restored object
                         // and stops the rubberband from restarting at the clicked spot.
@@ -261,7 +261,7 @@ namespace SylaNor.Maps.World.Draw
                             if (isrouteroundtrip) rt.ClearPoints();
                             rt.InsertRouteWp(pr, _insertIdx, false);
 
-                            await QvxApp.CommandManager.UpdateRoute(rt, _manager.ReportProgress, true);
+                            await QvxApp.CommandManager.CalculateRouteCmd(rt, _manager.ReportProgress, true);
                         }
                         else if (_parent is WaypointEx)
                         {
