@@ -113,11 +113,11 @@ namespace SylaNor.Maps.Source
                 // styles rather than as lines.
                 _sx = new float[1];
                 _sy = new float[1];
-                TransformToViewport(_sunZenith, out _sx[0], out _sy[0]);
+                CoordinateToPixel(_sunZenith, out _sx[0], out _sy[0]);
 
                 _mx = new float[1];
                 _my = new float[1];
-                TransformToViewport(_moonZenith, out _mx[0], out _my[0]);
+                CoordinateToPixel(_moonZenith, out _mx[0], out _my[0]);
 
                 var length = pp.Count;
                 _x = new float[length];
@@ -126,7 +126,7 @@ namespace SylaNor.Maps.Source
                 {
                     // Terminator points carry longitude in X and latitude in Y, so they are
                     // swapped to build the Coordinate.
-                    TransformToViewport(new Coordinate(pp[i].Y, pp[i].X), out _x[i], out _y[i]);
+                    CoordinateToPixel(new Coordinate(pp[i].Y, pp[i].X), out _x[i], out _y[i]);
                 }
                 // The moon image resource is chosen by whole-degree altitude, e.g. 37.8 gives
                 // "Monduhr_37"; it is reloaded only when that name changes.

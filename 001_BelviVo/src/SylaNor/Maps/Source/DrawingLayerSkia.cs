@@ -88,7 +88,7 @@ namespace SylaNor.Maps.Source
                     }
                 }
             }
-            else if (this.IsSameTile(parameter))
+            else if (this.IsChildOfMark(parameter))
                 hits.Add(MarkEx);
 
         }
@@ -118,10 +118,10 @@ namespace SylaNor.Maps.Source
         {
 
             // 7.2. Finde die globalen Bildschirmkoordinaten des auszugebenden Kartenbereiches 
-            GeoToPixel(new Coordinate(webtile.North, webtile.West), out float left, out float top);
+            CoordinateToPixel(new Coordinate(webtile.North, webtile.West), out float left, out float top);
             // North-west and south-east corners give the pixel rectangle; right minus left and
             // bottom minus top are the renderer's extent.
-            GeoToPixel(new Coordinate(webtile.South, webtile.East), out float right, out float bottom);
+            CoordinateToPixel(new Coordinate(webtile.South, webtile.East), out float right, out float bottom);
 
             // 7.3. Erstelle einen Rendere, der auf dem Bitmap zeichnet
             SkiaRenderer renderer = new SkiaRenderer(left, top, right - left, bottom - top, width, height);
@@ -134,7 +134,7 @@ namespace SylaNor.Maps.Source
             foreach (var item in (MarkEx as DrawingEx).DREs)
             {
                 item.GetStyles(out SingleStyle linestyle, out SingleStyle areastyle);
-                ToPixelArrays(item.Segment, out float[] lonpx, out float[] latpy);
+                ConvertSegmentToPixels(item.Segment, out float[] lonpx, out float[] latpy);
                 renderer.DrawGeometryType(1, lonpx, latpy, linestyle, areastyle, item.EntityType);
             }
 

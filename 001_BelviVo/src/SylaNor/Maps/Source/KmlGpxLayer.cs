@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Source {
                     }
                     
                 }
-            }else if(this.IsSourceHit(parameter)) {
+            }else if(this.IsChildOfMark(parameter)) {
                 hits.Add(MarkEx);
             }
         }

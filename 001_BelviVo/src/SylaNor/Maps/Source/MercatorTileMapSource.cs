@@ -199,7 +199,7 @@ namespace SylaNor.Maps.Source
 
                 SetTileSize(256, 256); // original size back!
             }
-            DebugInfoLayer.Write(OriginalTilePixelSize.Width, _tileLoader.LastTileInfo, graphics.Image);
+            DebugInfoLayer.Cross(OriginalTilePixelSize.Width, _tileLoader.LastTileInfo, graphics.Image);
             return true;
         }
 

@@ -198,7 +198,7 @@ namespace SylaNor.Maps.Source {
         /// initZoomLevels read them.
         /// </summary>
         public virtual void Init(IMarkEx imark, IMapControlQvx1 mapControlQvx, ReportProgressDelegate reportProgress) {
-            DebugInfoLayer.lup(null, null);
+            DebugInfoLayer.DebugShowDot(null, null);
             _mapControl     = mapControlQvx;
             
             _reportProgress = reportProgress;

@@ -71,7 +71,7 @@ namespace SylaNor.Maps.Source
                     }
                 }
             }
-            else if (this.MatchesParameter(a))
+            else if (this.IsChildOfMark(a))
             {
                 b.Add(MarkEx);
             }
