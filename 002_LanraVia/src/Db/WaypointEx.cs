@@ -14,6 +14,19 @@ namespace LanraVia.Db
 {
     public class WaypointEx : IMarkWithPointsEx
     {
+        /// <summary>
+        /// Display bits of a waypoint's Flags for points that a layer makes up (not stored ones):
+        /// its name shown as a callout, the point shown, more data (diagrams) attached. They take
+        /// bits that EnumsConsts.eFlags leaves free.
+        /// </summary>
+        [Flags]
+        public enum WaypointOptions
+        {
+            CalloutText = 1 << 4,
+            Visible = 1 << 5,
+            MoreData = 1 << 6
+        }
+
         public IMark Mark { get; set; }
         [JsonIgnore]
         public ViewModel Viewmodel { get; set; }
