@@ -50,6 +50,13 @@ namespace LanraVia.Db
             }
         }
 
+        /// <summary>
+        /// Wraps a waypoint that belongs to no store, e.g. a map item that was hit.
+        /// </summary>
+        public PoiMarkEx(Db.Waypoint poi) : this(poi, null)
+        {
+        }
+
         public EnumsConsts.eDatatypes Datatype
         {
             get
