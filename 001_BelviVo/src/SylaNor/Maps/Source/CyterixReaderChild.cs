@@ -91,7 +91,7 @@ namespace SylaNor.Maps.Source
 
             // The POI layer always receives the current theme, even when the theme itself is
             // unchanged.
-            PoisLayer.SetRenderTheme(RenderThemeEx);
+            PoisLayer.SetRenderer(RenderThemeEx);
 
             // has poi source already been created?
             if ((MarkEx as MapEx).PoiSource == null)
