@@ -26,7 +26,7 @@ namespace SylaNor.Maps.Source
             _reportProgress = reportprogress;
             _manager = new DemTileCreator(mapitem, _reportProgress);
 
-            SetCollapseManager(_manager);
+            SetTileLoader(_manager);
             // The elevation reader comes from the tile creator, so it is available only after
             // Init.
             DemReader = _manager._demReader; // Provides connection to dems (elevation, slope)
@@ -36,7 +36,7 @@ namespace SylaNor.Maps.Source
         public override void MarkChanged(IMarkEx g, WhatsChanging whatsnew)
         {
             if (whatsnew == WhatsChanging.Geometry)
-                _manager.CreateAsync(g.Mark as MapItem, whatsnew);
+                _manager.OnMapVersionChanged(g.Mark as MapItem, whatsnew);
 
             base.MarkChanged(g, whatsnew);
         }
