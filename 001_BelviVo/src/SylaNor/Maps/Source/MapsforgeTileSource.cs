@@ -2,6 +2,7 @@ using MapsforgeSharp.Core.Datastore;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Cyterix;
+using LanraVia.Geo;
 using SylaNor.Maps.World;
 using SQLite;
 using System;
