@@ -41,7 +41,7 @@ namespace BelviVo.Planning
 
 		// IControl
 		public string  AddCommandText => LanraVia.Localization.AppResources.RoundtripSetStart;
-		public string  AddCommandIcon => AppStyle.Icons.Route;
+		public string  AddCommandIcon => FileResources.Planning_Route;
 		public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, LanraVia.ReportProgressDelegate progress)
 		{
 			// Registers the undo entry before the points are cleared and replaced, so undo brings
