@@ -629,7 +629,7 @@ namespace BelviVo.Gps
                 cm.Items.Add((Eto.Forms.MenuItem) new SeparatorMenuItem());
                 cm.Items.Add((Command)QvxApp.MainWindow.SettingsCommand, 0);
                 cm.Items.Add((Command)Touchscreenmode.TouchscreenmodeCommand, 0);
-                cm.Show((object)null);
+                cm.Show((Control)null);
             }
         }
 
@@ -647,7 +647,7 @@ namespace BelviVo.Gps
             cm.Items.Add((Command)StopGpsCommand, 0);
             cm.Items.Add((Eto.Forms.MenuItem)new SeparatorMenuItem());
             cm.Items.Add((Command)Touchscreenmode.TouchscreenmodeCommand, 0);
-            cm.Show((object)null);
+            cm.Show((Control)null);
         }
 
         /// <summary>
@@ -674,7 +674,7 @@ namespace BelviVo.Gps
                 DefaultStyles.ApplyDefaultStyle(DefaultStyles.StyleTypes.Waypoint, (IMark) waypoint2);
                 WaypointEx waypointEx = new WaypointEx((IMark) waypoint2, (ViewModel) null);
                 await QvxApp.DatabaseFactory.CheckStandardDbAndTable((IMarkEx) waypointEx, DefaultDbs.DbType.TrackLogDb, DefaultDbs.GetTable(DefaultDbs.TableType.CurrentLocationDb));
-                QvxApp.XplorerManager.InfoDialogs.Show((IMarkEx) waypointEx, action, AppResources.NewMarkHintLocation, (Control) null, (Predicate<MarkPropertyItem>) null, (Predicate<MarkPropertyItem>) null);
+                QvxApp.XplorerManager.InfoDialogs.NewInfo((IMarkEx) waypointEx, action, AppResources.NewMarkHintLocation);
             }
         }
 
