@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Zip;
+using LanraVia.Db;
+using LanraVia.Xml;
 
 namespace LanraVia.Packages
 {
@@ -10,6 +12,23 @@ namespace LanraVia.Packages
     /// </summary>
     public class PackageManager
     {
+        /// <summary>
+        /// Writes the marks of the selection into a package: a zip archive that holds them as one
+        /// GPX file named after the package, for example trip.qmp holds trip.gpx.
+        /// </summary>
+        public static void Export(Selection selection, string packagefile)
+        {
+            using (var zip = new ZipOutputStream(File.Create(packagefile)))
+            using (var gpx = new MemoryStream())
+            {
+                new GpxManager().Export(gpx, selection, PlatformDependant.ApplicationTitle, true);
+                zip.PutNextEntry(new ZipEntry(Path.GetFileNameWithoutExtension(packagefile) + ".gpx") { DateTime = DateTime.Now });
+                gpx.Position = 0;
+                gpx.CopyTo(zip);
+                zip.CloseEntry();
+            }
+        }
+
         /// <summary>
         /// Unpacks every entry of the package into the folder, keeping the package's subfolders.
         /// False when the package cannot be read or an entry would land outside the folder.
