@@ -11,7 +11,7 @@ using Localization = LanraVia.Localization;
 
 namespace BelviVo.Import
 {
-    public class NetDropWorkerQvx : LanraVia.NetDrop.IWorkerPlatform
+    public class NetDropWorkerQvx : LanraVia.NetDrop.IWorkerPlatform, kG.kJm
     {
         // The setting object
         public DropSettings SettingsInstance { get; set; }
@@ -24,7 +24,7 @@ namespace BelviVo.Import
         {
             this.SettingsInstance = instance;
             this.AllowedInitially = kG.Feature.NetDrop;
-            NetDropWorker.Register(this);
+            kG.qJp.nEs(this);
         }
 
         public object CreateSendParameterControl(string s)
@@ -91,7 +91,7 @@ namespace BelviVo.Import
                             {
                                 var fx = (i as FileEx);
                                 var f = fx.WriteBytesToFile(QvxApp.TempDir);
-                                var x = await pkg.ProcessBqbAsync(f, up.RP, null, null, true);
+                                var x = await pkg.ProcessBqbAsync(f, up.ReportProgress, null, null, true);
                                 // ok turns true if any one package succeeds, and then the database
                                 // info is refreshed once.
                                 if (x) ok = true;
@@ -143,8 +143,8 @@ namespace BelviVo.Import
             var cc = Localization.AppResources.NetDropHelp1;
             var lbl = new GroupBox()
             {
-                Text = (cc.TogglePrefix(QvRes.ExpandedTriangle, !_ok)),
-                Content = new object[] { ctl1, lblStatus }.VstackFill()
+                Text = (cc.TogglePrefix(Helper._NoEntrySign, !_ok)),
+                Content = StandardLayouts.StdLayoutVLRStd(ctl1, lblStatus)
             };
             return lbl;
         }
