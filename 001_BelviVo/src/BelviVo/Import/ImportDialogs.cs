@@ -182,7 +182,7 @@ namespace BelviVo.Import
             #endregion
 
             #region start
-            dialog.zON();
+            dialog.HideKeepOpen();
 
             // The import starts only once the dialog is shown, so progress reports have a visible
             // control to write into.
@@ -261,7 +261,7 @@ namespace BelviVo.Import
             // string, so every entry needs a string Tag.
             var chkAll = new List<CheckBox>
             {
-                new CheckBox { Text = AppResources.ttxrPRD, Tag = QvxApp.ActualVersion.hCFe },
+                new CheckBox { Text = AppResources.ttxrPRD, Tag = QvxApp.ActualVersion.Name },
                 new CheckBox { Text = AppResources.ImportGps, Tag = QvLoc.Resources.Resources6.r4200 },
                 new CheckBox { Text = AppResources.RoutesPins, Tag = AnlId.Resources.Resources6.l1312600 },
                 new CheckBox { Text = AppResources.ImportOtherTypes, Tag = AnlId.Resources.Resources6.it920922 },
@@ -455,7 +455,7 @@ namespace BelviVo.Import
             dialog = new DialogEx(AppResources.MigrateFrom, title, layout, "Cancel", startImport, true, true, true);
             dialog.Size = new Size(500, 550);
             dialog.DefaultButton.Text = AppResources.StartImport;
-            dialog.QOb();
+            dialog.ShowKeepOpen();
             await dialog.ShowModalAsync();
             #endregion
         }
@@ -505,12 +505,12 @@ namespace BelviVo.Import
 
                 progress.ReportProgress("", eReportStatus.REMOVE_LASTINFO);
                 txtResults.Text = progress.Summary;
-                dialog.uOs();
+                dialog.SetCloseCaption();
             };
             #endregion
             #region exec dialog
             dialog = new DialogEx(QvLoc.Resources.Resources7.r3200, "Import databases", layout, AppResources.TextClose);
-            dialog.zON();
+            dialog.HideKeepOpen();
             // Clicking the button before the modal opens shows the file picker right away. If the
             // picker is cancelled, the dialog opens empty and the button can be used again.
             buttonToImport.PerformClick();

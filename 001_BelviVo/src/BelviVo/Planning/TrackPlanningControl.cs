@@ -66,7 +66,7 @@ namespace BelviVo.Planning
 			{
 				// The details panel closes before the track is restored, so the panel never shows
 				// a track that is being torn down.
-				await _details.CloseDetails();
+				await _details.ClearDetails();
 				await TourPlanning.DeleteIfEmpty(MarkEx);
 
 				(MarkEx as TrackEx).TourPlanner = null;
@@ -74,7 +74,7 @@ namespace BelviVo.Planning
 				// a new activation.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.RepaintNow)  as IMapControlQvx1).DrawInMap?.OpenToDrawing(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1).DrawInMap?.OpenToDrawing(active, this);
 		}
 
 		// ITourPlanner

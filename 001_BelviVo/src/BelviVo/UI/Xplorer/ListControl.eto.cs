@@ -330,7 +330,7 @@ namespace BelviVo.UI.Xplorer
                 return;
             }
 
-            SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetActiveMap()?.DrawInMap;
+            SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetCurrentMapControlQvx()?.DrawInMap;
             drawmanager?.AddContextMenuItems(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
             items.AddRange(new List<MenuItem>
@@ -715,7 +715,7 @@ namespace BelviVo.UI.Xplorer
         {
             var parent = _selection.Parent;
             if (parent.Count > 0)
-                await QvxApp.XplorerManager.ShowInXplorer(parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.ShowSomething(parent.MarkExFirstItem);
         }
 
         private async void ResetDisplay()

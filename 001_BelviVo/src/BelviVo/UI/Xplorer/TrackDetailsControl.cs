@@ -64,7 +64,7 @@ namespace BelviVo.UI.Xplorer
 
                     // DoReselect runs back on the UI thread after the await, so the selection is
                     // reloaded before the status text is reset.
-                    _details.DoReselect(true, true);
+                    _details.afterChange(true, true);
                     _status.ReportProgress("", LanraVia.eReportStatus.Ready);
 
                     // update lazyloadgecontrols
@@ -103,7 +103,7 @@ namespace BelviVo.UI.Xplorer
                     // neither the geometry flag nor Refresh is run.
                     QvxApp.UndoManager.AddHistory(_details._selection, LanraVia.Db.WhatsChanging.Features);
 
-                    if (await elevationonlineButton.RetrieveElevationsFromOnline(_details._selection))
+                    if (await elevationonlineButton.Elevate(_details._selection))
                     {
                         OnGeometryChanged();
                         Refresh();
@@ -282,7 +282,7 @@ namespace BelviVo.UI.Xplorer
             _details._lazyTabControl.Remove(typeof(TrackpointsControl));
             _details._lazyTabControl.Remove(typeof(XYControl));
             _geometryChanged = true;
-            _details.DoReselect(true, true);
+            _details.afterChange(true, true);
         }
 
         #region Interface IDetails

@@ -16,7 +16,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
    {
     
        InfoDialogs = new InfoDialogManager();
-       ListColumns.LoadSettings(QvxApp.Settings.XPlorer.ListDatatypeColumns);
+       ListColumns.Initialize(QvxApp.Settings.XPlorer.ListDatatypeColumns);
    }
 
    public override async Task<XplorerControlWithToolbar> CreateNew(UID content)
@@ -24,7 +24,7 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
        XplorerControlWithToolbar x = await base.CreateNew(content);
        // Panel titles are numbered from one, so the first panel in the list gets suffix 1.
        x.Title = "X_DASHBOARD_" + (this.IndexOf(x)+1).ToString();
-       ControlContainer.ContainDockable(x);
+       ControlContainer.CacheAdd(x);
 
        return x;
    }
@@ -57,8 +57,8 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
                if (IsEmpty)
                    await CreateNew(null);
 
-               await Active.Select_locate(markex);
-               QvxApp.MainWindow.UpdateActiveTreeWindowTitle();
+               await Active.SelectMark(markex);
+               QvxApp.MainWindow.SetWindowTitle();
            }
        );
    }
@@ -70,16 +70,16 @@ public class XplorerManager : AllControls<XplorerControlWithToolbar>
        if (IsEmpty)
            await CreateNew(UID.Create(markex));
        else
-           await Active.Select_locate_with_find(markex);
+           await Active.SelectMarkInParent(markex);
 
-       QvxApp.MainWindow.UpdateActiveTreeWindowTitle();
+       QvxApp.MainWindow.SetWindowTitle();
    }
 
 
    public void RefreshAll()
    {
        foreach (var x in this)
-           x.RefreshControl();
+           x.UpdateToolbarSettings();
    }
 }
 

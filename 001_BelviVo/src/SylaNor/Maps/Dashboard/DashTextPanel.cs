@@ -293,7 +293,7 @@ namespace SylaNor.Maps.Dashboard
             }
             if (HelperX.IsBetween(x, X, X + Width) && HelperX.IsBetween(y, Y, Y + Height))
             {
-                result.Add(new w7E(this));
+                result.Add(new World.PanelEx(this));
                 return true;
             }
             return false;
@@ -553,7 +553,7 @@ namespace SylaNor.Maps.Dashboard
         public DashTextPanel()
         {
             _backColor = new VGP<byte>(255, 255, 255, 200);
-            _foreColor = VGP<byte>.h7t();
+            _foreColor = Colors.TextColor;
             _padding = 2;
             _alpha = 128;
         }

@@ -17,6 +17,8 @@ using BelviVo;
 using BelviVo.UI;
 using SylaNor.Maps.Source;
 using BelviVo.UI.Xplorer.Dialogs;
+using QI = kG.RasterImage;
+using Padding = Eto.Drawing.Padding;
 
 namespace SylaNor.Maps.Export
 {
@@ -271,7 +273,7 @@ namespace SylaNor.Maps.Export
             }
                 
             // Only a base map that can be exported as tiles is accepted.
-            if (!mapcontrol.Layer.Basemap.IsTileExportable())
+            if (!mapcontrol.Layer.Basemap.IsTileOrVectorSource())
             {
                 _parameter.DestParams = null;
                 msg = Resources7.r6164;

@@ -7,6 +7,8 @@ using LanraVia;
 using LanraVia.Geo;
 using BelviVo;
 using BelviVo.UI;
+using RasterImage = kG.RasterImage;
+using RasterBuffer = kG.RasterImage;
 
 namespace SylaNor.Maps.Export
 {
@@ -29,7 +31,7 @@ namespace SylaNor.Maps.Export
             // applies.
             _parameter.Prepare.MaxAreaPixelPage = LocationArea.MaxPixel;
             _parameter.Prepare.SizeOnePageMM = null;
-            await b.PrepareExport(a, true);
+            await b.ExportMap(a, true);
         }
 
         bool IDestination.ValidateParameter(out string report)
@@ -66,15 +68,15 @@ namespace SylaNor.Maps.Export
                 var firstPage = pp.Pages[0];
                 // The whole export is pasted into one raster the size of the first page; tile
                 // offsets are taken relative to that page.
-                var dest = new RasterImage((int)firstPage.out_pixel_w, (int)firstPage.out_pixel_h);
+                var dest = new kG.RasterImage((int)firstPage.out_pixel_w, (int)firstPage.out_pixel_h);
                 pp.ProcessTileAction = (image, x, y, page, webtile) =>
                 {
                     // Each tile is resized by the export scale before its position is worked out,
                     // so offsets use the scaled width and height.
-                    var img = image.Resize(pp.out_exportscale, true);
+                    var img = image.Scale(pp.out_exportscale, true);
                     var dx = (x * img.Width) - firstPage.out_offset_x;
                     var dy = (y * img.Height) - firstPage.out_offset_y;
-                    dest.Paste(img, (int)dx, (int)dy, false);
+                    dest.DrawOverlayAt(img, (int)dx, (int)dy, false);
                 };
                 await mapcontrol.ExportMap(_parameter, false);
                 if (_parameter.Status == ExportStatus.Success)
@@ -84,7 +86,7 @@ namespace SylaNor.Maps.Export
                     // raster is thrown away without error.
                     if (_filePicker.CheckForOverwrite(filename, out var fname))
                     {
-                        dest.GetBitmap().Save(fname);
+                        kG.tdm.Save(dest.Pixels, fname);
                     }
                 }
             });

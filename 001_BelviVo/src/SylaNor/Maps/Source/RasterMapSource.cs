@@ -18,7 +18,7 @@ using ScreenProjector = kG.IMapRenderer;
 using SceneImage = kG.RasterImage;
 
 namespace SylaNor.Maps.Source {
-    public class RasterMapSource : ScreenProjector, IDisposable {
+    public class RasterMapSource : ScreenProjector, IDisposable, RepaintDelegate {
 
         // public properties
         public kG.ITilePreparer                        TilePreparer        { get; private set; }
@@ -278,9 +278,9 @@ namespace SylaNor.Maps.Source {
             var cal = (MarkEx.Mark as MapItem).Calibration;
             if (cal.IsCalibrated) {
 
-                if (cal.CalMode == CalMode.CalibrationAffine)
+                if (cal.CalMode == CalMode.Proj4)
                     ProjectionMap = new Proj4(cal, 0);
-                else if (cal.CalMode == CalMode.CalibrationTile)
+                else if (cal.CalMode == CalMode.SimpleLatLon)
                     ProjectionMap = new SimpleLatLon();
                 
             } else { // not calibrated anymore !!!
@@ -430,7 +430,7 @@ namespace SylaNor.Maps.Source {
         /// </summary>
         virtual protected bool IsFirstMap {
             get {
-                if (_mapControl.Worldmode != Worldmodes.Off) // globe or map overlay
+                if (_mapControl.Worldmode != Worldmodes.Flat) // globe or map overlay
                     return _mapControl.Layer.Count > 1 && this == _mapControl.Layer.ElementAt(1);
 
                 return this.IsBaseLayer(); // first element, global or not doesnt matter

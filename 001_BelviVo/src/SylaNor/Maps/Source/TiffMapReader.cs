@@ -1,4 +1,5 @@
 using Eto.Drawing;
+using LibTiffNet;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
@@ -161,7 +162,7 @@ namespace SylaNor.Maps.Source
 
                     // A tile that could not be loaded is skipped, so the draw still completes and
                     // leaves a gap.
-                    bmp.DrawInto(subimage, destRect);
+                    bmp.DrawOverlayScaled(subimage, destRect);
                 }
             }
 
@@ -190,12 +191,12 @@ namespace SylaNor.Maps.Source
                 var height = _tiles[page].Height;
                 var img = new Img(width, height);
 
-                using (var minfo = DisposableManager.GetBitmapInfo(img.CxU()))
+                using (var minfo = kG.DkF.GHq(img.Pixels))
                     LibTIFF.ReadTileRGBA(_tiff, x * width, y * height, minfo.ImageData);
 
                 // Channel order and orientation of the RGBA read are converted into the image's
                 // own layout before the tile is cached.
-                img.ConvertRgba(true, true);
+                img.Flip(true, true);
                 _cache.AddItem(id, img);
             }
             return _cache.GetItem(id);
@@ -318,7 +319,7 @@ namespace SylaNor.Maps.Source
 
                 var newCalib = new CalibrationInfo()
                 {
-                    CalMode = CalMode.Ignore,
+                    CalMode = CalMode.Proj4,
                     ProjParams = wkt,
                     CalibrationPoints = CalibrationInfo.Create4(lArea, width, height),
                     CalPointsAreLatLon = isLatLon
