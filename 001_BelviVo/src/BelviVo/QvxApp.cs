@@ -201,6 +201,8 @@ namespace BelviVo
 
         public static MainWindow MainWindow { get; private set; }
 
+        public static MagVar.MagneticVariation MagVarCalculator { get; } = new MagVar.MagneticVariation();
+
         /// <summary>
         /// Runs once the main window has built its menus and toolbars: their commands get the
         /// state the actual version allows.
