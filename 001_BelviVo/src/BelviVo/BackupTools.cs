@@ -188,7 +188,7 @@ namespace BelviVo
 
             layout = new TableLayout() { Padding = 6, Spacing = new Size(5, 5) };
             layout.Rows.Add(progress);
-            layout.Rows.Add(txtResults.AutoSizeMode());
+            layout.Rows.Add(txtResults.defaultRow());
 
             string caption = AppResources.Backup;
             string text = AppResources.Backup + " " + (autoclose ? AppResources.Wait : "");

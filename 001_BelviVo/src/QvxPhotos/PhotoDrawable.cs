@@ -144,7 +144,7 @@ namespace QvxPhotos
             // Open-with needs one file, so it is disabled for a multi-photo selection.
             context.Items.Add(new PopupMenuCommandEx((s, e) => openwithaction()) { Text = AppResources.OpenWith + "...", Enabled = _photos.Count == 1 }, 0);
 
-            Action showondiscaction = () => QvxApp.CommandManager.ShowOnDisc((_photos.MarkFirstItem as Photo).PathFile);
+            Action showondiscaction = () => QvxApp.CommandManager.ShowOnDisk((_photos.MarkFirstItem as Photo).PathFile);
             context.Items.Add(new PopupMenuCommandEx((s, e) => showondiscaction()) { Text = AppResources.TextShowOnDisc }, 0);
 
             context.Items.Add(new PopupMenuCommandEx(async (s, e) => await BelviVo.Export.Export.ExportSelectionsDialog(_photos, null)) { Text = AppResources.Export + "..." }, 0);

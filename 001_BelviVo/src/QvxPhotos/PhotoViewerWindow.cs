@@ -57,7 +57,7 @@ namespace QvxPhotos
 
             InitToolbar();
 
-            var layout = StandardLayouts.StackLayout(
+            var layout = StandardLayouts.StdLayoutVLRStd(
                 0,
                 new Padding(0),
                 new StackLayoutItem(_toolbar, alignment: HorizontalAlignment.Stretch),
@@ -80,7 +80,7 @@ namespace QvxPhotos
             })
             {
                 ToolTip = AppResources.ZoomOriginal + " (Ctrl+5)",
-                Image = IconFactory.GetIcon(IconFactory.LightIcons.ZoomOriginalSvgFile, 0, 2),
+                Image = IconFactory.GetToolbarIcon(IconFactory.LightIcons.ZoomOriginalSvgFile, 0, 2),
                 ToolbarGroup = "photoviewer"
             };
 
@@ -90,7 +90,7 @@ namespace QvxPhotos
             })
             {
                 ToolTip = AppResources.ZoomMap + " (Ctrl+3)",
-                Image = IconFactory.GetIcon(IconFactory.LightIcons.ZoomMapSvgFile, 0, 2),
+                Image = IconFactory.GetToolbarIcon(IconFactory.LightIcons.ZoomMapSvgFile, 0, 2),
                 ToolbarGroup = "photoviewer"
             };
 
@@ -101,7 +101,7 @@ namespace QvxPhotos
             })
             {
                 ToolTip = AppResources.More,
-                Image = IconFactory.GetIcon(IconFactory.LightIcons.StackSquaresSvgFile, 0, 2),
+                Image = IconFactory.GetToolbarIcon(IconFactory.LightIcons.StackSquaresSvgFile, 0, 2),
                 ToolbarGroup = "stack"
             };
 

@@ -77,7 +77,7 @@ namespace BelviVo.Gps
                 var f1 = new ButtonMenuItem(CmdStop_Execute) { Text = AppResources.NaviStop };
                 var f2 = new ButtonMenuItem(MenuItemRecalc_Click) { Text =AppResources.NaviRecalc, Enabled = _active != null };
                 var f3 = new ButtonMenuItem(CmdBack_Execute) { Text = AppResources.NaviGoBack, Enabled = _active != null };
-                var f4 = new ButtonMenuItem(OpenDetails_Click) { Text = AppResources.Properties + "...", Image = IconFactory.GetSvgIcon("oeroute", 0), Enabled = _active != null };
+                var f4 = new ButtonMenuItem(OpenDetails_Click) { Text = AppResources.Properties + "...", Image = IconFactory.GetToolbarIcon("oeroute", 0), Enabled = _active != null };
                 z.Items.Add(new SeparatorMenuItem());
                 z.Items.Add(f4);
                 z.Items.Add(f2);

@@ -81,7 +81,7 @@ namespace BelviVo.Live
                     var newtext = LiveLocation.GetTestId(opickServer.SelectedItem, txtId.Text.Substring(1));
                     if (!string.IsNullOrEmpty(newtext))
                     {
-                        txtId.SetText(newtext);
+                        txtId.SetSelectedValueNoEvent(newtext);
                     }
                 }
                 // Keys of three characters or fewer keep the query button disabled, so "abc"

@@ -65,7 +65,7 @@ namespace BelviVo.Planning
                 // The route's profile is saved before the tour closes, so the next new route
                 // starts with the profile the user last used.
                 Profile profile =(MarkEx.Mark as Route).Profile;
-				QvxApp.Settings.Navi.SaveProfile(profile);
+				QvxApp.Settings.Navi.SetRoutingParameter(profile);
 				await TourPlanning.DeleteIfEmpty(MarkEx);
                 (MarkEx as IMarkWithPointsEx).TourPlanner = null;
                 MarkEx = null;

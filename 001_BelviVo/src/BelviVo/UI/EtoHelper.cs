@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
+using LanraVia.Db;
+using LanraVia.Db.Style;
 
 namespace BelviVo.UI
 {
@@ -80,10 +82,33 @@ namespace BelviVo.UI
         }
 
         /// <summary>
+        /// The legend of a mark's segment colours: a strip of its colours from the lowest value to
+        /// the highest, each value below its colour; null when the mark has no segment colours.
+        /// </summary>
+        public static Bitmap GetColorsetLegendImage(IMarkEx markex)
+        {
+            var legend = markex == null ? null : SegmentColors.GetLegend(markex);
+            if (legend == null || legend.Count == 0)
+                return null;
+            const int cell = 40, strip = 12;
+            var bitmap = new Bitmap(cell * legend.Count, strip * 2 + 4, PixelFormat.Format32bppRgba);
+            using (var g = new Graphics(bitmap))
+            {
+                var font = SystemFonts.Label(8);
+                for (int i = 0; i < legend.Count; i++)
+                {
+                    g.FillRectangle(Color.FromArgb(legend[i].Item2), i * cell, 0, cell, strip);
+                    g.DrawText(font, Colors.Black, i * cell + 1, strip + 2, legend[i].Item1.ToString("0.#"));
+                }
+            }
+            return bitmap;
+        }
+
+        /// <summary>
         /// The image stored in the bytes, scaled to size pixels on its longer side; null without
         /// bytes or for bytes that hold no image.
         /// </summary>
-        public static Image ImageSmallFromImageBytes(byte[] bytes, string name, int size)
+        public static Bitmap ImageSmallFromImageBytes(byte[] bytes, string name, int size)
         {
             if (bytes == null || bytes.Length == 0)
                 return null;

@@ -132,5 +132,33 @@ namespace BelviVo.UI.Icons
         {
             HelperX.PrintAllResources(typeof(IconFactory).Assembly);
         }
+
+        // Names of icons, as GetToolbarIcon, GetIcon and GetXplorerBitmap take them; each answers
+        // its own name.
+        public const string Dash_Toolbar_Info = nameof(Dash_Toolbar_Info);
+        public const string Dash_Toolbar_Gear = nameof(Dash_Toolbar_Gear);
+        public const string Dash_Toolbar_ZoomIn = nameof(Dash_Toolbar_ZoomIn);
+        public const string Dash_Toolbar_ZoomOut = nameof(Dash_Toolbar_ZoomOut);
+        public const string Dash_Toolbar_Stop = nameof(Dash_Toolbar_Stop);
+        public const string ActiveTable32Png = nameof(ActiveTable32Png);
+        public const string ArrangeXPlorerPanels32Png = nameof(ArrangeXPlorerPanels32Png);
+        public const string ShowTables32Png = nameof(ShowTables32Png);
+        public const string AddM32Png = nameof(AddM32Png);
+        public const string ImportFromFile32Png = nameof(ImportFromFile32Png);
+        public const string Reload16KPng = nameof(Reload16KPng);
+        public const string LayoutPanelsDetailsOnly32Png = nameof(LayoutPanelsDetailsOnly32Png);
+        public const string LayoutPanelsListRightAndBelowOr32Png = nameof(LayoutPanelsListRightAndBelowOr32Png);
+
+        public static class LightIcons
+        {
+            public const string ZoomOriginalSvgFile = nameof(ZoomOriginalSvgFile);
+            public const string ZoomMapSvgFile = nameof(ZoomMapSvgFile);
+            public const string StackSquaresSvgFile = nameof(StackSquaresSvgFile);
+        }
+
+        public static class Gui
+        {
+            public const string GpsReceiver = nameof(GpsReceiver);
+        }
     }
 }

@@ -57,7 +57,7 @@ namespace BelviVo.UI.Routing
                 // nothing is selected.
                 if (selection?.Count >= 0)
                     {
-                    QvxApp.CommandManager.Execute(selection, null, LanraVia.Db.SelectionCreator.ExchangePoints);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(selection, null, LanraVia.Db.SelectionCreator.ExchangePoints);
                     }
 
                 // Returns true whenever the list has focus, meaning the command was handled here,

@@ -328,9 +328,9 @@ namespace BelviVo.UI.Xplorer
             // The state check runs after the awaited save so the menu commands reflect the saved
             // record.
             _saveButton = new StatusButtonEx(async (a, b) => { await save(); checkCommandState(); })
-            { ToolTip = AppResources.AppBarSaveText, Enabled = false, Image = IconFactory.CreateIcon(Icons.sSave, 0, 2), ToolbarGroup = "", AllowedInitially = Allowed.WriteableDbs };
-            _showInXplorerCommand = new Command((a, b) => { showInXplorer(); }) { Image = IconFactory.CreateIcon(Icons.sZoomToMap, 0, 2) };
-            _changeTableCommand = new Command((a, b) => { changeTable(); }) { MenuText = "", Image = IconFactory.CreateIcon(Icons.sPadding, 0, 2) };
+            { ToolTip = AppResources.AppBarSaveText, Enabled = false, Image = IconFactory.GetToolbarIcon(Icons.sSave, 0, 2), ToolbarGroup = "", AllowedInitially = Allowed.WriteableDbs };
+            _showInXplorerCommand = new Command((a, b) => { showInXplorer(); }) { Image = IconFactory.GetToolbarIcon(Icons.sZoomToMap, 0, 2) };
+            _changeTableCommand = new Command((a, b) => { changeTable(); }) { MenuText = "", Image = IconFactory.GetToolbarIcon(Icons.sPadding, 0, 2) };
             _closeCommand = new Command((a, b) => { close(); }) { MenuText = AppResources.CloseButton };
         }
 

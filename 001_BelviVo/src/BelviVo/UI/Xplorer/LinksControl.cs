@@ -164,9 +164,9 @@ namespace BelviVo.UI.Xplorer
             var openCommand = new PopupMenuCommandEx(new EventHandler<EventArgs>((s, e) => OpenLink(b))) { MenuText = AppResources.TextOpen, Enabled = b != null };
             // Showing in a folder is offered only for links to local files.
             var showCommand = new PopupMenuCommandEx(new EventHandler<EventArgs>((s, e) => ShowInFolder(b))) { MenuText = AppResources.TextShowOnDisc, Enabled = b is LinkTreeGridItem linkItem && linkItem.Link.IsLocal };
-            var deleteCommand = new PopupMenuCommandEx(new EventHandler<EventArgs>((s, e) => DeleteItem(b))) { MenuText = AppResources.TextDelete, Shortcut = Keys.Delete, Image = IconFactory.CreateMenuIcon(QvxResources.file, 0, 2), Enabled = b != null, AllowedInitially = Permissions.WriteableDbs };
+            var deleteCommand = new PopupMenuCommandEx(new EventHandler<EventArgs>((s, e) => DeleteItem(b))) { MenuText = AppResources.TextDelete, Shortcut = Keys.Delete, Image = IconFactory.GetToolbarIcon(QvxResources.file, 0, 2), Enabled = b != null, AllowedInitially = Permissions.WriteableDbs };
 
-            var deleteAllCommand = new PopupMenuCommandEx(new EventHandler<EventArgs>(DeleteAll)) { MenuText = AppResources.TextDeleteAll, Image = IconFactory.CreateMenuIcon(QvxResources.file, 0, 2), Enabled = (_list.DataStore as TreeGridItemCollection).Count > 0, AllowedInitially = Permissions.WriteableDbs };
+            var deleteAllCommand = new PopupMenuCommandEx(new EventHandler<EventArgs>(DeleteAll)) { MenuText = AppResources.TextDeleteAll, Image = IconFactory.GetToolbarIcon(QvxResources.file, 0, 2), Enabled = (_list.DataStore as TreeGridItemCollection).Count > 0, AllowedInitially = Permissions.WriteableDbs };
 
 
             // The menu is rebuilt from scratch on every opening so the enabled states reflect the

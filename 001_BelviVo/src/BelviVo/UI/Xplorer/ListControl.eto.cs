@@ -692,7 +692,7 @@ namespace BelviVo.UI.Xplorer
                 // The records are pasted first, then the command manager is told about the
                 // copy/paste for the same selections.
                 await CopyPasteSelections.Paste(sourceselection, this._treeSelection, pasteaction, insertindex, QvxApp.MainWindow.ReportStatus);
-                await QvxApp.CommandManager.CmdExecuteCopypaste( sourceselection, this._treeSelection, pasteaction);
+                await QvxApp.CommandManager.UpdateAfterPaste( sourceselection, this._treeSelection, pasteaction);
             }
             catch( Exception ex)
             {

@@ -373,7 +373,7 @@ namespace BelviVo.UI.Xplorer {
 				Sub_HandleSingleNode(SelectedItem as ListPresenterItem, ref selection);
 
 			Selection = selection;
-			QvxApp.CommandManager.Process_CommandManager_Selection(Selection, this, _control);
+			QvxApp.CommandManager.UpdateAfterSelectionChanged(Selection, this, _control);
 			_extra?.ProcessSelectionChanged(Selection);
 		}
 
@@ -384,7 +384,7 @@ namespace BelviVo.UI.Xplorer {
 				return;
 			
 			if (Selection != null)
-				QvxApp.CommandManager.Process_CommandManager_Selection(Selection, this, _control);
+				QvxApp.CommandManager.UpdateAfterSelectionChanged(Selection, this, _control);
 		}
 
 		private void Sub_HandleSingleNode(ListPresenterItem item, ref Selection selection) {

@@ -87,7 +87,7 @@ namespace BelviVo.UI.Xplorer
             if (enabled)
                 _showOnOpenCommand.SetState(GetShowOnOpen(_details._selection));
             else
-                _showOnOpenCommand.SetValue(false);
+                _showOnOpenCommand.SetState(false);
         }
 
         /// <summary>

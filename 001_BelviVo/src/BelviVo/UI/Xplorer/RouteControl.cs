@@ -256,7 +256,7 @@ namespace BelviVo.UI.Xplorer
 			// A newly created mark stores its profile as the default for later routes.
 			if (_details._selection.IsBasicDatabaseMarkNew)
 			{
-				QvxApp.Settings.Navi.Profile=_routex.Profile;
+				QvxApp.Settings.Navi.SetRoutingParameter(_routex.Profile);
 			}
 			if (_rwpsControl.RouteChanged())
 			{

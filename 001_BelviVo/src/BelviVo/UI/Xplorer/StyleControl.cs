@@ -78,7 +78,7 @@ namespace BelviVo.UI.Xplorer {
         void RefreshAllControlls(Selection sel) {
             var symbols = sel.Select(s => (s.Mark as IMarkStyle).Symbol).Distinct().ToList();
             if (_symbolPicker != null) {
-                _symbolPicker.SetValues(symbols);
+                _symbolPicker.InitializeIcon(symbols);
             }
 
             var sizes = sel.Select(s => (double)(s.Mark as IMarkStyle).Size1).Distinct().ToList();

@@ -271,7 +271,7 @@ namespace BelviVo.UI.Xplorer
 		async Task IDragDrop.DropSelection(Selection sourceselection, IMarkEx destination, DropAction pasteaction, int dummy)
 		{
 			Selection destinationselection = new Selection(destination);
-			await QvxApp.CommandManager.NPF(sourceselection, destinationselection, pasteaction);
+			await QvxApp.CommandManager.Execute_pasteaction(sourceselection, destinationselection, pasteaction);
 		}
 
 		DropAction IDragDrop.DropAllowFiles(string[] files, IMarkEx destination)

@@ -31,7 +31,7 @@ namespace SylaNor.Maps.Dems
          _button = new Button() { Text = AppResources.GetElevetion };
          _button.Click += OnBtnGetElevationClicked;
 
-         _options = new Button() { Image = IconFactory.GetImages("AltitudeSymbol.png", 0, EtoHelper.ButtonImageSize),Size = EtoHelper.ButtomImageSize };
+         _options = new Button() { Image = IconFactory.GetWindowIcon("AltitudeSymbol.png", EtoHelper.ButtonImageSize),Size = EtoHelper.ButtomImageSize };
          _options.Click += OnElevationModesClicked;
 
          WikiHelpButton help = new WikiHelpButton(cStr.cStr.cWikiHelpButton96);
@@ -133,7 +133,7 @@ namespace SylaNor.Maps.Dems
          items.Add(itmUpdate);
          ContextMenuEx menu = new ContextMenuEx();
          menu.Items.AddRange(items);
-         menu.ShowOnMouse();
+         menu.Show();
       }
      async void OnScanLocalDems(object sender, EventArgs e)
       {

@@ -51,7 +51,7 @@ namespace SylaNor.Maps.OTK
 
             if (!_textureCache.ContainsKey(key))
             {
-                var scaledBmp = BelviVo.UI.EtoHelper.GetScaledBmp(style.Image, style.ImageSrc, targetSizePixels);
+                var scaledBmp = BelviVo.UI.EtoHelper.ImageSmallFromImageBytes(style.Image, style.ImageSrc, targetSizePixels);
 
                 var tex = HelperOGL.LoadTexture(scaledBmp, false);
                 _textureCache.AddItem(key, Tuple.Create(tex, new Eto.Drawing.SizeF(scaledBmp.Width, scaledBmp.Height)));

@@ -154,7 +154,7 @@ namespace SylaNor.Maps.Source
                 GetTagRenderItem(GetTaglist(tagsstring), renderthem, out var node, out var line, out var name);
                 if (node?.Image != null)
                 {
-                    img = BelviVo.UI.EtoHelper.ScaleBitmap(node.Image, node.ImageSrc, size);
+                    img = BelviVo.UI.EtoHelper.ImageSmallFromImageBytes(node.Image, node.ImageSrc, size);
                 }
             }
             // When no icon style matches or the string has no '=', a grey placemark is used, so

@@ -261,7 +261,7 @@ namespace SylaNor.Maps.World.Draw
                             if (isrouteroundtrip) rt.ClearPoints();
                             rt.InsertRouteWp(pr, _insertIdx, false);
 
-                            await QvxApp.CommandManager.UpdateRoute(rt, _manager.ReportProgress, true);
+                            await QvxApp.CommandManager.CalculateRouteCmd(rt, _manager.ReportProgress, true);
                         }
                         else if (_parent is WaypointEx)
                         {
@@ -269,7 +269,7 @@ namespace SylaNor.Maps.World.Draw
 
                             magnet.ApplySnappedPoint(wp);
 
-                            await QvxApp.Settings.Gps.InitNewWaypoint(wp);
+                            await QvxApp.Settings.Gps.StoreLastLocation(wp);
 
                             var wpx = new WaypointEx(wp, _parent.Viewmodel);
                             await wpx.Save(true);

@@ -99,7 +99,7 @@ namespace SylaNor.Maps.World.Draw
                     else if (_deletableObject is LanraVia.Db.TrackpointEx)
                         BelviVo.QvxApp.CommandManager.RemovePoints(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.DrawingEntityEx)
-                        await BelviVo.QvxApp.CommandManager.RemoveObj3(new LanraVia.Db.Selection(_deletableObject));
+                        await BelviVo.QvxApp.CommandManager.RemovePointsAsync(new LanraVia.Db.Selection(_deletableObject));
                     else if (_deletableObject is LanraVia.Db.WaypointEx)
                     {
                         var w = _deletableObject;

@@ -128,15 +128,15 @@ namespace SylaNor.Maps.World.Draw
 						QvxApp.UndoManager.AddHistory(p, WhatsChanging.Moving, null);
 						newObject = TrackProzessor.Cut((RouteEx) p, (RouteWaypoint) _cutObject.Mark);
 						// Both halves of a route are optimised after the cut.
-						await QvxApp.CommandManager.Optimize(p, _manager.ReportProgress, true);
-						await QvxApp.CommandManager.Optimize(newObject, _manager.ReportProgress, true);
+						await QvxApp.CommandManager.CalculateRouteCmd(p, _manager.ReportProgress, true);
+						await QvxApp.CommandManager.CalculateRouteCmd(newObject, _manager.ReportProgress, true);
 					}
 					else if (_cutObject is TrackpointEx && p is TrackEx)
 					{
 						CursorName = Translator.LibMap.Cursor_Wait;
 						QvxApp.UndoManager.AddHistory(p, WhatsChanging.Moving, null);
 						newObject = TrackProzessor.Cut((TrackEx) p, (Trackpoint) _cutObject.Mark);
-						QvxApp.CommandManager.FixParent(p, false, true);
+						QvxApp.CommandManager.SaveTrackAndUpdate(p, false, true);
 					}
 					else
 					{

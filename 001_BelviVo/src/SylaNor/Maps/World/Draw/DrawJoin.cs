@@ -209,12 +209,12 @@ namespace SylaNor.Maps.World.Draw
 						if (p1 is TrackEx)
 						{
 							TrackProzessor.JoinTracks((TrackEx) p1, (Trackpoint) mx1.Mark, (TrackEx) p2, (Trackpoint) mx2.Mark);
-							QvxApp.CommandManager.FixParent(p1, false, true);
+							QvxApp.CommandManager.SaveTrackAndUpdate(p1, false, true);
 						}
 						else if (p1 is RouteEx)
 						{
 							TrackProzessor.JoinRoutes((RouteEx) p1, (RouteWaypoint) mx1.Mark, (RouteEx) p2, (RouteWaypoint) mx2.Mark);
-							await QvxApp.CommandManager.Optimize(p1, _manager.ReportProgress, true);
+							await QvxApp.CommandManager.CalculateRouteCmd(p1, _manager.ReportProgress, true);
 						}
 
 						// A second undo block records the deletion of p2, so undo can bring the

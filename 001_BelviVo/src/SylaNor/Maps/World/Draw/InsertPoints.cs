@@ -141,7 +141,7 @@ namespace SylaNor.Maps.World.Draw
                     {
                         BelviVo.QvxApp.UndoManager.AddHistory(route, LanraVia.Db.WhatsChanging.Changed);
                         route.InsertNewStation((_movingObject.Mark as LanraVia.Db.RouteWaypoint)!, _insertIdx, true);
-                        await BelviVo.QvxApp.CommandManager.UpdateRouteJob(route, _manager.ReportProgress, true);
+                        await BelviVo.QvxApp.CommandManager.CalculateRouteCmd(route, _manager.ReportProgress, true);
                     }
                     else if (_insertableObject is LanraVia.Db.TrackEx track)
                     {

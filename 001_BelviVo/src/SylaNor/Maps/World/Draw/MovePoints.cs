@@ -94,7 +94,7 @@ namespace SylaNor.Maps.World.Draw
             // is editable or a point. The first match in list order wins.
             _movableObject = objs.Find(o =>
                 o.IsEditable()
-                && o.Mark is IMarkPoint && ProjectManagerControl.IsInSameProject(o, o.Parent())
+                && o.Mark is IMarkPoint && ProjectManagerControl.SelectableInPmUi(o, o.Parent())
                 || o is IWorld
                 );
 
@@ -279,10 +279,10 @@ namespace SylaNor.Maps.World.Draw
 
                                 //move it
                                 (_movingObject.Mark as IMarkPoint).Move(_newCoordinate);
-                                await QvxApp.CommandManager.UpdateDependedParts(
+                                await QvxApp.CommandManager.CalculateRouteCmd(
                                     parent,
                                     _manager.ReportProgress, 
-                                    updateRouteControl:true);
+                                    true);
                                 }
                             else if (_movingObject is TrackpointEx)
                                 {
@@ -298,7 +298,7 @@ namespace SylaNor.Maps.World.Draw
                                 // parent, which is flagged with NeedRecalc.
                                 await _movingObject.Save(true);
 
-                                QvxApp.CommandManager.UpdateAllTrackStats(parent, markReady: true);
+                                QvxApp.CommandManager.SaveTrackAndUpdate(parent, true);
                                 }
                             else if (_movingObject is CalpointEx)
                                 {

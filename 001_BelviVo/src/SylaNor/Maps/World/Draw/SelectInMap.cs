@@ -174,7 +174,7 @@ namespace SylaNor.Maps.World.Draw
                                         Application.Instance.Invoke(() =>
                                         {
                                             Helper.ShowMessageBox(string.Format(AppResources.SelectedPointsFrom, sel.ToString(), tr.Mark.Name));
-                                            QvxApp.CommandManager.DropObjects(sel);
+                                            QvxApp.CommandManager.UpdateAfterSelectionChanged(sel, null, SelectionCreator.Map);
                                         });
                                     }
                                 }
@@ -199,7 +199,7 @@ namespace SylaNor.Maps.World.Draw
                                         Application.Instance.Invoke(() =>
                                         {
                                             Helper.ShowMessageBox(string.Format(AppResources.SelectedPointsFrom, sel.ToString(), rt.Mark.Name));
-                                            QvxApp.CommandManager.DropObjects(sel);
+                                            QvxApp.CommandManager.UpdateAfterSelectionChanged(sel, null, SelectionCreator.Map);
                                         });
                                     }
                                 }
@@ -220,7 +220,7 @@ namespace SylaNor.Maps.World.Draw
                                     Application.Instance.Invoke(() =>
                                     {
                                         Helper.ShowMessageBox(string.Format(AppResources.SelectedPoints, sel.ToString()));
-                                        QvxApp.CommandManager.DropObjects(sel);
+                                        QvxApp.CommandManager.UpdateAfterSelectionChanged(sel, null, SelectionCreator.Map);
                                     });
                                 }
                             }
