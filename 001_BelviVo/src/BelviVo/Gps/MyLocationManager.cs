@@ -285,7 +285,7 @@ namespace BelviVo.Gps
         // _hasLocation is still null.
         if (!(nullable.GetValueOrDefault() == andLocation & nullable.HasValue))
         {
-          Hardware.dQR();
+          Hardware.Vibrate();
           bool hasLocation = this.HasLocation;
           // _hasLocation is always set before the .Value reads further down, so those reads never
           // meet a null.

@@ -50,6 +50,14 @@ namespace BelviVo.Native
             }
             return new List<string>();
         }
+        /// <summary>
+        /// A Mac has no vibration motor; the terminal bell stands in for it.
+        /// </summary>
+        public static void Vibrate()
+        {
+            Console.Beep();
+        }
+
         public static string GetPlatformName()
         {
             return lyn.QeBC(120630);

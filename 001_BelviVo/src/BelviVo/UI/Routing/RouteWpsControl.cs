@@ -407,7 +407,7 @@ namespace BelviVo.UI.Routing
 
         private void btnRenumber_Click(object a, EventArgs b)
             {
-            QvxApp.UndoManager.Backup(_selection);
+            QvxApp.UndoManager.AddHistory(_selection, WhatsChanging.Any);
             foreach (RouteEx route in _selection)
                 {
                 Rename.RenameSelection(route.RWPs, new Rename());
@@ -456,7 +456,7 @@ namespace BelviVo.UI.Routing
                     {
                     // The backup comes before the awaited optimisation, so undo restores the stop
                     // order as it was before any route was changed.
-                    QvxApp.UndoManager.Backup(_selection);
+                    QvxApp.UndoManager.AddHistory(_selection, WhatsChanging.Any);
                     foreach (RouteEx ex in _selection)
                         {
                         await ex.OptimizeStationOrder(toolsstatus.ReportProgress);
@@ -471,7 +471,7 @@ namespace BelviVo.UI.Routing
             // The selection is backed up before querying, so undo is possible even when only some
             // elevations are filled in. The details are refreshed whether the query succeeds or
             // not.
-            QvxApp.UndoManager.Backup(_routeControl._details._selection);
+            QvxApp.UndoManager.AddHistory(_routeControl._details._selection, WhatsChanging.Any);
             if (await elevationonlineButton.TryToQueryElevations(_routeControl._details._selection))
             {
                 _routeControl._details.PublishProperties(true, true);

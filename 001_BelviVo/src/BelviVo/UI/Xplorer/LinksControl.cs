@@ -121,7 +121,7 @@ namespace BelviVo.UI.Xplorer
             if (a == null) return;
             // The undo state is captured before the row is removed so the deletion can be undone
             // as a links change.
-            QvxApp.UndoManager.PreNewUndo(_details._selection, WhatsChanging.Links, null);
+            QvxApp.UndoManager.AddHistory(_details._selection, WhatsChanging.Links, null);
             (_list.DataStore as TreeGridItemCollection).Remove(a);
             _list.ReloadData();
             _details.MarkChanged();
