@@ -67,12 +67,12 @@ namespace BelviVo.Planning
 			}
 			else
 			{
-				await _details.CloseDetails();
+				await _details.ClearDetails();
 				// Unlike the route and track modes, deactivation neither restores the mark nor
 				// unlinks the planner.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap?.OpenToDrawing(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
 		}
 		// ITourPlanner
 		public int      UniqueId    { get; private set; }

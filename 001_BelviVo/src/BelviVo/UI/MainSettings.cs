@@ -225,7 +225,7 @@ namespace BelviVo.UI
                 var resetmaps = new System.Action<object, object>(delegate(object s, object v)
                 {
                     QvxApp.MapsManager.UpdateToolbarVisibility();
-                    QvxApp.XplorerManager.JT5();
+                    QvxApp.XplorerManager.RefreshAll();
                     QvxApp.MainWindow.ApplyToolbarSettings();
                 });
 

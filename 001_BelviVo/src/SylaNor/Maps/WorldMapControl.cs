@@ -42,13 +42,13 @@ namespace SylaNor.Maps
             {
                 case MapHelpers.Commands.Toggle2D3D:
                     // True selects the legacy world view and false selects the mapsforge view.
-                    this._mapControlQvx1.Worldmode = ((bool)args[0] ? Worldmodes.legacyworld : Worldmodes.mapsforge);
+                    this._mapControlQvx1.Worldmode = ((bool)args[0] ? Worldmodes.Globe : Worldmodes.Flat);
                     obj = null;
                     break;
                 // Returns at once with a boxed bool; it does not fall through to the shared
                 // return.
                 case MapHelpers.Commands.Is3D:
-                    obj = (this._mapControlQvx1.Worldmode == Worldmodes.legacyworld);
+                    obj = (this._mapControlQvx1.Worldmode == Worldmodes.Globe);
                     return obj;
                 case MapHelpers.Commands.GetIMapControlQvx1:
                     obj = this._mapControlQvx1;
@@ -298,7 +298,7 @@ namespace SylaNor.Maps
                 if (selection.DropPointInMap != null)
                 {
                     Vector3 vector = this._mapControlQvx1.ScreenToWorld(selection.DropPointInMap.x, selection.DropPointInMap.y);
-                    this._mapControlQvx1.WorldShape.RB7o(vector);
+                    this._mapControlQvx1.WorldShape.WorldToGeo(vector);
                     result = false;
                 }
                 else

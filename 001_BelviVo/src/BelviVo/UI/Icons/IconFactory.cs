@@ -13,6 +13,18 @@ namespace BelviVo.UI.Icons
     /// </summary>
     public class IconFactory
     {
+        /// <summary>
+        /// Names of toolbar icons, as GetToolbarIcon takes them; each answers its own name.
+        /// </summary>
+        public static class Icons
+        {
+            public const string sAddRecord = nameof(sAddRecord);
+            public const string sSave = nameof(sSave);
+            public const string sZoomToMap = nameof(sZoomToMap);
+            public const string sPadding = nameof(sPadding);
+            public const string toolbarseparator = nameof(toolbarseparator);
+        }
+
         static Dictionary<string, Bitmap> _cacheXplorer = new Dictionary<string, Bitmap>();
         private static List<string> _resources;
         private static Assembly _assembly;
@@ -42,7 +54,7 @@ namespace BelviVo.UI.Icons
                     // At DPI factor 1 the size is used as is; otherwise it is scaled by DPI and
                     // then by scale, e.g. 24 px at 1.5 with scale 2 gives 72.
                     int pixel = EtoHelper.ScreenDpiFactor == 1f ? h : (int)(h * EtoHelper.ScreenDpiFactor) * scale;
-                    bmp = SkiaConversions.GetBitmapFromSvg(s, pixel);
+                    bmp = SkiaConversions.LoadSvgBitmap(s, pixel);
                 }
             else
             {

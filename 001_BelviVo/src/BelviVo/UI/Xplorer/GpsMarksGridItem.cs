@@ -76,7 +76,7 @@ namespace BelviVo.UI.Xplorer
 
         private async Task _readGpsMarks()
         {
-            if (!QvxApp.AccountManager.HasFeature(Features.GpsSendReceive))
+            if (!QvxApp.AccountManager.HasFeature(kG.Feature.GpsSendReceive))
                 return;
             // Data already received into a temp database is reused; the device is not read twice.
             if (_device.Gps.DataAsTempViewmodel != null)
@@ -132,7 +132,7 @@ namespace BelviVo.UI.Xplorer
             {
                 // With an unknown data type the column list stays empty.
                 if (_dt != EnumsConsts.eDatatypes.Unknown)
-                    _columns = ListColumns.GetColumnsByType(_dt);
+                    _columns = ListColumns.GetGridColumns(_dt);
             }
             return _columns;
         }

@@ -298,7 +298,7 @@ namespace BelviVo.UI.Xplorer
 
             Action useraction = ResetDisplay;
 
-            ListColumns.CreateMenuColumnManager(menu.Items, _treeItem.Datatype, useraction);
+            ListColumns.BuildColumnMenu(menu.Items, _treeItem.Datatype, useraction);
 
             if( menu.Items.Count > 0)
                     menu.Show();
@@ -331,7 +331,7 @@ namespace BelviVo.UI.Xplorer
             }
 
             SylaNor.Maps.World.Draw.DrawManager drawmanager = QvxApp.MapsManager.GetCurrentMapControlQvx()?.DrawInMap;
-            drawmanager?.AddContextMenuItems(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
+            drawmanager?.NewContextMenu(items, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 
             items.AddRange(new List<MenuItem>
             {
@@ -458,7 +458,7 @@ namespace BelviVo.UI.Xplorer
                         // selecting by index sees the new rows.
                         postloadaction?.Invoke();
 
-                        BelviVo.Search.MultiSearchControl.RefreshSearchResults( _treeSelection);
+                        BelviVo.Search.MultiSearchControl.SelectFromShowInMap( _treeSelection);
                     });
                 }
             });
@@ -532,13 +532,13 @@ namespace BelviVo.UI.Xplorer
                 return;
             }
 
-            if (cursor.ContainsAny(selection))
+            if (cursor.BelongsToMe(selection))
             {
                 this._noEvents = true;
 
                 // rows muss immer eine kopie sein, sonst wird da eins rausgelöscht
                 var rows = this._list.SelectedRows.ToList();
-                var indexes = cursor.IndexesOf(selection);
+                var indexes = cursor.UpdateCache(selection);
                 _list.ReloadData(indexes);
                 // The selection from before the reload is put back while events are still muted,
                 // so no selection change is reported.
@@ -703,7 +703,7 @@ namespace BelviVo.UI.Xplorer
         async Task IDragDrop.DropFiles(string[] files, IMarkEx targetmarker)
         {
             var targetselection = this._treeSelection;
-            await BelviVo.Import.ImportDialogs.AllFromDnd( files, targetselection);
+            await BelviVo.Import.ImportDialogs.ImportFilesInto( files, targetselection);
         }
 
         void SelectAll_Click(object sender, EventArgs e)
@@ -715,7 +715,7 @@ namespace BelviVo.UI.Xplorer
         {
             var parent = _selection.Parent;
             if (parent.Count > 0)
-                await QvxApp.XplorerManager.ShowInXplorer(parent.MarkExFirstItem);
+                await QvxApp.XplorerManager.ShowSomething(parent.MarkExFirstItem);
         }
 
         private async void ResetDisplay()

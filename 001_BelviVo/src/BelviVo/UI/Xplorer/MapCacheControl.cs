@@ -134,7 +134,7 @@ namespace BelviVo.UI.Xplorer
                 var s = QvxApp.DatabaseFactory.GetTileCacheName(_map);
                 if (QvxApp.FileOperations.FileExists(s))
                 {
-                    if (Helper.Question(AppResources.TextClearCache + "\n" + s, default, Eto.Forms.MessageBoxDefaultButton.OK))
+                    if (Helper.AskCancel(AppResources.TextClearCache + "\n" + s, default, Eto.Forms.MessageBoxDefaultButton.OK))
                     {
                         var ma = FileEx.Create(s, QvxApp.DatabaseFactory);
                         if (QvxApp.DatabaseFactory.DeleteDbs(ma))
@@ -413,7 +413,7 @@ namespace BelviVo.UI.Xplorer
         {
             // A new cache mode marks the details as changed. It is saved by SaveChanges, not
             // immediately.
-            _details.NotifyDetailsRevised(true, true);
+            _details.afterChange(true, true);
             SetMapCacheEnabled();
         }
 

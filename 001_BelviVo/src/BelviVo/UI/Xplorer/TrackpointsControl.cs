@@ -53,14 +53,14 @@ namespace BelviVo.UI.Xplorer
         private void SetPointsChanged()
         {
             _pointsChanged = true;
-            _details.RefreshAndMapSelection(true, true);
+            _details.afterChange(true, true);
         }
 
         List<Command> IDetails.ToolbarCommands => new List<Command>();
 
         private void cd_TrailpointDescriptionChanged(TextControl sender)
         {
-            _details.RefreshAndMapSelection(true, true);
+            _details.afterChange(true, true);
         }
 
         internal override void TabSelected()
@@ -147,7 +147,7 @@ namespace BelviVo.UI.Xplorer
         {
             _stations = new ListPresenter(LanraVia.Db.SelectionCreator.TrackPoint, this, null, reorderable: true, reordercolumnenabled: false) { ShowHeader = true, SetCursorOnDoubleClick = true };
 
-            var columns = ListColumns.GetTextColumns(EnumsConsts.eDatatypes.Trackpoint);
+            var columns = ListColumns.GetGridColumns(EnumsConsts.eDatatypes.Trackpoint);
 
             foreach (var c in columns)
                 _stations.Columns.Add(c);

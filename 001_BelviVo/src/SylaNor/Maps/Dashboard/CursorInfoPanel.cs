@@ -6,6 +6,7 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Portal;
+using LanraVia.Portal.Geonames;
 using SylaNor.Maps.World;
 using BelviVo;
 using LanraVia.Dems;
@@ -67,7 +68,7 @@ namespace SylaNor.Maps.Dashboard
 
             // Coordinates are always shown when the position is not a valid lat/long, so the panel
             // never ends up empty.
-            var IsOk = hpos.Unit == eCoordinateUnit.IsCoordinate && hpos.IsOk;
+            var IsOk = hpos.Unit == Units.eUnits.CoordinateWgs84 && hpos.IsOk;
 
             var text = "";
 

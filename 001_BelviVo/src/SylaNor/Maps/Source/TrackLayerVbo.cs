@@ -71,7 +71,7 @@ namespace SylaNor.Maps.Source
                     }
                 }
             }
-            else if (this.MatchesParameter(a))
+            else if (this.IsChildOfMark(a))
             {
                 b.Add(MarkEx);
             }
@@ -162,7 +162,7 @@ namespace SylaNor.Maps.Source
             {
                 await base.PrepareZoomAsync(a, b);
                 SegmentColors.Create(MarkEx.Mark, MarkEx.Track, false, ref _segmentColors);
-                Printing.PrintTrack(MarkEx.Mark, (MarkEx.Track), this._segmentColors, _scene, this, 0, _tile, b.ExportParameter);
+                Printing.DrawSegments(MarkEx.Mark, (MarkEx.Track), this._segmentColors, _scene, this, 0, _tile, b.ExportParameter);
             }
         }
     }

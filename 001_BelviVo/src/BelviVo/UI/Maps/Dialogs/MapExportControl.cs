@@ -51,7 +51,7 @@ namespace BelviVo.UI.Maps.Dialogs
             // Removes the preview marks added in Start, so the temporary export outline does not
             // stay in the map after the panel closes.
             var d=_mapControl.Layer.GetDrawing(_parameter.PreviewDrawing);
-            if (d != null) _mapControl.RemoveMarks(d);
+            if (d != null) _mapControl.RemovePois(d);
         }
 
         
@@ -67,7 +67,7 @@ namespace BelviVo.UI.Maps.Dialogs
 			
 			// Limits are taken from the layer's current save list, so they match the map state at
 			// the moment the panel is started.
-			_parameter.Prepare.Limits = Limits.FromSaveList(_mapControl.Layer.SaveList());
+			_parameter.Prepare.Limits = Limits.GetLimits(_mapControl.Layer.SaveList());
 			
 
 			await UpdateResults();
@@ -295,7 +295,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				Action<MapExportFormat> formatchangedaction = async f =>
 				{
 					_parameter.Format = f;
-					_dest = MapExportWorker.CreateDestination(_parameter);
+					_dest = MapExportWorker.ProduceDestination(_parameter);
 					_dest.ParameterChangedAction = async () =>
 					{
 						await UpdateResults();
@@ -388,7 +388,7 @@ namespace BelviVo.UI.Maps.Dialogs
 				if (!Helper.AskCancel(text, null, MessageBoxDefaultButton.OK))
 					return;
 				
-				_mapControl.DrawInMap.SelectRectangle(ac);
+				_mapControl.DrawInMap.SelectArea(ac);
 				return;
 			}
 			 // A null area makes the preparation derive the extent from the chosen ExportWhat
@@ -412,7 +412,7 @@ namespace BelviVo.UI.Maps.Dialogs
             _results.Text = _parameter.ToString();
             try
             {
-                await _worker.Start(_dest);
+                await _worker.CreateDocumentAsync(_dest);
             }
             catch (Exception e)
             {
@@ -459,24 +459,24 @@ namespace BelviVo.UI.Maps.Dialogs
             {
 				_busy = true;
 				btnStart.Enabled = false;
-				// CanWrite fills error only on failure. The else branch turns that message into an
+				// OnThumbSizeChanged fills error only on failure. The else branch turns that message into an
 				// exception, so both failure paths end in the same Status/Error handling below.
-				if (_parameter.ParameterIsOk && _dest.CanWrite(_mapControl, out error))
+				if (_parameter.ParameterIsOk && _dest.OnThumbSizeChanged(_mapControl, out error))
                 {
 
-					await _worker.PrepareExport(_dest, _parameter);
+					await _worker.PrepareExportAsync(_dest, _parameter);
 
 					_image.Image=null;
 					if (this._parameter.Prepare.TestImage!=null)
 					{
-						var b = EtoHelper.ImageSmallFromImageBytes(this._parameter.Prepare.TestImage.ToByteArray(), null, 0);
+						var b = EtoHelper.ImageSmallFromImageBytes(this._parameter.Prepare.TestImage.ToBytes(), null, 0);
 						_image.Image = b;
 					}
 				
 
                     // Start is allowed only when the preparation reports a valid export. Any
                     // exception leaves it off, because it was disabled above.
-                    var enable = _parameter.Prepare.CanExport();
+                    var enable = _parameter.Prepare.CheckLimits();
                     btnStart.Enabled = enable;
                 }
                 else throw new Exception(error);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LanraVia.Db;
 using System.Threading.Tasks;
 
 namespace SylaNor.Maps.World.Draw
@@ -78,7 +79,7 @@ namespace SylaNor.Maps.World.Draw
 #if !WINDOWS
                     CursorName = "DeleteCursor.cur";
 #endif
-                    magnet.TrackObject(_deletableObject!.Coordinate());
+                    magnet.ShowHighlight(_deletableObject!.Coordinate());
                     return false;
                 }
                 else
@@ -109,7 +110,7 @@ namespace SylaNor.Maps.World.Draw
                     else if (_deletableObject is LanraVia.Db.CalpointEx  calpoint)
                     {
                         calpoint.DeletePoint();
-                        await Eto.Forms.Application.Instance.Invoke(async () => await BelviVo.QvxApp.CommandManager.UpdateAfterChange(new LanraVia.Db.Selection(calpoint.ParentMap)));
+                        await Eto.Forms.Application.Instance.Invoke(async () => await BelviVo.QvxApp.CommandManager.UpdateAfterChange(new LanraVia.Db.Selection(calpoint.ParentMap), null, LanraVia.Db.WhatsChanging.Calibration));
                     }
                     else
                         BelviVo.Helper.Todo("Object deleting unknown: " + _deletableObject);
