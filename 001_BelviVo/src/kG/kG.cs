@@ -402,5 +402,21 @@ namespace kG
 			string request = string.Join("\n", QvEx.DeviceIdentity.Identity.Joined, QvEx.DeviceIdentity.Identity.Name, account.Mashinename, QvxApp.AccountManager.DXG().Username);
 			return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(request));
 		}
+		/// <summary>
+		/// For the general settings: on a device without network, the activation request to copy
+		/// and send on from another device; elsewhere nothing.
+		/// </summary>
+		internal static Eto.Forms.Control Cav()
+		{
+			if (!Baf())
+			{
+				return null;
+			}
+			return new Eto.Forms.GroupBox
+			{
+				Text = LanraVia.Localization.AppResources.TextAccount,
+				Content = new BelviVo.UI.TextBoxReadonly { Text = pal(), Height = 60 }
+			};
+		}
 	}
 }

@@ -182,11 +182,11 @@ namespace BelviVo.Settings
             //fill in manual options, user may anyway select
             var comportpicker = new PickerSettingControl<string>(AppResources.GpsComPort, this, MANUAL_COM_PORT_PARAM,            
             new List<string>(){
-                    Qvx.System.DeviceFactory.ComPortPrefix + "0",Qvx.System.DeviceFactory.ComPortPrefix + "1", Qvx.System.DeviceFactory.ComPortPrefix + "2", Qvx.System.DeviceFactory.ComPortPrefix + "3",
-                    Qvx.System.DeviceFactory.ComPortPrefix + "4",Qvx.System.DeviceFactory.ComPortPrefix + "5", Qvx.System.DeviceFactory.ComPortPrefix + "6", Qvx.System.DeviceFactory.ComPortPrefix + "7",
-                    Qvx.System.DeviceFactory.ComPortPrefix + "8",Qvx.System.DeviceFactory.ComPortPrefix + "9",Qvx.System.DeviceFactory.ComPortPrefix + "10",Qvx.System.DeviceFactory.ComPortPrefix + "11",
-                    Qvx.System.DeviceFactory.ComPortPrefix + "12",Qvx.System.DeviceFactory.ComPortPrefix + "13",Qvx.System.DeviceFactory.ComPortPrefix + "14",Qvx.System.DeviceFactory.ComPortPrefix + "15",
-                    Qvx.System.DeviceFactory.ComPortPrefix + "16",Qvx.System.DeviceFactory.ComPortPrefix + "17",Qvx.System.DeviceFactory.ComPortPrefix + "18"
+                    Native.DeviceFactory.ComPortPrefix + "0",Native.DeviceFactory.ComPortPrefix + "1", Native.DeviceFactory.ComPortPrefix + "2", Native.DeviceFactory.ComPortPrefix + "3",
+                    Native.DeviceFactory.ComPortPrefix + "4",Native.DeviceFactory.ComPortPrefix + "5", Native.DeviceFactory.ComPortPrefix + "6", Native.DeviceFactory.ComPortPrefix + "7",
+                    Native.DeviceFactory.ComPortPrefix + "8",Native.DeviceFactory.ComPortPrefix + "9",Native.DeviceFactory.ComPortPrefix + "10",Native.DeviceFactory.ComPortPrefix + "11",
+                    Native.DeviceFactory.ComPortPrefix + "12",Native.DeviceFactory.ComPortPrefix + "13",Native.DeviceFactory.ComPortPrefix + "14",Native.DeviceFactory.ComPortPrefix + "15",
+                    Native.DeviceFactory.ComPortPrefix + "16",Native.DeviceFactory.ComPortPrefix + "17",Native.DeviceFactory.ComPortPrefix + "18"
                 },
             null, wpl, wpw, wph, null, true, null)
             {

@@ -48,7 +48,7 @@ namespace BelviVo.UI
             Image = IconFactory.GetToolbarIcon(usvg);
             // Button is made after the handler above is attached, so the handler must not run
             // during construction, or Button would still be null.
-            Button = ToolbarExExtensions.hyw(this, buttonTxt);
+            Button = ToolbarExExtensions.CreateStatusButton(this, buttonTxt);
             Button.Click += (s, e) =>
             {
                 // Toggling Checked raises CheckedChanged, which runs the action and syncs the

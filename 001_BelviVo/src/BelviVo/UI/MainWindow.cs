@@ -215,7 +215,7 @@ public class MainWindow : Form
         var cmdUpdate = new StatusButtonEx((s, e) => UpdateQv.CheckForNewVersion()) { Text = QvLoc.Resources.Resources7.r0079 + AppResources.More };
         var cmdBackup = new StatusButtonEx((s, e) => BackupTools.BackupIt(false)) { Text = AppResources.TextBackup + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
 
-        var cmdImport = new StatusButtonEx(async (s, e) => await BelviVo.Packages.Dialogs.ImportView()) { Text = AppResources.PackageImport + AppResources.More };
+        var cmdImport = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.ImportDbs()) { Text = AppResources.PackageImport + AppResources.More };
         var cmdMigrate = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.Migrate()) { Text = AppResources.MigrateFrom + AppResources.More };
         var cmdImportA = new StatusButtonEx(async (s, e) => await BelviVo.Import.ImportDialogs.ImportGps()) { Text = AppResources.TextImport + AppResources.More, Allowed = FeatureFlags.WriteableDbs };
         var cmdImportB = new StatusButtonEx(async (s, e) =>
@@ -678,7 +678,7 @@ public class MainWindow : Form
         {
             // These fields are assigned once here and read by CreateMenus and the toolbar code
             // that runs after this method.
-            DownloadPackageCommand = new StatusButtonEx(async (s, e) => await BelviVo.Packages.DownloadControl.View())
+            DownloadPackageCommand = new StatusButtonEx(async (s, e) => await BelviVo.Packages.DownloadControl.Show())
             {
                 Text = AppResources.PackageDownload + AppResources.More,
                 Image = IconFactory.GetToolbarIcon("download", 0, 2),

@@ -34,7 +34,7 @@ namespace BelviVo.UI
         /// Builds the controls, loads them from settings, then wires the handlers.
         /// UpdateFromSettings must run only after every control it touches has been created.
         /// </summary>
-        public TableLayout CreateUI()
+        public Control CreateUI()
         {
             const int w = 150;
 

@@ -262,7 +262,7 @@ namespace BelviVo.UI.Maps
 
 		private void InitToolbar()
 		{
-			this._mapButton = "cxCw".CreateToolbarButton("?p0O", "58", "t+ya");
+			this._mapButton = ToolbarExExtensions.CreateButton("cxCw", "?p0O", "58", "t+ya");
 			this._mapButton.Click += new EventHandler<EventArgs>(this.MapButton_Click);
 			this.SaveCursorCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.SaveCursorCommand_Click))
 			{
