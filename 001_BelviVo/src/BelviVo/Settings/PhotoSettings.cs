@@ -48,7 +48,7 @@ namespace BelviVo.Settings
 			// handling so the new size takes effect.
 			pl.OnNewValue += async v =>
 			{
-				await QvxApp.XplorerManager.Active.ListControl.SelectionChanged(null);
+				await QvxApp.XplorerManager.Active.ListControl.UpdateView(null);
 			};
 			// This panel embeds the PAN controls above the thumbnail picker, passing the same left
 			// width through.

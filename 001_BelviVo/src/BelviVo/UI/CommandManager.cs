@@ -432,7 +432,7 @@ namespace BelviVo.UI
 
     private void executeSendToDevice(object sender, EventArgs e)
     {
-      ExternalData.Send(Selection);
+      ExternalData.ShowSendDialog(Selection);
     }
 
     private async void executeRename(object sender, EventArgs e)
@@ -440,7 +440,7 @@ namespace BelviVo.UI
       // Only the first item of the selection is renamed. An empty or null answer from the dialog
       // leaves the name unchanged.
       var markex = Selection.MarkExFirstItem;
-      string newname = await Ask.TextBox(string.Concat(AppResources.RenameText, " ", DbHelper.DatatypesToString(markex.Datatype)), markex.Mark.Name);
+      string newname = await Ask.FNQ(string.Concat(AppResources.RenameText, " ", DbHelper.DatatypesToString(markex.Datatype)), markex.Mark.Name);
       if (!string.IsNullOrEmpty(newname))
       {
         markex.Mark.Name = newname;
@@ -489,7 +489,7 @@ namespace BelviVo.UI
           {
             await QvxApp.CommandManager.UpdateAfterNew(destselection, true);
           };
-          ExternalData.Save(sourceselection, destselection.MarkExFirstItem.ExternalDataProvider(), savedelegate);
+          ExternalData.ShowSendDialog(sourceselection, destselection.MarkExFirstItem.ExternalDataProvider(), savedelegate);
         }
         else if (sourceselection.IsCloudOrFtpOrFile && !sourceselection.IsGpsDevice)
         {
@@ -555,7 +555,7 @@ namespace BelviVo.UI
       };
       // The delete dialog runs func only after confirmation. Afterwards focus goes back to the
       // control that reported the selection, if there is one.
-      Delete.Ask(Selection, func);
+      Delete.EditX(Selection, func);
     }
 
     private void executeRemoveFromMap(object sender, EventArgs e)
@@ -846,7 +846,7 @@ namespace BelviVo.UI
 
       ReportProgressDelegate prog = progress ?? QvxApp.MainWindow.ReportStatus;
 
-      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
+      QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       bool force = allincl || !routex.AutoCalcRoute;
       var res = await routex.CalculateAsync(prog, force);
 
@@ -900,7 +900,7 @@ namespace BelviVo.UI
 
     public async void SaveTrackAndUpdate(IMarkEx markex, bool fullsavenotrequired = false, bool forcefullsave = false)
     {
-      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
+      QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       // The cast assumes a track. For a mark that is not a TrackEx the track argument is null.
       bool statschanged = StatsManager.UpdateTrackStatistic(markex.Mark, (markex as TrackEx).Track);
       // && binds tighter than ||: the full save runs when forcefullsave is set, or when the
@@ -928,7 +928,7 @@ namespace BelviVo.UI
 
     public void SaveAndUpdate(IMarkEx markex)
     {
-      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
+      QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       markex.Save(true);
       // The returned task is not awaited, so this method returns before the views are updated.
       Application.Instance.Invoke<Task>(async () =>
