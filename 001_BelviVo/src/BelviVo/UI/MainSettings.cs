@@ -319,7 +319,7 @@ namespace BelviVo.UI
                 };
 
                 // Missing dashboards are replaced with the defaults before the editors are built,
-                // so rKk and oKs never receive null.
+                // so CreateMapSettingsControl and CreateNaviSettingsControl never receive null.
                 if (settings.Maps.MapDashbord == null) settings.Maps.MapDashbord = MapWindowDashboard._defaultMapDashboard;
                 if (settings.Maps.NaviDashbord == null) settings.Maps.NaviDashbord = MapWindowDashboard._defaultNaviDashboard;
 

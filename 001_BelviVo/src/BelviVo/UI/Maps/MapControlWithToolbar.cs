@@ -153,7 +153,7 @@ namespace BelviVo.UI.Maps
 					if (replaceMainmap)
 					{
 						// Only a mark whose type is exactly MapItem matches; subclasses are not
-						// found. If none is found, SetMainMap receives null.
+						// found. If none is found, AddTemporarySearch receives null.
 						IMarkEx item = selection.Find((IMarkEx s) => s.Mark.GetType() == typeof(MapItem));
 						bool hasMap = item != null;
 						if (hasMap)

@@ -608,7 +608,7 @@ namespace BelviVo.UI.Maps
             foreach (var mapcontrol in this)
             {
                 var map = mapcontrol._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
-                // The result of GetRefreshed is used without a null check, so a map control that
+                // The result of GetIMapControlQvx1 is used without a null check, so a map control that
                 // returns null makes this throw.
                 map.RenderLoopController(flags);
             }
