@@ -318,8 +318,8 @@ namespace BelviVo.UI
                     }
                 };
 
-                // Missing dashboards are replaced with the defaults before the editors are built,
-                // so CreateMapSettingsControl and CreateNaviSettingsControl never receive null.
+                // Missing dashboards are replaced with the defaults before the editors are built, so
+                // CreateMapSettingsControl and CreateNaviSettingsControl never receive null.
                 if (settings.Maps.MapDashbord == null) settings.Maps.MapDashbord = MapWindowDashboard._defaultMapDashboard;
                 if (settings.Maps.NaviDashbord == null) settings.Maps.NaviDashbord = MapWindowDashboard._defaultNaviDashboard;
 
