@@ -147,14 +147,6 @@ namespace LanraVia.Db
         /// Any exception gives an empty string so that display code never throws. A single
         /// trackpoint is shown as a count instead of its name.
         /// </summary>
-        /// <summary>
-        /// The text of the save command for these new marks: the save text and what is saved.
-        /// </summary>
-        public string SaveAsNewString()
-        {
-            return LanraVia.Localization.AppResources.AppBarSaveText + ": " + ToString();
-        }
-
         public override string ToString()
         {
             try

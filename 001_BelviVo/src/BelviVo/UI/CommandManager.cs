@@ -114,7 +114,7 @@ namespace BelviVo.UI
       SaveNewCommand.Enabled = selection != null && !selection.IsEmpty && selection.IsAllSameDatatype && selection.IsNewMark;
       SaveNewCommand.Text = selection == null || !SaveNewCommand.Enabled
         ? AppResources.AppBarSaveText 
-        : selection.SaveAsNewString();
+        : DbHelper.SaveAsNewString(selection);
     }
 
     public Selection Selection { get; private set; }
