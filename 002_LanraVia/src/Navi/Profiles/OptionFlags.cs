@@ -54,6 +54,17 @@ namespace LanraVia.Navi.Profiles
 		EngineOSRM = 0x800000,
 		EngineTomTom = 0x4000,
 
+		/// <summary>
+		/// The engines under the names of the routing kinds whose licences the account checks:
+		/// Graphhopper for bicycle and the route optimisation (closest street), the offline
+		/// router for trucks, offroad for footways and the roadbook for parallel tracks.
+		/// </summary>
+		BicycleRouting = EngineGraphhopper,
+		ClosestStreet = EngineGraphhopper,
+		TruckRouting = EngineOnroadQMR,
+		FootwayRouting = EngineOffroad,
+		ParallelismRouting = EngineRoadbook,
+
 		VehicleWalking = 0x40,
 		VehicleCar = 0x80,
 		VehicleFastest = 0x100,

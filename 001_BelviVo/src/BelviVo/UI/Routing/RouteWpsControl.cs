@@ -431,7 +431,7 @@ namespace BelviVo.UI.Routing
         private async void SaveTrackOnTracker(object a, EventArgs b)
             {
             // Points are converted without a limit. An empty result opens no dialog.
-            var tracker = await _selection.ToTrack(int.MaxValue);
+            var tracker = await TrackProzessor.ToTrack(_selection, int.MaxValue);
             if (tracker.Count > 0)
                 {
                 DefaultTables.AssignDefaultViewmodelAndCat(tracker);

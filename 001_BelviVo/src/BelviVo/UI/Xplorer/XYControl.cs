@@ -20,6 +20,7 @@ using SylaNor.Maps.Source;
 
 using AppResources = LanraVia.Localization.AppResources;
 using BelviVo.UI.Xplorer.Dialogs;
+using BelviVo.UI.Icons;
 
 
 namespace BelviVo.UI.Xplorer

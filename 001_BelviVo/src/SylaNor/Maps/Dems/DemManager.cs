@@ -23,7 +23,7 @@ namespace SylaNor.Maps.Dems
                 var dbs = await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(SearchParameter.eWhere.MyFilesAndMylocation, null);
                 
                 var s = new LanraVia.Portal.MultiSearch(null);
-                s.AddDatabaseSearch(dbs, "", null, null, LanraVia.Portal.eSearchInWhichDbs.MarksOnly, LanraVia.Portal.eSearchDbFieldsFlags.MenuData, null);
+                s.AddDatabaseSearch(dbs, "", null, null, LanraVia.Portal.eSearchInWhichDbs.All, LanraVia.Portal.eSearchDbFieldsFlags.Name, null);
                 var txt = await s.AsyncSearchAllJobs(QvxApp.MainWindow.ReportStatus); 
 
                 if (txt.HasResult)
