@@ -153,7 +153,7 @@ namespace BelviVo.UI.Maps
 					if (replaceMainmap)
 					{
 						// Only a mark whose type is exactly MapItem matches; subclasses are not
-						// found. If none is found, SetMainMap receives null.
+						// found. If none is found, AddTemporarySearch receives null.
 						IMarkEx item = selection.Find((IMarkEx s) => s.Mark.GetType() == typeof(MapItem));
 						bool hasMap = item != null;
 						if (hasMap)
@@ -262,7 +262,7 @@ namespace BelviVo.UI.Maps
 
 		private void InitToolbar()
 		{
-			this._mapButton = "cxCw".CreateToolbarButton("?p0O", "58", "t+ya");
+			this._mapButton = ToolbarExExtensions.CreateButton("cxCw", "?p0O", "58", "t+ya");
 			this._mapButton.Click += new EventHandler<EventArgs>(this.MapButton_Click);
 			this.SaveCursorCommand = new StatusButtonEx(new EventHandler<EventArgs>(this.SaveCursorCommand_Click))
 			{

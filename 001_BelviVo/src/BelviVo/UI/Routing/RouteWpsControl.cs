@@ -59,7 +59,7 @@ namespace BelviVo.UI.Routing
                 // nothing is selected.
                 if (selection?.Count >= 0)
                     {
-                    QvxApp.CommandManager.Execute(selection, null, LanraVia.Db.SelectionCreator.ExchangePoints);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(selection, null, LanraVia.Db.SelectionCreator.ExchangePoints);
                     }
 
                 // Returns true whenever the list has focus, meaning the command was handled here,
@@ -409,7 +409,7 @@ namespace BelviVo.UI.Routing
 
         private void btnRenumber_Click(object a, EventArgs b)
             {
-            QvxApp.UndoManager.Backup(_selection);
+            QvxApp.UndoManager.AddHistory(_selection, WhatsChanging.Any);
             foreach (RouteEx route in _selection)
                 {
                 Rename.RenameSelection(route.RWPs, new Rename());
@@ -431,7 +431,7 @@ namespace BelviVo.UI.Routing
         private async void SaveTrackOnTracker(object a, EventArgs b)
             {
             // Points are converted without a limit. An empty result opens no dialog.
-            var tracker = await _selection.ToTrack(int.MaxValue);
+            var tracker = await TrackProzessor.ToTrack(_selection, int.MaxValue);
             if (tracker.Count > 0)
                 {
                 DefaultTables.AssignDefaultViewmodelAndCat(tracker);
@@ -458,7 +458,7 @@ namespace BelviVo.UI.Routing
                     {
                     // The backup comes before the awaited optimisation, so undo restores the stop
                     // order as it was before any route was changed.
-                    QvxApp.UndoManager.Backup(_selection);
+                    QvxApp.UndoManager.AddHistory(_selection, WhatsChanging.Any);
                     foreach (RouteEx ex in _selection)
                         {
                         await ex.OptimizeStationOrder(toolsstatus.ReportProgress);
@@ -473,7 +473,7 @@ namespace BelviVo.UI.Routing
             // The selection is backed up before querying, so undo is possible even when only some
             // elevations are filled in. The details are refreshed whether the query succeeds or
             // not.
-            QvxApp.UndoManager.Backup(_routeControl._details._selection);
+            QvxApp.UndoManager.AddHistory(_routeControl._details._selection, WhatsChanging.Any);
             if (await elevationonlineButton.Elevate(_routeControl._details._selection))
             {
                 _routeControl._details.afterChange(true, true);

@@ -269,7 +269,7 @@ namespace SylaNor.Maps.World.Draw
 
                             magnet.ApplySnappedPoint(wp);
 
-                            await QvxApp.Settings.Gps.InitNewWaypoint(wp);
+                            await QvxApp.Settings.Gps.StoreLastLocation(wp);
 
                             var wpx = new WaypointEx(wp, _parent.Viewmodel);
                             await wpx.Save(true);
