@@ -104,6 +104,19 @@ namespace LanraVia.Tiles
         }
 
         /// <summary>
+        /// How many tiles TileListArea gives for the area, without a limit.
+        /// </summary>
+        public static int TileListAreaCount(LocationArea area, int level, int border)
+        {
+            TileOf(area.North, area.West, level, out int x0, out int y0);
+            TileOf(area.South, area.East, level, out int x1, out int y1);
+            var last = (1 << level) - 1;
+            int columns = Math.Min(last, x1 + border) - Math.Max(0, x0 - border) + 1;
+            int rows = Math.Min(last, y1 + border) - Math.Max(0, y0 - border) + 1;
+            return Math.Max(0, columns) * Math.Max(0, rows);
+        }
+
+        /// <summary>
         /// The tiles of the points with distance tiles around each; each tile once, at most max.
         /// </summary>
         public static List<WebTile> TileListPoints(Segment points, int level, int distance, int max)
