@@ -235,6 +235,14 @@ namespace LanraVia
             return result;
         }
 
+        /// <summary>
+        /// Downloads the address as text.
+        /// </summary>
+        public static Task<DownloadResult> DownloadAsyncResult(string url)
+        {
+            return DownloadAsyncResult(url, eWhat.text);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SetMaxConcurrency(string url, int maxConcurrentRequests)
         {
