@@ -180,7 +180,7 @@ namespace SylaNor.Maps.Source {
                     mark.Info = mark.Info + Strings.Get(13086) + file;
                 }
             } catch(Exception e) { // erscheint falls man auf eine ungültige datei klickt aber etwas angelegt hat zB neue Datei Anlegen
-                e.HandleException();
+                Helper.ExceptionHandler(e);
             } finally {
                 _reportProgress("", eReportStatus.Success);
             }
