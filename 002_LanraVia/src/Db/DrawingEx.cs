@@ -35,6 +35,14 @@ namespace LanraVia.Db
                 ID = DbExtensions.NewRandomID;
             }
         }
+        /// <summary>
+        /// A drawing whose new entities take the given style.
+        /// </summary>
+        public DrawingEx(Drawing drawing, ViewModel viewmodel, IMarkStyle newEntityStyle) : this(drawing, viewmodel)
+        {
+            NewEntityStyle = newEntityStyle;
+        }
+
         public EnumsConsts.eDatatypes Datatype => EnumsConsts.eDatatypes.Drawing;
 
 
