@@ -147,10 +147,10 @@ namespace BelviVo.UI.Map
             {
                 try
                 {
-                    // Cells in the RouteInfo column turn red when tIi rejects the map item; a
+                    // Cells in the RouteInfo column turn red when IsAvailable rejects the map item; a
                     // failed cast or null item lands in the empty catch and leaves the cell
                     // unformatted.
-                    if (e.Column.ID == "RouteInfo" && !MapSourceExtensions.tIi((e.Item as SearchTreeGridItem).Mark as MapItem, out string m))
+                    if (e.Column.ID == "RouteInfo" && !MapSourceExtensions.IsAvailable((e.Item as SearchTreeGridItem).Mark as MapItem, out string m))
                         e.BackgroundColor = Eto.Drawing.Colors.Red;
                 }
                 catch (Exception)

@@ -157,7 +157,7 @@ namespace BelviVo.UI.Xplorer
             try
             {
                 ViewModel ch = QvxApp.DatabaseFactory.GetTileCache(_map);
-                var info = QvmdbCacheTileReader.GetTileCacheInfo(ch, _map.IsOnlinePoiLayer);
+                var info = QvmdbCacheTileReader.GetDescription(ch, _map.IsOnlinePoiLayer);
                 _cacheinfoLabel.Text = info;
             }
             catch (Exception ex)
@@ -197,7 +197,7 @@ namespace BelviVo.UI.Xplorer
 
         async Task GetMapCacheTilesDownloadAsync()
         {
-            await (_mapLayer as MercatorTileMapSource).DownloadTilesAsync(_tiles, _progress);
+            await (_mapLayer as MercatorTileMapSource).GetMapData(_tiles, _progress);
         }
 
         async Task GetMapCacheTilesAsync()
@@ -244,9 +244,9 @@ namespace BelviVo.UI.Xplorer
                     // was refused.
                     z2_prev = z2;
 
-                    // GetViewerTileListAsync returns the list through an out parameter and runs
-                    // synchronously here, despite its name.
-                    _tiles = (_mapLayer as MercatorTileMapSource)?.GetViewerTileListAsync(z1, z2, radius, region, _progress, out limitExceed, mapCacheDownloadLimit);
+                    // GetTileCount returns the list and reports through an out parameter
+                    // whether the limit was reached.
+                    _tiles = (_mapLayer as MercatorTileMapSource)?.GetTileCount(z1, z2, radius, region, _progress, out limitExceed, mapCacheDownloadLimit);
                 }
             }
             catch (Exception)

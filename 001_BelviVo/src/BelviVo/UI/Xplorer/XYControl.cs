@@ -585,7 +585,7 @@ namespace BelviVo.UI.Xplorer
         var havePatternPoints = (curve.ModeY == YAxisMode.altitude);
 
         if (curve.Visible)
-          _graph.DrawLine(curve.Mark, segments, _scene, _heightGraph, _offsetX, _widthY, havePatternPoints);
+          _graph.Render(curve.Mark, segments, _scene, _heightGraph, _offsetX, _widthY, havePatternPoints);
 
         // Cursor, axis background, labels and grid are drawn once, from the first curve, whether
         // or not it is visible.

@@ -79,7 +79,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     }
                     else if (settings.Option == NewMapOtion.WebTileMapOnline)
                     {
-                        var map = new MercatorTileMapSource().CreateDummy();
+                        var map = new MercatorTileMapSource().CreateTemplateMapItem();
                         if (map != null)
                         {
                             newmaps.Add(DbHelper.NewMarkEx(map, destination.DestViewmodel));

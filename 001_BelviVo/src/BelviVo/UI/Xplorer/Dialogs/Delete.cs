@@ -167,7 +167,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             {
                 if (m is MapEx)
                 {
-                    var mps = MapSourceFactory.GetMapFilesForBehind(m);
+                    var mps = MapSourceFactory.GetMapFiles(m);
                     pathList.AddRange(mps);
                 }
                 else if (m is PhotoEx)

@@ -46,7 +46,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             String errorreason;
             // Stops early with the reason shown as a warning when the track cannot be turned into
             // a map source.
-            if (!MapSourceFactory.NI2(selection, out errorreason))
+            if (!MapSourceFactory.CheckMapsAvailable(selection, out errorreason))
             {
                 Helper.ShowMessageBox(errorreason, MessageBoxType.Warning);
                 return;
