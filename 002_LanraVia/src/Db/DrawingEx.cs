@@ -38,7 +38,8 @@ namespace LanraVia.Db
         /// <summary>
         /// A drawing whose new entities take the given style.
         /// </summary>
-        public DrawingEx(Drawing drawing, ViewModel viewmodel, IMarkStyle newEntityStyle) : this(drawing, viewmodel)
+        public DrawingEx(Drawing drawing, ViewModel viewmodel, IMarkStyle newEntityStyle)
+            : this(drawing, viewmodel)
         {
             NewEntityStyle = newEntityStyle;
         }

@@ -332,7 +332,7 @@ namespace BelviVo.UI.Maps
 			// The drawing commands belong to the world of the standard map. Attaching binds them
 			// to this control before their buttons are added below.
 			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap;
-			draw.Attach(this);
+			draw.CreateDrawingCommands(this);
 			new GoogleEarth(this._mapControlQvm3);
 			StatusButtonEx recentItems = new StatusButtonEx(new EventHandler<EventArgs>(this.RecentItems_Click))
 			{
@@ -588,7 +588,7 @@ namespace BelviVo.UI.Maps
 		{
 			// Without the licence feature, dropped files are refused before their content is
 			// checked.
-			bool notAllowed = !QvxApp.ActualVersion.IsAllowed(LicenseFeatures.PM);
+			bool notAllowed = !QvxApp.ActualVersion.tBxI(LicenseFeatures.PM);
 			DropAction result;
 			if (notAllowed)
 			{
@@ -722,12 +722,12 @@ namespace BelviVo.UI.Maps
 
 		private void Layers_Click(object sender, EventArgs e)
 		{
-			MoreLayer.ShowLayers(sender as Control, this._mapControlQvm3);
+			MoreLayer.GetPopup(sender as Control, this._mapControlQvm3);
 		}
 
 		private void More_Click(object sender, EventArgs e)
 		{
-			MoreLayer.ShowMore(sender as Control, this._mapControlQvm3);
+			MoreLayer.GetPopupInternal(sender as Control, this._mapControlQvm3);
 		}
 
 		private void Globe3D_Changed(bool isChecked)
@@ -747,7 +747,7 @@ namespace BelviVo.UI.Maps
 		private async void Automap_Click(object sender, EventArgs e)
 		{
 			QvxApp.MapsManager.Active = this;
-			await BelviVo.UI.Map.Automap.Open(BelviVo.UI.Map.Automap.WhatMap.All);
+			await BelviVo.UI.Map.Automap.VyE(BelviVo.UI.Map.Automap.WhatMap.All);
 		}
 
 		private void SetCursorAllMaps_Click(object sender, EventArgs e)
