@@ -133,7 +133,7 @@ namespace SylaNor.Maps.Dems
          items.Add(itmUpdate);
          ContextMenuEx menu = new ContextMenuEx();
          menu.Items.AddRange(items);
-         menu.ShowOnMouse();
+         menu.Show();
       }
      async void OnScanLocalDems(object sender, EventArgs e)
       {

@@ -247,9 +247,9 @@ namespace SylaNor.Maps.Export
                 _filePicker = new SaveFilePickerControl((FileDialogPurpose)_parameter.Format, controlheight);
 
                 btnOpenResult = new LinkButton { Text = AppResources.TextShowOnDisc, Enabled = false, Height = 25 };
-                btnOpenResult.Click += (a, b) => QvxApp.CommandManager.XplorerCommand(_filePicker.Value);
+                btnOpenResult.Click += (a, b) => QvxApp.CommandManager.ShowOnDisk(_filePicker.Value);
 
-                _control = StandardLayouts.PaneLayoutV(
+                _control = StandardLayouts.StdLayoutVLRStd(
                     _filePicker,
                     btnOpenResult,
                     exportlevelpicker,

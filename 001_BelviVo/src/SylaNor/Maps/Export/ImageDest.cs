@@ -113,9 +113,9 @@ namespace SylaNor.Maps.Export
                 // enums must keep matching values.
                 _filePicker = new SaveFilePickerControl((BelviVo.UI.Xplorer.Dialogs.FileDialogPurpose)_parameter.Format, WIDTH);
                 btnOpenResult = new LinkButton { Text = LanraVia.Localization.AppResources.TextShowOnDisc, Enabled = false };
-                btnOpenResult.Click += (a, b) => { QvxApp.CommandManager.Execute(_filePicker.Value); };
+                btnOpenResult.Click += (a, b) => { QvxApp.CommandManager.ShowOnDisk(_filePicker.Value); };
 
-                _control = StandardLayouts.FillLayout(_filePicker, btnOpenResult, new Padding(0, 6, 0, 0));
+                _control = StandardLayouts.StdLayoutVLRStd(_filePicker, btnOpenResult, new Padding(0, 6, 0, 0));
 
                 return _control;
             }

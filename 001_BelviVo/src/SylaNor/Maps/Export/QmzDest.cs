@@ -220,10 +220,10 @@ namespace SylaNor.Maps.Export
         btnOpenResult = new LinkButton { Text = TextShowOnDisc, Enabled = false, Height = 25 };
         btnOpenResult.Click += (a, e) =>
         {
-          QvxApp.CommandManager.OpenExplorer(_filePicker.Value);
+          QvxApp.CommandManager.ShowOnDisk(_filePicker.Value);
         };
 
-        _control = StandardLayouts.CreateStackLayout(
+        _control = StandardLayouts.StdLayoutVLRStd(
               _filePicker,
               btnOpenResult,
               exportlevelpicker,

@@ -38,7 +38,7 @@ namespace SylaNor.Maps.Source.Covid19
 			};
 
 
-			layout.Rows.Add(BelviVo.UI.StandardLayouts.HorizontalTable(new Padding(0), optionsPicker, wikiButton));
+			layout.Rows.Add(BelviVo.UI.StandardLayouts.StdLayoutV(new Padding(0), optionsPicker, wikiButton));
 
 			layout.Rows.Add(headline);
 
