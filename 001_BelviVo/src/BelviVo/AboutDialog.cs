@@ -84,7 +84,7 @@ namespace BelviVo
             };
 
             // Passing About as the current value makes it the first view shown.
-            viewoption.SetList(new List<AboutDialog.ViewOption>() { ViewOption.About, 
+            viewoption.SetValues(new List<AboutDialog.ViewOption>() { ViewOption.About, 
                                                                     ViewOption.Diagnose, 
                                                                     ViewOption.License,
                                                                     ViewOption.ReleaseNotes}, ViewOption.About);

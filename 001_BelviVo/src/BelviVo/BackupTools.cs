@@ -56,7 +56,7 @@ namespace BelviVo
                              fileName = HelperX.AddNowToFilename(fileName);
                              fileName = Path.Combine(folder, fileName);
 
-                             QvxApp.FileOperations.CopyFile(source, fileName);
+                             QvxApp.FileOperations.CopyFile(source, fileName, false, false);
                          }
                      }
                  });
@@ -112,7 +112,7 @@ namespace BelviVo
                             // Create directory path
                             fileName = Path.Combine(dir, fileName);
 
-                            QvxApp.FileOperations.CopyFile(source, fileName);
+                            QvxApp.FileOperations.CopyFile(source, fileName, false, false);
 
                             // This refreshes the tree after each copied file, not just once at the
                             // end.
@@ -188,7 +188,7 @@ namespace BelviVo
 
             layout = new TableLayout() { Padding = 6, Spacing = new Size(5, 5) };
             layout.Rows.Add(progress);
-            layout.Rows.Add(txtResults.AutoSizeMode());
+            layout.Rows.Add(txtResults.defaultRow());
 
             string caption = AppResources.Backup;
             string text = AppResources.Backup + " " + (autoclose ? AppResources.Wait : "");

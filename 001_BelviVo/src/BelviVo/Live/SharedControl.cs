@@ -68,7 +68,7 @@ namespace BelviVo.Live
             };
             // Init runs after the handler is attached, so the placeholder for the starting service
             // is set as well.
-            opickServer.Init(eLiveLocationServer.Azure);
+            opickServer.SelectItemOrFirstIfnotExists(eLiveLocationServer.Azure);
             btnQuery = new Button() { Text = komzAofpoCmat.em0CIAOWLC, Enabled = false };
             btnQuery.Click += async (a, b) => await Test2(txtId.Text, opickServer.SelectedItem, progress.ReportProgress);
 
@@ -81,7 +81,7 @@ namespace BelviVo.Live
                     var newtext = LiveLocation.GetTestId(opickServer.SelectedItem, txtId.Text.Substring(1));
                     if (!string.IsNullOrEmpty(newtext))
                     {
-                        txtId.SetText(newtext);
+                        txtId.Text = newtext;
                     }
                 }
                 // Keys of three characters or fewer keep the query button disabled, so "abc"
@@ -142,7 +142,7 @@ namespace BelviVo.Live
                         // Stored waypoints are looked up by the shared waypoint's Source, so one
                         // live source maps onto existing entries instead of adding a duplicate
                         // each query.
-                        s.AddDatabaseSearch(QvxApp.DatabaseFactory.AllDbs, string.Format(komzZiliziloz.ewirClxicfLOuU, wp.Source), null, null);
+                        s.AddDatabaseSearch(QvxApp.DatabaseFactory.AllDbs, string.Format(komzZiliziloz.ewirClxicfLOuU, wp.Source), null, null, eSearchInWhichDbs.Wps, eSearchDbFieldsFlags.SqlWhere);
 
                         var rs = await s.AsyncSearchAllJobs(null, null);
                         if (rs.HasResult)

@@ -67,7 +67,7 @@ namespace BelviVo.Planning
 				MarkEx = new DrawingEx(drawing, null) { 
 					TourPlanner = this,
 					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
-					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
+					NewEntityStyle = LanraVia.Db.Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
 				};
                 Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(DrawingDetailsControl));
@@ -85,7 +85,7 @@ namespace BelviVo.Planning
                 QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)
                     as SylaNor.Maps.IMapControlQvx1
             )
-            ?.DrawInMap?.DrawInMap(active, this);
+            ?.DrawInMap?.SetMagnetActive(active, this);
         }
 
         public int UniqueId { get; private set; }

@@ -76,7 +76,7 @@ namespace BelviVo.Planning
                 QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)
                     as SylaNor.Maps.IMapControlQvx1
             )
-            ?.DrawInMap?.DrawInMap(active, this);
+            ?.DrawInMap?.SetMagnetActive(active, this);
         }
 
         public int UniqueId { get; private set; }

@@ -34,7 +34,7 @@ namespace BelviVo.Planning
             PlanNewWpsCommand = new UI.CheckButtonEx(onoff =>  { SetPlanningMode(Mode.NewWps, onoff); }, AppResources.PlanNewWps,
                 Keys.None, FileResources.Planning_PinHollow, FileResources.Planning_Route, kG.Feature.PlanningTrsWps);
 
-            PrintMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.PrintMap, onoff); }, Resources.Resources7.r0177,
+            PrintMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.PrintMap, onoff); }, QvLoc.Resources.Resources7.r0177,
                 UI.CommandManager.ControlKey | Keys.P, FileResources.Planning_PrintOutline, FileResources.Planning_Print, kG.Feature.Print);
 
             ExportMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.ExportMap, onoff); }, AppResources.MapExport + " (beta)",

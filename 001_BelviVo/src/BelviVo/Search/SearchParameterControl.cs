@@ -245,7 +245,7 @@ namespace BelviVo.Search
                 // otherwise it stays hidden.
                 if (cats2 != null)
                 {
-                    _pickCategorie2.SetWhat(iop.Label2);
+                    _pickCategorie2.SetLabel(iop.Label2);
                     _pickCategorie2.ValueLabels = cats2.Select(c => (string.IsNullOrEmpty(c.Label)) ? c.Key : c.Label).ToList();
                     _pickCategorie2.Values = cats2;
                     _pickCategorie2.SelectedItem = cats2.FirstOrDefault();
