@@ -48,6 +48,23 @@ namespace LanraVia.Live
 		}
 
 		/// <summary>
+		/// The key to try a server with, from its short form: an InReach MapShare ID alone becomes
+		/// a key without password (",ID"), flight numbers are written in capitals, other keys stay
+		/// as typed. Null for an empty text.
+		/// </summary>
+		public static string GetTestId(eLiveLocationServer server, string text)
+		{
+			var id = text?.Trim();
+			if (string.IsNullOrEmpty(id)) return null;
+			switch (server)
+			{
+				case eLiveLocationServer.InReach: return id.Contains(",") ? id : "," + id;
+				case eLiveLocationServer.Flightradar24: return id.ToUpperInvariant();
+				default: return id;
+			}
+		}
+
+		/// <summary>
 		/// What the key of a server is made of, as a hint for its input.
 		/// </summary>
 		public static string GetKeyHelp(eLiveLocationServer server)
