@@ -270,7 +270,7 @@ namespace BelviVo.Planning
         internal static Control CreateHeaderToolbar(string title)
         {          
             // Title button whose click opens a menu with a single Close entry.
-            Button burgerbutton =   UI.Controls.ToolbarExExtensions.Sy2(title, string.Empty, FileResources.Settings_ControlsShort);
+            Button burgerbutton =   UI.Controls.ToolbarExExtensions.CreateButton(title, string.Empty, FileResources.Settings_ControlsShort);
             burgerbutton.Click += (a,b) =>
             {
                 var menu = new UI.ContextMenuEx();
