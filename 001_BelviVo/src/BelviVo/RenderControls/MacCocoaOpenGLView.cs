@@ -566,7 +566,7 @@ namespace BelviVo.RenderControls
 
 			int mousex;
 			// Filenames is null when the drag holds no file list, for example a plain string.
-			currentdropaction = DragDropManager.DragDropReceive(m_dragdrop, filenames, DropAction.Copy, null, out mousex);
+			currentdropaction = DragDropManager.GetDropAction(m_dragdrop, filenames, DropAction.Copy, null, out mousex);
            
             
 
@@ -591,7 +591,7 @@ namespace BelviVo.RenderControls
 
             // Passes on the action chosen in DraggingEntered and then clears it; -1 is passed as
             // the mouse position.
-            DragDropManager.MouseleftWidget(m_dragdrop, currentdropaction, -1);
+            DragDropManager.ExecuteDrop(m_dragdrop, currentdropaction, -1);
 			currentdropaction = LanraVia.DragDrop.DropAction.None;
 
            
