@@ -102,7 +102,7 @@ namespace BelviVo.Live
                         _list.ReloadData(new Eto.Forms.Range<int>(0, _list.DataStore.Count() - 1));
                     };
 
-                    QvxApp.XplorerManager.InfoDialogs.ShowMapDialog(mark, inval);
+                    QvxApp.XplorerManager.InfoDialogs.NewInfo(mark, inval);
                 }
             };
             _list.Columns.Add(PresenterExtensions.ImageTextIconNameStatusColumn);
