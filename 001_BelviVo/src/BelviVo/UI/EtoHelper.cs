@@ -80,6 +80,16 @@ namespace BelviVo.UI
         }
 
         /// <summary>
+        /// Places the window in the middle of the parent; without a parent it stays where it is.
+        /// </summary>
+        public static void CenterDialog(this Window window, Window parent)
+        {
+            if (parent == null)
+                return;
+            window.Location = new Point(parent.Location.X + (parent.Width - window.Width) / 2, parent.Location.Y + (parent.Height - window.Height) / 2);
+        }
+
+        /// <summary>
         /// The image stored in the bytes, scaled to size pixels on its longer side; null without
         /// bytes or for bytes that hold no image.
         /// </summary>
