@@ -1,4 +1,3 @@
-using Ch.SwissGIS;
 using Eto.Drawing;
 using Eto.Forms;
 using NetTopologySuite.Operation.Union;
@@ -6,30 +5,25 @@ using LanraVia;
 using LanraVia.Db;
 using LanraVia.DragDrop;
 using LanraVia.Localization;
-using QvX.Packages;
-using QvX.QvXResources;
+using LanraVia.Packages;
 using BelviVo.UI;
 using BelviVo.UI.Icons;
 using BelviVo.UI.Xplorer;
 using BelviVo.UI.Xplorer.Dialogs;
-using QvxSDK;
 using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using static BelviVo.UI.Xplorer.PresenterExtensions;
-using static QvXplorerManager;
 using static BelviVo.UI.StandardLayouts;
 using static BelviVo.UI.DialogEx;
 using System.IO;
-using static BelviVo.UI.LiveDragDrop;
 using LanraVia.Navi;
 using BelviVo;
 using static LanraVia.Packages.QvFiles;
 using static LanraVia.Packages.PackageManager;
 using System.Threading.Tasks;
-using QvX.Packages.QvShopCommercialMaps;
 
 namespace BelviVo.Packages
 {
