@@ -2,6 +2,7 @@ using MapsforgeSharp.Core.Datastore;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Cyterix;
+using LanraVia.Geo;
 using SylaNor.Maps.World;
 using SQLite;
 using System;
@@ -193,10 +194,10 @@ namespace SylaNor.Maps.Source
 
             if (node != null || line != null)
             {
-                var coord = new Coordinate(feature.Position.Latitude, feature.Position.Longitude);
+                var coord = new LanraVia.Geo.Coordinate(feature.Position.Latitude, feature.Position.Longitude);
                 var pos = mapcontrol.WorldShape.GeoToWorld(coord);
 
-                poisrenderer.Add2(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
+                poisrenderer.AddPoiWithLabel(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
 
                 // The key is stored only when something was added, so features without a visible
                 // style are retried on the next call.

@@ -198,7 +198,7 @@ namespace SylaNor.Maps.Source {
         /// initZoomLevels read them.
         /// </summary>
         public virtual void Init(IMarkEx imark, IMapControlQvx1 mapControlQvx, ReportProgressDelegate reportProgress) {
-            DebugInfoLayer.lup(null, null);
+            DebugInfoLayer.DebugShowDot(null, null);
             _mapControl     = mapControlQvx;
             
             _reportProgress = reportProgress;
@@ -264,7 +264,7 @@ namespace SylaNor.Maps.Source {
 
             var ss = new SingleStyle() { Color = LanraVia.HelperX.Rgb2Color(0, 150, 0), Size = 2f, Flagstyle = 0 };
 
-            renderer.ptw(lle, ss, 1f);
+            renderer.AddPolyline(lle, ss, 1f);
 
         }
 
