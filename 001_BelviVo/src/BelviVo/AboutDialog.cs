@@ -48,7 +48,7 @@ namespace BelviVo
         /// <returns></returns>
         Control CreateContentControl()
         {
-            var bitmap = BelviVo.UI.Icons.IconFactory.BitmapFromVersion(QvxApp.ActualVersion.Version);
+            var bitmap = BelviVo.UI.Icons.IconFactory.BitmapFromVersion(QvxApp.ActualVersion);
             var iconView = new ImageView { Image = bitmap };
             var txt = new TextBoxReadonly() { Wrap = true };
 
@@ -84,7 +84,7 @@ namespace BelviVo
             };
 
             // Passing About as the current value makes it the first view shown.
-            viewoption.SetList(new List<AboutDialog.ViewOption>() { ViewOption.About, 
+            viewoption.SetValues(new List<AboutDialog.ViewOption>() { ViewOption.About, 
                                                                     ViewOption.Diagnose, 
                                                                     ViewOption.License,
                                                                     ViewOption.ReleaseNotes}, ViewOption.About);

@@ -41,7 +41,7 @@ namespace BelviVo.Planning
 
 		// IControl
 		public string  AddCommandText => LanraVia.Localization.AppResources.RoundtripSetStart;
-		public string  AddCommandIcon => AppStyle.Icons.Route;
+		public string  AddCommandIcon => FileResources.Planning_Route;
 		public async Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, LanraVia.ReportProgressDelegate progress)
 		{
 			// Registers the undo entry before the points are cleared and replaced, so undo brings
@@ -84,7 +84,7 @@ namespace BelviVo.Planning
 				// control.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1).DrawInMap?.OpenToDrawing(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
 		}
 
 		// ITourPlanner

@@ -114,7 +114,7 @@ namespace BelviVo.UI
       SaveNewCommand.Enabled = selection != null && !selection.IsEmpty && selection.IsAllSameDatatype && selection.IsNewMark;
       SaveNewCommand.Text = selection == null || !SaveNewCommand.Enabled
         ? AppResources.AppBarSaveText 
-        : selection.SaveAsNewString();
+        : DbHelper.SaveAsNewString(selection);
     }
 
     public Selection Selection { get; private set; }
@@ -260,7 +260,7 @@ namespace BelviVo.UI
       };
       DeleteCommand = new StatusButtonEx((sender, e) => this.executeDelete(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.AppBarDeleteButtonText + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.AppBarDeleteButtonText + AppResources.More,
         Shortcut = Keys.Delete,
         Image = IconFactory.GetWindowIcon("delete.png"),
         ToolbarGroup = "edit",
@@ -268,7 +268,7 @@ namespace BelviVo.UI
       };
       RenameCommand = new StatusButtonEx((sender, e) => this.executeRename(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.RenameText + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.RenameText + AppResources.More,
         ToolbarGroup = "edit",
         Allowed = kG.Feature.WriteableDbs
       };
@@ -288,7 +288,7 @@ namespace BelviVo.UI
 
       TrashbinCommand = new StatusButtonEx((sender, e) => this.executeTrashbin(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.TextTrashbin + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.TextTrashbin + AppResources.More,
         Image = IconFactory.GetWindowIcon("trashbin.png"),
         ToolbarGroup = "xplorer",
         Allowed = kG.Feature.WriteableDbs
@@ -364,7 +364,7 @@ namespace BelviVo.UI
         Text = AppResources.TextPhotoImport,
         Enabled = false,
         Image = IconFactory.GetWindowIcon("photo-add.256.png"),
-        ToolbarGroup = AppBarPageGroup.Photo,
+        ToolbarGroup = "photo",
         Allowed = kG.Feature.QvPhoto
       };
 
@@ -378,7 +378,7 @@ namespace BelviVo.UI
       };
       PrintListCommand = new StatusButtonEx((sender, e) => this.executePrintList(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.TextPrintLists + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.TextPrintLists + AppResources.More,
         Enabled = false,
         Image = IconFactory.GetWindowIcon("printer.icon.png"),
         ToolbarGroup = "print",
@@ -386,7 +386,7 @@ namespace BelviVo.UI
       };
       SendCommand = new StatusButtonEx((sender, e) => this.executeSendToDevice(sender, e))
       {
-        Text = LanraVia.Localization.AppResources.TextSend + Settings.SettingsAppGeneral.ContinueText,
+        Text = LanraVia.Localization.AppResources.TextSend + AppResources.More,
         Enabled = false,
         Image = IconFactory.GetWindowIcon("send.icon.png"),
         ToolbarGroup = "export",
@@ -432,7 +432,7 @@ namespace BelviVo.UI
 
     private void executeSendToDevice(object sender, EventArgs e)
     {
-      ExternalData.Send(Selection);
+      ExternalData.ShowSendDialog(Selection);
     }
 
     private async void executeRename(object sender, EventArgs e)
@@ -440,7 +440,7 @@ namespace BelviVo.UI
       // Only the first item of the selection is renamed. An empty or null answer from the dialog
       // leaves the name unchanged.
       var markex = Selection.MarkExFirstItem;
-      string newname = await Ask.TextBox(string.Concat(AppResources.RenameText, " ", DbHelper.DatatypesToString(markex.Datatype)), markex.Mark.Name);
+      string newname = await Ask.FNQ(string.Concat(AppResources.RenameText, " ", DbHelper.DatatypesToString(markex.Datatype)), markex.Mark.Name);
       if (!string.IsNullOrEmpty(newname))
       {
         markex.Mark.Name = newname;
@@ -489,7 +489,7 @@ namespace BelviVo.UI
           {
             await QvxApp.CommandManager.UpdateAfterNew(destselection, true);
           };
-          ExternalData.Save(sourceselection, destselection.MarkExFirstItem.ExternalDataProvider(), savedelegate);
+          ExternalData.ShowSendDialog(sourceselection, destselection.MarkExFirstItem.ExternalDataProvider(), savedelegate);
         }
         else if (sourceselection.IsCloudOrFtpOrFile && !sourceselection.IsGpsDevice)
         {
@@ -555,7 +555,7 @@ namespace BelviVo.UI
       };
       // The delete dialog runs func only after confirmation. Afterwards focus goes back to the
       // control that reported the selection, if there is one.
-      Delete.Ask(Selection, func);
+      Delete.EditX(Selection, func);
     }
 
     private void executeRemoveFromMap(object sender, EventArgs e)
@@ -618,7 +618,7 @@ namespace BelviVo.UI
     {
       try
       {
-        FileSystem.ShowInFileBrowser(path);
+        FileSystem.ShowInFileViewer(path);
       }
       catch (Exception ex)
       {
@@ -660,7 +660,7 @@ namespace BelviVo.UI
       {
         if (Selection.Datatype == EnumsConsts.eDatatypes.WaypointCategory && !DemTools.IsDem(Selection.First().Mark))
         {
-          await ShowInMap.DEM(Selection);
+          await ShowInMap.bNn(Selection);
         }
         else
         {
@@ -846,7 +846,7 @@ namespace BelviVo.UI
 
       ReportProgressDelegate prog = progress ?? QvxApp.MainWindow.ReportStatus;
 
-      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
+      QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       bool force = allincl || !routex.AutoCalcRoute;
       var res = await routex.CalculateAsync(prog, force);
 
@@ -900,7 +900,7 @@ namespace BelviVo.UI
 
     public async void SaveTrackAndUpdate(IMarkEx markex, bool fullsavenotrequired = false, bool forcefullsave = false)
     {
-      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
+      QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       // The cast assumes a track. For a mark that is not a TrackEx the track argument is null.
       bool statschanged = StatsManager.UpdateTrackStatistic(markex.Mark, (markex as TrackEx).Track);
       // && binds tighter than ||: the full save runs when forcefullsave is set, or when the
@@ -928,7 +928,7 @@ namespace BelviVo.UI
 
     public void SaveAndUpdate(IMarkEx markex)
     {
-      QvxApp.XplorerManager.InfoDialogs.Edit(markex);
+      QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       markex.Save(true);
       // The returned task is not awaited, so this method returns before the views are updated.
       Application.Instance.Invoke<Task>(async () =>

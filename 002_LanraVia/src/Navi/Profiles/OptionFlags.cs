@@ -54,6 +54,17 @@ namespace LanraVia.Navi.Profiles
 		EngineOSRM = 0x800000,
 		EngineTomTom = 0x4000,
 
+		/// <summary>
+		/// The engines under the names of the routing kinds whose licences the account checks:
+		/// Graphhopper for bicycle and the route optimisation (closest street), the offline
+		/// router for trucks, offroad for footways and the roadbook for parallel tracks.
+		/// </summary>
+		BicycleRouting = EngineGraphhopper,
+		ClosestStreet = EngineGraphhopper,
+		TruckRouting = EngineOnroadQMR,
+		FootwayRouting = EngineOffroad,
+		ParallelismRouting = EngineRoadbook,
+
 		VehicleWalking = 0x40,
 		VehicleCar = 0x80,
 		VehicleFastest = 0x100,
@@ -81,6 +92,15 @@ namespace LanraVia.Navi.Profiles
 		/// OR of all Engine values, 0x4E05037; keep it in step when adding an engine.
 		/// </summary>
 		EngineMask = 0x4E05037,
+
+		/// <summary>
+		/// Choices of the edition's profiles on bits that are not engines or vehicles: a car with
+		/// trailer, scenic routes in two grades, and preferred roads added.
+		/// </summary>
+		Trailer = 0x08,
+		ScenicRoutes = 0x10000,
+		ScenicRoutes2 = 0x20000,
+		AddPreferredRoads = 0x40000,
 
 		/// <summary>
 		/// Reserved bits that are not engines or vehicles.

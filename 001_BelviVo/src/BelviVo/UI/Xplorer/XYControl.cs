@@ -20,6 +20,7 @@ using SylaNor.Maps.Source;
 
 using AppResources = LanraVia.Localization.AppResources;
 using BelviVo.UI.Xplorer.Dialogs;
+using BelviVo.UI.Icons;
 
 
 namespace BelviVo.UI.Xplorer
@@ -585,7 +586,7 @@ namespace BelviVo.UI.Xplorer
         var havePatternPoints = (curve.ModeY == YAxisMode.altitude);
 
         if (curve.Visible)
-          _graph.DrawLine(curve.Mark, segments, _scene, _heightGraph, _offsetX, _widthY, havePatternPoints);
+          _graph.Render(curve.Mark, segments, _scene, _heightGraph, _offsetX, _widthY, havePatternPoints);
 
         // Cursor, axis background, labels and grid are drawn once, from the first curve, whether
         // or not it is visible.
@@ -682,7 +683,7 @@ namespace BelviVo.UI.Xplorer
       // A new token is used that is never cancelled, so the scene always draws completely.
       _scene.DrawAll(graphicsrenderer, new CancellationTokenSource().Token);
 
-      _imgGraph.Image = graphicsrenderer.Image.CxU().ToEto();
+      _imgGraph.Image = kG.tc.veC(graphicsrenderer.Image.Pixels);
     }
 
 

@@ -20,10 +20,10 @@ namespace SylaNor.Maps.Dems
             try
             {
                 reportprogress?.Invoke("Find localized Elevation files...", LanraVia.eReportStatus.Busy);
-                var dbs = await QvxApp.ConnectionManager.SearchInDatabases(SearchParameter.eWhere.MyFilesAndMylocation, null);
+                var dbs = await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(SearchParameter.eWhere.MyFilesAndMylocation, null);
                 
                 var s = new LanraVia.Portal.MultiSearch(null);
-                s.AddDatabaseSearch(dbs, "", null, null, LanraVia.Portal.eSearchInWhichDbs.MarksOnly, LanraVia.Portal.eSearchDbFieldsFlags.MenuData, null);
+                s.AddDatabaseSearch(dbs, "", null, null, LanraVia.Portal.eSearchInWhichDbs.All, LanraVia.Portal.eSearchDbFieldsFlags.Name, null);
                 var txt = await s.AsyncSearchAllJobs(QvxApp.MainWindow.ReportStatus); 
 
                 if (txt.HasResult)

@@ -2,6 +2,7 @@ using MapsforgeSharp.Core.Datastore;
 using LanraVia;
 using LanraVia.Db;
 using LanraVia.Cyterix;
+using LanraVia.Geo;
 using SylaNor.Maps.World;
 using SQLite;
 using System;
@@ -154,7 +155,7 @@ namespace SylaNor.Maps.Source
                 GetTagRenderItem(GetTaglist(tagsstring), renderthem, out var node, out var line, out var name);
                 if (node?.Image != null)
                 {
-                    img = BelviVo.UI.EtoHelper.ScaleBitmap(node.Image, node.ImageSrc, size);
+                    img = BelviVo.UI.EtoHelper.ImageSmallFromImageBytes(node.Image, node.ImageSrc, size);
                 }
             }
             // When no icon style matches or the string has no '=', a grey placemark is used, so
@@ -193,10 +194,10 @@ namespace SylaNor.Maps.Source
 
             if (node != null || line != null)
             {
-                var coord = new Coordinate(feature.Position.Latitude, feature.Position.Longitude);
+                var coord = new LanraVia.Geo.Coordinate(feature.Position.Latitude, feature.Position.Longitude);
                 var pos = mapcontrol.WorldShape.GeoToWorld(coord);
 
-                poisrenderer.Add2(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
+                poisrenderer.AddPoiWithLabel(node, line, name, coord, pos, iconfactor, fontfactor, tagsstring);
 
                 // The key is stored only when something was added, so features without a visible
                 // style are retried on the next call.

@@ -130,7 +130,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     await Task.Run(() =>
                     {
                         QvxApp.MainWindow.ReportStatus(AppResources.TextDelete + " tracks", eReportStatus.Busy);
-                        QvxApp.UndoManager.Push(selection, WhatsChanging.Any);
+                        QvxApp.UndoManager.AddHistory(selection, WhatsChanging.Any);
                         selection.Delete(DeleteMode.Full, QvxApp.FileOperations);
                     });
 
@@ -167,7 +167,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             {
                 if (m is MapEx)
                 {
-                    var mps = MapSourceFactory.GetMapFilesForBehind(m);
+                    var mps = MapSourceFactory.GetMapFiles(m);
                     pathList.AddRange(mps);
                 }
                 else if (m is PhotoEx)

@@ -120,7 +120,7 @@ namespace SylaNor.Maps.World.Draw
 
             _parent = objects.
                 Find(o => o.IsEditable() && (o is RouteEx || o is TrackEx || o is WaypointEx) &&
-                    ProjectManagerControl.IsNonPlanningProjectMark(o, o.Parent()));
+                    ProjectManagerControl.SelectableInPmUi(o, o.Parent()));
 
             return _parent != null;
         }
@@ -209,7 +209,7 @@ namespace SylaNor.Maps.World.Draw
 
                         // The elevation is filled in before the point is built, so the stored
                         // point carries an altitude.
-                        await coo.GetElevationIfZero();
+                        await DemTools.GetElevationIfZero(coo);
 
                         // Runs from the undo manager. It re-targets _parent to the restored object
                         // and stops the rubberband from restarting at the clicked spot.
@@ -261,7 +261,7 @@ namespace SylaNor.Maps.World.Draw
                             if (isrouteroundtrip) rt.ClearPoints();
                             rt.InsertRouteWp(pr, _insertIdx, false);
 
-                            await QvxApp.CommandManager.UpdateRoute(rt, _manager.ReportProgress, true);
+                            await QvxApp.CommandManager.CalculateRouteCmd(rt, _manager.ReportProgress, true);
                         }
                         else if (_parent is WaypointEx)
                         {
@@ -269,7 +269,7 @@ namespace SylaNor.Maps.World.Draw
 
                             magnet.ApplySnappedPoint(wp);
 
-                            await QvxApp.Settings.Gps.InitNewWaypoint(wp);
+                            await QvxApp.Settings.Gps.StoreLastLocation(wp);
 
                             var wpx = new WaypointEx(wp, _parent.Viewmodel);
                             await wpx.Save(true);

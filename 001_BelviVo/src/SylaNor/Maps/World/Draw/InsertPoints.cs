@@ -61,7 +61,7 @@ namespace SylaNor.Maps.World.Draw
             if (_movingObject != null)
                 return false;
 
-            _insertableObject = objects.Find(o => o.IsEditable() && LanraVia.Maps.MouseHit.HasLineIdx(o.MouseHit) && BelviVo.UI.Maps.ProjectManagerControl.IsJobLoaded(o, o.Parent() ));
+            _insertableObject = objects.Find(o => o.IsEditable() && LanraVia.Maps.MouseHit.HasLineIdx(o.MouseHit) && BelviVo.UI.Maps.ProjectManagerControl.SelectableInPmUi(o, o.Parent() ));
 
             return _insertableObject != null;
         }
@@ -141,7 +141,7 @@ namespace SylaNor.Maps.World.Draw
                     {
                         BelviVo.QvxApp.UndoManager.AddHistory(route, LanraVia.Db.WhatsChanging.Changed);
                         route.InsertNewStation((_movingObject.Mark as LanraVia.Db.RouteWaypoint)!, _insertIdx, true);
-                        await BelviVo.QvxApp.CommandManager.UpdateRouteJob(route, _manager.ReportProgress, true);
+                        await BelviVo.QvxApp.CommandManager.CalculateRouteCmd(route, _manager.ReportProgress, true);
                     }
                     else if (_insertableObject is LanraVia.Db.TrackEx track)
                     {
