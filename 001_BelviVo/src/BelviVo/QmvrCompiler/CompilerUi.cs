@@ -326,7 +326,7 @@ namespace BelviVo.QmvrCompiler
 					chkBicycle.Checked.Value, chkContract.Checked.Value, chkJoin.Checked.Value,
 					start.ReportProgress);
 				txtResults.Text = txtResults.Text + kG.lyn.QeBC(5766) + result;
-				RouterDbFactory.RefreshQmrList();
+				RouterDbFactory.RefresRoutingFiles();
 				start.ReportProgress("", eReportStatus.Finished, 0);
 				start.Enabled = true;
 				TimeSpan elapsed = DateTime.Now - startTime;

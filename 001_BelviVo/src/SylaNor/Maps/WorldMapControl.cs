@@ -497,7 +497,7 @@ namespace SylaNor.Maps
             // Runs for every removed item, whichever branch handled it.
             foreach (var i in selection)
             {
-                QvxApp.XplorerManager.InfoDialogs.kWN(i);
+                QvxApp.XplorerManager.InfoDialogs.CloseMarkInfos(i);
             }
         }
         public void HideMark(IMarkEx mark)

@@ -486,7 +486,7 @@ namespace BelviVo.UI.Maps
 			DefaultTables.AssignDefaultViewmodelAndCat(markEx);
 			// The waypoint is not stored here. The dialog calls OnWaypointCreated with the result,
 			// which adds it to this map at its current view.
-			QvxApp.XplorerManager.InfoDialogs.ShowNewMark(markEx, selectionAction, AppResources.NewMarkHintCursor);
+			QvxApp.XplorerManager.InfoDialogs.NewInfo(markEx, selectionAction, AppResources.NewMarkHintCursor);
 		}
 
 		private async void OnDownloadCompleted(List<string> downloadedfiles)

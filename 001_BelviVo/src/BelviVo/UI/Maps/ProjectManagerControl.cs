@@ -447,7 +447,7 @@ namespace BelviVo.UI.Maps
         {
           Action<Selection> ProjectEditorFinished = s => CurrentProject = s.MarkExFirstItem as ProjectEx;
           DefaultTables.AssignDefaultViewmodelAndCat(proj);
-          QvxApp.XplorerManager.InfoDialogs.NewInfoDialog(proj, ProjectEditorFinished).Show(true, false);
+          QvxApp.XplorerManager.InfoDialogs.NewInfo(proj, ProjectEditorFinished);
           return;
         }
       }

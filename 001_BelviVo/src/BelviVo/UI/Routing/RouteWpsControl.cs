@@ -311,7 +311,7 @@ namespace BelviVo.UI.Routing
                 mi.Click += (s,e) =>
                     {
                     Action<Selection> PointsChanged = SelectedPointsChanged;
-                    QvxApp.XplorerManager.InfoDialogs.Show(selectedpoints, PointsChanged, infoPresenter: _routeControl._details);
+                    QvxApp.XplorerManager.InfoDialogs.ShowInfo(selectedpoints, PointsChanged, parentdetail: _routeControl._details);
                     };
 
                 var miRemove = new ButtonMenuItem { Text = AppResources.AppBarDeleteButtonText, Image = IconFactory.GetToolbarIcon("trash", 0, 2) };

@@ -25,7 +25,7 @@ namespace BelviVo.UI.Xplorer
 
         public GpsOnlineControl(DetailsControl details)
         {
-            IsScrollable = false;
+            _isScrollable = false;
             _details = details;
             Text = "GPS";
 

@@ -120,7 +120,7 @@ namespace BelviVo.UI.Xplorer
             // to HTML so the link is kept as markup.
             if (s.IsWebUrl())
             {
-                var link = HtmlLink(s);
+                var link = s.HtmlLink();
                 _txtInfo.SelectedText = link;
                 if (!_txtInfo.Text.IsHtml())
                 {

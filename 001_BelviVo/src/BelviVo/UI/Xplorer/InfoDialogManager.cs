@@ -105,6 +105,34 @@ namespace BelviVo.UI.Xplorer
             return details;
         }
 
+        /// <summary>
+        /// The details of a route in a dialog that the caller shows, modal or not; the active
+        /// navigation route gets its own page set. Closing asks for unsaved changes like a
+        /// window from ShowInfo.
+        /// </summary>
+        public DialogEx ShowRouteInfo(IMarkEx m, Action<Selection> selectionChangedAction, string title, Type activateTab, DetailsControl parentdetail)
+        {
+            var selection = new Selection(m);
+            var details = selection.IsActiveNavi ? new ActiveRouteDetailsControl(selectionChangedAction, title) : new DetailsControl(null, selectionChangedAction, title);
+            details.ParentDetailsControl = parentdetail;
+            details.ShowDetails(selection, activateTab);
+            details.Padding = 0;
+            _allDetailInfos.Add(details);
+
+            var dialog = new DialogEx(LanraVia.Localization.AppResources.Properties + "\t" + DbHelper.DatatypeToString(selection.Datatype), null, details);
+            dialog.Closing += async (s, e) =>
+            {
+                if (await details.CheckDirtySavedCancel())
+                    e.Cancel = true;
+                else
+                {
+                    details.Cancel();
+                    _allDetailInfos.Remove(details);
+                }
+            };
+            return dialog;
+        }
+
         public async Task UpdateAfterChange(Selection selection, Control control, WhatsChanging sections)
         {
             // The control that made the change is skipped; the others take over the new selection

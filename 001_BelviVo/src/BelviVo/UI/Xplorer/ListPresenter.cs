@@ -115,6 +115,11 @@ namespace BelviVo.UI.Xplorer {
 				column.Visible = visibility;
 		}
 
+		/// <summary>
+		/// The items on the top level of the tree; empty while no data store is set.
+		/// </summary>
+		public TreeGridItemCollection Root() => DataStore as TreeGridItemCollection ?? new TreeGridItemCollection();
+
 		public void CollapseAllFirstLevelItems() {
 			// Only children of top-level rows are collapsed. The top-level rows keep their state.
 			foreach (ListPresenterItem item in DataStore as TreeGridItemCollection) {
@@ -419,9 +424,9 @@ namespace BelviVo.UI.Xplorer {
 				_extra?.ProcessSelectionChanged(Selection);
 				_extra?.ContextmenuOpening(col, item);
 
-				SylaNor.Maps.IMapControlLanravia1 abstractMap =
+				SylaNor.Maps.IMapControlQvx1 abstractMap =
 					QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as
-						SylaNor.Maps.IMapControlLanravia1;
+						SylaNor.Maps.IMapControlQvx1;
 				abstractMap.DrawInMap?.AddContextMenuItems(col,
 					QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 			} catch (Exception) {

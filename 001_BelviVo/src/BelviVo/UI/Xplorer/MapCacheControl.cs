@@ -299,10 +299,10 @@ namespace BelviVo.UI.Xplorer
             _progress = new ReportProgressControl(false);
 
 
-            _startcachefillButton = new BelviVo.UI.Maps.Button { Text = AppResources.TextDownloadNew };
+            _startcachefillButton = new ButtonEx { Text = AppResources.TextDownloadNew };
             _startcachefillButton.Click += startcachefillButton_Click;
 
-            _checkcachefillButton = new BelviVo.UI.Maps.Button { Text = AppResources.TextCheckArea };
+            _checkcachefillButton = new ButtonEx { Text = AppResources.TextCheckArea };
             _checkcachefillButton.Click += checkAreaButton_Click;
 
             pickRegion = new OptionPicker<RegionToCache>(AppResources.TextTrackRadius, txtWidth, pickWidth, 0);
@@ -358,16 +358,16 @@ namespace BelviVo.UI.Xplorer
 
 
 
-            _cacheinfoButton = new BelviVo.UI.Maps.Button { Text = AppResources.TextInformation };
+            _cacheinfoButton = new ButtonEx { Text = AppResources.TextInformation };
             _cacheinfoButton.Click += _cacheinfoButton_Click;
 
             _cacheinfoLabel = new Eto.Forms.Label {Wrap = Eto.Forms.WrapMode.Character };
 
-            _deletecacheButton = new BelviVo.UI.Maps.Button { Text = AppResources.TextClearCache + "..." };
+            _deletecacheButton = new ButtonEx { Text = AppResources.TextClearCache + "..." };
             _deletecacheButton.Click += _deletecacheButton_Click;
 
             // This button is built but never added to a layout.
-            var exportcacheButton = new BelviVo.UI.Maps.Button { Text = "Export cache to clipboard" };
+            var exportcacheButton = new ButtonEx { Text = "Export cache to clipboard" };
             exportcacheButton.Click += _exportcacheButton_Click;
             grpCacheInfo = new Eto.Forms.GroupBox
             {

@@ -177,7 +177,7 @@ namespace BelviVo.UI.Xplorer
 
             if (String.IsNullOrEmpty(filepath))
             {
-                filepath = Files.Rootfolder.ToRealPath(fileorg);
+                filepath = LanraVia.Files.Rootfolder.ToRealPath(fileorg);
                 return false;
             }
 

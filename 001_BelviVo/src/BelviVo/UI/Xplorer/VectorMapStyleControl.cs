@@ -288,14 +288,14 @@ namespace BelviVo.UI.Xplorer {
                     Image = IconFactory.GetToolbarIcon(Resources.simpleline_folder_add, 0, 2),
                     ToolbarGroup = "",
                     ToolTip = AppResources.RenderthemeExportEditTooltip,
-                    Allowed = Statics.Features.QmvrCompiler
+                    Allowed = kG.Feature.QmvrCompiler
                 };
 
                 _renderThemeReload = new StatusButtonEx(renderThemePicker_RefreshTheme) {
                     Image = IconFactory.GetToolbarIcon(Resources.simpleline_reload2, 0, 2),
                     ToolbarGroup = "",
                     ToolTip = AppResources.RenderthemeReloadTooltip,
-                    Allowed = Statics.Features.QmvrCompiler
+                    Allowed = kG.Feature.QmvrCompiler
                 };
             }
 

@@ -104,7 +104,7 @@ namespace BelviVo.UI.Xplorer
       {
         Style = kG.lyn.QeBC(141868),
         ToolTip = yyG.toolbarOptions,
-        Image = IconFactory.GetIcon(yyG.toolbarOptions, 0, 2),
+        Image = IconFactory.GetToolbarIcon(yyG.toolbarOptions, 0, 2),
         Size = EtoHelper.ButtomImageSize
       };
       OptionsButton.Click += (s0, a) =>

@@ -62,7 +62,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             if (QvxApp.MyLocationManager.IsActive)
                 if (selection.Any(m => m == QvxApp.MyLocationManager.TrackLog))
                 {
-                    Helper.ShowMessageBox("it is not possible to delete the trace the locator is currently recording" + Environment.NewLine + Environment.NewLine + selection, MessageBoxType.Error);
+                    Helper.ShowMessageBox("it is not possible to delete the trace the locator is currently recording" + Environment.NewLine + Environment.NewLine + selection, Eto.Forms.MessageBoxType.Error);
                     return;
                 }
 

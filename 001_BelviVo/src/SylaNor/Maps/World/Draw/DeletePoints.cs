@@ -105,7 +105,7 @@ namespace SylaNor.Maps.World.Draw
                     {
                         var w = _deletableObject;
                         BelviVo.QvxApp.UndoManager.AddHistory(w, LanraVia.Db.WhatsChanging.Deleted);
-                        _ = await BelviVo.UI.Xplorer.Dialogs.Delete.DeleteWaypoint(w); 
+                        _ = await BelviVo.UI.Xplorer.Dialogs.Delete.EditX(w, LanraVia.Db.DeleteMode.Delete); 
                     }
                     else if (_deletableObject is LanraVia.Db.CalpointEx  calpoint)
                     {

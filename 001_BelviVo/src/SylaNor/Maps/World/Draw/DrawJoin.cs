@@ -222,7 +222,7 @@ namespace SylaNor.Maps.World.Draw
 						QvxApp.UndoManager.AddHistory(p2, WhatsChanging.Deleted, null);
 
 						// p2 is deleted only after its points are merged into p1, with no prompt.
-						await Delete.NeverAsk(p2, DeleteMode.ForceDelete);
+						await Delete.EditX(p2, DeleteMode.ForceDelete);
 
 						CursorName = _defaultCursor;
 						mx1 = null;
