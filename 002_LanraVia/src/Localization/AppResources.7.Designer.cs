@@ -36,6 +36,12 @@ namespace LanraVia.Localization {
             }
         }
         
+        public static string RoundTripStationsOrder {
+            get {
+                return ResourceManager.GetString("RoundTripStationsOrder", resourceCulture);
+            }
+        }
+        
         public static string AccountActivateDemo {
             get {
                 return ResourceManager.GetString("AccountActivateDemo", resourceCulture);

@@ -17,7 +17,12 @@ namespace LanraVia.Live.Cloud
 		GoogleDrive,
 		Box,
 		Ftp,
-		Amazon
+		Amazon,
+		/// <summary>
+		/// Cloud sign-ins a connection can be made to (Qlik Sense Cloud, Auth0).
+		/// </summary>
+		Qlik,
+		Auth0
 	}
 
 	/// <summary>

@@ -180,7 +180,7 @@ namespace BelviVo.UI.Routing
             // The flag stays set until CheckAndResetPointsChanged reads it. This lets a caller
             // learn that points changed since its last check.
             _pointsChanged = true;
-            _routeControl.RecalculateRoute(updateTrack);
+            _routeControl.DoCalculateRoute(updateTrack);
             }
 
         /// <summary>
@@ -453,7 +453,7 @@ namespace BelviVo.UI.Routing
                 if (!QvxApp.AccountManager.HasFeature(kG.Feature.RouteOptimization))
                     return;
                 var pref = new LanraVia.Navi.Profiles.Profile(OptionFlags.ClosestStreet) { MoreOptions = MoreOptionFlags.NoFlags };
-                var premods    = Collection<TourPlannerModule>.CreateList(pref);
+                var premods    = kG.uAF.pV3(pref);
                 if (QvxApp.AccountManager.HasGivenAccountsLicenses(premods))
                     {
                     // The backup comes before the awaited optimisation, so undo restores the stop

@@ -52,7 +52,7 @@ namespace BelviVo.UI.Xplorer
             else
                 trkcontent = StandardLayouts.StdLayoutVLRStd(_chkDirectionArrows, _extraArrows.Control);
 
-            var content = new ExpanderEx("162672".e_300_0(), false)
+            var content = new ExpanderEx(kG.lyn.QeBC(162672), false)
             {
                 Header = new Label { Text = AppResources.TextDotsArrows },
                 Content = trkcontent,
@@ -68,7 +68,7 @@ namespace BelviVo.UI.Xplorer
             // checkbox shows a mixed state.
             var dotsarrows = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagSet(MarkStyleEx.MarkStyleFlags.ShowArrows)).Distinct().ToList();
             _chkDirectionArrows.SetState(dotsarrows);
-            _extraArrows.SetDetails(selection);
+            _extraArrows.LoadSelection(selection);
             // The extra arrow style is shown only when the checkbox has a definite true value; a
             // mixed selection hides it.
             _extraArrows.IsEnabledOrVisible = _chkDirectionArrows.HasValue && _chkDirectionArrows.Value.Value;
@@ -79,12 +79,12 @@ namespace BelviVo.UI.Xplorer
                 // dots
                 var dots = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagSet(MarkStyleEx.MarkStyleFlags.ShowDots)).Distinct().ToList();
                 _chkTrpDots.SetState(dots);
-                _extraDots.SetDetails(selection);
+                _extraDots.LoadSelection(selection);
                 _extraDots.IsEnabledOrVisible = _chkTrpDots.HasValue && _chkTrpDots.Value.Value;
 
                 var breaks = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagSet(MarkStyleEx.MarkStyleFlags.ShowBreaks)).Distinct().ToList();
                 _chkTrpBreaks.SetState(breaks);
-                _extraBreaks.SetDetails(selection);
+                _extraBreaks.LoadSelection(selection);
                 _extraBreaks.IsEnabledOrVisible = _chkTrpBreaks.HasValue && _chkTrpBreaks.Value.Value;
 
             }
@@ -109,7 +109,7 @@ namespace BelviVo.UI.Xplorer
 
             // Extra arrow settings are applied after the flags, for all selections, not only
             // tracks.
-            _extraArrows.PropertyChanged(ref details);
+            _extraArrows.SaveChanges(ref details);
 
             if (_details._selection.IsTracks)
             {
@@ -122,8 +122,8 @@ namespace BelviVo.UI.Xplorer
                     mark.Flagstyle = flags;
                 }
 
-                _extraDots.PropertyChanged(ref details);
-                _extraBreaks.PropertyChanged(ref details);
+                _extraDots.SaveChanges(ref details);
+                _extraBreaks.SaveChanges(ref details);
             }
         }
     }

@@ -115,7 +115,7 @@ namespace BelviVo.UI.Xplorer
 
 
 
-            var local_main_layout = new ExpanderEx("162950".e_300_0(), true)
+            var local_main_layout = new ExpanderEx(kG.lyn.QeBC(162950), true)
             {
                 Header = AppResources.DrawingToolboxNewEntities,
                 Content = StandardLayouts.StdLayoutVLRStd( _toolBar, _styleControl.Control, new Padding(0)),

@@ -53,9 +53,9 @@ namespace BelviVo.UI.Xplorer
 				};
 				_statFlags.OnNewValue += (e) => { onnewvalueaction(); };
 
-				labelContent = StandardLayouts.StdLayoutV(_chkShowStatistics, _statFlags);
+				labelContent = StandardLayouts.StdLayoutV(_chkShowStatistics, _statFlags, 6);
 
-				content = new ExpanderEx("163004".e_300_0(), false)
+				content = new ExpanderEx(kG.lyn.QeBC(163004), false)
 				{
 					Header = new Label { Text = AppResources.TextLabel },
 					Content = StandardLayouts.StdLayoutVLRStd(_chkShowName, labelContent, _extraFont.Control),
@@ -63,7 +63,7 @@ namespace BelviVo.UI.Xplorer
 			}
 			else
 			{
-				content = new ExpanderEx("163004".e_300_0(), false)
+				content = new ExpanderEx(kG.lyn.QeBC(163004), false)
 				{
 					Header = new Label { Text = AppResources.Label },
 					Content = StandardLayouts.StdLayoutVLRStd(_chkShowName,  _extraFont.Control),
@@ -84,7 +84,7 @@ namespace BelviVo.UI.Xplorer
 			// flag.
 			var labels = selection.Select(s => (s.Mark as IMarkStyle).Flagstyle.IsFlagNotSet(MarkStyleEx.MarkStyleFlags.HideLabel)).Distinct().ToList();
 			_chkShowName.SetState(labels);
-            _extraFont.SetDetails(selection);
+            _extraFont.LoadSelection(selection);
 
             if (_hasStats)
 			{
@@ -92,7 +92,7 @@ namespace BelviVo.UI.Xplorer
 				_chkShowStatistics.SetState(stats);
 
 				var flags = selection.Select(s => (s.Mark as IMarkStyle).MarkStyleEx.LabelStatsFlags).Distinct().ToList();
-				_statFlags.SetValues(flags);
+				_statFlags.UpdateAvailableValues(flags);
 			}
 		}
 
@@ -120,7 +120,7 @@ namespace BelviVo.UI.Xplorer
 					mark.MarkStyleEx = style;
 				}
 			}
-			_extraFont.PropertyChanged(ref details);
+			_extraFont.SaveChanges(ref details);
 		}
 
 	}

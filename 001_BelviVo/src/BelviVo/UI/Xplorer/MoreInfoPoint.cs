@@ -216,7 +216,7 @@ namespace BelviVo.UI.Xplorer
     {
       _conn = details._selection.MarkFirstItem as Connection;
       // Only FTP connections get an editor; other providers show an empty panel and save nothing.
-      _isFtp = _conn.Cloudprovider == LanraVia.Live.Cloud.Providers.FTP;
+      _isFtp = _conn.Cloudprovider == LanraVia.Live.Cloud.Providers.Ftp;
 
       var layoutTable = new TableLayout() { Padding = 0, Spacing = new Size(3, 3) };
 

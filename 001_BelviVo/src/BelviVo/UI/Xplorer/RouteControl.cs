@@ -51,7 +51,7 @@ namespace BelviVo.UI.Xplorer
 				lay.Rows.Add(new TableRow(_status));
 				lay.Rows.Add(new TableRow(_alternativeRoutesSelectorPanel));
 				lay.Rows.Add(new TableRow(StandardLayouts.StdLayoutV( _recalcButton, _chkAutorecalc )));
-				_rwpsControl.InitLook(lay, _parameter.Details(true));
+				_rwpsControl.CreateControl(lay, _parameter.EtoGui(true));
 				lay.Rows.Add(null);
 
 				return lay;
@@ -142,7 +142,7 @@ namespace BelviVo.UI.Xplorer
 
 		internal override bool CheckSelectionAfterMouseDown()
 		{
-			return _rwpsControl != null && _rwpsControl.SaveRouteEqual();
+			return _rwpsControl != null && _rwpsControl.HandleStationsCommand();
 		}
 
 		async Task<bool> CalculateRoute(RouteEx routex)
@@ -233,7 +233,7 @@ namespace BelviVo.UI.Xplorer
 			TestButtonAvailability();
 
 
-			_rwpsControl.InitWps(_details._selection);
+			_rwpsControl.SetSelection(_details._selection);
 
 			
 			var profiles = _details._selection.Select(s => (s as RouteEx).Profile.ToString() ).Distinct().ToList();
@@ -258,7 +258,7 @@ namespace BelviVo.UI.Xplorer
 			{
 				QvxApp.Settings.Navi.SetRoutingParameter(_routex.Profile);
 			}
-			if (_rwpsControl.RouteChanged())
+			if (_rwpsControl.CheckAndResetPointsChanged())
 			{
 				_geometryChanged=true;
 			}

@@ -84,9 +84,9 @@ namespace BelviVo.UI.Xplorer {
             var sizes = sel.Select(s => (double)(s.Mark as IMarkStyle).Size1).Distinct().ToList();
             _size1.SetState(sizes);
 
-            _colorsControl.RefreshControls(sel);
-            _labelStyleControl.Refresh(sel);
-            _dotsArrowsStyleControl.Refresh(sel);
+            _colorsControl.LoadSelection(sel);
+            _labelStyleControl.SetDetails(sel);
+            _dotsArrowsStyleControl.SetDetails(sel);
             // A default can only be taken from a single mark.
             btnSetDefault.Enabled = sel.IsSingle;
         }
@@ -107,8 +107,8 @@ namespace BelviVo.UI.Xplorer {
             }
 
             _colorsControl.SaveChanges(ref whatsChanging);
-            _labelStyleControl.SaveChanges(ref whatsChanging);
-            _dotsArrowsStyleControl.SaveChanges(ref whatsChanging);
+            _labelStyleControl.PropertiesChanged(ref whatsChanging);
+            _dotsArrowsStyleControl.PropertiesChanged(ref whatsChanging);
         }
 
         /// <summary>

@@ -68,10 +68,10 @@ namespace BelviVo.UI.Xplorer
                     _status.ReportProgress("", LanraVia.eReportStatus.Ready);
 
                     // update lazyloadgecontrols
-                    _details._lazyTabControl.Remove(typeof(TrackpointsControl));
+                    _details._lazyTabControl.SetNeedRefresh(typeof(TrackpointsControl));
                     // The trackpoint and XY tabs are removed so they are rebuilt from the changed
                     // points the next time they are opened, instead of showing stale data.
-                    _details._lazyTabControl.Remove(typeof(XYControl));
+                    _details._lazyTabControl.SetNeedRefresh(typeof(XYControl));
                     
                     Refresh();
                 };
@@ -186,9 +186,9 @@ namespace BelviVo.UI.Xplorer
                             new[] {
                             LanraVia.Geo.TrackProzessor.ReduceMode.Points,
                             LanraVia.Geo.TrackProzessor.ReduceMode.Low,
-                            LanraVia.Geo.TrackProzessor.ReduceMode.Med,
+                            LanraVia.Geo.TrackProzessor.ReduceMode.Medium,
                             LanraVia.Geo.TrackProzessor.ReduceMode.Fine,
-                            LanraVia.Geo.TrackProzessor.ReduceMode.UserMeter
+                            LanraVia.Geo.TrackProzessor.ReduceMode.User
                     })
                     };
 
@@ -211,7 +211,7 @@ namespace BelviVo.UI.Xplorer
                     reducemodePicker.OnNewValue += (v) =>
                     {
                         pointsStepper.Visible = v == LanraVia.Geo.TrackProzessor.ReduceMode.Points;
-                        usermeterStepper.Visible = v == LanraVia.Geo.TrackProzessor.ReduceMode.UserMeter;
+                        usermeterStepper.Visible = v == LanraVia.Geo.TrackProzessor.ReduceMode.User;
                     };
                     // load values
                     reducemodePicker.SelectedItem = QvxApp.Settings.Dialogs.TrackreduceMode;
@@ -279,8 +279,8 @@ namespace BelviVo.UI.Xplorer
         private void OnGeometryChanged()
         {
             // update lazyloadgecontrols
-            _details._lazyTabControl.Remove(typeof(TrackpointsControl));
-            _details._lazyTabControl.Remove(typeof(XYControl));
+            _details._lazyTabControl.SetNeedRefresh(typeof(TrackpointsControl));
+            _details._lazyTabControl.SetNeedRefresh(typeof(XYControl));
             _geometryChanged = true;
             _details.afterChange(true, true);
         }

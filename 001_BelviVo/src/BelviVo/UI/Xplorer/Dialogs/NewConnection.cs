@@ -95,7 +95,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 report.ReportProgress(AppResources.TextConnecting + ": " + provider.ToString(), eReportStatus.Busy);
                 // The test client is created with an empty qs and is used only to check the login;
                 // the saved connection stores just the provider and name.
-                var client = CloudTools.CreateCloudServices(providerpicker.SelectedItem, qs: "");
+                var client = CloudTools.CreateCloudServices(providerpicker.SelectedItem, parameter: "");
 
                 // The handler captures dialog, which stays null until the dialog is built below;
                 // the button can only be clicked once the dialog is showing, so it is set by then.

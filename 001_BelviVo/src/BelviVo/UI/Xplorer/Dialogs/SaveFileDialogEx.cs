@@ -20,7 +20,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         {
             // The remembered choice for this purpose decides the starting file name and folder, so
             // the dialog reopens where the user last saved.
-            FileDialogChoice lfc = FileDialogChoices.aNX(purpose, filenameandlastpath);
+            FileDialogChoice lfc = FileDialogChoices.GetStartFile(purpose, filenameandlastpath);
 
             Eto.Forms.SaveFileDialog sfd = new Eto.Forms.SaveFileDialog
             {
@@ -33,13 +33,13 @@ namespace BelviVo.UI.Xplorer.Dialogs
             // refers to a filter by index.
             AddFilters(sfd.Filters, purpose);
 
-            FileDialogChoices.RNU(sfd, lfc);
+            FileDialogChoices.RestoreFilterIndex(sfd, lfc);
 
             if (sfd.ShowDialog(currentcontrol) == DialogResult.Ok)
             {
                 // Only a confirmed save is remembered, together with the filter index, so a cancel
                 // never overwrites the earlier choice.
-                FileDialogChoices.aN6(purpose, sfd.FileName, sfd.CurrentFilterIndex);
+                FileDialogChoices.WriteStartFile(purpose, sfd.FileName, sfd.CurrentFilterIndex);
                 return sfd.FileName;
             }
 

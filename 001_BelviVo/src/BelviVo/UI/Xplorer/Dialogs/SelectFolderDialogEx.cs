@@ -11,7 +11,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         /// </summary>
         public static string Show(FileDialogPurpose p, string title, string filter, Control sender)
         {
-            var f = FileDialogChoices.Get(p,filter);
+            var f = FileDialogChoices.GetStartDirectory(p,filter);
             SelectFolderDialog dialog = new SelectFolderDialog
             {
                 Title = title,
@@ -21,7 +21,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             // forwarded to the stored-choice lookup.
             if (dialog.ShowDialog((Window)null) == DialogResult.Ok)
             {
-                FileDialogChoices.Set(p, dialog.Directory);
+                FileDialogChoices.WriteStartFile(p, dialog.Directory, 0);
                 return dialog.Directory;
             }
             // Null signals cancellation to callers.
