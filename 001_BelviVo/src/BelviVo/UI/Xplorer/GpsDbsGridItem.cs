@@ -94,7 +94,7 @@ namespace BelviVo.UI.Xplorer
             }
             catch (Exception e)
             {
-                e.Show(logit: false);
+                Helper.ExceptionHandler(e);
             }
 
             Busy = false;

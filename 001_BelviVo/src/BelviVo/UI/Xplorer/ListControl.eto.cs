@@ -35,7 +35,7 @@ namespace BelviVo.UI.Xplorer
         private void InitializeComponent()
         {
             _list = new GridView { AllowMultipleSelection = true };
-            BelviVo.UI.DragDrop.DragDropManager.Register(this, _list, LanraVia.Db.SelectionCreator.ListControl, true, true);
+            BelviVo.UI.DragDrop.DragDropManager.HookDragDrop(this, _list, LanraVia.Db.SelectionCreator.ListControl, true, true);
 
             var oldcontrol = _listPanel.Content;
             _listPanel.Content = _list;
@@ -173,7 +173,7 @@ namespace BelviVo.UI.Xplorer
                 if (item1.Mark is IMarkPoint || item1.Mark is MapItem || item1.Mark is ProjectItem)
                     QvxApp.CommandManager.ExecuteCommandNonBlocking(QvxApp.CommandManager.ShowInMapCommand);
                 else
-                    await _xplorer.TreeControl.SetSelectedNode(UID.Create(DbHelper.NewMarkEx(item1.Mark, _treeItem.Viewmodel, QvxApp.DatabaseFactory, _treeItem.MarkEx)), null, false);
+                    await _xplorer.TreeControl.ExpandAndSelect(UID.Create(DbHelper.NewMarkEx(item1.Mark, _treeItem.Viewmodel, QvxApp.DatabaseFactory, _treeItem.MarkEx)), null, false);
             }
         }
 

@@ -93,7 +93,7 @@ namespace BelviVo.UI.Xplorer
 				DefaultTables.AssignViewmodelAndCat(selection, new Selection(cat));
 				if (chkSetDefault.Checked.Value)
 				{
-					QvxApp.XplorerManager.ActiveInstance?.tTP(cat);
+					QvxApp.XplorerManager.ActiveInstance?.SetActiveTable(cat);
 				}
 			};
 			dialog = new DialogEx(title, hint, content, null, okaction: afterShow, resizable: true, restoreposition: false) { Size = new Size(350, 400) };

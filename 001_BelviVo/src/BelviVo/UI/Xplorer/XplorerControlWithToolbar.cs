@@ -395,7 +395,7 @@ namespace BelviVo.UI.Xplorer
                 {
                     if (Selection.IsSingleCategorie && Selection.CategorieDatatype == EnumsConsts.eDatatypes.File)
                     {
-                        var files = await AddMap.ShowDialog(Selection);
+                        var files = await AddMap.Dialog(Selection);
                         if (files?.Count > 0)
                         {
                             var s = string.Format(AppResources.NewMarkHint, DbHelper.DatatypeToString(Selection.CategorieDatatype));
@@ -422,7 +422,7 @@ namespace BelviVo.UI.Xplorer
                 {
                     await QvxApp.CommandManager.UpdateAfterNew(s, true);
                 };
-                await Add.ShowDialog(Selection, onNewRecordOK);
+                await Dialogs.Add.ShowDialog(Selection, onNewRecordOK);
             }
             catch (Exception) { }
         }
