@@ -78,6 +78,31 @@ namespace BelviVo.UI.Icons
             return bmp;
         }
 
+        /// <summary>
+        /// The SVG icon of that name drawn into a square of size times scale pixels, as image
+        /// bytes; null without such an icon.
+        /// </summary>
+        public static byte[] LoadSvg(string name, int size, int scale)
+        {
+            var resname = _resources.Find(r => r.ContainsCaseInvariant(name + ".svg"));
+            if (string.IsNullOrEmpty(resname))
+                return null;
+            using (var s = _assembly.GetManifestResourceStream(resname))
+                return SkiaConversions.LoadSvg(s, size * scale);
+        }
+
+        /// <summary>
+        /// The picture of a licence tier for the about box and the splash screen: an image named
+        /// after the tier if there is one, else the edition's icon.
+        /// </summary>
+        public static Bitmap BitmapFromVersion(kG.gJ0 version)
+        {
+            var resname = version == null ? null : _resources.Find(r => r.ContainsCaseInvariant(version.Name + ".png"));
+            if (!string.IsNullOrEmpty(resname))
+                return GetBitmapILFromResource(resname);
+            return GetWindowIcon(QvxApp.OemConfig.Icon);
+        }
+
         public static Bitmap GetXplorerBitmap(string name)
         {
             if (!_cacheXplorer.ContainsKey(name))
