@@ -20,6 +20,10 @@ namespace kG
         bool ShowControlsNotAllowed { get; }
         bool FullAccountDialog { get; }
         string AppName { get; }
+        /// <summary>
+        /// The name of the edition's icon among the program's images.
+        /// </summary>
+        string Icon { get; }
         string RootFolder { get; }
         string Impressum { get; }
         string WikiBase { get; }
