@@ -558,6 +558,34 @@ namespace BelviVo.UI
       Delete.EditX(Selection, func);
     }
 
+    /// <summary>
+    /// Shared locations stop being followed by the live manager before they are deleted.
+    /// </summary>
+    public async Task DeleteLocations(Selection selection)
+    {
+      QvxApp.LiveManager.UnregisterSharedLocations(selection);
+      await Task.Run(() => selection.Delete(DeleteMode.Full, QvxApp.FileOperations));
+      await UpdateAfterDelete(selection);
+    }
+
+    /// <summary>
+    /// Items of a mobile device are deleted with their files.
+    /// </summary>
+    public async void DeleteGadgets(Selection selection)
+    {
+      await Task.Run(() => selection.Delete(DeleteMode.Full, QvxApp.FileOperations));
+      await UpdateAfterDelete(selection);
+    }
+
+    /// <summary>
+    /// Mapsforge maps are deleted with their map files.
+    /// </summary>
+    public async void DeleteMapsForge(Selection selection)
+    {
+      await Task.Run(() => selection.Delete(DeleteMode.Full, QvxApp.FileOperations));
+      await UpdateAfterDelete(selection);
+    }
+
     private void executeRemoveFromMap(object sender, EventArgs e)
     {
       QvxApp.LiveManager.UnregisterSharedLocations(Selection);

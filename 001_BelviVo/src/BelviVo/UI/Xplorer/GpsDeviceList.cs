@@ -59,7 +59,7 @@ namespace BelviVo.UI.Xplorer
 
             Expand();
             _ownerTree.ReloadItem(this, true);
-            await QvxApp.CommandManager.UpdateAfterChange(new Selection(MarkEx));
+            await QvxApp.CommandManager.UpdateAfterChange(new Selection(MarkEx), null, WhatsChanging.Any);
         }
 
         protected override Image Icon => BelviVo.UI.Icons.IconFactory.GetXplorerBitmap("GpsDevice");
