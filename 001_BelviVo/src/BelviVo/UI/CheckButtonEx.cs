@@ -27,7 +27,7 @@ namespace BelviVo.UI
         /// <param name="usvg">Icon name from toolicons folder.</param>
         /// <param name="buttonTxt">Button-caption.</param>
         /// <param name="allowed">Level of allowance.</param>
-        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt, Feature allowed = Feature.None)
+        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt = null, Feature allowed = Feature.None)
         {
             kG.pya.KLDsXz();
             _ok = true;

@@ -103,6 +103,24 @@ namespace BelviVo.UI.Icons
             return GetWindowIcon(QvxApp.OemConfig.Icon);
         }
 
+        /// <summary>
+        /// An icon drawn from one character of a font, as large as a small image button times
+        /// scale, dark for the day colouring.
+        /// </summary>
+        public static Bitmap GetFontIcon(string glyph, DayNightStyle style, int scale)
+        {
+            int size = EtoHelper.ButtonImageSize * Math.Max(1, scale);
+            var bitmap = new Bitmap(size, size, PixelFormat.Format32bppRgba);
+            using (var g = new Graphics(bitmap))
+            {
+                var font = SystemFonts.Default(size * 0.6f);
+                var color = style == DayNightStyle.Normal ? Colors.Black : Colors.White;
+                var textsize = g.MeasureString(font, glyph);
+                g.DrawText(font, color, (size - textsize.Width) / 2, (size - textsize.Height) / 2, glyph);
+            }
+            return bitmap;
+        }
+
         public static Bitmap GetXplorerBitmap(string name)
         {
             if (!_cacheXplorer.ContainsKey(name))
