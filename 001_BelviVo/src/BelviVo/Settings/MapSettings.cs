@@ -44,6 +44,7 @@ namespace BelviVo.Settings {
 
         public bool CyterixExpertEditMode { get; set; } = true;
         public bool CyterixRenderUmknown { get; set; } = false;
+        public bool ExpertDebugTools { get; set; } = false;
         public int RegionToCache { get; set; } = 20;
         public string DefaultRenderThemeName { get; set; } = @"TangoMaps";
         public DrawingEntityType NewDrawingType { get; set; } = DrawingEntityType.Way;

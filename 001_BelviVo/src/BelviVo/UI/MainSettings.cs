@@ -265,10 +265,10 @@ namespace BelviVo.UI
 
                 var bool1 = new BoolSettingControl(AppResources.MapSettingAlwaysAskParameter, settings.Maps.ShowInMap, "AlwaysAskParameter", 0) { ValueChangedAction = setmenu };
 
-                var bool2 = new BoolSettingControl(AppResources.MapSettingRememberActivetMapView, settings.Maps, "RememberToLastMapPos", 0);
+                var bool2 = new BoolSettingControl(AppResources.MapSettingRememberActivetMapView, settings.Maps, "RememberSession", 0);
                 var bool3 = new BoolSettingControl(AppResources.MapSettingZoomCentersCursor, settings.Maps, "ZoomCentersCursor", 0);
-                var bool4 = new BoolSettingControl(AppResources.MapSettingZoomMarkAfterDrop, settings.Maps, "ShowZoomInMap", 0);
-                var bool5 = new BoolSettingControl(AppResources.MapSettingReverseMouseWheel, settings.Maps, "ReverseMouseWheel", 0);
+                var bool4 = new BoolSettingControl(AppResources.MapSettingZoomMarkAfterDrop, settings.Maps, "ZoomMarkAfterDrop", 0);
+                var bool5 = new BoolSettingControl(AppResources.MapSettingReverseMouseWheel, settings.Maps, "ReverseMouseWheelZoom", 0);
 
                 var bool6 = new BoolSettingControl(AppResources.CrosshairInMap, settings.Maps, nameof(settings.Maps.MouseCrosshair), 0)
                 {
