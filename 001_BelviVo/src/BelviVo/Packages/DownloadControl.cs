@@ -45,7 +45,7 @@ namespace BelviVo.Packages
 			{ Size = new Size(600, 800) };
 
 
-			dlg.DisableOkMakeClose();
+			dlg.SetCloseCaption();
 			dlg.AbortButton.Text = AppResources.CloseButton;
 			await dlg.ShowModalAsync();
 		}
