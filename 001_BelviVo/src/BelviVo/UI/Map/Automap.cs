@@ -147,7 +147,7 @@ namespace BelviVo.UI.Map
             {
                 try
                 {
-                    // Cells in the RouteInfo column turn red when the map item is not available; a
+                    // Cells in the RouteInfo column turn red when IsAvailable rejects the map item; a
                     // failed cast or null item lands in the empty catch and leaves the cell
                     // unformatted.
                     if (e.Column.ID == "RouteInfo" && !MapSourceExtensions.IsAvailable((e.Item as SearchTreeGridItem).Mark as MapItem, out string m))
