@@ -196,7 +196,7 @@ namespace BelviVo
 
             dialog.AbortButton.Text = AppResources.CloseButton;
 
-            dialog.CenterOnRoot();
+            dialog.CenterDialog(QvxApp.MainWindow);
             dialog.Owner = null;     // Show on top off all other forms
             dialog.Shown += async (s, e) =>
               {

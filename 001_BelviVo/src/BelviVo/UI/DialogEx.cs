@@ -129,17 +129,6 @@ namespace BelviVo.UI
             }
         }
 
-        /// <summary>
-        /// Places the dialog in the middle of the main window.
-        /// </summary>
-        public void CenterOnRoot()
-        {
-            var root = QvxApp.MainWindow;
-            if (root == null)
-                return;
-            Location = new Point(root.Location.X + (root.Width - Width) / 2, root.Location.Y + (root.Height - Height) / 2);
-        }
-
         public void SubscribeShownFocus() {
             // DefaultButton is set only when the constructor got an okaction.
             Shown += Focus;
