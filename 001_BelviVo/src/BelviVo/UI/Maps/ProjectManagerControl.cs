@@ -165,7 +165,7 @@ namespace BelviVo.UI.Maps
         // its key differs from the bare name.
         _internal = "#Internal#"; // make sure it does not remain empty when assigning to cache
         
-        var initialCount = _tree.Root().Count();
+        var initialCount = _tree.DataStore?.Count ?? 0;
         foreach (var mapcontrol in _mapsManager)
         {
           var rootproject = new FolderEx(new FolderItem() { Name = mapcontrol.Title }, QvxApp.DatabaseFactory);
@@ -201,7 +201,7 @@ namespace BelviVo.UI.Maps
 
         // A change in the number of map roots compared with before the rebuild marks the project
         // as unsaved.
-        if (_tree.Root().Count() != initialCount)
+        if ((_tree.DataStore?.Count ?? 0) != initialCount)
           Dirty = true;
       });
 
@@ -447,7 +447,7 @@ namespace BelviVo.UI.Maps
         {
           Action<Selection> ProjectEditorFinished = s => CurrentProject = s.MarkExFirstItem as ProjectEx;
           DefaultTables.AssignDefaultViewmodelAndCat(proj);
-          QvxApp.XplorerManager.InfoDialogs.NewInfoDialog(proj, ProjectEditorFinished).Show(true, false);
+          QvxApp.XplorerManager.InfoDialogs.NewInfo(proj, ProjectEditorFinished);
           return;
         }
       }
