@@ -309,7 +309,7 @@ namespace BelviVo.UI.Maps
 
     Control CreateButtons()
     {
-      var pmbutton = QvxApp.ImageManager.Create("btn_project_menu").ImageButtonTransparent("project_menu");
+      var pmbutton = ToolbarExExtensions.CreateButton(null, "project_menu", "btn_project_menu");
       pmbutton.Click += async (a, b) =>
       {
         ContextMenuEx menu = new ContextMenuEx();
