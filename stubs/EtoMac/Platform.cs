@@ -28,6 +28,7 @@ namespace Eto.Mac
 				Add(handlerType, () => HandlerProxy.Create(handlerType, BehaviourFor(handlerType)));
 			}
 			Add<Bitmap.IHandler>(() => new BitmapHandler());
+			OpenGL.GLFramework.Load();
 		}
 
 		static WidgetHandler BehaviourFor(Type type)
