@@ -12,7 +12,7 @@ using LanraVia.Live;
 
 namespace LanraVia.Db
 {
-    public class WaypointEx : IMarkWithPointsEx
+    public class WaypointEx : IMarkWithPointsEx, INotifyPropertyChanged
     {
         /// <summary>
         /// Display bits of a waypoint's Flags for points that a layer makes up (not stored ones):
