@@ -260,6 +260,31 @@ namespace BelviVo.UI.Maps
 
 		private List<eDatatypes> _dtsAllowOpen;
 
+		/// <summary>
+		/// The native GL view, the world control drawing into it and the adapter over both; the
+		/// toolbar above the view.
+		/// </summary>
+		public MapControlWithToolbar()
+		{
+			var view = new BelviVo.RenderControls.MacCocoaOpenGLView(this, QvxApp.Settings.Maps.MultipassSamples);
+			this._world = new World.WorldGlobeOGL(view);
+			this._mapControlQvm3 = new WorldMapControl(this._world);
+			this._mapControlQvm3.Worldmode = QvxApp.Settings.Maps.ShowInMap.OpenNewMapWorldmode;
+			this.UniqueId = this._world.UniqueId;
+			this._dtsAllowOpen = new List<eDatatypes>
+			{
+				eDatatypes.Waypoint,
+				eDatatypes.Route,
+				eDatatypes.Track,
+				eDatatypes.Map,
+				eDatatypes.Drawing,
+				eDatatypes.Photo
+			};
+			this.InitToolbar();
+			this.Rows.Add(new TableRow(this.Toolbar));
+			this.Rows.Add(new TableRow(new NativeControlHost(view)) { ScaleHeight = true });
+		}
+
 		private void InitToolbar()
 		{
 			this._mapButton = "cxCw".CreateToolbarButton("?p0O", "58", "t+ya");
@@ -332,7 +357,7 @@ namespace BelviVo.UI.Maps
 			// The drawing commands belong to the world of the standard map. Attaching binds them
 			// to this control before their buttons are added below.
 			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap;
-			draw.CreateDrawingCommands(this);
+			draw.CreateEditCommands(this);
 			new GoogleEarth(this._mapControlQvm3);
 			StatusButtonEx recentItems = new StatusButtonEx(new EventHandler<EventArgs>(this.RecentItems_Click))
 			{
