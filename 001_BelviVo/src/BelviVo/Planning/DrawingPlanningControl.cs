@@ -67,7 +67,7 @@ namespace BelviVo.Planning
 				MarkEx = new DrawingEx(drawing, null) { 
 					TourPlanner = this,
 					NewEntityType = QvxApp.Settings.Maps.NewDrawingType,
-					NewEntityStyle = Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
+					NewEntityStyle = LanraVia.Db.Style.DefaultStyles.GetDefaultStyle(QvxApp.Settings.Maps.NewDrawingType)
 				};
                 Selection s = await TourPlanning.CreateTourSelection(MarkEx);
                 await _details.ShowDetails(s, typeof(DrawingDetailsControl));

@@ -34,7 +34,7 @@ namespace BelviVo.Planning
             PlanNewWpsCommand = new UI.CheckButtonEx(onoff =>  { SetPlanningMode(Mode.NewWps, onoff); }, AppResources.PlanNewWps,
                 Keys.None, FileResources.Planning_PinHollow, FileResources.Planning_Route, kG.Feature.PlanningTrsWps);
 
-            PrintMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.PrintMap, onoff); }, Resources.Resources7.r0177,
+            PrintMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.PrintMap, onoff); }, QvLoc.Resources.Resources7.r0177,
                 UI.CommandManager.ControlKey | Keys.P, FileResources.Planning_PrintOutline, FileResources.Planning_Print, kG.Feature.Print);
 
             ExportMapCommand = new UI.CheckButtonEx(onoff => {  SetPlanningMode(Mode.ExportMap, onoff); }, AppResources.MapExport + " (beta)",
@@ -270,7 +270,7 @@ namespace BelviVo.Planning
         internal static Control CreateHeaderToolbar(string title)
         {          
             // Title button whose click opens a menu with a single Close entry.
-            Button burgerbutton =   UI.Controls.ToolbarExExtensions.Sy2(title, string.Empty, FileResources.Settings_ControlsShort);
+            Button burgerbutton =   UI.Controls.ToolbarExExtensions.CreateButton(title, string.Empty, FileResources.Settings_ControlsShort);
             burgerbutton.Click += (a,b) =>
             {
                 var menu = new UI.ContextMenuEx();

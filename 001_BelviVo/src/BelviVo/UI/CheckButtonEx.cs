@@ -27,7 +27,7 @@ namespace BelviVo.UI
         /// <param name="usvg">Icon name from toolicons folder.</param>
         /// <param name="buttonTxt">Button-caption.</param>
         /// <param name="allowed">Level of allowance.</param>
-        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt, Feature allowed = Feature.None)
+        public CheckButtonEx(Action<bool> checkedaction, string caption, Keys shortcut, string usvg, string buttonTxt = null, Feature allowed = Feature.None)
         {
             kG.pya.KLDsXz();
             _ok = true;
@@ -48,7 +48,7 @@ namespace BelviVo.UI
             Image = IconFactory.GetToolbarIcon(usvg);
             // Button is made after the handler above is attached, so the handler must not run
             // during construction, or Button would still be null.
-            Button = ToolbarExExtensions.hyw(this, buttonTxt);
+            Button = ToolbarExExtensions.CreateStatusButton(this, buttonTxt);
             Button.Click += (s, e) =>
             {
                 // Toggling Checked raises CheckedChanged, which runs the action and syncs the

@@ -94,7 +94,7 @@ namespace SylaNor.Maps.World.Draw
             // is editable or a point. The first match in list order wins.
             _movableObject = objs.Find(o =>
                 o.IsEditable()
-                && o.Mark is IMarkPoint && ProjectManagerControl.IsInSameProject(o, o.Parent())
+                && o.Mark is IMarkPoint && ProjectManagerControl.SelectableInPmUi(o, o.Parent())
                 || o is IWorld
                 );
 
