@@ -226,7 +226,7 @@ namespace ZensaLix.Usb
 
             StackLayout sl;
             sl = StandardLayouts.StdLayoutVLRStd(startposbox, newposbox, speedbox, coursebox, buttonOne, cont, _fix);
-            _form = new FormEx("Location Simulator", sl, closewithNormalButton: true, enableserversettings: true);
+            _form = new FormEx("Location Simulator", sl, true, true);
 
             _form.Closing += delegate (object s, CancelEventArgs e)
                 {

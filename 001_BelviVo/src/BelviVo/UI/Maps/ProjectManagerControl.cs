@@ -357,7 +357,7 @@ namespace BelviVo.UI.Maps
         close.Click += (object sender, EventArgs e) => InstanceChange(false);
         menu.Items.Add(close);
 
-        menu.ShowDropDown(pmbutton);
+        menu.Show(pmbutton);
       };
 
       _editSelectedInPmOnly = new CheckButtonEx(null, AppResources.PmDrawOnlySelected, Keys.None, "project_draw_selected", "check", eToolbar.None);

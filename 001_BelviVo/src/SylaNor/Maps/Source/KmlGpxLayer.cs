@@ -85,7 +85,7 @@ namespace SylaNor.Maps.Source {
                 area.Join(markex.BoundingBox);
             }
             _iconRenderer.AddMarks(_wps.ToArray());
-            _renderer.Update();
+            _renderer.Invalidate();
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace SylaNor.Maps.Source
           // FontFactor of 0.8 gives 80.
           sty.Size1 = (int)(130 * _vmapSettings.IconFactor);
           sty.Size2 = (int)(100 * _vmapSettings.FontFactor);
-          sty.Flagstyle = (int)FlagStyle.RoundW;
+          sty.Flagstyle = (int)EnumsConsts.eFlagsStyle.UseBitmapColors;
           if (wp.Id != 0)
             wp.Id = 0; // 0 auf dem Karton bedeutet an der Basis verankern statt am unteren Ende
         }
