@@ -78,6 +78,49 @@ namespace BelviVo.UI.Icons
             return bmp;
         }
 
+        /// <summary>
+        /// The SVG icon of that name drawn into a square of size times scale pixels, as image
+        /// bytes; null without such an icon.
+        /// </summary>
+        public static byte[] LoadSvg(string name, int size, int scale)
+        {
+            var resname = _resources.Find(r => r.ContainsCaseInvariant(name + ".svg"));
+            if (string.IsNullOrEmpty(resname))
+                return null;
+            using (var s = _assembly.GetManifestResourceStream(resname))
+                return SkiaConversions.LoadSvg(s, size * scale);
+        }
+
+        /// <summary>
+        /// The picture of a licence tier for the about box and the splash screen: an image named
+        /// after the tier if there is one, else the edition's icon.
+        /// </summary>
+        public static Bitmap BitmapFromVersion(kG.gJ0 version)
+        {
+            var resname = version == null ? null : _resources.Find(r => r.ContainsCaseInvariant(version.Name + ".png"));
+            if (!string.IsNullOrEmpty(resname))
+                return GetBitmapILFromResource(resname);
+            return GetWindowIcon(QvxApp.OemConfig.Icon);
+        }
+
+        /// <summary>
+        /// An icon drawn from one character of a font, as large as a small image button times
+        /// scale, dark for the day colouring.
+        /// </summary>
+        public static Bitmap GetFontIcon(string glyph, DayNightStyle style, int scale)
+        {
+            int size = EtoHelper.ButtonImageSize * Math.Max(1, scale);
+            var bitmap = new Bitmap(size, size, PixelFormat.Format32bppRgba);
+            using (var g = new Graphics(bitmap))
+            {
+                var font = SystemFonts.Default(size * 0.6f);
+                var color = style == DayNightStyle.Normal ? Colors.Black : Colors.White;
+                var textsize = g.MeasureString(font, glyph);
+                g.DrawText(font, color, (size - textsize.Width) / 2, (size - textsize.Height) / 2, glyph);
+            }
+            return bitmap;
+        }
+
         public static Bitmap GetXplorerBitmap(string name)
         {
             if (!_cacheXplorer.ContainsKey(name))
