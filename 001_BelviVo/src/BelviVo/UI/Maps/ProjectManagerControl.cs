@@ -313,7 +313,7 @@ namespace BelviVo.UI.Maps
       pmbutton.Click += async (a, b) =>
       {
         ContextMenuEx menu = new ContextMenuEx();
-        var opendbcommand = new PopupMenuCommandEx(async (s, e) => await QvxApp.XplorerManager.OpenProjectDatabase(CurrentProject))
+        var opendbcommand = new PopupMenuCommandEx(async (s, e) => await QvxApp.XplorerManager.ShowSomething(CurrentProject))
           { Text = AppResources.TextShowInDb, AllowedInitially = eToolbar.Projects, Enabled = CurrentProject != null };
         menu.Items.Add(opendbcommand, 0);
 

@@ -427,7 +427,7 @@ namespace BelviVo.UI.Xplorer {
 				SylaNor.Maps.IMapControlQvx1 abstractMap =
 					QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as
 						SylaNor.Maps.IMapControlQvx1;
-				abstractMap.DrawInMap?.AddContextMenuItems(col,
+				abstractMap.DrawInMap?.NewContextMenu(col,
 					QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
 			} catch (Exception) {
 			}

@@ -170,10 +170,7 @@ namespace BelviVo.UI.Xplorer
                 Control tracksimplyControl()
                 {
                     var reducemodePicker = new OptionPicker<LanraVia.Geo.TrackProzessor.ReduceMode>(
-                                    LanraVia.Localization.AppResources.TrprocResolution,
-                                LanraVia.Geo.TrackProzessor.ReduceMode.Points,
-                                null,
-                                null)
+                                    LanraVia.Localization.AppResources.TrprocResolution)
                     {
                         ValueLabels = new System.Collections.Generic.List<string>(
                             new[] {
