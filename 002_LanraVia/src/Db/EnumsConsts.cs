@@ -163,6 +163,7 @@ namespace LanraVia.Db
             LocationPoints = Photo,
             TrackStats = TrackFitness,
             TrackData = TrackpointFitness,
+            other = Package,
         }
         /// <summary>
         /// Flags Eigenschaften
