@@ -91,7 +91,7 @@ namespace BelviVo.UI.Xplorer
             }
         }
 
-        public bool ItemIsChecked => Connected;
+        public virtual bool ItemIsChecked => Connected;
 
         /// <summary>
         /// Key of the first-level tree order.

@@ -10,6 +10,7 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Localization;
+using BelviVo.UI.Icons;
 
 namespace BelviVo.UI.Xplorer
 {
@@ -312,6 +313,49 @@ namespace BelviVo.UI.Xplorer
                 SortColumn = null,
                 Sortable = false,
                 DataCell = new ImageViewCell { Binding = Binding.Delegate<object, Image>(item => GetValue(item, imageproperty) as Image) },
+            };
+        }
+
+        /// <summary>
+        /// Column width pixels wide whose cell shows the named icon, height pixels high, on the
+        /// checked rows (ItemIsChecked) and nothing on the others.
+        /// </summary>
+        public static PresenterGridColumn Isc(string header, string iconname, string width, string height)
+        {
+            int.TryParse(width, out int w);
+            int.TryParse(height, out int h);
+            var icon = IconFactory.GetToolbarIcon(iconname, h);
+            var column = new PresenterGridColumn
+            {
+                ID = iconname,
+                HeaderText = header,
+                SortColumn = null,
+                Sortable = false,
+                DataCell = new ImageViewCell { Binding = Binding.Delegate<object, Image>(item => item is ListPresenterItem lpi && lpi.ItemIsChecked ? icon : null) },
+            };
+            if (w > 0)
+            {
+                column.AutoSize = false;
+                column.Width = w;
+            }
+            return column;
+        }
+
+        /// <summary>
+        /// Column width pixels wide with three lines a row: the row's Name in bold, its DateCatSize
+        /// and its Info.
+        /// </summary>
+        public static PresenterGridColumn Vsi(string header, int width)
+        {
+            return new PresenterGridColumn
+            {
+                ID = "Name",
+                HeaderText = header,
+                Properties = new[] { "Name", "DateCatSize", "Info" },
+                SortColumn = TrackBased + "Name",
+                AutoSize = false,
+                Width = width,
+                DataCell = new MultiTextCell("Name", "DateCatSize", "Info"),
             };
         }
 
