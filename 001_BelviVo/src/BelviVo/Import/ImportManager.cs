@@ -12,6 +12,7 @@ using LanraVia.Files;
 using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Xml;
+using BelviVo.Packages;
 using SylaNor.Maps.Source;
 using QvxPhotos;
 

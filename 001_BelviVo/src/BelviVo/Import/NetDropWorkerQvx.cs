@@ -91,7 +91,7 @@ namespace BelviVo.Import
                             {
                                 var fx = (i as FileEx);
                                 var f = fx.WriteBytesToFile(QvxApp.TempDir);
-                                var x = await pkg.ProcessBqbAsync(f, up.ReportProgress, null, null, true);
+                                var x = await pkg.ImportFile(f, up.ReportProgress, null, null, true);
                                 // ok turns true if any one package succeeds, and then the database
                                 // info is refreshed once.
                                 if (x) ok = true;

@@ -24,6 +24,7 @@ using BelviVo;
 using static LanraVia.Packages.QvFiles;
 using static LanraVia.Packages.PackageManager;
 using System.Threading.Tasks;
+using Extensions = LanraVia.Extensions;
 
 namespace BelviVo.Packages
 {
@@ -53,6 +54,15 @@ namespace BelviVo.Packages
 			// control is built.
 			App_Settings_QvDownloadServerName = AppResources.QvShopMyPurchases;
 			Show();
+		}
+
+		/// <summary>
+		/// Reads the user's packages, the modules of the account, from the server again; the
+		/// account manager tells its listeners when the list has changed.
+		/// </summary>
+		public static async Task UpdatePackagesOnServer()
+		{
+			await QvxApp.AccountManager.Update();
 		}
 
 		#region fields and constructor
@@ -105,7 +115,7 @@ namespace BelviVo.Packages
 			var btnReload = new Button()
 			{
 				ToolTip = AppResources.TextRefresh,
-				Image = "refresh".T16Image2().ToEto(),
+				Image = IconFactory.GetToolbarIcon("refresh", 16),
 				Size = EtoHelper.ButtomImageSize,
 				Style = "small",
 			};
@@ -117,7 +127,7 @@ namespace BelviVo.Packages
 
 			btnItemclick = new Button()
 			{
-				Image = "menu".T16Image2().ToEto(),
+				Image = IconFactory.GetToolbarIcon("menu", 16),
 				Size = EtoHelper.ButtomImageSize,
 				Style = "small",
 				Enabled = false,
@@ -243,7 +253,7 @@ namespace BelviVo.Packages
 			var menu = new ContextMenuEx();
 			IPresenterExtra _this = this as IPresenterExtra;
 			_this.ContextmenuOpening(menu.Items, (_list.SelectedItem as ListPresenterItem));
-			menu.ShowWithoutReload();
+			menu.Show();
 		}
 		#endregion
 
@@ -252,7 +262,7 @@ namespace BelviVo.Packages
 
 		private void ClearServer()
 		{
-			_list.ClearItems();
+			_list.Clear();
 			_lblServerinfo.Text = "";
 			_serverUrl.ToolTip = "";
 			_serverUrl.Text = "";
@@ -337,7 +347,7 @@ namespace BelviVo.Packages
 				// has an update, and a message tells the user.
 				if (categories.Contains(eNewPackageStatus.newer.ToString()))
 				{
-					Helper.ShowMessageBoxAndContinue(AppResources.PackageUpdatesAvailable, MessageBoxType.Information);
+					Helper.ShowMessageBox(AppResources.PackageUpdatesAvailable, MessageBoxType.Information);
 				}
 			}
 
@@ -357,7 +367,7 @@ namespace BelviVo.Packages
 		/// <param name="qmpfile">QvFiles.File</param>
 		private async Task Info(QvFiles.File qmpfile)
 		{
-			Todo($"InFo about {qmpfile.Name}");
+			Helper.Todo($"InFo about {qmpfile.Name}");
 		}
 
 		/// <summary>
@@ -398,8 +408,8 @@ namespace BelviVo.Packages
 					// something. Otherwise the list shows the old status.
 					if (!importer.Imported.IsEmpty)
 					{
-						await QvxApp.CommandManager.UpdateAfterNew(importer.Imported);
-						await QvxApp.XplorerManager.ShowInMap(importer.Imported.MarkExFirstItem);
+						await QvxApp.CommandManager.UpdateAfterNew(importer.Imported, false);
+						await QvxApp.XplorerManager.ShowSomething(importer.Imported.MarkExFirstItem);
 
 						qvfile.VersionInfo = eNewPackageStatus.mydevice;
 						_list.ReloadData();
@@ -409,7 +419,7 @@ namespace BelviVo.Packages
 			catch (Exception ex)
 			{
 				_progress.ReportProgress("Error importing file", eReportStatus.error);
-				HandleException(ex);
+				Helper.ExceptionHandler(ex);
 			}
 		}
 
@@ -432,20 +442,20 @@ namespace BelviVo.Packages
 				// or delete since the list was filled may have changed it.
 				await _qmpManager.CheckPackageStatus(qmpfile);
 
-				var info     = new ButtonMenuItem() { Text = AppResources.Properties + " | " + qmpfile.Name, Image = "Property16x16".T16Image2().ToEto() };
+				var info     = new ButtonMenuItem() { Text = AppResources.Properties + " | " + qmpfile.Name, Image = IconFactory.GetToolbarIcon("Property16x16", 16) };
 				info.Click  += (s, e) => this.Info(qmpfile);
 
-				var delete   = new ButtonMenuItem() { Text = AppResources.AppBarDeleteButtonText, Image = "Delete16x16".T16Image2().ToEto(), Enabled = false };
+				var delete   = new ButtonMenuItem() { Text = AppResources.AppBarDeleteButtonText, Image = IconFactory.GetToolbarIcon("Delete16x16", 16), Enabled = false };
 				delete.Click += async (s, e) =>
 				 {
 					 var mez = string.Format(AppResources.PackageDeleteMessage, qmpfile.Name);
-					 if (Helper.ShowMessageYesNo(mez, defaultButton: MessageBoxDefaultButton.Yes))
+					 if (Helper.AskYesNo(mez, defaultanswer: MessageBoxDefaultButton.Yes))
 					 {
 						 var mexs = await _qmpManager.GetInstalledMarkex(qmpfile.Url);
 						 // The downloaded files and the local copy are removed only after the
 						 // database entries were deleted into the recycler. If that step fails,
 						 // the files and the status stay as they were.
-						 if (await Delete.DeleteMarkExsFromDbAndFiles(mexs, DeleteMode.DeleteDataToRecycler))
+						 if (await Delete.EditX(mexs, DeleteMode.DeleteDataToRecycler))
 						 {
 							 var message = _qmpManager.DeleteFiles(qmpfile.Url);
 
@@ -458,7 +468,7 @@ namespace BelviVo.Packages
 
 							 if (!string.IsNullOrEmpty(message))
 							 {
-								 Helper.ShowMessageBoxAndContinue(message, MessageBoxType.Information);
+								 Helper.ShowMessageBox(message, MessageBoxType.Information);
 							 }
 
 							 //Delete also local downloadfile
@@ -472,7 +482,7 @@ namespace BelviVo.Packages
 				 };
 
 				var link = new ButtonMenuItem() { Text = AppResources.OpenWebpage, Enabled = false };
-				link.Click += (s, e) => Helper.VisitUrl(qmpfile.Url);
+				link.Click += (s, e) => Helper.OpenApp(qmpfile.Url);
 
 				var download = new ButtonMenuItem() { Text = AppResources.DownloadAndInstall, Enabled = false};
 				download.Click += (s, e) => this.Download(qmpfile);
@@ -490,9 +500,9 @@ namespace BelviVo.Packages
 					var imark = await _qmpManager.GetInstalledMarkex(qmpfile.Url);
 					if (imark?.Count>0)
 					{
-						await ShowInMap.ShowMarksOnMap(new Selection(imark));
+						await ShowInMap.bNn(new Selection(imark));
 					}
-					else Helper.ShowMessageBoxAndContinue(AppResources.TextNotFound + ": " + qmpfile.Name, MessageBoxType.Information);
+					else Helper.ShowMessageBox(AppResources.TextNotFound + ": " + qmpfile.Name, MessageBoxType.Information);
 				};
 
 				var showinxpr = new ButtonMenuItem() { Text = AppResources.TextShowInDb, Enabled = false };
@@ -501,9 +511,9 @@ namespace BelviVo.Packages
 					var imark = await _qmpManager.GetInstalledMarkex(qmpfile.Url);
 					if (imark?.Count > 0)
 					{
-						await QvxApp.XplorerManager.ShowInMap(imark.First());
+						await QvxApp.XplorerManager.ShowSomething(imark.First());
 					}
-					else Helper.ShowMessageBoxAndContinue(AppResources.TextNotFound + ": " + qmpfile.Name, MessageBoxType.Information);
+					else Helper.ShowMessageBox(AppResources.TextNotFound + ": " + qmpfile.Name, MessageBoxType.Information);
 				};
 
 				// Each status enables its own items and then jumps to the info case, which adds
@@ -558,7 +568,7 @@ namespace BelviVo.Packages
 				// status opens the context menu instead.
 				if (model.VersionInfo == eNewPackageStatus.downloadable)
 				{
-					VisitUrl(model.Url);
+					Helper.OpenApp(model.Url);
 				}
 				else
 				{
@@ -571,7 +581,7 @@ namespace BelviVo.Packages
 
 		private void _serverUrl_Click(object sender, EventArgs e)
 		{
-			VisitUrl(_filelist.OriginalUrl);
+			Helper.OpenApp(_filelist.OriginalUrl);
 		}
 
 		async Task<bool> IPresenterExtra.ProcessSelectionChanged(Selection a)
