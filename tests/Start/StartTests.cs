@@ -34,11 +34,11 @@ namespace Tests.Start
                     stdin.End();
                 });
 
-                BelviVo.Mac.Program.Main(new string[0]);
+                global::BelviVo.Mac.Program.Main(new string[0]);
 
                 Assert.True(quitter.Wait(TimeSpan.FromSeconds(5)));
                 Assert.True(QvxApp.ShutDownInProgress);
-                Assert.Contains(QvxApp.MainWindow.Menu.Items, m => m.Text.Contains(LanraVia.Localization.AppResources.MenuEdit));
+                Assert.Contains(QvxApp.MainWindow.Menu.Items, m => m.Text.Contains(global::LanraVia.Localization.AppResources.MenuEdit));
                 Assert.True(File.Exists(QvxApp.QvxIni));
                 Assert.NotEmpty(Directory.GetFiles(QvxApp.DbRoot));
             }
