@@ -10,5 +10,10 @@ namespace kG {
         bool tBxI(string pluginName);
         bool tBxI(Feature module);
         bool fBxf(Feature module);
+
+        /// <summary>
+        /// Whether everything the module asks for is allowed: None asks for nothing.
+        /// </summary>
+        bool AllowedAll(Feature module) => module == Feature.None || tBxI(module);
     }
 }

@@ -60,6 +60,7 @@ namespace LanraVia.Files
             new Filetype(".qgbfs",   "HERE Map and Routing", Subtype.Vectormap |Subtype.Routing, Map),
             new Filetype(".qvmdb", "QVM Database", Subtype.Rastermap | Subtype.QvmDb, eDatatypes.Database,Map),
             new Filetype(".qv5db", "QV5/6/7 Database", Subtype.Qv5db, Database),
+            new Filetype(Qvf, "Database", Subtype.QvfCache, Database),
             new Filetype(".zip",   $"Mapsforge {AppResources.TextRendertheme}", Subtype.RenderthemeZip),
             new Filetype(".pbf", "OSM-pbf",Subtype.OsmPbf),
             new Filetype(".pbf", "OSM-pbf",Subtype.OsmPbf),

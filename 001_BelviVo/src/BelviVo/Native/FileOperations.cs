@@ -51,10 +51,14 @@ namespace BelviVo.Native
             return result;
         }
 
+        /// <summary>
+        /// A file that does not exist yet (a database about to be created) has size 0 and is
+        /// writable.
+        /// </summary>
         public FileProperties GetFileProperties(string filename)
         {
             var info = new FileInfo(filename);
-            return new FileProperties(filename, info.LastWriteTimeUtc, info.Length, info.IsReadOnly);
+            return new FileProperties(filename, info.LastWriteTimeUtc, info.Exists ? info.Length : 0, info.Exists && info.IsReadOnly);
         }
 
         public Stream OpenRead(string filename)

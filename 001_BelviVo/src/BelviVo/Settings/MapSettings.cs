@@ -67,8 +67,8 @@ namespace BelviVo.Settings {
             }
         }
 
-        public MapWindowDashboard MapDashbord { get; set; } = new MapWindowDashboard();
-        public MapWindowDashboard NaviDashbord { get; set; } = new MapWindowDashboard();
+        public MapWindowDashboard MapDashbord { get; set; }
+        public MapWindowDashboard NaviDashbord { get; set; }
         public bool RememberSession { get; set; } = false;
         public Session LastSession { get; set; }
         public ShowInMapParameters ShowInMap { get; set; } = new ShowInMapParameters();

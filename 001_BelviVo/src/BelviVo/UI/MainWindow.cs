@@ -383,7 +383,7 @@ public class MainWindow : Form
         {
             // A main menu is added only if the running version allows all of its flags, and only
             // added menus get their commands attached to the host.
-            if (!QvxApp.ActualVersion.tBxI(mainCmd.Allowed))
+            if (!QvxApp.ActualVersion.AllowedAll(mainCmd.Allowed))
                 continue;
 
             kG.qJp.SEj(mainCmd.Items);

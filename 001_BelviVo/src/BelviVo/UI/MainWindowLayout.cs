@@ -18,7 +18,7 @@ namespace BelviVo.UI
     /// <summary>
     /// The main window position (top, left, ...)
     /// </summary>
-    public WindowLayout MainWindow { get; set; }
+    public WindowLayout MainWindow { get; set; } = new WindowLayout();
 
     /// <summary>
     /// Size of Top, Left, Right ,bottom containers
