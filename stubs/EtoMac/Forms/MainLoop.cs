@@ -1,6 +1,6 @@
 // Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): the headless UI thread's loop.
 // It runs what is invoked on the UI thread in order and ticks the running UITimers until it is
-// told to stop.
+// told to stop; an await on the UI thread continues on it, as on the Mac's main thread.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -84,6 +84,8 @@ namespace Eto.Mac.Forms
 			uiThread = Thread.CurrentThread;
 			running = true;
 			stopping = false;
+			var context = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(new LoopContext());
 			try
 			{
 				start();
@@ -94,7 +96,17 @@ namespace Eto.Mac.Forms
 			finally
 			{
 				running = false;
+				SynchronizationContext.SetSynchronizationContext(context);
 			}
+		}
+
+		class LoopContext : SynchronizationContext
+		{
+			public override void Post(SendOrPostCallback d, object state) => MainLoop.Post(() => d(state));
+
+			public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
+
+			public override SynchronizationContext CreateCopy() => this;
 		}
 
 		public static void Quit()

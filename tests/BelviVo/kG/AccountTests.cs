@@ -7,10 +7,12 @@ using kG;
 using LanraVia;
 using LicenceServer;
 using Xunit;
+using Tests.Start;
 
 namespace Tests.BelviVo.kG
 {
-    // Waits in pending/ with the AccountManager; it needs QvxApp with its OemConfig set up.
+    // Runs in the started program: the account manager needs QvxApp's edition.
+    [Collection("Program")]
     public class AccountTests
     {
         [Fact]
