@@ -2,12 +2,13 @@ namespace BelviVo.Import
 {
     /// <summary>
     /// The file endings the import tells its formats by, lower case with the dot, as
-    /// Path.GetExtension gives them. ERR_FILE_FORMAT is the ending of a database file and ERX that
-    /// of its companion file, the two kinds the migration imports as whole databases.
+    /// Path.GetExtension gives them. ERR_FILE_FORMAT is the ending of the program's own database
+    /// files, the only ones the database factory opens; ERX is an ending that a new database's name
+    /// drops.
     /// </summary>
     public static class FileFormats
     {
-        public const string ERR_FILE_FORMAT = ".ext_db1";
+        public const string ERR_FILE_FORMAT = LanraVia.Files.Filetypes.Qvf;
         public const string ERX = ".ext_db2";
         public const string ZIP = ".zip";
         public const string GPX = ".gpx";
