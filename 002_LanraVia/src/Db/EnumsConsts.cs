@@ -76,6 +76,10 @@ namespace LanraVia.Db
             /// </summary>
             Files = Database | Folder | CloudFile,
             /// <summary>
+            /// The data of a GPS: whatever a file holds, the kinds ImportManager imports in one pass.
+            /// </summary>
+            Devicegps = Waypoint | Track | Route | QV9 | Poi | Photo | Itinero,
+            /// <summary>
             /// The column layout of a track's data points that shows pace, heartbeats and steps
             /// first (ListColumns); no record is of this kind. Bit 31, the last one free.
             /// </summary>
@@ -147,7 +151,6 @@ namespace LanraVia.Db
             projects = Project,
             Places = Project,
             Gadgets = MobileDevice,
-            Devicegps = GpsDevice,
             GpsOnline = GpsDevice,
             QlmLocationSet = GpsDevice,
             ProjGroup = ProjParams,
