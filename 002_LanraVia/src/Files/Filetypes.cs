@@ -35,6 +35,8 @@ namespace LanraVia.Files
             new Filetype(".kml",   "KML", Subtype.MarksImport, Waypoint,Route,Track),
             new Filetype(".kmz",   "KMZ", Subtype.MarksImport, Waypoint,Route,Track),
             new Filetype(".itn",   "ITN", Subtype.MarksImport, Waypoint,Route,Track),
+            new Filetype(".ov2",   "TomTom POI", Subtype.MarksImport, Waypoint),
+            new Filetype(".lmx",   "CoPilot waypoints", Subtype.MarksImport, Waypoint),
             new Filetype(".nmea",  "NMEA Tracks", Subtype.MarksImport,Track),
             new Filetype(".fit",   "FIT", Subtype.MarksImport,Track),
             new Filetype(".gmg",   "Dem GMG",Subtype.Dem,Map),

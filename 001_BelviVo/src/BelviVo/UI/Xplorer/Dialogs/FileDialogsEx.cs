@@ -412,11 +412,12 @@ namespace BelviVo.UI.Xplorer.Dialogs
         }
 
         /// <summary>
-        /// Takes the display name and extension from Filetypes.Find by name.
+        /// Takes the display name and extension from Filetypes.Find by the extension that ends the
+        /// name ("GPX routes & tracks (*.gpx)").
         /// </summary>
         static FileFilter Filter(string name)
         {
-            var fl = Filetypes.Find(name);
+            var fl = Filetypes.Find(Path.GetExtension(name.TrimEnd(')')));
             var ext = fl.Extension;
             return new FileFilter(fl.Name, new[] { ext });
         }
