@@ -1,0 +1,318 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.Import;
+using BelviVo.QmvrCompiler;
+using BelviVo.Renderthemes;
+using BelviVo.UI;
+using BelviVo.UI.Controls;
+using Eto.Forms;
+using Eto.Mac.Forms;
+using LanraVia.Db;
+using LanraVia.Exif;
+using LanraVia.Geo;
+using LanraVia.Localization;
+using LanraVia.Cyterix;
+using SkiaSharp;
+using SQLite;
+using Xunit;
+using Tests.Start;
+
+namespace Tests.Jobs
+{
+    // The Tools menu's jobs. The menu itself is not shown unlicensed (its tier lacks OnlyQvNotEr):
+    // the tests call the handlers its items run, in the started program.
+    [Collection("Program")]
+    public class ToolsTests : IDisposable
+    {
+        readonly ProgramFixture program;
+        readonly string dir = Directory.CreateTempSubdirectory("tools-").FullName;
+
+        public ToolsTests(ProgramFixture program) => this.program = program;
+
+        // The program's multi-select open dialogs (OpenFileDialogEx.GetOpenFilenames) read
+        // Filenames, which the headless dialog does not set from UserAnswers.NextFile yet.
+        const string NeedsFilenames = "the headless OpenFileDialog answers FileName only, not Filenames (stubs/EtoMac CommonDialogHandler)";
+
+        public void Dispose()
+        {
+            UserAnswers.Clear();
+            Directory.Delete(dir, true);
+        }
+
+        // What the user does in a modal dialog whose work goes on while it is shown: the program's
+        // loop runs until the work shows its end (or the dialog closes by itself).
+        static void WaitIn(Window dialog, Func<bool> done)
+        {
+            var until = DateTime.UtcNow.AddSeconds(60);
+            while (dialog.Visible && !done() && DateTime.UtcNow < until)
+            {
+                Application.Instance.RunIteration();
+                Thread.Sleep(10);
+            }
+        }
+
+        static T Find<T>(Window window) where T : Control => window.Children.OfType<T>().First();
+
+        string Write(string name, string text)
+        {
+            var path = Path.Combine(dir, name);
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        // The databases folder as a selection, where the imports create their databases.
+        static Selection DatabasesFolder => new Selection(DbHelper.NewMarkEx(new FolderItem { Source = global::BelviVo.Database.ConnectionManager.RootConnection.Source }, null, QvxApp.DatabaseFactory, null));
+
+        const string Gpx = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<gpx version=""1.1"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/1"">
+  <wpt lat=""47.25"" lon=""11.4""><ele>1800</ele><name>Hut</name></wpt>
+  <rte><name>Ascent</name><rtept lat=""47.25"" lon=""11.4"" /><rtept lat=""47.26"" lon=""11.41"" /></rte>
+  <trk><name>Walk</name><trkseg>
+    <trkpt lat=""47.25"" lon=""11.4""><time>2020-06-01T08:00:00Z</time></trkpt>
+    <trkpt lat=""47.251"" lon=""11.401""><time>2020-06-01T08:01:00Z</time></trkpt>
+    <trkpt lat=""47.252"" lon=""11.402""><time>2020-06-01T08:02:00Z</time></trkpt>
+  </trkseg></trk>
+</gpx>";
+
+        [Fact(Skip = NeedsFilenames)]
+        public async Task ImportPackagesCopiesADatabaseIntoTheDatabasesFolder()
+        {
+            var source = Path.Combine(dir, "Hiking" + FileFormats.ERR_FILE_FORMAT);
+            string result = null;
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(source, false);
+                await DbHelper.NewMarkEx(new Waypoint { Name = "Hut", IdCat = vm.GetOrCreateCategorieId("Huts", EnumsConsts.eDatatypes.Waypoint), Lat = 47.25, Lon = 11.4 }, vm).Save(true);
+                vm.Close();
+
+                // Nothing is selected in the explorer: the databases folder is the destination.
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(Selection.Empty, null, SelectionCreator.TreegridView);
+                UserAnswers.NextFile(source);
+                UserAnswers.NextDialog(d =>
+                {
+                    var text = Find<TextBoxReadonly>(d);
+                    WaitIn(d, () => !string.IsNullOrEmpty(text.Text));
+                    result = text.Text;
+                });
+                await ImportDialogs.ImportDbs();
+            });
+
+            var copy = Path.Combine(QvxApp.DbRoot, Path.GetFileName(source));
+            Assert.Contains("Hiking", result);
+            var imported = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == copy);
+            Assert.Equal("Hut", Assert.Single(imported.GetWaypoints()).Name);
+        }
+    
+        // Import data, behind the licence check (ImportManager.ImportFile's alwaysallow): the file's
+        // marks go into a new database named after the file, as ImportDialogs.ImportFiles does with
+        // the databases folder as its destination.
+        [Fact]
+        public async Task ImportDataReadsAGpxFileIntoANewDatabaseNamedAfterIt()
+        {
+            var gpx = Write("Tour.gpx", Gpx);
+            await program.OnUi(async () =>
+            {
+                var factory = new ImportManager(null);
+                Assert.True(await factory.ImportFile(gpx, EnumsConsts.eDatatypes.Devicegps, null, null, true));
+                Assert.NotNull(factory.CreateNewMarkEx(gpx, DatabasesFolder, null));
+            });
+
+            var db = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, "Tour.gpx" + FileFormats.ERR_FILE_FORMAT));
+            var hut = Assert.Single(db.GetWaypoints());
+            Assert.Equal("Hut", hut.Name);
+            Assert.Equal("Tour.gpx", hut.Source);
+            Assert.Equal("Ascent", Assert.Single(db.GetRoutes()).Name);
+            var walk = new TrackEx(Assert.Single(db.GetTracks()), db);
+            Assert.Equal(3, walk.Track.CountPoints);
+        }
+
+        // Unlicensed, the import refuses every file and says why.
+        [Fact(Skip = NeedsFilenames)]
+        public async Task UnlicensedImportDataImportsNothingAndNamesTheMissingLicence()
+        {
+            var gpx = Write("Refused.gpx", Gpx);
+            string result = null;
+            await program.OnUi(async () =>
+            {
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(Selection.Empty, null, SelectionCreator.TreegridView);
+                UserAnswers.NextFile(gpx);
+                UserAnswers.NextDialog(d =>
+                {
+                    var text = Find<TextBoxReadonly>(d);
+                    WaitIn(d, () => !string.IsNullOrEmpty(text.Text));
+                    result = text.Text;
+                });
+                await ImportDialogs.ImportGps();
+            });
+
+            Assert.Contains(AppResources.AccountFunctionNoLicFound, result);
+            Assert.False(File.Exists(Path.Combine(QvxApp.DbRoot, "Refused" + FileFormats.ERR_FILE_FORMAT)));
+        }
+
+        const string Nmea = "$GPGGA,080000,4715.000,N,01124.000,E,1,08,0.9,600.0,M,46.9,M,,*47\r\n$GPRMC,080000,A,4715.000,N,01124.000,E,000.0,000.0,010620,,,A*7C\r\n$GPRMC,080100,A,4715.060,N,01124.060,E,003.0,045.0,010620,,,A*7F\r\n";
+
+        const string Itn = "1140000|4725000|Start|4|\r\n1141000|4726000|Hut|2|\r\n";
+
+        const string Tcx = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<TrainingCenterDatabase xmlns=""http://www.garmin.com/xmlschemas/TrainingCenterDatabase/v2"">
+  <Activities><Activity Sport=""Biking""><Id>2020-06-01T08:00:00Z</Id><Lap StartTime=""2020-06-01T08:00:00Z""><Track>
+    <Trackpoint><Time>2020-06-01T08:00:00Z</Time><Position><LatitudeDegrees>47.25</LatitudeDegrees><LongitudeDegrees>11.4</LongitudeDegrees></Position></Trackpoint>
+    <Trackpoint><Time>2020-06-01T08:01:00Z</Time><Position><LatitudeDegrees>47.251</LatitudeDegrees><LongitudeDegrees>11.401</LongitudeDegrees></Position></Trackpoint>
+  </Track></Lap></Activity></Activities>
+</TrainingCenterDatabase>";
+
+        // The formats ImportManager tells by their endings, each read by its own reader.
+        [Theory]
+        [InlineData("log.nmea", Nmea, EnumsConsts.eDatatypes.Track)]
+        [InlineData("trip.itn", Itn, EnumsConsts.eDatatypes.Route)]
+        [InlineData("ride.tcx", Tcx, EnumsConsts.eDatatypes.Track)]
+        public async Task ImportDataReadsEachFormatByItsEnding(string name, string content, EnumsConsts.eDatatypes kind)
+        {
+            var file = Write(name, content);
+            var factory = new ImportManager(null);
+            var read = await program.OnUi(() => factory.ImportFile(file, EnumsConsts.eDatatypes.Devicegps, null, null, true));
+
+            Assert.True(read, factory.Error);
+            var mark = Assert.Single(factory.ImportedMarks);
+            Assert.Equal(kind, mark.Datatype);
+            Assert.Equal(name, mark.Mark.Source);
+        }
+
+        // Import photos, behind the licence check: a photo with GPS Exif becomes a photo mark at
+        // its place, in a new database under a table of its folder's name, as ImportPhotos does.
+        [Fact]
+        public async Task ImportPhotosMakesAMarkOfAPhotoAtItsGpsPlace()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(dir, "Summit")).FullName;
+            var jpg = Path.Combine(folder, "view.jpg");
+            using (var bitmap = new SKBitmap(64, 48))
+            {
+                bitmap.Erase(SKColors.SkyBlue);
+                using (var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
+                    File.WriteAllBytes(jpg, data.ToArray());
+            }
+            var exif = new ExifFile(jpg);
+            exif.SetCoordinate(new Coordinate(47.25, 11.4, 1800));
+            exif.Save();
+
+            await program.OnUi(async () =>
+            {
+                var import = new ImportManager(null);
+                Assert.True(await import.ImportFile(jpg, EnumsConsts.eDatatypes.Photo, null, null, true), import.Error);
+                Assert.NotNull(import.CreateNewMarkEx(Path.Combine(QvxApp.DbRoot, "Holidays"), DatabasesFolder, "Summit"));
+            });
+
+            var db = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, "Holidays" + FileFormats.ERR_FILE_FORMAT));
+            var photo = Assert.Single(db.GetMarks<Photo>());
+            Assert.Equal("view", photo.Name);
+            Assert.Equal(47.25, photo.Lat, 4);
+            Assert.Equal(11.4, photo.Lon, 4);
+            Assert.Equal("Summit", db.GetCategorie(photo.IdCat).Name);
+        }
+    
+        // The program runs until done says so (a window's work that goes on after it is shown).
+        static void Until(Func<bool> done)
+        {
+            var until = DateTime.UtcNow.AddSeconds(60);
+            while (!done() && DateTime.UtcNow < until)
+            {
+                Application.Instance.RunIteration();
+                Thread.Sleep(10);
+            }
+        }
+
+        static Button StartButton(Window form) => form.Children.OfType<ButtonWithProgress>().First().Children.OfType<Button>().First();
+
+        const string TagMapping = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<tag-mapping default-zoom-appear=""16"" xmlns=""http://mapsforge.org/tag-mapping"">
+  <pois><osm-tag key=""amenity"" value=""cafe"" zoom-appear=""15"" /></pois>
+  <ways><osm-tag key=""highway"" value=""primary"" zoom-appear=""8"" /></ways>
+</tag-mapping>";
+
+        const string Theme = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1"" map-background=""#f8f8f8"">
+  <rule e=""way"" k=""highway"" v=""primary""><line stroke=""#ff0000"" stroke-width=""1.5"" /></rule>
+</rendertheme>";
+
+        const string Osm = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<osm version=""0.6"" generator=""test"">
+  <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"" />
+  <node id=""2"" lat=""49.01"" lon=""8.01"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"" />
+  <node id=""3"" lat=""49.005"" lon=""8.005"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"">
+    <tag k=""amenity"" v=""cafe"" /><tag k=""name"" v=""Cafe Rosa"" />
+  </node>
+  <way id=""10"" version=""1"" timestamp=""2020-01-01T00:00:00Z"" changeset=""1"" uid=""1"" user=""t"" visible=""true"">
+    <nd ref=""1"" /><nd ref=""2"" /><tag k=""highway"" v=""primary"" /><tag k=""name"" v=""Main Street"" />
+  </way>
+</osm>";
+
+        // Create a map set: the .osm file chosen, the dialog's start compiles it with the installed
+        // render theme and tag mapping into a Cyterix map in the maps folder.
+        [Fact(Skip = NeedsFilenames)]
+        public async Task CreateMapSetCompilesAnOsmFileIntoACyterixMap()
+        {
+            var themes = Directory.CreateDirectory(Path.Combine(dir, "Renderthemes")).FullName;
+            File.WriteAllText(Path.Combine(themes, "m-atlas-1.0.6.4.xml"), Theme);
+            File.WriteAllText(Path.Combine(themes, "openstreetmap.xml"), TagMapping);
+            var osm = Write("Tiny.osm", Osm);
+            await program.OnUi(async () =>
+            {
+                // The program's start gives the factory no folder (QvxApp does not call Initialise).
+                RenderThemeFactory.Initialise("default", themes);
+                UserAnswers.NextFile(osm);
+                await CompilerUi.CompileMapAsync();
+                var form = Application.Instance.Windows.OfType<FormEx>().Last(w => w.Title == AppResources.CyterixNew);
+                // The user picks the tag mapping and the render theme.
+                var pickers = form.Children.OfType<OptionPicker<string>>().ToList();
+                pickers[0].SelectedItem = Path.Combine(themes, "openstreetmap.xml");
+                pickers[1].SelectedItem = Path.Combine(themes, "m-atlas-1.0.6.4.xml");
+                var start = StartButton(form);
+                start.PerformClick();
+                Until(() => start.Enabled);
+                form.Close();
+            });
+
+            var file = Path.Combine(QvxApp.MapsRoot, "Tiny.cyterix");
+            using (var map = new VectorMap(new SQLiteConnectionEx(file)))
+            {
+                map.OpenForRead();
+                // The label keys are hidden strings (lyn.QeBC(9638)): the map carries no names.
+                var street = Assert.Single(map.GetLinesInArea(50, 48, 9, 7, 32, false));
+                Assert.Equal(2, street.LatLons.Count);
+                Assert.Equal("highway=primary", map.GetStyle(street.StyleId).Tags);
+                Assert.Equal("amenity=cafe", map.GetStyle(Assert.Single(map.GetPoisInArea(50, 48, 9, 7, 32)).StyleId).Tags);
+                Assert.Contains("m-atlas-1.0.6.4", map.GetAllRenderThemeNames());
+            }
+        }
+    
+        // Create a map project (routing): the dialog estimates the work for the chosen file and
+        // its start hands the car profile to the routing compiler, here its stand-in, which
+        // writes nothing.
+        [Fact(Skip = NeedsFilenames)]
+        public async Task CreateMapProjectHandsTheFileToTheRoutingCompiler()
+        {
+            var osm = Write("Tiny.osm", Osm);
+            string result = null;
+            await program.OnUi(async () =>
+            {
+                UserAnswers.NextFile(osm);
+                await CompilerUi.CompileRoutingAsync();
+                var form = Application.Instance.Windows.OfType<FormEx>().Last(w => w.Title == AppResources.QmrNew);
+                var start = StartButton(form);
+                Assert.True(start.Enabled);
+                start.PerformClick();
+                Until(() => start.Enabled);
+                result = form.Children.OfType<TextBoxReadonly>().First().Text;
+                form.Close();
+            });
+
+            Assert.Contains("Tiny.osm: no routing compiler here", result);
+            Assert.Empty(Directory.GetFiles(QvxApp.RoutingRoot, "Tiny*"));
+        }
+    }
+}
