@@ -236,7 +236,7 @@ namespace BelviVo
                     progress(AppResources.RetrievingDataBase, eReportStatus.ProgressStart);
 
                     // all dbs
-                    var files = QvxApp.FileOperations.GetFiles(QvxApp.DbRoot, "*.db", false, true);
+                    var files = QvxApp.FileOperations.GetFiles(QvxApp.DbRoot, LanraVia.Files.Filetypes.Qvf, false, true);
 
                     //Rest
                     var files2 = QvxApp.FileOperations.GetFiles(QvxApp.HomeDir, "*.*", false, false);
