@@ -124,10 +124,9 @@ namespace LanraVia
                         // reports an error line before the final "Cancel".
                         if (bytescumulated == total1)
                         {
-                            // ElapsedMilliseconds can be zero for a very small or cached file,
-                            // which would make this division throw; the exception is rethrown to
-                            // the caller.
-                            measure.PrintElapsed("Download time " + (bytescumulated * 1000 / measure.ElapsedMilliseconds).ToString() + " bytes/sec");
+                            // A very small or cached file can take less than a millisecond,
+                            // which counts as one.
+                            measure.PrintElapsed("Download time " + (bytescumulated * 1000 / Math.Max(1, measure.ElapsedMilliseconds)).ToString() + " bytes/sec");
                         }
                         else
                         {
