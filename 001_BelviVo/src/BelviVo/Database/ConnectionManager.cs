@@ -300,7 +300,7 @@ namespace BelviVo.Database
             // A missing folder yields an empty list instead of an error.
             if (System.IO.Directory.Exists(path))
             {
-                foreach (var fileProp in QvxApp.FileOperations.GetFiles(path, "*.db", false, true))
+                foreach (var fileProp in QvxApp.FileOperations.GetFiles(path, Filetypes.Qvf, false, true))
                 {
                     var db = QvxApp.DatabaseFactory.OpenDatabase(fileProp.LocalPathFile);
                     alldbs.Add(db);
