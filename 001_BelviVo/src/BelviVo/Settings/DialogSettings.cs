@@ -15,7 +15,7 @@ using BelviVo.UI.Xplorer.Dialogs;
 
 namespace BelviVo.Settings {
     public class DialogSettings {
-        public Dictionary<FileDialogPurpose, FileDialogChoice> FileChoices { get; set; }
+        public Dictionary<FileDialogPurpose, FileDialogChoice> FileChoices { get; set; } = new Dictionary<FileDialogPurpose, FileDialogChoice>();
         /// <summary>
         /// Stored per dialog as an int array of its screen position.
         /// </summary>
