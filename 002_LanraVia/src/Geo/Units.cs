@@ -34,7 +34,6 @@ namespace LanraVia.Geo
       CoordinateMeterBottomToTop = 8388608,
       CoordinateMeter = 16777216,
       CoordinatePixel_YUp = 33554432,
-      CoordinatePixelMercator = 67108864,
       AreaSquareMiles = 134217728,
       AreaSquareInch = 268435456,
       // The names the program and the map sources use for the same units.
@@ -53,7 +52,7 @@ namespace LanraVia.Geo
       MapPixel = CoordinatePixel,
       eUnitPixel = CoordinatePixel,
       CoordinatePixel_YDown = CoordinatePixel,
-      PixelMercator = CoordinatePixelMercator,
+      PixelMercator = CoordinatePixel,
       m = CoordinateMeter,
       eUnitMM = DistMilliMeter,
       Metric = DistKilometer | SpeedKilometerHour | CourseGeo | CourseRound0 | AreaHectar,

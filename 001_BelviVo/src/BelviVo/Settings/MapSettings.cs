@@ -32,7 +32,7 @@ namespace BelviVo.Settings {
     /// </summary>
     public class MapSettings {
         [JsonIgnore]
-        public TestDebugParameters TestDebug { get; set; }
+        public TestDebugParameters TestDebug { get; set; } = new TestDebugParameters();
         public bool TextureQualityLinear { get; set; } = false;
         public bool TextureLightShader { get; set; } = false;
         [Obsolete("dont use anymore")]

@@ -141,12 +141,12 @@ namespace LanraVia.Crypt.Blowfish
         }
 
         /// <summary>
-        /// Null for no cipher text or one that is not whole blocks.
+        /// Empty for no cipher text or one that is not whole blocks: a map without a module id.
         /// </summary>
         public static string DecryptQuickToString(string password, byte[] ciphertext)
         {
             if (ciphertext == null || ciphertext.Length == 0 || ciphertext.Length % 8 != 0)
-                return null;
+                return string.Empty;
             var data = (byte[])ciphertext.Clone();
             new BlowfishECB(Encoding.UTF8.GetBytes(password ?? "")).Decrypt(data);
             int end = data.Length;
