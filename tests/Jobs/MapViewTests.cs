@@ -58,6 +58,73 @@ namespace Tests.Jobs
             return layer.TilePreparer.EB47(root.LevelKey);
         }
 
+        // A Global Mapper grid of the whole world, 8 x 4 samples of 45 degrees in one tile of 32-bit
+        // floats: the northern half at north metres, the southern half at south metres.
+        static void WriteGmg(string file, float north, float south)
+        {
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(91);                    // header size
+                w.Write(0x0BADBAD0u);           // magic
+                w.Write(-180.0); w.Write(90.0); // min x, max y
+                w.Write(45.0); w.Write(45.0);   // pixel size
+                w.Write(8); w.Write(4);         // width, height
+                w.Write((byte)3); w.Write((byte)3); w.Write((sbyte)0); // tile 8 x 8 samples, metres
+                w.Write((int)south); w.Write((int)north);
+                w.Write(0u); w.Write(0u);       // no projection text
+                w.Write(91u); w.Write(13u); w.Write(13u);   // one layer
+                w.Write(104u); w.Write(2u);     // tile sizes
+                w.Write(106u);                  // tiles
+                w.Write((byte)0); w.Write(0u); w.Write(1u); w.Write(1u);
+                w.Write((ushort)256);           // the tile's size less one
+                w.Write((byte)7);               // 32-bit float samples
+                for (int row = 0; row < 8; row++)
+                    for (int col = 0; col < 8; col++)
+                        w.Write(row < 2 ? north : south);
+            }
+        }
+
+        [Fact]
+        public async Task ElevationModelAsShadingLayerColoursItsTileByHeight()
+        {
+            var file = Path.Combine(dir, "relief.gmg");
+            WriteGmg(file, 3000, 0);
+
+            var map = MapSourceFactory.ImportMap(file, (m, s, p) => true);
+            Assert.Equal("relief", map.Name);
+            map.Layer = 0;
+            var mapEx = new MapEx(map, null);
+
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    // The elevation model needs the DEM shader licence, which the program lacks:
+                    // the map view refuses it; the layer as the map view builds it once allowed.
+                    Assert.False(await new WorldMapControl(world).AddMap(mapEx));
+                    var layer = MapSourceFactory.CreateMapControl(mapEx, world);
+                    Assert.IsType<DemShadingLayer>(layer);
+                    world.AddLayers(layer);
+                    var image = await PrepareRootTile(world, layer);
+                    Assert.NotNull(image);
+                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
+                    {
+                        // Atlas colours over the hill shading: 3000 m pale, sea level green.
+                        var high = bmp.GetPixel(128, 10);
+                        var low = bmp.GetPixel(128, 200);
+                        Assert.All(new[] { high.Red, high.Green, high.Blue }, c => Assert.InRange(c, 200, 255));
+                        Assert.True(low.Green > low.Red + 40 && low.Green > low.Blue + 40, low.ToString());
+                        Assert.True(low.Alpha > 0);
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
         [Fact]
         public async Task TileDatabaseAsBaseMapPreparesItsTileImage()
         {

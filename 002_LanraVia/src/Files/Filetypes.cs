@@ -58,7 +58,7 @@ namespace LanraVia.Files
             new Filetype(".zip",   "QV-Shop Package", Subtype.Package, Map),
             new Filetype(".qmr",   "QV Routing-Db", Subtype.Routing, Map),
             new Filetype(".qgbfs",   "HERE Map and Routing", Subtype.Vectormap |Subtype.Routing, Map),
-            new Filetype(".qvmdb", "QVM Database", Subtype.Rastermap | Subtype.QvmDb, eDatatypes.Database,Map),
+            new Filetype(".qvmdb", "QVM Database", Subtype.Rastermap | Subtype.QvmDb | Subtype.QvfCache, eDatatypes.Database,Map),
             new Filetype(".qv5db", "QV5/6/7 Database", Subtype.Qv5db, Database),
             new Filetype(Qvf, "Database", Subtype.QvfCache, Database),
             new Filetype(".zip",   $"Mapsforge {AppResources.TextRendertheme}", Subtype.RenderthemeZip),
