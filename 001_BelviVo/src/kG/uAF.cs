@@ -446,7 +446,9 @@ namespace kG
 
         internal static List<W7r> fa5()
         {
-            return ModuleCatalogStore.AllModules;
+            // A catalogue that could not be loaded (ModuleCatalogStore.AllModules is null) knows no
+            // modules.
+            return ModuleCatalogStore.AllModules ?? new List<W7r>();
         }
 
         internal static void xag(ref List<W7r> modules)
