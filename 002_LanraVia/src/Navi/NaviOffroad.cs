@@ -53,7 +53,7 @@ namespace LanraVia.Navi
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void QuickCalc(List<RouteWaypoint> rwps, Profile profile, ReportProgressDelegate progress, ref NaviStatus status, ref List<RouteWaypoint> resultdirectons, ref Segment resulttrack)
         {
-            var no = new NaviOffroad(new Route(), rwps);
+            var no = new NaviOffroad(new Route { Profile = profile }, rwps);
             // Blocking on Result is possible because CalcRouteAsync finishes synchronously.
             status = no.CalcRouteAsync(rwps, profile, progress).Result;
             resultdirectons = no.ResultDirectons;
