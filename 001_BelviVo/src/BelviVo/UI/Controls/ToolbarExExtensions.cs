@@ -43,8 +43,9 @@ namespace BelviVo.UI.Controls
             button.Style = "altbutton";
             button.Size = EtoHelper.ButtomImageSize;
 
-            // Height is capped at 20 regardless of the icon's height.
-            button.Height = Math.Min(button.Image.Height, 20);
+            // Height is capped at 20 regardless of the icon's height; a name with no icon among the
+            // resources gives none, and the cap.
+            button.Height = Math.Min(button.Image?.Height ?? 20, 20);
             button.Tag = group != null ? "--" + group : string.Empty;
             return button;
         }
