@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using BelviVo;
@@ -43,6 +44,10 @@ namespace Tests.Start
                 await Task.Delay(50);
             if (failure != null)
                 throw new Exception("the program did not start", failure);
+            // The program's own worker threads (Task.Run) see Eto's first platform, the tests' one
+            // (EtoPlatformSetup), which has no application: it gets the program's, so that their
+            // Application.Instance.Invoke reaches the program's UI thread as in the program alone.
+            ShareApplication(QvxApp.MainWindow.Platform.Invoke(() => Application.Instance));
             // Lets the start's own posted work (post-load actions) run before the tests.
             await OnUi(() => Task.FromResult(0));
         }
@@ -73,6 +78,13 @@ namespace Tests.Start
 
         public Task OnUi(Action action) => OnUi(() => { action(); return Task.FromResult(0); });
 
+        static void ShareApplication(Application application)
+        {
+            var key = typeof(Application).GetField("ApplicationKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            typeof(Eto.Platform).GetMethod("SetSharedProperty", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Eto.Platform.Detect, new[] { key, application });
+        }
+
         public async Task DisposeAsync()
         {
             stdin.End();
@@ -84,6 +96,7 @@ namespace Tests.Start
             }
             finally
             {
+                ShareApplication(null);
                 Environment.SetEnvironmentVariable("BELVIVO_HOME", null);
                 if (quit)
                     Directory.Delete(Home, true);
