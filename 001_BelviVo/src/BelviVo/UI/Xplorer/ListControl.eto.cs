@@ -32,10 +32,37 @@ namespace BelviVo.UI.Xplorer
         private bool _reportSelectionChange;
         private Selection _treeSelection;
 
+        /// <summary>
+        /// The filter over the rows, the grid of the tree node's content and its loading status;
+        /// the grid itself is built by InitializeComponent whenever another node is shown.
+        /// </summary>
+        public ListControl(XplorerControlWithToolbar xplorer)
+        {
+            _xplorer = xplorer;
+            _reportSelectionChange = true;
+
+            _textFilter = new ComboBox();
+            _textFilter.Items.Add(LanraVia.Localization.AppResources.TextAll);
+            foreach (var rating in Ratings.FilterRatings)
+                _textFilter.Items.Add(rating);
+            _textFilter.TextChanged += TextFilter_TextChanged;
+
+            var selectall = new Button { Text = LanraVia.Localization.AppResources.SelectAll };
+            selectall.Click += SelectAll_Click;
+
+            _status = new ReportProgressControl();
+            _listPanel = new Panel();
+            _listControl = new TableLayout(
+                new TableRow(new TableCell(_textFilter, true), selectall),
+                new TableRow(_listPanel) { ScaleHeight = true },
+                new TableRow(_status));
+            Content = _listControl;
+        }
+
         private void InitializeComponent()
         {
             _list = new GridView { AllowMultipleSelection = true };
-            BelviVo.UI.DragDrop.DragDropManager.HookDragDrop(this, _list, LanraVia.Db.SelectionCreator.ListControl, true, true);
+            BelviVo.UI.DragDrop.DragDropManager.HookDragDrop(this, _list, LanraVia.Db.SelectionCreator.GridView, true, true);
 
             var oldcontrol = _listPanel.Content;
             _listPanel.Content = _list;
@@ -117,7 +144,7 @@ namespace BelviVo.UI.Xplorer
             // markieungspfeil etc wurde bewegt
 
             if( _selection != null)
-                QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, this, LanraVia.Db.SelectionCreator.ListControl);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, this, LanraVia.Db.SelectionCreator.GridView);
         }
 
 
@@ -635,7 +662,7 @@ namespace BelviVo.UI.Xplorer
                 await _xplorer.DetailsControl.ShowDetails(_selection, null);
 
                 if (_reportSelectionChange)
-                    QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, _list, LanraVia.Db.SelectionCreator.ListControl);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(_selection, _list, LanraVia.Db.SelectionCreator.GridView);
             }
             catch (Exception)
             {

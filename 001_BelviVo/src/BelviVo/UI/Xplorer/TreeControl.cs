@@ -19,6 +19,18 @@ namespace BelviVo.UI.Xplorer
 		private XplorerControlWithToolbar _xplorer;
 		private IMarkEx _onceoffSelectInList;
 
+		/// <summary>
+		/// The tree of the explorer: the connections with their folders and databases, and the
+		/// GPS devices.
+		/// </summary>
+		public TreeControl(XplorerControlWithToolbar xplorer)
+		{
+			_xplorer = xplorer;
+			_selection = Selection.Empty;
+			Init();
+			LoadClouds();
+		}
+
 		public override void Focus()
 		{
 			_tree.Focus();
@@ -26,7 +38,7 @@ namespace BelviVo.UI.Xplorer
 
 		void Init()
 		{
-			_tree = new ListPresenter(SelectionCreator.List, this, this); //cut, copy, paste only in List
+			_tree = new ListPresenter(SelectionCreator.TreegridView, this, this); //cut, copy, paste only in List
 		
 			_tree.ShowHeader = false;
 			_tree.Columns.Add(new PresenterGridColumn { DataCell = new CheckboxActivityImageTextCell(), HeaderText = "Data" });

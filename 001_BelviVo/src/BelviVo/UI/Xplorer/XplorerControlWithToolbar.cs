@@ -47,6 +47,31 @@ namespace BelviVo.UI.Xplorer
         public int UniqueId { get; private set; }
 
         /// <summary>
+        /// The toolbar above the tree on the left and the list over the details on the right; the
+        /// explorer button opens the connections menu, the splitters start where they were left.
+        /// </summary>
+        public XplorerControlWithToolbar()
+        {
+            initCommands();
+
+            _xplorerButton = new Button { Tag = "" };
+            _xplorerButton.Click += connectButton_Click;
+            _toolbar = new WrappingGroupedButtonToolbar(0.85f, _xplorerButton, _arrangePanels.Button, ShowTablesCommand.Button, AddCommand.Button, ActiveTableCommand.Button, ImportCommand.Button);
+
+            TreeControl = new TreeControl(this);
+            ListControl = new ListControl(this);
+            DetailsControl = new DetailsControl(this, null, null);
+
+            _splitContainer2 = new Splitter { Orientation = Orientation.Vertical, Panel2 = DetailsControl, RelativePosition = QvxApp.Settings.XPlorer.ListDetailsRelativePosition };
+            _splitContainer1 = new Splitter { Orientation = Orientation.Horizontal, Panel2 = _splitContainer2, RelativePosition = QvxApp.Settings.XPlorer.TreeListRelativePosition };
+            SetPanelsDistribution(XplorerPanelsMode.Normal);
+            UpdateToolbarSettings();
+
+            Rows.Add(new TableRow(_toolbar));
+            Rows.Add(new TableRow(_splitContainer1) { ScaleHeight = true });
+        }
+
+        /// <summary>
         /// Re-parents the tree and list between the two splitters to switch layout; each branch
         /// sets Panel1 before touching Panel1.Visible because Visible is read through the newly
         /// assigned panel.
