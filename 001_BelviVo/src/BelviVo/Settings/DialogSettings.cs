@@ -43,7 +43,7 @@ namespace BelviVo.Settings {
 
         static string PositionKey(Window window) => window.GetType().Name + ":" + window.Title;
 
-        public Dictionary<string, bool> Expanded { get; set; }
+        public Dictionary<string, bool> Expanded { get; set; } = new Dictionary<string, bool>();
         public TrackProzessor.ReduceMode TrackreduceMode { get; set; } = TrackProzessor.ReduceMode.Points;
         /// <summary>
         /// Point count is used by the fixed-steps reduce mode and the meter distance by the
