@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,6 +56,8 @@ namespace Tests.Jobs
                     db.Execute();
                     Assert.True(Visible(MainWindowLayoutPosition.CenterLeft));
                     Assert.False(Visible(MainWindowLayoutPosition.CenterRight));
+                    // The database panel shows the explorer.
+                    Assert.IsType<global::BelviVo.UI.Xplorer.XplorerControlWithToolbar>(Layout.GetPanelFromPosition(MainWindowLayoutPosition.CenterLeft).Content);
 
                     // Next goes from the database to the map, to both, to the database again.
                     next.Execute();
@@ -152,6 +155,27 @@ namespace Tests.Jobs
             Assert.Equal(name, found.Mark.Name);
             Assert.Equal(47.25, ((IMarkPoint)found.Mark).Coordinate.Latitude, 6);
         }
+
+        // What the search panel's worker reports when it has nothing to search: text that is no
+        // coordinate, an online place search (its portals are for the extended search, which an
+        // account without premium does not have), a vector map search with no vector map shown.
+        [Theory]
+        [InlineData(SearchParameter.eWhat.Coordinates, SearchParameter.eWhere.None, "Coordinate parsing error, don't understand input")]
+        [InlineData(SearchParameter.eWhat.PlaceOrAddress, SearchParameter.eWhere.OsmNominatim, "No jobs, this combination of search-options is not supported.")]
+        [InlineData(SearchParameter.eWhat.Pois, SearchParameter.eWhere.CyterixCurrent, "Please load a cyterix-map in mapwindow first.")]
+        public async Task SearchWithNothingToSearchSaysWhy(SearchParameter.eWhat what, SearchParameter.eWhere where, string message)
+        {
+            var result = await program.OnUi(async () =>
+            {
+                var parameter = new SearchParameter { What = what, Where = where, TextToSearch = "Innsbruck" };
+                var status = new ReportProgressControl(false, true, false);
+                var worker = new Worker(DispatchProxy.Create<IMapControlQvm3, MapWindowStandIn>(), status, null, null, 0, null, null, QvxApp.MyLocationManager.Location, false);
+                return (await worker.Run(parameter, false), status.Children.OfType<Label>().First().Text);
+            });
+
+            Assert.Equal(SearchParameter.eSearchResult.InsufficentParameter, result.Item1);
+            Assert.Equal(message, result.Item2);
+        }
     }
 
     // Stands in for the map window beside the search panel (no OpenGL here): it shows no map,
@@ -159,6 +183,7 @@ namespace Tests.Jobs
     public class MapWindowStandIn : DispatchProxy
     {
         protected override object Invoke(MethodInfo method, object[] args) =>
-            method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            method.Name == nameof(IMapControlQvm3.GetLoadedMarks) ? new List<IMarkEx>()
+            : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
     }
 }
