@@ -40,6 +40,13 @@ namespace Tests.Jobs
             return (Command)view.Items.Single(i => i.Text.Replace(Helper._NoEntrySign, "") == text).Command;
         }
 
+        // A check button of the View menu (the project manager's and the search's).
+        static CheckCommand CheckCommand(string text)
+        {
+            var view = QvxApp.MainWindow.Menu.Items.OfType<ButtonMenuItem>().Single(m => m.Text.EndsWith(AppResources.MenuView));
+            return (CheckCommand)view.Items.Single(i => i.Text.EndsWith(text)).Command;
+        }
+
         [Fact]
         public async Task LayoutCommandsShowTheDatabaseTheMapOrBothAndNextGoesRound()
         {
@@ -122,12 +129,6 @@ namespace Tests.Jobs
                 Assert.False(right.Visible);
                 Assert.False(CheckCommand(AppResources.TextTheme).Checked);
             });
-        }
-
-        static CheckCommand CheckCommand(string text)
-        {
-            var view = QvxApp.MainWindow.Menu.Items.OfType<ButtonMenuItem>().Single(m => m.Text.EndsWith(AppResources.MenuView));
-            return (CheckCommand)view.Items.Single(i => i.Text.EndsWith(text)).Command;
         }
 
         [Fact]
