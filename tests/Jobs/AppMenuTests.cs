@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -25,19 +26,16 @@ namespace Tests.Jobs
     // The application menu (MainWindow.CreateMenus): About, account, updates, backup, quit and the
     // help wiki, each run from its menu item in the started program.
     [Collection("Program")]
-    public class AppMenuTests
+    public class AppMenuTests : IDisposable
     {
         readonly ProgramFixture program;
 
         public AppMenuTests(ProgramFixture program)
         {
             this.program = program;
-            // The test host's worker threads see the tests' own Eto platform (EtoPlatformSetup),
-            // not the program's: an application on it hands the program's Invoke from a worker
-            // thread (progress of a download, of a backup) to the one headless UI loop.
-            if (Application.Instance == null)
-                new Application(Eto.Platform.Instance);
         }
+
+        public void Dispose() => UserAnswers.Clear();
 
         static MenuBar Menu => QvxApp.MainWindow.Menu;
 
@@ -101,7 +99,6 @@ namespace Tests.Jobs
                 await program.OnUi(() =>
                 {
                     (xplorer.LastBackup, xplorer.BackupWarningDays, xplorer.NoBackupWarning) = (last, days, off);
-                    UserAnswers.Clear();
                 });
             }
         }
@@ -154,7 +151,7 @@ namespace Tests.Jobs
             Assert.Same(QvxApp.OemConfig.None, QvxApp.ActualVersion);
             Assert.False(QvxApp.ActualVersion.tBxI(Feature.Projects));
             Assert.True(QvxApp.ActualVersion.tBxI(Feature.Basic));
-            Assert.False(QvxApp.CommandManager.InfoCommand.Enabled);
+            Assert.False(AppItem(AppResources.TextBackup + AppResources.More).Enabled);
         }
 
         [Fact]
@@ -189,18 +186,20 @@ namespace Tests.Jobs
             var zip = Directory.GetFiles(Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName), "Backup_*.zip").OrderBy(File.GetLastWriteTimeUtc).Last();
             Assert.Contains("Backup done to:" + zip, results);
             Assert.True(QvxApp.Settings.XPlorer.LastBackup >= started);
-            var restored = Path.Combine(QvxApp.DbRoot, name + " restored.qvf");
+            var restored = Path.Combine(QvxApp.TempDir, name + " restored.qvf");
             using (var archive = ZipFile.OpenRead(zip))
             {
                 Assert.Equal(File.ReadAllText(QvxApp.QvxIni), new StreamReader(archive.GetEntry("Settings.json").Open()).ReadToEnd());
                 Assert.Contains(archive.Entries, e => e.FullName == "DB/DB my data.qvf");
                 archive.GetEntry("DB/" + name + ".qvf").ExtractToFile(restored);
             }
-            await program.OnUi(() =>
-            {
-                var db = QvxApp.DatabaseFactory.OpenDatabase(restored);
-                Assert.Equal("Backup hut", Assert.Single(db.GetWaypoints()).Name);
-            });
+
+            // The database taken from the archive comes back as the import of databases (the tools
+            // menu's Import packages) brings a chosen database into the root folder.
+            var imported = await program.OnUi(() => new global::BelviVo.Import.ImportManager((m, st, pc) => true).ImportPackages(new List<string> { restored }, QvxApp.DbRoot));
+            Assert.Equal(1, imported);
+            var back = Path.Combine(QvxApp.DbRoot, Path.GetFileName(restored));
+            await program.OnUi(() => Assert.Equal("Backup hut", Assert.Single(QvxApp.DatabaseFactory.OpenDatabase(back).GetWaypoints()).Name));
         }
 
         [Fact]
