@@ -122,5 +122,70 @@ namespace Tests.Jobs
             Assert.Equal(47.26921, route.RWPs[2].Lat, 5);
             Assert.Equal("Alps", Assert.Single(reader.Marks.OfType<TrackEx>()).Mark.Name);
         }
+
+        // What the Edit menu's Send runs: no GPS device, cloud or NetDrop listener is here, so the
+        // dialog offers no destination and says why.
+        [Fact]
+        public async Task SendWithNothingAttachedOffersNoDestinationAndSaysWhy()
+        {
+            OptionPicker<IExternalDataProvider> destinations = null;
+            string status = null;
+            await program.OnUi(async () =>
+            {
+                var huts = await ExportSendMarks.Waypoints(viewmodel = ExportSendMarks.Database(folder), new Waypoint { Name = "Hut", Lat = 47.4, Lon = 11.1 });
+                UserAnswers.NextDialog(dialog =>
+                {
+                    var controls = dialog.Children.ToList();
+                    destinations = controls.OfType<OptionPicker<IExternalDataProvider>>().Single();
+                    status = controls.OfType<ReportProgressControl>().Single().Children.OfType<Label>().Single().Text;
+                });
+                ExternalData.ShowSendDialog(huts);
+            });
+
+            Assert.Empty(destinations.Values);
+            Assert.StartsWith(string.Format(AppResources.SendNoDeviceFound, DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Waypoint)), status);
+            Assert.EndsWith(AppResources.NetdropNotActiveMessage, status);
+        }
+
+        // A Garmin GPS as its drive shows when mounted: Garmin/GarminDevice.xml naming its GPX folder.
+        class GarminDrive : IDevice
+        {
+            public DeviceType Devicetype { get; set; } = DeviceType.DriveLetter;
+            public object Source { get; set; }
+            public string Name { get; set; } = "GARMIN";
+        }
+
+        // Marks pasted onto a GPS device in the explorer are sent through the send dialog with that
+        // device as its destination.
+        [Fact]
+        public async Task MarksSentToAGarminDriveLandInItsGpxFolder()
+        {
+            var drive = Path.Combine(folder, "GARMIN");
+            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
+            File.WriteAllText(Path.Combine(drive, "Garmin", "GarminDevice.xml"),
+                "<Device xmlns=\"http://www.garmin.com/xmlschemas/GarminDevice/v2\"><Model><Description>eTrex 30</Description></Model>"
+                + "<MassStorageMode><DataType><Name>GPSData</Name><File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location>"
+                + "<TransferDirection>InputOutput</TransferDirection></File></DataType></MassStorageMode></Device>");
+            var sent = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            await program.OnUi(async () =>
+            {
+                var huts = await ExportSendMarks.Waypoints(viewmodel = ExportSendMarks.Database(folder),
+                    new Waypoint { Name = "Hut", Lat = 47.4, Lon = 11.1 }, new Waypoint { Name = "Inn", Lat = 47.5, Lon = 11.2 });
+                var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
+                await garmin.CheckCapabilities();
+                UserAnswers.NextDialog(dialog => dialog.Children.OfType<Button>().Single(b => b.Text == AppResources.TextSend).PerformClick());
+                ExternalData.ShowSendDialog(huts, garmin, () => sent.SetResult(true));
+            });
+            await sent.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+            var file = Assert.Single(Directory.GetFiles(Path.Combine(drive, "Garmin", "GPX"), "*.gpx"));
+            using (var stream = File.OpenRead(file))
+            {
+                var reader = new GpxManager();
+                await reader.Read(stream);
+                Assert.Equal(new[] { "Hut", "Inn" }, reader.Marks.Select(m => m.Mark.Name).OrderBy(n => n));
+                Assert.Equal(47.5, ((Waypoint)reader.Marks.Single(m => m.Mark.Name == "Inn").Mark).Lat, 5);
+            }
+        }
     }
 }

@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.Export;
+using BelviVo.UI;
+using Eto.Forms;
+using Eto.Mac.Forms;
+using LanraVia;
+using LanraVia.Cyterix;
+using LanraVia.Db;
+using LanraVia.Export;
+using LanraVia.Localization;
+using LanraVia.Xml;
+using SkiaSharp;
+using SQLite;
+using Tests.Start;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    // The rules of the export dialog and of each format with rules of its own. A format is written
+    // as the export dialog writes it once the edition offers it: the destination of the format
+    // (DbExportWorker.Create) with its options built, then Export.
+    [Collection("Program")]
+    public class ExportSendRuleTests : IDisposable
+    {
+        readonly ProgramFixture program;
+        readonly string folder = Directory.CreateTempSubdirectory("exportsend-").FullName;
+        ViewModel viewmodel;
+
+        public ExportSendRuleTests(ProgramFixture program) => this.program = program;
+
+        public void Dispose()
+        {
+            UserAnswers.Clear();
+            // The dialog keeps the choice in the settings.
+            QvxApp.Settings.MarksExportParameter.EachMarkSeparateFile = false;
+            viewmodel?.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        Task<Selection> Alps() => ExportSendMarks.Routes(viewmodel ??= ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps));
+
+        Task<Selection> Huts(string symbol) => ExportSendMarks.Waypoints(viewmodel ??= ExportSendMarks.Database(folder),
+            new Waypoint { Name = "Hut", Info = "beds", Lat = 47.4, Lon = 11.1, Symbol = symbol });
+
+        Task Export(MarksExportParameter parameter, Selection selection) => program.OnUi(async () =>
+        {
+            var destination = DbExportWorker.Create(parameter, (m, s, p) => true, selection);
+            destination.GetOptionControl();
+            await destination.Export(selection);
+        });
+
+        static async Task<GpxManager> ReadGpx(Stream stream)
+        {
+            var reader = new GpxManager();
+            await reader.Read(stream);
+            return reader;
+        }
+
+        [Fact]
+        public async Task EachMarkGoesToAFileOfItsOwnNamedAfterIt()
+        {
+            await ExportSendMarks.ExportThroughTheDialog(program,
+                () => ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps), ("Lakes", new[] { ("Bregenz", 47.50311, 9.7471), ("Lindau", 47.54612, 9.68431) })),
+                Path.Combine(folder, "tours.gpx"), controls =>
+                {
+                    controls.OfType<OptionPicker<MarksExportFormat>>().Single().SelectedItem = MarksExportFormat.GPX;
+                    controls.OfType<CheckBox>().Single(c => c.Text == AppResources.ExportSeparateFiles).Checked = true;
+                });
+
+            Assert.False(File.Exists(Path.Combine(folder, "tours.gpx")));
+            foreach (var name in new[] { "Alps", "Lakes" })
+                using (var stream = File.OpenRead(Path.Combine(folder, name + ".gpx")))
+                    Assert.Equal(name, Assert.Single((await ReadGpx(stream)).Marks.OfType<RouteEx>()).Mark.Name);
+        }
+
+        [Fact]
+        public async Task GarminGpxFitsRoutesToTheDevicesLimitsAndNamesSymbolsAsGarminDoes()
+        {
+            var routes = Path.Combine(folder, "routes.gpx");
+            var huts = Path.Combine(folder, "huts.gpx");
+            await Export(new MarksExportParameter { File = routes, Format = MarksExportFormat.GPX_Garmin }, await program.OnUi(Alps));
+            await Export(new MarksExportParameter { File = huts, Format = MarksExportFormat.GPX_Garmin }, await program.OnUi(() => Huts("g16a_lodging")));
+
+            // 50 route points, the default limit, and the route's end points as its stations.
+            using (var stream = File.OpenRead(routes))
+            {
+                var route = Assert.Single((await ReadGpx(stream)).Marks.OfType<RouteEx>());
+                Assert.Equal("Alps-(50, 50)-", route.Mark.Name);
+                Assert.Equal("Munich", route.RWPs.First().Name);
+                Assert.Equal("Innsbruck", route.RWPs.Last().Name);
+            }
+            Assert.Contains("<sym>Lodging</sym>", File.ReadAllText(huts));
+        }
+
+        [Fact]
+        public async Task TomTomGpxTakesRoutesAloneAndWritesEachAsATrack()
+        {
+            var file = Path.Combine(folder, "tomtom.gpx");
+            var huts = await program.OnUi(() => Huts("g16a_flag"));
+            var refused = await Assert.ThrowsAsync<Exception>(() => Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX_TomTom }, huts));
+            Assert.Equal(AppResources.TextTomtomRoutesOnly, refused.Message);
+            Assert.False(File.Exists(file));
+
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX_TomTom }, await program.OnUi(Alps));
+            using (var stream = File.OpenRead(file))
+            {
+                var gpx = await ReadGpx(stream);
+                var track = Assert.IsType<TrackEx>(Assert.Single(gpx.Marks));
+                Assert.Equal("Alps", track.Mark.Name);
+                var points = track.Track.SelectMany(s => s).ToList();
+                Assert.Equal(ExportSendMarks.Alps.Select(s => s.Item2), points.Select(p => Math.Round(p.Lat, 5)));
+            }
+        }
+
+        [Theory]
+        [InlineData(MarksExportFormat.KML, "alps.kml")]
+        [InlineData(MarksExportFormat.KMZ, "alps.kmz")]
+        public async Task KmlHoldsARouteAsItsLineAndItsStations(MarksExportFormat format, string name)
+        {
+            var file = Path.Combine(folder, name);
+            await Export(new MarksExportParameter { File = file, Format = format }, await program.OnUi(Alps));
+
+            var reader = new KmlManager();
+            await reader.ReadKml(file);
+            Assert.Null(reader.Error);
+            Assert.Equal(new[] { "Alps", "Garmisch", "Innsbruck", "Munich" }, reader.Marks.Select(m => m.Mark.Name).OrderBy(n => n));
+            Assert.Equal(format == MarksExportFormat.KMZ, File.ReadAllBytes(file).Take(2).SequenceEqual(new byte[] { (byte)'P', (byte)'K' }));
+        }
+
+        [Fact]
+        public async Task CsvWritesTheColumnsChosenInItsOptions()
+        {
+            var file = Path.Combine(folder, "alps.csv");
+            // Values: plain numbers, the coordinate in two columns.
+            await Export(new MarksExportParameter
+            {
+                File = file,
+                Format = MarksExportFormat.CSV,
+                MarkFlags = MarkExportFlags.Name,
+                MarkpointFlags = MarkExportFlags.PointName | MarkExportFlags.Coordinate | MarkExportFlags.Values
+            }, await program.OnUi(Alps));
+
+            Assert.Equal(new[] { "Alps", "Name;Latitude;Longitude", "Munich;48.13743;11.57549", "Garmisch;47.49209;11.09576", "Innsbruck;47.26921;11.4041" },
+                File.ReadAllLines(file).Where(l => l != ""));
+        }
+
+        [Fact]
+        public async Task QmpPackageHoldsTheSelectionAsOneGpx()
+        {
+            var file = Path.Combine(folder, "huts.qmp");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.QMP }, await program.OnUi(() => Huts("g16a_lodging")));
+
+            using (var zip = ZipFile.OpenRead(file))
+            {
+                var entry = Assert.Single(zip.Entries);
+                Assert.Equal("huts.gpx", entry.FullName);
+                using (var stream = entry.Open())
+                    Assert.Equal("Hut", Assert.Single((await ReadGpx(stream)).Marks).Mark.Name);
+            }
+        }
+
+        [Fact]
+        public async Task CyterixMapReplacesTheFileAndShowsWaypointsWithTheirSymbol()
+        {
+            // The waypoint's symbol is an image of the user's own.
+            var icon = Path.Combine(folder, "hut.png");
+            using (var bitmap = new SKBitmap(16, 16))
+            {
+                bitmap.Erase(SKColors.Red);
+                using (var png = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                    File.WriteAllBytes(icon, png.ToArray());
+            }
+            var file = Path.Combine(folder, "huts.cyterix");
+            File.WriteAllText(file, "an older file of that name");
+
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.CYTERIX }, await program.OnUi(() => Huts(icon)));
+
+            using (var map = new VectorMap(new SQLiteConnectionEx(file)))
+            {
+                map.OpenForRead();
+                var poi = Assert.Single(map.GetPoisByLabel("Hut"));
+                Assert.Equal(47.4, poi.Lat, 4);
+                var theme = new RenderThemeEx(map.GetAllStyles());
+                theme.SetRenderTheme(map.GetRenderTheme("huts", true));
+                using (var image = SKBitmap.Decode(theme.GetStyleIconPoi(poi)))
+                    Assert.Equal(SKColors.Red, image.GetPixel(image.Width / 2, image.Height / 2));
+            }
+        }
+    }
+}
