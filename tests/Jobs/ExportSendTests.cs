@@ -14,6 +14,8 @@ using LanraVia.Export;
 using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Navi.Profiles;
+using LanraVia.NetDrop;
+using BelviVo.Import;
 using LanraVia.Xml;
 using Tests.Start;
 using Xunit;
@@ -123,7 +125,7 @@ namespace Tests.Jobs
             Assert.Equal("Alps", Assert.Single(reader.Marks.OfType<TrackEx>()).Mark.Name);
         }
 
-        // What the Edit menu's Send runs: no GPS device, cloud or NetDrop listener is here, so the
+        // What the Edit menu's Send runs once the edition allows it: no GPS device, cloud or NetDrop listener is here, so the
         // dialog offers no destination and says why.
         [Fact]
         public async Task SendWithNothingAttachedOffersNoDestinationAndSaysWhy()
@@ -145,6 +147,44 @@ namespace Tests.Jobs
             Assert.Empty(destinations.Values);
             Assert.StartsWith(string.Format(AppResources.SendNoDeviceFound, DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Waypoint)), status);
             Assert.EndsWith(AppResources.NetdropNotActiveMessage, status);
+        }
+
+        // A selection another device sends over NetDrop (no network here to carry it): the package
+        // as DropPackage.CreateSendSelection makes it, but without its sender's address (looked up
+        // through a socket towards a fixed public address), as it comes off the wire, imported by
+        // the receiving program into the default table of its kind, here a table of the test's
+        // own made the default as the explorer does.
+        [Fact]
+        public async Task ASelectionReceivedOverNetDropIsStoredInTheDefaultTable()
+        {
+            var package = new DropPackage
+            {
+                PackageType = DropPackage.ePackageType.Selection,
+                Name = "phone",
+                SelectionJson = new Selection(new WaypointEx(new Waypoint { Name = "Hut", Info = "beds", Lat = 47.4, Lon = 11.1 })).ToJson()
+            }.Serialze();
+            string result = null;
+            List<Waypoint> stored = null;
+            await program.OnUi(async () =>
+            {
+                viewmodel = ExportSendMarks.Database(folder);
+                var table = new CatEx(viewmodel.GetOrCreateCategorie("Received", EnumsConsts.eDatatypes.Waypoint, out _), viewmodel);
+                var before = DefaultTables.SetNewDefaultTable(table);
+                try
+                {
+                    result = await new NetDropWorkerQvx(new DropSettings()).DoImport(DropPackage.Deserialize(package));
+                }
+                finally
+                {
+                    DefaultTables.SetNewDefaultTable(before);
+                }
+                stored = viewmodel.GetWaypoints(table.Mark.Id);
+            });
+
+            Assert.StartsWith(string.Format(AppResources.ImportSuccessful, "Hut"), result);
+            var hut = Assert.Single(stored);
+            Assert.Equal("beds", hut.Info);
+            Assert.Equal(47.4, hut.Lat, 5);
         }
 
         // A Garmin GPS as its drive shows when mounted: Garmin/GarminDevice.xml naming its GPX folder.
