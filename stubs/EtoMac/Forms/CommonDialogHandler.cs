@@ -13,7 +13,11 @@ namespace Eto.Mac.Forms
 			Console.WriteLine("[" + Owner.GetType().Name + "] " + Value<string>("Title"));
 			string answer;
 			if (Owner is FileDialog && UserAnswers.Files.TryDequeue(out answer))
+			{
 				SetValue("FileName", answer);
+				if (Owner is OpenFileDialog)
+					SetValue("Filenames", new[] { answer });
+			}
 			else if (Owner is SelectFolderDialog && UserAnswers.Folders.TryDequeue(out answer))
 				SetValue("Directory", answer);
 			else
