@@ -34,10 +34,6 @@ namespace Tests.Jobs
 
         public ToolsTests(ProgramFixture program) => this.program = program;
 
-        // The program's multi-select open dialogs (OpenFileDialogEx.GetOpenFilenames) read
-        // Filenames, which the headless dialog does not set from UserAnswers.NextFile yet.
-        const string NeedsFilenames = "the headless OpenFileDialog answers FileName only, not Filenames (stubs/EtoMac CommonDialogHandler)";
-
         public void Dispose()
         {
             UserAnswers.Clear();
@@ -79,7 +75,7 @@ namespace Tests.Jobs
   </trkseg></trk>
 </gpx>";
 
-        [Fact(Skip = NeedsFilenames)]
+        [Fact]
         public async Task ImportPackagesCopiesADatabaseIntoTheDatabasesFolder()
         {
             var source = Path.Combine(dir, "Hiking" + FileFormats.ERR_FILE_FORMAT);
@@ -132,7 +128,7 @@ namespace Tests.Jobs
         }
 
         // Unlicensed, the import refuses every file and says why.
-        [Fact(Skip = NeedsFilenames)]
+        [Fact]
         public async Task UnlicensedImportDataImportsNothingAndNamesTheMissingLicence()
         {
             var gpx = Write("Refused.gpx", Gpx);
@@ -253,7 +249,7 @@ namespace Tests.Jobs
 
         // Create a map set: the .osm file chosen, the dialog's start compiles it with the installed
         // render theme and tag mapping into a Cyterix map in the maps folder.
-        [Fact(Skip = NeedsFilenames)]
+        [Fact]
         public async Task CreateMapSetCompilesAnOsmFileIntoACyterixMap()
         {
             var themes = Directory.CreateDirectory(Path.Combine(dir, "Renderthemes")).FullName;
@@ -293,7 +289,7 @@ namespace Tests.Jobs
         // Create a map project (routing): the dialog estimates the work for the chosen file and
         // its start hands the car profile to the routing compiler, here its stand-in, which
         // writes nothing.
-        [Fact(Skip = NeedsFilenames)]
+        [Fact]
         public async Task CreateMapProjectHandsTheFileToTheRoutingCompiler()
         {
             var osm = Write("Tiny.osm", Osm);
