@@ -10,6 +10,7 @@ using BelviVo.QmvrCompiler;
 using BelviVo.Renderthemes;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
+using BelviVo.UI.Xplorer.Dialogs;
 using Eto.Forms;
 using Eto.Mac.Forms;
 using LanraVia.Db;
@@ -18,6 +19,7 @@ using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Cyterix;
 using SkiaSharp;
+using SylaNor.Maps.Export;
 using SQLite;
 using Xunit;
 using Tests.Start;
@@ -82,9 +84,10 @@ namespace Tests.Jobs
             string result = null;
             await program.OnUi(async () =>
             {
-                var vm = QvxApp.DatabaseFactory.OpenDatabase(source, false);
+                // The database to import, made outside the program's open databases.
+                var vm = new ViewModel(new SQLiteConnectionEx(source), source, "Hiking", EnumsConsts.eDatatypes.None);
                 await DbHelper.NewMarkEx(new Waypoint { Name = "Hut", IdCat = vm.GetOrCreateCategorieId("Huts", EnumsConsts.eDatatypes.Waypoint), Lat = 47.25, Lon = 11.4 }, vm).Save(true);
-                vm.Close();
+                vm.Dispose();
 
                 // Nothing is selected in the explorer: the databases folder is the destination.
                 QvxApp.CommandManager.UpdateAfterSelectionChanged(Selection.Empty, null, SelectionCreator.TreegridView);
@@ -252,7 +255,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task CreateMapSetCompilesAnOsmFileIntoACyterixMap()
         {
-            var themes = Directory.CreateDirectory(Path.Combine(dir, "Renderthemes")).FullName;
+            var themes = Directory.CreateDirectory(Path.Combine(QvxApp.HomeDir, "Renderthemes")).FullName;
             File.WriteAllText(Path.Combine(themes, "m-atlas-1.0.6.4.xml"), Theme);
             File.WriteAllText(Path.Combine(themes, "openstreetmap.xml"), TagMapping);
             var osm = Write("Tiny.osm", Osm);
@@ -309,6 +312,41 @@ namespace Tests.Jobs
 
             Assert.Contains("Tiny.osm: no routing compiler here", result);
             Assert.Empty(Directory.GetFiles(QvxApp.RoutingRoot, "Tiny*"));
+        }
+    
+        // Export a map: each format has its destination, whose head holds the file picker of its
+        // kind. The export itself renders through the map control, which needs OpenGL (no map
+        // window here).
+        [Theory]
+        [InlineData(MapExportFormat.Raster_Png_32, "ImageDest", FileDialogPurpose.ExportMapPng)]
+        [InlineData(MapExportFormat.Raster_Jpg, "ImageDest", FileDialogPurpose.ExportMapJpg)]
+        [InlineData(MapExportFormat.Raster_Cyterix, "CyterixDest", FileDialogPurpose.ExportMapCyterix)]
+        [InlineData(MapExportFormat.Raster_Qmz, "QmzDest", FileDialogPurpose.ExportMapQmz)]
+        public async Task ExportMapGivesEachFormatItsDestinationAndFilePicker(MapExportFormat format, string destination, FileDialogPurpose purpose)
+        {
+            await program.OnUi(() =>
+            {
+                var dest = MapExportWorker.ProduceDestination(new MapExportParameter { Format = format });
+                Assert.Equal(destination, dest.GetType().Name);
+                // As the export dialog (MapExportControl) does before it shows the head.
+                dest.ParameterChangedAction = () => { };
+                var head = (Container)dest.ParameterControl;
+                Assert.Equal(purpose, head.Children.OfType<SaveFilePickerControl>().Single().Purpose);
+            });
+        }
+
+        // The export's pages may hold no more pixels than the strictest of the shown maps allows.
+        [Fact]
+        public void ExportMapRefusesMorePixelsThanItsLimit()
+        {
+            var page = new Preparation.Page { out_pixel_w = 20000, out_pixel_h = 20001 };
+            var prepare = new Preparation { Limits = Limits.WebtileLimits, Pages = new List<Preparation.Page> { page } };
+
+            Assert.False(prepare.CheckLimits());
+            page.out_pixel_h = 20000;
+            Assert.True(prepare.CheckLimits());
+            prepare.Limits = Limits.QbrLimits;
+            Assert.False(prepare.CheckLimits());
         }
     }
 }
