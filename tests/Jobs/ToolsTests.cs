@@ -255,14 +255,12 @@ namespace Tests.Jobs
         [Fact]
         public async Task CreateMapSetCompilesAnOsmFileIntoACyterixMap()
         {
-            var themes = Directory.CreateDirectory(Path.Combine(QvxApp.HomeDir, "Renderthemes")).FullName;
+            var themes = QvxApp.RenderThemesDir;
             File.WriteAllText(Path.Combine(themes, "m-atlas-1.0.6.4.xml"), Theme);
             File.WriteAllText(Path.Combine(themes, "openstreetmap.xml"), TagMapping);
             var osm = Write("Tiny.osm", Osm);
             await program.OnUi(async () =>
             {
-                // The program's start gives the factory no folder (QvxApp does not call Initialise).
-                RenderThemeFactory.Initialise("default", themes);
                 UserAnswers.NextFile(osm);
                 await CompilerUi.CompileMapAsync();
                 var form = Application.Instance.Windows.OfType<FormEx>().Last(w => w.Title == AppResources.CyterixNew);

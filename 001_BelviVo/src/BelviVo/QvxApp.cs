@@ -59,7 +59,7 @@ namespace BelviVo
             OemConfig = new Qvx();
             ActualVersion = OemConfig.None;
 
-            foreach (var dir in new[] { HomeDir, DbRoot, MapsRoot, RoutingRoot, MapCacheRoot, PackageRoot, SymbolsDir, DownloadsDir, ExportRoot, ImportRoot, TempDir })
+            foreach (var dir in new[] { HomeDir, DbRoot, MapsRoot, RoutingRoot, MapCacheRoot, PackageRoot, SymbolsDir, DownloadsDir, ExportRoot, ImportRoot, TempDir, RenderThemesDir })
                 Helper.CreateDirectory(dir);
             PlatformDependant.AppDataRootFolder = HomeDir;
             PlatformDependant.OS_Platform = PlatformDependant.OS.MacOS;
@@ -72,6 +72,7 @@ namespace BelviVo
             Diagnose = new BelviVo.Diagnose();
             FileOperations = new Native.FileOperations();
             DatabaseFactory = new DbOperations(HomeDir, DbRoot, MapCacheRoot, FileOperations, Diagnose);
+            RenderThemeFactory.Initialise(Settings.Maps.DefaultRenderThemeName, RenderThemesDir);
             StyleFactory = new MarkStyleFactory<Bitmap>(LoadStyleBitmap, ChangeStyleColors, MergeBitmaps, RenderStyleBitmap, RenderThemeFactory.GetRenderTheme, FileOperations, SymbolsDir);
             AccountManager = new AccountManager();
 
@@ -115,6 +116,8 @@ namespace BelviVo
         public static string ImportRoot => Path.Combine(HomeDir, "Import");
 
         public static string TempDir => Path.Combine(HomeDir, "Temp");
+
+        public static string RenderThemesDir => Path.Combine(HomeDir, "Renderthemes");
 
         public static string QvxIni => Path.Combine(HomeDir, "Settings.json");
 
