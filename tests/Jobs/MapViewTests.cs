@@ -13,6 +13,8 @@ using SkiaSharp;
 using SQLite;
 using SylaNor.Maps;
 using SylaNor.Maps.Source;
+using SylaNor.Maps.Source.Cal;
+using BitMiracle.LibTiff.Classic;
 using SylaNor.Maps.World;
 using Tests.Start;
 using Xunit;
@@ -116,6 +118,106 @@ namespace Tests.Jobs
                         Assert.All(new[] { high.Red, high.Green, high.Blue }, c => Assert.InRange(c, 200, 255));
                         Assert.True(low.Green > low.Red + 40 && low.Green > low.Blue + 40, low.ToString());
                         Assert.True(low.Alpha > 0);
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        static readonly SKColor Red = new SKColor(220, 0, 0), Blue = new SKColor(0, 0, 220), Green = new SKColor(0, 160, 0);
+
+        // A 512 x 512 map: its northern half red in the west and blue in the east, its southern
+        // half green.
+        static SKColor MapColour(int x, int y) => y >= 256 ? Green : x < 256 ? Red : Blue;
+
+        static void WritePng(string file)
+        {
+            using (var bitmap = new SKBitmap(512, 512))
+            {
+                for (int y = 0; y < 512; y++)
+                    for (int x = 0; x < 512; x++)
+                        bitmap.SetPixel(x, y, MapColour(x, y));
+                File.WriteAllBytes(file, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            }
+        }
+
+        // The same map as a TIFF of 256-pixel tiles. (A GeoTIFF's calibration reads the EPSG codes
+        // from the projections database the program ships, which is not here.)
+        static void WriteTiledTiff(string file)
+        {
+            using (var tiff = Tiff.Open(file, "w"))
+            {
+                tiff.SetField(TiffTag.IMAGEWIDTH, 512);
+                tiff.SetField(TiffTag.IMAGELENGTH, 512);
+                tiff.SetField(TiffTag.TILEWIDTH, 256);
+                tiff.SetField(TiffTag.TILELENGTH, 256);
+                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
+                tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                for (int ty = 0; ty < 512; ty += 256)
+                    for (int tx = 0; tx < 512; tx += 256)
+                    {
+                        var tile = new byte[256 * 256 * 3];
+                        for (int y = 0; y < 256; y++)
+                            for (int x = 0; x < 256; x++)
+                            {
+                                var c = MapColour(tx + x, ty + y);
+                                int i = (y * 256 + x) * 3;
+                                tile[i] = c.Red; tile[i + 1] = c.Green; tile[i + 2] = c.Blue;
+                            }
+                        tiff.WriteEncodedTile(tiff.ComputeTile(tx, ty, 0, 0), tile, tile.Length);
+                    }
+            }
+        }
+
+        // ImportMap and CreateMapControl choose a raster reader by comparing the file's extension
+        // with hidden strings, placeholders here that no extension meets: what their branches for
+        // .png and .tif do.
+        static IMapRenderer RasterLayer(string file, out MapItem map)
+        {
+            map = CalConverter.LoadMapItem(file);
+            if (file.EndsWith(".tif"))
+            {
+                using (var reader = new TiffMapReader(file))
+                    reader.CreateMapItem(map);
+                return TiffMapReader.Create(file);
+            }
+            new StandardRasterMapReader(file, 0).AutoCalibrate(map);
+            return new StandardRasterMapReader(file, 0);
+        }
+
+        [Theory]
+        [InlineData("scan.png")]
+        [InlineData("scan.tif")]
+        public async Task RasterMapAsBaseMapPreparesItsTileImage(string name)
+        {
+            var file = Path.Combine(dir, name);
+            if (name.EndsWith(".tif"))
+                WriteTiledTiff(file);
+            else
+                WritePng(file);
+            await program.OnUi(async () =>
+            {
+                var layer = RasterLayer(file, out var map);
+                var mapEx = new MapEx(map, null);
+                var world = NewMapControl();
+                try
+                {
+                    layer.Init(mapEx, world, world.ReportProgress);
+                    world.AddLayers(layer);
+                    Assert.Same(layer, world.Layer.Basemap);
+                    var image = await PrepareRootTile(world, layer);
+                    Assert.NotNull(image);
+                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
+                    {
+                        int w = bmp.Width, h = bmp.Height;
+                        Assert.Equal(Red, bmp.GetPixel(w / 4, h / 4));
+                        Assert.Equal(Blue, bmp.GetPixel(w * 3 / 4, h / 4));
+                        Assert.Equal(Green, bmp.GetPixel(w / 2, h * 3 / 4));
                     }
                 }
                 finally

@@ -47,6 +47,7 @@ namespace SylaNor.Maps.Source
             _tiff = LibTIFF.Open(filePath, "r");
             LoadInfo();
             BitmapSizePixel = new Rectangle(0, 0, _pages[0].Width, _pages[0].Height);
+            OriginalTilePixelSize = _tiles[0];
         }
 
         public void CreateMapItem(MapItem mapITem)
