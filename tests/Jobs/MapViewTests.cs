@@ -7,6 +7,7 @@ using BelviVo;
 using BelviVo.RenderControls;
 using kG;
 using LanraVia;
+using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Geo;
 using SkiaSharp;
@@ -218,6 +219,89 @@ namespace Tests.Jobs
                         Assert.Equal(Red, bmp.GetPixel(w / 4, h / 4));
                         Assert.Equal(Blue, bmp.GetPixel(w * 3 / 4, h / 4));
                         Assert.Equal(Green, bmp.GetPixel(w / 2, h * 3 / 4));
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        // A primary road drawn red by its theme, compiled by the map compiler from an OSM file.
+        async Task<string> CompileVectorMap()
+        {
+            string Write(string name, string text)
+            {
+                var path = Path.Combine(dir, name);
+                File.WriteAllText(path, text);
+                return path;
+            }
+            var project = new global::CyterixCompiler.Project
+            {
+                Name = "roads",
+                Info = "test",
+                Files = new[] { Write("roads.osm", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<osm version=""0.6"">
+  <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" />
+  <node id=""2"" lat=""49.02"" lon=""8.02"" version=""1"" />
+  <way id=""10"" version=""1"">
+    <nd ref=""1"" /><nd ref=""2"" />
+    <tag k=""highway"" v=""primary"" />
+  </way>
+</osm>") },
+                Tagmapping = Write("mapping.xml", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<tag-mapping default-zoom-appear=""16"" xmlns=""http://mapsforge.org/tag-mapping"">
+  <ways><osm-tag key=""highway"" value=""primary"" zoom-appear=""1"" /></ways>
+</tag-mapping>"),
+                Renderthemes = new List<string> { Write("theme.xml", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1"" map-background=""#ffffff"">
+  <rule e=""way"" k=""highway"" v=""primary"" zoom-min=""1"">
+    <line stroke=""#ff0000"" stroke-width=""8"" />
+  </rule>
+</rendertheme>") },
+                LabelLanguages = new List<string> { "name" },
+                CompileCyterix = true
+            };
+            Assert.True(await project.Compile((m, s, p) => true, dir, dir));
+            return project.DbFile;
+        }
+
+        [Fact]
+        public async Task VectorMapAsBaseMapDrawsItsWaysInTheirThemeStyle()
+        {
+            var file = await CompileVectorMap();
+            // ImportMap's branch for vector maps.
+            MapItem map;
+            using (var vectorMap = new VectorMap(new SQLiteConnectionEx(file, true, false)))
+            {
+                vectorMap.OpenForRead(null, null);
+                map = vectorMap.Map;
+            }
+            map.Url = file;
+            map.Layer = 0;
+            var mapEx = new MapEx(map, null);
+
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    // CreateMapControl's branch for vector maps: one layer holds every vector map
+                    // of the view.
+                    var layer = new CyterixReaderMultiSkia();
+                    layer.Init(null, world, world.ReportProgress);
+                    layer.AppendMarkWithoutResultSemaphore(mapEx);
+                    world.AddLayers(layer);
+                    Assert.Same(layer, world.Layer.Basemap);
+                    var image = await PrepareRootTile(world, layer);
+                    Assert.NotNull(image);
+                    // The road runs from the south-west corner of the map to its north-east.
+                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
+                    {
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 128));
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(20, 236));
+                        Assert.Equal(0, bmp.GetPixel(30, 30).Alpha);
                     }
                 }
                 finally

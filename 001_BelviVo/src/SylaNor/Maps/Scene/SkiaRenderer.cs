@@ -380,23 +380,12 @@ namespace SylaNor.Maps.Scene
         #region drawing
 
         /// <summary>
-        /// The image's RGBA pixels (PixelBytesRGBA, unpremultiplied) from a drawn bitmap.
+        /// A drawn bitmap as an image (PixelBytesRGBA is only a copy of an image's pixels).
         /// </summary>
         private static Bitmap32 ToRaster(SKBitmap bitmap)
         {
-            var image = new Bitmap32(bitmap.Width, bitmap.Height);
-            var pixels = image.PixelBytesRGBA();
-            var info = new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
-            var handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
-            try
-            {
-                bitmap.PeekPixels().ReadPixels(info, handle.AddrOfPinnedObject(), info.RowBytes);
-            }
-            finally
-            {
-                handle.Free();
-            }
-            return image;
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Png, 100))
+                return new Bitmap32(data.ToArray());
         }
 
         private static SKBitmap FromRaster(Bitmap32 image)

@@ -56,6 +56,7 @@ namespace SylaNor.Maps.Source
             _mapControl = mapcontrol;
             _reportProgress = reportProgress;
             ModuleIds = new List<string>();
+            OriginalTilePixelSize = new Eto.Drawing.Size(256, 256);
         }
 
         public void OpenMapIfRequired(CyterixReaderChild config)
