@@ -13,6 +13,8 @@ using LanraVia.Geo;
 using SkiaSharp;
 using SQLite;
 using SylaNor.Maps;
+using SylaNor.Maps.Export;
+using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
 using SylaNor.Maps.Source.Cal;
 using BitMiracle.LibTiff.Classic;
@@ -311,8 +313,9 @@ namespace Tests.Jobs
             });
         }
 
-        [Fact]
-        public async Task TileDatabaseAsBaseMapPreparesItsTileImage()
+        // An MBTiles database of one tile of the whole world at level 0, imported as the map
+        // import reads it and made the view's base map.
+        MapEx TileDatabase(SKColor colour)
         {
             var file = Path.Combine(dir, "topo.mbtiles");
             using (var db = new SQLiteConnection(file))
@@ -320,13 +323,19 @@ namespace Tests.Jobs
                 db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
                 db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
                 db.Execute("INSERT INTO metadata VALUES ('name', 'Topo'), ('minzoom', '0'), ('maxzoom', '1')");
-                db.Execute("INSERT INTO tiles VALUES (0, 0, 0, ?)", Png(256, new SKColor(200, 30, 40)));
+                db.Execute("INSERT INTO tiles VALUES (0, 0, 0, ?)", Png(256, colour));
             }
 
             var map = MapSourceFactory.ImportMap(file, (m, s, p) => true);
             Assert.Equal("Topo", map.Name);
             map.Layer = 0;
-            var mapEx = new MapEx(map, null);
+            return new MapEx(map, null);
+        }
+
+        [Fact]
+        public async Task TileDatabaseAsBaseMapPreparesItsTileImage()
+        {
+            var mapEx = TileDatabase(new SKColor(200, 30, 40));
 
             await program.OnUi(async () =>
             {
@@ -340,6 +349,52 @@ namespace Tests.Jobs
                     Assert.NotNull(image);
                     using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
                         Assert.Equal(new SKColor(200, 30, 40), bmp.GetPixel(128, 128));
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task TrackIsDrawnOverTheBaseMapsTileInItsStyle()
+        {
+            var mapEx = TileDatabase(new SKColor(128, 128, 128));
+            var track = new TrackEx(new Track { Name = "Equator", Color1 = HelperX.Argb2Color(255, 255, 0, 0), Size1 = 300, Color2 = -1, Flagstyle = 2 });
+            for (int lon = -90; lon <= 90; lon += 30)
+                track.Track.AddPoint(new Trackpoint { Lat = 0, Lon = lon });
+
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    var view = new WorldMapControl(world);
+                    Assert.True(await view.AddMap(mapEx));
+                    Assert.True(await view.AddSelection(new Selection(track)));
+                    Assert.IsType<TrackLayerVbo>(world.Layer.FindLayer(track));
+
+                    // On screen the marks are drawn by OpenGL; a printed or exported tile has
+                    // every visible layer drawn into it on the CPU, lowest draw order first, as
+                    // the export's GlobeTile.GetImageForExport does.
+                    var tile = world.Layer.Basemap.GetTileAreas().First();
+                    var print = new MapExportParameter { LineFactor = 100, LabelFactor = 100, PoiFactor = 100, Prepare = new Preparation { TileWidth = 256, TileHeight = 256 } };
+                    var graphics = new GraphicsRendererImg32OpenCv(print);
+                    foreach (var layer in world.Layer.Where(l => l.Visible).OrderBy(l => l.DrawOrder))
+                    {
+                        tile.FullyCovering = false;
+                        await layer.RenderAsync(tile, graphics, null, System.Threading.CancellationToken.None);
+                    }
+                    // The track from 90 W to 90 E along the equator, red in its white outline.
+                    using (var bmp = SKBitmap.Decode(graphics.Image.ToBytes("png")))
+                    {
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 128));
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(70, 128));
+                        Assert.Equal(new SKColor(255, 255, 255), bmp.GetPixel(128, 112));
+                        Assert.Equal(new SKColor(128, 128, 128), bmp.GetPixel(128, 60));
+                        Assert.Equal(new SKColor(128, 128, 128), bmp.GetPixel(30, 128));
+                    }
                 }
                 finally
                 {

@@ -273,11 +273,12 @@ namespace LanraVia.Maps.Projection
     {
         /// <summary>
         /// Two projections count as the same when they are equal objects or their Ids match. Two
-        /// null Ids therefore match.
+        /// null Ids therefore match; a layer without a projection of its own (an overlay of marks)
+        /// is not the same as any.
         /// </summary>
         public static bool IsSame(this IMapProjection source, IMapProjection other_projection)
         {
-            if (other_projection == null)
+            if (source == null || other_projection == null)
                 return false;
             if (source.Equals(other_projection))
                 return true;
