@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.RenderControls;
@@ -405,59 +403,28 @@ namespace Tests.Jobs
             });
         }
 
-        // No network here: every request is noted and fails as an unreachable host does.
-        class NoNetwork : HttpMessageHandler
-        {
-            public readonly List<string> Requests = new List<string>();
-
-            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-            {
-                lock (Requests)
-                    Requests.Add(request.RequestUri.ToString());
-                throw new HttpRequestException("no network");
-            }
-        }
-
-        // The program's shared HTTP clients come from MyHttpClient.InitNative's factory when they
-        // are first made; the test's handler takes their place.
-        static void UseHandler(HttpMessageHandler handler)
-        {
-            MyHttpClient.InitNative(_ => new HttpClient(handler));
-            foreach (var name in new[] { "_client", "_clientShort" })
-                typeof(MyHttpClient).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        }
-
         [Fact]
         public async Task OnlineTileMapAsksItsServerForTheTileAndShowsNoneWithoutNetwork()
         {
-            var network = new NoNetwork();
+            // The tests' HTTP handler (TestServer) reaches no host but its own.
             var map = new MapItem { Name = "Online topo", Url = "https://tiles.example.org/{z}/{x}/{y}.png", MaxZoomLevel = 18, Layer = 0 };
             var mapEx = new MapEx(map, null);
-            UseHandler(network);
-            try
+            await program.OnUi(async () =>
             {
-                await program.OnUi(async () =>
+                var world = NewMapControl();
+                try
                 {
-                    var world = NewMapControl();
-                    try
-                    {
-                        Assert.True(await new WorldMapControl(world).AddMap(mapEx));
-                        var layer = world.Layer.Basemap;
-                        Assert.IsType<WebTileReader>(layer);
-                        Assert.Null(await PrepareRootTile(world, layer));
-                    }
-                    finally
-                    {
-                        world.Dispose();
-                    }
-                });
-                Assert.Equal(new[] { "https://tiles.example.org/0/0/0.png" }, network.Requests);
-                Assert.Contains("no network", HelperWeb.DownloadFileError);
-            }
-            finally
-            {
-                UseHandler(new global::LicenceServer.LicenceServerHandler());
-            }
+                    Assert.True(await new WorldMapControl(world).AddMap(mapEx));
+                    var layer = world.Layer.Basemap;
+                    Assert.IsType<WebTileReader>(layer);
+                    Assert.Null(await PrepareRootTile(world, layer));
+                    Assert.StartsWith("https://tiles.example.org/0/0/0.png No network here", HelperWeb.DownloadFileError);
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
         }
     }
 }
