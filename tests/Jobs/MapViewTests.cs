@@ -7,12 +7,17 @@ using BelviVo;
 using BelviVo.RenderControls;
 using kG;
 using LanraVia;
+using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Geo;
 using SkiaSharp;
 using SQLite;
 using SylaNor.Maps;
+using SylaNor.Maps.Export;
+using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
+using SylaNor.Maps.Source.Cal;
+using BitMiracle.LibTiff.Classic;
 using SylaNor.Maps.World;
 using Tests.Start;
 using Xunit;
@@ -125,8 +130,192 @@ namespace Tests.Jobs
             });
         }
 
+        static readonly SKColor Red = new SKColor(220, 0, 0), Blue = new SKColor(0, 0, 220), Green = new SKColor(0, 160, 0);
+
+        // A 512 x 512 map: its northern half red in the west and blue in the east, its southern
+        // half green.
+        static SKColor MapColour(int x, int y) => y >= 256 ? Green : x < 256 ? Red : Blue;
+
+        static void WritePng(string file)
+        {
+            using (var bitmap = new SKBitmap(512, 512))
+            {
+                for (int y = 0; y < 512; y++)
+                    for (int x = 0; x < 512; x++)
+                        bitmap.SetPixel(x, y, MapColour(x, y));
+                File.WriteAllBytes(file, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+            }
+        }
+
+        // The same map as a TIFF of 256-pixel tiles. (A GeoTIFF's calibration reads the EPSG codes
+        // from the projections database the program ships, which is not here.)
+        static void WriteTiledTiff(string file)
+        {
+            using (var tiff = Tiff.Open(file, "w"))
+            {
+                tiff.SetField(TiffTag.IMAGEWIDTH, 512);
+                tiff.SetField(TiffTag.IMAGELENGTH, 512);
+                tiff.SetField(TiffTag.TILEWIDTH, 256);
+                tiff.SetField(TiffTag.TILELENGTH, 256);
+                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 3);
+                tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.RGB);
+                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                for (int ty = 0; ty < 512; ty += 256)
+                    for (int tx = 0; tx < 512; tx += 256)
+                    {
+                        var tile = new byte[256 * 256 * 3];
+                        for (int y = 0; y < 256; y++)
+                            for (int x = 0; x < 256; x++)
+                            {
+                                var c = MapColour(tx + x, ty + y);
+                                int i = (y * 256 + x) * 3;
+                                tile[i] = c.Red; tile[i + 1] = c.Green; tile[i + 2] = c.Blue;
+                            }
+                        tiff.WriteEncodedTile(tiff.ComputeTile(tx, ty, 0, 0), tile, tile.Length);
+                    }
+            }
+        }
+
+        // ImportMap and CreateMapControl choose a raster reader by comparing the file's extension
+        // with hidden strings, placeholders here that no extension meets: what their branches for
+        // .png and .tif do.
+        static IMapRenderer RasterLayer(string file, out MapItem map)
+        {
+            map = CalConverter.LoadMapItem(file);
+            if (file.EndsWith(".tif"))
+            {
+                using (var reader = new TiffMapReader(file))
+                    reader.CreateMapItem(map);
+                return TiffMapReader.Create(file);
+            }
+            new StandardRasterMapReader(file, 0).AutoCalibrate(map);
+            return new StandardRasterMapReader(file, 0);
+        }
+
+        [Theory]
+        [InlineData("scan.png")]
+        [InlineData("scan.tif")]
+        public async Task RasterMapAsBaseMapPreparesItsTileImage(string name)
+        {
+            var file = Path.Combine(dir, name);
+            if (name.EndsWith(".tif"))
+                WriteTiledTiff(file);
+            else
+                WritePng(file);
+            await program.OnUi(async () =>
+            {
+                var layer = RasterLayer(file, out var map);
+                var mapEx = new MapEx(map, null);
+                var world = NewMapControl();
+                try
+                {
+                    layer.Init(mapEx, world, world.ReportProgress);
+                    world.AddLayers(layer);
+                    Assert.Same(layer, world.Layer.Basemap);
+                    var image = await PrepareRootTile(world, layer);
+                    Assert.NotNull(image);
+                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
+                    {
+                        int w = bmp.Width, h = bmp.Height;
+                        Assert.Equal(Red, bmp.GetPixel(w / 4, h / 4));
+                        Assert.Equal(Blue, bmp.GetPixel(w * 3 / 4, h / 4));
+                        Assert.Equal(Green, bmp.GetPixel(w / 2, h * 3 / 4));
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        // A primary road drawn red by its theme, compiled by the map compiler from an OSM file.
+        async Task<string> CompileVectorMap()
+        {
+            string Write(string name, string text)
+            {
+                var path = Path.Combine(dir, name);
+                File.WriteAllText(path, text);
+                return path;
+            }
+            var project = new global::CyterixCompiler.Project
+            {
+                Name = "roads",
+                Info = "test",
+                Files = new[] { Write("roads.osm", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<osm version=""0.6"">
+  <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" />
+  <node id=""2"" lat=""49.02"" lon=""8.02"" version=""1"" />
+  <way id=""10"" version=""1"">
+    <nd ref=""1"" /><nd ref=""2"" />
+    <tag k=""highway"" v=""primary"" />
+  </way>
+</osm>") },
+                Tagmapping = Write("mapping.xml", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<tag-mapping default-zoom-appear=""16"" xmlns=""http://mapsforge.org/tag-mapping"">
+  <ways><osm-tag key=""highway"" value=""primary"" zoom-appear=""1"" /></ways>
+</tag-mapping>"),
+                Renderthemes = new List<string> { Write("theme.xml", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1"" map-background=""#ffffff"">
+  <rule e=""way"" k=""highway"" v=""primary"" zoom-min=""1"">
+    <line stroke=""#ff0000"" stroke-width=""8"" />
+  </rule>
+</rendertheme>") },
+                LabelLanguages = new List<string> { "name" },
+                CompileCyterix = true
+            };
+            Assert.True(await project.Compile((m, s, p) => true, dir, dir));
+            return project.DbFile;
+        }
+
         [Fact]
-        public async Task TileDatabaseAsBaseMapPreparesItsTileImage()
+        public async Task VectorMapAsBaseMapDrawsItsWaysInTheirThemeStyle()
+        {
+            var file = await CompileVectorMap();
+            // ImportMap's branch for vector maps.
+            MapItem map;
+            using (var vectorMap = new VectorMap(new SQLiteConnectionEx(file, true, false)))
+            {
+                vectorMap.OpenForRead(null, null);
+                map = vectorMap.Map;
+            }
+            map.Url = file;
+            map.Layer = 0;
+            var mapEx = new MapEx(map, null);
+
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    // CreateMapControl's branch for vector maps: one layer holds every vector map
+                    // of the view.
+                    var layer = new CyterixReaderMultiSkia();
+                    layer.Init(null, world, world.ReportProgress);
+                    layer.AppendMarkWithoutResultSemaphore(mapEx);
+                    world.AddLayers(layer);
+                    Assert.Same(layer, world.Layer.Basemap);
+                    var image = await PrepareRootTile(world, layer);
+                    Assert.NotNull(image);
+                    // The road runs from the south-west corner of the map to its north-east.
+                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
+                    {
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 128));
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(20, 236));
+                        Assert.Equal(0, bmp.GetPixel(30, 30).Alpha);
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        // An MBTiles database of one tile of the whole world at level 0, imported as the map
+        // import reads it and made the view's base map.
+        MapEx TileDatabase(SKColor colour)
         {
             var file = Path.Combine(dir, "topo.mbtiles");
             using (var db = new SQLiteConnection(file))
@@ -134,13 +323,19 @@ namespace Tests.Jobs
                 db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
                 db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
                 db.Execute("INSERT INTO metadata VALUES ('name', 'Topo'), ('minzoom', '0'), ('maxzoom', '1')");
-                db.Execute("INSERT INTO tiles VALUES (0, 0, 0, ?)", Png(256, new SKColor(200, 30, 40)));
+                db.Execute("INSERT INTO tiles VALUES (0, 0, 0, ?)", Png(256, colour));
             }
 
             var map = MapSourceFactory.ImportMap(file, (m, s, p) => true);
             Assert.Equal("Topo", map.Name);
             map.Layer = 0;
-            var mapEx = new MapEx(map, null);
+            return new MapEx(map, null);
+        }
+
+        [Fact]
+        public async Task TileDatabaseAsBaseMapPreparesItsTileImage()
+        {
+            var mapEx = TileDatabase(new SKColor(200, 30, 40));
 
             await program.OnUi(async () =>
             {
@@ -154,6 +349,76 @@ namespace Tests.Jobs
                     Assert.NotNull(image);
                     using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
                         Assert.Equal(new SKColor(200, 30, 40), bmp.GetPixel(128, 128));
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task TrackIsDrawnOverTheBaseMapsTileInItsStyle()
+        {
+            var mapEx = TileDatabase(new SKColor(128, 128, 128));
+            var track = new TrackEx(new Track { Name = "Equator", Color1 = HelperX.Argb2Color(255, 255, 0, 0), Size1 = 300, Color2 = -1, Flagstyle = 2 });
+            for (int lon = -90; lon <= 90; lon += 30)
+                track.Track.AddPoint(new Trackpoint { Lat = 0, Lon = lon });
+
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    var view = new WorldMapControl(world);
+                    Assert.True(await view.AddMap(mapEx));
+                    Assert.True(await view.AddSelection(new Selection(track)));
+                    Assert.IsType<TrackLayerVbo>(world.Layer.FindLayer(track));
+
+                    // On screen the marks are drawn by OpenGL; a printed or exported tile has
+                    // every visible layer drawn into it on the CPU, lowest draw order first, as
+                    // the export's GlobeTile.GetImageForExport does.
+                    var tile = world.Layer.Basemap.GetTileAreas().First();
+                    var print = new MapExportParameter { LineFactor = 100, LabelFactor = 100, PoiFactor = 100, Prepare = new Preparation { TileWidth = 256, TileHeight = 256 } };
+                    var graphics = new GraphicsRendererImg32OpenCv(print);
+                    foreach (var layer in world.Layer.Where(l => l.Visible).OrderBy(l => l.DrawOrder))
+                    {
+                        tile.FullyCovering = false;
+                        await layer.RenderAsync(tile, graphics, null, System.Threading.CancellationToken.None);
+                    }
+                    // The track from 90 W to 90 E along the equator, red in its white outline.
+                    using (var bmp = SKBitmap.Decode(graphics.Image.ToBytes("png")))
+                    {
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 128));
+                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(70, 128));
+                        Assert.Equal(new SKColor(255, 255, 255), bmp.GetPixel(128, 112));
+                        Assert.Equal(new SKColor(128, 128, 128), bmp.GetPixel(128, 60));
+                        Assert.Equal(new SKColor(128, 128, 128), bmp.GetPixel(30, 128));
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task OnlineTileMapAsksItsServerForTheTileAndShowsNoneWithoutNetwork()
+        {
+            // The tests' HTTP handler (TestServer) reaches no host but its own.
+            var map = new MapItem { Name = "Online topo", Url = "https://tiles.example.org/{z}/{x}/{y}.png", MaxZoomLevel = 18, Layer = 0 };
+            var mapEx = new MapEx(map, null);
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    Assert.True(await new WorldMapControl(world).AddMap(mapEx));
+                    var layer = world.Layer.Basemap;
+                    Assert.IsType<WebTileReader>(layer);
+                    Assert.Null(await PrepareRootTile(world, layer));
+                    Assert.StartsWith("https://tiles.example.org/0/0/0.png No network here", HelperWeb.DownloadFileError);
                 }
                 finally
                 {
