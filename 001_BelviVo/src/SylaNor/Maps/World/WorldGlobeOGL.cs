@@ -182,15 +182,39 @@ namespace SylaNor.Maps.World
 			RenderLoopController(eRenderLoopFlags.Render);
 		}
 
+		/// <summary>
+		/// Point marks go to the waypoints layer; a drawing gets a layer of its own, the one that
+		/// DrawingLayerFactory chooses (the grid and the other "more" layers by their flags), in
+		/// place of the layer that showed it before.
+		/// </summary>
 		public void AddPois(params IMarkEx[] pois)
 		{
-			_waypointsLayer.MapmarksRenderer.AddMarks(pois);
+			var marks = new List<IMarkEx>();
+			foreach (var poi in pois)
+			{
+				var layer = DrawingLayerFactory.Jp5(poi);
+				if (layer == null)
+				{
+					marks.Add(poi);
+					continue;
+				}
+				var shown = Layer.FindLayer(poi);
+				if (shown != null)
+					RemoveLayers(shown);
+				layer.Init(poi, this, ReportProgress);
+				AddLayers(layer);
+			}
+			_waypointsLayer.MapmarksRenderer.AddMarks(marks.ToArray());
 			RenderLoopController(eRenderLoopFlags.Render);
 			OnContentChanged?.Invoke();
 		}
 
+		/// <summary>
+		/// A drawing's layer goes with it.
+		/// </summary>
 		public void RemovePois(params IMarkEx[] pois)
 		{
+			RemoveLayers(pois.OfType<DrawingEx>().Select(d => Layer.FindLayer(d)).Where(l => l != null).Distinct().ToArray());
 			_waypointsLayer.MapmarksRenderer.RemoveMarks(pois);
 			RenderLoopController(eRenderLoopFlags.Render);
 			OnContentChanged?.Invoke();
