@@ -319,7 +319,9 @@ namespace SylaNor.Maps.Source
             }
             else
             {
-                LocationArea area = ProjectionMap.ProjectedArea(tile);
+                // A layer without a projection of its own (an overlay) draws in the base map's,
+                // where CoordinateToPixel puts its points.
+                LocationArea area = (ProjectionMap ?? _mainLayer.ProjectionMap).ProjectedArea(tile);
                 west = area.West;
                 north = area.North;
                 width = area.Width;
