@@ -32,7 +32,11 @@ namespace LanraVia.Db
         GeometryEdit = 1L << 19,
         Hidden = 1L << 20,
         Info = 1L << 21,
-        ItemsInvalidatedLoadEveryThingAgain = 1L << 22,
+        /// <summary>
+        /// A new geometry: a drawing's layer loads all its entities again (the grid's new lines,
+        /// moved points).
+        /// </summary>
+        ItemsInvalidatedLoadEveryThingAgain = Geometry,
         JoinLine = 1L << 23,
         Links = 1L << 24,
         Location = 1L << 25,
