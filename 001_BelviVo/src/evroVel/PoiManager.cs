@@ -25,11 +25,14 @@ namespace LanraVia.Pois
         }
 
         /// <summary>
-        /// The POI source of an offline POI map, with the render theme when one is given; null for
-        /// other maps and for a file that cannot be opened, whose reason goes to reportprogress.
+        /// The POI source of an offline or online POI map, with the render theme when one is given;
+        /// null for other maps and for a file that cannot be opened, whose reason goes to
+        /// reportprogress.
         /// </summary>
         public static IPoiSource Create(MapItem map, RenderThemeEx renderTheme = null, ReportProgressDelegate reportprogress = null)
         {
+            if (map != null && map.IsOnlinePoiLayer)
+                return new OnlinePoiSource(map) { RenderthemeEx = renderTheme };
             if (map == null || !map.IsOfflinePoiLayer)
                 return null;
             var file = map.GetLocalFilename(out var error);
