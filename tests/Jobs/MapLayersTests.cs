@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.RenderControls;
+using BelviVo.UI.Map;
+using CoreGraphics;
+using kG;
+using LanraVia.Db;
+using LanraVia.Geo;
+using LanraVia.Portal;
+using SkiaSharp;
+using SylaNor.Maps;
+using SylaNor.Maps.Source;
+using SylaNor.Maps.World;
+using Tests.Start;
+using Xunit;
+using InternalLayer = LanraVia.Db.EnumsConsts.InternalLayer;
+
+namespace Tests.Jobs
+{
+    // The map view's overlay layers: the program's own "more" layers (grid, day/night terminator,
+    // weather icons), which the map's More button adds to the view and removes from it, and the
+    // online POI layer of the online maps database (its default category: petrol stations).
+    // The map view is reached as in MapViewTests: the map control over the program's native GL
+    // view, sized as a map window, starting with the empty world as MapControlWithToolbar.Init
+    // starts it; the layers' tiles are made by their tile preparers.
+    [Collection("Program")]
+    public class MapLayersTests
+    {
+        readonly ProgramFixture program;
+
+        public MapLayersTests(ProgramFixture program) => this.program = program;
+
+        static async Task<(WorldGlobeOGL, WorldMapControl)> NewMapView()
+        {
+            var world = new WorldGlobeOGL(new MacCocoaOpenGLView(null, 0) { Frame = new CGRect(0, 0, 512, 256) });
+            var view = new WorldMapControl(world);
+            await view.AddMark(StandardMaps.EmptyWorld);
+            return (world, view);
+        }
+
+        // What the render loop does once the view shows the tile: every layer gets it to
+        // prepare; then waits for the layer's tile preparer.
+        static async Task<RasterImage> PrepareTile(WorldGlobeOGL world, IMapRenderer layer, LocationArea tile = null)
+        {
+            tile = tile ?? world.Layer.Basemap.GetTileAreas().First();
+            foreach (var l in world.Layer)
+                l.TilePreparer?.yB4E(new Dictionary<string, LocationArea> { { tile.LevelKey, tile } });
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (layer.TilePreparer.dB4S() > 0 && DateTime.UtcNow < until)
+                await Task.Delay(50);
+            return layer.TilePreparer.EB47(tile.LevelKey);
+        }
+
+        // The internal layers that the More button's second popup offers (MoreLayer's list; the
+        // popup menu itself is not reachable headless).
+        static List<IMarkEx> InternalMoreLayers => (List<IMarkEx>)typeof(MoreLayer).GetProperty("Internal", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        // A host that the program's code names, stood in for by the tests' server: each request
+        // is recorded and answered with the body given, or fails as without network.
+        sealed class StandIn : IDisposable
+        {
+            readonly string host;
+            public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+
+            public StandIn(string host, string answer)
+            {
+                this.host = host;
+                TestServer.Instance.Hosts[host] = request =>
+                {
+                    Requests.Enqueue(request.RequestUri.ToString());
+                    if (answer == null)
+                        throw new HttpRequestException("No network here: " + host);
+                    return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(answer), RequestMessage = request };
+                };
+            }
+
+            public void Dispose() => TestServer.Instance.Hosts.TryRemove(host, out _);
+        }
+
+        [Fact]
+        public async Task GridFromTheMoreButtonGivesItsLayerWhoseLinesReachItsRenderer()
+        {
+            var grid = InternalMoreLayers.Single(m => StandardMaps.IsInternalLayer(m.Mark, InternalLayer.MapGrid));
+            await program.OnUi(async () =>
+            {
+                var (world, view) = await NewMapView();
+                try
+                {
+                    // The menu item adds the layer when the view lacks it, and removes it then.
+                    Assert.False(view.ContainsMark(grid));
+                    await view.AddMark(grid);
+                    Assert.True(view.ContainsMark(grid));
+                    var layer = Assert.IsType<MapGrid>(world.Layer.FindLayer(grid));
+
+                    // The whole world in view: the degree grid of 30 degrees, its lines built
+                    // over the view's area and handed to the layer's line renderer (drawn by
+                    // OpenGL on screen); the equator three times as wide as a line, the other
+                    // whole degrees twice.
+                    await PrepareTile(world, layer);
+                    var lines = ((DrawingEx)layer.MarkEx).DREs;
+                    var parallels = lines.Where(l => l.Segment.All(p => p.Lat == l.Segment[0].Lat)).ToList();
+                    Assert.Equal(new double[] { -90, -60, -30, 0, 30, 60, 90 }, parallels.Select(l => l.Segment[0].Lat));
+                    Assert.All(parallels, l => Assert.Equal(new[] { -180.0, 180.0 }, new[] { l.Segment.Min(p => p.Lon), l.Segment.Max(p => p.Lon) }));
+                    Assert.Contains(lines, l => l.Segment.All(p => p.Lon == 120) && l.Segment.Min(p => p.Lat) == -90 && l.Segment.Max(p => p.Lat) == 90);
+                    Assert.Equal(30, parallels.Single(l => l.Segment[0].Lat == 0).Size1);
+                    Assert.Equal(20, parallels.Single(l => l.Segment[0].Lat == 30).Size1);
+                    var renderer = layer.RenderObjectsWorld.OfType<WaysRenderer>().Single();
+                    Assert.Equal(lines.Count.ToString(), Regex.Match(renderer.Statistics, @"\d+").Value);
+
+                    view.RemoveMark(grid);
+                    Assert.False(view.ContainsMark(grid));
+                    Assert.DoesNotContain(layer, world.Layer);
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task DayNightTerminatorFromTheMoreButtonDrawsTheTerminatorIntoItsTile()
+        {
+            var terminator = InternalMoreLayers.Single(m => StandardMaps.IsInternalLayer(m.Mark, InternalLayer.DayNightTerminator));
+            await program.OnUi(async () =>
+            {
+                var (world, view) = await NewMapView();
+                try
+                {
+                    await view.AddMark(terminator);
+                    var layer = Assert.IsType<DayNightTerminator>(world.Layer.FindLayer(terminator));
+                    var image = await PrepareTile(world, layer);
+                    Assert.NotNull(image);
+
+                    // The whole world in one 256-pixel tile: the line between day and night of
+                    // now, black, nothing else.
+                    var line = global::LanraVia.Geo.Astro.DayNightTerminator.CalcTerminator(DateTime.UtcNow, out _, out _);
+                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
+                    {
+                        foreach (var lon in new[] { -120, 0, 120 })
+                        {
+                            int x = (int)Math.Round((lon + 180) / 360.0 * 256);
+                            var expected = (90 - line.Single(c => c.Longitude == lon).Latitude) / 180.0 * 256;
+                            var column = Enumerable.Range(0, 256).Select(y => bmp.GetPixel(x, y)).ToList();
+                            var darkest = column.IndexOf(column.OrderByDescending(p => p.Alpha).First());
+                            Assert.InRange(darkest, expected - 2, expected + 2);
+                            Assert.True(column[darkest].Red < 60 && column[darkest].Green < 60 && column[darkest].Blue < 60, column[darkest].ToString());
+                            Assert.Equal(0, column[(int)(expected + 128) % 256].Alpha);
+                        }
+                    }
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        const string Forecast = @"<weatherdata>
+  <location><name>Karlsruhe</name><country>DE</country></location>
+  <forecast>
+    <time from=""2030-06-01T12:00:00"" to=""2030-06-01T15:00:00"">
+      <symbol number=""800"" name=""clear sky"" var=""01d"" />
+      <temperature unit=""celsius"" value=""21.4"" min=""19.2"" max=""21.4"" />
+      <pressure unit=""hPa"" value=""1018"" />
+      <humidity value=""40"" unit=""%"" />
+    </time>
+  </forecast>
+</weatherdata>";
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task WeatherIconsFromTheMoreButtonAskTheWeatherServiceForEachTileAndShowItsAnswer(bool answered)
+        {
+            // The More button's drawing with the weather icons' flags.
+            var weather = QvxApp.OemConfig.Maps.Single(m => m?.Mark != null && StandardMaps.IsInternalLayer(m.Mark, InternalLayer.OnlineWeatherIcons));
+            using var service = new StandIn("api.openweathermap.org", answered ? Forecast : null);
+            await program.OnUi(async () =>
+            {
+                var (world, view) = await NewMapView();
+                try
+                {
+                    await view.AddMark(weather);
+                    var layer = Assert.IsType<WeatherIconsLayer>(world.Layer.FindLayer(weather));
+                    var tile = new LocationArea(49.5, 8.0, 48.5, 9.0) { Level = 9 };
+                    await PrepareTile(world, layer, tile);
+
+                    // One question a tile: the weather near its centre.
+                    var request = Assert.Single(service.Requests);
+                    Assert.StartsWith("https://api.openweathermap.org/data/2.5/forecast?lat=", request);
+                    Assert.Contains("&cnt=5&units=metric&mode=xml", request);
+                    var query = System.Web.HttpUtility.ParseQueryString(new Uri(request).Query);
+                    Assert.InRange(double.Parse(query["lat"], System.Globalization.CultureInfo.InvariantCulture), 48.83, 49.17);
+                    Assert.InRange(double.Parse(query["lon"], System.Globalization.CultureInfo.InvariantCulture), 8.33, 8.67);
+
+                    // The answer's place there, with its forecast and the forecast's icon;
+                    // without one, nothing.
+                    var shown = new List<IMarkEx>();
+                    layer.RenderObjectsWorld.OfType<MapmarksRendererWorld>().Single().CollectMarksAtPoint(LocationArea.World, shown);
+                    if (!answered)
+                    {
+                        Assert.Empty(shown);
+                        return;
+                    }
+                    var place = (Waypoint)Assert.Single(shown).Mark;
+                    Assert.Equal("Karlsruhe DE", place.Name);
+                    Assert.Equal("https://openweathermap.org/img/w/01d.png", place.Symbol);
+                    Assert.Contains("19/21°C, 1018hPa, 40%", place.Info);
+                    Assert.Equal(double.Parse(query["lat"], System.Globalization.CultureInfo.InvariantCulture), place.Lat, 5);
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task OnlinePoiMapAsksOverpassForItsPetrolStationsAndShowsThem()
+        {
+            using var overpass = new StandIn("lz4.overpass-api.de", @"<osm version=""0.6"">
+  <node id=""1"" lat=""49.01"" lon=""8.41""><tag k=""amenity"" v=""fuel"" /><tag k=""name"" v=""Tankstelle Süd"" /></node>
+</osm>");
+            await program.OnUi(async () =>
+            {
+                // The OSM POI map as the online maps database holds it, shown in the map as the
+                // explorer shows a map.
+                var db = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Pois);
+                var map = new MapEx((MapItem)db.FindFirstMark(OsmPoisOverpass.Map.Name, EnumsConsts.eDatatypes.Map), db);
+                var (world, view) = await NewMapView();
+                try
+                {
+                    await view.AddMark(map);
+                    var layer = Assert.IsType<OnlinePoisLayer>(world.Layer.FindLayer(map));
+                    Assert.Equal(new[] { "Petrol" }, map.VisiblePoiCategories.Select(c => c.Key));
+                    await PrepareTile(world, layer, new LocationArea(49.5, 8.0, 48.5, 9.0) { Level = 9 });
+
+                    // The petrol stations of the 10-degree square around the tile.
+                    var request = Assert.Single(overpass.Requests);
+                    Assert.Equal("https://lz4.overpass-api.de/api/interpreter?data=(way[amenity=fuel](40.00000,0.00000,50.00000,10.00000);node[amenity=fuel](40.00000,0.00000,50.00000,10.00000);relation[amenity=fuel](40.00000,0.00000,50.00000,10.00000););out center;", request);
+
+                    // The station the answer names, where the mouse finds it.
+                    var hits = new List<IMarkEx>();
+                    await layer.UpdateMarksAsync(new LocationArea(49.02, 8.40, 49.00, 8.42), hits);
+                    var station = (PoiMark)Assert.Single(hits).Mark;
+                    Assert.Equal("Tankstelle Süd", station.Name);
+                    Assert.Equal("amenity=fuel", station.Symbol);
+                    Assert.Equal(49.01, station.Lat, 5);
+                    Assert.Equal(8.41, station.Lon, 5);
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+    }
+}
