@@ -71,7 +71,8 @@ namespace ZensaLix.Usb
             remove { _onRawData -= value; }
         }
 
-        public Capabilities Capabilities { get; private set; }
+        // A receiver of online positions, which MyLocationManager asks the device list for.
+        public Capabilities Capabilities { get; private set; } = Capabilities.Online;
         public GpsDeviceLimits Limits { get; set; }
 
         public string Source { get; set; }
