@@ -84,7 +84,7 @@ namespace BelviVo.Planning
 				// control.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1)?.DrawInMap?.SetMagnetActive(active, this);
 		}
 
 		// ITourPlanner

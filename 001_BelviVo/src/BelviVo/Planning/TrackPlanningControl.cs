@@ -74,7 +74,7 @@ namespace BelviVo.Planning
 				// a new activation.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1)  as IMapControlQvx1)?.DrawInMap?.SetMagnetActive(active, this);
 		}
 
 		// ITourPlanner

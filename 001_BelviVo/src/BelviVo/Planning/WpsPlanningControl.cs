@@ -72,7 +72,7 @@ namespace BelviVo.Planning
 				// unlinks the planner.
 				MarkEx = null;
 			}
-			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap?.SetMagnetActive(active, this);
+			(QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(LanraVia.Maps.MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1)?.DrawInMap?.SetMagnetActive(active, this);
 		}
 		// ITourPlanner
 		public int      UniqueId    { get; private set; }
