@@ -255,7 +255,7 @@ namespace BelviVo.Gps
         {
             _pendingDest = dest;
             _locationManager.StartGpsCommand();
-            _dashboard.SetParameter(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest.Mark.Name);
+            _dashboard.SetParameter(DashElement.NaviInstructions, AppResources.NaviWaitingFix + "\r\n" + dest?.Mark.Name);
             UpdateNaviButton();
             ShowArrow(true);
         }
