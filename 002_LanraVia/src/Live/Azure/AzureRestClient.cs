@@ -18,8 +18,6 @@ namespace LanraVia.Live.Azure
     {
         const string ApiUrl = "https://YOUR_LOCATION_SHARING_HOST/api/locations";
 
-        static readonly HttpClient _client = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
-
         /// <summary>
         /// The result of the last call.
         /// </summary>
@@ -74,7 +72,7 @@ namespace LanraVia.Live.Azure
                 {
                     if (record != null)
                         request.Content = new StringContent(JsonConvert.SerializeObject(record), Encoding.UTF8, "application/json");
-                    using (var response = await _client.SendAsync(request))
+                    using (var response = await MyHttpClient.GetInstanceShortTimeout().SendAsync(request))
                     {
                         var body = await response.Content.ReadAsStringAsync();
                         result.Ok = response.IsSuccessStatusCode;
