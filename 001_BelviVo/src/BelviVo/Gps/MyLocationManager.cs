@@ -334,7 +334,8 @@ namespace BelviVo.Gps
         if (this.IsNavigating)
           this._naviManager.RecalcAutozoom();
         else
-          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) this.Dashboard.Parent.ViewDirection);
+          // With no map window (no OpenGL) the dashboard has no map, whose rotation is then north.
+          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) (this.Dashboard.Parent?.ViewDirection ?? 0f));
         // On a lost fix, only a repaint is done. With a fix, every map gets the position and
         // centring is checked.
         if (!this._hasLocation.Value)
