@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.Planning;
+using BelviVo.UI;
+using Eto.Forms;
+using LanraVia.Db;
+using LanraVia.Geo;
+using LanraVia.Gps;
+using LanraVia.Localization;
+using Microsoft.Win32.SafeHandles;
+using Tests.Start;
+using Xunit;
+using ZensaLix.Usb;
+
+namespace Tests.Jobs
+{
+    // My location, planning and social jobs in the started program. GPS positions come from the
+    // location simulator (offered once simulation is on) or from an NMEA receiver on a pseudo
+    // terminal; no map window opens here (no OpenGL), so nothing is centred or drawn; the online
+    // services are answered by the test's network.
+    [Collection("Program")]
+    public class LocationPlanningTests
+    {
+        readonly ProgramFixture program;
+
+        public LocationPlanningTests(ProgramFixture program) => this.program = program;
+
+        static global::BelviVo.Gps.MyLocationManager Location => QvxApp.MyLocationManager;
+
+        // Waits on the UI thread (its loop runs meanwhile) until the condition holds.
+        static async Task Until(Func<bool> condition, string what)
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException(what);
+                await Task.Delay(20);
+            }
+        }
+
+        static Window Window(string title) => Application.Instance.Windows.FirstOrDefault(w => w.Title == title && w.Visible);
+
+        static IEnumerable<Control> Controls(Control container) => ((Container)container).Children;
+
+        // GPS on with the location simulator as the receiver, which sends the position once.
+        static async Task SimulatedGpsAt(string position)
+        {
+            QvxApp.Settings.Gps.LocationSimulatorStart = position;
+            QvxApp.AccountManager.CreateSimulationAccounts();
+            await QvxApp.DeviceManager.Refresh();
+            Location.GpsOnlineCommand.Execute();
+            await Until(() => Window("Location Simulator") != null, "the location simulator opens");
+            Controls(Window("Location Simulator").Content).OfType<Button>().Single(b => b.Text == "RUN ONCE").PerformClick();
+            await Until(() => Location.HasLocation, "a position");
+        }
+
+        static async Task GpsOff()
+        {
+            Location.StopGpsCommand.Execute();
+            await Until(() => !Location.IsActive && Window("Location Simulator") == null, "GPS off");
+        }
+
+        [Fact]
+        public async Task GpsOnWithTheLocationSimulatorLogsMyLocationAndKeepsItWhenSwitchedOff()
+        {
+            await program.OnUi(async () =>
+            {
+                QvxApp.Settings.Gps.TracklogSaveInDb = true;
+                try
+                {
+                    await SimulatedGpsAt("49.5 8.25");
+
+                    Assert.True(Location.IsActive);
+                    Assert.Equal(49.5, Location.Location.Latitude, 6);
+                    Assert.Equal(8.25, Location.Location.Longitude, 6);
+                    // The position is logged in the track log database.
+                    var log = Location.TrackLog;
+                    Assert.Same(QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.TrackLogDb), log.Viewmodel);
+                    var point = Assert.Single(log.Viewmodel.GetTrackPoints(log.Viewmodel.GetTrack(log.Mark.Id)));
+                    Assert.Equal(49.5, point.Lat, 6);
+                    Assert.Equal(8.25, point.Lon, 6);
+
+                    await GpsOff();
+                    Assert.False(Location.HasLocation);
+                    Assert.Equal(49.5, QvxApp.Settings.Gps.LastLocLat, 6);
+                    Assert.Equal(8.25, QvxApp.Settings.Gps.LastLocLon, 6);
+                }
+                finally
+                {
+                    QvxApp.Settings.Gps.TracklogSaveInDb = false;
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        // A pseudo terminal: the program opens its end (Name) as a serial port, the test writes
+        // what the receiver sends into the other.
+        sealed class Pty : IDisposable
+        {
+            [DllImport("libc", SetLastError = true)] static extern int posix_openpt(int flags);
+            [DllImport("libc", SetLastError = true)] static extern int grantpt(int fd);
+            [DllImport("libc", SetLastError = true)] static extern int unlockpt(int fd);
+            [DllImport("libc", SetLastError = true)] static extern int ptsname_r(int fd, byte[] buf, IntPtr len);
+
+            readonly FileStream master;
+
+            public string Name { get; }
+
+            public Pty()
+            {
+                var fd = posix_openpt(2 | 0x100); // O_RDWR | O_NOCTTY
+                Assert.True(fd >= 0 && grantpt(fd) == 0 && unlockpt(fd) == 0, "no pseudo terminal");
+                var name = new byte[128];
+                Assert.Equal(0, ptsname_r(fd, name, (IntPtr)name.Length));
+                Name = Encoding.ASCII.GetString(name).TrimEnd('\0');
+                master = new FileStream(new SafeFileHandle((IntPtr)fd, true), FileAccess.ReadWrite, 1);
+            }
+
+            // Sends the sentences again and again, as a receiver does, until cancelled.
+            public async Task Send(string sentences, CancellationToken stop)
+            {
+                var bytes = Encoding.ASCII.GetBytes(sentences);
+                while (!stop.IsCancellationRequested)
+                {
+                    await Task.Run(() => { master.Write(bytes); master.Flush(); });
+                    await Task.Delay(100);
+                }
+            }
+
+            public void Dispose() => master.Dispose();
+        }
+
+        class SerialDevice : IDevice
+        {
+            public DeviceType Devicetype { get; set; } = DeviceType.Serial;
+            public object Source { get; set; }
+            public string Name { get; set; }
+        }
+
+        // The device list offers an NMEA receiver only to a licensed edition (the NMEA check is
+        // behind GpsOnline, and Linux names no port as a Mac's USB receiver): the test makes the
+        // receiver the list would make for the port, and switches it on as MyLocationManager does.
+        [Fact]
+        public async Task NmeaReceiverOnASerialPortAnswersTheProbeAndReportsItsFixes()
+        {
+            using var pty = new Pty();
+            using var stop = new CancellationTokenSource();
+            var sending = pty.Send(
+                "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47\r\n" +
+                "$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A\r\n", stop.Token);
+            var receiver = new NMEAReceiver(new SerialDevice { Source = pty.Name + ",9600", Name = pty.Name });
+            try
+            {
+                Assert.Equal(Capabilities.Online, await receiver.CheckCapabilities());
+                Assert.Equal($"NMEA device {pty.Name} active", receiver.Name);
+
+                var fix = new TaskCompletionSource<Coordinate>(TaskCreationOptions.RunContinuationsAsynchronously);
+                receiver.OnGpsLocationChanged += c => fix.TrySetResult(new Coordinate(c.Latitude, c.Longitude) { Speed = c.Speed });
+                receiver.GpsOnlineActive = true;
+                var position = await fix.Task.WaitAsync(TimeSpan.FromSeconds(20));
+
+                Assert.Equal(48.1173, position.Latitude, 4);
+                Assert.Equal(11.516667, position.Longitude, 5);
+                Assert.Equal(22.4 * 1.852, position.Speed, 3);
+            }
+            finally
+            {
+                receiver.GpsOnlineActive = false;
+                stop.Cancel();
+                await sending;
+            }
+        }
+    }
+}
