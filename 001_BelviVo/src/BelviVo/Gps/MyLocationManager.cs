@@ -658,7 +658,7 @@ namespace BelviVo.Gps
         {
             Action<Selection> action = (Action<Selection>) (s =>
             {
-                QvxApp.MapsManager.Active.ShowInMap(s, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                QvxApp.MapsManager.Active?.ShowInMap(s, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
                 if (QvxApp.Settings.Gps.MobNameMode != 1)
                     return;
                 ++QvxApp.Settings.Gps.MobNameNextNumber;
