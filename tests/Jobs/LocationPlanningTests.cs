@@ -48,19 +48,56 @@ namespace Tests.Jobs
             }
         }
 
+        // What the headless platform prints while it is in use: the windows and message boxes
+        // shown.
+        sealed class Shown : TextWriter
+        {
+            readonly TextWriter console = Console.Out;
+            readonly StringBuilder text = new StringBuilder();
+
+            public Shown() => Console.SetOut(this);
+
+            public override Encoding Encoding => console.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (text)
+                    text.Append(value);
+                console.Write(value);
+            }
+
+            public IEnumerable<string> MessageBoxes
+            {
+                get
+                {
+                    lock (text)
+                        return text.ToString().Split('\n').Where(l => l.StartsWith("[MessageBox] ")).ToList();
+                }
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Console.SetOut(console);
+                base.Dispose(disposing);
+            }
+        }
+
         static Window Window(string title) => Application.Instance.Windows.FirstOrDefault(w => w.Title == title && w.Visible);
 
         static IEnumerable<Control> Controls(Control container) => ((Container)container).Children;
 
-        // GPS on with the location simulator as the receiver, which sends the position once.
+        // GPS on with the location simulator as the receiver: the position typed as its start is
+        // sent once.
         static async Task SimulatedGpsAt(string position)
         {
-            QvxApp.Settings.Gps.LocationSimulatorStart = position;
+            QvxApp.Settings.Gps.LocationSimulatorStart = "";
             QvxApp.AccountManager.CreateSimulationAccounts();
             await QvxApp.DeviceManager.Refresh();
             Location.GpsOnlineCommand.Execute();
             await Until(() => Window("Location Simulator") != null, "the location simulator opens");
-            Controls(Window("Location Simulator").Content).OfType<Button>().Single(b => b.Text == "RUN ONCE").PerformClick();
+            var simulator = Controls(Window("Location Simulator").Content).ToList();
+            simulator.OfType<LabelTextbox>().Single(b => Controls(b).OfType<Label>().Any(l => l.Text == "Start:")).Text = position;
+            simulator.OfType<Button>().Single(b => b.Text == "RUN ONCE").PerformClick();
             await Until(() => Location.HasLocation, "a position");
         }
 
@@ -180,6 +217,48 @@ namespace Tests.Jobs
                 stop.Cancel();
                 await sending;
             }
+        }
+
+        // The save button of a mark's details (in a planning panel or an info window).
+        static Command SaveButton(Control details) =>
+            Controls(details).OfType<StatusButton>().Select(b => b.Command).OfType<StatusButtonEx>()
+                .Single(c => c.ToolTip.EndsWith(AppResources.AppBarSaveText));
+
+        [Fact]
+        public async Task ManOverboardStoresAWaypointAtMyLocation()
+        {
+            await program.OnUi(async () =>
+            {
+                var mine = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.TrackLogDb);
+                var before = mine.GetWaypoints().Count;
+                try
+                {
+                    await SimulatedGpsAt("50.25 7.5");
+                    var number = QvxApp.Settings.Gps.MobNameNextNumber;
+
+                    using var shown = new Shown();
+                    Location.MOBCommand.Execute();
+                    // The new waypoint opens in its details, to be saved as the user names it.
+                    var title = DbHelper.SaveAsNewString(new Selection(new WaypointEx(new Waypoint(), mine)));
+                    await Until(() => Window(title) != null, "the new waypoint's details");
+                    var details = Window(title);
+                    SaveButton(details.Content).Execute();
+                    await Until(() => mine.GetWaypoints().Count > before, "the waypoint stored");
+
+                    var mob = mine.GetWaypoints().Last();
+                    Assert.Equal(50.25, mob.Lat, 6);
+                    Assert.Equal(7.5, mob.Lon, 6);
+                    Assert.Equal(AppResources.MyLocation, mine.GetCategorie(mob.IdCat).Name);
+                    // Nothing went wrong after the save (no map window to show it in here).
+                    Assert.Empty(shown.MessageBoxes);
+                    details.Close();
+                }
+                finally
+                {
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
         }
     }
 }
