@@ -86,19 +86,30 @@ namespace Tests.Jobs
 
         static IEnumerable<Control> Controls(Control container) => ((Container)container).Children;
 
-        // GPS on with the location simulator as the receiver: the position typed as its start is
-        // sent once.
-        static async Task SimulatedGpsAt(string position)
+        // The device list offers the location simulator as a receiver.
+        static async Task SimulatorOffered()
         {
             QvxApp.Settings.Gps.LocationSimulatorStart = "";
             QvxApp.AccountManager.CreateSimulationAccounts();
             await QvxApp.DeviceManager.Refresh();
-            Location.GpsOnlineCommand.Execute();
+        }
+
+        // The open location simulator sends the position typed as its start, once.
+        static async Task SimulatorSends(string position)
+        {
             await Until(() => Window("Location Simulator") != null, "the location simulator opens");
             var simulator = Controls(Window("Location Simulator").Content).ToList();
             simulator.OfType<LabelTextbox>().Single(b => Controls(b).OfType<Label>().Any(l => l.Text == "Start:")).Text = position;
             simulator.OfType<Button>().Single(b => b.Text == "RUN ONCE").PerformClick();
             await Until(() => Location.HasLocation, "a position");
+        }
+
+        // GPS on with the location simulator as the receiver, at the position given.
+        static async Task SimulatedGpsAt(string position)
+        {
+            await SimulatorOffered();
+            Location.GpsOnlineCommand.Execute();
+            await SimulatorSends(position);
         }
 
         static async Task GpsOff()
@@ -255,6 +266,75 @@ namespace Tests.Jobs
                 }
                 finally
                 {
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task CentreOnLocationSaysSoWhenGpsIsOff()
+        {
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    using (var shown = new Shown())
+                    {
+                        Location.CenterLocatonCommand.Execute();
+                        Assert.Contains(shown.MessageBoxes, m => m.Contains(AppResources.GpsNotFound));
+                    }
+                    await SimulatedGpsAt("49 8");
+                    using (var shown = new Shown())
+                    {
+                        // With a position there is nothing to say (and no map window to centre).
+                        Location.CenterLocatonCommand.Execute();
+                        Assert.Empty(shown.MessageBoxes);
+                    }
+                }
+                finally
+                {
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        // Navigation itself runs in the map window, which needs OpenGL: the test goes up to the
+        // navigation route that is offered from my location to the destination.
+        [Fact]
+        public async Task StartNavigationSwitchesGpsOnAndOffersTheRouteToTheSelectedWaypoint()
+        {
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    await SimulatorOffered();
+                    Location.StartNaviCommand.Execute();
+                    await SimulatorSends("49 8");
+                    Assert.True(Location.IsActive);
+
+                    var hut = new WaypointEx(new Waypoint { Name = "Hut", Lat = 49.01, Lon = 8.02 }, null);
+                    DefaultTables.AssignDefaultViewmodelAndCat(hut);
+                    await hut.Save(true);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(hut), null, SelectionCreator.GridView);
+                    string title = null, name = null, hint = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                    {
+                        title = d.Title;
+                        name = Controls(d.Content).OfType<TextBox>().First().Text;
+                        hint = Controls(d.Content).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(string.Format(AppResources.NaviStartHint, "")) ?? false);
+                    });
+                    Location.GotoSelectionCommand.Execute();
+                    await Until(() => title != null, "the navigation route");
+
+                    Assert.Equal(AppResources.Properties + "\t" + DbHelper.DatatypeToString(EnumsConsts.eDatatypes.Route), title);
+                    Assert.Equal("(181598)Hut", name);
+                    Assert.NotNull(hint);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
                     if (Location.IsActive)
                         await GpsOff();
                 }
