@@ -340,5 +340,172 @@ namespace Tests.Jobs
                 }
             });
         }
+
+        // The test's network: records each request and answers it as told.
+        sealed class Answering : HttpMessageHandler
+        {
+            readonly List<(HttpMethod Method, string Url, string Body)> requests = new List<(HttpMethod, string, string)>();
+
+            public Func<HttpRequestMessage, HttpResponseMessage> Answer { get; set; } =
+                r => new HttpResponseMessage(HttpStatusCode.Forbidden) { Content = new StringContent("refused") };
+
+            public List<(HttpMethod Method, string Url, string Body)> Requests
+            {
+                get
+                {
+                    lock (requests)
+                        return requests.ToList();
+                }
+            }
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                var body = request.Content == null ? null : await request.Content.ReadAsStringAsync(cancellationToken);
+                lock (requests)
+                    requests.Add((request.Method, request.RequestUri.ToString(), body));
+                var answer = Answer(request);
+                answer.RequestMessage = request;
+                return answer;
+            }
+        }
+
+        // Switches a planning mode on from its menu item and gives its planner once it has its
+        // new mark.
+        static async Task<T> Planning<T>(CheckCommand command, Func<T> planner) where T : ITourPlanner
+        {
+            command.Checked = true;
+            await Until(() => planner().MarkEx != null, "the planner's new mark");
+            return planner();
+        }
+
+        static async Task EndPlanning<T>(CheckCommand command, T planner) where T : ITourPlanner
+        {
+            command.Checked = false;
+            await Until(() => planner.MarkEx == null, "the planner closed");
+        }
+
+        [Fact]
+        public async Task PlanNewRouteStoresTheRouteAndCalculatesItsLegsOffroadWithoutALicence()
+        {
+            var network = new Answering();
+            program.Network = network;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                    var route = (RouteEx)planner.MarkEx;
+                    var stored = route.Viewmodel.GetRoute(route.Mark.Id);
+                    Assert.Equal(AppResources.TextNewRoute, stored.Name);
+
+                    var a = new RouteWaypoint { Name = "A", Lat = 49.0, Lon = 8.0 };
+                    var b = new RouteWaypoint { Name = "B", Lat = 49.0, Lon = 8.1 };
+                    await planner.AddPoint(a, null, null);
+                    await planner.AddPoint(b, null, null);
+                    route = (RouteEx)planner.MarkEx;
+
+                    // No licence covers the route's profile, so the legs are calculated offroad,
+                    // straight from station to station, and nothing goes online.
+                    Assert.True(route.Navi.Status.ResultOk);
+                    Assert.Equal(new[] { "A", "B" }, RouteEx.JustStations(route.RWPs).Select(r => r.Name));
+                    Assert.Equal(Calculations.CalcDistanceMeter(a.Coordinate, b.Coordinate), route.LengthMeter, 3);
+                    Assert.Empty(network.Requests);
+
+                    // Once a licence allowed it, the route's router, online, is asked for the
+                    // legs; the refusal is what the route reports.
+                    var online = await route.CalculateAsync(null, false);
+                    Assert.False(online.ResultOk);
+                    var request = Assert.Single(network.Requests);
+                    Assert.StartsWith("https://graphhopper.com/api/1/route?point=49.00000,8.00000&point=49.00000,8.10000", request.Url);
+                    Assert.Contains("403", online.ResultSummary);
+
+                    await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+                    Assert.NotNull(route.Viewmodel.GetRoute(route.Mark.Id));
+                });
+            }
+            finally
+            {
+                program.Network = new LicenceServer.LicenceServerHandler();
+            }
+        }
+
+        // A round trip is made by the online router alone: without a licence the panel's Create
+        // calculates offroad, which knows no round trip, so the start stays a plain station.
+        [Fact]
+        public async Task PlanRoundTripKeepsOneStartAndWithoutALicenceMakesNoRoundTrip()
+        {
+            var network = new Answering();
+            program.Network = network;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    // The round trip router, as the user last chose it.
+                    QvxApp.Settings.Navi.RoundtripProfileFlags = (int)(global::LanraVia.Navi.Profiles.OptionFlags.EngineGraphhopper | global::LanraVia.Navi.Profiles.OptionFlags.VehicleCar);
+                    var planner = await Planning(TourPlanning.PlanNewRoundTripCommand, () => RouteRoundtripControl.Instance);
+                    var route = (RouteEx)planner.MarkEx;
+                    Assert.Equal(AppResources.TextNewRoundtrip, route.Viewmodel.GetRoute(route.Mark.Id).Name);
+
+                    await planner.AddPoint(new RouteWaypoint { Name = "S", Lat = 49.0, Lon = 8.0 }, null, null);
+                    await planner.AddPoint(new RouteWaypoint { Name = "T", Lat = 49.1, Lon = 8.1 }, null, null);
+                    route = (RouteEx)planner.MarkEx;
+                    Assert.Equal("T", Assert.Single(route.RWPs).Name);
+
+                    // The panel's round trip of 100 km (its default), in no given direction.
+                    var panel = Controls((Control)planner).OfType<LazyTabControl>().Single();
+                    panel.SelectTab(typeof(global::BelviVo.UI.Xplorer.RouteControl));
+                    Controls(panel).OfType<CheckBox>().Single(c => c.Text == AppResources.TextDirectionCardinal).Checked = false;
+                    Controls(panel).OfType<Button>().Single(b => b.Text == AppResources.TextCreate).PerformClick();
+                    await Until(() => route.Navi.Status.ResultOk && !route.RWPs[0].IsStartpointRoundtrip, "the calculation");
+
+                    var start = Assert.Single(route.RWPs);
+                    Assert.False(start.IsStartpointRoundtrip);
+                    Assert.Equal(0, route.LengthMeter);
+                    Assert.Empty(network.Requests);
+                    await EndPlanning(TourPlanning.PlanNewRoundTripCommand, planner);
+                });
+            }
+            finally
+            {
+                program.Network = new LicenceServer.LicenceServerHandler();
+            }
+        }
+
+        [Fact]
+        public async Task PlanNewTrackCollectsItsPoints()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewTrackCommand, () => TrackPlanningControl.Instance);
+                var track = (TrackEx)planner.MarkEx;
+                Assert.Equal(AppResources.TextNewTrack, track.Viewmodel.GetTrack(track.Mark.Id).Name);
+
+                await planner.AddPoint(new Trackpoint { Lat = 49.0, Lon = 8.0 }, null, null);
+                await planner.AddPoint(new Trackpoint { Lat = 49.01, Lon = 8.01 }, null, null);
+
+                Assert.Equal(new[] { 49.0, 49.01 }, ((TrackEx)planner.MarkEx).Track.GetList().Select(p => p.Lat));
+                await EndPlanning(TourPlanning.PlanNewTrackCommand, planner);
+                // A track with points stays.
+                Assert.NotNull(track.Viewmodel.GetTrack(track.Mark.Id));
+            });
+        }
+
+        [Fact]
+        public async Task PlanNewWaypointsShowsEachNewWaypointToBeSaved()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewWpsCommand, () => WpsPlanningControl.Instance);
+                var database = planner.MarkEx.Viewmodel;
+
+                await planner.AddPoint(new Waypoint { Name = "Spring", Lat = 49.0, Lon = 8.0 }, null, null);
+
+                var shown = (WaypointEx)planner.MarkEx;
+                Assert.Equal("Spring", shown.Mark.Name);
+                Assert.Same(database, shown.Viewmodel);
+                Assert.Contains(Controls((Control)planner).OfType<TextBox>(), t => t.Text == "Spring");
+                await EndPlanning(TourPlanning.PlanNewWpsCommand, planner);
+            });
+        }
     }
 }
