@@ -196,6 +196,18 @@ namespace Tests.Jobs
             public string Name { get; set; }
         }
 
+        // The device list keeps one receiver per serial port, whatever baud rate it is given.
+        [Theory]
+        [InlineData("/dev/ttyUSB0,9600", "/dev/ttyUSB0", false)]
+        [InlineData("/dev/ttyUSB0", "/dev/ttyUSB0,4800,100", false)]
+        [InlineData("/dev/ttyUSB1,9600", "/dev/ttyUSB0,9600", true)]
+        public void OneNmeaReceiverAPort(string taken, string offered, bool added)
+        {
+            var listed = new List<IGpsDataProvider> { new NMEAReceiver(new SerialDevice { Name = taken }) };
+
+            Assert.Equal(added, NMEAReceiver.CheckNoDoubleCom(listed, new NMEAReceiver(new SerialDevice { Name = offered })));
+        }
+
         // The device list offers an NMEA receiver only to a licensed edition (the NMEA check is
         // behind GpsOnline, and Linux names no port as a Mac's USB receiver): the test makes the
         // receiver the list would make for the port, and switches it on as MyLocationManager does.
@@ -506,6 +518,182 @@ namespace Tests.Jobs
                 Assert.Contains(Controls((Control)planner).OfType<TextBox>(), t => t.Text == "Spring");
                 await EndPlanning(TourPlanning.PlanNewWpsCommand, planner);
             });
+        }
+
+        [Fact]
+        public async Task PlanNewDrawingStoresANewDrawing()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewDrawingCommand, () => DrawingPlanningControl.Instance);
+                var drawing = planner.MarkEx;
+
+                var stored = drawing.Viewmodel.GetMark(drawing.Mark.Id, EnumsConsts.eDatatypes.Drawing);
+                Assert.StartsWith(AppResources.TextNewDrawing, stored.Name);
+                await EndPlanning(TourPlanning.PlanNewDrawingCommand, planner);
+            });
+        }
+
+        // The tours are searched around the map window's place, which needs OpenGL: the test goes
+        // up to the panel with the tour search.
+        [Fact]
+        public async Task DownloadToursOpensTheTourSearchInThePlanningPanel()
+        {
+            await program.OnUi(async () =>
+            {
+                var left = QvxApp.MainWindow.Children.OfType<FourSplitterLayout>().Single().GetPanelFromPosition(MainWindowLayoutPosition.Left);
+                TourPlanning.DownloadToursCommand.Checked = true;
+                await Until(() => left.Visible && left.Content == DownloadToursControl.Instance, "the tours panel");
+
+                Assert.Single(Controls(DownloadToursControl.Instance).OfType<global::BelviVo.Search.MultiSearchControl>());
+                TourPlanning.DownloadToursCommand.Checked = false;
+                await Until(() => !left.Visible, "the panel closed");
+            });
+        }
+
+        [Fact]
+        public async Task DownloadPackagesReportsThatThePackageServerRefuses()
+        {
+            var network = new Answering();
+            program.Network = network;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    string status = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                        status = string.Join("|", Controls(Controls(d.Content).OfType<ReportProgressControl>().Single()).OfType<Label>().Select(l => l.Text)));
+                    await global::BelviVo.Packages.DownloadControl.Show();
+                    await Until(() => status != null, "the package dialog");
+
+                    Assert.Contains("403", status);
+                    Assert.Contains(network.Requests, r => r.Method == HttpMethod.Get && r.Url.EndsWith(".xml"));
+                });
+            }
+            finally
+            {
+                Eto.Mac.Forms.UserAnswers.Clear();
+                program.Network = new LicenceServer.LicenceServerHandler();
+            }
+        }
+
+        // The share dialog's settings are bound by hidden names (placeholders here), so it cannot
+        // open: sharing is switched on in the settings it edits, and each GPS fix is sent.
+        [Fact]
+        public async Task ShareMyLocationSendsEachFixAndKeepsTheRecordTheServiceGives()
+        {
+            var network = new Answering
+            {
+                Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"Id\":\"rec-7\"}") }
+            };
+            program.Network = network;
+            var live = QvxApp.Settings.Live;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    live.ShareMyUID = "";
+                    live.ShareMyID = "me";
+                    live.SharedKeys = "friends,family";
+                    live.ShareIntervallSeconds = 60;
+                    live.ShareMyLocation = true;
+                    await SimulatedGpsAt("49.5 8.25");
+                    await Until(() => live.ShareMyUID == "rec-7", "the record");
+
+                    var sent = Assert.Single(network.Requests);
+                    Assert.Equal(HttpMethod.Post, sent.Method);
+                    Assert.Equal("https://your_location_sharing_host/api/locations", sent.Url);
+                    Assert.Contains("\"Location\":\"49.50000,8.25000,", sent.Body);
+                    Assert.Contains("\"Name\":\"me\"", sent.Body);
+                    Assert.Contains("\"SharedWith\":\"friends,family\"", sent.Body);
+                });
+            }
+            finally
+            {
+                live.ShareMyLocation = false;
+                QvxApp.LiveManager.StopLocationSharing();
+                await program.OnUi(async () =>
+                {
+                    if (Location.IsActive)
+                        await GpsOff();
+                });
+                program.Network = new LicenceServer.LicenceServerHandler();
+            }
+        }
+
+        // A refused post keeps the position for the next try and the record as it was.
+        [Fact]
+        public async Task SharingRefusedByTheServiceSaysSo()
+        {
+            var network = new Answering();
+            program.Network = network;
+            var live = QvxApp.Settings.Live;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    live.ShareMyUID = "rec-1";
+                    var said = new List<(string, global::LanraVia.eReportStatus)>();
+                    var settings = live.Copy();
+                    settings.ShareMyID = "me";
+                    settings.SharedKeys = "friends";
+
+                    var ok = await QvxApp.LiveManager.ShareLocation(new Coordinate(49, 8), settings, (m, st, p) => { said.Add((m, st)); return true; });
+
+                    Assert.False(ok);
+                    Assert.Equal("rec-1", live.ShareMyUID);
+                    Assert.Equal(HttpMethod.Put, Assert.Single(network.Requests).Method);
+                    Assert.Contains(said, m => m.Item2 == global::LanraVia.eReportStatus.Error && m.Item1.Contains(AppResources.TextShareFailed));
+                });
+            }
+            finally
+            {
+                live.ShareMyUID = "";
+                program.Network = new LicenceServer.LicenceServerHandler();
+            }
+        }
+
+        [Fact]
+        public async Task SharedLocationsListsTheLocationsSharedUnderAKey()
+        {
+            var network = new Answering
+            {
+                Answer = r => new HttpResponseMessage(HttpStatusCode.OK)
+                {
+                    Content = new StringContent("[{\"Id\":\"rec-9\",\"Name\":\"friend\",\"Location\":\"50.1,9.2,100\",\"Message\":\"on the way\"}]")
+                }
+            };
+            program.Network = network;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    GridView list = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                    {
+                        var shared = Controls(d.Content).ToList();
+                        list = shared.OfType<GridView>().Single();
+                        shared.OfType<LabelTextbox>().Single().Text = "friends";
+                        shared.OfType<Button>().Single(b => b.Enabled && b.Text == global::BelviVo.Live.komzAofpoCmat.em0CIAOWLC).PerformClick();
+                    });
+                    QvxApp.LiveManager.SharedDialogCommand.Execute();
+                    await Until(() => list?.DataStore?.Any() ?? false, "the shared locations");
+
+                    Assert.Equal("https://your_location_sharing_host/api/locations?keys=friends", Assert.Single(network.Requests).Url);
+                    var friend = ((global::BelviVo.Search.SearchTreeGridItem)list.DataStore.Single()).MarkEx;
+                    Assert.Equal("friend", friend.Mark.Name);
+                    Assert.Equal(50.1, ((Waypoint)friend.Mark).Lat, 6);
+                    Assert.Equal(9.2, ((Waypoint)friend.Mark).Lon, 6);
+                    Assert.Equal("on the way", ((Waypoint)friend.Mark).Info);
+                    // Offered for the shared locations' table of the shared database.
+                    Assert.Same(QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Shared), friend.Viewmodel);
+                });
+            }
+            finally
+            {
+                Eto.Mac.Forms.UserAnswers.Clear();
+                program.Network = new LicenceServer.LicenceServerHandler();
+            }
         }
     }
 }
