@@ -24,6 +24,10 @@ namespace Tests.Start
 
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
 
+        // Another host that a test stands in for (one the program's code names, such as a
+        // placeholder host), by host name: it answers the whole request; that host is not reached.
+        public readonly ConcurrentDictionary<string, Func<HttpRequestMessage, HttpResponseMessage>> Hosts = new ConcurrentDictionary<string, Func<HttpRequestMessage, HttpResponseMessage>>();
+
         TestServer() : base(new LicenceServerHandler())
         {
         }
@@ -34,7 +38,11 @@ namespace Tests.Start
         protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             if (request.RequestUri.Host != Address.Host)
+            {
+                if (Hosts.TryGetValue(request.RequestUri.Host, out var host))
+                    return Task.FromResult(host(request));
                 throw new HttpRequestException("No network here: " + request.RequestUri.Host);
+            }
             var path = request.RequestUri.AbsolutePath.TrimStart('/');
             Requests.Enqueue(request.Method + " " + path);
             if (Files.TryGetValue(path, out var answer))
