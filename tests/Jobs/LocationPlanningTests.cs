@@ -353,10 +353,18 @@ namespace Tests.Jobs
             });
         }
 
-        // The test's network: records each request and answers it as told.
-        sealed class Answering : HttpMessageHandler
+        // A host the program names, stood in for by the tests' server: it records each request
+        // and answers it as told (refuses it, unless told otherwise).
+        sealed class StandIn : IDisposable
         {
+            readonly string host;
             readonly List<(HttpMethod Method, string Url, string Body)> requests = new List<(HttpMethod, string, string)>();
+
+            public StandIn(string host)
+            {
+                this.host = host;
+                TestServer.Instance.Hosts[host] = Receive;
+            }
 
             public Func<HttpRequestMessage, HttpResponseMessage> Answer { get; set; } =
                 r => new HttpResponseMessage(HttpStatusCode.Forbidden) { Content = new StringContent("refused") };
@@ -370,15 +378,16 @@ namespace Tests.Jobs
                 }
             }
 
-            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            HttpResponseMessage Receive(HttpRequestMessage request)
             {
-                var body = request.Content == null ? null : await request.Content.ReadAsStringAsync(cancellationToken);
                 lock (requests)
-                    requests.Add((request.Method, request.RequestUri.ToString(), body));
+                    requests.Add((request.Method, request.RequestUri.ToString(), request.Content?.ReadAsStringAsync().Result));
                 var answer = Answer(request);
                 answer.RequestMessage = request;
                 return answer;
             }
+
+            public void Dispose() => TestServer.Instance.Hosts.TryRemove(host, out _);
         }
 
         // Switches a planning mode on from its menu item and gives its planner once it has its
@@ -399,46 +408,38 @@ namespace Tests.Jobs
         [Fact]
         public async Task PlanNewRouteStoresTheRouteAndCalculatesItsLegsOffroadWithoutALicence()
         {
-            var network = new Answering();
-            program.Network = network;
-            try
+            using var network = new StandIn("graphhopper.com");
+            await program.OnUi(async () =>
             {
-                await program.OnUi(async () =>
-                {
-                    var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
-                    var route = (RouteEx)planner.MarkEx;
-                    var stored = route.Viewmodel.GetRoute(route.Mark.Id);
-                    Assert.Equal(AppResources.TextNewRoute, stored.Name);
+                var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                var route = (RouteEx)planner.MarkEx;
+                var stored = route.Viewmodel.GetRoute(route.Mark.Id);
+                Assert.Equal(AppResources.TextNewRoute, stored.Name);
 
-                    var a = new RouteWaypoint { Name = "A", Lat = 49.0, Lon = 8.0 };
-                    var b = new RouteWaypoint { Name = "B", Lat = 49.0, Lon = 8.1 };
-                    await planner.AddPoint(a, null, null);
-                    await planner.AddPoint(b, null, null);
-                    route = (RouteEx)planner.MarkEx;
+                var a = new RouteWaypoint { Name = "A", Lat = 49.0, Lon = 8.0 };
+                var b = new RouteWaypoint { Name = "B", Lat = 49.0, Lon = 8.1 };
+                await planner.AddPoint(a, null, null);
+                await planner.AddPoint(b, null, null);
+                route = (RouteEx)planner.MarkEx;
 
-                    // No licence covers the route's profile, so the legs are calculated offroad,
-                    // straight from station to station, and nothing goes online.
-                    Assert.True(route.Navi.Status.ResultOk);
-                    Assert.Equal(new[] { "A", "B" }, RouteEx.JustStations(route.RWPs).Select(r => r.Name));
-                    Assert.Equal(Calculations.CalcDistanceMeter(a.Coordinate, b.Coordinate), route.LengthMeter, 3);
-                    Assert.Empty(network.Requests);
+                // No licence covers the route's profile, so the legs are calculated offroad,
+                // straight from station to station, and nothing goes online.
+                Assert.True(route.Navi.Status.ResultOk);
+                Assert.Equal(new[] { "A", "B" }, RouteEx.JustStations(route.RWPs).Select(r => r.Name));
+                Assert.Equal(Calculations.CalcDistanceMeter(a.Coordinate, b.Coordinate), route.LengthMeter, 3);
+                Assert.Empty(network.Requests);
 
-                    // Once a licence allowed it, the route's router, online, is asked for the
-                    // legs; the refusal is what the route reports.
-                    var online = await route.CalculateAsync(null, false);
-                    Assert.False(online.ResultOk);
-                    var request = Assert.Single(network.Requests);
-                    Assert.StartsWith("https://graphhopper.com/api/1/route?point=49.00000,8.00000&point=49.00000,8.10000", request.Url);
-                    Assert.Contains("403", online.ResultSummary);
+                // Once a licence allowed it, the route's router, online, is asked for the
+                // legs; the refusal is what the route reports.
+                var online = await route.CalculateAsync(null, false);
+                Assert.False(online.ResultOk);
+                var request = Assert.Single(network.Requests);
+                Assert.StartsWith("https://graphhopper.com/api/1/route?point=49.00000,8.00000&point=49.00000,8.10000", request.Url);
+                Assert.Contains("403", online.ResultSummary);
 
-                    await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
-                    Assert.NotNull(route.Viewmodel.GetRoute(route.Mark.Id));
-                });
-            }
-            finally
-            {
-                program.Network = new LicenceServer.LicenceServerHandler();
-            }
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+                Assert.NotNull(route.Viewmodel.GetRoute(route.Mark.Id));
+            });
         }
 
         // A round trip is made by the online router alone: without a licence the panel's Create
@@ -446,41 +447,33 @@ namespace Tests.Jobs
         [Fact]
         public async Task PlanRoundTripKeepsOneStartAndWithoutALicenceMakesNoRoundTrip()
         {
-            var network = new Answering();
-            program.Network = network;
-            try
+            using var network = new StandIn("graphhopper.com");
+            await program.OnUi(async () =>
             {
-                await program.OnUi(async () =>
-                {
-                    // The round trip router, as the user last chose it.
-                    QvxApp.Settings.Navi.RoundtripProfileFlags = (int)(global::LanraVia.Navi.Profiles.OptionFlags.EngineGraphhopper | global::LanraVia.Navi.Profiles.OptionFlags.VehicleCar);
-                    var planner = await Planning(TourPlanning.PlanNewRoundTripCommand, () => RouteRoundtripControl.Instance);
-                    var route = (RouteEx)planner.MarkEx;
-                    Assert.Equal(AppResources.TextNewRoundtrip, route.Viewmodel.GetRoute(route.Mark.Id).Name);
+                // The round trip router, as the user last chose it.
+                QvxApp.Settings.Navi.RoundtripProfileFlags = (int)(global::LanraVia.Navi.Profiles.OptionFlags.EngineGraphhopper | global::LanraVia.Navi.Profiles.OptionFlags.VehicleCar);
+                var planner = await Planning(TourPlanning.PlanNewRoundTripCommand, () => RouteRoundtripControl.Instance);
+                var route = (RouteEx)planner.MarkEx;
+                Assert.Equal(AppResources.TextNewRoundtrip, route.Viewmodel.GetRoute(route.Mark.Id).Name);
 
-                    await planner.AddPoint(new RouteWaypoint { Name = "S", Lat = 49.0, Lon = 8.0 }, null, null);
-                    await planner.AddPoint(new RouteWaypoint { Name = "T", Lat = 49.1, Lon = 8.1 }, null, null);
-                    route = (RouteEx)planner.MarkEx;
-                    Assert.Equal("T", Assert.Single(route.RWPs).Name);
+                await planner.AddPoint(new RouteWaypoint { Name = "S", Lat = 49.0, Lon = 8.0 }, null, null);
+                await planner.AddPoint(new RouteWaypoint { Name = "T", Lat = 49.1, Lon = 8.1 }, null, null);
+                route = (RouteEx)planner.MarkEx;
+                Assert.Equal("T", Assert.Single(route.RWPs).Name);
 
-                    // The panel's round trip of 100 km (its default), in no given direction.
-                    var panel = Controls((Control)planner).OfType<LazyTabControl>().Single();
-                    panel.SelectTab(typeof(global::BelviVo.UI.Xplorer.RouteControl));
-                    Controls(panel).OfType<CheckBox>().Single(c => c.Text == AppResources.TextDirectionCardinal).Checked = false;
-                    Controls(panel).OfType<Button>().Single(b => b.Text == AppResources.TextCreate).PerformClick();
-                    await Until(() => route.Navi.Status.ResultOk && !route.RWPs[0].IsStartpointRoundtrip, "the calculation");
+                // The panel's round trip of 100 km (its default), in no given direction.
+                var panel = Controls((Control)planner).OfType<LazyTabControl>().Single();
+                panel.SelectTab(typeof(global::BelviVo.UI.Xplorer.RouteControl));
+                Controls(panel).OfType<CheckBox>().Single(c => c.Text == AppResources.TextDirectionCardinal).Checked = false;
+                Controls(panel).OfType<Button>().Single(b => b.Text == AppResources.TextCreate).PerformClick();
+                await Until(() => route.Navi.Status.ResultOk && !route.RWPs[0].IsStartpointRoundtrip, "the calculation");
 
-                    var start = Assert.Single(route.RWPs);
-                    Assert.False(start.IsStartpointRoundtrip);
-                    Assert.Equal(0, route.LengthMeter);
-                    Assert.Empty(network.Requests);
-                    await EndPlanning(TourPlanning.PlanNewRoundTripCommand, planner);
-                });
-            }
-            finally
-            {
-                program.Network = new LicenceServer.LicenceServerHandler();
-            }
+                var start = Assert.Single(route.RWPs);
+                Assert.False(start.IsStartpointRoundtrip);
+                Assert.Equal(0, route.LengthMeter);
+                Assert.Empty(network.Requests);
+                await EndPlanning(TourPlanning.PlanNewRoundTripCommand, planner);
+            });
         }
 
         [Fact]
@@ -554,8 +547,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task DownloadPackagesReportsThatThePackageServerRefuses()
         {
-            var network = new Answering();
-            program.Network = network;
+            using var network = new StandIn("server.example");
             try
             {
                 await program.OnUi(async () =>
@@ -573,20 +565,21 @@ namespace Tests.Jobs
             finally
             {
                 Eto.Mac.Forms.UserAnswers.Clear();
-                program.Network = new LicenceServer.LicenceServerHandler();
             }
         }
+
+        // The location sharing service's host: a placeholder, which the tests' server stands in for.
+        const string LocationService = "your_location_sharing_host";
 
         // The share dialog's settings are bound by hidden names (placeholders here), so it cannot
         // open: sharing is switched on in the settings it edits, and each GPS fix is sent.
         [Fact]
         public async Task ShareMyLocationSendsEachFixAndKeepsTheRecordTheServiceGives()
         {
-            var network = new Answering
+            using var network = new StandIn(LocationService)
             {
                 Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"Id\":\"rec-7\"}") }
             };
-            program.Network = network;
             var live = QvxApp.Settings.Live;
             try
             {
@@ -617,7 +610,6 @@ namespace Tests.Jobs
                     if (Location.IsActive)
                         await GpsOff();
                 });
-                program.Network = new LicenceServer.LicenceServerHandler();
             }
         }
 
@@ -625,8 +617,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task SharingRefusedByTheServiceSaysSo()
         {
-            var network = new Answering();
-            program.Network = network;
+            using var network = new StandIn(LocationService);
             var live = QvxApp.Settings.Live;
             try
             {
@@ -649,21 +640,19 @@ namespace Tests.Jobs
             finally
             {
                 live.ShareMyUID = "";
-                program.Network = new LicenceServer.LicenceServerHandler();
             }
         }
 
         [Fact]
         public async Task SharedLocationsListsTheLocationsSharedUnderAKey()
         {
-            var network = new Answering
+            using var network = new StandIn(LocationService)
             {
                 Answer = r => new HttpResponseMessage(HttpStatusCode.OK)
                 {
                     Content = new StringContent("[{\"Id\":\"rec-9\",\"Name\":\"friend\",\"Location\":\"50.1,9.2,100\",\"Message\":\"on the way\"}]")
                 }
             };
-            program.Network = network;
             try
             {
                 await program.OnUi(async () =>
@@ -692,7 +681,6 @@ namespace Tests.Jobs
             finally
             {
                 Eto.Mac.Forms.UserAnswers.Clear();
-                program.Network = new LicenceServer.LicenceServerHandler();
             }
         }
     }

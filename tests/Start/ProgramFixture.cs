@@ -1,13 +1,10 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using BelviVo;
 using Eto.Forms;
-using LanraVia;
-using LicenceServer;
 using Xunit;
 
 namespace Tests.Start
@@ -26,17 +23,9 @@ namespace Tests.Start
 
         public string Home { get; } = Directory.CreateTempSubdirectory("belvivo-home-").FullName;
 
-        /// <summary>
-        /// Answers every request the program sends (through MyHttpClient), so none leaves the
-        /// machine: the licence server's stand-in, which refuses it, unless a test answers in its
-        /// place (and puts it back).
-        /// </summary>
-        public HttpMessageHandler Network { get; set; } = new LicenceServerHandler();
-
         public async Task InitializeAsync()
         {
             Environment.SetEnvironmentVariable("BELVIVO_HOME", Home);
-            MyHttpClient.InitNative(_ => new HttpClient(new ToNetwork(this)));
             Console.SetIn(stdin);
             ui = new Thread(() =>
             {
@@ -113,17 +102,6 @@ namespace Tests.Start
                     Directory.Delete(Home, true);
             }
         }
-    }
-
-    // The program's HTTP handler: hands each request on to the fixture's Network.
-    class ToNetwork : HttpMessageHandler
-    {
-        readonly ProgramFixture program;
-
-        public ToNetwork(ProgramFixture program) => this.program = program;
-
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-            => new HttpMessageInvoker(program.Network, false).SendAsync(request, cancellationToken);
     }
 
     // Standard input that stays open until the test ends it.
