@@ -26,7 +26,7 @@ namespace Tests.Jobs
     // My location, planning and social jobs in the started program. GPS positions come from the
     // location simulator (offered once simulation is on) or from an NMEA receiver on a pseudo
     // terminal; no map window opens here (no OpenGL), so nothing is centred or drawn; the online
-    // services are answered by the test's network.
+    // services are answered by the tests' server, standing in for their hosts.
     [Collection("Program")]
     public class LocationPlanningTests
     {
