@@ -25,7 +25,7 @@ namespace Eto.Mac.Forms
 			{ "Opacity", 1.0 }, { "SelectedIndex", -1 }, { "MaxValue", 100 }, { "Increment", 1.0 },
 			{ "Zoom", 1f }, { "LogicalPixelSize", 1f }, { "Scale", 1f }, { "RealScale", 1f },
 			{ "PointsPerPixel", 1f }, { "BitsPerPixel", 32 }, { "IsMain", true },
-			{ "Selection", Eto.Forms.Range.FromLength(0, 0) }
+			{ "Selection", Eto.Forms.Range.FromLength(0, 0) }, { "Checked", false }
 		};
 
 		Dictionary<string, object> values = new Dictionary<string, object>();
