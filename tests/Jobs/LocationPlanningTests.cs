@@ -1,0 +1,687 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.Planning;
+using BelviVo.UI;
+using Eto.Forms;
+using LanraVia.Db;
+using LanraVia.Geo;
+using LanraVia.Gps;
+using LanraVia.Localization;
+using Microsoft.Win32.SafeHandles;
+using Tests.Start;
+using Xunit;
+using ZensaLix.Usb;
+
+namespace Tests.Jobs
+{
+    // My location, planning and social jobs in the started program. GPS positions come from the
+    // location simulator (offered once simulation is on) or from an NMEA receiver on a pseudo
+    // terminal; no map window opens here (no OpenGL), so nothing is centred or drawn; the online
+    // services are answered by the tests' server, standing in for their hosts.
+    [Collection("Program")]
+    public class LocationPlanningTests
+    {
+        readonly ProgramFixture program;
+
+        public LocationPlanningTests(ProgramFixture program) => this.program = program;
+
+        static global::BelviVo.Gps.MyLocationManager Location => QvxApp.MyLocationManager;
+
+        // Waits on the UI thread (its loop runs meanwhile) until the condition holds.
+        static async Task Until(Func<bool> condition, string what)
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException(what);
+                await Task.Delay(20);
+            }
+        }
+
+        // What the headless platform prints while it is in use: the windows and message boxes
+        // shown.
+        sealed class Shown : TextWriter
+        {
+            readonly TextWriter console = Console.Out;
+            readonly StringBuilder text = new StringBuilder();
+
+            public Shown() => Console.SetOut(this);
+
+            public override Encoding Encoding => console.Encoding;
+
+            public override void Write(char value)
+            {
+                lock (text)
+                    text.Append(value);
+                console.Write(value);
+            }
+
+            public IEnumerable<string> MessageBoxes
+            {
+                get
+                {
+                    lock (text)
+                        return text.ToString().Split('\n').Where(l => l.StartsWith("[MessageBox] ")).ToList();
+                }
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Console.SetOut(console);
+                base.Dispose(disposing);
+            }
+        }
+
+        static Window Window(string title) => Application.Instance.Windows.FirstOrDefault(w => w.Title == title && w.Visible);
+
+        static IEnumerable<Control> Controls(Control container) => ((Container)container).Children;
+
+        // The device list offers the location simulator as a receiver.
+        static async Task SimulatorOffered()
+        {
+            QvxApp.Settings.Gps.LocationSimulatorStart = "";
+            QvxApp.AccountManager.CreateSimulationAccounts();
+            await QvxApp.DeviceManager.Refresh();
+        }
+
+        // The open location simulator sends the position typed as its start, once.
+        static async Task SimulatorSends(string position)
+        {
+            await Until(() => Window("Location Simulator") != null, "the location simulator opens");
+            var simulator = Controls(Window("Location Simulator").Content).ToList();
+            simulator.OfType<LabelTextbox>().Single(b => Controls(b).OfType<Label>().Any(l => l.Text == "Start:")).Text = position;
+            simulator.OfType<Button>().Single(b => b.Text == "RUN ONCE").PerformClick();
+            await Until(() => Location.HasLocation, "a position");
+        }
+
+        // GPS on with the location simulator as the receiver, at the position given.
+        static async Task SimulatedGpsAt(string position)
+        {
+            await SimulatorOffered();
+            Location.GpsOnlineCommand.Execute();
+            await SimulatorSends(position);
+        }
+
+        static async Task GpsOff()
+        {
+            Location.StopGpsCommand.Execute();
+            await Until(() => !Location.IsActive && Window("Location Simulator") == null, "GPS off");
+        }
+
+        [Fact]
+        public async Task GpsOnWithTheLocationSimulatorLogsMyLocationAndKeepsItWhenSwitchedOff()
+        {
+            await program.OnUi(async () =>
+            {
+                QvxApp.Settings.Gps.TracklogSaveInDb = true;
+                try
+                {
+                    await SimulatedGpsAt("49.5 8.25");
+
+                    Assert.True(Location.IsActive);
+                    Assert.Equal(49.5, Location.Location.Latitude, 6);
+                    Assert.Equal(8.25, Location.Location.Longitude, 6);
+                    // The position is logged in the track log database.
+                    var log = Location.TrackLog;
+                    Assert.Same(QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.TrackLogDb), log.Viewmodel);
+                    var point = Assert.Single(log.Viewmodel.GetTrackPoints(log.Viewmodel.GetTrack(log.Mark.Id)));
+                    Assert.Equal(49.5, point.Lat, 6);
+                    Assert.Equal(8.25, point.Lon, 6);
+
+                    await GpsOff();
+                    Assert.False(Location.HasLocation);
+                    Assert.Equal(49.5, QvxApp.Settings.Gps.LastLocLat, 6);
+                    Assert.Equal(8.25, QvxApp.Settings.Gps.LastLocLon, 6);
+                }
+                finally
+                {
+                    QvxApp.Settings.Gps.TracklogSaveInDb = false;
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        // A pseudo terminal: the program opens its end (Name) as a serial port, the test writes
+        // what the receiver sends into the other.
+        sealed class Pty : IDisposable
+        {
+            [DllImport("libc", SetLastError = true)] static extern int posix_openpt(int flags);
+            [DllImport("libc", SetLastError = true)] static extern int grantpt(int fd);
+            [DllImport("libc", SetLastError = true)] static extern int unlockpt(int fd);
+            [DllImport("libc", SetLastError = true)] static extern int ptsname_r(int fd, byte[] buf, IntPtr len);
+
+            readonly FileStream master;
+
+            public string Name { get; }
+
+            public Pty()
+            {
+                var fd = posix_openpt(2 | 0x100); // O_RDWR | O_NOCTTY
+                Assert.True(fd >= 0 && grantpt(fd) == 0 && unlockpt(fd) == 0, "no pseudo terminal");
+                var name = new byte[128];
+                Assert.Equal(0, ptsname_r(fd, name, (IntPtr)name.Length));
+                Name = Encoding.ASCII.GetString(name).TrimEnd('\0');
+                master = new FileStream(new SafeFileHandle((IntPtr)fd, true), FileAccess.ReadWrite, 1);
+            }
+
+            // Sends the sentences again and again, as a receiver does, until cancelled.
+            public async Task Send(string sentences, CancellationToken stop)
+            {
+                var bytes = Encoding.ASCII.GetBytes(sentences);
+                while (!stop.IsCancellationRequested)
+                {
+                    await Task.Run(() => { master.Write(bytes); master.Flush(); });
+                    await Task.Delay(100);
+                }
+            }
+
+            public void Dispose() => master.Dispose();
+        }
+
+        class SerialDevice : IDevice
+        {
+            public DeviceType Devicetype { get; set; } = DeviceType.Serial;
+            public object Source { get; set; }
+            public string Name { get; set; }
+        }
+
+        // The device list keeps one receiver per serial port, whatever baud rate it is given.
+        [Theory]
+        [InlineData("/dev/ttyUSB0,9600", "/dev/ttyUSB0", false)]
+        [InlineData("/dev/ttyUSB0", "/dev/ttyUSB0,4800,100", false)]
+        [InlineData("/dev/ttyUSB1,9600", "/dev/ttyUSB0,9600", true)]
+        public void OneNmeaReceiverAPort(string taken, string offered, bool added)
+        {
+            var listed = new List<IGpsDataProvider> { new NMEAReceiver(new SerialDevice { Name = taken }) };
+
+            Assert.Equal(added, NMEAReceiver.CheckNoDoubleCom(listed, new NMEAReceiver(new SerialDevice { Name = offered })));
+        }
+
+        // The device list offers an NMEA receiver only to a licensed edition (the NMEA check is
+        // behind GpsOnline, and Linux names no port as a Mac's USB receiver): the test makes the
+        // receiver the list would make for the port, and switches it on as MyLocationManager does.
+        [Fact]
+        public async Task NmeaReceiverOnASerialPortAnswersTheProbeAndReportsItsFixes()
+        {
+            using var pty = new Pty();
+            using var stop = new CancellationTokenSource();
+            var sending = pty.Send(
+                "$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47\r\n" +
+                "$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A\r\n", stop.Token);
+            var receiver = new NMEAReceiver(new SerialDevice { Source = pty.Name + ",9600", Name = pty.Name });
+            try
+            {
+                Assert.Equal(Capabilities.Online, await receiver.CheckCapabilities());
+                Assert.Equal($"NMEA device {pty.Name} active", receiver.Name);
+
+                var fix = new TaskCompletionSource<Coordinate>(TaskCreationOptions.RunContinuationsAsynchronously);
+                receiver.OnGpsLocationChanged += c => fix.TrySetResult(new Coordinate(c.Latitude, c.Longitude) { Speed = c.Speed });
+                receiver.GpsOnlineActive = true;
+                var position = await fix.Task.WaitAsync(TimeSpan.FromSeconds(20));
+
+                Assert.Equal(48.1173, position.Latitude, 4);
+                Assert.Equal(11.516667, position.Longitude, 5);
+                Assert.Equal(22.4 * 1.852, position.Speed, 3);
+            }
+            finally
+            {
+                receiver.GpsOnlineActive = false;
+                stop.Cancel();
+                await sending;
+            }
+        }
+
+        // The save button of a mark's details (in a planning panel or an info window).
+        static Command SaveButton(Control details) =>
+            Controls(details).OfType<StatusButton>().Select(b => b.Command).OfType<StatusButtonEx>()
+                .Single(c => c.ToolTip.EndsWith(AppResources.AppBarSaveText));
+
+        [Fact]
+        public async Task ManOverboardStoresAWaypointAtMyLocation()
+        {
+            await program.OnUi(async () =>
+            {
+                var mine = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.TrackLogDb);
+                var before = mine.GetWaypoints().Count;
+                try
+                {
+                    await SimulatedGpsAt("50.25 7.5");
+                    var number = QvxApp.Settings.Gps.MobNameNextNumber;
+
+                    using var shown = new Shown();
+                    Location.MOBCommand.Execute();
+                    // The new waypoint opens in its details, to be saved as the user names it.
+                    var title = DbHelper.SaveAsNewString(new Selection(new WaypointEx(new Waypoint(), mine)));
+                    await Until(() => Window(title) != null, "the new waypoint's details");
+                    var details = Window(title);
+                    SaveButton(details.Content).Execute();
+                    await Until(() => mine.GetWaypoints().Count > before, "the waypoint stored");
+
+                    var mob = mine.GetWaypoints().Last();
+                    Assert.Equal(50.25, mob.Lat, 6);
+                    Assert.Equal(7.5, mob.Lon, 6);
+                    Assert.Equal(AppResources.MyLocation, mine.GetCategorie(mob.IdCat).Name);
+                    // Nothing went wrong after the save (no map window to show it in here).
+                    Assert.Empty(shown.MessageBoxes);
+                    details.Close();
+                }
+                finally
+                {
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task CentreOnLocationSaysSoWhenGpsIsOff()
+        {
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    using (var shown = new Shown())
+                    {
+                        Location.CenterLocatonCommand.Execute();
+                        Assert.Contains(shown.MessageBoxes, m => m.Contains(AppResources.GpsNotFound));
+                    }
+                    await SimulatedGpsAt("49 8");
+                    using (var shown = new Shown())
+                    {
+                        // With a position there is nothing to say (and no map window to centre).
+                        Location.CenterLocatonCommand.Execute();
+                        Assert.Empty(shown.MessageBoxes);
+                    }
+                }
+                finally
+                {
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        // Navigation itself runs in the map window, which needs OpenGL: the test goes up to the
+        // navigation route that is offered from my location to the destination.
+        [Fact]
+        public async Task StartNavigationSwitchesGpsOnAndOffersTheRouteToTheSelectedWaypoint()
+        {
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    await SimulatorOffered();
+                    Location.StartNaviCommand.Execute();
+                    await SimulatorSends("49 8");
+                    Assert.True(Location.IsActive);
+
+                    var hut = new WaypointEx(new Waypoint { Name = "Hut", Lat = 49.01, Lon = 8.02 }, null);
+                    DefaultTables.AssignDefaultViewmodelAndCat(hut);
+                    await hut.Save(true);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(hut), null, SelectionCreator.GridView);
+                    string title = null, name = null, hint = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                    {
+                        title = d.Title;
+                        name = Controls(d.Content).OfType<TextBox>().First().Text;
+                        hint = Controls(d.Content).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(string.Format(AppResources.NaviStartHint, "")) ?? false);
+                    });
+                    Location.GotoSelectionCommand.Execute();
+                    await Until(() => title != null, "the navigation route");
+
+                    Assert.Equal(AppResources.Properties + "\t" + DbHelper.DatatypeToString(EnumsConsts.eDatatypes.Route), title);
+                    Assert.Equal("(181598)Hut", name);
+                    Assert.NotNull(hint);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
+        // A host the program names, stood in for by the tests' server: it records each request
+        // and answers it as told (refuses it, unless told otherwise).
+        sealed class StandIn : IDisposable
+        {
+            readonly string host;
+            readonly List<(HttpMethod Method, string Url, string Body)> requests = new List<(HttpMethod, string, string)>();
+
+            public StandIn(string host)
+            {
+                this.host = host;
+                TestServer.Instance.Hosts[host] = Receive;
+            }
+
+            public Func<HttpRequestMessage, HttpResponseMessage> Answer { get; set; } =
+                r => new HttpResponseMessage(HttpStatusCode.Forbidden) { Content = new StringContent("refused") };
+
+            public List<(HttpMethod Method, string Url, string Body)> Requests
+            {
+                get
+                {
+                    lock (requests)
+                        return requests.ToList();
+                }
+            }
+
+            HttpResponseMessage Receive(HttpRequestMessage request)
+            {
+                lock (requests)
+                    requests.Add((request.Method, request.RequestUri.ToString(), request.Content?.ReadAsStringAsync().Result));
+                var answer = Answer(request);
+                answer.RequestMessage = request;
+                return answer;
+            }
+
+            public void Dispose() => TestServer.Instance.Hosts.TryRemove(host, out _);
+        }
+
+        // Switches a planning mode on from its menu item and gives its planner once it has its
+        // new mark.
+        static async Task<T> Planning<T>(CheckCommand command, Func<T> planner) where T : ITourPlanner
+        {
+            command.Checked = true;
+            await Until(() => planner().MarkEx != null, "the planner's new mark");
+            return planner();
+        }
+
+        static async Task EndPlanning<T>(CheckCommand command, T planner) where T : ITourPlanner
+        {
+            command.Checked = false;
+            await Until(() => planner.MarkEx == null, "the planner closed");
+        }
+
+        [Fact]
+        public async Task PlanNewRouteStoresTheRouteAndCalculatesItsLegsOffroadWithoutALicence()
+        {
+            using var network = new StandIn("graphhopper.com");
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                var route = (RouteEx)planner.MarkEx;
+                var stored = route.Viewmodel.GetRoute(route.Mark.Id);
+                Assert.Equal(AppResources.TextNewRoute, stored.Name);
+
+                var a = new RouteWaypoint { Name = "A", Lat = 49.0, Lon = 8.0 };
+                var b = new RouteWaypoint { Name = "B", Lat = 49.0, Lon = 8.1 };
+                await planner.AddPoint(a, null, null);
+                await planner.AddPoint(b, null, null);
+                route = (RouteEx)planner.MarkEx;
+
+                // No licence covers the route's profile, so the legs are calculated offroad,
+                // straight from station to station, and nothing goes online.
+                Assert.True(route.Navi.Status.ResultOk);
+                Assert.Equal(new[] { "A", "B" }, RouteEx.JustStations(route.RWPs).Select(r => r.Name));
+                Assert.Equal(Calculations.CalcDistanceMeter(a.Coordinate, b.Coordinate), route.LengthMeter, 3);
+                Assert.Empty(network.Requests);
+
+                // Once a licence allowed it, the route's router, online, is asked for the
+                // legs; the refusal is what the route reports.
+                var online = await route.CalculateAsync(null, false);
+                Assert.False(online.ResultOk);
+                var request = Assert.Single(network.Requests);
+                Assert.StartsWith("https://graphhopper.com/api/1/route?point=49.00000,8.00000&point=49.00000,8.10000", request.Url);
+                Assert.Contains("403", online.ResultSummary);
+
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+                Assert.NotNull(route.Viewmodel.GetRoute(route.Mark.Id));
+            });
+        }
+
+        // A round trip is made by the online router alone: without a licence the panel's Create
+        // calculates offroad, which knows no round trip, so the start stays a plain station.
+        [Fact]
+        public async Task PlanRoundTripKeepsOneStartAndWithoutALicenceMakesNoRoundTrip()
+        {
+            using var network = new StandIn("graphhopper.com");
+            await program.OnUi(async () =>
+            {
+                // The round trip router, as the user last chose it.
+                QvxApp.Settings.Navi.RoundtripProfileFlags = (int)(global::LanraVia.Navi.Profiles.OptionFlags.EngineGraphhopper | global::LanraVia.Navi.Profiles.OptionFlags.VehicleCar);
+                var planner = await Planning(TourPlanning.PlanNewRoundTripCommand, () => RouteRoundtripControl.Instance);
+                var route = (RouteEx)planner.MarkEx;
+                Assert.Equal(AppResources.TextNewRoundtrip, route.Viewmodel.GetRoute(route.Mark.Id).Name);
+
+                await planner.AddPoint(new RouteWaypoint { Name = "S", Lat = 49.0, Lon = 8.0 }, null, null);
+                await planner.AddPoint(new RouteWaypoint { Name = "T", Lat = 49.1, Lon = 8.1 }, null, null);
+                route = (RouteEx)planner.MarkEx;
+                Assert.Equal("T", Assert.Single(route.RWPs).Name);
+
+                // The panel's round trip of 100 km (its default), in no given direction.
+                var panel = Controls((Control)planner).OfType<LazyTabControl>().Single();
+                panel.SelectTab(typeof(global::BelviVo.UI.Xplorer.RouteControl));
+                Controls(panel).OfType<CheckBox>().Single(c => c.Text == AppResources.TextDirectionCardinal).Checked = false;
+                Controls(panel).OfType<Button>().Single(b => b.Text == AppResources.TextCreate).PerformClick();
+                await Until(() => route.Navi.Status.ResultOk && !route.RWPs[0].IsStartpointRoundtrip, "the calculation");
+
+                var start = Assert.Single(route.RWPs);
+                Assert.False(start.IsStartpointRoundtrip);
+                Assert.Equal(0, route.LengthMeter);
+                Assert.Empty(network.Requests);
+                await EndPlanning(TourPlanning.PlanNewRoundTripCommand, planner);
+            });
+        }
+
+        [Fact]
+        public async Task PlanNewTrackCollectsItsPoints()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewTrackCommand, () => TrackPlanningControl.Instance);
+                var track = (TrackEx)planner.MarkEx;
+                Assert.Equal(AppResources.TextNewTrack, track.Viewmodel.GetTrack(track.Mark.Id).Name);
+
+                await planner.AddPoint(new Trackpoint { Lat = 49.0, Lon = 8.0 }, null, null);
+                await planner.AddPoint(new Trackpoint { Lat = 49.01, Lon = 8.01 }, null, null);
+
+                Assert.Equal(new[] { 49.0, 49.01 }, ((TrackEx)planner.MarkEx).Track.GetList().Select(p => p.Lat));
+                await EndPlanning(TourPlanning.PlanNewTrackCommand, planner);
+                // A track with points stays.
+                Assert.NotNull(track.Viewmodel.GetTrack(track.Mark.Id));
+            });
+        }
+
+        [Fact]
+        public async Task PlanNewWaypointsShowsEachNewWaypointToBeSaved()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewWpsCommand, () => WpsPlanningControl.Instance);
+                var database = planner.MarkEx.Viewmodel;
+
+                await planner.AddPoint(new Waypoint { Name = "Spring", Lat = 49.0, Lon = 8.0 }, null, null);
+
+                var shown = (WaypointEx)planner.MarkEx;
+                Assert.Equal("Spring", shown.Mark.Name);
+                Assert.Same(database, shown.Viewmodel);
+                Assert.Contains(Controls((Control)planner).OfType<TextBox>(), t => t.Text == "Spring");
+                await EndPlanning(TourPlanning.PlanNewWpsCommand, planner);
+            });
+        }
+
+        [Fact]
+        public async Task PlanNewDrawingStoresANewDrawing()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewDrawingCommand, () => DrawingPlanningControl.Instance);
+                var drawing = planner.MarkEx;
+
+                var stored = drawing.Viewmodel.GetMark(drawing.Mark.Id, EnumsConsts.eDatatypes.Drawing);
+                Assert.StartsWith(AppResources.TextNewDrawing, stored.Name);
+                await EndPlanning(TourPlanning.PlanNewDrawingCommand, planner);
+            });
+        }
+
+        // The tours are searched around the map window's place, which needs OpenGL: the test goes
+        // up to the panel with the tour search.
+        [Fact]
+        public async Task DownloadToursOpensTheTourSearchInThePlanningPanel()
+        {
+            await program.OnUi(async () =>
+            {
+                var left = QvxApp.MainWindow.Children.OfType<FourSplitterLayout>().Single().GetPanelFromPosition(MainWindowLayoutPosition.Left);
+                TourPlanning.DownloadToursCommand.Checked = true;
+                await Until(() => left.Visible && left.Content == DownloadToursControl.Instance, "the tours panel");
+
+                Assert.Single(Controls(DownloadToursControl.Instance).OfType<global::BelviVo.Search.MultiSearchControl>());
+                TourPlanning.DownloadToursCommand.Checked = false;
+                await Until(() => !left.Visible, "the panel closed");
+            });
+        }
+
+        [Fact]
+        public async Task DownloadPackagesReportsThatThePackageServerRefuses()
+        {
+            using var network = new StandIn("server.example");
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    string status = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                        status = string.Join("|", Controls(Controls(d.Content).OfType<ReportProgressControl>().Single()).OfType<Label>().Select(l => l.Text)));
+                    await global::BelviVo.Packages.DownloadControl.Show();
+                    await Until(() => status != null, "the package dialog");
+
+                    Assert.Contains("403", status);
+                    Assert.Contains(network.Requests, r => r.Method == HttpMethod.Get && r.Url.EndsWith(".xml"));
+                });
+            }
+            finally
+            {
+                Eto.Mac.Forms.UserAnswers.Clear();
+            }
+        }
+
+        // The location sharing service's host: a placeholder, which the tests' server stands in for.
+        const string LocationService = "your_location_sharing_host";
+
+        // The share dialog's settings are bound by hidden names (placeholders here), so it cannot
+        // open: sharing is switched on in the settings it edits, and each GPS fix is sent.
+        [Fact]
+        public async Task ShareMyLocationSendsEachFixAndKeepsTheRecordTheServiceGives()
+        {
+            using var network = new StandIn(LocationService)
+            {
+                Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"Id\":\"rec-7\"}") }
+            };
+            var live = QvxApp.Settings.Live;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    live.ShareMyUID = "";
+                    live.ShareMyID = "me";
+                    live.SharedKeys = "friends,family";
+                    live.ShareIntervallSeconds = 60;
+                    live.ShareMyLocation = true;
+                    await SimulatedGpsAt("49.5 8.25");
+                    await Until(() => live.ShareMyUID == "rec-7", "the record");
+
+                    var sent = Assert.Single(network.Requests);
+                    Assert.Equal(HttpMethod.Post, sent.Method);
+                    Assert.Equal("https://your_location_sharing_host/api/locations", sent.Url);
+                    Assert.Contains("\"Location\":\"49.50000,8.25000,", sent.Body);
+                    Assert.Contains("\"Name\":\"me\"", sent.Body);
+                    Assert.Contains("\"SharedWith\":\"friends,family\"", sent.Body);
+                });
+            }
+            finally
+            {
+                live.ShareMyLocation = false;
+                QvxApp.LiveManager.StopLocationSharing();
+                await program.OnUi(async () =>
+                {
+                    if (Location.IsActive)
+                        await GpsOff();
+                });
+            }
+        }
+
+        // A refused post keeps the position for the next try and the record as it was.
+        [Fact]
+        public async Task SharingRefusedByTheServiceSaysSo()
+        {
+            using var network = new StandIn(LocationService);
+            var live = QvxApp.Settings.Live;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    live.ShareMyUID = "rec-1";
+                    var said = new List<(string, global::LanraVia.eReportStatus)>();
+                    var settings = live.Copy();
+                    settings.ShareMyID = "me";
+                    settings.SharedKeys = "friends";
+
+                    var ok = await QvxApp.LiveManager.ShareLocation(new Coordinate(49, 8), settings, (m, st, p) => { said.Add((m, st)); return true; });
+
+                    Assert.False(ok);
+                    Assert.Equal("rec-1", live.ShareMyUID);
+                    Assert.Equal(HttpMethod.Put, Assert.Single(network.Requests).Method);
+                    Assert.Contains(said, m => m.Item2 == global::LanraVia.eReportStatus.Error && m.Item1.Contains(AppResources.TextShareFailed));
+                });
+            }
+            finally
+            {
+                live.ShareMyUID = "";
+            }
+        }
+
+        [Fact]
+        public async Task SharedLocationsListsTheLocationsSharedUnderAKey()
+        {
+            using var network = new StandIn(LocationService)
+            {
+                Answer = r => new HttpResponseMessage(HttpStatusCode.OK)
+                {
+                    Content = new StringContent("[{\"Id\":\"rec-9\",\"Name\":\"friend\",\"Location\":\"50.1,9.2,100\",\"Message\":\"on the way\"}]")
+                }
+            };
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    GridView list = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                    {
+                        var shared = Controls(d.Content).ToList();
+                        list = shared.OfType<GridView>().Single();
+                        shared.OfType<LabelTextbox>().Single().Text = "friends";
+                        shared.OfType<Button>().Single(b => b.Enabled && b.Text == global::BelviVo.Live.komzAofpoCmat.em0CIAOWLC).PerformClick();
+                    });
+                    QvxApp.LiveManager.SharedDialogCommand.Execute();
+                    await Until(() => list?.DataStore?.Any() ?? false, "the shared locations");
+
+                    Assert.Equal("https://your_location_sharing_host/api/locations?keys=friends", Assert.Single(network.Requests).Url);
+                    var friend = ((global::BelviVo.Search.SearchTreeGridItem)list.DataStore.Single()).MarkEx;
+                    Assert.Equal("friend", friend.Mark.Name);
+                    Assert.Equal(50.1, ((Waypoint)friend.Mark).Lat, 6);
+                    Assert.Equal(9.2, ((Waypoint)friend.Mark).Lon, 6);
+                    Assert.Equal("on the way", ((Waypoint)friend.Mark).Info);
+                    // Offered for the shared locations' table of the shared database.
+                    Assert.Same(QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Shared), friend.Viewmodel);
+                });
+            }
+            finally
+            {
+                Eto.Mac.Forms.UserAnswers.Clear();
+            }
+        }
+    }
+}
