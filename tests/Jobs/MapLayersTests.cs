@@ -141,20 +141,21 @@ namespace Tests.Jobs
                     Assert.NotNull(image);
 
                     // The whole world in one 256-pixel tile: the line between day and night of
-                    // now, black, nothing else.
-                    var line = global::LanraVia.Geo.Astro.DayNightTerminator.CalcTerminator(DateTime.UtcNow, out _, out _);
+                    // now, black, and nothing away from it.
+                    var line = global::LanraVia.Geo.Astro.DayNightTerminator.CalcTerminator(DateTime.UtcNow, out _, out _)
+                        .Select(c => (X: (c.Longitude + 180) / 360 * 256, Y: (90 - c.Latitude) / 180 * 256)).ToList();
                     using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
                     {
-                        foreach (var lon in new[] { -120, 0, 120 })
+                        foreach (var (x, y) in new[] { line[60], line[180], line[300] })
                         {
-                            int x = (int)Math.Round((lon + 180) / 360.0 * 256);
-                            var expected = (90 - line.Single(c => c.Longitude == lon).Latitude) / 180.0 * 256;
-                            var column = Enumerable.Range(0, 256).Select(y => bmp.GetPixel(x, y)).ToList();
-                            var darkest = column.IndexOf(column.OrderByDescending(p => p.Alpha).First());
-                            Assert.InRange(darkest, expected - 2, expected + 2);
-                            Assert.True(column[darkest].Red < 60 && column[darkest].Green < 60 && column[darkest].Blue < 60, column[darkest].ToString());
-                            Assert.Equal(0, column[(int)(expected + 128) % 256].Alpha);
+                            var near = from dx in Enumerable.Range(-2, 5) from dy in Enumerable.Range(-2, 5)
+                                       select bmp.GetPixel(Math.Clamp((int)x + dx, 0, 255), Math.Clamp((int)y + dy, 0, 255));
+                            Assert.Contains(near, p => p.Alpha > 128 && p.Red < 60 && p.Green < 60 && p.Blue < 60);
                         }
+                        for (int x = 8; x < 256; x += 16)
+                            for (int y = 8; y < 256; y += 16)
+                                if (Enumerable.Range(1, line.Count - 1).All(i => Distance(line[i - 1], line[i], x, y) > 8))
+                                    Assert.Equal(0, bmp.GetPixel(x, y).Alpha);
                     }
                 }
                 finally
@@ -162,6 +163,14 @@ namespace Tests.Jobs
                     world.Dispose();
                 }
             });
+        }
+
+        // A point's distance in pixels from the line between a and b.
+        static double Distance((double X, double Y) a, (double X, double Y) b, double x, double y)
+        {
+            double dx = b.X - a.X, dy = b.Y - a.Y;
+            var t = Math.Clamp(((x - a.X) * dx + (y - a.Y) * dy) / Math.Max(dx * dx + dy * dy, 1e-9), 0, 1);
+            return Math.Sqrt(Math.Pow(a.X + t * dx - x, 2) + Math.Pow(a.Y + t * dy - y, 2));
         }
 
         const string Forecast = @"<weatherdata>
@@ -215,7 +224,7 @@ namespace Tests.Jobs
                     Assert.Equal("Karlsruhe DE", place.Name);
                     Assert.Equal("https://openweathermap.org/img/w/01d.png", place.Symbol);
                     Assert.Contains("19/21°C, 1018hPa, 40%", place.Info);
-                    Assert.Equal(double.Parse(query["lat"], System.Globalization.CultureInfo.InvariantCulture), place.Lat, 5);
+                    Assert.Equal(double.Parse(query["lat"], System.Globalization.CultureInfo.InvariantCulture), place.Lat, 0.00001);
                 }
                 finally
                 {
