@@ -380,14 +380,14 @@ namespace SylaNor.Maps.Scene
         #region drawing
 
         /// <summary>
-        /// The image's RGBA pixels (PixelBytesRGBA, unpremultiplied) from a drawn bitmap.
+        /// The image's pixels (blue, green, red, alpha, unpremultiplied, as its pixel grid lies in
+        /// memory) from a drawn bitmap.
         /// </summary>
         private static Bitmap32 ToRaster(SKBitmap bitmap)
         {
             var image = new Bitmap32(bitmap.Width, bitmap.Height);
-            var pixels = image.PixelBytesRGBA();
-            var info = new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul);
-            var handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+            var info = new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul);
+            var handle = GCHandle.Alloc(image.Pixels, GCHandleType.Pinned);
             try
             {
                 bitmap.PeekPixels().ReadPixels(info, handle.AddrOfPinnedObject(), info.RowBytes);
