@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.UI;
+using BelviVo.UI.Xplorer;
+using Eto.Forms;
+using LanraVia.Db;
+using LanraVia.DragDrop;
+using LanraVia.Geo;
+using Tests.Start;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    // Panels and dialogs: the explorer with its details editors, the settings dialog, the
+    // connections (databases, FTP import, clouds) and GPS devices over USB.
+    [Collection("Program")]
+    public class PanelsTests
+    {
+        readonly ProgramFixture program;
+
+        public PanelsTests(ProgramFixture program) => this.program = program;
+
+        // A marks database of the test's own, in a folder of its own: a track table with a track
+        // of five points climbing 40 m, a route table with a route of three points and a waypoint
+        // table.
+        static async Task<(ViewModel vm, TrackEx track, RouteEx route)> MakeTrips()
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory("panels-").FullName, "Trips.qvf");
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(path);
+            var track = new TrackEx(new Track { Name = "Ridge walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
+            for (int i = 0; i < 5; i++)
+                track.AppendPoint(new Coordinate(47.25 + i * 0.001, 11.4, 1000 + i * 10), i == 0, 0);
+            await track.Save(true);
+            var route = new RouteEx(new Route { Name = "Lake tour", Profile = global::LanraVia.Navi.Profiles.Profile.CreateOffroadProfile, IdCat = vm.GetOrCreateCategorie("Tours", EnumsConsts.eDatatypes.Route, out _).Id }, vm)
+            {
+                RWPs = new List<RouteWaypoint> { new RouteWaypoint { Name = "Harbour", Lat = 47.0, Lon = 11.0 }, new RouteWaypoint { Name = "Beach", Lat = 47.01, Lon = 11.02 }, new RouteWaypoint { Name = "Mill", Lat = 47.02, Lon = 11.05 } }
+            };
+            await route.Save(true);
+            vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
+            return (vm, track, route);
+        }
+
+        static async Task<T> Until<T>(Func<T> value, Func<T, bool> done)
+        {
+            var until = DateTime.UtcNow.AddSeconds(10);
+            T v = value();
+            while (!done(v) && DateTime.UtcNow < until)
+            {
+                await Task.Delay(50);
+                v = value();
+            }
+            return v;
+        }
+
+        [Fact]
+        public async Task ExplorerTreeListsConnectionsAndADatabasesTablesWhoseDetailsShowTheTable()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, _, _) = await MakeTrips();
+                // The explorer the start opened: the program's databases folder and the GPS devices.
+                var x = QvxApp.XplorerManager.Active;
+                var tree = (ListPresenter)x.TreeControl.Content;
+                var top = tree.Root().OfType<ListPresenterItem>().ToList();
+                Assert.Contains(top, i => i is Folder && i.Mark.Source == QvxApp.DbRoot);
+                Assert.Contains(top, i => i is GpsDeviceList);
+
+                // A database as a node of the tree, as the device databases are added to it.
+                var db = new global::BelviVo.UI.Xplorer.Database(new FileItem { Source = vm.Path, Name = "Trips", Properties = QvxApp.FileOperations.GetFileProperties(vm.Path) });
+                QvxApp.ConnectionManager.AddTreeItem(db);
+                Assert.True(await x.TreeControl.ExpandAndSelect(db.Uid, null, true));
+                Assert.Same(db, tree.SelectedItem);
+
+                var grid = x.ListControl.Children.OfType<GridView>().Single();
+                var rows = await Until(() => grid.DataStore?.Cast<ListPresenterGridItem>().Select(r => r.Mark.Name).ToList() ?? new List<string>(), r => r.Count >= 3);
+                Assert.Equal(new[] { "Huts", "Tours", "Walks" }, rows.OrderBy(n => n));
+                Assert.Equal(new[] { "Huts", "Tours", "Walks" }, (await Until(() => db.Children.OfType<Table>().ToList(), t => t.Count >= 3)).Select(t => t.Mark.Name).OrderBy(n => n));
+
+                // The first row is shown in the details: its name and the table's pages.
+                Assert.Equal(new[] { 0 }, grid.SelectedRows);
+                var first = ((ListPresenterGridItem)grid.DataStore.First()).Mark.Name;
+                var details = x.DetailsControl;
+                Assert.Equal(first, await Until(() => details.Children.OfType<LabelTextbox>().First().Text, t => t == first));
+                var pages = details.Children.OfType<TabControl>().First().Pages;
+                Assert.Equal(new[] { typeof(InfoControl), typeof(LinksControl) }, pages.Select(p => p.GetType()));
+            });
+        }
+
+        [Fact]
+        public async Task DetailsEditorsShowAStoredTrackAndSaveItsChangedStyleAndLink()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, track, _) = await MakeTrips();
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(track));
+                var tabs = details.Children.OfType<TabControl>().First();
+                Assert.Equal(new[] { typeof(InfoControl), typeof(LinksControl), typeof(StyleControl), typeof(XYControl), typeof(TrackDetailsControl), typeof(TrackpointsControl) },
+                    tabs.Pages.Select(p => p.GetType()));
+
+                // Each page builds when it is chosen.
+                foreach (var page in tabs.Pages.ToList())
+                {
+                    tabs.SelectedPage = page;
+                    Assert.True(page.Children.Count() > 1, page.Text);
+                }
+                tabs.SelectedPage = tabs.Pages.OfType<TrackpointsControl>().Single();
+                var points = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
+                Assert.Equal(new[] { 1000.0, 1010, 1020, 1030, 1040 }, points.Root().Cast<ListPresenterItem>().Select(p => ((Trackpoint)p.Mark).Alt));
+
+                // The elevation profile: the diagram, drawn when its panel has a size, shows the
+                // track in its colour.
+                tabs.SelectedPage = tabs.Pages.OfType<XYControl>().Single();
+                var graph = tabs.SelectedPage.Children.OfType<ImageView>().Single();
+                ((Panel)graph.Parent).Size = new Eto.Drawing.Size(400, 300);
+                tabs.SelectedPage.Children.OfType<TableLayout>().First().Size = new Eto.Drawing.Size(400, 340);
+                var color = Eto.Drawing.Color.FromArgb(((Track)track.Mark).Color1);
+                var bitmap = (Eto.Drawing.Bitmap)graph.Image;
+                Assert.Contains(Enumerable.Range(0, bitmap.Width * bitmap.Height), i => bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width) == color);
+
+                tabs.SelectedPage = tabs.Pages.OfType<StyleControl>().Single();
+                var size = tabs.SelectedPage.Children.OfType<LabelNumericStepper>().First();
+                Assert.Equal(100, size.Value);
+                size.Value = 250;
+
+                tabs.SelectedPage = tabs.Pages.OfType<LinksControl>().Single();
+                await ((IDragDrop)tabs.SelectedPage).DropFiles(new[] { "/tmp/ridge-walk-photo.jpg" }, null);
+
+                // Changes of a stored mark are saved by the details' timer.
+                var stored = await Until(() => (Track)vm.GetMark(track.Mark.Id, EnumsConsts.eDatatypes.Track), t => t.Size1 == 250 && t.Links != null);
+                Assert.Equal(250, stored.Size1);
+                Assert.Equal("/tmp/ridge-walk-photo.jpg", Assert.Single(stored.Links).Address);
+            });
+        }
+
+        [Fact]
+        public async Task RoadbookOfAStoredRouteListsItsPoints()
+        {
+            await program.OnUi(async () =>
+            {
+                var (_, _, route) = await MakeTrips();
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(route));
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<RoadbookControl>().Single();
+                var stations = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
+                Assert.Equal(new[] { "Harbour", "Beach", "Mill" }, stations.Root().Cast<ListPresenterItem>().Select(i => i.Mark.Name));
+            });
+        }
+    }
+}
