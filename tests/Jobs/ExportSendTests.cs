@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.UI;
+using BelviVo.UI.Controls;
+using BelviVo.UI.Xplorer.Dialogs;
+using Eto.Forms;
+using Eto.Mac.Forms;
+using LanraVia.Db;
+using LanraVia.Export;
+using LanraVia.Gps;
+using LanraVia.Localization;
+using LanraVia.Navi.Profiles;
+using LanraVia.NetDrop;
+using BelviVo.Import;
+using LanraVia.Xml;
+using Tests.Start;
+using Xunit;
+using ZensaLix.Usb;
+
+namespace Tests.Jobs
+{
+    // Marks in a database of the test's own, made as the explorer's "new database" makes one (a
+    // .qvf opened through the database factory, a table of the kind) and read back as the explorer
+    // lists a table.
+    static class ExportSendMarks
+    {
+        public static ViewModel Database(string folder) => QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(folder, "Tours.qvf"));
+
+        // Each route offroad through its stations, calculated and saved as the route planner does.
+        public static async Task<Selection> Routes(ViewModel viewmodel, params (string Name, (string Name, double Lat, double Lon)[] Stations)[] routes)
+        {
+            var table = viewmodel.GetOrCreateCategorie("Tours", EnumsConsts.eDatatypes.Route, out _);
+            foreach (var r in routes)
+            {
+                var route = new RouteEx(new Route { Name = r.Name, Info = "", IdCat = table.Id, Profile = Profile.CreateOffroadProfile }, viewmodel);
+                foreach (var s in r.Stations)
+                    route.AddRouteWp(new RouteWaypoint { Name = s.Name, Lat = s.Lat, Lon = s.Lon }, false);
+                await route.CalculateAsync(null);
+                await route.Save(true);
+            }
+            return new Selection(viewmodel.GetRoutes(table.Id).Select(m => DbHelper.NewMarkEx(m, viewmodel)));
+        }
+
+        public static async Task<Selection> Waypoints(ViewModel viewmodel, params Waypoint[] waypoints)
+        {
+            var table = viewmodel.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
+            foreach (var w in waypoints)
+            {
+                w.IdCat = table.Id;
+                await new WaypointEx(w, viewmodel).Save(true);
+            }
+            return new Selection(viewmodel.GetWaypoints(table.Id).Select(m => DbHelper.NewMarkEx(m, viewmodel)));
+        }
+
+        public static readonly (string, double, double)[] Alps = { ("Munich", 48.13743, 11.57549), ("Garmisch", 47.49209, 11.09576), ("Innsbruck", 47.26921, 11.40410) };
+
+        // The Edit menu's Export with the selection as the explorer sets it: the export dialog is
+        // filled in by the test (its file picker answered with the file) and its Export button
+        // clicked; returns once the export has ended (the button is enabled again).
+        public static async Task ExportThroughTheDialog(ProgramFixture program, Func<Task<Selection>> marks, string file, Action<List<Control>> fill)
+        {
+            Button export = null;
+            await program.OnUi(async () =>
+            {
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(await marks(), null, SelectionCreator.ListControl);
+                UserAnswers.NextFile(file);
+                UserAnswers.NextDialog(dialog =>
+                {
+                    var controls = dialog.Children.ToList();
+                    controls.OfType<SaveFilePickerControl>().Single().Children.OfType<Button>().Single().PerformClick();
+                    fill(controls);
+                    export = controls.OfType<ButtonWithEnableControl>().Single();
+                    export.PerformClick();
+                });
+                QvxApp.CommandManager.ExportCommand.Execute();
+            });
+            for (var i = 0; i < 100 && !await program.OnUi(() => Task.FromResult(export.Enabled)); i++)
+                await Task.Delay(100);
+            await program.OnUi(() => QvxApp.CommandManager.UpdateAfterSelectionChanged(Selection.Empty, null, SelectionCreator.ListControl));
+        }
+    }
+
+    [Collection("Program")]
+    public class ExportSendTests : IDisposable
+    {
+        readonly ProgramFixture program;
+        readonly string folder = Directory.CreateTempSubdirectory("exportsend-").FullName;
+        ViewModel viewmodel;
+
+        public ExportSendTests(ProgramFixture program) => this.program = program;
+
+        public void Dispose()
+        {
+            UserAnswers.Clear();
+            viewmodel?.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task ExportCommandWritesTheSelectedRouteAsGpx()
+        {
+            var file = Path.Combine(folder, "alps.gpx");
+            MarksExportFormat[] offered = null;
+            await ExportSendMarks.ExportThroughTheDialog(program, () => ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps)), file, controls =>
+            {
+                var formats = controls.OfType<OptionPicker<MarksExportFormat>>().Single();
+                offered = formats.Values.ToArray();
+                formats.SelectedItem = MarksExportFormat.GPX;
+            });
+
+            // Unlicensed, the edition offers GPX alone.
+            Assert.Equal(new[] { MarksExportFormat.GPX }, offered);
+            var reader = new GpxManager();
+            using (var stream = File.OpenRead(file))
+                await reader.Read(stream);
+            // The route with its stations, and the line it was calculated along as a track.
+            var route = Assert.Single(reader.Marks.OfType<RouteEx>());
+            Assert.Equal("Alps", route.Mark.Name);
+            Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, route.RWPs.Select(p => p.Name));
+            Assert.Equal(47.26921, route.RWPs[2].Lat, 5);
+            Assert.Equal("Alps", Assert.Single(reader.Marks.OfType<TrackEx>()).Mark.Name);
+        }
+
+        // What the Edit menu's Send runs once the edition allows it: no GPS device, cloud or NetDrop listener is here, so the
+        // dialog offers no destination and says why.
+        [Fact]
+        public async Task SendWithNothingAttachedOffersNoDestinationAndSaysWhy()
+        {
+            OptionPicker<IExternalDataProvider> destinations = null;
+            string status = null;
+            await program.OnUi(async () =>
+            {
+                var huts = await ExportSendMarks.Waypoints(viewmodel = ExportSendMarks.Database(folder), new Waypoint { Name = "Hut", Lat = 47.4, Lon = 11.1 });
+                UserAnswers.NextDialog(dialog =>
+                {
+                    var controls = dialog.Children.ToList();
+                    destinations = controls.OfType<OptionPicker<IExternalDataProvider>>().Single();
+                    status = controls.OfType<ReportProgressControl>().Single().Children.OfType<Label>().Single().Text;
+                });
+                ExternalData.ShowSendDialog(huts);
+            });
+
+            Assert.Empty(destinations.Values);
+            Assert.StartsWith(string.Format(AppResources.SendNoDeviceFound, DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Waypoint)), status);
+            Assert.EndsWith(AppResources.NetdropNotActiveMessage, status);
+        }
+
+        // A selection another device sends over NetDrop (no network here to carry it): the package
+        // as DropPackage.CreateSendSelection makes it, but without its sender's address (looked up
+        // through a socket towards a fixed public address), as it comes off the wire, imported by
+        // the receiving program into the default table of its kind, here a table of the test's
+        // own made the default as the explorer does.
+        [Fact]
+        public async Task ASelectionReceivedOverNetDropIsStoredInTheDefaultTable()
+        {
+            var package = new DropPackage
+            {
+                PackageType = DropPackage.ePackageType.Selection,
+                Name = "phone",
+                SelectionJson = new Selection(new WaypointEx(new Waypoint { Name = "Hut", Info = "beds", Lat = 47.4, Lon = 11.1 })).ToJson()
+            }.Serialze();
+            string result = null;
+            List<Waypoint> stored = null;
+            await program.OnUi(async () =>
+            {
+                viewmodel = ExportSendMarks.Database(folder);
+                var table = new CatEx(viewmodel.GetOrCreateCategorie("Received", EnumsConsts.eDatatypes.Waypoint, out _), viewmodel);
+                var before = DefaultTables.SetNewDefaultTable(table);
+                try
+                {
+                    result = await new NetDropWorkerQvx(new DropSettings()).DoImport(DropPackage.Deserialize(package));
+                }
+                finally
+                {
+                    DefaultTables.SetNewDefaultTable(before);
+                }
+                stored = viewmodel.GetWaypoints(table.Mark.Id);
+            });
+
+            Assert.StartsWith(string.Format(AppResources.ImportSuccessful, "Hut"), result);
+            var hut = Assert.Single(stored);
+            Assert.Equal("beds", hut.Info);
+            Assert.Equal(47.4, hut.Lat, 5);
+        }
+
+        // A Garmin GPS as its drive shows when mounted: Garmin/GarminDevice.xml naming its GPX folder.
+        class GarminDrive : IDevice
+        {
+            public DeviceType Devicetype { get; set; } = DeviceType.DriveLetter;
+            public object Source { get; set; }
+            public string Name { get; set; } = "GARMIN";
+        }
+
+        // Marks pasted onto a GPS device in the explorer are sent through the send dialog with that
+        // device as its destination.
+        [Fact]
+        public async Task MarksSentToAGarminDriveLandInItsGpxFolder()
+        {
+            var drive = Path.Combine(folder, "GARMIN");
+            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
+            File.WriteAllText(Path.Combine(drive, "Garmin", "GarminDevice.xml"),
+                "<Device xmlns=\"http://www.garmin.com/xmlschemas/GarminDevice/v2\"><Model><Description>eTrex 30</Description></Model>"
+                + "<MassStorageMode><DataType><Name>GPSData</Name><File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location>"
+                + "<TransferDirection>InputOutput</TransferDirection></File></DataType></MassStorageMode></Device>");
+            var sent = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            await program.OnUi(async () =>
+            {
+                var huts = await ExportSendMarks.Waypoints(viewmodel = ExportSendMarks.Database(folder),
+                    new Waypoint { Name = "Hut", Lat = 47.4, Lon = 11.1 }, new Waypoint { Name = "Inn", Lat = 47.5, Lon = 11.2 });
+                var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
+                await garmin.CheckCapabilities();
+                UserAnswers.NextDialog(dialog => dialog.Children.OfType<Button>().Single(b => b.Text == AppResources.TextSend).PerformClick());
+                ExternalData.ShowSendDialog(huts, garmin, () => sent.SetResult(true));
+            });
+            await sent.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+            var file = Assert.Single(Directory.GetFiles(Path.Combine(drive, "Garmin", "GPX"), "*.gpx"));
+            using (var stream = File.OpenRead(file))
+            {
+                var reader = new GpxManager();
+                await reader.Read(stream);
+                Assert.Equal(new[] { "Hut", "Inn" }, reader.Marks.Select(m => m.Mark.Name).OrderBy(n => n));
+                Assert.Equal(47.5, ((Waypoint)reader.Marks.Single(m => m.Mark.Name == "Inn").Mark).Lat, 5);
+            }
+        }
+    }
+}
