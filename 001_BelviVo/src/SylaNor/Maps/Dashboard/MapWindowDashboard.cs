@@ -75,7 +75,7 @@ namespace SylaNor.Maps.Dashboard
 			box.Content = (Control)StandardLayouts.StdLayoutVLRStd(new object [] {
 					StandardLayouts.StdLayoutV(new object [] {
 						new BoolSettingControl(AppResources.CursorInfo, d, "ShowCursor") { ValueChangedAction = action },
-						new FlagsSettingControl<DashElementInfos>("", d.CursorInfos, "CursorInfoLong", "CursorInfoShort") { ValueChangedAction = action },
+						new FlagsSettingControl<DashElementInfos>("", d.CursorInfos, "ElementInfos", "AvailableInfos") { ValueChangedAction = action },
 					}),
 					new BoolSettingControl(AppResources.MouseInfo, d, "ShowMouse") { ValueChangedAction = action },
 					new BoolSettingControl(AppResources.ViewInfo, d, "ShowCamera") { ValueChangedAction = action },
@@ -96,9 +96,9 @@ namespace SylaNor.Maps.Dashboard
 			};
 
 			BoolSettingControl bscGps = new BoolSettingControl(AppResources.GpsInfo, d, "ShowGpsCurrent") { ValueChangedAction = action };
-			FlagsSettingControl<DashElementInfos> fscGpsInfos = new FlagsSettingControl<DashElementInfos>("", d.NaviCurrentInfos, "CursorInfoLong", "CursorInfoShort") { ValueChangedAction = action };
+			FlagsSettingControl<DashElementInfos> fscGpsInfos = new FlagsSettingControl<DashElementInfos>("", d.NaviCurrentInfos, "ElementInfos", "AvailableInfos") { ValueChangedAction = action };
 			BoolSettingControl bscNavi = new BoolSettingControl(AppResources.NaviInstructions, d, "ShowNaviInstructions") { ValueChangedAction = action };
-			FlagsSettingControl<DashElementInfos> fscNaviInstructionInfos = new FlagsSettingControl<DashElementInfos>("", d.NaviInstructionInfos, "CursorInfoLong", "CursorInfoShort") { ValueChangedAction = action };
+			FlagsSettingControl<DashElementInfos> fscNaviInstructionInfos = new FlagsSettingControl<DashElementInfos>("", d.NaviInstructionInfos, "ElementInfos", "AvailableInfos") { ValueChangedAction = action };
 			BoolSettingControl bscCompass = new BoolSettingControl(AppResources.CompassNaviSyms, d, "ShowCompass") { ValueChangedAction = action };
 			BoolSettingControl bscNaviToolbar = new BoolSettingControl(AppResources.TouchscreenToolbar, d, "ShowNaviToolbar") { ValueChangedAction = action };
 			BoolSettingControl bscGpsTrip = new BoolSettingControl(AppResources.TripInfo, d, "ShowGpsTripPanel") { ValueChangedAction = action };
@@ -305,6 +305,7 @@ namespace SylaNor.Maps.Dashboard
 					new GpsCurrentPanel(),
 					new CompassPanel(),
 					new NaviToolbar(),
+					new GpsTripPanel() { Hidden = true },
 				};
 				d.FontSize = 18;
 				d.IconSize = 128;
