@@ -25,7 +25,7 @@ namespace BelviVo.Settings
         /// bind to a property by this name.
         /// </summary>
         public const string GPS_ACTIVE_ALWAYS_PARAM = "GpsActiveAlways";
-        public const string ALWAYS_ACTIVATE_TOUCHSCREENMODE_PARAM = "AlwaysActivateTouchscreenMode";
+        public const string ALWAYS_ACTIVATE_TOUCHSCREENMODE_PARAM = "AlwaysActivateTouchscreenmode";
         public const string AUTO_CENTER_LOCATION_PARAM = "AutoCenterLocation";
         public const string MAP_ORIENTATION_PARAM = "MapOrientation";
         public const string MAP_CENTER_PARAM = "MapCenter";
