@@ -110,7 +110,7 @@ namespace BelviVo.Settings
 				nameof(GridSettings.LineScaleFactor),
 				new List<float>() { 2f, 1f, 0.5f },
 				new List<string>() { AppResources.TextFine, "Normal", AppResources.TextWide },
-				valueAction:ValChangedAction)
+				valueAction:ValChangedAction, callonsetvalue: false)
 			{ Enabled = gs.Width == 0 };
 			var gb = new GroupBox();
 			gb.Text = $"{AppResources.TextGrid}{ " / "}{unit}";
