@@ -10,6 +10,7 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.DragDrop;
 using LanraVia.Geo;
+using LanraVia.Localization;
 using Tests.Start;
 using Xunit;
 
@@ -150,6 +151,48 @@ namespace Tests.Jobs
                 var stations = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
                 Assert.Equal(new[] { "Harbour", "Beach", "Mill" }, stations.Root().Cast<ListPresenterItem>().Select(i => i.Mark.Name));
             });
+        }
+
+        [Fact]
+        public async Task SettingsDialogBuildsItsPagesAndSavesAChangedSetting()
+        {
+            var pages = new List<string>();
+            await program.OnUi(() =>
+            {
+                // The main toolbar's settings button; its command runs the dialog as the
+                // program does where the edition allows it.
+                var button = QvxApp.MainWindow.Children.OfType<StatusButton>().Single(b => b.ToolTip.EndsWith(AppResources.MainSettingsPageTitle + AppResources.More));
+                Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                {
+                    var settings = dialog.Children.OfType<MainSettings>().Single();
+                    var tree = settings.Children.OfType<TreeGridView>().Single();
+                    var scroll = settings.Children.OfType<Scrollable>().Single();
+                    void Open(ITreeGridStore<ITreeGridItem> items)
+                    {
+                        for (int i = 0; i < items.Count; i++)
+                        {
+                            tree.SelectedItem = items[i];
+                            if (scroll.Content is Container page && page.Children.Any())
+                                pages.Add((string)items[i].GetType().GetProperty("Name").GetValue(items[i]));
+                            Open(((TreeGridItem)items[i]).Children);
+                        }
+                    }
+                    Open((ITreeGridStore<ITreeGridItem>)tree.DataStore);
+
+                    // The explorer's backup warning, on the general page, from 5 to 12 days.
+                    tree.SelectedItem = ((ITreeGridStore<ITreeGridItem>)tree.DataStore)[0];
+                    var days = scroll.Children.OfType<Label>().Single(l => l.Text == AppResources.SettingsXplorerBackupDays + ":");
+                    ((Container)days.Parent).Children.OfType<NumericStepper>().Single().Value = 12;
+                });
+                button.Command.Execute(null);
+            });
+
+            Assert.Equal(new[] { AppResources.TextGeneral, AppResources.SettingUnits, AppResources.TextToolbar, AppResources.MapPageTitle, AppResources.Dashboard,
+                AppResources.MarksDefault, "Rendering", AppResources.TextRendertheme, AppResources.TextSearch, "GPS-Live", AppResources.NaviPageTitle, AppResources.TextDbPhotos }, pages);
+            Assert.Equal(12, QvxApp.Settings.XPlorer.BackupWarningDays);
+            // Closing the dialog saved the settings.
+            var saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(QvxApp.QvxIni));
+            Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
         }
     }
 }
