@@ -2,7 +2,8 @@ namespace LanraVia.Db
 {
     /// <summary>
     /// The kind of a connection (kept in its Flags): a folder of databases, a device list, a cloud
-    /// or FTP server; cloudconnection and ftpconnection name the dialogs that create them.
+    /// or FTP server; cloudconnection and ftpconnection are the cloud and FTP kinds as the explorer
+    /// asks NewConnection for their dialogs.
     /// </summary>
     public enum ConnectionType
     {
@@ -14,8 +15,8 @@ namespace LanraVia.Db
         OneDriveCloud,
         QlikCloud,
         Mbtiles,
-        cloudconnection,
-        ftpconnection,
         Ftp = FtpServer,
+        cloudconnection = QlikCloud,
+        ftpconnection = FtpServer,
     }
 }
