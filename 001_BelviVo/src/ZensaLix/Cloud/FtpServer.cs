@@ -3,6 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using FubarDev.FtpServer;
+using FubarDev.FtpServer.AccountManagement.Anonymous;
 using FubarDev.FtpServer.FileSystem.DotNet;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -32,10 +33,14 @@ namespace ZensaLix.Cloud
                 var services = new ServiceCollection();
                 services.Configure<DotNetFileSystemOptions>(o => o.RootPath = folder);
                 services.AddFtpServer(builder => builder.UseDotNetFileSystem().EnableAnonymousAuthentication());
+                // Anonymous with any password, as the program's FtpClient logs in (an empty one).
+                services.AddSingleton<IAnonymousPasswordValidator, NoValidation>();
                 services.Configure<FtpServerOptions>(o => o.Port = port);
                 _services = services.BuildServiceProvider();
                 _host = _services.GetRequiredService<IFtpServerHost>();
-                _host.StartAsync(CancellationToken.None).Wait();
+                // Started and stopped off the caller's thread: the caller is the UI thread,
+                // whose context the server's own awaits would wait for.
+                Task.Run(() => _host.StartAsync(CancellationToken.None)).Wait();
             }
             catch (Exception ex)
             {
@@ -83,7 +88,8 @@ namespace ZensaLix.Cloud
             {
                 try
                 {
-                    _host.StopAsync(CancellationToken.None).Wait();
+                    var host = _host;
+                    Task.Run(() => host.StopAsync(CancellationToken.None)).Wait();
                 }
                 catch (Exception ex)
                 {
