@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.UI;
@@ -10,6 +12,7 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.DragDrop;
 using LanraVia.Geo;
+using LanraVia.Live.Cloud;
 using LanraVia.Localization;
 using Tests.Start;
 using Xunit;
@@ -193,6 +196,144 @@ namespace Tests.Jobs
             // Closing the dialog saved the settings.
             var saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(QvxApp.QvxIni));
             Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public async Task ConnectionsToAFolderAndAnFtpServerJoinTheExplorerAndTheFolderIsRemovedAgain()
+        {
+            // The FTP server that an FTP connection points at: the program's own, on this machine.
+            var server = new ZensaLix.Cloud.FtpServer();
+            var port = FreePort();
+            server.Start(port, Directory.CreateTempSubdirectory("ftp-").FullName);
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    var x = QvxApp.XplorerManager.Active;
+                    var tree = (ListPresenter)x.TreeControl.Content;
+
+                    var folder = Directory.CreateTempSubdirectory("connection-").FullName;
+                    Eto.Mac.Forms.UserAnswers.NextFolder(folder);
+                    QvxApp.ConnectionManager.AddFolderConnectionCommand.Execute();
+                    var foldernode = tree.Root().OfType<Folder>().Single(f => f.Mark.Source == folder);
+                    Assert.Contains(QvxApp.SettingsUser.Connections, c => c.Source == folder && c.Connectiontype == ConnectionType.directory);
+
+                    Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                    {
+                        var fields = dialog.Children.OfType<LabelTextbox>().ToList();
+                        fields[0].Text = "Boat";
+                        fields[1].Text = "127.0.0.1";
+                        fields[2].Text = port.ToString();
+                        dialog.DefaultButton.PerformClick();
+                    });
+                    QvxApp.ConnectionManager.AddFtpConnectionCommand.Execute();
+                    var ftpnode = tree.Root().OfType<ConnectionTreeitem>().Single(c => c.Mark.Name == "Boat");
+                    Assert.Equal("127.0.0.1:" + port, ftpnode.Mark.Source);
+                    Assert.Contains(QvxApp.SettingsUser.Connections, c => c.Name == "Boat" && c.Cloudprovider == Providers.Ftp);
+
+                    // Shown in the list, the connection logs in to the server.
+                    Assert.True(await x.TreeControl.ExpandAndSelect(ftpnode.Uid));
+                    var service = (ICloudServices)((ConnectionEx)ftpnode.MarkEx).ExternalDataProvider;
+                    Assert.Equal(ConnectionStatus.Connected, await Until(() => service.Status, s => s == ConnectionStatus.Connected));
+                    Assert.True(ftpnode.Connected);
+
+                    // Selected, a connection of the user's is the one the remove command removes.
+                    Assert.True(await x.TreeControl.ExpandAndSelect(foldernode.Uid));
+                    Assert.Same(foldernode, QvxApp.ConnectionManager.RemoveConnectionCommand.CommandParameter);
+                    Eto.Mac.Forms.UserAnswers.NextButton(DialogResult.Ok);
+                    QvxApp.ConnectionManager.RemoveConnectionCommand.Execute();
+                    Assert.DoesNotContain(foldernode, tree.Root());
+                    Assert.DoesNotContain(QvxApp.SettingsUser.Connections, c => c.Source == folder);
+
+                    (tree.DataStore as TreeGridItemCollection).Remove(ftpnode);
+                    QvxApp.SettingsUser.Connections.RemoveAll(c => c.Name == "Boat");
+                });
+            }
+            finally
+            {
+                server.Stop();
+                Eto.Mac.Forms.UserAnswers.Clear();
+            }
+        }
+
+        [Fact]
+        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBrings()
+        {
+            var port = FreePort();
+            var upload = Path.Combine(Directory.CreateTempSubdirectory("upload-").FullName, "Boat trips.qvmdb");
+            var (vm, _, _) = await program.OnUi(MakeTrips);
+            File.Copy(vm.Path, upload);
+            string report = null;
+            await program.OnUi(() =>
+            {
+                Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                {
+                    // The server runs while the dialog is open: on the chosen port, into the
+                    // databases folder.
+                    dialog.Children.OfType<LabelTextbox>().Single(t => t.Label == AppResources.FtpPort).Text = port.ToString();
+                    dialog.Children.OfType<CheckBox>().Single(c => c.Text == AppResources.FtpActivateServer).Checked = true;
+                    var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(upload));
+                    var until = DateTime.UtcNow.AddSeconds(20);
+                    while (report == null && DateTime.UtcNow < until)
+                    {
+                        Application.Instance.RunIteration();
+                        System.Threading.Thread.Sleep(20);
+                        report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains("Boat trips") == true);
+                    }
+                    Assert.True(sent.Result);
+                });
+                QvxApp.ConnectionManager.FtpServerCommand.Execute();
+            });
+            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvmdb");
+            Assert.Equal("File added to Database: " + received, report);
+            var opened = Assert.Single(QvxApp.DatabaseFactory.AllDbs, d => d.Path == received);
+            Assert.Equal(new[] { "Huts", "Tours", "Walks" }, opened.GetCategories(true).Select(c => c.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public async Task DropboxAndOneDriveConnectionsStopAtTheirSignIn()
+        {
+            await program.OnUi(async () =>
+            {
+                var connections = new[]
+                {
+                    new Connection { Name = "My Dropbox", Cloudprovider = Providers.DropBox },
+                    new Connection { Name = "My OneDrive", Cloudprovider = Providers.OneDrive },
+                };
+                QvxApp.SettingsUser.Connections.AddRange(connections);
+                // A new explorer panel shows the connections of the user's settings.
+                var x = await QvxApp.XplorerManager.CreateNew(null);
+                try
+                {
+                    var tree = (ListPresenter)x.TreeControl.Content;
+                    foreach (var connection in connections)
+                    {
+                        var node = tree.Root().OfType<ConnectionTreeitem>().Single(c => c.Mark == connection);
+                        Assert.True(await x.TreeControl.ExpandAndSelect(node.Uid));
+                        // The sign-in stand-in never signs in: the connection reports it and shows
+                        // as disconnected, with no databases.
+                        Assert.False(await Until(() => node.Connected, c => !c));
+                        var service = (ICloudServices)((ConnectionEx)node.MarkEx).ExternalDataProvider;
+                        Assert.Equal(ConnectionStatus.Error, service.Status);
+                        Assert.Contains("Sign-in is not available", service.StatusText);
+                        Assert.Empty(x.ListControl.Children.OfType<GridView>().Single().DataStore ?? new object[0]);
+                    }
+                }
+                finally
+                {
+                    QvxApp.XplorerManager.Close(x);
+                    QvxApp.SettingsUser.Connections.RemoveAll(c => connections.Contains(c));
+                }
+            });
         }
     }
 }
