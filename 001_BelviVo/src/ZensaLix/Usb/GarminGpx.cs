@@ -99,7 +99,7 @@ namespace ZensaLix.Usb
                             // Each file is imported on its own, with the folder tag paired with
                             // its file list; only files whose import reports success add their
                             // marks.
-                            if (await factory.ImportFile(file.LocalPathFile, eDatatypes.Files, null, filetuple.Item2, false) == true)
+                            if (await factory.ImportFile(file.LocalPathFile, eDatatypes.Devicegps, null, filetuple.Item2, false) == true)
                                 _marks.AddRange(factory.ImportedMarks);
                         }
                     }
