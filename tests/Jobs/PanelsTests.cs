@@ -12,10 +12,12 @@ using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.DragDrop;
 using LanraVia.Geo;
+using LanraVia.Gps;
 using LanraVia.Live.Cloud;
 using LanraVia.Localization;
 using Tests.Start;
 using Xunit;
+using ZensaLix.Usb;
 
 namespace Tests.Jobs
 {
@@ -333,6 +335,74 @@ namespace Tests.Jobs
                     QvxApp.XplorerManager.Close(x);
                     QvxApp.SettingsUser.Connections.RemoveAll(c => connections.Contains(c));
                 }
+            });
+        }
+
+        // A mounted drive, as DeviceDetecting names one: its folder and its name without /Volumes.
+        class Drive : IDevice
+        {
+            public DeviceType Devicetype { get; set; } = DeviceType.DriveLetter;
+            public object Source { get; set; }
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public async Task UsbDevicesFindNoDriveHereAndTheExplorersDeviceListStaysEmpty()
+        {
+            await program.OnUi(async () =>
+            {
+                // No drive is mounted under /Volumes here and the edition receives from no GPS.
+                await QvxApp.DeviceManager.Refresh();
+                Assert.Empty(await Until(() => QvxApp.DeviceManager.Providers, p => p != null));
+                var x = QvxApp.XplorerManager.Active;
+                var devices = ((ListPresenter)x.TreeControl.Content).Root().OfType<GpsDeviceList>().Single();
+                Assert.True(await x.TreeControl.ExpandAndSelect(devices.Uid, null, true));
+                Assert.Empty(devices.Children.OfType<ListPresenterTreeItem>());
+            });
+        }
+
+        // A Garmin drive: its GPX folder, with or without a GarminDevice.xml that names the folder
+        // files go to (NewFiles) apart from the one they come from (GPX), and the model.
+        [Theory]
+        [InlineData(false, "GPX", "/GARMIN")]
+        [InlineData(true, "NewFiles", "eTrex 30")]
+        public async Task GarminDriveTakesAStoredTrackAsGpxIntoItsUploadFolder(bool devicexml, string uploadfolder, string name)
+        {
+            var drive = Directory.CreateTempSubdirectory("garmin-drive-").FullName;
+            var garmin = Directory.CreateDirectory(Path.Combine(drive, "Garmin")).FullName;
+            Directory.CreateDirectory(Path.Combine(garmin, "GPX"));
+            Directory.CreateDirectory(Path.Combine(garmin, "NewFiles"));
+            if (devicexml)
+                File.WriteAllText(Path.Combine(garmin, "GarminDevice.xml"), @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<Device xmlns=""http://www.garmin.com/xmlschemas/GarminDevice/v2"">
+  <Model><PartNumber>006-B1187-00</PartNumber><Description>eTrex 30</Description></Model>
+  <MassStorageMode>
+    <DataType><Name>GPSData</Name>
+      <File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location><TransferDirection>OutputFromUnit</TransferDirection></File>
+      <File><Location><Path>Garmin/NewFiles</Path><FileExtension>GPX</FileExtension></Location><TransferDirection>InputToUnit</TransferDirection></File>
+    </DataType>
+  </MassStorageMode>
+</Device>");
+            await program.OnUi(async () =>
+            {
+                var (_, track, _) = await MakeTrips();
+                // What DeviceManager does with a drive once the edition lets it send and receive.
+                var device = new GarminGpx(new Drive { Source = drive, Name = "/GARMIN" }, QvxApp.FileOperations);
+                var capabilities = await device.CheckCapabilities();
+                Assert.True(capabilities.HasFlag(Capabilities.Waypoint | Capabilities.Route | Capabilities.Track));
+                Assert.Equal(name, device.Name);
+
+                await device.Send(new List<IMarkEx> { track });
+                var sent = Assert.Single(Directory.GetFiles(Path.Combine(garmin, uploadfolder)));
+                Assert.StartsWith(QvxApp.OemConfig.AppName + "_", Path.GetFileName(sent));
+                var gpx = System.Xml.Linq.XDocument.Load(sent).Root;
+                var ns = gpx.Name.Namespace;
+                var trk = gpx.Element(ns + "trk");
+                Assert.Equal("Ridge walk", trk.Element(ns + "name").Value);
+                Assert.Equal(new[] { "1000", "1010", "1020", "1030", "1040" }, trk.Descendants(ns + "trkpt").Select(p => p.Element(ns + "ele").Value));
+
+                // Receiving imports the drive's GPX files, which the edition's import refuses.
+                Assert.Empty(await device.Receive());
             });
         }
     }
