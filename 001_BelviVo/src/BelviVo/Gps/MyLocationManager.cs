@@ -334,7 +334,8 @@ namespace BelviVo.Gps
         if (this.IsNavigating)
           this._naviManager.RecalcAutozoom();
         else
-          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) this.Dashboard.Parent.ViewDirection);
+          // With no map window (no OpenGL) the dashboard has no map, whose rotation is then north.
+          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) (this.Dashboard.Parent?.ViewDirection ?? 0f));
         // On a lost fix, only a repaint is done. With a fix, every map gets the position and
         // centring is checked.
         if (!this._hasLocation.Value)
@@ -657,7 +658,7 @@ namespace BelviVo.Gps
         {
             Action<Selection> action = (Action<Selection>) (s =>
             {
-                QvxApp.MapsManager.Active.ShowInMap(s, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                QvxApp.MapsManager.Active?.ShowInMap(s, MapSettings.ShowInMapParameters.JustAddToMapCurrent);
                 if (QvxApp.Settings.Gps.MobNameMode != 1)
                     return;
                 ++QvxApp.Settings.Gps.MobNameNextNumber;
