@@ -76,7 +76,8 @@ namespace ZensaLix.Usb
         public GpsDeviceLimits Limits { get; set; }
 
         public string Source { get; set; }
-        public string Name { get; set; }
+        // Named as its window is, like the other receivers in the device list.
+        public string Name { get; set; } = "Location Simulator";
 
         public string Info
         {
