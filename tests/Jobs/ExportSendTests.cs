@@ -178,7 +178,10 @@ namespace Tests.Jobs
                 {
                     DefaultTables.SetNewDefaultTable(before);
                 }
-                stored = viewmodel.GetWaypoints(table.Mark.Id);
+                // The import saves the received marks in the background, as the program saves.
+                var until = DateTime.UtcNow.AddSeconds(20);
+                while ((stored = viewmodel.GetWaypoints(table.Mark.Id)).Count == 0 && DateTime.UtcNow < until)
+                    await Task.Delay(20);
             });
 
             Assert.StartsWith(string.Format(AppResources.ImportSuccessful, "Hut"), result);

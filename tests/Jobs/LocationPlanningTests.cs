@@ -395,7 +395,8 @@ namespace Tests.Jobs
         static async Task<T> Planning<T>(CheckCommand command, Func<T> planner) where T : ITourPlanner
         {
             command.Checked = true;
-            await Until(() => planner().MarkEx != null, "the planner's new mark");
+            // The planner shows its new mark at once and stores it a moment later.
+            await Until(() => planner().MarkEx?.Viewmodel != null && planner().MarkEx.Mark.Id != 0, "the planner's new mark stored");
             return planner();
         }
 
