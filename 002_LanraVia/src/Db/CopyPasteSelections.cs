@@ -241,7 +241,7 @@ namespace LanraVia.Db
 
                 // A move is carried out as a save at the destination followed by a delete of the
                 // source.
-                bool realmove = pasteaction == DragDrop.DropAction.Move;
+                bool realmove = pasteaction == DragDrop.DropAction.Move || pasteaction == DragDrop.DropAction.Cut;
 
                 if (dest_selection.IsSingleProject)
                 {

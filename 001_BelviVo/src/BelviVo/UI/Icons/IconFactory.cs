@@ -147,9 +147,9 @@ namespace BelviVo.UI.Icons
         public static Bitmap GetWindowIcon(string name, int size = 0)
         {
             var resname = _resources.Find(r => r.ContainsCaseInvariant(name));
-            // No match or a load failure gives null; a size then throws on the null image.
+            // No match or a load failure gives null, whatever the size.
             var icon = GetBitmapILFromResource(resname);
-            if (size > 0)
+            if (size > 0 && icon != null)
                 return new Bitmap(icon, size, size, ImageInterpolation.High);
             return icon;
         }

@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.UI.Xplorer;
+using Eto.Forms;
+using Eto.Mac.Forms;
+using LanraVia;
+using LanraVia.Db;
+using LanraVia.Files;
+using LanraVia.Localization;
+using Tests.Start;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    // The Edit menu (CommandManager) in the started program, on marks of a database of each test's
+    // own, selected as the explorer's list selects them. The commands run as the menu runs them
+    // once the licence allows them (Execute calls their handler; the unlicensed tier only greys
+    // the menu items).
+    [Collection("Program")]
+    public class EditTests
+    {
+        readonly ProgramFixture program;
+
+        public EditTests(ProgramFixture program)
+        {
+            this.program = program;
+            ProgramApplicationOnWorkerThreads();
+        }
+
+        // The program hands work to worker threads (the list loads its rows, a paste reports its
+        // progress) that reach the program through Application.Instance, as in the program alone.
+        // In the test process a worker thread's Eto platform is the tests' own (EtoPlatformSetup
+        // made it Eto's global one), which has no application; it is given the program's.
+        static void ProgramApplicationOnWorkerThreads()
+        {
+            var testsPlatform = Task.Run(() => Eto.Platform.Instance).Result;
+            Application app;
+            using (QvxApp.MainWindow.Platform.Context)
+                app = Application.Instance;
+            var key = typeof(Application).GetField("ApplicationKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            typeof(Eto.Platform).GetMethod("SetSharedProperty", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(testsPlatform, new[] { key, app });
+        }
+
+
+        // A new database in the program's database folder, opened through the program's factory,
+        // with a waypoint table holding the given waypoints.
+        static (ViewModel vm, CatEx table, WaypointEx[] wps) NewDbWithWaypoints(string table, params string[] names)
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Edit" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var cat = vm.GetOrCreateCategorie(table, EnumsConsts.eDatatypes.Waypoint, out _);
+            var wps = names.Select((n, i) =>
+            {
+                var wp = new Waypoint { Name = n, IdCat = cat.Id, Lat = 47.25 + i * 0.01, Lon = 11.4 };
+                vm.SaveMark(wp);
+                return new WaypointEx(wp, vm);
+            }).ToArray();
+            return (vm, new CatEx(cat, vm), wps);
+        }
+
+        static CatEx NewTable(ViewModel vm, string name, EnumsConsts.eDatatypes datatype = EnumsConsts.eDatatypes.Waypoint)
+            => new CatEx(vm.GetOrCreateCategorie(name, datatype, out _), vm);
+
+        // Selects marks as the explorer's list reports its selection to the command manager (the
+        // list itself cannot show a table's marks here: its queries name tables of another schema).
+        static void SelectInList(params IMarkEx[] marks)
+            => QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(marks), QvxApp.XplorerManager.Active.ListControl.Children.OfType<GridView>().First(), SelectionCreator.GridView);
+
+        // Selects a table (or any item) as the explorer's tree reports it.
+        static void SelectInTree(IMarkEx item)
+            => QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(item), null, SelectionCreator.TreegridView);
+
+        static async Task Until(Func<bool> done, int seconds = 20)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException("the program did not get there");
+                await Task.Delay(20);
+            }
+        }
+
+        static string[] Names(ViewModel vm, CatEx table)
+            => vm.GetWaypoints().Where(w => w.IdCat == table.Mark.Id).Select(w => w.Name).OrderBy(n => n).ToArray();
+
+        [Fact]
+        public async Task PropertiesOpenTheSelectedWaypointInADetailsWindow()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, table, wps) = NewDbWithWaypoints("Huts", "Hut");
+                SelectInList(wps[0]);
+
+                Assert.True(QvxApp.CommandManager.InfoCommand.Enabled);
+                QvxApp.CommandManager.InfoCommand.Execute();
+
+                var details = QvxApp.XplorerManager.InfoDialogs.GetInfo(wps[0]);
+                Assert.NotNull(details);
+                var form = Assert.IsAssignableFrom<Form>(details.Parent);
+                Assert.True(form.Visible);
+                Assert.Contains(AppResources.Properties, form.Title);
+                Assert.Contains(details.Children.OfType<TextBox>(), t => t.Text == "Hut");
+                form.Close();
+                Assert.Null(QvxApp.XplorerManager.InfoDialogs.GetInfo(wps[0]));
+            });
+        }
+
+        [Fact]
+        public async Task CopyAndPasteIntoAnotherTableAddsACopy()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                var springs = NewTable(vm, "Springs");
+                SelectInList(wps[0]);
+                QvxApp.CommandManager.CopyCommand.Execute();
+
+                SelectInTree(springs);
+                QvxApp.CommandManager.PasteCommand.Execute();
+
+                await Until(() => Names(vm, springs).Length == 1);
+                Assert.Equal(new[] { "Hut" }, Names(vm, springs));
+                Assert.Equal(new[] { "Hut" }, Names(vm, huts));
+            });
+        }
+
+        [Fact]
+        public async Task CutAndPasteMovesTheWaypoint()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut", "Cabin");
+                var springs = NewTable(vm, "Springs");
+                SelectInList(wps[1]);
+                QvxApp.CommandManager.CutCommand.Execute();
+
+                SelectInTree(springs);
+                QvxApp.CommandManager.PasteCommand.Execute();
+
+                await Until(() => Names(vm, springs).Length == 1);
+                Assert.Equal(new[] { "Cabin" }, Names(vm, springs));
+                Assert.Equal(new[] { "Hut" }, Names(vm, huts));
+                Assert.True(CopyPasteSelections.SourceSelection.IsEmpty);
+            });
+        }
+
+        [Fact]
+        public async Task DuplicateAddsACopyBesideTheWaypoint()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                SelectInList(wps[0]);
+                QvxApp.CommandManager.DuplicateCommand.Execute();
+
+                await Until(() => Names(vm, huts).Length == 2);
+                Assert.All(Names(vm, huts), n => Assert.StartsWith("Hut", n));
+                Assert.Equal(2, Names(vm, huts).Distinct().Count());
+            });
+        }
+
+        [Fact]
+        public async Task SelectAllSelectsEveryRowOfTheList()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                NewTable(vm, "Springs");
+                NewTable(vm, "Walks", EnumsConsts.eDatatypes.Track);
+                // The database's node shows its tables in the list, as a click on it in the tree does.
+                var list = QvxApp.XplorerManager.Active.ListControl;
+                await list.UpdateDisplay(new Database(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }), null);
+                var grid = list.Children.OfType<GridView>().First();
+                await Until(() => grid.DataStore?.Cast<object>().Count() == 3);
+
+                list.Children.OfType<Button>().Single(b => b.Text == AppResources.SelectAll).PerformClick();
+
+                await Until(() => QvxApp.CommandManager.Selection.Count == 3);
+                Assert.Equal(new[] { "Huts", "Springs", "Walks" }, QvxApp.CommandManager.Selection.Select(m => m.Mark.Name).OrderBy(n => n));
+                Assert.True(QvxApp.CommandManager.Selection.IsCategories);
+            });
+        }
+
+        [Fact]
+        public async Task DeleteAfterConfirmingTakesTheWaypointOutOfItsTable()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut", "Cabin");
+                SelectInList(wps[0]);
+                UserAnswers.NextButton(DialogResult.Yes);
+                QvxApp.CommandManager.DeleteCommand.Execute();
+
+                await Until(() => Names(vm, huts).Length == 1);
+                Assert.Equal(new[] { "Cabin" }, Names(vm, huts));
+                UserAnswers.Clear();
+            });
+        }
+
+        [Fact]
+        public async Task RenameStoresTheNameTypedIntoItsDialog()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                SelectInList(wps[0]);
+                string asked = null;
+                UserAnswers.NextDialog(d =>
+                {
+                    var box = d.Children.OfType<TextBox>().Single();
+                    asked = box.Text;
+                    box.Text = "Mountain hut";
+                    d.DefaultButton.PerformClick();
+                });
+                QvxApp.CommandManager.RenameCommand.Execute();
+
+                await Until(() => Names(vm, huts).SequenceEqual(new[] { "Mountain hut" }));
+                Assert.Equal("Hut", asked);
+                UserAnswers.Clear();
+            });
+        }
+    }
+}
