@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
+using BelviVo.Database;
 using BelviVo.UI.Xplorer;
 using Eto.Forms;
 using Eto.Mac.Forms;
@@ -12,6 +13,7 @@ using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Localization;
 using Tests.Start;
+using SQLite;
 using Xunit;
 
 namespace Tests.Jobs
@@ -221,6 +223,125 @@ namespace Tests.Jobs
                 await Until(() => Names(vm, huts).SequenceEqual(new[] { "Mountain hut" }));
                 Assert.Equal("Hut", asked);
                 UserAnswers.Clear();
+            });
+        }
+
+        [Fact]
+        public async Task UndoBringsBackADeletedWaypoint()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut", "Cabin");
+                SelectInList(wps[0]);
+                QvxApp.CommandManager.DeleteCommand.Execute();
+                await Until(() => Names(vm, huts).Length == 1);
+                await Until(() => QvxApp.UndoManager.CanUndo);
+
+                QvxApp.UndoManager.UndoCommand.Execute();
+
+                await Until(() => Names(vm, huts).Length == 2);
+                Assert.Equal(new[] { "Cabin", "Hut" }, Names(vm, huts));
+            });
+        }
+
+        // A waypoint found by a search, in no database yet, selected in the result list and saved
+        // through Save new: its details window opens, its name is edited, and closing the window
+        // answers yes to saving it. The table is the active table meanwhile.
+        static async Task SaveFoundWaypointAsNew(CatEx table, string name)
+        {
+            var before = DefaultTables.SetNewDefaultTable(table);
+            try
+            {
+                var found = new WaypointEx(new Waypoint { Name = "Spring", Lat = 47.3, Lon = 11.5 }, null);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(found), null, SelectionCreator.ShowInMap);
+                Assert.True(QvxApp.CommandManager.SaveNewCommand.Enabled);
+
+                QvxApp.CommandManager.SaveNewCommand.Execute();
+                var details = QvxApp.XplorerManager.InfoDialogs.GetInfo(found);
+                var form = Assert.IsAssignableFrom<Form>(details.Parent);
+                Assert.Equal(DbHelper.SaveAsNewString(new Selection(found)), form.Title);
+                details.Children.OfType<TextBox>().Single(t => t.Text == "Spring").Text = name;
+                UserAnswers.NextButton(DialogResult.Yes);
+                form.Close();
+                await Until(() => table.Viewmodel.GetWaypoints().Any(w => w.IdCat == table.Mark.Id && w.Name == name));
+            }
+            finally
+            {
+                DefaultTables.SetNewDefaultTable(before);
+                UserAnswers.Clear();
+            }
+        }
+
+        [Fact]
+        public async Task SaveNewStoresAFoundWaypointInTheActiveTable()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, _) = NewDbWithWaypoints("Huts");
+                await SaveFoundWaypointAsNew(huts, "Cold spring");
+                Assert.Equal(new[] { "Cold spring" }, Names(vm, huts));
+            });
+        }
+
+        [Fact]
+        public async Task UndoTakesBackAWaypointSavedAsNew()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, _) = NewDbWithWaypoints("Huts", "Hut");
+                await SaveFoundWaypointAsNew(huts, "Cold spring");
+                await Until(() => QvxApp.UndoManager.CanUndo);
+
+                QvxApp.UndoManager.UndoCommand.Execute();
+
+                await Until(() => Names(vm, huts).Length == 1);
+                Assert.Equal(new[] { "Hut" }, Names(vm, huts));
+            });
+        }
+
+        [Fact]
+        public async Task BackupOfADatabaseCopiesItsFileWithItsMarks()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                var folder = Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
+                var existing = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+                // The database as the explorer lists it in its folder.
+                var db = new FileEx(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }, vm, QvxApp.DatabaseFactory);
+                SelectInList(db);
+
+                QvxApp.CommandManager.BackupDbCommand.Execute();
+
+                string copy = null;
+                await Until(() => Directory.Exists(folder) && (copy = Directory.GetFiles(folder).Except(existing).SingleOrDefault(f => Path.GetFileName(f).StartsWith(vm.Name))) != null);
+                var backup = new ViewModel(new SQLiteConnectionEx(copy), copy, Path.GetFileNameWithoutExtension(copy), EnumsConsts.eDatatypes.None);
+                Assert.Equal(new[] { "Hut" }, backup.GetWaypoints().Select(w => w.Name));
+                backup.Dispose();
+            });
+        }
+
+        [Fact]
+        public async Task PrintListShowsTheSelectedWaypointsAsAList()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut", "Cabin");
+                SelectInList(wps);
+                string preview = null;
+                UserAnswers.NextDialog(d => preview = d.Children.OfType<TextArea>().Single().Text);
+                try
+                {
+                    QvxApp.CommandManager.PrintListCommand.Execute();
+
+                    await Until(() => preview != null);
+                    Assert.Contains("Hut", preview);
+                    Assert.Contains("Cabin", preview);
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
             });
         }
     }

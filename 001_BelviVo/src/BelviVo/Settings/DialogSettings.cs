@@ -15,7 +15,7 @@ using BelviVo.UI.Xplorer.Dialogs;
 
 namespace BelviVo.Settings {
     public class DialogSettings {
-        public Dictionary<FileDialogPurpose, FileDialogChoice> FileChoices { get; set; }
+        public Dictionary<FileDialogPurpose, FileDialogChoice> FileChoices { get; set; } = new Dictionary<FileDialogPurpose, FileDialogChoice>();
         /// <summary>
         /// Stored per dialog as an int array of its screen position.
         /// </summary>
@@ -43,7 +43,7 @@ namespace BelviVo.Settings {
 
         static string PositionKey(Window window) => window.GetType().Name + ":" + window.Title;
 
-        public Dictionary<string, bool> Expanded { get; set; }
+        public Dictionary<string, bool> Expanded { get; set; } = new Dictionary<string, bool>();
         public TrackProzessor.ReduceMode TrackreduceMode { get; set; } = TrackProzessor.ReduceMode.Points;
         /// <summary>
         /// Point count is used by the fixed-steps reduce mode and the meter distance by the

@@ -130,7 +130,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     await Task.Run(() =>
                     {
                         QvxApp.MainWindow.ReportStatus(AppResources.TextDelete + " tracks", eReportStatus.Busy);
-                        QvxApp.UndoManager.AddHistory(selection, WhatsChanging.Any);
+                        QvxApp.UndoManager.AddHistory(selection, WhatsChanging.MarkDelete);
                         selection.Delete(DeleteMode.Full, QvxApp.FileOperations);
                     });
 
