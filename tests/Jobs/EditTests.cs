@@ -184,6 +184,8 @@ namespace Tests.Jobs
                 await Until(() => QvxApp.CommandManager.Selection.Count == 3);
                 Assert.Equal(new[] { "Huts", "Springs", "Walks" }, QvxApp.CommandManager.Selection.Select(m => m.Mark.Name).OrderBy(n => n));
                 Assert.True(QvxApp.CommandManager.Selection.IsCategories);
+                // The explorer takes the list's selection over, as it does for its own grids.
+                Assert.Same(QvxApp.CommandManager.Selection, QvxApp.XplorerManager.Active.Selection);
             });
         }
 
@@ -342,6 +344,59 @@ namespace Tests.Jobs
                 {
                     UserAnswers.Clear();
                 }
+            });
+        }
+
+        [Fact]
+        public async Task TrashbinOpensTheSearchForDeletedItems()
+        {
+            await program.OnUi(async () =>
+            {
+                Dialog trash = null;
+                UserAnswers.NextDialog(d => trash = d);
+                try
+                {
+                    QvxApp.CommandManager.TrashbinCommand.Execute();
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
+
+                Assert.Equal(AppResources.TextTrashbin, trash.Title);
+                Assert.Equal(AppResources.CloseButton, trash.AbortButton.Text);
+                // Its search (run by its search button; it needs a map window, which this host
+                // cannot open) lists deleted items with the day they were deleted.
+                var results = trash.Children.OfType<ListPresenter>().Single();
+                Assert.Equal(new[] { "DateDeleted", "Source" }, results.Columns.Select(c => c.ID).Where(id => id == "DateDeleted" || id == "Source"));
+            });
+        }
+
+        // What the Edit menu offers follows the selection and the control it comes from (the
+        // commands the unlicensed tier greys out are left aside).
+        [Theory]
+        [InlineData("waypoint", SelectionCreator.GridView, true, false, true, true, false, false)]
+        [InlineData("waypoint", SelectionCreator.ShowInMap, true, true, true, true, false, false)]
+        [InlineData("new waypoint", SelectionCreator.ShowInMap, true, false, true, true, false, true)]
+        [InlineData("database", SelectionCreator.GridView, true, false, false, false, true, false)]
+        [InlineData("table", SelectionCreator.TreegridView, true, false, true, true, false, false)]
+        public async Task EditCommandsFollowTheSelection(string kind, SelectionCreator from, bool info, bool showInExplorer, bool showInMap, bool removeFromMap, bool showOnDisk, bool saveNew)
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                IMarkEx item = kind switch
+                {
+                    "waypoint" => wps[0],
+                    "new waypoint" => new WaypointEx(new Waypoint { Name = "Spring" }, null),
+                    "database" => new FileEx(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }, vm, QvxApp.DatabaseFactory),
+                    _ => huts,
+                };
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(item), null, from);
+
+                var c = QvxApp.CommandManager;
+                Assert.Equal(new[] { info, showInExplorer, showInMap, removeFromMap, showOnDisk, saveNew },
+                    new[] { c.InfoCommand.Enabled, c.ShowInXplorerCommand.Enabled, c.ShowInMapCommand.Enabled, c.RemoveFromMapCommand.Enabled, c.ShowOnDiskCommand.Enabled, c.SaveNewCommand.Enabled });
             });
         }
     }
