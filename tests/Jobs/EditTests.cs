@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.Database;
@@ -27,26 +26,7 @@ namespace Tests.Jobs
     {
         readonly ProgramFixture program;
 
-        public EditTests(ProgramFixture program)
-        {
-            this.program = program;
-            ProgramApplicationOnWorkerThreads();
-        }
-
-        // The program hands work to worker threads (the list loads its rows, a paste reports its
-        // progress) that reach the program through Application.Instance, as in the program alone.
-        // In the test process a worker thread's Eto platform is the tests' own (EtoPlatformSetup
-        // made it Eto's global one), which has no application; it is given the program's.
-        static void ProgramApplicationOnWorkerThreads()
-        {
-            var testsPlatform = Task.Run(() => Eto.Platform.Instance).Result;
-            Application app;
-            using (QvxApp.MainWindow.Platform.Context)
-                app = Application.Instance;
-            var key = typeof(Application).GetField("ApplicationKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            typeof(Eto.Platform).GetMethod("SetSharedProperty", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(testsPlatform, new[] { key, app });
-        }
-
+        public EditTests(ProgramFixture program) => this.program = program;
 
         // A new database in the program's database folder, opened through the program's factory,
         // with a waypoint table holding the given waypoints.
