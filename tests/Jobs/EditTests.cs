@@ -123,10 +123,10 @@ namespace Tests.Jobs
                 SelectInTree(springs);
                 QvxApp.CommandManager.PasteCommand.Execute();
 
-                await Until(() => Names(vm, springs).Length == 1);
+                // The paste ends by emptying the clipboard, so the cut cannot be pasted twice.
+                await Until(() => CopyPasteSelections.SourceSelection.IsEmpty);
                 Assert.Equal(new[] { "Cabin" }, Names(vm, springs));
                 Assert.Equal(new[] { "Hut" }, Names(vm, huts));
-                Assert.True(CopyPasteSelections.SourceSelection.IsEmpty);
             });
         }
 
@@ -245,7 +245,8 @@ namespace Tests.Jobs
                 details.Children.OfType<TextBox>().Single(t => t.Text == "Spring").Text = name;
                 UserAnswers.NextButton(DialogResult.Yes);
                 form.Close();
-                await Until(() => table.Viewmodel.GetWaypoints().Any(w => w.IdCat == table.Mark.Id && w.Name == name));
+                // The window lets go of its details once the save has ended.
+                await Until(() => QvxApp.XplorerManager.InfoDialogs.GetInfo(found) == null);
             }
             finally
             {

@@ -63,8 +63,9 @@ namespace kG {
         /// <returns>ViewModel of initialized standard database(or new initialized database).</returns>
         public ViewModel StandardDb(DefaultDbs.DbType dbType) {
             // A standard database is found in the cache by its DbType, not by path, so it is
-            // resolved even if it was opened under an old file name.
-            var vm = _cache.Values.FirstOrDefault(db => db.DbType == dbType);
+            // resolved even if it was opened under an old file name; the other databases keep
+            // the default DbType and are passed over.
+            var vm = _cache.Values.FirstOrDefault(db => db.IsStandardDb && db.DbType == dbType);
 
             if (vm == null) {
                 var name = DefaultDbs.GetDbNameAndProperties(dbType
