@@ -3,11 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BelviVo;
-using BelviVo.Database;
 using BelviVo.UI.Xplorer;
 using Eto.Forms;
 using Eto.Mac.Forms;
-using LanraVia;
 using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Localization;
@@ -177,11 +175,17 @@ namespace Tests.Jobs
                 var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut", "Cabin");
                 SelectInList(wps[0]);
                 UserAnswers.NextButton(DialogResult.Yes);
-                QvxApp.CommandManager.DeleteCommand.Execute();
+                try
+                {
+                    QvxApp.CommandManager.DeleteCommand.Execute();
 
-                await Until(() => Names(vm, huts).Length == 1);
-                Assert.Equal(new[] { "Cabin" }, Names(vm, huts));
-                UserAnswers.Clear();
+                    await Until(() => Names(vm, huts).Length == 1);
+                    Assert.Equal(new[] { "Cabin" }, Names(vm, huts));
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
             });
         }
 
@@ -200,11 +204,17 @@ namespace Tests.Jobs
                     box.Text = "Mountain hut";
                     d.DefaultButton.PerformClick();
                 });
-                QvxApp.CommandManager.RenameCommand.Execute();
+                try
+                {
+                    QvxApp.CommandManager.RenameCommand.Execute();
 
-                await Until(() => Names(vm, huts).SequenceEqual(new[] { "Mountain hut" }));
-                Assert.Equal("Hut", asked);
-                UserAnswers.Clear();
+                    await Until(() => Names(vm, huts).SequenceEqual(new[] { "Mountain hut" }));
+                    Assert.Equal("Hut", asked);
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
             });
         }
 
