@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.UI;
+using BelviVo.UI.Xplorer;
+using Eto.Forms;
+using LanraVia.Db;
+using LanraVia.DragDrop;
+using LanraVia.Geo;
+using LanraVia.Gps;
+using LanraVia.Live.Cloud;
+using LanraVia.Localization;
+using Tests.Start;
+using Xunit;
+using ZensaLix.Usb;
+
+namespace Tests.Jobs
+{
+    // Panels and dialogs: the explorer with its details editors, the settings dialog, the
+    // connections (databases, FTP import, clouds) and GPS devices over USB.
+    [Collection("Program")]
+    public class PanelsTests
+    {
+        readonly ProgramFixture program;
+
+        public PanelsTests(ProgramFixture program) => this.program = program;
+
+        // A marks database of the test's own, in a folder of its own: a track table with a track
+        // of five points climbing 40 m, a route table with a route of three points and a waypoint
+        // table.
+        static async Task<(ViewModel vm, TrackEx track, RouteEx route)> MakeTrips()
+        {
+            var path = Path.Combine(Directory.CreateTempSubdirectory("panels-").FullName, "Trips.qvf");
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(path);
+            var track = new TrackEx(new Track { Name = "Ridge walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
+            for (int i = 0; i < 5; i++)
+                track.AppendPoint(new Coordinate(47.25 + i * 0.001, 11.4, 1000 + i * 10), i == 0, 0);
+            await track.Save(true);
+            var route = new RouteEx(new Route { Name = "Lake tour", Profile = global::LanraVia.Navi.Profiles.Profile.CreateOffroadProfile, IdCat = vm.GetOrCreateCategorie("Tours", EnumsConsts.eDatatypes.Route, out _).Id }, vm)
+            {
+                RWPs = new List<RouteWaypoint> { new RouteWaypoint { Name = "Harbour", Lat = 47.0, Lon = 11.0 }, new RouteWaypoint { Name = "Beach", Lat = 47.01, Lon = 11.02 }, new RouteWaypoint { Name = "Mill", Lat = 47.02, Lon = 11.05 } }
+            };
+            await route.Save(true);
+            vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
+            return (vm, track, route);
+        }
+
+        static async Task<T> Until<T>(Func<T> value, Func<T, bool> done)
+        {
+            var until = DateTime.UtcNow.AddSeconds(10);
+            T v = value();
+            while (!done(v) && DateTime.UtcNow < until)
+            {
+                await Task.Delay(50);
+                v = value();
+            }
+            return v;
+        }
+
+        [Fact]
+        public async Task ExplorerTreeListsConnectionsAndADatabasesTablesWhoseDetailsShowTheTable()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, _, _) = await MakeTrips();
+                // The explorer the start opened: the program's databases folder and the GPS devices.
+                var x = QvxApp.XplorerManager.Active;
+                var tree = (ListPresenter)x.TreeControl.Content;
+                var top = tree.Root().OfType<ListPresenterItem>().ToList();
+                Assert.Contains(top, i => i is Folder && i.Mark.Source == QvxApp.DbRoot);
+                Assert.Contains(top, i => i is GpsDeviceList);
+
+                // A database as a node of the tree, as the device databases are added to it.
+                var db = new global::BelviVo.UI.Xplorer.Database(new FileItem { Source = vm.Path, Name = "Trips", Properties = QvxApp.FileOperations.GetFileProperties(vm.Path) });
+                QvxApp.ConnectionManager.AddTreeItem(db);
+                Assert.True(await x.TreeControl.ExpandAndSelect(db.Uid, null, true));
+                Assert.Same(db, tree.SelectedItem);
+
+                var grid = x.ListControl.Children.OfType<GridView>().Single();
+                var rows = await Until(() => grid.DataStore?.Cast<ListPresenterGridItem>().Select(r => r.Mark.Name).ToList() ?? new List<string>(), r => r.Count >= 3);
+                Assert.Equal(new[] { "Huts", "Tours", "Walks" }, rows.OrderBy(n => n));
+                Assert.Equal(new[] { "Huts", "Tours", "Walks" }, (await Until(() => db.Children.OfType<Table>().ToList(), t => t.Count >= 3)).Select(t => t.Mark.Name).OrderBy(n => n));
+
+                // The first row is shown in the details: its name and the table's pages.
+                Assert.Equal(new[] { 0 }, grid.SelectedRows);
+                var first = ((ListPresenterGridItem)grid.DataStore.First()).Mark.Name;
+                var details = x.DetailsControl;
+                Assert.Equal(first, await Until(() => details.Children.OfType<LabelTextbox>().First().Text, t => t == first));
+                var pages = details.Children.OfType<TabControl>().First().Pages;
+                Assert.Equal(new[] { typeof(InfoControl), typeof(LinksControl) }, pages.Select(p => p.GetType()));
+            });
+        }
+
+        [Fact]
+        public async Task DetailsEditorsShowAStoredTrackAndSaveItsChangedStyleAndLink()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, track, _) = await MakeTrips();
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(track));
+                var tabs = details.Children.OfType<TabControl>().First();
+                Assert.Equal(new[] { typeof(InfoControl), typeof(LinksControl), typeof(StyleControl), typeof(XYControl), typeof(TrackDetailsControl), typeof(TrackpointsControl) },
+                    tabs.Pages.Select(p => p.GetType()));
+
+                // Each page builds when it is chosen.
+                foreach (var page in tabs.Pages.ToList())
+                {
+                    tabs.SelectedPage = page;
+                    Assert.True(page.Children.Count() > 1, page.Text);
+                }
+                tabs.SelectedPage = tabs.Pages.OfType<TrackpointsControl>().Single();
+                var points = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
+                Assert.Equal(new[] { 1000.0, 1010, 1020, 1030, 1040 }, points.Root().Cast<ListPresenterItem>().Select(p => ((Trackpoint)p.Mark).Alt));
+
+                // The elevation profile: the diagram, drawn when its panel has a size, shows the
+                // track in its colour.
+                tabs.SelectedPage = tabs.Pages.OfType<XYControl>().Single();
+                var graph = tabs.SelectedPage.Children.OfType<ImageView>().Single();
+                ((Panel)graph.Parent).Size = new Eto.Drawing.Size(400, 300);
+                tabs.SelectedPage.Children.OfType<TableLayout>().First().Size = new Eto.Drawing.Size(400, 340);
+                var color = Eto.Drawing.Color.FromArgb(((Track)track.Mark).Color1);
+                var bitmap = (Eto.Drawing.Bitmap)graph.Image;
+                Assert.Contains(Enumerable.Range(0, bitmap.Width * bitmap.Height), i => bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width) == color);
+
+                tabs.SelectedPage = tabs.Pages.OfType<StyleControl>().Single();
+                var size = tabs.SelectedPage.Children.OfType<LabelNumericStepper>().First();
+                Assert.Equal(100, size.Value);
+                size.Value = 250;
+
+                tabs.SelectedPage = tabs.Pages.OfType<LinksControl>().Single();
+                await ((IDragDrop)tabs.SelectedPage).DropFiles(new[] { "/tmp/ridge-walk-photo.jpg" }, null);
+
+                // Changes of a stored mark are saved by the details' timer.
+                var stored = await Until(() => (Track)vm.GetMark(track.Mark.Id, EnumsConsts.eDatatypes.Track), t => t.Size1 == 250 && t.Links != null);
+                Assert.Equal(250, stored.Size1);
+                Assert.Equal("/tmp/ridge-walk-photo.jpg", Assert.Single(stored.Links).Address);
+            });
+        }
+
+        [Fact]
+        public async Task RoadbookOfAStoredRouteListsItsPoints()
+        {
+            await program.OnUi(async () =>
+            {
+                var (_, _, route) = await MakeTrips();
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(route));
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<RoadbookControl>().Single();
+                var stations = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
+                Assert.Equal(new[] { "Harbour", "Beach", "Mill" }, stations.Root().Cast<ListPresenterItem>().Select(i => i.Mark.Name));
+            });
+        }
+
+        [Fact]
+        public async Task SettingsDialogBuildsItsPagesAndSavesAChangedSetting()
+        {
+            var pages = new List<string>();
+            await program.OnUi(() =>
+            {
+                // The main toolbar's settings button; its command runs the dialog as the
+                // program does where the edition allows it.
+                var button = QvxApp.MainWindow.Children.OfType<StatusButton>().Single(b => b.ToolTip.EndsWith(AppResources.MainSettingsPageTitle + AppResources.More));
+                Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                {
+                    var settings = dialog.Children.OfType<MainSettings>().Single();
+                    var tree = settings.Children.OfType<TreeGridView>().Single();
+                    var scroll = settings.Children.OfType<Scrollable>().Single();
+                    void Open(ITreeGridStore<ITreeGridItem> items)
+                    {
+                        for (int i = 0; i < items.Count; i++)
+                        {
+                            tree.SelectedItem = items[i];
+                            if (scroll.Content is Container page && page.Children.Any())
+                                pages.Add((string)items[i].GetType().GetProperty("Name").GetValue(items[i]));
+                            Open(((TreeGridItem)items[i]).Children);
+                        }
+                    }
+                    Open((ITreeGridStore<ITreeGridItem>)tree.DataStore);
+
+                    // The explorer's backup warning, on the general page, from 5 to 12 days.
+                    tree.SelectedItem = ((ITreeGridStore<ITreeGridItem>)tree.DataStore)[0];
+                    var days = scroll.Children.OfType<Label>().Single(l => l.Text == AppResources.SettingsXplorerBackupDays + ":");
+                    ((Container)days.Parent).Children.OfType<NumericStepper>().Single().Value = 12;
+                });
+                button.Command.Execute(null);
+            });
+
+            Assert.Equal(new[] { AppResources.TextGeneral, AppResources.SettingUnits, AppResources.TextToolbar, AppResources.MapPageTitle, AppResources.Dashboard,
+                AppResources.MarksDefault, "Rendering", AppResources.TextRendertheme, AppResources.TextSearch, "GPS-Live", AppResources.NaviPageTitle, AppResources.TextDbPhotos }, pages);
+            Assert.Equal(12, QvxApp.Settings.XPlorer.BackupWarningDays);
+            // Closing the dialog saved the settings.
+            var saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(QvxApp.QvxIni));
+            Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [Fact]
+        public async Task ConnectionsToAFolderAndAnFtpServerJoinTheExplorerAndTheFolderIsRemovedAgain()
+        {
+            // The FTP server that an FTP connection points at: the program's own, on this machine.
+            var server = new ZensaLix.Cloud.FtpServer();
+            var port = FreePort();
+            server.Start(port, Directory.CreateTempSubdirectory("ftp-").FullName);
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    var x = QvxApp.XplorerManager.Active;
+                    var tree = (ListPresenter)x.TreeControl.Content;
+
+                    var folder = Directory.CreateTempSubdirectory("connection-").FullName;
+                    Eto.Mac.Forms.UserAnswers.NextFolder(folder);
+                    QvxApp.ConnectionManager.AddFolderConnectionCommand.Execute();
+                    var foldernode = tree.Root().OfType<Folder>().Single(f => f.Mark.Source == folder);
+                    Assert.Contains(QvxApp.SettingsUser.Connections, c => c.Source == folder && c.Connectiontype == ConnectionType.directory);
+
+                    Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                    {
+                        var fields = dialog.Children.OfType<LabelTextbox>().ToList();
+                        fields[0].Text = "Boat";
+                        fields[1].Text = "127.0.0.1";
+                        fields[2].Text = port.ToString();
+                        dialog.DefaultButton.PerformClick();
+                    });
+                    QvxApp.ConnectionManager.AddFtpConnectionCommand.Execute();
+                    var ftpnode = tree.Root().OfType<ConnectionTreeitem>().Single(c => c.Mark.Name == "Boat");
+                    Assert.Equal("127.0.0.1:" + port, ftpnode.Mark.Source);
+                    Assert.Contains(QvxApp.SettingsUser.Connections, c => c.Name == "Boat" && c.Cloudprovider == Providers.Ftp);
+
+                    // Shown in the list, the connection logs in to the server.
+                    Assert.True(await x.TreeControl.ExpandAndSelect(ftpnode.Uid));
+                    var service = (ICloudServices)((ConnectionEx)ftpnode.MarkEx).ExternalDataProvider;
+                    Assert.Equal(ConnectionStatus.Connected, await Until(() => service.Status, s => s == ConnectionStatus.Connected));
+                    Assert.True(ftpnode.Connected);
+
+                    // Selected, a connection of the user's is the one the remove command removes.
+                    Assert.True(await x.TreeControl.ExpandAndSelect(foldernode.Uid));
+                    Assert.Same(foldernode, QvxApp.ConnectionManager.RemoveConnectionCommand.CommandParameter);
+                    Eto.Mac.Forms.UserAnswers.NextButton(DialogResult.Ok);
+                    QvxApp.ConnectionManager.RemoveConnectionCommand.Execute();
+                    Assert.DoesNotContain(foldernode, tree.Root());
+                    Assert.DoesNotContain(QvxApp.SettingsUser.Connections, c => c.Source == folder);
+
+                    (tree.DataStore as TreeGridItemCollection).Remove(ftpnode);
+                    QvxApp.SettingsUser.Connections.RemoveAll(c => c.Name == "Boat");
+                });
+            }
+            finally
+            {
+                server.Stop();
+                Eto.Mac.Forms.UserAnswers.Clear();
+            }
+        }
+
+        [Fact]
+        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBrings()
+        {
+            var port = FreePort();
+            var upload = Path.Combine(Directory.CreateTempSubdirectory("upload-").FullName, "Boat trips.qvmdb");
+            var (vm, _, _) = await program.OnUi(MakeTrips);
+            File.Copy(vm.Path, upload);
+            string report = null;
+            await program.OnUi(() =>
+            {
+                Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                {
+                    // The server runs while the dialog is open: on the chosen port, into the
+                    // databases folder.
+                    dialog.Children.OfType<LabelTextbox>().Single(t => t.Label == AppResources.FtpPort).Text = port.ToString();
+                    dialog.Children.OfType<CheckBox>().Single(c => c.Text == AppResources.FtpActivateServer).Checked = true;
+                    var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(upload));
+                    var until = DateTime.UtcNow.AddSeconds(20);
+                    while (report == null && DateTime.UtcNow < until)
+                    {
+                        Application.Instance.RunIteration();
+                        System.Threading.Thread.Sleep(20);
+                        report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains("Boat trips") == true);
+                    }
+                    Assert.True(sent.Result);
+                });
+                QvxApp.ConnectionManager.FtpServerCommand.Execute();
+            });
+            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvmdb");
+            Assert.Equal("File added to Database: " + received, report);
+            var opened = Assert.Single(QvxApp.DatabaseFactory.AllDbs, d => d.Path == received);
+            Assert.Equal(new[] { "Huts", "Tours", "Walks" }, opened.GetCategories(true).Select(c => c.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public async Task DropboxAndOneDriveConnectionsStopAtTheirSignIn()
+        {
+            await program.OnUi(async () =>
+            {
+                var connections = new[]
+                {
+                    new Connection { Name = "My Dropbox", Cloudprovider = Providers.DropBox },
+                    new Connection { Name = "My OneDrive", Cloudprovider = Providers.OneDrive },
+                };
+                QvxApp.SettingsUser.Connections.AddRange(connections);
+                // A new explorer panel shows the connections of the user's settings.
+                var x = await QvxApp.XplorerManager.CreateNew(null);
+                try
+                {
+                    var tree = (ListPresenter)x.TreeControl.Content;
+                    foreach (var connection in connections)
+                    {
+                        var node = tree.Root().OfType<ConnectionTreeitem>().Single(c => c.Mark == connection);
+                        Assert.True(await x.TreeControl.ExpandAndSelect(node.Uid));
+                        // The sign-in stand-in never signs in: the connection reports it and shows
+                        // as disconnected, with no databases.
+                        Assert.False(await Until(() => node.Connected, c => !c));
+                        var service = (ICloudServices)((ConnectionEx)node.MarkEx).ExternalDataProvider;
+                        Assert.Equal(ConnectionStatus.Error, service.Status);
+                        Assert.Contains("Sign-in is not available", service.StatusText);
+                        Assert.Empty(x.ListControl.Children.OfType<GridView>().Single().DataStore ?? new object[0]);
+                    }
+                }
+                finally
+                {
+                    QvxApp.XplorerManager.Close(x);
+                    QvxApp.SettingsUser.Connections.RemoveAll(c => connections.Contains(c));
+                }
+            });
+        }
+
+        // A mounted drive, as DeviceDetecting names one: its folder and its name without /Volumes.
+        class Drive : IDevice
+        {
+            public DeviceType Devicetype { get; set; } = DeviceType.DriveLetter;
+            public object Source { get; set; }
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public async Task UsbDevicesFindNoDriveHereAndTheExplorersDeviceListStaysEmpty()
+        {
+            await program.OnUi(async () =>
+            {
+                // No drive is mounted under /Volumes here and the edition receives from no GPS.
+                await QvxApp.DeviceManager.Refresh();
+                Assert.Empty(await Until(() => QvxApp.DeviceManager.Providers, p => p != null));
+                var x = QvxApp.XplorerManager.Active;
+                var devices = ((ListPresenter)x.TreeControl.Content).Root().OfType<GpsDeviceList>().Single();
+                Assert.True(await x.TreeControl.ExpandAndSelect(devices.Uid, null, true));
+                Assert.Empty(devices.Children.OfType<ListPresenterTreeItem>());
+            });
+        }
+
+        // A Garmin drive: its GPX folder, with or without a GarminDevice.xml that names the folder
+        // files go to (NewFiles) apart from the one they come from (GPX), and the model.
+        [Theory]
+        [InlineData(false, "GPX", "/GARMIN")]
+        [InlineData(true, "NewFiles", "eTrex 30")]
+        public async Task GarminDriveTakesAStoredTrackAsGpxIntoItsUploadFolder(bool devicexml, string uploadfolder, string name)
+        {
+            var drive = Directory.CreateTempSubdirectory("garmin-drive-").FullName;
+            var garmin = Directory.CreateDirectory(Path.Combine(drive, "Garmin")).FullName;
+            Directory.CreateDirectory(Path.Combine(garmin, "GPX"));
+            Directory.CreateDirectory(Path.Combine(garmin, "NewFiles"));
+            if (devicexml)
+                File.WriteAllText(Path.Combine(garmin, "GarminDevice.xml"), @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<Device xmlns=""http://www.garmin.com/xmlschemas/GarminDevice/v2"">
+  <Model><PartNumber>006-B1187-00</PartNumber><Description>eTrex 30</Description></Model>
+  <MassStorageMode>
+    <DataType><Name>GPSData</Name>
+      <File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location><TransferDirection>OutputFromUnit</TransferDirection></File>
+      <File><Location><Path>Garmin/NewFiles</Path><FileExtension>GPX</FileExtension></Location><TransferDirection>InputToUnit</TransferDirection></File>
+    </DataType>
+  </MassStorageMode>
+</Device>");
+            await program.OnUi(async () =>
+            {
+                var (_, track, _) = await MakeTrips();
+                // What DeviceManager does with a drive once the edition lets it send and receive.
+                var device = new GarminGpx(new Drive { Source = drive, Name = "/GARMIN" }, QvxApp.FileOperations);
+                var capabilities = await device.CheckCapabilities();
+                Assert.True(capabilities.HasFlag(Capabilities.Waypoint | Capabilities.Route | Capabilities.Track));
+                Assert.Equal(name, device.Name);
+
+                await device.Send(new List<IMarkEx> { track });
+                var sent = Assert.Single(Directory.GetFiles(Path.Combine(garmin, uploadfolder)));
+                Assert.StartsWith(QvxApp.OemConfig.AppName + "_", Path.GetFileName(sent));
+                var gpx = System.Xml.Linq.XDocument.Load(sent).Root;
+                var ns = gpx.Name.Namespace;
+                var trk = gpx.Element(ns + "trk");
+                Assert.Equal("Ridge walk", trk.Element(ns + "name").Value);
+                Assert.Equal(new[] { "1000", "1010", "1020", "1030", "1040" }, trk.Descendants(ns + "trkpt").Select(p => p.Element(ns + "ele").Value));
+
+                // Receiving imports the drive's GPX files, which the edition's import refuses.
+                Assert.Empty(await device.Receive());
+            });
+        }
+    }
+}
