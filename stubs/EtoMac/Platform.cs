@@ -47,6 +47,8 @@ namespace Eto.Mac
 				return new NumericStepperHandler();
 			if (type == typeof(TextArea.IHandler))
 				return new TextAreaHandler();
+			if (type == typeof(NativeControlHost.IHandler))
+				return new NativeControlHostHandler();
 			if (typeof(Control.IHandler).IsAssignableFrom(type))
 				return new ControlHandler();
 			if (type == typeof(MenuBar.IHandler))

@@ -76,9 +76,9 @@ namespace Tests.Jobs
                     next.Execute();
                     Assert.False(Visible(MainWindowLayoutPosition.CenterLeft));
 
-                    // The map panel holds the map windows, and none opens without OpenGL.
-                    Assert.False(Visible(MainWindowLayoutPosition.CenterRight));
-                    Assert.Empty(QvxApp.MapsManager);
+                    // The map panel shows the map window that the program opened at its start.
+                    Assert.True(Visible(MainWindowLayoutPosition.CenterRight));
+                    Assert.Contains(QvxApp.MapsManager.Active, Layout.GetPanelFromPosition(MainWindowLayoutPosition.CenterRight).Children);
                 }
                 finally
                 {

@@ -1,8 +1,11 @@
 // Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): what every headless control
 // does beyond keeping its values: its size is one value whether set as Size, Width, Height or
-// ClientSize (a headless window has no frame).
+// ClientSize (a headless window has no frame); a container passes its Load on to its children.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Eto.Drawing;
+using Eto.Forms;
 
 namespace Eto.Mac.Forms
 {
@@ -20,7 +23,7 @@ namespace Eto.Mac.Forms
 			set => Size = new Size(Width, value);
 		}
 
-		public Size Size
+		public virtual Size Size
 		{
 			get => new Size(Width, Height);
 			set
@@ -38,6 +41,10 @@ namespace Eto.Mac.Forms
 			get => Size;
 			set => Size = value;
 		}
+
+		public bool RecurseToChildren => true;
+
+		public IEnumerable<Control> VisualControls => (Owner as Container)?.Controls ?? Enumerable.Empty<Control>();
 
 		public bool HasFocus => Value<bool>("Focused");
 

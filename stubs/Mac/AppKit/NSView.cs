@@ -1,4 +1,5 @@
-// Stand-in for macOS's AppKit: NSView, a view's frame, cursor and drag registration; no view reaches a screen here.
+// Stand-in for macOS's AppKit: NSView, a view's frame, cursor and drag registration; a view reaches
+// a window when Eto's native control host (stubs/EtoMac) shows it.
 using System.Collections.Generic;
 using CoreGraphics;
 
@@ -14,7 +15,15 @@ namespace AppKit
         public virtual CGRect Frame
         {
             get { return frame; }
-            set { frame = value; }
+            set
+            {
+                var resized = value.Width != frame.Width || value.Height != frame.Height;
+                frame = value;
+                if (resized)
+                {
+                    Resized();
+                }
+            }
         }
 
         public CGRect Bounds
@@ -23,9 +32,22 @@ namespace AppKit
         }
 
         /// <summary>
-        /// The window that shows the view; null, as no window is on screen.
+        /// The window that shows the view; null until it is shown.
         /// </summary>
         public NSWindow Window { get; internal set; }
+
+        /// <summary>
+        /// What AppKit does when the view is put into a window: it learns its superview.
+        /// </summary>
+        internal virtual void MoveToWindow(NSWindow window)
+        {
+            Window = window;
+            ViewDidMoveToSuperview();
+        }
+
+        internal virtual void Resized()
+        {
+        }
 
         public NSViewResizingMask AutoresizingMask { get; set; }
 

@@ -1,10 +1,12 @@
 // Stand-in for macOS's OpenGL framework, whose functions a Mac program can always call: here they
-// come from the system's GL dispatch library (libGL.so.1), loaded into OpenTK's bindings when the
-// Mac platform starts. No context is ever current (there is no screen), so each GL call does
-// nothing and answers 0 or an empty string, as the framework does without a context. Without
-// libGL the bindings stay unloaded.
+// come from Mesa's EGL (eglGetProcAddress), loaded into OpenTK's bindings when the Mac platform
+// starts, and the program's own imports of the framework's path resolve to the system's GL
+// dispatch library (libGL.so.1). They draw in the context that AppKit's OpenGL classes
+// (NSOpenGLContext, here an EGL context) made current on the calling thread. Without EGL the
+// bindings stay unloaded.
 using System;
 using System.Runtime.InteropServices;
+using System.Runtime.Loader;
 using OpenTK;
 using OpenTK.Graphics;
 
@@ -12,11 +14,7 @@ namespace OpenGL
 {
 	public static class GLFramework
 	{
-		[DllImport("libdl.so.2")]
-		static extern IntPtr dlopen(string file, int mode);
-
-		[DllImport("libdl.so.2")]
-		static extern IntPtr dlsym(IntPtr handle, string symbol);
+		const string FrameworkPath = "/System/Library/Frameworks/OpenGL.framework/";
 
 		static GraphicsContext bindings;
 
@@ -24,11 +22,19 @@ namespace OpenGL
 		{
 			if (bindings != null)
 				return;
-			var library = dlopen("libGL.so.1", 2);
-			if (library == IntPtr.Zero)
+			try
+			{
+				if (Egl.Display == IntPtr.Zero)
+					return;
+			}
+			catch (DllNotFoundException)
+			{
 				return;
+			}
+			AssemblyLoadContext.Default.ResolvingUnmanagedDll += (assembly, name) =>
+				name.StartsWith(FrameworkPath, StringComparison.Ordinal) ? NativeLibrary.Load("libGL.so.1") : IntPtr.Zero;
 			var handle = new ContextHandle(new IntPtr(1));
-			bindings = new GraphicsContext(handle, name => dlsym(library, name), () => handle);
+			bindings = new GraphicsContext(handle, Egl.eglGetProcAddress, () => handle);
 			bindings.LoadAll();
 		}
 	}

@@ -37,7 +37,7 @@ namespace SylaNor.Maps.OTK
         public static Tuple<float,float>  LineWidthSupported { get; private set; }
         static public void InitOpenGl(IDiagnose diagnose)
         {
-            // Runs on a worker thread. GL.GetString needs a current context on that thread, and
+            // Runs on a worker thread with the program's offscreen context current there, and
             // any failure is caught and recorded as an init error.
             Task.Run(() =>
             {
@@ -48,8 +48,11 @@ namespace SylaNor.Maps.OTK
                 // Must have useful information to debug
                 var sb = new StringBuilder();
                 var sbErrors = new StringBuilder();
+                kG.nJi context = null;
                 try
                 {
+                    context = new kG.nJi();
+                    context.frB();
                     // Collect v, please send them to developers with your bug reports.
                     var vendor = GL.GetString(StringName.Vendor);       // The company responsible for this GL implementation. This name does not change from release to release.
                     var version = GL.GetString(StringName.Version);     // The version or release number.
@@ -93,6 +96,7 @@ namespace SylaNor.Maps.OTK
                 {
                     sbErrors.AppendLine(exc.Message);
 	            }
+                context?.Dispose();
 
                 // The capability log is written even when an exception was caught, so partial
                 // driver details still reach the log.

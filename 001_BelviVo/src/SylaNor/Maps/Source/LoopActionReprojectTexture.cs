@@ -59,8 +59,8 @@ namespace SylaNor.Maps.Source
         }
         protected override void InitLoop() {
             base.InitLoop();
-            var ctx = new GLWindowContext();
-            ctx.MakeCurrent();
+            var ctx = new kG.nJi();
+            ctx.frB();
             windowcleanup = ctx;
 
             HelperOGL.CheckGLErrors();
