@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using AppKit;
 using BelviVo;
 using BelviVo.RenderControls;
+using BelviVo.Settings;
+using BelviVo.UI.Maps;
+using BelviVo.UI.Xplorer;
+using Eto.Forms;
 using kG;
 using LanraVia;
 using LanraVia.Cyterix;
@@ -18,6 +23,7 @@ using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
 using SylaNor.Maps.Source.Cal;
 using BitMiracle.LibTiff.Classic;
+using SylaNor.Maps.OTK;
 using SylaNor.Maps.World;
 using Tests.Start;
 using Xunit;
@@ -425,6 +431,136 @@ namespace Tests.Jobs
                     world.Dispose();
                 }
             });
+        }
+
+        // The map window that the program opens at its start, and what its GL view shows: the
+        // frame it last flushed (drawn by Mesa behind the Mac stand-ins).
+        static MapControlWithToolbar MapWindow => QvxApp.MapsManager.Active;
+
+        static SKBitmap Shown(MapControlWithToolbar window)
+            => ObjCRuntime.Runtime.GetNSObject<NSOpenGLView>(window.Children.OfType<NativeControlHost>().Single().NativeHandle).OpenGLContext.Shown;
+
+        // Waits until the map window shows what is asked.
+        static async Task<SKBitmap> UntilShown(Func<SKBitmap, bool> shows, string what)
+        {
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (true)
+            {
+                var frame = Shown(MapWindow);
+                if (frame != null && shows(frame))
+                    return frame;
+                frame?.Dispose();
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException("the map window does not show " + what);
+                await Task.Delay(50);
+            }
+        }
+
+        static readonly SKColor Yellow = new SKColor(220, 220, 0), Magenta = new SKColor(255, 0, 255);
+
+        // An MBTiles map of the whole world at levels 0 to 3, its quarters red (north-west), blue
+        // (north-east), green (south-west) and yellow (south-east).
+        MapEx QuarterMap(string name)
+        {
+            var file = Path.Combine(dir, name + ".mbtiles");
+            using (var db = new SQLiteConnection(file))
+            {
+                db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
+                db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
+                db.Execute("INSERT INTO metadata VALUES ('name', ?), ('minzoom', '0'), ('maxzoom', '3')", name);
+                var quarters = new[] { Red, Blue, Green, Yellow };
+                for (int z = 0; z <= 3; z++)
+                    for (int x = 0; x < 1 << z; x++)
+                        for (int y = 0; y < 1 << z; y++)
+                            using (var tile = new SKBitmap(256, 256))
+                            {
+                                int half = 128 << z;
+                                for (int py = 0; py < 256; py++)
+                                    for (int px = 0; px < 256; px++)
+                                        tile.SetPixel(px, py, quarters[(x * 256 + px < half ? 0 : 1) + (y * 256 + py < half ? 0 : 2)]);
+                                // MBTiles rows count from the south.
+                                db.Execute("INSERT INTO tiles VALUES (?, ?, ?, ?)", z, x, (1 << z) - 1 - y, tile.Encode(SKEncodedImageFormat.Png, 100).ToArray());
+                            }
+            }
+            return new MapEx(MapSourceFactory.ImportMap(file, (m, s, p) => true), null);
+        }
+
+        // The magenta pixels of each half of the frame, left of its centre and right: their
+        // middle, or null where there are none.
+        static (SKPoint? West, SKPoint? East) Marks(SKBitmap frame)
+        {
+            var pixels = frame.Pixels;
+            var sums = new double[2, 3];
+            for (int y = 0; y < frame.Height; y++)
+                for (int x = 0; x < frame.Width; x++)
+                    if (pixels[y * frame.Width + x] == Magenta)
+                    {
+                        int side = x < frame.Width / 2 ? 0 : 1;
+                        sums[side, 0] += x;
+                        sums[side, 1] += y;
+                        sums[side, 2]++;
+                    }
+            SKPoint? Middle(int side) => sums[side, 2] < 100 ? null : new SKPoint((float)(sums[side, 0] / sums[side, 2]), (float)(sums[side, 1] / sums[side, 2]));
+            return (Middle(0), Middle(1));
+        }
+
+        [Fact]
+        public async Task MapWindowDrawsATileMapOfItsOwnAsBaseMapWithMarksAtTheirPlaces()
+        {
+            var map = QuarterMap("Quarters");
+            var symbol = Path.Combine(dir, "mark.png");
+            File.WriteAllBytes(symbol, Png(24, Magenta));
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var cat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
+            // Their own symbol, in its own colours (style flag 1).
+            var marks = new[] { new Waypoint { Name = "North", Lat = 60, Lon = -120 }, new Waypoint { Name = "South", Lat = -60, Lon = 120 } }
+                .Select(w =>
+                {
+                    w.IdCat = cat.Id;
+                    w.Symbol = symbol;
+                    w.Size1 = 100;
+                    w.Flagstyle = 1;
+                    vm.SaveMark(w);
+                    return (IMarkEx)new WaypointEx(w, vm);
+                }).ToArray();
+
+            // The program opened its map window on the GL context, and GL answered its diagnosis.
+            Assert.NotNull(MapWindow);
+            await UntilShown(f => GLDiagnose.LineWidthSupported != null, "the diagnosis");
+            Assert.True(GLDiagnose.HasInitError());
+            await program.OnUi(() =>
+            {
+                // The map as a new main map, as Automap and the session put one in; the marks by
+                // Show in map, selected in the explorer's list.
+                MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(marks), QvxApp.XplorerManager.Active.ListControl.Children.OfType<GridView>().First(), SelectionCreator.GridView);
+                QvxApp.CommandManager.ShowInMapCommand.Execute();
+            });
+
+            // The view shows the marks' extent: their middle, the world's (0, 0), at the centre
+            // of the frame, where the map's four quarters meet.
+            bool Quarters(SKBitmap f)
+            {
+                int cx = f.Width / 2, cy = f.Height / 2;
+                return f.GetPixel(cx - 50, cy - 50) == Red && f.GetPixel(cx + 50, cy - 50) == Blue && f.GetPixel(cx - 50, cy + 50) == Green && f.GetPixel(cx + 50, cy + 50) == Yellow;
+            }
+            using (var frame = await UntilShown(f => Quarters(f) && Marks(f).West != null && Marks(f).East != null, "the map and its marks"))
+            {
+                // North (60 N, 120 W) up left in the red quarter, South (60 S, 120 E) as far down
+                // right in the yellow one, each 120 degrees across for 60 up or down.
+                var (north, south) = Marks(frame);
+                float cx = frame.Width / 2f, cy = frame.Height / 2f;
+                Assert.InRange(north.Value.X + south.Value.X - 2 * cx, -3, 3);
+                Assert.InRange(north.Value.Y + south.Value.Y - 2 * cy, -3, 3);
+                Assert.True(north.Value.X < cx && north.Value.Y < cy, north.ToString());
+                Assert.InRange((cx - north.Value.X) / (cy - north.Value.Y), 1.95, 2.05);
+                Assert.Equal(Red, frame.GetPixel((int)north.Value.X - 30, (int)north.Value.Y));
+                Assert.Equal(Yellow, frame.GetPixel((int)south.Value.X + 30, (int)south.Value.Y));
+            }
+
+            // Remove from map takes the marks away and leaves the map.
+            await program.OnUi(() => QvxApp.CommandManager.RemoveFromMapCommand.Execute());
+            (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
         }
     }
 }

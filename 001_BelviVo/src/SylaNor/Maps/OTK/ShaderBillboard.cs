@@ -26,9 +26,10 @@ namespace SylaNor.Maps.OTK
                 "ViewportMatrix",            // to know screen resoution for optional scaling
                 "SymbolSize",                // size of of the symbol, autocalculated
                 "ScalingFactor",             // optional scaling
-                "AnchorPoint"                // offset on symbol where to anchor. e.g. if pin is used, the desired result
+                "AnchorPoint",               // offset on symbol where to anchor. e.g. if pin is used, the desired result
                                              // is to have the center at the bottom of the symbol at the marker. therefore
                                              // it is offset
+                "position", "sizePx", "offsetPx", "rotMat" // as MapmarksRendererWorld sets them for each symbol
             };
         }
 
@@ -53,26 +54,24 @@ namespace SylaNor.Maps.OTK
         }
 
         private const string vertexShader = @"
-in vec3 position;
 in vec2 texCoord;
 
 uniform mat4 ModelViewProjectionMatrix;
-uniform mat2 RotationMatrix;
-uniform mat4 ViewportMatrix;
-uniform vec2 SymbolSize;
-uniform float ScalingFactor;
-uniform vec2 AnchorPoint;
+uniform vec3 position;
+uniform vec2 sizePx;
+uniform vec2 offsetPx;
+uniform mat2 rotMat;
 
 out vec2 uv;
 
 void main()
 {
-    // The symbol's place in clip space; the quad corner is added in pixels turned into clip
-    // units by the viewport matrix, so the symbol keeps its size and faces the viewer.
-    vec4 center = ModelViewProjectionMatrix * vec4(0.0, 0.0, 0.0, 1.0);
-    vec2 corner = RotationMatrix * ((position.xy - AnchorPoint) * SymbolSize * ScalingFactor);
-    vec4 offset = ViewportMatrix * vec4(corner, 0.0, 0.0);
-    gl_Position = center + vec4(offset.xy * center.w, 0.0, 0.0);
+    // The mark's place in clip space; the quad's corner (from its texture coordinate, the unit
+    // quad around the mark) is turned, sized and moved in clip units, so the symbol keeps its
+    // size in pixels and faces the viewer.
+    vec4 center = ModelViewProjectionMatrix * vec4(position, 1.0);
+    vec2 corner = rotMat * vec2(texCoord.x - 0.5, 0.5 - texCoord.y) * sizePx + offsetPx;
+    gl_Position = center + vec4(corner * center.w, 0.0, 0.0);
     uv = texCoord;
 }
 ";

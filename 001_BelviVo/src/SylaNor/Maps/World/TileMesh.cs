@@ -47,7 +47,11 @@ namespace SylaNor.Maps.World
 					return null;
 				for (int col = 0; col <= segments; col++)
 				{
-					var world = shape.GeoToWorld(GridCoordinate(area, segments, row, col));
+					// Tiles in Mercator pixels (tile maps) are placed where their map projects them.
+					var coordinate = GridCoordinate(area, segments, row, col);
+					if (area.Unit == Units.eUnits.PixelMercator)
+						coordinate = mapControl.Layer.Basemap.ProjectCoordinate(coordinate);
+					var world = shape.GeoToWorld(coordinate);
 					buffer.AddVertex(new TextureVertexNormal
 					{
 						Position = world,

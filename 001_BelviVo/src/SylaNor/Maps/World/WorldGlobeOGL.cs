@@ -131,6 +131,9 @@ namespace SylaNor.Maps.World
 		{
 			foreach (var layer in layers)
 			{
+				// A base map takes the place of the one shown before.
+				if (layer.IsBaseLayer() && Layer.Basemap != null)
+					RemoveLayers(Layer.Basemap);
 				Layer.AddLayer(layer);
 			}
 			RenderLoopController(eRenderLoopFlags.UpdateVisibleTiles | eRenderLoopFlags.LayerDirty);
@@ -450,7 +453,7 @@ namespace SylaNor.Maps.World
 		private int CalculateLevel()
 		{
 			var basemap = Layer.Basemap;
-			var root = basemap?.GetTileAreas()?.FirstOrDefault();
+			var root = Degrees(basemap, basemap?.GetTileAreas()?.FirstOrDefault());
 			if (root == null || QvxApp.Settings.Maps.TestDebug.NoLevelChange)
 				return _level;
 			double level = root.Level + Math.Log(root.Width / (TilePixelWidth(basemap) * ResolutionDegreePerPixel), 2) + QvxApp.Settings.Maps.LevelOffset;
@@ -460,10 +463,23 @@ namespace SylaNor.Maps.World
 		private double DegreePerPixelAtLevel(int level)
 		{
 			var basemap = Layer.Basemap;
-			var root = basemap?.GetTileAreas()?.FirstOrDefault();
+			var root = Degrees(basemap, basemap?.GetTileAreas()?.FirstOrDefault());
 			if (root == null)
 				return ResolutionDegreePerPixel;
 			return root.Width / Math.Pow(2, level - root.Level) / TilePixelWidth(basemap);
+		}
+
+		/// <summary>
+		/// A tile area of the base map in degrees: tiles in Mercator pixels (tile maps) are
+		/// projected by the map itself.
+		/// </summary>
+		private static LocationArea Degrees(MapLayer basemap, LocationArea area)
+		{
+			if (area?.Unit != Units.eUnits.PixelMercator)
+				return area;
+			var northwest = basemap.ProjectCoordinate(area.Northwest);
+			var southeast = basemap.ProjectCoordinate(area.Southeast);
+			return new LocationArea(northwest.Latitude, northwest.Longitude, southeast.Latitude, southeast.Longitude) { Level = area.Level };
 		}
 
 		private static double TilePixelWidth(MapLayer basemap)
@@ -911,7 +927,7 @@ namespace SylaNor.Maps.World
 
 		private void CollectTiles(MapLayer basemap, LocationArea area, LocationArea view, Dictionary<string, LocationArea> visible)
 		{
-			if (!area.IsIntersecting(view))
+			if (!Degrees(basemap, area).IsIntersecting(view))
 				return;
 			if (area.Level >= _level)
 			{
