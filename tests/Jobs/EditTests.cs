@@ -168,6 +168,29 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public async Task EditSelectAllSelectsEveryRowOfTheFocusedList()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, _, _) = NewDbWithWaypoints("Huts", "Hut");
+                NewTable(vm, "Springs");
+                NewTable(vm, "Walks", EnumsConsts.eDatatypes.Track);
+                var list = QvxApp.XplorerManager.Active.ListControl;
+                await list.UpdateDisplay(new Database(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }), null);
+                var grid = list.Children.OfType<GridView>().First();
+                await Until(() => grid.DataStore?.Cast<object>().Count() == 3);
+                // A click on one row gives the list the focus.
+                grid.SelectedRows = new[] { 1 };
+                await Until(() => QvxApp.CommandManager.Selection.Count == 1 && QvxApp.CommandManager.Selection.MarkExFirstItem.Viewmodel == vm);
+
+                QvxApp.CommandManager.SelectAllCommand.Execute();
+
+                await Until(() => QvxApp.CommandManager.Selection.Count == 3);
+                Assert.Equal(new[] { 0, 1, 2 }, grid.SelectedRows.OrderBy(r => r));
+            });
+        }
+
+        [Fact]
         public async Task DeleteAfterConfirmingTakesTheWaypointOutOfItsTable()
         {
             await program.OnUi(async () =>

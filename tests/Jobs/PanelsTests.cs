@@ -97,6 +97,37 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public async Task AddRightAfterTheStartMakesADatabaseInTheStartsOwnFolder()
+        {
+            await program.OnUi(async () =>
+            {
+                // Back to no explorer, then the start's own step (View › Db/Map) opens it: nothing
+                // is clicked in it, it has only the start's own selection, the databases folder.
+                foreach (var old in QvxApp.XplorerManager.ToList())
+                    QvxApp.XplorerManager.Close(old);
+                var view = QvxApp.MainWindow.Menu.Items.OfType<ButtonMenuItem>().Single(m => m.Text.EndsWith(AppResources.MenuView));
+                ((Command)view.Items.Single(i => i.Text.EndsWith($"{AppResources.TextDb}/{AppResources.MapPageTitle}")).Command).Execute();
+                var x = QvxApp.XplorerManager.Active;
+
+                var name = "Added" + Guid.NewGuid().ToString("N");
+                Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                {
+                    dialog.Children.OfType<LabelTextbox>().First().Text = name;
+                    dialog.DefaultButton.PerformClick();
+                });
+                try
+                {
+                    x.AddCommand.Execute();
+                    Assert.True(await Until(() => File.Exists(Path.Combine(QvxApp.DbRoot, name + ".qvf")), e => e));
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+            });
+        }
+
+        [Fact]
         public async Task DetailsEditorsShowAStoredTrackAndSaveItsChangedStyleAndLink()
         {
             await program.OnUi(async () =>

@@ -107,13 +107,14 @@ namespace BelviVo.UI
       if (content == null && Count>0) 
         content = this[Count-1].Content;
 
-      // Init will also set the controls content 
-      await control.Init(content);
-
       // Activation runs before Add, so the new control is not yet in the list and gets no
       // ActiveChanged(true) from this setter.
       Active = control;
       Add(control);
+
+      // Init will also set the controls content; it runs once the control is joined, so the
+      // selection its content reports reaches it.
+      await control.Init(content);
 
       // Settings are looked up by list position, so the index is only stable while controls are
       // added at the end.

@@ -703,6 +703,8 @@ namespace BelviVo.UI
 
     private async void executeSelectAll(object sender, EventArgs e)
     {
+      // The list reports either its grid or its own panel as the active control.
+      ((_acticveControl as Xplorer.ListControl)?._list ?? _acticveControl as Grid)?.SelectAll();
     }
 
     private void executeBeginEdit(object sender, EventArgs e)
