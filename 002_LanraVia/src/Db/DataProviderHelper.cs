@@ -12,7 +12,7 @@ namespace LanraVia.Db
         /// </summary>
         public static bool CanDownload(this IExternalDataProvider provider)
         {
-            return provider != null && (provider.Capabilities.HasFlag(Capabilities.Receive) || provider.Capabilities.HasFlag(Capabilities.DownloadDatabases));
+            return provider != null && (provider.Capabilities & Capabilities.AllDownload) != Capabilities.None;
         }
 
         /// <summary>

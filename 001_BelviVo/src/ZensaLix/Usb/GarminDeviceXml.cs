@@ -70,7 +70,7 @@ namespace ZensaLix.Usb
             mUploadPath = mUploadPath ?? mDownloadPath;
             mDownloadPath = mDownloadPath ?? mUploadPath;
             if (mUploadPath != null)
-                Capabilities = Capabilities.Waypoint | Capabilities.Route | Capabilities.Track;
+                Capabilities = Capabilities.Waypoint | Capabilities.Route | Capabilities.Track | Capabilities.DownloadWaypoints | Capabilities.DownloadRoutes | Capabilities.DownloadTracks;
         }
 
         private static XElement Child(XElement parent, string name)
