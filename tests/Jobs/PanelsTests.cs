@@ -405,5 +405,33 @@ namespace Tests.Jobs
                 Assert.Empty(await device.Receive());
             });
         }
+
+        // Back up a GPS device (Tools › Backup, or the device's context menu) on a Garmin drive
+        // without a GarminDevice.xml: its GPX files, received as the device's node receives them
+        // once licensed (the import's alwaysallow), are copied into a database of the program's.
+        [Fact]
+        public async Task BackupOfAGarminDriveImportsItsGpxDataIntoADatabase()
+        {
+            var drive = Directory.CreateTempSubdirectory("garmin-backup-").FullName;
+            var gpx = Path.Combine(Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX")).FullName, "Current.gpx");
+            File.WriteAllText(gpx, @"<gpx version=""1.1"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/1""><wpt lat=""47.25"" lon=""11.4""><name>Summit</name></wpt></gpx>");
+            string received = null;
+            await program.OnUi(async () =>
+            {
+                var garmin = new GarminGpx(new Drive { Source = drive, Name = "/GARMIN" }, QvxApp.FileOperations);
+                await garmin.CheckCapabilities();
+                // The device's node as GpsDeviceList and GpsMarksGridItem make it.
+                var device = new GpsDevice(garmin, QvxApp.MapCacheRoot);
+                var factory = new global::BelviVo.Import.ImportManager(null);
+                Assert.True(await factory.ImportFile(gpx, EnumsConsts.eDatatypes.Devicegps, null, null, true));
+                garmin.DataAsTempViewmodel = QvxApp.DatabaseFactory.CreateSaveTempDb(received = device.Source, factory.ImportedMarks);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(new GpsDeviceEx(device) { Viewmodel = garmin.DataAsTempViewmodel }), null, SelectionCreator.TreegridView);
+
+                await global::BelviVo.Import.ImportDialogs.ImportFromDevice(QvxApp.CommandManager.Selection);
+            });
+
+            var backup = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, Path.GetFileName(received)));
+            Assert.Equal("Summit", Assert.Single(backup.GetWaypoints()).Name);
+        }
     }
 }
