@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.UI;
@@ -198,6 +199,31 @@ namespace Tests.Jobs
             // Closing the dialog saved the settings.
             var saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(QvxApp.QvxIni));
             Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
+        }
+
+        [Fact]
+        public async Task UnitsStoredInTheSettingsAreShownAfterARestart()
+        {
+            // A Settings.json of an earlier run in which miles, hectares and UTM were picked, loaded
+            // as the program's start loads its own (Settings.Load, then InitAfterLoad).
+            var ini = Path.Combine(Directory.CreateTempSubdirectory("units-").FullName, "Settings.json");
+            File.WriteAllText(ini, "{\"Units\":{\"CoordinateUnits\":\"UTM\",\"GeneralUnits\":\"mile\",\"AreaUnits\":\"Hectar\"}}");
+            await program.OnUi(() =>
+            {
+                var load = typeof(global::BelviVo.Settings.Settings).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+                try
+                {
+                    ((global::BelviVo.Settings.Settings)load.Invoke(null, new object[] { File.ReadAllText(ini) })).InitAfterLoad();
+                    Assert.Equal("200mi", 321868.8.ToStringDist());
+                    Assert.Equal("250ha", Units.ToStringArea(2.5));
+                    Assert.Equal(Units.eCoordinatesystem.UTM, Coordinatesystems.Current.Id);
+                }
+                finally
+                {
+                    // The program's own settings again, for the other tests.
+                    QvxApp.Settings.InitAfterLoad();
+                }
+            });
         }
 
         static int FreePort()

@@ -57,12 +57,15 @@ namespace BelviVo.Settings
         public int SettingsControlTab { get; set; }                         = 0;
 
         /// <summary>
-        /// Must run after Load, because it applies the loaded culture and brings older dashboards
-        /// up to the current panel count.
+        /// Must run after Load, because it applies the loaded culture and units and brings older
+        /// dashboards up to the current panel count.
         /// </summary>
         public void InitAfterLoad()
         {
             SetCulture(General.Culture);
+            LanraVia.Geo.Coordinatesystems.Init(Units.CoordinateUnits);
+            LanraVia.Geo.Units.Init(Units.GeneralUnits);
+            LanraVia.Geo.Units.Init(Units.AreaUnits);
             Live.ClearIfNoID();
 
             // A three-panel dashboard gets the toolbar as its fourth panel, and the check below

@@ -12,9 +12,9 @@ namespace BelviVo.Settings
 {
 	public class UnitsSettings
 	{
-		public eCoordinatesystem CoordinateUnits { get; set; }
-		public eUnits GeneralUnits { get; set; }
-		public eUnits AreaUnits { get; set; }
+		public eCoordinatesystem CoordinateUnits { get; set; } = eCoordinatesystem.WGS84;
+		public eUnits GeneralUnits { get; set; } = eUnits.km;
+		public eUnits AreaUnits { get; set; } = eUnits.km2;
 		public GridSettings DegreeGrid { get; set; } = new GridSettings(eGridUnit.Degree);
 		public GridSettings MeterGrid { get; set; } = new GridSettings(eGridUnit.Meter);
 
