@@ -191,5 +191,24 @@ namespace Tests.Jobs
                     Assert.Equal(SKColors.Red, image.GetPixel(image.Width / 2, image.Height / 2));
             }
         }
+
+        // The program's own symbols are not in the sources: a waypoint with the default symbol goes
+        // in with a blank image of the symbol's size (24 pixels at size 100).
+        [Fact]
+        public async Task CyterixMapTakesWaypointsWithTheDefaultSymbol()
+        {
+            var file = Path.Combine(folder, "huts.cyterix");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.CYTERIX }, await program.OnUi(() => Huts(null)));
+
+            using (var map = new VectorMap(new SQLiteConnectionEx(file)))
+            {
+                map.OpenForRead();
+                var poi = Assert.Single(map.GetPoisByLabel("Hut"));
+                var theme = new RenderThemeEx(map.GetAllStyles());
+                theme.SetRenderTheme(map.GetRenderTheme("huts", true));
+                using (var image = SKBitmap.Decode(theme.GetStyleIconPoi(poi)))
+                    Assert.Equal((24, 24, (byte)0), (image.Width, image.Height, image.GetPixel(12, 12).Alpha));
+            }
+        }
     }
 }

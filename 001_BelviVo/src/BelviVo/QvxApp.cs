@@ -294,12 +294,13 @@ namespace BelviVo
 
         /// <summary>
         /// Reads a symbol from a stream, SVG when the type or file name says so, and scales it so its
-        /// longer side is size pixels (0 keeps its own size).
+        /// longer side is size pixels (0 keeps its own size); with no stream, a blank square of size
+        /// pixels.
         /// </summary>
         private static Bitmap LoadStyleBitmap(object source, string type, int size)
         {
             if (!(source is Stream stream))
-                return null;
+                return new Bitmap(size, size, PixelFormat.Format32bppRgba);
             if (type != null && type.EndsWith("svg", StringComparison.OrdinalIgnoreCase))
                 return SkiaConversions.LoadSvgBitmap(stream, size > 0 ? size : 20);
 

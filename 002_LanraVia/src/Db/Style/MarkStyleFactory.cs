@@ -188,8 +188,9 @@ namespace LanraVia.Db.Style
 			{
 				TryLoadBitmapResource("iconnotfound", size, out icon);
 			}
-			// Always reports success, even when the fallback image is not found and the icon stays
-			// default.
+			// missing art is a blank image of the symbol's size
+			if (icon == null)
+				icon = _loadBitmapFunc(null, "", size);
 			return true;
 		}
 
