@@ -268,13 +268,16 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBrings()
+        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBringsAndOnlyReportsAGpx()
         {
             var port = FreePort();
-            var upload = Path.Combine(Directory.CreateTempSubdirectory("upload-").FullName, "Boat trips.qvmdb");
+            var folder = Directory.CreateTempSubdirectory("upload-").FullName;
+            var upload = Path.Combine(folder, "Boat trips.qvf");
+            var gpx = Path.Combine(folder, "Boat walk.gpx");
+            File.WriteAllText(gpx, "<?xml version=\"1.0\"?><gpx version=\"1.1\" creator=\"test\"><wpt lat=\"47.1\" lon=\"8.2\"><name>Jetty</name></wpt></gpx>");
             var (vm, _, _) = await program.OnUi(MakeTrips);
             File.Copy(vm.Path, upload);
-            string report = null;
+            var reports = new List<string>();
             await program.OnUi(() =>
             {
                 Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
@@ -283,20 +286,25 @@ namespace Tests.Jobs
                     // databases folder.
                     dialog.Children.OfType<LabelTextbox>().Single(t => t.Label == AppResources.FtpPort).Text = port.ToString();
                     dialog.Children.OfType<CheckBox>().Single(c => c.Text == AppResources.FtpActivateServer).Checked = true;
-                    var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(upload));
-                    var until = DateTime.UtcNow.AddSeconds(20);
-                    while (report == null && DateTime.UtcNow < until)
+                    foreach (var file in new[] { gpx, upload })
                     {
-                        Application.Instance.RunIteration();
-                        System.Threading.Thread.Sleep(20);
-                        report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains("Boat trips") == true);
+                        var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(file));
+                        string report = null;
+                        var until = DateTime.UtcNow.AddSeconds(20);
+                        while (report == null && DateTime.UtcNow < until)
+                        {
+                            Application.Instance.RunIteration();
+                            System.Threading.Thread.Sleep(20);
+                            report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(Path.GetFileName(file)) == true);
+                        }
+                        Assert.True(sent.Result);
+                        reports.Add(report);
                     }
-                    Assert.True(sent.Result);
                 });
                 QvxApp.ConnectionManager.FtpServerCommand.Execute();
             });
-            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvmdb");
-            Assert.Equal("File added to Database: " + received, report);
+            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvf");
+            Assert.Equal(new[] { "File not matched" + Environment.NewLine + Path.Combine(QvxApp.DbRoot, "Boat walk.gpx"), "File added to Database: " + received }, reports);
             var opened = Assert.Single(QvxApp.DatabaseFactory.AllDbs, d => d.Path == received);
             Assert.Equal(new[] { "Huts", "Tours", "Walks" }, opened.GetCategories(true).Select(c => c.Name).OrderBy(n => n));
         }

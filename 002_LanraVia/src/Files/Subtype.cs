@@ -39,6 +39,6 @@ namespace LanraVia.Files
 		QvDatabase = QvmDb,
 		SqliteDatabase = QvmDb,
 		QvClouddb = QvmDb,
-		Datafile = MarksImport | Qv5db | QvmDb
+		Datafile = QvfCache
 	}
 }
