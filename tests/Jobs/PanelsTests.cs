@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.UI;
@@ -200,6 +201,31 @@ namespace Tests.Jobs
             Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
         }
 
+        [Fact]
+        public async Task UnitsStoredInTheSettingsAreShownAfterARestart()
+        {
+            // A Settings.json of an earlier run in which miles, hectares and UTM were picked, loaded
+            // as the program's start loads its own (Settings.Load, then InitAfterLoad).
+            var ini = Path.Combine(Directory.CreateTempSubdirectory("units-").FullName, "Settings.json");
+            File.WriteAllText(ini, "{\"Units\":{\"CoordinateUnits\":\"UTM\",\"GeneralUnits\":\"mile\",\"AreaUnits\":\"Hectar\"}}");
+            await program.OnUi(() =>
+            {
+                var load = typeof(global::BelviVo.Settings.Settings).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+                try
+                {
+                    ((global::BelviVo.Settings.Settings)load.Invoke(null, new object[] { File.ReadAllText(ini) })).InitAfterLoad();
+                    Assert.Equal("200mi", 321868.8.ToStringDist());
+                    Assert.Equal("250ha", Units.ToStringArea(2.5));
+                    Assert.Equal(Units.eCoordinatesystem.UTM, Coordinatesystems.Current.Id);
+                }
+                finally
+                {
+                    // The program's own settings again, for the other tests.
+                    QvxApp.Settings.InitAfterLoad();
+                }
+            });
+        }
+
         static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -268,13 +294,16 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBrings()
+        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBringsAndOnlyReportsAGpx()
         {
             var port = FreePort();
-            var upload = Path.Combine(Directory.CreateTempSubdirectory("upload-").FullName, "Boat trips.qvmdb");
+            var folder = Directory.CreateTempSubdirectory("upload-").FullName;
+            var upload = Path.Combine(folder, "Boat trips.qvf");
+            var gpx = Path.Combine(folder, "Boat walk.gpx");
+            File.WriteAllText(gpx, "<?xml version=\"1.0\"?><gpx version=\"1.1\" creator=\"test\"><wpt lat=\"47.1\" lon=\"8.2\"><name>Jetty</name></wpt></gpx>");
             var (vm, _, _) = await program.OnUi(MakeTrips);
             File.Copy(vm.Path, upload);
-            string report = null;
+            var reports = new List<string>();
             await program.OnUi(() =>
             {
                 Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
@@ -283,20 +312,25 @@ namespace Tests.Jobs
                     // databases folder.
                     dialog.Children.OfType<LabelTextbox>().Single(t => t.Label == AppResources.FtpPort).Text = port.ToString();
                     dialog.Children.OfType<CheckBox>().Single(c => c.Text == AppResources.FtpActivateServer).Checked = true;
-                    var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(upload));
-                    var until = DateTime.UtcNow.AddSeconds(20);
-                    while (report == null && DateTime.UtcNow < until)
+                    foreach (var file in new[] { gpx, upload })
                     {
-                        Application.Instance.RunIteration();
-                        System.Threading.Thread.Sleep(20);
-                        report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains("Boat trips") == true);
+                        var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(file));
+                        string report = null;
+                        var until = DateTime.UtcNow.AddSeconds(20);
+                        while (report == null && DateTime.UtcNow < until)
+                        {
+                            Application.Instance.RunIteration();
+                            System.Threading.Thread.Sleep(20);
+                            report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(Path.GetFileName(file)) == true);
+                        }
+                        Assert.True(sent.Result);
+                        reports.Add(report);
                     }
-                    Assert.True(sent.Result);
                 });
                 QvxApp.ConnectionManager.FtpServerCommand.Execute();
             });
-            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvmdb");
-            Assert.Equal("File added to Database: " + received, report);
+            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvf");
+            Assert.Equal(new[] { "File not matched" + Environment.NewLine + Path.Combine(QvxApp.DbRoot, "Boat walk.gpx"), "File added to Database: " + received }, reports);
             var opened = Assert.Single(QvxApp.DatabaseFactory.AllDbs, d => d.Path == received);
             Assert.Equal(new[] { "Huts", "Tours", "Walks" }, opened.GetCategories(true).Select(c => c.Name).OrderBy(n => n));
         }
