@@ -96,6 +96,59 @@ namespace Tests.Jobs
             });
         }
 
+        // A maps table's Add, "import single map from file": the MBTiles file picked becomes a map
+        // of the table once its new details window is closed with Yes to saving.
+        [Fact]
+        public async Task AddToAMapsTableImportsAnMbtilesFileAsAMapOfTheTable()
+        {
+            var dir = Directory.CreateTempSubdirectory("maps-").FullName;
+            var file = Path.Combine(dir, "Valley.mbtiles");
+            using (var mbtiles = new SQLite.SQLiteConnection(file))
+            {
+                mbtiles.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
+                mbtiles.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
+                mbtiles.Execute("INSERT INTO metadata VALUES ('name', 'Valley'), ('minzoom', '10'), ('maxzoom', '12'), ('bounds', '11.0,47.0,11.5,47.5')");
+            }
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(dir, "Atlas.qvf"));
+                var maps = new CatEx(vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _), vm);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(maps), null, SelectionCreator.TreegridView);
+                var before = Application.Instance.Windows.ToList();
+                Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                {
+                    d.Children.OfType<RadioButton>().First().Checked = true;
+                    d.DefaultButton.PerformClick();
+                });
+                Eto.Mac.Forms.UserAnswers.NextFile(file);
+                // The import's dialog closes by itself once the file is read, or shows why not.
+                string nothing = null;
+                Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                {
+                    var text = d.Children.OfType<TextBoxReadonly>().First();
+                    while (d.Visible && string.IsNullOrEmpty(text.Text))
+                        Application.Instance.RunIteration();
+                    nothing = text.Text;
+                });
+                try
+                {
+                    QvxApp.XplorerManager.Active.AddCommand.Execute();
+                    var form = await Until(() => Application.Instance.Windows.OfType<Form>().Except(before).FirstOrDefault(f => f.Content is DetailsControl), f => f != null || nothing?.Length > 0);
+                    Assert.Equal("", nothing);
+                    // Named from the file's metadata; the user renames it and closes, saving it.
+                    form.Children.OfType<TextBox>().Single(t => t.Text == "Valley").Text = "Green valley";
+                    Eto.Mac.Forms.UserAnswers.NextButton(DialogResult.Yes);
+                    form.Close();
+                    var saved = await Until(() => vm.GetMaps(maps.Mark.Id), m => m.Count > 0);
+                    Assert.Equal("Green valley", Assert.Single(saved).Name);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+            });
+        }
+
         [Fact]
         public async Task DetailsEditorsShowAStoredTrackAndSaveItsChangedStyleAndLink()
         {

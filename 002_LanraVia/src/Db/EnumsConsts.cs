@@ -45,9 +45,9 @@ namespace LanraVia.Db
             TrackpointFitness = 1 << 27,
             DbFolderDrawerSubcategorie = 1 << 28,
             /// <summary>
-            /// Files to import: a map of the QV9 format, routing data.
+            /// Files to import: a map file (the kind a maps table imports), routing data.
             /// </summary>
-            QV9 = 1 << 29,
+            QV9 = Map,
             Itinero = 1 << 30,
             /// <summary>
             /// What a database file holds (the datatype it is opened with).
