@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.UI;
@@ -93,6 +94,90 @@ namespace Tests.Jobs
                 Assert.Equal(first, await Until(() => details.Children.OfType<LabelTextbox>().First().Text, t => t == first));
                 var pages = details.Children.OfType<TabControl>().First().Pages;
                 Assert.Equal(new[] { typeof(InfoControl), typeof(LinksControl) }, pages.Select(p => p.GetType()));
+            });
+        }
+
+        // A maps table's Add, "import single map from file": the MBTiles file picked becomes a map
+        // of the table once its new details window is closed with Yes to saving.
+        [Fact]
+        public async Task AddToAMapsTableImportsAnMbtilesFileAsAMapOfTheTable()
+        {
+            var dir = Directory.CreateTempSubdirectory("maps-").FullName;
+            var file = Path.Combine(dir, "Valley.mbtiles");
+            using (var mbtiles = new SQLite.SQLiteConnection(file))
+            {
+                mbtiles.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
+                mbtiles.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
+                mbtiles.Execute("INSERT INTO metadata VALUES ('name', 'Valley'), ('minzoom', '10'), ('maxzoom', '12'), ('bounds', '11.0,47.0,11.5,47.5')");
+            }
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(dir, "Atlas.qvf"));
+                var maps = new CatEx(vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _), vm);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(maps), null, SelectionCreator.TreegridView);
+                var before = Application.Instance.Windows.ToList();
+                Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                {
+                    d.Children.OfType<RadioButton>().First().Checked = true;
+                    d.DefaultButton.PerformClick();
+                });
+                Eto.Mac.Forms.UserAnswers.NextFile(file);
+                // The import's dialog closes by itself once the file is read, or shows why not.
+                string nothing = null;
+                Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                {
+                    var text = d.Children.OfType<TextBoxReadonly>().First();
+                    while (d.Visible && string.IsNullOrEmpty(text.Text))
+                        Application.Instance.RunIteration();
+                    nothing = text.Text;
+                });
+                try
+                {
+                    QvxApp.XplorerManager.Active.AddCommand.Execute();
+                    var form = await Until(() => Application.Instance.Windows.OfType<Form>().Except(before).FirstOrDefault(f => f.Content is DetailsControl), f => f != null || nothing?.Length > 0);
+                    Assert.Equal("", nothing);
+                    // Named from the file's metadata; the user renames it and closes, saving it.
+                    form.Children.OfType<TextBox>().Single(t => t.Text == "Valley").Text = "Green valley";
+                    Eto.Mac.Forms.UserAnswers.NextButton(DialogResult.Yes);
+                    form.Close();
+                    var saved = await Until(() => vm.GetMaps(maps.Mark.Id), m => m.Count > 0);
+                    Assert.Equal("Green valley", Assert.Single(saved).Name);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+            });
+        }
+
+        [Fact]
+        public async Task AddRightAfterTheStartMakesADatabaseInTheStartsOwnFolder()
+        {
+            await program.OnUi(async () =>
+            {
+                // Back to no explorer, then the start's own step (View › Db/Map) opens it: nothing
+                // is clicked in it, it has only the start's own selection, the databases folder.
+                foreach (var old in QvxApp.XplorerManager.ToList())
+                    QvxApp.XplorerManager.Close(old);
+                var view = QvxApp.MainWindow.Menu.Items.OfType<ButtonMenuItem>().Single(m => m.Text.EndsWith(AppResources.MenuView));
+                ((Command)view.Items.Single(i => i.Text.EndsWith($"{AppResources.TextDb}/{AppResources.MapPageTitle}")).Command).Execute();
+                var x = QvxApp.XplorerManager.Active;
+
+                var name = "Added" + Guid.NewGuid().ToString("N");
+                Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
+                {
+                    dialog.Children.OfType<LabelTextbox>().First().Text = name;
+                    dialog.DefaultButton.PerformClick();
+                });
+                try
+                {
+                    x.AddCommand.Execute();
+                    Assert.True(await Until(() => File.Exists(Path.Combine(QvxApp.DbRoot, name + ".qvf")), e => e));
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
             });
         }
 
@@ -200,6 +285,31 @@ namespace Tests.Jobs
             Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
         }
 
+        [Fact]
+        public async Task UnitsStoredInTheSettingsAreShownAfterARestart()
+        {
+            // A Settings.json of an earlier run in which miles, hectares and UTM were picked, loaded
+            // as the program's start loads its own (Settings.Load, then InitAfterLoad).
+            var ini = Path.Combine(Directory.CreateTempSubdirectory("units-").FullName, "Settings.json");
+            File.WriteAllText(ini, "{\"Units\":{\"CoordinateUnits\":\"UTM\",\"GeneralUnits\":\"mile\",\"AreaUnits\":\"Hectar\"}}");
+            await program.OnUi(() =>
+            {
+                var load = typeof(global::BelviVo.Settings.Settings).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+                try
+                {
+                    ((global::BelviVo.Settings.Settings)load.Invoke(null, new object[] { File.ReadAllText(ini) })).InitAfterLoad();
+                    Assert.Equal("200mi", 321868.8.ToStringDist());
+                    Assert.Equal("250ha", Units.ToStringArea(2.5));
+                    Assert.Equal(Units.eCoordinatesystem.UTM, Coordinatesystems.Current.Id);
+                }
+                finally
+                {
+                    // The program's own settings again, for the other tests.
+                    QvxApp.Settings.InitAfterLoad();
+                }
+            });
+        }
+
         static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -268,13 +378,16 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBrings()
+        public async Task FtpUploadToTheFtpImportsServerOpensTheDatabaseItBringsAndOnlyReportsAGpx()
         {
             var port = FreePort();
-            var upload = Path.Combine(Directory.CreateTempSubdirectory("upload-").FullName, "Boat trips.qvmdb");
+            var folder = Directory.CreateTempSubdirectory("upload-").FullName;
+            var upload = Path.Combine(folder, "Boat trips.qvf");
+            var gpx = Path.Combine(folder, "Boat walk.gpx");
+            File.WriteAllText(gpx, "<?xml version=\"1.0\"?><gpx version=\"1.1\" creator=\"test\"><wpt lat=\"47.1\" lon=\"8.2\"><name>Jetty</name></wpt></gpx>");
             var (vm, _, _) = await program.OnUi(MakeTrips);
             File.Copy(vm.Path, upload);
-            string report = null;
+            var reports = new List<string>();
             await program.OnUi(() =>
             {
                 Eto.Mac.Forms.UserAnswers.NextDialog(dialog =>
@@ -283,20 +396,25 @@ namespace Tests.Jobs
                     // databases folder.
                     dialog.Children.OfType<LabelTextbox>().Single(t => t.Label == AppResources.FtpPort).Text = port.ToString();
                     dialog.Children.OfType<CheckBox>().Single(c => c.Text == AppResources.FtpActivateServer).Checked = true;
-                    var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(upload));
-                    var until = DateTime.UtcNow.AddSeconds(20);
-                    while (report == null && DateTime.UtcNow < until)
+                    foreach (var file in new[] { gpx, upload })
                     {
-                        Application.Instance.RunIteration();
-                        System.Threading.Thread.Sleep(20);
-                        report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains("Boat trips") == true);
+                        var sent = Task.Run(() => new ZensaLix.Cloud.FtpClient("127.0.0.1:" + port).Upload(file));
+                        string report = null;
+                        var until = DateTime.UtcNow.AddSeconds(20);
+                        while (report == null && DateTime.UtcNow < until)
+                        {
+                            Application.Instance.RunIteration();
+                            System.Threading.Thread.Sleep(20);
+                            report = dialog.Children.OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(Path.GetFileName(file)) == true);
+                        }
+                        Assert.True(sent.Result);
+                        reports.Add(report);
                     }
-                    Assert.True(sent.Result);
                 });
                 QvxApp.ConnectionManager.FtpServerCommand.Execute();
             });
-            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvmdb");
-            Assert.Equal("File added to Database: " + received, report);
+            var received = Path.Combine(QvxApp.DbRoot, "Boat trips.qvf");
+            Assert.Equal(new[] { "File not matched" + Environment.NewLine + Path.Combine(QvxApp.DbRoot, "Boat walk.gpx"), "File added to Database: " + received }, reports);
             var opened = Assert.Single(QvxApp.DatabaseFactory.AllDbs, d => d.Path == received);
             Assert.Equal(new[] { "Huts", "Tours", "Walks" }, opened.GetCategories(true).Select(c => c.Name).OrderBy(n => n));
         }
@@ -404,6 +522,34 @@ namespace Tests.Jobs
                 // Receiving imports the drive's GPX files, which the edition's import refuses.
                 Assert.Empty(await device.Receive());
             });
+        }
+
+        // Back up a GPS device (Tools › Backup, or the device's context menu) on a Garmin drive
+        // without a GarminDevice.xml: its GPX files, received as the device's node receives them
+        // once licensed (the import's alwaysallow), are copied into a database of the program's.
+        [Fact]
+        public async Task BackupOfAGarminDriveImportsItsGpxDataIntoADatabase()
+        {
+            var drive = Directory.CreateTempSubdirectory("garmin-backup-").FullName;
+            var gpx = Path.Combine(Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX")).FullName, "Current.gpx");
+            File.WriteAllText(gpx, @"<gpx version=""1.1"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/1""><wpt lat=""47.25"" lon=""11.4""><name>Summit</name></wpt></gpx>");
+            string received = null;
+            await program.OnUi(async () =>
+            {
+                var garmin = new GarminGpx(new Drive { Source = drive, Name = "/GARMIN" }, QvxApp.FileOperations);
+                await garmin.CheckCapabilities();
+                // The device's node as GpsDeviceList and GpsMarksGridItem make it.
+                var device = new GpsDevice(garmin, QvxApp.MapCacheRoot);
+                var factory = new global::BelviVo.Import.ImportManager(null);
+                Assert.True(await factory.ImportFile(gpx, EnumsConsts.eDatatypes.Devicegps, null, null, true));
+                garmin.DataAsTempViewmodel = QvxApp.DatabaseFactory.CreateSaveTempDb(received = device.Source, factory.ImportedMarks);
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(new GpsDeviceEx(device) { Viewmodel = garmin.DataAsTempViewmodel }), null, SelectionCreator.TreegridView);
+
+                await global::BelviVo.Import.ImportDialogs.ImportFromDevice(QvxApp.CommandManager.Selection);
+            });
+
+            var backup = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, Path.GetFileName(received)));
+            Assert.Equal("Summit", Assert.Single(backup.GetWaypoints()).Name);
         }
     }
 }
