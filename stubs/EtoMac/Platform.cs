@@ -51,6 +51,8 @@ namespace Eto.Mac
 				return new NativeControlHostHandler();
 			if (typeof(Control.IHandler).IsAssignableFrom(type))
 				return new ControlHandler();
+			if (type == typeof(ContextMenu.IHandler))
+				return new ContextMenuHandler();
 			if (type == typeof(MenuBar.IHandler))
 				return new MenuBarHandler();
 			if (type == typeof(UITimer.IHandler))

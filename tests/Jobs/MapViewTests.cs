@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using AppKit;
 using BelviVo;
@@ -458,9 +459,16 @@ namespace Tests.Jobs
 
         static readonly SKColor Yellow = new SKColor(220, 220, 0), Magenta = new SKColor(255, 0, 255);
 
-        // An MBTiles map of the whole world at levels 0 to 3, its quarters red (north-west), blue
-        // (north-east), green (south-west) and yellow (south-east).
-        MapEx QuarterMap(string name)
+        // Marks selected in the explorer's list, and a command of the Edit menu run on them.
+        static void OnSelected(Command command, params IMarkEx[] marks)
+        {
+            QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(marks), QvxApp.XplorerManager.Active.ListControl.Children.OfType<GridView>().First(), SelectionCreator.GridView);
+            command.Execute();
+        }
+
+        // An MBTiles map of the whole world at levels 0 to 3, its quarters in the colours given:
+        // north-west, north-east, south-west, south-east.
+        MapItem TileMap(string name, params SKColor[] quarters)
         {
             var file = Path.Combine(dir, name + ".mbtiles");
             using (var db = new SQLiteConnection(file))
@@ -468,21 +476,20 @@ namespace Tests.Jobs
                 db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
                 db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
                 db.Execute("INSERT INTO metadata VALUES ('name', ?), ('minzoom', '0'), ('maxzoom', '3')", name);
-                var quarters = new[] { Red, Blue, Green, Yellow };
                 for (int z = 0; z <= 3; z++)
                     for (int x = 0; x < 1 << z; x++)
                         for (int y = 0; y < 1 << z; y++)
                             using (var tile = new SKBitmap(256, 256))
+                            using (var canvas = new SKCanvas(tile))
                             {
                                 int half = 128 << z;
-                                for (int py = 0; py < 256; py++)
-                                    for (int px = 0; px < 256; px++)
-                                        tile.SetPixel(px, py, quarters[(x * 256 + px < half ? 0 : 1) + (y * 256 + py < half ? 0 : 2)]);
+                                for (int q = 0; q < 4; q++)
+                                    canvas.DrawRect(SKRect.Create(q % 2 * half - x * 256, q / 2 * half - y * 256, half, half), new SKPaint { Color = quarters[q] });
                                 // MBTiles rows count from the south.
                                 db.Execute("INSERT INTO tiles VALUES (?, ?, ?, ?)", z, x, (1 << z) - 1 - y, tile.Encode(SKEncodedImageFormat.Png, 100).ToArray());
                             }
             }
-            return new MapEx(MapSourceFactory.ImportMap(file, (m, s, p) => true), null);
+            return MapSourceFactory.ImportMap(file, (m, s, p) => true);
         }
 
         // The magenta pixels of each half of the frame, left of its centre and right: their
@@ -507,7 +514,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task MapWindowDrawsATileMapOfItsOwnAsBaseMapWithMarksAtTheirPlaces()
         {
-            var map = QuarterMap("Quarters");
+            var map = new MapEx(TileMap("Quarters", Red, Blue, Green, Yellow), null);
             var symbol = Path.Combine(dir, "mark.png");
             File.WriteAllBytes(symbol, Png(24, Magenta));
             var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
@@ -533,8 +540,7 @@ namespace Tests.Jobs
                 // The map as a new main map, as Automap and the session put one in; the marks by
                 // Show in map, selected in the explorer's list.
                 MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
-                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(marks), QvxApp.XplorerManager.Active.ListControl.Children.OfType<GridView>().First(), SelectionCreator.GridView);
-                QvxApp.CommandManager.ShowInMapCommand.Execute();
+                OnSelected(QvxApp.CommandManager.ShowInMapCommand, marks);
             });
 
             // The view shows the marks' extent: their middle, the world's (0, 0), at the centre
@@ -559,8 +565,95 @@ namespace Tests.Jobs
             }
 
             // Remove from map takes the marks away and leaves the map.
-            await program.OnUi(() => QvxApp.CommandManager.RemoveFromMapCommand.Execute());
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, marks));
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
+        }
+
+        static readonly SKColor Purple = new SKColor(120, 0, 160);
+
+        static SKColor Centre(SKBitmap frame) => frame.GetPixel(frame.Width / 2, frame.Height / 2);
+
+        // A database of the user's with a maps table.
+        static ViewModel Atlas() => QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Atlas" + Guid.NewGuid().ToString("N") + ".qvf"));
+
+        static MapEx Stored(ViewModel vm, MapItem map, int scale = 0)
+        {
+            map.Scale = scale;
+            map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+            vm.SaveMark(map);
+            return new MapEx(map, vm);
+        }
+
+        // Maps › other map by smaller scale (Automap): its step needs the ChooseMaps licence, which
+        // the program lacks (unlicensed, the command opens the map's layers instead). What the
+        // step runs once allowed: of the maps in the user's databases that hold the view's centre,
+        // the one of the next smaller scale becomes the base map.
+        [Fact]
+        public async Task AutomapStepsToTheMapOfTheNextSmallerScaleAtTheViewsCentre()
+        {
+            var vm = Atlas();
+            var detailed = Stored(vm, TileMap("Detailed", Red, Blue, Green, Yellow), 50000);
+            Stored(vm, TileMap("Overview", Purple, Purple, Purple, Purple), 1000000);
+
+            await program.OnUi(() =>
+            {
+                // The whole world in view (the toolbar's zoom to the map), the detailed map as its
+                // base map.
+                QvxApp.MapsManager.GetCurrentMapControlQvx().Zoom = 0;
+                MapWindow.ShowInMap(new Selection(detailed), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(f => new[] { Red, Blue, Green, Yellow }.Contains(Centre(f)), "the detailed map")).Dispose();
+
+            await program.OnUi(async () =>
+            {
+                var step = typeof(global::BelviVo.UI.Map.Automap).GetMethod("ShowNeighbourScaleMap", BindingFlags.NonPublic | BindingFlags.Static);
+                var shown = MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP).First();
+                await (Task)step.Invoke(null, new object[] { shown, QvxApp.MapsManager.GetCurrentMapControlQvx().Center, global::BelviVo.UI.Map.Automap.WhatMap.SmallerScale });
+            });
+            (await UntilShown(f => Centre(f) == Purple, "the overview map")).Dispose();
+            Assert.Equal("Overview", Assert.Single(MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP)).Mark.Name);
+        }
+
+        // Maps › recent maps (the menu item needs a licensed edition; what it runs): the maps
+        // shown as main maps, newest first; the one picked shows in the map window again once
+        // the user confirms its show-in-map dialog.
+        [Fact]
+        public async Task RecentMapsShowTheMapPickedAgain()
+        {
+            var vm = Atlas();
+            var earlier = Stored(vm, TileMap("Earlier", Purple, Purple, Purple, Purple));
+            var later = Stored(vm, TileMap("Later", Red, Blue, Green, Yellow));
+            await program.OnUi(() =>
+            {
+                QvxApp.MapsManager.GetCurrentMapControlQvx().Zoom = 0;
+                MapWindow.ShowInMap(new Selection(earlier), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(f => Centre(f) == Purple, "the earlier map")).Dispose();
+            await program.OnUi(() => MapWindow.ShowInMap(new Selection(later), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent));
+            (await UntilShown(f => Centre(f) != Purple && Centre(f) != SKColors.White, "the later map")).Dispose();
+
+            List<string> listed = null;
+            await program.OnUi(() =>
+            {
+                Eto.Mac.Forms.UserAnswers.NextMenu(menu =>
+                {
+                    listed = menu.Items.OfType<ButtonMenuItem>().Select(i => i.Text).ToList();
+                    menu.Items.OfType<ButtonMenuItem>().First(i => i.Text == "Earlier").PerformClick();
+                });
+                Eto.Mac.Forms.UserAnswers.NextDialog(d => d.DefaultButton.PerformClick());
+                try
+                {
+                    QvxApp.MapsManager._ShowRecent();
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+            });
+            Assert.Equal(new[] { "Later", "Earlier" }, listed.Take(2));
+            (await UntilShown(f => Centre(f) == Purple, "the earlier map again")).Dispose();
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, earlier));
+            (await UntilShown(f => Centre(f) != Purple, "the later map without the earlier one")).Dispose();
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): what a user would pick or type,
 // given by a caller in the same process before the dialog opens. Each answer is taken by the next
 // dialog of its kind; with none given, file and folder dialogs are cancelled, message boxes answer
-// their default button and a modal dialog is closed as it is.
+// their default button, a modal dialog is closed as it is and a context menu closes unused.
 using System;
 using System.Collections.Concurrent;
 using Eto.Forms;
@@ -14,6 +14,7 @@ namespace Eto.Mac.Forms
 		internal static readonly ConcurrentQueue<string> Folders = new ConcurrentQueue<string>();
 		internal static readonly ConcurrentQueue<DialogResult> Buttons = new ConcurrentQueue<DialogResult>();
 		internal static readonly ConcurrentQueue<Action<Dialog>> Dialogs = new ConcurrentQueue<Action<Dialog>>();
+		internal static readonly ConcurrentQueue<Action<ContextMenu>> Menus = new ConcurrentQueue<Action<ContextMenu>>();
 
 		/// <summary>The file that the next open or save dialog answers.</summary>
 		public static void NextFile(string path) => Files.Enqueue(path);
@@ -27,6 +28,9 @@ namespace Eto.Mac.Forms
 		/// <summary>What the user does in the next modal dialog while it is shown (fill it in, click a button).</summary>
 		public static void NextDialog(Action<Dialog> answer) => Dialogs.Enqueue(answer);
 
+		/// <summary>What the user does in the next context menu while it is shown (click an item).</summary>
+		public static void NextMenu(Action<ContextMenu> answer) => Menus.Enqueue(answer);
+
 		/// <summary>Forgets the answers that no dialog took.</summary>
 		public static void Clear()
 		{
@@ -34,6 +38,7 @@ namespace Eto.Mac.Forms
 			Folders.Clear();
 			Buttons.Clear();
 			Dialogs.Clear();
+			Menus.Clear();
 		}
 	}
 }

@@ -89,7 +89,7 @@ namespace Eto.Mac.Forms
 			}
 		}
 
-		static void Print(MenuItem item, int depth)
+		internal static void Print(MenuItem item, int depth)
 		{
 			var indent = new string(' ', depth * 2);
 			Console.WriteLine(indent + (item is SeparatorMenuItem ? "----" : item.Text));
