@@ -25,8 +25,8 @@ namespace Tests.Jobs
 {
     // My location, planning and social jobs in the started program. GPS positions come from the
     // location simulator (offered once simulation is on) or from an NMEA receiver on a pseudo
-    // terminal; no map window opens here (no OpenGL), so nothing is centred or drawn; the online
-    // services are answered by the tests' server, standing in for their hosts.
+    // terminal, and the map window centres on them; the online services are answered by the
+    // tests' server, standing in for their hosts.
     [Collection("Program")]
     public class LocationPlanningTests
     {
@@ -299,9 +299,15 @@ namespace Tests.Jobs
                     await SimulatedGpsAt("49 8");
                     using (var shown = new Shown())
                     {
-                        // With a position there is nothing to say (and no map window to centre).
+                        // With a position there is nothing to say: the map window centres on it
+                        // (where the view's centre is not nearer than 5% of its height already).
+                        var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                        map.Center = new Coordinate(0, 0);
+                        var here = Location.Location;
                         Location.CenterLocatonCommand.Execute();
                         Assert.Empty(shown.MessageBoxes);
+                        var view = map.CurrentMapDetail;
+                        Assert.True(Calculations.CalcDistanceDegree(map.Center, here) <= view.Height * 0.05, view + " " + here);
                     }
                 }
                 finally

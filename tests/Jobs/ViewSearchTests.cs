@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,12 +6,14 @@ using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.Search;
 using BelviVo.UI;
+using BelviVo.UI.Controls;
 using BelviVo.UI.Maps;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Localization;
 using LanraVia.Maps;
+using LanraVia.Portal;
 using LanraVia.Search;
 using Tests.Start;
 using Xunit;
@@ -20,14 +21,16 @@ using Xunit;
 namespace Tests.Jobs
 {
     // The View menu (layouts, project manager and search panels) and the search in the program's
-    // own databases, in the started program. No map window opens here (no OpenGL), so the map
-    // panel stays empty and the search's worker gets the map window the test stands in for.
+    // own databases, in the started program, beside the map window it opened at its start.
     [Collection("Program")]
     public class ViewSearchTests
     {
         readonly ProgramFixture program;
 
         public ViewSearchTests(ProgramFixture program) => this.program = program;
+
+        // The map window's view, which the search panel hands its worker.
+        static IMapControlQvm3 MapWindowControl => (IMapControlQvm3)typeof(MapControlWithToolbar).GetField("_mapControlQvm3", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(QvxApp.MapsManager.Active);
 
         static FourSplitterLayout Layout => QvxApp.MainWindow.Children.OfType<FourSplitterLayout>().Single();
 
@@ -131,6 +134,32 @@ namespace Tests.Jobs
             });
         }
 
+        // The search panel's search (View › Search): what to find picked, the text typed and its
+        // search button clicked; the results once it has finished, searched with the map window.
+        static async Task<SearchResults> PanelSearch(SearchParameter.eWhat what, string text)
+        {
+            SearchResults results = null;
+            void Finished(object sender, SearchResults found) => results = found;
+            MultiSearchControl.SetActive(true);
+            var panel = MultiSearchControl.InstanceCreate;
+            panel.OnSearchFinished += Finished;
+            try
+            {
+                panel.Children.OfType<OptionPicker<SearchParameter.eWhat>>().Single().SelectedItem = what;
+                panel.Children.OfType<TextBox>().Single().Text = text;
+                panel.Children.OfType<HDButton>().Single().PerformClick();
+                var until = DateTime.UtcNow.AddSeconds(20);
+                while (results == null && DateTime.UtcNow < until)
+                    await Task.Delay(20);
+                return results;
+            }
+            finally
+            {
+                panel.OnSearchFinished -= Finished;
+                MultiSearchControl.SetActive(false);
+            }
+        }
+
         [Fact]
         public async Task SearchInMyDataFindsTheMarksStoredInTheProgramsDatabases()
         {
@@ -142,19 +171,27 @@ namespace Tests.Jobs
                 var wpex = DbHelper.NewMarkEx(new Waypoint { Name = name, IdCat = vm.GetOrCreateCategorieId("Huts", EnumsConsts.eDatatypes.Waypoint), Lat = 47.25, Lon = 11.4 }, vm);
                 await wpex.Save(true);
 
-                // The search panel's search, as MultiSearchControl.SearchAsync runs it for "My data".
-                var parameter = SearchParameter.MyDataSmartSearch;
-                parameter.TextToSearch = name.Substring(0, 7).ToLower();
-                var dbs = await QvxApp.ConnectionManager.GetDatabasesByWhereAsync(parameter.Where, null);
-                var status = new ReportProgressControl(false, true, false);
-                var worker = new Worker(DispatchProxy.Create<IMapControlQvm3, MapWindowStandIn>(), status, dbs, null, 0, null, null, QvxApp.MyLocationManager.Location, false);
-                return (await worker.Run(parameter, false), worker.Results);
+                return await PanelSearch(SearchParameter.eWhat.MyDataSmart, name.Substring(0, 7).ToLower());
             });
 
-            Assert.Equal(SearchParameter.eSearchResult.Ok, result.Item1);
-            var found = Assert.Single(result.Item2.Marks, m => m.Mark.Name.StartsWith("Hut "));
+            var found = Assert.Single(result.Marks, m => m.Mark.Name.StartsWith("Hut "));
             Assert.Equal(name, found.Mark.Name);
             Assert.Equal(47.25, ((IMarkPoint)found.Mark).Coordinate.Latitude, 6);
+        }
+
+        // A coordinate searched for takes the map window there, its centre and its cursor (no
+        // address is found for it, the address service being out of reach).
+        [Fact]
+        public async Task SearchForACoordinateTakesTheMapWindowThere()
+        {
+            await program.OnUi(async () =>
+            {
+                await PanelSearch(SearchParameter.eWhat.Coordinates, "47.25 11.4");
+                var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                Assert.Equal(47.25, map.Center.Latitude, 6);
+                Assert.Equal(11.4, map.Center.Longitude, 6);
+                Assert.Equal(47.25, map.GeoCursor.Latitude, 6);
+            });
         }
 
         // What the search panel's worker reports when it has nothing to search: text that is no
@@ -170,21 +207,12 @@ namespace Tests.Jobs
             {
                 var parameter = new SearchParameter { What = what, Where = where, TextToSearch = "Innsbruck" };
                 var status = new ReportProgressControl(false, true, false);
-                var worker = new Worker(DispatchProxy.Create<IMapControlQvm3, MapWindowStandIn>(), status, null, null, 0, null, null, QvxApp.MyLocationManager.Location, false);
+                var worker = new Worker(MapWindowControl, status, null, null, 0, null, null, QvxApp.MyLocationManager.Location, false);
                 return (await worker.Run(parameter, false), status.Children.OfType<Label>().First().Text);
             });
 
             Assert.Equal(SearchParameter.eSearchResult.InsufficentParameter, result.Item1);
             Assert.Equal(message, result.Item2);
         }
-    }
-
-    // Stands in for the map window beside the search panel (no OpenGL here): it shows no map,
-    // no cursor and nothing loaded.
-    public class MapWindowStandIn : DispatchProxy
-    {
-        protected override object Invoke(MethodInfo method, object[] args) =>
-            method.Name == nameof(IMapControlQvm3.GetLoadedMarks) ? new List<IMarkEx>()
-            : method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
     }
 }

@@ -21,6 +21,8 @@ namespace Tests.Start
             Assert.Contains(menus, m => m.Contains(global::LanraVia.Localization.AppResources.TextPlanning));
             Assert.NotEmpty(Directory.GetFiles(QvxApp.DbRoot, "*.qvf"));
             Assert.StartsWith(program.Home, QvxApp.QvxIni);
+            // Its map window, on OpenGL (Mesa behind the Mac stand-ins).
+            Assert.NotNull(QvxApp.MapsManager.Active);
         }
     }
 }
