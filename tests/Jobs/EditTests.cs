@@ -3,12 +3,15 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BelviVo;
+using BelviVo.Search;
+using BelviVo.UI.Controls;
 using BelviVo.UI.Xplorer;
 using Eto.Forms;
 using Eto.Mac.Forms;
 using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Localization;
+using LanraVia.Portal;
 using Tests.Start;
 using SQLite;
 using Xunit;
@@ -362,12 +365,29 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task TrashbinOpensTheSearchForDeletedItems()
+        public async Task TrashbinSearchFindsTheDeletedWaypoint()
         {
             await program.OnUi(async () =>
             {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Old hut " + Guid.NewGuid().ToString("N").Substring(0, 6));
+                SelectInList(wps[0]);
+                UserAnswers.NextButton(DialogResult.Yes);
+                QvxApp.CommandManager.DeleteCommand.Execute();
+                await Until(() => Names(vm, huts).Length == 0);
+
                 Dialog trash = null;
-                UserAnswers.NextDialog(d => trash = d);
+                SearchResults found = null;
+                UserAnswers.NextDialog(d =>
+                {
+                    trash = d;
+                    // Its search button, the search for deleted items run with the map window.
+                    var search = d.Children.OfType<MultiSearchControl>().Single();
+                    search.OnSearchFinished += (sender, results) => found = results;
+                    search.Children.OfType<HDButton>().Single().PerformClick();
+                    var until = DateTime.UtcNow.AddSeconds(20);
+                    while (found == null && DateTime.UtcNow < until)
+                        Application.Instance.RunIteration();
+                });
                 try
                 {
                     QvxApp.CommandManager.TrashbinCommand.Execute();
@@ -378,9 +398,8 @@ namespace Tests.Jobs
                 }
 
                 Assert.Equal(AppResources.TextTrashbin, trash.Title);
-                Assert.Equal(AppResources.CloseButton, trash.AbortButton.Text);
-                // Its search (run by its search button; it needs a map window, which this host
-                // cannot open) lists deleted items with the day they were deleted.
+                Assert.Contains(found.Marks, m => m.Mark.Name == wps[0].Mark.Name);
+                // The results list the day they were deleted.
                 var results = trash.Children.OfType<ListPresenter>().Single();
                 Assert.Equal(new[] { "DateDeleted", "Source" }, results.Columns.Select(c => c.ID).Where(id => id == "DateDeleted" || id == "Source"));
             });

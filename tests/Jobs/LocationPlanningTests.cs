@@ -534,10 +534,10 @@ namespace Tests.Jobs
             });
         }
 
-        // The tours are searched around the map window's place, which needs OpenGL: the test goes
-        // up to the panel with the tour search.
+        // The tours are searched around the map window's place, in the planning panel's tour search;
+        // with no tour portal open to the account here, it says that it has nothing to search.
         [Fact]
-        public async Task DownloadToursOpensTheTourSearchInThePlanningPanel()
+        public async Task DownloadToursSearchesFromThePlanningPanel()
         {
             await program.OnUi(async () =>
             {
@@ -545,7 +545,14 @@ namespace Tests.Jobs
                 TourPlanning.DownloadToursCommand.Checked = true;
                 await Until(() => left.Visible && left.Content == DownloadToursControl.Instance, "the tours panel");
 
-                Assert.Single(Controls(DownloadToursControl.Instance).OfType<global::BelviVo.Search.MultiSearchControl>());
+                var search = Controls(DownloadToursControl.Instance).OfType<global::BelviVo.Search.MultiSearchControl>().Single();
+                global::LanraVia.Portal.SearchResults found = null;
+                search.OnSearchFinished += (sender, results) => found = results;
+                Controls(search).OfType<global::BelviVo.UI.Controls.HDButton>().Single().PerformClick();
+                await Until(() => found != null, "the tour search");
+                Assert.Empty(found.Marks);
+                Assert.Contains(Controls(search).OfType<Label>(), l => l.Text == "No jobs, this combination of search-options is not supported.");
+
                 TourPlanning.DownloadToursCommand.Checked = false;
                 await Until(() => !left.Visible, "the panel closed");
             });
