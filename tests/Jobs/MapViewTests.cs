@@ -535,21 +535,24 @@ namespace Tests.Jobs
             Assert.NotNull(MapWindow);
             await UntilShown(f => GLDiagnose.LineWidthSupported != null, "the diagnosis");
             Assert.True(GLDiagnose.HasInitError());
-            await program.OnUi(() =>
-            {
-                // The map as a new main map, as Automap and the session put one in; the marks by
-                // Show in map, selected in the explorer's list.
-                MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
-                OnSelected(QvxApp.CommandManager.ShowInMapCommand, marks);
-            });
-
-            // The view shows the marks' extent: their middle, the world's (0, 0), at the centre
-            // of the frame, where the map's four quarters meet.
+            // The map's four quarters, meeting at the centre of the frame: the world's (0, 0) is
+            // the middle of the whole world's view and of the marks' extent.
             bool Quarters(SKBitmap f)
             {
                 int cx = f.Width / 2, cy = f.Height / 2;
                 return f.GetPixel(cx - 50, cy - 50) == Red && f.GetPixel(cx + 50, cy - 50) == Blue && f.GetPixel(cx - 50, cy + 50) == Green && f.GetPixel(cx + 50, cy + 50) == Yellow;
             }
+            // The map as a new main map, as Automap and the session put one in (the whole world in
+            // view, the toolbar's zoom to the map); then the marks by Show in map, selected in the
+            // explorer's list.
+            await program.OnUi(() =>
+            {
+                QvxApp.MapsManager.GetCurrentMapControlQvx().Zoom = 0;
+                MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(Quarters, "the map")).Dispose();
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, marks));
+
             using (var frame = await UntilShown(f => Quarters(f) && Marks(f).West != null && Marks(f).East != null, "the map and its marks"))
             {
                 // North (60 N, 120 W) up left in the red quarter, South (60 S, 120 E) as far down
