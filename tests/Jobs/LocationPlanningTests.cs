@@ -11,12 +11,14 @@ using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.Planning;
 using BelviVo.UI;
+using BelviVo.UI.Maps.Dialogs;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Gps;
 using LanraVia.Localization;
 using Microsoft.Win32.SafeHandles;
+using SylaNor.Maps.Export;
 using Tests.Start;
 using Xunit;
 using ZensaLix.Usb;
@@ -555,6 +557,36 @@ namespace Tests.Jobs
 
                 TourPlanning.DownloadToursCommand.Checked = false;
                 await Until(() => !left.Visible, "the panel closed");
+            });
+        }
+
+        // Print map: its panel over the map window, printing the view's detail to a printer; the
+        // printer's details are what the Mac platform's print settings lack here, so it says it
+        // has no printer parameter and does not start.
+        [Fact]
+        public async Task PrintMapOpensItsPanelOverTheMapWindowAndLacksThePrinter()
+        {
+            var format = QvxApp.Settings.MapExportParameter.Format;
+            await program.OnUi(async () =>
+            {
+                // The print editions print to a printer (the unlicensed one offers no output).
+                QvxApp.Settings.MapExportParameter.Format = MapExportFormat.Printer;
+                var left = QvxApp.MainWindow.Children.OfType<FourSplitterLayout>().Single().GetPanelFromPosition(MainWindowLayoutPosition.Left);
+                TourPlanning.PrintMapCommand.Checked = true;
+                try
+                {
+                    await Until(() => left.Visible && left.Content == PrintMapControl.Instance, "the print panel");
+                    var print = Controls(PrintMapControl.Instance).OfType<MapExportControl>().Single();
+                    var start = Controls(print).OfType<Button>().First();
+                    Assert.Equal(AppResources.Start + " " + AppResources.TextPrint, start.Text);
+                    await Until(() => Controls(print).OfType<TextBoxReadonly>().Any(t => t.Text == "no parameter"), "the printer lacking");
+                    Assert.False(start.Enabled);
+                }
+                finally
+                {
+                    TourPlanning.PrintMapCommand.Checked = false;
+                    QvxApp.Settings.MapExportParameter.Format = format;
+                }
             });
         }
 
