@@ -5,6 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.RenderControls;
+using BelviVo.UI;
+using BelviVo.UI.Maps.Dialogs;
+using Eto.Mac.Forms;
 using kG;
 using LanraVia;
 using LanraVia.Cyterix;
@@ -44,6 +47,13 @@ namespace Tests.Jobs
                 bitmap.Erase(colour);
                 return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
             }
+        }
+
+        static async Task Until(Func<bool> done)
+        {
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (!done() && DateTime.UtcNow < until)
+                await Task.Delay(20);
         }
 
         // The map control as MapControlWithToolbar builds it, over the program's native GL view.
@@ -401,6 +411,42 @@ namespace Tests.Jobs
                     world.Dispose();
                 }
             });
+        }
+
+        // Export a map (Tools › Export map): the export panel over the map view, as the command
+        // opens it for the map window; a PNG file picked, the area "main map extents", Start.
+        [Fact]
+        public async Task ExportMapOfTheMainMapExtentsWritesTheImage()
+        {
+            var mapEx = TileDatabase(new SKColor(200, 30, 40));
+            var file = Path.Combine(dir, "export.png");
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    var view = new WorldMapControl(world);
+                    Assert.True(await view.AddMap(mapEx));
+                    var export = new MapExportControl(view, new MapExportParameter());
+                    await export.Start();
+                    UserAnswers.NextFile(file);
+                    export.Children.OfType<SaveFilePickerControl>().Single().Children.OfType<Eto.Forms.Button>().Single().PerformClick();
+                    export.Children.OfType<OptionPicker<ExportWhat>>().Single().SelectedItem = ExportWhat.MainmapExtents;
+                    var start = export.Children.OfType<Eto.Forms.Button>().First();
+                    await Until(() => start.Enabled);
+                    Assert.True(start.Enabled);
+                    start.PerformClick();
+                    await Until(() => start.Enabled);
+                    export.CancelDialog();
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+            Assert.True(File.Exists(file));
+            using (var bmp = SKBitmap.Decode(file))
+                Assert.Equal(new SKColor(200, 30, 40), bmp.GetPixel(bmp.Width / 2, bmp.Height / 2));
         }
 
         [Fact]

@@ -142,7 +142,7 @@ namespace SylaNor.Maps.Export
         public int TileWidth { get; set; }
         public int TileHeight { get; set; }
         public double out_realmapscale { get; set; }
-        public double out_exportscale { get; set; }
+        public double out_exportscale { get; set; } = 1;
         public double info_printingscalefactor { get; set; }
         public int out_pixelsize { get; set; }
         public int level { get; set; }

@@ -45,7 +45,9 @@ namespace SylaNor.Maps.Export
             LocationArea area;
             if (baselayer != null)
             {
-
+                if (parameter.AreaWgs == null)
+                    parameter.AreaWgs = parameter.What == ExportWhat.CurrentSelection ? QvxApp.CommandManager.Selection.BoundingBox
+                        : parameter.What == ExportWhat.MainmapExtents ? baselayer.Boundingbox : _mapControl.CurrentMapDetail;
                 parameter.BuildPages(baselayer);
 
                 Preparation Prepare = parameter.Prepare;

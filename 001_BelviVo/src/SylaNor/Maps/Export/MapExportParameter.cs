@@ -136,7 +136,7 @@ namespace SylaNor.Maps.Export
                 foreach (var e in PreviewDrawing.DREs)
                 {
                     var area = new LocationArea(e.Segment);
-                    var areaWgs = mapSource.ToGeoArea(area);
+                    var areaWgs = mapSource.ToPixelArea(area);
                     AddPages(areaWgs, area, newPages, true);
                 }
                 Prepare.Pages = newPages;
@@ -144,7 +144,7 @@ namespace SylaNor.Maps.Export
             else
             {
                 Prepare.Pages = new List<Preparation.Page>();
-                var areaWgs = mapSource.ToGeoArea(AreaWgs);
+                var areaWgs = mapSource.ToPixelArea(AreaWgs);
                 AddPages(areaWgs,  AreaWgs, Prepare.Pages,false);
             }
         }

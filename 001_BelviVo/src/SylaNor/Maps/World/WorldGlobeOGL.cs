@@ -50,7 +50,7 @@ namespace SylaNor.Maps.World
 		private readonly MapmarksRendererWorld _internalMarks;
 		private readonly WaypointEx _cursorMark;
 		private readonly WaypointEx _locationMark;
-		private Coordinate _geoCursor;
+		private Coordinate _geoCursor = Coordinate.Empty;
 		private Coordinate _geoMouse;
 		private Coordinate _myLocation;
 		private string _cursorName;
