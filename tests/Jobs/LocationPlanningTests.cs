@@ -274,7 +274,7 @@ namespace Tests.Jobs
                     Assert.Equal(50.25, mob.Lat, 6);
                     Assert.Equal(7.5, mob.Lon, 6);
                     Assert.Equal(AppResources.MyLocation, mine.GetCategorie(mob.IdCat).Name);
-                    // Nothing went wrong after the save (no map window to show it in here).
+                    // Nothing went wrong after the save.
                     Assert.Empty(shown.MessageBoxes);
                     details.Close();
                 }
@@ -320,8 +320,8 @@ namespace Tests.Jobs
             });
         }
 
-        // Navigation itself runs in the map window, which needs OpenGL: the test goes up to the
-        // navigation route that is offered from my location to the destination.
+        // Navigation itself then runs in the map window: the test goes up to the navigation route
+        // that is offered from my location to the destination.
         [Fact]
         public async Task StartNavigationSwitchesGpsOnAndOffersTheRouteToTheSelectedWaypoint()
         {

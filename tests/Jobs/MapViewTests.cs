@@ -420,22 +420,23 @@ namespace Tests.Jobs
             });
         }
 
-        // Export a map (Tools › Export map): the export panel over the map view, as the command
-        // opens it for the map window; a PNG file picked, the area "main map extents", Start.
+        // Export a map (Tools › Export map): the command's export panel over the map window, whose
+        // base map is a tile map; a PNG file picked, the area "main map extents", Start.
         [Fact]
         public async Task ExportMapOfTheMainMapExtentsWritesTheImage()
         {
             var mapEx = TileDatabase(new SKColor(200, 30, 40));
             var file = Path.Combine(dir, "export.png");
+            await program.OnUi(() => MapWindow.ShowInMap(new Selection(mapEx), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent));
+            await Until(() => MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP).SequenceEqual(new[] { mapEx }));
             await program.OnUi(async () =>
             {
-                var world = NewMapControl();
+                var left = QvxApp.MainWindow.Children.OfType<FourSplitterLayout>().Single().GetPanelFromPosition(MainWindowLayoutPosition.Left);
+                global::BelviVo.Planning.TourPlanning.ExportMapCommand.Checked = true;
                 try
                 {
-                    var view = new WorldMapControl(world);
-                    Assert.True(await view.AddMap(mapEx));
-                    var export = new MapExportControl(view, new MapExportParameter());
-                    await export.Start();
+                    await Until(() => left.Visible && left.Content == global::BelviVo.Planning.PrintMapControlExport.Instance);
+                    var export = ((Container)left.Content).Children.OfType<MapExportControl>().Single();
                     UserAnswers.NextFile(file);
                     export.Children.OfType<SaveFilePickerControl>().Single().Children.OfType<Eto.Forms.Button>().Single().PerformClick();
                     export.Children.OfType<OptionPicker<ExportWhat>>().Single().SelectedItem = ExportWhat.MainmapExtents;
@@ -444,11 +445,10 @@ namespace Tests.Jobs
                     Assert.True(start.Enabled);
                     start.PerformClick();
                     await Until(() => start.Enabled);
-                    export.CancelDialog();
                 }
                 finally
                 {
-                    world.Dispose();
+                    global::BelviVo.Planning.TourPlanning.ExportMapCommand.Checked = false;
                 }
             });
             Assert.True(File.Exists(file));
@@ -581,23 +581,22 @@ namespace Tests.Jobs
             Assert.NotNull(MapWindow);
             await UntilShown(f => GLDiagnose.LineWidthSupported != null, "the diagnosis");
             Assert.True(GLDiagnose.HasInitError());
-            // The map's four quarters, meeting at the centre of the frame: the world's (0, 0) is
-            // the middle of the whole world's view and of the marks' extent.
+            // The map's four quarters, meeting at the centre of the frame, the world's (0, 0).
             bool Quarters(SKBitmap f)
             {
                 int cx = f.Width / 2, cy = f.Height / 2;
                 return f.GetPixel(cx - 50, cy - 50) == Red && f.GetPixel(cx + 50, cy - 50) == Blue && f.GetPixel(cx - 50, cy + 50) == Green && f.GetPixel(cx + 50, cy + 50) == Yellow;
             }
             // The map as a new main map, as Automap and the session put one in (the whole world in
-            // view, the toolbar's zoom to the map); then the marks by Show in map, selected in the
-            // explorer's list.
+            // view, the toolbar's zoom to the map); then the marks, as the planners and the undo
+            // show theirs (the view kept).
             await program.OnUi(() =>
             {
                 QvxApp.MapsManager.GetCurrentMapControlQvx().Zoom = 0;
                 MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
             });
             (await UntilShown(Quarters, "the map")).Dispose();
-            await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, marks));
+            await program.OnUi(() => MapWindow.ShowInMap(new Selection(marks), MapSettings.ShowInMapParameters.JustAddToMapCurrent));
 
             using (var frame = await UntilShown(f => Quarters(f) && Marks(f).West != null && Marks(f).East != null, "the map and its marks"))
             {

@@ -313,8 +313,7 @@ namespace Tests.Jobs
         }
     
         // Export a map: each format has its destination, whose head holds the file picker of its
-        // kind. The export itself renders through the map control, which needs OpenGL (no map
-        // window here).
+        // kind (the export itself runs over the map window: MapViewTests).
         [Theory]
         [InlineData(MapExportFormat.Raster_Png_32, "ImageDest", FileDialogPurpose.ExportMapPng)]
         [InlineData(MapExportFormat.Raster_Jpg, "ImageDest", FileDialogPurpose.ExportMapJpg)]

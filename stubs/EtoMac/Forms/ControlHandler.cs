@@ -1,6 +1,7 @@
 // Stand-in for Eto's Mac platform (Eto.Platform.Mac64, not served): what every headless control
 // does beyond keeping its values: its size is one value whether set as Size, Width, Height or
-// ClientSize (a headless window has no frame); a container passes its Load on to its children.
+// ClientSize (a headless window has no frame); a container passes its Load on to its children; a
+// change of visibility or of a splitter's position lays the native views out anew.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +46,26 @@ namespace Eto.Mac.Forms
 		public bool RecurseToChildren => true;
 
 		public IEnumerable<Control> VisualControls => (Owner as Container)?.Controls ?? Enumerable.Empty<Control>();
+
+		public bool Visible
+		{
+			get => Value<bool>("Visible");
+			set
+			{
+				SetValue("Visible", value);
+				NativeControlHostHandler.Layout();
+			}
+		}
+
+		public double RelativePosition
+		{
+			get => Value<double>("RelativePosition");
+			set
+			{
+				SetValue("RelativePosition", value);
+				NativeControlHostHandler.Layout();
+			}
+		}
 
 		public bool HasFocus => Value<bool>("Focused");
 

@@ -1,12 +1,14 @@
 // Stand-in for macOS's AppKit: NSOpenGLContext, an OpenGL context: here a real EGL context of
-// Mesa's (OpenGL/Egl.cs) drawing into a pbuffer of its view's size (1 x 1 without a view), where
-// the default framebuffer is. EGL lets one thread at a time have a context current, so making it
-// current waits while another thread has it. Flushing presents the frame: it is read back as the
-// view shows it (Shown, for a caller in the same process that looks at the screen), and a view
-// that changed its size gets a pbuffer of its new size for the next frame.
+// Mesa's (OpenGL/Egl.cs) drawing into a pbuffer, where the default framebuffer is: as large as its
+// view's window (the view's frame, whatever its size, lies in its lower left corner, as in a
+// window's backing store), as large as the view without a window, 1 x 1 without a view. EGL lets
+// one thread at a time have a context current, so making it current waits while another thread
+// has it. Flushing presents the frame: it is read back as the view shows it (Shown, for a caller
+// in the same process that looks at the screen).
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
+using CoreGraphics;
 using Foundation;
 using OpenGL;
 using OpenTK.Graphics.OpenGL;
@@ -109,15 +111,15 @@ namespace AppKit
                 }
             }
             Egl.eglSwapBuffers(Egl.Display, surface);
-            FitView();
         }
 
         /// <summary>
-        /// A new pbuffer where the view's size is no longer the pbuffer's.
+        /// A new pbuffer where its size is no longer the one it should have.
         /// </summary>
         bool FitView()
         {
-            if (View == null || width == Math.Max(1, (int)View.Frame.Width) && height == Math.Max(1, (int)View.Frame.Height))
+            var size = Drawable;
+            if (size == null || width == Math.Max(1, (int)size.Value.Width) && height == Math.Max(1, (int)size.Value.Height))
                 return false;
             var old = surface;
             NewSurface();
@@ -126,10 +128,13 @@ namespace AppKit
             return true;
         }
 
+        CGRect? Drawable => View?.Window?.Frame ?? View?.Frame;
+
         void NewSurface()
         {
-            width = Math.Max(1, (int)(View?.Frame.Width ?? 1));
-            height = Math.Max(1, (int)(View?.Frame.Height ?? 1));
+            var size = Drawable ?? new CGRect(0, 0, 1, 1);
+            width = Math.Max(1, (int)size.Width);
+            height = Math.Max(1, (int)size.Height);
             surface = Egl.eglCreatePbufferSurface(Egl.Display, PixelFormat.Config, new[] { Egl.Width, width, Egl.Height, height, Egl.None });
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for macOS's AppKit: NSWindow, only its first responder and cursor rectangles.
+// Stand-in for macOS's AppKit: NSWindow, its frame, first responder and cursor rectangles.
+using CoreGraphics;
 using Foundation;
 
 namespace AppKit
@@ -6,6 +7,8 @@ namespace AppKit
     public class NSWindow : NSObject
     {
         internal NSResponder FirstResponder { get; private set; }
+
+        public CGRect Frame { get; internal set; }
 
         /// <summary>
         /// A responder that does not accept becoming first responder is refused.
