@@ -320,11 +320,25 @@ namespace Tests.Jobs
             });
         }
 
-        // Navigation itself then runs in the map window: the test goes up to the navigation route
-        // that is offered from my location to the destination.
+        // The route that the tests' server answers for the online router: from the start (49 N,
+        // 8 E) by way of (49.005, 8.01) to the Hut, 1833 m in 2 minutes.
+        const string RouteToTheHut = "{\"paths\":[{\"distance\":1833,\"time\":120000,\"points\":{\"coordinates\":[[8.0,49.0],[8.01,49.005],[8.02,49.01]]},"
+            + "\"instructions\":[{\"distance\":1833,\"time\":120000,\"sign\":0,\"interval\":[0,2],\"text\":\"Continue\"},{\"distance\":0,\"time\":0,\"sign\":4,\"interval\":[2,2],\"text\":\"Arrive at destination\"}]}]}";
+
+        // The black (text) pixels of the map window's top strip, where the navigation panel tells
+        // its instructions.
+        static string Instructions(SkiaSharp.SKBitmap frame)
+            => string.Concat(frame.Pixels.Take(frame.Width * 70).Select(c => c.Red < 60 && c.Green < 60 && c.Blue < 60 ? '#' : '.'));
+
+        // Navigation runs in the map window. The navigation commands and the route dialog's save
+        // need a licence (Navi, WriteableDbs), and the dialog calculates the route offroad as a
+        // quick sketch without an account for its online router: the test runs what they run once
+        // allowed (the commands, the router asked online, here the tests' server, and the save).
+        // The map window then shows the navigation panel, whose instructions follow the position.
         [Fact]
-        public async Task StartNavigationSwitchesGpsOnAndOffersTheRouteToTheSelectedWaypoint()
+        public async Task StartNavigationSwitchesGpsOnAndNavigatesToTheSelectedWaypointInTheMapWindow()
         {
+            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteToTheHut) } };
             await program.OnUi(async () =>
             {
                 try
@@ -339,11 +353,27 @@ namespace Tests.Jobs
                     await hut.Save(true);
                     QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(hut), null, SelectionCreator.GridView);
                     string title = null, name = null, hint = null;
+                    RouteEx route = null;
                     Eto.Mac.Forms.UserAnswers.NextDialog(d =>
                     {
                         title = d.Title;
                         name = Controls(d.Content).OfType<TextBox>().First().Text;
                         hint = Controls(d.Content).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(string.Format(AppResources.NaviStartHint, "")) ?? false);
+                        var details = Controls(d.Content).OfType<global::BelviVo.UI.Xplorer.DetailsControl>().Single();
+                        object Field(string field) => typeof(global::BelviVo.UI.Xplorer.DetailsControl).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+                        var selection = (Selection)Field("_selection");
+                        route = (RouteEx)selection.MarkExFirstItem;
+                        // The dialog's own calculation, then the online one and the save.
+                        void WaitIn(Func<bool> done)
+                        {
+                            for (var until = DateTime.UtcNow.AddSeconds(20); !done() && DateTime.UtcNow < until; Thread.Sleep(10))
+                                Application.Instance.RunIteration();
+                        }
+                        WaitIn(() => selection.Dirty);
+                        var online = route.CalculateAsync(null, false);
+                        WaitIn(() => online.IsCompleted);
+                        ((Command)Field("_saveButton")).Execute();
+                        WaitIn(() => QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Route).Contains(route));
                     });
                     Location.GotoSelectionCommand.Execute();
                     await Until(() => title != null, "the navigation route");
@@ -351,6 +381,21 @@ namespace Tests.Jobs
                     Assert.Equal(AppResources.Properties + "\t" + DbHelper.DatatypeToString(EnumsConsts.eDatatypes.Route), title);
                     Assert.Equal("(181598)Hut", name);
                     Assert.NotNull(hint);
+                    // The route from my location is in the map window, navigated from its start.
+                    Assert.StartsWith("https://graphhopper.com/api/1/route?point=49.00000,8.00000&point=49.01000,8.02000", Assert.Single(router.Requests).Url);
+                    Assert.Contains(route, QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Route));
+                    await Until(() => route.Navi.Status.NextDirectionText == "Continue", "the first instruction");
+                    Assert.Equal(global::BelviVo.UI.StatusButton.eStatus.Active, Location.StartNaviCommand.Button.Status);
+                    string start;
+                    using (var frame = await MapViewTests.UntilShown(f => Instructions(f).Contains('#'), "the navigation panel"))
+                        start = Instructions(frame);
+
+                    // Half-way there, at 20 km/h, the last instruction is 900 m ahead.
+                    Controls(Window("Location Simulator").Content).OfType<global::BelviVo.UI.Controls.LabelSlider>().Single().Value = 20;
+                    await SimulatorSends("49.005 8.01");
+                    await Until(() => route.Navi.Status.NextDirectionText == "Arrive at destination", "the next instruction");
+                    Assert.InRange(route.Navi.Status.NextDistMeter, 900, 935);
+                    (await MapViewTests.UntilShown(f => Instructions(f) != start, "the new instructions")).Dispose();
                 }
                 finally
                 {

@@ -488,7 +488,7 @@ namespace Tests.Jobs
             => ObjCRuntime.Runtime.GetNSObject<NSOpenGLView>(window.Children.OfType<NativeControlHost>().Single().NativeHandle).OpenGLContext.Shown;
 
         // Waits until the map window shows what is asked.
-        static async Task<SKBitmap> UntilShown(Func<SKBitmap, bool> shows, string what)
+        internal static async Task<SKBitmap> UntilShown(Func<SKBitmap, bool> shows, string what)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
             while (true)

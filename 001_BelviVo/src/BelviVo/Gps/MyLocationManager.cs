@@ -291,7 +291,7 @@ namespace BelviVo.Gps
           // meet a null.
           this._hasLocation = new bool?(hasLocation);
           if (this.Location.More.Fix > 0 && this._naviManager != null)
-            await this._naviManager.NewLocation();
+            await this._naviManager.NewCalcPendingNavi();
           this.RunLoop(MyLocationManager.RunLoopFlags.UpdateUI);
         }
         if (QvxApp.Settings.Gps.TracklogSaveInDb)
@@ -332,7 +332,7 @@ namespace BelviVo.Gps
         this.Dashboard.SetParameter(DashElement.NaviCurrent, (object) this.Location);
         this.Dashboard.SetParameter(DashElement.GpsTrip, (object) this.TrackLog);
         if (this.IsNavigating)
-          this._naviManager.RecalcAutozoom();
+          this._naviManager.NewLocation();
         else
           // With no map window (no OpenGL) the dashboard has no map, whose rotation is then north.
           this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) (this.Dashboard.Parent?.ViewDirection ?? 0f));
@@ -712,7 +712,7 @@ namespace BelviVo.Gps
                 if (this._naviManager == null)
                 {
                     this._naviManager = new NaviManager(this);
-                    this._naviManager?.RecalcAutozoom();
+                    this._naviManager?.NewLocation();
                 }
                 return this._naviManager;
             }

@@ -491,17 +491,6 @@ namespace BelviVo.Gps
         }
 
         /// <summary>
-        /// Applies the auto-zoom for the active route's last status again, when the settings ask
-        /// for it; without an active route nothing changes.
-        /// </summary>
-        public void RecalcAutozoom()
-        {
-            if (_active == null || !QvxApp.Settings.Navi.AutoZoom)
-                return;
-            NewLocation_AutoZoom(_active.Navi.Status);
-        }
-
-        /// <summary>
         /// Runs on a thread-pool timer thread, not the UI thread. Restores the saved altitude and
         /// clears _alt, which ends IsInAutoZoom.
         /// </summary>

@@ -107,10 +107,10 @@ namespace BelviVo.UI
       if (content == null && Count>0) 
         content = this[Count-1].Content;
 
-      // Activation runs before Add, so the new control is not yet in the list and gets no
-      // ActiveChanged(true) from this setter.
-      Active = control;
+      // Added before it is activated, so the new control gets ActiveChanged(true) from this
+      // setter.
       Add(control);
+      Active = control;
 
       // Init will also set the controls content; it runs once the control is joined, so the
       // selection its content reports reaches it.

@@ -80,13 +80,13 @@ namespace BelviVo.UI.Icons
 
         /// <summary>
         /// The SVG icon of that name drawn into a square of size times scale pixels, as image
-        /// bytes; null without such an icon.
+        /// bytes; without such an icon, a blank square of that size.
         /// </summary>
         public static byte[] LoadSvg(string name, int size, int scale)
         {
             var resname = _resources.Find(r => r.ContainsCaseInvariant(name + ".svg"));
             if (string.IsNullOrEmpty(resname))
-                return null;
+                return new Bitmap(size * scale, size * scale, PixelFormat.Format32bppRgba).ToByteArray(ImageFormat.Png);
             using (var s = _assembly.GetManifestResourceStream(resname))
                 return SkiaConversions.LoadSvg(s, size * scale);
         }
