@@ -141,7 +141,9 @@ namespace Tests.Jobs
                     Assert.NotNull(image);
 
                     // The whole world in one 256-pixel tile: the line between day and night of
-                    // now, black, and nothing away from it.
+                    // now, black, and nothing away from it. The line is 1 pixel wide: where it runs
+                    // along a pixel's edge (or the tile's, at the poles near an equinox) it covers
+                    // a pixel only half.
                     var line = global::LanraVia.Geo.Astro.DayNightTerminator.CalcTerminator(DateTime.UtcNow, out _, out _)
                         .Select(c => (X: (c.Longitude + 180) / 360 * 256, Y: (90 - c.Latitude) / 180 * 256)).ToList();
                     using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
@@ -150,7 +152,7 @@ namespace Tests.Jobs
                         {
                             var near = from dx in Enumerable.Range(-2, 5) from dy in Enumerable.Range(-2, 5)
                                        select bmp.GetPixel(Math.Clamp((int)x + dx, 0, 255), Math.Clamp((int)y + dy, 0, 255));
-                            Assert.Contains(near, p => p.Alpha > 128 && p.Red < 60 && p.Green < 60 && p.Blue < 60);
+                            Assert.Contains(near, p => p.Alpha > 64 && p.Red < 60 && p.Green < 60 && p.Blue < 60);
                         }
                         for (int x = 8; x < 256; x += 16)
                             for (int y = 8; y < 256; y += 16)
