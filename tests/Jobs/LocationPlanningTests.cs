@@ -357,10 +357,11 @@ namespace Tests.Jobs
                     Eto.Mac.Forms.UserAnswers.NextDialog(d =>
                     {
                         title = d.Title;
-                        name = Controls(d.Content).OfType<TextBox>().First().Text;
                         hint = Controls(d.Content).OfType<Label>().Select(l => l.Text).FirstOrDefault(t => t?.Contains(string.Format(AppResources.NaviStartHint, "")) ?? false);
                         var details = Controls(d.Content).OfType<global::BelviVo.UI.Xplorer.DetailsControl>().Single();
                         object Field(string field) => typeof(global::BelviVo.UI.Xplorer.DetailsControl).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+                        // The active route's dialog: its save button is the labelled action that starts navigation.
+                        name = ((StatusButtonEx)Field("_saveButton")).Button.Text;
                         var selection = (Selection)Field("_selection");
                         route = (RouteEx)selection.MarkExFirstItem;
                         // The dialog's own calculation, then the online one and the save.
@@ -379,7 +380,7 @@ namespace Tests.Jobs
                     await Until(() => title != null, "the navigation route");
 
                     Assert.Equal(AppResources.Properties + "\t" + DbHelper.DatatypeToString(EnumsConsts.eDatatypes.Route), title);
-                    Assert.Equal("(181598)Hut", name);
+                    Assert.Equal(global::LanraVia.hxK.QvPqW + "(181598)Hut", name);
                     Assert.NotNull(hint);
                     // The route from my location is in the map window, navigated from its start.
                     Assert.StartsWith("https://graphhopper.com/api/1/route?point=49.00000,8.00000&point=49.01000,8.02000", Assert.Single(router.Requests).Url);

@@ -35,7 +35,7 @@ namespace BelviVo.UI.Xplorer
         /// </summary>
         public override async Task<bool> CheckDirtySavedCancel()
         {
-            if (!_selection.Dirty)
+            if (_selection == null || !_selection.Dirty)
                 return false;
             if (Helper.AskCancel(LanraVia.Localization.AppResources.NaviCancelRecalc, null, MessageBoxDefaultButton.OK))
             {
