@@ -5,11 +5,13 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.RenderControls;
 using BelviVo.UI.Map;
+using BelviVo.UI.Maps;
+using Eto.Forms;
+using Eto.Mac.Forms;
 using CoreGraphics;
 using kG;
 using LanraVia.Db;
@@ -28,9 +30,10 @@ namespace Tests.Jobs
     // The map view's overlay layers: the program's own "more" layers (grid, day/night terminator,
     // weather icons), which the map's More button adds to the view and removes from it, and the
     // online POI layer of the online maps database (its default category: petrol stations).
-    // The map view is reached as in MapViewTests: the map control over the program's native GL
-    // view, sized as a map window, starting with the empty world as MapControlWithToolbar.Init
-    // starts it; the layers' tiles are made by their tile preparers.
+    // The grid is shown in the map window; the others reach the map view as in MapViewTests:
+    // the map control over the program's native GL view, sized as a map window, starting with
+    // the empty world as MapControlWithToolbar.Init starts it; the layers' tiles are made by
+    // their tile preparers.
     [Collection("Program")]
     public class MapLayersTests
     {
@@ -85,45 +88,46 @@ namespace Tests.Jobs
             public void Dispose() => TestServer.Instance.Hosts.TryRemove(host, out _);
         }
 
+        // The map window's More button: its menu of the internal layers, the item of the layer
+        // clicked (the button's handler: headless, the toolbar lays its buttons out only when
+        // it is resized).
+        Task ClickMore(IMarkEx item) => program.OnUi(() =>
+        {
+            UserAnswers.NextMenu(menu => menu.Items.OfType<CheckMenuItem>().Single(i => i.Text == item.Mark.Name).PerformClick());
+            try
+            {
+                typeof(MapControlWithToolbar).GetMethod("More_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(QvxApp.MapsManager.Active, new object[] { null, EventArgs.Empty });
+            }
+            finally
+            {
+                UserAnswers.Clear();
+            }
+        });
+
         [Fact]
-        public async Task GridFromTheMoreButtonGivesItsLayerWhoseLinesReachItsRenderer()
+        public async Task GridFromTheMoreButtonIsDrawnInTheMapWindow()
         {
             var grid = InternalMoreLayers.Single(m => StandardMaps.IsInternalLayer(m.Mark, InternalLayer.MapGrid));
-            await program.OnUi(async () =>
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            await program.OnUi(() => world.CurrentMapDetail = LocationArea.World);
+            Assert.Null(world.Layer.FindLayer(grid));
+            await ClickMore(grid);
+            var layer = Assert.IsType<MapGrid>(world.Layer.FindLayer(grid));
+
+            // The whole world in view: the degree grid of 30 degrees; the 30th parallel, at a
+            // 15th meridian, drawn over the map above and below it.
+            bool Parallel(SKBitmap f)
             {
-                var (world, view) = await NewMapView();
-                try
-                {
-                    // The menu item adds the layer when the view lacks it, and removes it then.
-                    Assert.False(view.ContainsMark(grid));
-                    await view.AddMark(grid);
-                    Assert.True(view.ContainsMark(grid));
-                    var layer = Assert.IsType<MapGrid>(world.Layer.FindLayer(grid));
+                float degree = Math.Min(f.Width, f.Height) / 360f;
+                int x = (int)(f.Width / 2 + 15 * degree), y = (int)(f.Height / 2 - 30 * degree);
+                return f.GetPixel(x, y) != f.GetPixel(x, y - 8) && f.GetPixel(x, y - 8) == f.GetPixel(x, y + 8);
+            }
+            (await MapViewTests.UntilShown(Parallel, "the grid")).Dispose();
 
-                    // The whole world in view: the degree grid of 30 degrees, its lines built
-                    // over the view's area and handed to the layer's line renderer (drawn by
-                    // OpenGL on screen); the equator three times as wide as a line, the other
-                    // whole degrees twice.
-                    await PrepareTile(world, layer);
-                    var lines = ((DrawingEx)layer.MarkEx).DREs;
-                    var parallels = lines.Where(l => l.Segment.All(p => p.Lat == l.Segment[0].Lat)).ToList();
-                    Assert.Equal(new double[] { -90, -60, -30, 0, 30, 60, 90 }, parallels.Select(l => l.Segment[0].Lat));
-                    Assert.All(parallels, l => Assert.Equal(new[] { -180.0, 180.0 }, new[] { l.Segment.Min(p => p.Lon), l.Segment.Max(p => p.Lon) }));
-                    Assert.Contains(lines, l => l.Segment.All(p => p.Lon == 120) && l.Segment.Min(p => p.Lat) == -90 && l.Segment.Max(p => p.Lat) == 90);
-                    Assert.Equal(30, parallels.Single(l => l.Segment[0].Lat == 0).Size1);
-                    Assert.Equal(20, parallels.Single(l => l.Segment[0].Lat == 30).Size1);
-                    var renderer = layer.RenderObjectsWorld.OfType<WaysRenderer>().Single();
-                    Assert.Equal(lines.Count.ToString(), Regex.Match(renderer.Statistics, @"\d+").Value);
-
-                    view.RemoveMark(grid);
-                    Assert.False(view.ContainsMark(grid));
-                    Assert.DoesNotContain(layer, world.Layer);
-                }
-                finally
-                {
-                    world.Dispose();
-                }
-            });
+            // The menu item removes the layer the view has.
+            await ClickMore(grid);
+            Assert.DoesNotContain(layer, world.Layer);
+            (await MapViewTests.UntilShown(f => !Parallel(f), "the map without the grid")).Dispose();
         }
 
         [Fact]

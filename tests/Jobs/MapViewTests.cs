@@ -107,44 +107,50 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task ElevationModelAsShadingLayerColoursItsTileByHeight()
+        public async Task ElevationModelAsShadingLayerColoursTheMapWindowByHeight()
         {
             var file = Path.Combine(dir, "relief.gmg");
             WriteGmg(file, 3000, 0);
 
             var map = MapSourceFactory.ImportMap(file, (m, s, p) => true);
             Assert.Equal("relief", map.Name);
-            map.Layer = 0;
+            map.Layer = 1;
             var mapEx = new MapEx(map, null);
+            var topo = new MapEx(TileMap("Grey", Grey, Grey, Grey, Grey), null);
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            await program.OnUi(() =>
+            {
+                world.Zoom = 0;
+                MapWindow.ShowInMap(new Selection(topo), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(f => Centre(f) == Grey, "the tile map")).Dispose();
 
+            IMapRenderer layer = null;
             await program.OnUi(async () =>
             {
-                var world = NewMapControl();
-                try
-                {
-                    // The elevation model needs the DEM shader licence, which the program lacks:
-                    // the map view refuses it; the layer as the map view builds it once allowed.
-                    Assert.False(await new WorldMapControl(world).AddMap(mapEx));
-                    var layer = MapSourceFactory.CreateMapControl(mapEx, world);
-                    Assert.IsType<DemShadingLayer>(layer);
-                    world.AddLayers(layer);
-                    var image = await PrepareRootTile(world, layer);
-                    Assert.NotNull(image);
-                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
-                    {
-                        // Atlas colours over the hill shading: 3000 m pale, sea level green.
-                        var high = bmp.GetPixel(128, 10);
-                        var low = bmp.GetPixel(128, 200);
-                        Assert.All(new[] { high.Red, high.Green, high.Blue }, c => Assert.InRange(c, 200, 255));
-                        Assert.True(low.Green > low.Red + 40 && low.Green > low.Blue + 40, low.ToString());
-                        Assert.True(low.Alpha > 0);
-                    }
-                }
-                finally
-                {
-                    world.Dispose();
-                }
+                // The elevation model needs the DEM shader licence, which the program lacks:
+                // the map view refuses it; the layer as the map view builds it once allowed,
+                // over the tile map.
+                Assert.False(await new WorldMapControl(world).AddMap(mapEx));
+                layer = MapSourceFactory.CreateMapControl(mapEx, world);
+                Assert.IsType<DemShadingLayer>(layer);
+                layer.DrawOrder = map.Layer;
+                world.AddLayers(layer);
             });
+            try
+            {
+                // 45 degrees north and south of the centre, over the grey map: atlas colours
+                // over the hill shading, 3000 m pale, sea level green.
+                SKColor High(SKBitmap f) => f.GetPixel(f.Width / 2 + 10, f.Height / 2 - Math.Min(f.Width, f.Height) / 8);
+                SKColor Low(SKBitmap f) => f.GetPixel(f.Width / 2 + 10, f.Height / 2 + Math.Min(f.Width, f.Height) / 8);
+                bool Pale(SKColor c) => c.Red == c.Green && c.Green == c.Blue && c.Red > Grey.Red + 40;
+                bool Greenish(SKColor c) => c.Green > c.Red + 30 && c.Green > c.Blue + 30;
+                (await UntilShown(f => Pale(High(f)) && Greenish(Low(f)), "the shading over the map")).Dispose();
+            }
+            finally
+            {
+                await program.OnUi(() => world.RemoveLayers(layer));
+            }
         }
 
         static readonly SKColor Red = new SKColor(220, 0, 0), Blue = new SKColor(0, 0, 220), Green = new SKColor(0, 160, 0);
@@ -617,7 +623,7 @@ namespace Tests.Jobs
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
         }
 
-        static readonly SKColor Purple = new SKColor(120, 0, 160);
+        static readonly SKColor Purple = new SKColor(120, 0, 160), Grey = new SKColor(100, 100, 100);
 
         static SKColor Centre(SKBitmap frame) => frame.GetPixel(frame.Width / 2, frame.Height / 2);
 

@@ -106,8 +106,9 @@ namespace SylaNor.Maps.Source
             // here no overlays, this done in base.RenderAsync, here only standard tiles source
             int x = (int)(tile.West / tile.Width);
             // Pixel north grows upward from the bitmap bottom while web tile Y counts down from
-            // the top, so the row is measured from BitmapSizePixel.Height.
-            int y = (int)((BitmapSizePixel.Height - tile.North) / tile.Height);
+            // the top, so the row is measured from the height of the base map's bitmap, whose
+            // pixels the tile is in (an overlay's own may be of another level).
+            int y = (int)((_mainLayer.BitmapSizePixel.Height - tile.North) / tile.Height);
             tile.WebTile = new WebTile(tile.Level, x, y);
             // Shift binds weaker than minus, so this is Width >> (MaxLevel - Level - 1); with
             // Width 1024, MaxLevel 2 and Level 0 it gives 512.

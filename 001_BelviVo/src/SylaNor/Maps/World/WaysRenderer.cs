@@ -22,7 +22,7 @@ namespace SylaNor.Maps.World
     public class WaysRenderer : IRenderObject
     {
         /// <summary>
-        /// Solid lines use this shader, which draws the width itself through the "Thickness"
+        /// Solid lines use this shader, which draws the width itself through the "thickness"
         /// uniform.
         /// </summary>
         ShaderProgram _shader;
@@ -330,7 +330,7 @@ namespace SylaNor.Maps.World
                     {
                         _shader.SetUniformVariables(shader_params, p1, p2);
                         _shader.SetUniform("color", way.col);
-                        _shader.SetUniform("Thickness", w);
+                        _shader.SetUniform("thickness", w);
                     }
 
                     way.va.Render();
