@@ -460,6 +460,31 @@ namespace Tests.Jobs
             await Until(() => planner.MarkEx == null, "the planner closed");
         }
 
+        // The map window shows 49 N, 8 E, a thousandth of a degree a pixel.
+        static void MapAt49N8E()
+        {
+            var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            map.Center = new Coordinate(49, 8);
+            map.AltWorld *= (float)(0.001 / map.ResolutionDegreePerPixel);
+        }
+
+        // A click in the map window, as AppKit gives it to the map's view (the event's location set
+        // as AppKit sets it): x and y pixels right of and above the view's centre; the map handles
+        // it on its own, until done.
+        static async Task ClickInMap(int x, int y, Func<bool> done)
+        {
+            var view = ObjCRuntime.Runtime.GetNSObject<AppKit.NSOpenGLView>(QvxApp.MapsManager.Active.Children.OfType<NativeControlHost>().Single().NativeHandle);
+            var click = new AppKit.NSEvent();
+            typeof(AppKit.NSEvent).GetProperty(nameof(click.LocationInWindow)).SetValue(click, new CoreGraphics.CGPoint(view.Frame.X + view.Frame.Width / 2 + x, view.Frame.Y + view.Frame.Height / 2 + y));
+            view.MouseDown(click);
+            view.MouseUp(click);
+            await Until(done, "the click handled");
+        }
+
+        // The map window shows the colour x pixels right of its centre.
+        static async Task Drawn(int x, int argb, string what)
+            => (await MapViewTests.UntilShown(f => f.GetPixel(f.Width / 2 + x, f.Height / 2) == new SkiaSharp.SKColor((uint)argb), what)).Dispose();
+
         [Fact]
         public async Task PlanNewRouteStoresTheRouteAndCalculatesItsLegsOffroadWithoutALicence()
         {
@@ -471,18 +496,22 @@ namespace Tests.Jobs
                 var stored = route.Viewmodel.GetRoute(route.Mark.Id);
                 Assert.Equal(AppResources.TextNewRoute, stored.Name);
 
-                var a = new RouteWaypoint { Name = "A", Lat = 49.0, Lon = 8.0 };
-                var b = new RouteWaypoint { Name = "B", Lat = 49.0, Lon = 8.1 };
-                await planner.AddPoint(a, null, null);
-                await planner.AddPoint(b, null, null);
+                // The user clicks the stations in the map window, each calculated as it is added.
+                MapAt49N8E();
+                bool Calculated(int stations) => planner.MarkEx is RouteEx r && RouteEx.JustStations(r.RWPs).Count == stations && !r.IsBusyRecalc && r.Navi.Status.ResultOk;
+                await ClickInMap(0, 0, () => Calculated(1));
+                await ClickInMap(100, 0, () => Calculated(2));
                 route = (RouteEx)planner.MarkEx;
 
                 // No licence covers the route's profile, so the legs are calculated offroad,
                 // straight from station to station, and nothing goes online.
-                Assert.True(route.Navi.Status.ResultOk);
-                Assert.Equal(new[] { "A", "B" }, RouteEx.JustStations(route.RWPs).Select(r => r.Name));
-                Assert.Equal(Calculations.CalcDistanceMeter(a.Coordinate, b.Coordinate), route.LengthMeter, 3);
+                var stations = RouteEx.JustStations(route.RWPs);
+                Assert.Equal(new[] { (49.0, 8.0), (49.0, 8.1) }, stations.Select(r => (Math.Round(r.Lat, 5), Math.Round(r.Lon, 5))));
+                Assert.Equal(Calculations.CalcDistanceMeter(stations[0].Coordinate, stations[1].Coordinate), route.LengthMeter, 3);
                 Assert.Empty(network.Requests);
+                // Stored, and drawn between them.
+                Assert.Equal(2, RouteEx.JustStations(route.Viewmodel.GetRouteWaypoints(route.Mark)).Count);
+                await Drawn(10, ((IMarkStyle)route.Mark).Color1, "the route");
 
                 // Once a licence allowed it, the route's router, online, is asked for the
                 // legs; the refusal is what the route reports.
@@ -576,8 +605,16 @@ namespace Tests.Jobs
                 var planner = await Planning(TourPlanning.PlanNewDrawingCommand, () => DrawingPlanningControl.Instance);
                 var drawing = planner.MarkEx;
 
-                var stored = drawing.Viewmodel.GetMark(drawing.Mark.Id, EnumsConsts.eDatatypes.Drawing);
-                Assert.StartsWith(AppResources.TextNewDrawing, stored.Name);
+                DrawingEx Stored() => new DrawingEx((Drawing)drawing.Viewmodel.GetMark(drawing.Mark.Id, EnumsConsts.eDatatypes.Drawing), drawing.Viewmodel);
+                Assert.StartsWith(AppResources.TextNewDrawing, Stored().Mark.Name);
+
+                // The user clicks its points in the map window: they are stored, and drawn.
+                MapAt49N8E();
+                await ClickInMap(0, 0, () => Stored().DREs.Sum(e => e.Segment.Count) == 1);
+                await ClickInMap(100, 0, () => Stored().DREs.Sum(e => e.Segment.Count) == 2);
+                var line = Assert.Single(Stored().DREs);
+                Assert.Equal(new[] { 8.0, 8.1 }, line.Segment.Select(p => Math.Round(p.Coordinate.Longitude, 5)));
+                await Drawn(50, line.Color1, "the drawing");
                 await EndPlanning(TourPlanning.PlanNewDrawingCommand, planner);
             });
         }

@@ -15,7 +15,6 @@ namespace LanraVia.Db
         Polyline,
         FreeLine,
         Arrow,
-        Way,
         Polygon,
         GeoPolygon,
         Rectangle,
@@ -23,5 +22,6 @@ namespace LanraVia.Db
         Ellipse,
         Corridor,
         Hatch,
+        Way = Line,
     }
 }

@@ -55,7 +55,7 @@ namespace LanraVia.Db
         Points = 1L << 38,
         Pois = 1L << 39,
         Properties = 1L << 40,
-        Recalc = 1L << 41,
+        Recalc = Geometry,
         ReimportBase = 1L << 42,
         Rename = 1L << 43,
         Render = 1L << 44,
