@@ -19,6 +19,7 @@ using LanraVia;
 using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Geo;
+using LanraVia.Maps.Projection;
 using SkiaSharp;
 using SQLite;
 using SylaNor.Maps;
@@ -216,41 +217,51 @@ namespace Tests.Jobs
             return new StandardRasterMapReader(file, 0);
         }
 
+        // The map window with a raster map as its base map, the whole map in view (the toolbar's
+        // zoom to the map): its quarters the right way up at its place. The PNG in its own
+        // pixels (not calibrated); the TIFF calibrated by four points, as the calibration dialog
+        // keeps them with the map, to 60 N 120 W - 60 S 120 E.
         [Theory]
         [InlineData("scan.png")]
         [InlineData("scan.tif")]
-        public async Task RasterMapAsBaseMapPreparesItsTileImage(string name)
+        public async Task RasterMapAsBaseMapShowsInTheMapWindowTheRightWayUp(string name)
         {
             var file = Path.Combine(dir, name);
             if (name.EndsWith(".tif"))
                 WriteTiledTiff(file);
             else
                 WritePng(file);
-            await program.OnUi(async () =>
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            LocationArea area = null, view = null;
+            await program.OnUi(() =>
             {
                 var layer = RasterLayer(file, out var map);
-                var mapEx = new MapEx(map, null);
-                var world = NewMapControl();
-                try
+                if (name.EndsWith(".tif"))
                 {
-                    layer.Init(mapEx, world, world.ReportProgress);
-                    world.AddLayers(layer);
-                    Assert.Same(layer, world.Layer.Basemap);
-                    var image = await PrepareRootTile(world, layer);
-                    Assert.NotNull(image);
-                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
-                    {
-                        int w = bmp.Width, h = bmp.Height;
-                        Assert.Equal(Red, bmp.GetPixel(w / 4, h / 4));
-                        Assert.Equal(Blue, bmp.GetPixel(w * 3 / 4, h / 4));
-                        Assert.Equal(Green, bmp.GetPixel(w / 2, h * 3 / 4));
-                    }
+                    map.Calibration.CalibrationPoints = CalibrationInfo.Create4(new LocationArea(60, -120, -60, 120), 512, 512);
+                    map.Calibration.CalPointsAreLatLon = true;
+                    map.Calibration.ComputeMapArea(map);
                 }
-                finally
-                {
-                    world.Dispose();
-                }
+                area = map.Area();
+                layer.Init(new MapEx(map, null), world, world.ReportProgress);
+                world.AddLayers(layer);
+                Assert.Same(layer, world.Layer.Basemap);
+                world.Zoom = 0;
+                view = world.CurrentMapDetail;
             });
+            try
+            {
+                // The frame at a point of the map given as parts of its height from the north and
+                // of its width from the west.
+                SKColor At(SKBitmap f, double down, double across)
+                    => f.GetPixel((int)((area.West + across * area.Width - view.West) / view.Width * f.Width), (int)((view.North - area.North + down * area.Height) / view.Height * f.Height));
+                (await UntilShown(f => At(f, 0.05, 0.05) == Red && At(f, 0.05, 0.95) == Blue && At(f, 0.95, 0.05) == Green && At(f, 0.95, 0.95) == Green
+                    && At(f, -0.05, 0.5) == SKColors.White, "the map")).Dispose();
+            }
+            finally
+            {
+                await program.OnUi(() => MapWindow.ShowInMap(new Selection(StandardMaps.EmptyWorld), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent));
+            }
         }
 
         // A primary road drawn red by its theme, compiled by the map compiler from an OSM file.

@@ -8,7 +8,8 @@ namespace SylaNor.Maps.Source
     /// <summary>
     /// Maps projected coordinates to map pixels and back through the map's calibration points:
     /// an affine fit (least squares) from three points on, a scale and shift per axis from two,
-    /// and pixels taken as projected coordinates below that. The projected pair is handed over
+    /// and below that the pixels with their rows counted up from the bottom, as the area of an
+    /// uncalibrated map counts them (MapItem.Area). The projected pair is handed over
     /// Y first (northing, easting), as the map sources do in both directions.
     /// </summary>
     public class CalibrationPointInterpolation
@@ -52,7 +53,7 @@ namespace SylaNor.Maps.Source
                 {
                     Debug.WriteLine($"Map {name}: calibration points do not span the map, pixels taken as projected coordinates");
                     kx = new[] { 1.0, 0.0 };
-                    ky = new[] { 1.0, 0.0 };
+                    ky = new[] { -1.0, calibration.PixelHeight };
                 }
                 _fx = new[] { 0, kx[0], kx[1] };
                 _fy = new[] { ky[0], 0, ky[1] };

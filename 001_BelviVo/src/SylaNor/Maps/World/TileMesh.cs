@@ -47,7 +47,7 @@ namespace SylaNor.Maps.World
 					return null;
 				for (int col = 0; col <= segments; col++)
 				{
-					// Tiles in Mercator pixels (tile maps) are placed where their map projects them.
+					// Tiles in map pixels (tile and raster maps) are placed where their map projects them.
 					var coordinate = GridCoordinate(area, segments, row, col);
 					if (area.Unit == Units.eUnits.PixelMercator)
 						coordinate = mapControl.Layer.Basemap.ProjectCoordinate(coordinate);

@@ -136,7 +136,8 @@ namespace SylaNor.Maps.World
 					RemoveLayers(Layer.Basemap);
 				Layer.AddLayer(layer);
 			}
-			RenderLoopController(eRenderLoopFlags.UpdateVisibleTiles | eRenderLoopFlags.LayerDirty);
+			// Tiles are placed by the base map: one of another map keeps no mesh of the one before.
+			RenderLoopController(eRenderLoopFlags.UpdateVisibleTiles | eRenderLoopFlags.LayerDirty | eRenderLoopFlags.MeshDirty);
 			OnContentChanged?.Invoke();
 		}
 
@@ -470,7 +471,7 @@ namespace SylaNor.Maps.World
 		}
 
 		/// <summary>
-		/// A tile area of the base map in degrees: tiles in Mercator pixels (tile maps) are
+		/// A tile area of the base map in degrees: tiles in map pixels (tile and raster maps) are
 		/// projected by the map itself.
 		/// </summary>
 		private static LocationArea Degrees(MapLayer basemap, LocationArea area)
