@@ -133,13 +133,15 @@ namespace SylaNor.Maps.Source
 					result = CalConverter.LoadMapItem(mapfile);
 					new QbrMapReader().Xur(mapfile, result);
 					// Raster formats share one path: calibration from the converter, details from
-					// the format reader, then Layer 10.
+					// the format reader, an uncalibrated image's world and .prj files, then Layer 10.
+					result.ApplyCalibrationFiles();
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12656))
 				{
 					result = CalConverter.LoadMapItem(mapfile);
 					new EcwMapReader(mapfile).eua(result);
+					result.ApplyCalibrationFiles();
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12680) || extension == kG.lyn.QeBC(12692))
@@ -149,12 +151,14 @@ namespace SylaNor.Maps.Source
 					{
 						tiffMapReader.CreateMapItem(result);
 					}
+					result.ApplyCalibrationFiles();
 					result.Layer = 10;
 				}
 				else if (extension == kG.lyn.QeBC(12668) || extension == kG.lyn.QeBC(3430) || extension == kG.lyn.QeBC(3338) || extension == kG.lyn.QeBC(12706))
 				{
 					result = CalConverter.LoadMapItem(mapfile);
 					new StandardRasterMapReader(mapfile, 0).AutoCalibrate(result);
+					result.ApplyCalibrationFiles();
 					result.Layer = 10;
 				}
 				else

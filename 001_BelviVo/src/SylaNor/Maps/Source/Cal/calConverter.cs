@@ -197,8 +197,8 @@ namespace SylaNor.Maps.Source.Cal
 							{
 								GeoPoint = new LanraVia.Maps.Projection.CalibrationInfo.Point
 								{
-									X = (double)dictionary[text3 + "latitude"],
-									Y = (double)dictionary[text3 + "longitude"]
+									X = (double)dictionary[text3 + "longitude"],
+									Y = (double)dictionary[text3 + "latitude"]
 								},
 								MapPoint = new LanraVia.Maps.Projection.CalibrationInfo.Point
 								{
@@ -210,8 +210,8 @@ namespace SylaNor.Maps.Source.Cal
 							{
 								GeoPoint = new LanraVia.Maps.Projection.CalibrationInfo.Point
 								{
-									X = (double)dictionary[text3 + "latitude"],
-									Y = (double)dictionary[text3 + "longitude"]
+									X = (double)dictionary[text3 + "longitude"],
+									Y = (double)dictionary[text3 + "latitude"]
 								},
 								MapPoint = new LanraVia.Maps.Projection.CalibrationInfo.Point
 								{
