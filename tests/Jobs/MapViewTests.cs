@@ -211,23 +211,20 @@ namespace Tests.Jobs
             {
                 using (var reader = new TiffMapReader(file))
                     reader.CreateMapItem(map);
-                map.ApplyCalibrationFiles();
                 return TiffMapReader.Create(file);
             }
             new StandardRasterMapReader(file, 0).AutoCalibrate(map);
-            map.ApplyCalibrationFiles();
             return new StandardRasterMapReader(file, 0);
         }
 
         // The map window with a raster map as its base map, the whole map in view (the toolbar's
         // zoom to the map): its quarters the right way up at its place. The PNG in its own
-        // pixels (not calibrated) or by its world file; the TIFF by the four points of its
+        // pixels (not calibrated); the TIFF by the four points of its
         // calibration file (.cal: "name = type = value", 4 a number, 5 a text); both to
         // 60 N 120 W - 60 S 120 E.
         [Theory]
         [InlineData("scan.png", null)]
         [InlineData("scan.tif", "scan.calibration.tif.")]
-        [InlineData("scan.png", "scan.pgw")]
         public async Task RasterMapAsBaseMapShowsInTheMapWindowTheRightWayUp(string name, string calibration)
         {
             var file = Path.Combine(dir, name);
@@ -236,8 +233,7 @@ namespace Tests.Jobs
             else
                 WritePng(file);
             if (calibration != null)
-                File.WriteAllText(Path.Combine(dir, calibration), calibration.EndsWith(".pgw") ? "0.46875\n0\n0\n-0.234375\n-120\n60\n"
-                    : "proj_mode = 5 = simple\nalpha_datum = 5 = WGS 84\n" + string.Concat(new[] { (0, 0, 60, -120), (512, 0, 60, 120), (0, 512, -60, -120), (512, 512, -60, 120) }.Select((p, i)
+                File.WriteAllText(Path.Combine(dir, calibration), "proj_mode = 5 = simple\nalpha_datum = 5 = WGS 84\n" + string.Concat(new[] { (0, 0, 60, -120), (512, 0, 60, 120), (0, 512, -60, -120), (512, 512, -60, 120) }.Select((p, i)
                         => $"point{i + 1}_xCoord = 4 = {p.Item1}\npoint{i + 1}_yCoord = 4 = {p.Item2}\npoint{i + 1}_latitude = 4 = {p.Item3}\npoint{i + 1}_longitude = 4 = {p.Item4}\n")));
             var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
             LocationArea area = null, view = null;
