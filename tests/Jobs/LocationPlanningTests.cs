@@ -579,6 +579,28 @@ namespace Tests.Jobs
             });
         }
 
+        // Edit › Undo after clicking points of a new track in the map window takes back the last
+        // point, and only it. The clicks go below the other planners' marks, which stay on the map.
+        [Fact]
+        public async Task UndoTakesBackThePointLastClickedIntoANewTrack()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewTrackCommand, () => TrackPlanningControl.Instance);
+                var track = planner.MarkEx;
+                double[] Stored() => track.Viewmodel.GetTrackPoints(track.Mark).Select(p => Math.Round(p.Lon, 5)).ToArray();
+                MapAt49N8E();
+                await ClickInMap(0, -100, () => Stored().Length == 1);
+                await ClickInMap(100, -100, () => Stored().Length == 2);
+
+                QvxApp.UndoManager.UndoCommand.Execute();
+
+                await Until(() => Stored().Length == 1, "the undo");
+                Assert.Equal(new[] { 8.0 }, Stored());
+                await EndPlanning(TourPlanning.PlanNewTrackCommand, planner);
+            });
+        }
+
         [Fact]
         public async Task PlanNewWaypointsShowsEachNewWaypointToBeSaved()
         {

@@ -17,7 +17,7 @@ namespace LanraVia.Db
         Center = 1L << 4,
         Changed = 1L << 5,
         Changing = 1L << 6,
-        Content = 1L << 7,
+        Content = GeometryEdit,
         ContentSimple = 1L << 8,
         Coordinate = 1L << 9,
         Coordinates = 1L << 10,
@@ -50,9 +50,12 @@ namespace LanraVia.Db
         Moving = 1L << 33,
         Name = 1L << 34,
         Navigation = 1L << 35,
-        New = 1L << 36,
+        New = Add,
         PhotoCache = 1L << 37,
-        Points = 1L << 38,
+        /// <summary>
+        /// Points added to a mark (as Content and UnsertMark): its undo point keeps its earlier points.
+        /// </summary>
+        Points = GeometryEdit,
         Pois = 1L << 39,
         Properties = 1L << 40,
         Recalc = Geometry,
@@ -72,7 +75,7 @@ namespace LanraVia.Db
         Text = 1L << 55,
         Theme = 1L << 56,
         Undo = 1L << 57,
-        UnsertMark = 1L << 58,
+        UnsertMark = GeometryEdit,
         Visibility = 1L << 59,
         XplorerMove = 1L << 60,
         Zoom = 1L << 61,

@@ -179,7 +179,7 @@ namespace BelviVo.UI
                 _prev.Add(pt);
 
             }
-            else if (whatsChanging == WhatsChanging.New)
+            else if (whatsChanging == WhatsChanging.Add)
             {
                 var pt = new PreviousState(UndoAction.Delete, whatsChanging, afterAction);
                 // For an add the live selection itself is kept, because undo deletes those very
