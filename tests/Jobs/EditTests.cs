@@ -146,19 +146,26 @@ namespace Tests.Jobs
             });
         }
 
+        // A database of three tables, shown in the explorer's list as a click on its node in the
+        // tree shows it.
+        static async Task<(ViewModel, global::BelviVo.UI.Xplorer.ListControl, GridView)> ThreeTablesInTheList()
+        {
+            var (vm, _, _) = NewDbWithWaypoints("Huts", "Hut");
+            NewTable(vm, "Springs");
+            NewTable(vm, "Walks", EnumsConsts.eDatatypes.Track);
+            var list = QvxApp.XplorerManager.Active.ListControl;
+            await list.UpdateDisplay(new Database(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }), null);
+            var grid = list.Children.OfType<GridView>().First();
+            await Until(() => grid.DataStore?.Cast<object>().Count() == 3);
+            return (vm, list, grid);
+        }
+
         [Fact]
         public async Task SelectAllSelectsEveryRowOfTheList()
         {
             await program.OnUi(async () =>
             {
-                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
-                NewTable(vm, "Springs");
-                NewTable(vm, "Walks", EnumsConsts.eDatatypes.Track);
-                // The database's node shows its tables in the list, as a click on it in the tree does.
-                var list = QvxApp.XplorerManager.Active.ListControl;
-                await list.UpdateDisplay(new Database(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }), null);
-                var grid = list.Children.OfType<GridView>().First();
-                await Until(() => grid.DataStore?.Cast<object>().Count() == 3);
+                var (_, list, grid) = await ThreeTablesInTheList();
 
                 list.Children.OfType<Button>().Single(b => b.Text == AppResources.SelectAll).PerformClick();
 
@@ -175,13 +182,7 @@ namespace Tests.Jobs
         {
             await program.OnUi(async () =>
             {
-                var (vm, _, _) = NewDbWithWaypoints("Huts", "Hut");
-                NewTable(vm, "Springs");
-                NewTable(vm, "Walks", EnumsConsts.eDatatypes.Track);
-                var list = QvxApp.XplorerManager.Active.ListControl;
-                await list.UpdateDisplay(new Database(new FileItem { Name = vm.Name, Source = vm.Path, Properties = new FileProperties(vm.Path) }), null);
-                var grid = list.Children.OfType<GridView>().First();
-                await Until(() => grid.DataStore?.Cast<object>().Count() == 3);
+                var (vm, _, grid) = await ThreeTablesInTheList();
                 // A click on one row gives the list the focus.
                 grid.SelectedRows = new[] { 1 };
                 await Until(() => QvxApp.CommandManager.Selection.Count == 1 && QvxApp.CommandManager.Selection.MarkExFirstItem.Viewmodel == vm);

@@ -334,8 +334,7 @@ namespace BelviVo.Gps
         if (this.IsNavigating)
           this._naviManager.NewLocation();
         else
-          // With no map window (no OpenGL) the dashboard has no map, whose rotation is then north.
-          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) (this.Dashboard.Parent?.ViewDirection ?? 0f));
+          this.Dashboard.SetParameter(DashElement.Compass, (object) this.Location, (object) null, (object) this.Dashboard.Parent.ViewDirection);
         // On a lost fix, only a repaint is done. With a fix, every map gets the position and
         // centring is checked.
         if (!this._hasLocation.Value)
