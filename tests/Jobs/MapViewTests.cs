@@ -529,17 +529,19 @@ namespace Tests.Jobs
             command.Execute();
         }
 
-        // An MBTiles map of the whole world at levels 0 to 3, its quarters in the colours given:
+        // An MBTiles map of the whole world at levels 0 to 3 (or maxzoom), its quarters in the colours given:
         // north-west, north-east, south-west, south-east.
-        MapItem TileMap(string name, params SKColor[] quarters)
+        MapItem TileMap(string name, params SKColor[] quarters) => TileMap(name, 3, quarters);
+
+        MapItem TileMap(string name, int maxzoom, params SKColor[] quarters)
         {
             var file = Path.Combine(dir, name + ".mbtiles");
             using (var db = new SQLiteConnection(file))
             {
                 db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
                 db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
-                db.Execute("INSERT INTO metadata VALUES ('name', ?), ('minzoom', '0'), ('maxzoom', '3')", name);
-                for (int z = 0; z <= 3; z++)
+                db.Execute("INSERT INTO metadata VALUES ('name', ?), ('minzoom', '0'), ('maxzoom', ?)", name, maxzoom);
+                for (int z = 0; z <= maxzoom; z++)
                     for (int x = 0; x < 1 << z; x++)
                         for (int y = 0; y < 1 << z; y++)
                             using (var tile = new SKBitmap(256, 256))
@@ -719,6 +721,28 @@ namespace Tests.Jobs
             (await UntilShown(f => Centre(f) == Purple, "the earlier map again")).Dispose();
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, earlier));
             (await UntilShown(f => Centre(f) != Purple, "the later map without the earlier one")).Dispose();
+        }
+
+        // A tile map of levels 0 to 2 as base map, zoomed in to level 4 (the toolbar's zoom to a
+        // level): the view keeps level 2 and draws its tiles larger. The old tiles stay on screen
+        // until the new level's jobs end, so the frame looked at is one drawn after them.
+        [Fact]
+        public async Task TileMapZoomedInPastItsLastLevelStillShowsItsTiles()
+        {
+            var map = new MapEx(TileMap("Levels", 2, Red, Blue, Green, Yellow), null);
+            var world = (WorldGlobeOGL)QvxApp.MapsManager.GetCurrentMapControlQvx();
+            bool SouthEast(SKBitmap f) => f.GetPixel(f.Width / 2 + 50, f.Height / 2 + 50) == Yellow;
+            await program.OnUi(() =>
+            {
+                world.Zoom = 0;
+                MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(SouthEast, "the map")).Dispose();
+            await program.OnUi(() => world.Zoom = 4);
+            await Until(() => world.Layer.Sum(l => l.TilePreparer?.dB4S() ?? 0) == 0);
+            await Task.Delay(1000);
+            using (var frame = Shown(MapWindow))
+                Assert.True(SouthEast(frame));
         }
     }
 }

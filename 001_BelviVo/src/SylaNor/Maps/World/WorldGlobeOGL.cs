@@ -449,7 +449,8 @@ namespace SylaNor.Maps.World
 
 		/// <summary>
 		/// The level whose tiles of the base map come out at their own pixel size on the screen,
-		/// moved by the user's level offset and kept within the base map's levels.
+		/// moved by the user's level offset and kept within the base map's levels that hold tiles
+		/// (its MaxLevel is one above the last); past that the last level's tiles are drawn larger.
 		/// </summary>
 		private int CalculateLevel()
 		{
@@ -458,7 +459,7 @@ namespace SylaNor.Maps.World
 			if (root == null || QvxApp.Settings.Maps.TestDebug.NoLevelChange)
 				return _level;
 			double level = root.Level + Math.Log(root.Width / (TilePixelWidth(basemap) * ResolutionDegreePerPixel), 2) + QvxApp.Settings.Maps.LevelOffset;
-			return Math.Max(basemap.MinLevel, Math.Min(basemap.MaxLevel, (int)Math.Round(level)));
+			return Math.Max(basemap.MinLevel, Math.Min(basemap.MaxLevel - 1, (int)Math.Round(level)));
 		}
 
 		private double DegreePerPixelAtLevel(int level)
