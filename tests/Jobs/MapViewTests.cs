@@ -462,6 +462,8 @@ namespace Tests.Jobs
                     Assert.True(start.Enabled);
                     start.PerformClick();
                     await Until(() => start.Enabled);
+                    // The results box shows the export's pages, not the "no file" of before the pick.
+                    Assert.Equal(QvxApp.Settings.MapExportParameterExport.Prepare.ToString(), export.Children.OfType<TextBoxReadonly>().Single().Text);
                 }
                 finally
                 {

@@ -458,6 +458,7 @@ namespace BelviVo.UI.Maps.Dialogs
 			try
             {
 				_busy = true;
+				_parameter.Error = null;
 				btnStart.Enabled = false;
 				// OnThumbSizeChanged fills error only on failure. The else branch turns that message into an
 				// exception, so both failure paths end in the same Status/Error handling below.
