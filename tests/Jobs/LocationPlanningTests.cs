@@ -407,6 +407,56 @@ namespace Tests.Jobs
             });
         }
 
+        // Unlicensed, the route dialog sketches the route offroad: two points, my location and the
+        // waypoint. Along it, the distance left falls and the waypoint is reached.
+        [Fact]
+        public async Task NavigationAlongTheTwoPointSketchCountsDownAndArrives()
+        {
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    await SimulatorOffered();
+                    Location.StartNaviCommand.Execute();
+                    await SimulatorSends("49 8");
+                    var hut = new WaypointEx(new Waypoint { Name = "Hut", Lat = 49.01, Lon = 8.02 }, null);
+                    DefaultTables.AssignDefaultViewmodelAndCat(hut);
+                    await hut.Save(true);
+                    QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(hut), null, SelectionCreator.GridView);
+                    RouteEx route = null;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+                    {
+                        var details = Controls(d.Content).OfType<global::BelviVo.UI.Xplorer.DetailsControl>().Single();
+                        object Field(string field) => typeof(global::BelviVo.UI.Xplorer.DetailsControl).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+                        var selection = (Selection)Field("_selection");
+                        for (var until = DateTime.UtcNow.AddSeconds(20); !selection.Dirty && DateTime.UtcNow < until; Thread.Sleep(10))
+                            Application.Instance.RunIteration();
+                        ((Command)Field("_saveButton")).Execute();
+                        route = (RouteEx)selection.MarkExFirstItem;
+                    });
+                    Location.GotoSelectionCommand.Execute();
+                    await Until(() => route?.Navi?.Status.DestDistMeter > 0, "navigation");
+                    var whole = route.Navi.Status.DestDistMeter;
+                    Controls(Window("Location Simulator").Content).OfType<global::BelviVo.UI.Controls.LabelSlider>().Single().Value = 20;
+                    foreach (var (at, part) in new[] { ("49.0025 8.005", 0.75), ("49.005 8.01", 0.5), ("49.0075 8.015", 0.25) })
+                    {
+                        var left = route.Navi.Status.DestDistMeter;
+                        await SimulatorSends(at);
+                        await Until(() => route.Navi.Status.DestDistMeter != left, "the distance left updated");
+                        Assert.InRange(route.Navi.Status.DestDistMeter, part * whole - 10, part * whole + 10);
+                    }
+                    await SimulatorSends("49.01 8.02");
+                    await Until(() => route.Navi.Status.Arrived, "the waypoint reached");
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
         // A host the program names, stood in for by the tests' server: it records each request
         // and answers it as told (refuses it, unless told otherwise).
         sealed class StandIn : IDisposable

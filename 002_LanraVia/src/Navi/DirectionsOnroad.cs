@@ -369,7 +369,7 @@ namespace LanraVia.Navi
                 int stop = Math.Max(minidx, _status.NextTrpIndex) + 2;
                 if (stop > No_of_track_points) stop = No_of_track_points;
 
-                if (start == stop)
+                if (start > stop)
                 {
                     _status.LostRoute = true;
                     return;
