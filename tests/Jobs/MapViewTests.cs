@@ -634,6 +634,32 @@ namespace Tests.Jobs
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
         }
 
+        // Edit › Show in map of one waypoint selected in the list: its area, a point, centres the
+        // view on it; the window draws it, and draws on once it is removed.
+        [Fact]
+        public async Task ShowInMapOfOneWaypointCentresTheViewOnIt()
+        {
+            var symbol = Path.Combine(dir, "hut.png");
+            File.WriteAllBytes(symbol, Png(24, Magenta));
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var w = new Waypoint { Name = "Hut", Lat = 31, Lon = 47, Symbol = symbol, Size1 = 100, Flagstyle = 1 };
+            w.IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id;
+            vm.SaveMark(w);
+            var hut = new WaypointEx(w, vm);
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var before = world.CurrentMapDetail;
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, hut));
+
+            (await UntilShown(f => Centre(f) == Magenta, "the waypoint at the centre")).Dispose();
+            var view = world.CurrentMapDetail;
+            Assert.True(double.IsFinite(view.Width * view.Height) && view.Width * view.Height > 0, $"{view.Width} x {view.Height}");
+            Assert.InRange(view.Center.Latitude - 31, -view.Height / 20, view.Height / 20);
+            Assert.InRange(view.Center.Longitude - 47, -view.Width / 20, view.Width / 20);
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, hut));
+            (await UntilShown(f => Centre(f) != Magenta, "the view without the waypoint")).Dispose();
+            await program.OnUi(() => world.CurrentMapDetail = before);
+        }
+
         static readonly SKColor Purple = new SKColor(120, 0, 160), Grey = new SKColor(100, 100, 100);
 
         static SKColor Centre(SKBitmap frame) => frame.GetPixel(frame.Width / 2, frame.Height / 2);

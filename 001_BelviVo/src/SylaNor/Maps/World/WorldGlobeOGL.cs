@@ -365,8 +365,9 @@ namespace SylaNor.Maps.World
 
 		public void SetMapView(LocationArea la)
 		{
+			// A point's area (one waypoint) has no size to show: the view centres on it at its level.
 			if (LocationArea.IsValid(la))
-				SetCamera(_worldShape.Set(CameraProperty.ShowArea, _camera, la));
+				SetCamera(la.Width == 0 && la.Height == 0 ? _worldShape.Set(CameraProperty.Center, _camera, la.Center) : _worldShape.Set(CameraProperty.ShowArea, _camera, la));
 		}
 
 		public double ResolutionDegreePerPixel => _camera.AltWorld / MinViewportSide;
