@@ -20,6 +20,7 @@ using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Geo;
 using LanraVia.Maps.Projection;
+using LanraVia.Tiles;
 using SkiaSharp;
 using SQLite;
 using SylaNor.Maps;
@@ -532,20 +533,26 @@ namespace Tests.Jobs
         }
 
         // An MBTiles map of the whole world at levels 0 to 3 (or maxzoom), its quarters in the colours given:
-        // north-west, north-east, south-west, south-east.
+        // north-west, north-east, south-west, south-east; or of a region, its bounds (west, south,
+        // east, north) in the metadata and its tiles of levels minzoom to maxzoom only there.
         MapItem TileMap(string name, params SKColor[] quarters) => TileMap(name, 3, quarters);
 
-        MapItem TileMap(string name, int maxzoom, params SKColor[] quarters)
+        MapItem TileMap(string name, int maxzoom, params SKColor[] quarters) => TileMap(name, 0, maxzoom, null, quarters);
+
+        MapItem TileMap(string name, int minzoom, int maxzoom, double[] bounds, params SKColor[] quarters)
         {
             var file = Path.Combine(dir, name + ".mbtiles");
             using (var db = new SQLiteConnection(file))
             {
                 db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
                 db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
-                db.Execute("INSERT INTO metadata VALUES ('name', ?), ('minzoom', '0'), ('maxzoom', ?)", name, maxzoom);
-                for (int z = 0; z <= maxzoom; z++)
-                    for (int x = 0; x < 1 << z; x++)
-                        for (int y = 0; y < 1 << z; y++)
+                db.Execute("INSERT INTO metadata VALUES ('name', ?), ('minzoom', ?), ('maxzoom', ?)", name, minzoom, maxzoom);
+                if (bounds != null)
+                    db.Execute("INSERT INTO metadata VALUES ('bounds', ?)", string.Join(",", bounds.Select(b => b.ToString(System.Globalization.CultureInfo.InvariantCulture))));
+                var area = bounds ?? new[] { -180.0, -90, 180, 90 };
+                for (int z = minzoom; z <= maxzoom; z++)
+                    for (int x = WebTiles.FromLatLngToTile(0, area[0], z).X; x <= WebTiles.FromLatLngToTile(0, area[2], z).X; x++)
+                        for (int y = WebTiles.FromLatLngToTile(area[3], 0, z).Y; y <= WebTiles.FromLatLngToTile(area[1], 0, z).Y; y++)
                             using (var tile = new SKBitmap(256, 256))
                             using (var canvas = new SKCanvas(tile))
                             {
@@ -771,6 +778,28 @@ namespace Tests.Jobs
             await Task.Delay(1000);
             using (var frame = Shown(MapWindow))
                 Assert.True(SouthEast(frame));
+        }
+
+        // A tile map of a region (its bounds in the metadata, its tiles at levels 10 to 12 only
+        // there) as base map, the view on the region: it draws its tiles, and zoomed in to level
+        // 14 the view keeps level 12 and draws them larger.
+        [Fact]
+        public async Task RegionalTileMapZoomedInPastItsLastLevelStillShowsItsTiles()
+        {
+            var map = new MapEx(TileMap("Region", 10, 12, new[] { 11.0, 47.0, 11.5, 47.5 }, Red, Blue, Green, Yellow), null);
+            var world = (WorldGlobeOGL)QvxApp.MapsManager.GetCurrentMapControlQvx();
+            await program.OnUi(() =>
+            {
+                world.CurrentMapDetail = new LocationArea(47.5, 11, 47, 11.5);
+                MapWindow.ShowInMap(new Selection(map), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(f => Centre(f) == Blue, "the region")).Dispose();
+            await program.OnUi(() => world.Zoom = 14);
+            await Until(() => world.Layer.Sum(l => l.TilePreparer?.dB4S() ?? 0) == 0);
+            await Task.Delay(1000);
+            Assert.Equal(12, world.Zoom);
+            using (var frame = Shown(MapWindow))
+                Assert.Equal(Blue, Centre(frame));
         }
     }
 }

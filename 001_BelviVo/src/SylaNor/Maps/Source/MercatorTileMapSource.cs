@@ -71,7 +71,6 @@ namespace SylaNor.Maps.Source
             // from it through InitProjection.
             base.Init(item, map_control, prgEvent);
 
-            Boundingbox = LocationArea.World;
             this.ProjectionMap.ValidGeoArea = LanraVia.Maps.Projection.WebMercator.World;
             // The single level 0 tile covers the whole pixel bitmap, North being the bitmap height
             // and South zero.
@@ -82,6 +81,9 @@ namespace SylaNor.Maps.Source
 
         protected override void InitProjection()
         {
+            // The tiles cover the whole world, whatever area the map holds tiles for: base.Init
+            // works out the zoom levels from it next.
+            Boundingbox = LocationArea.World;
             var calibration = CalibrationInfo.CreateMercator(BitmapSizePixel.Width, BitmapSizePixel.Height);
             ProjectionMap = new Proj4(calibration, 0);
             _calPointInterpolator = new CalibrationPointInterpolation(calibration, ProjectionMap, MarkEx.Mark.Name);
