@@ -651,6 +651,35 @@ namespace Tests.Jobs
             });
         }
 
+        // Edit › Undo after a point was deleted from a track gives the track that point back, and
+        // makes no copy of the track.
+        [Fact]
+        public async Task UndoGivesBackThePointDeletedFromATrack()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewTrackCommand, () => TrackPlanningControl.Instance);
+                var track = planner.MarkEx;
+                double[] Stored() => track.Viewmodel.GetTrackPoints(track.Mark).Select(p => Math.Round(p.Lon, 5)).ToArray();
+                MapAt49N8E();
+                for (int i = 0; i < 3; i++)
+                    await ClickInMap(100 * i, -200, () => Stored().Length == i + 1);
+                await EndPlanning(TourPlanning.PlanNewTrackCommand, planner);
+                var tracks = track.Viewmodel.GetTracks().Count;
+
+                // The middle point goes by the command of the map window's Delete points tool (a
+                // tool that needs a licence).
+                var middle = ((TrackEx)track).Track.GetList()[1];
+                QvxApp.CommandManager.RemovePoints(new Selection(new TrackpointEx(middle, (TrackEx)track)));
+                await Until(() => Stored().Length == 2, "the removal");
+                QvxApp.UndoManager.UndoCommand.Execute();
+
+                await Until(() => Stored().Length == 3, "the undo");
+                Assert.Equal(new[] { 8.0, 8.1, 8.2 }, Stored());
+                Assert.Equal(tracks, track.Viewmodel.GetTracks().Count);
+            });
+        }
+
         [Fact]
         public async Task PlanNewWaypointsShowsEachNewWaypointToBeSaved()
         {

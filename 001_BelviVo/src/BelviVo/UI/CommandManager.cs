@@ -917,7 +917,7 @@ namespace BelviVo.UI
 
       // The undo snapshot is taken before any waypoint is removed, so a failed recalculation can
       // restore the full route.
-      QvxApp.UndoManager.AddHistory(routex, WhatsChanging.Recalc, null);
+      QvxApp.UndoManager.AddHistory(routex, WhatsChanging.GeometryEdit, null);
       foreach (var markex in selection)
       {
         // Waypoints that are not found in the route are skipped silently.
@@ -948,7 +948,7 @@ namespace BelviVo.UI
       var parent = (selection.MarkExFirstItem as IMarkPointEx)?.Parent;
       if (parent != null)
       {
-        QvxApp.UndoManager.AddHistory(parent, WhatsChanging.Recalc, null);
+        QvxApp.UndoManager.AddHistory(parent, WhatsChanging.GeometryEdit, null);
         // All points are passed in one call. RemovePointsAsync instead removes them one at a time,
         // under the same single undo entry.
         parent.RemovePoints(selection.Select(m => m.Mark as IMarkPoint).ToList());
@@ -973,7 +973,7 @@ namespace BelviVo.UI
       if (parent == null)
         return;
 
-      QvxApp.UndoManager.AddHistory(parent, WhatsChanging.Recalc, null);
+      QvxApp.UndoManager.AddHistory(parent, WhatsChanging.GeometryEdit, null);
       // Each point is removed in its own call, yet a single undo entry restores all of them.
       foreach (var markex in selection)
       {
