@@ -11,6 +11,7 @@ using BelviVo.UI.Maps;
 using Eto.Forms;
 using LanraVia.Db;
 using LanraVia.Files;
+using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps;
 using LanraVia.Portal;
@@ -192,6 +193,28 @@ namespace Tests.Jobs
                 Assert.Equal(11.4, map.Center.Longitude, 6);
                 Assert.Equal(47.25, map.GeoCursor.Latitude, 6);
             });
+        }
+
+        // A coordinate typed in degrees south or west of 0 with a minus sign before a 0 degree.
+        [Theory]
+        [InlineData(Units.eCoordinatesystem.WGS84, "-0 30.000 -78 30.000", -0.5, -78.5)]
+        public async Task SearchForDegreesTakesTheMapWindowThere(Units.eCoordinatesystem system, string text, double lat, double lon)
+        {
+            var center = await program.OnUi(async () =>
+            {
+                Coordinatesystems.Init(system);
+                try
+                {
+                    await PanelSearch(SearchParameter.eWhat.Coordinates, text);
+                }
+                finally
+                {
+                    Coordinatesystems.Init(QvxApp.Settings.Units.CoordinateUnits);
+                }
+                return QvxApp.MapsManager.GetCurrentMapControlQvx().Center;
+            });
+            Assert.Equal(lat, center.Latitude, 6);
+            Assert.Equal(lon, center.Longitude, 6);
         }
 
         // What the search panel's worker reports when it has nothing to search: text that is no

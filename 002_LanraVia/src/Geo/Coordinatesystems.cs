@@ -284,7 +284,7 @@ namespace LanraVia.Geo
             private static bool ToDegree(List<double> parts, char letter, out double degree)
             {
                 degree = 0;
-                var negative = parts[0] < 0 || letter == 'S' || letter == 'W';
+                var negative = double.IsNegative(parts[0]) || letter == 'S' || letter == 'W';
                 var d = Math.Abs(parts[0]);
                 double m = parts.Count > 1 ? parts[1] : 0;
                 double s = parts.Count > 2 ? parts[2] : 0;
