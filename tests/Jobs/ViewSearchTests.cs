@@ -195,9 +195,11 @@ namespace Tests.Jobs
             });
         }
 
-        // A coordinate typed in degrees south or west of 0 with a minus sign before a 0 degree.
+        // A coordinate typed in degrees: south or west of 0 with a minus sign before a 0 degree,
+        // and while a metric grid is picked in the settings (Bern).
         [Theory]
         [InlineData(Units.eCoordinatesystem.WGS84, "-0 30.000 -78 30.000", -0.5, -78.5)]
+        [InlineData(Units.eCoordinatesystem.Swiss_Grid, "46.95108 7.43864", 46.95108, 7.43864)]
         public async Task SearchForDegreesTakesTheMapWindowThere(Units.eCoordinatesystem system, string text, double lat, double lon)
         {
             var center = await program.OnUi(async () =>

@@ -81,9 +81,7 @@ namespace LanraVia.Geo
             if (string.IsNullOrWhiteSpace(text))
                 return false;
             text = text.Trim();
-            if (Current.TryParse(text, out coo))
-                return true;
-            foreach (var system in new ICoordinatesystem[] { DegreeForm(), new Utm(), new Mgrs() })
+            foreach (var system in new ICoordinatesystem[] { DegreeForm(), Current, new Utm(), new Mgrs() })
             {
                 if (system.TryParse(text, out coo))
                     return true;
