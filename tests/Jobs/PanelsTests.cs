@@ -228,6 +228,32 @@ namespace Tests.Jobs
             });
         }
 
+        // A waypoint's details with Gauss-Krueger picked in the settings: Munich's Marienplatz in
+        // zone 4, E 4468513 N 5333354 by DHDN's 7-parameter transformation (EPSG:31468).
+        [Fact]
+        public async Task WaypointDetailsShowItsGaussKruegerCoordinate()
+        {
+            var text = await program.OnUi(async () =>
+            {
+                var (vm, _, _) = await MakeTrips();
+                var wp = DbHelper.NewMarkEx(new Waypoint { Name = "Marienplatz", IdCat = vm.GetOrCreateCategorieId("Huts", EnumsConsts.eDatatypes.Waypoint), Lat = 48.137433, Lon = 11.575491 }, vm);
+                await wp.Save(true);
+                Coordinatesystems.Init(Units.eCoordinatesystem.Gauss_Krueger);
+                try
+                {
+                    var details = QvxApp.XplorerManager.Active.DetailsControl;
+                    await details.ShowDetails(new Selection(wp));
+                    return details.Children.OfType<LabelCoordinatebox>().Single().Text;
+                }
+                finally
+                {
+                    Coordinatesystems.Init(QvxApp.Settings.Units.CoordinateUnits);
+                }
+            });
+            var en = Coordinatesystems.ParseNumbers(text);
+            Assert.True(Math.Abs(en[0] - 4468513) < 10 && Math.Abs(en[1] - 5333354) < 10, text);
+        }
+
         [Fact]
         public async Task RoadbookOfAStoredRouteListsItsPoints()
         {

@@ -108,7 +108,7 @@ namespace LanraVia.Geo
                 case Units.eCoordinatesystem.Swiss_Grid:
                     return new Swiss(id);
                 case Units.eCoordinatesystem.GaussKrueger3:
-                    return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 582.0, 105.0, 414.0 }, 0, 1.0, 0, 0);
+                    return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 587.0, 16.0, 393.0 }, 0, 1.0, 0, 0);
                 case Units.eCoordinatesystem.AustriaM28:
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 577.326, 90.129, 463.919 }, 10 + 1 / 3.0, 1.0, 150000, -5000000);
                 case Units.eCoordinatesystem.AustriaM31:
