@@ -325,6 +325,8 @@ namespace Tests.Jobs
                 {
                     ((global::BelviVo.Settings.Settings)load.Invoke(null, new object[] { File.ReadAllText(ini) })).InitAfterLoad();
                     Assert.Equal("200mi", 321868.8.ToStringDist());
+                    // Speeds in miles an hour with them: 80.4672 km/h is 50 mph.
+                    Assert.Equal("50mp/h", 80.4672.ToStringSpeed());
                     Assert.Equal("250ha", Units.ToStringArea(2.5));
                     Assert.Equal(Units.eCoordinatesystem.UTM, Coordinatesystems.Current.Id);
                 }

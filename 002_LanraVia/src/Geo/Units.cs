@@ -36,11 +36,12 @@ namespace LanraVia.Geo
       CoordinatePixel_YUp = 33554432,
       AreaSquareMiles = 134217728,
       AreaSquareInch = 268435456,
-      // The names the program and the map sources use for the same units.
-      km = DistKilometer,
+      // The names the program and the map sources use for the same units; the settings' general
+      // units km, Meter and mile set the speeds with the distances.
+      km = DistKilometer | SpeedKilometerHour,
       Km = DistKilometer,
-      Meter = DistMeter,
-      mile = DistMiles,
+      Meter = DistMeter | SpeedKilometerHour,
+      mile = DistMiles | SpeedMilesHour,
       km2 = AreaSquareKilometer,
       Hectar = AreaHectar,
       mile2 = AreaSquareMiles,
