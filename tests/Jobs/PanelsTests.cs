@@ -228,6 +228,19 @@ namespace Tests.Jobs
             });
         }
 
+        // A track's point speed of 10 m/s in the file imported (GPX 1.0's speed is in m/s) is
+        // 36 km/h, the unit of the program's point speeds.
+        [Theory]
+        [InlineData("ride.gpx")]
+        public async Task ImportedTrackKeepsTheSpeedOfItsPoints(string name)
+        {
+            var file = Path.Combine(Directory.CreateTempSubdirectory("speed-").FullName, name);
+            File.WriteAllText(file, @"<gpx version=""1.0"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/0""><trk><trkseg><trkpt lat=""47"" lon=""11""><speed>10</speed></trkpt></trkseg></trk></gpx>");
+            var import = new global::BelviVo.Import.ImportManager(null);
+            Assert.True(await program.OnUi(() => import.ImportFile(file, EnumsConsts.eDatatypes.Track, null, null, true)));
+            Assert.Equal(36, ((TrackEx)Assert.Single(import.ImportedMarks)).Track.AllJoined().Single().Speed, 6);
+        }
+
         // A waypoint's details with Gauss-Krueger picked in the settings: Munich's Marienplatz in
         // zone 4, E 4468513 N 5333354 by DHDN's 7-parameter transformation (EPSG:31468).
         [Fact]

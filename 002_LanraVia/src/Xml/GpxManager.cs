@@ -574,8 +574,9 @@ namespace LanraVia.Xml
                                     pt.Datetime = trkpt.time;
                                 if (trkpt.courseSpecified)
                                     pt.Course = (double)trkpt.course;
+                                // GPX 1.0's speed is in m/s; times 3.6 gives km/h.
                                 if (trkpt.speedSpecified)
-                                    pt.Speed = (double)trkpt.speed;
+                                    pt.Speed = (double)trkpt.speed * 3.6;
                                 tex.Track.AddPoint(pt);
                             }
                             _marks.Add(tex);
