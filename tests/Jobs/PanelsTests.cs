@@ -228,14 +228,24 @@ namespace Tests.Jobs
             });
         }
 
-        // A track's point speed of 10 m/s in the file imported (GPX 1.0's speed is in m/s) is
-        // 36 km/h, the unit of the program's point speeds.
+        // A track's point speed of 10 m/s in the file imported (GPX 1.0's speed is in m/s, a FIT
+        // record's speed field in mm/s) is 36 km/h, the unit of the program's point speeds.
         [Theory]
         [InlineData("ride.gpx")]
+        [InlineData("ride.fit")]
         public async Task ImportedTrackKeepsTheSpeedOfItsPoints(string name)
         {
             var file = Path.Combine(Directory.CreateTempSubdirectory("speed-").FullName, name);
-            File.WriteAllText(file, @"<gpx version=""1.0"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/0""><trk><trkseg><trkpt lat=""47"" lon=""11""><speed>10</speed></trkpt></trkseg></trk></gpx>");
+            if (name.EndsWith(".gpx"))
+                File.WriteAllText(file, @"<gpx version=""1.0"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/0""><trk><trkseg><trkpt lat=""47"" lon=""11""><speed>10</speed></trkpt></trkseg></trk></gpx>");
+            else
+            {
+                // A record message's definition (latitude and longitude in semicircles, speed),
+                // then one record, after the 14-byte header.
+                var data = new List<byte> { 0x40, 0, 0, 20, 0, 3, 0, 4, 0x85, 1, 4, 0x85, 6, 2, 0x84, 0 };
+                data.AddRange(BitConverter.GetBytes((int)(47 / 180.0 * 2147483648)).Concat(BitConverter.GetBytes((int)(11 / 180.0 * 2147483648))).Concat(BitConverter.GetBytes((ushort)10000)));
+                File.WriteAllBytes(file, new byte[] { 14, 0x10, 0, 0 }.Concat(BitConverter.GetBytes(data.Count)).Concat(".FIT\0\0"u8.ToArray()).Concat(data).ToArray());
+            }
             var import = new global::BelviVo.Import.ImportManager(null);
             Assert.True(await program.OnUi(() => import.ImportFile(file, EnumsConsts.eDatatypes.Track, null, null, true)));
             Assert.Equal(36, ((TrackEx)Assert.Single(import.ImportedMarks)).Track.AllJoined().Single().Speed, 6);

@@ -135,7 +135,8 @@ namespace QvFit
                     Lat = lat.Value * SemicirclesToDegrees,
                     Lon = lon.Value * SemicirclesToDegrees,
                     Alt = alt ?? 0,
-                    Speed = speed ?? 0,
+                    // FIT's speed is in m/s; the program's point speeds are in km/h.
+                    Speed = (speed ?? 0) * 3.6,
                     HeartBeatsPerMinute = heartrate,
                     StepsPerMinute = cadence,
                     Temperature = temperature,
