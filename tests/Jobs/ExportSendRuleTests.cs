@@ -132,6 +132,27 @@ namespace Tests.Jobs
             Assert.Equal(format == MarksExportFormat.KMZ, File.ReadAllBytes(file).Take(2).SequenceEqual(new byte[] { (byte)'P', (byte)'K' }));
         }
 
+        // A walk of two points a minute apart, saved with its totals as an import saves a track.
+        Task<Selection> Walk() => program.OnUi(async () =>
+        {
+            viewmodel ??= ExportSendMarks.Database(folder);
+            var walk = new TrackEx(new Track { Name = "Walk", IdCat = viewmodel.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, viewmodel);
+            for (int i = 0; i < 2; i++)
+                walk.Track.AddPoint(new Trackpoint { Lat = -12.05, Lon = -77.04 + i * 0.001, Datetime = new DateTime(2021, 5, 6, 7, 8 + i, 9, DateTimeKind.Utc), Fp = i == 0 });
+            walk.UpdaeStatistik();
+            await walk.Save(true);
+            return new Selection(viewmodel.GetTracks(walk.Mark.IdCat).Select(m => DbHelper.NewMarkEx(m, viewmodel)));
+        });
+
+        // GPX times are UTC and say so; a time without its zone is read back as local time.
+        [Fact]
+        public async Task GpxWritesTrackTimesAsUtc()
+        {
+            var file = Path.Combine(folder, "walk.gpx");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX }, await Walk());
+            Assert.Contains("<time>2021-05-06T07:09:09Z</time>", File.ReadAllText(file));
+        }
+
         [Fact]
         public async Task CsvWritesTheColumnsChosenInItsOptions()
         {

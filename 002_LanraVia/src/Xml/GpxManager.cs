@@ -275,11 +275,11 @@ namespace LanraVia.Xml
             // Times with a year of 2000 or earlier are treated as unset and omitted, which keeps
             // default DateTime values out of the file.
             gwpt.timeSpecified = trp.Datetime.Year > 2000;
-            // The time is rebuilt from its parts, so sub-second precision is dropped; the kind is
-            // kept, so a UTC time is written as UTC.
+            // The time is rebuilt from its parts, so sub-second precision is dropped; a time of no
+            // kind (as the database gives it back) is the program's UTC and is written as UTC.
             if (gwpt.timeSpecified)
                 gwpt.time = new DateTime(trp.Datetime.Year, trp.Datetime.Month, trp.Datetime.Day,
-                                               trp.Datetime.Hour, trp.Datetime.Minute, trp.Datetime.Second, trp.Datetime.Kind);
+                                               trp.Datetime.Hour, trp.Datetime.Minute, trp.Datetime.Second, trp.Datetime.Kind == DateTimeKind.Unspecified ? DateTimeKind.Utc : trp.Datetime.Kind);
             return gwpt;
         }
 
