@@ -30,13 +30,15 @@ namespace Tests.Jobs
         readonly ProgramFixture program;
         readonly string folder = Directory.CreateTempSubdirectory("exportsend-").FullName;
         ViewModel viewmodel;
+        readonly MarksExportParameter settings = QvxApp.Settings.MarksExportParameter;
 
         public ExportSendRuleTests(ProgramFixture program) => this.program = program;
 
         public void Dispose()
         {
             UserAnswers.Clear();
-            // The dialog keeps the choice in the settings.
+            // The dialog and the CSV options keep the choice in the settings.
+            QvxApp.Settings.MarksExportParameter = settings;
             QvxApp.Settings.MarksExportParameter.EachMarkSeparateFile = false;
             viewmodel?.Dispose();
             Directory.Delete(folder, true);
@@ -151,6 +153,14 @@ namespace Tests.Jobs
             var file = Path.Combine(folder, "walk.gpx");
             await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX }, await Walk());
             Assert.Contains("<time>2021-05-06T07:09:09Z</time>", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public async Task CsvShowsATrackPointAMinuteInAsOneMinute()
+        {
+            var file = Path.Combine(folder, "walk.csv");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.CSV, MarkFlags = 0, MarkpointFlags = MarkExportFlags.Pos | MarkExportFlags.Time }, await Walk());
+            Assert.Equal(new[] { "1;0s", "2;1m0s" }, File.ReadAllLines(file).Where(l => l.Trim() != ""));
         }
 
         [Fact]

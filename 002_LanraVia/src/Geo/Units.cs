@@ -767,11 +767,11 @@ namespace LanraVia.Geo
     {
       // The TimeSpan format prints days, hours and minutes without zero padding, e.g. 1 day 3 h 5
       // min gives "1d-3h5m".
-      if (t.TotalDays > 1)
+      if (t.TotalDays >= 1)
         return t.ToString(@"d\d\-h\hm\m");
-      if (t.TotalHours > 1)
+      if (t.TotalHours >= 1)
         return t.ToString(@"h\hm\m");
-      if (t.TotalMinutes > 1)
+      if (t.TotalMinutes >= 1)
         return t.ToString(@"m\ms\s");
       return t.ToString(@"s\s");
     }
