@@ -163,6 +163,17 @@ namespace Tests.Jobs
             Assert.Equal(new[] { "1;0s", "2;1m0s" }, File.ReadAllLines(file).Where(l => l.Trim() != ""));
         }
 
+        // Each mark's first point starts its segment distances afresh.
+        [Fact]
+        public async Task CsvMeasuresEachRoutesSegmentsFromItsOwnStart()
+        {
+            var file = Path.Combine(folder, "tours.csv");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.CSV, MarkFlags = 0, MarkpointFlags = MarkExportFlags.PointName | MarkExportFlags.PartDist | MarkExportFlags.Values },
+                await program.OnUi(() => ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps), ("Lakes", new[] { ("Bregenz", 47.50311, 9.7471), ("Lindau", 47.54612, 9.68431) }))));
+            Assert.Contains("Bregenz;0.00", File.ReadAllLines(file));
+            Assert.Contains("Munich;0.00", File.ReadAllLines(file));
+        }
+
         [Fact]
         public async Task CsvWritesTheColumnsChosenInItsOptions()
         {

@@ -111,9 +111,6 @@ namespace BelviVo.Export
                 StringBuilder sb = new StringBuilder();
                 string separator = ";";
              
-                // Shared by all routes and tracks in the selection, so the first segment distance
-                // of a later mark is measured from the last point of the previous one.
-                double lasttd = 0;
                 bool didWaypointHeader = false;
                 // Waypoints have no route or track header lines, so the header picker is hidden
                 // for a waypoint-only selection.
@@ -130,6 +127,8 @@ namespace BelviVo.Export
 
                 foreach (IMarkEx m in _selection)
                 {
+                    // Each route or track measures its segment distances from its own first point.
+                    double lasttd = 0;
                     if (m is RouteEx)
                     {
                         RouteEx r = m as RouteEx;
