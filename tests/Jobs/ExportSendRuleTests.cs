@@ -88,13 +88,12 @@ namespace Tests.Jobs
             await Export(new MarksExportParameter { File = routes, Format = MarksExportFormat.GPX_Garmin }, await program.OnUi(Alps));
             await Export(new MarksExportParameter { File = huts, Format = MarksExportFormat.GPX_Garmin }, await program.OnUi(() => Huts("g16a_lodging")));
 
-            // 50 route points, the default limit, and the route's end points as its stations.
+            // 50 route points, the default limit, and each of the route's stations.
             using (var stream = File.OpenRead(routes))
             {
                 var route = Assert.Single((await ReadGpx(stream)).Marks.OfType<RouteEx>());
                 Assert.Equal("Alps-(50, 50)-", route.Mark.Name);
-                Assert.Equal("Munich", route.RWPs.First().Name);
-                Assert.Equal("Innsbruck", route.RWPs.Last().Name);
+                Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, route.RWPs.Select(p => p.Name));
             }
             Assert.Contains("<sym>Lodging</sym>", File.ReadAllText(huts));
         }

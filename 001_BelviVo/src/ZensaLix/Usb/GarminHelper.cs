@@ -183,8 +183,8 @@ namespace ZensaLix.Usb
                 var trp = track[trpi];
                 int rwpi = trpidx2rwpidx[trpi];
                 // While the sample maps to the waypoint index already covered, a shaping point is
-                // added. Otherwise the relevant waypoint at rwpi − 1 is inserted and becomes the
-                // covered index.
+                // added. Otherwise the relevant waypoints passed since, up to rwpi − 1, are inserted
+                // and rwpi becomes the covered index.
                 if (rwpi == trpiscovered)
                 {
                     var course = Calculations.CalcCourse(track[trpi].Coordinate, track[trpi + 1].Coordinate);
@@ -195,10 +195,12 @@ namespace ZensaLix.Usb
                     continue;
                 }
 
-                var rwp2 = rwps[rwpi - 1];
-                rwpx.Add(rwp2);
-                trpiscovered = rwpi;
+                while (trpiscovered < rwpi)
+                    rwpx.Add(rwps[trpiscovered++]);
             }
+            // The stations after the last sample.
+            while (trpiscovered < rwps.Count - 1)
+                rwpx.Add(rwps[trpiscovered++]);
 
             rwpx.Add(rwps.Last()); // last point
 
