@@ -130,6 +130,45 @@ namespace Tests.Jobs
             Assert.Equal(3, walk.Track.CountPoints);
         }
 
+        // A walk of 2,627.9 m in 30 min (lengths by the program's sphere, radius 6,367 km), climbing
+        // 40 m and descending 34.5 m.
+        const string Walk = @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<gpx version=""1.1"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/1""><trk><name>Ridge</name><trkseg>
+  <trkpt lat=""47.25"" lon=""11.4""><ele>1000</ele><time>2020-06-01T08:00:00Z</time></trkpt>
+  <trkpt lat=""47.254"" lon=""11.405""><ele>1012.5</ele><time>2020-06-01T08:05:00Z</time></trkpt>
+  <trkpt lat=""47.26"" lon=""11.408""><ele>1040</ele><time>2020-06-01T08:12:00Z</time></trkpt>
+  <trkpt lat=""47.265"" lon=""11.402""><ele>1033</ele><time>2020-06-01T08:20:00Z</time></trkpt>
+  <trkpt lat=""47.262"" lon=""11.395""><ele>1005.5</ele><time>2020-06-01T08:30:00Z</time></trkpt>
+</trkseg></trk></gpx>";
+
+        // The walk imported into a database of its own and shown in the explorer's details, the
+        // track tab chosen.
+        async Task<TabControl> ShowImportedWalk(string name)
+        {
+            var gpx = Write(name + ".gpx", Walk);
+            var factory = new ImportManager(null);
+            Assert.True(await factory.ImportFile(gpx, EnumsConsts.eDatatypes.Devicegps, null, null, true));
+            Assert.NotNull(factory.CreateNewMarkEx(gpx, DatabasesFolder, null));
+            var db = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, name + ".gpx" + FileFormats.ERR_FILE_FORMAT));
+            var details = QvxApp.XplorerManager.Active.DetailsControl;
+            await details.ShowDetails(new Selection(new TrackEx(Assert.Single(db.GetTracks()), db)));
+            var tabs = details.Children.OfType<TabControl>().First();
+            tabs.SelectedPage = tabs.Pages.OfType<global::BelviVo.UI.Xplorer.TrackDetailsControl>().Single();
+            return tabs;
+        }
+
+        // The track's summary gives its average speed in km/h: 2,627.9 m in 1,800 s is 5.26 km/h.
+        [Fact]
+        public async Task ImportedTrackDetailsShowItsAverageSpeed()
+        {
+            await program.OnUi(async () =>
+            {
+                var summary = (await ShowImportedWalk("Average")).SelectedPage.Children.OfType<Label>().First().Text;
+                Assert.Contains(" 2.63km ", summary);
+                Assert.Contains(" " + Units.ToStringSpeed(5.26) + " 40m 34.5m", summary);
+            });
+        }
+
         // Unlicensed, the import refuses every file and says why.
         [Fact]
         public async Task UnlicensedImportDataImportsNothingAndNamesTheMissingLicence()

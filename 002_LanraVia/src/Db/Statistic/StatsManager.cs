@@ -182,11 +182,12 @@ namespace LanraVia.Db.Statistic
                     }
                 }
                 // The overall average includes paused time; the moving average divides the same
-                // total length by moving time only, so it is never lower when both are set.
+                // total length by moving time only, so it is never lower when both are set. Both
+                // are in km/h, as the points' speeds.
                 if (DurationSeconds > 0)
-                    Statistics.SpeedAvg = LengthMeters / DurationSeconds;
+                    Statistics.SpeedAvg = LengthMeters / DurationSeconds * 3.6;
                 if (Statistics.TimeMoving > 0)
-                    Statistics.SpeedAvgMoving = LengthMeters / Statistics.TimeMoving;
+                    Statistics.SpeedAvgMoving = LengthMeters / Statistics.TimeMoving * 3.6;
             }
         }
 
