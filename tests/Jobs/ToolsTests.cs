@@ -143,7 +143,7 @@ namespace Tests.Jobs
 
         // The walk imported into a database of its own and shown in the explorer's details, the
         // track tab chosen.
-        async Task<TabControl> ShowImportedWalk(string name)
+        async Task<(TabControl, TrackEx)> ShowImportedWalk(string name)
         {
             var gpx = Write(name + ".gpx", Walk);
             var factory = new ImportManager(null);
@@ -151,10 +151,11 @@ namespace Tests.Jobs
             Assert.NotNull(factory.CreateNewMarkEx(gpx, DatabasesFolder, null));
             var db = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, name + ".gpx" + FileFormats.ERR_FILE_FORMAT));
             var details = QvxApp.XplorerManager.Active.DetailsControl;
-            await details.ShowDetails(new Selection(new TrackEx(Assert.Single(db.GetTracks()), db)));
+            var track = new TrackEx(Assert.Single(db.GetTracks()), db);
+            await details.ShowDetails(new Selection(track));
             var tabs = details.Children.OfType<TabControl>().First();
             tabs.SelectedPage = tabs.Pages.OfType<global::BelviVo.UI.Xplorer.TrackDetailsControl>().Single();
-            return tabs;
+            return (tabs, track);
         }
 
         // The track's summary gives its average speed in km/h: 2,627.9 m in 1,800 s is 5.26 km/h.
@@ -163,9 +164,26 @@ namespace Tests.Jobs
         {
             await program.OnUi(async () =>
             {
-                var summary = (await ShowImportedWalk("Average")).SelectedPage.Children.OfType<Label>().First().Text;
+                var summary = (await ShowImportedWalk("Average")).Item1.SelectedPage.Children.OfType<Label>().First().Text;
                 Assert.Contains(" 2.63km ", summary);
                 Assert.Contains(" " + Units.ToStringSpeed(5.26) + " 40m 34.5m", summary);
+            });
+        }
+
+        // The Track tab's Calc speed/course gives each point the speed from the one before it:
+        // 582.9 m in 5 min is 7.0 km/h, 704.1 m in 7 min 6.0, 716.6 m in 8 min 5.4, 624.3 m in 10
+        // min 3.7.
+        [Fact]
+        public async Task CalcSpeedCourseGivesAnImportedTrackItsSpeeds()
+        {
+            await program.OnUi(async () =>
+            {
+                var (tabs, track) = await ShowImportedWalk("Speeds");
+                var points = track.Track.AllJoined();
+                tabs.SelectedPage.Children.OfType<Button>().Single(b => b.Text == AppResources.CalcSpeedCourse).PerformClick();
+                for (var i = 0; i < 100 && points.All(p => p.Speed == 0); i++)
+                    await Task.Delay(50);
+                Assert.Equal(new[] { 0, 7.0, 6.0, 5.4, 3.7 }, points.Select(p => Math.Round(p.Speed, 1)));
             });
         }
 
