@@ -81,9 +81,7 @@ namespace LanraVia.Geo
             if (string.IsNullOrWhiteSpace(text))
                 return false;
             text = text.Trim();
-            if (Current.TryParse(text, out coo))
-                return true;
-            foreach (var system in new ICoordinatesystem[] { DegreeForm(), new Utm(), new Mgrs() })
+            foreach (var system in new ICoordinatesystem[] { DegreeForm(), Current, new Utm(), new Mgrs() })
             {
                 if (system.TryParse(text, out coo))
                     return true;
@@ -110,7 +108,7 @@ namespace LanraVia.Geo
                 case Units.eCoordinatesystem.Swiss_Grid:
                     return new Swiss(id);
                 case Units.eCoordinatesystem.GaussKrueger3:
-                    return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 582.0, 105.0, 414.0 }, 0, 1.0, 0, 0);
+                    return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 587.0, 16.0, 393.0 }, 0, 1.0, 0, 0);
                 case Units.eCoordinatesystem.AustriaM28:
                     return new TransverseMercator(id, Ellipsoid.Bessel, new[] { 577.326, 90.129, 463.919 }, 10 + 1 / 3.0, 1.0, 150000, -5000000);
                 case Units.eCoordinatesystem.AustriaM31:
@@ -284,7 +282,7 @@ namespace LanraVia.Geo
             private static bool ToDegree(List<double> parts, char letter, out double degree)
             {
                 degree = 0;
-                var negative = parts[0] < 0 || letter == 'S' || letter == 'W';
+                var negative = double.IsNegative(parts[0]) || letter == 'S' || letter == 'W';
                 var d = Math.Abs(parts[0]);
                 double m = parts.Count > 1 ? parts[1] : 0;
                 double s = parts.Count > 2 ? parts[2] : 0;
