@@ -30,13 +30,15 @@ namespace Tests.Jobs
         readonly ProgramFixture program;
         readonly string folder = Directory.CreateTempSubdirectory("exportsend-").FullName;
         ViewModel viewmodel;
+        readonly MarksExportParameter settings = QvxApp.Settings.MarksExportParameter;
 
         public ExportSendRuleTests(ProgramFixture program) => this.program = program;
 
         public void Dispose()
         {
             UserAnswers.Clear();
-            // The dialog keeps the choice in the settings.
+            // The dialog and the CSV options keep the choice in the settings.
+            QvxApp.Settings.MarksExportParameter = settings;
             QvxApp.Settings.MarksExportParameter.EachMarkSeparateFile = false;
             viewmodel?.Dispose();
             Directory.Delete(folder, true);
@@ -86,13 +88,12 @@ namespace Tests.Jobs
             await Export(new MarksExportParameter { File = routes, Format = MarksExportFormat.GPX_Garmin }, await program.OnUi(Alps));
             await Export(new MarksExportParameter { File = huts, Format = MarksExportFormat.GPX_Garmin }, await program.OnUi(() => Huts("g16a_lodging")));
 
-            // 50 route points, the default limit, and the route's end points as its stations.
+            // 50 route points, the default limit, and each of the route's stations.
             using (var stream = File.OpenRead(routes))
             {
                 var route = Assert.Single((await ReadGpx(stream)).Marks.OfType<RouteEx>());
                 Assert.Equal("Alps-(50, 50)-", route.Mark.Name);
-                Assert.Equal("Munich", route.RWPs.First().Name);
-                Assert.Equal("Innsbruck", route.RWPs.Last().Name);
+                Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, route.RWPs.Select(p => p.Name));
             }
             Assert.Contains("<sym>Lodging</sym>", File.ReadAllText(huts));
         }
@@ -130,6 +131,46 @@ namespace Tests.Jobs
             Assert.Null(reader.Error);
             Assert.Equal(new[] { "Alps", "Garmisch", "Innsbruck", "Munich" }, reader.Marks.Select(m => m.Mark.Name).OrderBy(n => n));
             Assert.Equal(format == MarksExportFormat.KMZ, File.ReadAllBytes(file).Take(2).SequenceEqual(new byte[] { (byte)'P', (byte)'K' }));
+        }
+
+        // A walk of two points a minute apart, saved with its totals as an import saves a track.
+        Task<Selection> Walk() => program.OnUi(async () =>
+        {
+            viewmodel ??= ExportSendMarks.Database(folder);
+            var walk = new TrackEx(new Track { Name = "Walk", IdCat = viewmodel.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, viewmodel);
+            for (int i = 0; i < 2; i++)
+                walk.Track.AddPoint(new Trackpoint { Lat = -12.05, Lon = -77.04 + i * 0.001, Datetime = new DateTime(2021, 5, 6, 7, 8 + i, 9, DateTimeKind.Utc), Fp = i == 0 });
+            walk.UpdaeStatistik();
+            await walk.Save(true);
+            return new Selection(viewmodel.GetTracks(walk.Mark.IdCat).Select(m => DbHelper.NewMarkEx(m, viewmodel)));
+        });
+
+        // GPX times are UTC and say so; a time without its zone is read back as local time.
+        [Fact]
+        public async Task GpxWritesTrackTimesAsUtc()
+        {
+            var file = Path.Combine(folder, "walk.gpx");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX }, await Walk());
+            Assert.Contains("<time>2021-05-06T07:09:09Z</time>", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public async Task CsvShowsATrackPointAMinuteInAsOneMinute()
+        {
+            var file = Path.Combine(folder, "walk.csv");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.CSV, MarkFlags = 0, MarkpointFlags = MarkExportFlags.Pos | MarkExportFlags.Time }, await Walk());
+            Assert.Equal(new[] { "1;0s", "2;1m0s" }, File.ReadAllLines(file).Where(l => l.Trim() != ""));
+        }
+
+        // Each mark's first point starts its segment distances afresh.
+        [Fact]
+        public async Task CsvMeasuresEachRoutesSegmentsFromItsOwnStart()
+        {
+            var file = Path.Combine(folder, "tours.csv");
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.CSV, MarkFlags = 0, MarkpointFlags = MarkExportFlags.PointName | MarkExportFlags.PartDist | MarkExportFlags.Values },
+                await program.OnUi(() => ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps), ("Lakes", new[] { ("Bregenz", 47.50311, 9.7471), ("Lindau", 47.54612, 9.68431) }))));
+            Assert.Contains("Bregenz;0.00", File.ReadAllLines(file));
+            Assert.Contains("Munich;0.00", File.ReadAllLines(file));
         }
 
         [Fact]
