@@ -270,6 +270,33 @@ namespace Tests.Jobs
             Assert.Equal(11.4, photo.Lon, 4);
             Assert.Equal("Summit", db.GetCategorie(photo.IdCat).Name);
         }
+
+        // Assign coordinates (the photo viewer's menu), given a photo with a place, puts the others
+        // on the track shown in the map at their times less the time difference the user sets.
+        [Fact]
+        public async Task AssignCoordinatesPutsAPhotoOnTheShownTrackAtItsTime()
+        {
+            var vm = ExportSendMarks.Database(dir);
+            var table = vm.GetOrCreateCategorie("Photos", EnumsConsts.eDatatypes.Photo, out _).Id;
+            var anchor = new Photo { Name = "anchor", IdCat = table, Lat = -22.9, Lon = -43.168, Datetime = new DateTime(2021, 7, 14, 9, 40, 20) };
+            var loose = new Photo { Name = "loose", IdCat = table, Datetime = new DateTime(2021, 7, 14, 9, 40, 33) };
+            await program.OnUi(async () =>
+            {
+                var walk = new TrackEx(new Track { Name = "Walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
+                for (int i = 0; i < 4; i++)
+                    walk.Track.AddPoint(new Trackpoint { Lat = -22.9, Lon = -43.17 + i * 0.001, Datetime = new DateTime(2021, 7, 14, 9, 40, i * 10), Fp = i == 0 });
+                await walk.Save(true);
+                QvxApp.MapsManager.Active.ShowInMap(new Selection(walk), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                Until(() => QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Contains(walk));
+                await QvxPhotos.AssignCoordinates.ShowDialog(new Selection(new IMarkEx[] { new PhotoEx(anchor, vm), new PhotoEx(loose, vm) }));
+                // The camera's clock was 10 s ahead: the photo was taken at 09:40:23, 0.3 of the way to the last point.
+                var dialog = Application.Instance.Windows.Last(w => w.Title == AppResources.PhotoAssign2);
+                dialog.Children.OfType<LabelNumericStepper>().Single().Value = 10;
+                dialog.Close();
+            });
+            Assert.Equal(-22.9, loose.Lat, 5);
+            Assert.Equal(-43.1677, loose.Lon, 5);
+        }
     
         // The program runs until done says so (a window's work that goes on after it is shown).
         static void Until(Func<bool> done)

@@ -28,13 +28,13 @@ namespace QvxPhotos
             LabelNumericStepper offsetpicker;
             LanraVia.Db.Selection selection0 = selection;
             {
-                var foundtrackelement=(QvxApp.MapsManager.ActiveInstance?.GetLoadedMarks(eDatatypes.Track).Where(t=>t.Track.Count>3).ToList());
+                var foundtrackelement=(QvxApp.MapsManager.ActiveInstance?.GetLoadedMarks(eDatatypes.Track).Where(t=>t.Track.CountPoints>3).ToList());
 
 
 
                 // This photo already has a coordinate, so it anchors the offset; it is left out of
                 // the later repositioning.
-                IMarkEx photowithcoordinate = selection.Find(p => Coordinate.IsCoordinateOk(p.Coordinate()));
+                IMarkEx photowithcoordinate = selection.Find(p => Coordinate.IsCoordinateOk(p.Mark.Coordinate()));
 
                 Label description = new Label{Text=AppResources.PhotoAssign1};
                 offsetpicker = new LabelNumericStepper(AppResources.TimeDifference, 0, -10000000, 10000000, 10,0);
@@ -76,7 +76,7 @@ namespace QvxPhotos
                         {
                             IMarkPoint photolml = selected.Mark as IMarkPoint;
                             var closestpoint = phototrack.Track.ClosestPointTime(photolml, offset, out var dist);
-                            phototrack.Track.InterpolateTime(photolml , closestpoint ,dist);
+                            phototrack.Track.InterpolateTime(photolml , closestpoint ,-offset);
                             await HelperPhotos.GetAddress(selected.Mark as Photo);
                         }
                         sel2.Save(true);
