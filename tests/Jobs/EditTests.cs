@@ -245,6 +245,37 @@ namespace Tests.Jobs
             });
         }
 
+        // Edit › Rename of a database, selected as the explorer lists it: its file takes the new
+        // name, with its marks, and no file of the old name is left.
+        [Fact]
+        public async Task RenameOfADatabaseRenamesItsFile()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                var old = vm.Path;
+                var renamed = Path.Combine(QvxApp.DbRoot, vm.Name + " renamed.qvf");
+                SelectInList(new FileEx(new FileItem { Name = vm.Name, Source = old, Properties = new FileProperties(old) }, vm, QvxApp.DatabaseFactory));
+                UserAnswers.NextDialog(d =>
+                {
+                    d.Children.OfType<TextBox>().Single().Text = vm.Name + " renamed";
+                    d.DefaultButton.PerformClick();
+                });
+                try
+                {
+                    QvxApp.CommandManager.RenameCommand.Execute();
+
+                    await Until(() => File.Exists(renamed));
+                    Assert.False(File.Exists(old));
+                    Assert.Equal(new[] { "Hut" }, QvxApp.DatabaseFactory.OpenDatabase(renamed).GetWaypoints().Select(w => w.Name));
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
+            });
+        }
+
         [Fact]
         public async Task UndoBringsBackADeletedWaypoint()
         {

@@ -24,7 +24,7 @@ namespace LanraVia.Db
         ViewModel CreateSaveTempDb(string outputDbName, List<IMarkEx> entries);
         IMarkEx CreateFromUid(UID uid, out string error);
         bool DeleteDbs(Selection entries);
-        bool CopyDb(string oldDbpath, string newDbpath, bool moveToTrash = false);
+        bool CopyDb(string oldDbpath, string newDbpath, bool moveToTrash = true);
         void SetReadonly(string path, bool set_readonly);
         Task Send(Selection selection, IExternalDataProvider dest);
         IFileOperations FileOperations();
