@@ -1,14 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.Search;
+using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Maps;
 using Eto.Forms;
+using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Files;
 using LanraVia.Geo;
@@ -16,6 +19,9 @@ using LanraVia.Localization;
 using LanraVia.Maps;
 using LanraVia.Portal;
 using LanraVia.Search;
+using SQLite;
+using SylaNor.Maps;
+using SylaNor.Maps.Source;
 using Tests.Start;
 using Xunit;
 
@@ -217,6 +223,59 @@ namespace Tests.Jobs
             });
             Assert.Equal(lat, center.Latitude, 6);
             Assert.Equal(lon, center.Longitude, 6);
+        }
+
+        // The vector map search (What: Pois, Where: the Cyterix map in the map window) finds a
+        // named peak of a map compiled from OSM data, at its coordinates, once the map window
+        // shows the map (as MapSourceFactory.CreateMapControl's branch for vector maps does).
+        [Fact]
+        public async Task VectorMapSearchFindsANamedPlaceOfTheMapShownInTheMapWindow()
+        {
+            var dir = Directory.CreateTempSubdirectory("vecsearch-").FullName;
+            string Write(string name, string text) { File.WriteAllText(Path.Combine(dir, name), text); return Path.Combine(dir, name); }
+            var project = new global::CyterixCompiler.Project
+            {
+                Name = "peaks", Info = "test", LabelLanguages = new List<string> { "name" },
+                Files = new[] { Write("peaks.osm", @"<osm version=""0.6"">
+  <node id=""1"" lat=""-0.5"" lon=""0.3"" version=""1""><tag k=""natural"" v=""peak"" /><tag k=""name"" v=""Mount Test"" /></node>
+  <node id=""2"" lat=""-1"" lon=""-1"" version=""1"" /><node id=""3"" lat=""1"" lon=""1"" version=""1"" />
+  <way id=""10"" version=""1""><nd ref=""2"" /><nd ref=""3"" /><tag k=""highway"" v=""primary"" /></way>
+</osm>") },
+                Tagmapping = Write("mapping.xml", @"<tag-mapping xmlns=""http://mapsforge.org/tag-mapping"">
+  <pois><osm-tag key=""natural"" value=""peak"" zoom-appear=""1"" /></pois><ways><osm-tag key=""highway"" value=""primary"" zoom-appear=""1"" /></ways>
+</tag-mapping>"),
+                Renderthemes = new List<string> { Write("theme.xml", @"<rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1""><rule e=""node"" k=""natural"" v=""peak""><caption k=""name"" /></rule></rendertheme>") }
+            };
+            Assert.True(await project.Compile((m, s, p) => true, dir, dir));
+            MapItem map;
+            using (var vectorMap = new VectorMap(new SQLiteConnectionEx(project.DbFile, true, false)))
+            {
+                vectorMap.OpenForRead(null, null);
+                map = vectorMap.Map;
+            }
+            map.Url = project.DbFile;
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var layer = new CyterixReaderMultiSkia();
+            var result = await program.OnUi(async () =>
+            {
+                layer.Init(null, world, world.ReportProgress);
+                layer.AppendMarkWithoutResultSemaphore(new MapEx(map, null));
+                world.AddLayers(layer);
+                try
+                {
+                    return await PanelSearch(SearchParameter.eWhat.Pois, "Mount");
+                }
+                finally
+                {
+                    world.RemoveLayers(layer);
+                    QvxApp.MapsManager.Active.ShowInMap(new Selection(StandardMaps.EmptyWorld), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+                }
+            });
+
+            var found = Assert.Single(result.Marks);
+            Assert.Equal("Mount Test", found.Mark.Name);
+            Assert.Equal(-0.5, ((IMarkPoint)found.Mark).Coordinate.Latitude, 6);
+            Assert.Equal(0.3, ((IMarkPoint)found.Mark).Coordinate.Longitude, 6);
         }
 
         // What the search panel's worker reports when it has nothing to search: text that is no

@@ -68,6 +68,8 @@ namespace SylaNor.Maps.Source
                     return;
                 config.CreateMapItem();
                 _children.Add(config);
+                // The vector map search reads the opened map from the map's mark.
+                ((MapEx)config.MarkEx).VectorMap = config.VecMap;
                 // Lower map layers are drawn first, so higher ones lie on top.
                 _children.Sort((a, b) => (a.MarkEx.Mark as MapItem).Layer.CompareTo((b.MarkEx.Mark as MapItem).Layer));
                 first = _children.Count == 1;
