@@ -576,6 +576,28 @@ namespace Tests.Jobs
             });
         }
 
+        // A leg across the antimeridian heads the short way: from Suva (18.1416 S, 178.4419 E) to
+        // Apia (13.8333 S, 171.7667 W) the rhumb line runs east-north-east, 65.4°, as its track.
+        [Fact]
+        public async Task PlanNewRouteAcrossTheAntimeridianHeadsTheShortWay()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                MapAt49N8E();
+                var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                foreach (var (lat, lon, n) in new[] { (-18.1416, 178.4419, 1), (-13.8333, -171.7667, 2) })
+                {
+                    map.Center = new Coordinate(lat, lon);
+                    await ClickInMap(0, 0, () => planner.MarkEx is RouteEx r && r.RWPs.Count == n && !r.IsBusyRecalc && r.Navi.Status.ResultOk);
+                }
+
+                var route = (RouteEx)planner.MarkEx;
+                Assert.InRange(route.Viewmodel.GetRouteWaypoints(route.Mark).First().Course, 65.3, 65.5);
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
         // A round trip is made by the online router alone: without a licence the panel's Create
         // calculates offroad, which knows no round trip, so the start stays a plain station.
         [Fact]

@@ -296,7 +296,8 @@ namespace LanraVia.Geo
 
             var dLon = lon2 - lon1;
             // Rhumb-line bearing: dPhi is the difference in Mercator-stretched latitude. Longitude
-            // difference is not wrapped, so crossing 180 degrees takes the long way round.
+            // difference is wrapped, so crossing 180 degrees takes the short way round.
+            if (Math.Abs(dLon) > Math.PI) dLon -= Math.Sign(dLon) * 2 * Math.PI;
             var dPhi = Math.Log(Math.Tan((lat2 / 2) + (Math.PI / 4)) / Math.Tan((lat1 / 2) + (Math.PI / 4)));
 
             var course_bearing = Math.Atan2(dLon, dPhi) * (180 / Math.PI);
