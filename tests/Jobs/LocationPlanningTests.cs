@@ -576,6 +576,24 @@ namespace Tests.Jobs
             });
         }
 
+        // The planning panel lists the stations as they are clicked into the map window.
+        [Fact]
+        public async Task PlanNewRouteListsTheStationsInItsPanel()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                MapAt49N8E();
+                await ClickInMap(0, 100, () => planner.MarkEx is RouteEx r && r.RWPs.Count == 1 && !r.IsBusyRecalc && r.Navi.Status.ResultOk);
+                await ClickInMap(100, 100, () => planner.MarkEx is RouteEx r && r.RWPs.Count == 2 && !r.IsBusyRecalc && r.Navi.Status.ResultOk);
+
+                var stations = Controls((Control)planner).OfType<global::BelviVo.UI.Xplorer.ListPresenter>().Single(l => l.Columns[0].HeaderText == AppResources.NaviStations);
+                await Until(() => stations.Root().Count == 2, "the stations listed");
+                Assert.Equal(new[] { "001", "002" }, stations.Root().Cast<global::BelviVo.UI.Xplorer.ListPresenterItem>().Select(i => i.Mark.Name));
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
         // A leg across the antimeridian heads the short way: from Suva (18.1416 S, 178.4419 E) to
         // Apia (13.8333 S, 171.7667 W) the rhumb line runs east-north-east, 65.4°, as its track.
         [Fact]

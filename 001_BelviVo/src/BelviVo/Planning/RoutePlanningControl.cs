@@ -25,7 +25,7 @@ namespace BelviVo.Planning
         public RoutePlanningControl()
         {
             Title = AppResources.TextNewRoute;
-            _details = new DetailsControl(null, null, null);
+            _details = QvxApp.XplorerManager.InfoDialogs.NewInfoPanel(null);
             Rows.Add(new TableRow(_details) { ScaleHeight = true });
         }
         private MainWindowLayoutCenterMapOrDb _centerMapOrDb;

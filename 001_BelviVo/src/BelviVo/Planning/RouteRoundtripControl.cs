@@ -34,7 +34,7 @@ namespace BelviVo.Planning
 		public RouteRoundtripControl()
 		{
 			Title = LanraVia.Localization.AppResources.TextNewRoundtrip;
-			_details = new DetailsControl(null, null, null);
+			_details = QvxApp.XplorerManager.InfoDialogs.NewInfoPanel(null);
 			Rows.Add(new TableRow(_details) { ScaleHeight = true });
 		}
 
