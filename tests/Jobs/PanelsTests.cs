@@ -277,6 +277,22 @@ namespace Tests.Jobs
             Assert.True(Math.Abs(en[0] - 4468513) < 10 && Math.Abs(en[1] - 5333354) < 10, text);
         }
 
+        // A waypoint on the Dead Sea's shore, 430.5 m below sea level, shows its altitude in its
+        // details (whose save writes back what the box shows).
+        [Fact]
+        public async Task WaypointDetailsKeepAnAltitudeBelowSeaLevel()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, _, _) = await MakeTrips();
+                var wp = DbHelper.NewMarkEx(new Waypoint { Name = "Shore", IdCat = vm.GetOrCreateCategorieId("Huts", EnumsConsts.eDatatypes.Waypoint), Lat = 31.5, Lon = 35.5, Alt = -430.5 }, vm);
+                await wp.Save(true);
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(wp));
+                Assert.Equal("-430.5m", details.Children.OfType<LabelTextbox>().Single(b => b.Children.OfType<Label>().Any(l => l.Text == AppResources.ParameterAlt)).Text);
+            });
+        }
+
         [Fact]
         public async Task RoadbookOfAStoredRouteListsItsPoints()
         {

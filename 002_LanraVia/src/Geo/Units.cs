@@ -641,7 +641,7 @@ namespace LanraVia.Geo
       double m = s_meter - Math.Truncate(s_meter);
       if (no_fractions || m == 0)
         m = 0;
-      string format = (m > 0) ? "#,#.##" : "#,#";
+      string format = (m != 0) ? "#,#.##" : "#,#";
       double nn = Math.Round((s_meter / Units.alt_fact), 2);
       // "#,#" prints nothing for zero, so zero is written out explicitly.
       string s = (nn == 0) ? "0" : nn.ToString(format);
