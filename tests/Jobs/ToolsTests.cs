@@ -239,6 +239,24 @@ namespace Tests.Jobs
             Assert.Equal(name, mark.Mark.Source);
         }
 
+        // The Track tab's Join of the walk (08:00 to 08:30) and an NMEA log (08:40 to 08:41): the log
+        // is a segment of its own, so the 10 min between them is neither moving nor paused time.
+        [Fact]
+        public async Task JoinKeepsAnImportedNmeaLogASegmentOfItsOwn()
+        {
+            const string log = "$GPRMC,084000,A,4715.720,N,01123.700,E,003.0,045.0,010620,,,A*7F\r\n$GPRMC,084100,A,4715.780,N,01123.640,E,003.0,045.0,010620,,,A*71\r\n";
+            var marks = new Selection();
+            foreach (var file in new[] { Write("Joined.gpx", Walk), Write("Joined.nmea", log) })
+            {
+                var factory = new ImportManager(null);
+                Assert.True(await program.OnUi(() => factory.ImportFile(file, EnumsConsts.eDatatypes.Devicegps, null, null, true)));
+                marks.AddRange(factory.ImportedMarks);
+            }
+            var joined = (Track)(await global::LanraVia.Geo.TrackProzessor.JoinTracksAsync(marks)).Mark;
+            Assert.Equal(1860, joined.Statistics.TimeMoving);
+            Assert.Equal(0, joined.Statistics.TimePaused);
+        }
+
         // Import photos, behind the licence check: a photo with GPS Exif becomes a photo mark at
         // its place, in a new database under a table of its folder's name, as ImportPhotos does.
         [Fact]

@@ -131,7 +131,7 @@ namespace LanraVia.Gps
 				{
 					if (ParseCoo(c, line, out _, true) == eStatus.Valid)
 					{
-						track.Track.AddPoint(new Trackpoint { Info = "", Lat = c.Latitude, Lon = c.Longitude, Alt = c.Altitude, Speed = c.Speed, Course = c.Course, Datetime = c.Datetime });
+						track.Track.AddPoint(new Trackpoint { Info = "", Lat = c.Latitude, Lon = c.Longitude, Alt = c.Altitude, Speed = c.Speed, Course = c.Course, Datetime = c.Datetime, Fp = count == 0 });
 						count++;
 					}
 				}
