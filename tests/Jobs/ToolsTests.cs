@@ -257,6 +257,20 @@ namespace Tests.Jobs
             Assert.Equal(0, joined.Statistics.TimePaused);
         }
 
+        // A FIT record's temperature is a signed byte, invalid at 0x7F: 0xFF is -1 °C.
+        [Fact]
+        public async Task ImportDataReadsAFitTemperatureOfMinusOneDegree()
+        {
+            var data = new List<byte> { 0x40, 0, 0, 20, 0, 3, 0, 4, 0x85, 1, 4, 0x85, 13, 1, 0x01, 0 };
+            data.AddRange(BitConverter.GetBytes((int)(-22.95 / 180 * 2147483648)).Concat(BitConverter.GetBytes((int)(-43.21 / 180 * 2147483648))).Append((byte)0xFF));
+            var file = Path.Combine(dir, "cold.fit");
+            File.WriteAllBytes(file, new byte[] { 14, 0x10, 0, 0 }.Concat(BitConverter.GetBytes(data.Count)).Concat(".FIT\0\0"u8.ToArray()).Concat(data).ToArray());
+            var factory = new ImportManager(null);
+            Assert.True(await program.OnUi(() => factory.ImportFile(file, EnumsConsts.eDatatypes.Devicegps, null, null, true)), factory.Error);
+            var point = (Trackpoint)((TrackEx)Assert.Single(factory.ImportedMarks)).Track.AllJoined().Single();
+            Assert.Equal(-1, point.Temperature);
+        }
+
         // Import photos, behind the licence check: a photo with GPS Exif becomes a photo mark at
         // its place, in a new database under a table of its folder's name, as ImportPhotos does.
         [Fact]

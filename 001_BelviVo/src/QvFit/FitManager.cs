@@ -108,7 +108,8 @@ namespace QvFit
                     lasttimestamp = (uint)value;
                     timestamp = (uint)value;
                 }
-                else if (def.GlobalNumber == RecordMessage && valid)
+                // The signed fields (position, temperature) are invalid at 0x7F..., checked in their cases.
+                else if (def.GlobalNumber == RecordMessage && (valid || field.Number is 0 or 1 or 13))
                 {
                     switch (field.Number)
                     {
