@@ -669,6 +669,28 @@ namespace Tests.Jobs
             });
         }
 
+        // The planning panel's points tab lists the points as they are clicked into the map window
+        // (far from the other tests' marks, as the track stays).
+        [Fact]
+        public async Task PlanNewTrackListsThePointsInItsPanel()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewTrackCommand, () => TrackPlanningControl.Instance);
+                var track = (TrackEx)planner.MarkEx;
+                Controls((Control)planner).OfType<LazyTabControl>().Single().SelectTab(typeof(global::BelviVo.UI.Xplorer.TrackpointsControl));
+                var points = Controls((Control)planner).OfType<global::BelviVo.UI.Xplorer.ListPresenter>().Single();
+                MapAt49N8E();
+                QvxApp.MapsManager.GetCurrentMapControlQvx().Center = new Coordinate(-40, -100);
+                await ClickInMap(0, 0, () => track.Track.GetList().Count == 1);
+                await ClickInMap(100, 0, () => track.Track.GetList().Count == 2);
+
+                await Until(() => points.Root().Count == 2, "the points listed");
+                Assert.Equal(new[] { -100.0, -99.9 }, points.Root().Cast<global::BelviVo.UI.Xplorer.ListPresenterItem>().Select(i => Math.Round(((Trackpoint)i.Mark).Lon, 5)));
+                await EndPlanning(TourPlanning.PlanNewTrackCommand, planner);
+            });
+        }
+
         // Edit › Undo after clicking points of a new track in the map window takes back the last
         // point, and only it. The clicks go below the other planners' marks, which stay on the map.
         [Fact]

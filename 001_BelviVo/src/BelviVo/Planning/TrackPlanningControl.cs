@@ -32,7 +32,7 @@ namespace BelviVo.Planning
 		public TrackPlanningControl()
 		{
 			Title = LanraVia.Localization.AppResources.TextNewTrack;
-			_details = new DetailsControl(null, null, null);
+			_details = QvxApp.XplorerManager.InfoDialogs.NewInfoPanel(null);
 			Rows.Add(new TableRow(_details) { ScaleHeight = true });
 		}
 
