@@ -82,31 +82,35 @@ namespace Tests.Jobs
             return layer.TilePreparer.EB47(root.LevelKey);
         }
 
-        // A Global Mapper grid of the whole world, 8 x 4 samples of 45 degrees in one tile of 32-bit
-        // floats: the northern half at north metres, the southern half at south metres.
-        static void WriteGmg(string file, float north, float south)
+        // A Global Mapper grid of width x height samples of cell degrees, its north-west corner at
+        // (maxY, minX), in one tile of 32 x 32 32-bit floats: the height of each row and column.
+        internal static void WriteGmg(string file, double minX, double maxY, double cell, int width, int height, Func<int, int, float> metres)
         {
             using (var w = new BinaryWriter(File.Create(file)))
             {
                 w.Write(91);                    // header size
                 w.Write(0x0BADBAD0u);           // magic
-                w.Write(-180.0); w.Write(90.0); // min x, max y
-                w.Write(45.0); w.Write(45.0);   // pixel size
-                w.Write(8); w.Write(4);         // width, height
-                w.Write((byte)3); w.Write((byte)3); w.Write((sbyte)0); // tile 8 x 8 samples, metres
-                w.Write((int)south); w.Write((int)north);
+                w.Write(minX); w.Write(maxY);
+                w.Write(cell); w.Write(cell);   // pixel size
+                w.Write(width); w.Write(height);
+                w.Write((byte)5); w.Write((byte)5); w.Write((sbyte)0); // tile 32 x 32 samples, metres
+                w.Write(0); w.Write(9000);      // min, max
                 w.Write(0u); w.Write(0u);       // no projection text
                 w.Write(91u); w.Write(13u); w.Write(13u);   // one layer
                 w.Write(104u); w.Write(2u);     // tile sizes
                 w.Write(106u);                  // tiles
                 w.Write((byte)0); w.Write(0u); w.Write(1u); w.Write(1u);
-                w.Write((ushort)256);           // the tile's size less one
+                w.Write((ushort)4096);          // the tile's size less one
                 w.Write((byte)7);               // 32-bit float samples
-                for (int row = 0; row < 8; row++)
-                    for (int col = 0; col < 8; col++)
-                        w.Write(row < 2 ? north : south);
+                for (int row = 0; row < 32; row++)
+                    for (int col = 0; col < 32; col++)
+                        w.Write(row < height && col < width ? metres(row, col) : int.MinValue);
             }
         }
+
+        // The whole world, 8 x 4 samples of 45 degrees: the northern half at north metres, the
+        // southern half at south metres.
+        static void WriteGmg(string file, float north, float south) => WriteGmg(file, -180, 90, 45, 8, 4, (row, col) => row < 2 ? north : south);
 
         [Fact]
         public async Task ElevationModelAsShadingLayerColoursTheMapWindowByHeight()

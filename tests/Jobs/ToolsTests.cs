@@ -14,6 +14,7 @@ using BelviVo.UI.Xplorer.Dialogs;
 using Eto.Forms;
 using Eto.Mac.Forms;
 using LanraVia.Db;
+using LanraVia.Dems;
 using LanraVia.Exif;
 using LanraVia.Geo;
 using LanraVia.Localization;
@@ -184,6 +185,45 @@ namespace Tests.Jobs
                 for (var i = 0; i < 100 && points.All(p => p.Speed == 0); i++)
                     await Task.Delay(50);
                 Assert.Equal(new[] { 0, 7.0, 6.0, 5.4, 3.7 }, points.Select(p => Math.Round(p.Speed, 1)));
+            });
+        }
+
+        // The Track tab's elevation options: Scan dems lists the elevation model stored in a
+        // database of the user's (a track there too), picked it gives Get elevation the heights
+        // of the walk's points: 900 m south of 47.257 N, 1500 m north, 100 m more east of
+        // 11.4035 E, in cells of 0.001 degrees.
+        [Fact]
+        public async Task ScannedElevationModelGivesAnImportedTrackItsHeights()
+        {
+            var file = Path.Combine(dir, "Ridge relief.gmg");
+            MapViewTests.WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => (row <= 12 ? 1500 : 900) + (col >= 14 ? 100 : 0));
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Relief" + Guid.NewGuid().ToString("N") + ".qvf"));
+                var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
+                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+                vm.SaveMark(map);
+                var (tabs, track) = await ShowImportedWalk("Heights");
+                var buttons = tabs.SelectedPage.Children.OfType<SylaNor.Maps.Dems.GetElevationButton>().Single().Children.OfType<Button>().ToList();
+                try
+                {
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
+                    buttons[1].PerformClick();
+                    for (var i = 0; i < 100 && DemTools.LocalDems == null; i++)
+                        await Task.Delay(50);
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == "Ridge relief").PerformClick());
+                    buttons[1].PerformClick();
+                    buttons[0].PerformClick();
+                    var points = track.Track.AllJoined();
+                    var heights = new[] { 900.0, 1000, 1600, 1500, 1500 };
+                    for (var i = 0; i < 100 && !points.Select(p => p.Alt).SequenceEqual(heights); i++)
+                        await Task.Delay(50);
+                    Assert.Equal(heights, points.Select(p => p.Alt));
+                }
+                finally
+                {
+                    DemTools.SetActive(null);
+                }
             });
         }
 

@@ -31,6 +31,7 @@ namespace SylaNor.Maps.Dems
                     var dems = new List<LanraVia.Dems.LocalDem>();
                     foreach (var m in txt.Marks)
                     {
+                        if (!DemTools.IsDem(m.Mark)) continue;
                         var uid = LanraVia.Db.UID.Create(m).ToString();
                         // An already registered local elevation file is reused by its UID, so its
                         // existing entry stays unchanged.
