@@ -159,6 +159,49 @@ namespace Tests.Jobs
             }
         }
 
+        // The same elevation model over the tile map at level 3, the view on 20 degrees north:
+        // the 3000 m of the northern half reach down to the equator there. A tile of less than
+        // two cells' height takes one more row of samples, and its sampled area grows by one cell
+        // at the north, the end that its rows run to (as its columns' at the east).
+        [Fact]
+        public async Task ElevationModelShadingShowsTheHeightsOfTheTilesLatitudes()
+        {
+            var file = Path.Combine(dir, "halves.gmg");
+            WriteGmg(file, 3000, 0);
+            var map = MapSourceFactory.ImportMap(file, (m, s, p) => true);
+            map.Layer = 1;
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            await program.OnUi(() =>
+            {
+                world.Zoom = 0;
+                MapWindow.ShowInMap(new Selection(new MapEx(TileMap("Grey", Grey, Grey, Grey, Grey), null)), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
+            });
+            (await UntilShown(f => Centre(f) == Grey, "the tile map")).Dispose();
+            IMapRenderer layer = null;
+            await program.OnUi(() =>
+            {
+                world.Center = new Coordinate(20, 20);
+                world.Zoom = 3;
+                layer = MapSourceFactory.CreateMapControl(new MapEx(map, null), world);
+                layer.DrawOrder = map.Layer;
+                world.AddLayers(layer);
+            });
+            try
+            {
+                await Until(() => world.Layer.Sum(l => l.TilePreparer?.dB4S() ?? 0) == 0);
+                await Task.Delay(1000);
+                using (var frame = Shown(MapWindow))
+                {
+                    var c = Centre(frame);
+                    Assert.True(c.Red == c.Green && c.Green == c.Blue && c.Red > Grey.Red + 40, c.ToString());
+                }
+            }
+            finally
+            {
+                await program.OnUi(() => world.RemoveLayers(layer));
+            }
+        }
+
         static readonly SKColor Red = new SKColor(220, 0, 0), Blue = new SKColor(0, 0, 220), Green = new SKColor(0, 160, 0);
 
         // A 512 x 512 map: its northern half red in the west and blue in the east, its southern

@@ -108,7 +108,7 @@ namespace SylaNor.Maps.Dems
             if (stepY - (int)stepY > 0.5)
             {
                 stepY++;
-                b.South -= extStepY;
+                b.North += extStepY;
             }
             float[] values = null;
 
