@@ -188,13 +188,8 @@ namespace Tests.Jobs
             });
             try
             {
-                await Until(() => world.Layer.Sum(l => l.TilePreparer?.dB4S() ?? 0) == 0);
-                await Task.Delay(1000);
-                using (var frame = Shown(MapWindow))
-                {
-                    var c = Centre(frame);
-                    Assert.True(c.Red == c.Green && c.Green == c.Blue && c.Red > Grey.Red + 40, c.ToString());
-                }
+                bool Pale(SKColor c) => c.Red == c.Green && c.Green == c.Blue && c.Red > Grey.Red + 40;
+                (await UntilShown(f => Pale(Centre(f)), "3000 m at 20 degrees north")).Dispose();
             }
             finally
             {
