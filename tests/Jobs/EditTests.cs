@@ -431,9 +431,9 @@ namespace Tests.Jobs
 
                 Assert.Equal(AppResources.TextTrashbin, trash.Title);
                 Assert.Contains(found.Marks, m => m.Mark.Name == wps[0].Mark.Name);
-                // The results list the day they were deleted.
+                // The results list their names, the day they were deleted and their database.
                 var results = trash.Children.OfType<ListPresenter>().Single();
-                Assert.Equal(new[] { "DateDeleted", "Source" }, results.Columns.Select(c => c.ID).Where(id => id == "DateDeleted" || id == "Source"));
+                Assert.Equal(new[] { "NameStatus", "DateDeleted", "Source" }, results.Columns.Select(c => c.ID));
             });
         }
 

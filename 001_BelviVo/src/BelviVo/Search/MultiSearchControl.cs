@@ -163,7 +163,7 @@ namespace BelviVo.Search
             if (_cellFormatHandler != null)
                 _resultList.CellFormatting += _cellFormatHandler;
 
-            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.IconName))
+            if (p.ResultColumns.Contains(SearchParameter.eResultColumns.IconNameStatus))
                 _resultList.Columns.Add(PresenterExtensions.ImageTextIconNameStatusColumn);
 
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Info))
