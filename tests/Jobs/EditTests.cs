@@ -434,6 +434,8 @@ namespace Tests.Jobs
                 // The results list their names, the day they were deleted and their database.
                 var results = trash.Children.OfType<ListPresenter>().Single();
                 Assert.Equal(new[] { "NameStatus", "DateDeleted", "Source" }, results.Columns.Select(c => c.ID));
+                var row = ((TreeGridItemCollection)results.DataStore).OfType<ListPresenterItem>().Single(i => i.Mark.Name == wps[0].Mark.Name);
+                Assert.Contains(DateTime.Now.ToShortDateString(), ((PresenterExtensions.PresenterGridColumn)results.Columns[1]).GetText(row));
             });
         }
 

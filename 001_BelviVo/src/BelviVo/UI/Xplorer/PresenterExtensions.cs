@@ -402,7 +402,7 @@ namespace BelviVo.UI.Xplorer
         public static PresenterGridColumn DatetimeLocalColumn => TextColumn("Datetime", AppResources.ParameterDate, "Datetime", TextAlignment.Left, Date);
         public static PresenterGridColumn ShortDatetimeColumn => TextColumn("Datetime", AppResources.ParameterDate, "Datetime", TextAlignment.Left, v => v is DateTime d && d.Year > 2000 ? Units.ToStringDateShort(d.Kind == DateTimeKind.Utc ? d.ToLocalTime() : d) : string.Empty);
         public static PresenterGridColumn TimeofdayColumn => TextColumn("Timeofday", AppResources.ParameterTime, "Datetime", TextAlignment.Right, v => v is DateTime d && d.Year > 2000 ? (d.Kind == DateTimeKind.Utc ? d.ToLocalTime() : d).ToLongTimeString() : string.Empty);
-        public static PresenterGridColumn DateDeletedColumn => TextColumn("DateDeleted", AppResources.TextTrashbin, "DateDeleted", TextAlignment.Left, Date);
+        public static PresenterGridColumn DateDeletedColumn => TextColumn("DateDeleted", AppResources.TextTrashbin, "Modified", TextAlignment.Left, Date);
         public static PresenterGridColumn RecordCreatedColumn => TextColumn("RecordCreated", AppResources.TextCreate, "RecordCreated", TextAlignment.Left, Date);
         public static PresenterGridColumn FpColumn => TextColumn("Fp", AppResources.TextOrientation, "Fp", TextAlignment.Center, v => v is bool b && b ? "\u2022" : string.Empty);
         public static PresenterGridColumn GarminShpColumn => TextColumn("GarminShp", AppResources.TextSymbol, "GarminShp", TextAlignment.Left, null);
