@@ -167,10 +167,13 @@ namespace Tests.Jobs
             }
         }
 
-        [Fact]
-        public async Task SearchInMyDataFindsTheMarksStoredInTheProgramsDatabases()
+        // Also a name with an apostrophe, typed as it is.
+        [Theory]
+        [InlineData("Hut ")]
+        [InlineData("Hut O'Brien ")]
+        public async Task SearchInMyDataFindsTheMarksStoredInTheProgramsDatabases(string prefix)
         {
-            var name = "Hut " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var name = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
             var result = await program.OnUi(async () =>
             {
                 // A database of the user's, made as the explorer's new-database dialog makes it.
@@ -178,7 +181,7 @@ namespace Tests.Jobs
                 var wpex = DbHelper.NewMarkEx(new Waypoint { Name = name, IdCat = vm.GetOrCreateCategorieId("Huts", EnumsConsts.eDatatypes.Waypoint), Lat = 47.25, Lon = 11.4 }, vm);
                 await wpex.Save(true);
 
-                return await PanelSearch(SearchParameter.eWhat.MyDataSmart, name.Substring(0, 7).ToLower());
+                return await PanelSearch(SearchParameter.eWhat.MyDataSmart, name.Substring(0, prefix.Length + 3).ToLower());
             });
 
             var found = Assert.Single(result.Marks, m => m.Mark.Name.StartsWith("Hut "));

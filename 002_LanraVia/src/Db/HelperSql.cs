@@ -107,10 +107,11 @@ namespace LanraVia.Db
                     string veri = pat + likeCom + rep;
                     // Only pieces that were actually enclosed by ' % and % ' become parameters.
                     // Surrounding SQL fragments from the split are skipped. The order of the
-                    // values follows the order of the placeholders.
+                    // values follows the order of the placeholders. A quote doubled in the
+                    // literal is one quote in the bound value.
                     if (query.Contains(veri))
                     {
-                        lsArg.Add("%" + likeCom + "%");
+                        lsArg.Add("%" + likeCom.Replace("''", "'") + "%");
                     }
                 }
                 args = lsArg.ToArray();
