@@ -10,6 +10,7 @@ using BelviVo.Settings;
 using BelviVo.UI;
 using BelviVo.UI.Controls;
 using BelviVo.UI.Maps;
+using BelviVo.UI.Xplorer;
 using Eto.Forms;
 using LanraVia.Cyterix;
 using LanraVia.Db;
@@ -142,8 +143,9 @@ namespace Tests.Jobs
         }
 
         // The search panel's search (View › Search): what to find picked, the text typed and its
-        // search button clicked; the results once it has finished, searched with the map window.
-        static async Task<SearchResults> PanelSearch(SearchParameter.eWhat what, string text)
+        // search button clicked (with the filters and radius in km picked); the results once it
+        // has finished, searched with the map window.
+        static async Task<SearchResults> PanelSearch(SearchParameter.eWhat what, string text, SearchParameter.eFilter filter = SearchParameter.eFilter.Name | SearchParameter.eFilter.Info, double km = 1)
         {
             SearchResults results = null;
             void Finished(object sender, SearchResults found) => results = found;
@@ -153,6 +155,8 @@ namespace Tests.Jobs
             try
             {
                 panel.Children.OfType<OptionPicker<SearchParameter.eWhat>>().Single().SelectedItem = what;
+                panel.Children.OfType<FlagsPicker<SearchParameter.eFilter>>().Single().Value = filter;
+                panel.Children.OfType<LabelNumericStepper>().Single().Value = km;
                 panel.Children.OfType<TextBox>().Single().Text = text;
                 panel.Children.OfType<HDButton>().Single().PerformClick();
                 var until = DateTime.UtcNow.AddSeconds(20);
@@ -187,6 +191,27 @@ namespace Tests.Jobs
             var found = Assert.Single(result.Marks, m => m.Mark.Name.StartsWith("Hut "));
             Assert.Equal(name, found.Mark.Name);
             Assert.Equal(47.25, ((IMarkPoint)found.Mark).Coordinate.Latitude, 6);
+        }
+
+        // Waypoints found around the map cursor, sorted by a click on the distance column's
+        // header, come nearest first (0.009° of latitude is 1 km).
+        [Fact]
+        public async Task ResultsSortedByDistanceComeNearestFirst()
+        {
+            var name = "Spring " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var order = await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Search " + name + Filetypes.Qvf), false, EnumsConsts.eDatatypes.None, false);
+                foreach (var km in new[] { "13.5", "0.9", "2.7" })
+                    await DbHelper.NewMarkEx(new Waypoint { Name = name + " " + km, IdCat = vm.GetOrCreateCategorieId("Springs", EnumsConsts.eDatatypes.Waypoint), Lat = -45 + double.Parse(km) * 0.009, Lon = 170 }, vm).Save(true);
+                MapWindowControl.CursorLocation = new Coordinate(-45, 170);
+                await PanelSearch(SearchParameter.eWhat.Waypoints, name, SearchParameter.eFilter.Cursor, 30);
+
+                var list = MultiSearchControl.InstanceCreate.Children.OfType<ListPresenter>().Single();
+                typeof(Grid).GetMethod("OnColumnHeaderClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new GridColumnEventArgs(list.Columns.Single(c => c.ID == "Distance")) });
+                return ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1)).ToList();
+            });
+            Assert.Equal(new[] { "0.9", "2.7", "13.5" }, order);
         }
 
         // A coordinate searched for takes the map window there, its centre and its cursor (no

@@ -173,9 +173,9 @@ namespace BelviVo.Search
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("Location", AppResources.TextLocation, "Location", TextAlignment.Left, false, 0, false));
 
             // The distance column binds two properties, Distance and DirectionAngle, under one
-            // header.
+            // header, and sorts by the metres.
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.Distance))
-                _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("Distance", AppResources.NaviDistance, "Distance,DirectionAngle", TextAlignment.Left, false, 0, false));
+                _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("Distance", AppResources.NaviDistance, "Distance,DirectionAngle", TextAlignment.Left, false, 0, false, nameof(SearchTreeGridItem.DistanceMeter)));
 
             if (p.ResultColumns.Contains(SearchParameter.eResultColumns.MapScale))
                 _resultList.Columns.Add(PresenterExtensions.CreateTextColumn("MapScale1", AppResources.MapScale1, "MapScale1,MapScale2", TextAlignment.Right, false, 0, false));

@@ -224,9 +224,13 @@ namespace BelviVo.UI.Xplorer
 
         #region Columns
 
-        public static PresenterGridColumn CreateTextColumn(string id, string header = null, string properties = null, TextAlignment alignment = TextAlignment.Left, bool editable = false, int width = 0, bool expand = false)
+        /// <summary>
+        /// Text column; sortproperty names the row's property it sorts by, where the text would
+        /// sort wrong (a distance's metres for its "0.60km").
+        /// </summary>
+        public static PresenterGridColumn CreateTextColumn(string id, string header = null, string properties = null, TextAlignment alignment = TextAlignment.Left, bool editable = false, int width = 0, bool expand = false, string sortproperty = null)
         {
-            return TextColumn(id, header ?? id, properties ?? id, alignment, null, editable, width, expand);
+            return TextColumn(id, header ?? id, properties ?? id, alignment, null, editable, width, expand, sortproperty == null ? null : TrackBased + sortproperty);
         }
 
         public static PresenterGridColumn CreateColumn(string id, string header, string property) => CreateTextColumn(id, header, property);
