@@ -173,7 +173,7 @@ namespace Tests.Jobs
 
         // The Track tab's Calc speed/course gives each point the speed from the one before it:
         // 582.9 m in 5 min is 7.0 km/h, 704.1 m in 7 min 6.0, 716.6 m in 8 min 5.4, 624.3 m in 10
-        // min 3.7.
+        // min 3.7. The details' save stores them in the track's database.
         [Fact]
         public async Task CalcSpeedCourseGivesAnImportedTrackItsSpeeds()
         {
@@ -185,6 +185,10 @@ namespace Tests.Jobs
                 for (var i = 0; i < 100 && points.All(p => p.Speed == 0); i++)
                     await Task.Delay(50);
                 Assert.Equal(new[] { 0, 7.0, 6.0, 5.4, 3.7 }, points.Select(p => Math.Round(p.Speed, 1)));
+                var stored = () => track.Viewmodel.GetTrackPoints(track.Mark).Select(p => Math.Round(p.Speed, 1));
+                for (var i = 0; i < 100 && stored().All(s => s == 0); i++)
+                    await Task.Delay(50);
+                Assert.Equal(new[] { 0, 7.0, 6.0, 5.4, 3.7 }, stored());
             });
         }
 

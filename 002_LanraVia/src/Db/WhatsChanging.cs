@@ -26,7 +26,7 @@ namespace LanraVia.Db
         DefaultStyle = 1L << 13,
         Deleted = 1L << 14,
         DrawOrder = 1L << 15,
-        Features = 1L << 16,
+        Features = All,
         Flags = 1L << 17,
         Geometry = 1L << 18,
         GeometryEdit = 1L << 19,
