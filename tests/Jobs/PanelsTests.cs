@@ -182,7 +182,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task DetailsEditorsShowAStoredTrackAndSaveItsChangedStyleAndLink()
+        public async Task DetailsEditorsShowAStoredTrackAndSaveItsChangedPointStyleAndLink()
         {
             await program.OnUi(async () =>
             {
@@ -202,6 +202,14 @@ namespace Tests.Jobs
                 tabs.SelectedPage = tabs.Pages.OfType<TrackpointsControl>().Single();
                 var points = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
                 Assert.Equal(new[] { 1000.0, 1010, 1020, 1030, 1040 }, points.Root().Cast<ListPresenterItem>().Select(p => ((Trackpoint)p.Mark).Alt));
+                // A point picked there, its elevation changed in its properties: its details store it.
+                var third = points.Root().Cast<ListPresenterItem>().ElementAt(2);
+                points.SelectedItem = third;
+                QvxApp.CommandManager.InfoCommand.Execute();
+                var point = QvxApp.XplorerManager.InfoDialogs.GetInfo(third.MarkEx);
+                point.Children.OfType<TextBox>().Single(t => t.Text == Units.ToStringAlt(1020)).Text = "1234";
+                Assert.Equal(1234, await Until(() => vm.GetTrackPoints(track.Mark)[2].Alt, a => a == 1234));
+                ((Form)point.Parent).Close();
 
                 // The elevation profile: the diagram, drawn when its panel has a size, shows the
                 // track in its colour.

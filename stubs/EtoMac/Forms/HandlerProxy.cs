@@ -137,6 +137,9 @@ namespace Eto.Mac.Forms
 
 		internal void SetValue(string name, object value)
 		{
+			// a Mac text control's text is never null: Eto sets value ?? string.Empty
+			if (value == null && name == "Text")
+				value = string.Empty;
 			var had = values.TryGetValue(name, out var old);
 			values[name] = value;
 			if (!had && Equals(value, DefaultOf(name, value?.GetType() ?? typeof(object))) || had && Equals(old, value))
