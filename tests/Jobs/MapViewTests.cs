@@ -728,16 +728,23 @@ namespace Tests.Jobs
             return new MapEx(map, vm);
         }
 
-        // Maps › other map by smaller scale (Automap): its step needs the ChooseMaps licence, which
-        // the program lacks (unlicensed, the command opens the map's layers instead). What the
-        // step runs once allowed: of the maps in the user's databases that hold the view's centre,
-        // the one of the next smaller scale becomes the base map.
-        [Fact]
-        public async Task AutomapStepsToTheMapOfTheNextSmallerScaleAtTheViewsCentre()
+        // Maps › other map by smaller scale, by smallest scale (Automap): its step needs the
+        // ChooseMaps licence, which the program lacks (unlicensed, the command opens the map's
+        // layers instead). What the step runs once allowed: of the maps in the map's database
+        // (the user's choice of where) that hold the view's centre, the one of the next smaller
+        // (or the smallest) scale becomes the base map; a map of the Alps, not at the centre in
+        // Chile, is left out whatever its scale.
+        [Theory]
+        [InlineData(global::BelviVo.UI.Map.Automap.WhatMap.SmallerScale, 250000)]
+        [InlineData(global::BelviVo.UI.Map.Automap.WhatMap.SmallestScale, 5000000)]
+        public async Task AutomapStepsToTheMapOfTheNextSmallerScaleAtTheViewsCentre(global::BelviVo.UI.Map.Automap.WhatMap what, int alpsScale)
         {
             var vm = Atlas();
             var detailed = Stored(vm, TileMap("Detailed", Red, Blue, Green, Yellow), 50000);
             Stored(vm, TileMap("Overview", Purple, Purple, Purple, Purple), 1000000);
+            Stored(vm, TileMap("Alps", 6, 6, new[] { 10.0, 45, 12, 47 }, Grey, Grey, Grey, Grey), alpsScale);
+            var where = QvxApp.Settings.Search.AutoMapWhere;
+            QvxApp.Settings.Search.AutoMapWhere = global::LanraVia.Search.SearchParameter.eWhere.DbCurrent;
 
             await program.OnUi(() =>
             {
@@ -748,14 +755,23 @@ namespace Tests.Jobs
             });
             (await UntilShown(f => new[] { Red, Blue, Green, Yellow }.Contains(Centre(f)), "the detailed map")).Dispose();
 
-            await program.OnUi(async () =>
+            try
             {
-                var step = typeof(global::BelviVo.UI.Map.Automap).GetMethod("ShowNeighbourScaleMap", BindingFlags.NonPublic | BindingFlags.Static);
-                var shown = MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP).First();
-                await (Task)step.Invoke(null, new object[] { shown, QvxApp.MapsManager.GetCurrentMapControlQvx().Center, global::BelviVo.UI.Map.Automap.WhatMap.SmallerScale });
-            });
-            (await UntilShown(f => Centre(f) == Purple, "the overview map")).Dispose();
+                await program.OnUi(async () =>
+                {
+                    var step = typeof(global::BelviVo.UI.Map.Automap).GetMethod("ShowNeighbourScaleMap", BindingFlags.NonPublic | BindingFlags.Static);
+                    var shown = MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP).First();
+                    QvxApp.MapsManager.GetCurrentMapControlQvx().Center = new Coordinate(-33.5, -70.5);
+                    await (Task)step.Invoke(null, new object[] { shown, QvxApp.MapsManager.GetCurrentMapControlQvx().Center, what });
+                });
+            }
+            finally
+            {
+                QvxApp.Settings.Search.AutoMapWhere = where;
+            }
+            await Until(() => MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP).First().Mark.Name != "Detailed");
             Assert.Equal("Overview", Assert.Single(MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP)).Mark.Name);
+            (await UntilShown(f => Centre(f) == Purple, "the overview map")).Dispose();
         }
 
         // Maps › recent maps (the menu item needs a licensed edition; what it runs): the maps

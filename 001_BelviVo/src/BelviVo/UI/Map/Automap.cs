@@ -95,7 +95,7 @@ namespace BelviVo.UI.Map
                         containspoint,
                         eSearchInWhichDbs.Maps,
                         eSearchDbFieldsFlags.SqlWhere,
-                        null /*locationArea*/, 0 /*maxresults*/);
+                        new LocationArea(containspoint), 0 /*radius*/);
 
                     SearchResults result = await mps.AsyncSearchAllJobs(QvxApp.MainWindow.ReportStatus);
                     if (result.HasResult)
