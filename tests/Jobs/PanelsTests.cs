@@ -11,6 +11,7 @@ using BelviVo.UI;
 using BelviVo.UI.Xplorer;
 using Eto.Forms;
 using LanraVia.Db;
+using LanraVia.Db.Style;
 using LanraVia.DragDrop;
 using LanraVia.Geo;
 using LanraVia.Gps;
@@ -320,6 +321,7 @@ namespace Tests.Jobs
         public async Task SettingsDialogBuildsItsPagesAndSavesAChangedSetting()
         {
             var pages = new List<string>();
+            var byName = new Dictionary<string, ITreeGridItem>();
             await program.OnUi(() =>
             {
                 // The main toolbar's settings button; its command runs the dialog as the
@@ -335,8 +337,10 @@ namespace Tests.Jobs
                         for (int i = 0; i < items.Count; i++)
                         {
                             tree.SelectedItem = items[i];
+                            var name = (string)items[i].GetType().GetProperty("Name").GetValue(items[i]);
+                            byName[name] = items[i];
                             if (scroll.Content is Container page && page.Children.Any())
-                                pages.Add((string)items[i].GetType().GetProperty("Name").GetValue(items[i]));
+                                pages.Add(name);
                             Open(((TreeGridItem)items[i]).Children);
                         }
                     }
@@ -346,6 +350,11 @@ namespace Tests.Jobs
                     tree.SelectedItem = ((ITreeGridStore<ITreeGridItem>)tree.DataStore)[0];
                     var days = scroll.Children.OfType<Label>().Single(l => l.Text == AppResources.SettingsXplorerBackupDays + ":");
                     ((Container)days.Parent).Children.OfType<NumericStepper>().Single().Value = 12;
+
+                    // The line width of new tracks, on the page of the marks' default styles.
+                    tree.SelectedItem = byName[AppResources.MarksDefault];
+                    scroll.Children.OfType<EnumDropDown<DefaultStyles.StyleTypes>>().Single().SelectedValue = DefaultStyles.StyleTypes.Track;
+                    scroll.Children.OfType<LabelNumericStepper>().First().Value = 300;
                 });
                 button.Command.Execute(null);
             });
@@ -356,6 +365,16 @@ namespace Tests.Jobs
             // Closing the dialog saved the settings.
             var saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(QvxApp.QvxIni));
             Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
+            Assert.Equal(300, (int)saved["Maps"]["UserStyles"]["Track"]["Size1"]);
+            // Loaded anew, as at the next start, the saved settings give new tracks that width.
+            DefaultStyles.ResetUserStyles();
+            await program.OnUi(() =>
+            {
+                var load = typeof(global::BelviVo.Settings.Settings).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+                ((global::BelviVo.Settings.Settings)load.Invoke(null, new object[] { File.ReadAllText(QvxApp.QvxIni) })).InitAfterLoad();
+                Assert.Equal(300, DefaultStyles.GetDefaultStyle(DefaultStyles.StyleTypes.Track).Size1);
+                QvxApp.Settings.InitAfterLoad();
+            });
         }
 
         [Fact]

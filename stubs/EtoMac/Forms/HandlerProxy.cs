@@ -184,6 +184,9 @@ namespace Eto.Mac.Forms
 				return typeof(Task).GetMethod("FromResult").MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, new[] { DefaultOf(null, type.GetGenericArguments()[0]) });
 			if (type.IsArray)
 				return Array.CreateInstance(type.GetElementType(), 0);
+			// a Mac list control has no data store until one is set (EnumDropDown then makes its own)
+			if (name == "DataStore")
+				return null;
 			if (type.IsInterface && type.IsGenericType && typeof(IEnumerable).IsAssignableFrom(type) && type.GetGenericArguments().Length == 1)
 				return Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()));
 			if (type.IsValueType)

@@ -13,6 +13,7 @@ using BelviVo.UI;
 using SylaNor.Maps.Dashboard;
 using SylaNor.Maps.Export;
 
+using LanraVia.Db.Style;
 using LanraVia.Dems;
 using LanraVia;
 
@@ -76,6 +77,8 @@ namespace BelviVo.Settings
                 Maps.NaviDashbord?.Panels.Add(new GpsTripPanel() { Hidden = true });
 
             DemTools.LocalDems = Maps.LocalDems;
+            // The defaults the user sets are kept in the map settings, and stored with them.
+            DefaultStyles.UserStyles = Maps.UserStyles ??= new();
         }
 
 

@@ -35,7 +35,11 @@ namespace LanraVia.Db.Style
             CalpointStyle,
         }
 
-        private static readonly Dictionary<StyleTypes, IMarkStyle> _userStyles = new Dictionary<StyleTypes, IMarkStyle>();
+        /// <summary>
+        /// The styles the user set as defaults, by kind; the settings hand on theirs when they are
+        /// loaded, so that these are stored with them.
+        /// </summary>
+        public static Dictionary<StyleTypes, IMarkStyle> UserStyles { get; set; } = new Dictionary<StyleTypes, IMarkStyle>();
 
         private static MarkStyle Style(int color1, int color2, int size1, string symbol = "")
         {
@@ -107,7 +111,7 @@ namespace LanraVia.Db.Style
         public static IMarkStyle GetDefaultStyle(StyleTypes styletype)
         {
             IMarkStyle user;
-            if (_userStyles.TryGetValue(styletype, out user))
+            if (UserStyles.TryGetValue(styletype, out user))
                 return new MarkStyle(user);
             return BuiltIn(styletype);
         }
@@ -139,7 +143,7 @@ namespace LanraVia.Db.Style
         public static void SetDefaultStyle(DrawingEntityType entitytype, IMarkStyle style)
         {
             if (style != null)
-                _userStyles[StyleType(entitytype)] = new MarkStyle(style);
+                UserStyles[StyleType(entitytype)] = new MarkStyle(style);
         }
 
         /// <summary>
@@ -148,12 +152,12 @@ namespace LanraVia.Db.Style
         public static void ChangeDefaultStyle(StyleTypes styletype, IMark mark)
         {
             if (mark is IMarkStyle style)
-                _userStyles[styletype] = new MarkStyle(style);
+                UserStyles[styletype] = new MarkStyle(style);
         }
 
         public static void ResetUserStyles()
         {
-            _userStyles.Clear();
+            UserStyles.Clear();
         }
 
         private static StyleTypes StyleType(IMark mark)
