@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -121,7 +122,7 @@ namespace Tests.Jobs
         }
 
         [Fact]
-        public async Task GpsOnWithTheLocationSimulatorLogsMyLocationAndKeepsItWhenSwitchedOff()
+        public async Task GpsOnWithTheLocationSimulatorLogsMyLocationShowsTheLogAndKeepsItWhenSwitchedOff()
         {
             await program.OnUi(async () =>
             {
@@ -140,6 +141,13 @@ namespace Tests.Jobs
                     Assert.Equal(49.5, point.Lat, 6);
                     Assert.Equal(8.25, point.Lon, 6);
 
+                    // Show in map, switched on in the settings' GPS page, shows the log in the map.
+                    QvxApp.Settings.SettingsControlTab = 600;
+                    Eto.Mac.Forms.UserAnswers.NextDialog(d => Controls(d).OfType<CheckBox>().Single(c => c.Text == AppResources.TextShowInMap).Checked = true);
+                    QvxApp.MainWindow.Children.OfType<StatusButton>().Single(b => b.ToolTip.EndsWith(AppResources.MainSettingsPageTitle + AppResources.More)).Command.Execute(null);
+                    var map = (global::LanraVia.Maps.IMapControlQvm3)typeof(global::BelviVo.UI.Maps.MapControlWithToolbar).GetField("_mapControlQvm3", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(QvxApp.MapsManager.Active);
+                    await Until(() => map.ContainsMark(log), "the track log in the map");
+
                     await GpsOff();
                     Assert.False(Location.HasLocation);
                     Assert.Equal(49.5, QvxApp.Settings.Gps.LastLocLat, 6);
@@ -147,7 +155,7 @@ namespace Tests.Jobs
                 }
                 finally
                 {
-                    QvxApp.Settings.Gps.TracklogSaveInDb = false;
+                    QvxApp.Settings.Gps.TracklogSaveInDb = QvxApp.Settings.Gps.TracklogShowInMap = false;
                     if (Location.IsActive)
                         await GpsOff();
                 }

@@ -353,12 +353,12 @@ namespace BelviVo.Gps
     }
 
     /// <summary>
-    /// Acts only for the "GPS active" setting while a track log and a map are present; the track is
-    /// then shown in or removed from the active map as the setting requires.
+    /// Acts only for the track log's show-in-map setting while a track log and a map are present;
+    /// the track is then shown in or removed from the active map as the setting requires.
     /// </summary>
     internal async void SetLastState(string setting)
     {
-      if (!(setting == AppResources.TextGpsActive) || this.TrackLog == null || QvxApp.MapsManager.ActiveInstance == null)
+      if (!(setting == GpsSettings.TRACKLOG_SHOW_IN_MAP_PARAM) || this.TrackLog == null || QvxApp.MapsManager.ActiveInstance == null)
         return;
       if (QvxApp.Settings.Gps.TracklogShowInMap)
         await QvxApp.MapsManager.ActiveInstance._mapControlQvm3.AddMark((IMarkEx) this.TrackLog);
