@@ -355,6 +355,11 @@ namespace Tests.Jobs
                     tree.SelectedItem = byName[AppResources.MarksDefault];
                     scroll.Children.OfType<EnumDropDown<DefaultStyles.StyleTypes>>().Single().SelectedValue = DefaultStyles.StyleTypes.Track;
                     scroll.Children.OfType<LabelNumericStepper>().First().Value = 300;
+
+                    // The photo list's thumbnail size and the time zone of photos without one.
+                    tree.SelectedItem = byName[AppResources.TextDbPhotos];
+                    scroll.Children.OfType<OptionPicker<int>>().Single(p => p.Values.Contains(96)).SelectedItem = 96;
+                    scroll.Children.OfType<NumericStepper>().Single(s => s.MinValue == -12).Value = 2;
                 });
                 button.Command.Execute(null);
             });
@@ -366,6 +371,10 @@ namespace Tests.Jobs
             var saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(QvxApp.QvxIni));
             Assert.Equal(12, (int)saved["XPlorer"]["BackupWarningDays"]);
             Assert.Equal(300, (int)saved["Maps"]["UserStyles"]["Track"]["Size1"]);
+            // Under the names the photo list and the photo import read; the export size is left.
+            var photos = QvxApp.Settings.PhotoSettings;
+            Assert.Equal((96, 2f, 0), (photos.ListThumbnailSize, photos.DefaultTimeZoneHours, photos.ExportSize));
+            photos.DefaultTimeZoneHours = 0;
             // Loaded anew, as at the next start, the saved settings give new tracks that width.
             DefaultStyles.ResetUserStyles();
             await program.OnUi(() =>

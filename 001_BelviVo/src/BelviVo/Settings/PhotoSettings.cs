@@ -35,14 +35,14 @@ namespace BelviVo.Settings
 				new List<int>() { 0, 512, 1024, 1600 },
 				new List<string>() { AppResources.NoPreview, "512px", "1024px", "1600px" }
 				, 0, leftWidth, 90, null, true, null);
-			// The stepper is bound to ExportSize and runs from -12 to 12 in steps of 1.
-			var sp3 = new NumericStepperSettingControl(AppResources.FullscreenImage, this, nameof(ExportSize), -12, 12, 1, 1, 0, leftWidth, 0);
+			// The time zone of photos whose time has none, in hours from -12 to 12.
+			var sp3 = new NumericStepperSettingControl(AppResources.FullscreenImage, this, nameof(DefaultTimeZoneHours), -12, 12, 1, 1, 0, leftWidth, 0);
 			return StandardLayouts.Table(cb1, pp1, sp3);
 		}
 
 		public Control FAb(int leftWidth = 0)
 		{
-			var pl = new PickerSettingControl<int>(AppResources.PhotoSettings2, this, nameof(ThumbnailSize2), 
+			var pl = new PickerSettingControl<int>(AppResources.PhotoSettings2, this, nameof(ListThumbnailSize), 
 				new List<int>() { 32,48, 64, 96, 128, 192, 256 }, null, 0, 0, 0, null, true, null);
 			// After a thumbnail size is picked, the active explorer list reruns its selection
 			// handling so the new size takes effect.
