@@ -108,6 +108,41 @@ namespace Tests.Jobs
             Assert.Equal("Hut", Assert.Single(imported.GetWaypoints()).Name);
         }
     
+        // Import accounts opens the account dialog with its import pages. The earlier program's
+        // account cannot be read here (HelperQv7.IsAvailable says why), and licences are imported
+        // only into an account that the licence server verified, which its stand-in never does.
+        [Fact]
+        public async Task ImportAccountsOffersTheImportPagesAndImportsNothingUnverified()
+        {
+            string[] pages = null, legacy = null;
+            bool manualImport = true, legacyImport = true;
+            await program.OnUi(async () =>
+            {
+                UserAnswers.NextDialog(d =>
+                {
+                    var tabs = d.Children.OfType<LazyTabControl>().Single();
+                    pages = tabs.Pages.Select(p => p.Text).ToArray();
+                    tabs.SelectedIndex = 2;
+                    manualImport = ((Container)tabs.Pages[2].Content).Children.OfType<Button>().Single(b => b.Text == AppResources.AccountImportLic).Enabled;
+                    tabs.SelectedIndex = 3;
+                    var page = (Container)tabs.Pages[3].Content;
+                    page.Children.OfType<Button>().Single(b => b.Text == AppResources.AccountReadLic7).PerformClick();
+                    legacy = page.Children.OfType<Label>().Select(l => l.Text).ToArray();
+                    legacyImport = page.Children.OfType<Button>().Single(b => b.Text == AppResources.AccountImportLic).Enabled;
+                    d.AbortButton.PerformClick();
+                });
+                await ImportDialogs.ImportAccountsView();
+            });
+
+            Assert.Equal(new[] { AppResources.AccountManualImport, kG.lyn.QeBC(135004) }, pages.Skip(2).Take(2));
+            Assert.False(global::BelviVo.HelperQv7.IsAvailable(out var why));
+            Assert.Contains(why, legacy);
+            Assert.False(manualImport);
+            Assert.False(legacyImport);
+            Assert.Empty(QvxApp.AccountManager.GXT().Modules);
+            Assert.Same(QvxApp.OemConfig.None, QvxApp.ActualVersion);
+        }
+
         // Import data, behind the licence check (ImportManager.ImportFile's alwaysallow): the file's
         // marks go into a new database named after the file, as ImportDialogs.ImportFiles does with
         // the databases folder as its destination.
