@@ -382,6 +382,42 @@ namespace Tests.Jobs
             Assert.Equal("Summit", db.GetCategorie(photo.IdCat).Name);
         }
 
+        // Export photos (the photo export dialog): a photo is written with the longer side picked,
+        // and the photo list's thumbnail size stays as it was.
+        [Fact]
+        public async Task ExportPhotosWritesAPhotoResizedToTheSizePicked()
+        {
+            var jpg = Path.Combine(dir, "wide.jpg");
+            using (var bitmap = new SKBitmap(3000, 2000))
+            using (var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90))
+                File.WriteAllBytes(jpg, data.ToArray());
+            var output = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
+            var photos = QvxApp.Settings.PhotoSettings;
+            var thumbs = photos.ListThumbnailSize;
+            await program.OnUi(async () =>
+            {
+                var import = new ImportManager(null);
+                Assert.True(await import.ImportFile(jpg, EnumsConsts.eDatatypes.Photo, null, null, true), import.Error);
+                import.CreateNewMarkEx(Path.Combine(QvxApp.DbRoot, "Wide"), DatabasesFolder, "Wide");
+                var db = QvxApp.DatabaseFactory.AllDbs.Single(d => d.Path == Path.Combine(QvxApp.DbRoot, "Wide" + FileFormats.ERR_FILE_FORMAT));
+                UserAnswers.NextFolder(output);
+                UserAnswers.NextDialog(d =>
+                {
+                    var buttons = d.Children.OfType<Imaging.ActionButton>().ToList();
+                    buttons[0].PerformClick();
+                    Find<OptionPicker<int>>(d).SelectedItem = 512;
+                    buttons.Single(b => b.Text == AppResources.Export).PerformClick();
+                    WaitIn(d, () => d.Children.OfType<Label>().Any(l => l.Text == AppResources.TextDone));
+                });
+                await QvxPhotos.ExportPhotos.ShowDialog(new Selection(db.GetMarks<Photo>().Select(p => DbHelper.NewMarkEx(p, db))), null);
+            });
+            var picked = (photos.ListThumbnailSize, photos.ExportSize);
+            (photos.ListThumbnailSize, photos.ExportSize) = (thumbs, 0);
+            using (var written = SKBitmap.Decode(Assert.Single(Directory.GetFiles(output))))
+                Assert.Equal((512, 341), (written.Width, written.Height));
+            Assert.Equal((thumbs, 512), picked);
+        }
+
         // Assign coordinates (the photo viewer's menu), given a photo with a place, puts the others
         // on the track shown in the map at their times less the time difference the user sets.
         [Fact]

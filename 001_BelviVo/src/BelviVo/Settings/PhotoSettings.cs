@@ -60,7 +60,7 @@ namespace BelviVo.Settings
 			var pp = new NumericSettingControl<string>(AppResources.FullscreenFolderDocuments, this, nameof(ExportFolder));
 			// Value -1 pairs with the "1920✕1080" label and 0 with the original-photo label, so
 			// neither is a real pixel size.
-			var pp2 = new PickerSettingControl<int>(AppResources.PhotoSettings3, this, nameof(ListThumbnailSize), 
+			var pp2 = new PickerSettingControl<int>(AppResources.PhotoSettings3, this, nameof(ExportSize), 
 				new List<int>() { 0, 512, 1024, 1280, 1600, 1920, -1 },
 				new List<string>() { AppResources.OriginalPhoto, "512", "1024", "1280", "1600", "1920", @"1920✕1080" },
 				0, 0, 0, null, true, null); 
