@@ -577,9 +577,7 @@ namespace Tests.Jobs
         // An MBTiles map of the whole world at levels 0 to 3 (or maxzoom), its quarters in the colours given:
         // north-west, north-east, south-west, south-east; or of a region, its bounds (west, south,
         // east, north) in the metadata and its tiles of levels minzoom to maxzoom only there.
-        MapItem TileMap(string name, params SKColor[] quarters) => TileMap(name, 3, quarters);
-
-        MapItem TileMap(string name, int maxzoom, params SKColor[] quarters) => TileMap(name, 0, maxzoom, null, quarters);
+        MapItem TileMap(string name, params SKColor[] quarters) => TileMap(name, 0, 3, null, quarters);
 
         MapItem TileMap(string name, int minzoom, int maxzoom, double[] bounds, params SKColor[] quarters)
         {
@@ -822,7 +820,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task TileMapZoomedInPastItsLastLevelStillShowsItsTiles()
         {
-            var map = new MapEx(TileMap("Levels", 2, Red, Blue, Green, Yellow), null);
+            var map = new MapEx(TileMap("Levels", 0, 2, null, Red, Blue, Green, Yellow), null);
             var world = (WorldGlobeOGL)QvxApp.MapsManager.GetCurrentMapControlQvx();
             bool SouthEast(SKBitmap f) => f.GetPixel(f.Width / 2 + 50, f.Height / 2 + 50) == Yellow;
             await program.OnUi(() =>
