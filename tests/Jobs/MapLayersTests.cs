@@ -118,7 +118,7 @@ namespace Tests.Jobs
             // 15th meridian, drawn over the map above and below it.
             bool Parallel(SKBitmap f)
             {
-                float degree = Math.Min(f.Width, f.Height) / 360f;
+                float degree = (float)(1 / world.ResolutionDegreePerPixel);
                 int x = (int)(f.Width / 2 + 15 * degree), y = (int)(f.Height / 2 - 30 * degree);
                 return f.GetPixel(x, y) != f.GetPixel(x, y - 8) && f.GetPixel(x, y - 8) == f.GetPixel(x, y + 8);
             }

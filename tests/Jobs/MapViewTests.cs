@@ -130,6 +130,8 @@ namespace Tests.Jobs
                 MapWindow.ShowInMap(new Selection(topo), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent);
             });
             (await UntilShown(f => Centre(f) == Grey, "the tile map")).Dispose();
+            // Its level 2, the whole world nearly across the window.
+            await program.OnUi(() => world.Zoom = 2);
 
             IMapRenderer layer = null;
             await program.OnUi(async () =>
@@ -708,6 +710,46 @@ namespace Tests.Jobs
             Assert.InRange(view.Center.Longitude - 47, -view.Width / 20, view.Width / 20);
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, hut));
             (await UntilShown(f => Centre(f) != Magenta, "the view without the waypoint")).Dispose();
+            await program.OnUi(() => world.CurrentMapDetail = before);
+        }
+
+        // Edit › Show in map of two waypoints far apart: the view holds their area with room
+        // around it, so both symbols are drawn whole, none cut at the frame's edge.
+        [Fact]
+        public async Task ShowInMapOfTwoWaypointsFarApartDrawsBothWhole()
+        {
+            var symbol = Path.Combine(dir, "hut.png");
+            File.WriteAllBytes(symbol, Png(24, Magenta));
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var cat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id;
+            var huts = new[] { new Waypoint { Name = "Hut Inn", Lat = 47.5, Lon = 11.2 }, new Waypoint { Name = "Harbour Hut", Lat = -33.9, Lon = 151.2 } }
+                .Select(w =>
+                {
+                    w.IdCat = cat;
+                    w.Symbol = symbol;
+                    w.Size1 = 100;
+                    w.Flagstyle = 1;
+                    vm.SaveMark(w);
+                    return (IMarkEx)new WaypointEx(w, vm);
+                }).ToArray();
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var before = world.CurrentMapDetail;
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, huts));
+
+            // Each half of the frame holds one symbol, a whole square clear of the frame's edges.
+            bool Whole(SKBitmap f, int side)
+            {
+                int minX = int.MaxValue, minY = int.MaxValue, maxX = -1, maxY = -1, count = 0;
+                for (int y = 0; y < f.Height; y++)
+                    for (int x = side * f.Width / 2; x < (side + 1) * f.Width / 2; x++)
+                        if (f.GetPixel(x, y) == Magenta)
+                        {
+                            minX = Math.Min(minX, x); maxX = Math.Max(maxX, x); minY = Math.Min(minY, y); maxY = Math.Max(maxY, y); count++;
+                        }
+                return count > 100 && maxX - minX == maxY - minY && minX > 0 && minY > 0 && maxX < f.Width - 1 && maxY < f.Height - 1;
+            }
+            (await UntilShown(f => Whole(f, 0) && Whole(f, 1), "both waypoints whole")).Dispose();
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, huts));
             await program.OnUi(() => world.CurrentMapDetail = before);
         }
 

@@ -116,7 +116,8 @@ namespace SylaNor.Maps.World.Shape
 					break;
 				case CameraProperty.ShowArea:
 					{
-						var area = (LocationArea)deltas[0];
+						// A tenth more than the area, so that the marks on its edges are drawn whole.
+						var area = ((LocationArea)deltas[0]).Scale(1.1);
 						p.Center = area.Center;
 						p.AltWorld = (float)Math.Max(area.Width, area.Height);
 						break;
