@@ -520,6 +520,64 @@ namespace Tests.Jobs
                 Assert.Equal(new SKColor(200, 30, 40), bmp.GetPixel(bmp.Width / 2, bmp.Height / 2));
         }
 
+        // The export panel over a map view of its own, whose base map is the quarters map: the
+        // format given (one the edition does not offer is made directly, as MapExportControl does),
+        // levels 1 to 2 of the main map extents into the file picked, Start.
+        async Task ExportQuartersLevels1To2(MapExportFormat format, string file)
+        {
+            var map = TileMap("Quarters", Red, Blue, Green, Yellow);
+            map.Layer = 0;
+            await program.OnUi(async () =>
+            {
+                var world = NewMapControl();
+                try
+                {
+                    var view = new WorldMapControl(world);
+                    Assert.True(await view.AddMap(new MapEx(map, null)));
+                    var export = new MapExportControl(view, new MapExportParameter { Format = format, QmzMinLevel = 1, ExportLevel = 2, QmzImageFormat = QmzImageFormat.Png });
+                    await export.Start();
+                    UserAnswers.NextFile(file);
+                    export.Children.OfType<SaveFilePickerControl>().Single().Children.OfType<Eto.Forms.Button>().Single().PerformClick();
+                    export.Children.OfType<OptionPicker<ExportWhat>>().Single().SelectedItem = ExportWhat.MainmapExtents;
+                    var start = export.Children.OfType<Eto.Forms.Button>().First();
+                    await Until(() => start.Enabled);
+                    Assert.True(start.Enabled, export.Children.OfType<TextBoxReadonly>().Single().Text);
+                    start.PerformClick();
+                    await Until(() => start.Enabled);
+                    export.CancelDialog();
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
+        // The quarters map's colour at a place: red north-west, blue north-east, green south-west,
+        // yellow south-east.
+        static SKColor QuarterAt(double lat, double lon) => new[] { Red, Blue, Green, Yellow }[(lat < 0 ? 2 : 0) + (lon > 0 ? 1 : 0)];
+
+        [Fact]
+        public async Task ExportMapAsQmzWritesEachLevelsTilesAtTheirPlaces()
+        {
+            var file = Path.Combine(dir, "export.qmz");
+            await ExportQuartersLevels1To2(MapExportFormat.Raster_Qmz, file);
+
+            // Read back as the program reads a map package: tile x, y of level z, rows from the north.
+            using (var qmz = new QmzManager(File.OpenRead(file), (MapItem)null, "", null))
+            {
+                Assert.Equal((1, 2), (qmz.MapInfo.MinZoomLevel, qmz.MapInfo.MaxZoomLevel));
+                for (int z = 1; z <= 2; z++)
+                    for (int x = 0; x < 1 << z; x++)
+                        for (int y = 0; y < 1 << z; y++)
+                            using (var tile = SKBitmap.Decode(qmz.GetTileBlocking(x, y, z, System.Threading.CancellationToken.None)))
+                            {
+                                var area = new WebTile(z, x, y).ToArea();
+                                Assert.Equal(QuarterAt(area.North + area.South, area.West + area.East), tile.GetPixel(128, 128));
+                            }
+            }
+        }
+
         [Fact]
         public async Task OnlineTileMapAsksItsServerForTheTileAndShowsNoneWithoutNetwork()
         {

@@ -177,7 +177,7 @@ namespace SylaNor.Maps.Source
 		/// </summary>
 		public static bool CheckIsMercatorDisplay(this IMapControl layer)
 		{
-			return layer.ProjectionMap is WebMercator;
+			return layer.ProjectionMap is WebMercator || (layer.ProjectionMap?.Id ?? "").Contains("+proj=merc");
 		}
 
 		public static void SetMouseOver(this IMapControl layer, bool isMouseOver)
