@@ -579,6 +579,29 @@ namespace Tests.Jobs
         }
 
         [Fact]
+        public async Task ExportMapAsCyterixWritesAVectorMapOfTheTilesThatOpensWithTheirBounds()
+        {
+            var file = Path.Combine(dir, "export.cyterix");
+            await ExportQuartersLevels1To2(MapExportFormat.Raster_Cyterix, file);
+
+            // Opened as the map import and the map view open a vector map.
+            using (var vectorMap = new VectorMap(new SQLiteConnectionEx(file, true, false)))
+            {
+                vectorMap.OpenForRead(null, null);
+                Assert.Equal("export", vectorMap.Map.Name);
+                Assert.Equal(2, vectorMap.Map.MaxZoomLevel);
+                var tiles = vectorMap.GetTilesIntersectingArea(85, -85, 180, -180, 2, false).ToList();
+                Assert.Equal(16, tiles.Count);
+                foreach (var tile in tiles)
+                    using (var bmp = SKBitmap.Decode(tile.Bitmap))
+                    {
+                        Assert.Equal(90, tile.Right - tile.Left);
+                        Assert.Equal(QuarterAt(tile.Top + tile.Bottom, tile.Left + tile.Right), bmp.GetPixel(128, 128));
+                    }
+            }
+        }
+
+        [Fact]
         public async Task OnlineTileMapAsksItsServerForTheTileAndShowsNoneWithoutNetwork()
         {
             // The tests' HTTP handler (TestServer) reaches no host but its own.

@@ -114,7 +114,7 @@ namespace SylaNor.Maps.Export
                     cyterix.Name = mri.Name;
                 }
 
-                using (var exmapdb = new SQLiteConnectionEx(actualsavepath, false, true))
+                using (var exmapdb = new SQLiteConnectionEx(actualsavepath, false, false))
                 {
                     var vecMap = new VectorMap(exmapdb);
                     vecMap.CreateNew(cyterix);
