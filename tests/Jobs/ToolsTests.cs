@@ -19,6 +19,7 @@ using LanraVia.Exif;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Cyterix;
+using LanraVia.Xy;
 using SkiaSharp;
 using SylaNor.Maps.Export;
 using SQLite;
@@ -203,6 +204,22 @@ namespace Tests.Jobs
                 var summary = (await ShowImportedWalk("Average")).Item1.SelectedPage.Children.OfType<Label>().First().Text;
                 Assert.Contains(" 2.63km ", summary);
                 Assert.Contains(" " + Units.ToStringSpeed(5.26) + " 40m 34.5m", summary);
+            });
+        }
+
+        // The Diagram tab's sums of the climb and of the descent (its options' Y axis) are in metres
+        // as its altitude: the walk's 40 m up, drawn 340 by 260 px (a panel of 400 by 300 px),
+        // labelled every 10 m, the cursor on its last point at 2.63 km and 40 m.
+        [Fact]
+        public async Task ImportedTrackDiagramOfItsClimbLabelsItsMetres()
+        {
+            await program.OnUi(async () =>
+            {
+                var (_, track) = await ShowImportedWalk("Climb");
+                var diagram = new Diagram(60, 340, 260, 40);
+                var up = Curve.CreateCurves(new Selection(track), XAxisMode.distance, YAxisMode.cumaltsup, true).Single();
+                Assert.Equal(new[] { "-10", "0", "10", "20", "30", "40", "50" }, diagram.GetLabelsY(up).Skip(1).Select(l => l.Label));
+                Assert.StartsWith("2.63km / 40m", diagram.GetCurvePointInfoIndex(up, 4).ToString());
             });
         }
 

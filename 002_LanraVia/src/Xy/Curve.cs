@@ -705,6 +705,8 @@ namespace LanraVia.Xy
             switch (_modeY)
             {
                 case YAxisMode.Altitude:
+                case YAxisMode.AltSumUp:
+                case YAxisMode.AltSumDown:
                     return Units.ToStringAlt(value, no_unit, true);
                 case YAxisMode.Speed:
                     return Units.ToStringSpeed(value, no_unit, false);
