@@ -223,6 +223,31 @@ namespace Tests.Jobs
             });
         }
 
+        // The Diagram tab over time (its options' X axis) gives the times of day in the user's
+        // zone, as the track's summary: the walk from 08:00 UTC starts at 10:00 in Vienna in June.
+        [Fact]
+        public async Task ImportedTrackDiagramOverTimeShowsLocalTimes()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Vienna");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    var (tabs, track) = await ShowImportedWalk("Clock");
+                    Assert.Contains(" 10:00:00", tabs.SelectedPage.Children.OfType<Label>().First().Text);
+                    var time = Curve.CreateCurves(new Selection(track), XAxisMode.time, YAxisMode.altitude, true).Single();
+                    Assert.Equal("10:00", new Diagram(60, 340, 260, 40).GetLabelsX(time)[1].Label);
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         // The Track tab's Calc speed/course gives each point the speed from the one before it:
         // 582.9 m in 5 min is 7.0 km/h, 704.1 m in 7 min 6.0, 716.6 m in 8 min 5.4, 624.3 m in 10
         // min 3.7. The details' save stores them in the track's database.

@@ -679,7 +679,7 @@ namespace LanraVia.Xy
                         // Clock time is shown for spans under a day, and day-month for longer
                         // spans.
                         string format = TimeSpan.FromSeconds(_maxX - _minX) < TimeSpan.FromDays(1) ? "HH:mm" : "dd-MM";
-                        var dt = _t0 + TimeSpan.FromSeconds(value);
+                        var dt = (_t0 + TimeSpan.FromSeconds(value)).ToLocalTime();
                         return dt.ToString(format);
                     case XAxisMode.Duratation:
                         // The duration is added to the default DateTime and formatted as HH:mm, so
