@@ -584,6 +584,49 @@ namespace Tests.Jobs
             });
         }
 
+        // A new route of the stations given, calculated offroad as they are added (unlicensed),
+        // then set to an online router: its calculation is the step behind the licence check.
+        static async Task<(RoutePlanningControl, RouteEx)> PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags engine, params (double Lat, double Lon)[] stations)
+        {
+            var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+            for (int i = 0; i < stations.Length; i++)
+            {
+                await planner.AddPoint(new RouteWaypoint { Lat = stations[i].Lat, Lon = stations[i].Lon }, null, null);
+                await Until(() => planner.MarkEx is RouteEx r && r.RWPs.Count == i + 1 && !r.IsBusyRecalc && r.Navi.Status.ResultOk, "the station added");
+            }
+            var route = (RouteEx)planner.MarkEx;
+            route.Profile = new global::LanraVia.Navi.Profiles.Profile(engine | global::LanraVia.Navi.Profiles.OptionFlags.VehicleCar) { MoreOptions = global::LanraVia.Navi.Profiles.MoreOptionFlags.AlternativeRoutes };
+            return (planner, route);
+        }
+
+        static string TomTomRoute(int meters, int seconds) =>
+            "{\"summary\":{\"lengthInMeters\":" + meters + ",\"travelTimeInSeconds\":" + seconds + "},\"legs\":[{\"points\":[{\"latitude\":49.0,\"longitude\":8.0},{\"latitude\":49.06,\"longitude\":8.0}]}],"
+            + "\"guidance\":{\"instructions\":[{\"routeOffsetInMeters\":0,\"travelTimeInSeconds\":0,\"point\":{\"latitude\":49.0,\"longitude\":8.0},\"instructionType\":\"LOCATION_DEPARTURE\",\"maneuver\":\"DEPART\",\"message\":\"Leave\"},"
+            + "{\"routeOffsetInMeters\":" + meters + ",\"travelTimeInSeconds\":" + seconds + ",\"point\":{\"latitude\":49.06,\"longitude\":8.0},\"instructionType\":\"LOCATION_ARRIVAL\",\"maneuver\":\"ARRIVE\",\"message\":\"Arrive\"}]}}";
+
+        // TomTom asked for alternatives answers the route and another: the route stored is the
+        // first, with its length and duration.
+        [Fact]
+        public async Task PlanNewRouteWithTomTomStoresTheLengthAndDurationOfTheRouteNotOfItsAlternative()
+        {
+            using var router = new StandIn("api.tomtom.com")
+            {
+                Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"routes\":[" + TomTomRoute(9000, 600) + "," + TomTomRoute(12000, 700) + "]}") }
+            };
+            await program.OnUi(async () =>
+            {
+                var (planner, route) = await PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags.EngineTomTom, (49.0, 8.0), (49.06, 8.0));
+
+                Assert.True((await route.CalculateAsync(null, false)).ResultOk);
+                await route.Save(true);
+
+                var stored = route.Viewmodel.GetRoute(route.Mark.Id);
+                Assert.Equal((9000.0, 600.0), (stored.LengthMeters, stored.DurationSeconds));
+                Assert.Equal(9000, route.Viewmodel.GetRouteWaypoints(route.Mark).Last().TotalMeters);
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
         // The planning panel lists the stations as they are clicked into the map window.
         [Fact]
         public async Task PlanNewRouteListsTheStationsInItsPanel()

@@ -309,14 +309,16 @@ namespace LanraVia.Navi
 		}
 		private string RouteSummary(int routeindex = 0)
 		{
-			// Caller passes an index within routes; an out-of-range index throws. The last call
-			// wins, so _status ends with the length, duration and instruction count of the route
-			// summarized last, not of the selected route.
+			// Caller passes an index within routes; an out-of-range index throws. Only the first
+			// route, the one calculated, sets the length, duration and instruction count of _status.
 			var route = _routingResult.routes[routeindex];
-			_status.LengthMeters	= route.summary.lengthInMeters;
-			_status.DurationSeconds	= route.summary.travelTimeInSeconds;
-			_status.CountPoints		= route.guidance.instructions.Count;
-			return $"{AppResources.Length} {Units.ToStringDist((int)_status.LengthMeters)}, {AppResources.TextDuration2} {Units.ToStringDuration(TimeSpan.FromSeconds(_status.DurationSeconds))}";
+			if (routeindex == 0)
+			{
+				_status.LengthMeters	= route.summary.lengthInMeters;
+				_status.DurationSeconds	= route.summary.travelTimeInSeconds;
+				_status.CountPoints		= route.guidance.instructions.Count;
+			}
+			return $"{AppResources.Length} {Units.ToStringDist(route.summary.lengthInMeters)}, {AppResources.TextDuration2} {Units.ToStringDuration(TimeSpan.FromSeconds(route.summary.travelTimeInSeconds))}";
 		}
 
 		/// <summary>
