@@ -627,6 +627,38 @@ namespace Tests.Jobs
             });
         }
 
+        // Google's directions as XML, a route of one leg along Google's example polyline:
+        // (38.5, -120.2), (40.7, -120.95), (43.252, -126.453).
+        static string GoogleDirections(params int[] meters) => "<DirectionsResponse><status>OK</status>" + string.Concat(meters.Select(m =>
+            "<route><leg><step><html_instructions>Head north</html_instructions><polyline><points>_p~iF~ps|U_ulLnnqC_mqNvxq`@</points></polyline>"
+            + $"<distance><value>{m}</value></distance><duration><value>{m / 10}</value></duration></step><distance><value>{m}</value></distance><duration><value>{m / 10}</value></duration></leg></route>"))
+            + "</DirectionsResponse>";
+
+        // Once the route panel's second alternative was picked, the next calculation by Google,
+        // whose answer has one route, is stored.
+        [Fact]
+        public async Task PlanNewRouteWithGoogleCalculatesAgainAfterAnAlternativeWasPicked()
+        {
+            var answer = GoogleDirections(700000, 750000);
+            using var router = new StandIn("maps.googleapis.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(answer) } };
+            await program.OnUi(async () =>
+            {
+                var (planner, route) = await PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags.EngineOnroadGoogle, (38.5, -120.2), (43.252, -126.453));
+                Assert.Equal(2, (await route.CalculateAsync(null, false)).RoutesCount);
+                route.SetAlternativeRoute(1);
+
+                answer = GoogleDirections(710000);
+                route.NeedRecalc = true;
+                var again = await route.CalculateAsync(null, false);
+
+                Assert.True(again.ResultOk, again.Error?.Message);
+                await route.Save(true);
+                Assert.Equal(710000, route.Viewmodel.GetRoute(route.Mark.Id).LengthMeters);
+                Assert.Equal(new[] { (38.5, -120.2), (40.7, -120.95), (43.252, -126.453) }, new Segment(route.Viewmodel.GetRoute(route.Mark.Id).Navitrack).Select(p => (Math.Round(p.Lat, 5), Math.Round(p.Lon, 5))));
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
         // The planning panel lists the stations as they are clicked into the map window.
         [Fact]
         public async Task PlanNewRouteListsTheStationsInItsPanel()

@@ -107,6 +107,7 @@ namespace LanraVia.Navi
 			_resultTrack = null;
 			_directions = null;
 			_googleResult = null;
+			_alternativeRoute = 0;
 			_status = new NaviStatus { ResultOk = false };
 			_stations = RouteEx.JustStations(rwps);
 
