@@ -584,6 +584,81 @@ namespace Tests.Jobs
             });
         }
 
+        // A new route of the stations given, calculated offroad as they are added (unlicensed),
+        // then set to an online router: its calculation is the step behind the licence check.
+        static async Task<(RoutePlanningControl, RouteEx)> PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags engine, params (double Lat, double Lon)[] stations)
+        {
+            var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+            for (int i = 0; i < stations.Length; i++)
+            {
+                await planner.AddPoint(new RouteWaypoint { Lat = stations[i].Lat, Lon = stations[i].Lon }, null, null);
+                await Until(() => planner.MarkEx is RouteEx r && r.RWPs.Count == i + 1 && !r.IsBusyRecalc && r.Navi.Status.ResultOk, "the station added");
+            }
+            var route = (RouteEx)planner.MarkEx;
+            route.Profile = new global::LanraVia.Navi.Profiles.Profile(engine | global::LanraVia.Navi.Profiles.OptionFlags.VehicleCar) { MoreOptions = global::LanraVia.Navi.Profiles.MoreOptionFlags.AlternativeRoutes };
+            return (planner, route);
+        }
+
+        static string TomTomRoute(int meters, int seconds) =>
+            "{\"summary\":{\"lengthInMeters\":" + meters + ",\"travelTimeInSeconds\":" + seconds + "},\"legs\":[{\"points\":[{\"latitude\":49.0,\"longitude\":8.0},{\"latitude\":49.06,\"longitude\":8.0}]}],"
+            + "\"guidance\":{\"instructions\":[{\"routeOffsetInMeters\":0,\"travelTimeInSeconds\":0,\"point\":{\"latitude\":49.0,\"longitude\":8.0},\"instructionType\":\"LOCATION_DEPARTURE\",\"maneuver\":\"DEPART\",\"message\":\"Leave\"},"
+            + "{\"routeOffsetInMeters\":" + meters + ",\"travelTimeInSeconds\":" + seconds + ",\"point\":{\"latitude\":49.06,\"longitude\":8.0},\"instructionType\":\"LOCATION_ARRIVAL\",\"maneuver\":\"ARRIVE\",\"message\":\"Arrive\"}]}}";
+
+        // TomTom asked for alternatives answers the route and another: the route stored is the
+        // first, with its length and duration.
+        [Fact]
+        public async Task PlanNewRouteWithTomTomStoresTheLengthAndDurationOfTheRouteNotOfItsAlternative()
+        {
+            using var router = new StandIn("api.tomtom.com")
+            {
+                Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent("{\"routes\":[" + TomTomRoute(9000, 600) + "," + TomTomRoute(12000, 700) + "]}") }
+            };
+            await program.OnUi(async () =>
+            {
+                var (planner, route) = await PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags.EngineTomTom, (49.0, 8.0), (49.06, 8.0));
+
+                Assert.True((await route.CalculateAsync(null, false)).ResultOk);
+                await route.Save(true);
+
+                var stored = route.Viewmodel.GetRoute(route.Mark.Id);
+                Assert.Equal((9000.0, 600.0), (stored.LengthMeters, stored.DurationSeconds));
+                Assert.Equal(9000, route.Viewmodel.GetRouteWaypoints(route.Mark).Last().TotalMeters);
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
+        // Google's directions as XML, a route of one leg along Google's example polyline:
+        // (38.5, -120.2), (40.7, -120.95), (43.252, -126.453).
+        static string GoogleDirections(params int[] meters) => "<DirectionsResponse><status>OK</status>" + string.Concat(meters.Select(m =>
+            "<route><leg><step><html_instructions>Head north</html_instructions><polyline><points>_p~iF~ps|U_ulLnnqC_mqNvxq`@</points></polyline>"
+            + $"<distance><value>{m}</value></distance><duration><value>{m / 10}</value></duration></step><distance><value>{m}</value></distance><duration><value>{m / 10}</value></duration></leg></route>"))
+            + "</DirectionsResponse>";
+
+        // Once the route panel's second alternative was picked, the next calculation by Google,
+        // whose answer has one route, is stored.
+        [Fact]
+        public async Task PlanNewRouteWithGoogleCalculatesAgainAfterAnAlternativeWasPicked()
+        {
+            var answer = GoogleDirections(700000, 750000);
+            using var router = new StandIn("maps.googleapis.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(answer) } };
+            await program.OnUi(async () =>
+            {
+                var (planner, route) = await PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags.EngineOnroadGoogle, (38.5, -120.2), (43.252, -126.453));
+                Assert.Equal(2, (await route.CalculateAsync(null, false)).RoutesCount);
+                route.SetAlternativeRoute(1);
+
+                answer = GoogleDirections(710000);
+                route.NeedRecalc = true;
+                var again = await route.CalculateAsync(null, false);
+
+                Assert.True(again.ResultOk, again.Error?.Message);
+                await route.Save(true);
+                Assert.Equal(710000, route.Viewmodel.GetRoute(route.Mark.Id).LengthMeters);
+                Assert.Equal(new[] { (38.5, -120.2), (40.7, -120.95), (43.252, -126.453) }, new Segment(route.Viewmodel.GetRoute(route.Mark.Id).Navitrack).Select(p => (Math.Round(p.Lat, 5), Math.Round(p.Lon, 5))));
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
         // The planning panel lists the stations as they are clicked into the map window.
         [Fact]
         public async Task PlanNewRouteListsTheStationsInItsPanel()
