@@ -125,6 +125,28 @@ namespace Tests.Jobs
             Assert.Equal("Alps", Assert.Single(reader.Marks.OfType<TrackEx>()).Mark.Name);
         }
 
+        // The times of a route's stations are written in UTC, as GPX has them: stored, a time
+        // has no kind, and was written without its Z, which another program reads as its own
+        // zone's time.
+        [Fact]
+        public async Task ExportWritesTheTimesOfARoutesStationsInUtc()
+        {
+            var file = Path.Combine(folder, "timed.gpx");
+            await ExportSendMarks.ExportThroughTheDialog(program, async () =>
+            {
+                viewmodel = ExportSendMarks.Database(folder);
+                var route = new RouteEx(new Route { Name = "Lake tour", Info = "", IdCat = viewmodel.GetOrCreateCategorieId("Tours", EnumsConsts.eDatatypes.Route), Profile = Profile.CreateOffroadProfile }, viewmodel);
+                route.AddRouteWp(new RouteWaypoint { Name = "Harbour", Lat = 47.3, Lon = 11.5, Datetime = new DateTime(2021, 7, 3, 8, 0, 0, DateTimeKind.Utc) }, false);
+                route.AddRouteWp(new RouteWaypoint { Name = "Beach", Lat = 47.31, Lon = 11.52, Datetime = new DateTime(2021, 7, 3, 8, 30, 0, DateTimeKind.Utc) }, false);
+                await route.CalculateAsync(null);
+                await route.Save(true);
+                return new Selection(viewmodel.GetRoutes().Select(m => DbHelper.NewMarkEx(m, viewmodel)));
+            }, file, controls => controls.OfType<OptionPicker<MarksExportFormat>>().Single().SelectedItem = MarksExportFormat.GPX);
+
+            var times = System.Xml.Linq.XDocument.Load(file).Descendants().Where(e => e.Name.LocalName == "time").Select(e => e.Value);
+            Assert.Equal(new[] { "2021-07-03T08:00:00Z", "2021-07-03T08:30:00Z" }, times);
+        }
+
         // What the Edit menu's Send runs once the edition allows it: no GPS device, cloud or NetDrop listener is here, so the
         // dialog offers no destination and says why.
         [Fact]

@@ -326,8 +326,9 @@ namespace LanraVia.Xml
             if (gwpt.eleSpecified)
                 gwpt.ele = (decimal)wp.Alt;
             gwpt.timeSpecified = wp.Datetime.Year > 2000;
+            // A time of no kind (as the database gives it back) is the program's UTC.
             if (gwpt.timeSpecified)
-                gwpt.time = wp.Datetime;
+                gwpt.time = wp.Datetime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(wp.Datetime, DateTimeKind.Utc) : wp.Datetime;
             return gwpt;
         }
 
