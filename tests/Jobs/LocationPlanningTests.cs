@@ -983,5 +983,24 @@ namespace Tests.Jobs
                 Eto.Mac.Forms.UserAnswers.Clear();
             }
         }
+
+        // The service's answer to a query: one location shared by name, at the time given.
+        static Func<HttpRequestMessage, HttpResponseMessage> SharedAt(string name, Func<string> at, Func<DateTime> updated)
+            => r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent($"[{{\"Name\":\"{name}\",\"Location\":\"{at()}\",\"Updated\":\"{updated():yyyy-MM-ddTHH:mm:ssZ}\"}}]") };
+
+        static DateTime WholeSecond(DateTime t) => t.AddTicks(-(t.Ticks % TimeSpan.TicksPerSecond));
+
+        // In the map window a shared location is labelled with its name and age; the service
+        // tells no speed, so the label tells none either.
+        [Fact]
+        public async Task SharedLocationIsLabelledWithItsNameAndAgeAndNoSpeed()
+        {
+            var updated = WholeSecond(DateTime.UtcNow.AddMinutes(-10));
+            using var network = new StandIn(LocationService) { Answer = SharedAt("friend", () => "50.1,9.2", () => updated) };
+
+            var friend = Assert.Single(await global::LanraVia.Live.LiveLocation.GetServer(global::LanraVia.Live.eLiveLocationServer.Azure, "friends").GetAllShared("friends", null));
+
+            Assert.Equal("friend " + Units.ToStringAge(updated), new WaypointEx(friend, null).GetSharedLabel());
+        }
     }
 }

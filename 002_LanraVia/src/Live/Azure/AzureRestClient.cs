@@ -129,7 +129,7 @@ namespace LanraVia.Live.Azure
                     Info = r.Message,
                     Datetime = r.Updated,
                     Source = eLiveLocationServer.QVM_Azure.ToString() + "," + r.Name,
-                    Flags = (int)(Waypoint.eWaypointFlags.Source | Waypoint.eWaypointFlags.Moving)
+                    Flags = Waypoint.eWaypointFlags.Source
                 };
                 FromLocation(r.Location, wp);
                 return wp;
