@@ -1002,5 +1002,29 @@ namespace Tests.Jobs
 
             Assert.Equal("friend " + Units.ToStringAge(updated), new WaypointEx(friend, null).GetSharedLabel());
         }
+
+        // A shared location whose track is kept (Save tracklog, in its details) adds each position
+        // at the time the service gives for it, not at the time it was fetched.
+        [Fact]
+        public async Task SharedLocationTrackKeepsTheTimesOfItsPositions()
+        {
+            var (at, updated) = ("50.1,9.2", WholeSecond(DateTime.UtcNow.AddMinutes(-10)));
+            using var network = new StandIn(LocationService) { Answer = SharedAt("walker", () => at, () => updated) };
+            await program.OnUi(async () =>
+            {
+                var wp = Assert.Single(await global::LanraVia.Live.LiveLocation.GetServer(global::LanraVia.Live.eLiveLocationServer.Azure, "friends").GetAllShared("friends", null));
+                wp.Flags |= (int)EnumsConsts.eFlags.SaveTracklog;
+                var walker = (WaypointEx)DbHelper.NewMarkEx(wp);
+                await QvxApp.DatabaseFactory.CheckStandardDbAndTable(walker, DefaultDbs.DbType.Shared, DefaultDbs.GetTable(DefaultDbs.TableType.LiveData));
+                await walker.Save(true);
+                var first = updated;
+                (at, updated) = ("50.2,9.3", WholeSecond(DateTime.UtcNow.AddMinutes(-1)));
+                await QvxApp.LiveManager.UpdateWaypoint(walker, null);
+
+                var track = walker.SharedLocationTrackEx;
+                var points = track.Viewmodel.GetTrackPoints(track.Viewmodel.GetTrack(track.Mark.Id));
+                Assert.Equal(new[] { (50.1, first), (50.2, updated) }, points.Select(p => (p.Lat, p.Datetime)));
+            });
+        }
     }
 }

@@ -101,7 +101,7 @@ namespace LanraVia.Db
         [Ignore]
         public double TotalSeconds { get; set; }
         [Ignore]
-        public Coordinate Coordinate { get => new Coordinate(Lat, Lon, Alt);
+        public Coordinate Coordinate { get => new Coordinate(Lat, Lon, Alt, Course, Speed, Datetime);
             set { if (value == null) return; Lat = value.Latitude; Lon = value.Longitude; Alt = value.Altitude; NotifyPropertyChanged(); } }
 
         #endregion
