@@ -309,8 +309,9 @@ namespace Tests.Jobs
             }
         }
 
-        // A primary road drawn red by its theme, compiled by the map compiler from an OSM file.
-        async Task<string> CompileVectorMap()
+        // A primary road drawn red by its theme (or the OSM data, tag mapping and theme given),
+        // compiled by the map compiler from an OSM file.
+        async Task<string> CompileVectorMap(string osm = null, string mapping = null, string theme = null)
         {
             string Write(string name, string text)
             {
@@ -322,7 +323,7 @@ namespace Tests.Jobs
             {
                 Name = "roads",
                 Info = "test",
-                Files = new[] { Write("roads.osm", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+                Files = new[] { Write("roads.osm", osm ?? @"<?xml version=""1.0"" encoding=""UTF-8""?>
 <osm version=""0.6"">
   <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" />
   <node id=""2"" lat=""49.02"" lon=""8.02"" version=""1"" />
@@ -331,11 +332,11 @@ namespace Tests.Jobs
     <tag k=""highway"" v=""primary"" />
   </way>
 </osm>") },
-                Tagmapping = Write("mapping.xml", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+                Tagmapping = Write("mapping.xml", mapping ?? @"<?xml version=""1.0"" encoding=""UTF-8""?>
 <tag-mapping default-zoom-appear=""16"" xmlns=""http://mapsforge.org/tag-mapping"">
   <ways><osm-tag key=""highway"" value=""primary"" zoom-appear=""1"" /></ways>
 </tag-mapping>"),
-                Renderthemes = new List<string> { Write("theme.xml", @"<?xml version=""1.0"" encoding=""UTF-8""?>
+                Renderthemes = new List<string> { Write("theme.xml", theme ?? @"<?xml version=""1.0"" encoding=""UTF-8""?>
 <rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1"" map-background=""#ffffff"">
   <rule e=""way"" k=""highway"" v=""primary"" zoom-min=""1"">
     <line stroke=""#ff0000"" stroke-width=""8"" />
@@ -348,10 +349,9 @@ namespace Tests.Jobs
             return project.DbFile;
         }
 
-        [Fact]
-        public async Task VectorMapAsBaseMapDrawsItsWaysInTheirThemeStyle()
+        // The compiled map as base map of a new map view: the root tile it draws.
+        async Task<SKBitmap> VectorMapRootTile(string file)
         {
-            var file = await CompileVectorMap();
             // ImportMap's branch for vector maps.
             MapItem map;
             using (var vectorMap = new VectorMap(new SQLiteConnectionEx(file, true, false)))
@@ -363,7 +363,7 @@ namespace Tests.Jobs
             map.Layer = 0;
             var mapEx = new MapEx(map, null);
 
-            await program.OnUi(async () =>
+            return await program.OnUi(async () =>
             {
                 var world = NewMapControl();
                 try
@@ -377,19 +377,50 @@ namespace Tests.Jobs
                     Assert.Same(layer, world.Layer.Basemap);
                     var image = await PrepareRootTile(world, layer);
                     Assert.NotNull(image);
-                    // The road runs from the south-west corner of the map to its north-east.
-                    using (var bmp = SKBitmap.Decode(image.ToBytes("png")))
-                    {
-                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 128));
-                        Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(20, 236));
-                        Assert.Equal(0, bmp.GetPixel(30, 30).Alpha);
-                    }
+                    return SKBitmap.Decode(image.ToBytes("png"));
                 }
                 finally
                 {
                     world.Dispose();
                 }
             });
+        }
+
+        [Fact]
+        public async Task VectorMapAsBaseMapDrawsItsWaysInTheirThemeStyle()
+        {
+            // The road runs from the south-west corner of the map to its north-east.
+            using (var bmp = await VectorMapRootTile(await CompileVectorMap()))
+            {
+                Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 128));
+                Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(20, 236));
+                Assert.Equal(0, bmp.GetPixel(30, 30).Alpha);
+            }
+        }
+
+        // A lake mapped as a multipolygon with an island, its inner ring turned the same way as
+        // its outer one (OSM sets no direction): the lake is drawn blue around the island, which
+        // stays open.
+        [Fact]
+        public async Task VectorMapAsBaseMapLeavesTheIslandOfALakeOpen()
+        {
+            var file = await CompileVectorMap(@"<osm version=""0.6"">
+  <node id=""1"" lat=""-34"" lon=""-71"" version=""1"" /><node id=""2"" lat=""-34"" lon=""-70"" version=""1"" />
+  <node id=""3"" lat=""-33"" lon=""-70"" version=""1"" /><node id=""4"" lat=""-33"" lon=""-71"" version=""1"" />
+  <node id=""5"" lat=""-33.75"" lon=""-70.75"" version=""1"" /><node id=""6"" lat=""-33.75"" lon=""-70.25"" version=""1"" />
+  <node id=""7"" lat=""-33.25"" lon=""-70.25"" version=""1"" /><node id=""8"" lat=""-33.25"" lon=""-70.75"" version=""1"" />
+  <way id=""10"" version=""1""><nd ref=""1"" /><nd ref=""2"" /><nd ref=""3"" /><nd ref=""4"" /><nd ref=""1"" /></way>
+  <way id=""11"" version=""1""><nd ref=""5"" /><nd ref=""6"" /><nd ref=""7"" /><nd ref=""8"" /><nd ref=""5"" /></way>
+  <relation id=""20"" version=""1""><member type=""way"" ref=""10"" role=""outer"" /><member type=""way"" ref=""11"" role=""inner"" />
+    <tag k=""type"" v=""multipolygon"" /><tag k=""natural"" v=""water"" /></relation>
+</osm>", @"<tag-mapping xmlns=""http://mapsforge.org/tag-mapping""><ways><osm-tag key=""natural"" value=""water"" zoom-appear=""1"" /></ways></tag-mapping>",
+                @"<rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1""><rule e=""way"" k=""natural"" v=""water""><area fill=""#0000ff"" /></rule></rendertheme>");
+            using (var bmp = await VectorMapRootTile(file))
+            {
+                Assert.Equal(new SKColor(0, 0, 255), bmp.GetPixel(20, 128));
+                Assert.Equal(new SKColor(0, 0, 255), bmp.GetPixel(128, 236));
+                Assert.Equal(0, bmp.GetPixel(128, 128).Alpha);
+            }
         }
 
         // An MBTiles database of one tile of the whole world at level 0, imported as the map

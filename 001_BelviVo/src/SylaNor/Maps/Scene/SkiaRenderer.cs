@@ -459,7 +459,8 @@ namespace SylaNor.Maps.Scene
             bool area = drawing != null && (drawing.EntityType == DrawingEntityType.Polygon);
             bool closed = area || (drawing != null && drawing.EntityType == DrawingEntityType.GeoPolygon);
 
-            using (var path = new SKPath())
+            // An area's inner rings are holes, whichever way they turn.
+            using (var path = new SKPath { FillType = SKPathFillType.EvenOdd })
             {
                 foreach (var part in e.Points)
                 {
