@@ -1058,5 +1058,48 @@ namespace Tests.Jobs
                 Eto.Mac.Forms.UserAnswers.Clear();
             }
         }
+
+        // The service's answer to a query: one location shared by name, at the time given.
+        static Func<HttpRequestMessage, HttpResponseMessage> SharedAt(string name, Func<string> at, Func<DateTime> updated)
+            => r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent($"[{{\"Name\":\"{name}\",\"Location\":\"{at()}\",\"Updated\":\"{updated():yyyy-MM-ddTHH:mm:ssZ}\"}}]") };
+
+        static DateTime WholeSecond(DateTime t) => t.AddTicks(-(t.Ticks % TimeSpan.TicksPerSecond));
+
+        // In the map window a shared location is labelled with its name and age; the service
+        // tells no speed, so the label tells none either.
+        [Fact]
+        public async Task SharedLocationIsLabelledWithItsNameAndAgeAndNoSpeed()
+        {
+            var updated = WholeSecond(DateTime.UtcNow.AddMinutes(-10));
+            using var network = new StandIn(LocationService) { Answer = SharedAt("friend", () => "50.1,9.2", () => updated) };
+
+            var friend = Assert.Single(await global::LanraVia.Live.LiveLocation.GetServer(global::LanraVia.Live.eLiveLocationServer.Azure, "friends").GetAllShared("friends", null));
+
+            Assert.Equal("friend " + Units.ToStringAge(updated), new WaypointEx(friend, null).GetSharedLabel());
+        }
+
+        // A shared location whose track is kept (Save tracklog, in its details) adds each position
+        // at the time the service gives for it, not at the time it was fetched.
+        [Fact]
+        public async Task SharedLocationTrackKeepsTheTimesOfItsPositions()
+        {
+            var (at, updated) = ("50.1,9.2", WholeSecond(DateTime.UtcNow.AddMinutes(-10)));
+            using var network = new StandIn(LocationService) { Answer = SharedAt("walker", () => at, () => updated) };
+            await program.OnUi(async () =>
+            {
+                var wp = Assert.Single(await global::LanraVia.Live.LiveLocation.GetServer(global::LanraVia.Live.eLiveLocationServer.Azure, "friends").GetAllShared("friends", null));
+                wp.Flags |= (int)EnumsConsts.eFlags.SaveTracklog;
+                var walker = (WaypointEx)DbHelper.NewMarkEx(wp);
+                await QvxApp.DatabaseFactory.CheckStandardDbAndTable(walker, DefaultDbs.DbType.Shared, DefaultDbs.GetTable(DefaultDbs.TableType.LiveData));
+                await walker.Save(true);
+                var first = updated;
+                (at, updated) = ("50.2,9.3", WholeSecond(DateTime.UtcNow.AddMinutes(-1)));
+                await QvxApp.LiveManager.UpdateWaypoint(walker, null);
+
+                var track = walker.SharedLocationTrackEx;
+                var points = track.Viewmodel.GetTrackPoints(track.Viewmodel.GetTrack(track.Mark.Id));
+                Assert.Equal(new[] { (50.1, first), (50.2, updated) }, points.Select(p => (p.Lat, p.Datetime)));
+            });
+        }
     }
 }
