@@ -147,11 +147,14 @@ namespace Tests.Jobs
 
         // GPX times are UTC and say so; a time without its zone is read back as local time.
         [Fact]
-        public async Task GpxWritesTrackTimesAsUtc()
+        public async Task GpxWritesTrackAndWaypointTimesAsUtc()
         {
             var file = Path.Combine(folder, "walk.gpx");
-            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX }, await Walk());
+            var marks = await Walk();
+            marks.AddRange(await program.OnUi(() => ExportSendMarks.Waypoints(viewmodel, new Waypoint { Name = "Plaza", Lat = -12.046, Lon = -77.043, Datetime = new DateTime(2021, 5, 6, 7, 0, 0, DateTimeKind.Utc) })));
+            await Export(new MarksExportParameter { File = file, Format = MarksExportFormat.GPX }, marks);
             Assert.Contains("<time>2021-05-06T07:09:09Z</time>", File.ReadAllText(file));
+            Assert.Contains("<time>2021-05-06T07:00:00Z</time>", File.ReadAllText(file));
         }
 
         [Fact]

@@ -292,7 +292,7 @@ namespace LanraVia.Xml
                 gwpt.ele = (decimal)wp.Alt;
             gwpt.timeSpecified = wp.Datetime.Year > 2000;
             if (gwpt.timeSpecified)
-                gwpt.time = wp.Datetime;
+                gwpt.time = wp.Datetime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(wp.Datetime, DateTimeKind.Utc) : wp.Datetime;
             
             return gwpt;
         }
