@@ -255,9 +255,12 @@ namespace Tests.Jobs
 
         // The vector map search (What: Pois, Where: the Cyterix map in the map window) finds a
         // named peak of a map compiled from OSM data, at its coordinates, once the map window
-        // shows the map (as MapSourceFactory.CreateMapControl's branch for vector maps does).
-        [Fact]
-        public async Task VectorMapSearchFindsANamedPlaceOfTheMapShownInTheMapWindow()
+        // shows the map (as MapSourceFactory.CreateMapControl's branch for vector maps does); so
+        // does the default search (Places smart), which searches that map with my data.
+        [Theory]
+        [InlineData(SearchParameter.eWhat.Pois)]
+        [InlineData(SearchParameter.eWhat.PlacesSmart)]
+        public async Task VectorMapSearchFindsANamedPlaceOfTheMapShownInTheMapWindow(SearchParameter.eWhat what)
         {
             var dir = Directory.CreateTempSubdirectory("vecsearch-").FullName;
             string Write(string name, string text) { File.WriteAllText(Path.Combine(dir, name), text); return Path.Combine(dir, name); }
@@ -291,7 +294,7 @@ namespace Tests.Jobs
                 world.AddLayers(layer);
                 try
                 {
-                    return await PanelSearch(SearchParameter.eWhat.Pois, "Mount");
+                    return await PanelSearch(what, "Mount");
                 }
                 finally
                 {
@@ -300,8 +303,7 @@ namespace Tests.Jobs
                 }
             });
 
-            var found = Assert.Single(result.Marks);
-            Assert.Equal("Mount Test", found.Mark.Name);
+            var found = Assert.Single(result.Marks, m => m.Mark.Name == "Mount Test");
             Assert.Equal(-0.5, ((IMarkPoint)found.Mark).Coordinate.Latitude, 6);
             Assert.Equal(0.3, ((IMarkPoint)found.Mark).Coordinate.Longitude, 6);
         }

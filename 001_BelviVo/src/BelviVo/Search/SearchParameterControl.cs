@@ -45,7 +45,7 @@ namespace BelviVo.Search
             get
             {
                 SearchParameter sp;
-                if (_pickWhat.SelectedItem == SearchParameter.eWhat.PlaceOrAddress)
+                if (_pickWhat.SelectedItem == SearchParameter.eWhat.PlacesSmart)
                     sp = SearchParameter.PlacesSmartSearch;
                 else if (_pickWhat.SelectedItem == SearchParameter.eWhat.MyDataSmart)
                     sp = SearchParameter.MyDataSmartSearch;
