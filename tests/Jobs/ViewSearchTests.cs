@@ -214,6 +214,27 @@ namespace Tests.Jobs
             Assert.Equal(new[] { "0.9", "2.7", "13.5" }, order);
         }
 
+        // Photos found around the map cursor, in each of two databases, with their distances.
+        [Fact]
+        public async Task PhotosAroundTheCursorAreFoundInEachDatabase()
+        {
+            var name = "Pic " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var rows = await program.OnUi(async () =>
+            {
+                foreach (var db in new[] { "A", "B" })
+                {
+                    var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, $"Search {name} {db}{Filetypes.Qvf}"), false, EnumsConsts.eDatatypes.None, false);
+                    await DbHelper.NewMarkEx(new Photo { Name = $"{name} {db}", IdCat = vm.GetOrCreateCategorieId("Photos", EnumsConsts.eDatatypes.Photo), Lat = 12.0027, Lon = -61.75, Path = "/photos", Filename = db + ".jpg" }, vm).Save(true);
+                }
+                MapWindowControl.CursorLocation = new Coordinate(12, -61.75);
+                await PanelSearch(SearchParameter.eWhat.Photos, name, SearchParameter.eFilter.Cursor, 1);
+                var list = MultiSearchControl.InstanceCreate.Children.OfType<ListPresenter>().Single();
+                var distance = (PresenterExtensions.PresenterGridColumn)list.Columns.Single(c => c.ID == "Distance");
+                return ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1) + " " + distance.GetText(i)).OrderBy(r => r).ToList();
+            });
+            Assert.Equal(new[] { "A 0.30km N", "B 0.30km N" }, rows);
+        }
+
         // A coordinate searched for takes the map window there, its centre and its cursor (no
         // address is found for it, the address service being out of reach).
         [Fact]

@@ -64,7 +64,7 @@ namespace LanraVia.Db
         
         public void SetVectorStart(Coordinate coo)
         {
-            throw new NotSupportedException();
+            Vector = new LocationVector(coo, Mark.Coordinate());
         }
     }
 
