@@ -214,7 +214,8 @@ namespace Tests.Jobs
             Assert.Equal(new[] { "0.9", "2.7", "13.5" }, order);
         }
 
-        // Photos found around the map cursor, in each of two databases, with their distances.
+        // Photos found around the map cursor, in each of two databases, with their distances; a
+        // photo 50 km away is not found.
         [Fact]
         public async Task PhotosAroundTheCursorAreFoundInEachDatabase()
         {
@@ -224,7 +225,8 @@ namespace Tests.Jobs
                 foreach (var db in new[] { "A", "B" })
                 {
                     var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, $"Search {name} {db}{Filetypes.Qvf}"), false, EnumsConsts.eDatatypes.None, false);
-                    await DbHelper.NewMarkEx(new Photo { Name = $"{name} {db}", IdCat = vm.GetOrCreateCategorieId("Photos", EnumsConsts.eDatatypes.Photo), Lat = 12.0027, Lon = -61.75, Path = "/photos", Filename = db + ".jpg" }, vm).Save(true);
+                    foreach (var (lat, far) in new[] { (12.0027, ""), (12.45, " far") })
+                        await DbHelper.NewMarkEx(new Photo { Name = $"{name} {db}{far}", IdCat = vm.GetOrCreateCategorieId("Photos", EnumsConsts.eDatatypes.Photo), Lat = lat, Lon = -61.75, Path = "/photos", Filename = db + far + ".jpg" }, vm).Save(true);
                 }
                 MapWindowControl.CursorLocation = new Coordinate(12, -61.75);
                 await PanelSearch(SearchParameter.eWhat.Photos, name, SearchParameter.eFilter.Cursor, 1);

@@ -183,7 +183,7 @@ namespace LanraVia.Portal
 
       if (area != null)
       {
-        if (whichdbs.HasFlag(eSearchInWhichDbs.Wps))
+        if (whichdbs.HasFlag(eSearchInWhichDbs.Wps) || whichdbs.HasFlag(eSearchInWhichDbs.Photos))
         {
           var filter = string.Format("[Lat] BETWEEN {0} AND {1} AND [Lon] BETWEEN {2} AND {3}", area.South, area.North, area.West, area.East);
           // Numbers formatted in a culture with a decimal comma are turned into dots for SQL; this
