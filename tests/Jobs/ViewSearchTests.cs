@@ -194,12 +194,13 @@ namespace Tests.Jobs
         }
 
         // Waypoints found around the map cursor, sorted by a click on the distance column's
-        // header, come nearest first (0.009° of latitude is 1 km).
+        // header, come nearest first (0.009° of latitude is 1 km); the next search, by name only,
+        // shows their locations in place of distances.
         [Fact]
         public async Task ResultsSortedByDistanceComeNearestFirst()
         {
             var name = "Spring " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var order = await program.OnUi(async () =>
+            var (order, distanceShown, locationShown) = await program.OnUi(async () =>
             {
                 var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Search " + name + Filetypes.Qvf), false, EnumsConsts.eDatatypes.None, false);
                 foreach (var km in new[] { "13.5", "0.9", "2.7" })
@@ -209,9 +210,13 @@ namespace Tests.Jobs
 
                 var list = MultiSearchControl.InstanceCreate.Children.OfType<ListPresenter>().Single();
                 typeof(Grid).GetMethod("OnColumnHeaderClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new GridColumnEventArgs(list.Columns.Single(c => c.ID == "Distance")) });
-                return ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1)).ToList();
+                var sorted = ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1)).ToList();
+                await PanelSearch(SearchParameter.eWhat.Waypoints, name, SearchParameter.eFilter.Name);
+                return (sorted, list.Columns.Single(c => c.ID == "Distance").Visible, list.Columns.Single(c => c.ID == "Location").Visible);
             });
             Assert.Equal(new[] { "0.9", "2.7", "13.5" }, order);
+            Assert.False(distanceShown);
+            Assert.True(locationShown);
         }
 
         // Photos found around the map cursor, in each of two databases, with their distances; a

@@ -110,7 +110,7 @@ namespace BelviVo.UI.Xplorer {
 		}
 
 		public void SetColumnVisibility(string columnheadertext, bool visibility) {
-			GridColumn column = Columns.FirstOrDefault(c => c.HeaderText == columnheadertext);
+			GridColumn column = Columns.FirstOrDefault(c => ((c as PresenterExtensions.PresenterGridColumn)?.Title ?? c.HeaderText) == columnheadertext);
 			if (column != null)
 				column.Visible = visibility;
 		}

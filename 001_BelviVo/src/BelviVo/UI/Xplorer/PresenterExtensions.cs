@@ -65,6 +65,11 @@ namespace BelviVo.UI.Xplorer
 
             public bool IsAscending => _order == Order.Ascending;
 
+            /// <summary>
+            /// The header without the arrow of the column's order.
+            /// </summary>
+            public string Title => _title ?? HeaderText;
+
             public void ToggleOrder()
             {
                 SetOrder(_order == Order.Ascending ? Order.Descending : Order.Ascending);
