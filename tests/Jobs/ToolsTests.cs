@@ -180,9 +180,9 @@ namespace Tests.Jobs
 
         // The walk imported into a database of its own and shown in the explorer's details, the
         // track tab chosen.
-        async Task<(TabControl, TrackEx)> ShowImportedWalk(string name)
+        async Task<(TabControl, TrackEx)> ShowImportedWalk(string name, string walk = Walk)
         {
-            var gpx = Write(name + ".gpx", Walk);
+            var gpx = Write(name + ".gpx", walk);
             var factory = new ImportManager(null);
             Assert.True(await factory.ImportFile(gpx, EnumsConsts.eDatatypes.Devicegps, null, null, true));
             Assert.NotNull(factory.CreateNewMarkEx(gpx, DatabasesFolder, null));
@@ -266,6 +266,23 @@ namespace Tests.Jobs
                 for (var i = 0; i < 100 && stored().All(s => s == 0); i++)
                     await Task.Delay(50);
                 Assert.Equal(new[] { 0, 7.0, 6.0, 5.4, 3.7 }, stored());
+            });
+        }
+
+        // The Track tab's Revert of the walk cut in two segments after its third point: the track
+        // runs from its last point to its first, its later segment first, and keeps its 2,627.9 m.
+        [Fact]
+        public async Task RevertOfATrackOfTwoSegmentsKeepsItsLength()
+        {
+            await program.OnUi(async () =>
+            {
+                var (tabs, track) = await ShowImportedWalk("Reverted", Walk.Replace("<trkpt lat=\"47.265\"", "</trkseg><trkseg><trkpt lat=\"47.265\""));
+                tabs.SelectedPage.Children.OfType<Button>().Single(b => b.Text == AppResources.TrackRevert).PerformClick();
+                var stored = () => track.Viewmodel.GetTrackPoints(track.Mark);
+                for (var i = 0; i < 100 && stored()[0].Lat != 47.262; i++)
+                    await Task.Delay(50);
+                Assert.Equal(new[] { (47.262, true), (47.265, false), (47.26, true), (47.254, false), (47.25, false) }, stored().Select(p => (p.Lat, p.Fp)));
+                Assert.Equal(2627.9, Math.Round(track.Viewmodel.GetTrack(track.Mark.Id).LengthMeters, 1));
             });
         }
 

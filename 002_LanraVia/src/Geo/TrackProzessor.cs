@@ -170,10 +170,8 @@ namespace LanraVia.Geo
 						contentTr.Insert(0,tseg);
 					}
 
-					// The statistics are computed before the reversed segments are assigned to the
-					// track.
-					StatsManager.UpdateTrackStatistic(t.Mark, t.Track);
 					t.Track = contentTr;
+					StatsManager.UpdateTrackStatistic(t.Mark, t.Track);
 				}
 			});
 
