@@ -317,6 +317,40 @@ namespace Tests.Jobs
             });
         }
 
+        // A station's coordinate typed into its properties, opened from the route tab's list of
+        // stations (its context menu, Route statistic), in degrees and minutes: the route is
+        // calculated anew through the moved station and stored with the new legs' length.
+        [Fact]
+        public async Task StationCoordinateTypedInItsPropertiesMovesTheStoredRoute()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, _, route) = await MakeTrips();
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(route));
+                var tabs = details.Children.OfType<TabControl>().First();
+                // Shown, the route is calculated (offroad, 4,409 m), stored, and its roadbook shown.
+                tabs.SelectedPage = tabs.Pages.OfType<RouteControl>().Single();
+                await Until(() => vm.GetRoute(route.Mark.Id).LengthMeters, l => l > 0);
+                tabs.SelectedPage = tabs.Pages.OfType<RouteControl>().Single();
+                var stations = tabs.SelectedPage.Children.OfType<ListPresenter>().Single();
+                stations.SelectedItem = stations.Root().Cast<ListPresenterItem>().Single(i => i.Mark.Name == "Beach");
+                var before = Application.Instance.Windows.ToList();
+                // The list's context menu, as the Mac opens it on a right click.
+                typeof(ContextMenu).GetMethod("OnOpening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(stations.ContextMenu, new object[] { EventArgs.Empty });
+                stations.ContextMenu.Items.First(i => i.Text.StartsWith(AppResources.RouteStatistic)).PerformClick();
+                var form = await Until(() => Application.Instance.Windows.OfType<Form>().Except(before).SingleOrDefault(), f => f != null);
+                form.Children.OfType<LabelCoordinatebox>().Single().Text = "N 47° 01.800' E 11° 00.600'";
+
+                var moved = new[] { new Coordinate(47.0, 11.0), new Coordinate(47.03, 11.01), new Coordinate(47.02, 11.05) };
+                var stored = await Until(() => vm.GetRoute(route.Mark.Id), r => r.LengthMeters > 5000);
+                Assert.Equal(moved.Select(c => (c.Latitude, c.Longitude)), new Segment(stored.Navitrack).Select(p => (Math.Round(p.Lat, 5), Math.Round(p.Lon, 5))));
+                Assert.Equal(Calculations.CalcDistanceMeter(moved[0], moved[1]) + Calculations.CalcDistanceMeter(moved[1], moved[2]), stored.LengthMeters, 3);
+                Assert.Equal((47.03, 11.01), vm.GetRouteWaypoints(stored).Where(w => w.Name == "Beach").Select(w => (Math.Round(w.Lat, 5), Math.Round(w.Lon, 5))).Single());
+                form.Close();
+            });
+        }
+
         [Fact]
         public async Task SettingsDialogBuildsItsPagesAndSavesAChangedSetting()
         {

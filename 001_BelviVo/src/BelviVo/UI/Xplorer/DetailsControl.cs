@@ -609,6 +609,11 @@ namespace BelviVo.UI.Xplorer
             if (!_save)
                 return;
             _save = false;
+            if (ParentDetailsControl != null)
+            {
+                await save();
+                return;
+            }
             try
             {
                 getChanges(out WhatsChanging whatschanging);
