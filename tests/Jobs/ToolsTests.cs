@@ -286,6 +286,23 @@ namespace Tests.Jobs
             });
         }
 
+        // Revert of the walk in three segments, its third point one alone: that point still starts
+        // a segment of its own, between the two others.
+        [Fact]
+        public async Task RevertKeepsASegmentOfOnePointApart()
+        {
+            await program.OnUi(async () =>
+            {
+                var walk = Walk.Replace("<trkpt lat=\"47.26\"", "</trkseg><trkseg><trkpt lat=\"47.26\"").Replace("<trkpt lat=\"47.265\"", "</trkseg><trkseg><trkpt lat=\"47.265\"");
+                var (tabs, track) = await ShowImportedWalk("RevertedPoint", walk);
+                tabs.SelectedPage.Children.OfType<Button>().Single(b => b.Text == AppResources.TrackRevert).PerformClick();
+                var stored = () => track.Viewmodel.GetTrackPoints(track.Mark);
+                for (var i = 0; i < 100 && stored()[0].Lat != 47.262; i++)
+                    await Task.Delay(50);
+                Assert.Equal(new[] { true, false, true, true, false }, stored().Select(p => p.Fp));
+            });
+        }
+
         // The Track tab's elevation options: Scan dems lists the elevation model stored in a
         // database of the user's (a track there too), picked it gives Get elevation the heights
         // of the walk's points: 900 m south of 47.257 N, 1500 m north, 100 m more east of

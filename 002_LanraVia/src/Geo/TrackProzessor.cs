@@ -164,8 +164,8 @@ namespace LanraVia.Geo
 							// the segment start (Fp true). Inserting it at the front also reverses
 							// the order of the segments.
 							tseg.Reverse();
-							(tseg.First() as Trackpoint).Fp = true;
 							(tseg.Last() as Trackpoint).Fp = false;
+							(tseg.First() as Trackpoint).Fp = true;
 						}
 						contentTr.Insert(0,tseg);
 					}
