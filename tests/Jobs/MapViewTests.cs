@@ -739,25 +739,30 @@ namespace Tests.Jobs
             return (Middle(0), Middle(1));
         }
 
+        // Waypoints stored in a new database of the user's, each with the symbol given, drawn in
+        // its own colours (style flag 1).
+        static IMarkEx[] Huts(string symbol, params Waypoint[] waypoints)
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var cat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id;
+            return waypoints.Select(w =>
+            {
+                w.IdCat = cat;
+                w.Symbol = symbol;
+                w.Size1 = 100;
+                w.Flagstyle = 1;
+                vm.SaveMark(w);
+                return (IMarkEx)new WaypointEx(w, vm);
+            }).ToArray();
+        }
+
         [Fact]
         public async Task MapWindowDrawsATileMapOfItsOwnAsBaseMapWithMarksAtTheirPlaces()
         {
             var map = new MapEx(TileMap("Quarters", Red, Blue, Green, Yellow), null);
             var symbol = Path.Combine(dir, "mark.png");
             File.WriteAllBytes(symbol, Png(24, Magenta));
-            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
-            var cat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
-            // Their own symbol, in its own colours (style flag 1).
-            var marks = new[] { new Waypoint { Name = "North", Lat = 60, Lon = -120 }, new Waypoint { Name = "South", Lat = -60, Lon = 120 } }
-                .Select(w =>
-                {
-                    w.IdCat = cat.Id;
-                    w.Symbol = symbol;
-                    w.Size1 = 100;
-                    w.Flagstyle = 1;
-                    vm.SaveMark(w);
-                    return (IMarkEx)new WaypointEx(w, vm);
-                }).ToArray();
+            var marks = Huts(symbol, new Waypoint { Name = "North", Lat = 60, Lon = -120 }, new Waypoint { Name = "South", Lat = -60, Lon = 120 });
 
             // The program opened its map window on the GL context, and GL answered its diagnosis.
             Assert.NotNull(MapWindow);
@@ -806,11 +811,7 @@ namespace Tests.Jobs
         {
             var symbol = Path.Combine(dir, "hut.png");
             File.WriteAllBytes(symbol, Png(24, Magenta));
-            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
-            var w = new Waypoint { Name = "Hut", Lat = 31, Lon = 47, Symbol = symbol, Size1 = 100, Flagstyle = 1 };
-            w.IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id;
-            vm.SaveMark(w);
-            var hut = new WaypointEx(w, vm);
+            var hut = Huts(symbol, new Waypoint { Name = "Hut", Lat = 31, Lon = 47 }).Single();
             var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
             var before = world.CurrentMapDetail;
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, hut));
@@ -832,18 +833,7 @@ namespace Tests.Jobs
         {
             var symbol = Path.Combine(dir, "hut.png");
             File.WriteAllBytes(symbol, Png(24, Magenta));
-            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
-            var cat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id;
-            var huts = new[] { new Waypoint { Name = "Hut Inn", Lat = 47.5, Lon = 11.2 }, new Waypoint { Name = "Harbour Hut", Lat = -33.9, Lon = 151.2 } }
-                .Select(w =>
-                {
-                    w.IdCat = cat;
-                    w.Symbol = symbol;
-                    w.Size1 = 100;
-                    w.Flagstyle = 1;
-                    vm.SaveMark(w);
-                    return (IMarkEx)new WaypointEx(w, vm);
-                }).ToArray();
+            var huts = Huts(symbol, new Waypoint { Name = "Hut Inn", Lat = 47.5, Lon = 11.2 }, new Waypoint { Name = "Harbour Hut", Lat = -33.9, Lon = 151.2 });
             var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
             var before = world.CurrentMapDetail;
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, huts));
