@@ -424,6 +424,52 @@ namespace Tests.Jobs
             Assert.Equal("Summit", db.GetCategorie(photo.IdCat).Name);
         }
 
+        // A camera's JPEG, its Exif block first: the orientation, a GPS IFD at 22°57'S 43°12'36"W
+        // and a thumbnail (IFD1) in red; the photo itself is sky blue.
+        static byte[] CameraJpeg(ushort orientation)
+        {
+            static byte[] Jpeg(int w, int h, SKColor colour)
+            {
+                using var b = new SKBitmap(w, h);
+                b.Erase(colour);
+                using var d = b.Encode(SKEncodedImageFormat.Jpeg, 90);
+                return d.ToArray();
+            }
+            var thumb = Jpeg(40, 30, SKColors.Red);
+            var t = new BinaryWriter(new MemoryStream());
+            void Entry(ushort tag, ushort type, uint value) { t.Write(tag); t.Write(type); t.Write(type == 5 ? 3u : type == 2 ? 2u : 1u); t.Write(value); }
+            t.Write("II*\0"u8); t.Write(8u);
+            t.Write((ushort)2); Entry(0x112, 3, orientation); Entry(0x8825, 4, 38); t.Write(140u);
+            t.Write((ushort)4); Entry(1, 2, 'S'); Entry(2, 5, 92); Entry(3, 2, 'W'); Entry(4, 5, 116); t.Write(0u);
+            foreach (uint v in new uint[] { 22, 1, 57, 1, 0, 1, 43, 1, 12, 1, 36, 1 }) t.Write(v);
+            t.Write((ushort)2); Entry(0x201, 4, 170); Entry(0x202, 4, (uint)thumb.Length); t.Write(0u); t.Write(thumb);
+            var tiff = ((MemoryStream)t.BaseStream).ToArray();
+            var photo = Jpeg(64, 48, SKColors.SkyBlue);
+            int length = 8 + tiff.Length;
+            return photo.Take(2).Concat(new byte[] { 0xFF, 0xE1, (byte)(length >> 8), (byte)length }).Concat("Exif\0\0"u8.ToArray()).Concat(tiff).Concat(photo.Skip(2)).ToArray();
+        }
+
+        static async Task<Photo> ImportPhoto(string jpg)
+        {
+            var import = new ImportManager(null);
+            Assert.True(await import.ImportFile(jpg, EnumsConsts.eDatatypes.Photo, null, null, true), import.Error);
+            return (Photo)Assert.Single(import.ImportedMarks).Mark;
+        }
+
+        // Import photos of a camera's JPEG, whose Exif block holds a thumbnail: the photo comes at
+        // its GPS place, with the thumbnail of its Exif block as its small pictures.
+        [Fact]
+        public async Task ImportPhotosReadsTheGpsPlaceAndTheThumbnailOfACamerasJpeg()
+        {
+            var jpg = Path.Combine(dir, "beach.jpg");
+            File.WriteAllBytes(jpg, CameraJpeg(1));
+            var photo = await program.OnUi(() => ImportPhoto(jpg));
+            Assert.Equal(-22.95, photo.Lat, 6);
+            Assert.Equal(-43.21, photo.Lon, 6);
+            using (var thumb = SKBitmap.Decode(photo.Thumb128))
+                Assert.True(thumb.GetPixel(thumb.Width / 2, thumb.Height / 2).Red > 200);
+        }
+
         // Export photos (the photo export dialog): a photo is written with the longer side picked,
         // and the photo list's thumbnail size stays as it was.
         [Fact]

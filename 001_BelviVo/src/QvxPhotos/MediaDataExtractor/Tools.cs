@@ -94,6 +94,10 @@ namespace QvxPhotos.MediaDataExtractor
                     byte[] array = null;
                     using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read))
                     {
+                        // The offset counts from the Exif block's TIFF header, in a JPEG after "Exif\0\0" in its APP1 segment.
+                        var head = new byte[Math.Min(stream.Length, 0x10000)];
+                        stream.ReadExactly(head);
+                        if (head.Length > 2 && head[0] == 0xFF && head[1] == 0xD8) offset += head.AsSpan().IndexOf("Exif\0\0"u8) + 6;
                         if (offset >= 0 && length > 0 && (long)offset + length <= stream.Length)
                         {
                             array = new byte[length];
