@@ -470,6 +470,19 @@ namespace Tests.Jobs
                 Assert.True(thumb.GetPixel(thumb.Width / 2, thumb.Height / 2).Red > 200);
         }
 
+        // Import photos of a camera's JPEG taken upright (orientation 6: turn 90° clockwise to
+        // show), whose thumbnail has no orientation of its own: its small pictures stand upright.
+        [Fact]
+        public async Task ImportPhotosTurnsTheExifThumbnailOfAnUprightPhoto()
+        {
+            var jpg = Path.Combine(dir, "tower.jpg");
+            File.WriteAllBytes(jpg, CameraJpeg(6));
+            var photo = await program.OnUi(() => ImportPhoto(jpg));
+            Assert.Equal(270, photo.PhotoDataEx.Rotation);
+            using (var thumb = SKBitmap.Decode(photo.Thumb128))
+                Assert.Equal((96, 128), (thumb.Width, thumb.Height));
+        }
+
         // Export photos (the photo export dialog): a photo is written with the longer side picked,
         // and the photo list's thumbnail size stays as it was.
         [Fact]

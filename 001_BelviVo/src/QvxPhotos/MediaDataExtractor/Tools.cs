@@ -111,8 +111,8 @@ namespace QvxPhotos.MediaDataExtractor
                         if (thumbDir.TryGetInt32(MetadataExtractor.Formats.Exif.ExifDirectoryBase.TagOrientation, out int orient))
                         {
                             photo.PhotoDataEx.Rotation = orient == 8 ? 90 : orient == 6 ? 270 : orient == 3 ? 180 : 0;
-                            q = q.OY(photo.PhotoDataEx.Rotation);
                         }
+                        q = q.OY(photo.PhotoDataEx.Rotation);
                         photo.Thumb512 = JpegEncoder.odR(q.Pixels, 95);
                         photo.Thumb128 = JpegEncoder.odR(q.mS(128).Pixels, 95);
                         photo.Thumb32 = JpegEncoder.odR(q.mS(32).Pixels, 95);
