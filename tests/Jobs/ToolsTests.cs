@@ -546,6 +546,32 @@ namespace Tests.Jobs
             Assert.Equal(-43.1677, loose.Lon, 5);
         }
     
+        // Assign coordinates, given a photo with a place whose time is a track point's (the camera's
+        // clock right, or its time zone set in the Photos settings), places the others on the track
+        // shown as it opens, with no time difference to set.
+        [Fact]
+        public async Task AssignCoordinatesPlacesThePhotosAsItOpens()
+        {
+            var vm = ExportSendMarks.Database(dir);
+            var table = vm.GetOrCreateCategorie("Photos", EnumsConsts.eDatatypes.Photo, out _).Id;
+            var anchor = new Photo { Name = "anchor", IdCat = table, Lat = -22.9, Lon = -43.168, Datetime = new DateTime(2021, 7, 14, 12, 40, 20) };
+            var loose = new Photo { Name = "loose", IdCat = table, Datetime = new DateTime(2021, 7, 14, 12, 40, 23) };
+            await program.OnUi(async () =>
+            {
+                var walk = new TrackEx(new Track { Name = "Walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
+                for (int i = 0; i < 4; i++)
+                    walk.Track.AddPoint(new Trackpoint { Lat = -22.9, Lon = -43.17 + i * 0.001, Datetime = new DateTime(2021, 7, 14, 12, 40, i * 10), Fp = i == 0 });
+                await walk.Save(true);
+                QvxApp.MapsManager.Active.ShowInMap(new Selection(walk), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                Until(() => QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Contains(walk));
+                await QvxPhotos.AssignCoordinates.ShowDialog(new Selection(new IMarkEx[] { new PhotoEx(anchor, vm), new PhotoEx(loose, vm) }));
+                Application.Instance.Windows.Last(w => w.Title == AppResources.PhotoAssign2).Close();
+            });
+            // 12:40:23 is 0.3 of the way from the point at 12:40:20 to the one at 12:40:30.
+            Assert.Equal(-22.9, loose.Lat, 5);
+            Assert.Equal(-43.1677, loose.Lon, 5);
+        }
+
         // The program runs until done says so (a window's work that goes on after it is shown).
         static void Until(Func<bool> done)
         {

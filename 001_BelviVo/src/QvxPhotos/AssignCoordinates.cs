@@ -98,12 +98,12 @@ namespace QvxPhotos
                         }
 
                     }
-                    // The handler is hooked before the value is set, so setting the start offset
-                    // below repositions every photo once at once.
-                    offsetpicker.OnNewValue += (v) => findlocationaction();
                     // The start offset is the distance found for the nearest track; without a
                     // match it stays Int32.MaxValue.
                     offsetpicker.Value = smallestdist;
+                    // The photos are placed at the start offset at once, then at each offset set.
+                    offsetpicker.OnNewValue += (v) => findlocationaction();
+                    findlocationaction();
                  }
 
                 var dialogcontent = StandardLayouts.StdLayoutVLRStd( description, offsetpicker);
