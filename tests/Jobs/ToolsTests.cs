@@ -458,6 +458,65 @@ namespace Tests.Jobs
             Assert.Equal("Summit", db.GetCategorie(photo.IdCat).Name);
         }
 
+        // A camera's JPEG, its Exif block first: the orientation, a GPS IFD at 22°57'S 43°12'36"W
+        // and a thumbnail (IFD1) in red; the photo itself is sky blue.
+        static byte[] CameraJpeg(ushort orientation)
+        {
+            static byte[] Jpeg(int w, int h, SKColor colour)
+            {
+                using var b = new SKBitmap(w, h);
+                b.Erase(colour);
+                using var d = b.Encode(SKEncodedImageFormat.Jpeg, 90);
+                return d.ToArray();
+            }
+            var thumb = Jpeg(40, 30, SKColors.Red);
+            var t = new BinaryWriter(new MemoryStream());
+            void Entry(ushort tag, ushort type, uint value) { t.Write(tag); t.Write(type); t.Write(type == 5 ? 3u : type == 2 ? 2u : 1u); t.Write(value); }
+            t.Write("II*\0"u8); t.Write(8u);
+            t.Write((ushort)2); Entry(0x112, 3, orientation); Entry(0x8825, 4, 38); t.Write(140u);
+            t.Write((ushort)4); Entry(1, 2, 'S'); Entry(2, 5, 92); Entry(3, 2, 'W'); Entry(4, 5, 116); t.Write(0u);
+            foreach (uint v in new uint[] { 22, 1, 57, 1, 0, 1, 43, 1, 12, 1, 36, 1 }) t.Write(v);
+            t.Write((ushort)2); Entry(0x201, 4, 170); Entry(0x202, 4, (uint)thumb.Length); t.Write(0u); t.Write(thumb);
+            var tiff = ((MemoryStream)t.BaseStream).ToArray();
+            var photo = Jpeg(64, 48, SKColors.SkyBlue);
+            int length = 8 + tiff.Length;
+            return photo.Take(2).Concat(new byte[] { 0xFF, 0xE1, (byte)(length >> 8), (byte)length }).Concat("Exif\0\0"u8.ToArray()).Concat(tiff).Concat(photo.Skip(2)).ToArray();
+        }
+
+        static async Task<Photo> ImportPhoto(string jpg)
+        {
+            var import = new ImportManager(null);
+            Assert.True(await import.ImportFile(jpg, EnumsConsts.eDatatypes.Photo, null, null, true), import.Error);
+            return (Photo)Assert.Single(import.ImportedMarks).Mark;
+        }
+
+        // Import photos of a camera's JPEG, whose Exif block holds a thumbnail: the photo comes at
+        // its GPS place, with the thumbnail of its Exif block as its small pictures.
+        [Fact]
+        public async Task ImportPhotosReadsTheGpsPlaceAndTheThumbnailOfACamerasJpeg()
+        {
+            var jpg = Path.Combine(dir, "beach.jpg");
+            File.WriteAllBytes(jpg, CameraJpeg(1));
+            var photo = await program.OnUi(() => ImportPhoto(jpg));
+            Assert.Equal(-22.95, photo.Lat, 6);
+            Assert.Equal(-43.21, photo.Lon, 6);
+            using (var thumb = SKBitmap.Decode(photo.Thumb128))
+                Assert.True(thumb.GetPixel(thumb.Width / 2, thumb.Height / 2).Red > 200);
+        }
+
+        // Import photos of a camera's JPEG taken upright (orientation 6: turn 90° clockwise to
+        // show), whose thumbnail has no orientation of its own: its small pictures stand upright.
+        [Fact]
+        public async Task ImportPhotosTurnsTheExifThumbnailOfAnUprightPhoto()
+        {
+            var jpg = Path.Combine(dir, "tower.jpg");
+            File.WriteAllBytes(jpg, CameraJpeg(6));
+            var photo = await program.OnUi(() => ImportPhoto(jpg));
+            Assert.Equal(270, photo.PhotoDataEx.Rotation);
+            using (var thumb = SKBitmap.Decode(photo.Thumb128))
+                Assert.Equal((96, 128), (thumb.Width, thumb.Height));
+        }
+
         // Export photos (the photo export dialog): a photo is written with the longer side picked,
         // and the photo list's thumbnail size stays as it was.
         [Fact]
@@ -521,6 +580,32 @@ namespace Tests.Jobs
             Assert.Equal(-43.1677, loose.Lon, 5);
         }
     
+        // Assign coordinates, given a photo with a place whose time is a track point's (the camera's
+        // clock right, or its time zone set in the Photos settings), places the others on the track
+        // shown as it opens, with no time difference to set.
+        [Fact]
+        public async Task AssignCoordinatesPlacesThePhotosAsItOpens()
+        {
+            var vm = ExportSendMarks.Database(dir);
+            var table = vm.GetOrCreateCategorie("Photos", EnumsConsts.eDatatypes.Photo, out _).Id;
+            var anchor = new Photo { Name = "anchor", IdCat = table, Lat = -22.9, Lon = -43.168, Datetime = new DateTime(2021, 7, 14, 12, 40, 20) };
+            var loose = new Photo { Name = "loose", IdCat = table, Datetime = new DateTime(2021, 7, 14, 12, 40, 23) };
+            await program.OnUi(async () =>
+            {
+                var walk = new TrackEx(new Track { Name = "Walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
+                for (int i = 0; i < 4; i++)
+                    walk.Track.AddPoint(new Trackpoint { Lat = -22.9, Lon = -43.17 + i * 0.001, Datetime = new DateTime(2021, 7, 14, 12, 40, i * 10), Fp = i == 0 });
+                await walk.Save(true);
+                QvxApp.MapsManager.Active.ShowInMap(new Selection(walk), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                Until(() => QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Contains(walk));
+                await QvxPhotos.AssignCoordinates.ShowDialog(new Selection(new IMarkEx[] { new PhotoEx(anchor, vm), new PhotoEx(loose, vm) }));
+                Application.Instance.Windows.Last(w => w.Title == AppResources.PhotoAssign2).Close();
+            });
+            // 12:40:23 is 0.3 of the way from the point at 12:40:20 to the one at 12:40:30.
+            Assert.Equal(-22.9, loose.Lat, 5);
+            Assert.Equal(-43.1677, loose.Lon, 5);
+        }
+
         // The program runs until done says so (a window's work that goes on after it is shown).
         static void Until(Func<bool> done)
         {
