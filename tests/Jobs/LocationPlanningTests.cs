@@ -465,6 +465,88 @@ namespace Tests.Jobs
             });
         }
 
+        // A route of four legs with a turn at each corner, as the online router answers it: east
+        // along A (729 m, 600 s), north along B (556 m, 40 s), east along C (729 m, 30 s), north
+        // along D (556 m, 20 s) to the Hut; its points are the corners (step 1) or the corners and
+        // each leg's middle (step 2).
+        static string RouteWithTurns(int step)
+        {
+            var corners = new[] { (8.0, 49.0), (8.01, 49.0), (8.01, 49.005), (8.02, 49.005), (8.02, 49.01) };
+            var points = corners.Take(1).Concat(corners.Zip(corners.Skip(1), (a, b) => step == 1 ? new[] { b } : new[] { ((a.Item1 + b.Item1) / 2, (a.Item2 + b.Item2) / 2), b }).SelectMany(p => p));
+            var legs = new[] { (729, 600, 0, "Continue onto A"), (556, 40, -2, "Turn left onto B"), (729, 30, 2, "Turn right onto C"), (556, 20, -2, "Turn left onto D"), (0, 0, 4, "Arrive at destination") };
+            return "{\"paths\":[{\"distance\":2570,\"time\":690000,\"points\":{\"coordinates\":[" + string.Join(",", points.Select(p => FormattableString.Invariant($"[{p.Item1},{p.Item2}]"))) + "]},\"instructions\":["
+                + string.Join(",", legs.Select((l, i) => $"{{\"distance\":{l.Item1},\"time\":{l.Item2 * 1000},\"sign\":{l.Item3},\"interval\":[{i * step},{Math.Min(i + 1, 4) * step}],\"text\":\"{l.Item4}\"}}")) + "]}]}";
+        }
+
+        // Navigation from 49 N, 8 E to the Hut along the route that the router's stand-in answers
+        // (calculated online and saved as the test above does, the step behind the licence check);
+        // the location simulator then drives at 36 km/h.
+        static async Task<RouteEx> NavigatingToTheHut()
+        {
+            await SimulatorOffered();
+            Location.StartNaviCommand.Execute();
+            await SimulatorSends("49 8");
+            var hut = new WaypointEx(new Waypoint { Name = "Hut", Lat = 49.01, Lon = 8.02 }, null);
+            DefaultTables.AssignDefaultViewmodelAndCat(hut);
+            await hut.Save(true);
+            QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(hut), null, SelectionCreator.GridView);
+            RouteEx route = null;
+            Eto.Mac.Forms.UserAnswers.NextDialog(d =>
+            {
+                var details = Controls(d.Content).OfType<global::BelviVo.UI.Xplorer.DetailsControl>().Single();
+                object Field(string field) => typeof(global::BelviVo.UI.Xplorer.DetailsControl).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(details);
+                var selection = (Selection)Field("_selection");
+                void WaitIn(Func<bool> done)
+                {
+                    for (var until = DateTime.UtcNow.AddSeconds(20); !done() && DateTime.UtcNow < until; Thread.Sleep(10))
+                        Application.Instance.RunIteration();
+                }
+                WaitIn(() => selection.Dirty);
+                var online = ((RouteEx)selection.MarkExFirstItem).CalculateAsync(null, false);
+                WaitIn(() => online.IsCompleted);
+                ((Command)Field("_saveButton")).Execute();
+                route = (RouteEx)selection.MarkExFirstItem;
+            });
+            Location.GotoSelectionCommand.Execute();
+            await Until(() => route?.Navi.Status.NextDirectionText == "Continue onto A", "navigation");
+            Controls(Window("Location Simulator").Content).OfType<global::BelviVo.UI.Controls.LabelSlider>().Single().Value = 36;
+            return route;
+        }
+
+        // The location simulator sends the position, and navigation takes it.
+        static async Task DrivenTo(RouteEx route, string position)
+        {
+            var left = route.Navi.Status.DestDistMeter;
+            await SimulatorSends(position);
+            await Until(() => route.Navi.Status.DestDistMeter != left, "navigation at " + position);
+        }
+
+        // Along a route whose every point is a turn, northwards on B, the next instruction is the
+        // turn at B's end, 0.002° of latitude (222 m) ahead, and the Hut 222 + 729 + 556 m away.
+        [Fact]
+        public async Task NavigationAlongARouteOfCornersTellsTheNextTurn()
+        {
+            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(1)) } };
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    var route = await NavigatingToTheHut();
+                    await DrivenTo(route, "49.003 8.01");
+
+                    Assert.Equal("Turn right onto C", route.Navi.Status.NextDirectionText);
+                    Assert.InRange(route.Navi.Status.NextDistMeter, 215, 230);
+                    Assert.InRange(route.Navi.Status.DestDistMeter, 1495, 1515);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
         // A host the program names, stood in for by the tests' server: it records each request
         // and answers it as told (refuses it, unless told otherwise).
         sealed class StandIn : IDisposable

@@ -533,7 +533,7 @@ namespace LanraVia.Geo
           // if rwp count = point count, we define the relationship always 1 to 1
           if (rwps.Count == Count)
           {
-            for (int i = 1; i <= Count; i++)
+            for (int i = 0; i < Count; i++)
               _trprwpidx.Add(i);
           }
           else
