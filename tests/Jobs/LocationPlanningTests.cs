@@ -547,6 +547,32 @@ namespace Tests.Jobs
             });
         }
 
+        // Along B, 289 m before its end (0.0026° of latitude), the time left is the route's: the
+        // rest of B at its pace (556 m in 40 s) and C and D, 21 + 30 + 20 s; it is shown with the
+        // arrival time.
+        [Fact]
+        public async Task NavigationTellsTheTimeLeftAtThePaceOfEachLeg()
+        {
+            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(2)) } };
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    var route = await NavigatingToTheHut();
+                    await DrivenTo(route, "49.0024 8.01");
+
+                    Assert.InRange(route.Navi.Status.DestSeconds, 69, 72);
+                    Assert.NotEmpty(route.Navi.Status.DestArrivalText);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
         // A host the program names, stood in for by the tests' server: it records each request
         // and answers it as told (refuses it, unless told otherwise).
         sealed class StandIn : IDisposable

@@ -614,7 +614,7 @@ namespace LanraVia.Geo
       {
         var rwp = rwps[rwp_pos];
         // speed is meter / second for section.
-        var secsection_speed = rwp.TotalMeters / rwp.TotalSeconds;
+        var secsection_speed = (rwp.TotalMeters - rwps[rwp_pos - 1].TotalMeters) / (rwp.TotalSeconds - rwps[rwp_pos - 1].TotalSeconds);
         IMarkPoint currpoint = null;
         // now go through all trackdata 
         while (trp_pos < this.Count)
