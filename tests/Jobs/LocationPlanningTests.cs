@@ -573,6 +573,34 @@ namespace Tests.Jobs
             });
         }
 
+        // Off the route, 0.0027° of longitude (197 m) east of B, the route is lost (at the second
+        // position off it), and the way back to it is due west, 197 m.
+        [Fact]
+        public async Task NavigationOffTheRouteShowsTheWayBackToIt()
+        {
+            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(2)) } };
+            await program.OnUi(async () =>
+            {
+                try
+                {
+                    var route = await NavigatingToTheHut();
+                    await DrivenTo(route, "49.00125 8.01");
+                    await DrivenTo(route, "49.0026 8.0127");
+                    await DrivenTo(route, "49.0027 8.0127");
+
+                    Assert.True(route.Navi.Status.LostRoute);
+                    Assert.InRange(route.Navi.Status.LostBackDist, 190, 204);
+                    Assert.InRange(route.Navi.Status.LostBackCourse, 265, 275);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                    if (Location.IsActive)
+                        await GpsOff();
+                }
+            });
+        }
+
         // A host the program names, stood in for by the tests' server: it records each request
         // and answers it as told (refuses it, unless told otherwise).
         sealed class StandIn : IDisposable

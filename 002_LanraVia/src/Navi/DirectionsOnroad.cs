@@ -377,16 +377,17 @@ namespace LanraVia.Navi
 
                 int bestline = -1;
                 G4_i16BestDistanceMeter = double.MaxValue;
-                Coordinate footPoint = null ;
+                Coordinate footPoint = null, foot = null;
                 for (int idx = start; idx <= stop; idx++)
                 {
                     int cond = 0;
-                    double dist = Calculations.CalcDistancePointLine(_track[idx - 1].Coordinate, _track[idx].Coordinate, curpos, ref cond, ref footPoint);
+                    double dist = Calculations.CalcDistancePointLine(_track[idx - 1].Coordinate, _track[idx].Coordinate, curpos, ref cond, ref foot);
                     
                     if (cond == 0 && dist < G4_i16BestDistanceMeter)
                     {
                         bestline = idx;
                         G4_i16BestDistanceMeter = dist;
+                        footPoint = foot;
                     }
                 }
 
@@ -401,6 +402,7 @@ namespace LanraVia.Navi
                         {
                             bestline = idx;
                             G4_i16BestDistanceMeter = curdist;
+                            footPoint = _track[idx].Coordinate;
                         }
                     }
                 }
