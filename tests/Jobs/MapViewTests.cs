@@ -19,11 +19,13 @@ using LanraVia;
 using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Geo;
+using LanraVia.Localization;
 using LanraVia.Maps.Projection;
 using LanraVia.Tiles;
 using SkiaSharp;
 using SQLite;
 using SylaNor.Maps;
+using SylaNor.Maps.Dashboard;
 using SylaNor.Maps.Export;
 using SylaNor.Maps.Scene;
 using SylaNor.Maps.Source;
@@ -797,6 +799,43 @@ namespace Tests.Jobs
             // Remove from map takes the marks away and leaves the map.
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, marks));
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
+        }
+
+        // The scale bar in the map window's corner follows the units picked in the settings' Units
+        // page at once: the bar left as it is, its metres read in miles (1 mi = 1,609.344 m).
+        [Fact]
+        public async Task ScaleBarShowsTheUnitsPickedInTheSettings()
+        {
+            var world = (WorldGlobeOGL)QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var dashboard = (MapWindowDashboard)typeof(WorldGlobeOGL).GetField("_dashboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+            var scale = dashboard.Panels.OfType<MapScalePanel>().Single();
+            string Text() => (string)typeof(DashTextPanel).GetField("_text1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scale);
+            await program.OnUi(() => { world.Center = new Coordinate(48, 11); world.Zoom = 12; });
+            await Until(() => Text().EndsWith("km"));
+            var metres = double.Parse(Text().TrimEnd('k', 'm'), System.Globalization.CultureInfo.InvariantCulture) * 1000;
+            // The main toolbar's settings button, its Units page's general units picked.
+            Task Pick(Units.eUnits units) => program.OnUi(() =>
+            {
+                UserAnswers.NextDialog(d =>
+                {
+                    var settings = d.Children.OfType<MainSettings>().Single();
+                    var tree = settings.Children.OfType<TreeGridView>().Single();
+                    var pages = (ITreeGridStore<ITreeGridItem>)tree.DataStore;
+                    tree.SelectedItem = Enumerable.Range(0, pages.Count).Select(i => pages[i]).Single(p => (string)p.GetType().GetProperty("Name").GetValue(p) == AppResources.SettingUnits);
+                    settings.Children.OfType<OptionPicker<Units.eUnits>>().Single(p => p.Values.Contains(units)).SelectedItem = units;
+                });
+                QvxApp.MainWindow.Children.OfType<StatusButton>().Single(b => b.ToolTip.EndsWith(AppResources.MainSettingsPageTitle + AppResources.More)).Command.Execute(null);
+            });
+            try
+            {
+                await Pick(Units.eUnits.mile);
+                await Until(() => Text().EndsWith("mi"));
+                Assert.Equal((metres / 1609.344).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "mi", Text());
+            }
+            finally
+            {
+                await Pick(Units.eUnits.km);
+            }
         }
 
         // Edit › Show in map of one waypoint selected in the list: its area, a point, centres the

@@ -817,7 +817,11 @@ namespace SylaNor.Maps.World
 			if (flags.HasFlag(eRenderLoopFlags.DashSettingsChanged))
 				_dashboard.CopySettingsFrom(QvxApp.Settings.Maps.MapDashbord);
 			if (flags.HasFlag(eRenderLoopFlags.UnitsChanged))
+			{
 				_dashboard.RefreshParameters();
+				// The scale bar recomputes its text only when marked stale first.
+				UpdateLevelAndScale();
+			}
 
 			_fps.Start();
 			Draw(vp);
