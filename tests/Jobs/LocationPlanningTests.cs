@@ -465,6 +465,32 @@ namespace Tests.Jobs
             });
         }
 
+        // A roadbook (a route of the offroad and roadbook engines, as a database may hold one)
+        // counts the distance travelled in the units picked: from 49 N to 49.01 N, 1,111.2 m on
+        // the program's sphere, is 0.69 mi (1 mi = 1,609.344 m).
+        [Fact]
+        public async Task RoadbookNavigationCountsTheDistanceTravelledInTheUnitsPicked()
+        {
+            await program.OnUi(() =>
+            {
+                var flags = global::LanraVia.Navi.Profiles.OptionFlags.EngineOffroad | global::LanraVia.Navi.Profiles.OptionFlags.EngineRoadbook | global::LanraVia.Navi.Profiles.OptionFlags.VehicleWalking;
+                var route = new RouteEx(new Route { Name = "Roadbook", Profile = new global::LanraVia.Navi.Profiles.Profile(flags) }, null)
+                {
+                    RWPs = new List<RouteWaypoint> { new RouteWaypoint { Name = "Start", Lat = 49, Lon = 8 }, new RouteWaypoint { Name = "End", Lat = 49.02, Lon = 8 } }
+                };
+                Units.Init(Units.eUnits.mile);
+                try
+                {
+                    route.Navi.ProcessNewLocation(new Coordinate(49, 8));
+                    Assert.Equal("0.69mi", route.Navi.ProcessNewLocation(new Coordinate(49.01, 8)).NextInfo2);
+                }
+                finally
+                {
+                    QvxApp.Settings.InitAfterLoad();
+                }
+            });
+        }
+
         // A host the program names, stood in for by the tests' server: it records each request
         // and answers it as told (refuses it, unless told otherwise).
         sealed class StandIn : IDisposable

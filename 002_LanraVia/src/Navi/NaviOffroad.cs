@@ -265,7 +265,7 @@ namespace LanraVia.Navi
             _status.SymbolRotation = newlocation.Course;
             _status.Symbol = eManeuver.CompassGrey;
             _status.NextInfo1 = Units.ToStringSpeed(newlocation.Speed, false, false);
-            _status.NextInfo2 = $"{Units.ToStringDist00(_status.DistanceTravelledRoadbookMeter)}km";
+            _status.NextInfo2 = $"{Units.ToStringDist00(_status.DistanceTravelledRoadbookMeter)}{Units.DistText}";
             _status.NextInfo3 = Units.ToStringCourse(newlocation.Course);
             // Builds on whatever next-direction text the directions update has just written. This
             // is why it must run after _directions.NewLocation.
