@@ -194,12 +194,13 @@ namespace Tests.Jobs
         }
 
         // Waypoints found around the map cursor, sorted by a click on the distance column's
-        // header, come nearest first (0.009° of latitude is 1 km).
+        // header, come nearest first (0.009° of latitude is 1 km); the next search, by name only,
+        // shows their locations in place of distances.
         [Fact]
         public async Task ResultsSortedByDistanceComeNearestFirst()
         {
             var name = "Spring " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var order = await program.OnUi(async () =>
+            var (order, distanceShown, locationShown) = await program.OnUi(async () =>
             {
                 var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Search " + name + Filetypes.Qvf), false, EnumsConsts.eDatatypes.None, false);
                 foreach (var km in new[] { "13.5", "0.9", "2.7" })
@@ -209,9 +210,36 @@ namespace Tests.Jobs
 
                 var list = MultiSearchControl.InstanceCreate.Children.OfType<ListPresenter>().Single();
                 typeof(Grid).GetMethod("OnColumnHeaderClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { new GridColumnEventArgs(list.Columns.Single(c => c.ID == "Distance")) });
-                return ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1)).ToList();
+                var sorted = ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1)).ToList();
+                await PanelSearch(SearchParameter.eWhat.Waypoints, name, SearchParameter.eFilter.Name);
+                return (sorted, list.Columns.Single(c => c.ID == "Distance").Visible, list.Columns.Single(c => c.ID == "Location").Visible);
             });
             Assert.Equal(new[] { "0.9", "2.7", "13.5" }, order);
+            Assert.False(distanceShown);
+            Assert.True(locationShown);
+        }
+
+        // Photos found around the map cursor, in each of two databases, with their distances; a
+        // photo 50 km away is not found.
+        [Fact]
+        public async Task PhotosAroundTheCursorAreFoundInEachDatabase()
+        {
+            var name = "Pic " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var rows = await program.OnUi(async () =>
+            {
+                foreach (var db in new[] { "A", "B" })
+                {
+                    var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, $"Search {name} {db}{Filetypes.Qvf}"), false, EnumsConsts.eDatatypes.None, false);
+                    foreach (var (lat, far) in new[] { (12.0027, ""), (12.45, " far") })
+                        await DbHelper.NewMarkEx(new Photo { Name = $"{name} {db}{far}", IdCat = vm.GetOrCreateCategorieId("Photos", EnumsConsts.eDatatypes.Photo), Lat = lat, Lon = -61.75, Path = "/photos", Filename = db + far + ".jpg" }, vm).Save(true);
+                }
+                MapWindowControl.CursorLocation = new Coordinate(12, -61.75);
+                await PanelSearch(SearchParameter.eWhat.Photos, name, SearchParameter.eFilter.Cursor, 1);
+                var list = MultiSearchControl.InstanceCreate.Children.OfType<ListPresenter>().Single();
+                var distance = (PresenterExtensions.PresenterGridColumn)list.Columns.Single(c => c.ID == "Distance");
+                return ((TreeGridItemCollection)list.DataStore).OfType<ListPresenterItem>().Select(i => i.Mark.Name.Substring(name.Length + 1) + " " + distance.GetText(i)).OrderBy(r => r).ToList();
+            });
+            Assert.Equal(new[] { "A 0.30km N", "B 0.30km N" }, rows);
         }
 
         // A coordinate searched for takes the map window there, its centre and its cursor (no
@@ -255,9 +283,12 @@ namespace Tests.Jobs
 
         // The vector map search (What: Pois, Where: the Cyterix map in the map window) finds a
         // named peak of a map compiled from OSM data, at its coordinates, once the map window
-        // shows the map (as MapSourceFactory.CreateMapControl's branch for vector maps does).
-        [Fact]
-        public async Task VectorMapSearchFindsANamedPlaceOfTheMapShownInTheMapWindow()
+        // shows the map (as MapSourceFactory.CreateMapControl's branch for vector maps does); so
+        // does the default search (Places smart), which searches that map with my data.
+        [Theory]
+        [InlineData(SearchParameter.eWhat.Pois)]
+        [InlineData(SearchParameter.eWhat.PlacesSmart)]
+        public async Task VectorMapSearchFindsANamedPlaceOfTheMapShownInTheMapWindow(SearchParameter.eWhat what)
         {
             var dir = Directory.CreateTempSubdirectory("vecsearch-").FullName;
             string Write(string name, string text) { File.WriteAllText(Path.Combine(dir, name), text); return Path.Combine(dir, name); }
@@ -291,7 +322,7 @@ namespace Tests.Jobs
                 world.AddLayers(layer);
                 try
                 {
-                    return await PanelSearch(SearchParameter.eWhat.Pois, "Mount");
+                    return await PanelSearch(what, "Mount");
                 }
                 finally
                 {
@@ -300,8 +331,7 @@ namespace Tests.Jobs
                 }
             });
 
-            var found = Assert.Single(result.Marks);
-            Assert.Equal("Mount Test", found.Mark.Name);
+            var found = Assert.Single(result.Marks, m => m.Mark.Name == "Mount Test");
             Assert.Equal(-0.5, ((IMarkPoint)found.Mark).Coordinate.Latitude, 6);
             Assert.Equal(0.3, ((IMarkPoint)found.Mark).Coordinate.Longitude, 6);
         }
