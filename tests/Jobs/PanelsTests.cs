@@ -317,6 +317,26 @@ namespace Tests.Jobs
             });
         }
 
+        // The route tab of two routes shown together sums them up in its status line: their
+        // length and duration, and their five stations.
+        [Fact]
+        public async Task RouteTabOfTwoRoutesSumsThemUp()
+        {
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(Directory.CreateTempSubdirectory("panels-").FullName, "Tours.qvf"));
+                var routes = await ExportSendMarks.Routes(vm, ("Alps", ExportSendMarks.Alps), ("Lakes", new[] { ("Bregenz", 47.50311, 9.7471), ("Lindau", 47.54612, 9.68431) }));
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(routes);
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<RouteControl>().Single();
+                var status = tabs.SelectedPage.Children.OfType<ReportProgressControl>().First().Children.OfType<Label>().First().Text;
+                var length = routes.Sum(r => ((Route)r.Mark).LengthMeters);
+                Assert.Contains(Units.ToStringDist(length, false, true), status);
+                Assert.EndsWith(" 5", status);
+            });
+        }
+
         // A station's coordinate typed into its properties, opened from the route tab's list of
         // stations (its context menu, Route statistic), in degrees and minutes: the route is
         // calculated anew through the moved station and stored with the new legs' length.
