@@ -426,6 +426,19 @@ namespace Tests.Jobs
             Assert.Equal(-1, point.Temperature);
         }
 
+        // A GPX 1.0 track of two segments, two points each, comes in whole: two segments.
+        [Fact]
+        public async Task ImportDataReadsEverySegmentOfAGpx10Track()
+        {
+            var file = Write("Segments.gpx", @"<gpx version=""1.0"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/0""><trk>
+  <trkseg><trkpt lat=""47"" lon=""11"" /><trkpt lat=""47.001"" lon=""11.001"" /></trkseg>
+  <trkseg><trkpt lat=""47.01"" lon=""11.01"" /><trkpt lat=""47.011"" lon=""11.011"" /></trkseg></trk></gpx>");
+            var factory = new ImportManager(null);
+            Assert.True(await program.OnUi(() => factory.ImportFile(file, EnumsConsts.eDatatypes.Devicegps, null, null, true)), factory.Error);
+            var track = (TrackEx)Assert.Single(factory.ImportedMarks);
+            Assert.Equal(new[] { (2, 47.0), (2, 47.01) }, track.Track.Select(s => (s.Count, s[0].Lat)));
+        }
+
         // Import photos, behind the licence check: a photo with GPS Exif becomes a photo mark at
         // its place, in a new database under a table of its folder's name, as ImportPhotos does.
         [Fact]

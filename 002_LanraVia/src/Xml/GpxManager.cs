@@ -564,11 +564,12 @@ namespace LanraVia.Xml
                         
                         if (trk1.trkseg != null)
                         {
-                            // In this schema the trkseg items are read directly as points. A track
-                            // is added only when trkseg is present.
-                            foreach (var trkpt in trk1.trkseg)
+                            // Each segment's first point starts a segment. A track is added only
+                            // when trkseg is present.
+                            foreach (var trkseg in trk1.trkseg.Where(s => s.trkpt != null))
+                            foreach (var trkpt in trkseg.trkpt)
                             {
-                                var pt = new Trackpoint() { Info = "", Lat = (double)trkpt.lat, Lon = (double)trkpt.lon };
+                                var pt = new Trackpoint() { Info = "", Lat = (double)trkpt.lat, Lon = (double)trkpt.lon, Fp = trkpt == trkseg.trkpt[0] };
                                 if (trkpt.eleSpecified)
                                     pt.Alt = (double)trkpt.ele;
                                 if (trkpt.timeSpecified)

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 namespace LanraVia.Xml.Gpx.v1_0
 {
     /// <summary>
-    /// A GPX 1.0 track; the points of its trkseg element are read as one list.
+    /// A GPX 1.0 track of its trkseg elements, each a list of points.
     /// </summary>
     [XmlType(AnonymousType = true, Namespace = gpx.GpxNamespace)]
     public class gpxTrk
@@ -24,8 +24,7 @@ namespace LanraVia.Xml.Gpx.v1_0
         [XmlElement(DataType = "nonNegativeInteger")]
         public string number;
 
-        [XmlArray("trkseg")]
-        [XmlArrayItem("trkpt", IsNullable = false)]
-        public gpxTrkTrksegTrkpt[] trkseg;
+        [XmlElement("trkseg")]
+        public gpxTrkTrkseg[] trkseg;
     }
 }
