@@ -439,6 +439,33 @@ namespace Tests.Jobs
             Assert.Equal(new[] { (2, 47.0), (2, 47.01) }, track.Track.Select(s => (s.Count, s[0].Lat)));
         }
 
+        // A GPX 1.0 time with its zone, 08:00+05:00, is 03:00 UTC, the program's time, in Vienna
+        // as anywhere: a track point's, a waypoint's and a route station's.
+        [Theory]
+        [InlineData("<trk><trkseg><trkpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></trkpt></trkseg></trk>")]
+        [InlineData("<wpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></wpt>")]
+        [InlineData("<rte><rtept lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></rtept></rte>")]
+        public async Task ImportDataReadsAGpx10TimeWithItsZoneAsUtc(string mark)
+        {
+            var file = Write("Zone.gpx", @"<gpx version=""1.0"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/0"">" + mark + "</gpx>");
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Vienna");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var factory = new ImportManager(null);
+                Assert.True(await program.OnUi(() => factory.ImportFile(file, EnumsConsts.eDatatypes.Devicegps, null, null, true)), factory.Error);
+                var read = Assert.Single(factory.ImportedMarks);
+                var point = read is TrackEx track ? track.Track.AllJoined().Single() : read is RouteEx route ? route.RWPs.Single() : (IMarkPoint)read.Mark;
+                Assert.Equal(new DateTime(2021, 7, 3, 3, 0, 0), point.Datetime);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         // Import photos, behind the licence check: a photo with GPS Exif becomes a photo mark at
         // its place, in a new database under a table of its folder's name, as ImportPhotos does.
         [Fact]

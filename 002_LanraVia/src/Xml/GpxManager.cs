@@ -480,7 +480,7 @@ namespace LanraVia.Xml
                         if (gpxwpt1.eleSpecified)
                             wp.Alt = (double)gpxwpt1.ele;
                         if (gpxwpt1.timeSpecified)
-                            wp.Datetime = gpxwpt1.time;
+                            wp.Datetime = gpxwpt1.time.ToUniversalTime();
                         if (gpxwpt1.name != null)
                             wp.Name = gpxwpt1.name;
                         if (gpxwpt1.sym != null)
@@ -526,7 +526,7 @@ namespace LanraVia.Xml
                             HelperX.AddToString(ref infotext, "\n", rtpt.url);
                             rwp.Info = infotext;
                             if (rtpt.timeSpecified)
-                                rwp.Datetime = rtpt.time;
+                                rwp.Datetime = rtpt.time.ToUniversalTime();
                             if (rtpt.eleSpecified)
                                 rwp.Alt = (double)rtpt.ele;
                             // The second argument of AddRouteWp is false for every imported point,
@@ -573,7 +573,7 @@ namespace LanraVia.Xml
                                 if (trkpt.eleSpecified)
                                     pt.Alt = (double)trkpt.ele;
                                 if (trkpt.timeSpecified)
-                                    pt.Datetime = trkpt.time;
+                                    pt.Datetime = trkpt.time.ToUniversalTime();
                                 if (trkpt.courseSpecified)
                                     pt.Course = (double)trkpt.course;
                                 // GPX 1.0's speed is in m/s; times 3.6 gives km/h.
