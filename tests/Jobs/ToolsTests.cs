@@ -439,15 +439,17 @@ namespace Tests.Jobs
             Assert.Equal(new[] { (2, 47.0), (2, 47.01) }, track.Track.Select(s => (s.Count, s[0].Lat)));
         }
 
-        // A GPX 1.0 time with its zone, 08:00+05:00, is 03:00 UTC, the program's time, in Vienna
-        // as anywhere: a track point's, a waypoint's and a route station's.
+        // A GPX time with its zone, 08:00+05:00, is 03:00 UTC, the program's time, in Vienna as
+        // anywhere: a track point's, a waypoint's and a route station's, in GPX 1.0 and 1.1.
         [Theory]
-        [InlineData("<trk><trkseg><trkpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></trkpt></trkseg></trk>")]
-        [InlineData("<wpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></wpt>")]
-        [InlineData("<rte><rtept lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></rtept></rte>")]
-        public async Task ImportDataReadsAGpx10TimeWithItsZoneAsUtc(string mark)
+        [InlineData("1.0", "<trk><trkseg><trkpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></trkpt></trkseg></trk>")]
+        [InlineData("1.0", "<wpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></wpt>")]
+        [InlineData("1.0", "<rte><rtept lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></rtept></rte>")]
+        [InlineData("1.1", "<wpt lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></wpt>")]
+        [InlineData("1.1", "<rte><rtept lat=\"47\" lon=\"11\"><time>2021-07-03T08:00:00+05:00</time></rtept></rte>")]
+        public async Task ImportDataReadsAGpxTimeWithItsZoneAsUtc(string version, string mark)
         {
-            var file = Write("Zone.gpx", @"<gpx version=""1.0"" creator=""test"" xmlns=""http://www.topografix.com/GPX/1/0"">" + mark + "</gpx>");
+            var file = Write("Zone.gpx", $@"<gpx version=""{version}"" creator=""test"" xmlns=""http://www.topografix.com/GPX/{version.Replace('.', '/')}"">" + mark + "</gpx>");
             var zone = Environment.GetEnvironmentVariable("TZ");
             Environment.SetEnvironmentVariable("TZ", "Europe/Vienna");
             TimeZoneInfo.ClearCachedData();

@@ -638,7 +638,7 @@ namespace LanraVia.Xml
                         }
                         wp.Info = infotext;
                         if (gpxwpt1.timeSpecified)
-                            wp.Datetime = gpxwpt1.time;
+                            wp.Datetime = gpxwpt1.time.ToUniversalTime();
                         if (gpxwpt1.eleSpecified)
                             wp.Alt = (double)gpxwpt1.ele;
                         _marks.Add(new WaypointEx(wp, null));
@@ -673,7 +673,7 @@ namespace LanraVia.Xml
                             HelperX.AddToString(ref infotext, "\n", rtpt.type);
                             rwp.Info = infotext;
                             if (rtpt.timeSpecified)
-                                rwp.Datetime = rtpt.time;
+                                rwp.Datetime = rtpt.time.ToUniversalTime();
                             if (rtpt.eleSpecified)
                                 rwp.Alt = (double)rtpt.ele;
                             // A ShapingPoint extension marks the route point as intermediate,
