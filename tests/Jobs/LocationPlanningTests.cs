@@ -693,12 +693,30 @@ namespace Tests.Jobs
         // it on its own, until done.
         static async Task ClickInMap(int x, int y, Func<bool> done)
         {
-            var view = ObjCRuntime.Runtime.GetNSObject<AppKit.NSOpenGLView>(QvxApp.MapsManager.Active.Children.OfType<NativeControlHost>().Single().NativeHandle);
-            var click = new AppKit.NSEvent();
-            typeof(AppKit.NSEvent).GetProperty(nameof(click.LocationInWindow)).SetValue(click, new CoreGraphics.CGPoint(view.Frame.X + view.Frame.Width / 2 + x, view.Frame.Y + view.Frame.Height / 2 + y));
+            var (view, click) = MapEvent(x, y);
             view.MouseDown(click);
             view.MouseUp(click);
             await Until(done, "the click handled");
+        }
+
+        static (AppKit.NSOpenGLView, AppKit.NSEvent) MapEvent(int x, int y)
+        {
+            var view = ObjCRuntime.Runtime.GetNSObject<AppKit.NSOpenGLView>(QvxApp.MapsManager.Active.Children.OfType<NativeControlHost>().Single().NativeHandle);
+            var e = new AppKit.NSEvent();
+            typeof(AppKit.NSEvent).GetProperty(nameof(e.LocationInWindow)).SetValue(e, new CoreGraphics.CGPoint(view.Frame.X + view.Frame.Width / 2 + x, view.Frame.Y + view.Frame.Height / 2 + y));
+            return (view, e);
+        }
+
+        // The mouse moved in the map window, as AppKit stamps its moves (the view takes one in
+        // 50 ms); the map looks for what lies under it, until done.
+        static double movedAt;
+
+        static async Task MoveInMap(int x, int y, Func<bool> done)
+        {
+            var (view, move) = MapEvent(x, y);
+            typeof(AppKit.NSEvent).GetProperty(nameof(move.Timestamp)).SetValue(move, movedAt += 1);
+            view.MouseMoved(move);
+            await Until(done, "the move handled");
         }
 
         // The map window shows the colour x pixels right of its centre.
@@ -835,6 +853,35 @@ namespace Tests.Jobs
                 var stations = Controls((Control)planner).OfType<global::BelviVo.UI.Xplorer.ListPresenter>().Single(l => l.Columns[0].HeaderText == AppResources.NaviStations);
                 await Until(() => stations.Root().Count == 2, "the stations listed");
                 Assert.Equal(new[] { "001", "002" }, stations.Root().Cast<global::BelviVo.UI.Xplorer.ListPresenterItem>().Select(i => i.Mark.Name));
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
+        // The map window's Insert tool (it needs a licence: the test switches it on as its button
+        // does) on a route of three stations: a click on the second leg, then one beside it, puts
+        // the new station there, between the second station and the third.
+        [Fact]
+        public async Task InsertOnTheSecondLegOfARoutePutsTheStationBetweenTheSecondAndTheThird()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                MapAt49N8E();
+                bool Calculated(int stations) => planner.MarkEx is RouteEx r && RouteEx.JustStations(r.RWPs).Count == stations && !r.IsBusyRecalc && r.Navi.Status.ResultOk;
+                for (int i = 0; i < 3; i++)
+                    await ClickInMap(-300 + 100 * i, 300, () => Calculated(i + 1));
+                var route = (RouteEx)planner.MarkEx;
+
+                var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
+                var tools = typeof(SylaNor.Maps.World.Draw.DrawManager);
+                tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), true });
+                await MoveInMap(-150, 300, () => route.MouseHit?.LineIdx != null);
+                await ClickInMap(-150, 300, () => true);
+                await MoveInMap(-150, 330, () => true);
+                await ClickInMap(-150, 330, () => Calculated(4));
+
+                Assert.Equal(new[] { (49.3, 7.7), (49.3, 7.8), (49.33, 7.85), (49.3, 7.9) },
+                    RouteEx.JustStations(route.Viewmodel.GetRouteWaypoints(route.Mark)).Select(r => (Math.Round(r.Lat, 5), Math.Round(r.Lon, 5))));
                 await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
             });
         }

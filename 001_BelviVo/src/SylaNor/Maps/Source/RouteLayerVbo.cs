@@ -91,8 +91,9 @@ namespace SylaNor.Maps.Source
               t = MarkEx.Track[0];
             var rwps = _routex.JustStations();
             t.RecalcTrpIdx2RwpIdx(rwps);
-            int rwpidx = t.GetNextRwpIdx(trkptidx);
-            // The next station minus one gives the leg the click lies on; a result of 0 stays 0.
+            int rwpidx = t.GetNextRwpIdx(trkptidx + 1);
+            // The station that ends the hit line's leg (the one at or after the line's end point)
+            // minus one gives the leg the click lies on; a result of 0 stays 0.
             if (rwpidx > 0)
               rwpidx--;
             MarkEx.MouseHit = new MouseHit() { LineIdx = rwpidx, PointIdx = trkptidx };
