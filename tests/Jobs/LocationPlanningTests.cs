@@ -1074,6 +1074,29 @@ namespace Tests.Jobs
             });
         }
 
+        // Edit › Undo after clicking points of a new drawing in the map window takes back the last
+        // point, and only it.
+        [Fact]
+        public async Task UndoTakesBackThePointLastClickedIntoANewDrawing()
+        {
+            await program.OnUi(async () =>
+            {
+                var planner = await Planning(TourPlanning.PlanNewDrawingCommand, () => DrawingPlanningControl.Instance);
+                var drawing = planner.MarkEx;
+                double[] Stored() => new DrawingEx((Drawing)drawing.Viewmodel.GetMark(drawing.Mark.Id, EnumsConsts.eDatatypes.Drawing), drawing.Viewmodel)
+                    .DREs.SelectMany(e => e.Segment).Select(p => Math.Round(p.Lon, 5)).ToArray();
+                MapAt49N8E();
+                for (int i = 0; i < 3; i++)
+                    await ClickInMap(-300 + 100 * i, 400, () => Stored().Length == i + 1);
+
+                QvxApp.UndoManager.UndoCommand.Execute();
+
+                await Until(() => Stored().Length == 2, "the undo");
+                Assert.Equal(new[] { 7.7, 7.8 }, Stored());
+                await EndPlanning(TourPlanning.PlanNewDrawingCommand, planner);
+            });
+        }
+
         // The tours are searched around the map window's place, in the planning panel's tour search;
         // with no tour portal open to the account here, it says that it has nothing to search.
         [Fact]

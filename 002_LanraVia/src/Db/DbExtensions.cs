@@ -354,6 +354,8 @@ namespace LanraVia.Db
             }
             else if (clone is TrackEx)
                 clone.Track = markex.Track.Clone;
+            else if (clone is DrawingEx drawing)
+                drawing.DREs.ForEach(d => d.Segment = d.Segment.Clone);
             return clone;
         }
 
