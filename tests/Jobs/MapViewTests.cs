@@ -427,14 +427,14 @@ namespace Tests.Jobs
 
         // An MBTiles database of one tile of the whole world at level 0, imported as the map
         // import reads it and made the view's base map.
-        MapEx TileDatabase(SKColor colour)
+        MapEx TileDatabase(SKColor colour, int maxzoom = 1)
         {
             var file = Path.Combine(dir, "topo.mbtiles");
             using (var db = new SQLiteConnection(file))
             {
                 db.Execute("CREATE TABLE metadata (name TEXT, value TEXT)");
                 db.Execute("CREATE TABLE tiles (zoom_level INTEGER, tile_column INTEGER, tile_row INTEGER, tile_data BLOB)");
-                db.Execute("INSERT INTO metadata VALUES ('name', 'Topo'), ('minzoom', '0'), ('maxzoom', '1')");
+                db.Execute("INSERT INTO metadata VALUES ('name', 'Topo'), ('minzoom', '0'), ('maxzoom', '" + maxzoom + "')");
                 db.Execute("INSERT INTO tiles VALUES (0, 0, 0, ?)", Png(256, colour));
             }
 
@@ -551,6 +551,47 @@ namespace Tests.Jobs
             Assert.True(File.Exists(file));
             using (var bmp = SKBitmap.Decode(file))
                 Assert.Equal(new SKColor(200, 30, 40), bmp.GetPixel(bmp.Width / 2, bmp.Height / 2));
+        }
+
+        // Planning › Print map at 1:25,000 of a 15 x 11 km selection on paper of 190 x 277 mm printable
+        // (the printer's settings as a platform gives them): its first page frames, from the
+        // selection's north-west corner, 190 mm x 25,000 = 4,750 m by 277 mm x 25,000 = 6,925 m.
+        [Fact]
+        public async Task PrintMapFramesEachPageAsTheScaleAndPaperGiveIt()
+        {
+            var mapEx = TileDatabase(new SKColor(200, 30, 40), 14);
+            var parameter = QvxApp.Settings.MapExportParameter;
+            var (format, what, scale) = (parameter.Format, parameter.What, parameter.PrintRealMapScale);
+            var track = new TrackEx(new Track { Name = "Inn valley" });
+            track.Track.AddPoint(new Trackpoint { Lat = 47.3, Lon = 11.3 });
+            track.Track.AddPoint(new Trackpoint { Lat = 47.2, Lon = 11.5 });
+            await program.OnUi(() => MapWindow.ShowInMap(new Selection(mapEx), MapSettings.ShowInMapParameters.ReplaceMainmapCurrent));
+            await Until(() => MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.FULLMAP).SequenceEqual(new[] { mapEx }));
+            await program.OnUi(async () =>
+            {
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(track), null, SelectionCreator.TreegridView);
+                parameter.Format = MapExportFormat.Printer;
+                global::BelviVo.Planning.TourPlanning.PrintMapCommand.Checked = true;
+                try
+                {
+                    var print = global::BelviVo.Planning.PrintMapControl.Instance.Children.OfType<MapExportControl>().Single();
+                    print.Children.OfType<OptionPicker<ExportWhat>>().Single().SelectedItem = ExportWhat.CurrentSelection;
+                    global::BelviVo.UI.Controls.PrinterSettingsControl.Settings.MorePrintSettings = new MorePrintSettings { PrintableAreaWidth = 190, PrintableAreaHeight = 277, ResolutionX = 300, ResolutionY = 300 };
+                    print.Children.OfType<OptionPicker<double>>().Single().SelectedItem = 25000;
+                    await Until(() => parameter.PreviewDrawing.DREs.Count() == 8);
+
+                    var page = new LocationArea(parameter.PreviewDrawing.DREs.First().Segment);
+                    Assert.Equal((47.3, 11.3), (Math.Round(page.North, 3), Math.Round(page.West, 3)));
+                    Assert.Equal(4750, page.WidthInMeter, 10.0);
+                    Assert.Equal(6925, page.HeightInMeter, 10.0);
+                }
+                finally
+                {
+                    global::BelviVo.UI.Controls.PrinterSettingsControl.Settings.MorePrintSettings = null;
+                    global::BelviVo.Planning.TourPlanning.PrintMapCommand.Checked = false;
+                    (parameter.Format, parameter.What, parameter.PrintRealMapScale) = (format, what, scale);
+                }
+            });
         }
 
         // The export panel over a map view of its own, whose base map is the quarters map: the

@@ -54,7 +54,7 @@ namespace LanraVia.Geo
       eUnitPixel = CoordinatePixel,
       CoordinatePixel_YDown = CoordinatePixel,
       PixelMercator = CoordinatePixel,
-      m = CoordinateMeter,
+      m = CoordinatePixel,
       eUnitMM = DistMilliMeter,
       Metric = DistKilometer | SpeedKilometerHour | CourseGeo | CourseRound0 | AreaHectar,
       Nautical = DistNauticmiles | SpeedKnots | CourseGeo | CourseRound0 | AreaHectar,
