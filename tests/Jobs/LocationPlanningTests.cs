@@ -424,28 +424,8 @@ namespace Tests.Jobs
             {
                 try
                 {
-                    await SimulatorOffered();
-                    Location.StartNaviCommand.Execute();
-                    await SimulatorSends("49 8");
-                    var hut = new WaypointEx(new Waypoint { Name = "Hut", Lat = 49.01, Lon = 8.02 }, null);
-                    DefaultTables.AssignDefaultViewmodelAndCat(hut);
-                    await hut.Save(true);
-                    QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(hut), null, SelectionCreator.GridView);
-                    RouteEx route = null;
-                    Eto.Mac.Forms.UserAnswers.NextDialog(d =>
-                    {
-                        var details = Controls(d.Content).OfType<global::BelviVo.UI.Xplorer.DetailsControl>().Single();
-                        object Field(string field) => typeof(global::BelviVo.UI.Xplorer.DetailsControl).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
-                        var selection = (Selection)Field("_selection");
-                        for (var until = DateTime.UtcNow.AddSeconds(20); !selection.Dirty && DateTime.UtcNow < until; Thread.Sleep(10))
-                            Application.Instance.RunIteration();
-                        ((Command)Field("_saveButton")).Execute();
-                        route = (RouteEx)selection.MarkExFirstItem;
-                    });
-                    Location.GotoSelectionCommand.Execute();
-                    await Until(() => route?.Navi?.Status.DestDistMeter > 0, "navigation");
+                    var route = await NavigatingToTheHut(false, 20);
                     var whole = route.Navi.Status.DestDistMeter;
-                    Controls(Window("Location Simulator").Content).OfType<global::BelviVo.UI.Controls.LabelSlider>().Single().Value = 20;
                     foreach (var (at, part) in new[] { ("49.0025 8.005", 0.75), ("49.005 8.01", 0.5), ("49.0075 8.015", 0.25) })
                     {
                         var left = route.Navi.Status.DestDistMeter;
@@ -478,10 +458,27 @@ namespace Tests.Jobs
                 + string.Join(",", legs.Select((l, i) => $"{{\"distance\":{l.Item1},\"time\":{l.Item2 * 1000},\"sign\":{l.Item3},\"interval\":[{i * step},{Math.Min(i + 1, 4) * step}],\"text\":\"{l.Item4}\"}}")) + "]}]}";
         }
 
-        // Navigation from 49 N, 8 E to the Hut along the route that the router's stand-in answers
-        // (calculated online and saved as the test above does, the step behind the licence check);
-        // the location simulator then drives at 36 km/h.
-        static async Task<RouteEx> NavigatingToTheHut()
+        // Navigation to the Hut along the route of turns (its step) that the router's stand-in
+        // answers, as the test drives it; GPS is switched off at its end.
+        Task NavigatingToTheHut(int step, Func<RouteEx, Task> drive) => program.OnUi(async () =>
+        {
+            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(step)) } };
+            try
+            {
+                await drive(await NavigatingToTheHut(true, 36));
+            }
+            finally
+            {
+                Eto.Mac.Forms.UserAnswers.Clear();
+                if (Location.IsActive)
+                    await GpsOff();
+            }
+        });
+
+        // Navigation from 49 N, 8 E to the Hut selected, along its route calculated online (the
+        // step behind the licence check) or sketched offroad, saved as the route dialog does; the
+        // location simulator then drives at kmh.
+        static async Task<RouteEx> NavigatingToTheHut(bool online, int kmh)
         {
             await SimulatorOffered();
             Location.StartNaviCommand.Execute();
@@ -502,14 +499,17 @@ namespace Tests.Jobs
                         Application.Instance.RunIteration();
                 }
                 WaitIn(() => selection.Dirty);
-                var online = ((RouteEx)selection.MarkExFirstItem).CalculateAsync(null, false);
-                WaitIn(() => online.IsCompleted);
+                if (online)
+                {
+                    var calculated = ((RouteEx)selection.MarkExFirstItem).CalculateAsync(null, false);
+                    WaitIn(() => calculated.IsCompleted);
+                }
                 ((Command)Field("_saveButton")).Execute();
                 route = (RouteEx)selection.MarkExFirstItem;
             });
             Location.GotoSelectionCommand.Execute();
-            await Until(() => route?.Navi.Status.NextDirectionText == "Continue onto A", "navigation");
-            Controls(Window("Location Simulator").Content).OfType<global::BelviVo.UI.Controls.LabelSlider>().Single().Value = 36;
+            await Until(() => route?.Navi?.Status.DestDistMeter > 0 && (!online || route.Navi.Status.NextDirectionText == "Continue onto A"), "navigation");
+            Controls(Window("Location Simulator").Content).OfType<global::BelviVo.UI.Controls.LabelSlider>().Single().Value = kmh;
             return route;
         }
 
@@ -526,24 +526,13 @@ namespace Tests.Jobs
         [Fact]
         public async Task NavigationAlongARouteOfCornersTellsTheNextTurn()
         {
-            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(1)) } };
-            await program.OnUi(async () =>
+            await NavigatingToTheHut(1, async route =>
             {
-                try
-                {
-                    var route = await NavigatingToTheHut();
-                    await DrivenTo(route, "49.003 8.01");
+                await DrivenTo(route, "49.003 8.01");
 
-                    Assert.Equal("Turn right onto C", route.Navi.Status.NextDirectionText);
-                    Assert.InRange(route.Navi.Status.NextDistMeter, 215, 230);
-                    Assert.InRange(route.Navi.Status.DestDistMeter, 1495, 1515);
-                }
-                finally
-                {
-                    Eto.Mac.Forms.UserAnswers.Clear();
-                    if (Location.IsActive)
-                        await GpsOff();
-                }
+                Assert.Equal("Turn right onto C", route.Navi.Status.NextDirectionText);
+                Assert.InRange(route.Navi.Status.NextDistMeter, 215, 230);
+                Assert.InRange(route.Navi.Status.DestDistMeter, 1495, 1515);
             });
         }
 
@@ -553,23 +542,12 @@ namespace Tests.Jobs
         [Fact]
         public async Task NavigationTellsTheTimeLeftAtThePaceOfEachLeg()
         {
-            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(2)) } };
-            await program.OnUi(async () =>
+            await NavigatingToTheHut(2, async route =>
             {
-                try
-                {
-                    var route = await NavigatingToTheHut();
-                    await DrivenTo(route, "49.0024 8.01");
+                await DrivenTo(route, "49.0024 8.01");
 
-                    Assert.InRange(route.Navi.Status.DestSeconds, 69, 72);
-                    Assert.NotEmpty(route.Navi.Status.DestArrivalText);
-                }
-                finally
-                {
-                    Eto.Mac.Forms.UserAnswers.Clear();
-                    if (Location.IsActive)
-                        await GpsOff();
-                }
+                Assert.InRange(route.Navi.Status.DestSeconds, 69, 72);
+                Assert.NotEmpty(route.Navi.Status.DestArrivalText);
             });
         }
 
@@ -578,26 +556,15 @@ namespace Tests.Jobs
         [Fact]
         public async Task NavigationOffTheRouteShowsTheWayBackToIt()
         {
-            using var router = new StandIn("graphhopper.com") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(RouteWithTurns(2)) } };
-            await program.OnUi(async () =>
+            await NavigatingToTheHut(2, async route =>
             {
-                try
-                {
-                    var route = await NavigatingToTheHut();
-                    await DrivenTo(route, "49.00125 8.01");
-                    await DrivenTo(route, "49.0026 8.0127");
-                    await DrivenTo(route, "49.0027 8.0127");
+                await DrivenTo(route, "49.00125 8.01");
+                await DrivenTo(route, "49.0026 8.0127");
+                await DrivenTo(route, "49.0027 8.0127");
 
-                    Assert.True(route.Navi.Status.LostRoute);
-                    Assert.InRange(route.Navi.Status.LostBackDist, 190, 204);
-                    Assert.InRange(route.Navi.Status.LostBackCourse, 265, 275);
-                }
-                finally
-                {
-                    Eto.Mac.Forms.UserAnswers.Clear();
-                    if (Location.IsActive)
-                        await GpsOff();
-                }
+                Assert.True(route.Navi.Status.LostRoute);
+                Assert.InRange(route.Navi.Status.LostBackDist, 190, 204);
+                Assert.InRange(route.Navi.Status.LostBackCourse, 265, 275);
             });
         }
 

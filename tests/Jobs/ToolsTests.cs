@@ -600,52 +600,47 @@ namespace Tests.Jobs
         [Fact]
         public async Task AssignCoordinatesPutsAPhotoOnTheShownTrackAtItsTime()
         {
-            var vm = ExportSendMarks.Database(dir);
-            var table = vm.GetOrCreateCategorie("Photos", EnumsConsts.eDatatypes.Photo, out _).Id;
-            var anchor = new Photo { Name = "anchor", IdCat = table, Lat = -22.9, Lon = -43.168, Datetime = new DateTime(2021, 7, 14, 9, 40, 20) };
-            var loose = new Photo { Name = "loose", IdCat = table, Datetime = new DateTime(2021, 7, 14, 9, 40, 33) };
-            await program.OnUi(async () =>
-            {
-                var walk = new TrackEx(new Track { Name = "Walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
-                for (int i = 0; i < 4; i++)
-                    walk.Track.AddPoint(new Trackpoint { Lat = -22.9, Lon = -43.17 + i * 0.001, Datetime = new DateTime(2021, 7, 14, 9, 40, i * 10), Fp = i == 0 });
-                await walk.Save(true);
-                QvxApp.MapsManager.Active.ShowInMap(new Selection(walk), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
-                Until(() => QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Contains(walk));
-                await QvxPhotos.AssignCoordinates.ShowDialog(new Selection(new IMarkEx[] { new PhotoEx(anchor, vm), new PhotoEx(loose, vm) }));
-                // The camera's clock was 10 s ahead: the photo was taken at 09:40:23, 0.3 of the way to the last point.
-                var dialog = Application.Instance.Windows.Last(w => w.Title == AppResources.PhotoAssign2);
-                dialog.Children.OfType<LabelNumericStepper>().Single().Value = 10;
-                dialog.Close();
-            });
+            // The camera's clock was 10 s ahead: the photo was taken at 09:40:23, 0.3 of the way to the last point.
+            var loose = await AssignCoordinatesAlongTheWalk(9, 33, dialog => dialog.Children.OfType<LabelNumericStepper>().Single().Value = 10);
             Assert.Equal(-22.9, loose.Lat, 5);
             Assert.Equal(-43.1677, loose.Lon, 5);
         }
-    
+
         // Assign coordinates, given a photo with a place whose time is a track point's (the camera's
         // clock right, or its time zone set in the Photos settings), places the others on the track
         // shown as it opens, with no time difference to set.
         [Fact]
         public async Task AssignCoordinatesPlacesThePhotosAsItOpens()
         {
+            var loose = await AssignCoordinatesAlongTheWalk(12, 23, dialog => { });
+            // 12:40:23 is 0.3 of the way from the point at 12:40:20 to the one at 12:40:30.
+            Assert.Equal(-22.9, loose.Lat, 5);
+            Assert.Equal(-43.1677, loose.Lon, 5);
+        }
+
+        // The photo with a place (at hour:40:20, a track point's place) and the loose one (taken at
+        // hour:40:second) given to Assign coordinates, a walk of four points ten seconds apart along
+        // 22.9 S shown in the map; the dialog is set as asked and closed. Returns the loose photo.
+        async Task<Photo> AssignCoordinatesAlongTheWalk(int hour, int second, Action<Window> set)
+        {
             var vm = ExportSendMarks.Database(dir);
             var table = vm.GetOrCreateCategorie("Photos", EnumsConsts.eDatatypes.Photo, out _).Id;
-            var anchor = new Photo { Name = "anchor", IdCat = table, Lat = -22.9, Lon = -43.168, Datetime = new DateTime(2021, 7, 14, 12, 40, 20) };
-            var loose = new Photo { Name = "loose", IdCat = table, Datetime = new DateTime(2021, 7, 14, 12, 40, 23) };
+            var anchor = new Photo { Name = "anchor", IdCat = table, Lat = -22.9, Lon = -43.168, Datetime = new DateTime(2021, 7, 14, hour, 40, 20) };
+            var loose = new Photo { Name = "loose", IdCat = table, Datetime = new DateTime(2021, 7, 14, hour, 40, second) };
             await program.OnUi(async () =>
             {
                 var walk = new TrackEx(new Track { Name = "Walk", IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
                 for (int i = 0; i < 4; i++)
-                    walk.Track.AddPoint(new Trackpoint { Lat = -22.9, Lon = -43.17 + i * 0.001, Datetime = new DateTime(2021, 7, 14, 12, 40, i * 10), Fp = i == 0 });
+                    walk.Track.AddPoint(new Trackpoint { Lat = -22.9, Lon = -43.17 + i * 0.001, Datetime = new DateTime(2021, 7, 14, hour, 40, i * 10), Fp = i == 0 });
                 await walk.Save(true);
                 QvxApp.MapsManager.Active.ShowInMap(new Selection(walk), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
                 Until(() => QvxApp.MapsManager.Active.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Contains(walk));
                 await QvxPhotos.AssignCoordinates.ShowDialog(new Selection(new IMarkEx[] { new PhotoEx(anchor, vm), new PhotoEx(loose, vm) }));
-                Application.Instance.Windows.Last(w => w.Title == AppResources.PhotoAssign2).Close();
+                var dialog = Application.Instance.Windows.Last(w => w.Title == AppResources.PhotoAssign2);
+                set(dialog);
+                dialog.Close();
             });
-            // 12:40:23 is 0.3 of the way from the point at 12:40:20 to the one at 12:40:30.
-            Assert.Equal(-22.9, loose.Lat, 5);
-            Assert.Equal(-43.1677, loose.Lon, 5);
+            return loose;
         }
 
         // The program runs until done says so (a window's work that goes on after it is shown).
