@@ -342,6 +342,36 @@ namespace Tests.Jobs
             });
         }
 
+        // Get elevation from the online service (its host stood in for) gives the walk 900, 1000,
+        // 1600, 1500 and 1500 m: the track's summary, and its statistics as stored, climb
+        // 100 + 600 = 700 m and descend 100 m, no longer the 40 m and 34.5 m of its old heights.
+        [Fact]
+        public async Task GetElevationGivesTheTrackTheClimbAndDescentOfItsNewHeights()
+        {
+            TestServer.Instance.Hosts["dev.virtualearth.net"] = request => new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.OK)
+            {
+                Content = new System.Net.Http.StringContent("{\"resourceSets\":[{\"resources\":[{\"elevations\":[900,1000,1600,1500,1500]}]}]}")
+            };
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    var (tabs, track) = await ShowImportedWalk("Climbs");
+                    var summary = tabs.SelectedPage.Children.OfType<Label>().First();
+                    tabs.SelectedPage.Children.OfType<SylaNor.Maps.Dems.GetElevationButton>().Single().Children.OfType<Button>().First().PerformClick();
+                    var stored = () => ((global::LanraVia.Db.Statistic.IStatistic)track.Viewmodel.GetTrack(track.Mark.Id)).Statistics;
+                    for (var i = 0; i < 100 && stored().AltSumUp != 700; i++)
+                        await Task.Delay(50);
+                    Assert.EndsWith(" 700m 100m", summary.Text);
+                    Assert.Equal((700.0, 100.0), (stored().AltSumUp, stored().AltSumDown));
+                });
+            }
+            finally
+            {
+                TestServer.Instance.Hosts.TryRemove("dev.virtualearth.net", out _);
+            }
+        }
+
         // Unlicensed, the import refuses every file and says why.
         [Fact]
         public async Task UnlicensedImportDataImportsNothingAndNamesTheMissingLicence()

@@ -105,6 +105,8 @@ namespace BelviVo.UI.Xplorer
 
                     if (await elevationonlineButton.Elevate(_details._selection))
                     {
+                        foreach (var item in _details._selection)
+                            LanraVia.Db.Statistic.StatsManager.UpdateTrackStatistic(item);
                         OnGeometryChanged();
                         Refresh();
                     }
