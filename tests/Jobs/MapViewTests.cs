@@ -18,6 +18,7 @@ using kG;
 using LanraVia;
 using LanraVia.Cyterix;
 using LanraVia.Db;
+using LanraVia.Dems;
 using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps.Projection;
@@ -845,6 +846,33 @@ namespace Tests.Jobs
             // Remove from map takes the marks away and leaves the map.
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, marks));
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
+        }
+
+        // The cursor panel of the map window's dashboard, an elevation model picked (as the Track
+        // tab's elevation options leave it): the cursor put at 47.26075 N, 11.40525 E, in the cell
+        // of row 9 and column 15 from the model's north-west corner, shows its 1,105 m.
+        [Fact]
+        public async Task CursorPanelShowsTheHeightOfTheCursorOverThePickedElevationModel()
+        {
+            var file = Path.Combine(dir, "Cursor relief.gmg");
+            WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => 1000 + row * 10 + col);
+            var world = (WorldGlobeOGL)QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var dashboard = (MapWindowDashboard)typeof(WorldGlobeOGL).GetField("_dashboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+            var cursor = dashboard.Panels.OfType<CursorInfoPanel>().Single();
+            string Text() => (string)typeof(DashTextPanel).GetField("_text1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cursor);
+            DemTools.LocalDems = new List<LocalDem> { new LocalDem { Name = "Cursor relief", Uid = "cursor", LocalPath = file, Active = true } };
+            var before = world.GeoCursor;
+            try
+            {
+                await program.OnUi(() => world.GeoCursor = new Coordinate(47.26075, 11.40525));
+                await Until(() => Text().EndsWith(AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(1105)));
+                Assert.EndsWith(AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(1105), Text());
+            }
+            finally
+            {
+                DemTools.LocalDems = null;
+                await program.OnUi(() => world.GeoCursor = before);
+            }
         }
 
         // The scale bar in the map window's corner follows the units picked in the settings' Units

@@ -157,11 +157,8 @@ namespace SylaNor.Maps.Dashboard
                 if (f)
                 {
                     (parameter[3] as IMarkPoint).Alt = hpos.Altitude;
-                    var oldalt = text.Contains(LanraVia.Localization.AppResources.Lab_scr_navi_TargetElevation) ? LanraVia.Localization.AppResources.Lab_scr_navi_TargetElevation
-                        : text.Contains(LanraVia.Localization.AppResources.Lab_scr_navi_TargetElevationSrtm) ? LanraVia.Localization.AppResources.Lab_scr_navi_TargetElevationSrtm
-                        : LanraVia.Localization.AppResources.Lab_scr_navi_TargetElevationOpen;
-                    // The first elevation label found in the text is replaced by the label plus
-                    // the new altitude.
+                    var oldalt = LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(0);
+                    // The elevation shown above, of no altitude yet, is replaced by the new one.
                     text = text.Replace(oldalt, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(hpos.Altitude));
                     NKF(text);
                     BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
