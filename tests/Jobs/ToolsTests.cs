@@ -342,6 +342,43 @@ namespace Tests.Jobs
             });
         }
 
+        // The elevation models that Scan dems found, and the one picked, stay at the next start:
+        // the settings saved and loaded anew (Settings.Load, then InitAfterLoad), as the program
+        // quits and starts, Get elevation takes its heights from the picked model again.
+        [Fact]
+        public async Task PickedElevationModelIsStillPickedAfterARestart()
+        {
+            var file = Path.Combine(dir, "Kept relief.gmg");
+            MapViewTests.WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => 1000);
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Kept" + Guid.NewGuid().ToString("N") + ".qvf"));
+                var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
+                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+                vm.SaveMark(map);
+                var options = new SylaNor.Maps.Dems.GetElevationButton().Children.OfType<Button>().ElementAt(1);
+                try
+                {
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
+                    options.PerformClick();
+                    for (var i = 0; i < 100 && DemTools.LocalDems?.Any(d => d.Name == "Kept relief") != true; i++)
+                        await Task.Delay(50);
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == "Kept relief").PerformClick());
+                    options.PerformClick();
+                    QvxApp.SaveSettings();
+                    DemTools.LocalDems = null;
+                    var load = typeof(global::BelviVo.Settings.Settings).GetMethod("Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                    ((global::BelviVo.Settings.Settings)load.Invoke(null, new object[] { File.ReadAllText(QvxApp.QvxIni) })).InitAfterLoad();
+                    Assert.Equal(file, DemTools.ActiveDem?.LocalPath);
+                }
+                finally
+                {
+                    QvxApp.Settings.Maps.LocalDems = null;
+                    QvxApp.Settings.InitAfterLoad();
+                }
+            });
+        }
+
         // Get elevation from the online service (its host stood in for) gives the walk 900, 1000,
         // 1600, 1500 and 1500 m: the track's summary, and its statistics as stored, climb
         // 100 + 600 = 700 m and descend 100 m, no longer the 40 m and 34.5 m of its old heights.

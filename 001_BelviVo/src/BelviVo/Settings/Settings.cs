@@ -84,6 +84,7 @@ namespace BelviVo.Settings
 
         internal string Save(bool appquit = false)
         {
+            Maps.LocalDems = DemTools.LocalDems;
             return HelperX.SerialiseJsonStringFull(this);
         }
 
