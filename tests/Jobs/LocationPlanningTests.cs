@@ -678,7 +678,7 @@ namespace Tests.Jobs
         // 50 ms); the map looks for what lies under it, until done.
         static double movedAt;
 
-        static async Task MoveInMap(int x, int y, Func<bool> done)
+        internal static async Task MoveInMap(int x, int y, Func<bool> done)
         {
             var (view, move) = MapEvent(x, y);
             typeof(AppKit.NSEvent).GetProperty(nameof(move.Timestamp)).SetValue(move, movedAt += 1);

@@ -875,6 +875,39 @@ namespace Tests.Jobs
             }
         }
 
+        // The mouse over an elevation model shown in the map window (its shading layer, as the map
+        // view builds it once allowed): at 47.26075 N, 11.40525 E, in the model's cell of row 9
+        // and column 15, the mouse panel of the dashboard gives its coordinates with 1,105 m.
+        [Fact]
+        public async Task MousePanelShowsTheHeightOfTheElevationModelUnderTheMouse()
+        {
+            var file = Path.Combine(dir, "Mouse relief.gmg");
+            WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => 1000 + row * 10 + col);
+            var map = MapSourceFactory.ImportMap(file, (m, s, p) => true);
+            map.Layer = 1;
+            var world = (WorldGlobeOGL)QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var dashboard = (MapWindowDashboard)typeof(WorldGlobeOGL).GetField("_dashboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+            var mouse = dashboard.Panels.OfType<MouseInfoPanel>().Single();
+            string Text() => (string)typeof(DashTextPanel).GetField("_text1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(mouse);
+            IMapRenderer layer = null;
+            await program.OnUi(() =>
+            {
+                layer = MapSourceFactory.CreateMapControl(new MapEx(map, null), world);
+                layer.DrawOrder = map.Layer;
+                world.AddLayers(layer);
+                world.Center = new Coordinate(47.26075, 11.40525);
+                world.AltWorld *= (float)(0.00001 / world.ResolutionDegreePerPixel);
+            });
+            try
+            {
+                await program.OnUi(() => LocationPlanningTests.MoveInMap(0, 0, () => Text().Contains(AppResources.Seperator + Units.ToStringAlt(1105))));
+            }
+            finally
+            {
+                await program.OnUi(() => world.RemoveLayers(layer));
+            }
+        }
+
         // The scale bar in the map window's corner follows the units picked in the settings' Units
         // page at once: the bar left as it is, its metres read in miles (1 mi = 1,609.344 m).
         [Fact]

@@ -586,6 +586,13 @@ namespace SylaNor.Maps.World
 			try
 			{
 				var geo = _worldShape.WorldToGeo(ScreenToWorld(mouse.x, mouse.y));
+				// The height under the mouse, from the first elevation model shown that has one there.
+				foreach (var dem in Layer.Dems ?? new List<LanraVia.Dems.IDemReader>())
+				{
+					geo.Altitude = LanraVia.Dems.DemTools.GetSingleAlt(geo.Latitude, geo.Longitude, dem, out bool valid);
+					if (valid)
+						break;
+				}
 				GeoMouse = geo;
 				// The native view reports a click by its release only; the drawing tools get the
 				// press before it, as DrawManager simulates a click.
