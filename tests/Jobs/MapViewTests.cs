@@ -425,6 +425,29 @@ namespace Tests.Jobs
             }
         }
 
+        // A hiking route mapped as a relation of two ways that meet at a corner, from the south-west
+        // corner of the map east and then north: the route is drawn along its ways, not closed
+        // back from its end to its start across the map.
+        [Fact]
+        public async Task VectorMapAsBaseMapDrawsARouteAlongItsWaysOnly()
+        {
+            var file = await CompileVectorMap(@"<osm version=""0.6"">
+  <node id=""1"" lat=""49.0"" lon=""8.0"" version=""1"" /><node id=""2"" lat=""49.0"" lon=""8.02"" version=""1"" />
+  <node id=""3"" lat=""49.02"" lon=""8.02"" version=""1"" />
+  <way id=""10"" version=""1""><nd ref=""1"" /><nd ref=""2"" /></way>
+  <way id=""11"" version=""1""><nd ref=""3"" /><nd ref=""2"" /></way>
+  <relation id=""20"" version=""1""><member type=""way"" ref=""10"" role="""" /><member type=""way"" ref=""11"" role="""" />
+    <tag k=""type"" v=""route"" /><tag k=""route"" v=""hiking"" /></relation>
+</osm>", @"<tag-mapping xmlns=""http://mapsforge.org/tag-mapping""><ways><osm-tag key=""route"" value=""hiking"" zoom-appear=""1"" /></ways></tag-mapping>",
+                @"<rendertheme xmlns=""http://mapsforge.org/renderTheme"" version=""1""><rule e=""way"" k=""route"" v=""hiking""><line stroke=""#ff0000"" stroke-width=""8"" /></rule></rendertheme>");
+            using (var bmp = await VectorMapRootTile(file))
+            {
+                Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(128, 250));
+                Assert.Equal(new SKColor(255, 0, 0), bmp.GetPixel(250, 128));
+                Assert.Equal(0, bmp.GetPixel(128, 128).Alpha);
+            }
+        }
+
         // An MBTiles database of one tile of the whole world at level 0, imported as the map
         // import reads it and made the view's base map.
         MapEx TileDatabase(SKColor colour, int maxzoom = 1)

@@ -202,8 +202,6 @@ namespace LanraVia.Cyterix
                 while (!ring.IsClosed && rest.Count > 0 && Append(ring, rest, false))
                 {
                 }
-                if (ring.Count > 2 && !ring.IsClosed)
-                    ring.Add(ring[0]);
                 result.AddRange(ring);
             }
             return result;
