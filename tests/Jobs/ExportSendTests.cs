@@ -252,5 +252,38 @@ namespace Tests.Jobs
                 Assert.Equal(47.5, ((Waypoint)reader.Marks.Single(m => m.Mark.Name == "Inn").Mark).Lat, 5);
             }
         }
+
+        // An older Garmin drive, without a GarminDevice.xml: picked in the send dialog for a route,
+        // it shows its Garmin options and takes the route with its stations.
+        [Fact]
+        public async Task ARouteSentToAGarminDriveWithoutItsDeviceXmlShowsTheGarminOptions()
+        {
+            var drive = Path.Combine(folder, "GARMIN");
+            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
+            var sent = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            GroupBox options = null;
+            await program.OnUi(async () =>
+            {
+                var alps = await ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps));
+                var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
+                await garmin.CheckCapabilities();
+                UserAnswers.NextDialog(dialog =>
+                {
+                    dialog.Children.OfType<OptionPicker<IExternalDataProvider>>().Single().SelectedItem = garmin;
+                    options = dialog.Children.OfType<GroupBox>().SingleOrDefault(g => g.Text == AppResources.GarminExportOptions);
+                    dialog.Children.OfType<Button>().Single(b => b.Text == AppResources.TextSend).PerformClick();
+                });
+                ExternalData.ShowSendDialog(alps, garmin, () => sent.SetResult(true));
+            });
+            await sent.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+            Assert.NotNull(options);
+            using (var stream = File.OpenRead(Assert.Single(Directory.GetFiles(Path.Combine(drive, "Garmin", "GPX"), "*.gpx"))))
+            {
+                var reader = new GpxManager();
+                await reader.Read(stream);
+                Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, Assert.Single(reader.Marks.OfType<RouteEx>()).RWPs.Select(p => p.Name));
+            }
+        }
     }
 }

@@ -22,8 +22,12 @@ namespace ZensaLix.Usb
         public string mDownloadPathTcx { get; set; }
         public string mDownloadPathFit { get; set; }
 
+        /// <summary>
+        /// A device without a description: its limits unknown (0 route points), routes go as they are.
+        /// </summary>
         public GarminDeviceXml()
         {
+            Limits = new GpsDeviceLimits();
         }
 
         /// <summary>
