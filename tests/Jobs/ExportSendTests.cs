@@ -285,5 +285,50 @@ namespace Tests.Jobs
                 Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, Assert.Single(reader.Marks.OfType<RouteEx>()).RWPs.Select(p => p.Name));
             }
         }
+        // A route that the online router answers with a line of 1,000 points, sent to an eTrex 30
+        // (at most 50 route points) with its route points filled up along the line: the unit gets
+        // no more route points than it takes.
+        [Fact]
+        public async Task ARouteFilledUpForAGarminKeepsWithinItsRoutePoints()
+        {
+            var drive = Path.Combine(folder, "GARMIN");
+            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
+            File.WriteAllText(Path.Combine(drive, "Garmin", "GarminDevice.xml"),
+                "<Device xmlns=\"http://www.garmin.com/xmlschemas/GarminDevice/v2\"><Model><Description>eTrex 30</Description></Model>"
+                + "<MassStorageMode><DataType><Name>GPSData</Name><File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location>"
+                + "<TransferDirection>InputOutput</TransferDirection></File></DataType></MassStorageMode></Device>");
+            var line = string.Join(",", Enumerable.Range(0, 1000).Select(i => FormattableString.Invariant($"[{8 + i * 0.0001},49]")));
+            TestServer.Instance.Hosts["graphhopper.com"] = r => new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.OK)
+            {
+                Content = new System.Net.Http.StringContent("{\"paths\":[{\"distance\":7300,\"time\":600000,\"points\":{\"coordinates\":[" + line + "]},"
+                    + "\"instructions\":[{\"distance\":7300,\"time\":600000,\"sign\":0,\"interval\":[0,999],\"text\":\"Continue\"},{\"distance\":0,\"time\":0,\"sign\":4,\"interval\":[999,999],\"text\":\"Arrive\"}]}]}")
+            };
+            var fillup = QvxApp.Settings.MarksExportParameter.GarminRouteFillUp;
+            QvxApp.Settings.MarksExportParameter.GarminRouteFillUp = true;
+            try
+            {
+                await program.OnUi(async () =>
+                {
+                    viewmodel = ExportSendMarks.Database(folder);
+                    var route = new RouteEx(new Route { Name = "Drive", Info = "", IdCat = viewmodel.GetOrCreateCategorieId("Tours", EnumsConsts.eDatatypes.Route), Profile = new Profile(OptionFlags.EngineGraphhopper | OptionFlags.VehicleCar) }, viewmodel);
+                    route.AddRouteWp(new RouteWaypoint { Name = "Start", Lat = 49, Lon = 8 }, false);
+                    route.AddRouteWp(new RouteWaypoint { Name = "End", Lat = 49, Lon = 8.0999 }, false);
+                    Assert.Equal(1000, (await route.CalculateAsync(null, false)).ResultOk ? route.Track.First().Count : 0);
+                    var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
+                    await garmin.CheckCapabilities();
+                    await garmin.Send(new List<IMarkEx> { route });
+                });
+            }
+            finally
+            {
+                QvxApp.Settings.MarksExportParameter.GarminRouteFillUp = fillup;
+                TestServer.Instance.Hosts.TryRemove("graphhopper.com", out _);
+            }
+
+            var points = System.Xml.Linq.XDocument.Load(Assert.Single(Directory.GetFiles(Path.Combine(drive, "Garmin", "GPX"), "*.gpx")))
+                .Descendants().Where(e => e.Name.LocalName == "rtept").Select(p => p.Elements().Single(e => e.Name.LocalName == "name").Value).ToList();
+            Assert.InRange(points.Count, 40, 50);
+            Assert.Equal(("Start", "End"), (points.First(), points.Last()));
+        }
     }
 }

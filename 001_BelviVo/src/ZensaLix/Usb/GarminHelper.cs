@@ -169,9 +169,10 @@ namespace ZensaLix.Usb
             // Otherwise it is legs × shaping points, e.g. 4 relevant waypoints × 125 = 375.
             int max = limits.MaxShapingPtsBetweenVias == 0 ? limits.MaxRoutePts : (rwps.Count - 1) * limits.MaxShapingPtsBetweenVias;
             int number = 1;
-            // Sampling step over the first track segment. Two points are reserved for start and
-            // end, e.g. 3000 / (375 − 2) = 8. The step is never below 5.
-            int count = (track.Count / (max - 2));
+            // Sampling step over the first track segment, rounded up so that no more than max − 2
+            // samples are taken: two points are reserved for start and end, e.g. 3000 / (375 − 2)
+            // gives 9. The step is never below 5.
+            int count = (track.Count + max - 3) / (max - 2);
 
             if (count < 5)
                 count = 5;
