@@ -304,7 +304,6 @@ namespace Tests.Jobs
                     + "\"instructions\":[{\"distance\":7300,\"time\":600000,\"sign\":0,\"interval\":[0,999],\"text\":\"Continue\"},{\"distance\":0,\"time\":0,\"sign\":4,\"interval\":[999,999],\"text\":\"Arrive\"}]}]}")
             };
             var fillup = QvxApp.Settings.MarksExportParameter.GarminRouteFillUp;
-            QvxApp.Settings.MarksExportParameter.GarminRouteFillUp = true;
             try
             {
                 await program.OnUi(async () =>
@@ -316,6 +315,8 @@ namespace Tests.Jobs
                     Assert.Equal(1000, (await route.CalculateAsync(null, false)).ResultOk ? route.Track.First().Count : 0);
                     var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
                     await garmin.CheckCapabilities();
+                    // The send dialog's Garmin options: fill up the route points.
+                    ((GroupBox)garmin.SendParameterControl(new Selection(route), null)).Children.OfType<CheckBox>().Single().Checked = true;
                     await garmin.Send(new List<IMarkEx> { route });
                 });
             }
