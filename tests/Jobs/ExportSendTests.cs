@@ -220,17 +220,26 @@ namespace Tests.Jobs
             public string Name { get; set; } = "GARMIN";
         }
 
+        // A Garmin drive's folder with its GPX folder, and where asked its GarminDevice.xml, an
+        // eTrex 30's, naming that folder.
+        string GarminDriveFolder(bool devicexml)
+        {
+            var drive = Path.Combine(folder, "GARMIN");
+            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
+            if (devicexml)
+                File.WriteAllText(Path.Combine(drive, "Garmin", "GarminDevice.xml"),
+                    "<Device xmlns=\"http://www.garmin.com/xmlschemas/GarminDevice/v2\"><Model><Description>eTrex 30</Description></Model>"
+                    + "<MassStorageMode><DataType><Name>GPSData</Name><File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location>"
+                    + "<TransferDirection>InputOutput</TransferDirection></File></DataType></MassStorageMode></Device>");
+            return drive;
+        }
+
         // Marks pasted onto a GPS device in the explorer are sent through the send dialog with that
         // device as its destination.
         [Fact]
         public async Task MarksSentToAGarminDriveLandInItsGpxFolder()
         {
-            var drive = Path.Combine(folder, "GARMIN");
-            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
-            File.WriteAllText(Path.Combine(drive, "Garmin", "GarminDevice.xml"),
-                "<Device xmlns=\"http://www.garmin.com/xmlschemas/GarminDevice/v2\"><Model><Description>eTrex 30</Description></Model>"
-                + "<MassStorageMode><DataType><Name>GPSData</Name><File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location>"
-                + "<TransferDirection>InputOutput</TransferDirection></File></DataType></MassStorageMode></Device>");
+            var drive = GarminDriveFolder(true);
             var sent = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             await program.OnUi(async () =>
             {
@@ -258,8 +267,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task ARouteSentToAGarminDriveWithoutItsDeviceXmlShowsTheGarminOptions()
         {
-            var drive = Path.Combine(folder, "GARMIN");
-            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
+            var drive = GarminDriveFolder(false);
             var sent = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             GroupBox options = null;
             await program.OnUi(async () =>
@@ -291,12 +299,7 @@ namespace Tests.Jobs
         [Fact]
         public async Task ARouteFilledUpForAGarminKeepsWithinItsRoutePoints()
         {
-            var drive = Path.Combine(folder, "GARMIN");
-            Directory.CreateDirectory(Path.Combine(drive, "Garmin", "GPX"));
-            File.WriteAllText(Path.Combine(drive, "Garmin", "GarminDevice.xml"),
-                "<Device xmlns=\"http://www.garmin.com/xmlschemas/GarminDevice/v2\"><Model><Description>eTrex 30</Description></Model>"
-                + "<MassStorageMode><DataType><Name>GPSData</Name><File><Location><Path>Garmin/GPX</Path><FileExtension>GPX</FileExtension></Location>"
-                + "<TransferDirection>InputOutput</TransferDirection></File></DataType></MassStorageMode></Device>");
+            var drive = GarminDriveFolder(true);
             var line = string.Join(",", Enumerable.Range(0, 1000).Select(i => FormattableString.Invariant($"[{8 + i * 0.0001},49]")));
             TestServer.Instance.Hosts["graphhopper.com"] = r => new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.OK)
             {
