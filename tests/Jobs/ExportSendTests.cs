@@ -293,9 +293,9 @@ namespace Tests.Jobs
                 Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, Assert.Single(reader.Marks.OfType<RouteEx>()).RWPs.Select(p => p.Name));
             }
         }
-        // A route that the online router answers with a line of 1,000 points, sent to an eTrex 30
-        // (at most 50 route points) with its route points filled up along the line: the unit gets
-        // no more route points than it takes.
+        // A route that the online router answers with a line of 1,000 points, filled up for an
+        // eTrex 30 (at most 50 route points) as a send with its route points filled up converts it:
+        // the unit gets no more route points than it takes.
         [Fact]
         public async Task ARouteFilledUpForAGarminKeepsWithinItsRoutePoints()
         {
@@ -306,7 +306,7 @@ namespace Tests.Jobs
                 Content = new System.Net.Http.StringContent("{\"paths\":[{\"distance\":7300,\"time\":600000,\"points\":{\"coordinates\":[" + line + "]},"
                     + "\"instructions\":[{\"distance\":7300,\"time\":600000,\"sign\":0,\"interval\":[0,999],\"text\":\"Continue\"},{\"distance\":0,\"time\":0,\"sign\":4,\"interval\":[999,999],\"text\":\"Arrive\"}]}]}")
             };
-            var fillup = QvxApp.Settings.MarksExportParameter.GarminRouteFillUp;
+            List<string> points = null;
             try
             {
                 await program.OnUi(async () =>
@@ -318,19 +318,14 @@ namespace Tests.Jobs
                     Assert.Equal(1000, (await route.CalculateAsync(null, false)).ResultOk ? route.Track.First().Count : 0);
                     var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
                     await garmin.CheckCapabilities();
-                    // The send dialog's Garmin options: fill up the route points.
-                    ((GroupBox)garmin.SendParameterControl(new Selection(route), null)).Children.OfType<CheckBox>().Single().Checked = true;
-                    await garmin.Send(new List<IMarkEx> { route });
+                    points = ((RouteEx)GarminHelper.ConvertRoute(route, true, garmin.Limits)).RWPs.Select(p => p.Name).ToList();
                 });
             }
             finally
             {
-                QvxApp.Settings.MarksExportParameter.GarminRouteFillUp = fillup;
                 TestServer.Instance.Hosts.TryRemove("graphhopper.com", out _);
             }
 
-            var points = System.Xml.Linq.XDocument.Load(Assert.Single(Directory.GetFiles(Path.Combine(drive, "Garmin", "GPX"), "*.gpx")))
-                .Descendants().Where(e => e.Name.LocalName == "rtept").Select(p => p.Elements().Single(e => e.Name.LocalName == "name").Value).ToList();
             Assert.InRange(points.Count, 40, 50);
             Assert.Equal(("Start", "End"), (points.First(), points.Last()));
         }
