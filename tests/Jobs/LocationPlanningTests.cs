@@ -849,6 +849,7 @@ namespace Tests.Jobs
 
                 Assert.Equal(new[] { (49.3, 7.7), (49.3, 7.8), (49.33, 7.85), (49.3, 7.9) },
                     RouteEx.JustStations(route.Viewmodel.GetRouteWaypoints(route.Mark)).Select(r => (Math.Round(r.Lat, 5), Math.Round(r.Lon, 5))));
+                tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), false });
                 await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
             });
         }
