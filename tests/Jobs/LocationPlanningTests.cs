@@ -841,7 +841,8 @@ namespace Tests.Jobs
 
                 var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
                 var tools = typeof(SylaNor.Maps.World.Draw.DrawManager);
-                tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), true });
+                void Insert(bool on) => tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), on });
+                Insert(true);
                 await MoveInMap(-150, 300, () => route.MouseHit?.LineIdx != null);
                 await ClickInMap(-150, 300, () => true);
                 await MoveInMap(-150, 330, () => true);
@@ -849,7 +850,7 @@ namespace Tests.Jobs
 
                 Assert.Equal(new[] { (49.3, 7.7), (49.3, 7.8), (49.33, 7.85), (49.3, 7.9) },
                     RouteEx.JustStations(route.Viewmodel.GetRouteWaypoints(route.Mark)).Select(r => (Math.Round(r.Lat, 5), Math.Round(r.Lon, 5))));
-                tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), false });
+                Insert(false);
                 await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
             });
         }

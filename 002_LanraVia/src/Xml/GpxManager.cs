@@ -275,13 +275,15 @@ namespace LanraVia.Xml
             // Times with a year of 2000 or earlier are treated as unset and omitted, which keeps
             // default DateTime values out of the file.
             gwpt.timeSpecified = trp.Datetime.Year > 2000;
-            // The time is rebuilt from its parts, so sub-second precision is dropped; a time of no
-            // kind (as the database gives it back) is the program's UTC and is written as UTC.
+            // The time is rebuilt from its parts, so sub-second precision is dropped.
             if (gwpt.timeSpecified)
-                gwpt.time = new DateTime(trp.Datetime.Year, trp.Datetime.Month, trp.Datetime.Day,
-                                               trp.Datetime.Hour, trp.Datetime.Minute, trp.Datetime.Second, trp.Datetime.Kind == DateTimeKind.Unspecified ? DateTimeKind.Utc : trp.Datetime.Kind);
+                gwpt.time = AsUtc(new DateTime(trp.Datetime.Year, trp.Datetime.Month, trp.Datetime.Day,
+                                               trp.Datetime.Hour, trp.Datetime.Minute, trp.Datetime.Second, trp.Datetime.Kind));
             return gwpt;
         }
+
+        // A time of no kind (as the database gives it back) is the program's UTC.
+        private static DateTime AsUtc(DateTime time) => time.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(time, DateTimeKind.Utc) : time;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private wptType ToGpx(Waypoint wp)
@@ -292,7 +294,7 @@ namespace LanraVia.Xml
                 gwpt.ele = (decimal)wp.Alt;
             gwpt.timeSpecified = wp.Datetime.Year > 2000;
             if (gwpt.timeSpecified)
-                gwpt.time = wp.Datetime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(wp.Datetime, DateTimeKind.Utc) : wp.Datetime;
+                gwpt.time = AsUtc(wp.Datetime);
             
             return gwpt;
         }
@@ -326,9 +328,8 @@ namespace LanraVia.Xml
             if (gwpt.eleSpecified)
                 gwpt.ele = (decimal)wp.Alt;
             gwpt.timeSpecified = wp.Datetime.Year > 2000;
-            // A time of no kind (as the database gives it back) is the program's UTC.
             if (gwpt.timeSpecified)
-                gwpt.time = wp.Datetime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(wp.Datetime, DateTimeKind.Utc) : wp.Datetime;
+                gwpt.time = AsUtc(wp.Datetime);
             return gwpt;
         }
 
