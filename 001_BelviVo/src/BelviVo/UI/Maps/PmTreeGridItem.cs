@@ -14,6 +14,7 @@ namespace BelviVo.UI.Maps
     {
         public PmTreeGridItem(IMarkEx markEx) : base(markEx)
         {
+            CheckBoxVisible = true;
         }
 
         protected override Image Icon

@@ -12,8 +12,9 @@ namespace BelviVo.UI.Xplorer
         protected override Eto.Forms.Control OnCreateCell(CellEventArgs onCreateCell)
         {
             var chk = new CheckBox { };
-            // The checked state binds to the visibility property name rather than the checked one.
-            chk.BindDataContext<bool>(ListPresenter.IsCheckedPropertyName, ListPresenter.IsVisiblePropertyName, DualBindingMode.OneWay, false, false);
+            // The checked state binds to the visibility property name rather than the checked one,
+            // both ways, so a tick shows or hides the row's layer.
+            chk.BindDataContext<bool>(ListPresenter.IsCheckedPropertyName, ListPresenter.IsVisiblePropertyName, DualBindingMode.TwoWay, false, false);
             chk.BindDataContext<bool>(ListPresenter.IsVisiblePropertyName, ListPresenter.DescriptionPropertyName, DualBindingMode.OneWay, false, false);
 
             Eto.Forms.ImageView iv = new Eto.Forms.ImageView();

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using BelviVo;
+using BelviVo.Planning;
+using BelviVo.Settings;
+using BelviVo.UI;
+using BelviVo.UI.Maps;
+using BelviVo.UI.Xplorer;
+using Eto.Forms;
+using Eto.Mac.Forms;
+using LanraVia;
+using LanraVia.Db;
+using LanraVia.Geo;
+using LanraVia.Localization;
+using SkiaSharp;
+using Tests.Start;
+using Xunit;
+
+namespace Tests.Jobs
+{
+    // The project manager panel (View › Theme) beside the map window the program opened at its
+    // start: the rows of the marks shown in the map, their checkboxes, the highlight of the
+    // selection, the saving of a project and the rows' context menu.
+    [Collection("Program")]
+    public class ProjectManagerTests
+    {
+        readonly ProgramFixture program;
+
+        public ProjectManagerTests(ProgramFixture program) => this.program = program;
+
+        static MapControlWithToolbar MapWindow => QvxApp.MapsManager.Active;
+
+        static ListPresenter Tree => ProjectManagerControl.Instance.Children.OfType<ListPresenter>().Single();
+
+        static async Task Until(Func<bool> done, string what)
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (!done())
+            {
+                if (DateTime.UtcNow > until)
+                    throw new TimeoutException(what);
+                await Task.Delay(20);
+            }
+        }
+
+        static IEnumerable<PmTreeGridItem> Rows(IEnumerable<ITreeGridItem> items)
+            => items.OfType<PmTreeGridItem>().SelectMany(i => new[] { i }.Concat(Rows(i.Children.OfType<ITreeGridItem>())));
+
+        // The panel open and its row of the mark, once the panel lists it (it lists the map
+        // windows' marks anew as a map window is activated).
+        static async Task<PmTreeGridItem> Row(IMarkEx mark)
+        {
+            ProjectManagerControl.InstanceChange(true);
+            PmTreeGridItem row = null;
+            await Until(() =>
+            {
+                MapWindow.ActiveChanged(true);
+                return (row = Rows(Tree.Root().OfType<ITreeGridItem>()).FirstOrDefault(r => r.MarkEx == mark)) != null;
+            }, "the panel lists " + mark.Mark.Name);
+            return row;
+        }
+
+        // The map window shows the equator at 0 E in its centre, a hundredth of a degree a pixel.
+        static void MapAtZero()
+        {
+            var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            map.Center = new Coordinate(0, 0);
+            map.AltWorld *= (float)(0.01 / map.ResolutionDegreePerPixel);
+        }
+
+        static readonly SKColor Magenta = new SKColor(255, 0, 255);
+
+        // A magenta track along the equator from 1 W to 1 E, in a database of the test's own.
+        static async Task<TrackEx> EquatorTrack(ViewModel vm, string name)
+        {
+            var track = new TrackEx(new Track { Name = name, Color1 = HelperX.Argb2Color(255, 255, 0, 255), IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
+            for (int i = 0; i < 5; i++)
+                track.AppendPoint(new Coordinate(0, -1 + i * 0.5, 0), i == 0, 0);
+            await track.Save(true);
+            return track;
+        }
+
+        static ViewModel Database() => QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(Directory.CreateTempSubdirectory("pm-").FullName, "Trips.qvf"));
+
+        // How many pixels of the column 40 pixels right of the frame's centre are magenta, within 30
+        // pixels above and below the centre.
+        static int MagentaAcross(SKBitmap f)
+            => Enumerable.Range(f.Height / 2 - 30, 60).Count(y => f.GetPixel(f.Width / 2 + 40, y) == Magenta);
+
+        // Marks taken from the map again, as Edit › Remove from map does.
+        static void RemoveFromMap(params IMarkEx[] marks)
+        {
+            QvxApp.CommandManager.UpdateAfterSelectionChanged(new Selection(marks), QvxApp.XplorerManager.Active.ListControl.Children.OfType<GridView>().First(), SelectionCreator.GridView);
+            QvxApp.CommandManager.RemoveFromMapCommand.Execute();
+        }
+
+        // The row's cell as the panel's tree makes it for a row: its checkbox.
+        static CheckBox CheckBoxOf(PmTreeGridItem row)
+        {
+            var cell = (CustomCell)Tree.Columns[0].DataCell;
+            var control = (Control)typeof(CustomCell).GetMethod("OnCreateCell", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cell, new object[] { new CellEventArgs(Tree, cell, 0, row, CellStates.None) });
+            control.DataContext = row;
+            return ((StackLayout)control).Items.Select(i => i.Control).OfType<CheckBox>().Single();
+        }
+
+        // A track shown in the map window: its row's checkbox, ticked, is taken off and the map
+        // window no longer shows the track; ticked again, it shows it again.
+        [Fact]
+        public async Task UntickingALayersRowHidesItsTrackInTheMapAndTickingShowsIt()
+        {
+            var vm = Database();
+            var track = await program.OnUi(() => EquatorTrack(vm, "Equator " + Guid.NewGuid().ToString("N").Substring(0, 6)));
+            await program.OnUi(() => { MapAtZero(); MapWindow.ShowInMap(new Selection(track), MapSettings.ShowInMapParameters.JustAddToMapCurrent); });
+            try
+            {
+                (await MapViewTests.UntilShown(f => MagentaAcross(f) > 0, "the track")).Dispose();
+                var box = await program.OnUi(async () => CheckBoxOf(await Row(track)));
+                Assert.True(box.Visible);
+                Assert.True(box.Checked);
+
+                await program.OnUi(() => box.Checked = false);
+                (await MapViewTests.UntilShown(f => MagentaAcross(f) == 0, "the map without the track")).Dispose();
+                Assert.True(track.Hidden);
+                await program.OnUi(() => box.Checked = true);
+                (await MapViewTests.UntilShown(f => MagentaAcross(f) > 0, "the track again")).Dispose();
+            }
+            finally
+            {
+                await program.OnUi(() => { RemoveFromMap(track); ProjectManagerControl.InstanceChange(false); });
+            }
+        }
+    }
+}
