@@ -133,5 +133,34 @@ namespace Tests.Jobs
                 await program.OnUi(() => { RemoveFromMap(track); ProjectManagerControl.InstanceChange(false); });
             }
         }
+
+        // With "highlight selected in map" on, the track's row selected in the panel draws the
+        // track half as wide again (6 pixels, then 9); the row no longer selected, as before.
+        [Fact]
+        public async Task SelectingATracksRowWithHighlightOnWidensItsLineInTheMap()
+        {
+            var vm = Database();
+            var track = await program.OnUi(() => EquatorTrack(vm, "Equator " + Guid.NewGuid().ToString("N").Substring(0, 6)));
+            var highlight = QvxApp.Settings.Maps.PMHighlightSelectedInMap;
+            await program.OnUi(() => { MapAtZero(); MapWindow.ShowInMap(new Selection(track), MapSettings.ShowInMapParameters.JustAddToMapCurrent); });
+            try
+            {
+                (await MapViewTests.UntilShown(f => MagentaAcross(f) == 6, "the track")).Dispose();
+                await program.OnUi(async () =>
+                {
+                    // What the panel's highlight button sets.
+                    QvxApp.Settings.Maps.PMHighlightSelectedInMap = true;
+                    var row = await Row(track);
+                    Tree.SelectedItem = row;
+                });
+                (await MapViewTests.UntilShown(f => MagentaAcross(f) == 9, "the track highlighted")).Dispose();
+                await program.OnUi(() => Tree.SelectedItem = null);
+                (await MapViewTests.UntilShown(f => MagentaAcross(f) == 6, "the track no longer highlighted")).Dispose();
+            }
+            finally
+            {
+                await program.OnUi(() => { QvxApp.Settings.Maps.PMHighlightSelectedInMap = highlight; RemoveFromMap(track); ProjectManagerControl.InstanceChange(false); });
+            }
+        }
     }
 }

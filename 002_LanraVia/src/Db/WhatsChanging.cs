@@ -39,7 +39,11 @@ namespace LanraVia.Db
         ItemsInvalidatedLoadEveryThingAgain = Geometry,
         JoinLine = 1L << 23,
         Links = 1L << 24,
-        Location = 1L << 25,
+        /// <summary>
+        /// The project manager's highlight of its selection in the map, which the track and route
+        /// layers draw as the mouse over them.
+        /// </summary>
+        Location = MouseEnter,
         Mark = 1L << 26,
         MarkDelete = 1L << 27,
         MarkedProperty = 1L << 28,
@@ -68,7 +72,10 @@ namespace LanraVia.Db
         SelectionCleared = 1L << 48,
         ShowCalPoints = 1L << 49,
         Style = 1L << 50,
-        StyleModified = 1L << 51,
+        /// <summary>
+        /// The project manager's highlight taken off again.
+        /// </summary>
+        StyleModified = MouseLeave,
         StyleWithSelectedchanged = 1L << 52,
         SURFACIALTIES = 1L << 53,
         TabData = 1L << 54,
