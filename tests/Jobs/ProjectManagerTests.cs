@@ -162,5 +162,52 @@ namespace Tests.Jobs
                 await program.OnUi(() => { QvxApp.Settings.Maps.PMHighlightSelectedInMap = highlight; RemoveFromMap(track); ProjectManagerControl.InstanceChange(false); });
             }
         }
+
+        // The panel menu's Save (it needs a licence: the test runs its handler as the menu entry
+        // does).
+        static Task SaveProject() => (Task)typeof(ProjectManagerControl).GetMethod("SaveProject_clicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(ProjectManagerControl.Instance, null);
+
+        // Two tracks of a database in the map window saved as a new project (its details window
+        // named and closed with Save); then the second track's row unticked and the project saved
+        // again: it reopens with the first track shown and the second hidden.
+        [Fact]
+        public async Task AProjectSavedAgainReopensAsItWasSaved()
+        {
+            var vm = Database();
+            var id = Guid.NewGuid().ToString("N").Substring(0, 6);
+            var (shown, hidden) = await program.OnUi(async () => (await EquatorTrack(vm, "Shown " + id), await EquatorTrack(vm, "Hidden " + id)));
+            await program.OnUi(() => MapWindow.ShowInMap(new Selection(new IMarkEx[] { shown, hidden }), MapSettings.ShowInMapParameters.JustAddToMapCurrent));
+            try
+            {
+                var project = await program.OnUi(async () =>
+                {
+                    var row = await Row(hidden);
+                    ProjectManagerControl.CurrentProject = null;
+                    var before = Application.Instance.Windows.ToList();
+                    await SaveProject();
+                    var form = Application.Instance.Windows.OfType<Form>().Except(before).Single(f => f.Content is DetailsControl);
+                    var details = (DetailsControl)form.Content;
+                    var name = details.Children.OfType<TextBox>().First();
+                    name.Text = "Trip " + id;
+                    UserAnswers.NextButton(DialogResult.Yes);
+                    form.Close();
+                    await Until(() => ProjectManagerControl.CurrentProject != null, "the project saved");
+
+                    row.Visible = false;
+                    await SaveProject();
+                    return ProjectManagerControl.CurrentProject;
+                });
+
+                var reopened = new ProjectEx((Project)project.Mark, project.Viewmodel, QvxApp.DatabaseFactory);
+                Assert.Equal("Trip " + id, reopened.Mark.Name);
+                var marks = reopened.GetMarks(0);
+                Assert.False(marks.Single(m => m.Mark.Name == "Shown " + id).Hidden);
+                Assert.True(marks.Single(m => m.Mark.Name == "Hidden " + id).Hidden);
+            }
+            finally
+            {
+                await program.OnUi(() => { ProjectManagerControl.CurrentProject = null; RemoveFromMap(shown, hidden); ProjectManagerControl.InstanceChange(false); });
+            }
+        }
     }
 }

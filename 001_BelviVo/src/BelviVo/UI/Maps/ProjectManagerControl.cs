@@ -435,7 +435,9 @@ namespace BelviVo.UI.Maps
     async Task SaveProject_clicked()
     {
       //if nonew select project and load and move to pos 0
-      var proj = CurrentProject;
+      // An open project takes the map windows' items as they are now (GetProjectExFromMaps writes
+      // them into it), so it is saved as it is shown.
+      var proj = CurrentProject == null ? null : _mapsManager.GetProjectExFromMaps();
       // With no current project, a new one opens in the info dialog and becomes current once that
       // dialog finishes; nothing is saved on this path.
       if (proj == null)
