@@ -209,5 +209,37 @@ namespace Tests.Jobs
                 await program.OnUi(() => { ProjectManagerControl.CurrentProject = null; RemoveFromMap(shown, hidden); ProjectManagerControl.InstanceChange(false); });
             }
         }
+
+        // While a new track is planned (the map's append tool on), the context menu of the row of
+        // a database's waypoint offers to use the waypoint with the tool once.
+        [Fact]
+        public async Task ARowsContextMenuOffersTheActiveToolOnce()
+        {
+            var vm = Database();
+            var hut = new WaypointEx(new Waypoint { Name = "Hut " + Guid.NewGuid().ToString("N").Substring(0, 6), Lat = 0, Lon = 0.5, IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id }, vm);
+            await program.OnUi(async () =>
+            {
+                await hut.Save(true);
+                TourPlanning.PlanNewTrackCommand.Checked = true;
+                try
+                {
+                    await Until(() => TrackPlanningControl.Instance.MarkEx?.Viewmodel != null && TrackPlanningControl.Instance.MarkEx.Mark.Id != 0, "the planner's new track stored");
+                    MapWindow.ShowInMap(new Selection(hut), MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                    var row = await Row(hut);
+                    Tree.SelectedItem = row;
+                    typeof(ContextMenu).GetMethod("OnOpening", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Tree.ContextMenu, new object[] { EventArgs.Empty });
+
+                    var use = Tree.ContextMenu.Items.Where(i => i.Text != null && i.Text.Replace(Helper._NoEntrySign, "").StartsWith(AppResources.DrawAddPoints)).ToList();
+                    Assert.Contains(hut.Mark.Name, Assert.Single(use).Text);
+                }
+                finally
+                {
+                    TourPlanning.PlanNewTrackCommand.Checked = false;
+                    await Until(() => TrackPlanningControl.Instance.MarkEx == null, "the planner closed");
+                    RemoveFromMap(hut);
+                    ProjectManagerControl.InstanceChange(false);
+                }
+            });
+        }
     }
 }

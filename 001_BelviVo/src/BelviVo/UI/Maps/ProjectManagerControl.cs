@@ -513,9 +513,6 @@ namespace BelviVo.UI.Maps
       }
       else
       {
-        var mapQvx = QvxApp.MapsManager.ActiveInstance?._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1;
-        mapQvx.DrawInMap?.NewContextMenu(m, QvxApp.CommandManager.Selection.MarkFirstItem, true, true);
-
         m.AddRange(new List<MenuItem> {
           QvxApp.CommandManager.InfoCommand.CreateMenuItem(),
           QvxApp.CommandManager.SaveNewCommand.CreateMenuItem(),
