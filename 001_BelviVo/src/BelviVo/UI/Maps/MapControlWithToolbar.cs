@@ -47,13 +47,13 @@ namespace BelviVo.UI.Maps
 
 		public async Task Init(UID content)
 		{
-			// Without content, the map starts with the empty world. A UID that cannot be resolved
-			// is still handed to AddMark as returned.
+			// Without content, or with a UID that resolves to no mark (the content of a window on
+			// the empty world), the map starts with the empty world.
 			IMarkEx item = StandardMaps.EmptyWorld;
 			if (content != null)
 			{
 				string text;
-				item = QvxApp.DatabaseFactory.CreateFromUid(content, out text);
+				item = QvxApp.DatabaseFactory.CreateFromUid(content, out text) ?? item;
 			}
 			await this._mapControlQvm3.AddMark(item);
 		}
