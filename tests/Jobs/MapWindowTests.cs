@@ -5,9 +5,11 @@ using System.Reflection;
 using System.Threading.Tasks;
 using BelviVo;
 using BelviVo.UI.Maps;
+using BelviVo.UI.Xplorer;
 using Eto.Forms;
 using Eto.Mac.Forms;
 using LanraVia.Db;
+using LanraVia.Geo;
 using LanraVia.Localization;
 using LanraVia.Maps;
 using SylaNor.Maps;
@@ -40,6 +42,8 @@ namespace Tests.Jobs
         static IMapControlQvm3 Map(MapControlWithToolbar window) => Field<IMapControlQvm3>(window, "_mapControlQvm3");
 
         static IMarkEx Basemap(MapControlWithToolbar window) => ((IMapControlQvx1)Map(window).PerformCommand(MapHelpers.Commands.GetIMapControlQvx1)).Layer.Basemap?.MarkEx;
+
+        static List<DetailsControl> DetailWindows => Field<List<DetailsControl>>(QvxApp.XplorerManager.InfoDialogs, "_allDetailInfos");
 
         // The map button's New map window (a licensed edition's; what it runs once allowed), from a
         // window on the empty world: the new window has the empty world as its base map, its own
@@ -81,6 +85,36 @@ namespace Tests.Jobs
                 if (QvxApp.MapsManager.Contains(second))
                     await program.OnUi(() => QvxApp.MapsManager.Close(second));
             }
+        }
+
+        // Save cursor as waypoint (the toolbar's, a licensed edition's; what it runs) in a new map
+        // window: with no cursor set it opens nothing; with the cursor where a click puts it, it
+        // opens the new waypoint there.
+        [Fact]
+        public async Task SaveCursorAsWaypointOpensTheNewWaypointOnlyOnceACursorIsSet()
+        {
+            await program.OnUi(async () =>
+            {
+                var window = await QvxApp.MapsManager.CreateNew();
+                var before = DetailWindows.Count;
+                try
+                {
+                    window.SaveCursorCommand.Execute();
+                    Assert.Equal(before, DetailWindows.Count);
+
+                    Map(window).CursorLocation = new Coordinate(46.5, 8.25);
+                    window.SaveCursorCommand.Execute();
+                    var details = Assert.Single(DetailWindows.Skip(before));
+                    var waypoint = (IMarkPoint)Field<Selection>(details, "_selection").MarkFirstItem;
+                    Assert.Equal((46.5, 8.25), (waypoint.Coordinate.Latitude, waypoint.Coordinate.Longitude));
+                    UserAnswers.NextButton(DialogResult.No);
+                    ((Form)details.Parent).Close();
+                }
+                finally
+                {
+                    QvxApp.MapsManager.Close(window);
+                }
+            });
         }
     }
 }

@@ -442,7 +442,7 @@ namespace BelviVo.UI.Maps
 			// The map whose button was pressed becomes active first, so later manager calls act on
 			// this map.
 			QvxApp.MapsManager.Active = this;
-			bool noCursor = this._mapControlQvm3.CursorLocation == null;
+			bool noCursor = !Coordinate.IsCoordinateOk(this._mapControlQvm3.CursorLocation);
 			if (!noCursor)
 			{
 				// The loop includes this map, so it is also recentred on its own cursor. Nothing
@@ -479,7 +479,7 @@ namespace BelviVo.UI.Maps
 		private void CenterOnCursor()
 		{
 			QvxApp.MapsManager.Active = this;
-			bool noCursor = this._mapControlQvm3.CursorLocation == null;
+			bool noCursor = !Coordinate.IsCoordinateOk(this._mapControlQvm3.CursorLocation);
 			if (!noCursor)
 			{
 				this._mapControlQvm3.Center = this._mapControlQvm3.CursorLocation;
@@ -489,7 +489,7 @@ namespace BelviVo.UI.Maps
 		private void SaveCursor()
 		{
 			QvxApp.MapsManager.Active = this;
-			bool noCursor = this._mapControlQvm3.CursorLocation == null;
+			bool noCursor = !Coordinate.IsCoordinateOk(this._mapControlQvm3.CursorLocation);
 			if (!noCursor)
 			{
 				this.CreateWaypointAt(this._mapControlQvm3.CursorLocation);
