@@ -220,7 +220,7 @@ namespace Tests.Jobs
         }
 
         // The same map as a TIFF of 256-pixel tiles. (A GeoTIFF's calibration reads the EPSG codes
-        // from the projections database the program ships, which is not here.)
+        // from the projections database, which here holds WGS 84's alone.)
         static void WriteTiledTiff(string file)
         {
             using (var tiff = Tiff.Open(file, "w"))

@@ -421,12 +421,22 @@ namespace kG {
 
         public ViewModel ProjectionsDb {
             get {
-                // Opened lazily once; if opening fails it stays null, and the next access tries
-                // again.
-                if (_projectionsDb == null)
-                    _projectionsDb = OpenDatabase("#projections.qvf", true
+                // Opened lazily once, from the program's folder; if opening fails it stays null,
+                // and the next access tries again.
+                if (_projectionsDb == null) {
+                    var path = Path.Combine(_workspace, "#projections.qvf");
+                    // Made as the other databases are, on first use: the table that the pickers
+                    // and EPSG look-ups read, with the calibration's own plain latitude/longitude
+                    // on WGS 84.
+                    if (!File.Exists(path)) {
+                        var vm = OpenDatabase(path, false, EnumsConsts.eDatatypes.USER | EnumsConsts.eDatatypes.ORIENTATION, false);
+                        vm.SaveMark(new ProjParams { Name = "4326", Number = 4326, Info = "WGS 84", Source = "+proj=latlon +datum=WGS84" });
+                        vm.Dispose();
+                    }
+                    _projectionsDb = OpenDatabase(path, true
                         ,EnumsConsts.eDatatypes.USER| EnumsConsts.eDatatypes.ORIENTATION
                         ,true);
+                }
 
                 return _projectionsDb;
             }
