@@ -151,6 +151,47 @@ namespace Tests.Jobs
             });
         }
 
+        // A map image of the user's own, a 400×300 PNG in a maps table: its calibration page
+        // opens (the projections database it lists is made on first use), and the four corners
+        // typed there as points, 47.5 N to 47.2 N and 11 E to 11.4 E, are stored with the map and
+        // place it there.
+        [Fact]
+        public async Task CalibrationPointsTypedOnAMapImagesCalibrationPageAreStoredAndPlaceTheMap()
+        {
+            var dir = Directory.CreateTempSubdirectory("cali-").FullName;
+            var file = Path.Combine(dir, "Plan.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(400, 300))
+                File.WriteAllBytes(file, bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(dir, "Plans.qvf"));
+                var map = global::SylaNor.Maps.Source.Cal.CalConverter.LoadMapItem(file);
+                new global::SylaNor.Maps.Source.StandardRasterMapReader(file, 0).AutoCalibrate(map);
+                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+                var mapEx = new MapEx(map, vm);
+                await mapEx.Save(true);
+
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(mapEx));
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<CalibrationPage>().Single();
+                var page = tabs.SelectedPage;
+                var points = page.Children.OfType<GridView>().Single(g => g.Columns.Select(c => c.HeaderText).SequenceEqual(new[] { AppResources.ParameterLat, AppResources.ParameterLon, "X", "Y" }));
+                var add = page.Children.OfType<Button>().Single(b => b.Text == AppResources.CaliAddpointEnterCoo);
+                foreach (var (lat, lon, x, y) in new[] { ("47.5", "11", "0", "0"), ("47.5", "11.4", "400", "0"), ("47.2", "11", "0", "300"), ("47.2", "11.4", "400", "300") })
+                {
+                    add.PerformClick();
+                    var point = points.DataStore.Last();
+                    foreach (var (column, text) in new[] { lat, lon, x, y }.Select((t, i) => (points.Columns[i], t)))
+                        ((TextBoxCell)column.DataCell).Binding.SetValue(point, text);
+                }
+                var stored = await Until(() => vm.GetMaps(map.IdCat).Single(), m => m.Calibration.IsCalibrated);
+                Assert.True(stored.Calibration.IsCalibrated, stored.Calibration.ReasonIfCaliNotOk);
+                var area = stored.Area();
+                Assert.Equal((47.5, 11.0, 47.2, 11.4), (area.North, area.West, area.South, area.East));
+            });
+        }
+
         [Fact]
         public async Task AddRightAfterTheStartMakesADatabaseInTheStartsOwnFolder()
         {

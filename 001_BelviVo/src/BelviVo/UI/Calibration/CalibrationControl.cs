@@ -101,7 +101,8 @@ namespace BelviVo.UI.Calibration
 				CalMode = c.CalMode,
 				PixelWidth = c.PixelWidth,
 				PixelHeight = c.PixelHeight,
-				CalPointsAreLatLon = c.CalPointsAreLatLon,
+				// The points of a plain latitude/longitude calibration are geographic, as typed here.
+				CalPointsAreLatLon = c.CalPointsAreLatLon || c.CalMode == CalMode.SimpleLatLon,
 				DontNeedThis = c.DontNeedThis,
 				Useless = c.Useless,
 				BoundingPolygon = c.BoundingPolygon,

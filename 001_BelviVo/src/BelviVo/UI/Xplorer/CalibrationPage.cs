@@ -82,6 +82,8 @@ namespace BelviVo.UI.Xplorer
                 var cali = _calibrationControl.CalibrationInfo;
                 // A null calibration from the editor leaves the existing map calibration in place.
                 if (cali != null) map.Calibration = cali;
+                // A complete calibration places the map: its area follows the calibration points.
+                if (cali != null && cali.IsCalibrated) cali.ComputeMapArea(map);
             }
         }
 
