@@ -98,6 +98,46 @@ namespace Tests.Jobs
             });
         }
 
+        // The explorer toolbar's show-tables menu lists the default tables that exist, the maps
+        // one from the maps database, and jumps to the one picked; opening it creates no table.
+        [Fact]
+        public async Task ShowTablesMenuListsTheDefaultTablesThatExistAndJumpsToTheOnePicked()
+        {
+            await program.OnUi(async () =>
+            {
+                var marks = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Poi);
+                var mapsdb = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Map);
+                string Tables() => string.Join(", ", marks.GetCategories().Concat(mapsdb.GetCategories()).Select(c => c.Name + "/" + c.Datatype));
+                var before = Tables();
+                var tracks = marks.GetCategories(EnumsConsts.eDatatypes.Track).First();
+                var x = QvxApp.XplorerManager.Active;
+                // The databases folder lists no files here (its file pattern is a hidden string),
+                // so the marks database is added to the tree as the device databases are.
+                QvxApp.ConnectionManager.AddTreeItem(new global::BelviVo.UI.Xplorer.Database(new FileItem { Source = marks.Path, Name = "Marks", Properties = QvxApp.FileOperations.GetFileProperties(marks.Path) }));
+                List<string> listed = null;
+                var pick = DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Track) + ": " + tracks.Name;
+                Eto.Mac.Forms.UserAnswers.NextMenu(menu =>
+                {
+                    listed = menu.Items.Select(i => i.Text).ToList();
+                    menu.Items.Single(i => i.Text == pick).PerformClick();
+                });
+                try
+                {
+                    x.ShowTablesCommand.Execute();
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+                Assert.Equal(before, Tables());
+                Assert.Equal(DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Map) + ": " + mapsdb.GetCategories(EnumsConsts.eDatatypes.Map).First().Name, listed.Last());
+                var tree = (ListPresenter)x.TreeControl.Content;
+                var picked = await Until(() => tree.SelectedItem as ListPresenterItem, i => i?.Mark is Categorie);
+                Assert.Equal(tracks.Id, picked.Mark.Id);
+                Assert.Equal(marks.Path, picked.Viewmodel.Path);
+            });
+        }
+
         // A maps table's Add, "import single map from file": the MBTiles file picked becomes a map
         // of the table once its new details window is closed with Yes to saving.
         [Fact]

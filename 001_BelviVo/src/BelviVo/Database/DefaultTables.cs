@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BelviVo;
 using static LanraVia.Db.EnumsConsts;
 
@@ -8,7 +9,8 @@ namespace LanraVia.Db
     /// <summary>
     /// The default table of each kind of mark: new marks without a table go there. The user's
     /// choice is kept by kind in the explorer settings (DefaultTablesUid); without one the first
-    /// table of that kind in the standard database of the user's marks is the default.
+    /// table of that kind in the standard database of the user's marks (of maps, for maps) is the
+    /// default.
     /// </summary>
     public static class DefaultTables
     {
@@ -37,13 +39,18 @@ namespace LanraVia.Db
             return table;
         }
 
-        static IMarkEx GetDefaultTable(eDatatypes datatype)
+        /// <summary>
+        /// The default table of the kind; without create, null when there is none yet.
+        /// </summary>
+        static IMarkEx GetDefaultTable(eDatatypes datatype, bool create = true)
         {
             var table = ChosenTable(datatype);
             if (table != null)
                 return table;
-            var viewmodel = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Poi);
-            var cat = viewmodel.GetOrCreateCategorie(datatype);
+            var viewmodel = QvxApp.DatabaseFactory.StandardDb(datatype == eDatatypes.Map ? DefaultDbs.DbType.Map : DefaultDbs.DbType.Poi);
+            var cat = create ? viewmodel.GetOrCreateCategorie(datatype) : viewmodel.GetCategories(datatype).FirstOrDefault();
+            if (cat == null)
+                return null;
             cat.IsActive = true;
             return new CatEx(cat, viewmodel);
         }
@@ -113,13 +120,16 @@ namespace LanraVia.Db
         }
 
         /// <summary>
-        /// Menu text and table of the default of the kind; null when there is no database for it.
+        /// Menu text and table of the default of the kind; null when there is no database or table
+        /// for it (none is created).
         /// </summary>
         public static Tuple<string, IMarkEx> GetDefaultTableForMenu(eDatatypes datatype)
         {
             try
             {
-                var table = GetDefaultTable(datatype);
+                var table = GetDefaultTable(datatype, false);
+                if (table == null)
+                    return null;
                 return Tuple.Create(DbHelper.DatatypesToString(datatype) + ": " + table.Mark.Name, table);
             }
             catch (Exception)
