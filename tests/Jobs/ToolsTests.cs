@@ -342,6 +342,59 @@ namespace Tests.Jobs
             });
         }
 
+        // The route tab's heights button, the elevation model that Scan dems found picked (the
+        // tools behind the PlanningRtsEx check, the handlers they run): the offroad route's line
+        // through its three stations gets the heights of their cells, 1000 m plus 10 m a row
+        // south and 1 m a column east of the model's north-west corner, cells of 0.001 degrees.
+        [Fact]
+        public async Task ScannedElevationModelGivesARouteItsHeights()
+        {
+            var file = Path.Combine(dir, "Lake relief.gmg");
+            MapViewTests.WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => 1000 + row * 10 + col);
+            var stations = new[] { (47.2505, 11.3955), (47.2555, 11.4105), (47.2625, 11.4035) };
+            var heights = stations.Select(s => 1000.0 + Math.Floor((47.27 - s.Item1) / 0.001) * 10 + Math.Floor((s.Item2 - 11.39) / 0.001)).ToArray();
+            Assert.Equal(new[] { 1195.0, 1160, 1083 }, heights);
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Lakes" + Guid.NewGuid().ToString("N") + ".qvf"));
+                var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
+                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+                vm.SaveMark(map);
+                var route = new RouteEx(new Route { Name = "Lake heights", Profile = global::LanraVia.Navi.Profiles.Profile.CreateOffroadProfile, IdCat = vm.GetOrCreateCategorie("Tours", EnumsConsts.eDatatypes.Route, out _).Id }, vm)
+                {
+                    RWPs = stations.Select((s, i) => new RouteWaypoint { Name = "S" + i, Lat = s.Item1, Lon = s.Item2 }).ToList()
+                };
+                await route.Save(true);
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(route));
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<global::BelviVo.UI.Xplorer.RouteControl>().Single();
+                for (var i = 0; i < 100 && route.Track.CountPoints < 3; i++)
+                    await Task.Delay(50);
+                var wps = typeof(global::BelviVo.UI.Xplorer.RouteControl).GetField("_rwpsControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tabs.SelectedPage);
+                var button = (SylaNor.Maps.Dems.GetElevationButton)wps.GetType().GetField("elevationonlineButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(wps);
+                var buttons = button.Children.OfType<Button>().ToList();
+                try
+                {
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
+                    buttons[1].PerformClick();
+                    for (var i = 0; i < 100 && DemTools.LocalDems?.Any(d => d.Name == "Lake relief") != true; i++)
+                        await Task.Delay(50);
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == "Lake relief").PerformClick());
+                    buttons[1].PerformClick();
+                    buttons[0].PerformClick();
+                    var points = route.Track.AllJoined();
+                    for (var i = 0; i < 100 && !points.Select(p => p.Alt).SequenceEqual(heights); i++)
+                        await Task.Delay(50);
+                    Assert.Equal(heights, points.Select(p => p.Alt));
+                }
+                finally
+                {
+                    DemTools.SetActive(null);
+                }
+            });
+        }
+
         // The elevation models that Scan dems found, and the one picked, stay at the next start:
         // the settings saved and loaded anew (Settings.Load, then InitAfterLoad), as the program
         // quits and starts, Get elevation takes its heights from the picked model again.

@@ -27,7 +27,7 @@ namespace LanraVia.Dems
 		/// </summary>
 		public static async Task<bool> GetElevation(Segments segments)
 		{
-			var points = segments.GetList();
+			var points = segments.SelectMany(s => s);
 			var coordinates = points.Select(p => p.Coordinate).ToArray();
 			var ok = await GetElevation(coordinates);
 			if (ok)

@@ -160,12 +160,12 @@ namespace LanraVia.Dems
 				return await BingElevation.GetElevation(segments);
 			}
 
-			var trackpoints = segments.GetList();
+			var trackpoints = segments.SelectMany(s => s);
 			var coordinates = trackpoints.Select(p => p.Coordinate).ToArray();
 			var ok = await GetElevations(coordinates);
 
 			// Heights are copied back by index, so GetPoint(i) must return the same point that
-			// GetList() put at position i.
+			// the segments hold at position i.
 			for (int i = 0; i < coordinates.Length; i++)
 			{
 				var tp = segments.GetPoint(i);
