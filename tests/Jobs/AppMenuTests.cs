@@ -39,7 +39,8 @@ namespace Tests.Jobs
 
         static MenuBar Menu => QvxApp.MainWindow.Menu;
 
-        static MenuItem AppItem(string text) => Menu.ApplicationItems.First(i => i.Text == text);
+        // An application menu item, found by its text as the menu shows it (⛔ while unlicensed).
+        static MenuItem AppItem(string text) => Menu.ApplicationItems.First(i => i.Text.Replace(Helper._NoEntrySign, "") == text);
 
         [Fact]
         public async Task AboutShowsTheProgramItsVersionHomeAndCredits()

@@ -64,6 +64,36 @@ namespace Tests.Jobs
             return v;
         }
 
+        // Without a licence the commands that the map window and the explorer make after the
+        // start are greyed and marked as the main window's are: the map toolbar's snap, enter
+        // coordinate and append points, the explorer's active table and import.
+        [Fact]
+        public async Task UnlicensedTheMapWindowsAndTheExplorersGatedCommandsAreDisabledAndMarked()
+        {
+            await program.OnUi(() =>
+            {
+                var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
+                T Tool<T>(string name) => (T)typeof(SylaNor.Maps.World.Draw.DrawManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw);
+                foreach (var check in new[] { Tool<CheckButtonEx>("DrawMagnetCommand"), Tool<CheckButtonEx>("DrawEnterCoordinateCommand") })
+                {
+                    Assert.False(QvxApp.ActualVersion.tBxI(check.Allowed));
+                    Assert.False(check.Enabled);
+                    Assert.False(check.Button.Enabled);
+                    Assert.StartsWith(kG.lyn.QeBC(10702), check.MenuText);
+                }
+                var x = QvxApp.XplorerManager.Active;
+                foreach (var command in new[] { Tool<StatusButtonEx>("DrawAppendCommand"), x.ActiveTableCommand, x.ImportCommand })
+                {
+                    Assert.False(QvxApp.ActualVersion.tBxI(command.Allowed));
+                    Assert.False(command.Enabled);
+                    Assert.False(command.Button.Enabled);
+                    // The append tool has no text, only its tooltip.
+                    Assert.StartsWith(Helper._NoEntrySign, command.MenuText ?? command.ToolTip);
+                }
+                return Task.CompletedTask;
+            });
+        }
+
         [Fact]
         public async Task ExplorerTreeListsConnectionsAndADatabasesTablesWhoseDetailsShowTheTable()
         {

@@ -56,7 +56,7 @@ namespace BelviVo.UI
                 Checked = !Checked;
                 Execute();
             };
-            Allowed = allowed;
+            AllowedInitially = allowed;
             qJp.nEs(this);
         }
 
@@ -94,7 +94,7 @@ namespace BelviVo.UI
 
         public Feature AllowedInitially
         {
-            set { Allowed = value; }
+            set { Allowed = value; SetAllowed(QvxApp.ActualVersion); }
         }
         /// <summary>
         /// None means the command is not gated, so membership is ignored. A denied command is

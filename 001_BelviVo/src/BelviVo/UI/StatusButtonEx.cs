@@ -105,7 +105,8 @@ namespace BelviVo.UI
 
         #region IButtonEx Members
 
-        public kG.Feature Allowed { get; set; }
+        private kG.Feature _allowed;
+        public kG.Feature Allowed { get => _allowed; set { _allowed = value; SetAllowed(QvxApp.ActualVersion); } }
         /// <summary>
         /// Outside editions that allow OnlyQvNotEr the button tag is cleared after the edition is
         /// applied.
