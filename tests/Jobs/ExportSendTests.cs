@@ -293,6 +293,30 @@ namespace Tests.Jobs
                 Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, Assert.Single(reader.Marks.OfType<RouteEx>()).RWPs.Select(p => p.Name));
             }
         }
+        // An eTrex 30's drive picked in the send dialog for a route: its Garmin options tell the
+        // unit's limits, at most 50 route points and no shaping points between them.
+        [Fact]
+        public async Task TheGarminOptionsOfAnETrex30ShowItsRoutePointLimits()
+        {
+            var drive = GarminDriveFolder(true);
+            var shown = new TaskCompletionSource<string[]>(TaskCreationOptions.RunContinuationsAsynchronously);
+            await program.OnUi(async () =>
+            {
+                var alps = await ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps));
+                var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
+                await garmin.CheckCapabilities();
+                UserAnswers.NextDialog(dialog =>
+                {
+                    dialog.Children.OfType<OptionPicker<IExternalDataProvider>>().Single().SelectedItem = garmin;
+                    var options = dialog.Children.OfType<GroupBox>().Single(g => g.Text == AppResources.GarminExportOptions);
+                    shown.SetResult(options.Children.OfType<Label>().Select(l => l.Text).ToArray());
+                });
+                ExternalData.ShowSendDialog(alps, garmin);
+            });
+
+            Assert.Contains(AppResources.TextMaxRoutepoints + " 50, " + AppResources.TextMaxShapingPoints + " 0", await shown.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        }
+
         // A route that the online router answers with a line of 1,000 points, filled up for an
         // eTrex 30 (at most 50 route points) as a send with its route points filled up converts it:
         // the unit gets no more route points than it takes.

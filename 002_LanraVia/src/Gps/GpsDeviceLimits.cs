@@ -1,3 +1,5 @@
+using LanraVia.Localization;
+
 namespace LanraVia.Gps
 {
 	/// <summary>
@@ -14,5 +16,10 @@ namespace LanraVia.Gps
 		/// Most shaping points the device keeps between two via points.
 		/// </summary>
 		public int MaxShapingPtsBetweenVias { get; set; }
+
+		public override string ToString()
+		{
+			return AppResources.TextMaxRoutepoints + " " + MaxRoutePts + ", " + AppResources.TextMaxShapingPoints + " " + MaxShapingPtsBetweenVias;
+		}
 	}
 }

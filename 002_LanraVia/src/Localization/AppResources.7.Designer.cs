@@ -2514,6 +2514,12 @@ namespace LanraVia.Localization {
             }
         }
         
+        public static string TextMaxShapingPoints {
+            get {
+                return ResourceManager.GetString("TextMaxShapingPoints", resourceCulture);
+            }
+        }
+        
         public static string TextMinZoomlevel {
             get {
                 return ResourceManager.GetString("TextMinZoomlevel", resourceCulture);
