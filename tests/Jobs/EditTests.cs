@@ -92,6 +92,48 @@ namespace Tests.Jobs
             });
         }
 
+        // A stored photo of one's own in the details page, More › Open with…: the dialog that lets
+        // the user pick a program is handed the photo's file.
+        [Fact]
+        public async Task OpenWithOfAPhotoInItsDetailsIsHandedThePhotosFile()
+        {
+            var folder = Directory.CreateTempSubdirectory("openwith-").FullName;
+            var jpg = Path.Combine(folder, "summit.jpg");
+            using (var bitmap = new SkiaSharp.SKBitmap(64, 48))
+            {
+                bitmap.Erase(SkiaSharp.SKColors.SkyBlue);
+                using (var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 90))
+                    File.WriteAllBytes(jpg, data.ToArray());
+            }
+            OpenWithDialog openWith = null;
+            EventHandler<Eto.WidgetCreatedEventArgs> created = (s, e) => openWith = e.Instance as OpenWithDialog ?? openWith;
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Edit" + Guid.NewGuid().ToString("N") + ".qvf"));
+                vm.SaveMark(new Photo { Name = "Summit", IdCat = NewTable(vm, "Photos", EnumsConsts.eDatatypes.Photo).Mark.Id, Lat = 47.25, Lon = 11.4, Path = folder, Filename = "summit.jpg" });
+                var mark = DbHelper.NewMarkEx(vm.GetMarks<Photo>().Single(), vm);
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(mark));
+                // The photo page's toolbar lays its buttons out when it gets its size.
+                details.Children.OfType<WrappingGroupedButtonToolbar>().Single().Size = new Eto.Drawing.Size(350, 40);
+                var more = details.Children.OfType<Button>().Single(b => b.ToolTip == AppResources.More);
+                UserAnswers.NextMenu(menu => menu.Items.Single(i => i.Text == AppResources.OpenWith + "...").PerformClick());
+                Eto.Platform.Instance.WidgetCreated += created;
+                try
+                {
+                    more.PerformClick();
+                }
+                finally
+                {
+                    Eto.Platform.Instance.WidgetCreated -= created;
+                }
+            });
+            Directory.Delete(folder, true);
+
+            Assert.NotNull(openWith);
+            Assert.Equal(jpg, ((OpenWithDialog.IHandler)openWith.Handler).FilePath);
+        }
+
         [Fact]
         public async Task CopyAndPasteIntoAnotherTableAddsACopy()
         {
