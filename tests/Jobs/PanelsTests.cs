@@ -64,6 +64,36 @@ namespace Tests.Jobs
             return v;
         }
 
+        // Without a licence the commands that the map window and the explorer make after the
+        // start are greyed and marked as the main window's are: the map toolbar's snap, enter
+        // coordinate and append points, the explorer's active table and import.
+        [Fact]
+        public async Task UnlicensedTheMapWindowsAndTheExplorersGatedCommandsAreDisabledAndMarked()
+        {
+            await program.OnUi(() =>
+            {
+                var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
+                T Tool<T>(string name) => (T)typeof(SylaNor.Maps.World.Draw.DrawManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw);
+                foreach (var check in new[] { Tool<CheckButtonEx>("DrawMagnetCommand"), Tool<CheckButtonEx>("DrawEnterCoordinateCommand") })
+                {
+                    Assert.False(QvxApp.ActualVersion.tBxI(check.Allowed));
+                    Assert.False(check.Enabled);
+                    Assert.False(check.Button.Enabled);
+                    Assert.StartsWith(kG.lyn.QeBC(10702), check.MenuText);
+                }
+                var x = QvxApp.XplorerManager.Active;
+                foreach (var command in new[] { Tool<StatusButtonEx>("DrawAppendCommand"), x.ActiveTableCommand, x.ImportCommand })
+                {
+                    Assert.False(QvxApp.ActualVersion.tBxI(command.Allowed));
+                    Assert.False(command.Enabled);
+                    Assert.False(command.Button.Enabled);
+                    // The append tool has no text, only its tooltip.
+                    Assert.StartsWith(Helper._NoEntrySign, command.MenuText ?? command.ToolTip);
+                }
+                return Task.CompletedTask;
+            });
+        }
+
         [Fact]
         public async Task ExplorerTreeListsConnectionsAndADatabasesTablesWhoseDetailsShowTheTable()
         {
@@ -95,6 +125,46 @@ namespace Tests.Jobs
                 Assert.Equal(first, await Until(() => details.Children.OfType<LabelTextbox>().First().Text, t => t == first));
                 var pages = details.Children.OfType<TabControl>().First().Pages;
                 Assert.Equal(new[] { typeof(InfoControl), typeof(LinksControl) }, pages.Select(p => p.GetType()));
+            });
+        }
+
+        // The explorer toolbar's show-tables menu lists the default tables that exist, the maps
+        // one from the maps database, and jumps to the one picked; opening it creates no table.
+        [Fact]
+        public async Task ShowTablesMenuListsTheDefaultTablesThatExistAndJumpsToTheOnePicked()
+        {
+            await program.OnUi(async () =>
+            {
+                var marks = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Poi);
+                var mapsdb = QvxApp.DatabaseFactory.StandardDb(DefaultDbs.DbType.Map);
+                string Tables() => string.Join(", ", marks.GetCategories().Concat(mapsdb.GetCategories()).Select(c => c.Name + "/" + c.Datatype));
+                var before = Tables();
+                var tracks = marks.GetCategories(EnumsConsts.eDatatypes.Track).First();
+                var x = QvxApp.XplorerManager.Active;
+                // The databases folder lists no files here (its file pattern is a hidden string),
+                // so the marks database is added to the tree as the device databases are.
+                QvxApp.ConnectionManager.AddTreeItem(new global::BelviVo.UI.Xplorer.Database(new FileItem { Source = marks.Path, Name = "Marks", Properties = QvxApp.FileOperations.GetFileProperties(marks.Path) }));
+                List<string> listed = null;
+                var pick = DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Track) + ": " + tracks.Name;
+                Eto.Mac.Forms.UserAnswers.NextMenu(menu =>
+                {
+                    listed = menu.Items.Select(i => i.Text).ToList();
+                    menu.Items.Single(i => i.Text == pick).PerformClick();
+                });
+                try
+                {
+                    x.ShowTablesCommand.Execute();
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+                Assert.Equal(before, Tables());
+                Assert.Equal(DbHelper.DatatypesToString(EnumsConsts.eDatatypes.Map) + ": " + mapsdb.GetCategories(EnumsConsts.eDatatypes.Map).First().Name, listed.Last());
+                var tree = (ListPresenter)x.TreeControl.Content;
+                var picked = await Until(() => tree.SelectedItem as ListPresenterItem, i => i?.Mark is Categorie);
+                Assert.Equal(tracks.Id, picked.Mark.Id);
+                Assert.Equal(marks.Path, picked.Viewmodel.Path);
             });
         }
 
@@ -148,6 +218,47 @@ namespace Tests.Jobs
                 {
                     Eto.Mac.Forms.UserAnswers.Clear();
                 }
+            });
+        }
+
+        // A map image of the user's own, a 400×300 PNG in a maps table: its calibration page
+        // opens (the projections database it lists is made on first use), and the four corners
+        // typed there as points, 47.5 N to 47.2 N and 11 E to 11.4 E, are stored with the map and
+        // place it there.
+        [Fact]
+        public async Task CalibrationPointsTypedOnAMapImagesCalibrationPageAreStoredAndPlaceTheMap()
+        {
+            var dir = Directory.CreateTempSubdirectory("cali-").FullName;
+            var file = Path.Combine(dir, "Plan.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(400, 300))
+                File.WriteAllBytes(file, bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
+            await program.OnUi(async () =>
+            {
+                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(dir, "Plans.qvf"));
+                var map = global::SylaNor.Maps.Source.Cal.CalConverter.LoadMapItem(file);
+                new global::SylaNor.Maps.Source.StandardRasterMapReader(file, 0).AutoCalibrate(map);
+                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+                var mapEx = new MapEx(map, vm);
+                await mapEx.Save(true);
+
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(mapEx));
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<CalibrationPage>().Single();
+                var page = tabs.SelectedPage;
+                var points = page.Children.OfType<GridView>().Single(g => g.Columns.Select(c => c.HeaderText).SequenceEqual(new[] { AppResources.ParameterLat, AppResources.ParameterLon, "X", "Y" }));
+                var add = page.Children.OfType<Button>().Single(b => b.Text == AppResources.CaliAddpointEnterCoo);
+                foreach (var (lat, lon, x, y) in new[] { ("47.5", "11", "0", "0"), ("47.5", "11.4", "400", "0"), ("47.2", "11", "0", "300"), ("47.2", "11.4", "400", "300") })
+                {
+                    add.PerformClick();
+                    var point = points.DataStore.Last();
+                    foreach (var (column, text) in new[] { lat, lon, x, y }.Select((t, i) => (points.Columns[i], t)))
+                        ((TextBoxCell)column.DataCell).Binding.SetValue(point, text);
+                }
+                var stored = await Until(() => vm.GetMaps(map.IdCat).Single(), m => m.Calibration.IsCalibrated);
+                Assert.True(stored.Calibration.IsCalibrated, stored.Calibration.ReasonIfCaliNotOk);
+                var area = stored.Area();
+                Assert.Equal((47.5, 11.0, 47.2, 11.4), (area.North, area.West, area.South, area.East));
             });
         }
 
