@@ -64,22 +64,27 @@ namespace Tests.Jobs
             return row;
         }
 
-        // The map window shows the equator at 0 E in its centre, a hundredth of a degree a pixel.
-        static void MapAtZero()
+        // The track shown in the map window, 10 N, 20 E in the window's centre, a hundredth of a
+        // degree a pixel.
+        async Task ShowAt10N20E(TrackEx track)
         {
             var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
-            map.Center = new Coordinate(0, 0);
-            map.AltWorld *= (float)(0.01 / map.ResolutionDegreePerPixel);
+            await program.OnUi(() =>
+            {
+                map.Center = new Coordinate(10, 20);
+                map.AltWorld *= (float)(0.01 / map.ResolutionDegreePerPixel);
+                MapWindow.ShowInMap(new Selection(track), MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            });
         }
 
         static readonly SKColor Magenta = new SKColor(255, 0, 255);
 
-        // A magenta track along the equator from 1 W to 1 E, in a database of the test's own.
-        static async Task<TrackEx> EquatorTrack(ViewModel vm, string name)
+        // A magenta track along 10 N from 19 E to 21 E, in a database of the test's own.
+        static async Task<TrackEx> Track10N(ViewModel vm, string name)
         {
             var track = new TrackEx(new Track { Name = name, Color1 = HelperX.Argb2Color(255, 255, 0, 255), IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id }, vm);
             for (int i = 0; i < 5; i++)
-                track.AppendPoint(new Coordinate(0, -1 + i * 0.5, 0), i == 0, 0);
+                track.AppendPoint(new Coordinate(10, 19 + i * 0.5, 0), i == 0, 0);
             await track.Save(true);
             return track;
         }
@@ -113,8 +118,8 @@ namespace Tests.Jobs
         public async Task UntickingALayersRowHidesItsTrackInTheMapAndTickingShowsIt()
         {
             var vm = Database();
-            var track = await program.OnUi(() => EquatorTrack(vm, "Equator " + Guid.NewGuid().ToString("N").Substring(0, 6)));
-            await program.OnUi(() => { MapAtZero(); MapWindow.ShowInMap(new Selection(track), MapSettings.ShowInMapParameters.JustAddToMapCurrent); });
+            var track = await program.OnUi(() => Track10N(vm, "Track " + Guid.NewGuid().ToString("N").Substring(0, 6)));
+            await ShowAt10N20E(track);
             try
             {
                 (await MapViewTests.UntilShown(f => MagentaAcross(f) > 0, "the track")).Dispose();
@@ -140,9 +145,9 @@ namespace Tests.Jobs
         public async Task SelectingATracksRowWithHighlightOnWidensItsLineInTheMap()
         {
             var vm = Database();
-            var track = await program.OnUi(() => EquatorTrack(vm, "Equator " + Guid.NewGuid().ToString("N").Substring(0, 6)));
+            var track = await program.OnUi(() => Track10N(vm, "Track " + Guid.NewGuid().ToString("N").Substring(0, 6)));
             var highlight = QvxApp.Settings.Maps.PMHighlightSelectedInMap;
-            await program.OnUi(() => { MapAtZero(); MapWindow.ShowInMap(new Selection(track), MapSettings.ShowInMapParameters.JustAddToMapCurrent); });
+            await ShowAt10N20E(track);
             try
             {
                 (await MapViewTests.UntilShown(f => MagentaAcross(f) == 6, "the track")).Dispose();
@@ -175,7 +180,7 @@ namespace Tests.Jobs
         {
             var vm = Database();
             var id = Guid.NewGuid().ToString("N").Substring(0, 6);
-            var (shown, hidden) = await program.OnUi(async () => (await EquatorTrack(vm, "Shown " + id), await EquatorTrack(vm, "Hidden " + id)));
+            var (shown, hidden) = await program.OnUi(async () => (await Track10N(vm, "Shown " + id), await Track10N(vm, "Hidden " + id)));
             await program.OnUi(() => MapWindow.ShowInMap(new Selection(new IMarkEx[] { shown, hidden }), MapSettings.ShowInMapParameters.JustAddToMapCurrent));
             try
             {
@@ -216,7 +221,7 @@ namespace Tests.Jobs
         public async Task ARowsContextMenuOffersTheActiveToolOnce()
         {
             var vm = Database();
-            var hut = new WaypointEx(new Waypoint { Name = "Hut " + Guid.NewGuid().ToString("N").Substring(0, 6), Lat = 0, Lon = 0.5, IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id }, vm);
+            var hut = new WaypointEx(new Waypoint { Name = "Hut " + Guid.NewGuid().ToString("N").Substring(0, 6), Lat = 10, Lon = 20.5, IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id }, vm);
             await program.OnUi(async () =>
             {
                 await hut.Save(true);
