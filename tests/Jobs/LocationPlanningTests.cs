@@ -855,6 +855,46 @@ namespace Tests.Jobs
             });
         }
 
+        // The map window's Move tool (it needs a licence: the test switches it on as its button
+        // does) on a stored waypoint at 49.10 N, 7.90 E: a click on it, the mouse moved, a click
+        // at 48.95 N, 8.05 E puts it there, in its database.
+        [Fact]
+        public async Task MoveToolPutsAWaypointWhereTheSecondClickIs()
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Move" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var hut = new Waypoint { Name = "Hut", IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id, Lat = 49.10, Lon = 7.90 };
+            vm.SaveMark(hut);
+            await program.OnUi(async () =>
+            {
+                MapAt49N8E();
+                QvxApp.MapsManager.Active.ShowInMap(new Selection(new WaypointEx(hut, vm)), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
+                var tools = typeof(SylaNor.Maps.World.Draw.DrawManager);
+                void Move(bool on) => tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawMove", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), on });
+                Move(true);
+                (double, double) Stored() { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); }
+
+                // The map finds what lies under the mouse after a move (once it has loaded the hut);
+                // the next move shows it.
+                var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+                bool Under() => ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id) == true;
+                for (var until = DateTime.UtcNow.AddSeconds(20); !Under(); await Task.Delay(100))
+                {
+                    Assert.True(DateTime.UtcNow < until, "the hut under the mouse");
+                    await MoveInMap(-100, 100, () => true);
+                }
+                await MoveInMap(-100, 100, () => draw.CursorName == AppResources.FindCursor);
+                await ClickInMap(-100, 100, () => true);
+                await MoveInMap(50, -50, () => !Under());
+                await MoveInMap(50, -50, () => true);
+                await ClickInMap(50, -50, () => Stored() != (49.1, 7.9));
+
+                Assert.Equal((48.95, 8.05), Stored());
+                Move(false);
+            });
+        }
+
         // A leg across the antimeridian heads the short way: from Suva (18.1416 S, 178.4419 E) to
         // Apia (13.8333 S, 171.7667 W) the rhumb line runs east-north-east, 65.4°, as its track.
         [Fact]

@@ -595,10 +595,14 @@ namespace SylaNor.Maps.World
 				}
 				GeoMouse = geo;
 				// The native view reports a click by its release only; the drawing tools get the
-				// press before it, as DrawManager simulates a click.
+				// press before it, as DrawManager simulates a click, and then the Drag on which the
+				// Move tool picks a point up and drops it.
 				bool handled = false;
 				if (mouse.state == eMouseStatus.LeftButtonUp)
+				{
 					handled = await DrawInMap.ProcessMouse(new CurrentMouseKeysStatus { state = eMouseStatus.LeftButtonDown, x = mouse.x, y = mouse.y, button1 = true }, geo);
+					handled |= await DrawInMap.ProcessMouse(new CurrentMouseKeysStatus { state = eMouseStatus.Drag, x = mouse.x, y = mouse.y, button1 = true }, geo);
+				}
 				handled |= await DrawInMap.ProcessMouse(mouse, geo);
 				UpdateCursorName();
 
