@@ -25,7 +25,7 @@ namespace LanraVia.Maps
 		mousemove = Move,
 		Hover = Move,
 		MouseDown = LeftButtonDown,
-		mousedown = LeftButtonDown,
+		mousedown = LeftButtonUp,
 		MouseDown_Control = RightButtonDown,
 		MouseUp = LeftButtonUp,
 		Up = LeftButtonUp,
