@@ -897,30 +897,40 @@ namespace Tests.Jobs
 
         // The Enter coordinate window (what its key C runs) while a new route is planned: the
         // coordinate typed and applied becomes the route's next station, as a click there does.
+        // The route is planned in a new map window (what its New map window runs once allowed),
+        // as the window shows the tools of the map window opened last.
         [Fact]
         public async Task EnterCoordinateAddsTheTypedPlaceAsTheNextStationOfANewRoute()
         {
             await program.OnUi(async () =>
             {
-                var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
-                MapAt49N8E();
-                bool Calculated(int stations) => planner.MarkEx is RouteEx r && RouteEx.JustStations(r.RWPs).Count == stations && !r.IsBusyRecalc && r.Navi.Status.ResultOk;
-                await ClickInMap(0, -200, () => Calculated(1));
+                var map = await QvxApp.MapsManager.CreateNew();
+                try
+                {
+                    var planner = await Planning(TourPlanning.PlanNewRouteCommand, () => RoutePlanningControl.Instance);
+                    MapAt49N8E();
+                    bool Calculated(int stations) => planner.MarkEx is RouteEx r && RouteEx.JustStations(r.RWPs).Count == stations && !r.IsBusyRecalc && r.Navi.Status.ResultOk;
+                    await ClickInMap(0, -200, () => Calculated(1));
 
-                var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
-                var enter = (CheckButtonEx)typeof(SylaNor.Maps.World.Draw.DrawManager).GetField("DrawEnterCoordinateCommand", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw);
-                enter.Checked = !enter.Checked;
-                var window = Window(QvLoc.Resources.Resources7.r0776);
-                Controls(window).OfType<TextBox>().Single().Text = "N49.05 E8.07";
-                var apply = Controls(window).OfType<Button>().Single();
-                Assert.True(apply.Enabled);
-                apply.PerformClick();
-                await Until(() => Calculated(2), "the station added");
+                    var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
+                    var enter = (CheckButtonEx)typeof(SylaNor.Maps.World.Draw.DrawManager).GetField("DrawEnterCoordinateCommand", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw);
+                    enter.Checked = !enter.Checked;
+                    var window = Window(QvLoc.Resources.Resources7.r0776);
+                    Controls(window).OfType<TextBox>().Single().Text = "N49.05 E8.07";
+                    var apply = Controls(window).OfType<Button>().Single();
+                    Assert.True(apply.Enabled);
+                    apply.PerformClick();
+                    await Until(() => Calculated(2), "the station added");
 
-                var route = (RouteEx)planner.MarkEx;
-                Assert.Equal(new[] { (48.8, 8.0), (49.05, 8.07) }, RouteEx.JustStations(route.Viewmodel.GetRouteWaypoints(route.Mark)).Select(r => (Math.Round(r.Lat, 4), Math.Round(r.Lon, 4))));
-                enter.Checked = !enter.Checked;
-                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+                    var route = (RouteEx)planner.MarkEx;
+                    Assert.Equal(new[] { (48.8, 8.0), (49.05, 8.07) }, RouteEx.JustStations(route.Viewmodel.GetRouteWaypoints(route.Mark)).Select(r => (Math.Round(r.Lat, 4), Math.Round(r.Lon, 4))));
+                    enter.Checked = !enter.Checked;
+                    await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+                }
+                finally
+                {
+                    QvxApp.MapsManager.Close(map);
+                }
             });
         }
 
