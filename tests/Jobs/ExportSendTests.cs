@@ -262,6 +262,20 @@ namespace Tests.Jobs
             }
         }
 
+        // The send dialog of the Alps route with the Garmin drive picked, handed to answer.
+        Task SendAlpsToGarmin(string drive, Action<Dialog> answer, Action sent = null) => program.OnUi(async () =>
+        {
+            var alps = await ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps));
+            var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
+            await garmin.CheckCapabilities();
+            UserAnswers.NextDialog(dialog =>
+            {
+                dialog.Children.OfType<OptionPicker<IExternalDataProvider>>().Single().SelectedItem = garmin;
+                answer(dialog);
+            });
+            ExternalData.ShowSendDialog(alps, garmin, sent);
+        });
+
         // An older Garmin drive, without a GarminDevice.xml: picked in the send dialog for a route,
         // it shows its Garmin options and takes the route with its stations.
         [Fact]
@@ -270,19 +284,11 @@ namespace Tests.Jobs
             var drive = GarminDriveFolder(false);
             var sent = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             GroupBox options = null;
-            await program.OnUi(async () =>
+            await SendAlpsToGarmin(drive, dialog =>
             {
-                var alps = await ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps));
-                var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
-                await garmin.CheckCapabilities();
-                UserAnswers.NextDialog(dialog =>
-                {
-                    dialog.Children.OfType<OptionPicker<IExternalDataProvider>>().Single().SelectedItem = garmin;
-                    options = dialog.Children.OfType<GroupBox>().SingleOrDefault(g => g.Text == AppResources.GarminExportOptions);
-                    dialog.Children.OfType<Button>().Single(b => b.Text == AppResources.TextSend).PerformClick();
-                });
-                ExternalData.ShowSendDialog(alps, garmin, () => sent.SetResult(true));
-            });
+                options = dialog.Children.OfType<GroupBox>().SingleOrDefault(g => g.Text == AppResources.GarminExportOptions);
+                dialog.Children.OfType<Button>().Single(b => b.Text == AppResources.TextSend).PerformClick();
+            }, () => sent.SetResult(true));
             await sent.Task.WaitAsync(TimeSpan.FromSeconds(30));
 
             Assert.NotNull(options);
@@ -298,20 +304,11 @@ namespace Tests.Jobs
         [Fact]
         public async Task TheGarminOptionsOfAnETrex30ShowItsRoutePointLimits()
         {
-            var drive = GarminDriveFolder(true);
             var shown = new TaskCompletionSource<string[]>(TaskCreationOptions.RunContinuationsAsynchronously);
-            await program.OnUi(async () =>
+            await SendAlpsToGarmin(GarminDriveFolder(true), dialog =>
             {
-                var alps = await ExportSendMarks.Routes(viewmodel = ExportSendMarks.Database(folder), ("Alps", ExportSendMarks.Alps));
-                var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
-                await garmin.CheckCapabilities();
-                UserAnswers.NextDialog(dialog =>
-                {
-                    dialog.Children.OfType<OptionPicker<IExternalDataProvider>>().Single().SelectedItem = garmin;
-                    var options = dialog.Children.OfType<GroupBox>().Single(g => g.Text == AppResources.GarminExportOptions);
-                    shown.SetResult(options.Children.OfType<Label>().Select(l => l.Text).ToArray());
-                });
-                ExternalData.ShowSendDialog(alps, garmin);
+                var options = dialog.Children.OfType<GroupBox>().Single(g => g.Text == AppResources.GarminExportOptions);
+                shown.SetResult(options.Children.OfType<Label>().Select(l => l.Text).ToArray());
             });
 
             Assert.Contains(AppResources.TextMaxRoutepoints + " 50, " + AppResources.TextMaxShapingPoints + " 0", await shown.Task.WaitAsync(TimeSpan.FromSeconds(30)));
