@@ -303,6 +303,27 @@ namespace Tests.Jobs
             });
         }
 
+        // The elevation model of the file, stored as a map in a new database of the user's.
+        static ViewModel StoreRelief(string file)
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Relief" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
+            map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
+            vm.SaveMark(map);
+            return vm;
+        }
+
+        // The elevation options' menu: Scan dems, then the model of that name picked once found.
+        static async Task PickRelief(Button options, string relief)
+        {
+            UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
+            options.PerformClick();
+            for (var i = 0; i < 100 && DemTools.LocalDems?.Any(d => d.Name == relief) != true; i++)
+                await Task.Delay(50);
+            UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == relief).PerformClick());
+            options.PerformClick();
+        }
+
         // The Track tab's elevation options: Scan dems lists the elevation model stored in a
         // database of the user's (a track there too), picked it gives Get elevation the heights
         // of the walk's points: 900 m south of 47.257 N, 1500 m north, 100 m more east of
@@ -314,20 +335,12 @@ namespace Tests.Jobs
             MapViewTests.WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => (row <= 12 ? 1500 : 900) + (col >= 14 ? 100 : 0));
             await program.OnUi(async () =>
             {
-                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Relief" + Guid.NewGuid().ToString("N") + ".qvf"));
-                var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
-                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
-                vm.SaveMark(map);
+                StoreRelief(file);
                 var (tabs, track) = await ShowImportedWalk("Heights");
                 var buttons = tabs.SelectedPage.Children.OfType<SylaNor.Maps.Dems.GetElevationButton>().Single().Children.OfType<Button>().ToList();
                 try
                 {
-                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
-                    buttons[1].PerformClick();
-                    for (var i = 0; i < 100 && DemTools.LocalDems == null; i++)
-                        await Task.Delay(50);
-                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == "Ridge relief").PerformClick());
-                    buttons[1].PerformClick();
+                    await PickRelief(buttons[1], "Ridge relief");
                     buttons[0].PerformClick();
                     var points = track.Track.AllJoined();
                     var heights = new[] { 900.0, 1000, 1600, 1500, 1500 };
@@ -356,10 +369,7 @@ namespace Tests.Jobs
             Assert.Equal(new[] { 1195.0, 1160, 1083 }, heights);
             await program.OnUi(async () =>
             {
-                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Lakes" + Guid.NewGuid().ToString("N") + ".qvf"));
-                var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
-                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
-                vm.SaveMark(map);
+                var vm = StoreRelief(file);
                 var route = new RouteEx(new Route { Name = "Lake heights", Profile = global::LanraVia.Navi.Profiles.Profile.CreateOffroadProfile, IdCat = vm.GetOrCreateCategorie("Tours", EnumsConsts.eDatatypes.Route, out _).Id }, vm)
                 {
                     RWPs = stations.Select((s, i) => new RouteWaypoint { Name = "S" + i, Lat = s.Item1, Lon = s.Item2 }).ToList()
@@ -376,12 +386,7 @@ namespace Tests.Jobs
                 var buttons = button.Children.OfType<Button>().ToList();
                 try
                 {
-                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
-                    buttons[1].PerformClick();
-                    for (var i = 0; i < 100 && DemTools.LocalDems?.Any(d => d.Name == "Lake relief") != true; i++)
-                        await Task.Delay(50);
-                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == "Lake relief").PerformClick());
-                    buttons[1].PerformClick();
+                    await PickRelief(buttons[1], "Lake relief");
                     buttons[0].PerformClick();
                     var points = route.Track.AllJoined();
                     for (var i = 0; i < 100 && !points.Select(p => p.Alt).SequenceEqual(heights); i++)
@@ -405,19 +410,11 @@ namespace Tests.Jobs
             MapViewTests.WriteGmg(file, 11.39, 47.27, 0.001, 30, 30, (row, col) => 1000);
             await program.OnUi(async () =>
             {
-                var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Kept" + Guid.NewGuid().ToString("N") + ".qvf"));
-                var map = SylaNor.Maps.Source.MapSourceFactory.ImportMap(file, (m, s, p) => true);
-                map.IdCat = vm.GetOrCreateCategorie("Maps", EnumsConsts.eDatatypes.Map, out _).Id;
-                vm.SaveMark(map);
+                StoreRelief(file);
                 var options = new SylaNor.Maps.Dems.GetElevationButton().Children.OfType<Button>().ElementAt(1);
                 try
                 {
-                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.ScanDems).PerformClick());
-                    options.PerformClick();
-                    for (var i = 0; i < 100 && DemTools.LocalDems?.Any(d => d.Name == "Kept relief") != true; i++)
-                        await Task.Delay(50);
-                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == "Kept relief").PerformClick());
-                    options.PerformClick();
+                    await PickRelief(options, "Kept relief");
                     QvxApp.SaveSettings();
                     DemTools.LocalDems = null;
                     var load = typeof(global::BelviVo.Settings.Settings).GetMethod("Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
