@@ -895,6 +895,86 @@ namespace Tests.Jobs
             });
         }
 
+        // A right click on a stored waypoint at 49.10 N, 7.90 E in the map window opens a menu of
+        // one entry, the map's Move (a licensed edition's: marked and disabled here); run as
+        // allowed, it picks the waypoint up and a click at 48.95 N, 8.05 E puts it there. A
+        // control-click on it there opens the menu again; a right click where it was, none.
+        [Fact]
+        public async Task RightClickOnAWaypointOffersToMoveIt()
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Menu" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var hut = new Waypoint { Name = "Menu Hut", IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id, Lat = 49.10, Lon = 7.90 };
+            vm.SaveMark(hut);
+            await program.OnUi(async () =>
+            {
+                MapAt49N8E();
+                QvxApp.MapsManager.Active.ShowInMap(new Selection(new WaypointEx(hut, vm)), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                (double, double) Stored() { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); }
+                var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+                bool Under() => ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id) == true;
+                List<(string, bool)> shown = null;
+                void RightClick(int x, int y, bool control, bool run = false)
+                {
+                    shown = null;
+                    Eto.Mac.Forms.UserAnswers.NextMenu(m =>
+                    {
+                        shown = m.Items.Select(i => (i.Text, i.Enabled)).ToList();
+                        if (run)
+                            m.Items.Single().Command.Execute(null);
+                    });
+                    var (view, click) = MapEvent(x, y);
+                    if (control)
+                    {
+                        typeof(AppKit.NSEvent).GetProperty(nameof(click.ModifierFlags)).SetValue(click, AppKit.NSEventModifierMask.ControlKeyMask);
+                        view.MouseDown(click);
+                        view.MouseUp(click);
+                    }
+                    else
+                    {
+                        view.RightMouseDown(click);
+                        view.RightMouseUp(click);
+                    }
+                }
+                // The map finds what lies under the mouse after a move, once its layer has the hut.
+                async Task MoveUntil(int x, int y, Func<bool> done)
+                {
+                    for (var until = DateTime.UtcNow.AddSeconds(20); !done(); await Task.Delay(100))
+                    {
+                        Assert.True(DateTime.UtcNow < until, "the hut found under the mouse or not");
+                        await MoveInMap(x, y, () => true);
+                    }
+                }
+                try
+                {
+                    await MoveUntil(-100, 100, Under);
+                    RightClick(-100, 100, false, true);
+                    await Until(() => shown != null, "the menu shown");
+                    Assert.Equal(new[] { (Helper._NoEntrySign + AppResources.DrawMove, false) }, shown);
+                    await MoveInMap(50, -50, () => !Under());
+                    await MoveInMap(50, -50, () => true);
+                    await ClickInMap(50, -50, () => Stored() != (49.1, 7.9));
+                    Assert.Equal((48.95, 8.05), Stored());
+
+                    await MoveUntil(50, -50, Under);
+                    RightClick(50, -50, true);
+                    await Until(() => shown != null, "the menu shown on a control-click");
+                    Assert.Equal(new[] { (Helper._NoEntrySign + AppResources.DrawMove, false) }, shown);
+
+                    await MoveUntil(-100, 100, () => !Under());
+                    RightClick(-100, 100, false);
+                    bool after = false;
+                    Application.Instance.AsyncInvoke(() => after = true);
+                    await Until(() => after, "the right click handled");
+                    Assert.Null(shown);
+                }
+                finally
+                {
+                    Eto.Mac.Forms.UserAnswers.Clear();
+                }
+            });
+        }
+
         // The Enter coordinate window (what its key C runs) while a new route is planned: the
         // coordinate typed and applied becomes the route's next station, as a click there does.
         // The route is planned in a new map window (what its New map window runs once allowed),

@@ -649,6 +649,11 @@ namespace SylaNor.Maps.World
 							}
 						}
 						break;
+					case eMouseStatus.RightButtonUp:
+						// A right click (or control-click) on a movable point offers to move it.
+						if (!handled && DrawInMap.CanChangeRouting(new Selection(_objectsUnderMouse._found), geo, out var move))
+							Eto.Forms.Application.Instance.AsyncInvoke(() => new BelviVo.UI.ContextMenuEx { Items = { move } }.Show());
+						break;
 				}
 				RenderLoopController(eRenderLoopFlags.Render);
 			}
