@@ -87,6 +87,43 @@ namespace Tests.Jobs
             }
         }
 
+        // The map button's Remove all from map, pressed in a window other than the active one,
+        // empties the window whose button was pressed; the other keeps its marks.
+        [Fact]
+        public async Task MapButtonsRemoveAllFromMapEmptiesItsOwnWindow()
+        {
+            IMarkEx Hut(string name, double lon) => new WaypointEx(new Waypoint { Name = name, Lat = 47, Lon = lon }, null);
+            var first = QvxApp.MapsManager.Active;
+            MapControlWithToolbar second = null;
+            await program.OnUi(async () =>
+            {
+                first.ShowInMap(new Selection(StandardMaps.EmptyWorld), ShowInMapParameters.ReplaceMainmapCurrent);
+                first.ShowInMap(new Selection(Hut("Cedar Hut", 11)), ShowInMapParameters.JustAddToMapCurrent);
+                second = await QvxApp.MapsManager.CreateNew();
+                second.ShowInMap(new Selection(new[] { Hut("Alder Hut", 12), Hut("Birch Hut", 13) }), ShowInMapParameters.JustAddToMapCurrent);
+                QvxApp.MapsManager.Active = second;
+            });
+            string[] Names(MapControlWithToolbar w) => w.GetLoadedMarks(EnumsConsts.eDatatypes.Waypoint).Select(m => m.Mark.Name).OrderBy(n => n).ToArray();
+            await Until(() => Names(first).Length == 1 && Names(second).Length == 2);
+            try
+            {
+                Assert.Equal(new[] { "Cedar Hut" }, Names(first));
+                await program.OnUi(() =>
+                {
+                    UserAnswers.NextMenu(m => m.Items.Single(i => i.Text == AppResources.TextRemoveAllFromMap).PerformClick());
+                    Field<Button>(first, "_mapButton").PerformClick();
+                });
+                await Until(() => Names(first).Length == 0 || Names(second).Length == 0);
+                Assert.Empty(Names(first));
+                Assert.Equal(new[] { "Alder Hut", "Birch Hut" }, Names(second));
+                Assert.Same(first, QvxApp.MapsManager.Active);
+            }
+            finally
+            {
+                await program.OnUi(() => QvxApp.MapsManager.Close(second));
+            }
+        }
+
         // Save cursor as waypoint (the toolbar's, a licensed edition's; what it runs) in a new map
         // window: with no cursor set it opens nothing; with the cursor where a click puts it, it
         // opens the new waypoint there.

@@ -702,6 +702,7 @@ namespace BelviVo.UI.Maps
 
 		private void MapButton_Click(object sender, EventArgs e)
 		{
+			QvxApp.MapsManager.Active = this;
 			QvxApp.MapsManager.ShowMapContextMenu(this, this._mapButton);
 		}
 
