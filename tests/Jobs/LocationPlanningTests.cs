@@ -861,38 +861,49 @@ namespace Tests.Jobs
         [Fact]
         public async Task MoveToolPutsAWaypointWhereTheSecondClickIs()
         {
-            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Move" + Guid.NewGuid().ToString("N") + ".qvf"));
-            var hut = new Waypoint { Name = "Hut", IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id, Lat = 49.10, Lon = 7.90 };
-            vm.SaveMark(hut);
             await program.OnUi(async () =>
             {
-                MapAt49N8E();
-                QvxApp.MapsManager.Active.ShowInMap(new Selection(new WaypointEx(hut, vm)), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+                var (stored, under) = ShowStoredHut("Hut");
                 var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
                 var tools = typeof(SylaNor.Maps.World.Draw.DrawManager);
                 void Move(bool on) => tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawMove", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), on });
                 Move(true);
-                (double, double) Stored() { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); }
 
-                // The map finds what lies under the mouse after a move (once it has loaded the hut);
-                // the next move shows it.
-                var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
-                var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
-                bool Under() => ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id) == true;
-                for (var until = DateTime.UtcNow.AddSeconds(20); !Under(); await Task.Delay(100))
-                {
-                    Assert.True(DateTime.UtcNow < until, "the hut under the mouse");
-                    await MoveInMap(-100, 100, () => true);
-                }
+                await MoveUntil(-100, 100, under);
                 await MoveInMap(-100, 100, () => draw.CursorName == AppResources.FindCursor);
                 await ClickInMap(-100, 100, () => true);
-                await MoveInMap(50, -50, () => !Under());
+                await MoveInMap(50, -50, () => !under());
                 await MoveInMap(50, -50, () => true);
-                await ClickInMap(50, -50, () => Stored() != (49.1, 7.9));
+                await ClickInMap(50, -50, () => stored() != (49.1, 7.9));
 
-                Assert.Equal((48.95, 8.05), Stored());
+                Assert.Equal((48.95, 8.05), stored());
                 Move(false);
             });
+        }
+
+        // A waypoint stored at 49.10 N, 7.90 E and shown in the map window at 49 N, 8 E: where its
+        // database has it, and whether the map finds it under the mouse.
+        static (Func<(double, double)>, Func<bool>) ShowStoredHut(string name)
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Hut" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var hut = new Waypoint { Name = name, IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id, Lat = 49.10, Lon = 7.90 };
+            vm.SaveMark(hut);
+            MapAt49N8E();
+            QvxApp.MapsManager.Active.ShowInMap(new Selection(new WaypointEx(hut, vm)), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+            return (() => { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); },
+                () => ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id) == true);
+        }
+
+        // The map finds what lies under the mouse after a move, once its layer has loaded it.
+        static async Task MoveUntil(int x, int y, Func<bool> done)
+        {
+            for (var until = DateTime.UtcNow.AddSeconds(20); !done(); await Task.Delay(100))
+            {
+                Assert.True(DateTime.UtcNow < until, "the hut found under the mouse or not");
+                await MoveInMap(x, y, () => true);
+            }
         }
 
         // A right click on a stored waypoint at 49.10 N, 7.90 E in the map window opens a menu of
@@ -902,17 +913,9 @@ namespace Tests.Jobs
         [Fact]
         public async Task RightClickOnAWaypointOffersToMoveIt()
         {
-            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "Menu" + Guid.NewGuid().ToString("N") + ".qvf"));
-            var hut = new Waypoint { Name = "Menu Hut", IdCat = vm.GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _).Id, Lat = 49.10, Lon = 7.90 };
-            vm.SaveMark(hut);
             await program.OnUi(async () =>
             {
-                MapAt49N8E();
-                QvxApp.MapsManager.Active.ShowInMap(new Selection(new WaypointEx(hut, vm)), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
-                (double, double) Stored() { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); }
-                var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
-                var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
-                bool Under() => ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id) == true;
+                var (stored, under) = ShowStoredHut("Menu Hut");
                 List<(string, bool)> shown = null;
                 void RightClick(int x, int y, bool control, bool run = false)
                 {
@@ -936,32 +939,23 @@ namespace Tests.Jobs
                         view.RightMouseUp(click);
                     }
                 }
-                // The map finds what lies under the mouse after a move, once its layer has the hut.
-                async Task MoveUntil(int x, int y, Func<bool> done)
-                {
-                    for (var until = DateTime.UtcNow.AddSeconds(20); !done(); await Task.Delay(100))
-                    {
-                        Assert.True(DateTime.UtcNow < until, "the hut found under the mouse or not");
-                        await MoveInMap(x, y, () => true);
-                    }
-                }
                 try
                 {
-                    await MoveUntil(-100, 100, Under);
+                    await MoveUntil(-100, 100, under);
                     RightClick(-100, 100, false, true);
                     await Until(() => shown != null, "the menu shown");
                     Assert.Equal(new[] { (Helper._NoEntrySign + AppResources.DrawMove, false) }, shown);
-                    await MoveInMap(50, -50, () => !Under());
+                    await MoveInMap(50, -50, () => !under());
                     await MoveInMap(50, -50, () => true);
-                    await ClickInMap(50, -50, () => Stored() != (49.1, 7.9));
-                    Assert.Equal((48.95, 8.05), Stored());
+                    await ClickInMap(50, -50, () => stored() != (49.1, 7.9));
+                    Assert.Equal((48.95, 8.05), stored());
 
-                    await MoveUntil(50, -50, Under);
+                    await MoveUntil(50, -50, under);
                     RightClick(50, -50, true);
                     await Until(() => shown != null, "the menu shown on a control-click");
                     Assert.Equal(new[] { (Helper._NoEntrySign + AppResources.DrawMove, false) }, shown);
 
-                    await MoveUntil(-100, 100, () => !Under());
+                    await MoveUntil(-100, 100, () => !under());
                     RightClick(-100, 100, false);
                     bool after = false;
                     Application.Instance.AsyncInvoke(() => after = true);
