@@ -406,6 +406,7 @@ namespace BelviVo.Database
                     var conn = QvxApp.SettingsUser.Connections.FirstOrDefault(c => c.Source == node.Mark.Source);
                     
                         QvxApp.SettingsUser.Connections.Remove(conn);
+                    _allConnections.RemoveAll(c => !c.Connection().Internal && c.Mark.Source == node.Mark.Source);
                    
                     // The first top-level item is selected so that the selection no longer points
                     // at the removed node.
