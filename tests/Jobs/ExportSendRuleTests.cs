@@ -92,7 +92,7 @@ namespace Tests.Jobs
             using (var stream = File.OpenRead(routes))
             {
                 var route = Assert.Single((await ReadGpx(stream)).Marks.OfType<RouteEx>());
-                Assert.Equal("Alps-(50, 50)-", route.Mark.Name);
+                Assert.Equal("Alps-(50, 0)-", route.Mark.Name);
                 Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, route.RWPs.Select(p => p.Name));
             }
             Assert.Contains("<sym>Lodging</sym>", File.ReadAllText(huts));

@@ -42,12 +42,11 @@ namespace BelviVo.Export
 			{
 				if (m is RouteEx r)
 				{
-					// Both limits are taken from GarminMaxRoutePts; GarminMaxShapingPtsBetweenVias
-					// is not read here.
+					// Each limit is taken from its own stored parameter.
 					GpsDeviceLimits cap = new GpsDeviceLimits()
 					{
 						MaxRoutePts = _parameter.GarminMaxRoutePts,
-						MaxShapingPtsBetweenVias = _parameter.GarminMaxRoutePts   //sic
+						MaxShapingPtsBetweenVias = _parameter.GarminMaxShapingPtsBetweenVias
 					};
 					var newm = GarminHelper.ConvertRoute(r, _parameter.GarminRouteFillUp, cap);
 					marks2.Add(newm);
