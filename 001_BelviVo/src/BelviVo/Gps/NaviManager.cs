@@ -185,6 +185,8 @@ namespace BelviVo.Gps
                 route = new RouteEx(_locationManager.TrackLog.Mark, _locationManager.TrackLog.Viewmodel, QvxApp.Settings.Navi.ProfileFlags, (int)QvxApp.Settings.Navi.ProfileMoreOptions, QvxApp.Settings.Navi.RouterDb, QvxApp.Settings.Navi.Truck).GetBackRoute(true);
                 route.Destination = AppResources.NaviTrackBack;
             }
+            if (route == null)
+                return;
             // Going back is refused when there are no waypoints or when the last waypoint is
             // within 100 m of the current position.
             if (route.RWPs.Count == 0 || Calculations.CalcDistanceMeter(route.RWPs[route.RWPs.Count - 1].Coordinate, _location) < 100)
