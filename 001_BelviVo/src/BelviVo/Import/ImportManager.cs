@@ -145,10 +145,9 @@ namespace BelviVo.Import
             
             foreach (eDatatypes dt in map)
             {
-                await ImportFile(file, dt, progress, catprefix);
                 // ImportFile can leave ImportedMarks from an earlier call untouched when it fails,
-                // so the marks added here are whatever the field holds after the call.
-                if (ImportedMarks != null)
+                // so the marks are added only when the call succeeds.
+                if (await ImportFile(file, dt, progress, catprefix) && ImportedMarks != null)
                 {
                     imported.AddRange(ImportedMarks);
                 }
@@ -263,6 +262,7 @@ namespace BelviVo.Import
                     extension = FileFormats.DNG;
                 }
 
+                ImportedMarks = null;
                 GpsBabelManager gpsBabelManager;
                     
                 switch (extension)
