@@ -20,14 +20,14 @@ namespace BelviVo.Native
                         pya.KLDsXz();
         }
         /// <summary>
-        /// SecondsSinceReferenceDate counts from 2001-01-01 UTC; that epoch is converted to local
-        /// time before the seconds are added.
+        /// SecondsSinceReferenceDate counts from 2001-01-01 UTC; the seconds are added to that epoch
+        /// and the result is converted to local time.
         /// </summary>
         public static DateTime NSDateToDateTime(NSDate date)
         {
 // NSDate has wrong DateTime format
             return TimeZone.CurrentTimeZone.ToLocalTime(
-              new DateTime(2001, 1, 1, 0, 0, 0)).AddSeconds(date.SecondsSinceReferenceDate);
+              new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(date.SecondsSinceReferenceDate));
         }
         public static NSDate DateTimeToNS(DateTime dt)
         {
