@@ -35,9 +35,9 @@ namespace BelviVo.Planning
         public IMarkEx MarkEx { get; private set; }
 
         /// <summary>
-        /// This getter returns itself, so reading Typename recurses until the stack overflows.
+        /// This getter returns the name of this planner type.
         /// </summary>
-        public string Typename => Typename;
+        public string Typename => nameof(RoutePlanningControl);
         public string AddCommandText => AppResources.AddToRoute;
         public string AddCommandIcon => "";
         async public Task AddPoint(IMarkPoint point, Action<Selection> afterundoaction, ReportProgressDelegate progress)

@@ -24,7 +24,7 @@ namespace BelviVo.Planning
 		}
 		public IMarkEx MarkEx   { get; private set; }
 
-		public string   Typename { get { return Typename; } }
+		public string   Typename { get { return nameof(RouteRoundtripControl); } }
 
 		DetailsControl  _details;
 
