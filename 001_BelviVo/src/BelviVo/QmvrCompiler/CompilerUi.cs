@@ -153,10 +153,11 @@ namespace BelviVo.QmvrCompiler
 				{
 					start.ReportProgress(kG.lyn.QeBC(191208), eReportStatus.Start, 0);
 					start.Enabled = false;
-					// The land polygon files are added to the same list as the chosen input files.
-					// Each press of start adds them again, so a second run includes them twice.
+					// The land polygon files are added to a copy of the chosen input files, so
+					// each press of start begins from the chosen files alone.
+					List<string> inputFiles = new List<string>(files);
 					if (shps.IsChecked)
-						files.AddRange(landshapes);
+						inputFiles.AddRange(landshapes);
 
 					// The first language is always included. German and English are added only
 					// when their boxes are ticked.
@@ -170,7 +171,7 @@ namespace BelviVo.QmvrCompiler
 					{
 						Name = txtName.Text,
 						Info = txtInfo.Text,
-						Files = files.ToArray()
+						Files = inputFiles.ToArray()
 					};
 					project.Renderthemes = new List<string> { rtPicker.SelectedItem };
 					project.Tagmapping = tmPicker.SelectedItem;
