@@ -333,9 +333,9 @@ namespace BelviVo.RenderControls
             ;
 		}
         private void InvokeRenderer() {
-            // Mouse renders are sent only for points inside the frame; the point is in view
-            // coordinates but compared against Frame, which is in superview coordinates.
-            if (this.Frame.Contains(m_currMouseKeys.x, m_currMouseKeys.y))
+            // Mouse renders are sent only for points inside the view; the point is in view
+            // coordinates and compared against Bounds, which is in view coordinates too.
+            if (this.Bounds.Contains(m_currMouseKeys.x, m_currMouseKeys.y))
             {
                 m_MapControl.RenderLoopController(SylaNor.Maps.World.eRenderLoopFlags.MouseEvent, m_currMouseKeys);
             }
