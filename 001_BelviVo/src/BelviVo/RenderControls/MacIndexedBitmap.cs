@@ -15,6 +15,7 @@ namespace BelviVo.RenderControls
 		public static Eto.Drawing.Bitmap CreateFromIndexed(byte[] pixels, int width, int height, byte[] palette)
 		{
 			// swap red and blue of every palette entry
+			palette = (byte[])palette.Clone();
 			for (int i = 0; i < palette.Length; i += 3) {
 				byte first = palette[i];
 				byte third = palette[i + 2];
@@ -22,7 +23,7 @@ namespace BelviVo.RenderControls
 				palette[i + 2] = first;
 			}
 
-			var colorSpace = CGColorSpace.CreateIndexed(m_rgbColorSpace, 255, palette);
+			var colorSpace = CGColorSpace.CreateIndexed(m_rgbColorSpace, palette.Length / 3 - 1, palette);
 
 			// flip rows vertically
 			var flipped = new byte[pixels.Length];
