@@ -126,6 +126,7 @@ namespace BelviVo.Renderthemes
             }
 
             var packagefile = Path.Combine(_renderThemeRoot, Path.Combine("cyterix", "shapes", "shapes.zip"));
+            Directory.CreateDirectory(Path.GetDirectoryName(packagefile));
             using (var stream = File.OpenWrite(packagefile))
             {
                 await HelperWeb.DownloadFile(url, stream, progress, true);
