@@ -35,10 +35,11 @@ namespace BelviVo.Search
 
         void _searchterm_KeyUp(object sender, KeyEventArgs e)
         {
-            // A substring check on the key name, so only keys whose names appear in this text
-            // trigger a search. Other keys, such as arrows, do nothing.
+            // Letter keys, and keys whose names appear in this text, trigger a search.
+            // Other keys, such as arrows, do nothing.
             const string onlykeys = "ConLetUpper,Backspace,Delete";
-            if (!(onlykeys.Contains (e.Key.ToString())))
+            var keyname = e.Key.ToString();
+            if (!(keyname.Length == 1 && char.IsLetter(keyname[0])) && !(onlykeys.Contains (keyname)))
             {
                 return;
             }
