@@ -38,11 +38,11 @@ namespace BelviVo.Settings {
         public List<string> SearchHistory { get; set; } = null;
 
         /// <summary>
-        /// Binds by the name "MaxResults" against this object, not against Parameter, so the
-        /// control looks the member up on SearchSettings.
+        /// Binds by the name "MaxResults" against Parameter, so the
+        /// control looks the member up on SearchParameter.
         /// </summary>
         public Control CreateMaxResultsControl() {
-            return new NumericSettingControl<int>(AppResources.SettingMaxoutputitems, this, nameof(Parameter.MaxResults));
+            return new NumericSettingControl<int>(AppResources.SettingMaxoutputitems, Parameter, nameof(Parameter.MaxResults));
         }
 
         public Control CreateAutoStartControl() {
