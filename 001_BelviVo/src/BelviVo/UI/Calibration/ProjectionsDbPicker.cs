@@ -98,7 +98,7 @@ namespace BelviVo.UI.Calibration
 		void _list_SelectionChanged(object sender, EventArgs e)
 		{
 			var sel = (_list.SelectedItem as ListPresenterGridItem)?.Mark as ProjParams;
-			OnNewValue?.Invoke(null);
+			OnNewValue?.Invoke(sel);
 		}
 	}
 }
