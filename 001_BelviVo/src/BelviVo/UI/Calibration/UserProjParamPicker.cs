@@ -236,12 +236,14 @@ namespace BelviVo.UI.Calibration
 
             //To be fair default values are setup later.. make a bette soluitoon. like an action queue for development.
             _textParams.Value = new ProjParams { Source = newprojdef.ProjParams };
+            OnNewValue?.Invoke(Value);
         }
 
 
         void _paramUpdated()
         {
             _textParams.Value = Value;
+            OnNewValue?.Invoke(Value);
         }
 
 

@@ -137,7 +137,8 @@ namespace BelviVo.UI.Calibration
             _paramsStack.Items.Clear();
 
             //use the original order to keep the picker sorted
-            foreach (var result in Proj4CSharp.Proj4CSharp.SplitParametersValues(proj4params).ToList())
+            var own = Proj4CSharp.Proj4CSharp.SplitParametersValues(proj4params);
+            foreach (var result in own.ToList())
             {
                 // Rebuilding calls the projection's own values in, replacing any text the user
                 // typed for the same key.
@@ -150,6 +151,7 @@ namespace BelviVo.UI.Calibration
             foreach (var result in Proj4CSharp.Proj4CSharp.SplitParametersValues(Proj4CSharp.Parameters.AllProjectionsDatum.First().ProjParams))
             {
                 if (result.Key == Parameters.sProj) continue; //we skipp the proj parameter.
+                if (own.ContainsKey(result.Key)) continue; //already shown with its own value above.
                 _paramsStack.Items.Add(GetBox(result));
             }
 
@@ -187,12 +189,14 @@ namespace BelviVo.UI.Calibration
         private void _projPicker_OnNewValue(Projdef newprojdef)
         {
             SetValues(_projPicker.Value?.ProjParams);
+            OnNewValue?.Invoke(Value);
         }
 
         void _textBoxUpdated(Eto.Forms.TextControl a)
         {
             //This prints the value to the box.
             _info.Text = Value.Source;
+            OnNewValue?.Invoke(Value);
         }
     }
 }

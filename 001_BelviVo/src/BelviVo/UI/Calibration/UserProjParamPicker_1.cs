@@ -212,12 +212,14 @@ namespace BelviVo.UI.Calibration
         {
             //should be the same..
             SetValues(_projPicker.Value?.ProjParams);
+            OnNewValue?.Invoke(Value);
         }
 
         void _textBoxUpdated(Eto.Forms.TextControl a)
         {
             //This prints the value to the box.
             _info.Text = Value.Source;
+            OnNewValue?.Invoke(Value);
         }
     }
 }
