@@ -189,7 +189,8 @@ namespace BelviVo.UI.Calibration
                 string hint = Parameters.ParameterHint(kv.Key);
 
                 // The value is used only when the box is first made; a box that exists keeps its
-                // text, so projection defaults do not replace user edits.
+                // text, so projection defaults do not replace user edits. The hidden projection
+                // box is the exception and always takes the chosen projection.
                 LabelTextbox L = new LabelTextbox(kv.Key, kv.Value, w1, w3, false, kv.Key!=Parameters.sProj, hint);
                 //Input events
                 L.OnNewValue += _textBoxUpdated;
@@ -198,6 +199,8 @@ namespace BelviVo.UI.Calibration
                 // Kept for Value but hidden, since the projection is chosen in the dropdown.
                 L.Visible = kv.Key != Parameters.sProj; //we dont want to see the proj parameters.                              
             }
+
+            if (kv.Key == Parameters.sProj) allfields[kv.Key].Text = kv.Value;
 
             //return the box
             return allfields[kv.Key];
