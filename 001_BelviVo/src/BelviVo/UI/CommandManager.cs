@@ -673,14 +673,14 @@ namespace BelviVo.UI
     {
       try
       {
-        doShowInMap(sender, e);
+        await doShowInMap(sender, e);
       }
       catch (Exception)
       {
       }
     }
 
-    private async void doShowInMap(object sender, EventArgs e)
+    private async Task doShowInMap(object sender, EventArgs e)
     {
       // Selections from explorer views, dialogs or the live button are added to the map.
       // Selections from other controls only move the view to their bounding box.
@@ -932,7 +932,7 @@ namespace BelviVo.UI
     {
       QvxApp.XplorerManager.InfoDialogs.TriggerRefresh(markex);
       // The cast assumes a track. For a mark that is not a TrackEx the track argument is null.
-      bool statschanged = StatsManager.UpdateTrackStatistic(markex.Mark, (markex as TrackEx).Track);
+      bool statschanged = StatsManager.UpdateTrackStatistic(markex.Mark, (markex as TrackEx)?.Track);
       // && binds tighter than ||: the full save runs when forcefullsave is set, or when the
       // statistics changed and fullsavenotrequired is false. For example, with false, true, false
       // the full save runs.
