@@ -70,9 +70,8 @@ namespace BelviVo.UI.Controls
             foreach (var tablecell in collections)
             {
                 var buttons = (tablecell.Control as StackLayout).Children.Select(c => c as Button).ToList();
-                // Assumes every grouped button has a string tag; a null tag would throw on
-                // EndsWith.
-                string tag = (string)buttons.First().Tag;
+                // Assumes every grouped button has a string tag; a null tag is taken as "--".
+                string tag = (string)buttons.First().Tag ?? "--";
                 // Tags ending in "-" are left out of the menu; a group of null becomes "--", which
                 // ends in "-".
                 if (!tag.EndsWith("-")) // no item
