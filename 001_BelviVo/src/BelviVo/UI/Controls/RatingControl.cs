@@ -113,6 +113,7 @@ namespace BelviVo.UI.Controls
             Items.Add(r2.Button);
             Items.Add(r3.Button);
             Items.Add(r4.Button);
+            Items.Add(r5.Button);
         }
         void OnStarClick(object sender, EventArgs e)
         {
