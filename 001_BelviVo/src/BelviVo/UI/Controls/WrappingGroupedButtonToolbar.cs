@@ -156,9 +156,9 @@ namespace BelviVo.UI.Controls
                 width = 16;
 
 
-            // Divided by the DPI factor, while the available width was multiplied by it, so both
+            // Multiplied by the DPI factor, as the available width is, so both
             // sides compare in the same scale.
-            return (int)(width / EtoHelper.ScreenDpiFactor);
+            return (int)(width * EtoHelper.ScreenDpiFactor);
         }
 
         public static Control Separator(string tag = null) =>
