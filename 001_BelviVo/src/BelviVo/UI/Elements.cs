@@ -235,7 +235,7 @@ namespace BelviVo.UI
       set
       {
         foreach (var checkboxTextbox in chkTables)
-          checkboxTextbox.Checkbox.Checked = (HelperX.IsFlagSet((int) value, (int) checkboxTextbox.Data));
+          checkboxTextbox.Checkbox.Checked = checkboxTextbox.Enabled && (HelperX.IsFlagSet((int) value, (int) checkboxTextbox.Data));
       }
     }
   }
