@@ -157,6 +157,11 @@ namespace BelviVo.UI
 					_label.Text = Pos.TextNone;
 					return;
 				}
+				if (_values == null)
+				{
+					_label.Text = string.Empty;
+					return;
+				}
 				try
 				{
 					var b = _values.Where(s => _currentvalue.IsFlagSet(Convert.ToInt32(s))).Select(xx => _valueLabels[xx]);
