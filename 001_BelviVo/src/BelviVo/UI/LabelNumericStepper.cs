@@ -77,6 +77,8 @@ namespace BelviVo.UI
 		{
 			_noevent = true;
 			this.Value = 0;
+			_numeric.TextColor = this._textColor;
+			_isMulti = false;
 
 			for (int i = 0; i < values.Count; i++)
 			{
@@ -101,6 +103,8 @@ namespace BelviVo.UI
 		{
 			this._noevent = true;
 			Value = value;
+			_numeric.TextColor = this._textColor;
+			_isMulti = false;
 			this._noevent = false;
 		}
 
