@@ -38,7 +38,7 @@ namespace BelviVo.UI
             {
                 // childById below matches this number against page Ids. If no page has this Id,
                 // the first top-level page (General) opens instead.
-                activeTab = (int)inittab;
+                activeTab = 400;
             }
 
             var mainSettings = new MainSettings(QvxApp.Settings, activeTab);
