@@ -409,6 +409,8 @@ namespace BelviVo.UI.Maps
 			list.Add(draw.DrawJoinCommand.Button);
 			list.Add(draw.DrawSelectionCommand.Button);
 			list.Add(draw.DrawMagnetCommand.Button);
+			list.Add(setCursorAllMaps.Button);
+			list.Add(copyMarksAllMaps.Button);
 			// Buttons in the same toolbar group are shown or hidden together by
 			// UpdateToolbarVisibility, which must run after the toolbar exists.
 			this.Toolbar = new WrappingGroupedButtonToolbar(0.85f, list.ToArray());
