@@ -67,21 +67,30 @@ namespace BelviVo.UI.Maps
         }
         private async Task CreateNewTraceroute()
         {
-            var newmap = await base.CreateNew(null);
-            var windowindex = IndexOf(newmap);
-            newmap.Title = AppResources.TextDbMap + " " + (windowindex + 1);
-            NotifyTitleChanged();
-            NotifyMapWindowCountChanged(); // windowscount changed
-            // External windows are hosted in their own form, and closing that form removes the map
-            // from the manager.
-            var container = new FormEx("New Map", newmap, true, true)
+            if (!GLDiagnose.HasInitError()) { return; }
+
+            try
             {
-                Size = new Size(700, 550),
-                Maximizable = true,
-                Minimizable = true
-            };
-            container.Closed += (_s, _e) => { Close(newmap); };
-            container.Show();
+                var newmap = await base.CreateNew(null);
+                var windowindex = IndexOf(newmap);
+                newmap.Title = AppResources.TextDbMap + " " + (windowindex + 1);
+                NotifyTitleChanged();
+                NotifyMapWindowCountChanged(); // windowscount changed
+                // External windows are hosted in their own form, and closing that form removes the map
+                // from the manager.
+                var container = new FormEx("New Map", newmap, true, true)
+                {
+                    Size = new Size(700, 550),
+                    Maximizable = true,
+                    Minimizable = true
+                };
+                container.Closed += (_s, _e) => { Close(newmap); };
+                container.Show();
+            }
+            catch (Exception e)
+            {
+                Helper.ShowMessageBox(e.CreateExeptionMessage(), MessageBoxType.Error);
+            }
         }
 
         public override void Close()
@@ -273,9 +282,9 @@ namespace BelviVo.UI.Maps
         /// <param name="projectex"></param>
         public async Task CreateProject(ProjectEx projectex)
         {
-            // Project loading runs on a worker thread, so window creation inside it is marshalled
-            // through Application.Instance.Invoke and the caller can await the whole load.
-            await Task.Run(() => CreateProjectInThread(projectex));
+            // Project loading is marshalled to the UI thread through Application.Instance.Invoke,
+            // and the caller can await the whole load.
+            await Task.Run(() => Application.Instance.Invoke(() => CreateProjectInThread(projectex)));
         }
 
         /// <summary>
