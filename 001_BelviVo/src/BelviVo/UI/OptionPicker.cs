@@ -204,8 +204,8 @@ namespace BelviVo.UI
                 else
                 {
                     // If lc[0] was not found, SelectedItem is default(T), which is null for
-                    // reference types, so Equals would throw here.
-                    if (!SelectedItem.Equals(lc[i]))
+                    // reference types, so the static Equals is used here.
+                    if (!object.Equals(SelectedItem, lc[i]))
                     {
                         _picker.SelectedIndex = -1;
                         break;
