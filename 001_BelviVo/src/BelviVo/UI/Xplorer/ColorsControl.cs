@@ -87,9 +87,9 @@ using BelviVo.UI.Controls;
                 _pickerSegmentColors.OnNewValue += (v) => { onnewvalueaction(); };
                 _segmentColorsLegend = new ImageView();
 
-                // Only _rbColors1's event is handled. Grouped radio buttons both change on a
-                // switch, so this single handler updates both sides and reports the change once.
-                _rbColors1.CheckedChanged += (sender, e) =>
+                // Both buttons share this handler, so checking either one from a mixed state
+                // (both unchecked) also updates both sides and reports the change.
+                EventHandler<EventArgs> onModeChanged = (sender, e) =>
                 {
                     _pickerSegmentColors.Enabled = _rbColors2.Checked;
                     _segmentColorsLegend.Enabled = _rbColors2.Checked;
@@ -99,6 +99,8 @@ using BelviVo.UI.Controls;
 
                     onnewvalueaction();
                 };
+                _rbColors1.CheckedChanged += onModeChanged;
+                _rbColors2.CheckedChanged += onModeChanged;
 
                 var s = StandardLayouts.StdLayoutV( _rbColors2, _pickerSegmentColors, _segmentColorsLegend   );
                 layout.Rows.Add(s);
@@ -173,12 +175,12 @@ using BelviVo.UI.Controls;
                 if (_color1.HasValue) mark.SetColorAndUSe(1, _color1.Value);
                 if (_color2.HasValue) mark.SetColorAndUSe(2, _color2.Value);
 
-                if (_hasDataColors)
+                if (_hasDataColors && (_rbColors1.Checked || _rbColors2.Checked))
                 {
-                    // This overwrites the whole Flagstyle with the picked option, plus
-                    // StyleSegmentColorsOnly when data colouring is chosen. Bits outside the load
-                    // mask are not kept.
-                    mark.Flagstyle = (int)_pickerSegmentColors.SelectedItem | (_rbColors2.Checked ? (int)(EnumsConsts.eFlagsStyle.StyleSegmentColorsOnly) : 0);
+                    // This replaces the data-colour bits of Flagstyle with the picked option, plus
+                    // StyleSegmentColorsOnly when data colouring is chosen. Other style bits are
+                    // kept.
+                    mark.Flagstyle = (mark.Flagstyle & ~(0x1F800 | (int)EnumsConsts.eFlagsStyle.FSTemp | (int)EnumsConsts.eFlagsStyle.StyleSegmentColorsOnly)) | (int)_pickerSegmentColors.SelectedItem | (_rbColors2.Checked ? (int)(EnumsConsts.eFlagsStyle.StyleSegmentColorsOnly) : 0);
                 }
 
             }
