@@ -353,7 +353,7 @@ namespace BelviVo.UI.Xplorer
                 {
                     cursorwhere = string.Format(lyn.QeBC(187702), 262144, cat_id);
                     query = lyn.QeBC(187804);
-                    qc.SetQuery<RouteWaypoint>(Viewmodel.GetConenction(), query, cat_id, cursorwhere, sort);
+                    qc.SetQuery<Trackpoint>(Viewmodel.GetConenction(), query, cat_id, cursorwhere, sort);
                 }
                 else if (_parentDatatype == eDatatypes.Route)
                 {
