@@ -70,7 +70,8 @@ namespace BelviVo.UI.Xplorer
                         // Deactivating turns drawing off by setting the type to None and disables
                         // the style editor.
                         radiobuttons[mode].Checked = false;
-                        _drex.NewEntityType = DrawingEntityType.None;
+                        if (_drex != null)
+                            _drex.NewEntityType = DrawingEntityType.None;
                         _styleControl.Control.Enabled = false;
                     }
 
