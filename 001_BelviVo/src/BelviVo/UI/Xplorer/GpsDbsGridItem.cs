@@ -48,6 +48,8 @@ namespace BelviVo.UI.Xplorer
         {
             var dbs = await GetCursor(null, CancellationToken.None);
             Children.Clear();
+            if (dbs == null)
+                return;
 
             foreach (ListPresenterGridItem item in dbs)
             {
