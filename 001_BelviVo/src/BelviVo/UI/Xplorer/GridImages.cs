@@ -228,7 +228,8 @@ namespace BelviVo.UI.Xplorer
         }
 
         /// <summary>
-        /// The name is built from a connection-type prefix plus "_err" or "_opn"; a type matched by
+        /// The name is built from a connection-type prefix plus "_err" or "_opn", except that a prefix
+        /// which is already a full icon file name is used as it is; a type matched by
         /// none of the branches leaves only the state suffix.
         /// </summary>
         public static Image GetImageForLacation(DbItemState itemstate, IMark item)
@@ -258,7 +259,7 @@ namespace BelviVo.UI.Xplorer
             else if (itemstate == DbItemState.Open)
                 pre_isopen = "_opn";
 
-            string iconfilename = pre_iconstart + pre_isro + pre_isopen;
+            string iconfilename = Path.HasExtension(pre_iconstart) ? pre_iconstart : pre_iconstart + pre_isro + pre_isopen;
 
             return IconFactory.GetXplorerBitmap(iconfilename);
         }
