@@ -183,7 +183,7 @@ namespace BelviVo.UI.Xplorer
                 // Info is left untouched.
                 if (_isHtml)
                 {
-                    if (_htmlCommand.Checked.Value)
+                    if (_info.Content == _webView)
                         continue;
                 }
 
