@@ -83,7 +83,8 @@ namespace BelviVo.UI.Xplorer
                 // completed close drops the control from the list.
                 form.Closing += async (s, e) =>
                 {
-                    if (await details.CheckDirtySavedCancel())
+                    var cancelled = await details.CheckDirtySavedCancel();
+                    if (cancelled)
                         e.Cancel = true;
                     else
                     {
@@ -95,7 +96,8 @@ namespace BelviVo.UI.Xplorer
                     // even when the close was cancelled.
                     if (selection.Dirty)
                         cancelledstilldirtyaction?.Invoke();
-                    formclosedaction?.Invoke();
+                    if (!cancelled)
+                        formclosedaction?.Invoke();
                 };
             }
             form.Show();
