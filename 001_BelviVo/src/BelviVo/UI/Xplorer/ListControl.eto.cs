@@ -532,14 +532,19 @@ namespace BelviVo.UI.Xplorer
 					if (_list.DataStore is QueryCursor)
 						i = (_list.DataStore as QueryCursor).IndexOf(m.Id);
 					else
+					{
+						var n = -1;
 						foreach (ListPresenterGridItem ldi in _list.DataStore)
 						{
-							// If nothing matches, the walk leaves i on the last row index and not
-							// -1.
-							i++;
+							// If nothing matches, i stays -1.
+							n++;
 							if (ldi.Mark.IsSame(m))
+							{
+								i = n;
 								break;
+							}
 						}
+					}
 				}
 			}
 			catch (Exception)
