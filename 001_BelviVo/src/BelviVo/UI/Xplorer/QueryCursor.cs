@@ -207,9 +207,9 @@ namespace BelviVo.UI.Xplorer
 
             foreach (T niewitem in marks)
             {
-                // Rows added here get no IndexOf, so that value stays at its default for paged
-                // rows.
-                _cache.Add(localidx++, new ListPresenterGridItem(niewitem));
+                // Rows added here carry their overall index in IndexOf, as in filtered mode.
+                _cache.Add(localidx, new ListPresenterGridItem(niewitem) { IndexOf = localidx });
+                localidx++;
 
                 // Returns null on cancel even though part of the page has already been cached.
                 if (Cancelled)
