@@ -249,6 +249,7 @@ namespace BelviVo.UI.Xplorer
 		{
 			if (NeedLazyLoad)	return;
 
+			if (_chkAutorecalc.HasValue)
 			foreach (RouteEx r in _details._selection)
 			{
 				r.AutoCalcRoute = _chkAutorecalc.Value.Value;
