@@ -125,6 +125,8 @@ namespace BelviVo.UI.Xplorer {
                 // keeps the change from counting as a user edit that would set _geometryChanged
                 // and refresh the tabs. It is attached again further down in this method.
                 _renderThemePicker.OnNewValue -= renderThemePicker_OnNewValue;
+                _renderThemePicker.ValueLabels = null;
+                _renderThemePicker.Values = new List<string>();
                 if (_map.IsCyterix) {
                     _renderThemePicker.ValueLabels = null;
                     if (File.Exists(path)) {
@@ -224,6 +226,8 @@ namespace BelviVo.UI.Xplorer {
                 _renderThemePicker.Visible = _renderThemePicker.HasValues;
             }
             catch (Exception e) {
+                _renderThemePicker.OnNewValue -= renderThemePicker_OnNewValue;
+                _renderThemePicker.OnNewValue += renderThemePicker_OnNewValue;
             }
         }
 
@@ -240,7 +244,8 @@ namespace BelviVo.UI.Xplorer {
                 _geometryChanged = false;
             }
             else if (_draworderChanged) {
-                whatsChanging = WhatsChanging.DrawOrder;
+                if (whatsChanging != WhatsChanging.Geometry)
+                    whatsChanging = WhatsChanging.DrawOrder;
                 _draworderChanged = false;
             }
 
@@ -259,7 +264,8 @@ namespace BelviVo.UI.Xplorer {
             vm.HillShadeZFactor = _demZFactor.Value / 10.0f;
             vm.RenderMapsforgeInternalPois = chkMapsforgeRenderInternalPois.Value.Value;
             vm.RenderAreasWhenOverlay = chkCyterixRenderAreasWhenOverlay.Value.Value;
-            vm.RenderTheme = _renderThemePicker.SelectedItem;
+            if (_renderThemePicker.HasValues)
+                vm.RenderTheme = _renderThemePicker.SelectedItem;
             vm.LineFactor = (float)stepperLineFactor.Value;
             vm.IconFactor = (float)stepperIconFactor.Value;
             vm.FontFactor = (float)stepperFontFactor.Value;
