@@ -40,9 +40,8 @@ namespace QvxPhotos
                 offsetpicker = new LabelNumericStepper(AppResources.TimeDifference, 0, -10000000, 10000000, 10,0);
                 bool allok = true;
 
-                // A null track list (no active map) skips this check, yet the track search below
-                // would then throw on it.
-                if (foundtrackelement?.Count == 0)
+                // A null track list (no active map) counts as having no tracks.
+                if (foundtrackelement == null || foundtrackelement.Count == 0)
                 {
                     // no tracks
                     allok = false;
