@@ -225,6 +225,8 @@ namespace QvxPhotos.LibRAW
                     return;
                 }
 
+                ret = RAWLib.libraw_dcraw_process(ptrImage);
+
                 int iErrorCode = 0;
                 IntPtr image2Ptr = RAWLib.libraw_dcraw_make_mem_image(ptrImage, ref iErrorCode);
                 if (iErrorCode != 0)
@@ -254,6 +256,12 @@ namespace QvxPhotos.LibRAW
                 for (int i = 0; i < image.height; i++)
                 {
                     Buffer.BlockCopy(image.data, cbStride * i, scanline, 0, cbStride);
+                    for (int p = 0; p + 2 < cbStride; p += 3)
+                    {
+                        byte t = scanline[p];
+                        scanline[p] = scanline[p + 2];
+                        scanline[p + 2] = t;
+                    }
                     bytes.AddRange(scanline);
                     bytes.AddRange(lineEnd);
                 }
