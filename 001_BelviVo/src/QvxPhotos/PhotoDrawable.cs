@@ -28,6 +28,7 @@ namespace QvxPhotos
         private PhotoEx _photo;
         private Selection _photos;
         private SizeF _imagesBoundingBox;
+        private int _loadId;
 
         internal CheckButtonEx _chkFullresolution;
         ReportProgressControl _progress;
@@ -86,6 +87,7 @@ namespace QvxPhotos
         {
             _image = null;
             _photos = photos;
+            var loadId = ++_loadId;
             if (_photos.Count > 1)
             {
                 _image = new Bitmap(100, 100, PixelFormat.Format32bppRgba);
@@ -96,10 +98,16 @@ namespace QvxPhotos
             }
             else
             {
-                // With an empty selection this item is likely null, and the Mark access on the
-                // next line would then throw.
+                // With an empty selection this item is likely null, and nothing is loaded then.
                 _photo = photos.MarkExFirstItem as PhotoEx;
+                if (_photo == null)
+                {
+                    Invalidate();
+                    return;
+                }
                 var img = await HelperPhotos.LoadImage(_photo.Mark as Photo, QvxApp.Settings.PhotoSettings.LoadFullImage, _progress);
+                if (loadId != _loadId)
+                    return;
                 string path = img.Item2;
                 _image = img.Item1;
             }
@@ -119,9 +127,8 @@ namespace QvxPhotos
             if (_photo == null)
                 return;
             QvxApp.Settings.PhotoSettings.LoadFullImage = fullphoto;
-            // Reloads only the single current photo, so a multi-photo selection is reduced to one
-            // after a change of this setting.
-            var p = new Selection { _photo };
+            // Reloads the current selection with the new setting.
+            var p = _photos;
             await SetPhotos(p);
         }
 
@@ -306,11 +313,14 @@ namespace QvxPhotos
         /// </summary>
         protected override void OnSizeChanged(EventArgs e)
         {
+            base.OnSizeChanged(e);
             if (_needInit)
             {
                 _needInit = false;
                 ZoomAll();
             }
+            else if (Width > 0 && Height > 0)
+                Draw();
         }
 
 
