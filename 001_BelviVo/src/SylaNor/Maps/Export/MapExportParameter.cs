@@ -51,11 +51,11 @@ namespace SylaNor.Maps.Export
             int pixel_Y= pageZero.Rows * Prepare.TileHeight;
             int maxPixel_X = ( int)Prepare.MaxAreaPixelPage.Width;
             int maxPixel_Y = ( int)Prepare.MaxAreaPixelPage.Height;
-            // Page counts per axis are the pixel extent divided by the per-page maximum plus one,
-            // so an exact multiple still gets one more slot; e.g. 1000 px over a 400 px maximum
-            // gives 3 columns.
-            int numberaddpage_x = pixel_X / maxPixel_X + 1;
-            int numberaddpage_y = pixel_Y / maxPixel_Y + 1;
+            // Page counts per axis are the tile count divided by the whole tiles per page plus one,
+            // so an exact multiple still gets one more slot; e.g. 9 tiles at 3 tiles per page
+            // gives 4 columns.
+            int numberaddpage_x = pageZero.Columns / (maxPixel_X / Prepare.TileWidth) + 1;
+            int numberaddpage_y = pageZero.Rows / (maxPixel_Y / Prepare.TileHeight) + 1;
             var newpages = new List<Preparation.Page>();
             // Tiles per output page along each axis; with 256 px tiles and a 1000 px maximum this
             // is 3, and the leftover 232 px are not filled.
@@ -93,10 +93,9 @@ namespace SylaNor.Maps.Export
             }
             foreach(var nn in newpages)
             {
-                // Output size is taken from the per-page maximum times the tile count, not from
-                // the tile size.
-                nn.out_pixel_w = nn.Columns * Prepare.MaxAreaPixelPage.Width;
-                nn.out_pixel_h = nn.Rows * Prepare.MaxAreaPixelPage.Height;
+                // Output size is taken from the tile size times the tile count.
+                nn.out_pixel_w = nn.Columns * Prepare.TileWidth;
+                nn.out_pixel_h = nn.Rows * Prepare.TileHeight;
             }
             // Only the first page is split; any further pages are replaced by the new list.
             Prepare.Pages = newpages;
