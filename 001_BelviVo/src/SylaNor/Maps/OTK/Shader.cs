@@ -19,7 +19,7 @@ namespace SylaNor.Maps.OTK
         {
             // There is a bug on Mono that will error if a #version directive is on the first line.
             // The workaround is to put our #version directive on the second line.
-            string header = "\n#version 330 core\n";
+            string header = src.TrimStart().StartsWith("#version", StringComparison.Ordinal) ? "\n" : "\n#version 330 core\n";
 
             // The header begins with a newline, so #version sits on line 2, and GLSL error line
             // numbers are one higher than in src.
