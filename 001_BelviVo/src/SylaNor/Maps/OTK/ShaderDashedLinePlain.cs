@@ -38,14 +38,17 @@ namespace SylaNor.Maps.OTK {
         private Shader fragmentShaderSource() {
             return new Shader(ShaderType.FragmentShader,
                 "#version 330 core \n" +
-                "layout(lines) in; \n" +
-                "layout(triangle_strip, max_vertices = 4) out; \n" +
+                "uniform vec4 vColor; \n" +
+                "out vec4 FragColor; \n" +
 
                 "uniform mat4 ViewMatrix; \n" +
                 "uniform mat4 ProjMatrix; \n" +
                 "uniform vec2 WorldOffset;    //  middle point x/y \n" +
                 "uniform float LineWidth;     //  line width \n" +
-                "uniform float LatScale;      //  used in Vincenty server function for TransversalGrid, x-axis");
+                "uniform float LatScale;      //  used in Vincenty server function for TransversalGrid, x-axis \n" +
+                "void main() { \n" +
+                "   FragColor = vColor; \n" +
+                "}");
         }
     }
 }
