@@ -17,7 +17,7 @@ namespace SylaNor.Maps.OTK {
             {
                 "ViewMatrix", "ProjMatrix",
                 "WorldOffset", "LineWidth",
-                "latFactor",
+                "latFactor", "DashDot", "DashDotSize",
 
                 "Position", "NextPosition",
             };
@@ -35,10 +35,10 @@ namespace SylaNor.Maps.OTK {
                 "uniform mat4 ProjMatrix; \n" +
                 "uniform vec3 WorldOffset; \n" +
                 "uniform float LineWidth;   \n" +
-                "uniform float LatScale;   \n" +
+                "uniform float latFactor;   \n" +
 
-                "in vec3 Position[1]; \n" +
-                "in vec3 NextPosition[1];\n" +
+                "in vec3 Position[2]; \n" +
+                "in vec3 NextPosition[2];\n" +
 
                 "layout(triangle_strip, max_vertices = 8) out; \n" +
                 "out float lenOffset; \n" +
@@ -47,13 +47,13 @@ namespace SylaNor.Maps.OTK {
                 "    vec4[8] v;  \n" +
                 "    int i=0; \n" +
 
-                "    for (int j = 1; j <= 0; j++) {  \n" +
-                "       vec4 vmap = (gl_in[0].gl_Position - WorldOffset.xyz); \n" +
-                "       vec4 next = (NextPosition[0] - WorldOffset.xyz); \n" +
+                "    for (int j = 0; j <= 1; j++) {  \n" +
+                "       vec4 vmap = (gl_in[j].gl_Position - vec4(WorldOffset, 0.0)); \n" +
+                "       vec4 next = vec4(NextPosition[j] - WorldOffset, 1.0); \n" +
 
                 "       vec2 vec= next.xy - vmap.xy;    \n" +
                 "       vec2 perpendicular = normalize(vec2(-vec.y,vec.x)); \n" +
-                "       vec2 dir = perpendicular * 0.5 * LineWidth * (1.0 / LatScale);  \n" +
+                "       vec2 dir = perpendicular * 0.5 * LineWidth * (1.0 / latFactor);  \n" +
                 "       v[i] = vmap + vec4(dir,0,0); i++; \n" +
                 "       v[i] = vmap - vec4(dir,0,0); i++; \n" +
                 "       v[i] = next + vec4(dir,0,0); i++; \n" +
@@ -85,10 +85,11 @@ namespace SylaNor.Maps.OTK {
                   "uniform vec3 DashDot; \n" +
                   "uniform vec2 DashDotSize; \n" +
 
-                  "varying float lenOffset; \n" +
+                  "in float lenOffset; \n" +
+                  "out vec4 FragColor; \n" +
                   "void main() { \n" +
                   "    if (float(mod(lenOffset, DashDotSize.x+DashDotSize.y)) < DashDotSize.x)  \n" +
-                  "        gl_FragColor = vec4(DashDot, 1.0); \n" +
+                  "        FragColor = vec4(DashDot, 1.0); \n" +
                   "    else \n" +
                   "        discard;  // drop out of this line. \n" +
                   "} \n");
