@@ -40,6 +40,7 @@ namespace SylaNor.Maps.Scene
 
             var segments = params1[0] as Segments;
             var count = segments.CountPoints;
+            var segmentsChanged = false;
             // The cached reduction depends on the point count alone. A route with the same number
             // of points reuses the earlier reduced segments.
             if (_segCount != count)
@@ -48,6 +49,7 @@ namespace SylaNor.Maps.Scene
                 var resDP = Calculations.MeterToDegree(50);
                 _segCount = count;
                 _segments = segments.Reduced(resDP);
+                segmentsChanged = true;
             }
             var style = params1[1] as IMarkStyle;
             var breaks = style.MarkStyleEx.GetExtraStyle(WhichExtra.Breaks) as BreaksStyle;
@@ -55,9 +57,9 @@ namespace SylaNor.Maps.Scene
             // form becomes the drawing style.
             var st = style.MarkStyleEx.GetExtraStyle(style, WhichExtra.Breaks);
             _style = new MarkStyle(st);
-            // Geometry is rebuilt only when the breaks settings differ from the stored ones. The
+            // Geometry is rebuilt when the segments or the breaks settings differ from the stored ones. The
             // drawing style alone changing does not rebuild it.
-            if (!breaks.Equals(_breaksStyle))
+            if (segmentsChanged || !breaks.Equals(_breaksStyle))
             {
                 _breaksStyle = breaks.Clone();
                 PrepareShader();
