@@ -76,20 +76,19 @@ namespace SylaNor.Maps.Scene
                 if (ele.Style.IsPolylineText)
                 {
                     var p = ele.Points[0];
-                    // Every segment overwrites position, angle and draw order. What remains is the
-                    // last segment's result, which is 0 if that segment is too short.
+                    // The longest segment that fits the label sets position, angle and draw order.
+                    // Draw order stays 0 if no segment is long enough.
+                    ele.Draworder = 0;
                     for (int i = 0; i < p.Length-1; i++)
                     {
-                        if(LabelPositionsForPolyline(p[i], p[i+1], size, out var angle, out var pt, out var distance))
+                        if(LabelPositionsForPolyline(p[i], p[i+1], size, out var angle, out var pt, out var distance)
+                            && (int)(distance*100000) > ele.Draworder)
                         {
                             ele.Point1 = pt;
                             ele.Angle = angle;
                             // Segment length scaled to an int. For example, 0.0012 gives 120.
                             // Lengths under 0.00001 truncate to 0 and the label is dropped.
                             ele.Draworder= (int)(distance*100000);
-                        }else
-                        {
-                            ele.Draworder= 0;
                         }
                     }
                 }
