@@ -17,7 +17,7 @@ namespace SylaNor.Maps.Source.Covid19
             _table.Add(new Tuple<string, string, string>(
                 "InfoText",
                 "Erste Infektion: {0}\nInfektionen insgesamt: {1} ({2}) \nGenesene: {3} ({4})\nToten: {5} ({6}) \nStand {7}" + System.Environment.NewLine + System.Environment.NewLine + "Überlappende, einzelne Datenpunkte öffnen sich mit einem einzelnen Fingertipp." + System.Environment.NewLine + "Die kleine Legende unten links lässt sich einklappen (einmal klicken) und verschieben.",
-                "Die Daten wurden von folgenden Quellen bezogen:\n- Johns Hopkins University \n- Humanitarian Data Exchange (HDX)\n- Robert Koch Institut / Terrastat\n- Beni Hosptial, Kongo/HDX\nNicht genutzt:\n- K. Lindqvist: Open source implementation for covid-19 visualization. GitHub, 2020\n- M. Okafor: Corona response - Geocoding data from the JHU dataset. GitHub, 2020\n- Varela, et al.: Double sigmoidal curve approximation to COVID-19 cases in China. GitHub, 2020"
+                "First infection: {0}\nTotal infections: {1} ({2}) \nRecovered: {3} ({4})\nDeaths: {5} ({6}) \nAs of {7}" + System.Environment.NewLine + System.Environment.NewLine + "Overlapping, single data points open with a single tap." + System.Environment.NewLine + "The small legend at the bottom left can be collapsed (click once) and moved."
                 ));
             _table.Add(new Tuple<string, string, string>(
                 "File"
