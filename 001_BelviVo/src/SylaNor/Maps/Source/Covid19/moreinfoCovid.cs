@@ -17,7 +17,7 @@ namespace SylaNor.Maps.Source.Covid19
 			BelviVo.UI.OptionPicker<eMode> optionsPicker = new BelviVo.UI.OptionPicker<eMode>(Localiztion.Text("Mode"), 0)
 			{
 				ValueLabels = new List<string>() {
-					Localiztion.Text("All"), Localiztion.Text("Cases"), Localiztion.Text("Deaths")
+					Localiztion.Text("Cases"), Localiztion.Text("Recovered"), Localiztion.Text("Deaths")
 				},
 				Values = new List<eMode>() { eMode.Cases, eMode.Recovered, eMode.Deaths },
 
