@@ -266,7 +266,7 @@ namespace SylaNor.Maps.Source
                     gridlist.Add(drawingentity);
                     // On cancellation the method returns without assigning the partial list, so
                     // the previous grid stays in place.
-                    if (cancellationtoken.IsCancellationRequested) return;
+                    if (cancellationtoken.IsCancellationRequested) { _currentMapDetailBig = null; return; }
                 }
             }
 
@@ -284,7 +284,7 @@ namespace SylaNor.Maps.Source
                     string name = LanraVia.Geo.Coordinatesystems.ToStringLon(coordinate);
                     DrawingEntity drawingentity = GetClassicGridDrawingEntity(name, grid, coordinate, settings);
                     gridlist.Add(drawingentity);
-                    if (cancellationtoken.IsCancellationRequested) return;
+                    if (cancellationtoken.IsCancellationRequested) { _currentMapDetailBig = null; return; }
                 }
 
             }
@@ -337,7 +337,7 @@ namespace SylaNor.Maps.Source
                     string name = coordinate.ToString("N6");
                     DrawingEntity drawingentity = GetClassicGridDrawingEntity(name, grid, coordinate, settings);
                     gridlist.Add(drawingentity);
-                    if (cancellationtoken.IsCancellationRequested) return;
+                    if (cancellationtoken.IsCancellationRequested) { _currentMapDetailBig = null; return; }
                 }
 
                 double west = ((int)(area.West / gridstep)) * gridstep;
@@ -354,7 +354,7 @@ namespace SylaNor.Maps.Source
                     string name = coordinate.ToString("N6");
                     DrawingEntity drawingentity = GetClassicGridDrawingEntity(name, grid, coordinate, settings);
                     gridlist.Add(drawingentity);
-                    if (cancellationtoken.IsCancellationRequested) return;
+                    if (cancellationtoken.IsCancellationRequested) { _currentMapDetailBig = null; return; }
                 }
             }
             drawingex.DREs = gridlist;
