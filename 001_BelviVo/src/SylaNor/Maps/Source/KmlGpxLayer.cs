@@ -156,8 +156,17 @@ namespace SylaNor.Maps.Source {
                         file = "";
                     } else if(!File.Exists(file)) {
 
-                        using(var output = File.Create(file)) {
-                            await DownloadFile(url, output);
+                        try {
+                            bool ok;
+                            using(var output = File.Create(file)) {
+                                ok = await DownloadFile(url, output);
+                            }
+                            if(!ok) {
+                                File.Delete(file);
+                            }
+                        } catch {
+                            File.Delete(file);
+                            throw;
                         }
                     }
                 }
