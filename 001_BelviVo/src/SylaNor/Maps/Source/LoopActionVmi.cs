@@ -96,6 +96,7 @@ namespace SylaNor.Maps.Source
 
         protected override void CancelLoop()
         {
+            EndSessionAndCloseFiles();
             base.CancelLoop();
         }
 
