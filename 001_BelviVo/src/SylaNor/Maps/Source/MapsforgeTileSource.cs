@@ -113,10 +113,11 @@ namespace SylaNor.Maps.Source
                     }
                     else if (item.IsLabel)  // name
                     {
-                        name = tags.FirstOrDefault(t => t.Key == item.K)?.Value;
-                        if (!string.IsNullOrEmpty(name))
+                        var labelValue = tags.FirstOrDefault(t => t.Key == item.K)?.Value;
+                        if (!string.IsNullOrEmpty(labelValue))
                         {
                             line = item;
+                            name = labelValue;
                         }
                     }
                 }
