@@ -155,7 +155,8 @@ namespace SylaNor.Maps.Source
                 // returns false.
                 if (tilelist.Count < 1 || tilelist.Count >= 1000)
                 {
-                    // The early return skips the SetTileSize call further down.
+                    // The tile size is set back before the early return.
+                    SetTileSize(256, 256);
                     return false;
                 }
                 var pixStart = FromLatLngToPixel(tile_src.North, tile_src.West, tile.Level);
@@ -170,7 +171,8 @@ namespace SylaNor.Maps.Source
                     {
                         if (cancellationtoken.IsCancellationRequested)
                         {
-                            // A cancelled tile returns before the tile size is set back.
+                            // A cancelled tile sets the tile size back before returning.
+                            SetTileSize(256, 256);
                             return false;
                         }
                         // Offset of this server tile inside the stitched bitmap, relative to the
