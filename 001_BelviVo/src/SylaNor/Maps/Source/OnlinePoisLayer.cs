@@ -36,7 +36,7 @@ namespace SylaNor.Maps.Source
       {
         // pass a smaller query sie on these
         if (_mapItem.Url.ContainsCaseInvariant(kG.lyn.QeBC(6650))) _querySizeDegree = 1.0f;
-        else if (_mapItem.Url.ContainsCaseInvariant(kG.lyn.QeBC(6682))) _querySizeDegree = 45f;
+        else if (_mapItem.Url.ContainsCaseInvariant(kG.lyn.QeBC(6682))) _querySizeDegree = 4.5f;
         // pass full query size of 10 degrees otherwise
         else _querySizeDegree = 10f;
       }
