@@ -85,7 +85,7 @@ namespace SylaNor.Maps.Source
 
 				// _currentsCats is only assigned during rendering, so this comparison needs at
 				// least one prior render pass.
-				foreach (var cat in _currentsCats)
+				foreach (var cat in _currentsCats ?? new List<Category>())
 				{
 					if (newcats.Find(c => c.Key == cat.Key) == null)  //not in lst
 					{
@@ -249,11 +249,17 @@ namespace SylaNor.Maps.Source
 									}
 								}
 								else
-									return;
+								{
+									_jobCache?.RemoveItem(lockey);
+									continue;
+								}
 							}
 
 							if (cancellationtoken.IsCancellationRequested)
+							{
+								_jobCache?.RemoveItem(lockey);
 								return;
+							}
 
 							//displays pois to renderer
 							if (pois != null)
