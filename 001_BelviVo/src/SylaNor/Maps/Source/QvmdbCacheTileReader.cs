@@ -48,7 +48,7 @@ namespace SylaNor.Maps.Source
 				// Tile corners at the lowest zoom give the covered area; the list lets
 				// LocationArea order north/south and east/west.
 				WebTiles.FromXyToLatLon(minX, minY, minZ, out lat1, out lon1);
-				WebTiles.FromXyToLatLon(maxX, maxY, minZ, out lat2, out lon2);
+				WebTiles.FromXyToLatLon(maxX + 1, maxY + 1, minZ, out lat2, out lon2);
 				area = new LocationArea(new CoordinateList{new Coordinate(lat1,lon1),new Coordinate(lat2,lon2)});
 			}
 
