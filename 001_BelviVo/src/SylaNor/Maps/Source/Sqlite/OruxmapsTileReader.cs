@@ -77,6 +77,8 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
         }
 
 
+        if (mapitem == null) return;
+
         // The casts map the columns onto integer fields whatever type the rows store them as.
         var tileselect = "SELECT cast(x as int) as x,cast(y as int) as y,cast(z as int) as z,image FROM tiles";
 
@@ -139,9 +141,9 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
 
             var sourceTilesize = 512;
             var destTilesize = 512;
-            // Integer division drops a partial edge tile. A 1300-pixel-wide page gives 2 columns.
-            var horipagecount = pagesize.Width / sourceTilesize;
-            var verticalpagecount = pagesize.Height / sourceTilesize;
+            // Rounding up keeps a partial edge tile. A 1300-pixel-wide page gives 3 columns.
+            var horipagecount = (pagesize.Width + sourceTilesize - 1) / sourceTilesize;
+            var verticalpagecount = (pagesize.Height + sourceTilesize - 1) / sourceTilesize;
 
             var destpagerect = new Rectangle();
             // _sourceRect is in full-resolution pixels, and times scale over 512 it becomes a tile
