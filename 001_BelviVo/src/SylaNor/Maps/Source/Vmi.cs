@@ -301,7 +301,7 @@ namespace SylaNor.Maps.Source
             // Asks the library for the first structure version.
             info.dwVersion = 1; // set to V_04 in struct
 
-            RmiGetInfo(_fileHandle, ref info, size);
+            RmiGetInfo(_fileHandle, ref info, Marshal.SizeOf(typeof(RmiInfo)));
 
             // Product code zero means the first call gave nothing usable.
             if (info.dwProductCode == 0)
@@ -314,7 +314,7 @@ namespace SylaNor.Maps.Source
 
                 infoV5.dwVersion = 1; // set to V_04 in struct
 
-                VmiGetInfo(_fileHandle, ref infoV5, size);
+                VmiGetInfo(_fileHandle, ref infoV5, Marshal.SizeOf(typeof(VmiInfo)));
                 // copy
                 if (infoV5.dwProductCode != 0)
                 {
