@@ -115,6 +115,7 @@ namespace SylaNor.Maps.World.Draw
                     else
                         BelviVo.Helper.Todo("Object deleting unknown: " + _deletableObject);
 
+                    _deletableObject = null;
                     if (_drawOnce)
                         IsActive = false;
                     CursorName = _defaultCursor;
