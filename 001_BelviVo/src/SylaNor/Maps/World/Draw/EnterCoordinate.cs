@@ -41,10 +41,9 @@ namespace SylaNor.Maps.World.Draw
 	    FormEx _form;
 	    CheckButtonEx _command;
 	    /// <summary>
-	    /// This is static, so the newest EnterCoordinate replaces the control that every instance
-	    /// shows.
+	    /// Each EnterCoordinate keeps its own control, bound to its own manager.
 	    /// </summary>
-	    static EnterCoordinateControl _control
+	    EnterCoordinateControl _control
 	    {
 		    get;
 		    set;
