@@ -140,7 +140,7 @@ namespace SylaNor.Maps.World
         {
             base.Clear();
             clearCache();
-            Basemap = null;
+            fillBaseLayer();
         }
 
         public bool Remove(Layer l)
@@ -148,9 +148,9 @@ namespace SylaNor.Maps.World
             var ret = base.Remove(l);
             clearCache();
 
-            // The base map is recomputed only when the removed layer was the base map itself, so
-            // Dems keeps the removed layer's reader otherwise.
-            if (ret && l == Basemap)
+            // The base map is recomputed when the removed layer was the base map itself or a
+            // shading layer, so Dems never keeps the removed layer's reader.
+            if (ret && (l == Basemap || l.IsDemShading()))
                 fillBaseLayer();
 
             return ret;
