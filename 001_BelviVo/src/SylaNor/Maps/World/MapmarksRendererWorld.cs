@@ -151,6 +151,7 @@ namespace SylaNor.Maps.World
 		private ConcurrentList<Texture> _texturesForRender = new ConcurrentList<Texture>();
 		private RTreeOverlap _rtree;
 		private List<Texture> _newTexturesForRender;
+		private readonly object _refreshLock = new object();
 
 		protected ConcurrentList<Mapmark> _mapmarks = new ConcurrentList<Mapmark>();
 		protected internal bool _needVisibleCheck;
@@ -177,6 +178,7 @@ namespace SylaNor.Maps.World
 			// The list and RTree are rebuilt from scratch on a worker task; a cancelled run
 			// returns before the hand-over below, leaving the previous render list in place.
 			System.Threading.Tasks.Task.Run(() => {
+				lock (_refreshLock) {
 				_rtree = new RTreeOverlap();
 				_newTexturesForRender = new List<Texture>();
 				var tempTextures = new List<Texture>();
@@ -220,6 +222,7 @@ namespace SylaNor.Maps.World
 
 				// The render list is swapped in one call at the end, never filled item by item.
 				_texturesForRender.Recreate(_newTexturesForRender);
+				}
 			}, canceltoken);
 		}
 		
@@ -702,7 +705,7 @@ namespace SylaNor.Maps.World
 			foreach (var mm in _mapmarks.SaveList()) {
 				if (mm.Visible) {
 					if (mm.Markex.Mark.IsInternalCursor())
-						return;
+						continue;
 					IMark mark = mm.Markex.Mark;
 					bm.CoordinateToPixel((mark as IMarkPoint).Coordinate, out x[0], out y[0]);
 
@@ -811,7 +814,7 @@ namespace SylaNor.Maps.World
 					} else {
 						Eto.Drawing.SizeF requestsize;
 						tx.Id = TextureCache.GetCachedCYTERIXStyle(tx.mm.Poistyle, _mapControl.UniqueId, (int)tx.mm.Poistyle.Size, out requestsize);
-						tx.SizePixel = new SizeF(requestsize.Width, requestsize.Height);
+						tx.SizePixel = new SizeF(requestsize.Width * adjust, requestsize.Height * adjust);
 					}
 				}
 			}
