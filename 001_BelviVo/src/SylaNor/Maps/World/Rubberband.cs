@@ -84,6 +84,7 @@ namespace SylaNor.Maps.World {
             _c1.Altitude = 0;
 
             _drawMode = mode;
+            _boundingBox = null;
 
             Hidden = false;
         }
@@ -178,12 +179,13 @@ namespace SylaNor.Maps.World {
                     Color4 color = HelperOGL.ToColor4((_movingObject.Mark as IMarkStyle).Color1);
                     // The shape's bounding box is moved with the mouse in Update. The mouse
                     // position at the start is the reference for that offset.
-                    _boundingBox = (_movingObject.Mark as DrawingEntity).Segment.BoundingBox;
+                    var boundingBox = (_movingObject.Mark as DrawingEntity).Segment.BoundingBox;
                     var coordinate = mouse;
                     Coordinate c0 = coordinate;
                     Coordinate c1 = coordinate;
                     origin = coordinate;
                     Start(color, origin, origin);
+                    _boundingBox = boundingBox;
                 } else {
                     Hidden = true;
                 }        //Nur bei Elementen mit Position verfügbar
