@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using LanraVia;
 using LanraVia.Db;
 using static LanraVia.Declares.Clouds;
@@ -114,9 +115,21 @@ namespace ZensaLix.Cloud
                     if (htresponse.IsSuccessStatusCode)
                     {
                         var qvmroot = BelviVo.QvxApp.OemConfig.RootFolder;
-                        var drivelist = JsonConvert.DeserializeObject<Rootobject>(await htresponse.Content.ReadAsStringAsync());
+                        var body = await htresponse.Content.ReadAsStringAsync();
+                        var drivelist = JsonConvert.DeserializeObject<Rootobject>(body);
                         // Exact, case-sensitive name comparison.
                         var qvmdata = drivelist.value.FirstOrDefault(f => f.name == qvmroot);
+                        string nextLink = (string)JObject.Parse(body)["@odata.nextLink"];
+                        while (qvmdata == null && !string.IsNullOrEmpty(nextLink))
+                        {
+                            htresponse = await client.GetAsync(nextLink);
+                            if (!htresponse.IsSuccessStatusCode)
+                                throw new Exception(htresponse.ToString());
+                            body = await htresponse.Content.ReadAsStringAsync();
+                            drivelist = JsonConvert.DeserializeObject<Rootobject>(body);
+                            qvmdata = drivelist.value.FirstOrDefault(f => f.name == qvmroot);
+                            nextLink = (string)JObject.Parse(body)["@odata.nextLink"];
+                        }
                         //folder needs to be created
                         if (qvmdata == null)
                         {
