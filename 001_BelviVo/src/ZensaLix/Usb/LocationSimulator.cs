@@ -232,6 +232,10 @@ namespace ZensaLix.Usb
 
             _form.Closing += delegate (object s, CancelEventArgs e)
                 {
+                    _timer?.Dispose();
+                    _timer = null;
+                    _gpsOnlineActive = false;
+                    Status = "Simulation beendet";
                 };
 
             _form.Show();
