@@ -218,7 +218,7 @@ namespace ZensaLix.Usb
             Console.WriteLine("Auth changed" + e.Status.ToString());
             if (e.Status == CLAuthorizationStatus.Denied)
             {
-                Status = "Authorized";
+                Status = "Denied";
             }
         }
 
