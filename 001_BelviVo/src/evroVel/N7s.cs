@@ -157,7 +157,7 @@ namespace evroVel
             // The join text depends on the schema version read in the constructor. Only "3.0" and
             // "4.0" can reach this point, because any other version throws there.
             if (_7s == "3.0")
-                sqlwhat = "FROM poi_index INNER JOIN poi_data USING (_id) " + fields + @"INNER JOIN tag USING (tag_id)
+                sqlwhat = "FROM poi_index INNER JOIN poi_data USING (_id) " + @"INNER JOIN tag USING (tag_id)
             LEFT OUTER JOIN poi_tags USING (_id)";
             else if (_7s == "4.0")
                 sqlwhat = "FROM poi_index INNER JOIN poi_data USING (_id)";
@@ -175,10 +175,10 @@ namespace evroVel
             // value.
             if (_7s == "3.0")
                 q = string.Format(@"{0} WHERE lon*" + Units.conv_fact + "<={1} AND lon*" + Units.conv_fact + ">={2} AND lat*" + Units.conv_fact + "<={3} AND lat*" + Units.conv_fact + ">={4} AND poi_index.zoom_appear>={5}",
-                              Units.FormatDouble5US((double)param[0]), Units.FormatDouble5US((double)param[1]), Units.FormatDouble5US((double)param[2]), Units.FormatDouble5US((double)param[3]), param[4]);
+                              sqlwhat, Units.FormatDouble5US((double)param[0]), Units.FormatDouble5US((double)param[1]), Units.FormatDouble5US((double)param[2]), Units.FormatDouble5US((double)param[3]), param[4]);
             else if (_7s == "4.0")
                 q = string.Format(@"WHERE max_lon*" + Units.conv_fact + ">={0} AND min_lon*" + Units.conv_fact + "<={1} AND max_lat*" + Units.conv_fact + ">={2} AND min_lat*" + Units.conv_fact + "<= {3} AND zoom_min<={4} AND lat*" + Units.conv_fact + " BETWEEN min_lat*" + Units.conv_fact + " AND max_lat*" + Units.conv_fact + " AND lon*" + Units.conv_fact + " BETWEEN min_lon*" + Units.conv_fact + " AND max_lon*" + Units.conv_fact + "",
-                          Units.FormatDouble5US((double)param[0]), Units.FormatDouble5US((double)param[1]), Units.FormatDouble5US((double)param[2]), Units.FormatDouble5US((double)param[3]), param[4]);
+                          Units.FormatDouble5US((double)param[1]), Units.FormatDouble5US((double)param[0]), Units.FormatDouble5US((double)param[3]), Units.FormatDouble5US((double)param[2]), param[4]);
             return q;
 
         }
