@@ -53,7 +53,7 @@ namespace kG
 			double slope1 = (p2.Y - p1.Y) / (p2.X - p1.X);
 			double slope2 = (p3.Y - p2.Y) / (p3.X - p2.X);
 			double centerX = (slope1 * slope2 * (double)(p1.Y - p3.Y) + slope2 * (double)(p1.X + p2.X) - slope1 * (double)(p2.X + p3.X)) / (2.0 * (slope2 - slope1));
-			double centerY = slope1 * (centerX - (double)p1.X) + (double)p1.Y;
+			double centerY = (slope1 != 0.0) ? (-1.0 / slope1 * (centerX - (double)(p1.X + p2.X) / 2.0) + (double)(p1.Y + p2.Y) / 2.0) : (-1.0 / slope2 * (centerX - (double)(p2.X + p3.X) / 2.0) + (double)(p2.Y + p3.Y) / 2.0);
 			this.X = (float)centerX;
 			this.Y = (float)centerY;
 			// The radius is the distance from the computed center to p1.
