@@ -88,10 +88,10 @@ namespace kG {
         }
 
         /// <summary>
-        /// Throws when the other object is not a MapEx, because the cast then gives null.
+        /// Compares by mark name with any other mark entry.
         /// </summary>
         public int CompareTo(object a) {
-            return this.Mark.Name.CompareTo((a as MapEx).Mark.Name);
+            return this.Mark.Name.CompareTo((a as IMarkEx).Mark.Name);
         }
 
         /// <summary>
