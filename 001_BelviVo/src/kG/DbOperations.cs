@@ -78,6 +78,7 @@ namespace kG {
                 var file_path = FindDbFile(name, lSourceNames, out var new_file_created);
 
                 vm = OpenDatabase(file_path, false, datatype, false);
+                if (vm == null) return null;
                 vm.DbType = dbType;
                 vm.IsStandardDb = true;
 
@@ -225,6 +226,7 @@ namespace kG {
         /// </summary>
         public ViewModel CreateSaveTempDb(string outputDbName, List<IMarkEx> entries) {
             var dest = OpenDatabase(outputDbName, false, EnumsConsts.eDatatypes.NONE, false);
+            if (dest == null) return null;
             dest.IsTemp = true;
 
             foreach (var m in entries) {
@@ -371,7 +373,8 @@ namespace kG {
                 // Every cached database whose path contains the folder path, in any case, is
                 // disposed and deleted before the folder itself; ToList avoids changing the cache
                 // while iterating over it.
-                foreach (var pair in _cache.Where(x => x.Key.ContainsCaseInvariant(dep)).ToList()) DeleteDb(pair.Key);
+                var folderPrefix = dep.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                foreach (var pair in _cache.Where(x => x.Key.ContainsCaseInvariant(folderPrefix)).ToList()) DeleteDb(pair.Key);
 
                 BelviVo.QvxApp.FileOperations.DeleteToTrashbin(dep);
             }
