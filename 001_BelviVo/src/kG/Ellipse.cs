@@ -58,7 +58,7 @@ namespace kG
 			double eigenvalue1 = (sum + root) / 2.0;
 			double eigenvalue2 = (sum - root) / 2.0;
 			// This is the angle of the major axis in radians, converted to degrees below.
-			double angle = Math.Atan2(2.0 * b, difference + root);
+			double angle = Math.Atan2(2.0 * b, difference) / 2.0;
 			// success is false when either eigenvalue is not positive. The sizes are still
 			// computed, and the square root of a negative value is NaN.
 			success = (eigenvalue1 > 0.0 && eigenvalue2 > 0.0);
