@@ -78,9 +78,9 @@ return string.Format(lyn.QeBC(2234), Q7M, q73, X7z);
 
 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
 public static void D7j(HTi<byte> color, ref oGH<byte> source) {
-color.Q7M = source.E70;
-color.q73 = source.j7x;
-color.X7z = source.e7e;
+source.E70 = color.Q7M;
+source.j7x = color.q73;
+source.e7e = color.X7z;
 }
 }
 
