@@ -76,6 +76,8 @@ namespace LanraVia.Cyterix
             if (!string.IsNullOrEmpty(_renderThemeMapsforge.mapbackground))
                 BackColor = ToIntARGB(_renderThemeMapsforge.mapbackground);        
 
+            if (_mapsforgeStyleCache != null) lock (_mapsforgeStyleCache) _mapsforgeStyleCache.Clear();
+
             OverlayRenderAreas = _renderThemeMapsforge.qvrendermode.ContainsCaseInvariant("overlayrenderall");
         }
 
@@ -212,21 +214,20 @@ namespace LanraVia.Cyterix
         {
             if (string.IsNullOrEmpty(keyvalues)) return null;
 
-            // The dictionary is created outside the lock, and the read after the lock is also
-            // unlocked.
+            // The dictionary is created outside the lock.
             if (_mapsforgeStyleCache == null) _mapsforgeStyleCache = new Dictionary<string, Style>();
+            var cachekey = way_or_node + ":" + keyvalues;
             lock(_mapsforgeStyleCache)
             {
-                // Results are cached per tag string only. A later call with the same tags and the
-                // other way_or_node value returns the first result.
-                if (!_mapsforgeStyleCache.ContainsKey(keyvalues))
+                // Results are cached per tag string and way_or_node value.
+                if (!_mapsforgeStyleCache.ContainsKey(cachekey))
                 {
                     var styles = new Style() { Tags = new StyleTags() { Tags = keyvalues } };
                     GetStyleFromRules(styles, way_or_node);
-                    _mapsforgeStyleCache.Add(keyvalues, styles);
+                    _mapsforgeStyleCache.Add(cachekey, styles);
                 }
+                return _mapsforgeStyleCache[cachekey];
             }
-            return _mapsforgeStyleCache[keyvalues];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)] public string? MapsforgeLoadImageBase64(string keyvalues)
@@ -456,9 +457,9 @@ namespace LanraVia.Cyterix
         {
             if (values == "*") return true;
 
-            // A value starting with "!" matches when v is not in the list. The "!" stays on the
-            // first entry, so that entry never excludes anything.
-            if (values.StartsWith("!")) return !values.Split('|').Contains(v);
+            // A value starting with "!" matches when v is not in the list. The "!" is removed
+            // before the list is split.
+            if (values.StartsWith("!")) return !values.Substring(1).Split('|').Contains(v);
             // A trailing "*" is a prefix match. Every "*" is removed, so "high*" matches
             // "highway".
             if (values.EndsWith("*")) return v.StartsWith(values.Replace("*", ""));
@@ -690,7 +691,7 @@ namespace LanraVia.Cyterix
                 var p = src.LastIndexOf('/') + 1;
                 var p2 = src.LastIndexOf(':') + 1;
                 var filename = src.Substring(Math.Max(p, p2));
-                var iconbytes = _readIconFunc(filename);
+                var iconbytes = _readIconFunc?.Invoke(filename);
                 // Icons that cannot be read are left out and attempted again on the next call.
                 if (iconbytes != null)                                        
                     _icons.Add(src, iconbytes);
