@@ -84,10 +84,9 @@ namespace LanraVia.Cyterix
             {
 
                 var args = new object[] { north, south, east, west, level };
-                // Without a filter, only the R-tree is counted, because no Pois column is needed.
-                // That branch ends with ";", so extra_where appended after it lands after the
-                // statement end.
-                var cmd = poifilter != null ? (@"SELECT COUNT(*) FROM Pois_bb CROSS JOIN Pois WHERE " +
+                // Without a filter or extra condition, only the R-tree is counted, because no Pois
+                // column is needed. That branch leaves the statement open as well.
+                var cmd = poifilter != null || !string.IsNullOrEmpty(extra_where) ? (@"SELECT COUNT(*) FROM Pois_bb CROSS JOIN Pois WHERE " +
                             @"  y0 < ? AND " +
                             @" y1 > ? AND " +
                             @" x0 < ? AND " +
@@ -98,7 +97,7 @@ namespace LanraVia.Cyterix
                             @" y1 > ? AND " +
                             @" x0 < ? AND " +
                             @" x1 > ? AND " +
-                            @" ? BETWEEN z0 AND z1;");
+                            @" ? BETWEEN z0 AND z1 ");
                 cmd += PoiQuery(poifilter, extra_where);
 
 
