@@ -68,8 +68,8 @@ namespace LanraVia.Db
         }
 
         /// <summary>
-        /// Only waypoints may be pasted into a route destination; every other combination returns
-        /// false here.
+        /// Only a destination of the clipboard's data type accepts a paste; every other combination
+        /// returns false here.
         /// </summary>
         public static Boolean CanPaste(eDatatypes dest)
         {
@@ -79,7 +79,7 @@ namespace LanraVia.Db
             }
             else
             {
-                if (dest == eDatatypes.Route && Datatype == eDatatypes.Waypoint)
+                if (dest == Datatype)
                 {
                     return true;
                 }
