@@ -209,10 +209,9 @@ namespace LanraVia.Db
                 SQLiteConnectionEx dbconnection = dest_selection.DestViewmodel?.GetConenction();
                 if (dbconnection != null && insertindex == -1)
                 {
-                    // RunInTransaction takes a synchronous delegate, so this async lambda is only
-                    // awaited up to its first await. The transaction may finish before DoPaste
-                    // does, and action may still be None when returned.
-                    dbconnection.RunInTransaction(async () => action = await DoPaste(source_selection, dest_selection, pasteaction, insertindex, reportprogress));
+                    // RunInTransaction takes a synchronous delegate, so DoPaste is waited for inside
+                    // it on this worker thread. The transaction ends only after DoPaste has finished.
+                    dbconnection.RunInTransaction(() => action = DoPaste(source_selection, dest_selection, pasteaction, insertindex, reportprogress).GetAwaiter().GetResult());
                 }
                 else
                 {
