@@ -136,6 +136,7 @@ namespace LanraVia.Db
     {
 		private string[] _patterns;
 		private string _formatLeadingZeros;
+		private int _scounter;
 
 		public RenameX(string pattern, Selection selection)
 		{
@@ -147,9 +148,9 @@ namespace LanraVia.Db
 
 		public string DoRename(string name, IMarkEx markex)
 		{
-			// The counter restarts at zero on every call, so each "#" in one pattern counts 1, 2,
-			// 3 within the same name.
-			var scounter = 0;
+			// The counter carries on across calls, so each "#" counts 1, 2, 3 over all marks
+			// renamed with this pattern.
+			ref int scounter = ref _scounter;
 			var new_name = "";
 			foreach (var p in _patterns)
 			{
