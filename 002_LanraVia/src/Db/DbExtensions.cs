@@ -373,7 +373,7 @@ namespace LanraVia.Db
         public static bool IsTourNeedFullDownload(this IMarkEx markex)
         {
             if ((markex is TrackEx) || (markex is RouteEx))
-                if (markex.Mark.Flags == EnumsConsts.AppInfoFlags.NeedDownloadingFullData)
+                if (markex.Mark.Flags.IsFlagSet(EnumsConsts.AppInfoFlags.NeedDownloadingFullData))
                     return !string.IsNullOrEmpty(markex.Mark.Source);
             return false;
         }
