@@ -294,10 +294,10 @@ namespace LanraVia.Db
         [Ignore]
         public Coordinate Coordinate
         {
-            get => Segment.FirstOrDefault()?.Coordinate;
+            get => Segment?.FirstOrDefault()?.Coordinate;
             set
             {
-                var c = Segment.FirstOrDefault()?.Coordinate;
+                var c = Segment?.FirstOrDefault()?.Coordinate;
                 // A shape with no points has no position to move, so the new value is ignored.
                 if (c == null)
                     return;
@@ -337,7 +337,7 @@ namespace LanraVia.Db
         public Segment SegmentFullGeometrie() 
         {
             // Fewer than two points cannot form a ring, so they are returned unchanged.
-            if (Segment?.Count < 2)
+            if (Segment == null || Segment.Count < 2)
                 return Segment;
 
             switch (EntityType)
