@@ -77,14 +77,15 @@ namespace LanraVia.Db
             Viewmodel = parent.Viewmodel;
         }
 
+        private ViewModel _viewmodel;
+
         /// <summary>
-        /// The setter discards its value and the getter reads Parent, so the view model passed to
-        /// the first constructor is never kept.
+        /// The getter reads Parent when there is one, else the view model that was set.
         /// </summary>
         public ViewModel Viewmodel
         {
-            get { return Parent.Viewmodel; }
-            set { }
+            get { return Parent?.Viewmodel ?? _viewmodel; }
+            set { _viewmodel = value; }
         }
 
         public bool IsReadOnly
