@@ -172,7 +172,9 @@ namespace LanraVia.Db
             // When the list was never loaded there is nothing in memory to replace, so the call is
             // ignored.
             if (_dres == null) return;
-            var pos = _dres.FindIndex(d => d.Id == newdre.Id);
+            var pos = newdre.Id == 0
+                ? _dres.FindIndex(d => ReferenceEquals(d, newdre))
+                : _dres.FindIndex(d => d.Id == newdre.Id);
             if (pos >= 0)
             {
                 _dres[pos] = (DrawingEntity)newdre;
@@ -318,7 +320,7 @@ namespace LanraVia.Db
 
         public int CompareTo(object obj)
         {
-            return Mark.Name.CompareTo(((MapEx)obj).Mark.Name);
+            return Mark.Name.CompareTo(((IMarkEx)obj).Mark.Name);
         }
 
         public void UndoLast()
