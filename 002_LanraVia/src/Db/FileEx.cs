@@ -198,12 +198,12 @@ namespace LanraVia.Db
         }
 
         /// <summary>
-        /// The other object is cast to MapEx, so comparing against any other type fails with a null
+        /// The other object is cast to IMarkEx, so comparing against any other type fails with a null
         /// reference.
         /// </summary>
         public int CompareTo(object obj)
         {
-            return Mark.Name.CompareTo((obj as MapEx).Mark.Name);
+            return Mark.Name.CompareTo((obj as IMarkEx).Mark.Name);
         }
     }
 }
