@@ -231,9 +231,9 @@ namespace LanraVia.Db
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int CompareTo(object obj)
         {
-            // The argument is cast to MapEx, not FolderEx; any other object gives null and the
+            // The argument is cast to IMarkEx; any other object gives null and the
             // next line throws NullReferenceException.
-            MapEx other = obj as MapEx;
+            IMarkEx other = obj as IMarkEx;
             return this.Mark.Name.CompareTo(other.Mark.Name);
         }
     }
