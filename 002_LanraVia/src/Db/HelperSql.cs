@@ -40,8 +40,8 @@ namespace LanraVia.Db
             {
                 // The 7 is the length of " WHERE ", so the filter goes right after the keyword and
                 // ahead of the existing conditions. For example, "SELECT * FROM t WHERE a=1"
-                // becomes "SELECT * FROM t WHERE (deleted=0 OR deleted IS NULL) AND a=1".
-                modf = query.Insert(wherElem + 7, deleted_condition + " AND ");
+                // becomes "SELECT * FROM t WHERE (deleted=0 OR deleted IS NULL) AND (a=1)".
+                modf = query.Insert(wherElem + 7, deleted_condition + " AND (") + ")";
             }
 
 
