@@ -133,9 +133,8 @@ namespace LanraVia.Db
         public override string ToString() => MarkObject.ToString();
         public int CompareTo(object obj)
         {
-            // Needs both this Mark and obj's Mark to be set, and obj must be a MapEx, or it
-            // throws.
-            return Mark.Name.CompareTo((obj as MapEx).Mark.Name);
+            // Compares by Mark name; a missing Mark or a non-entry obj sorts first.
+            return string.Compare(Mark?.Name, (obj as IMarkEx)?.Mark?.Name);
         }
         /// <summary>
         /// Does nothing; nothing is saved for wrapped objects.
