@@ -149,10 +149,12 @@ namespace LanraVia.Db
             var pp = obj as ProjParams;
             if(pp==null)
                 return false;
-            // A nonzero Number is decisive when both sides match. When Number is 0 the fallback
+            // A nonzero Number on both sides is decisive. When Number is 0 the fallback
             // comparisons below decide instead.
             if(pp.Number!=0&&pp.Number==this.Number)
                 return true;
+            if(pp.Number!=0&&this.Number!=0)
+                return false;
             // Either field matching is enough. For example, two entries with Number 0 and both
             // Source null compare equal even if their Info differs.
             return pp.Source==Source||pp.Info==Info;
