@@ -252,12 +252,12 @@ namespace LanraVia.Db
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Format string whose {0} takes the parent Id. It matches only flags exactly 0 or
-                // exactly 2. The cursor (1) and anything with the globe bit set, such as 6 (main
-                // map plus globe), are left out.
-                return "WHERE IdParent={0} AND (flags=0 OR flags="
-                + ProjectItemFlags.Mainmap
-                +")";
+                // Format string whose {0} takes the parent Id. It matches every row whose cursor
+                // bit is clear, so plain and main-map marks are kept with or without the globe
+                // bit, and the cursor (1) is left out.
+                return "WHERE IdParent={0} AND (flags & "
+                + ProjectItemFlags.Cursor
+                +")=0";
             }
         }
 
