@@ -723,7 +723,7 @@ namespace LanraVia.Db
         RouteWaypoint rwp1 = point as RouteWaypoint;
         // A move only happens when the dragged point is a station of this route. Any other point
         // is inserted as a new waypoint, and the caller is told to delete the source.
-        RouteWaypoint routeWaypoint = rwp1 == null ? (RouteWaypoint) null : this.JustStations().Find((Predicate<RouteWaypoint>) (r => r.Id == rwp1.Id && r.IdParent == rwp1.IdParent));
+        RouteWaypoint routeWaypoint = rwp1 == null ? (RouteWaypoint) null : (this.JustStations().Contains(rwp1) ? rwp1 : this.JustStations().Find((Predicate<RouteWaypoint>) (r => r.Id == rwp1.Id && r.IdParent == rwp1.IdParent)));
         if (routeWaypoint != null)
         {
           int num = this.JustStations().IndexOf(routeWaypoint);
@@ -809,6 +809,7 @@ namespace LanraVia.Db
       // Pos is 1-based, so the valid target range is 1 through the count.
       if (!this.ContainsRwp(rwp) || new_pos <= 0 || new_pos > this.RWPs.Count)
         return;
+      rwp = this.FindRwp(rwp);
       this.Undo.SaveState(this);
       this.RWPs.Remove(rwp);
       this.RWPs.Insert(new_pos - 1, rwp);
@@ -841,7 +842,7 @@ namespace LanraVia.Db
       if (!this.ContainsRwp(rwp))
         return false;
       this.Undo.SaveState(this);
-      this.RWPs.Remove(rwp);
+      this.RWPs.Remove(this.FindRwp(rwp));
       this.SaveAndRenumberPoints();
       this.NeedRecalc = true;
       return true;
@@ -1043,7 +1044,11 @@ namespace LanraVia.Db
     {
       Exception err = (Exception) null;
       if (!string.IsNullOrEmpty(profile_xml))
-        this.Profile = HelperX.DeserialiseXmlString<Profile>(profile_xml, out err);
+      {
+        Profile profile = HelperX.DeserialiseXmlString<Profile>(profile_xml, out err);
+        if (profile != null && err == null)
+          this.Profile = profile;
+      }
       // A bad, missing or engine-less profile falls back to the default offroad profile, so
       // calculation always has an engine.
       if (this.Profile == null || err != null || this.Profile.Flags == OptionFlags.EngineNone || this.Profile.Flags == 0)
