@@ -1073,9 +1073,8 @@ namespace LanraVia.Db
                         throw new Exception("Saving selection was cancelled. " + errmsg);
                 }
 
-                // One transaction is opened per distinct viewmodel, but every item in the
-                // selection is saved inside each one. With two viewmodels, each item is saved
-                // twice, once in each transaction. A viewmodel with no connection saves nothing
+                // One transaction is opened per distinct viewmodel, and only the items of that
+                // viewmodel are saved inside it. A viewmodel with no connection saves nothing
                 // here.
                 foreach (var viewmodel in DistinctViewmodels)
                 {
@@ -1083,6 +1082,7 @@ namespace LanraVia.Db
                     {
                         foreach (var item in this)
                         {
+                            if (!viewmodel.Equals(item.Viewmodel)) continue;
                             // Throwing inside the transaction stops the save of the remaining
                             // items. It happens as soon as one tour still needs its full download.
                             if (item.IsTourNeedFullDownload()) throw new Exception("Can't save " + item.Mark.Name + ", because IsTourNeedFullDownload.");
@@ -1143,11 +1143,10 @@ namespace LanraVia.Db
                 {
                     var routeex = item as RouteEx;
                     // Only an empty, non-null RWPs list is filled in. A null list is left as it
-                    // is. The points are read from DestViewmodel, which is the first item's
-                    // viewmodel, even for later routes.
+                    // is. The points are read from the route's own viewmodel.
                     if (routeex.RWPs?.Count == 0)
                     {
-                        routeex.RWPs = DestViewmodel.GetRouteWaypoints(item.Mark).ToList();
+                        routeex.RWPs = item.Viewmodel.GetRouteWaypoints(item.Mark).ToList();
                     }
                 }
                 // The file content is read into memory so that it is written into the JSON along
