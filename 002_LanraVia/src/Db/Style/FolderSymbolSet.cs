@@ -52,10 +52,19 @@ namespace LanraVia.Db.Style
                     List<string> result = new List<string>();
                     foreach (var ext in Filetypes.DialogExtensions(Subtype.Symbol))
                     {
-                        // A missing or inaccessible folder makes this throw, and no list is cached
-                        // then.
-                        var filenames = System.IO.Directory.GetFiles(_folder, "*" + ext, System.IO.SearchOption.AllDirectories);
-                        result.AddRange(filenames);
+                        // A missing or inaccessible folder makes this throw; it then adds no
+                        // files.
+                        try
+                        {
+                            var filenames = System.IO.Directory.GetFiles(_folder, "*" + ext, System.IO.SearchOption.AllDirectories);
+                            result.AddRange(filenames);
+                        }
+                        catch (System.IO.IOException)
+                        {
+                        }
+                        catch (UnauthorizedAccessException)
+                        {
+                        }
                     }
                     // Sorting by full path keeps the order stable across scans.
                     result.Sort();
