@@ -423,7 +423,7 @@ namespace LanraVia.Db.Style
 						// download as text
 						res = await HelperWeb.DownloadAsyncResult(name, HelperWeb.eWhat.text);
 						if (res.IsOk)
-							_webIconCache.AddItem(name, res.ResultAsString.Base64Decode());
+							_webIconCache.AddItem(name, System.Text.Encoding.UTF8.GetBytes(res.ResultAsString).ArrayToBase64String());
 					}
 					else
 					{
