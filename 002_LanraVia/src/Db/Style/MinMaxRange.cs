@@ -128,7 +128,8 @@ namespace LanraVia.Db.Style
                 // Closes the last piece of each input segment. currentcolor carries over between
                 // segments, so a new segment starts in the previous segment's last colour until
                 // its first change.
-                set_both(currentcolor.Value);
+                if (currentcolor.HasValue)
+                    set_both(currentcolor.Value);
             }
         }
 
