@@ -86,7 +86,8 @@ namespace LanraVia.Db.Style
 
                 // Closes each input segment's last piece; the colour carries over into the next
                 // segment's start.
-                set_both(currentcolor.Value);
+                if (currentcolor.HasValue)
+                    set_both(currentcolor.Value);
             }
         }
     }
