@@ -82,7 +82,7 @@ namespace LanraVia.Db
 
 			// Once a category is given, the paths must match exactly (case-sensitive), while the
 			// check above ignores case.
-			if (otheruid.IdCat != 0 && !otheruid.Path.Equals(this.Path)) return false;
+			if (otheruid.IdCat != 0 && !string.Equals(otheruid.Path, this.Path)) return false;
 			if (otheruid.IdCat != 0 && this.IdCat != 0 && otheruid.IdCat != this.IdCat) return false;
 			// A zero IdParent means there is no parent record to match, so only a non-zero one is
 			// compared with the other Id.
@@ -300,6 +300,7 @@ namespace LanraVia.Db
 					int.TryParse(arr[2], out uid.IdCat);
 					int.TryParse(arr[3], out uid.Id);
 					int.TryParse(arr[4], out uid.IdParent);
+					if (arr.Length > 5) long.TryParse(arr[5], out uid.IdTmp);
 				}
 			}
 			catch (Exception)
