@@ -157,9 +157,12 @@ namespace LanraVia.Db
 
             public override bool Equals(object obj)
             {
-                // Equality rests only on the hash, so any object whose hash matches counts as
-                // equal, whatever its type. A null argument yields false.
-                return GetHashCode() == obj?.GetHashCode();
+                // Equal when the other object is a break style of the same type with the same
+                // unit and durations; the override flag and style are not compared. A null
+                // argument yields false.
+                var other = obj as BreaksStyle;
+                return other != null && other.GetType() == GetType() && Unit == other.Unit && Duration == other.Duration
+                    && DurationMax == other.DurationMax;
             }
 
             public BreaksStyle Clone() => MemberwiseClone() as BreaksStyle;
