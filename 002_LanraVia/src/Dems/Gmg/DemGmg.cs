@@ -167,6 +167,11 @@ namespace LanraVia.Dems.Gmg
                     Monitor.Exit(_altLock);
                 }
             }
+            else
+            {
+                for (int i = 0; i < lat.Length; i++)
+                    alt[i] = NO_ELEVATION_VALUE;
+            }
         }
 
         /// <summary>
