@@ -45,9 +45,9 @@ namespace LanraVia.Dems.Gmg
 
         public UInt16 ReadUShort(UInt32 offset)
         {
-            // Seeks only when the offset is not exactly 2 past the previous call, so sequential
+            // Seeks only when the stream is not already at the offset, so sequential
             // reads rely on the stream position.
-            if ((offset - lastoffset_ushort) != 2) { stream.Seek(offset, SeekOrigin.Begin); }
+            if (stream.Position != offset) { stream.Seek(offset, SeekOrigin.Begin); }
             lastoffset_ushort = offset;
             byte[] buffer = new byte[2];
             stream.Read(buffer, 0, 2);
