@@ -349,8 +349,8 @@ namespace LanraVia.Geo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double CalcDistancePointLine(Coordinate l1, Coordinate l2, Coordinate p, ref int outside, ref Coordinate pointonline)
         {
-            double plat = 0;
-            double plon = 0;
+            double plat = l1.Latitude;
+            double plon = l1.Longitude;
             var res = CalcDistancePointLine(l1.Latitude, l1.Longitude, l2.Latitude, l2.Longitude, p.Latitude, p.Longitude, ref outside, ref plat, ref plon);
             pointonline = new Coordinate(plat, plon);
             return res;
@@ -611,10 +611,10 @@ namespace LanraVia.Geo
         {
 
             var course_rad = course_deg * ((Math.PI / 180));
-            // The names are swapped compared with CalcCourse: x takes cos(course), the north part.
-            // So course 0 moves east, unlike CalcPointDistCourse.
-            var dist_x = dist_meter * Math.Cos(course_rad); // 4072061 // 4072000 in QGis measured distance
-            var dist_y = dist_meter * Math.Sin(course_rad); // 1 594 554 // 1 595 325 in QGis measured distance
+            // x takes sin(course), the east part, and y takes cos(course), the north part.
+            // So course 0 moves north, like CalcPointDistCourse.
+            var dist_x = dist_meter * Math.Sin(course_rad); // 4072061 // 4072000 in QGis measured distance
+            var dist_y = dist_meter * Math.Cos(course_rad); // 1 594 554 // 1 595 325 in QGis measured distance
             // 111,320 m per degree of longitude times cos(latitude), and 110,540 m per degree of
             // latitude.
             var dist_x_deg = (dist_x / (111320.0 * Math.Cos(center.Latitude * (Math.PI / 180)))); // in the vicinity of 45° one degree is 79km/90km
@@ -689,9 +689,9 @@ namespace LanraVia.Geo
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double HoheAusSichtweiteMeter(double sichtweite_meter)
         {
-            // Inverse of d[km] = 3.57 * sqrt(h[m]). For example, 5000 m gives (5/3.57)^2 * 1000,
-            // about 1962, because of the extra * 1000.
-            return (Math.Pow((sichtweite_meter / 1000 / 3.57), 2) * 1000);
+            // Inverse of d[km] = 3.57 * sqrt(h[m]). For example, 5000 m gives (5/3.57)^2,
+            // about 1.96.
+            return (Math.Pow((sichtweite_meter / 1000 / 3.57), 2));
         }
 
         // p = s x 3.57 squared²

@@ -213,7 +213,7 @@ namespace LanraVia.Navi
                 if (!b_next_maneuveris_finaldestination && !Q__Settings__assi_gpsonline__mustreachrwp)
                 {
                     int inside = 0;
-                    double dLat = 0, dLong = 0;
+                    double dLat = _maneuvers[next_point].Coordinate.Latitude, dLong = _maneuvers[next_point].Coordinate.Longitude;
                     var dmeter_curpos_nextnext_maneuver = Calculations.CalcDistancePointLine(_maneuvers[next_point].Coordinate.Latitude, _maneuvers[next_point].Coordinate.Longitude, _maneuvers[next_point + 1].Coordinate.Latitude, _maneuvers[next_point + 1].Coordinate.Longitude, curpos.Latitude, curpos.Longitude, ref inside, ref dLat, ref dLong);
                     // Skip to the following waypoint when the position lies beside that leg at
                     // less than half the distance to the current target.
