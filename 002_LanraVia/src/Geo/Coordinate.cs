@@ -120,10 +120,12 @@ namespace LanraVia.Geo
         {
             if (!IsOk)
             {
-                while (Latitude < -90) Latitude += 90;
-                while (Latitude > 90) Latitude -= 90;
-                while (Longitude < -180) Longitude += 180;
-                while (Longitude > 180) Longitude -= 180;
+                while (Latitude < -180) Latitude += 360;
+                while (Latitude > 180) Latitude -= 360;
+                if (Latitude < -90) { Latitude = -180 - Latitude; Longitude += 180; }
+                if (Latitude > 90) { Latitude = 180 - Latitude; Longitude += 180; }
+                while (Longitude < -180) Longitude += 360;
+                while (Longitude > 180) Longitude -= 360;
             }
         }
 
