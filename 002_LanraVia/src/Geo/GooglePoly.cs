@@ -51,7 +51,7 @@ namespace LanraVia.Geo
 			double lastLat = 0, lastLon = 0;
 			foreach (var mp in seg)
 			{
-				poly.Append(EncodeCoordinate(mp.Lat - lastLat) + EncodeCoordinate(mp.Lon - lastLon));
+				poly.Append(EncodeCoordinate((Math.Round(mp.Lat * 1e5) - Math.Round(lastLat * 1e5)) / 1e5) + EncodeCoordinate((Math.Round(mp.Lon * 1e5) - Math.Round(lastLon * 1e5)) / 1e5));
 				lastLat = mp.Lat;
 				lastLon = mp.Lon;
 			}
