@@ -115,7 +115,8 @@ namespace LanraVia.Geo
 		{
 			_count = 0;
 			var area = RecursiveFindQuad(this, coo, needlevel);
-			area.Level = needlevel;
+			if (area != null)
+				area.Level = needlevel;
 			return area;
 		}
 
