@@ -177,6 +177,7 @@ namespace LanraVia.Geo
             // Resets the address before the new lookup, so the summary never shows the old point's
             // address for the new one.
             _address = new Address();
+            _locationVersion++;
             // Must run before the overwrite below, otherwise previous and current would be the
             // same point.
             _previousCursorLocation = _cursorLocation;
@@ -219,28 +220,27 @@ namespace LanraVia.Geo
 
             if (RequestDistFromMe)
             {
-                // A zero navi option or an unusable own position clears the distance text. This
-                // return also ends the whole update, so elevation and timezone are not requested
-                // either.
+                // A zero navi option or an unusable own position clears the distance text.
                 if ((!Coordinate.IsCoordinateOk(_currentLocation)) || (_naviOptions == 0))
                 {
                     _distText = "";
-                    return;
-                }
-
-                var gcdist = await RouteEx.Distance(_naviOptions, _moreOptions, "Distfromme", _currentLocation, _cursorLocation);
-                // Values of 1,000,000 m and above get the "more than" wording. For example,
-                // 1,200,000 m reads "Distance from me more than" followed by the formatted
-                // distance.
-                if (gcdist < 1000000)
-                {
-                    _distText = "Distance from me " + Units.ToStringDist(gcdist);
                 }
                 else
                 {
-                    _distText = "Distance from me more than " + Units.ToStringDist(gcdist);
+                    var gcdist = await RouteEx.Distance(_naviOptions, _moreOptions, "Distfromme", _currentLocation, _cursorLocation);
+                    // Values of 1,000,000 m and above get the "more than" wording. For example,
+                    // 1,200,000 m reads "Distance from me more than" followed by the formatted
+                    // distance.
+                    if (gcdist < 1000000)
+                    {
+                        _distText = "Distance from me " + Units.ToStringDist(gcdist);
+                    }
+                    else
+                    {
+                        _distText = "Distance from me more than " + Units.ToStringDist(gcdist);
+                    }
+                    ReportCursorChanged();
                 }
-                ReportCursorChanged();
             }
 
             if (RequestCursorElevation)
@@ -292,13 +292,14 @@ namespace LanraVia.Geo
         [MethodImpl(MethodImplOptions.NoInlining)]
         async Task<bool> SearchAddress()
         {
+            var version = _locationVersion;
             var res = await MultiSearch.AsyncSearchJob(new SearchJob(RequestCursorAddressSearchEngine)
             {
                 Center = _cursorLocation,
                 Phrase = null,
                 ZoomLevel = (int)_zoom
             }, null);
-            if (res.HasResult)
+            if (res.HasResult && version == _locationVersion)
             {
                 _address = res.Address;
                 return true;
@@ -366,6 +367,7 @@ namespace LanraVia.Geo
         private Coordinate _cursorLocation = new();
         private Coordinate _previousCursorLocation = new();
         private string _distText = "";
+        private int _locationVersion;
 
         /// <summary>
         /// fire cursor changed event
