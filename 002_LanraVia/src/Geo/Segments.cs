@@ -369,21 +369,23 @@ namespace LanraVia.Geo
         public int ClosestPoint(Coordinate coo, out double dist_meter, out Coordinate closestpoint)
         {
             int minidx = -1;
+            int idxofs = 0;
             dist_meter = double.MaxValue;
             closestpoint = null;
 
             foreach (var seg in this)
             {
-                // The returned index is local to the segment that held the closest point, not a
-                // flat index across segments.
+                // The segment-local index is shifted by the point counts of the segments before
+                // it, giving a flat index across segments.
                 var segidx = seg.ClosestPoint(coo, out double distmeter);
                 // Strict less-than keeps the earliest segment on equal distances.
                 if ((segidx >= 0) && (distmeter < dist_meter))
                 {
                     dist_meter = distmeter;
-                    minidx = segidx;
+                    minidx = idxofs + segidx;
                     closestpoint = seg[segidx].Coordinate;
                 }
+                idxofs += seg.Count;
             }
             return minidx;
         }
