@@ -1209,7 +1209,7 @@ namespace LanraVia
         {
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
-                var usethisprops = type.GetTypeInfo().DeclaredProperties.
+                var usethisprops = type.GetRuntimeProperties().
                    Where(p => p.CanWrite && !p.IsDefined(typeof(SQLite.IgnoreAttribute), true)).
                    Select(p => p.Name).ToList(); ;
 
@@ -1278,13 +1278,13 @@ namespace LanraVia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsEven(double value, int digits = 4)
         {
-            return IsEven((int)(Math.Round(value, digits) * 1000000));
+            return Math.Round(value, digits) % 2 == 0;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsOdd(double value, int digits = 4)
         {
-            return IsOdd((int)(Math.Round(value, digits) * 1000000));
+            return Math.Round(value, digits) % 2 != 0;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1493,8 +1493,7 @@ namespace LanraVia
         public static string GetExecutingAssemblyVersion()
         {
             var fullversion = Assembly.GetExecutingAssembly().FullName;
-            var aversion = CutCulture(fullversion);
-            aversion = aversion.Replace(", Version=", "");
+            var aversion = GetVersion(fullversion);
             return aversion;
         }
 
