@@ -386,7 +386,7 @@ namespace LanraVia.Live.InReach
 			{
 				if (!string.IsNullOrEmpty( timestring ))
 				{
-					DateTime.TryParse( timestring, out var dtutc );
+					DateTime.TryParse( timestring, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var dtutc );
 
 
 					// 2021-01-04T07:22:18Z
@@ -394,6 +394,11 @@ namespace LanraVia.Live.InReach
 
 
 					var split   = timestring.Split( ' ' );
+					if (split.Length < 3)
+					{
+						return dtutc;
+					}
+
 					var datepat = split[0];
 					var timepat = split[1];
 					// Any "p" in the third part counts as afternoon, so both "PM" and "p.m." work.
