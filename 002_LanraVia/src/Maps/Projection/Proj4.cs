@@ -129,9 +129,10 @@ namespace LanraVia.Maps.Projection
             }
             catch (Exception)
             {
+                lons[0] = double.NaN;
+                lats[0] = double.NaN;
             }
-            // If a transform throws, the exception is dropped. x and y then hold whatever the
-            // arrays contain, which may be the clipped input still in radians.
+            // If a transform throws, the exception is dropped and x and y are NaN.
             x = lons[0];
             y = lats[0];
             // With a flip height set, y is measured downward from that height. Example: with flip
@@ -162,6 +163,8 @@ namespace LanraVia.Maps.Projection
             }
             catch (Exception)
             {
+                lons[0] = double.NaN;
+                lats[0] = double.NaN;
             }
             // Longitude, converted back to degrees. Coordinate takes latitude first and longitude
             // second.
@@ -415,6 +418,7 @@ namespace LanraVia.Maps.Projection
         private LocationArea _validarea = World;
         private string _id = "WebMercator";
         private double _radius;
+        private bool _meters;
         private eUnits _unit = eUnits.CoordinateMeter;
 
         public LocationArea ValidGeoArea { get { return _validarea; } set { _validarea = value; } }
@@ -429,7 +433,8 @@ namespace LanraVia.Maps.Projection
         }
         public WebMercator()
         {
-            this._radius = 6378137.0;
+            this._radius = 2 * Math.PI * 6378137.0;
+            this._meters = true;
         }
 
         public void LatLon2XY(double lat, double lon, out double x, out double y)
@@ -441,10 +446,20 @@ namespace LanraVia.Maps.Projection
             // Example: lon 0 gives x = radius/2, and lat 0 gives y = radius/2. y grows southward.
             x = (lon + 180) / 360 * this._radius;
             y = (1 - Math.Log(Math.Tan(latrad) + 1 / Math.Cos(latrad)) / Math.PI) / 2 * _radius;
+            if (this._meters)
+            {
+                x -= this._radius / 2;
+                y = this._radius / 2 - y;
+            }
         }
 
         public Coordinate XY2LatLon(double x, double y)
         {
+            if (this._meters)
+            {
+                x += this._radius / 2;
+                y = this._radius / 2 - y;
+            }
             // Inverse of the y formula: the latitude is atan(sinh(pi - 2*pi*y/radius)).
             double dlat = Math.PI - 2 * Math.PI * y / this._radius;
             double dlong = x / this._radius * 360 - 180;
