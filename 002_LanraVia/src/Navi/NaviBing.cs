@@ -415,7 +415,7 @@ namespace LanraVia.Navi
                                     rwp.Flags = (int)RouteWaypoint.eFlags.ShapingPoint;
                                     // driveleft follows the last shaping point, so maneuvers
                                     // decoded after it see the hemisphere of that point.
-                                    driveleft = rwp.Lat < 0 && rwp.Lon.IsBetween( 0, 90 );         // AU, NZ
+                                    driveleft = rwp.Lat < 0 && rwp.Lon.IsBetween( 110, 180 );         // AU, NZ
                                 }
                                 // Totals are taken before adding the item's own distance, so each
                                 // entry holds the distance and time up to its maneuver.
