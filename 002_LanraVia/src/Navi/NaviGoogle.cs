@@ -325,6 +325,7 @@ namespace LanraVia.Navi
 			// chosen route; the index is not checked against the number of routes here.
 			_resultDirectons = null;
 			_resultTrack = null;
+			_directions = null;
 			_alternativeRoute = index;
 			_alternativeSegments = null;
 		}

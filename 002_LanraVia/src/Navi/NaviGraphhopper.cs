@@ -482,6 +482,7 @@ namespace LanraVia.Navi
             // chosen path.
             _resultDirectons = null;
             _resultTrack = null;
+            _directions = null;
             _alternativeRoute = index;
             _alternativeSegments = null;
         }

@@ -274,6 +274,7 @@ namespace LanraVia.Navi
 			// rebuilt lazily for the new one.
 			_resultDirectons = null;
 			_resultTrack = null;
+			_directions = null;
 			_alternativeRoute = index;
 			_alternativeSegments = null;
 			// Sections are appended to the existing MoreData, so calling this repeatedly adds
