@@ -108,6 +108,7 @@ namespace LanraVia.Navi
 			_directions = null;
 			_googleResult = null;
 			_alternativeRoute = 0;
+			_alternativeSegments = null;
 			_status = new NaviStatus { ResultOk = false };
 			_stations = RouteEx.JustStations(rwps);
 
@@ -159,6 +160,8 @@ namespace LanraVia.Navi
 			_resultTrack = null;
 			_directions = null;
 			_googleResult = null;
+			_alternativeRoute = 0;
+			_alternativeSegments = null;
 			_status = new NaviStatus { ResultOk = false };
 			_stations = RouteEx.JustStations(rwps);
 

@@ -250,6 +250,8 @@ namespace LanraVia.Navi
             _resultTrack = null;
             _directions = null;
             _routingResult = null;
+            _alternativeRoute = 0;
+            _alternativeSegments = null;
             _status = new NaviStatus() { ResultOk = false };
 
             _stations = RouteEx.JustStations(rwps);
@@ -295,6 +297,7 @@ namespace LanraVia.Navi
             _directions = null;
             _routingResult = null;
             _alternativeRoute = 0;
+            _alternativeSegments = null;
             _status = new NaviStatus() { ResultOk = false };
 
             _stations = RouteEx.JustStations(rwps);
