@@ -206,7 +206,7 @@ namespace LanraVia.Navi
 				if ((profile.HasFlag(OptionFlags.VehicleCar))) veh = "driving";
 				else if (profile.HasFlag(OptionFlags.VehicleWalking)) veh = "foot";
 				else if ((profile.HasFlag(OptionFlags.VehicleBicycle))) veh = "bike";
-				if (profile.HasFlag(OptionFlags.VehicleShortest)) { veh += "&weighting=shortest"; }
+				var weighting = profile.HasFlag(OptionFlags.VehicleShortest) ? "&weighting=shortest" : "";
 
 				// Exclusion classes are joined by ';' and the parameter is left out when none
 				// apply.
@@ -221,7 +221,7 @@ namespace LanraVia.Navi
 				// With overview=false there is no whole-route line, so the track comes only from
 				// step geometries, which needs steps=true. The annotations fill leg.annotation,
 				// which ResultTrack reads.
-				var url = $"{SERVER}/route/v1/{veh}/{string.Join(";", coords)}?overview=false&steps=true&geometries=geojson&annotations=duration,distance{exclude}";
+				var url = $"{SERVER}/route/v1/{veh}/{string.Join(";", coords)}?overview=false&steps=true&geometries=geojson&annotations=duration,distance{weighting}{exclude}";
 				
 				var result = await HelperWeb.DownloadAsyncResult(url, HelperWeb.eWhat.text);
 				if (result.IsOk)
@@ -348,6 +348,7 @@ namespace LanraVia.Navi
 				if (_resultTrack == null && _routingResult != null)
 				{
 					_resultTrack = new Segment();
+					float totalMeters = 0, totalSecs = 0;
 					foreach (var leg in _routingResult.routes[0].legs)
 					{
 						// Reset for each leg, so this counts steps within the current leg rather
@@ -362,18 +363,27 @@ namespace LanraVia.Navi
 								var tp = new Trackpoint { Lon = coordinates[0], Lat = coordinates[1], Alt = coordinates.Length == 3 ? coordinates[2] : 0 };
 								// The first step of each leg keeps every point. Later steps skip
 								// their first point because it repeats the last point of the step
-								// before, and only those later points read the annotation arrays,
-								// advancing idxAnnotation once per point added.
-								if (idxLegs == 0)
+								// before. Every point after a step's first reads the annotation
+								// arrays, advancing idxAnnotation once per such point added. The
+								// arrive step repeats the leg's last point and has no annotation
+								// left, so it keeps the totals.
+								if (idxLegs == 0 && idxCoord == 0)
 								{
+									tp.TotalMeters = totalMeters;
+									tp.TotalSeconds = totalSecs;
 									_resultTrack.Add(tp);
 								}
 								else if (idxCoord > 0)
 								{
-									tp.TotalMeters = leg.annotation.distance[idxAnnotation];
-									tp.TotalSeconds = leg.annotation.duration[idxAnnotation];
+									if (idxAnnotation < leg.annotation.distance.Length)
+									{
+										totalMeters += leg.annotation.distance[idxAnnotation];
+										totalSecs += leg.annotation.duration[idxAnnotation];
+										idxAnnotation++;
+									}
+									tp.TotalMeters = totalMeters;
+									tp.TotalSeconds = totalSecs;
 									_resultTrack.Add(tp);
-									idxAnnotation++;
 								}
 								idxCoord++;
 							}
