@@ -154,6 +154,7 @@ public class NaviStatus : IStatistic
         bs_2000 = false;
         bs_offroute = false;
         bs_wrongdirection = false;
+        bs_closetodest = false;
         // Besides the counter cleared above, this also zeroes LostBackDist and LostBackCourse.
         LostRoute = false;
         navi_wrongdirection = false;
