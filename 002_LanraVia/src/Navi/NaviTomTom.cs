@@ -78,6 +78,8 @@ namespace LanraVia.Navi
 			_resultTrack = null;
 			_directions = null;
 			_routingResult = null;
+			_alternativeRoute = 0;
+			_alternativeSegments = null;
 			_status = new NaviStatus { ResultOk = false };
 
 			_stations = rwps.JustStations();
@@ -123,6 +125,7 @@ namespace LanraVia.Navi
 			_directions = null;
 			_routingResult = null;
 			_alternativeRoute = 0;
+			_alternativeSegments = null;
 			_status = new NaviStatus { ResultOk = false };
 
 			_stations = rwps.JustStations();
