@@ -45,6 +45,9 @@ namespace LanraVia.Navi
                     new Trackpoint() { Coordinate = startpoint },
                     new Trackpoint() { Coordinate = startpoint },
                 };
+                _startTime = DateTime.UtcNow;
+                _stopTime = DateTime.MaxValue;
+                _currentTime = _startTime;
             }
             else
             {
