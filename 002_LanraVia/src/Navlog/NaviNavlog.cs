@@ -107,8 +107,8 @@ namespace LanraVia.Navlog
         }
 
         /// <summary>
-        /// Built lazily from the segment navigations in list order; after CalcRouteAsync it is
-        /// rebuilt on the next read.
+        /// Built lazily from the segment navigations in list order; after CalcRouteAsync it holds
+        /// the calculated directions.
         /// </summary>
         public List<RouteWaypoint> ResultDirectons
         {
@@ -141,6 +141,8 @@ namespace LanraVia.Navlog
             // The status object is replaced, so a directions object built earlier would still
             // write to the old status; clearing _directions above prevents that.
             _status = await _naviTomtom.CalcRouteAsync(rwps, profile, progress);
+            _resultTrack = _naviTomtom.ResultTrack;
+            _resultDirectons = _naviTomtom.ResultDirectons;
 
             return _status;
         }
