@@ -409,10 +409,10 @@ namespace LanraVia.Navlog
             // (strong).
             if (values.Contains("navlog_bruecke"))
             {
-                // b1 and b2 can both be true, for example "0;0" matches keine and starke; geringe
-                // matches only when neither is true.
-                bool b1 = d1 < 3 || d1 == 99 || d2 < 15 || d2 == 99;
-                bool b2 = (d1 >= 3 && d1 != 99 || d1 == 0) && (d2 == 0 || d2 >= 40 && d2 != 99);
+                // Unknown (0) and safely passable (-1) values count as keine; geringe matches only
+                // when neither b1 nor b2 is true.
+                bool b1 = (d1 > 0 && d1 < 3) || d1 == 99 || (d2 > 0 && d2 < 15) || d2 == 99;
+                bool b2 = (d1 >= 3 && d1 != 99 || d1 == 0 || d1 == -1) && (d2 == 0 || d2 == -1 || d2 >= 40 && d2 != 99);
                 bool b3 = !b1 && !b2;
 
                 // The more specific names are tested in a fixed order; a values string with no
