@@ -214,7 +214,7 @@ namespace LanraVia.Portal
 					ErrorMessage = response.ErrorMessage
 				};
 			}
-			var icon = this.Categories.FirstOrDefault(c => c.Key == key)?.Icon;
+			var icon = this.Categories.FirstOrDefault(c => c.Key == thissearch.Key)?.Icon;
 			foreach (var mark in r.Marks)
 			{
 				((mark.Mark as Db.IMarkStyle).Symbol) = icon;
