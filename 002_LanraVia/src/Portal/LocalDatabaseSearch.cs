@@ -33,6 +33,7 @@ namespace LanraVia.Portal {
                         } else {
                             // No parents inside the area means no match, so an empty result is
                             // returned at once instead of searching without the area limit.
+                            searchres.Tag = thissearch.Tag;
                             return searchres;
                         }
                     }
@@ -47,7 +48,8 @@ namespace LanraVia.Portal {
                         if (!string.IsNullOrEmpty(s)) {
                             thissearch.Phrase = HelperSql.CombineWhere(thissearch.Phrase, s);
                         } else {
-                            // Returns before Tag is set, so this early result carries no Tag.
+                            // Returns early, so Tag is copied here as well.
+                            searchres.Tag = thissearch.Tag;
                             return searchres;
                         }
                     }
