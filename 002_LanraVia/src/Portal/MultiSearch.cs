@@ -51,7 +51,7 @@ namespace LanraVia.Portal
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public async void AddVectormapSearch(VectorMap vecmap, string query, Coordinate center, int radius_meter, string where, eSearchDbFieldsFlags flags)
+    public void AddVectormapSearch(VectorMap vecmap, string query, Coordinate center, int radius_meter, string where, eSearchDbFieldsFlags flags)
     {
       if (vecmap == null)
       {
@@ -191,7 +191,7 @@ namespace LanraVia.Portal
           filter = filter.Replace(",", ".");
           HelperX.AddToString(ref whereWaypoints, " AND ", filter);
         }
-        else if (whichdbs.HasFlag(eSearchInWhichDbs.Maps))
+        if (whichdbs.HasFlag(eSearchInWhichDbs.Maps))
         {
           // Overlap test: a map matches when its extent intersects the area, not only when it lies
           // inside it.
@@ -364,6 +364,7 @@ namespace LanraVia.Portal
         {
           i++;
           var newresults = await AsyncSearchJob(job, reportprogress).ConfigureAwait(continueOnCapturedContext: false);
+          if (newresults == null) continue;
 
           // Cancellation is checked only between jobs, after a job returns; a cancelled run keeps
           // the results of the jobs that finished before it.
