@@ -755,9 +755,8 @@ namespace LanraVia.Portal
         public async Task<SearchResults> FindWayAtPoint(SearchJob thissearch)
         {
             // The 99 caps the answer at 99 ways. "tags" leaves out node lists and keeps tags and
-            // center. The radius is formatted with the current culture, not the US format used for
-            // the coordinates.
-            string query = string.Format("data=(way[highway](around:{0},{1},{2}););out center tags {3};", thissearch.Radius_meter, Units.FormatDouble5US(thissearch.Center.Latitude), Units.FormatDouble5US(thissearch.Center.Longitude), 99);
+            // center. The radius is formatted in the same US format used for the coordinates.
+            string query = string.Format("data=(way[highway](around:{0},{1},{2}););out center tags {3};", Units.FormatDouble5US(thissearch.Radius_meter), Units.FormatDouble5US(thissearch.Center.Latitude), Units.FormatDouble5US(thissearch.Center.Longitude), 99);
             // Unlike Search, this URL is escaped before download.
             HelperWeb.DownloadResult response = await HelperWeb.DownloadAsyncResult(Uri.EscapeUriString("https://lz4.overpass-api.de/api/interpreter?" + query), HelperWeb.eWhat.xml);
             SearchResults results = new SearchResults();
