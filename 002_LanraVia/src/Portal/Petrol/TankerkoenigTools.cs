@@ -93,12 +93,14 @@ namespace LanraVia.Portal.Petrol {
 			// line endings the last field of each row keeps a trailing '\r'.
 			for (int i = 1; i < lines.Length; ++i) { // [0] column label line
 				string line = lines[i];
+				if (string.IsNullOrWhiteSpace(line))
+					continue;
 				StationCsv j = new StationCsv(line);
 				if (j.IsOk) {
 					tasks.Add(Osm.PutInDirAsync(dir + @"ways\", j.uuid));
 					// The batch check uses the file row index, not the task count, so a batch can
 					// hold fewer than 500 tasks when rows fail IsOk. Tasks queued after the last
-					// multiple of 500 are never awaited here.
+					// multiple of 500 are awaited after the loop.
 					if ((i % 500) == 0) {
 						Task.WaitAll(tasks.ToArray());
 						tasks.Clear();
@@ -107,6 +109,7 @@ namespace LanraVia.Portal.Petrol {
 				else
 					Console.WriteLine(line);
 			}
+			await Task.WhenAll(tasks);
 		}
 	}
 }
