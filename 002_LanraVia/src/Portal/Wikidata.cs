@@ -123,11 +123,11 @@ namespace LanraVia.Portal
             thissearch.MaxResults = 1000;
             query1 += " LIMIT " + thissearch.MaxResults.ToString();
 
-            string url1 = "https://query.wikidata.org/sparql?format=json&query=" + query1;
+            string url1 = "https://query.wikidata.org/sparql?format=json&query=" + Uri.EscapeDataString(query1);
 
-            // The whole URL is escaped at once, so the query's spaces, line breaks and quotes
-            // become percent codes, while the query's '&' and '#' are left as they are.
-            thissearch.Url = Uri.EscapeUriString(url1);
+            // The query is escaped as one parameter value, so its spaces, line breaks, quotes,
+            // '&', '#' and '+' all become percent codes.
+            thissearch.Url = url1;
             var result = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 
             SearchResults r;
@@ -268,7 +268,7 @@ namespace LanraVia.Portal
                         string html = "<html>{0}<p>{1}</html>";
                         // Line breaks in the description become <br> so they still show inside the
                         // HTML.
-                        ni.Info = string.Format(html, ni.Info.Replace("\n", "<br>"), links);
+                        ni.Info = string.Format(html, System.Net.WebUtility.HtmlEncode(ni.Info).Replace("\n", "<br>"), links);
                     }
 
                     var wp = new WaypointEx(ni, null);
