@@ -13,6 +13,7 @@ namespace LanraVia
         private CancellationTokenSource _cancelTokenSource;
         private AutoResetEvent _signalLoop;
         private AutoResetEvent _signalJob;
+        private volatile Exception _loopFault;
 
         public void Dispose()
         {
@@ -29,10 +30,14 @@ namespace LanraVia
 
         protected void ReportNewJob()
         {
+            if (_loopFault != null)
+                throw new InvalidOperationException("The job loop has stopped because of an error.", _loopFault);
             _signalLoop.Set();
-            // Blocks until RenderJob calls ReportJobDone; if it never does, the caller waits
-            // forever.
+            // Blocks until RenderJob calls ReportJobDone or the loop ends with an error; if
+            // neither happens, the caller waits forever.
             _signalJob.WaitOne();
+            if (_loopFault != null)
+                throw new InvalidOperationException("The job loop has stopped because of an error.", _loopFault);
         }
 
         protected void ReportJobDone()
@@ -47,6 +52,7 @@ namespace LanraVia
 
             _signalLoop = new AutoResetEvent(false);
             _signalJob = new AutoResetEvent(false);
+            _loopFault = null;
 
             Task.Run(() =>
             {
@@ -64,6 +70,13 @@ namespace LanraVia
                 CancelLoop();
             }, canceltoken).ContinueWith(t =>
             {
+                // A fault after StopLoop is left out, so a loop restarted meanwhile is not
+                // stopped by it.
+                if (t.IsFaulted && !canceltoken.IsCancellationRequested)
+                {
+                    _loopFault = t.Exception;
+                    _signalJob.Set();
+                }
             });
         }
 
