@@ -305,8 +305,8 @@ namespace LanraVia.Search
 
 
       /// <summary>
-      /// Where is DbCurrent, but the only picker option is easyROUTES. The hidden picker shows
-      /// nothing that matches the starting source.
+      /// Where is easyROUTES, which is also the only picker option. The hidden picker shows
+      /// the starting source.
       /// </summary>
       public static SearchParameter Tours => new SearchParameter()
       {
@@ -324,7 +324,7 @@ namespace LanraVia.Search
 
 
 
-         Where = eWhere.DbCurrent,
+         Where = eWhere.easyROUTES,
          WherePickerOptions = new List<eWhere>() { eWhere.easyROUTES },
          WherePickerOptionsVisible = false,
 
@@ -363,7 +363,7 @@ namespace LanraVia.Search
          ResultColumns = new List<eResultColumns>() { eResultColumns.IconNameStatus, eResultColumns.DbSource },
 
 
-         What = eWhat.Maps,
+         What = eWhat.Tables,
          WhatPickerOptions = new List<eWhat>() {  },
          WhatPickerOptionsVisible = false,
 
