@@ -247,8 +247,9 @@ namespace LanraVia.Search
 
                 _status.ReportProgress(Results.Status + (string.IsNullOrEmpty(Results.Suffix) ? "" : "\n" + Results.Suffix.Trim()) + txtInWhichdb, eReportStatus.Done, 0);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _status?.ReportProgress(ex.Message, eReportStatus.Done, 0);
             }
 
             return SearchParameter.eSearchResult.NoResults;
