@@ -247,7 +247,12 @@ namespace LanraVia.Xml
                 // A style map is resolved to the style of its first pair, whatever that pair's key
                 // is.
                 Pair pair = (map as StyleMapCollection).FirstOrDefault();
-                id = pair.StyleUrl?.OriginalString?.Replace("#", "");
+                id = pair?.StyleUrl?.OriginalString?.Replace("#", "");
+
+                if (string.IsNullOrEmpty(id))
+                {
+                    return null;
+                }
             }
 
             StyleSelector style = allstyles.FirstOrDefault(s => s.Id == id);
@@ -308,9 +313,9 @@ namespace LanraVia.Xml
 
                             Segments chainsegs = new Segments();
 
-                            // Every child of the multi-geometry is cast to LineString, so a point
-                            // or polygon inside it makes the read throw.
-                            foreach (LineString line in geo.Geometry)
+                            // Only LineString children of the multi-geometry are read; a point
+                            // or polygon inside it is skipped.
+                            foreach (LineString line in geo.Geometry.OfType<LineString>())
                             {
                                 chainsegs.Add(ToSegment(line.Coordinates));
                             }
