@@ -348,6 +348,33 @@ namespace Tests.Jobs
             });
         }
 
+        // Two tracks picked together, the first showing its direction arrows, the second not: their
+        // line width changed on the style page, each keeps its own arrows.
+        [Fact]
+        public async Task TracksStyledTogetherKeepTheirOwnArrows()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, track, _) = await MakeTrips();
+                ((Track)track.Mark).Flagstyle = (int)EnumsConsts.eFlagsStyle.DirectionArrows;
+                await track.Save(true);
+                var other = new TrackEx(new Track { Name = "Valley walk", IdCat = track.Mark.IdCat }, vm);
+                for (int i = 0; i < 5; i++)
+                    other.AppendPoint(new Coordinate(47.3 + i * 0.001, 11.4, 600), i == 0, 0);
+                await other.Save(true);
+
+                var details = QvxApp.XplorerManager.Active.DetailsControl;
+                await details.ShowDetails(new Selection(new IMarkEx[] { track, other }));
+                var tabs = details.Children.OfType<TabControl>().First();
+                tabs.SelectedPage = tabs.Pages.OfType<StyleControl>().Single();
+                tabs.SelectedPage.Children.OfType<LabelNumericStepper>().First().Value = 250;
+
+                var stored = await Until(() => (Track)vm.GetMark(track.Mark.Id, EnumsConsts.eDatatypes.Track), t => t.Size1 == 250);
+                Assert.Equal(250, stored.Size1);
+                Assert.Equal((int)EnumsConsts.eFlagsStyle.DirectionArrows, stored.Flagstyle & (int)EnumsConsts.eFlagsStyle.DirectionArrows);
+            });
+        }
+
         // A track's point speed of 10 m/s in the file imported (GPX 1.0's speed is in m/s, a FIT
         // record's speed field in mm/s) is 36 km/h, the unit of the program's point speeds.
         [Theory]
