@@ -318,6 +318,34 @@ namespace Tests.Jobs
             });
         }
 
+        // Edit › Delete of a folder: its databases go, a database in a folder whose name only
+        // starts with the same name stays.
+        [Fact]
+        public async Task DeleteOfAFolderLeavesTheDatabasesOfItsNamesake()
+        {
+            await program.OnUi(async () =>
+            {
+                var folder = Path.Combine(QvxApp.DbRoot, "Trips" + Guid.NewGuid().ToString("N"));
+                var inside = Path.Combine(Directory.CreateDirectory(folder).FullName, "Alps.qvf");
+                var beside = Path.Combine(Directory.CreateDirectory(folder + " 2").FullName, "Alps.qvf");
+                QvxApp.DatabaseFactory.OpenDatabase(inside).GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
+                QvxApp.DatabaseFactory.OpenDatabase(beside).GetOrCreateCategorie("Huts", EnumsConsts.eDatatypes.Waypoint, out _);
+                SelectInList(new FolderEx(new FolderItem { Name = Path.GetFileName(folder), Source = folder }, QvxApp.DatabaseFactory));
+                UserAnswers.NextButton(DialogResult.Yes);
+                try
+                {
+                    QvxApp.CommandManager.DeleteCommand.Execute();
+
+                    await Until(() => !Directory.Exists(folder));
+                    Assert.True(File.Exists(beside));
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
+            });
+        }
+
         [Fact]
         public async Task UndoBringsBackADeletedWaypoint()
         {
