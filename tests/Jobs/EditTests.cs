@@ -258,6 +258,34 @@ namespace Tests.Jobs
             });
         }
 
+        // Properties of two waypoints, named at once with a counter ("[#]"): they are numbered
+        // one after the other.
+        [Fact]
+        public async Task PropertiesNameWithACounterNumbersTheSelectedWaypoints()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "A", "B");
+                SelectInList(wps);
+                QvxApp.CommandManager.InfoCommand.Execute();
+                var details = QvxApp.XplorerManager.InfoDialogs.GetInfo(wps[0]);
+                var name = (global::BelviVo.UI.LabelTextbox)typeof(DetailsControl).GetField("_txtName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(details);
+                var box = name.Children.OfType<TextBox>().Single();
+                box.Text = "Hut [#]";
+                // Enter in the name box saves.
+                typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter, KeyEventType.KeyDown) });
+                try
+                {
+                    await Until(() => !Names(vm, huts).Contains("A"));
+                    Assert.Equal(new[] { "Hut 1", "Hut 2" }, Names(vm, huts));
+                }
+                finally
+                {
+                    ((Form)details.Parent).Close();
+                }
+            });
+        }
+
         [Fact]
         public async Task RenameStoresTheNameTypedIntoItsDialog()
         {
