@@ -774,6 +774,32 @@ namespace Tests.Jobs
             });
         }
 
+        // OSRM's answer as the service gives it: one leg of three 1,100 m, 60 s pieces north from
+        // 49 N, 8 E, in a depart step of two pieces, a turn of one and an arrive step repeating the
+        // last point; the track stored counts the time to each point: 180 s at its end.
+        [Fact]
+        public async Task PlanNewRouteWithOsrmStoresTheTimeToEachPointOfTheTrack()
+        {
+            string Step(string type, int meters, int seconds, params double[] lats) =>
+                "{\"distance\":" + meters + ",\"duration\":" + seconds + ",\"name\":\"\",\"maneuver\":{\"type\":\"" + type + "\",\"modifier\":\"left\",\"location\":" + FormattableString.Invariant($"[8.0,{lats[0]}]") + "},"
+                + "\"geometry\":{\"type\":\"LineString\",\"coordinates\":[" + string.Join(",", lats.Select(l => FormattableString.Invariant($"[8.0,{l}]"))) + "]}}";
+            var answer = "{\"code\":\"Ok\",\"routes\":[{\"distance\":3300,\"duration\":180,\"legs\":[{\"distance\":3300,\"duration\":180,\"steps\":["
+                + Step("depart", 2200, 120, 49.0, 49.01, 49.02) + "," + Step("turn", 1100, 60, 49.02, 49.03) + "," + Step("arrive", 0, 0, 49.03, 49.03)
+                + "],\"annotation\":{\"distance\":[1100,1100,1100],\"duration\":[60,60,60]}}]}]}";
+            using var router = new StandIn("localhost") { Answer = r => new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(answer) } };
+            await program.OnUi(async () =>
+            {
+                var (planner, route) = await PlannedFor(global::LanraVia.Navi.Profiles.OptionFlags.EngineOSRM, (49.0, 8.0), (49.03, 8.0));
+                var status = await route.CalculateAsync(null, false);
+                Assert.True(status.ResultOk, status.Error?.Message ?? status.ResultSummary);
+                await route.Save(true);
+
+                var track = new Segment(route.Viewmodel.GetRoute(route.Mark.Id).Navitrack);
+                Assert.Equal(new[] { 0.0, 60, 120, 180, 180 }, track.Select(p => Math.Round(p.TotalSeconds)));
+                await EndPlanning(TourPlanning.PlanNewRouteCommand, planner);
+            });
+        }
+
         // Google's directions as XML, a route of one leg along Google's example polyline:
         // (38.5, -120.2), (40.7, -120.95), (43.252, -126.453).
         static string GoogleDirections(params int[] meters) => "<DirectionsResponse><status>OK</status>" + string.Concat(meters.Select(m =>
