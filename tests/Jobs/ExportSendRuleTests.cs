@@ -133,6 +133,22 @@ namespace Tests.Jobs
             Assert.Equal(format == MarksExportFormat.KMZ, File.ReadAllBytes(file).Take(2).SequenceEqual(new byte[] { (byte)'P', (byte)'K' }));
         }
 
+        // A placemark's MultiGeometry with a point beside its line (as Google Earth writes a path
+        // with its start) is read as the track of its line.
+        [Fact]
+        public async Task KmlMultiGeometryWithAPointIsReadAsItsLine()
+        {
+            var file = Path.Combine(folder, "path.kml");
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"UTF-8\"?><kml xmlns=\"http://www.opengis.net/kml/2.2\"><Document><Placemark><name>Path</name><MultiGeometry>"
+                + "<Point><coordinates>11.4,47.26,0</coordinates></Point><LineString><coordinates>11.4,47.26,0 11.41,47.27,0</coordinates></LineString></MultiGeometry></Placemark></Document></kml>");
+
+            var reader = new KmlManager();
+            await reader.ReadKml(file);
+            var track = Assert.IsType<TrackEx>(Assert.Single(reader.Marks));
+            Assert.Equal("Path", track.Mark.Name);
+            Assert.Equal(new[] { 47.26, 47.27 }, track.Track.SelectMany(s => s).Select(p => p.Lat));
+        }
+
         // A walk of two points a minute apart, saved with its totals as an import saves a track.
         Task<Selection> Walk() => program.OnUi(async () =>
         {
