@@ -47,7 +47,7 @@ namespace LanraVia.Pois
                 {
                     try
                     {
-                        source = new N7s(map, file);
+                        source = new MapsforgePoiSource(map, file);
                     }
                     catch (Exception ex)
                     {

@@ -12,7 +12,7 @@ using SylaNor.Maps.Source;
 
 namespace evroVel
 {
-    public class N7s : IPoiSource
+    public class MapsforgePoiSource : IPoiSource
     {
         MapItem mapitem;
         string _7s = "";
@@ -25,7 +25,7 @@ namespace evroVel
 
         RenderThemeEx _renderthemeExValue;
 
-        public N7s(MapItem m, string viewmodelConnection)
+        public MapsforgePoiSource(MapItem m, string viewmodelConnection)
         {
             Viewmodel = PoiManager.GetOrCreatePoiDb(viewmodelConnection);
             mapitem = m;
