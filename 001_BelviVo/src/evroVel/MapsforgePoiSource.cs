@@ -15,7 +15,7 @@ namespace evroVel
     public class MapsforgePoiSource : IPoiSource
     {
         MapItem mapitem;
-        string _7s = "";
+        string _poiVersion = "";
         RenderThemeEx _renderThemeEx = null;
         readonly bool plain = true;
         ViewModel _Viewmodel;
@@ -43,9 +43,9 @@ namespace evroVel
 
                 // First throws when no row is named "Version". That exception is caught below and
                 // rethrown with the startup message.
-                _7s = metadata.First(m => m.name == "Version").value;
-                if ((_7s != "3.0") && (_7s != "4.0"))
-                    throw new Exception("wrong poi map version: " + _7s);
+                _poiVersion = metadata.First(m => m.name == "Version").value;
+                if ((_poiVersion != "3.0") && (_poiVersion != "4.0"))
+                    throw new Exception("wrong poi map version: " + _poiVersion);
             }
             catch (Exception e)
             {
@@ -156,13 +156,13 @@ namespace evroVel
 
             // The join text depends on the schema version read in the constructor. Only "3.0" and
             // "4.0" can reach this point, because any other version throws there.
-            if (_7s == "3.0")
+            if (_poiVersion == "3.0")
                 sqlwhat = "FROM poi_index INNER JOIN poi_data USING (_id) " + @"INNER JOIN tag USING (tag_id)
             LEFT OUTER JOIN poi_tags USING (_id)";
-            else if (_7s == "4.0")
+            else if (_poiVersion == "4.0")
                 sqlwhat = "FROM poi_index INNER JOIN poi_data USING (_id)";
             else
-                sqlwhat = $@"SELECT {_7s} FROM poi_index INNER JOIN poi_data USING (_id)";
+                sqlwhat = $@"SELECT {_poiVersion} FROM poi_index INNER JOIN poi_data USING (_id)";
         }
 
         public string GetMapQuery(string sqlwhat, object[] param)
@@ -173,10 +173,10 @@ namespace evroVel
             // param[1] are the upper and lower bounds compared against lon, and param[2] and
             // param[3] the upper and lower bounds compared against lat. param[4] is the zoom
             // value.
-            if (_7s == "3.0")
+            if (_poiVersion == "3.0")
                 q = string.Format(@"{0} WHERE lon*" + Units.conv_fact + "<={1} AND lon*" + Units.conv_fact + ">={2} AND lat*" + Units.conv_fact + "<={3} AND lat*" + Units.conv_fact + ">={4} AND poi_index.zoom_appear>={5}",
                               sqlwhat, Units.FormatDouble5US((double)param[0]), Units.FormatDouble5US((double)param[1]), Units.FormatDouble5US((double)param[2]), Units.FormatDouble5US((double)param[3]), param[4]);
-            else if (_7s == "4.0")
+            else if (_poiVersion == "4.0")
                 q = string.Format(@"WHERE max_lon*" + Units.conv_fact + ">={0} AND min_lon*" + Units.conv_fact + "<={1} AND max_lat*" + Units.conv_fact + ">={2} AND min_lat*" + Units.conv_fact + "<= {3} AND zoom_min<={4} AND lat*" + Units.conv_fact + " BETWEEN min_lat*" + Units.conv_fact + " AND max_lat*" + Units.conv_fact + " AND lon*" + Units.conv_fact + " BETWEEN min_lon*" + Units.conv_fact + " AND max_lon*" + Units.conv_fact + "",
                           Units.FormatDouble5US((double)param[1]), Units.FormatDouble5US((double)param[0]), Units.FormatDouble5US((double)param[3]), Units.FormatDouble5US((double)param[2]), param[4]);
             return q;
