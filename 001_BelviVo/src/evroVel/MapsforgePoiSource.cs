@@ -32,10 +32,10 @@ namespace evroVel
 
            
 
-            get7s();
+            ReadPoiVersion();
         }
 
-        private void get7s()
+        private void ReadPoiVersion()
         {
             try
             {
