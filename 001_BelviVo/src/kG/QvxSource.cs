@@ -1,10 +1,10 @@
 namespace kG {
-public struct yTg<T> : LTo<T>, WT4, hT3, zTn<T> where T : struct {
+public struct Hsv<T> : LTo<T>, WT4, hT3, zTn<T> where T : struct {
 public T t7C;
 public T u7W;
 public T C7k;
 
-public yTg(T hue, T saturation, T value) {
+public Hsv(T hue, T saturation, T value) {
 pya.KLDsXz();
 t7C = hue;
 u7W = saturation;
@@ -16,7 +16,7 @@ return string.Format(lyn.QeBC(2186), t7C, u7W, C7k);
 }
 
 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-public static void S7y(yTg<byte> color, ref oGH<byte> result) {
+public static void S7y(Hsv<byte> color, ref oGH<byte> result) {
 // Zero saturation means gray, so all three channels take the value and the hue is ignored.
 if (color.u7W == 0) {
 result.E70 = color.C7k;
@@ -53,9 +53,9 @@ default: result.E70 = color.C7k; result.j7x = low; result.e7e = falling; return;
 
 public static class bT1 {
 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-public static oGH<byte> N7s(this yTg<byte> color) {
+public static oGH<byte> N7s(this Hsv<byte> color) {
 oGH<byte> result = default(oGH<byte>);
-yTg<byte>.S7y(color, ref result);
+Hsv<byte>.S7y(color, ref result);
 return result;
 }
 }
