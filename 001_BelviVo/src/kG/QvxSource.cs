@@ -1,52 +1,52 @@
 namespace kG {
 public struct Hsv<T> : LTo<T>, WT4, hT3, zTn<T> where T : struct {
-public T t7C;
-public T u7W;
-public T C7k;
+public T Hue;
+public T Saturation;
+public T Value;
 
 public Hsv(T hue, T saturation, T value) {
 pya.KLDsXz();
-t7C = hue;
-u7W = saturation;
-C7k = value;
+Hue = hue;
+Saturation = saturation;
+Value = value;
 }
 
 public override string ToString() {
-return string.Format(lyn.QeBC(2186), t7C, u7W, C7k);
+return string.Format(lyn.QeBC(2186), Hue, Saturation, Value);
 }
 
 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
 public static void S7y(Hsv<byte> color, ref oGH<byte> result) {
 // Zero saturation means gray, so all three channels take the value and the hue is ignored.
-if (color.u7W == 0) {
-result.E70 = color.C7k;
-result.j7x = color.C7k;
-result.e7e = color.C7k;
+if (color.Saturation == 0) {
+result.E70 = color.Value;
+result.j7x = color.Value;
+result.e7e = color.Value;
 return;
 }
 // Hue is stored halved so a full circle fits in a byte. Doubling it gives degrees 0..358 for
 // inputs 0..179. Values of 180 and above give a sector of 6 or more, which falls through to the
 // default case.
-int scaledHue = color.t7C * 2;
+int scaledHue = color.Hue * 2;
 int sector = scaledHue / 60;
 int fraction = scaledHue % 60;
 // Chroma is value times saturation, scaled by 255 squared. Dividing by 255 before multiplying by
 // the fraction keeps integer math in range but rounds down early. Example: hue 45, saturation 255,
 // value 200 gives 90 degrees, sector 1 and fraction 30. Chroma is 51000, which divides down to
 // 200. So low is 0, falling is 100 and rising is 100.
-int chroma = color.C7k * color.u7W;
-byte low = (byte)(color.C7k - chroma / 255);
-byte falling = (byte)(color.C7k - chroma / 255 * fraction / 60);
-byte rising = (byte)(color.C7k - chroma / 255 * (60 - fraction) / 60);
+int chroma = color.Value * color.Saturation;
+byte low = (byte)(color.Value - chroma / 255);
+byte falling = (byte)(color.Value - chroma / 255 * fraction / 60);
+byte rising = (byte)(color.Value - chroma / 255 * (60 - fraction) / 60);
 // Each 60 degree sector fixes one channel at value and one at low, and slides the third. Sector 5
 // and any out-of-range sector share the default case.
 switch (sector) {
-case 0: result.E70 = color.C7k; result.j7x = rising; result.e7e = low; return;
-case 1: result.E70 = falling; result.j7x = color.C7k; result.e7e = low; return;
-case 2: result.E70 = low; result.j7x = color.C7k; result.e7e = rising; return;
-case 3: result.E70 = low; result.j7x = falling; result.e7e = color.C7k; return;
-case 4: result.E70 = rising; result.j7x = low; result.e7e = color.C7k; return;
-default: result.E70 = color.C7k; result.j7x = low; result.e7e = falling; return;
+case 0: result.E70 = color.Value; result.j7x = rising; result.e7e = low; return;
+case 1: result.E70 = falling; result.j7x = color.Value; result.e7e = low; return;
+case 2: result.E70 = low; result.j7x = color.Value; result.e7e = rising; return;
+case 3: result.E70 = low; result.j7x = falling; result.e7e = color.Value; return;
+case 4: result.E70 = rising; result.j7x = low; result.e7e = color.Value; return;
+default: result.E70 = color.Value; result.j7x = low; result.e7e = falling; return;
 }
 }
 }
