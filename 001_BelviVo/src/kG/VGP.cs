@@ -3,23 +3,23 @@ using System;
 namespace kG
 {
 	/// <summary>
-	/// One pixel of a 32-bit image, in memory order blue, green, red, alpha (V7A, n71, I7Q,
-	/// I7F). The SylaNor files name it Pixel.
+	/// One pixel of a 32-bit image, its channels in memory order. The SylaNor files name it
+	/// Pixel.
 	/// </summary>
 	public struct VGP<T> where T : struct
 	{
-		public T V7A;
-		public T n71;
-		public T I7Q;
-		public T I7F;
+		public T Blue;
+		public T Green;
+		public T Red;
+		public T Alpha;
 
 		public VGP(T blue, T green, T red, T alpha)
 		{
 			pya.KLDsXz();
-			V7A = blue;
-			n71 = green;
-			I7Q = red;
-			I7F = alpha;
+			Blue = blue;
+			Green = green;
+			Red = red;
+			Alpha = alpha;
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace kG
         /// </summary>
         public static bool a7O(VGP<byte> a, VGP<byte> b)
         {
-            return a.V7A == b.V7A && a.n71 == b.n71 && a.I7Q == b.I7Q && a.I7F == b.I7F;
+            return a.Blue == b.Blue && a.Green == b.Green && a.Red == b.Red && a.Alpha == b.Alpha;
         }
     }
 }

@@ -112,10 +112,10 @@ namespace kG
                     for (int x = 0; x < width; x++)
                     {
                         VGP<byte> p = pixels[y, x];
-                        row[x * 4] = p.I7Q;
-                        row[x * 4 + 1] = p.n71;
-                        row[x * 4 + 2] = p.V7A;
-                        row[x * 4 + 3] = p.I7F;
+                        row[x * 4] = p.Red;
+                        row[x * 4 + 1] = p.Green;
+                        row[x * 4 + 2] = p.Blue;
+                        row[x * 4 + 3] = p.Alpha;
                     }
                     tiff.WriteScanline(row, y);
                 }

@@ -68,10 +68,10 @@ namespace kG
 
         private void SwapRedBlue(VGP<byte> s, ref VGP<byte> d)
         {
-            d.V7A = s.I7Q;
-            d.n71 = s.n71;
-            d.I7Q = s.V7A;
-            d.I7F = s.I7F;
+            d.Blue = s.Red;
+            d.Green = s.Green;
+            d.Red = s.Blue;
+            d.Alpha = s.Alpha;
         }
 
         public RasterImage(int x, int y)
@@ -204,14 +204,14 @@ namespace kG
                 for (int rW = 0; rW < sRegW; rW++)
                 {
                     global::kG.VGP<byte> px = pixelsToApply[sourceOffsetY, sourceOffsetX + rW];
-                    // A fully opaque pixel (I7F == 255) is copied as is. A pixel with I7F of 0 is
+                    // A fully opaque pixel (Alpha == 255) is copied as is. A pixel with Alpha of 0 is
                     // skipped, which leaves the destination unchanged. Anything in between is
                     // blended.
-                    if (px.I7F == byte.MaxValue)
+                    if (px.Alpha == byte.MaxValue)
                     {
                         this.Pixels[destOffsetY, destOffsetX + rW] = px;
                     }
-                    else if (px.I7F > 0)
+                    else if (px.Alpha > 0)
                     {
                         this.Pixels[destOffsetY, destOffsetX + rW] =
                             global::kG.RasterImage.BlendOver(px, this.Pixels[destOffsetY, destOffsetX + rW]);
@@ -224,19 +224,19 @@ namespace kG
         }
 
         /// <summary>
-        /// Composites mask over dst, using I7F as coverage for each. Example: a mask with I7Q 200
-        /// and I7F 128 over a dst with I7Q 100 and I7F 255 gives I7Q = 200*128/255 +
-        /// 100*255*127/65025 = 100 + 49 = 149, and I7F = 128 + 255*127/255 = 255. Products fit in
+        /// Composites mask over dst, using Alpha as coverage for each. Example: a mask with Red 200
+        /// and Alpha 128 over a dst with Red 100 and Alpha 255 gives Red = 200*128/255 +
+        /// 100*255*127/65025 = 100 + 49 = 149, and Alpha = 128 + 255*127/255 = 255. Products fit in
         /// int, and the result is truncated to byte.
         /// </summary>
         public static VGP<byte> BlendOver(VGP<byte> mask, VGP<byte> dst)
         {
             return new VGP<byte>()
             {
-                I7Q = (byte)((int)mask.I7Q * mask.I7F / 255 + dst.I7Q * dst.I7F * (255 - (int)mask.I7F) / 65025),
-                n71 = (byte)((int)mask.n71 * mask.I7F / 255 + dst.n71 * dst.I7F * (255 - (int)mask.I7F) / 65025),
-                V7A = (byte)((int)mask.V7A * mask.I7F / 255 + dst.V7A * dst.I7F * (255 - (int)mask.I7F) / 65025),
-                I7F = (byte)((int)mask.I7F + dst.I7F * (255 - (int)mask.I7F) / 255)
+                Red = (byte)((int)mask.Red * mask.Alpha / 255 + dst.Red * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
+                Green = (byte)((int)mask.Green * mask.Alpha / 255 + dst.Green * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
+                Blue = (byte)((int)mask.Blue * mask.Alpha / 255 + dst.Blue * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
+                Alpha = (byte)((int)mask.Alpha + dst.Alpha * (255 - (int)mask.Alpha) / 255)
             };
         }
 
@@ -255,19 +255,19 @@ namespace kG
         }
 
         /// <summary>
-        /// This is a linear mix weighted by src.I7F. At 255, rt is 0 and src is returned. At 0, rt
-        /// is 1 and dst is returned. At 128, the result lies about half way between the two. I7F
+        /// This is a linear mix weighted by src.Alpha. At 255, rt is 0 and src is returned. At 0, rt
+        /// is 1 and dst is returned. At 128, the result lies about half way between the two. Alpha
         /// always comes from dst.
         /// </summary>
         public VGP<byte> Mix(VGP<byte> src, VGP<byte> dst)
         {
-            float rt = 1f - src.I7F / 255f;
+            float rt = 1f - src.Alpha / 255f;
             return new VGP<byte>()
             {
-                I7Q = (byte)((float)src.I7Q + rt * ((float)dst.I7Q - (float)src.I7Q)),
-                n71 = (byte)((float)src.n71 + rt * ((float)dst.n71 - (float)src.n71)),
-                V7A = (byte)((float)src.V7A + rt * ((float)dst.V7A - (float)src.V7A)),
-                I7F = dst.I7F
+                Red = (byte)((float)src.Red + rt * ((float)dst.Red - (float)src.Red)),
+                Green = (byte)((float)src.Green + rt * ((float)dst.Green - (float)src.Green)),
+                Blue = (byte)((float)src.Blue + rt * ((float)dst.Blue - (float)src.Blue)),
+                Alpha = dst.Alpha
             };
         }
 
@@ -461,7 +461,7 @@ namespace kG
                     for (int x = pixs.GetLowerBound(1); x <= maxX; x++)
                     {
                         global::kG.VGP<byte> px = pixs[y, x];
-                        if (px.I7F != 0 || px.I7Q != 0 || px.n71 != 0 || px.V7A != 0)
+                        if (px.Alpha != 0 || px.Red != 0 || px.Green != 0 || px.Blue != 0)
                         {
                             return false;
                         }
@@ -478,7 +478,7 @@ namespace kG
         }
 
         /// <summary>
-        /// Whether a pixel lets what lies below show through (I7F below 255).
+        /// Whether a pixel lets what lies below show through (Alpha below 255).
         /// </summary>
         public bool LxY()
         {
@@ -489,7 +489,7 @@ namespace kG
             {
                 for (int x = 0; x <= maxX; x++)
                 {
-                    if (pixs[y, x].I7F != byte.MaxValue)
+                    if (pixs[y, x].Alpha != byte.MaxValue)
                     {
                         return true;
                     }
@@ -514,10 +514,10 @@ namespace kG
                 for (int x = 0; x < w; x++)
                 {
                     global::kG.VGP<byte> px = this.Pixels[y, x];
-                    bytes[i++] = px.I7Q;
-                    bytes[i++] = px.n71;
-                    bytes[i++] = px.V7A;
-                    bytes[i++] = px.I7F;
+                    bytes[i++] = px.Red;
+                    bytes[i++] = px.Green;
+                    bytes[i++] = px.Blue;
+                    bytes[i++] = px.Alpha;
                 }
             }
 
@@ -563,12 +563,12 @@ namespace kG
         {
             global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
                 {
-                    // Pixels with I7F of 0 stay as they are. Any other pixel has its I7F capped at
+                    // Pixels with Alpha of 0 stay as they are. Any other pixel has its Alpha capped at
                     // alpha, and its other channels are left alone.
-                    if (this.Pixels[thread.Qg9, thread.AgO].I7F != 0 &&
-                        this.Pixels[thread.Qg9, thread.AgO].I7F > alpha)
+                    if (this.Pixels[thread.Qg9, thread.AgO].Alpha != 0 &&
+                        this.Pixels[thread.Qg9, thread.AgO].Alpha > alpha)
                     {
-                        this.Pixels[thread.Qg9, thread.AgO].I7F = alpha;
+                        this.Pixels[thread.Qg9, thread.AgO].Alpha = alpha;
                     }
                 }),
                 global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
@@ -582,15 +582,15 @@ namespace kG
                     global::kG.VGP<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
                     // Only fully opaque pixels can be made transparent. Partly transparent ones
                     // are never matched against colors.
-                    if (pixel.I7F != byte.MaxValue)
+                    if (pixel.Alpha != byte.MaxValue)
                     {
                         return;
                     }
 
                     if (colors.Any(c => global::kG.cT5.a7O(pixel, c)))
                     {
-                        // Only I7F is cleared, so the colour channels of the pixel remain.
-                        this.Pixels[thread.Qg9, thread.AgO].I7F = 0;
+                        // Only Alpha is cleared, so the colour channels of the pixel remain.
+                        this.Pixels[thread.Qg9, thread.AgO].Alpha = 0;
                     }
                 }),
                 global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
@@ -605,22 +605,22 @@ namespace kG
             global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
                 {
                     global::kG.VGP<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
-                    // Pixels with a nonzero I7F get the mask bits ORed into every channel. Pixels
-                    // with I7F of 0 are replaced by destColor, but only when destColor itself has
-                    // a nonzero I7F.
-                    if (dst.I7F != 0)
+                    // Pixels with a nonzero Alpha get the mask bits ORed into every channel. Pixels
+                    // with Alpha of 0 are replaced by destColor, but only when destColor itself has
+                    // a nonzero Alpha.
+                    if (dst.Alpha != 0)
                     {
-                        dst.V7A |= maskColor.V7A;
-                        dst.n71 |= maskColor.n71;
-                        dst.I7Q |= maskColor.I7Q;
-                        dst.I7F |= maskColor.I7F;
+                        dst.Blue |= maskColor.Blue;
+                        dst.Green |= maskColor.Green;
+                        dst.Red |= maskColor.Red;
+                        dst.Alpha |= maskColor.Alpha;
                     }
-                    else if (destColor.I7F != 0)
+                    else if (destColor.Alpha != 0)
                     {
-                        dst.V7A = destColor.V7A;
-                        dst.n71 = destColor.n71;
-                        dst.I7Q = destColor.I7Q;
-                        dst.I7F = destColor.I7F;
+                        dst.Blue = destColor.Blue;
+                        dst.Green = destColor.Green;
+                        dst.Red = destColor.Red;
+                        dst.Alpha = destColor.Alpha;
                     }
 
                     this.Pixels[thread.Qg9, thread.AgO] = dst;
@@ -742,19 +742,19 @@ namespace kG
                     global::kG.VGP<byte> pixel =
                         new global::kG.VGP<byte>
                         {
-                            I7Q = (byte)((float)a.I7Q * (1f - x_diff) * (1f - y_diff) +
-                                         (float)b.I7Q * x_diff * (1f - y_diff) +
-                                         (float)c.I7Q * y_diff * (1f - x_diff) +
-                                         (float)d.I7Q * (x_diff * y_diff)),
-                            n71 = (byte)((float)a.n71 * (1f - x_diff) * (1f - y_diff) +
-                                         (float)b.n71 * x_diff * (1f - y_diff) +
-                                         (float)c.n71 * y_diff * (1f - x_diff) +
-                                         (float)d.n71 * (x_diff * y_diff)),
-                            V7A = (byte)((float)a.V7A * (1f - x_diff) * (1f - y_diff) +
-                                         (float)b.V7A * x_diff * (1f - y_diff) +
-                                         (float)c.V7A * y_diff * (1f - x_diff) +
-                                         (float)d.V7A * (x_diff * y_diff)),
-                            I7F = a.I7F
+                            Red = (byte)((float)a.Red * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.Red * x_diff * (1f - y_diff) +
+                                         (float)c.Red * y_diff * (1f - x_diff) +
+                                         (float)d.Red * (x_diff * y_diff)),
+                            Green = (byte)((float)a.Green * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.Green * x_diff * (1f - y_diff) +
+                                         (float)c.Green * y_diff * (1f - x_diff) +
+                                         (float)d.Green * (x_diff * y_diff)),
+                            Blue = (byte)((float)a.Blue * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.Blue * x_diff * (1f - y_diff) +
+                                         (float)c.Blue * y_diff * (1f - x_diff) +
+                                         (float)d.Blue * (x_diff * y_diff)),
+                            Alpha = a.Alpha
                         };
                     newBmp.Pixels[i, j] = pixel;
                 }
@@ -790,16 +790,16 @@ namespace kG
                 global::kG.VGP<byte> pixel =
                     new global::kG.VGP<byte>
                     {
-                        I7Q = (byte)((float)A.I7Q * (1f - x_diff) * (1f - y_diff) +
-                                     (float)B.I7Q * x_diff * (1f - y_diff) +
-                                     (float)C.I7Q * y_diff * (1f - x_diff) + (float)D.I7Q * (x_diff * y_diff)),
-                        n71 = (byte)((float)A.n71 * (1f - x_diff) * (1f - y_diff) +
-                                     (float)B.n71 * x_diff * (1f - y_diff) +
-                                     (float)C.n71 * y_diff * (1f - x_diff) + (float)D.n71 * (x_diff * y_diff)),
-                        V7A = (byte)((float)A.V7A * (1f - x_diff) * (1f - y_diff) +
-                                     (float)B.V7A * x_diff * (1f - y_diff) +
-                                     (float)C.V7A * y_diff * (1f - x_diff) + (float)D.V7A * (x_diff * y_diff)),
-                        I7F = A.I7F
+                        Red = (byte)((float)A.Red * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.Red * x_diff * (1f - y_diff) +
+                                     (float)C.Red * y_diff * (1f - x_diff) + (float)D.Red * (x_diff * y_diff)),
+                        Green = (byte)((float)A.Green * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.Green * x_diff * (1f - y_diff) +
+                                     (float)C.Green * y_diff * (1f - x_diff) + (float)D.Green * (x_diff * y_diff)),
+                        Blue = (byte)((float)A.Blue * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.Blue * x_diff * (1f - y_diff) +
+                                     (float)C.Blue * y_diff * (1f - x_diff) + (float)D.Blue * (x_diff * y_diff)),
+                        Alpha = A.Alpha
                     };
                 resized.Pixels[xCoord, yCoord] = pixel;
             }), newHeight, newWidth);

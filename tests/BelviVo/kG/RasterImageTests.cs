@@ -47,17 +47,17 @@ namespace Tests.BelviVo.kG
             Assert.Equal(3, image.Width);
             Assert.Equal(2, image.Height);
             VGP<byte> p = image.Pixels[1, 2];
-            Assert.Equal(new byte[] { 200, 101, 20, 255 }, new[] { p.V7A, p.n71, p.I7Q, p.I7F });
+            Assert.Equal(new byte[] { 200, 101, 20, 255 }, new[] { p.Blue, p.Green, p.Red, p.Alpha });
 
             RasterImage cropped = image.Crop(1, 1, 2, 1);
             Assert.Equal(2, cropped.Width);
             Assert.Equal(1, cropped.Height);
-            Assert.Equal(10, cropped.Pixels[0, 0].I7Q);
-            Assert.Equal(101, cropped.Pixels[0, 1].n71);
+            Assert.Equal(10, cropped.Pixels[0, 0].Red);
+            Assert.Equal(101, cropped.Pixels[0, 1].Green);
 
             image.Flip(true, false);
-            Assert.Equal(101, image.Pixels[0, 0].n71);
-            Assert.Equal(100, image.Pixels[1, 0].n71);
+            Assert.Equal(101, image.Pixels[0, 0].Green);
+            Assert.Equal(100, image.Pixels[1, 0].Green);
         }
 
         [Fact]
@@ -74,13 +74,13 @@ namespace Tests.BelviVo.kG
             }
 
             var image = new RasterImage(png);
-            Assert.Equal(255, image.Pixels[0, 0].I7Q);
-            Assert.Equal(255, image.Pixels[0, 1].V7A);
-            Assert.Equal(0, image.Pixels[1, 1].I7F);
+            Assert.Equal(255, image.Pixels[0, 0].Red);
+            Assert.Equal(255, image.Pixels[0, 1].Blue);
+            Assert.Equal(0, image.Pixels[1, 1].Alpha);
 
             image.MakeTransparent(new System.Collections.Generic.List<VGP<byte>> { new VGP<byte>(255, 0, 0, 255) });
-            Assert.Equal(0, image.Pixels[0, 1].I7F);
-            Assert.Equal(255, image.Pixels[0, 0].I7F);
+            Assert.Equal(0, image.Pixels[0, 1].Alpha);
+            Assert.Equal(255, image.Pixels[0, 0].Alpha);
             Assert.False(image.IsBlank);
         }
     }

@@ -716,12 +716,12 @@ namespace Imaging
                 // skipped. Only the first three bytes are read unless Channels is 4.
                 byte* p = (byte*)(void*)(this.SourcePointer + row * this.SourceStride + col * this.BytesPerPixel);
                 VGP<byte> result = default(VGP<byte>);
-                result.V7A = p[0];
-                result.n71 = p[1];
-                result.I7Q = p[2];
+                result.Blue = p[0];
+                result.Green = p[1];
+                result.Red = p[2];
                 if (this.Channels == 4)
                 {
-                    result.I7F = p[3];
+                    result.Alpha = p[3];
                 }
                 return result;
             }
@@ -743,17 +743,17 @@ namespace Imaging
                 VGP<byte> pixel_value = default(VGP<byte>);
                 // The four weights always sum to 1. With xdiff 0.25 and ydiff 0.5 they are 0.375,
                 // 0.125, 0.375 and 0.125. The byte cast truncates rather than rounds.
-                pixel_value.I7Q = (byte)(p1.I7Q * (1 - xdiff) * (1 - ydiff) + p2.I7Q * xdiff * (1 - ydiff) + p3.I7Q * ydiff * (1 - xdiff) + p4.I7Q * (xdiff * ydiff));
-                pixel_value.n71 = (byte)(p1.n71 * (1 - xdiff) * (1 - ydiff) + p2.n71 * xdiff * (1 - ydiff) + p3.n71 * ydiff * (1 - xdiff) + p4.n71 * (xdiff * ydiff));
-                pixel_value.V7A = (byte)(p1.V7A * (1 - xdiff) * (1 - ydiff) + p2.V7A * xdiff * (1 - ydiff) + p3.V7A * ydiff * (1 - xdiff) + p4.V7A * (xdiff * ydiff));
+                pixel_value.Red = (byte)(p1.Red * (1 - xdiff) * (1 - ydiff) + p2.Red * xdiff * (1 - ydiff) + p3.Red * ydiff * (1 - xdiff) + p4.Red * (xdiff * ydiff));
+                pixel_value.Green = (byte)(p1.Green * (1 - xdiff) * (1 - ydiff) + p2.Green * xdiff * (1 - ydiff) + p3.Green * ydiff * (1 - xdiff) + p4.Green * (xdiff * ydiff));
+                pixel_value.Blue = (byte)(p1.Blue * (1 - xdiff) * (1 - ydiff) + p2.Blue * xdiff * (1 - ydiff) + p3.Blue * ydiff * (1 - xdiff) + p4.Blue * (xdiff * ydiff));
                 // The fourth channel is not interpolated; it is copied from the top-left
                 // neighbour.
-                pixel_value.I7F = p1.I7F;
+                pixel_value.Alpha = p1.Alpha;
 
                 // Bytes are written in the same order ReadPixel reads them. The fourth byte is
                 // written only for four-channel images.
                 byte* destPtr = (byte*)(void*)DestPointer + curBitmapRow * DestStride + curBitmapCol * BytesPerPixel;
-                *destPtr = pixel_value.V7A; destPtr[1] = pixel_value.n71; destPtr[2] = pixel_value.I7Q; if (Channels == 4) { destPtr[3] = pixel_value.I7F; }
+                *destPtr = pixel_value.Blue; destPtr[1] = pixel_value.Green; destPtr[2] = pixel_value.Red; if (Channels == 4) { destPtr[3] = pixel_value.Alpha; }
             }
         }
     }

@@ -416,7 +416,7 @@ namespace SylaNor.Maps.Dashboard
                 _bmpTexture = new Vi(Width, Height);
             }
             VGP<byte> backColor = _backColor;
-            backColor.I7F = (byte)Alpha;
+            backColor.Alpha = (byte)Alpha;
             _bmpTexture.Fill(backColor);
         }
 

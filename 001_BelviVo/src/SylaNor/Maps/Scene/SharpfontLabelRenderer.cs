@@ -264,10 +264,10 @@ namespace SylaNor.Maps.Scene {
                         }
                         else {
                             float value = (float)data[pos++]/255;
-                            buffer[r, c].I7F = (byte)(value * color.I7F);
-                            buffer[r, c].I7Q = (byte)(value * color.I7Q);
-                            buffer[r, c].n71 = (byte)(value * color.n71);
-                            buffer[r, c].V7A = (byte)(value * color.V7A);
+                            buffer[r, c].Alpha = (byte)(value * color.Alpha);
+                            buffer[r, c].Red = (byte)(value * color.Red);
+                            buffer[r, c].Green = (byte)(value * color.Green);
+                            buffer[r, c].Blue = (byte)(value * color.Blue);
                         }
                     }
                 }

@@ -230,10 +230,10 @@ namespace SylaNor.Maps.Source
 
         private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
         {
-            destination.V7A = source.I7Q;
-            destination.n71 = source.n71;
-            destination.I7Q = source.V7A;
-            destination.I7F = source.I7F;
+            destination.Blue = source.Red;
+            destination.Green = source.Green;
+            destination.Red = source.Blue;
+            destination.Alpha = source.Alpha;
         }
 
         private void LoadInfo()
