@@ -7,7 +7,7 @@ namespace kG
         /// <summary>
         /// The image of blue, green, red, alpha pixels on the buffer's memory.
         /// </summary>
-        public static ACH Bgr(mCw<VGP<byte>> buffer)
+        public static ACH Bgr(mCw<Pixel<byte>> buffer)
         {
             SKImageInfo info = new SKImageInfo(buffer.Width, buffer.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul);
             return new ACH(new SKPixmap(info, buffer.ImageData, buffer.Stride));

@@ -5,7 +5,7 @@ namespace kG
         /// <summary>
         /// True when the two pixels agree in all four channels.
         /// </summary>
-        public static bool a7O(VGP<byte> a, VGP<byte> b)
+        public static bool a7O(Pixel<byte> a, Pixel<byte> b)
         {
             return a.Blue == b.Blue && a.Green == b.Green && a.Red == b.Red && a.Alpha == b.Alpha;
         }

@@ -13,7 +13,7 @@ namespace kG
         /// </summary>
         public static RasterImage Ue1(Bitmap bitmap)
         {
-            VGP<byte>[,] pixels = new VGP<byte>[bitmap.Height, bitmap.Width];
+            Pixel<byte>[,] pixels = new Pixel<byte>[bitmap.Height, bitmap.Width];
             using (BitmapData data = bitmap.Lock())
             {
                 for (int y = 0; y < bitmap.Height; y++)
@@ -21,7 +21,7 @@ namespace kG
                     for (int x = 0; x < bitmap.Width; x++)
                     {
                         Color c = data.GetPixel(x, y);
-                        pixels[y, x] = new VGP<byte>((byte)c.Bb, (byte)c.Gb, (byte)c.Rb, (byte)c.Ab);
+                        pixels[y, x] = new Pixel<byte>((byte)c.Bb, (byte)c.Gb, (byte)c.Rb, (byte)c.Ab);
                     }
                 }
             }
@@ -31,14 +31,14 @@ namespace kG
         /// <summary>
         /// A 32-bit bitmap holding the pixels' bytes as they lie in memory, row by row.
         /// </summary>
-        public static Bitmap veC(VGP<byte>[,] pixels)
+        public static Bitmap veC(Pixel<byte>[,] pixels)
         {
             int width = pixels.GetLength(1);
             int height = pixels.GetLength(0);
             Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppRgba);
             byte[] row = new byte[width * 4];
             using (BitmapData data = bitmap.Lock())
-            using (mCw<VGP<byte>> image = DkF.GHq(pixels))
+            using (mCw<Pixel<byte>> image = DkF.GHq(pixels))
             {
                 for (int y = 0; y < height; y++)
                 {

@@ -13,7 +13,7 @@ namespace kG
         /// <summary>
         /// The pixels of an encoded image.
         /// </summary>
-        public static VGP<byte>[,] ldX(byte[] data)
+        public static Pixel<byte>[,] ldX(byte[] data)
         {
             if (data.Length > 4 && ((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42)))
             {
@@ -23,8 +23,8 @@ namespace kG
             using (SKBitmap bitmap = new SKBitmap(new SKImageInfo(decoded.Width, decoded.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul)))
             {
                 decoded.CopyTo(bitmap, SKColorType.Bgra8888);
-                VGP<byte>[,] pixels = new VGP<byte>[bitmap.Height, bitmap.Width];
-                using (mCw<VGP<byte>> image = DkF.GHq(pixels))
+                Pixel<byte>[,] pixels = new Pixel<byte>[bitmap.Height, bitmap.Width];
+                using (mCw<Pixel<byte>> image = DkF.GHq(pixels))
                 {
                     bitmap.PeekPixels().ReadPixels(new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul), image.ImageData, image.Stride, 0, 0);
                 }
@@ -32,7 +32,7 @@ namespace kG
             }
         }
 
-        private static VGP<byte>[,] ReadTiff(byte[] data)
+        private static Pixel<byte>[,] ReadTiff(byte[] data)
         {
             using (MemoryStream stream = new MemoryStream(data))
             using (Tiff tiff = Tiff.ClientOpen("image", "r", stream, new TiffStream()))
@@ -41,13 +41,13 @@ namespace kG
                 int height = tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
                 int[] raster = new int[width * height];
                 tiff.ReadRGBAImageOriented(width, height, raster, Orientation.TOPLEFT);
-                VGP<byte>[,] pixels = new VGP<byte>[height, width];
+                Pixel<byte>[,] pixels = new Pixel<byte>[height, width];
                 for (int y = 0; y < height; y++)
                 {
                     for (int x = 0; x < width; x++)
                     {
                         int p = raster[y * width + x];
-                        pixels[y, x] = new VGP<byte>((byte)Tiff.GetB(p), (byte)Tiff.GetG(p), (byte)Tiff.GetR(p), (byte)Tiff.GetA(p));
+                        pixels[y, x] = new Pixel<byte>((byte)Tiff.GetB(p), (byte)Tiff.GetG(p), (byte)Tiff.GetR(p), (byte)Tiff.GetA(p));
                     }
                 }
                 return pixels;
@@ -57,7 +57,7 @@ namespace kG
         /// <summary>
         /// Writes the pixels to path in the format its extension names (png for an unknown one).
         /// </summary>
-        public static void Save(VGP<byte>[,] pixels, string path)
+        public static void Save(Pixel<byte>[,] pixels, string path)
         {
             string ext = Path.GetExtension(path).TrimStart('.').ToLowerInvariant();
             if (ext == "tif" || ext == "tiff")
@@ -76,15 +76,15 @@ namespace kG
         /// <summary>
         /// The pixels as jpeg of the given quality (0 to 100).
         /// </summary>
-        public static byte[] odR(VGP<byte>[,] pixels, int quality)
+        public static byte[] odR(Pixel<byte>[,] pixels, int quality)
         {
             return Encode(pixels, SKEncodedImageFormat.Jpeg, quality);
         }
 
-        private static byte[] Encode(VGP<byte>[,] pixels, SKEncodedImageFormat format, int quality)
+        private static byte[] Encode(Pixel<byte>[,] pixels, SKEncodedImageFormat format, int quality)
         {
             SKImageInfo info = new SKImageInfo(pixels.GetLength(1), pixels.GetLength(0), SKColorType.Bgra8888, SKAlphaType.Unpremul);
-            using (mCw<VGP<byte>> image = DkF.GHq(pixels))
+            using (mCw<Pixel<byte>> image = DkF.GHq(pixels))
             using (SKImage encoded = SKImage.FromPixelCopy(info, image.ImageData, image.Stride))
             using (SKData data = encoded.Encode(format, quality))
             {
@@ -92,7 +92,7 @@ namespace kG
             }
         }
 
-        private static void WriteTiff(VGP<byte>[,] pixels, string path)
+        private static void WriteTiff(Pixel<byte>[,] pixels, string path)
         {
             int height = pixels.GetLength(0);
             int width = pixels.GetLength(1);
@@ -111,7 +111,7 @@ namespace kG
                 {
                     for (int x = 0; x < width; x++)
                     {
-                        VGP<byte> p = pixels[y, x];
+                        Pixel<byte> p = pixels[y, x];
                         row[x * 4] = p.Red;
                         row[x * 4 + 1] = p.Green;
                         row[x * 4 + 2] = p.Blue;

@@ -13,7 +13,7 @@ namespace kG
     /// </summary>
     public class RasterImage
     {
-        public RasterImage(global::kG.VGP<global::System.Byte>[,] pixels)
+        public RasterImage(global::kG.Pixel<global::System.Byte>[,] pixels)
         {
             global::kG.pya.KLDsXz();
             this.Pixels = pixels;
@@ -46,8 +46,8 @@ namespace kG
             bool flipX, bool flipY)
         {
             kG.pya.KLDsXz();
-            mCw<VGP<byte>> image =
-                new mCw<VGP<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, uGo.s0K<VGP<byte>>().z0A() * w,
+            mCw<Pixel<byte>> image =
+                new mCw<Pixel<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, uGo.s0K<Pixel<byte>>().z0A() * w,
                     (object)pinnedBitmap, new Action<object>(handle => ((GCHandle)handle).Free()));
             this.Pixels = cTt.LD9(image);
             this.Flip(flipX, flipY);
@@ -57,16 +57,16 @@ namespace kG
         {
             if (flipX)
             {
-                this.Pixels = vCo.AHb<VGP<byte>>(this.Pixels, sC4.Vertical);
+                this.Pixels = vCo.AHb<Pixel<byte>>(this.Pixels, sC4.Vertical);
             }
 
             if (flipY)
             {
-                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new PixelConverter<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
+                this.Pixels = eCE.dHn<Pixel<byte>, Pixel<byte>>(this.Pixels, new PixelConverter<Pixel<byte>, Pixel<byte>>(this.SwapRedBlue));
             }
         }
 
-        private void SwapRedBlue(VGP<byte> s, ref VGP<byte> d)
+        private void SwapRedBlue(Pixel<byte> s, ref Pixel<byte> d)
         {
             d.Blue = s.Red;
             d.Green = s.Green;
@@ -77,10 +77,10 @@ namespace kG
         public RasterImage(int x, int y)
         {
             kG.pya.KLDsXz();
-            this.Pixels = new global::kG.VGP<byte>[y, x];
+            this.Pixels = new global::kG.Pixel<byte>[y, x];
         }
 
-        public RasterImage(int x, int y, VGP<byte> color)
+        public RasterImage(int x, int y, Pixel<byte> color)
             : this(x, y)
         {
             kG.pya.KLDsXz();
@@ -89,7 +89,7 @@ namespace kG
 
         public global::kG.RasterImage Clone()
         {
-            return new global::kG.RasterImage(global::kG.DkF.KHI<global::kG.VGP<byte>>(this.Pixels));
+            return new global::kG.RasterImage(global::kG.DkF.KHI<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void DrawOverlay(global::kG.RasterImage overlay)
@@ -115,7 +115,7 @@ namespace kG
 
         public void DrawOverlayScaled(global::kG.RasterImage overlay, Eto.Drawing.RectangleF ovR)
         {
-            VGP<byte>[,] overlayToApply;
+            Pixel<byte>[,] overlayToApply;
             bool resize = overlay.Width != ovR.Width || overlay.Height != ovR.Height;
             if (resize)
             {
@@ -129,14 +129,14 @@ namespace kG
             this.ApplyPixels(overlayToApply, (int)ovR.Left, (int)ovR.Top);
         }
 
-        private void ApplyPixels(global::kG.VGP<byte>[,] pixelsToApply, int left, int top)
+        private void ApplyPixels(global::kG.Pixel<byte>[,] pixelsToApply, int left, int top)
         {
             int destIdx = 0;
             int imgH = this.Height;
             int imgW = this.Width;
             int sourceIdx = 0;
-            int sH = global::kG.DkF.gHl<global::kG.VGP<byte>>(pixelsToApply);
-            int sW = global::kG.DkF.Width<global::kG.VGP<byte>>(pixelsToApply);
+            int sH = global::kG.DkF.gHl<global::kG.Pixel<byte>>(pixelsToApply);
+            int sW = global::kG.DkF.Width<global::kG.Pixel<byte>>(pixelsToApply);
             int sRegW = sW;
             int sRegH = sH;
             if (top < 0)
@@ -203,7 +203,7 @@ namespace kG
                 // by their own row width after every row.
                 for (int rW = 0; rW < sRegW; rW++)
                 {
-                    global::kG.VGP<byte> px = pixelsToApply[sourceOffsetY, sourceOffsetX + rW];
+                    global::kG.Pixel<byte> px = pixelsToApply[sourceOffsetY, sourceOffsetX + rW];
                     // A fully opaque pixel (Alpha == 255) is copied as is. A pixel with Alpha of 0 is
                     // skipped, which leaves the destination unchanged. Anything in between is
                     // blended.
@@ -229,9 +229,9 @@ namespace kG
         /// 100*255*127/65025 = 100 + 49 = 149, and Alpha = 128 + 255*127/255 = 255. Products fit in
         /// int, and the result is truncated to byte.
         /// </summary>
-        public static VGP<byte> BlendOver(VGP<byte> mask, VGP<byte> dst)
+        public static Pixel<byte> BlendOver(Pixel<byte> mask, Pixel<byte> dst)
         {
-            return new VGP<byte>()
+            return new Pixel<byte>()
             {
                 Red = (byte)((int)mask.Red * mask.Alpha / 255 + dst.Red * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
                 Green = (byte)((int)mask.Green * mask.Alpha / 255 + dst.Green * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
@@ -250,8 +250,8 @@ namespace kG
                     this.Pixels[thread.Qg9, thread.AgO] =
                         global::kG.RasterImage.BlendOver(this.Pixels[thread.Qg9, thread.AgO], mask.Pixels[thread.Qg9, thread.AgO]);
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         /// <summary>
@@ -259,10 +259,10 @@ namespace kG
         /// is 1 and dst is returned. At 128, the result lies about half way between the two. Alpha
         /// always comes from dst.
         /// </summary>
-        public VGP<byte> Mix(VGP<byte> src, VGP<byte> dst)
+        public Pixel<byte> Mix(Pixel<byte> src, Pixel<byte> dst)
         {
             float rt = 1f - src.Alpha / 255f;
-            return new VGP<byte>()
+            return new Pixel<byte>()
             {
                 Red = (byte)((float)src.Red + rt * ((float)dst.Red - (float)src.Red)),
                 Green = (byte)((float)src.Green + rt * ((float)dst.Green - (float)src.Green)),
@@ -344,10 +344,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
             // Both pixel grids are wrapped for the duration of the call only. The wrappers are
             // disposed before the new image is returned.
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.eea(source, target, X4.Best);
@@ -379,7 +379,7 @@ namespace kG
 
             int w = this.Width;
             int h = this.Height;
-            global::kG.VGP<byte>[,] turned = turns == 2 ? new global::kG.VGP<byte>[h, w] : new global::kG.VGP<byte>[w, h];
+            global::kG.Pixel<byte>[,] turned = turns == 2 ? new global::kG.Pixel<byte>[h, w] : new global::kG.Pixel<byte>[w, h];
             for (int y = 0; y < h; y++)
             {
                 for (int x = 0; x < w; x++)
@@ -400,10 +400,10 @@ namespace kG
         {
             // The output keeps the source size, so content rotated outside this size is not kept.
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.Te6(source, target, angle);
@@ -416,10 +416,10 @@ namespace kG
         public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.FeV(source, target, a, b);
@@ -435,10 +435,10 @@ namespace kG
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
             global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
-            using (mCw<VGP<byte>> Imb = kG.DkF.vHL<VGP<byte>>(Pixels, rect))
-            using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(cropped.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.DkF.vHL<Pixel<byte>>(Pixels, rect))
+            using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(cropped.Pixels))
             {
-                kG.NCp.pH4<VGP<byte>>(Imb, Imb2);
+                kG.NCp.pH4<Pixel<byte>>(Imb, Imb2);
             }
 
             return cropped;
@@ -446,21 +446,21 @@ namespace kG
 
         public void Fill(Eto.Drawing.Color v)
         {
-            kG.DkF.CHi<VGP<byte>>(Pixels, new VGP<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
+            kG.DkF.CHi<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
         }
 
         public bool IsBlank
         {
             get
             {
-                global::kG.VGP<byte>[,] pixs = this.Pixels;
+                global::kG.Pixel<byte>[,] pixs = this.Pixels;
                 int maxY = pixs.GetUpperBound(0);
                 int maxX = pixs.GetUpperBound(1);
                 for (int y = pixs.GetLowerBound(0); y <= maxY; y++)
                 {
                     for (int x = pixs.GetLowerBound(1); x <= maxX; x++)
                     {
-                        global::kG.VGP<byte> px = pixs[y, x];
+                        global::kG.Pixel<byte> px = pixs[y, x];
                         if (px.Alpha != 0 || px.Red != 0 || px.Green != 0 || px.Blue != 0)
                         {
                             return false;
@@ -472,9 +472,9 @@ namespace kG
             }
         }
 
-        public void Fill(VGP<byte> color)
+        public void Fill(Pixel<byte> color)
         {
-            kG.DkF.CHi<VGP<byte>>(Pixels, color);
+            kG.DkF.CHi<Pixel<byte>>(Pixels, color);
         }
 
         /// <summary>
@@ -482,7 +482,7 @@ namespace kG
         /// </summary>
         public bool LxY()
         {
-            global::kG.VGP<byte>[,] pixs = this.Pixels;
+            global::kG.Pixel<byte>[,] pixs = this.Pixels;
             int maxY = pixs.GetUpperBound(0);
             int maxX = pixs.GetUpperBound(1);
             for (int y = 0; y <= maxY; y++)
@@ -513,7 +513,7 @@ namespace kG
             {
                 for (int x = 0; x < w; x++)
                 {
-                    global::kG.VGP<byte> px = this.Pixels[y, x];
+                    global::kG.Pixel<byte> px = this.Pixels[y, x];
                     bytes[i++] = px.Red;
                     bytes[i++] = px.Green;
                     bytes[i++] = px.Blue;
@@ -571,15 +571,15 @@ namespace kG
                         this.Pixels[thread.Qg9, thread.AgO].Alpha = alpha;
                     }
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
-        public void MakeTransparent(global::System.Collections.Generic.List<global::kG.VGP<byte>> colors)
+        public void MakeTransparent(global::System.Collections.Generic.List<global::kG.Pixel<byte>> colors)
         {
             global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
                 {
-                    global::kG.VGP<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
+                    global::kG.Pixel<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
                     // Only fully opaque pixels can be made transparent. Partly transparent ones
                     // are never matched against colors.
                     if (pixel.Alpha != byte.MaxValue)
@@ -593,18 +593,18 @@ namespace kG
                         this.Pixels[thread.Qg9, thread.AgO].Alpha = 0;
                     }
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void ApplyColorMask(int mask, int? dest)
         {
-            global::kG.VGP<byte> maskColor = global::kG.VGP<byte>.y7v(mask);
+            global::kG.Pixel<byte> maskColor = global::kG.Pixel<byte>.y7v(mask);
             // A null dest is passed as 0.
-            global::kG.VGP<byte> destColor = global::kG.VGP<byte>.y7v((dest != null) ? dest.Value : 0);
+            global::kG.Pixel<byte> destColor = global::kG.Pixel<byte>.y7v((dest != null) ? dest.Value : 0);
             global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
                 {
-                    global::kG.VGP<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
+                    global::kG.Pixel<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
                     // Pixels with a nonzero Alpha get the mask bits ORed into every channel. Pixels
                     // with Alpha of 0 are replaced by destColor, but only when destColor itself has
                     // a nonzero Alpha.
@@ -625,8 +625,8 @@ namespace kG
 
                     this.Pixels[thread.Qg9, thread.AgO] = dst;
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public int CreateTexture(bool smooth, bool newT = false)
@@ -665,7 +665,7 @@ namespace kG
                 global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapT,
                 (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
             // The pixel grid stays wrapped only while TexImage2D copies it to the GPU.
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
                     global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
@@ -684,7 +684,7 @@ namespace kG
         public static global::kG.RasterImage FromFrameBuffer(int width, int height)
         {
             global::kG.RasterImage bmp = new global::kG.RasterImage(width, height);
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(bmp.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(bmp.Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
                     SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),
@@ -693,7 +693,7 @@ namespace kG
 
             // OpenGL returns rows bottom to top, so the grid is flipped vertically to put the top
             // row first.
-            global::kG.RasterImage result = new global::kG.RasterImage(global::kG.vCo.AHb<global::kG.VGP<byte>>(bmp.Pixels, sC4.Vertical));
+            global::kG.RasterImage result = new global::kG.RasterImage(global::kG.vCo.AHb<global::kG.Pixel<byte>>(bmp.Pixels, sC4.Vertical));
             return result;
         }
 
@@ -711,7 +711,7 @@ namespace kG
                 return this.ResizeBilinear(newWidth, newHeight);
             }
 
-            return new global::kG.RasterImage(Ub.PR<VGP<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
+            return new global::kG.RasterImage(Ub.PR<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
         }
 
         private global::kG.RasterImage ResizeBilinear(int newWidth, int newHeight)
@@ -735,12 +735,12 @@ namespace kG
                     int y = (int)(yRatio * (float)i);
                     float x_diff = xRatio * (float)j - (float)x;
                     float y_diff = yRatio * (float)i - (float)y;
-                    global::kG.VGP<byte> a = this.Pixels[y, x];
-                    global::kG.VGP<byte> b = this.Pixels[y, x + 1];
-                    global::kG.VGP<byte> c = this.Pixels[y + 1, x];
-                    global::kG.VGP<byte> d = this.Pixels[y + 1, x + 1];
-                    global::kG.VGP<byte> pixel =
-                        new global::kG.VGP<byte>
+                    global::kG.Pixel<byte> a = this.Pixels[y, x];
+                    global::kG.Pixel<byte> b = this.Pixels[y, x + 1];
+                    global::kG.Pixel<byte> c = this.Pixels[y + 1, x];
+                    global::kG.Pixel<byte> d = this.Pixels[y + 1, x + 1];
+                    global::kG.Pixel<byte> pixel =
+                        new global::kG.Pixel<byte>
                         {
                             Red = (byte)((float)a.Red * (1f - x_diff) * (1f - y_diff) +
                                          (float)b.Red * x_diff * (1f - y_diff) +
@@ -783,12 +783,12 @@ namespace kG
                 int oy = (int)(yRatio * (float)xCoord);
                 float x_diff = xRatio * (float)yCoord - (float)ox;
                 float y_diff = yRatio * (float)xCoord - (float)oy;
-                global::kG.VGP<byte> A = this.Pixels[oy, ox];
-                global::kG.VGP<byte> B = this.Pixels[oy, ox + 1];
-                global::kG.VGP<byte> C = this.Pixels[oy + 1, ox];
-                global::kG.VGP<byte> D = this.Pixels[oy + 1, ox + 1];
-                global::kG.VGP<byte> pixel =
-                    new global::kG.VGP<byte>
+                global::kG.Pixel<byte> A = this.Pixels[oy, ox];
+                global::kG.Pixel<byte> B = this.Pixels[oy, ox + 1];
+                global::kG.Pixel<byte> C = this.Pixels[oy + 1, ox];
+                global::kG.Pixel<byte> D = this.Pixels[oy + 1, ox + 1];
+                global::kG.Pixel<byte> pixel =
+                    new global::kG.Pixel<byte>
                     {
                         Red = (byte)((float)A.Red * (1f - x_diff) * (1f - y_diff) +
                                      (float)B.Red * x_diff * (1f - y_diff) +
@@ -806,7 +806,7 @@ namespace kG
             return resized;
         }
 
-        public global::kG.VGP<byte>[,] Pixels
+        public global::kG.Pixel<byte>[,] Pixels
         {
             get { return this.pixels; }
             set { this.pixels = value; }
@@ -816,12 +816,12 @@ namespace kG
         {
             // Width and Height are read from the grid every time. The grid is stored as [row,
             // column], so its first dimension is the height.
-            get { return kG.DkF.Width<VGP<byte>>(this.Pixels); }
+            get { return kG.DkF.Width<Pixel<byte>>(this.Pixels); }
         }
 
         public int Height
         {
-            get { return global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels); }
+            get { return global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels); }
         }
 
         /// <summary>
@@ -832,7 +832,7 @@ namespace kG
             get { return 4; }
         }
 
-        private global::kG.VGP<byte>[,] pixels;
+        private global::kG.Pixel<byte>[,] pixels;
     }
 
     public static class DrawingExtensions

@@ -43,18 +43,18 @@ namespace kG
             {
                 handle.Free();
             }
-            VGP<byte>[,] pixels = new VGP<byte>[height, width];
+            Pixel<byte>[,] pixels = new Pixel<byte>[height, width];
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
                 {
                     int i = (y * width + x) * channels;
                     if (channels == 1)
-                        pixels[y, x] = new VGP<byte>(raw[i], raw[i], raw[i], 255);
+                        pixels[y, x] = new Pixel<byte>(raw[i], raw[i], raw[i], 255);
                     else if (channels == 3)
-                        pixels[y, x] = new VGP<byte>(raw[i], raw[i + 1], raw[i + 2], 255);
+                        pixels[y, x] = new Pixel<byte>(raw[i], raw[i + 1], raw[i + 2], 255);
                     else
-                        pixels[y, x] = new VGP<byte>(raw[i], raw[i + 1], raw[i + 2], raw[i + 3]);
+                        pixels[y, x] = new Pixel<byte>(raw[i], raw[i + 1], raw[i + 2], raw[i + 3]);
                 }
             }
             return (TDst[,])(object)pixels;

@@ -46,7 +46,7 @@ namespace Tests.BelviVo.kG
             var image = new RasterImage(SmallTiff());
             Assert.Equal(3, image.Width);
             Assert.Equal(2, image.Height);
-            VGP<byte> p = image.Pixels[1, 2];
+            Pixel<byte> p = image.Pixels[1, 2];
             Assert.Equal(new byte[] { 200, 101, 20, 255 }, new[] { p.Blue, p.Green, p.Red, p.Alpha });
 
             RasterImage cropped = image.Crop(1, 1, 2, 1);
@@ -78,7 +78,7 @@ namespace Tests.BelviVo.kG
             Assert.Equal(255, image.Pixels[0, 1].Blue);
             Assert.Equal(0, image.Pixels[1, 1].Alpha);
 
-            image.MakeTransparent(new System.Collections.Generic.List<VGP<byte>> { new VGP<byte>(255, 0, 0, 255) });
+            image.MakeTransparent(new System.Collections.Generic.List<Pixel<byte>> { new Pixel<byte>(255, 0, 0, 255) });
             Assert.Equal(0, image.Pixels[0, 1].Alpha);
             Assert.Equal(255, image.Pixels[0, 0].Alpha);
             Assert.False(image.IsBlank);

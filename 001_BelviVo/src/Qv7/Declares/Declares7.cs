@@ -691,7 +691,7 @@ namespace Imaging
             state.SourcePointer = image.ImageData;
             state.SourceStride = image.Stride;
             state.BytesPerPixel = image.ColorInfo.z0A();
-            state.SampleFunc = new Func<int, int, VGP<byte>>(state.ReadPixel);
+            state.SampleFunc = new Func<int, int, Pixel<byte>>(state.ReadPixel);
             // Each call to ProcessThreadBlock computes and writes one destination pixel, with AgO
             // as its row and Qg9 as its column.
             ParallelRunner.vgG(new Action<ThreadRange>(state.ProcessThreadBlock), height, width);
@@ -706,16 +706,16 @@ namespace Imaging
             public int Channels;            // 3 or 4
             public float ScaleX;
             public float ScaleY;
-            public Func<int, int, VGP<byte>> SampleFunc;
+            public Func<int, int, Pixel<byte>> SampleFunc;
             public IntPtr DestPointer;
             public int DestStride;
 
-            internal unsafe VGP<byte> ReadPixel(int row, int col)
+            internal unsafe Pixel<byte> ReadPixel(int row, int col)
             {
                 // Rows are addressed through the stride, so padding at the end of a row is
                 // skipped. Only the first three bytes are read unless Channels is 4.
                 byte* p = (byte*)(void*)(this.SourcePointer + row * this.SourceStride + col * this.BytesPerPixel);
-                VGP<byte> result = default(VGP<byte>);
+                Pixel<byte> result = default(Pixel<byte>);
                 result.Blue = p[0];
                 result.Green = p[1];
                 result.Red = p[2];
@@ -735,12 +735,12 @@ namespace Imaging
                 float xdiff = (ScaleX * curBitmapCol) - x;
                 float ydiff = (ScaleY * curBitmapRow) - y;
 
-                VGP<byte> p1 = SampleFunc(y, x);
-                VGP<byte> p2 = SampleFunc(y, x + 1);
-                VGP<byte> p3 = SampleFunc(y + 1, x);
-                VGP<byte> p4 = SampleFunc(y + 1, x + 1);
+                Pixel<byte> p1 = SampleFunc(y, x);
+                Pixel<byte> p2 = SampleFunc(y, x + 1);
+                Pixel<byte> p3 = SampleFunc(y + 1, x);
+                Pixel<byte> p4 = SampleFunc(y + 1, x + 1);
 
-                VGP<byte> pixel_value = default(VGP<byte>);
+                Pixel<byte> pixel_value = default(Pixel<byte>);
                 // The four weights always sum to 1. With xdiff 0.25 and ydiff 0.5 they are 0.375,
                 // 0.125, 0.375 and 0.125. The byte cast truncates rather than rounds.
                 pixel_value.Red = (byte)(p1.Red * (1 - xdiff) * (1 - ydiff) + p2.Red * xdiff * (1 - ydiff) + p3.Red * ydiff * (1 - xdiff) + p4.Red * (xdiff * ydiff));

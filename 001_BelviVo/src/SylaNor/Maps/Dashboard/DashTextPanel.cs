@@ -21,8 +21,8 @@ namespace SylaNor.Maps.Dashboard
     {
         private SharpfontLabelRenderer _labelRender;
         private ShaderProgram _shader;
-        protected VGP<byte> _backColor;
-        protected VGP<byte> _foreColor;
+        protected Pixel<byte> _backColor;
+        protected Pixel<byte> _foreColor;
         protected bool _dontRender;
         protected int _padding;
 
@@ -415,7 +415,7 @@ namespace SylaNor.Maps.Dashboard
                 ReleaseBitmap();
                 _bmpTexture = new Vi(Width, Height);
             }
-            VGP<byte> backColor = _backColor;
+            Pixel<byte> backColor = _backColor;
             backColor.Alpha = (byte)Alpha;
             _bmpTexture.Fill(backColor);
         }
@@ -552,7 +552,7 @@ namespace SylaNor.Maps.Dashboard
 
         public DashTextPanel()
         {
-            _backColor = new VGP<byte>(255, 255, 255, 200);
+            _backColor = new Pixel<byte>(255, 255, 255, 200);
             _foreColor = Colors.TextColor;
             _padding = 2;
             _alpha = 128;

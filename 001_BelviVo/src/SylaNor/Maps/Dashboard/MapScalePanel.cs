@@ -13,7 +13,7 @@ namespace SylaNor.Maps.Dashboard
         {
             Element = DashElement.Scale;
 
-            _backColor = new kG.VGP<byte>(150, 255, 255, 255);
+            _backColor = new kG.Pixel<byte>(150, 255, 255, 255);
             Allign = PanelAllign.Right | PanelAllign.DynamicHeight | PanelAllign.CenterTextHorizontally | PanelAllign.CenterTextVertically;
             X = 0;
             Y = 0;

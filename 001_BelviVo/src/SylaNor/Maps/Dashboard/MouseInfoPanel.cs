@@ -20,8 +20,8 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.DistMouseCursor
             };
             NKF("");
-            _foreColor = new kG.VGP<byte>(255, 0, 0, 0);
-            _backColor = new kG.VGP<byte>(153, 255, 255, 255);
+            _foreColor = new kG.Pixel<byte>(255, 0, 0, 0);
+            _backColor = new kG.Pixel<byte>(153, 255, 255, 255);
             Allign = PanelAllign.DynamicWidth | PanelAllign.DynamicHeight;
             ElementInfos = DashElementInfos.Coordinates | DashElementInfos.DistMouseCursor;
             X = 0;

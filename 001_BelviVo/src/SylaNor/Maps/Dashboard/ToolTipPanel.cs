@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VG = kG.VGP<byte>;
+using VG = kG.Pixel<byte>;
 
 namespace SylaNor.Maps.Dashboard
 {

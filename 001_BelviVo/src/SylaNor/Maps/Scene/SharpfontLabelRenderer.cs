@@ -48,7 +48,7 @@ namespace SylaNor.Maps.Scene {
             _needSetProperties = true;
         }
 
-        public Img32 RenderString(string s, kG.VGP<byte> color) {
+        public Img32 RenderString(string s, kG.Pixel<byte> color) {
             // Empty lines are dropped, so consecutive line breaks do not add blank rows. An input
             // made only of line breaks returns null.
             string[] lines = s.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -79,7 +79,7 @@ namespace SylaNor.Maps.Scene {
             return multiLine;
         }
 
-        public Img32 RenderLine(string chars, kG.VGP<byte> color) {
+        public Img32 RenderLine(string chars, kG.Pixel<byte> color) {
             var images = new List<BitmapEx>();
             for (int k = 0; k < chars.Length; k++) {
                 var bitmap = GetBitmap(chars[k], color, false);
@@ -119,7 +119,7 @@ namespace SylaNor.Maps.Scene {
         /// Changing the rotation invalidates the face transform, so it is reset before the next
         /// glyph is loaded.
         /// </summary>
-        public Img32 RenderChar(char ch, kG.VGP<byte> color, float rotationDegree, out double diagonalLength, out kG.IntPoint origin) {
+        public Img32 RenderChar(char ch, kG.Pixel<byte> color, float rotationDegree, out double diagonalLength, out kG.IntPoint origin) {
             if (_rotationDegree != rotationDegree) {
                 _rotationDegree = rotationDegree;
                 _needSetProperties = true;
@@ -168,7 +168,7 @@ namespace SylaNor.Maps.Scene {
             }
         }
 
-        private BitmapEx GetBitmap(char c, kG.VGP<byte> color, bool checkCharIndex = true) {
+        private BitmapEx GetBitmap(char c, kG.Pixel<byte> color, bool checkCharIndex = true) {
             // The key includes every setting that changes the glyph image. The rotation uses two
             // decimals, so angles that differ by less than 0.005 share an entry.
             string key = c.ToString()+"/"+color.GetHashCode().ToString()+"/"+ _fontSize.ToString()+"/"+ _rotationDegree.ToString("F2")+"/"+_outline.ToString();
@@ -197,7 +197,7 @@ namespace SylaNor.Maps.Scene {
                 glyph.ToBitmap(RenderMode.Normal, default(FTVector26Dot6), true);
                 var bitmap = glyph.ToBitmapGlyph().Bitmap;
 
-                outline = new BitmapEx(_fontFace.Glyph, bitmap, kG.VGP<byte>.Null(), true);
+                outline = new BitmapEx(_fontFace.Glyph, bitmap, kG.Pixel<byte>.Null(), true);
             }
 
             _fontFace.LoadChar(c, LoadFlags.Render, LoadTarget.Normal);
@@ -226,7 +226,7 @@ namespace SylaNor.Maps.Scene {
             /// <summary>
             /// AboveBaseline and BelowBaseline are measured in the same units as the bitmap rows.
             /// </summary>
-            internal BitmapEx(SharpFont.GlyphSlot glyph, SharpFont.FTBitmap ftBitmap, kG.VGP<byte> color, bool stroke) {
+            internal BitmapEx(SharpFont.GlyphSlot glyph, SharpFont.FTBitmap ftBitmap, kG.Pixel<byte> color, bool stroke) {
                 this.Bitmap = From(ftBitmap, color, stroke);
                 BitmapLeft = glyph.BitmapLeft;
                 BitmapTop = glyph.BitmapTop;
@@ -241,7 +241,7 @@ namespace SylaNor.Maps.Scene {
                 return MemberwiseClone();
             }
 
-            private Img32 From(SharpFont.FTBitmap ftBitmap, kG.VGP<byte> color, bool stroke) {
+            private Img32 From(SharpFont.FTBitmap ftBitmap, kG.Pixel<byte> color, bool stroke) {
                 // Returns null for empty glyphs, such as a space, and for non-gray bitmaps or
                 // bottom-up bitmaps with negative pitch.
                 if (ftBitmap.Width == 0 || ftBitmap.Rows==0)
@@ -250,7 +250,7 @@ namespace SylaNor.Maps.Scene {
                 if (ftBitmap.PixelMode != SharpFont.PixelMode.Gray || ftBitmap.IsDisposed || ftBitmap.Pitch < 0)
                     return null;
 
-                var buffer = new kG.VGP<byte>[ftBitmap.Rows, ftBitmap.Width];
+                var buffer = new kG.Pixel<byte>[ftBitmap.Rows, ftBitmap.Width];
                 int pos = 0;
                 var data = ftBitmap.BufferData;
                 for (int r = 0; r < ftBitmap.Rows; r++) {

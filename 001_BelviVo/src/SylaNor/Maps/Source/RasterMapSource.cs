@@ -174,12 +174,12 @@ namespace SylaNor.Maps.Source {
                 // is always Pixel(0,0,0,255); the configured replacement colour is added only when
                 // enabled and nonzero.
                 if (_transparentColors == null) {
-                    _transparentColors = new List<kG.VGP<byte>>() { new kG.VGP<byte>(0, 0, 0, 255) };
+                    _transparentColors = new List<kG.Pixel<byte>>() { new kG.Pixel<byte>(0, 0, 0, 255) };
                     var mc = (MarkEx.Mark as MapItem).Vecmapsettings;
                     if (mc.DoReplaceColorTransparent &&
                         mc.ReplaceColorTransparent != 0)
                     {
-                        var vgp = kG.VGP<byte>.y7v(mc.ReplaceColorTransparent);
+                        var vgp = kG.Pixel<byte>.y7v(mc.ReplaceColorTransparent);
                         _transparentColors.Add(vgp);
                     }
                 }
@@ -190,7 +190,7 @@ namespace SylaNor.Maps.Source {
 
         }
 
-        protected List<kG.VGP<byte>> _transparentColors;
+        protected List<kG.Pixel<byte>> _transparentColors;
 
         /// <summary>
         /// Order matters: MarkEx is set before the tile preparer gets this instance, and

@@ -37,16 +37,16 @@ namespace SylaNor.Maps.Source
         /// <summary>
         /// The grid as the blue, green, red, alpha pixels of a RasterImage.
         /// </summary>
-        public static VGP<byte>[,] ConvertToRgba<T>(T[,] grid) where T : struct, IPixBase
+        public static Pixel<byte>[,] ConvertToRgba<T>(T[,] grid) where T : struct, IPixBase
         {
             var source = PixelAccess.Bgr(grid.AsImage());
-            var result = new VGP<byte>[source.Height, source.Width];
+            var result = new Pixel<byte>[source.Height, source.Width];
             for (int y = 0; y < source.Height; y++)
             {
                 for (int x = 0; x < source.Width; x++)
                 {
                     source.Get(x, y, out double b, out double g, out double r, out double a);
-                    result[y, x] = new VGP<byte>((byte)b, (byte)g, (byte)r, (byte)a);
+                    result[y, x] = new Pixel<byte>((byte)b, (byte)g, (byte)r, (byte)a);
                 }
             }
             return result;

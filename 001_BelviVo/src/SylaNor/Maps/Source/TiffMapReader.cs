@@ -228,7 +228,7 @@ namespace SylaNor.Maps.Source
             return _cache.GetItem(id);
         }
 
-        private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
+        private void CopyRGBA(kG.Pixel<byte> source, ref kG.Pixel<byte> destination)
         {
             destination.Blue = source.Red;
             destination.Green = source.Green;

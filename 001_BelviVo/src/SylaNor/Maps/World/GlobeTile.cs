@@ -187,7 +187,7 @@ namespace SylaNor.Maps.World
 							// The target image is created lazily, so with no cached layer images
 							// the result is null and the tile keeps the empty texture.
 							if (ir.Image == null)
-								ir.Image = new Img32(size.Width, size.Height, kG.VGP<byte>.Null());
+								ir.Image = new Img32(size.Width, size.Height, kG.Pixel<byte>.Null());
 							ir.Image.DrawOverlay(img);
 						}
 

@@ -3,17 +3,16 @@ using System;
 namespace kG
 {
 	/// <summary>
-	/// One pixel of a 32-bit image, its channels in memory order. The SylaNor files name it
-	/// Pixel.
+	/// One pixel of a 32-bit image, its channels in memory order.
 	/// </summary>
-	public struct VGP<T> where T : struct
+	public struct Pixel<T> where T : struct
 	{
 		public T Blue;
 		public T Green;
 		public T Red;
 		public T Alpha;
 
-		public VGP(T blue, T green, T red, T alpha)
+		public Pixel(T blue, T green, T red, T alpha)
 		{
 			pya.KLDsXz();
 			Blue = blue;
@@ -25,17 +24,17 @@ namespace kG
 		/// <summary>
 		/// The pixel of a colour stored as int ARGB (alpha in the top byte).
 		/// </summary>
-		public static VGP<byte> y7v(int argb)
+		public static Pixel<byte> y7v(int argb)
 		{
-			return new VGP<byte>((byte)argb, (byte)(argb >> 8), (byte)(argb >> 16), (byte)(argb >> 24));
+			return new Pixel<byte>((byte)argb, (byte)(argb >> 8), (byte)(argb >> 16), (byte)(argb >> 24));
 		}
 
 		/// <summary>
 		/// The transparent black pixel, all channels zero.
 		/// </summary>
-		public static VGP<T> Null()
+		public static Pixel<T> Null()
 		{
-			return default(VGP<T>);
+			return default(Pixel<T>);
 		}
 	}
 }
