@@ -87,7 +87,7 @@ source.e7e = color.X7z;
 /// <summary>
 /// Collection of extension methods for images, stored as 2D arrays.
 /// </summary>
-public static class DkF {
+public static class BufferFactory {
 /// <summary>
 /// Returns the width of the 2D array.
 /// </summary>

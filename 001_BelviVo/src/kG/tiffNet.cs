@@ -89,7 +89,7 @@ namespace kG
 
         public global::kG.RasterImage Clone()
         {
-            return new global::kG.RasterImage(global::kG.DkF.KHI<global::kG.Pixel<byte>>(this.Pixels));
+            return new global::kG.RasterImage(global::kG.BufferFactory.KHI<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void DrawOverlay(global::kG.RasterImage overlay)
@@ -135,8 +135,8 @@ namespace kG
             int imgH = this.Height;
             int imgW = this.Width;
             int sourceIdx = 0;
-            int sH = global::kG.DkF.gHl<global::kG.Pixel<byte>>(pixelsToApply);
-            int sW = global::kG.DkF.Width<global::kG.Pixel<byte>>(pixelsToApply);
+            int sH = global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(pixelsToApply);
+            int sW = global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(pixelsToApply);
             int sRegW = sW;
             int sRegH = sH;
             if (top < 0)
@@ -250,8 +250,8 @@ namespace kG
                     this.Pixels[thread.Qg9, thread.AgO] =
                         global::kG.RasterImage.BlendOver(this.Pixels[thread.Qg9, thread.AgO], mask.Pixels[thread.Qg9, thread.AgO]);
                 }),
-                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         /// <summary>
@@ -344,10 +344,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
             // Both pixel grids are wrapped for the duration of the call only. The wrappers are
             // disposed before the new image is returned.
-            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.eea(source, target, X4.Best);
@@ -400,10 +400,10 @@ namespace kG
         {
             // The output keeps the source size, so content rotated outside this size is not kept.
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.Te6(source, target, angle);
@@ -416,10 +416,10 @@ namespace kG
         public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.FeV(source, target, a, b);
@@ -435,8 +435,8 @@ namespace kG
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
             global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
-            using (mCw<Pixel<byte>> Imb = kG.DkF.vHL<Pixel<byte>>(Pixels, rect))
-            using (mCw<Pixel<byte>> Imb2 = kG.DkF.GHq<Pixel<byte>>(cropped.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.vHL<Pixel<byte>>(Pixels, rect))
+            using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(cropped.Pixels))
             {
                 kG.NCp.pH4<Pixel<byte>>(Imb, Imb2);
             }
@@ -446,7 +446,7 @@ namespace kG
 
         public void Fill(Eto.Drawing.Color v)
         {
-            kG.DkF.CHi<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
+            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
         }
 
         public bool IsBlank
@@ -474,7 +474,7 @@ namespace kG
 
         public void Fill(Pixel<byte> color)
         {
-            kG.DkF.CHi<Pixel<byte>>(Pixels, color);
+            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, color);
         }
 
         /// <summary>
@@ -571,8 +571,8 @@ namespace kG
                         this.Pixels[thread.Qg9, thread.AgO].Alpha = alpha;
                     }
                 }),
-                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void MakeTransparent(global::System.Collections.Generic.List<global::kG.Pixel<byte>> colors)
@@ -593,8 +593,8 @@ namespace kG
                         this.Pixels[thread.Qg9, thread.AgO].Alpha = 0;
                     }
                 }),
-                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void ApplyColorMask(int mask, int? dest)
@@ -625,8 +625,8 @@ namespace kG
 
                     this.Pixels[thread.Qg9, thread.AgO] = dst;
                 }),
-                global::kG.DkF.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public int CreateTexture(bool smooth, bool newT = false)
@@ -665,7 +665,7 @@ namespace kG
                 global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapT,
                 (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
             // The pixel grid stays wrapped only while TexImage2D copies it to the GPU.
-            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
                     global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
@@ -684,7 +684,7 @@ namespace kG
         public static global::kG.RasterImage FromFrameBuffer(int width, int height)
         {
             global::kG.RasterImage bmp = new global::kG.RasterImage(width, height);
-            using (mCw<Pixel<byte>> Imb = kG.DkF.GHq<Pixel<byte>>(bmp.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(bmp.Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
                     SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),
@@ -816,12 +816,12 @@ namespace kG
         {
             // Width and Height are read from the grid every time. The grid is stored as [row,
             // column], so its first dimension is the height.
-            get { return kG.DkF.Width<Pixel<byte>>(this.Pixels); }
+            get { return kG.BufferFactory.Width<Pixel<byte>>(this.Pixels); }
         }
 
         public int Height
         {
-            get { return global::kG.DkF.gHl<global::kG.Pixel<byte>>(this.Pixels); }
+            get { return global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels); }
         }
 
         /// <summary>
