@@ -216,7 +216,7 @@ SdK size = RHt<TSrc>(state.source);
 state.dest = new TDst[size.TlI(), size.Width];
 // The callback runs once per element, with Qg9 as the row and AgO as the column. Each call writes
 // only its own cell, so convert must not depend on the order of elements or on other cells.
-dCU.vgG(state.Run, Width<TSrc>(state.source), gHl<TSrc>(state.source));
+ParallelRunner.vgG(state.Run, Width<TSrc>(state.source), gHl<TSrc>(state.source));
 return state.dest;
 }
 
@@ -235,7 +235,7 @@ SdK size = RHt<T>(state.source);
 // With overwrite, source and dest are the same array. This works because each cell is read and
 // written only by its own call.
 state.dest = overwrite ? state.source : new T[size.TlI(), size.Width];
-dCU.vgG(state.Run, Width<T>(state.source), gHl<T>(state.source));
+ParallelRunner.vgG(state.Run, Width<T>(state.source), gHl<T>(state.source));
 return state.dest;
 }
 
@@ -246,7 +246,7 @@ public static void CHi<T>(this T[,] array, T value) where T : struct {
 FillState<T> state = new FillState<T>();
 state.array = array;
 state.value = value;
-dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
 }
 
 /// <summary>
@@ -259,7 +259,7 @@ state.area = area;
 state.value = value;
 // The callback ranges over the area size only and is offset by the area origin. The area must lie
 // inside the array, or indexing throws.
-dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
+ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -275,7 +275,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
+ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -291,7 +291,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
+ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -305,7 +305,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
 }
 
 /// <summary>
@@ -319,7 +319,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
 }
 
 private sealed class ConvertState<TSrc, TDst> {

@@ -1,7 +1,7 @@
 namespace kG
 {
     /// <summary>
-    /// The cell one call of a dCU loop works on: row Qg9, column AgO.
+    /// The cell one call of a ParallelRunner loop works on: row Qg9, column AgO.
     /// </summary>
     public struct jCa
     {

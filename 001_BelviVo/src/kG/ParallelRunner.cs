@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace kG
 {
-    public static class dCU
+    public static class ParallelRunner
     {
         /// <summary>
         /// Calls the action once for every cell of a width by height grid, the rows in parallel.
