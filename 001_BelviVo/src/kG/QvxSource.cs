@@ -329,7 +329,7 @@ public TSrc[,] source;
 public ConvertState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 dest[thread.Qg9, thread.AgO] = convert(source[thread.Qg9, thread.AgO]);
 }
 }
@@ -341,7 +341,7 @@ public T[,] source;
 public ApplyState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 dest[thread.Qg9, thread.AgO] = apply(source[thread.Qg9, thread.AgO]);
 }
 }
@@ -352,7 +352,7 @@ public T value;
 public FillState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 array[thread.Qg9, thread.AgO] = value;
 }
 }
@@ -364,7 +364,7 @@ public T value;
 public FillAreaState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 }
 }
@@ -377,7 +377,7 @@ public T value;
 public FillAreaBoolMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 if (mask[thread.Qg9 + area.Y, thread.AgO + area.X]) array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 }
 }
@@ -390,7 +390,7 @@ public T value;
 public FillAreaByteMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 // A mask element counts as set when its byte value is non-zero.
 if ((byte)mask[thread.Qg9 + area.Y, thread.AgO + area.X] != 0) array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 }
@@ -403,7 +403,7 @@ public T value;
 public FillByteMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 if ((byte)mask[thread.Qg9, thread.AgO] != 0) array[thread.Qg9, thread.AgO] = value;
 }
 }
@@ -415,7 +415,7 @@ public T value;
 public FillBoolMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 if (mask[thread.Qg9, thread.AgO]) array[thread.Qg9, thread.AgO] = value;
 }
 }

@@ -245,7 +245,7 @@ namespace kG
             // This runs once per pixel over this image's width and height. It indexes mask with
             // the same coordinates, so mask must be at least as large as this image. This image's
             // pixels are the ones placed on top.
-            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
                     this.Pixels[thread.Qg9, thread.AgO] =
                         global::kG.RasterImage.BlendOver(this.Pixels[thread.Qg9, thread.AgO], mask.Pixels[thread.Qg9, thread.AgO]);
@@ -561,7 +561,7 @@ namespace kG
 
         public void LimitAlpha(byte alpha)
         {
-            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
                     // Pixels with Alpha of 0 stay as they are. Any other pixel has its Alpha capped at
                     // alpha, and its other channels are left alone.
@@ -577,7 +577,7 @@ namespace kG
 
         public void MakeTransparent(global::System.Collections.Generic.List<global::kG.Pixel<byte>> colors)
         {
-            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
                     global::kG.Pixel<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
                     // Only fully opaque pixels can be made transparent. Partly transparent ones
@@ -602,7 +602,7 @@ namespace kG
             global::kG.Pixel<byte> maskColor = global::kG.Pixel<byte>.y7v(mask);
             // A null dest is passed as 0.
             global::kG.Pixel<byte> destColor = global::kG.Pixel<byte>.y7v((dest != null) ? dest.Value : 0);
-            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
                     global::kG.Pixel<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
                     // Pixels with a nonzero Alpha get the mask bits ORed into every channel. Pixels
@@ -775,7 +775,7 @@ namespace kG
             float yRatio = (float)(this.Height - 1) / (float)newHeight;
             // The work item's AgO and Qg9 are used crosswise here. The grid size is passed as
             // (newHeight, newWidth) to match, and the result is written at [xCoord, yCoord].
-            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
             {
                 int xCoord = thread.AgO;
                 int yCoord = thread.Qg9;

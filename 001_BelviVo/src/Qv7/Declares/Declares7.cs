@@ -488,7 +488,6 @@ namespace Imaging
     using System.Collections.Generic;
     using kG;
     using ImageBuffer = kG.IImageShared;
-    using ThreadRange = kG.jCa;
     using ResampleSize = kG.SdK;
 
     public static partial class ResizeExtensions

@@ -3,7 +3,7 @@ namespace kG
     /// <summary>
     /// The cell one call of a ParallelRunner loop works on: row Qg9, column AgO.
     /// </summary>
-    public struct jCa
+    public struct ThreadRange
     {
         public int Qg9;
         public int AgO;
