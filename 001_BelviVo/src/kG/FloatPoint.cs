@@ -18,12 +18,12 @@ namespace kG
 
 		public static FloatPoint Add(FloatPoint pt, SdK sz)
 		{
-			return new FloatPoint(pt.X + (float)sz.Width, pt.Y + (float)sz.TlI());
+			return new FloatPoint(pt.X + (float)sz.Width, pt.Y + (float)sz.GetHeight());
 		}
 
 		public static FloatPoint Subtract(FloatPoint pt, SdK sz)
 		{
-			return new FloatPoint(pt.X - (float)sz.Width, pt.Y - (float)sz.TlI());
+			return new FloatPoint(pt.X - (float)sz.Width, pt.Y - (float)sz.GetHeight());
 		}
 
 		public static FloatPoint operator +(FloatPoint point, fdj size)

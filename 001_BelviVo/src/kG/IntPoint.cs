@@ -36,7 +36,7 @@ namespace kG
 
 		public static IntPoint Add(IntPoint loc, SdK size)
 		{
-			return new IntPoint(loc.X + size.Width, loc.Y + size.TlI());
+			return new IntPoint(loc.X + size.Width, loc.Y + size.GetHeight());
 		}
 
 		public static IntPoint Add(IntPoint loc1, IntPoint loc2)
@@ -46,7 +46,7 @@ namespace kG
 
 		public static IntPoint Subtract(IntPoint loc, SdK size)
 		{
-			return new IntPoint(loc.X - size.Width, loc.Y - size.TlI());
+			return new IntPoint(loc.X - size.Width, loc.Y - size.GetHeight());
 		}
 
 		public static IntPoint operator +(IntPoint point, SdK size)
@@ -99,7 +99,7 @@ namespace kG
 		{
 			pya.KLDsXz();
 			this.x = sz.Width;
-			this.y = sz.TlI();
+			this.y = sz.GetHeight();
 		}
 
 		public IntPoint(int x, int y)

@@ -15,7 +15,7 @@ namespace kG
 			return new IntPoint
 			{
 				X = Math.Min(Math.Max(0, p.X), sz.Width),
-				Y = Math.Min(Math.Max(0, p.Y), sz.TlI())
+				Y = Math.Min(Math.Max(0, p.Y), sz.GetHeight())
 			};
 		}
 

@@ -38,9 +38,9 @@ namespace kG
 		public void Inflate(SdK size)
 		{
 			this.x -= size.Width;
-			this.y -= size.TlI();
+			this.y -= size.GetHeight();
 			this.Width += size.Width * 2;
-			this.SetHeight(this.GetHeight() + size.TlI() * 2);
+			this.SetHeight(this.GetHeight() + size.GetHeight() * 2);
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace kG
 			this.x = location.X;
 			this.y = location.Y;
 			this.width = size.Width;
-			this.height = size.TlI();
+			this.height = size.GetHeight();
 		}
 
 		public IntRectangle(int x, int y, int width, int height)
@@ -195,7 +195,7 @@ namespace kG
 		public void SetSize(SdK value)
 		{
 			this.Width = value.Width;
-			this.SetHeight(value.TlI());
+			this.SetHeight(value.GetHeight());
 		}
 
 		public int Width

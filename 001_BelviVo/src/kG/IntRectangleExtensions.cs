@@ -108,7 +108,7 @@ namespace kG
 
 		public static IntRectangle FitInto(this IntRectangle targetRect, SdK constraint, bool uniform = false)
 		{
-			return targetRect.FitInto(new IntRectangle(0, 0, constraint.Width, constraint.TlI()), uniform);
+			return targetRect.FitInto(new IntRectangle(0, 0, constraint.Width, constraint.GetHeight()), uniform);
 		}
 
 		/// <summary>
@@ -122,11 +122,11 @@ namespace kG
 			rect.X += shiftX;
 			rect.Y += shiftY;
 			int backX = (rect.GetRight() > size.Width) ? (size.Width - rect.GetRight()) : 0;
-			int backY = (rect.GetBottom() > size.TlI()) ? (size.TlI() - rect.GetBottom()) : 0;
+			int backY = (rect.GetBottom() > size.GetHeight()) ? (size.GetHeight() - rect.GetBottom()) : 0;
 			rect.X += backX;
 			rect.Y += backY;
 			result = rect;
-			return rect.X >= 0 && rect.Y >= 0 && rect.GetRight() <= size.Width && rect.GetBottom() <= size.TlI();
+			return rect.X >= 0 && rect.Y >= 0 && rect.GetRight() <= size.Width && rect.GetBottom() <= size.GetHeight();
 		}
 
 		/// <summary>

@@ -213,7 +213,7 @@ ConvertState<TSrc, TDst> state = new ConvertState<TSrc, TDst>();
 state.convert = convert;
 state.source = source;
 SdK size = RHt<TSrc>(state.source);
-state.dest = new TDst[size.TlI(), size.Width];
+state.dest = new TDst[size.GetHeight(), size.Width];
 // The callback runs once per element, with Qg9 as the row and AgO as the column. Each call writes
 // only its own cell, so convert must not depend on the order of elements or on other cells.
 ParallelRunner.vgG(state.Run, Width<TSrc>(state.source), gHl<TSrc>(state.source));
@@ -234,7 +234,7 @@ state.source = source;
 SdK size = RHt<T>(state.source);
 // With overwrite, source and dest are the same array. This works because each cell is read and
 // written only by its own call.
-state.dest = overwrite ? state.source : new T[size.TlI(), size.Width];
+state.dest = overwrite ? state.source : new T[size.GetHeight(), size.Width];
 ParallelRunner.vgG(state.Run, Width<T>(state.source), gHl<T>(state.source));
 return state.dest;
 }

@@ -1,7 +1,7 @@
 namespace kG
 {
 	/// <summary>
-	/// A size in whole pixels: Width and, through TlI, the height.
+	/// A size in whole pixels: Width and, through GetHeight, the height.
 	/// </summary>
 	public struct SdK
 	{
@@ -16,12 +16,12 @@ namespace kG
 
 		private int height;
 
-		public int TlI()
+		public int GetHeight()
 		{
 			return this.height;
 		}
 
-		public void Ulw(int value)
+		public void SetHeight(int value)
 		{
 			this.height = value;
 		}

@@ -9,10 +9,10 @@ namespace kG
         {
             int height = source.GetLength(0);
             int width = source.GetLength(1);
-            T[,] result = new T[size.TlI(), size.Width];
-            for (int y = 0; y < size.TlI(); y++)
+            T[,] result = new T[size.GetHeight(), size.Width];
+            for (int y = 0; y < size.GetHeight(); y++)
             {
-                int sy = (int)((y + 0.5) * height / size.TlI());
+                int sy = (int)((y + 0.5) * height / size.GetHeight());
                 for (int x = 0; x < size.Width; x++)
                 {
                     result[y, x] = source[sy, (int)((x + 0.5) * width / size.Width)];

@@ -875,7 +875,7 @@ namespace kG
         }
         public static Size ToDrawingSize(this SdK which)
         {
-            return new Size(which.Width, which.TlI());
+            return new Size(which.Width, which.GetHeight());
         }
         public static SizeF ToDrawingSizeF(this fdj which)
         {

@@ -21,7 +21,7 @@ namespace Tests.BelviVo.Qv7
         {
             var size = default(SdK);
             size.Width = 2;
-            size.Ulw(2);
+            size.SetHeight(2);
 
             oGH<byte>[,] nearest = Grid().ResampleGenericBytes(size, ResampleMode.NearestNeighbor);
             Assert.Equal(2, nearest.GetLength(0));

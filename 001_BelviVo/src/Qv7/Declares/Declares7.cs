@@ -563,7 +563,7 @@ namespace Imaging
             // Both dimensions use Math.Round, which rounds halves to even. A width of 333 at scale
             // 0.5 gives 166.5, which becomes 166, while 1000 at 0.25 gives 250.
             size.Width = (int)Math.Round((double)(BufferFactory.Width<T>(source) * scale));
-            size.Ulw((int)Math.Round((double)(BufferFactory.gHl<T>(source) * scale)));
+            size.SetHeight((int)Math.Round((double)(BufferFactory.gHl<T>(source) * scale)));
             return source.ResampleByMode(size, mode);
         }
     }
@@ -631,7 +631,7 @@ namespace Imaging
         /// </summary>
         internal static mCw<T> CreateBilinearCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            mCw<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
+            mCw<T> result = BufferFactory.GHq<T>(new T[size.GetHeight(), size.Width]);
 
             ResampleInto(image, result);
 
@@ -641,7 +641,7 @@ namespace Imaging
 
         internal static T[,] ResampleBilinear<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
-            T[,] array = new T[size.TlI(), size.Width];
+            T[,] array = new T[size.GetHeight(), size.Width];
             using (mCw<T> image = BufferFactory.GHq<T>(source))
             {
                 using (mCw<T> destImage = BufferFactory.GHq<T>(array))
@@ -780,14 +780,14 @@ namespace Imaging
 
         internal static mCw<T> CreateNearestCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            mCw<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
+            mCw<T> result = BufferFactory.GHq<T>(new T[size.GetHeight(), size.Width]);
             ResampleNearestInto(image, result);
             return result;
         }
 
         internal static T[,] ResampleNearest<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
-            T[,] array = new T[size.TlI(), size.Width];
+            T[,] array = new T[size.GetHeight(), size.Width];
             using (mCw<T> image = BufferFactory.GHq<T>(source))
             {
                 using (mCw<T> destImage = BufferFactory.GHq<T>(array))
@@ -871,7 +871,7 @@ namespace Imaging
             double ratio = InversePowerOfTwo(downsampleMagnitude, (float)factor);
             ResampleSize newSize = default(ResampleSize);
             newSize.Width = (int)(BufferFactory.Width<T>(matrix) * ratio);
-            newSize.Ulw((int)(BufferFactory.gHl<T>(matrix) * ratio));
+            newSize.SetHeight((int)(BufferFactory.gHl<T>(matrix) * ratio));
             return NearestResampler.ResampleNearest(matrix, newSize);
 
         }
