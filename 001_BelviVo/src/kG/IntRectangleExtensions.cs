@@ -26,7 +26,7 @@ namespace kG
 				Width = rect.Width + 2 * dx
 			};
 			r.SetHeight(rect.GetHeight() + 2 * dy);
-			if (!maxSz.Slq())
+			if (!maxSz.IsEmpty())
 			{
 				r.Intersect(new IntRectangle(default(IntPoint), maxSz));
 			}
@@ -46,7 +46,7 @@ namespace kG
 				Width = (int)((double)rect.Width + (double)rect.Width * percentX)
 			};
 			r.SetHeight((int)((double)rect.GetHeight() + (double)rect.GetHeight() * percentY));
-			if (!maxSz.Slq())
+			if (!maxSz.IsEmpty())
 			{
 				r.Intersect(new IntRectangle(default(IntPoint), maxSz));
 			}

@@ -26,7 +26,7 @@ namespace kG
 			this.height = value;
 		}
 
-		public bool Slq()
+		public bool IsEmpty()
 		{
 			return this.Width == 0 && this.height == 0;
 		}
