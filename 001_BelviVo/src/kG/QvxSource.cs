@@ -104,7 +104,7 @@ return image.GetLength(1);
 /// <typeparam name="T">2D array element type.</typeparam>
 /// <param name="image">2D array.</param>
 /// <returns>Height of the 2D array; equivalent to image.GetLength(0).</returns>
-public static int gHl<T>(this T[,] image) {
+public static int Height<T>(this T[,] image) {
 return image.GetLength(0);
 }
 
@@ -115,7 +115,7 @@ return image.GetLength(0);
 /// <param name="image">2D array.</param>
 /// <returns>New Size of the 2D array; equivalent to new Size(image.GetLength(1), image.GetLength(0)).</returns>
 public static SdK RHt<T>(this T[,] image) {
-return new SdK(Width<T>(image), gHl<T>(image));
+return new SdK(Width<T>(image), Height<T>(image));
 }
 
 /// <summary>
@@ -180,7 +180,7 @@ return (T[,])image.Clone();
 /// Creates a two-dimensional array of the same size, i.e. "width" and "height", as the input.
 /// </summary>
 public static T[,] tHw<T>(this T[,] image) {
-return new T[gHl<T>(image), Width<T>(image)];
+return new T[Height<T>(image), Width<T>(image)];
 }
 
 public static uGo zH2<T>(this T[,] image) where T : struct {
@@ -216,7 +216,7 @@ SdK size = RHt<TSrc>(state.source);
 state.dest = new TDst[size.GetHeight(), size.Width];
 // The callback runs once per element, with Qg9 as the row and AgO as the column. Each call writes
 // only its own cell, so convert must not depend on the order of elements or on other cells.
-ParallelRunner.vgG(state.Run, Width<TSrc>(state.source), gHl<TSrc>(state.source));
+ParallelRunner.vgG(state.Run, Width<TSrc>(state.source), Height<TSrc>(state.source));
 return state.dest;
 }
 
@@ -235,7 +235,7 @@ SdK size = RHt<T>(state.source);
 // With overwrite, source and dest are the same array. This works because each cell is read and
 // written only by its own call.
 state.dest = overwrite ? state.source : new T[size.GetHeight(), size.Width];
-ParallelRunner.vgG(state.Run, Width<T>(state.source), gHl<T>(state.source));
+ParallelRunner.vgG(state.Run, Width<T>(state.source), Height<T>(state.source));
 return state.dest;
 }
 
@@ -246,7 +246,7 @@ public static void CHi<T>(this T[,] array, T value) where T : struct {
 FillState<T> state = new FillState<T>();
 state.array = array;
 state.value = value;
-ParallelRunner.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 }
 
 /// <summary>
@@ -305,7 +305,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-ParallelRunner.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 }
 
 /// <summary>
@@ -319,7 +319,7 @@ state.value = value;
 if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-ParallelRunner.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 }
 
 private sealed class ConvertState<TSrc, TDst> {

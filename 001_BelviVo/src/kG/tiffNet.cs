@@ -135,7 +135,7 @@ namespace kG
             int imgH = this.Height;
             int imgW = this.Width;
             int sourceIdx = 0;
-            int sH = global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(pixelsToApply);
+            int sH = global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(pixelsToApply);
             int sW = global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(pixelsToApply);
             int sRegW = sW;
             int sRegH = sH;
@@ -251,7 +251,7 @@ namespace kG
                         global::kG.RasterImage.BlendOver(this.Pixels[thread.Qg9, thread.AgO], mask.Pixels[thread.Qg9, thread.AgO]);
                 }),
                 global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         /// <summary>
@@ -572,7 +572,7 @@ namespace kG
                     }
                 }),
                 global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void MakeTransparent(global::System.Collections.Generic.List<global::kG.Pixel<byte>> colors)
@@ -594,7 +594,7 @@ namespace kG
                     }
                 }),
                 global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void ApplyColorMask(int mask, int? dest)
@@ -626,7 +626,7 @@ namespace kG
                     this.Pixels[thread.Qg9, thread.AgO] = dst;
                 }),
                 global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
-                global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels));
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public int CreateTexture(bool smooth, bool newT = false)
@@ -821,7 +821,7 @@ namespace kG
 
         public int Height
         {
-            get { return global::kG.BufferFactory.gHl<global::kG.Pixel<byte>>(this.Pixels); }
+            get { return global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels); }
         }
 
         /// <summary>

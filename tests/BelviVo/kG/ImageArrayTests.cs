@@ -26,7 +26,7 @@ namespace Tests.BelviVo.kG
                 planes.Add(plane);
             }
             oGH<byte>[,] colour = planes.YHV<oGH<byte>, byte>(0, 1, 2);
-            Assert.Equal(2, colour.gHl());
+            Assert.Equal(2, colour.Height());
             Assert.Equal(3, colour.Width());
             oGH<byte> last = colour[1, 2];
             Assert.Equal(new byte[] { 10, 20, 30 }, new[] { last.E70, last.j7x, last.e7e });

@@ -563,7 +563,7 @@ namespace Imaging
             // Both dimensions use Math.Round, which rounds halves to even. A width of 333 at scale
             // 0.5 gives 166.5, which becomes 166, while 1000 at 0.25 gives 250.
             size.Width = (int)Math.Round((double)(BufferFactory.Width<T>(source) * scale));
-            size.SetHeight((int)Math.Round((double)(BufferFactory.gHl<T>(source) * scale)));
+            size.SetHeight((int)Math.Round((double)(BufferFactory.Height<T>(source) * scale)));
             return source.ResampleByMode(size, mode);
         }
     }
@@ -871,7 +871,7 @@ namespace Imaging
             double ratio = InversePowerOfTwo(downsampleMagnitude, (float)factor);
             ResampleSize newSize = default(ResampleSize);
             newSize.Width = (int)(BufferFactory.Width<T>(matrix) * ratio);
-            newSize.SetHeight((int)(BufferFactory.gHl<T>(matrix) * ratio));
+            newSize.SetHeight((int)(BufferFactory.Height<T>(matrix) * ratio));
             return NearestResampler.ResampleNearest(matrix, newSize);
 
         }
