@@ -114,7 +114,7 @@ return image.GetLength(0);
 /// <typeparam name="T">2D array element type.</typeparam>
 /// <param name="image">2D array.</param>
 /// <returns>New Size of the 2D array; equivalent to new Size(image.GetLength(1), image.GetLength(0)).</returns>
-public static SdK RHt<T>(this T[,] image) {
+public static SdK Size<T>(this T[,] image) {
 return new SdK(Width<T>(image), Height<T>(image));
 }
 
@@ -212,7 +212,7 @@ public static TDst[,] wHK<TSrc, TDst>(this TSrc[,] source, System.Func<TSrc, TDs
 ConvertState<TSrc, TDst> state = new ConvertState<TSrc, TDst>();
 state.convert = convert;
 state.source = source;
-SdK size = RHt<TSrc>(state.source);
+SdK size = Size<TSrc>(state.source);
 state.dest = new TDst[size.GetHeight(), size.Width];
 // The callback runs once per element, with Qg9 as the row and AgO as the column. Each call writes
 // only its own cell, so convert must not depend on the order of elements or on other cells.
@@ -231,7 +231,7 @@ public static T[,] IHc<T>(this T[,] source, System.Func<T, T> apply, bool overwr
 ApplyState<T> state = new ApplyState<T>();
 state.apply = apply;
 state.source = source;
-SdK size = RHt<T>(state.source);
+SdK size = Size<T>(state.source);
 // With overwrite, source and dest are the same array. This works because each cell is read and
 // written only by its own call.
 state.dest = overwrite ? state.source : new T[size.GetHeight(), size.Width];
@@ -272,7 +272,7 @@ state.area = area;
 state.array = array;
 state.value = value;
 // The whole mask must match the whole array in size, even though only the area is written.
-if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
+if (Size<T>(state.array) != Size<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
 ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
@@ -288,7 +288,7 @@ state.area = area;
 state.array = array;
 state.value = value;
 // The whole mask must match the whole array in size, even though only the area is written.
-if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
+if (Size<T>(state.array) != Size<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
 ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
@@ -302,7 +302,7 @@ FillByteMaskState<T> state = new FillByteMaskState<T>();
 state.mask = mask;
 state.array = array;
 state.value = value;
-if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
+if (Size<T>(state.array) != Size<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
 ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
@@ -316,7 +316,7 @@ FillBoolMaskState<T> state = new FillBoolMaskState<T>();
 state.mask = mask;
 state.array = array;
 state.value = value;
-if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
+if (Size<T>(state.array) != Size<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
 ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
@@ -436,7 +436,7 @@ public static class rkX {
 public static TDst[,] YHV<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
 // The area is taken from the first channel at the origin. An empty list throws here, and all
 // channels are assumed to be at least this size.
-IntRectangle area = new IntRectangle(default(IntPoint), channels[0].RHt());
+IntRectangle area = new IntRectangle(default(IntPoint), channels[0].Size());
 return RHa<TDst, TSrc>(channels, area, channelIndices);
 }
 
