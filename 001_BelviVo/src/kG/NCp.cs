@@ -9,7 +9,7 @@ namespace kG
         /// </summary>
         public static unsafe void pH4<T>(mCw<T> source, mCw<T> target) where T : struct
         {
-            int rowBytes = Math.Min(source.Width, target.Width) * source.ColorInfo.z0A();
+            int rowBytes = Math.Min(source.Width, target.Width) * source.ColorInfo.GetPixelSize();
             int rows = Math.Min(source.Height, target.Height);
             for (int y = 0; y < rows; y++)
             {

@@ -191,7 +191,7 @@ return uGo.s0K<T>();
 /// Computes and returns a stride, i.e. length of a row measured in bytes, padded to the given alignment.
 /// </summary>
 public static int vHo<TImage>(this TImage image, int alignment = 4) where TImage : IImageShared {
-int stride = image.Width * image.ColorInfo.z0A();
+int stride = image.Width * image.ColorInfo.GetPixelSize();
 // An alignment of 0 means no padding. Example: width 10 at 3 bytes per pixel gives 30 bytes, which
 // pads to 32 with alignment 4. A row that is already aligned is left unchanged.
 if (alignment != 0 && (stride % alignment != 0)) {
@@ -485,7 +485,7 @@ private static unsafe void InsertChannel<TDst, TSrc>(mCw<TDst> target, mCw<tTJ<T
 int width = target.Width, height = target.Height;
 // The channel size is the byte width of one channel. The pixel size is the byte width of a whole
 // target pixel.
-int channelSize = target.ColorInfo.R0E(), pixelSize = target.ColorInfo.z0A();
+int channelSize = target.ColorInfo.R0E(), pixelSize = target.ColorInfo.GetPixelSize();
 byte* sourceRow = (byte*)(void*)source.ImageData;
 // The starting offset selects the channel inside each target pixel. The channel must be less than
 // the pixel's channel count, because the pointer writes are not checked.

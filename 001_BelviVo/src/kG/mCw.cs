@@ -34,7 +34,7 @@ namespace kG
 
         public IntPtr GetData(int x, int y)
         {
-            return ImageData + y * Stride + x * ColorInfo.z0A();
+            return ImageData + y * Stride + x * ColorInfo.GetPixelSize();
         }
 
         public IntPtr GetData(int y)
@@ -67,7 +67,7 @@ namespace kG
         /// </summary>
         public mCw<T> y50(IntRectangle area)
         {
-            IntPtr start = ImageData + area.Y * Stride + area.X * ColorInfo.z0A();
+            IntPtr start = ImageData + area.Y * Stride + area.X * ColorInfo.GetPixelSize();
             return new mCw<T>(start, area.Width, area.GetHeight(), Stride, this, image => ((mCw<T>)image).Dispose());
         }
 

@@ -49,7 +49,7 @@ namespace kG
         /// <summary>
         /// Bytes of one pixel.
         /// </summary>
-        public int z0A()
+        public int GetPixelSize()
         {
             return pixelSize;
         }

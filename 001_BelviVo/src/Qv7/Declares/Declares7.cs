@@ -687,7 +687,7 @@ namespace Imaging
             state.DestStride = destImage.Stride;
             state.SourcePointer = image.ImageData;
             state.SourceStride = image.Stride;
-            state.BytesPerPixel = image.ColorInfo.z0A();
+            state.BytesPerPixel = image.ColorInfo.GetPixelSize();
             state.SampleFunc = new Func<int, int, Pixel<byte>>(state.ReadPixel);
             // Each call to ProcessThreadBlock computes and writes one destination pixel, with AgO
             // as its row and Qg9 as its column.
@@ -826,7 +826,7 @@ namespace Imaging
             int byteCount = image.ColorInfo.U0V();
             // These are the padding bytes at the end of each destination row. They are skipped
             // after every row so that dest starts the next row on its stride.
-            int destcolAlign = destImage.Stride - destWidth * image.ColorInfo.z0A();
+            int destcolAlign = destImage.Stride - destWidth * image.ColorInfo.GetPixelSize();
 
             byte* src = (byte*)image.ImageData;
             byte* dest = (byte*)destImage.ImageData;

@@ -31,7 +31,7 @@ namespace Imaging
         {
             float sizex_ratio = (float)image.Width / (float)destImage.Width;
             float sizey_ratio = (float)image.Height / (float)destImage.Height;
-            int pixelBytes = image.ColorInfo.z0A();
+            int pixelBytes = image.ColorInfo.GetPixelSize();
             for (int destRow = 0; destRow < destImage.Height; destRow++)
             {
                 byte* src = (byte*)image.GetData((int)(destRow * sizey_ratio));
