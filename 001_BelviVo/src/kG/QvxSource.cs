@@ -485,11 +485,11 @@ private static unsafe void InsertChannel<TDst, TSrc>(mCw<TDst> target, mCw<tTJ<T
 int width = target.Width, height = target.Height;
 // The channel size is the byte width of one channel. The pixel size is the byte width of a whole
 // target pixel.
-int channelSize = target.ColorInfo.R0E(), pixelSize = target.ColorInfo.GetPixelSize();
+int channelSize = target.ColorInfo.GetChannelSize(), pixelSize = target.ColorInfo.GetPixelSize();
 byte* sourceRow = (byte*)(void*)source.ImageData;
 // The starting offset selects the channel inside each target pixel. The channel must be less than
 // the pixel's channel count, because the pointer writes are not checked.
-byte* targetRow = (byte*)(void*)target.ImageData + channel * target.ColorInfo.R0E();
+byte* targetRow = (byte*)(void*)target.ImageData + channel * target.ColorInfo.GetChannelSize();
 for (int row = 0; row < height; ++row) {
 byte* sourcePixel = sourceRow;
 byte* targetPixel = targetRow;

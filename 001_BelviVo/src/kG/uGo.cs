@@ -57,7 +57,7 @@ namespace kG
         /// <summary>
         /// Bytes of one channel.
         /// </summary>
-        public int R0E()
+        public int GetChannelSize()
         {
             return channelSize;
         }
