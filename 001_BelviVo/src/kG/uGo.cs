@@ -62,7 +62,7 @@ namespace kG
             return channelSize;
         }
 
-        public int U0V()
+        public int GetChannelCount()
         {
             return pixelSize / channelSize;
         }

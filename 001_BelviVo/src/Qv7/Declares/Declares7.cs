@@ -677,7 +677,7 @@ namespace Imaging
             ParallelBilinearState state = new ParallelBilinearState();
             int width = destImage.Width;
             int height = destImage.Height;
-            state.Channels = image.ColorInfo.U0V();
+            state.Channels = image.ColorInfo.GetChannelCount();
             // Scaling by width - 1 keeps x + 1 inside the source. The largest column, width - 1,
             // maps below image.Width - 1. For example, a 101-pixel source and a 50-pixel
             // destination give a scale of 2.0, so column 49 reads source columns 98 and 99.
@@ -823,7 +823,7 @@ namespace Imaging
             float sizey_ratio = (float)image.Height / (float)destImage.Height;
             int destWidth = destImage.Width;
             int destHeight = destImage.Height;
-            int byteCount = image.ColorInfo.U0V();
+            int byteCount = image.ColorInfo.GetChannelCount();
             // These are the padding bytes at the end of each destination row. They are skipped
             // after every row so that dest starts the next row on its stride.
             int destcolAlign = destImage.Stride - destWidth * image.ColorInfo.GetPixelSize();

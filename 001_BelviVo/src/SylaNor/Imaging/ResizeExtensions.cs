@@ -13,7 +13,7 @@ namespace Imaging
         /// </summary>
         static unsafe void R7<T>(mCw<T> source, PointF location, mCw<T> target) where T : struct, zTn<float>
         {
-            int channels = source.ColorInfo.U0V();
+            int channels = source.ColorInfo.GetChannelCount();
             int maxX = source.Width - 1;
             int maxY = source.Height - 1;
             for (int y = 0; y < target.Height; y++)
