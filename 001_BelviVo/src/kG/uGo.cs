@@ -67,7 +67,7 @@ namespace kG
             return pixelSize / channelSize;
         }
 
-        public Type h0Y()
+        public Type GetChannelType()
         {
             return channelType;
         }

@@ -663,7 +663,7 @@ namespace Imaging
             {
                 throw new Exception("both images must be of the same ColorMode");
             }
-            Type type = image.ColorInfo.h0Y();
+            Type type = image.ColorInfo.GetChannelType();
             BilinearKernel kernel;
             if (!dictionary.TryGetValue(type, out kernel))
             {
@@ -804,7 +804,7 @@ namespace Imaging
             {
                 throw new Exception("both images must be of the same ColorMode");
             }
-            Type type = image.ColorInfo.h0Y();
+            Type type = image.ColorInfo.GetChannelType();
             NearestKernel kernel;
             if (!dictionary.TryGetValue(type, out kernel))
             {
