@@ -13,7 +13,7 @@ namespace kG
         int Height { get; }
         int Stride { get; }
         SdK Size { get; }
-        uGo ColorInfo { get; }
+        ColorInfo ColorInfo { get; }
         IntPtr GetData(int x, int y);
         IntPtr GetData(int y);
         IImageShared GetSubRect(IntRectangle rect);

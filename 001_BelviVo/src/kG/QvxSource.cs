@@ -183,8 +183,8 @@ public static T[,] tHw<T>(this T[,] image) {
 return new T[Height<T>(image), Width<T>(image)];
 }
 
-public static uGo zH2<T>(this T[,] image) where T : struct {
-return uGo.s0K<T>();
+public static ColorInfo zH2<T>(this T[,] image) where T : struct {
+return ColorInfo.s0K<T>();
 }
 
 /// <summary>

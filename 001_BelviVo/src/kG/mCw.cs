@@ -22,14 +22,14 @@ namespace kG
             Stride = stride;
             this.owner = owner;
             this.release = release;
-            ColorInfo = uGo.s0K<T>();
+            ColorInfo = ColorInfo.s0K<T>();
         }
 
         public IntPtr ImageData { get; }
         public int Width { get; }
         public int Height { get; }
         public int Stride { get; }
-        public uGo ColorInfo { get; }
+        public ColorInfo ColorInfo { get; }
         public SdK Size => new SdK(Width, Height);
 
         public IntPtr GetData(int x, int y)

@@ -7,7 +7,7 @@ namespace kG
     /// <summary>
     /// What a pixel type is made of: its channel type, the number of channels and their sizes in bytes.
     /// </summary>
-    public class uGo
+    public class ColorInfo
     {
         /// <summary>
         /// Which parts x0U compares.
@@ -22,7 +22,7 @@ namespace kG
         private readonly int pixelSize;
         private readonly int channelSize;
 
-        private uGo(Type colorType, Type channelType, int pixelSize, int channelSize)
+        private ColorInfo(Type colorType, Type channelType, int pixelSize, int channelSize)
         {
             pya.KLDsXz();
             this.colorType = colorType;
@@ -34,16 +34,16 @@ namespace kG
         /// <summary>
         /// For a colour of T channels (oGH&lt;byte&gt;) the channel type is T; a plain value type is its own single channel.
         /// </summary>
-        public static uGo s0K<T>() where T : struct
+        public static ColorInfo s0K<T>() where T : struct
         {
             Type type = typeof(T);
             int size = Unsafe.SizeOf<T>();
             if (type.IsGenericType)
             {
                 Type channel = type.GetGenericArguments()[0];
-                return new uGo(type, channel, size, Marshal.SizeOf(channel));
+                return new ColorInfo(type, channel, size, Marshal.SizeOf(channel));
             }
-            return new uGo(type, type, size, size);
+            return new ColorInfo(type, type, size, size);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace kG
             return channelType;
         }
 
-        public bool x0U(uGo other, NeR parts)
+        public bool x0U(ColorInfo other, NeR parts)
         {
             return other != null && colorType == other.colorType;
         }
