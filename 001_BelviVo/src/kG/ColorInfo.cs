@@ -34,7 +34,7 @@ namespace kG
         /// <summary>
         /// For a colour of T channels (oGH&lt;byte&gt;) the channel type is T; a plain value type is its own single channel.
         /// </summary>
-        public static ColorInfo s0K<T>() where T : struct
+        public static ColorInfo GetInfo<T>() where T : struct
         {
             Type type = typeof(T);
             int size = Unsafe.SizeOf<T>();

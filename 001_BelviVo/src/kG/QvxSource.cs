@@ -184,7 +184,7 @@ return new T[Height<T>(image), Width<T>(image)];
 }
 
 public static ColorInfo zH2<T>(this T[,] image) where T : struct {
-return ColorInfo.s0K<T>();
+return ColorInfo.GetInfo<T>();
 }
 
 /// <summary>

@@ -22,7 +22,7 @@ namespace kG
             Stride = stride;
             this.owner = owner;
             this.release = release;
-            ColorInfo = ColorInfo.s0K<T>();
+            ColorInfo = ColorInfo.GetInfo<T>();
         }
 
         public IntPtr ImageData { get; }

@@ -47,7 +47,7 @@ namespace kG
         {
             kG.pya.KLDsXz();
             mCw<Pixel<byte>> image =
-                new mCw<Pixel<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, ColorInfo.s0K<Pixel<byte>>().GetPixelSize() * w,
+                new mCw<Pixel<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, ColorInfo.GetInfo<Pixel<byte>>().GetPixelSize() * w,
                     (object)pinnedBitmap, new Action<object>(handle => ((GCHandle)handle).Free()));
             this.Pixels = cTt.LD9(image);
             this.Flip(flipX, flipY);
