@@ -4,7 +4,7 @@ namespace LanraVia.Portal.Petrol
     {
         public partial class Tags
         {
-            // Backing fields of the properties in TankerkoenigTools.3, .6, .7 and .8.
+            // Backing fields of the properties in the pieces TankerkoenigTools.Tags.toiletswheelchair-namefr, .drive_through-sourceposition, .short_name-electricity and .notenl-refFRSIRET, in that order.
             string din, dio, dip, diq, dir, dis, dit, diu, div, diw, dix, diy, diz, dja, djb, djc, djd, dje, djf, djg, djh, dji, djj, djk, djl, djm, djn, djo, djp, djq, djr, djs, djt, dju, djv, djw, djx, djy, djz, dka, dkb, dkc, dkd, dke, dkf, dkg, dkh, dki, dkj, dkk, dkl, dkm, dkn, dko, dkp, dkq, dkr, dks, dkt, dku, dkv, dkw, dkx, dky, dkz;
             string dpz, dqa, dqb, dqc, dqd, dqe, dqf, dqg, dqh, dqi, dqj, dqk, dql, dqm, dqn, dqo, dqp, dqq, dqr, dqs, dqt, dqu, dqv, dqw, dqx, dqy, dqz, dra, drb, drc, drd, drf, drg, drh, dri, drj, drk, drl, drm, drn, dro, drp, drq, drr, drs, drt, dru, drv, drw, drx, dry, drz, dsa, dsb, dsc, dsd, dse, dsf, dsg, dsh, dsi, dsj, dsk, dsl;
             string dva, dvb, dvc, dvd, dve, dvf, dvg, dvh, dvi, dvj, dvk, dvl, dvm, dvn, dvo, dvp, dvq, dvr, dvs, dvt, dvu, dvv, dvw, dvx, dvy, dvz, dwa, dwb, dwc, dwd, dwe, dwf, dwg, dwh, dwi, dwj, dwk, dwl, dwm, dwn, dwo, dwp, dwq, dwr, dws, dwt, dwu, dwv, dww, dwx, dwy, dwz, dxa, dxb, dxc, dxd, dxe, dxf, dxg, dxh, dxi, dxj, dxk, dxl;
