@@ -11,9 +11,9 @@ namespace BelviVo.Settings.Controls
     /// Wraps an OptionPicker in a panel so a left indent can be applied; the initial value is
     /// always reported to valueAction.
     /// </summary>
-    class PickerSettingContro_Panel<T> : Panel, ISettingsControl
+    class PickerSettingControl_Panel<T> : Panel, ISettingsControl
     {
-        public PickerSettingContro_Panel(string label, object settingsclass, string propertyname, List<T> values, List<string> valuelabels, int tabwidth = 0, int valuewidth=0, int lablewidth=0, Action<object, object> valueAction = null)
+        public PickerSettingControl_Panel(string label, object settingsclass, string propertyname, List<T> values, List<string> valuelabels, int tabwidth = 0, int valuewidth=0, int lablewidth=0, Action<object, object> valueAction = null)
         {
             object obj = settingsclass;
 
