@@ -32,7 +32,7 @@ namespace SylaNor.Maps.Source.Covid19
 			get
 			{
 				return string.Format(
-					Localiztion.Text("InfoText"),
+					Localization.Text("InfoText"),
 					FirstCase,
 					Units.FormatInt1000(Confirmed),
 					CasesPrevDayPercent.ToString("F1") + "%",

@@ -50,11 +50,11 @@ namespace SylaNor.Maps.Source.Covid19
             switch (Mode)
             {
                 case eMode.Cases:
-                    return Localiztion.Text("Confirmed Cases");
+                    return Localization.Text("Confirmed Cases");
                 case eMode.Recovered:
-                    return Localiztion.Text("Recovered");
+                    return Localization.Text("Recovered");
                 case eMode.Deaths:
-                    return Localiztion.Text("Deaths");
+                    return Localization.Text("Deaths");
                 default:
                     return "ERROR";
             }
@@ -173,8 +173,8 @@ namespace SylaNor.Maps.Source.Covid19
         {
             var curves = new List<CurveData>();
 
-            var cName = Localiztion.Text("Cases (new cases each day)");
-            var dName = Localiztion.Text("Confirmed Cases");
+            var cName = Localization.Text("Cases (new cases each day)");
+            var dName = Localization.Text("Confirmed Cases");
 
             // Add Current Cases XY Line
             {
@@ -197,7 +197,7 @@ namespace SylaNor.Maps.Source.Covid19
                 curves.Add(new CurveData() { Data = l, Name = cName + dName, Color = Color.DarkOrange.ToArgb(), Visible = false });
             }
 
-            dName = Localiztion.Text("Recovered");
+            dName = Localization.Text("Recovered");
 
             // Add Current Recovered
             {
@@ -209,7 +209,7 @@ namespace SylaNor.Maps.Source.Covid19
                 curves.Add(new CurveData() { Data = r, Name = dName, Color = Color.Green.ToArgb() });
             }
 
-            dName = Localiztion.Text("Deaths");
+            dName = Localization.Text("Deaths");
 
             // Add Current Deaths
             {

@@ -12,12 +12,12 @@ namespace SylaNor.Maps.Source.Covid19
 		{
 			_ = (BelviVo.UI.Xplorer.DetailsControl)dummy;
 
-			Label headline = new Label() { Text = Localiztion.Text("Visualisation") };
+			Label headline = new Label() { Text = Localization.Text("Visualisation") };
 			
-			BelviVo.UI.OptionPicker<eMode> optionsPicker = new BelviVo.UI.OptionPicker<eMode>(Localiztion.Text("Mode"), 0)
+			BelviVo.UI.OptionPicker<eMode> optionsPicker = new BelviVo.UI.OptionPicker<eMode>(Localization.Text("Mode"), 0)
 			{
 				ValueLabels = new List<string>() {
-					Localiztion.Text("Cases"), Localiztion.Text("Recovered"), Localiztion.Text("Deaths")
+					Localization.Text("Cases"), Localization.Text("Recovered"), Localization.Text("Deaths")
 				},
 				Values = new List<eMode>() { eMode.Cases, eMode.Recovered, eMode.Deaths },
 

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 
 namespace SylaNor.Maps.Source.Covid19
 {
-    internal class Localiztion
+    internal class Localization
     {
         private static bool _isGerman;
 
         private static List<Tuple<string, string, string>> _table;
 
-        static Localiztion()
+        static Localization()
         {
             _isGerman = HelperX.IsGerman;
             _table = new List<Tuple<string, string, string>>();
