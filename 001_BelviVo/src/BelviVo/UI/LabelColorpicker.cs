@@ -90,7 +90,7 @@ namespace BelviVo.UI
 
         private void _colPicker_ValueChanged(object sender, EventArgs e)
         {
-            if (_noevent) // 38995
+            if (_noevent)
                 return;
             OnNewValue?.Invoke(_colPicker);
         }

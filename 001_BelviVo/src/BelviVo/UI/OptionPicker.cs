@@ -73,7 +73,6 @@ namespace BelviVo.UI
             {
                 _values = value;
 
-                // #43963 & #43968
                 if (_values?.Count != ValueLabels?.Count)
                 {
                     ValueLabels = null;

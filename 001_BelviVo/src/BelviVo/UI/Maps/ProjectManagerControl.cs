@@ -230,7 +230,7 @@ namespace BelviVo.UI.Maps
             // Categories can be null when no POI data could be loaded; the source then shows
             // without children.
             if (cats == null)
-              return; // this can happen if there is no po-data available and,apparently,  the poi manager is unable to load cats //#20622
+              return; // this can happen if there is no po-data available and,apparently,  the poi manager is unable to load cats
             foreach (var cat in cats)
             {
               // QVWP categories are never listed as sub-nodes.
