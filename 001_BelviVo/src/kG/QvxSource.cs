@@ -1,61 +1,61 @@
 namespace kG {
-public struct yTg<T> : LTo<T>, WT4, hT3, zTn<T> where T : struct {
-public T t7C;
-public T u7W;
-public T C7k;
+public struct Hsv<T> : LTo<T>, WT4, hT3, zTn<T> where T : struct {
+public T Hue;
+public T Saturation;
+public T Value;
 
-public yTg(T hue, T saturation, T value) {
+public Hsv(T hue, T saturation, T value) {
 pya.KLDsXz();
-t7C = hue;
-u7W = saturation;
-C7k = value;
+Hue = hue;
+Saturation = saturation;
+Value = value;
 }
 
 public override string ToString() {
-return string.Format(lyn.QeBC(2186), t7C, u7W, C7k);
+return string.Format(lyn.QeBC(2186), Hue, Saturation, Value);
 }
 
 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-public static void S7y(yTg<byte> color, ref oGH<byte> result) {
+public static void S7y(Hsv<byte> color, ref oGH<byte> result) {
 // Zero saturation means gray, so all three channels take the value and the hue is ignored.
-if (color.u7W == 0) {
-result.E70 = color.C7k;
-result.j7x = color.C7k;
-result.e7e = color.C7k;
+if (color.Saturation == 0) {
+result.E70 = color.Value;
+result.j7x = color.Value;
+result.e7e = color.Value;
 return;
 }
 // Hue is stored halved so a full circle fits in a byte. Doubling it gives degrees 0..358 for
 // inputs 0..179. Values of 180 and above give a sector of 6 or more, which falls through to the
 // default case.
-int scaledHue = color.t7C * 2;
+int scaledHue = color.Hue * 2;
 int sector = scaledHue / 60;
 int fraction = scaledHue % 60;
 // Chroma is value times saturation, scaled by 255 squared. Dividing by 255 before multiplying by
 // the fraction keeps integer math in range but rounds down early. Example: hue 45, saturation 255,
 // value 200 gives 90 degrees, sector 1 and fraction 30. Chroma is 51000, which divides down to
 // 200. So low is 0, falling is 100 and rising is 100.
-int chroma = color.C7k * color.u7W;
-byte low = (byte)(color.C7k - chroma / 255);
-byte falling = (byte)(color.C7k - chroma / 255 * fraction / 60);
-byte rising = (byte)(color.C7k - chroma / 255 * (60 - fraction) / 60);
+int chroma = color.Value * color.Saturation;
+byte low = (byte)(color.Value - chroma / 255);
+byte falling = (byte)(color.Value - chroma / 255 * fraction / 60);
+byte rising = (byte)(color.Value - chroma / 255 * (60 - fraction) / 60);
 // Each 60 degree sector fixes one channel at value and one at low, and slides the third. Sector 5
 // and any out-of-range sector share the default case.
 switch (sector) {
-case 0: result.E70 = color.C7k; result.j7x = rising; result.e7e = low; return;
-case 1: result.E70 = falling; result.j7x = color.C7k; result.e7e = low; return;
-case 2: result.E70 = low; result.j7x = color.C7k; result.e7e = rising; return;
-case 3: result.E70 = low; result.j7x = falling; result.e7e = color.C7k; return;
-case 4: result.E70 = rising; result.j7x = low; result.e7e = color.C7k; return;
-default: result.E70 = color.C7k; result.j7x = low; result.e7e = falling; return;
+case 0: result.E70 = color.Value; result.j7x = rising; result.e7e = low; return;
+case 1: result.E70 = falling; result.j7x = color.Value; result.e7e = low; return;
+case 2: result.E70 = low; result.j7x = color.Value; result.e7e = rising; return;
+case 3: result.E70 = low; result.j7x = falling; result.e7e = color.Value; return;
+case 4: result.E70 = rising; result.j7x = low; result.e7e = color.Value; return;
+default: result.E70 = color.Value; result.j7x = low; result.e7e = falling; return;
 }
 }
 }
 
 public static class bT1 {
 [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-public static oGH<byte> N7s(this yTg<byte> color) {
+public static oGH<byte> N7s(this Hsv<byte> color) {
 oGH<byte> result = default(oGH<byte>);
-yTg<byte>.S7y(color, ref result);
+Hsv<byte>.S7y(color, ref result);
 return result;
 }
 }
@@ -87,7 +87,7 @@ source.e7e = color.X7z;
 /// <summary>
 /// Collection of extension methods for images, stored as 2D arrays.
 /// </summary>
-public static class DkF {
+public static class BufferFactory {
 /// <summary>
 /// Returns the width of the 2D array.
 /// </summary>
@@ -104,7 +104,7 @@ return image.GetLength(1);
 /// <typeparam name="T">2D array element type.</typeparam>
 /// <param name="image">2D array.</param>
 /// <returns>Height of the 2D array; equivalent to image.GetLength(0).</returns>
-public static int gHl<T>(this T[,] image) {
+public static int Height<T>(this T[,] image) {
 return image.GetLength(0);
 }
 
@@ -114,8 +114,8 @@ return image.GetLength(0);
 /// <typeparam name="T">2D array element type.</typeparam>
 /// <param name="image">2D array.</param>
 /// <returns>New Size of the 2D array; equivalent to new Size(image.GetLength(1), image.GetLength(0)).</returns>
-public static SdK RHt<T>(this T[,] image) {
-return new SdK(Width<T>(image), gHl<T>(image));
+public static SdK Size<T>(this T[,] image) {
+return new SdK(Width<T>(image), Height<T>(image));
 }
 
 /// <summary>
@@ -180,18 +180,18 @@ return (T[,])image.Clone();
 /// Creates a two-dimensional array of the same size, i.e. "width" and "height", as the input.
 /// </summary>
 public static T[,] tHw<T>(this T[,] image) {
-return new T[gHl<T>(image), Width<T>(image)];
+return new T[Height<T>(image), Width<T>(image)];
 }
 
-public static uGo zH2<T>(this T[,] image) where T : struct {
-return uGo.s0K<T>();
+public static ColorInfo zH2<T>(this T[,] image) where T : struct {
+return ColorInfo.GetInfo<T>();
 }
 
 /// <summary>
 /// Computes and returns a stride, i.e. length of a row measured in bytes, padded to the given alignment.
 /// </summary>
 public static int vHo<TImage>(this TImage image, int alignment = 4) where TImage : IImageShared {
-int stride = image.Width * image.ColorInfo.z0A();
+int stride = image.Width * image.ColorInfo.GetPixelSize();
 // An alignment of 0 means no padding. Example: width 10 at 3 bytes per pixel gives 30 bytes, which
 // pads to 32 with alignment 4. A row that is already aligned is left unchanged.
 if (alignment != 0 && (stride % alignment != 0)) {
@@ -212,11 +212,11 @@ public static TDst[,] wHK<TSrc, TDst>(this TSrc[,] source, System.Func<TSrc, TDs
 ConvertState<TSrc, TDst> state = new ConvertState<TSrc, TDst>();
 state.convert = convert;
 state.source = source;
-SdK size = RHt<TSrc>(state.source);
-state.dest = new TDst[size.TlI(), size.Width];
+SdK size = Size<TSrc>(state.source);
+state.dest = new TDst[size.GetHeight(), size.Width];
 // The callback runs once per element, with Qg9 as the row and AgO as the column. Each call writes
 // only its own cell, so convert must not depend on the order of elements or on other cells.
-dCU.vgG(state.Run, Width<TSrc>(state.source), gHl<TSrc>(state.source));
+ParallelRunner.vgG(state.Run, Width<TSrc>(state.source), Height<TSrc>(state.source));
 return state.dest;
 }
 
@@ -231,11 +231,11 @@ public static T[,] IHc<T>(this T[,] source, System.Func<T, T> apply, bool overwr
 ApplyState<T> state = new ApplyState<T>();
 state.apply = apply;
 state.source = source;
-SdK size = RHt<T>(state.source);
+SdK size = Size<T>(state.source);
 // With overwrite, source and dest are the same array. This works because each cell is read and
 // written only by its own call.
-state.dest = overwrite ? state.source : new T[size.TlI(), size.Width];
-dCU.vgG(state.Run, Width<T>(state.source), gHl<T>(state.source));
+state.dest = overwrite ? state.source : new T[size.GetHeight(), size.Width];
+ParallelRunner.vgG(state.Run, Width<T>(state.source), Height<T>(state.source));
 return state.dest;
 }
 
@@ -246,7 +246,7 @@ public static void CHi<T>(this T[,] array, T value) where T : struct {
 FillState<T> state = new FillState<T>();
 state.array = array;
 state.value = value;
-dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 }
 
 /// <summary>
@@ -259,7 +259,7 @@ state.area = area;
 state.value = value;
 // The callback ranges over the area size only and is offset by the area origin. The area must lie
 // inside the array, or indexing throws.
-dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
+ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -272,10 +272,10 @@ state.area = area;
 state.array = array;
 state.value = value;
 // The whole mask must match the whole array in size, even though only the area is written.
-if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
+if (Size<T>(state.array) != Size<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
+ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -288,10 +288,10 @@ state.area = area;
 state.array = array;
 state.value = value;
 // The whole mask must match the whole array in size, even though only the area is written.
-if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
+if (Size<T>(state.array) != Size<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, state.area.Width, state.area.GetHeight());
+ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 }
 
 /// <summary>
@@ -302,10 +302,10 @@ FillByteMaskState<T> state = new FillByteMaskState<T>();
 state.mask = mask;
 state.array = array;
 state.value = value;
-if (RHt<T>(state.array) != RHt<tTJ<byte>>(state.mask)) {
+if (Size<T>(state.array) != Size<tTJ<byte>>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 }
 
 /// <summary>
@@ -316,10 +316,10 @@ FillBoolMaskState<T> state = new FillBoolMaskState<T>();
 state.mask = mask;
 state.array = array;
 state.value = value;
-if (RHt<T>(state.array) != RHt<bool>(state.mask)) {
+if (Size<T>(state.array) != Size<bool>(state.mask)) {
 throw new System.ArgumentException(lyn.QeBC(2396));
 }
-dCU.vgG(state.Run, Width<T>(state.array), gHl<T>(state.array));
+ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 }
 
 private sealed class ConvertState<TSrc, TDst> {
@@ -329,7 +329,7 @@ public TSrc[,] source;
 public ConvertState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 dest[thread.Qg9, thread.AgO] = convert(source[thread.Qg9, thread.AgO]);
 }
 }
@@ -341,7 +341,7 @@ public T[,] source;
 public ApplyState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 dest[thread.Qg9, thread.AgO] = apply(source[thread.Qg9, thread.AgO]);
 }
 }
@@ -352,7 +352,7 @@ public T value;
 public FillState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 array[thread.Qg9, thread.AgO] = value;
 }
 }
@@ -364,7 +364,7 @@ public T value;
 public FillAreaState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 }
 }
@@ -377,7 +377,7 @@ public T value;
 public FillAreaBoolMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 if (mask[thread.Qg9 + area.Y, thread.AgO + area.X]) array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 }
 }
@@ -390,7 +390,7 @@ public T value;
 public FillAreaByteMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 // A mask element counts as set when its byte value is non-zero.
 if ((byte)mask[thread.Qg9 + area.Y, thread.AgO + area.X] != 0) array[thread.Qg9 + area.Y, thread.AgO + area.X] = value;
 }
@@ -403,7 +403,7 @@ public T value;
 public FillByteMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 if ((byte)mask[thread.Qg9, thread.AgO] != 0) array[thread.Qg9, thread.AgO] = value;
 }
 }
@@ -415,7 +415,7 @@ public T value;
 public FillBoolMaskState() {
 pya.KLDsXz();
 }
-internal void Run(jCa thread) {
+internal void Run(ThreadRange thread) {
 if (mask[thread.Qg9, thread.AgO]) array[thread.Qg9, thread.AgO] = value;
 }
 }
@@ -436,7 +436,7 @@ public static class rkX {
 public static TDst[,] YHV<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
 // The area is taken from the first channel at the origin. An empty list throws here, and all
 // channels are assumed to be at least this size.
-IntRectangle area = new IntRectangle(default(IntPoint), channels[0].RHt());
+IntRectangle area = new IntRectangle(default(IntPoint), channels[0].Size());
 return RHa<TDst, TSrc>(channels, area, channelIndices);
 }
 
@@ -485,11 +485,11 @@ private static unsafe void InsertChannel<TDst, TSrc>(mCw<TDst> target, mCw<tTJ<T
 int width = target.Width, height = target.Height;
 // The channel size is the byte width of one channel. The pixel size is the byte width of a whole
 // target pixel.
-int channelSize = target.ColorInfo.R0E(), pixelSize = target.ColorInfo.z0A();
+int channelSize = target.ColorInfo.GetChannelSize(), pixelSize = target.ColorInfo.GetPixelSize();
 byte* sourceRow = (byte*)(void*)source.ImageData;
 // The starting offset selects the channel inside each target pixel. The channel must be less than
 // the pixel's channel count, because the pointer writes are not checked.
-byte* targetRow = (byte*)(void*)target.ImageData + channel * target.ColorInfo.R0E();
+byte* targetRow = (byte*)(void*)target.ImageData + channel * target.ColorInfo.GetChannelSize();
 for (int row = 0; row < height; ++row) {
 byte* sourcePixel = sourceRow;
 byte* targetPixel = targetRow;

@@ -13,7 +13,7 @@ namespace kG
     /// </summary>
     public class RasterImage
     {
-        public RasterImage(global::kG.VGP<global::System.Byte>[,] pixels)
+        public RasterImage(global::kG.Pixel<global::System.Byte>[,] pixels)
         {
             global::kG.pya.KLDsXz();
             this.Pixels = pixels;
@@ -46,8 +46,8 @@ namespace kG
             bool flipX, bool flipY)
         {
             kG.pya.KLDsXz();
-            mCw<VGP<byte>> image =
-                new mCw<VGP<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, uGo.s0K<VGP<byte>>().z0A() * w,
+            mCw<Pixel<byte>> image =
+                new mCw<Pixel<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, ColorInfo.GetInfo<Pixel<byte>>().GetPixelSize() * w,
                     (object)pinnedBitmap, new Action<object>(handle => ((GCHandle)handle).Free()));
             this.Pixels = cTt.LD9(image);
             this.Flip(flipX, flipY);
@@ -57,30 +57,30 @@ namespace kG
         {
             if (flipX)
             {
-                this.Pixels = vCo.AHb<VGP<byte>>(this.Pixels, sC4.Vertical);
+                this.Pixels = vCo.AHb<Pixel<byte>>(this.Pixels, sC4.Vertical);
             }
 
             if (flipY)
             {
-                this.Pixels = eCE.dHn<VGP<byte>, VGP<byte>>(this.Pixels, new PixelConverter<VGP<byte>, VGP<byte>>(this.SwapRedBlue));
+                this.Pixels = eCE.dHn<Pixel<byte>, Pixel<byte>>(this.Pixels, new PixelConverter<Pixel<byte>, Pixel<byte>>(this.SwapRedBlue));
             }
         }
 
-        private void SwapRedBlue(VGP<byte> s, ref VGP<byte> d)
+        private void SwapRedBlue(Pixel<byte> s, ref Pixel<byte> d)
         {
-            d.V7A = s.I7Q;
-            d.n71 = s.n71;
-            d.I7Q = s.V7A;
-            d.I7F = s.I7F;
+            d.Blue = s.Red;
+            d.Green = s.Green;
+            d.Red = s.Blue;
+            d.Alpha = s.Alpha;
         }
 
         public RasterImage(int x, int y)
         {
             kG.pya.KLDsXz();
-            this.Pixels = new global::kG.VGP<byte>[y, x];
+            this.Pixels = new global::kG.Pixel<byte>[y, x];
         }
 
-        public RasterImage(int x, int y, VGP<byte> color)
+        public RasterImage(int x, int y, Pixel<byte> color)
             : this(x, y)
         {
             kG.pya.KLDsXz();
@@ -89,7 +89,7 @@ namespace kG
 
         public global::kG.RasterImage Clone()
         {
-            return new global::kG.RasterImage(global::kG.DkF.KHI<global::kG.VGP<byte>>(this.Pixels));
+            return new global::kG.RasterImage(global::kG.BufferFactory.KHI<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void DrawOverlay(global::kG.RasterImage overlay)
@@ -115,7 +115,7 @@ namespace kG
 
         public void DrawOverlayScaled(global::kG.RasterImage overlay, Eto.Drawing.RectangleF ovR)
         {
-            VGP<byte>[,] overlayToApply;
+            Pixel<byte>[,] overlayToApply;
             bool resize = overlay.Width != ovR.Width || overlay.Height != ovR.Height;
             if (resize)
             {
@@ -129,14 +129,14 @@ namespace kG
             this.ApplyPixels(overlayToApply, (int)ovR.Left, (int)ovR.Top);
         }
 
-        private void ApplyPixels(global::kG.VGP<byte>[,] pixelsToApply, int left, int top)
+        private void ApplyPixels(global::kG.Pixel<byte>[,] pixelsToApply, int left, int top)
         {
             int destIdx = 0;
             int imgH = this.Height;
             int imgW = this.Width;
             int sourceIdx = 0;
-            int sH = global::kG.DkF.gHl<global::kG.VGP<byte>>(pixelsToApply);
-            int sW = global::kG.DkF.Width<global::kG.VGP<byte>>(pixelsToApply);
+            int sH = global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(pixelsToApply);
+            int sW = global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(pixelsToApply);
             int sRegW = sW;
             int sRegH = sH;
             if (top < 0)
@@ -203,15 +203,15 @@ namespace kG
                 // by their own row width after every row.
                 for (int rW = 0; rW < sRegW; rW++)
                 {
-                    global::kG.VGP<byte> px = pixelsToApply[sourceOffsetY, sourceOffsetX + rW];
-                    // A fully opaque pixel (I7F == 255) is copied as is. A pixel with I7F of 0 is
+                    global::kG.Pixel<byte> px = pixelsToApply[sourceOffsetY, sourceOffsetX + rW];
+                    // A fully opaque pixel (Alpha == 255) is copied as is. A pixel with Alpha of 0 is
                     // skipped, which leaves the destination unchanged. Anything in between is
                     // blended.
-                    if (px.I7F == byte.MaxValue)
+                    if (px.Alpha == byte.MaxValue)
                     {
                         this.Pixels[destOffsetY, destOffsetX + rW] = px;
                     }
-                    else if (px.I7F > 0)
+                    else if (px.Alpha > 0)
                     {
                         this.Pixels[destOffsetY, destOffsetX + rW] =
                             global::kG.RasterImage.BlendOver(px, this.Pixels[destOffsetY, destOffsetX + rW]);
@@ -224,19 +224,19 @@ namespace kG
         }
 
         /// <summary>
-        /// Composites mask over dst, using I7F as coverage for each. Example: a mask with I7Q 200
-        /// and I7F 128 over a dst with I7Q 100 and I7F 255 gives I7Q = 200*128/255 +
-        /// 100*255*127/65025 = 100 + 49 = 149, and I7F = 128 + 255*127/255 = 255. Products fit in
+        /// Composites mask over dst, using Alpha as coverage for each. Example: a mask with Red 200
+        /// and Alpha 128 over a dst with Red 100 and Alpha 255 gives Red = 200*128/255 +
+        /// 100*255*127/65025 = 100 + 49 = 149, and Alpha = 128 + 255*127/255 = 255. Products fit in
         /// int, and the result is truncated to byte.
         /// </summary>
-        public static VGP<byte> BlendOver(VGP<byte> mask, VGP<byte> dst)
+        public static Pixel<byte> BlendOver(Pixel<byte> mask, Pixel<byte> dst)
         {
-            return new VGP<byte>()
+            return new Pixel<byte>()
             {
-                I7Q = (byte)((int)mask.I7Q * mask.I7F / 255 + dst.I7Q * dst.I7F * (255 - (int)mask.I7F) / 65025),
-                n71 = (byte)((int)mask.n71 * mask.I7F / 255 + dst.n71 * dst.I7F * (255 - (int)mask.I7F) / 65025),
-                V7A = (byte)((int)mask.V7A * mask.I7F / 255 + dst.V7A * dst.I7F * (255 - (int)mask.I7F) / 65025),
-                I7F = (byte)((int)mask.I7F + dst.I7F * (255 - (int)mask.I7F) / 255)
+                Red = (byte)((int)mask.Red * mask.Alpha / 255 + dst.Red * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
+                Green = (byte)((int)mask.Green * mask.Alpha / 255 + dst.Green * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
+                Blue = (byte)((int)mask.Blue * mask.Alpha / 255 + dst.Blue * dst.Alpha * (255 - (int)mask.Alpha) / 65025),
+                Alpha = (byte)((int)mask.Alpha + dst.Alpha * (255 - (int)mask.Alpha) / 255)
             };
         }
 
@@ -245,29 +245,29 @@ namespace kG
             // This runs once per pixel over this image's width and height. It indexes mask with
             // the same coordinates, so mask must be at least as large as this image. This image's
             // pixels are the ones placed on top.
-            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
                     this.Pixels[thread.Qg9, thread.AgO] =
                         global::kG.RasterImage.BlendOver(this.Pixels[thread.Qg9, thread.AgO], mask.Pixels[thread.Qg9, thread.AgO]);
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         /// <summary>
-        /// This is a linear mix weighted by src.I7F. At 255, rt is 0 and src is returned. At 0, rt
-        /// is 1 and dst is returned. At 128, the result lies about half way between the two. I7F
+        /// This is a linear mix weighted by src.Alpha. At 255, rt is 0 and src is returned. At 0, rt
+        /// is 1 and dst is returned. At 128, the result lies about half way between the two. Alpha
         /// always comes from dst.
         /// </summary>
-        public VGP<byte> Mix(VGP<byte> src, VGP<byte> dst)
+        public Pixel<byte> Mix(Pixel<byte> src, Pixel<byte> dst)
         {
-            float rt = 1f - src.I7F / 255f;
-            return new VGP<byte>()
+            float rt = 1f - src.Alpha / 255f;
+            return new Pixel<byte>()
             {
-                I7Q = (byte)((float)src.I7Q + rt * ((float)dst.I7Q - (float)src.I7Q)),
-                n71 = (byte)((float)src.n71 + rt * ((float)dst.n71 - (float)src.n71)),
-                V7A = (byte)((float)src.V7A + rt * ((float)dst.V7A - (float)src.V7A)),
-                I7F = dst.I7F
+                Red = (byte)((float)src.Red + rt * ((float)dst.Red - (float)src.Red)),
+                Green = (byte)((float)src.Green + rt * ((float)dst.Green - (float)src.Green)),
+                Blue = (byte)((float)src.Blue + rt * ((float)dst.Blue - (float)src.Blue)),
+                Alpha = dst.Alpha
             };
         }
 
@@ -344,10 +344,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
             // Both pixel grids are wrapped for the duration of the call only. The wrappers are
             // disposed before the new image is returned.
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.eea(source, target, X4.Best);
@@ -379,7 +379,7 @@ namespace kG
 
             int w = this.Width;
             int h = this.Height;
-            global::kG.VGP<byte>[,] turned = turns == 2 ? new global::kG.VGP<byte>[h, w] : new global::kG.VGP<byte>[w, h];
+            global::kG.Pixel<byte>[,] turned = turns == 2 ? new global::kG.Pixel<byte>[h, w] : new global::kG.Pixel<byte>[w, h];
             for (int y = 0; y < h; y++)
             {
                 for (int x = 0; x < w; x++)
@@ -400,10 +400,10 @@ namespace kG
         {
             // The output keeps the source size, so content rotated outside this size is not kept.
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.Te6(source, target, angle);
@@ -416,10 +416,10 @@ namespace kG
         public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.FeV(source, target, a, b);
@@ -435,10 +435,10 @@ namespace kG
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
             global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
-            using (mCw<VGP<byte>> Imb = kG.DkF.vHL<VGP<byte>>(Pixels, rect))
-            using (mCw<VGP<byte>> Imb2 = kG.DkF.GHq<VGP<byte>>(cropped.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.vHL<Pixel<byte>>(Pixels, rect))
+            using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(cropped.Pixels))
             {
-                kG.NCp.pH4<VGP<byte>>(Imb, Imb2);
+                kG.NCp.pH4<Pixel<byte>>(Imb, Imb2);
             }
 
             return cropped;
@@ -446,22 +446,22 @@ namespace kG
 
         public void Fill(Eto.Drawing.Color v)
         {
-            kG.DkF.CHi<VGP<byte>>(Pixels, new VGP<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
+            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
         }
 
         public bool IsBlank
         {
             get
             {
-                global::kG.VGP<byte>[,] pixs = this.Pixels;
+                global::kG.Pixel<byte>[,] pixs = this.Pixels;
                 int maxY = pixs.GetUpperBound(0);
                 int maxX = pixs.GetUpperBound(1);
                 for (int y = pixs.GetLowerBound(0); y <= maxY; y++)
                 {
                     for (int x = pixs.GetLowerBound(1); x <= maxX; x++)
                     {
-                        global::kG.VGP<byte> px = pixs[y, x];
-                        if (px.I7F != 0 || px.I7Q != 0 || px.n71 != 0 || px.V7A != 0)
+                        global::kG.Pixel<byte> px = pixs[y, x];
+                        if (px.Alpha != 0 || px.Red != 0 || px.Green != 0 || px.Blue != 0)
                         {
                             return false;
                         }
@@ -472,24 +472,24 @@ namespace kG
             }
         }
 
-        public void Fill(VGP<byte> color)
+        public void Fill(Pixel<byte> color)
         {
-            kG.DkF.CHi<VGP<byte>>(Pixels, color);
+            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, color);
         }
 
         /// <summary>
-        /// Whether a pixel lets what lies below show through (I7F below 255).
+        /// Whether a pixel lets what lies below show through (Alpha below 255).
         /// </summary>
         public bool LxY()
         {
-            global::kG.VGP<byte>[,] pixs = this.Pixels;
+            global::kG.Pixel<byte>[,] pixs = this.Pixels;
             int maxY = pixs.GetUpperBound(0);
             int maxX = pixs.GetUpperBound(1);
             for (int y = 0; y <= maxY; y++)
             {
                 for (int x = 0; x <= maxX; x++)
                 {
-                    if (pixs[y, x].I7F != byte.MaxValue)
+                    if (pixs[y, x].Alpha != byte.MaxValue)
                     {
                         return true;
                     }
@@ -513,11 +513,11 @@ namespace kG
             {
                 for (int x = 0; x < w; x++)
                 {
-                    global::kG.VGP<byte> px = this.Pixels[y, x];
-                    bytes[i++] = px.I7Q;
-                    bytes[i++] = px.n71;
-                    bytes[i++] = px.V7A;
-                    bytes[i++] = px.I7F;
+                    global::kG.Pixel<byte> px = this.Pixels[y, x];
+                    bytes[i++] = px.Red;
+                    bytes[i++] = px.Green;
+                    bytes[i++] = px.Blue;
+                    bytes[i++] = px.Alpha;
                 }
             }
 
@@ -561,72 +561,72 @@ namespace kG
 
         public void LimitAlpha(byte alpha)
         {
-            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
-                    // Pixels with I7F of 0 stay as they are. Any other pixel has its I7F capped at
+                    // Pixels with Alpha of 0 stay as they are. Any other pixel has its Alpha capped at
                     // alpha, and its other channels are left alone.
-                    if (this.Pixels[thread.Qg9, thread.AgO].I7F != 0 &&
-                        this.Pixels[thread.Qg9, thread.AgO].I7F > alpha)
+                    if (this.Pixels[thread.Qg9, thread.AgO].Alpha != 0 &&
+                        this.Pixels[thread.Qg9, thread.AgO].Alpha > alpha)
                     {
-                        this.Pixels[thread.Qg9, thread.AgO].I7F = alpha;
+                        this.Pixels[thread.Qg9, thread.AgO].Alpha = alpha;
                     }
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
-        public void MakeTransparent(global::System.Collections.Generic.List<global::kG.VGP<byte>> colors)
+        public void MakeTransparent(global::System.Collections.Generic.List<global::kG.Pixel<byte>> colors)
         {
-            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
-                    global::kG.VGP<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
+                    global::kG.Pixel<byte> pixel = this.Pixels[thread.Qg9, thread.AgO];
                     // Only fully opaque pixels can be made transparent. Partly transparent ones
                     // are never matched against colors.
-                    if (pixel.I7F != byte.MaxValue)
+                    if (pixel.Alpha != byte.MaxValue)
                     {
                         return;
                     }
 
                     if (colors.Any(c => global::kG.cT5.a7O(pixel, c)))
                     {
-                        // Only I7F is cleared, so the colour channels of the pixel remain.
-                        this.Pixels[thread.Qg9, thread.AgO].I7F = 0;
+                        // Only Alpha is cleared, so the colour channels of the pixel remain.
+                        this.Pixels[thread.Qg9, thread.AgO].Alpha = 0;
                     }
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public void ApplyColorMask(int mask, int? dest)
         {
-            global::kG.VGP<byte> maskColor = global::kG.VGP<byte>.y7v(mask);
+            global::kG.Pixel<byte> maskColor = global::kG.Pixel<byte>.y7v(mask);
             // A null dest is passed as 0.
-            global::kG.VGP<byte> destColor = global::kG.VGP<byte>.y7v((dest != null) ? dest.Value : 0);
-            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.Pixel<byte> destColor = global::kG.Pixel<byte>.y7v((dest != null) ? dest.Value : 0);
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
                 {
-                    global::kG.VGP<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
-                    // Pixels with a nonzero I7F get the mask bits ORed into every channel. Pixels
-                    // with I7F of 0 are replaced by destColor, but only when destColor itself has
-                    // a nonzero I7F.
-                    if (dst.I7F != 0)
+                    global::kG.Pixel<byte> dst = this.Pixels[thread.Qg9, thread.AgO];
+                    // Pixels with a nonzero Alpha get the mask bits ORed into every channel. Pixels
+                    // with Alpha of 0 are replaced by destColor, but only when destColor itself has
+                    // a nonzero Alpha.
+                    if (dst.Alpha != 0)
                     {
-                        dst.V7A |= maskColor.V7A;
-                        dst.n71 |= maskColor.n71;
-                        dst.I7Q |= maskColor.I7Q;
-                        dst.I7F |= maskColor.I7F;
+                        dst.Blue |= maskColor.Blue;
+                        dst.Green |= maskColor.Green;
+                        dst.Red |= maskColor.Red;
+                        dst.Alpha |= maskColor.Alpha;
                     }
-                    else if (destColor.I7F != 0)
+                    else if (destColor.Alpha != 0)
                     {
-                        dst.V7A = destColor.V7A;
-                        dst.n71 = destColor.n71;
-                        dst.I7Q = destColor.I7Q;
-                        dst.I7F = destColor.I7F;
+                        dst.Blue = destColor.Blue;
+                        dst.Green = destColor.Green;
+                        dst.Red = destColor.Red;
+                        dst.Alpha = destColor.Alpha;
                     }
 
                     this.Pixels[thread.Qg9, thread.AgO] = dst;
                 }),
-                global::kG.DkF.Width<global::kG.VGP<byte>>(this.Pixels),
-                global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels));
+                global::kG.BufferFactory.Width<global::kG.Pixel<byte>>(this.Pixels),
+                global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels));
         }
 
         public int CreateTexture(bool smooth, bool newT = false)
@@ -665,7 +665,7 @@ namespace kG
                 global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapT,
                 (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
             // The pixel grid stays wrapped only while TexImage2D copies it to the GPU.
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
                     global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
@@ -684,7 +684,7 @@ namespace kG
         public static global::kG.RasterImage FromFrameBuffer(int width, int height)
         {
             global::kG.RasterImage bmp = new global::kG.RasterImage(width, height);
-            using (mCw<VGP<byte>> Imb = kG.DkF.GHq<VGP<byte>>(bmp.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(bmp.Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
                     SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),
@@ -693,7 +693,7 @@ namespace kG
 
             // OpenGL returns rows bottom to top, so the grid is flipped vertically to put the top
             // row first.
-            global::kG.RasterImage result = new global::kG.RasterImage(global::kG.vCo.AHb<global::kG.VGP<byte>>(bmp.Pixels, sC4.Vertical));
+            global::kG.RasterImage result = new global::kG.RasterImage(global::kG.vCo.AHb<global::kG.Pixel<byte>>(bmp.Pixels, sC4.Vertical));
             return result;
         }
 
@@ -711,7 +711,7 @@ namespace kG
                 return this.ResizeBilinear(newWidth, newHeight);
             }
 
-            return new global::kG.RasterImage(Ub.PR<VGP<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
+            return new global::kG.RasterImage(Ub.PR<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
         }
 
         private global::kG.RasterImage ResizeBilinear(int newWidth, int newHeight)
@@ -735,26 +735,26 @@ namespace kG
                     int y = (int)(yRatio * (float)i);
                     float x_diff = xRatio * (float)j - (float)x;
                     float y_diff = yRatio * (float)i - (float)y;
-                    global::kG.VGP<byte> a = this.Pixels[y, x];
-                    global::kG.VGP<byte> b = this.Pixels[y, x + 1];
-                    global::kG.VGP<byte> c = this.Pixels[y + 1, x];
-                    global::kG.VGP<byte> d = this.Pixels[y + 1, x + 1];
-                    global::kG.VGP<byte> pixel =
-                        new global::kG.VGP<byte>
+                    global::kG.Pixel<byte> a = this.Pixels[y, x];
+                    global::kG.Pixel<byte> b = this.Pixels[y, x + 1];
+                    global::kG.Pixel<byte> c = this.Pixels[y + 1, x];
+                    global::kG.Pixel<byte> d = this.Pixels[y + 1, x + 1];
+                    global::kG.Pixel<byte> pixel =
+                        new global::kG.Pixel<byte>
                         {
-                            I7Q = (byte)((float)a.I7Q * (1f - x_diff) * (1f - y_diff) +
-                                         (float)b.I7Q * x_diff * (1f - y_diff) +
-                                         (float)c.I7Q * y_diff * (1f - x_diff) +
-                                         (float)d.I7Q * (x_diff * y_diff)),
-                            n71 = (byte)((float)a.n71 * (1f - x_diff) * (1f - y_diff) +
-                                         (float)b.n71 * x_diff * (1f - y_diff) +
-                                         (float)c.n71 * y_diff * (1f - x_diff) +
-                                         (float)d.n71 * (x_diff * y_diff)),
-                            V7A = (byte)((float)a.V7A * (1f - x_diff) * (1f - y_diff) +
-                                         (float)b.V7A * x_diff * (1f - y_diff) +
-                                         (float)c.V7A * y_diff * (1f - x_diff) +
-                                         (float)d.V7A * (x_diff * y_diff)),
-                            I7F = a.I7F
+                            Red = (byte)((float)a.Red * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.Red * x_diff * (1f - y_diff) +
+                                         (float)c.Red * y_diff * (1f - x_diff) +
+                                         (float)d.Red * (x_diff * y_diff)),
+                            Green = (byte)((float)a.Green * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.Green * x_diff * (1f - y_diff) +
+                                         (float)c.Green * y_diff * (1f - x_diff) +
+                                         (float)d.Green * (x_diff * y_diff)),
+                            Blue = (byte)((float)a.Blue * (1f - x_diff) * (1f - y_diff) +
+                                         (float)b.Blue * x_diff * (1f - y_diff) +
+                                         (float)c.Blue * y_diff * (1f - x_diff) +
+                                         (float)d.Blue * (x_diff * y_diff)),
+                            Alpha = a.Alpha
                         };
                     newBmp.Pixels[i, j] = pixel;
                 }
@@ -775,7 +775,7 @@ namespace kG
             float yRatio = (float)(this.Height - 1) / (float)newHeight;
             // The work item's AgO and Qg9 are used crosswise here. The grid size is passed as
             // (newHeight, newWidth) to match, and the result is written at [xCoord, yCoord].
-            global::kG.dCU.vgG(new global::System.Action<global::kG.jCa>(thread =>
+            global::kG.ParallelRunner.vgG(new global::System.Action<global::kG.ThreadRange>(thread =>
             {
                 int xCoord = thread.AgO;
                 int yCoord = thread.Qg9;
@@ -783,30 +783,30 @@ namespace kG
                 int oy = (int)(yRatio * (float)xCoord);
                 float x_diff = xRatio * (float)yCoord - (float)ox;
                 float y_diff = yRatio * (float)xCoord - (float)oy;
-                global::kG.VGP<byte> A = this.Pixels[oy, ox];
-                global::kG.VGP<byte> B = this.Pixels[oy, ox + 1];
-                global::kG.VGP<byte> C = this.Pixels[oy + 1, ox];
-                global::kG.VGP<byte> D = this.Pixels[oy + 1, ox + 1];
-                global::kG.VGP<byte> pixel =
-                    new global::kG.VGP<byte>
+                global::kG.Pixel<byte> A = this.Pixels[oy, ox];
+                global::kG.Pixel<byte> B = this.Pixels[oy, ox + 1];
+                global::kG.Pixel<byte> C = this.Pixels[oy + 1, ox];
+                global::kG.Pixel<byte> D = this.Pixels[oy + 1, ox + 1];
+                global::kG.Pixel<byte> pixel =
+                    new global::kG.Pixel<byte>
                     {
-                        I7Q = (byte)((float)A.I7Q * (1f - x_diff) * (1f - y_diff) +
-                                     (float)B.I7Q * x_diff * (1f - y_diff) +
-                                     (float)C.I7Q * y_diff * (1f - x_diff) + (float)D.I7Q * (x_diff * y_diff)),
-                        n71 = (byte)((float)A.n71 * (1f - x_diff) * (1f - y_diff) +
-                                     (float)B.n71 * x_diff * (1f - y_diff) +
-                                     (float)C.n71 * y_diff * (1f - x_diff) + (float)D.n71 * (x_diff * y_diff)),
-                        V7A = (byte)((float)A.V7A * (1f - x_diff) * (1f - y_diff) +
-                                     (float)B.V7A * x_diff * (1f - y_diff) +
-                                     (float)C.V7A * y_diff * (1f - x_diff) + (float)D.V7A * (x_diff * y_diff)),
-                        I7F = A.I7F
+                        Red = (byte)((float)A.Red * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.Red * x_diff * (1f - y_diff) +
+                                     (float)C.Red * y_diff * (1f - x_diff) + (float)D.Red * (x_diff * y_diff)),
+                        Green = (byte)((float)A.Green * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.Green * x_diff * (1f - y_diff) +
+                                     (float)C.Green * y_diff * (1f - x_diff) + (float)D.Green * (x_diff * y_diff)),
+                        Blue = (byte)((float)A.Blue * (1f - x_diff) * (1f - y_diff) +
+                                     (float)B.Blue * x_diff * (1f - y_diff) +
+                                     (float)C.Blue * y_diff * (1f - x_diff) + (float)D.Blue * (x_diff * y_diff)),
+                        Alpha = A.Alpha
                     };
                 resized.Pixels[xCoord, yCoord] = pixel;
             }), newHeight, newWidth);
             return resized;
         }
 
-        public global::kG.VGP<byte>[,] Pixels
+        public global::kG.Pixel<byte>[,] Pixels
         {
             get { return this.pixels; }
             set { this.pixels = value; }
@@ -816,12 +816,12 @@ namespace kG
         {
             // Width and Height are read from the grid every time. The grid is stored as [row,
             // column], so its first dimension is the height.
-            get { return kG.DkF.Width<VGP<byte>>(this.Pixels); }
+            get { return kG.BufferFactory.Width<Pixel<byte>>(this.Pixels); }
         }
 
         public int Height
         {
-            get { return global::kG.DkF.gHl<global::kG.VGP<byte>>(this.Pixels); }
+            get { return global::kG.BufferFactory.Height<global::kG.Pixel<byte>>(this.Pixels); }
         }
 
         /// <summary>
@@ -832,7 +832,7 @@ namespace kG
             get { return 4; }
         }
 
-        private global::kG.VGP<byte>[,] pixels;
+        private global::kG.Pixel<byte>[,] pixels;
     }
 
     public static class DrawingExtensions
@@ -875,7 +875,7 @@ namespace kG
         }
         public static Size ToDrawingSize(this SdK which)
         {
-            return new Size(which.Width, which.TlI());
+            return new Size(which.Width, which.GetHeight());
         }
         public static SizeF ToDrawingSizeF(this fdj which)
         {

@@ -488,9 +488,6 @@ namespace Imaging
     using System.Collections.Generic;
     using kG;
     using ImageBuffer = kG.IImageShared;
-    using BufferFactory = kG.DkF;
-    using ParallelRunner = kG.dCU;
-    using ThreadRange = kG.jCa;
     using ResampleSize = kG.SdK;
 
     public static partial class ResizeExtensions
@@ -566,7 +563,7 @@ namespace Imaging
             // Both dimensions use Math.Round, which rounds halves to even. A width of 333 at scale
             // 0.5 gives 166.5, which becomes 166, while 1000 at 0.25 gives 250.
             size.Width = (int)Math.Round((double)(BufferFactory.Width<T>(source) * scale));
-            size.Ulw((int)Math.Round((double)(BufferFactory.gHl<T>(source) * scale)));
+            size.SetHeight((int)Math.Round((double)(BufferFactory.Height<T>(source) * scale)));
             return source.ResampleByMode(size, mode);
         }
     }
@@ -634,7 +631,7 @@ namespace Imaging
         /// </summary>
         internal static mCw<T> CreateBilinearCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            mCw<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
+            mCw<T> result = BufferFactory.GHq<T>(new T[size.GetHeight(), size.Width]);
 
             ResampleInto(image, result);
 
@@ -644,7 +641,7 @@ namespace Imaging
 
         internal static T[,] ResampleBilinear<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
-            T[,] array = new T[size.TlI(), size.Width];
+            T[,] array = new T[size.GetHeight(), size.Width];
             using (mCw<T> image = BufferFactory.GHq<T>(source))
             {
                 using (mCw<T> destImage = BufferFactory.GHq<T>(array))
@@ -662,11 +659,11 @@ namespace Imaging
         {
             // Source and destination must have the same colour mode. The kernel is chosen by
             // element type, and only byte has a bilinear kernel, so other types throw.
-            if (!image.ColorInfo.x0U(destImage.ColorInfo, uGo.NeR.TheSame))
+            if (!image.ColorInfo.x0U(destImage.ColorInfo, ColorInfo.NeR.TheSame))
             {
                 throw new Exception("both images must be of the same ColorMode");
             }
-            Type type = image.ColorInfo.h0Y();
+            Type type = image.ColorInfo.GetChannelType();
             BilinearKernel kernel;
             if (!dictionary.TryGetValue(type, out kernel))
             {
@@ -680,7 +677,7 @@ namespace Imaging
             ParallelBilinearState state = new ParallelBilinearState();
             int width = destImage.Width;
             int height = destImage.Height;
-            state.Channels = image.ColorInfo.U0V();
+            state.Channels = image.ColorInfo.GetChannelCount();
             // Scaling by width - 1 keeps x + 1 inside the source. The largest column, width - 1,
             // maps below image.Width - 1. For example, a 101-pixel source and a 50-pixel
             // destination give a scale of 2.0, so column 49 reads source columns 98 and 99.
@@ -690,8 +687,8 @@ namespace Imaging
             state.DestStride = destImage.Stride;
             state.SourcePointer = image.ImageData;
             state.SourceStride = image.Stride;
-            state.BytesPerPixel = image.ColorInfo.z0A();
-            state.SampleFunc = new Func<int, int, VGP<byte>>(state.ReadPixel);
+            state.BytesPerPixel = image.ColorInfo.GetPixelSize();
+            state.SampleFunc = new Func<int, int, Pixel<byte>>(state.ReadPixel);
             // Each call to ProcessThreadBlock computes and writes one destination pixel, with AgO
             // as its row and Qg9 as its column.
             ParallelRunner.vgG(new Action<ThreadRange>(state.ProcessThreadBlock), height, width);
@@ -706,22 +703,22 @@ namespace Imaging
             public int Channels;            // 3 or 4
             public float ScaleX;
             public float ScaleY;
-            public Func<int, int, VGP<byte>> SampleFunc;
+            public Func<int, int, Pixel<byte>> SampleFunc;
             public IntPtr DestPointer;
             public int DestStride;
 
-            internal unsafe VGP<byte> ReadPixel(int row, int col)
+            internal unsafe Pixel<byte> ReadPixel(int row, int col)
             {
                 // Rows are addressed through the stride, so padding at the end of a row is
                 // skipped. Only the first three bytes are read unless Channels is 4.
                 byte* p = (byte*)(void*)(this.SourcePointer + row * this.SourceStride + col * this.BytesPerPixel);
-                VGP<byte> result = default(VGP<byte>);
-                result.V7A = p[0];
-                result.n71 = p[1];
-                result.I7Q = p[2];
+                Pixel<byte> result = default(Pixel<byte>);
+                result.Blue = p[0];
+                result.Green = p[1];
+                result.Red = p[2];
                 if (this.Channels == 4)
                 {
-                    result.I7F = p[3];
+                    result.Alpha = p[3];
                 }
                 return result;
             }
@@ -735,25 +732,25 @@ namespace Imaging
                 float xdiff = (ScaleX * curBitmapCol) - x;
                 float ydiff = (ScaleY * curBitmapRow) - y;
 
-                VGP<byte> p1 = SampleFunc(y, x);
-                VGP<byte> p2 = SampleFunc(y, x + 1);
-                VGP<byte> p3 = SampleFunc(y + 1, x);
-                VGP<byte> p4 = SampleFunc(y + 1, x + 1);
+                Pixel<byte> p1 = SampleFunc(y, x);
+                Pixel<byte> p2 = SampleFunc(y, x + 1);
+                Pixel<byte> p3 = SampleFunc(y + 1, x);
+                Pixel<byte> p4 = SampleFunc(y + 1, x + 1);
 
-                VGP<byte> pixel_value = default(VGP<byte>);
+                Pixel<byte> pixel_value = default(Pixel<byte>);
                 // The four weights always sum to 1. With xdiff 0.25 and ydiff 0.5 they are 0.375,
                 // 0.125, 0.375 and 0.125. The byte cast truncates rather than rounds.
-                pixel_value.I7Q = (byte)(p1.I7Q * (1 - xdiff) * (1 - ydiff) + p2.I7Q * xdiff * (1 - ydiff) + p3.I7Q * ydiff * (1 - xdiff) + p4.I7Q * (xdiff * ydiff));
-                pixel_value.n71 = (byte)(p1.n71 * (1 - xdiff) * (1 - ydiff) + p2.n71 * xdiff * (1 - ydiff) + p3.n71 * ydiff * (1 - xdiff) + p4.n71 * (xdiff * ydiff));
-                pixel_value.V7A = (byte)(p1.V7A * (1 - xdiff) * (1 - ydiff) + p2.V7A * xdiff * (1 - ydiff) + p3.V7A * ydiff * (1 - xdiff) + p4.V7A * (xdiff * ydiff));
+                pixel_value.Red = (byte)(p1.Red * (1 - xdiff) * (1 - ydiff) + p2.Red * xdiff * (1 - ydiff) + p3.Red * ydiff * (1 - xdiff) + p4.Red * (xdiff * ydiff));
+                pixel_value.Green = (byte)(p1.Green * (1 - xdiff) * (1 - ydiff) + p2.Green * xdiff * (1 - ydiff) + p3.Green * ydiff * (1 - xdiff) + p4.Green * (xdiff * ydiff));
+                pixel_value.Blue = (byte)(p1.Blue * (1 - xdiff) * (1 - ydiff) + p2.Blue * xdiff * (1 - ydiff) + p3.Blue * ydiff * (1 - xdiff) + p4.Blue * (xdiff * ydiff));
                 // The fourth channel is not interpolated; it is copied from the top-left
                 // neighbour.
-                pixel_value.I7F = p1.I7F;
+                pixel_value.Alpha = p1.Alpha;
 
                 // Bytes are written in the same order ReadPixel reads them. The fourth byte is
                 // written only for four-channel images.
                 byte* destPtr = (byte*)(void*)DestPointer + curBitmapRow * DestStride + curBitmapCol * BytesPerPixel;
-                *destPtr = pixel_value.V7A; destPtr[1] = pixel_value.n71; destPtr[2] = pixel_value.I7Q; if (Channels == 4) { destPtr[3] = pixel_value.I7F; }
+                *destPtr = pixel_value.Blue; destPtr[1] = pixel_value.Green; destPtr[2] = pixel_value.Red; if (Channels == 4) { destPtr[3] = pixel_value.Alpha; }
             }
         }
     }
@@ -783,14 +780,14 @@ namespace Imaging
 
         internal static mCw<T> CreateNearestCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            mCw<T> result = BufferFactory.GHq<T>(new T[size.TlI(), size.Width]);
+            mCw<T> result = BufferFactory.GHq<T>(new T[size.GetHeight(), size.Width]);
             ResampleNearestInto(image, result);
             return result;
         }
 
         internal static T[,] ResampleNearest<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
-            T[,] array = new T[size.TlI(), size.Width];
+            T[,] array = new T[size.GetHeight(), size.Width];
             using (mCw<T> image = BufferFactory.GHq<T>(source))
             {
                 using (mCw<T> destImage = BufferFactory.GHq<T>(array))
@@ -803,11 +800,11 @@ namespace Imaging
 
         internal static void ResampleNearestInto(ImageBuffer image, ImageBuffer destImage)
         {
-            if (!image.ColorInfo.x0U(destImage.ColorInfo, uGo.NeR.TheSame))
+            if (!image.ColorInfo.x0U(destImage.ColorInfo, ColorInfo.NeR.TheSame))
             {
                 throw new Exception("both images must be of the same ColorMode");
             }
-            Type type = image.ColorInfo.h0Y();
+            Type type = image.ColorInfo.GetChannelType();
             NearestKernel kernel;
             if (!dictionary.TryGetValue(type, out kernel))
             {
@@ -826,10 +823,10 @@ namespace Imaging
             float sizey_ratio = (float)image.Height / (float)destImage.Height;
             int destWidth = destImage.Width;
             int destHeight = destImage.Height;
-            int byteCount = image.ColorInfo.U0V();
+            int byteCount = image.ColorInfo.GetChannelCount();
             // These are the padding bytes at the end of each destination row. They are skipped
             // after every row so that dest starts the next row on its stride.
-            int destcolAlign = destImage.Stride - destWidth * image.ColorInfo.z0A();
+            int destcolAlign = destImage.Stride - destWidth * image.ColorInfo.GetPixelSize();
 
             byte* src = (byte*)image.ImageData;
             byte* dest = (byte*)destImage.ImageData;
@@ -874,7 +871,7 @@ namespace Imaging
             double ratio = InversePowerOfTwo(downsampleMagnitude, (float)factor);
             ResampleSize newSize = default(ResampleSize);
             newSize.Width = (int)(BufferFactory.Width<T>(matrix) * ratio);
-            newSize.Ulw((int)(BufferFactory.gHl<T>(matrix) * ratio));
+            newSize.SetHeight((int)(BufferFactory.Height<T>(matrix) * ratio));
             return NearestResampler.ResampleNearest(matrix, newSize);
 
         }

@@ -192,7 +192,7 @@ namespace SylaNor.Maps.Source
                 var height = _tiles[page].Height;
                 var img = new Img(width, height);
 
-                using (var minfo = kG.DkF.GHq(img.Pixels))
+                using (var minfo = kG.BufferFactory.GHq(img.Pixels))
                     LibTIFF.ReadTileRGBA(_tiff, x * width, y * height, minfo.ImageData);
 
                 // Channel order and orientation of the RGBA read are converted into the image's
@@ -228,12 +228,12 @@ namespace SylaNor.Maps.Source
             return _cache.GetItem(id);
         }
 
-        private void CopyRGBA(kG.VGP<byte> source, ref kG.VGP<byte> destination)
+        private void CopyRGBA(kG.Pixel<byte> source, ref kG.Pixel<byte> destination)
         {
-            destination.V7A = source.I7Q;
-            destination.n71 = source.n71;
-            destination.I7Q = source.V7A;
-            destination.I7F = source.I7F;
+            destination.Blue = source.Red;
+            destination.Green = source.Green;
+            destination.Red = source.Blue;
+            destination.Alpha = source.Alpha;
         }
 
         private void LoadInfo()

@@ -1,9 +1,9 @@
 namespace kG
 {
     /// <summary>
-    /// The cell one call of a dCU loop works on: row Qg9, column AgO.
+    /// The cell one call of a ParallelRunner loop works on: row Qg9, column AgO.
     /// </summary>
-    public struct jCa
+    public struct ThreadRange
     {
         public int Qg9;
         public int AgO;
