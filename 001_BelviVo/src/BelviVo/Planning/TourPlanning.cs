@@ -121,28 +121,28 @@ namespace BelviVo.Planning
             if (_mode != mode)
             {
                 if (mode != Mode.NewRoute)
-                    PlanNewRouteCommand.VQU(false);
+                    PlanNewRouteCommand.SetCheckedSilently(false);
                 
                 if (mode != Mode.Roundtrip)
-                    PlanNewRoundTripCommand.VQU(false);
+                    PlanNewRoundTripCommand.SetCheckedSilently(false);
                 
                 if (mode != Mode.Download)
-                    DownloadToursCommand.VQU(false);
+                    DownloadToursCommand.SetCheckedSilently(false);
                 
                 if (mode != Mode.NewTrack)
-                    PlanNewTrackCommand.VQU(false);
+                    PlanNewTrackCommand.SetCheckedSilently(false);
                
                 if (mode != Mode.NewWps)
-                    PlanNewWpsCommand.VQU(false);
+                    PlanNewWpsCommand.SetCheckedSilently(false);
 
                 if(mode != Mode.NewDrawing)
-                    PlanNewDrawingCommand.VQU(false);
+                    PlanNewDrawingCommand.SetCheckedSilently(false);
                     
                 if (mode != Mode.PrintMap)
-                    PrintMapCommand.VQU(false);
+                    PrintMapCommand.SetCheckedSilently(false);
 
                 if (mode != Mode.ExportMap)
-                    ExportMapCommand.VQU(false);
+                    ExportMapCommand.SetCheckedSilently(false);
             }
                 
 

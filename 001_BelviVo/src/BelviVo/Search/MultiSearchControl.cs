@@ -48,7 +48,7 @@ namespace BelviVo.Search
         public static void SetActive(bool active)
         {
             QvxApp.MainWindow.ShowPanel(MainWindowLayoutPosition.Right, typeof(MultiSearchControl).Name, active);
-            QvxApp.MainWindow.SearchCheckButton.VQU(active);
+            QvxApp.MainWindow.SearchCheckButton.SetCheckedSilently(active);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace BelviVo.UI
             _visible = true;
             CheckedChanged += (s, e) =>
             {
-                // Returns early when the button already matches, which stops a second run when VQU
+                // Returns early when the button already matches, which stops a second run when SetCheckedSilently
                 // or the button sets Checked.
                 if (Button.Checked == Checked) return;
                 checkedaction?.Invoke(Checked);
@@ -65,7 +65,7 @@ namespace BelviVo.UI
         /// Sets the state without calling the action, because Button is updated after Checked
         /// changes and the handler finds the two still differ.
         /// </summary>
-        public void VQU(bool c)
+        public void SetCheckedSilently(bool c)
         {
             Checked = c;
             if (Button != null) Button.Checked = c;
@@ -108,7 +108,7 @@ namespace BelviVo.UI
             Enabled = _ok;
             MenuText = MenuText?.TogglePrefix(lyn.QeBC(10702), !_ok);
             ToolTip = ToolTip?.TogglePrefix(lyn.QeBC(10702), !_ok);
-            if (!_ok) VQU(false);
+            if (!_ok) SetCheckedSilently(false);
         }
     }
 }

@@ -591,12 +591,12 @@ public class MainWindow : Form
                     // check button is set here so it mirrors a panel that was opened by the layout
                     // restore or by code rather than by the button.
                     mcp.CacheAdd(MultiSearchControl.InstanceCreate, int.MaxValue);
-                    SearchCheckButton.VQU(true);
+                    SearchCheckButton.SetCheckedSilently(true);
                 }
                 else if (typeOfContent == nameof(ProjectManagerControl))
                 {
                     mcp.CacheAdd(ProjectManagerControl.InstanceCreate, int.MaxValue);
-                    ProjectManagerCheckButton.VQU(true);
+                    ProjectManagerCheckButton.SetCheckedSilently(true);
                 }
                 else if (typeOfContent == nameof(RoutePlanningControl))
                 {

@@ -353,7 +353,7 @@ namespace BelviVo.UI.Maps
 			this.Globe3DCheckButton = new CheckButtonEx(new Action<bool>(this.Globe3D_Changed), AppResources.SettingGlobe, Keys.None, "Y4W", "Z4J", LicenseFeatures.None);
 			// The world mode must be set before this runs, because the check state is read from it
 			// once and is not refreshed later.
-			this.Globe3DCheckButton.VQU(this._mapControlQvm3.Worldmode == Worldmodes.Globe);
+			this.Globe3DCheckButton.SetCheckedSilently(this._mapControlQvm3.Worldmode == Worldmodes.Globe);
 			// The drawing commands belong to the world of the standard map. Attaching binds them
 			// to this control before their buttons are added below.
 			SylaNor.Maps.World.Draw.DrawManager draw = (this._mapControlQvm3.PerformCommand(MapHelpers.Commands.GetIMapControlQvx1) as IMapControlQvx1).DrawInMap;

@@ -324,7 +324,7 @@ namespace BelviVo.UI.Maps
                     if (mainMap != null)
                     {
                         mapcontrol3._mapControlQvm3.Worldmode = mainMap.Worldmode;
-                        mapcontrol3.Globe3DCheckButton.VQU(mainMap.Worldmode == Worldmodes.Globe);
+                        mapcontrol3.Globe3DCheckButton.SetCheckedSilently(mainMap.Worldmode == Worldmodes.Globe);
 
                         var mapwindow_markEx = projectex.GetOriginalItem(mainMap);
                         if (mapwindow_markEx != null)

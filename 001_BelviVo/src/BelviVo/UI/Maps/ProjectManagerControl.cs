@@ -34,7 +34,7 @@ namespace BelviVo.UI.Maps
     /// Creates the pane once on first use and reuses it afterwards.
     /// </summary>
     public static ProjectManagerControl InstanceCreate { get => Instance ?? (Instance = new ProjectManagerControl(QvxApp.MapsManager)); }
-    public static void InstanceChange(bool b) { QvxApp.MainWindow.ShowPanel(MainWindowLayoutPosition.Right, nameof(ProjectManagerControl), b); QvxApp.MainWindow.ProjectManagerCheckButton.VQU(b); }
+    public static void InstanceChange(bool b) { QvxApp.MainWindow.ShowPanel(MainWindowLayoutPosition.Right, nameof(ProjectManagerControl), b); QvxApp.MainWindow.ProjectManagerCheckButton.SetCheckedSilently(b); }
     public int UniqueId { get; private set; }
 
     private ListPresenter _tree;
@@ -362,7 +362,7 @@ namespace BelviVo.UI.Maps
 
       _editSelectedInPmOnly = new CheckButtonEx(null, AppResources.PmDrawOnlySelected, Keys.None, "project_draw_selected", "check", eToolbar.None);
       var selectonlyinpm = new CheckButtonEx(b => { QvxApp.Settings.Maps.PMHighlightSelectedInMap = b; SetSelectionInMaps(_tree.Selection); }, AppResources.PmTextHighlightSelectedInMap, Keys.None, "project_highlight", "check", eToolbar.None);
-      selectonlyinpm.VQU(QvxApp.Settings.Maps.PMHighlightSelectedInMap);
+      selectonlyinpm.SetCheckedSilently(QvxApp.Settings.Maps.PMHighlightSelectedInMap);
       return new GroupedButtonToolbar(.85f, pmbutton, selectonlyinpm.Button, _editSelectedInPmOnly.Button,  _projectLabel=new Label() { Text="", VerticalAlignment = VerticalAlignment.Top});
     }
     /// <summary>

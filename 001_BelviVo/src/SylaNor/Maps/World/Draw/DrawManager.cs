@@ -234,7 +234,7 @@ namespace SylaNor.Maps.World.Draw
 
 		public void SetMagnetActive(bool on, ITourPlanner p)
 		{
-			DrawMagnetCommand.VQU (on);
+			DrawMagnetCommand.SetCheckedSilently (on);
 			_magnet.IsActive = on;
 			// Turning the magnet off also switches the append tool off, because Activate is called
 			// with the same flag.

@@ -88,7 +88,7 @@ namespace SylaNor.Maps.World.Draw
 		private void closing(object a, CancelEventArgs b)
 		{
 			_form = null;
-			_command.VQU(false);
+			_command.SetCheckedSilently(false);
 		}
 
 	}
