@@ -65,7 +65,7 @@ namespace SylaNor.Maps.Dashboard
                 // repeat.
                 _closeTimer = new Timer(OnCloseTimerElapsed, null, 5000, 0);
                 Hidden = false;
-                NKF(_text);
+                SetText(_text);
                 return;
             }
             // An empty text hides the panel and stops both timers.
@@ -87,7 +87,7 @@ namespace SylaNor.Maps.Dashboard
             }
             else
             {
-                NKF(_text);
+                SetText(_text);
             }
         }
 
@@ -107,7 +107,7 @@ namespace SylaNor.Maps.Dashboard
             string text = _text + "." + new string('-', _aniCount) + new string(' ', num - _aniCount + num);
             text = "[" + text + "[";
             _aniCount++;
-            NKF(text);
+            SetText(text);
             Hidden = false;
             _mapcontrol.RenderLoopController(eRenderLoopFlags.Render);
         }
@@ -119,7 +119,7 @@ namespace SylaNor.Maps.Dashboard
         {
             _closeTimer.Dispose();
             _closeTimer = null;
-            NKF("");
+            SetText("");
             Hidden = true;
             _busy1 = false;
             _mapcontrol.RenderLoopController(eRenderLoopFlags.Render);

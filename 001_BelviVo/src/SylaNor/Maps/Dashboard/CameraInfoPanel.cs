@@ -27,7 +27,7 @@ namespace SylaNor.Maps.Dashboard
             };
             text1 = string.Empty;
             text4 = string.Empty;
-            NKF(Element.ToString());
+            SetText(Element.ToString());
             _foreColor = Colors.TextColor;
             Allign = PanelAllign.Right | PanelAllign.DynamicWidth | PanelAllign.DynamicHeight;
             ElementInfos = DashElementInfos.ViewAngles | DashElementInfos.Level | DashElementInfos.Fps | DashElementInfos.CamZ;
@@ -93,7 +93,7 @@ namespace SylaNor.Maps.Dashboard
             // being stored inside text4.
             string text = text4;
             HelperX.AddToString(ref text, "\r\n", text1);
-            NKF(text);
+            SetText(text);
         }
     }
 }

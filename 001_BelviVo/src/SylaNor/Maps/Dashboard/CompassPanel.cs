@@ -34,7 +34,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.InstructionIcon,
             };
 
-            NKF(LanraVia.Localization.AppResources.Txt_Not_yet_available);
+            SetText(LanraVia.Localization.AppResources.Txt_Not_yet_available);
 
             _foreColor = Colors.TextColor;
             _backColor = Colors.SettingsPageBgColor;
@@ -145,10 +145,10 @@ namespace SylaNor.Maps.Dashboard
                     var img = GenManeuverImage(eManeuver.LostRouteStraight, (int)posi.Course, (int)(float)parameter[2]);
                     if (img != null)
                     {
-                        wKP(img);
+                        SetIcon(img);
                         // The text only updates with a new image, so small course changes that
                         // leave the image unchanged also leave the text unchanged.
-                        NKF(LanraVia.Localization.AppResources.Lab_scr_navi_Course + Units.ToStringCourse(posi.Course));
+                        SetText(LanraVia.Localization.AppResources.Lab_scr_navi_Course + Units.ToStringCourse(posi.Course));
                     }
                 }
                 return;
@@ -173,18 +173,18 @@ namespace SylaNor.Maps.Dashboard
 
                 var img = GenManeuverImage(mav, (int)posi.Course, (int)(float)parameter[2], (int)nstat.LostBackCourse);
                 if (img != null)
-                    wKP(img);
+                    SetIcon(img);
 
-                NKF(LanraVia.Localization.AppResources.Lab_scr_navi_Course + Units.ToStringDist(nstat.LostBackDist));
+                SetText(LanraVia.Localization.AppResources.Lab_scr_navi_Course + Units.ToStringDist(nstat.LostBackDist));
             }
             else
             {
                 var status = parameter[1] as NaviStatus;
                 var img = GenManeuverImage(status.Symbol, (int)posi.Course, (int)(float)parameter[2], (int)status.NextBearingDegree);
                 if (img != null)
-                    wKP(img);
+                    SetIcon(img);
 
-                NKF(LanraVia.Localization.AppResources.Lab_scr_navi_Course + (status.OffroadNavi ? status.NextInfo2 : status.NextInfo3));
+                SetText(LanraVia.Localization.AppResources.Lab_scr_navi_Course + (status.OffroadNavi ? status.NextInfo2 : status.NextInfo3));
 
                 // Below 1000 m to the next manoeuvre the background switches to the highlight
                 // colour.

@@ -36,7 +36,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.DistLocationCursor,
             };
 
-            NKF(LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong);
+            SetText(LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong);
             _foreColor = Colors.TextColor;
             _backColor = Colors.SettingsPageBgColorA;
 
@@ -104,7 +104,7 @@ namespace SylaNor.Maps.Dashboard
             }
 
             // The local part is shown before any await, so slow lookups do not delay it.
-            NKF(text);
+            SetText(text);
 
             // Online searches - must be last
 
@@ -115,7 +115,7 @@ namespace SylaNor.Maps.Dashboard
                 if(d)
                 {
                     HelperX.AddToString(ref text, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong, Units.ToStringTimeOffset(hpos));
-                    NKF(text);
+                    SetText(text);
                     BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
@@ -129,7 +129,7 @@ namespace SylaNor.Maps.Dashboard
                 {
                     hpos.More.Address = adr;
                     HelperX.AddLine(ref text, LanraVia.Extensions.Ellipse(hpos.More.Address.Long, 50, false, true));
-                    NKF(text);
+                    SetText(text);
                     BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
@@ -145,7 +145,7 @@ namespace SylaNor.Maps.Dashboard
                     var adds2 = text.Contains(roadinfo.Name) ? "" : roadinfo.Name;
                     HelperX.AddToString(ref adds2, LanraVia.Localization.AppResources.Lab_scr_ProftTitle, roadinfo.Info);
                     HelperX.AddLine(ref text, adds2);
-                    NKF(text);
+                    SetText(text);
                     BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }
@@ -160,7 +160,7 @@ namespace SylaNor.Maps.Dashboard
                     var oldalt = LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(0);
                     // The elevation shown above, of no altitude yet, is replaced by the new one.
                     text = text.Replace(oldalt, LanraVia.Localization.AppResources.Lab_scr_navi_TargetLatLong + Units.ToStringAlt(hpos.Altitude));
-                    NKF(text);
+                    SetText(text);
                     BelviVo.QvxApp.MapsManager.NotifyUpdate(eRenderLoopFlags.Render);
                 }
             }

@@ -307,7 +307,7 @@ namespace SylaNor.Maps.Dashboard
         /// <summary>
         /// Only a real change marks the texture dirty, which avoids redrawing the text every frame.
         /// </summary>
-        protected void NKF(string a)
+        protected void SetText(string a)
         {
             if (a != _text1)
             {
@@ -315,7 +315,7 @@ namespace SylaNor.Maps.Dashboard
                 _needTextureUpdate = true;
             }
         }
-        protected void wKP(Vi a)
+        protected void SetIcon(Vi a)
         {
             _icon = a;
             _needTextureUpdate = true;

@@ -35,7 +35,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.GpsOkFix,
             };
 
-            NKF(LanraVia.Localization.AppResources.Lab_Scr_Setting_GpsConnect);
+            SetText(LanraVia.Localization.AppResources.Lab_Scr_Setting_GpsConnect);
 
             _foreColor = Colors.TextColor;
             _backColor = Colors.SettingsPageBgColor;
@@ -98,7 +98,7 @@ namespace SylaNor.Maps.Dashboard
             }
             var txt = texts;
             HelperX.AddToString(ref txt, LanraVia.Localization.AppResources.Lab_scr_navi_Course, textc);
-            NKF(txt);
+            SetText(txt);
         }
     }
 }

@@ -69,14 +69,14 @@ namespace SylaNor.Maps.Dashboard
                         text = LanraVia.Localization.AppResources.MapScale1.Replace("(", "");
                     }
 
-                    NKF(text);
+                    SetText(text);
                     _needUpdate = false;
                 }
 
             }
             else if ((int)parameter[0] == 2)
             {
-                NKF((string)parameter[1]);
+                SetText((string)parameter[1]);
                 _needUpdate = true;
             }
 

@@ -518,7 +518,7 @@ namespace SylaNor.Maps.Dashboard
 			textc = String.Empty;
 			texts = String.Empty;
 
-			NKF("track mark");
+			SetText("track mark");
 			_foreColor = Colors.White;
 			_backColor = Colors.Black;
 
@@ -548,7 +548,7 @@ namespace SylaNor.Maps.Dashboard
                 // duration.
                 double d = (DateTime.UtcNow - tr.Datetime).TotalSeconds;
 				string text = tr.LengthMeters.ToStringDist() + " • " + d.ToStringDuration(true);
-				NKF(text);
+				SetText(text);
 			}
 		}
 
@@ -619,8 +619,8 @@ namespace SylaNor.Maps.Dashboard
 			// straight to this array.
 			_command = new String [] { "show_info", "show_last", "zoom_in", "zoom_out", "stop" };
 
-			NKF("symbols");
-			wKP(each);
+			SetText("symbols");
+			SetIcon(each);
 		}
 
 		public NaviToolbar() {

@@ -19,7 +19,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.Elevation,
                 DashElementInfos.DistMouseCursor
             };
-            NKF("");
+            SetText("");
             _foreColor = new kG.VGP<byte>(255, 0, 0, 0);
             _backColor = new kG.VGP<byte>(153, 255, 255, 255);
             Allign = PanelAllign.DynamicWidth | PanelAllign.DynamicHeight;
@@ -87,7 +87,7 @@ namespace SylaNor.Maps.Dashboard
 
             info += textCoord;
 
-            NKF(info);
+            SetText(info);
         }
     }
 }

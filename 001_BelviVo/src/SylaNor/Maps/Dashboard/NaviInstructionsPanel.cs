@@ -27,7 +27,7 @@ namespace SylaNor.Maps.Dashboard
                 DashElementInfos.Info123,
             };
 
-            NKF(LanraVia.Localization.AppResources.Lab_Title_Instructions);
+            SetText(LanraVia.Localization.AppResources.Lab_Title_Instructions);
             _foreColor = Colors.TextColor;
             _backColor = Colors.SettingsPageBgColor;
 
@@ -55,7 +55,7 @@ namespace SylaNor.Maps.Dashboard
             // active.
             if (parameter[0] is string)
             {
-                NKF(parameter[0] as string);
+                SetText(parameter[0] as string);
                 return;
             }
 
@@ -94,7 +94,7 @@ namespace SylaNor.Maps.Dashboard
             else
                 status.DontTalk = true;
 
-            NKF(text);
+            SetText(text);
         }
     }
 }

@@ -95,7 +95,7 @@ namespace SylaNor.Maps.Dashboard
                 // is not armed.
                 if (!string.IsNullOrEmpty(text))
                 {
-                    NKF(text);
+                    SetText(text);
                     _dontRender = false;
                     _mapControlQvx1.RenderLoopController(World.eRenderLoopFlags.Render);
 
