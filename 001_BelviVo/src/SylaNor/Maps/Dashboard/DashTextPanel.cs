@@ -263,10 +263,10 @@ namespace SylaNor.Maps.Dashboard
         public IDashPanel Clone()
         {
             IDashPanel dashPanel = (IDashPanel)Activator.CreateInstance(GetType());
-            LKQ(this, dashPanel, addPosition: true);
+            CopySettings(this, dashPanel, addPosition: true);
             return dashPanel;
         }
-        public static void LKQ(IDashPanel a, IDashPanel b, bool addPosition)
+        public static void CopySettings(IDashPanel a, IDashPanel b, bool addPosition)
         {
             if (addPosition)
             {

@@ -342,7 +342,7 @@ namespace SylaNor.Maps.Dashboard
 			this.Alpha = r.Alpha;
 			for (int i_ = 0; i_ < Panels.Count; i_++)
 			{
-				DashTextPanel.LKQ(r.Panels [i_], this.Panels [i_], false);
+				DashTextPanel.CopySettings(r.Panels [i_], this.Panels [i_], false);
 			}
 			RefreshParameters();
 		}
@@ -417,7 +417,7 @@ namespace SylaNor.Maps.Dashboard
 				return;
 			}
 
-			DashTextPanel.LKQ(frompanel, panel, true);
+			DashTextPanel.CopySettings(frompanel, panel, true);
 		}
 
 		public void Render(List<Tuple<string, object>> shader_params) {
