@@ -393,7 +393,7 @@ namespace SylaNor.Maps.Dashboard
             _bmpTexture.DrawOverlayAt(text, num2 + _padding, num3 + _padding, false);
             // The old GL texture is freed before the new one is uploaded, so textures do not build
             // up on each change.
-            mKW();
+            ReleaseTexture();
             _textureId = _bmpTexture.CreateTexture(true, false);
             _needTextureUpdate = false;
             debugpaneltextureid = _textureId;
@@ -528,7 +528,7 @@ namespace SylaNor.Maps.Dashboard
         public void Dispose()
         {
             ReleaseBitmap();
-            mKW();
+            ReleaseTexture();
             _needTextureUpdate = true;
             _shader?.Dispose();
             _shader = null;
@@ -545,7 +545,7 @@ namespace SylaNor.Maps.Dashboard
             }
         }
 
-        protected void mKW()
+        protected void ReleaseTexture()
         {
             HelperOGL.DeleteTexture(ref _textureId);
         }
