@@ -500,7 +500,7 @@ namespace BelviVo.Packages
 					var imark = await _qmpManager.GetInstalledMarkex(qmpfile.Url);
 					if (imark?.Count>0)
 					{
-						await ShowInMap.bNn(new Selection(imark));
+						await ShowInMap.ShowSelection(new Selection(imark));
 					}
 					else Helper.ShowMessageBox(AppResources.TextNotFound + ": " + qmpfile.Name, MessageBoxType.Information);
 				};

@@ -688,7 +688,7 @@ namespace BelviVo.UI
       {
         if (Selection.Datatype == EnumsConsts.eDatatypes.WaypointCategory && !DemTools.IsDem(Selection.First().Mark))
         {
-          await ShowInMap.bNn(Selection);
+          await ShowInMap.ShowSelection(Selection);
         }
         else
         {

@@ -541,7 +541,7 @@ namespace BelviVo.UI.Maps
                         switch (markex01.Datatype)
                         {
                             case EnumsConsts.eDatatypes.Map:
-                                await Xplorer.Dialogs.ShowInMap.bNn(new Selection(markex01));
+                                await Xplorer.Dialogs.ShowInMap.ShowSelection(new Selection(markex01));
                                 break;
                             default:
                                 Active.ShowInMap(new Selection(markex01), Active.GetDropShowInMapParameters());

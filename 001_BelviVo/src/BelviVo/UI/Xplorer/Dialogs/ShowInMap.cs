@@ -15,7 +15,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         /// Dispatches by data type; unlisted types and an empty selection do nothing, and any
         /// exception is swallowed so the caller never sees a failure.
         /// </summary>
-        public static async Task bNn(Selection selection)
+        public static async Task ShowSelection(Selection selection)
         {
             if (Selection.IsNullOrEmpty(selection)) return;
             try
@@ -31,7 +31,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                     case LanraVia.Db.EnumsConsts.eDatatypes.WayPoint:
                     case LanraVia.Db.EnumsConsts.eDatatypes.MapPart:
 
-                        await AN1(selection);
+                        await ShowMarkInMap(selection);
                         break;
                 }
             }
@@ -102,7 +102,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         /// Shows links, areas, waypoints and map parts through a confirm dialog; the action runs
         /// only when the user confirms, and exceptions are swallowed.
         /// </summary>
-        public static async Task AN1(Selection selection)
+        public static async Task ShowMarkInMap(Selection selection)
         {
             if (Selection.IsNullOrEmpty(selection)) return;
             try
