@@ -22,7 +22,7 @@ namespace BelviVo.UI
             var browse = new Button { Text = "..." };
             browse.Click += (s, e) =>
             {
-                var file = SaveFileDialogEx.vNr(Purpose, string.Empty, Value, this);
+                var file = SaveFileDialogEx.AskSavePath(Purpose, string.Empty, Value, this);
                 if (!string.IsNullOrEmpty(file))
                     Value = file;
             };
@@ -47,7 +47,7 @@ namespace BelviVo.UI
             foreach (var c in Path.GetInvalidFileNameChars())
                 name = name.Replace(c, '_');
             var folder = string.IsNullOrEmpty(lastFile) ? string.Empty : Path.GetDirectoryName(lastFile);
-            Value = SaveFileDialogEx.GNY(Path.Combine(folder, name), Purpose);
+            Value = SaveFileDialogEx.ChangeToPurposeExtension(Path.Combine(folder, name), Purpose);
         }
 
         /// <summary>

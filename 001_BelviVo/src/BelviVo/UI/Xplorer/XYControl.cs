@@ -308,7 +308,7 @@ namespace BelviVo.UI.Xplorer
 
     void Export()
     {
-      var file = SaveFileDialogEx.vNr(FileDialogPurpose.SaveScreenshot, kG.lyn.QeBC(166436), AppResources.TextDiagram + " " + _curves[0].Mark.Name, this);
+      var file = SaveFileDialogEx.AskSavePath(FileDialogPurpose.SaveScreenshot, kG.lyn.QeBC(166436), AppResources.TextDiagram + " " + _curves[0].Mark.Name, this);
       if (!string.IsNullOrEmpty(file))
       {
         var b = _imgGraph.Image as Bitmap;

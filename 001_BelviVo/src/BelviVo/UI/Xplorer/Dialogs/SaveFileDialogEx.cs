@@ -16,7 +16,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         /// Returns the chosen full path, or an empty string when the user cancels; callers must
         /// check for empty rather than null.
         /// </summary>
-        public static String vNr(FileDialogPurpose purpose, String title, String filenameandlastpath, Control currentcontrol)
+        public static String AskSavePath(FileDialogPurpose purpose, String title, String filenameandlastpath, Control currentcontrol)
         {
             // The remembered choice for this purpose decides the starting file name and folder, so
             // the dialog reopens where the user last saved.
@@ -50,7 +50,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         /// Forces the extension of the first filter for this purpose onto the name; null or empty
         /// input comes back unchanged.
         /// </summary>
-        public static String GNY(String filename, FileDialogPurpose purpose)
+        public static String ChangeToPurposeExtension(String filename, FileDialogPurpose purpose)
         {
             if (string.IsNullOrEmpty(filename)) { return filename; }
             System.Collections.ObjectModel.Collection<Eto.Forms.FileFilter> filters = new System.Collections.ObjectModel.Collection<Eto.Forms.FileFilter>();
