@@ -157,7 +157,7 @@ namespace BelviVo.UI.Xplorer {
 			// First hit wins. With selected_node_first the selected node is searched before the
 			// top-level nodes, so a match under it is preferred.
 			foreach (ListPresenterItem item in nodes) {
-				ListPresenterItem result = await PresenterExtensions.HsU(item, uid, only_expanded_nodes, this);
+				ListPresenterItem result = await PresenterExtensions.FindItemByUid(item, uid, only_expanded_nodes, this);
 				if (result != null)
 					return result;
 			}
@@ -203,7 +203,7 @@ namespace BelviVo.UI.Xplorer {
 				
 				
 				foreach (ListPresenterItem item in nodes) {
-					ListPresenterItem res = await PresenterExtensions.HsU(item, uid, only_expanded_nodes, this);
+					ListPresenterItem res = await PresenterExtensions.FindItemByUid(item, uid, only_expanded_nodes, this);
 					if (res != null)
 						result.Add(res);
 				}

@@ -456,7 +456,7 @@ namespace BelviVo.UI.Xplorer
         /// The first row at or below item whose mark has the given uid. Collapsed nodes are
         /// searched too unless only_expanded_nodes is set; their children are loaded first.
         /// </summary>
-        public static async Task<ListPresenterItem> HsU(ListPresenterItem item, UID uid, bool only_expanded_nodes, ListPresenter presenter)
+        public static async Task<ListPresenterItem> FindItemByUid(ListPresenterItem item, UID uid, bool only_expanded_nodes, ListPresenter presenter)
         {
             if (item == null)
                 return null;
@@ -472,7 +472,7 @@ namespace BelviVo.UI.Xplorer
 
             foreach (var child in item.Children.OfType<ListPresenterItem>().ToList())
             {
-                var found = await HsU(child, uid, only_expanded_nodes, presenter);
+                var found = await FindItemByUid(child, uid, only_expanded_nodes, presenter);
                 if (found != null)
                     return found;
             }
