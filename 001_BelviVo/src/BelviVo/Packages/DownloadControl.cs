@@ -141,8 +141,8 @@ namespace BelviVo.Packages
 				SetCursorOnDoubleClick = false,
 			};
 
-			_list.Columns.Add(Isc("", "done16x16", "30", "30"));
-			_list.Columns.Add(Vsi(AppResources.DateQvNameCat, 150));
+			_list.Columns.Add(CheckedIconColumn("", "done16x16", "30", "30"));
+			_list.Columns.Add(NameDateInfoColumn(AppResources.DateQvNameCat, 150));
 
 			//---------- LAYOUT ----------
 			Padding = new Padding(6);

@@ -329,7 +329,7 @@ namespace BelviVo.UI.Xplorer
         /// Column width pixels wide whose cell shows the named icon, height pixels high, on the
         /// checked rows (ItemIsChecked) and nothing on the others.
         /// </summary>
-        public static PresenterGridColumn Isc(string header, string iconname, string width, string height)
+        public static PresenterGridColumn CheckedIconColumn(string header, string iconname, string width, string height)
         {
             int.TryParse(width, out int w);
             int.TryParse(height, out int h);
@@ -354,7 +354,7 @@ namespace BelviVo.UI.Xplorer
         /// Column width pixels wide with three lines a row: the row's Name in bold, its DateCatSize
         /// and its Info.
         /// </summary>
-        public static PresenterGridColumn Vsi(string header, int width)
+        public static PresenterGridColumn NameDateInfoColumn(string header, int width)
         {
             return new PresenterGridColumn
             {
