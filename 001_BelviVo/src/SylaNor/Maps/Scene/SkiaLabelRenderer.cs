@@ -131,7 +131,7 @@ namespace SylaNor.Maps.Scene
                     using (new SKAutoCanvasRestore(canvas))
                     {
                         canvas.RotateDegrees((float)(ele.Angle),ele.Point1.X,ele.Point1.Y);
-                        SkiaRenderer.Bwk(canvas, ele, fontfactor);
+                        SkiaRenderer.DrawLabel(canvas, ele, fontfactor);
                     }
                 }
                 else
@@ -139,7 +139,7 @@ namespace SylaNor.Maps.Scene
                     if(!_dontUseTree)
                         if (rt.IsOverlapping(ele.Point1.X, ele.Point1.Y, ele.Label.Length * 20, 20, "", default(RTreeOverlap.eCheckMode), true, true))
                             continue;
-                    SkiaRenderer.Bwk(canvas, ele, fontfactor);
+                    SkiaRenderer.DrawLabel(canvas, ele, fontfactor);
                 }
             }
         }

@@ -309,7 +309,7 @@ namespace SylaNor.Maps.Scene
         /// Draws a label centred on its point: the halo in the second colour and size first, then
         /// the text.
         /// </summary>
-        public static void Bwk(SKCanvas canvas, SceneElementSK ele, float fontfactor)
+        public static void DrawLabel(SKCanvas canvas, SceneElementSK ele, float fontfactor)
         {
             if (string.IsNullOrEmpty(ele.Label) || ele.Style == null)
                 return;
@@ -368,7 +368,7 @@ namespace SylaNor.Maps.Scene
                 {
                     canvas.Clear(SKColors.Transparent);
                     var ele = new SceneElementSK { Label = text, Style = style, Point1 = new SKPoint(width / 2f, height / 2f) };
-                    Bwk(canvas, ele, 1f);
+                    DrawLabel(canvas, ele, 1f);
                     canvas.Flush();
                     return ToRaster(bitmap);
                 }
