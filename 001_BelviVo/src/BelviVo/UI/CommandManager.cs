@@ -440,7 +440,7 @@ namespace BelviVo.UI
       // Only the first item of the selection is renamed. An empty or null answer from the dialog
       // leaves the name unchanged.
       var markex = Selection.MarkExFirstItem;
-      string newname = await Ask.FNQ(string.Concat(AppResources.RenameText, " ", DbHelper.DatatypesToString(markex.Datatype)), markex.Mark.Name);
+      string newname = await Ask.AskName(string.Concat(AppResources.RenameText, " ", DbHelper.DatatypesToString(markex.Datatype)), markex.Mark.Name);
       if (!string.IsNullOrEmpty(newname))
       {
         markex.Mark.Name = newname;

@@ -132,7 +132,7 @@ namespace BelviVo.UI.Xplorer
         async void AddLink(object s, EventArgs e)
         {
            // An empty or cancelled answer adds nothing and leaves the mark unchanged.
-           var str = await Ask.FNQ(AppResources.LinkEnterAsk, "");
+           var str = await Ask.AskName(AppResources.LinkEnterAsk, "");
            if (!string.IsNullOrEmpty(str))
            {
                 var link = Link.Create("", str);

@@ -10,7 +10,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
         /// Returns null when the dialog is cancelled or the box is left empty, so callers cannot
         /// tell those two cases apart and must treat null as "no new name".
         /// </summary>
-        public static async Task<string> FNQ(string message, string currentname)
+        public static async Task<string> AskName(string message, string currentname)
         {
             TextBox txtName = new TextBox { Text = currentname };
             StackLayout holder = new StackLayout() { Orientation = Orientation.Vertical, Padding = 6, Spacing = 6, HorizontalContentAlignment = HorizontalAlignment.Stretch };
