@@ -34,7 +34,7 @@ namespace BelviVo.UI.Map
         /// extreme scale map. Any exception is swallowed, so a failure leaves the map unchanged
         /// with no message.
         /// </summary>
-        public static async Task VyE(WhatMap whatmap)
+        public static async Task OpenOtherMap(WhatMap whatmap)
         {
             try
             {

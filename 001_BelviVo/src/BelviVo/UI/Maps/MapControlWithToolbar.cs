@@ -775,7 +775,7 @@ namespace BelviVo.UI.Maps
 		private async void Automap_Click(object sender, EventArgs e)
 		{
 			QvxApp.MapsManager.Active = this;
-			await BelviVo.UI.Map.Automap.VyE(BelviVo.UI.Map.Automap.WhatMap.All);
+			await BelviVo.UI.Map.Automap.OpenOtherMap(BelviVo.UI.Map.Automap.WhatMap.All);
 		}
 
 		private void SetCursorAllMaps_Click(object sender, EventArgs e)

@@ -225,7 +225,7 @@ namespace BelviVo.UI.Maps
                 AllowedInitially = AppEditions.OnlyQvNotEr
 
             };
-            OpenOtherMapCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.All))
+            OpenOtherMapCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.All))
             {
                 Text = QvLoc.Resources.Resources7.r3426 + q5e.SpY,
                 ToolTip = QvLoc.Resources.Resources7.r3426 + q5e.RH_,
@@ -234,22 +234,22 @@ namespace BelviVo.UI.Maps
                 ToolbarGroup = fi21.Am6,
             };
 
-            OpenOtherMapLargerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.LargerScale))
+            OpenOtherMapLargerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.LargerScale))
             {
                 Text = QvLoc.Resources.Resources7.r0932,
                 Shortcut = Keys.I | CommandManager.ControlKey,
             };
-            OpenOtherMapLargestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.LargestScale))
+            OpenOtherMapLargestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.LargestScale))
             {
                 Text = QvLoc.Resources.Resources7.r0973,
                 Shortcut = Keys.I | CommandManager.ControlKey | Keys.Shift,
             };
-            OpenOtherMapSmallerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.SmallerScale))
+            OpenOtherMapSmallerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.SmallerScale))
             {
                 Text = QvLoc.Resources.Resources7.r0931,
                 Shortcut = Keys.O | CommandManager.ControlKey,
             };
-            OpenOtherMapSmallestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.SmallestScale))
+            OpenOtherMapSmallestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.SmallestScale))
             {
                 Text = QvLoc.Resources.Resources7.r0972,
                 Shortcut = Keys.O | CommandManager.ControlKey | Keys.Shift,
