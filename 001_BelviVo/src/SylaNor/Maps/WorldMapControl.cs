@@ -374,7 +374,7 @@ namespace SylaNor.Maps
 
                                 case EnumsConsts.eDatatypes.DrawingPublic:
                                     {
-                                        var drawingLayer = DrawingLayerFactory.Jp5(iMarkEx);
+                                        var drawingLayer = DrawingLayerFactory.CreateLayer(iMarkEx);
                                         if (drawingLayer != null)
                                         {
                                             drawingLayer.Init(iMarkEx, this._mapControlQvx1, this.ReportProgress);

@@ -16,7 +16,7 @@ namespace SylaNor.Maps.Source
         /// data drawing is known by its name. Any other drawing gets the world layer that draws
         /// its entities through vertex buffers; a mark that holds no drawing gets no layer (null).
         /// </summary>
-        public static ScreenProjector Jp5(IMarkEx markEx)
+        public static ScreenProjector CreateLayer(IMarkEx markEx)
         {
             if (!(markEx is DrawingEx))
                 return null;

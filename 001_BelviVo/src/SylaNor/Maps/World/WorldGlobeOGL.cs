@@ -196,7 +196,7 @@ namespace SylaNor.Maps.World
 			var marks = new List<IMarkEx>();
 			foreach (var poi in pois)
 			{
-				var layer = DrawingLayerFactory.Jp5(poi);
+				var layer = DrawingLayerFactory.CreateLayer(poi);
 				if (layer == null)
 				{
 					marks.Add(poi);
