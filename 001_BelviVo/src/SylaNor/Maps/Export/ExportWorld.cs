@@ -23,7 +23,7 @@ namespace SylaNor.Maps.Export
             _mapControl = mapControl;
         }
 
-        public async Task AKD(MapExportParameter parameter, bool prepare)
+        public async Task PrepareOrExport(MapExportParameter parameter, bool prepare)
         {
             if (prepare)
             {

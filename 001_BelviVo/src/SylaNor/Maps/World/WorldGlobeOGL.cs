@@ -1004,7 +1004,7 @@ namespace SylaNor.Maps.World
 
 		public Task ExportMap(MapExportParameter parameter, bool directSave)
 		{
-			return new ExportWorld(this).AKD(parameter, directSave);
+			return new ExportWorld(this).PrepareOrExport(parameter, directSave);
 		}
 
 		public void SetFocus()
