@@ -54,7 +54,7 @@ namespace SylaNor.Maps.Source
         /// Completes a map item imported from the file: name and info from the file, and the pixel
         /// size where the item is not calibrated yet.
         /// </summary>
-        public void eua(MapItem mapItem)
+        public void CreateMapItem(MapItem mapItem)
         {
             if (string.IsNullOrEmpty(mapItem.Name))
                 mapItem.Name = System.IO.Path.GetFileNameWithoutExtension(mapItem.Url);

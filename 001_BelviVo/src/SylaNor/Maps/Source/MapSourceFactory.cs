@@ -131,7 +131,7 @@ namespace SylaNor.Maps.Source
 				else if (extension == kG.lyn.QeBC(10720))
 				{
 					result = CalConverter.LoadMapItem(mapfile);
-					new QbrMapReader().Xur(mapfile, result);
+					new QbrMapReader().CreateMapItem(mapfile, result);
 					// Raster formats share one path: calibration from the converter, details from
 					// the format reader, an uncalibrated image's world and .prj files, then Layer 10.
 					result.ApplyCalibrationFiles();
@@ -140,7 +140,7 @@ namespace SylaNor.Maps.Source
 				else if (extension == kG.lyn.QeBC(12656))
 				{
 					result = CalConverter.LoadMapItem(mapfile);
-					new EcwMapReader(mapfile).eua(result);
+					new EcwMapReader(mapfile).CreateMapItem(result);
 					result.ApplyCalibrationFiles();
 					result.Layer = 10;
 				}

@@ -15,7 +15,7 @@ namespace SylaNor.Maps.Source
         /// <summary>
         /// Completes a map item imported from a Qbr file.
         /// </summary>
-        public void Xur(string mapfile, MapItem mapItem)
+        public void CreateMapItem(string mapfile, MapItem mapItem)
         {
             throw Unreadable(mapfile);
         }
