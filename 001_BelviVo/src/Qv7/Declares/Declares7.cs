@@ -775,10 +775,10 @@ namespace Imaging
             // Kernels are keyed by channel element type. Types not registered here are rejected in
             // ResampleNearestInto.
             dictionary.Add(typeof(byte), CopyNearestBytes);
-            dictionary.Add(typeof(short), SK);
-            dictionary.Add(typeof(int), Pc);
-            dictionary.Add(typeof(float), ki);
-            dictionary.Add(typeof(double), HJ);
+            dictionary.Add(typeof(short), CopyNearestShorts);
+            dictionary.Add(typeof(int), CopyNearestInts);
+            dictionary.Add(typeof(float), CopyNearestFloats);
+            dictionary.Add(typeof(double), CopyNearestDoubles);
         }
 
         internal static mCw<T> CreateNearestCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3

@@ -7,22 +7,22 @@ namespace Imaging
     {
         // The kernels for pixels of short, int, float and double channels: each destination pixel
         // is a copy of the source pixel at the truncated ratio position, as CopyNearestBytes does.
-        static void SK(ImageBuffer image, ImageBuffer destImage)
+        static void CopyNearestShorts(ImageBuffer image, ImageBuffer destImage)
         {
             CopyNearest(image, destImage);
         }
 
-        static void Pc(ImageBuffer image, ImageBuffer destImage)
+        static void CopyNearestInts(ImageBuffer image, ImageBuffer destImage)
         {
             CopyNearest(image, destImage);
         }
 
-        static void ki(ImageBuffer image, ImageBuffer destImage)
+        static void CopyNearestFloats(ImageBuffer image, ImageBuffer destImage)
         {
             CopyNearest(image, destImage);
         }
 
-        static void HJ(ImageBuffer image, ImageBuffer destImage)
+        static void CopyNearestDoubles(ImageBuffer image, ImageBuffer destImage)
         {
             CopyNearest(image, destImage);
         }
