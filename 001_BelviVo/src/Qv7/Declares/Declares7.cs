@@ -506,7 +506,7 @@ namespace Imaging
             {
                 using (mCw<tTJ<float>> tree2 = BufferFactory.GHq<tTJ<float>>(result))
                 {
-                    R7<tTJ<float>>(tree, view.Location, tree2);
+                    CopyBilinear<tTJ<float>>(tree, view.Location, tree2);
                 }
             }
             return result;
@@ -519,7 +519,7 @@ namespace Imaging
             {
                 using (mCw<T> tree2 = BufferFactory.GHq<T>(result))
                 {
-                    R7<T>(tree, view.Location, tree2);
+                    CopyBilinear<T>(tree, view.Location, tree2);
                 }
             }
             return result;
@@ -533,7 +533,7 @@ namespace Imaging
             T[,] array = new T[(int)view.gfz(), (int)view.Width];
             using (mCw<T> tree = BufferFactory.GHq<T>(array))
             {
-                R7<T>(source, view.Location, tree);
+                CopyBilinear<T>(source, view.Location, tree);
             }
             return array;
         }

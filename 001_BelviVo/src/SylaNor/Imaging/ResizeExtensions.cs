@@ -11,7 +11,7 @@ namespace Imaging
         /// pixels): each float channel is interpolated bilinearly between the four source pixels
         /// around its place; places past the edge take the edge pixels.
         /// </summary>
-        static unsafe void R7<T>(mCw<T> source, PointF location, mCw<T> target) where T : struct, zTn<float>
+        static unsafe void CopyBilinear<T>(mCw<T> source, PointF location, mCw<T> target) where T : struct, zTn<float>
         {
             int channels = source.ColorInfo.U0V();
             int maxX = source.Width - 1;
