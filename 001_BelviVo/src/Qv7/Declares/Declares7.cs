@@ -496,12 +496,12 @@ namespace Imaging
     public static partial class ResizeExtensions
     {
         /// <summary>
-        /// The result has (int)view.gfz() rows and (int)view.Width columns. Both native buffers are
+        /// The result has (int)view.GetHeight() rows and (int)view.Width columns. Both native buffers are
         /// disposed before the filled array is returned.
         /// </summary>
         public static tTJ<float>[,] Resize(this tTJ<float>[,] source, Viewport view)
         {
-            tTJ<float>[,] result = new tTJ<float>[(int)view.gfz(), (int)view.Width];
+            tTJ<float>[,] result = new tTJ<float>[(int)view.GetHeight(), (int)view.Width];
             using (mCw<tTJ<float>> tree = BufferFactory.GHq<tTJ<float>>(source))
             {
                 using (mCw<tTJ<float>> tree2 = BufferFactory.GHq<tTJ<float>>(result))
@@ -514,7 +514,7 @@ namespace Imaging
 
         public static T[,] ResizeGeneric<T>(this T[,] source, Viewport view) where T : struct, zTn<float>
         {
-            T[,] result = new T[(int)view.gfz(), (int)view.Width];
+            T[,] result = new T[(int)view.GetHeight(), (int)view.Width];
             using (mCw<T> tree = BufferFactory.GHq<T>(source))
             {
                 using (mCw<T> tree2 = BufferFactory.GHq<T>(result))
@@ -530,7 +530,7 @@ namespace Imaging
         /// </summary>
         public static T[,] ResizeFromView<T>(this mCw<T> source, Viewport view) where T : struct, zTn<float>
         {
-            T[,] array = new T[(int)view.gfz(), (int)view.Width];
+            T[,] array = new T[(int)view.GetHeight(), (int)view.Width];
             using (mCw<T> tree = BufferFactory.GHq<T>(array))
             {
                 CopyBilinear<T>(source, view.Location, tree);

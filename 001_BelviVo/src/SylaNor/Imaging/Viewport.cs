@@ -23,7 +23,7 @@ namespace Imaging
         /// <summary>
         /// Height of the rectangle.
         /// </summary>
-        public float gfz()
+        public float GetHeight()
         {
             return _height;
         }
