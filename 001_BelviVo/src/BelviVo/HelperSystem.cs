@@ -50,7 +50,7 @@ namespace BelviVo
         /// <summary>
         /// The continuation of a background task: a fault is written to the trace listeners under source.
         /// </summary>
-        public static void JrC(Task task, string source)
+        public static void TraceFault(Task task, string source)
         {
             if (task.IsFaulted && task.Exception != null)
                 System.Diagnostics.Trace.TraceError(source + ": " + task.Exception.GetBaseException().Message);

@@ -94,7 +94,7 @@ namespace kG
                 }
             }, token).ContinueWith(task =>
             {
-                BelviVo.HelperSystem.JrC(task, lyn.QeBC(175932)); 
+                BelviVo.HelperSystem.TraceFault(task, lyn.QeBC(175932)); 
             });
         }
     }
