@@ -71,7 +71,7 @@ namespace BelviVo.UI.Xplorer
                 // planned route waypoints.
                 var wpts = route.Navi.Status.ResultOk ? route.Navi.ResultDirectons : route.RWPs;
 
-                RwpTreeGridItem n1b = null;
+                RwpTreeGridItem groupItem = null;
                 foreach (var w in wpts)
                 {
                     var item = new RwpTreeGridItem(new RouteWaypointEx(w, route));
@@ -79,15 +79,15 @@ namespace BelviVo.UI.Xplorer
                     // A relevant waypoint starts a new top-level group; the first waypoint always
                     // does, so children always have a parent even if the list starts with
                     // non-relevant points.
-                    if (w.IsRelevant || n1b == null)
+                    if (w.IsRelevant || groupItem == null)
                     {
-                        n1b = item;
-                        root.Add(n1b);
+                        groupItem = item;
+                        root.Add(groupItem);
                     }
                     else
                     {
-                        n1b.Children.Add(item);
-                        n1b.Expanded = true;
+                        groupItem.Children.Add(item);
+                        groupItem.Expanded = true;
                     }
                 }
             }
