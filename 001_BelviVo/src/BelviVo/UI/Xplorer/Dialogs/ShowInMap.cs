@@ -53,11 +53,11 @@ namespace BelviVo.UI.Xplorer.Dialogs
             }
             BelviVo.UI.Maps.MapsManager qmman = QvxApp.MapsManager;
             MainWindow mawin = QvxApp.MainWindow;
-            BelviVo.Settings.MapSettings.ShowInMapParameters qsds = QvxApp.Settings.Maps.ShowInMap;
+            BelviVo.Settings.MapSettings.ShowInMapParameters parameters = QvxApp.Settings.Maps.ShowInMap;
 
             // Cleared first so a detail left from an earlier call cannot leak into a map created
             // now.
-            qsds.MapDetalForNewMap = null;
+            parameters.MapDetalForNewMap = null;
             Label label1 = new Label();
             label1.Text = kG.lyn.QeBC(189706) + selection.ToString();
 
@@ -65,7 +65,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             Boolean firstonly = qmman.Active._mapControlQvm3.Worldmode == LanraVia.Maps.Worldmodes.Flat;
 
 
-            StackLayout stc1 = StandardLayouts.StdLayoutV(qsds.CreateInitialZoomGroupBox(), qsds.CreateWhichWindowGroupBox(firstonly), VerticalAlignment.Top);
+            StackLayout stc1 = StandardLayouts.StdLayoutV(parameters.CreateInitialZoomGroupBox(), parameters.CreateWhichWindowGroupBox(firstonly), VerticalAlignment.Top);
 
             TableLayout tlMain = StandardLayouts.Table(label1, stc1);
             // Captured before the dialog opens, so a new map gets the detail that was visible when
@@ -76,13 +76,13 @@ namespace BelviVo.UI.Xplorer.Dialogs
             {
                 // A new map window is only created when maps already exist and the settings ask
                 // for one; otherwise the active map is used.
-                if (!qmman.IsEmpty && qsds.WhichWin == BelviVo.Settings.MapSettings.ShowInMapParameters.WhichWinEnum.New)
+                if (!qmman.IsEmpty && parameters.WhichWin == BelviVo.Settings.MapSettings.ShowInMapParameters.WhichWinEnum.New)
                 {
-                    qsds.MapDetalForNewMap = currentmapdetail;
+                    parameters.MapDetalForNewMap = currentmapdetail;
                     qmman.CreateNew();
                 }
 
-                qmman.Active.ShowInMap(selection, qsds);
+                qmman.Active.ShowInMap(selection, parameters);
             };
 
             // With asking switched off the action runs at once and no dialog is shown.
@@ -107,7 +107,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
             if (Selection.IsNullOrEmpty(selection)) return;
             try
             {
-                BelviVo.Settings.MapSettings.ShowInMapParameters qsds = QvxApp.Settings.Maps.ShowInMap;
+                BelviVo.Settings.MapSettings.ShowInMapParameters parameters = QvxApp.Settings.Maps.ShowInMap;
                 BelviVo.UI.Maps.MapsManager qmman = QvxApp.MapsManager;
                 MainWindow mawin = QvxApp.MainWindow;
 
@@ -117,12 +117,12 @@ namespace BelviVo.UI.Xplorer.Dialogs
 
                 StackLayout stc1 = new StackLayout { Padding = 6, Spacing = 12, Orientation = Orientation.Vertical, };
                 stc1.Items.Add(label1t);
-                stc1.Items.Add(qsds.CreateInitialZoomGroupBoxWithFirstpoint());
+                stc1.Items.Add(parameters.CreateInitialZoomGroupBoxWithFirstpoint());
                 stc1.Items.Add(label1);
 
                 Action ac = delegate
                 {
-                    qmman.Active.ShowInMap(selection, qsds);
+                    qmman.Active.ShowInMap(selection, parameters);
                 };
 
                 DialogEx de = new DialogEx(kG.lyn.QeBC(184504) + AppResources.TextShowInMap, QvLoc.Resources.Resources7.r2202, stc1, kG.lyn.QeBC(189722), ac);
