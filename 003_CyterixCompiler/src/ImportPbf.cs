@@ -552,14 +552,13 @@ namespace CyterixCompiler
 
             // A complete new styleTag added
             var id = _styleTags.Count + 1;
-            var z01 = z0;
             var z1 = _tagMapping.GetMaxZoom(tags2, pois_or_ways);
 
             StyleTags newtag = new StyleTags
             {
                 Id = id,
                 Count = 1,
-                Z0 = z01.Value,
+                Z0 = z0.Value,
                 Z1 = z1,
                 Tags = tags2
             };
