@@ -250,134 +250,134 @@ public class MainWindow : Form
         // Main Menus
         var maincmds = new List<MainMenuItemEx>();
 
-        var mb1 = new MainMenuItemEx
+        var editMenu = new MainMenuItemEx
         {
             Text = AppResources.TextApp + @" " + AppResources.MenuEdit,
         };
-        mb1.Items.Add(QvxApp.CommandManager.InfoCommand);
-        mb1.Items.Add(QvxApp.CommandManager.ShowInXplorerCommand);
-        mb1.Items.Add(new SeparatorMenuItem());
-        mb1.Items.Add(QvxApp.CommandManager.ShowInMapCommand);
-        mb1.Items.Add(QvxApp.CommandManager.RemoveFromMapCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.InfoCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.ShowInXplorerCommand);
+        editMenu.Items.Add(new SeparatorMenuItem());
+        editMenu.Items.Add(QvxApp.CommandManager.ShowInMapCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.RemoveFromMapCommand);
 
-        mb1.Items.Add(new SeparatorMenuItem());
-        mb1.Items.Add(_macCutCommand);
-        mb1.Items.Add(_macCopyCommand);
-        mb1.Items.Add(_macPasteCommand);
-        mb1.Items.Add(_macSelectAllCommand);
-        mb1.Items.Add(QvxApp.CommandManager.DuplicateCommand);
+        editMenu.Items.Add(new SeparatorMenuItem());
+        editMenu.Items.Add(_macCutCommand);
+        editMenu.Items.Add(_macCopyCommand);
+        editMenu.Items.Add(_macPasteCommand);
+        editMenu.Items.Add(_macSelectAllCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.DuplicateCommand);
 
-        mb1.Items.Add(new SeparatorMenuItem());
-        mb1.Items.Add(QvxApp.CommandManager.ExportCommand);
-        mb1.Items.Add(QvxApp.CommandManager.SendCommand);
+        editMenu.Items.Add(new SeparatorMenuItem());
+        editMenu.Items.Add(QvxApp.CommandManager.ExportCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.SendCommand);
 
-        mb1.Items.Add(new SeparatorMenuItem());
-        mb1.Items.Add(QvxApp.CommandManager.DeleteCommand);
-        mb1.Items.Add(QvxApp.CommandManager.RenameCommand);
+        editMenu.Items.Add(new SeparatorMenuItem());
+        editMenu.Items.Add(QvxApp.CommandManager.DeleteCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.RenameCommand);
 
-        mb1.Items.Add(new SeparatorMenuItem());
-        mb1.Items.Add(QvxApp.UndoManager.UndoCommand);
-        mb1.Items.Add(QvxApp.CommandManager.TrashbinCommand);
+        editMenu.Items.Add(new SeparatorMenuItem());
+        editMenu.Items.Add(QvxApp.UndoManager.UndoCommand);
+        editMenu.Items.Add(QvxApp.CommandManager.TrashbinCommand);
 
-        var mb2 = new MainMenuItemEx
+        var viewMenu = new MainMenuItemEx
         {
             Text = AppResources.TextApp + @" " + AppResources.MenuView,
         };
-        mb2.Items.Add(LayoutDbCommand);
-        mb2.Items.Add(LayoutMapCommand);
-        mb2.Items.Add(LayoutDbMapCommand);
-        mb2.Items.Add(LayoutNextCommand);
+        viewMenu.Items.Add(LayoutDbCommand);
+        viewMenu.Items.Add(LayoutMapCommand);
+        viewMenu.Items.Add(LayoutDbMapCommand);
+        viewMenu.Items.Add(LayoutNextCommand);
 
-        mb2.Items.Add(new SeparatorMenuItem());
+        viewMenu.Items.Add(new SeparatorMenuItem());
 
-        mb2.Items.Add(new SeparatorMenuItem());
-        mb2.Items.Add(ProjectManagerCheckButton);
-        mb2.Items.Add(SearchCheckButton);
+        viewMenu.Items.Add(new SeparatorMenuItem());
+        viewMenu.Items.Add(ProjectManagerCheckButton);
+        viewMenu.Items.Add(SearchCheckButton);
 
-        var mb3 = new MainMenuItemEx
+        var mapsMenu = new MainMenuItemEx
         {
             Text = AppResources.TextApp + @" " + AppResources.TextDbMaps,
         };
-        mb3.Items.Add(QvxApp.MapsManager.OpenOtherMapCommand);
-        mb3.Items.Add(QvxApp.MapsManager.ShowRecentCommand);
+        mapsMenu.Items.Add(QvxApp.MapsManager.OpenOtherMapCommand);
+        mapsMenu.Items.Add(QvxApp.MapsManager.ShowRecentCommand);
 
-        mb3.Items.Add(new SeparatorMenuItem());
-        mb3.Items.Add(QvxApp.MapsManager.OpenOtherMapLargerScaleCommand);
-        mb3.Items.Add(QvxApp.MapsManager.OpenOtherMapSmallerScaleCommand);
+        mapsMenu.Items.Add(new SeparatorMenuItem());
+        mapsMenu.Items.Add(QvxApp.MapsManager.OpenOtherMapLargerScaleCommand);
+        mapsMenu.Items.Add(QvxApp.MapsManager.OpenOtherMapSmallerScaleCommand);
 
-        mb3.Items.Add(new SeparatorMenuItem());
-        mb3.Items.Add(QvxApp.MapsManager.OpenOtherMapLargestScaleCommand);
-        mb3.Items.Add(QvxApp.MapsManager.OpenOtherMapSmallestScaleCommand);
+        mapsMenu.Items.Add(new SeparatorMenuItem());
+        mapsMenu.Items.Add(QvxApp.MapsManager.OpenOtherMapLargestScaleCommand);
+        mapsMenu.Items.Add(QvxApp.MapsManager.OpenOtherMapSmallestScaleCommand);
 
-        var mb4 = new MainMenuItemEx
+        var myLocationMenu = new MainMenuItemEx
         {
             Text = AppResources.MyLocation,
             AllowedInitially = FeatureFlags.OnlyQvNotEr
         };
-        mb4.Items.Add(QvxApp.MyLocationManager.GpsOnlineCommand);
-        mb4.Items.Add(QvxApp.MyLocationManager.CenterLocatonCommand);
+        myLocationMenu.Items.Add(QvxApp.MyLocationManager.GpsOnlineCommand);
+        myLocationMenu.Items.Add(QvxApp.MyLocationManager.CenterLocatonCommand);
 
-        mb4.Items.Add(new SeparatorMenuItem());
-        mb4.Items.Add(QvxApp.MyLocationManager.MOBCommand);
+        myLocationMenu.Items.Add(new SeparatorMenuItem());
+        myLocationMenu.Items.Add(QvxApp.MyLocationManager.MOBCommand);
 
-        mb4.Items.Add(new SeparatorMenuItem());
-        mb4.Items.Add(QvxApp.MyLocationManager.StartNaviCommand);
+        myLocationMenu.Items.Add(new SeparatorMenuItem());
+        myLocationMenu.Items.Add(QvxApp.MyLocationManager.StartNaviCommand);
 
-        var mb5 = new MainMenuItemEx
+        var planningMenu = new MainMenuItemEx
         {
             Text = AppResources.TextApp + @" " + AppResources.TextPlanning,
         };
-        mb5.Items.Add(TourPlanning.PlanNewRouteCommand);
-        mb5.Items.Add(TourPlanning.PlanNewRoundTripCommand);
-        mb5.Items.Add(TourPlanning.PlanNewTrackCommand);
-        mb5.Items.Add(TourPlanning.PlanNewWpsCommand);
+        planningMenu.Items.Add(TourPlanning.PlanNewRouteCommand);
+        planningMenu.Items.Add(TourPlanning.PlanNewRoundTripCommand);
+        planningMenu.Items.Add(TourPlanning.PlanNewTrackCommand);
+        planningMenu.Items.Add(TourPlanning.PlanNewWpsCommand);
 
-        mb5.Items.Add(new SeparatorMenuItem());
-        mb5.Items.Add(TourPlanning.PrintMapCommand);
-        mb5.Items.Add(QvxApp.CommandManager.PrintListCommand);
+        planningMenu.Items.Add(new SeparatorMenuItem());
+        planningMenu.Items.Add(TourPlanning.PrintMapCommand);
+        planningMenu.Items.Add(QvxApp.CommandManager.PrintListCommand);
 
-        mb5.Items.Add(new SeparatorMenuItem());
-        mb5.Items.Add(TourPlanning.DownloadToursCommand);
-        mb5.Items.Add(DownloadPackageCommand);
+        planningMenu.Items.Add(new SeparatorMenuItem());
+        planningMenu.Items.Add(TourPlanning.DownloadToursCommand);
+        planningMenu.Items.Add(DownloadPackageCommand);
 
-        var mb6 = new MainMenuItemEx
+        var socialMenu = new MainMenuItemEx
         {
             Text = AppResources.TextApp + @" " + "Social",
             AllowedInitially = FeatureFlags.OnlyQvNotEr
         };
-        mb6.Items.Add(QvxApp.LiveManager.ShareDialogCommand);
-        mb6.Items.Add(QvxApp.LiveManager.SharedDialogCommand);
+        socialMenu.Items.Add(QvxApp.LiveManager.ShareDialogCommand);
+        socialMenu.Items.Add(QvxApp.LiveManager.SharedDialogCommand);
 
-        var mb7 = new MainMenuItemEx
+        var toolsMenu = new MainMenuItemEx
         {
             Text = AppResources.TextApp + @" " + AppResources.TextTools,
             AllowedInitially = FeatureFlags.OnlyQvNotEr
         };
 
-        mb7.Items.Add(cmdImport);
-        mb7.Items.Add(cmdMigrate);
+        toolsMenu.Items.Add(cmdImport);
+        toolsMenu.Items.Add(cmdMigrate);
 
-        mb7.Items.Add(new SeparatorMenuItem());
-        mb7.Items.Add(cmdImportB);
-        mb7.Items.Add(cmdImportA);
-        mb7.Items.Add(QvxApp.CommandManager.ImportPhotoCommand);
+        toolsMenu.Items.Add(new SeparatorMenuItem());
+        toolsMenu.Items.Add(cmdImportB);
+        toolsMenu.Items.Add(cmdImportA);
+        toolsMenu.Items.Add(QvxApp.CommandManager.ImportPhotoCommand);
 
-        mb7.Items.Add(new SeparatorMenuItem());
-        mb7.Items.Add(QvxApp.CommandManager.BackupGpsCommand);
+        toolsMenu.Items.Add(new SeparatorMenuItem());
+        toolsMenu.Items.Add(QvxApp.CommandManager.BackupGpsCommand);
 
-        mb7.Items.Add(new SeparatorMenuItem());
-        mb7.Items.Add(BelviVo.Planning.TourPlanning.ExportMapCommand);
-        mb7.Items.Add(cmdCreateProject);
+        toolsMenu.Items.Add(new SeparatorMenuItem());
+        toolsMenu.Items.Add(BelviVo.Planning.TourPlanning.ExportMapCommand);
+        toolsMenu.Items.Add(cmdCreateProject);
 
-        mb7.Items.Add(cmdCreateSet);
+        toolsMenu.Items.Add(cmdCreateSet);
 
-        maincmds.Add(mb1);
-        maincmds.Add(mb2);
-        maincmds.Add(mb3);
-        maincmds.Add(mb4);
-        maincmds.Add(mb5);
-        maincmds.Add(mb6);
-        maincmds.Add(mb7);
+        maincmds.Add(editMenu);
+        maincmds.Add(viewMenu);
+        maincmds.Add(mapsMenu);
+        maincmds.Add(myLocationMenu);
+        maincmds.Add(planningMenu);
+        maincmds.Add(socialMenu);
+        maincmds.Add(toolsMenu);
 
         foreach (var mainCmd in maincmds)
         {
