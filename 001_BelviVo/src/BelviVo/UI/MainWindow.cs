@@ -429,12 +429,12 @@ public class MainWindow : Form
     }
 
 
-    private WrappingGroupedButtonToolbar tb1;
-    private WrappingGroupedButtonToolbar tb2;
+    private WrappingGroupedButtonToolbar _commandToolbar;
+    private WrappingGroupedButtonToolbar _windowToolbar;
 
     void MainWindowFrmMainCreateToolbar()
     {
-        tb1 = new WrappingGroupedButtonToolbar(.75f, new Control[]
+        _commandToolbar = new WrappingGroupedButtonToolbar(.75f, new Control[]
         {
 
             TourPlanning.PlanNewRouteCommand.Button,
@@ -472,7 +472,7 @@ public class MainWindow : Form
 
         });
 
-        tb2 = new WrappingGroupedButtonToolbar(.75f, new Control[]
+        _windowToolbar = new WrappingGroupedButtonToolbar(.75f, new Control[]
         {
             LayoutDbCommand.Button,
             LayoutMapCommand.Button,
@@ -490,8 +490,8 @@ public class MainWindow : Form
             Rows =
             {
                 new TableRow(
-                    new TableCell(tb1, true),
-                    new TableCell(tb2, false)
+                    new TableCell(_commandToolbar, true),
+                    new TableCell(_windowToolbar, false)
                 )
             },
         };
@@ -504,21 +504,21 @@ public class MainWindow : Form
     {
         var tbs = QvxApp.Settings.Toolbars;
 
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group1Planning, tbs.MainPlanning);
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group2PlanningOut, tbs.MainPlanning);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group1Planning, tbs.MainPlanning);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group2PlanningOut, tbs.MainPlanning);
 
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group3Edit, tbs.MainEdit);
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group4EditOut, tbs.MainEdit);
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group5Gps, tbs.MainEdit);
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group6GpsOut, tbs.MainEdit);
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group7EditOut, tbs.MainEdit);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group3Edit, tbs.MainEdit);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group4EditOut, tbs.MainEdit);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group5Gps, tbs.MainEdit);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group6GpsOut, tbs.MainEdit);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group7EditOut, tbs.MainEdit);
 
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group8NavigateOut, tbs.MainNavigate);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group8NavigateOut, tbs.MainNavigate);
 
-        tb1.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group9Settings, tbs.MainSettings);
+        _commandToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.Group9Settings, tbs.MainSettings);
 
-        tb2.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.GroupA1Windows, tbs.MainWindows);
-        tb2.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.GroupA2PmSearch, tbs.MainSearchPM);
+        _windowToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.GroupA1Windows, tbs.MainWindows);
+        _windowToolbar.SetToolbarButtonVisibility(BelviVo.Settings.ToolbarSettings.GroupA2PmSearch, tbs.MainSearchPM);
     }
 
     private void MainWindowFrmMainCreateStatusBar()
