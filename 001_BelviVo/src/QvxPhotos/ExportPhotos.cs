@@ -112,7 +112,7 @@ namespace QvxPhotos
                 }
             };
 
-            StackLayout destinationpanel = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.sAj(), StandardLayouts.StdLayoutV(btnExport), progressbox);
+            StackLayout destinationpanel = StandardLayouts.StdLayoutVLRStd(StandardLayouts.StdLayoutV(btnFolder, lblFolder), lnkShowOnDisk, QvxApp.Settings.PhotoSettings.CreateExportControl(), StandardLayouts.StdLayoutV(btnExport), progressbox);
 
             DialogEx dialog = new DialogEx(L.blk16, L.blk17 + selection, destinationpanel, AppResources.TextClose, null, true, true) { Size = new Eto.Drawing.Size(350, 350) };
             dialog.HideKeepOpen();

@@ -70,7 +70,7 @@ namespace QvxPhotos
             if (QvxApp.ActualVersion.tBxI(kG.Feature.ImportOther))
             {
                 dialogcontent= StandardLayouts.StdLayoutVLRStd(clientcontent, 
-                    QvxApp.Settings.PhotoSettings.PAN(labelwidth),
+                    QvxApp.Settings.PhotoSettings.CreateImportControl(labelwidth),
                     StandardLayouts.StdLayoutV(new StackLayoutItem(dbnamecontrol, true)),
                     StandardLayouts.StdLayoutV(btnImport ),
                     progresspanel,

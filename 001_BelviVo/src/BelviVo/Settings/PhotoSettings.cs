@@ -26,7 +26,7 @@ namespace BelviVo.Settings
 		public bool UseLibRaw { get; set; }
 
 
-		public Control PAN(int leftWidth = 120)
+		public Control CreateImportControl(int leftWidth = 120)
 		{
 			var cb1 = new BoolSettingControl(AppResources.PhotoSettingImportSubfolders, this, nameof(TablenamesFromFolders));
 			// The value list and the label list pair up by position, so 0 shows the no-preview
@@ -40,7 +40,7 @@ namespace BelviVo.Settings
 			return StandardLayouts.Table(cb1, pp1, sp3);
 		}
 
-		public Control FAb(int leftWidth = 0)
+		public Control CreatePhotosControl(int leftWidth = 0)
 		{
 			var pl = new PickerSettingControl<int>(AppResources.PhotoSettings2, this, nameof(ListThumbnailSize), 
 				new List<int>() { 32,48, 64, 96, 128, 192, 256 }, null, 0, 0, 0, null, true, null);
@@ -50,11 +50,11 @@ namespace BelviVo.Settings
 			{
 				await QvxApp.XplorerManager.Active.ListControl.UpdateView(null);
 			};
-			// This panel embeds the PAN controls above the thumbnail picker, passing the same left
+			// This panel embeds the import controls above the thumbnail picker, passing the same left
 			// width through.
-			return StandardLayouts.Table(PAN(leftWidth), pl);
+			return StandardLayouts.Table(CreateImportControl(leftWidth), pl);
 		}
-		public Control sAj(int leftWidth = 0)
+		public Control CreateExportControl(int leftWidth = 0)
 		{
 			var cb = new BoolSettingControl(AppResources.PhotoSettings2, this, nameof(LoadFullImage));
 			var pp = new NumericSettingControl<string>(AppResources.FullscreenFolderDocuments, this, nameof(ExportFolder));

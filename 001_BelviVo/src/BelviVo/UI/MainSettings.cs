@@ -199,7 +199,7 @@ namespace BelviVo.UI
             {
                 return StandardLayouts.Table(
                     StandardLayouts.Control(AppResources.TextDbPhotos),
-                    settings.PhotoSettings.FAb(0),
+                    settings.PhotoSettings.CreatePhotosControl(0),
                     null);
             }, AppResources.TextDbPhotos, 160);
 
