@@ -141,8 +141,8 @@ namespace BelviVo.Packages
 				SetCursorOnDoubleClick = false,
 			};
 
-			_list.Columns.Add(Isc("", "done16x16", "30", "30"));
-			_list.Columns.Add(Vsi(AppResources.DateQvNameCat, 150));
+			_list.Columns.Add(CheckedIconColumn("", "done16x16", "30", "30"));
+			_list.Columns.Add(NameDateInfoColumn(AppResources.DateQvNameCat, 150));
 
 			//---------- LAYOUT ----------
 			Padding = new Padding(6);
@@ -500,7 +500,7 @@ namespace BelviVo.Packages
 					var imark = await _qmpManager.GetInstalledMarkex(qmpfile.Url);
 					if (imark?.Count>0)
 					{
-						await ShowInMap.bNn(new Selection(imark));
+						await ShowInMap.ShowSelection(new Selection(imark));
 					}
 					else Helper.ShowMessageBox(AppResources.TextNotFound + ": " + qmpfile.Name, MessageBoxType.Information);
 				};

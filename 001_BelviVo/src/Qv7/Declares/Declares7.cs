@@ -493,17 +493,17 @@ namespace Imaging
     public static partial class ResizeExtensions
     {
         /// <summary>
-        /// The result has (int)view.gfz() rows and (int)view.Width columns. Both native buffers are
+        /// The result has (int)view.GetHeight() rows and (int)view.Width columns. Both native buffers are
         /// disposed before the filled array is returned.
         /// </summary>
         public static tTJ<float>[,] Resize(this tTJ<float>[,] source, Viewport view)
         {
-            tTJ<float>[,] result = new tTJ<float>[(int)view.gfz(), (int)view.Width];
+            tTJ<float>[,] result = new tTJ<float>[(int)view.GetHeight(), (int)view.Width];
             using (mCw<tTJ<float>> tree = BufferFactory.GHq<tTJ<float>>(source))
             {
                 using (mCw<tTJ<float>> tree2 = BufferFactory.GHq<tTJ<float>>(result))
                 {
-                    R7<tTJ<float>>(tree, view.Location, tree2);
+                    CopyBilinear<tTJ<float>>(tree, view.Location, tree2);
                 }
             }
             return result;
@@ -511,12 +511,12 @@ namespace Imaging
 
         public static T[,] ResizeGeneric<T>(this T[,] source, Viewport view) where T : struct, zTn<float>
         {
-            T[,] result = new T[(int)view.gfz(), (int)view.Width];
+            T[,] result = new T[(int)view.GetHeight(), (int)view.Width];
             using (mCw<T> tree = BufferFactory.GHq<T>(source))
             {
                 using (mCw<T> tree2 = BufferFactory.GHq<T>(result))
                 {
-                    R7<T>(tree, view.Location, tree2);
+                    CopyBilinear<T>(tree, view.Location, tree2);
                 }
             }
             return result;
@@ -527,10 +527,10 @@ namespace Imaging
         /// </summary>
         public static T[,] ResizeFromView<T>(this mCw<T> source, Viewport view) where T : struct, zTn<float>
         {
-            T[,] array = new T[(int)view.gfz(), (int)view.Width];
+            T[,] array = new T[(int)view.GetHeight(), (int)view.Width];
             using (mCw<T> tree = BufferFactory.GHq<T>(array))
             {
-                R7<T>(source, view.Location, tree);
+                CopyBilinear<T>(source, view.Location, tree);
             }
             return array;
         }
@@ -772,10 +772,10 @@ namespace Imaging
             // Kernels are keyed by channel element type. Types not registered here are rejected in
             // ResampleNearestInto.
             dictionary.Add(typeof(byte), CopyNearestBytes);
-            dictionary.Add(typeof(short), SK);
-            dictionary.Add(typeof(int), Pc);
-            dictionary.Add(typeof(float), ki);
-            dictionary.Add(typeof(double), HJ);
+            dictionary.Add(typeof(short), CopyNearestShorts);
+            dictionary.Add(typeof(int), CopyNearestInts);
+            dictionary.Add(typeof(float), CopyNearestFloats);
+            dictionary.Add(typeof(double), CopyNearestDoubles);
         }
 
         internal static mCw<T> CreateNearestCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3

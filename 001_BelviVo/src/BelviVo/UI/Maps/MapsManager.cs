@@ -225,7 +225,7 @@ namespace BelviVo.UI.Maps
                 AllowedInitially = AppEditions.OnlyQvNotEr
 
             };
-            OpenOtherMapCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.All))
+            OpenOtherMapCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.All))
             {
                 Text = QvLoc.Resources.Resources7.r3426 + q5e.SpY,
                 ToolTip = QvLoc.Resources.Resources7.r3426 + q5e.RH_,
@@ -234,22 +234,22 @@ namespace BelviVo.UI.Maps
                 ToolbarGroup = fi21.Am6,
             };
 
-            OpenOtherMapLargerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.LargerScale))
+            OpenOtherMapLargerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.LargerScale))
             {
                 Text = QvLoc.Resources.Resources7.r0932,
                 Shortcut = Keys.I | CommandManager.ControlKey,
             };
-            OpenOtherMapLargestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.LargestScale))
+            OpenOtherMapLargestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.LargestScale))
             {
                 Text = QvLoc.Resources.Resources7.r0973,
                 Shortcut = Keys.I | CommandManager.ControlKey | Keys.Shift,
             };
-            OpenOtherMapSmallerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.SmallerScale))
+            OpenOtherMapSmallerScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.SmallerScale))
             {
                 Text = QvLoc.Resources.Resources7.r0931,
                 Shortcut = Keys.O | CommandManager.ControlKey,
             };
-            OpenOtherMapSmallestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.VyE(Automap.WhatMap.SmallestScale))
+            OpenOtherMapSmallestScaleCommand = new StatusButtonEx(async (s, e) => await Automap.OpenOtherMap(Automap.WhatMap.SmallestScale))
             {
                 Text = QvLoc.Resources.Resources7.r0972,
                 Shortcut = Keys.O | CommandManager.ControlKey | Keys.Shift,
@@ -324,7 +324,7 @@ namespace BelviVo.UI.Maps
                     if (mainMap != null)
                     {
                         mapcontrol3._mapControlQvm3.Worldmode = mainMap.Worldmode;
-                        mapcontrol3.Globe3DCheckButton.VQU(mainMap.Worldmode == Worldmodes.Globe);
+                        mapcontrol3.Globe3DCheckButton.SetCheckedSilently(mainMap.Worldmode == Worldmodes.Globe);
 
                         var mapwindow_markEx = projectex.GetOriginalItem(mainMap);
                         if (mapwindow_markEx != null)
@@ -541,7 +541,7 @@ namespace BelviVo.UI.Maps
                         switch (markex01.Datatype)
                         {
                             case EnumsConsts.eDatatypes.Map:
-                                await Xplorer.Dialogs.ShowInMap.bNn(new Selection(markex01));
+                                await Xplorer.Dialogs.ShowInMap.ShowSelection(new Selection(markex01));
                                 break;
                             default:
                                 Active.ShowInMap(new Selection(markex01), Active.GetDropShowInMapParameters());

@@ -329,7 +329,7 @@ namespace BelviVo.UI.Xplorer
         /// Column width pixels wide whose cell shows the named icon, height pixels high, on the
         /// checked rows (ItemIsChecked) and nothing on the others.
         /// </summary>
-        public static PresenterGridColumn Isc(string header, string iconname, string width, string height)
+        public static PresenterGridColumn CheckedIconColumn(string header, string iconname, string width, string height)
         {
             int.TryParse(width, out int w);
             int.TryParse(height, out int h);
@@ -354,7 +354,7 @@ namespace BelviVo.UI.Xplorer
         /// Column width pixels wide with three lines a row: the row's Name in bold, its DateCatSize
         /// and its Info.
         /// </summary>
-        public static PresenterGridColumn Vsi(string header, int width)
+        public static PresenterGridColumn NameDateInfoColumn(string header, int width)
         {
             return new PresenterGridColumn
             {
@@ -456,7 +456,7 @@ namespace BelviVo.UI.Xplorer
         /// The first row at or below item whose mark has the given uid. Collapsed nodes are
         /// searched too unless only_expanded_nodes is set; their children are loaded first.
         /// </summary>
-        public static async Task<ListPresenterItem> HsU(ListPresenterItem item, UID uid, bool only_expanded_nodes, ListPresenter presenter)
+        public static async Task<ListPresenterItem> FindItemByUid(ListPresenterItem item, UID uid, bool only_expanded_nodes, ListPresenter presenter)
         {
             if (item == null)
                 return null;
@@ -472,7 +472,7 @@ namespace BelviVo.UI.Xplorer
 
             foreach (var child in item.Children.OfType<ListPresenterItem>().ToList())
             {
-                var found = await HsU(child, uid, only_expanded_nodes, presenter);
+                var found = await FindItemByUid(child, uid, only_expanded_nodes, presenter);
                 if (found != null)
                     return found;
             }

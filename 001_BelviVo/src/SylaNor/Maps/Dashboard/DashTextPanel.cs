@@ -263,10 +263,10 @@ namespace SylaNor.Maps.Dashboard
         public IDashPanel Clone()
         {
             IDashPanel dashPanel = (IDashPanel)Activator.CreateInstance(GetType());
-            LKQ(this, dashPanel, addPosition: true);
+            CopySettings(this, dashPanel, addPosition: true);
             return dashPanel;
         }
-        public static void LKQ(IDashPanel a, IDashPanel b, bool addPosition)
+        public static void CopySettings(IDashPanel a, IDashPanel b, bool addPosition)
         {
             if (addPosition)
             {
@@ -307,7 +307,7 @@ namespace SylaNor.Maps.Dashboard
         /// <summary>
         /// Only a real change marks the texture dirty, which avoids redrawing the text every frame.
         /// </summary>
-        protected void NKF(string a)
+        protected void SetText(string a)
         {
             if (a != _text1)
             {
@@ -315,7 +315,7 @@ namespace SylaNor.Maps.Dashboard
                 _needTextureUpdate = true;
             }
         }
-        protected void wKP(Vi a)
+        protected void SetIcon(Vi a)
         {
             _icon = a;
             _needTextureUpdate = true;
@@ -393,7 +393,7 @@ namespace SylaNor.Maps.Dashboard
             _bmpTexture.DrawOverlayAt(text, num2 + _padding, num3 + _padding, false);
             // The old GL texture is freed before the new one is uploaded, so textures do not build
             // up on each change.
-            mKW();
+            ReleaseTexture();
             _textureId = _bmpTexture.CreateTexture(true, false);
             _needTextureUpdate = false;
             debugpaneltextureid = _textureId;
@@ -528,7 +528,7 @@ namespace SylaNor.Maps.Dashboard
         public void Dispose()
         {
             ReleaseBitmap();
-            mKW();
+            ReleaseTexture();
             _needTextureUpdate = true;
             _shader?.Dispose();
             _shader = null;
@@ -545,7 +545,7 @@ namespace SylaNor.Maps.Dashboard
             }
         }
 
-        protected void mKW()
+        protected void ReleaseTexture()
         {
             HelperOGL.DeleteTexture(ref _textureId);
         }
