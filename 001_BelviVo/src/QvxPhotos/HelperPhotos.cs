@@ -136,7 +136,7 @@ namespace QvxPhotos
                     if (QvxApp.Settings.PhotoSettings.UseLibRaw)
                         image = LibRAW.RawTools.RawToImage(file);
                     else
-                        image = kG.tc.Ue1(new Eto.Drawing.Bitmap(file));
+                        image = kG.EtoBitmapConverter.Ue1(new Eto.Drawing.Bitmap(file));
                 }
                 else
                     image = new kG.RasterImage(File.ReadAllBytes(file));
@@ -250,7 +250,7 @@ namespace QvxPhotos
                         if (photo.PhotoDataEx.Rotation != 0)
                             image2 = image2.OY(photo.PhotoDataEx.Rotation);
                         image2.Flip(false, true);
-                        bitmap = kG.tc.veC(image2.Pixels);
+                        bitmap = kG.EtoBitmapConverter.veC(image2.Pixels);
                     }
                     else
                         bitmap = new Bitmap(photo.Thumb512);

@@ -6,7 +6,7 @@ namespace kG
     /// <summary>
     /// Between Eto bitmaps and pixel grids [row, column].
     /// </summary>
-    public static class tc
+    public static class EtoBitmapConverter
     {
         /// <summary>
         /// The bitmap's pixels as a RasterImage.
