@@ -92,7 +92,7 @@ namespace QvxPhotos
                         }
                         else
                         {
-                            kG.RasterImage image = kG.EtoBitmapConverter.Ue1((await HelperPhotos.LoadImage(photo, true)).Item1);
+                            kG.RasterImage image = kG.EtoBitmapConverter.ToRasterImage((await HelperPhotos.LoadImage(photo, true)).Item1);
                             // -1 converts without resizing.
                             if (QvxApp.Settings.PhotoSettings.ExportSize > 0)
                                 image = image.mS(QvxApp.Settings.PhotoSettings.ExportSize);

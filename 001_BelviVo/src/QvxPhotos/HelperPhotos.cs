@@ -136,7 +136,7 @@ namespace QvxPhotos
                     if (QvxApp.Settings.PhotoSettings.UseLibRaw)
                         image = LibRAW.RawTools.RawToImage(file);
                     else
-                        image = kG.EtoBitmapConverter.Ue1(new Eto.Drawing.Bitmap(file));
+                        image = kG.EtoBitmapConverter.ToRasterImage(new Eto.Drawing.Bitmap(file));
                 }
                 else
                     image = new kG.RasterImage(File.ReadAllBytes(file));

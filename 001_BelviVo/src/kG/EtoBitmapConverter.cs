@@ -11,7 +11,7 @@ namespace kG
         /// <summary>
         /// The bitmap's pixels as a RasterImage.
         /// </summary>
-        public static RasterImage Ue1(Bitmap bitmap)
+        public static RasterImage ToRasterImage(Bitmap bitmap)
         {
             Pixel<byte>[,] pixels = new Pixel<byte>[bitmap.Height, bitmap.Width];
             using (BitmapData data = bitmap.Lock())

@@ -88,7 +88,7 @@ namespace SylaNor.Maps.Dashboard
             // rotation of zero skips the rotate step.
             var fnc = new Func<MarkStyle, double, Image>((a, rot) =>
             {
-                Image img = kG.EtoBitmapConverter.Ue1(BelviVo.QvxApp.StyleFactory.GetBitmap(a));
+                Image img = kG.EtoBitmapConverter.ToRasterImage(BelviVo.QvxApp.StyleFactory.GetBitmap(a));
                 img = img.Resize(IconSize, IconSize, true);
 
                 if (rot != 0)

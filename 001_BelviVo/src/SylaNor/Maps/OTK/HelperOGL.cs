@@ -108,7 +108,7 @@ namespace SylaNor.Maps.OTK
         /// </summary>
         public static int LoadTexture(Eto.Drawing.Bitmap bitmap, bool smooth)
         {
-            return kG.EtoBitmapConverter.Ue1(bitmap).CreateTexture(smooth);
+            return kG.EtoBitmapConverter.ToRasterImage(bitmap).CreateTexture(smooth);
         }
 
         /// <summary>

@@ -711,7 +711,7 @@ namespace SylaNor.Maps.World
 
 					foreach (var tx in mm.Textures) {
 						if (tx.Flag == TextureType.IconMarkStyle) {
-							SceneImage icon = kG.EtoBitmapConverter.Ue1(QvxApp.StyleFactory.GetBitmap(mark as IMarkStyle, 0f, "")).Scale(mapmarkicons_factor);
+							SceneImage icon = kG.EtoBitmapConverter.ToRasterImage(QvxApp.StyleFactory.GetBitmap(mark as IMarkStyle, 0f, "")).Scale(mapmarkicons_factor);
 							var style = mark.ToIconStyle(DrawOrderExportIcon, icon, 1f);
 							scene.DrawPolygon(style.Draworder, x, y, style, null);
 						} else if (tx.Flag == TextureType.IconSingleStylePoi) {
