@@ -250,7 +250,7 @@ namespace QvxPhotos
                         if (photo.PhotoDataEx.Rotation != 0)
                             image2 = image2.OY(photo.PhotoDataEx.Rotation);
                         image2.Flip(false, true);
-                        bitmap = kG.EtoBitmapConverter.veC(image2.Pixels);
+                        bitmap = kG.EtoBitmapConverter.ToBitmap(image2.Pixels);
                     }
                     else
                         bitmap = new Bitmap(photo.Thumb512);

@@ -31,7 +31,7 @@ namespace kG
         /// <summary>
         /// A 32-bit bitmap holding the pixels' bytes as they lie in memory, row by row.
         /// </summary>
-        public static Bitmap veC(Pixel<byte>[,] pixels)
+        public static Bitmap ToBitmap(Pixel<byte>[,] pixels)
         {
             int width = pixels.GetLength(1);
             int height = pixels.GetLength(0);

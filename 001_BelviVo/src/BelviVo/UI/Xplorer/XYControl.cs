@@ -683,7 +683,7 @@ namespace BelviVo.UI.Xplorer
       // A new token is used that is never cancelled, so the scene always draws completely.
       _scene.DrawAll(graphicsrenderer, new CancellationTokenSource().Token);
 
-      _imgGraph.Image = kG.EtoBitmapConverter.veC(graphicsrenderer.Image.Pixels);
+      _imgGraph.Image = kG.EtoBitmapConverter.ToBitmap(graphicsrenderer.Image.Pixels);
     }
 
 

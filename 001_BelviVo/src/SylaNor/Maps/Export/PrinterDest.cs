@@ -75,7 +75,7 @@ namespace SylaNor.Maps.Export
             // printed only after every tile is known.
             pp.ProcessTileAction = (image, x, y, page, webtile) =>
             {
-                var bm = kG.EtoBitmapConverter.veC(image.Pixels);
+                var bm = kG.EtoBitmapConverter.ToBitmap(image.Pixels);
                 cache.Add(new Tuple<Bitmap, int, int, int>(bm, x, y, page));
             };
             await Task.Run(() => mapcontrol.ExportMap(this._parameter, false));
