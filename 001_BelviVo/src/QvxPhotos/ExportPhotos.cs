@@ -99,7 +99,7 @@ namespace QvxPhotos
                             // Re-encoded images get a new extension, so the name can differ from
                             // the copied original.
                             outputfile = Path.ChangeExtension(outputfile, L.blk15);
-                            kG.tdm.Save(image.Pixels, outputfile);
+                            kG.ImageCodec.Save(image.Pixels, outputfile);
                         }
 
                     }

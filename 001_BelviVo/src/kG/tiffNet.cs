@@ -22,13 +22,13 @@ namespace kG
         public RasterImage(byte[] Bitmap)
         {
             kG.pya.KLDsXz();
-            this.Pixels = tdm.ldX(Bitmap);
+            this.Pixels = ImageCodec.ldX(Bitmap);
         }
 
         public RasterImage(byte[] Bitmap, System.Drawing.Rectangle cropRectangle)
         {
             kG.pya.KLDsXz();
-            this.Pixels = tdm.ldX(Bitmap);
+            this.Pixels = ImageCodec.ldX(Bitmap);
             if (!cropRectangle.IsEmpty)
             {
                 // A non-empty crop is scaled back up by the whole-number ratio of full width to
@@ -277,12 +277,12 @@ namespace kG
             try
             {
                 // The image is written to a temporary file and read back, so the encoding is
-                // whatever tdm.Save chooses for the extension. The hash code in the name keeps
+                // whatever ImageCodec.Save chooses for the extension. The hash code in the name keeps
                 // different instances from sharing a file name.
                 string tempPath =
                     System.IO.Path.Combine(BelviVo.QvxApp.TempDir,
                         lyn.QeBC(1288) + this.GetHashCode().ToString() + lyn.QeBC(1298) + imgFormat.ToLower());
-                global::kG.tdm.Save(this.Pixels, tempPath);
+                global::kG.ImageCodec.Save(this.Pixels, tempPath);
                 byte[] data = System.IO.File.ReadAllBytes(tempPath);
                 System.IO.File.Delete(tempPath);
                 result = data;

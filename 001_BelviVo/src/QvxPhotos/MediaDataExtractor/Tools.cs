@@ -6,7 +6,7 @@ using System.Text;
 using Imaging;
 using kG;
 using MetadataExtractor;
-using JpegEncoder = kG.tdm;
+using JpegEncoder = kG.ImageCodec;
 
 namespace QvxPhotos.MediaDataExtractor
 {

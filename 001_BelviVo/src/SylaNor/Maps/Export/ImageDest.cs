@@ -86,7 +86,7 @@ namespace SylaNor.Maps.Export
                     // raster is thrown away without error.
                     if (_filePicker.CheckForOverwrite(filename, out var fname))
                     {
-                        kG.tdm.Save(dest.Pixels, fname);
+                        kG.ImageCodec.Save(dest.Pixels, fname);
                     }
                 }
             });

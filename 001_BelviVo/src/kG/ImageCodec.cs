@@ -8,7 +8,7 @@ namespace kG
     /// Reads and writes images as pixel grids [row, column] of blue, green, red, alpha: TIFF through
     /// LibTiff, the other formats (png, jpeg, webp, bmp, gif) through SkiaSharp.
     /// </summary>
-    public static class tdm
+    public static class ImageCodec
     {
         /// <summary>
         /// The pixels of an encoded image.
