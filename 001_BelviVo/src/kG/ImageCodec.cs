@@ -13,7 +13,7 @@ namespace kG
         /// <summary>
         /// The pixels of an encoded image.
         /// </summary>
-        public static Pixel<byte>[,] ldX(byte[] data)
+        public static Pixel<byte>[,] Decode(byte[] data)
         {
             if (data.Length > 4 && ((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42)))
             {

@@ -22,13 +22,13 @@ namespace kG
         public RasterImage(byte[] Bitmap)
         {
             kG.pya.KLDsXz();
-            this.Pixels = ImageCodec.ldX(Bitmap);
+            this.Pixels = ImageCodec.Decode(Bitmap);
         }
 
         public RasterImage(byte[] Bitmap, System.Drawing.Rectangle cropRectangle)
         {
             kG.pya.KLDsXz();
-            this.Pixels = ImageCodec.ldX(Bitmap);
+            this.Pixels = ImageCodec.Decode(Bitmap);
             if (!cropRectangle.IsEmpty)
             {
                 // A non-empty crop is scaled back up by the whole-number ratio of full width to
