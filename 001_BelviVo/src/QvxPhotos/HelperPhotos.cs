@@ -166,13 +166,13 @@ namespace QvxPhotos
                         int size = QvxApp.Settings.PhotoSettings.PreviewSize > 0 ? QvxApp.Settings.PhotoSettings.PreviewSize : 256;
                         var BB = image.mS(size);
                         BB = BB.OY(photo.PhotoDataEx.Rotation);
-                        photo.Thumb512 = kG.ImageCodec.odR(BB.Pixels, 95);
+                        photo.Thumb512 = kG.ImageCodec.EncodeJpeg(BB.Pixels, 95);
                         // Small thumbnails and the symbol are kept once set, so a refresh with a
                         // new PreviewSize changes only Thumb512.
                         if (photo.Thumb128 == null)
                         {
-                            photo.Thumb128 = kG.ImageCodec.odR(BB.mS(128).Pixels, 95);
-                            photo.Thumb32 = kG.ImageCodec.odR(BB.mS(32).Pixels, 95);
+                            photo.Thumb128 = kG.ImageCodec.EncodeJpeg(BB.mS(128).Pixels, 95);
+                            photo.Thumb32 = kG.ImageCodec.EncodeJpeg(BB.mS(32).Pixels, 95);
                             photo.Symbol = Extensions.ArrayToBase64String(photo.Thumb128);
                         }
                     }

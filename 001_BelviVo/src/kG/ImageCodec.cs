@@ -76,7 +76,7 @@ namespace kG
         /// <summary>
         /// The pixels as jpeg of the given quality (0 to 100).
         /// </summary>
-        public static byte[] odR(Pixel<byte>[,] pixels, int quality)
+        public static byte[] EncodeJpeg(Pixel<byte>[,] pixels, int quality)
         {
             return Encode(pixels, SKEncodedImageFormat.Jpeg, quality);
         }

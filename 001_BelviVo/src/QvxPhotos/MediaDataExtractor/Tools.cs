@@ -113,9 +113,9 @@ namespace QvxPhotos.MediaDataExtractor
                             photo.PhotoDataEx.Rotation = orient == 8 ? 90 : orient == 6 ? 270 : orient == 3 ? 180 : 0;
                         }
                         q = q.OY(photo.PhotoDataEx.Rotation);
-                        photo.Thumb512 = JpegEncoder.odR(q.Pixels, 95);
-                        photo.Thumb128 = JpegEncoder.odR(q.mS(128).Pixels, 95);
-                        photo.Thumb32 = JpegEncoder.odR(q.mS(32).Pixels, 95);
+                        photo.Thumb512 = JpegEncoder.EncodeJpeg(q.Pixels, 95);
+                        photo.Thumb128 = JpegEncoder.EncodeJpeg(q.mS(128).Pixels, 95);
+                        photo.Thumb32 = JpegEncoder.EncodeJpeg(q.mS(32).Pixels, 95);
                         photo.Symbol = LanraVia.Extensions.ArrayToBase64String(photo.Thumb128);
                     }
                 }
