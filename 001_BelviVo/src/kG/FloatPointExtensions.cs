@@ -53,7 +53,7 @@ namespace kG
 			};
 		}
 
-		public static FloatPoint ClampToRectangle(this FloatPoint p, odf r)
+		public static FloatPoint ClampToRectangle(this FloatPoint p, FloatRectangle r)
 		{
 			return new FloatPoint
 			{

@@ -49,13 +49,13 @@ namespace kG
 		}
 
 		/// <summary>
-		/// An empty sequence returns odf.clB. The sequence is enumerated twice.
+		/// An empty sequence returns FloatRectangle.clB. The sequence is enumerated twice.
 		/// </summary>
-		public static odf GetBounds(this IEnumerable<FloatPoint> points)
+		public static FloatRectangle GetBounds(this IEnumerable<FloatPoint> points)
 		{
 			if (!points.Any<FloatPoint>())
 			{
-				return odf.clB;
+				return FloatRectangle.clB;
 			}
 			float minX = float.MaxValue;
 			float maxX = float.MinValue;
@@ -80,7 +80,7 @@ namespace kG
 					maxY = point.Y;
 				}
 			}
-			return new odf(minX, minY, maxX - minX, maxY - minY);
+			return new FloatRectangle(minX, minY, maxX - minX, maxY - minY);
 		}
 
 		/// <summary>
@@ -111,7 +111,7 @@ namespace kG
 			{
 				return false;
 			}
-			odf r = points.GetBounds();
+			FloatRectangle r = points.GetBounds();
 			bool hasTopLeft = false;
 			bool hasTopRight = false;
 			bool hasBottomLeft = false;

@@ -84,7 +84,7 @@ namespace kG
 		/// The size is rounded on its own, not the far edge, so the right edge may not cover rf's
 		/// right edge.
 		/// </summary>
-		public static IntRectangle Ceiling(odf rf)
+		public static IntRectangle Ceiling(FloatRectangle rf)
 		{
 			int x = checked((int)Math.Ceiling((double)rf.X));
 			int y = checked((int)Math.Ceiling((double)rf.Y));
@@ -93,7 +93,7 @@ namespace kG
 			return new IntRectangle(x, y, width, height);
 		}
 
-		public static IntRectangle Round(odf rf)
+		public static IntRectangle Round(FloatRectangle rf)
 		{
 			int x = checked((int)Math.Round((double)rf.X));
 			int y = checked((int)Math.Round((double)rf.Y));
@@ -102,7 +102,7 @@ namespace kG
 			return new IntRectangle(x, y, width, height);
 		}
 
-		public static IntRectangle Truncate(odf rf)
+		public static IntRectangle Truncate(FloatRectangle rf)
 		{
 			int x = checked((int)rf.X);
 			int y = checked((int)rf.Y);

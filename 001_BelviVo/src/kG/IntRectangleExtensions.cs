@@ -9,8 +9,8 @@ namespace kG
 	{
 		public static float GetOverlap(this IntRectangle rect, IntRectangle contRect)
 		{
-			// Each rectangle is cast to odf and passed to ddt.Ffu.
-			return ddt.Ffu((odf)rect, (odf)contRect);
+			// Each rectangle is cast to FloatRectangle and passed to ddt.Ffu.
+			return ddt.Ffu((FloatRectangle)rect, (FloatRectangle)contRect);
 		}
 
 		/// <summary>

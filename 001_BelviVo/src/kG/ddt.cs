@@ -7,7 +7,7 @@ namespace kG
 		/// <summary>
 		/// The share of rect's area that lies inside contRect, from 0 (apart or empty) to 1 (wholly inside).
 		/// </summary>
-		public static float Ffu(odf rect, odf contRect)
+		public static float Ffu(FloatRectangle rect, FloatRectangle contRect)
 		{
 			float area = rect.Width * rect.gfz();
 			if (area <= 0f)

@@ -861,13 +861,13 @@ namespace kG
         {
             return new Rectangle(which.X, which.Y, which.Width, which.GetHeight());
         }
-        public static RectangleF ToDrawingRectangleF(this odf which)
+        public static RectangleF ToDrawingRectangleF(this FloatRectangle which)
         {
             return new RectangleF(which.X, which.Y, which.Width, which.gfz());
         }
-        public static odf ToFloatRect(this RectangleF which)
+        public static FloatRectangle ToFloatRect(this RectangleF which)
         {
-            return new odf(which.X, which.Y, which.Width, which.Height);
+            return new FloatRectangle(which.X, which.Y, which.Width, which.Height);
         }
         public static SdK ToIntSize(this Size which)
         {

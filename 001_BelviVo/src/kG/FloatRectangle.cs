@@ -3,9 +3,9 @@ namespace kG
 	/// <summary>
 	/// A rectangle in floating point. sfy is the top, nf4 the right and pfW the bottom edge; gfz the height.
 	/// </summary>
-	public struct odf
+	public struct FloatRectangle
 	{
-		public odf(float x, float y, float width, float height)
+		public FloatRectangle(float x, float y, float width, float height)
 		{
 			pya.KLDsXz();
 			this.X = x;
@@ -42,11 +42,11 @@ namespace kG
 			return this.Y + this.height;
 		}
 
-		public static explicit operator odf(IntRectangle r)
+		public static explicit operator FloatRectangle(IntRectangle r)
 		{
-			return new odf(r.X, r.Y, r.Width, r.GetHeight());
+			return new FloatRectangle(r.X, r.Y, r.Width, r.GetHeight());
 		}
 
-		public static readonly odf clB;
+		public static readonly FloatRectangle clB;
 	}
 }
