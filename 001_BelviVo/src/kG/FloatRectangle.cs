@@ -1,7 +1,7 @@
 namespace kG
 {
 	/// <summary>
-	/// A rectangle in floating point. sfy is the top, nf4 the right and pfW the bottom edge; gfz the height.
+	/// A rectangle in floating point. sfy is the top, nf4 the right and pfW the bottom edge; GetHeight the height.
 	/// </summary>
 	public struct FloatRectangle
 	{
@@ -22,7 +22,7 @@ namespace kG
 
 		private float height;
 
-		public float gfz()
+		public float GetHeight()
 		{
 			return this.height;
 		}

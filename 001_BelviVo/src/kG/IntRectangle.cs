@@ -89,7 +89,7 @@ namespace kG
 			int x = checked((int)Math.Ceiling((double)rf.X));
 			int y = checked((int)Math.Ceiling((double)rf.Y));
 			int width = checked((int)Math.Ceiling((double)rf.Width));
-			int height = checked((int)Math.Ceiling((double)rf.gfz()));
+			int height = checked((int)Math.Ceiling((double)rf.GetHeight()));
 			return new IntRectangle(x, y, width, height);
 		}
 
@@ -98,7 +98,7 @@ namespace kG
 			int x = checked((int)Math.Round((double)rf.X));
 			int y = checked((int)Math.Round((double)rf.Y));
 			int width = checked((int)Math.Round((double)rf.Width));
-			int height = checked((int)Math.Round((double)rf.gfz()));
+			int height = checked((int)Math.Round((double)rf.GetHeight()));
 			return new IntRectangle(x, y, width, height);
 		}
 
@@ -107,7 +107,7 @@ namespace kG
 			int x = checked((int)rf.X);
 			int y = checked((int)rf.Y);
 			int width = checked((int)rf.Width);
-			int height = checked((int)rf.gfz());
+			int height = checked((int)rf.GetHeight());
 			return new IntRectangle(x, y, width, height);
 		}
 

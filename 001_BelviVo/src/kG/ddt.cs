@@ -9,7 +9,7 @@ namespace kG
 		/// </summary>
 		public static float Ffu(FloatRectangle rect, FloatRectangle contRect)
 		{
-			float area = rect.Width * rect.gfz();
+			float area = rect.Width * rect.GetHeight();
 			if (area <= 0f)
 			{
 				return 0f;

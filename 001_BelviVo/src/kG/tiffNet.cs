@@ -863,7 +863,7 @@ namespace kG
         }
         public static RectangleF ToDrawingRectangleF(this FloatRectangle which)
         {
-            return new RectangleF(which.X, which.Y, which.Width, which.gfz());
+            return new RectangleF(which.X, which.Y, which.Width, which.GetHeight());
         }
         public static FloatRectangle ToFloatRect(this RectangleF which)
         {
