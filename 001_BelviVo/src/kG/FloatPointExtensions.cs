@@ -57,8 +57,8 @@ namespace kG
 		{
 			return new FloatPoint
 			{
-				X = Math.Min(Math.Max(r.X, p.X), r.nf4()),
-				Y = Math.Min(Math.Max(r.Y, p.Y), r.pfW())
+				X = Math.Min(Math.Max(r.X, p.X), r.GetRight()),
+				Y = Math.Min(Math.Max(r.Y, p.Y), r.GetBottom())
 			};
 		}
 

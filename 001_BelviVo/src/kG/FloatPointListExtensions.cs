@@ -118,24 +118,24 @@ namespace kG
 			bool hasBottomRight = false;
 			foreach (FloatPoint point in points)
 			{
-				if ((double)r.sfy() == (double)point.Y)
+				if ((double)r.GetTop() == (double)point.Y)
 				{
 					if ((double)r.X == (double)point.X)
 					{
 						hasTopLeft = true;
 					}
-					if ((double)r.nf4() == (double)point.X)
+					if ((double)r.GetRight() == (double)point.X)
 					{
 						hasTopRight = true;
 					}
 				}
-				if ((double)r.pfW() == (double)point.Y)
+				if ((double)r.GetBottom() == (double)point.Y)
 				{
 					if ((double)r.X == (double)point.X)
 					{
 						hasBottomLeft = true;
 					}
-					if ((double)r.nf4() == (double)point.X)
+					if ((double)r.GetRight() == (double)point.X)
 					{
 						hasBottomRight = true;
 					}

@@ -1,7 +1,7 @@
 namespace kG
 {
 	/// <summary>
-	/// A rectangle in floating point. sfy is the top, nf4 the right and pfW the bottom edge; GetHeight the height.
+	/// A rectangle in floating point.
 	/// </summary>
 	public struct FloatRectangle
 	{
@@ -27,17 +27,17 @@ namespace kG
 			return this.height;
 		}
 
-		public float sfy()
+		public float GetTop()
 		{
 			return this.Y;
 		}
 
-		public float nf4()
+		public float GetRight()
 		{
 			return this.X + this.Width;
 		}
 
-		public float pfW()
+		public float GetBottom()
 		{
 			return this.Y + this.height;
 		}

@@ -14,8 +14,8 @@ namespace kG
 			{
 				return 0f;
 			}
-			float w = Math.Min(rect.nf4(), contRect.nf4()) - Math.Max(rect.X, contRect.X);
-			float h = Math.Min(rect.pfW(), contRect.pfW()) - Math.Max(rect.Y, contRect.Y);
+			float w = Math.Min(rect.GetRight(), contRect.GetRight()) - Math.Max(rect.X, contRect.X);
+			float h = Math.Min(rect.GetBottom(), contRect.GetBottom()) - Math.Max(rect.Y, contRect.Y);
 			if (w <= 0f || h <= 0f)
 			{
 				return 0f;
