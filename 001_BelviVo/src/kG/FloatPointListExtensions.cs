@@ -49,13 +49,13 @@ namespace kG
 		}
 
 		/// <summary>
-		/// An empty sequence returns FloatRectangle.clB. The sequence is enumerated twice.
+		/// An empty sequence returns FloatRectangle.Empty. The sequence is enumerated twice.
 		/// </summary>
 		public static FloatRectangle GetBounds(this IEnumerable<FloatPoint> points)
 		{
 			if (!points.Any<FloatPoint>())
 			{
-				return FloatRectangle.clB;
+				return FloatRectangle.Empty;
 			}
 			float minX = float.MaxValue;
 			float maxX = float.MinValue;

@@ -47,6 +47,6 @@ namespace kG
 			return new FloatRectangle(r.X, r.Y, r.Width, r.GetHeight());
 		}
 
-		public static readonly FloatRectangle clB;
+		public static readonly FloatRectangle Empty;
 	}
 }
