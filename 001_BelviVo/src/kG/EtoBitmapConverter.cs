@@ -38,7 +38,7 @@ namespace kG
             Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppRgba);
             byte[] row = new byte[width * 4];
             using (BitmapData data = bitmap.Lock())
-            using (mCw<Pixel<byte>> image = BufferFactory.GHq(pixels))
+            using (mCw<Pixel<byte>> image = BufferFactory.Lock(pixels))
             {
                 for (int y = 0; y < height; y++)
                 {

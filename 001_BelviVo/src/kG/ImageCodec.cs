@@ -24,7 +24,7 @@ namespace kG
             {
                 decoded.CopyTo(bitmap, SKColorType.Bgra8888);
                 Pixel<byte>[,] pixels = new Pixel<byte>[bitmap.Height, bitmap.Width];
-                using (mCw<Pixel<byte>> image = BufferFactory.GHq(pixels))
+                using (mCw<Pixel<byte>> image = BufferFactory.Lock(pixels))
                 {
                     bitmap.PeekPixels().ReadPixels(new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul), image.ImageData, image.Stride, 0, 0);
                 }
@@ -84,7 +84,7 @@ namespace kG
         private static byte[] Encode(Pixel<byte>[,] pixels, SKEncodedImageFormat format, int quality)
         {
             SKImageInfo info = new SKImageInfo(pixels.GetLength(1), pixels.GetLength(0), SKColorType.Bgra8888, SKAlphaType.Unpremul);
-            using (mCw<Pixel<byte>> image = BufferFactory.GHq(pixels))
+            using (mCw<Pixel<byte>> image = BufferFactory.Lock(pixels))
             using (SKImage encoded = SKImage.FromPixelCopy(info, image.ImageData, image.Stride))
             using (SKData data = encoded.Encode(format, quality))
             {

@@ -124,7 +124,7 @@ return new SdK(Width<T>(image), Height<T>(image));
 /// <typeparam name="T">2D array element type.</typeparam>
 /// <param name="image">2D array.</param>
 /// <returns>New Bitmaps for the 2D array.</returns>
-public static mCw<T> GHq<T>(this T[,] image) where T : struct {
+public static mCw<T> Lock<T>(this T[,] image) where T : struct {
 return mCw<T>.N5h(image);
 }
 
@@ -451,13 +451,13 @@ return RHa<TDst, TSrc>(channels, area, channelIndices);
 /// <returns>2D array with subset area and indicated channels.</returns>
 public static TDst[,] RHa<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, IntRectangle area, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
 TDst[,] result = new TDst[area.GetHeight(), area.Width];
-using (mCw<TDst> target = result.GHq<TDst>()) {
+using (mCw<TDst> target = result.Lock<TDst>()) {
 // Channels are paired with indices by position. Extra channels beyond channelIndices.Length are
 // ignored, and fewer channels than indices throws.
 for (int index = 0; index < channelIndices.Length; ++index) {
 // The area is applied to each source, so the result has the area's size and its origin is the
 // area's corner.
-using (mCw<tTJ<TSrc>> source = channels[index].GHq<tTJ<TSrc>>()) {
+using (mCw<tTJ<TSrc>> source = channels[index].Lock<tTJ<TSrc>>()) {
 InsertChannel<TDst, TSrc>(target, source.y50(area), channelIndices[index]);
 }
 }
@@ -474,8 +474,8 @@ return result;
 /// <param name="mask">2D array mask to insert.</param>
 /// <param name="channel">Index of the image channel to insert the mask in.</param>
 public static void yH8<TDst, TSrc>(this TDst[,] image, tTJ<TSrc>[,] mask, int channel) where TDst : struct, zTn<TSrc> where TSrc : struct {
-using (mCw<TDst> target = image.GHq<TDst>())
-using (mCw<tTJ<TSrc>> source = mask.GHq<tTJ<TSrc>>()) {
+using (mCw<TDst> target = image.Lock<TDst>())
+using (mCw<tTJ<TSrc>> source = mask.Lock<tTJ<TSrc>>()) {
 InsertChannel<TDst, TSrc>(target, source, channel);
 }
 }

@@ -344,10 +344,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
             // Both pixel grids are wrapped for the duration of the call only. The wrappers are
             // disposed before the new image is returned.
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.eea(source, target, X4.Best);
@@ -400,10 +400,10 @@ namespace kG
         {
             // The output keeps the source size, so content rotated outside this size is not kept.
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.Te6(source, target, angle);
@@ -416,10 +416,10 @@ namespace kG
         public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
                 ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
                     ACH target = VCx.Bgr(Imb2);
                     global::kG.uS.FeV(source, target, a, b);
@@ -436,7 +436,7 @@ namespace kG
             // copied into it.
             global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.vHL<Pixel<byte>>(Pixels, rect))
-            using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(cropped.Pixels))
+            using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(cropped.Pixels))
             {
                 kG.NCp.pH4<Pixel<byte>>(Imb, Imb2);
             }
@@ -665,7 +665,7 @@ namespace kG
                 global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapT,
                 (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
             // The pixel grid stays wrapped only while TexImage2D copies it to the GPU.
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
                     global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
@@ -684,7 +684,7 @@ namespace kG
         public static global::kG.RasterImage FromFrameBuffer(int width, int height)
         {
             global::kG.RasterImage bmp = new global::kG.RasterImage(width, height);
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(bmp.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(bmp.Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
                     SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),

@@ -499,9 +499,9 @@ namespace Imaging
         public static tTJ<float>[,] Resize(this tTJ<float>[,] source, Viewport view)
         {
             tTJ<float>[,] result = new tTJ<float>[(int)view.GetHeight(), (int)view.Width];
-            using (mCw<tTJ<float>> tree = BufferFactory.GHq<tTJ<float>>(source))
+            using (mCw<tTJ<float>> tree = BufferFactory.Lock<tTJ<float>>(source))
             {
-                using (mCw<tTJ<float>> tree2 = BufferFactory.GHq<tTJ<float>>(result))
+                using (mCw<tTJ<float>> tree2 = BufferFactory.Lock<tTJ<float>>(result))
                 {
                     CopyBilinear<tTJ<float>>(tree, view.Location, tree2);
                 }
@@ -512,9 +512,9 @@ namespace Imaging
         public static T[,] ResizeGeneric<T>(this T[,] source, Viewport view) where T : struct, zTn<float>
         {
             T[,] result = new T[(int)view.GetHeight(), (int)view.Width];
-            using (mCw<T> tree = BufferFactory.GHq<T>(source))
+            using (mCw<T> tree = BufferFactory.Lock<T>(source))
             {
-                using (mCw<T> tree2 = BufferFactory.GHq<T>(result))
+                using (mCw<T> tree2 = BufferFactory.Lock<T>(result))
                 {
                     CopyBilinear<T>(tree, view.Location, tree2);
                 }
@@ -528,7 +528,7 @@ namespace Imaging
         public static T[,] ResizeFromView<T>(this mCw<T> source, Viewport view) where T : struct, zTn<float>
         {
             T[,] array = new T[(int)view.GetHeight(), (int)view.Width];
-            using (mCw<T> tree = BufferFactory.GHq<T>(array))
+            using (mCw<T> tree = BufferFactory.Lock<T>(array))
             {
                 CopyBilinear<T>(source, view.Location, tree);
             }
@@ -631,7 +631,7 @@ namespace Imaging
         /// </summary>
         internal static mCw<T> CreateBilinearCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            mCw<T> result = BufferFactory.GHq<T>(new T[size.GetHeight(), size.Width]);
+            mCw<T> result = BufferFactory.Lock<T>(new T[size.GetHeight(), size.Width]);
 
             ResampleInto(image, result);
 
@@ -642,9 +642,9 @@ namespace Imaging
         internal static T[,] ResampleBilinear<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
             T[,] array = new T[size.GetHeight(), size.Width];
-            using (mCw<T> image = BufferFactory.GHq<T>(source))
+            using (mCw<T> image = BufferFactory.Lock<T>(source))
             {
-                using (mCw<T> destImage = BufferFactory.GHq<T>(array))
+                using (mCw<T> destImage = BufferFactory.Lock<T>(array))
                 {
                     ResampleInto(image, destImage);
                 }
@@ -780,7 +780,7 @@ namespace Imaging
 
         internal static mCw<T> CreateNearestCopy<T>(mCw<T> image, ResampleSize size) where T : struct, hT3
         {
-            mCw<T> result = BufferFactory.GHq<T>(new T[size.GetHeight(), size.Width]);
+            mCw<T> result = BufferFactory.Lock<T>(new T[size.GetHeight(), size.Width]);
             ResampleNearestInto(image, result);
             return result;
         }
@@ -788,9 +788,9 @@ namespace Imaging
         internal static T[,] ResampleNearest<T>(T[,] source, ResampleSize size) where T : struct, hT3
         {
             T[,] array = new T[size.GetHeight(), size.Width];
-            using (mCw<T> image = BufferFactory.GHq<T>(source))
+            using (mCw<T> image = BufferFactory.Lock<T>(source))
             {
-                using (mCw<T> destImage = BufferFactory.GHq<T>(array))
+                using (mCw<T> destImage = BufferFactory.Lock<T>(array))
                 {
                     ResampleNearestInto(image, destImage);
                     return array;

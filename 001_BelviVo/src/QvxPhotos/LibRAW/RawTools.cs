@@ -47,7 +47,7 @@ namespace QvxPhotos.LibRAW
                 }
 
                 rimage = new RasterImage((int)image.width, (int)image.height);
-                using (mCw<Pixel<byte>> dBmp = BufferFactory.GHq<Pixel<byte>>(rimage.Pixels))
+                using (mCw<Pixel<byte>> dBmp = BufferFactory.Lock<Pixel<byte>>(rimage.Pixels))
                 {
                     IntPtr bmpData = dBmp.ImageData;
                     System.Runtime.InteropServices.Marshal.Copy(bytes.ToArray(), 0, bmpData, (int)image.data_size);

@@ -28,7 +28,7 @@ namespace SylaNor.Maps.OTK {
         /// </summary>
         public Img32 RenderToBitmap() {
             Img32 bmp = new Img32(_bmpWidth, _bmpHeight);
-            using (kG.mCw<kG.Pixel<byte>> locked = kG.BufferFactory.GHq<kG.Pixel<byte>>(bmp.Pixels)) {
+            using (kG.mCw<kG.Pixel<byte>> locked = kG.BufferFactory.Lock<kG.Pixel<byte>>(bmp.Pixels)) {
                 GL.ReadPixels(0, 0, _bmpWidth, _bmpHeight, HelperOGL.PixelFormatFromBits(32), PixelType.UnsignedByte, locked.ImageData);
             }
             return bmp;

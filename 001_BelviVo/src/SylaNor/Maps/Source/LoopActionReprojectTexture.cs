@@ -148,7 +148,7 @@ namespace SylaNor.Maps.Source
                 // Readback covers the full framebuffer size, so the result always has the SetSize
                 // dimensions whatever the input size.
                 _job.Bmp2 = new Bitmap(_bmpWidth, _bmpHeight);
-                using(var descriptor = kG.BufferFactory.GHq(_job.Bmp2.Pixels)) {
+                using(var descriptor = kG.BufferFactory.Lock(_job.Bmp2.Pixels)) {
                     GL.ReadPixels(0, 0, _bmpWidth, _bmpHeight, HelperOGL.PixelFormatFromBits(32), PixelType.UnsignedByte, descriptor.ImageData);
                 }
                 HelperOGL.CheckGLErrors();

@@ -192,7 +192,7 @@ namespace SylaNor.Maps.Source
                 var height = _tiles[page].Height;
                 var img = new Img(width, height);
 
-                using (var minfo = kG.BufferFactory.GHq(img.Pixels))
+                using (var minfo = kG.BufferFactory.Lock(img.Pixels))
                     LibTIFF.ReadTileRGBA(_tiff, x * width, y * height, minfo.ImageData);
 
                 // Channel order and orientation of the RGBA read are converted into the image's
