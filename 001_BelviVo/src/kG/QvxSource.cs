@@ -135,7 +135,7 @@ return mCw<T>.N5h(image);
 /// <param name="image">2D array.</param>
 /// <param name="area">Area inside the 2D array for which you want the Bitmaps.</param>
 /// <returns>New Bitmaps for the 2D array subset.</returns>
-public static mCw<T> vHL<T>(this T[,] image, IntRectangle area) where T : struct {
+public static mCw<T> Lock<T>(this T[,] image, IntRectangle area) where T : struct {
 return mCw<T>.N5h(image).y50(area);
 }
 

@@ -435,7 +435,7 @@ namespace kG
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
             global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.vHL<Pixel<byte>>(Pixels, rect))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels, rect))
             using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(cropped.Pixels))
             {
                 kG.NCp.pH4<Pixel<byte>>(Imb, Imb2);
