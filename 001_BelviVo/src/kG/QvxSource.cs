@@ -242,7 +242,7 @@ return state.dest;
 /// <summary>
 /// Overwrites array elements with a given value.
 /// </summary>
-public static void CHi<T>(this T[,] array, T value) where T : struct {
+public static void Fill<T>(this T[,] array, T value) where T : struct {
 FillState<T> state = new FillState<T>();
 state.array = array;
 state.value = value;
@@ -252,7 +252,7 @@ ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 /// <summary>
 /// Overwrites array subset with a given value.
 /// </summary>
-public static void lHJ<T>(this T[,] array, T value, IntRectangle area) where T : struct {
+public static void Fill<T>(this T[,] array, T value, IntRectangle area) where T : struct {
 FillAreaState<T> state = new FillAreaState<T>();
 state.array = array;
 state.area = area;
@@ -265,7 +265,7 @@ ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 /// <summary>
 /// Overwrites array subset with a given value where the given mask is set.
 /// </summary>
-public static void zHU<T>(this T[,] array, T value, IntRectangle area, bool[,] mask) {
+public static void Fill<T>(this T[,] array, T value, IntRectangle area, bool[,] mask) {
 FillAreaBoolMaskState<T> state = new FillAreaBoolMaskState<T>();
 state.mask = mask;
 state.area = area;
@@ -281,7 +281,7 @@ ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 /// <summary>
 /// Overwrites array subset with a given value where the given mask has a non-zero value.
 /// </summary>
-public static void JHX<T>(this T[,] array, T value, IntRectangle area, tTJ<byte>[,] mask) {
+public static void Fill<T>(this T[,] array, T value, IntRectangle area, tTJ<byte>[,] mask) {
 FillAreaByteMaskState<T> state = new FillAreaByteMaskState<T>();
 state.mask = mask;
 state.area = area;
@@ -297,7 +297,7 @@ ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 /// <summary>
 /// Overwrites array elements with a given value where the given mask has a non-zero value.
 /// </summary>
-public static void oHm<T>(this T[,] array, T value, tTJ<byte>[,] mask) {
+public static void Fill<T>(this T[,] array, T value, tTJ<byte>[,] mask) {
 FillByteMaskState<T> state = new FillByteMaskState<T>();
 state.mask = mask;
 state.array = array;
@@ -311,7 +311,7 @@ ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 /// <summary>
 /// Overwrites array elements with a given value where the given mask is set.
 /// </summary>
-public static void HH6<T>(this T[,] array, T value, bool[,] mask) {
+public static void Fill<T>(this T[,] array, T value, bool[,] mask) {
 FillBoolMaskState<T> state = new FillBoolMaskState<T>();
 state.mask = mask;
 state.array = array;

@@ -446,7 +446,7 @@ namespace kG
 
         public void Fill(Eto.Drawing.Color v)
         {
-            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
+            kG.BufferFactory.Fill<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
         }
 
         public bool IsBlank
@@ -474,7 +474,7 @@ namespace kG
 
         public void Fill(Pixel<byte> color)
         {
-            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, color);
+            kG.BufferFactory.Fill<Pixel<byte>>(Pixels, color);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Tests.BelviVo.kG
         public void FillingAnAreaTouchesOnlyItsCells()
         {
             var image = new byte[3, 4];
-            image.lHJ((byte)7, new IntRectangle(1, 1, 2, 1));
+            image.Fill((byte)7, new IntRectangle(1, 1, 2, 1));
             Assert.Equal(14, image[1, 1] + image[1, 2]);
             Assert.Equal(0, image[0, 1] + image[1, 0] + image[1, 3] + image[2, 2]);
         }
@@ -22,7 +22,7 @@ namespace Tests.BelviVo.kG
             foreach (byte value in new byte[] { 10, 20, 30 })
             {
                 var plane = new tTJ<byte>[2, 3];
-                plane.CHi(new tTJ<byte>(value));
+                plane.Fill(new tTJ<byte>(value));
                 planes.Add(plane);
             }
             oGH<byte>[,] colour = planes.YHV<oGH<byte>, byte>(0, 1, 2);
