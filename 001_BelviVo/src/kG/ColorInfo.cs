@@ -10,7 +10,7 @@ namespace kG
     public class ColorInfo
     {
         /// <summary>
-        /// Which parts x0U compares.
+        /// Which parts IsEqual compares.
         /// </summary>
         public enum NeR
         {
@@ -72,7 +72,7 @@ namespace kG
             return channelType;
         }
 
-        public bool x0U(ColorInfo other, NeR parts)
+        public bool IsEqual(ColorInfo other, NeR parts)
         {
             return other != null && colorType == other.colorType;
         }
