@@ -12,7 +12,7 @@ namespace kG
         /// <summary>
         /// Which parts IsEqual compares.
         /// </summary>
-        public enum NeR
+        public enum ComparableParts
         {
             TheSame
         }
@@ -72,7 +72,7 @@ namespace kG
             return channelType;
         }
 
-        public bool IsEqual(ColorInfo other, NeR parts)
+        public bool IsEqual(ColorInfo other, ComparableParts parts)
         {
             return other != null && colorType == other.colorType;
         }

@@ -659,7 +659,7 @@ namespace Imaging
         {
             // Source and destination must have the same colour mode. The kernel is chosen by
             // element type, and only byte has a bilinear kernel, so other types throw.
-            if (!image.ColorInfo.IsEqual(destImage.ColorInfo, ColorInfo.NeR.TheSame))
+            if (!image.ColorInfo.IsEqual(destImage.ColorInfo, ColorInfo.ComparableParts.TheSame))
             {
                 throw new Exception("both images must be of the same ColorMode");
             }
@@ -800,7 +800,7 @@ namespace Imaging
 
         internal static void ResampleNearestInto(ImageBuffer image, ImageBuffer destImage)
         {
-            if (!image.ColorInfo.IsEqual(destImage.ColorInfo, ColorInfo.NeR.TheSame))
+            if (!image.ColorInfo.IsEqual(destImage.ColorInfo, ColorInfo.ComparableParts.TheSame))
             {
                 throw new Exception("both images must be of the same ColorMode");
             }
