@@ -7,10 +7,10 @@ namespace kG
         /// <summary>
         /// The image of blue, green, red, alpha pixels on the buffer's memory.
         /// </summary>
-        public static ACH Bgr(mCw<Pixel<byte>> buffer)
+        public static PixmapImage Bgr(mCw<Pixel<byte>> buffer)
         {
             SKImageInfo info = new SKImageInfo(buffer.Width, buffer.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul);
-            return new ACH(new SKPixmap(info, buffer.ImageData, buffer.Stride));
+            return new PixmapImage(new SKPixmap(info, buffer.ImageData, buffer.Stride));
         }
     }
 }

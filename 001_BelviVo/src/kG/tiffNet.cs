@@ -346,10 +346,10 @@ namespace kG
             // disposed before the new image is returned.
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                ACH source = VCx.Bgr(Imb);
+                PixmapImage source = VCx.Bgr(Imb);
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    ACH target = VCx.Bgr(Imb2);
+                    PixmapImage target = VCx.Bgr(Imb2);
                     global::kG.uS.eea(source, target, X4.Best);
                 }
             }
@@ -402,10 +402,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                ACH source = VCx.Bgr(Imb);
+                PixmapImage source = VCx.Bgr(Imb);
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    ACH target = VCx.Bgr(Imb2);
+                    PixmapImage target = VCx.Bgr(Imb2);
                     global::kG.uS.Te6(source, target, angle);
                 }
             }
@@ -418,10 +418,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                ACH source = VCx.Bgr(Imb);
+                PixmapImage source = VCx.Bgr(Imb);
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    ACH target = VCx.Bgr(Imb2);
+                    PixmapImage target = VCx.Bgr(Imb2);
                     global::kG.uS.FeV(source, target, a, b);
                 }
             }

@@ -5,9 +5,9 @@ namespace kG
     /// <summary>
     /// A 32-bit image in memory as uS draws from and into it: the pixels stay where the image holds them.
     /// </summary>
-    public class ACH
+    public class PixmapImage
     {
-        public ACH(SKPixmap pixmap)
+        public PixmapImage(SKPixmap pixmap)
         {
             pya.KLDsXz();
             Pixmap = pixmap;
