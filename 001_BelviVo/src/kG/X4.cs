@@ -1,7 +1,7 @@
 namespace kG
 {
     /// <summary>
-    /// The quality uS.eea scales with.
+    /// The quality uS.Scale scales with.
     /// </summary>
     public enum X4
     {

@@ -8,7 +8,7 @@ namespace kG
         /// <summary>
         /// Scales source to fill target.
         /// </summary>
-        public static void eea(PixmapImage source, PixmapImage target, X4 quality)
+        public static void Scale(PixmapImage source, PixmapImage target, X4 quality)
         {
             source.Pixmap.ScalePixels(target.Pixmap, SKFilterQuality.High);
         }
@@ -16,7 +16,7 @@ namespace kG
         /// <summary>
         /// Draws source into target turned by angle degrees clockwise about the centre.
         /// </summary>
-        public static void Te6(PixmapImage source, PixmapImage target, double angle)
+        public static void Rotate(PixmapImage source, PixmapImage target, double angle)
         {
             Draw(source, target, canvas => canvas.RotateDegrees((float)angle, target.Pixmap.Width / 2f, target.Pixmap.Height / 2f));
         }
@@ -25,7 +25,7 @@ namespace kG
         /// Draws source into target so that the points a land on the points b: the perspective
         /// through the first four pairs, or the affine map through the first three.
         /// </summary>
-        public static void FeV(PixmapImage source, PixmapImage target, FloatPoint[] a, FloatPoint[] b)
+        public static void Warp(PixmapImage source, PixmapImage target, FloatPoint[] a, FloatPoint[] b)
         {
             int n = a.Length >= 4 ? 4 : 3;
             // The map x' = (m0 x + m1 y + m2) / (m6 x + m7 y + 1), y' = (m3 x + m4 y + m5) / (...)
