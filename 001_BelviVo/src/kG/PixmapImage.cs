@@ -3,7 +3,7 @@ using SkiaSharp;
 namespace kG
 {
     /// <summary>
-    /// A 32-bit image in memory as uS draws from and into it: the pixels stay where the image holds them.
+    /// A 32-bit image in memory as PixmapTransforms draws from and into it: the pixels stay where the image holds them.
     /// </summary>
     public class PixmapImage
     {

@@ -1,7 +1,7 @@
 namespace kG
 {
     /// <summary>
-    /// The quality uS.Scale scales with.
+    /// The quality PixmapTransforms.Scale scales with.
     /// </summary>
     public enum X4
     {

@@ -350,7 +350,7 @@ namespace kG
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
                     PixmapImage target = VCx.Bgr(Imb2);
-                    global::kG.uS.Scale(source, target, X4.Best);
+                    global::kG.PixmapTransforms.Scale(source, target, X4.Best);
                 }
             }
 
@@ -406,7 +406,7 @@ namespace kG
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
                     PixmapImage target = VCx.Bgr(Imb2);
-                    global::kG.uS.Rotate(source, target, angle);
+                    global::kG.PixmapTransforms.Rotate(source, target, angle);
                 }
             }
 
@@ -422,7 +422,7 @@ namespace kG
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
                     PixmapImage target = VCx.Bgr(Imb2);
-                    global::kG.uS.Warp(source, target, a, b);
+                    global::kG.PixmapTransforms.Warp(source, target, a, b);
                 }
             }
 

@@ -3,7 +3,7 @@ using SkiaSharp;
 
 namespace kG
 {
-    public static class uS
+    public static class PixmapTransforms
     {
         /// <summary>
         /// Scales source to fill target.
