@@ -346,10 +346,10 @@ namespace kG
             // disposed before the new image is returned.
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                PixmapImage source = VCx.Bgr(Imb);
+                PixmapImage source = PixmapImageFactory.Bgr(Imb);
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    PixmapImage target = VCx.Bgr(Imb2);
+                    PixmapImage target = PixmapImageFactory.Bgr(Imb2);
                     global::kG.PixmapTransforms.Scale(source, target, X4.Best);
                 }
             }
@@ -402,10 +402,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                PixmapImage source = VCx.Bgr(Imb);
+                PixmapImage source = PixmapImageFactory.Bgr(Imb);
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    PixmapImage target = VCx.Bgr(Imb2);
+                    PixmapImage target = PixmapImageFactory.Bgr(Imb2);
                     global::kG.PixmapTransforms.Rotate(source, target, angle);
                 }
             }
@@ -418,10 +418,10 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                PixmapImage source = VCx.Bgr(Imb);
+                PixmapImage source = PixmapImageFactory.Bgr(Imb);
                 using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    PixmapImage target = VCx.Bgr(Imb2);
+                    PixmapImage target = PixmapImageFactory.Bgr(Imb2);
                     global::kG.PixmapTransforms.Warp(source, target, a, b);
                 }
             }

@@ -2,7 +2,7 @@ using SkiaSharp;
 
 namespace kG
 {
-    public static class VCx
+    public static class PixmapImageFactory
     {
         /// <summary>
         /// The image of blue, green, red, alpha pixels on the buffer's memory.
