@@ -2,7 +2,7 @@ using System;
 
 namespace kG
 {
-    public static class NCp
+    public static class ImageCopier
     {
         /// <summary>
         /// Copies the pixels of source into target, row by row, as far as both reach.
