@@ -7,7 +7,7 @@ namespace kG
         /// <summary>
         /// Copies the pixels of source into target, row by row, as far as both reach.
         /// </summary>
-        public static unsafe void pH4<T>(mCw<T> source, mCw<T> target) where T : struct
+        public static unsafe void Copy<T>(mCw<T> source, mCw<T> target) where T : struct
         {
             int rowBytes = Math.Min(source.Width, target.Width) * source.ColorInfo.GetPixelSize();
             int rows = Math.Min(source.Height, target.Height);

@@ -438,7 +438,7 @@ namespace kG
             using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels, rect))
             using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(cropped.Pixels))
             {
-                kG.ImageCopier.pH4<Pixel<byte>>(Imb, Imb2);
+                kG.ImageCopier.Copy<Pixel<byte>>(Imb, Imb2);
             }
 
             return cropped;
