@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 
 namespace kG
 {
-    public static class cTt
+    public static class ImageArrayConverter
     {
         /// <summary>
         /// The image's pixels copied row by row into a new grid [row, column]; the image is
