@@ -49,7 +49,7 @@ namespace kG
             mCw<Pixel<byte>> image =
                 new mCw<Pixel<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, ColorInfo.GetInfo<Pixel<byte>>().GetPixelSize() * w,
                     (object)pinnedBitmap, new Action<object>(handle => ((GCHandle)handle).Free()));
-            this.Pixels = ImageArrayConverter.LD9(image);
+            this.Pixels = ImageArrayConverter.ToArray(image);
             this.Flip(flipX, flipY);
         }
 

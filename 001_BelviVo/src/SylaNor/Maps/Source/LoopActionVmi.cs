@@ -220,7 +220,7 @@ namespace SylaNor.Maps.Source
                 Vmi.EndThread(threadInfo);
                 // Stride is recovered from the padded total, e.g. 300 for width 100.
                 var strideI = (int) (nSize / imageHeight);
-                return new Vi(vCo.AHb<Pixel<byte>>(ImageArrayConverter.LD9(new mCw<oGH<byte>>(pa, imageWidth, imageHeight, strideI, handle, _ =>
+                return new Vi(vCo.AHb<Pixel<byte>>(ImageArrayConverter.ToArray(new mCw<oGH<byte>>(pa, imageWidth, imageHeight, strideI, handle, _ =>
                     {
                         ((GCHandle) _).Free();
                     })), sC4.Format32bppArgb));
