@@ -1,7 +1,7 @@
 namespace kG
 {
     /// <summary>
-    /// How Ub.PR picks the pixels of the new size: Default takes the nearest source pixel.
+    /// How GridResampler.PR picks the pixels of the new size: Default takes the nearest source pixel.
     /// </summary>
     public enum Xe
     {

@@ -704,14 +704,14 @@ namespace kG
                 return this;
             }
 
-            // When pixelize is true, the hand-written bilinear path is used. Otherwise Ub.PR does
+            // When pixelize is true, the hand-written bilinear path is used. Otherwise GridResampler.PR does
             // the resampling.
             if (pixelize)
             {
                 return this.ResizeBilinear(newWidth, newHeight);
             }
 
-            return new global::kG.RasterImage(Ub.PR<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
+            return new global::kG.RasterImage(GridResampler.PR<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
         }
 
         private global::kG.RasterImage ResizeBilinear(int newWidth, int newHeight)

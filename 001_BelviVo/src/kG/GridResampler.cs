@@ -1,6 +1,6 @@
 namespace kG
 {
-    public static class Ub
+    public static class GridResampler
     {
         /// <summary>
         /// The grid resampled to size: each new pixel is the source pixel nearest its centre.
