@@ -5,7 +5,7 @@ namespace kG
         /// <summary>
         /// The grid resampled to size: each new pixel is the source pixel nearest its centre.
         /// </summary>
-        public static T[,] PR<T>(T[,] source, SdK size, Xe mode) where T : struct
+        public static T[,] Resample<T>(T[,] source, SdK size, Xe mode) where T : struct
         {
             int height = source.GetLength(0);
             int width = source.GetLength(1);

@@ -704,14 +704,14 @@ namespace kG
                 return this;
             }
 
-            // When pixelize is true, the hand-written bilinear path is used. Otherwise GridResampler.PR does
+            // When pixelize is true, the hand-written bilinear path is used. Otherwise GridResampler.Resample does
             // the resampling.
             if (pixelize)
             {
                 return this.ResizeBilinear(newWidth, newHeight);
             }
 
-            return new global::kG.RasterImage(GridResampler.PR<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
+            return new global::kG.RasterImage(GridResampler.Resample<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
         }
 
         private global::kG.RasterImage ResizeBilinear(int newWidth, int newHeight)
