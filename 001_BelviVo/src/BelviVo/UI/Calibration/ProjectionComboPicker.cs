@@ -17,11 +17,11 @@ namespace BelviVo.UI.Calibration
 
 		public ProjectionComboPicker(ParameterMode mode,int lableWidth,int pickerWidth)
 		{
-			_combo = new ComboBox() { AutoComplete = true,Width= (int)pickerWidth};
+			_combo = new ComboBox() { AutoComplete = true,Width= pickerWidth};
 			_combo.SelectedIndexChanged += _combo_SelectionChanged;
 			var btn = new LinkButton() { Text = LanraVia.Localization.AppResources.TextHyperLink };
 			btn.Click += btn_Click;
-			_stack = StandardLayouts.StdLayoutV(new Label() { Text = LanraVia.Localization.AppResources.ColumnProj4,Width=(int)lableWidth},_combo, btn);
+			_stack = StandardLayouts.StdLayoutV(new Label() { Text = LanraVia.Localization.AppResources.ColumnProj4,Width=lableWidth},_combo, btn);
 
 			_combo.DataStore = mode == ParameterMode.All ? Proj4CSharp.Parameters.AllProjections.Where(p => !p.NoInverse).OrderBy(p => p.Name).ToList() : Proj4CSharp.Parameters.AllProjectionsDatum;
 			// Starts with no selection, so Value is null until the user picks or a value is set.

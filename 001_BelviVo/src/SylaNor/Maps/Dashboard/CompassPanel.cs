@@ -58,11 +58,11 @@ namespace SylaNor.Maps.Dashboard
             }
             set
             {
-                var scaledsize = (int)value;
+                var scaledsize = value;
                 // Marks a real size change so the next GenManeuverImage call regenerates even when
                 // the manoeuvre and angles are unchanged.
                 _iconSizeChanged = _scaledsize != scaledsize ? true : false;
-                _scaledsize = (int)scaledsize;
+                _scaledsize = scaledsize;
                 base.IconSize = _scaledsize;
                 // The panel stays square at the icon size; UpdateTextPanel later grows the height
                 // to leave room for the text.

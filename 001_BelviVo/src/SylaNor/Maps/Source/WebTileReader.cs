@@ -16,7 +16,7 @@ namespace SylaNor.Maps.Source {
         int _flags;
         public override void Init(IMarkEx markex, IMapControlQvx1 mapcontrol, ReportProgressDelegate reportprogress) {
             MapItem map = (MapItem)markex.Mark;
-            _flags = (int)map.Flags;
+            _flags = map.Flags;
             _reportProgress = reportprogress;
 
             StartManager(map);
@@ -27,7 +27,7 @@ namespace SylaNor.Maps.Source {
             // A new manager is built only when the flags change, because the cache choice is made
             // from the map when the manager is created.
             if(markex.Mark.Flags != _flags) {
-                _flags = (int)markex.Mark.Flags;
+                _flags = markex.Mark.Flags;
                 StartManager((MapItem)markex.Mark);
             }
             base.MarkChanged(markex, msg);

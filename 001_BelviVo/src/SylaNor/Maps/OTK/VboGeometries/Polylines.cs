@@ -319,7 +319,7 @@ namespace SylaNor.Maps.OTK.VboGeometries
                 vb.AddVertex(new UniVertex(vertex2));
 
                 index.Add(pos);
-                index.Add((ushort)((ushort)pos + 1));
+                index.Add((ushort)(pos + 1));
                 pos += 2;
             }
 

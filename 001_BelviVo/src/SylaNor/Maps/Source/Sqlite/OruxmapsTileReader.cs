@@ -60,8 +60,8 @@ public class OruxmapsTileReader : RasterMapSource, ISqliteMapType
                     AreaSouth = (double)calibration.MapBounds.minLat
                 };
 
-                var width = (int)calibration.MapDimensions.width;
-                var height = (int)calibration.MapDimensions.height;
+                var width = calibration.MapDimensions.width;
+                var height = calibration.MapDimensions.height;
                 // The image is tied to Web Mercator through points built from the lat/lon bounds
                 // and the width and height in pixels.
                 mapitem.Calibration = new CalibrationInfo()
