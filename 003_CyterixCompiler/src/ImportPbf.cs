@@ -240,7 +240,7 @@ namespace CyterixCompiler
                                             // simplification.
                                             var l = new Line
                                             {
-                                                Id = (long)c.Id,
+                                                Id = c.Id,
                                                 Flags = -999
                                             };
                                             // Placeholder zoom range, replaced when the tags map

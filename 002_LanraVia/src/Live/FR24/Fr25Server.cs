@@ -53,7 +53,7 @@ namespace LanraVia.Live.FR24
                             Datetime = flight.timestamp,
                             Source = eLiveLocationServer.Flightradar24.ToString()
                                 + ";" + flight.flight,
-                            Flags = (int)(Waypoint.eWaypointFlags.Source | Waypoint.eWaypointFlags.Moving),
+                            Flags = Waypoint.eWaypointFlags.Source | Waypoint.eWaypointFlags.Moving,
                             Symbol = "fr24_aircraft",
                             Color1 = HelperX.Argb2Color(255, 255, 74, 93)
                         };
