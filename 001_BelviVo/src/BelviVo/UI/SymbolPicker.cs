@@ -161,7 +161,7 @@ namespace BelviVo.UI
 			symbolsetoptions.Enabled = _currentSymbolSet.HasOptions;
 
 			// Show/hide import icons button
-			(_list.Columns[2] as GridColumn).Visible = _currentSymbolSet is FolderSymbolSet;
+			_list.Columns[2].Visible = _currentSymbolSet is FolderSymbolSet;
 			_list.Clear();
 
 			progress2.ReportProgress("", eReportStatus.InfiniteDeterminatedProgress);

@@ -30,7 +30,7 @@ namespace BelviVo.UI.Controls
             var clist = controls.ToList();
             // Starts with the first control's tag so no separator is placed before the first
             // group.
-            string grp = (clist.FirstOrDefault() as Control)?.Tag as string;
+            string grp = clist.FirstOrDefault()?.Tag as string;
             foreach (var c in clist)
                 if (c != null)
                 {

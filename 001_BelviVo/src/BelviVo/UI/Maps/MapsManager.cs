@@ -535,7 +535,7 @@ namespace BelviVo.UI.Maps
                     var item2 = item.Tag as Tuple<string, string, int>;
                     var uid_str_ = UID.Create(item2.Item1, QvxApp.DatabaseFactory);
                     var furtherinfo = string.Empty;
-                    var markex01 = QvxApp.DatabaseFactory.CreateFromUid(uid_str_, out furtherinfo) as IMarkEx;
+                    var markex01 = QvxApp.DatabaseFactory.CreateFromUid(uid_str_, out furtherinfo);
                     if (markex01 != null)
                     {
                         switch (markex01.Datatype)

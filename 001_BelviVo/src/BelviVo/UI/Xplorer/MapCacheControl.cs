@@ -197,7 +197,7 @@ namespace BelviVo.UI.Xplorer
 
         async Task GetMapCacheTilesDownloadAsync()
         {
-            await (_mapLayer as MercatorTileMapSource).GetMapData(_tiles, _progress);
+            await _mapLayer.GetMapData(_tiles, _progress);
         }
 
         async Task GetMapCacheTilesAsync()
@@ -246,7 +246,7 @@ namespace BelviVo.UI.Xplorer
 
                     // GetTileCount returns the list and reports through an out parameter
                     // whether the limit was reached.
-                    _tiles = (_mapLayer as MercatorTileMapSource)?.GetTileCount(z1, z2, radius, region, _progress, out limitExceed, mapCacheDownloadLimit);
+                    _tiles = _mapLayer?.GetTileCount(z1, z2, radius, region, _progress, out limitExceed, mapCacheDownloadLimit);
                 }
             }
             catch (Exception)

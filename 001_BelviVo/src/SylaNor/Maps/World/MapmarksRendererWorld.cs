@@ -336,7 +336,7 @@ namespace SylaNor.Maps.World
 		private void CreateLabelTextures(Mapmark mm) {
 			RemoveTextureOfType(mm, TextureType.Label);
 
-			IMark m = mm.Markex.Mark as IMark;
+			IMark m = mm.Markex.Mark;
 			if ((m as IMarkStyle).Flagstyle.IsFlagSet(FlagNoLabel))
 				return;
 
@@ -379,7 +379,7 @@ namespace SylaNor.Maps.World
 			} else {
 				var labelStr = mm.Markex.IsSharedLocation() ? (mm.Markex as WaypointEx).GetSharedLabel() : mm.Markex.Mark.Name;
 				if (!string.IsNullOrEmpty(labelStr)) {
-					var style = mm.Markex.Mark.ToLabelStyleExtra(DrawOrderMarkLabel, 1f) as SingleStyle;
+					var style = mm.Markex.Mark.ToLabelStyleExtra(DrawOrderMarkLabel, 1f);
 					SetLabel(style, labelStr, 0);
 				}
 			}

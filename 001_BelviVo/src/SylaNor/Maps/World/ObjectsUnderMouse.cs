@@ -104,7 +104,7 @@ namespace SylaNor.Maps.World {
                     i.CanInteract(new OpenTK.Vector3(mx, my, 0), null as Coordinate, ref erg_render_objects);
                 }
                 if (erg_render_objects.Count > 0) {
-                    return erg_render_objects.Select((object h) => h as IMarkEx).ToList() as List<IMarkEx>;
+                    return erg_render_objects.Select((object h) => h as IMarkEx).ToList();
                 }
 
                 double e = _mapControlQvx1.ResolutionMeterPerPixel * radius_pixel;
