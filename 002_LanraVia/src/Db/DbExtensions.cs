@@ -350,7 +350,7 @@ namespace LanraVia.Db
             if (clone is RouteEx)
             {
                 (clone as RouteEx).RWPs = (markex as RouteEx).RWPs.Select(r => r.FullClone() as RouteWaypoint).ToList();
-                (clone.Mark as Route).Navitrack = (markex.Track.FirstOrDefault() as Segment)?.ToBlob();
+                (clone.Mark as Route).Navitrack = markex.Track.FirstOrDefault()?.ToBlob();
             }
             else if (clone is TrackEx)
                 clone.Track = markex.Track.Clone;
