@@ -181,50 +181,43 @@ namespace LanraVia.Db
         {
             // The suffix here must match the default ext in GetMapCacheName. Cache files also end
             // in .qvmdb, so IsDbFile returns true for them too.
-            bool iscachefile = file.EndsWith("_cache.qvmdb", StringComparison.CurrentCultureIgnoreCase);
-            return iscachefile;
+            return file.EndsWith("_cache.qvmdb", StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsDbFile(string file)
         {
-            bool isqvmdb = Path.GetExtension(file).Equals(".qvmdb", StringComparison.CurrentCultureIgnoreCase);
-            return isqvmdb;
+            return Path.GetExtension(file).Equals(".qvmdb", StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsGpxFile(string file)
         {
-            bool isgpx = Path.GetExtension(file).Equals(Constants.DOT_GPX, StringComparison.CurrentCultureIgnoreCase);
-            return isgpx;
+            return Path.GetExtension(file).Equals(Constants.DOT_GPX, StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsKmlFile(string file)
         {
-            bool iskml = Path.GetExtension(file).Equals(Constants.DOT_KML, StringComparison.CurrentCultureIgnoreCase);
-            return iskml;
+            return Path.GetExtension(file).Equals(Constants.DOT_KML, StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsPackageFile(string file)
         {
-            bool iskml = Path.GetExtension(file).Equals(Constants.DOT_QMP, StringComparison.CurrentCultureIgnoreCase);
-            return iskml;
+            return Path.GetExtension(file).Equals(Constants.DOT_QMP, StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsRoutingFile(string file)
         {
-            bool iskml = Path.GetExtension(file).Equals(Constants.DOT_QMR, StringComparison.CurrentCultureIgnoreCase);
-            return iskml;
+            return Path.GetExtension(file).Equals(Constants.DOT_QMR, StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsZipfile(string file)
         {
-            bool iskml = Path.GetExtension(file).Equals(Constants.DOT_ZIP, StringComparison.CurrentCultureIgnoreCase);
-            return iskml;
+            return Path.GetExtension(file).Equals(Constants.DOT_ZIP, StringComparison.CurrentCultureIgnoreCase);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
