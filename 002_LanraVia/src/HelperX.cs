@@ -187,8 +187,7 @@ namespace LanraVia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static double ToOADate(DateTime date)
         {
-            var d = (date - OADateBase).TotalDays;
-            return d;
+            return (date - OADateBase).TotalDays;
         }
 
         #region PNG-resolution
@@ -593,8 +592,7 @@ namespace LanraVia
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] Color2Argb(int color)
         {
-            var rgba = BitConverter.GetBytes(color);
-            return rgba;
+            return BitConverter.GetBytes(color);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1067,8 +1065,7 @@ namespace LanraVia
                     using (BsonReader writer = new BsonReader(ms))
                     {
                         var serial = new JsonSerializer();
-                        var newclass = serial.Deserialize<T>(writer);
-                        return newclass;
+                        return serial.Deserialize<T>(writer);
                     }
                 }
             }
@@ -1493,8 +1490,7 @@ namespace LanraVia
         public static string GetExecutingAssemblyVersion()
         {
             var fullversion = Assembly.GetExecutingAssembly().FullName;
-            var aversion = GetVersion(fullversion);
-            return aversion;
+            return GetVersion(fullversion);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

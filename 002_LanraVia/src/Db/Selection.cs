@@ -332,8 +332,7 @@ namespace LanraVia.Db
         {
             get
             {
-                var navi = this.Any(m => m.IsActiveRoute());
-                return navi;
+                return this.Any(m => m.IsActiveRoute());
             }
         }
 
