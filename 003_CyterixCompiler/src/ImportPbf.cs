@@ -250,13 +250,12 @@ namespace CyterixCompiler
                                             var nodes = new ListLatLon();
                                             for (int i = 0; i < c.Nodes.Length; i++)
                                             {
-                                                var li = nodes;
                                                 var latlon = new LatLon()
                                                 {
                                                     Lat = (float)c.Nodes[i].Latitude.Value,
                                                     Lon = (float)c.Nodes[i].Longitude.Value
                                                 };
-                                                li.Add(latlon);
+                                                nodes.Add(latlon);
 
                                             }
                                             l.LatLons = nodes;

@@ -224,10 +224,9 @@ namespace LanraVia.Cyterix
             var r = "";
             foreach (var l in labelsall)
             {
-                var kv = k;
                 // This is a prefix match, so a key "name" also matches lines starting "name:en".
                 // Substring checks also skip a value already contained in an earlier one.
-                if (l.StartsWith(kv))
+                if (l.StartsWith(k))
                 {
                     var start = l.IndexOf("=") + 1;
                     var newsub = l.Substring(start);

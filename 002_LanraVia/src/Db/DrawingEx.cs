@@ -228,12 +228,11 @@ namespace LanraVia.Db
 
                 dre.Segment = new Segment();//eine owner gen. segment ist notwendig! 
 
-                var me = dre;
                 // NewEntityStyle must be set before the first point is added, as the style is
                 // copied onto every new entity.
-                NewEntityStyle.CopyStyleToMark(me);
-                _currentDrex = new DrawingEntityEx(me, this);
-                DREs.Add(me);
+                NewEntityStyle.CopyStyleToMark(dre);
+                _currentDrex = new DrawingEntityEx(dre, this);
+                DREs.Add(dre);
             }
 
             _currentDrex.AddPoint(point, insert_at);
