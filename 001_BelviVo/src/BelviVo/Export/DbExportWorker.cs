@@ -16,8 +16,7 @@ namespace BelviVo.Export
 
 			var progress = new UI.ReportProgressControl(false, false, false);
 
-			var exporter = Create(para, progress.ReportProgress);
-			return exporter;
+			return Create(para, progress.ReportProgress);
 		}
 
 		/// <summary>

@@ -67,8 +67,7 @@ namespace BelviVo.Settings {
         internal string Save(bool appquit = false) {
             if (appquit && !SaveCloudCredentials)
                 Keys?.Clear(); // dont save credentials
-            string content = HelperX.SerialiseJsonStringFull<SettingsUser>(this);
-            return content;
+            return HelperX.SerialiseJsonStringFull<SettingsUser>(this);
         }
 
         /// <summary>

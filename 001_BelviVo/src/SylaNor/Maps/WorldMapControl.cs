@@ -268,8 +268,7 @@ namespace SylaNor.Maps
         IMapRenderer FindLayer(IMarkEx mark)
         {
             var layer = this._mapControlQvx1.Layer;
-            var x = layer.FindLayer(mark);
-            return x;
+            return layer.FindLayer(mark);
 
         }
 

@@ -34,8 +34,7 @@ namespace BelviVo.UI.Xplorer
 
             // Lines are spaced 1 apart with no padding, so the three labels sit tightly in the
             // row.
-            StackLayout stl = StandardLayouts.StdLayoutVLRStd( label1, label2, label3, 1, new Eto.Drawing.Padding(0, 0, 0, 0) );
-            return stl;
+            return StandardLayouts.StdLayoutVLRStd( label1, label2, label3, 1, new Eto.Drawing.Padding(0, 0, 0, 0) );
         }
     }
 }

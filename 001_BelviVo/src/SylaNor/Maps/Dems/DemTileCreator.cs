@@ -144,8 +144,7 @@ namespace SylaNor.Maps.Dems
                 img.SetTransparency(128);
                 img.Blend(h);
             }
-            var bytes2 = img.ToImageByteArray("png");
-            return bytes2;
+            return img.ToImageByteArray("png");
         }
 
         public byte[] GetTileBlocking(int x, int y, int zoom, System.Threading.CancellationToken token, bool forceOverlay = false)

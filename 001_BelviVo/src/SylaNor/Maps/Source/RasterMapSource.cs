@@ -418,9 +418,7 @@ namespace SylaNor.Maps.Source {
 
             _calPointInterpolator.MappixelXY2ProjectionXY(x, y, out double pX, out double pY);
 
-            var coord = ProjectionMap.XY2LatLon(pY, pX);
-
-            return coord;
+            return ProjectionMap.XY2LatLon(pY, pX);
         }
 
 
