@@ -34,8 +34,7 @@ namespace BelviVo
                 QvxApp.MainWindow.ReportStatus("Backing up: " + selection.ToString(), eReportStatus.ProgressStart);
 
                 // Output directory
-                string dir = Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
-                string folder = dir;
+                string folder = Path.Combine(QvxApp.HomeDir, AppResources.SubFolderName);
 
                 await Task.Run(async () =>
                  {

@@ -149,17 +149,16 @@ namespace BelviVo.Live
                         {
                             foreach (var m in rs.Marks)
                             {
-                                var mark = m;
 
                                 // Every hit for that source is overwritten with the fetched
                                 // position, name, info and time and saved, so several matching
                                 // entries all stay in step.
-                                Waypoint wpdb = mark.Mark as Waypoint;
+                                Waypoint wpdb = m.Mark as Waypoint;
                                 wpdb.Coordinate = wp.Coordinate;
                                 wpdb.Name = wp.Name;
                                 wpdb.Info = wp.Info;
                                 wpdb.Datetime = wp.Datetime;
-                                mark.Save(true);
+                                m.Save(true);
 
                                 list.Add(new SearchTreeGridItem(m));
                             }

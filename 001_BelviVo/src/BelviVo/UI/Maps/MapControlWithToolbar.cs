@@ -533,8 +533,7 @@ namespace BelviVo.UI.Maps
 
 		public void ShowDebugTileInfo(bool show)
 		{
-			bool flag = show;
-			if (flag)
+			if (show)
 			{
 				this._mapControlQvm3.AddMark(StandardMaps.DebugTileInfo);
 			}

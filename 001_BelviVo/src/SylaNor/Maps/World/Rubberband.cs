@@ -100,8 +100,6 @@ namespace SylaNor.Maps.World {
                 if (_movingObject is WaypointEx || _movingObject is PhotoEx || _movingObject is CalpointEx)  //Punkte
                 {
                     Color4 color = HelperOGL.ToColor4((_movingObject.Mark as IMarkStyle).Color1);
-                    Coordinate c0 = origin;
-                    Coordinate c1 = origin;
                     Start(color, origin, origin);
                 } else if (_movingObject is TrackpointEx) //Trackpunkt
                   {
@@ -180,10 +178,7 @@ namespace SylaNor.Maps.World {
                     // The shape's bounding box is moved with the mouse in Update. The mouse
                     // position at the start is the reference for that offset.
                     var boundingBox = (_movingObject.Mark as DrawingEntity).Segment.BoundingBox;
-                    var coordinate = mouse;
-                    Coordinate c0 = coordinate;
-                    Coordinate c1 = coordinate;
-                    origin = coordinate;
+                    origin = mouse;
                     Start(color, origin, origin);
                     _boundingBox = boundingBox;
                 } else {
