@@ -484,7 +484,7 @@ namespace LanraVia.Db
 
 		public bool IsDem => Url.MatchContent(Subtype.Dem);
 
-	    public bool IsOnlinePoiLayer => Flags.IsFlagSet(65536);
+	    public bool IsOnlinePoiLayer => Flags.IsFlagSet((int)EnumsConsts.eFlagsMap.OnlinePois);
 
 	    public bool IsOfflinePoiLayer => Url.MatchContent(Subtype.Poi);
 
@@ -492,9 +492,9 @@ namespace LanraVia.Db
 
 	    public bool IsVectormap => Url.MatchContent(Subtype.Vectormap);
 
-	    public bool IsUrlFolder => Flags.IsFlagSet(131072);
+	    public bool IsUrlFolder => Flags.IsFlagSet((int)EnumsConsts.eFlagsMap.UrlIsFolder);
 
-	    public bool IsPredefined => Flags.IsFlagSet(262144);
+	    public bool IsPredefined => Flags.IsFlagSet(EnumsConsts.AppInfoFlags.Predefined);
 
 	    /// <summary> using vectormap... </summary>
 		public bool IsCyterix => Url.EndsWithCaseInvariant(".cyterix") && !IsOnlinePoiLayer;
@@ -539,7 +539,7 @@ namespace LanraVia.Db
 
 		public bool UseServerAuto => IsOnlineMap && Flags.IsFlagSet(4096);
 
-		public bool UseServer => Flags.IsFlagNotSet(16384);
+		public bool UseServer => Flags.IsFlagNotSet((int)EnumsConsts.eFlagsMap.MapDontUseServer);
 
 	    public bool UseCache
 		{
@@ -547,7 +547,7 @@ namespace LanraVia.Db
 			{
 				// Bit 32768 forces caching for any map. Otherwise caching is on only for online
 				// maps with neither bit 8192 nor bit 4096 set.
-				if (Flags.IsFlagSet(32768)) return true;
+				if (Flags.IsFlagSet((int)EnumsConsts.eFlagsMap.CacheRasterTiles)) return true;
 
 				if (IsOnlineMap && Flags.IsFlagNotSet(8192) && Flags.IsFlagNotSet(4096)) return true;
 
