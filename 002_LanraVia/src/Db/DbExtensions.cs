@@ -364,7 +364,7 @@ namespace LanraVia.Db
 
         public static bool IsActiveTracklog(this IMarkEx markex)
         {
-            return (markex is TrackEx) && (markex.Mark.Flags.IsFlagSet(16777216))
+            return (markex is TrackEx) && (markex.Mark.Flags.IsFlagSet((int)EnumsConsts.eFlags.ActiveTracklog))
                 && markex.Mark.DatetimeLocal.NotOlderThen(1440);
         }
 

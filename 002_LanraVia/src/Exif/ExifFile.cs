@@ -265,7 +265,7 @@ namespace LanraVia.Exif
     public static bool NeedSave(IMark mark)
     {
       // Flag bit 8192 marks a mark whose coordinate should be written back to its linked photos.
-      return mark.Links != null && mark.Flags.IsFlagSet(8192);
+      return mark.Links != null && mark.Flags.IsFlagSet((int)EnumsConsts.eFlags.SyncGeoExif);
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
