@@ -138,7 +138,7 @@ namespace LanraVia.Cyterix
 				v = iconname,
                 symbol=new renderthemeRuleSymbol() { src= iconname }
 			};
-			if (m.Flagstyle.IsFlagNotSet(2))
+			if (m.Flagstyle.IsFlagNotSet((int)EnumsConsts.eFlagsStyle.HideName))
             {
 				var color = mark.ToLabelStyleExtra(0).Color;
 				if (color != 0 || mark.ToLabelStyleExtra(0).Color2 != 0)
@@ -204,7 +204,7 @@ namespace LanraVia.Cyterix
 				var l = new renderthemeRuleLine() { stroke = ColorToXml(m.Color1), strokewidth = (decimal)(m.Size1/100f) };
 				lines.Add(l);
 			}
-			if (m.Flagstyle.IsFlagNotSet(2))
+			if (m.Flagstyle.IsFlagNotSet((int)EnumsConsts.eFlagsStyle.HideName))
 			{
 				var color = mark.ToLabelStyleExtra(0).Color;
 				if (color != 0 || mark.ToLabelStyleExtra(0).Color2 != 0)
@@ -257,7 +257,7 @@ namespace LanraVia.Cyterix
 				var l = new renderthemeRuleLine() { stroke = ColorToXml(m.Color1), strokewidth = (decimal)(m.Size1 / 100f) };
 				lines.Add(l);
 			}
-			if (m.Flagstyle.IsFlagNotSet(2))
+			if (m.Flagstyle.IsFlagNotSet((int)EnumsConsts.eFlagsStyle.HideName))
 			{
 				pathtext = new renderthemeRulePathText()
 				{

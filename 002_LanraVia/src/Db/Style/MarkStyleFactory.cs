@@ -118,7 +118,7 @@ namespace LanraVia.Db.Style
 					// Flag 1 keeps the image's own colours. Without it, the inner colour becomes 0
 					// when inner colour is not rendered, and a null outer colour passes through
 					// unchanged.
-					if (style.Flagstyle.IsFlagNotSet(1))
+					if (style.Flagstyle.IsFlagNotSet((int)EnumsConsts.eFlagsStyle.UseBitmapColors))
 					{
 						var col1 = style.RenderInnerColor() ? style.Color1 : 0;
 						int? col2 = !style.RenderOuterColor() ? (int?)null : style.Color2;
