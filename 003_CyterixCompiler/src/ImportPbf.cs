@@ -240,7 +240,7 @@ namespace CyterixCompiler
                                             // simplification.
                                             var l = new Line
                                             {
-                                                Id = (long)c.Id,
+                                                Id = c.Id,
                                                 Flags = -999
                                             };
                                             // Placeholder zoom range, replaced when the tags map
@@ -250,13 +250,12 @@ namespace CyterixCompiler
                                             var nodes = new ListLatLon();
                                             for (int i = 0; i < c.Nodes.Length; i++)
                                             {
-                                                var li = nodes;
                                                 var latlon = new LatLon()
                                                 {
                                                     Lat = (float)c.Nodes[i].Latitude.Value,
                                                     Lon = (float)c.Nodes[i].Longitude.Value
                                                 };
-                                                li.Add(latlon);
+                                                nodes.Add(latlon);
 
                                             }
                                             l.LatLons = nodes;
