@@ -92,14 +92,14 @@ namespace QvxPhotos
                         }
                         else
                         {
-                            kG.RasterImage image = kG.tc.Ue1((await HelperPhotos.LoadImage(photo, true)).Item1);
+                            kG.RasterImage image = kG.EtoBitmapConverter.ToRasterImage((await HelperPhotos.LoadImage(photo, true)).Item1);
                             // -1 converts without resizing.
                             if (QvxApp.Settings.PhotoSettings.ExportSize > 0)
                                 image = image.mS(QvxApp.Settings.PhotoSettings.ExportSize);
                             // Re-encoded images get a new extension, so the name can differ from
                             // the copied original.
                             outputfile = Path.ChangeExtension(outputfile, L.blk15);
-                            kG.tdm.Save(image.Pixels, outputfile);
+                            kG.ImageCodec.Save(image.Pixels, outputfile);
                         }
 
                     }

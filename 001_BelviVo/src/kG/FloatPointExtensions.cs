@@ -53,12 +53,12 @@ namespace kG
 			};
 		}
 
-		public static FloatPoint ClampToRectangle(this FloatPoint p, odf r)
+		public static FloatPoint ClampToRectangle(this FloatPoint p, FloatRectangle r)
 		{
 			return new FloatPoint
 			{
-				X = Math.Min(Math.Max(r.X, p.X), r.nf4()),
-				Y = Math.Min(Math.Max(r.Y, p.Y), r.pfW())
+				X = Math.Min(Math.Max(r.X, p.X), r.GetRight()),
+				Y = Math.Min(Math.Max(r.Y, p.Y), r.GetBottom())
 			};
 		}
 

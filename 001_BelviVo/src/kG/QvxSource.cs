@@ -124,7 +124,7 @@ return new SdK(Width<T>(image), Height<T>(image));
 /// <typeparam name="T">2D array element type.</typeparam>
 /// <param name="image">2D array.</param>
 /// <returns>New Bitmaps for the 2D array.</returns>
-public static mCw<T> GHq<T>(this T[,] image) where T : struct {
+public static mCw<T> Lock<T>(this T[,] image) where T : struct {
 return mCw<T>.N5h(image);
 }
 
@@ -135,7 +135,7 @@ return mCw<T>.N5h(image);
 /// <param name="image">2D array.</param>
 /// <param name="area">Area inside the 2D array for which you want the Bitmaps.</param>
 /// <returns>New Bitmaps for the 2D array subset.</returns>
-public static mCw<T> vHL<T>(this T[,] image, IntRectangle area) where T : struct {
+public static mCw<T> Lock<T>(this T[,] image, IntRectangle area) where T : struct {
 return mCw<T>.N5h(image).y50(area);
 }
 
@@ -242,7 +242,7 @@ return state.dest;
 /// <summary>
 /// Overwrites array elements with a given value.
 /// </summary>
-public static void CHi<T>(this T[,] array, T value) where T : struct {
+public static void Fill<T>(this T[,] array, T value) where T : struct {
 FillState<T> state = new FillState<T>();
 state.array = array;
 state.value = value;
@@ -252,7 +252,7 @@ ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 /// <summary>
 /// Overwrites array subset with a given value.
 /// </summary>
-public static void lHJ<T>(this T[,] array, T value, IntRectangle area) where T : struct {
+public static void Fill<T>(this T[,] array, T value, IntRectangle area) where T : struct {
 FillAreaState<T> state = new FillAreaState<T>();
 state.array = array;
 state.area = area;
@@ -265,7 +265,7 @@ ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 /// <summary>
 /// Overwrites array subset with a given value where the given mask is set.
 /// </summary>
-public static void zHU<T>(this T[,] array, T value, IntRectangle area, bool[,] mask) {
+public static void Fill<T>(this T[,] array, T value, IntRectangle area, bool[,] mask) {
 FillAreaBoolMaskState<T> state = new FillAreaBoolMaskState<T>();
 state.mask = mask;
 state.area = area;
@@ -281,7 +281,7 @@ ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 /// <summary>
 /// Overwrites array subset with a given value where the given mask has a non-zero value.
 /// </summary>
-public static void JHX<T>(this T[,] array, T value, IntRectangle area, tTJ<byte>[,] mask) {
+public static void Fill<T>(this T[,] array, T value, IntRectangle area, tTJ<byte>[,] mask) {
 FillAreaByteMaskState<T> state = new FillAreaByteMaskState<T>();
 state.mask = mask;
 state.area = area;
@@ -297,7 +297,7 @@ ParallelRunner.vgG(state.Run, state.area.Width, state.area.GetHeight());
 /// <summary>
 /// Overwrites array elements with a given value where the given mask has a non-zero value.
 /// </summary>
-public static void oHm<T>(this T[,] array, T value, tTJ<byte>[,] mask) {
+public static void Fill<T>(this T[,] array, T value, tTJ<byte>[,] mask) {
 FillByteMaskState<T> state = new FillByteMaskState<T>();
 state.mask = mask;
 state.array = array;
@@ -311,7 +311,7 @@ ParallelRunner.vgG(state.Run, Width<T>(state.array), Height<T>(state.array));
 /// <summary>
 /// Overwrites array elements with a given value where the given mask is set.
 /// </summary>
-public static void HH6<T>(this T[,] array, T value, bool[,] mask) {
+public static void Fill<T>(this T[,] array, T value, bool[,] mask) {
 FillBoolMaskState<T> state = new FillBoolMaskState<T>();
 state.mask = mask;
 state.array = array;
@@ -451,13 +451,13 @@ return RHa<TDst, TSrc>(channels, area, channelIndices);
 /// <returns>2D array with subset area and indicated channels.</returns>
 public static TDst[,] RHa<TDst, TSrc>(this System.Collections.Generic.IList<tTJ<TSrc>[,]> channels, IntRectangle area, params int[] channelIndices) where TDst : struct, zTn<TSrc> where TSrc : struct {
 TDst[,] result = new TDst[area.GetHeight(), area.Width];
-using (mCw<TDst> target = result.GHq<TDst>()) {
+using (mCw<TDst> target = result.Lock<TDst>()) {
 // Channels are paired with indices by position. Extra channels beyond channelIndices.Length are
 // ignored, and fewer channels than indices throws.
 for (int index = 0; index < channelIndices.Length; ++index) {
 // The area is applied to each source, so the result has the area's size and its origin is the
 // area's corner.
-using (mCw<tTJ<TSrc>> source = channels[index].GHq<tTJ<TSrc>>()) {
+using (mCw<tTJ<TSrc>> source = channels[index].Lock<tTJ<TSrc>>()) {
 InsertChannel<TDst, TSrc>(target, source.y50(area), channelIndices[index]);
 }
 }
@@ -474,8 +474,8 @@ return result;
 /// <param name="mask">2D array mask to insert.</param>
 /// <param name="channel">Index of the image channel to insert the mask in.</param>
 public static void yH8<TDst, TSrc>(this TDst[,] image, tTJ<TSrc>[,] mask, int channel) where TDst : struct, zTn<TSrc> where TSrc : struct {
-using (mCw<TDst> target = image.GHq<TDst>())
-using (mCw<tTJ<TSrc>> source = mask.GHq<tTJ<TSrc>>()) {
+using (mCw<TDst> target = image.Lock<TDst>())
+using (mCw<tTJ<TSrc>> source = mask.Lock<tTJ<TSrc>>()) {
 InsertChannel<TDst, TSrc>(target, source, channel);
 }
 }

@@ -22,13 +22,13 @@ namespace kG
         public RasterImage(byte[] Bitmap)
         {
             kG.pya.KLDsXz();
-            this.Pixels = tdm.ldX(Bitmap);
+            this.Pixels = ImageCodec.Decode(Bitmap);
         }
 
         public RasterImage(byte[] Bitmap, System.Drawing.Rectangle cropRectangle)
         {
             kG.pya.KLDsXz();
-            this.Pixels = tdm.ldX(Bitmap);
+            this.Pixels = ImageCodec.Decode(Bitmap);
             if (!cropRectangle.IsEmpty)
             {
                 // A non-empty crop is scaled back up by the whole-number ratio of full width to
@@ -49,7 +49,7 @@ namespace kG
             mCw<Pixel<byte>> image =
                 new mCw<Pixel<byte>>(pinnedBitmap.AddrOfPinnedObject(), w, h, ColorInfo.GetInfo<Pixel<byte>>().GetPixelSize() * w,
                     (object)pinnedBitmap, new Action<object>(handle => ((GCHandle)handle).Free()));
-            this.Pixels = cTt.LD9(image);
+            this.Pixels = ImageArrayConverter.ToArray(image);
             this.Flip(flipX, flipY);
         }
 
@@ -277,12 +277,12 @@ namespace kG
             try
             {
                 // The image is written to a temporary file and read back, so the encoding is
-                // whatever tdm.Save chooses for the extension. The hash code in the name keeps
+                // whatever ImageCodec.Save chooses for the extension. The hash code in the name keeps
                 // different instances from sharing a file name.
                 string tempPath =
                     System.IO.Path.Combine(BelviVo.QvxApp.TempDir,
                         lyn.QeBC(1288) + this.GetHashCode().ToString() + lyn.QeBC(1298) + imgFormat.ToLower());
-                global::kG.tdm.Save(this.Pixels, tempPath);
+                global::kG.ImageCodec.Save(this.Pixels, tempPath);
                 byte[] data = System.IO.File.ReadAllBytes(tempPath);
                 System.IO.File.Delete(tempPath);
                 result = data;
@@ -344,13 +344,13 @@ namespace kG
             global::kG.RasterImage newBmp = new global::kG.RasterImage(newWidth, newHeight);
             // Both pixel grids are wrapped for the duration of the call only. The wrappers are
             // disposed before the new image is returned.
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
+                PixmapImage source = PixmapImageFactory.Bgr(Imb);
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    ACH target = VCx.Bgr(Imb2);
-                    global::kG.uS.eea(source, target, X4.Best);
+                    PixmapImage target = PixmapImageFactory.Bgr(Imb2);
+                    global::kG.PixmapTransforms.Scale(source, target, X4.Best);
                 }
             }
 
@@ -400,13 +400,13 @@ namespace kG
         {
             // The output keeps the source size, so content rotated outside this size is not kept.
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
+                PixmapImage source = PixmapImageFactory.Bgr(Imb);
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    ACH target = VCx.Bgr(Imb2);
-                    global::kG.uS.Te6(source, target, angle);
+                    PixmapImage target = PixmapImageFactory.Bgr(Imb2);
+                    global::kG.PixmapTransforms.Rotate(source, target, angle);
                 }
             }
 
@@ -416,13 +416,13 @@ namespace kG
         public global::kG.RasterImage Warp(FloatPoint[] a, FloatPoint[] b)
         {
             global::kG.RasterImage newBmp = new global::kG.RasterImage(this.Width, this.Height);
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
-                ACH source = VCx.Bgr(Imb);
-                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(newBmp.Pixels))
+                PixmapImage source = PixmapImageFactory.Bgr(Imb);
+                using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(newBmp.Pixels))
                 {
-                    ACH target = VCx.Bgr(Imb2);
-                    global::kG.uS.FeV(source, target, a, b);
+                    PixmapImage target = PixmapImageFactory.Bgr(Imb2);
+                    global::kG.PixmapTransforms.Warp(source, target, a, b);
                 }
             }
 
@@ -435,10 +435,10 @@ namespace kG
             // The crop gets its own grid, sized from the rectangle, and the selected region is
             // copied into it.
             global::kG.RasterImage cropped = new global::kG.RasterImage(rect.Width, rect.GetHeight());
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.vHL<Pixel<byte>>(Pixels, rect))
-            using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.GHq<Pixel<byte>>(cropped.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels, rect))
+            using (mCw<Pixel<byte>> Imb2 = kG.BufferFactory.Lock<Pixel<byte>>(cropped.Pixels))
             {
-                kG.NCp.pH4<Pixel<byte>>(Imb, Imb2);
+                kG.ImageCopier.Copy<Pixel<byte>>(Imb, Imb2);
             }
 
             return cropped;
@@ -446,7 +446,7 @@ namespace kG
 
         public void Fill(Eto.Drawing.Color v)
         {
-            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
+            kG.BufferFactory.Fill<Pixel<byte>>(Pixels, new Pixel<byte>((byte)v.Bb, (byte)v.Gb, (byte)v.Rb, (byte)v.Ab));
         }
 
         public bool IsBlank
@@ -474,7 +474,7 @@ namespace kG
 
         public void Fill(Pixel<byte> color)
         {
-            kG.BufferFactory.CHi<Pixel<byte>>(Pixels, color);
+            kG.BufferFactory.Fill<Pixel<byte>>(Pixels, color);
         }
 
         /// <summary>
@@ -665,7 +665,7 @@ namespace kG
                 global::OpenTK.Graphics.OpenGL.TextureParameterName.TextureWrapT,
                 (int)global::OpenTK.Graphics.OpenGL.TextureWrapMode.ClampToEdge);
             // The pixel grid stays wrapped only while TexImage2D copies it to the GPU.
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.TexImage2D(
                     global::OpenTK.Graphics.OpenGL.TextureTarget.Texture2D, 0,
@@ -684,7 +684,7 @@ namespace kG
         public static global::kG.RasterImage FromFrameBuffer(int width, int height)
         {
             global::kG.RasterImage bmp = new global::kG.RasterImage(width, height);
-            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.GHq<Pixel<byte>>(bmp.Pixels))
+            using (mCw<Pixel<byte>> Imb = kG.BufferFactory.Lock<Pixel<byte>>(bmp.Pixels))
             {
                 global::OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
                     SylaNor.Maps.OTK.HelperOGL.PixelFormatFromBits(32),
@@ -704,14 +704,14 @@ namespace kG
                 return this;
             }
 
-            // When pixelize is true, the hand-written bilinear path is used. Otherwise Ub.PR does
+            // When pixelize is true, the hand-written bilinear path is used. Otherwise GridResampler.Resample does
             // the resampling.
             if (pixelize)
             {
                 return this.ResizeBilinear(newWidth, newHeight);
             }
 
-            return new global::kG.RasterImage(Ub.PR<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
+            return new global::kG.RasterImage(GridResampler.Resample<Pixel<byte>>(this.Pixels, new global::kG.SdK(newWidth, newHeight), Xe.Default));
         }
 
         private global::kG.RasterImage ResizeBilinear(int newWidth, int newHeight)
@@ -861,13 +861,13 @@ namespace kG
         {
             return new Rectangle(which.X, which.Y, which.Width, which.GetHeight());
         }
-        public static RectangleF ToDrawingRectangleF(this odf which)
+        public static RectangleF ToDrawingRectangleF(this FloatRectangle which)
         {
-            return new RectangleF(which.X, which.Y, which.Width, which.gfz());
+            return new RectangleF(which.X, which.Y, which.Width, which.GetHeight());
         }
-        public static odf ToFloatRect(this RectangleF which)
+        public static FloatRectangle ToFloatRect(this RectangleF which)
         {
-            return new odf(which.X, which.Y, which.Width, which.Height);
+            return new FloatRectangle(which.X, which.Y, which.Width, which.Height);
         }
         public static SdK ToIntSize(this Size which)
         {

@@ -6,12 +6,12 @@ namespace kG
     /// <summary>
     /// Between Eto bitmaps and pixel grids [row, column].
     /// </summary>
-    public static class tc
+    public static class EtoBitmapConverter
     {
         /// <summary>
         /// The bitmap's pixels as a RasterImage.
         /// </summary>
-        public static RasterImage Ue1(Bitmap bitmap)
+        public static RasterImage ToRasterImage(Bitmap bitmap)
         {
             Pixel<byte>[,] pixels = new Pixel<byte>[bitmap.Height, bitmap.Width];
             using (BitmapData data = bitmap.Lock())
@@ -31,14 +31,14 @@ namespace kG
         /// <summary>
         /// A 32-bit bitmap holding the pixels' bytes as they lie in memory, row by row.
         /// </summary>
-        public static Bitmap veC(Pixel<byte>[,] pixels)
+        public static Bitmap ToBitmap(Pixel<byte>[,] pixels)
         {
             int width = pixels.GetLength(1);
             int height = pixels.GetLength(0);
             Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppRgba);
             byte[] row = new byte[width * 4];
             using (BitmapData data = bitmap.Lock())
-            using (mCw<Pixel<byte>> image = BufferFactory.GHq(pixels))
+            using (mCw<Pixel<byte>> image = BufferFactory.Lock(pixels))
             {
                 for (int y = 0; y < height; y++)
                 {

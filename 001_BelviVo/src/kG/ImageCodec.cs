@@ -8,12 +8,12 @@ namespace kG
     /// Reads and writes images as pixel grids [row, column] of blue, green, red, alpha: TIFF through
     /// LibTiff, the other formats (png, jpeg, webp, bmp, gif) through SkiaSharp.
     /// </summary>
-    public static class tdm
+    public static class ImageCodec
     {
         /// <summary>
         /// The pixels of an encoded image.
         /// </summary>
-        public static Pixel<byte>[,] ldX(byte[] data)
+        public static Pixel<byte>[,] Decode(byte[] data)
         {
             if (data.Length > 4 && ((data[0] == 'I' && data[1] == 'I' && data[2] == 42) || (data[0] == 'M' && data[1] == 'M' && data[3] == 42)))
             {
@@ -24,7 +24,7 @@ namespace kG
             {
                 decoded.CopyTo(bitmap, SKColorType.Bgra8888);
                 Pixel<byte>[,] pixels = new Pixel<byte>[bitmap.Height, bitmap.Width];
-                using (mCw<Pixel<byte>> image = BufferFactory.GHq(pixels))
+                using (mCw<Pixel<byte>> image = BufferFactory.Lock(pixels))
                 {
                     bitmap.PeekPixels().ReadPixels(new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul), image.ImageData, image.Stride, 0, 0);
                 }
@@ -76,7 +76,7 @@ namespace kG
         /// <summary>
         /// The pixels as jpeg of the given quality (0 to 100).
         /// </summary>
-        public static byte[] odR(Pixel<byte>[,] pixels, int quality)
+        public static byte[] EncodeJpeg(Pixel<byte>[,] pixels, int quality)
         {
             return Encode(pixels, SKEncodedImageFormat.Jpeg, quality);
         }
@@ -84,7 +84,7 @@ namespace kG
         private static byte[] Encode(Pixel<byte>[,] pixels, SKEncodedImageFormat format, int quality)
         {
             SKImageInfo info = new SKImageInfo(pixels.GetLength(1), pixels.GetLength(0), SKColorType.Bgra8888, SKAlphaType.Unpremul);
-            using (mCw<Pixel<byte>> image = BufferFactory.GHq(pixels))
+            using (mCw<Pixel<byte>> image = BufferFactory.Lock(pixels))
             using (SKImage encoded = SKImage.FromPixelCopy(info, image.ImageData, image.Stride))
             using (SKData data = encoded.Encode(format, quality))
             {

@@ -3,13 +3,13 @@ using System.Runtime.CompilerServices;
 
 namespace kG
 {
-    public static class cTt
+    public static class ImageArrayConverter
     {
         /// <summary>
         /// The image's pixels copied row by row into a new grid [row, column]; the image is
         /// disposed, which releases the memory it stood on.
         /// </summary>
-        public static unsafe T[,] LD9<T>(mCw<T> image) where T : struct
+        public static unsafe T[,] ToArray<T>(mCw<T> image) where T : struct
         {
             T[,] result = new T[image.Height, image.Width];
             int rowBytes = image.Width * Unsafe.SizeOf<T>();
