@@ -267,12 +267,13 @@ namespace SylaNor.Maps.World
                 _shaderDashed = ShaderCache.GetCachedShader(_mapControl.UniqueId, typeof(ShaderDashedLinePlain));
 
             // The bag has no order, so it is copied and sorted by draworder before drawing; lower
-            // values are drawn first and end up underneath.
+            // values are drawn first and end up underneath. The flag is cleared before the copy,
+            // so a line added meanwhile sets it again and is sorted in on the next render.
             if (_needsort || _sortedWays == null)
             {
+                _needsort = false;
                 _sortedWays = _ways.ToList();
                 _sortedWays.Sort((a, b) => a.draworder.CompareTo(b.draworder));
-                _needsort = false;
             }
         }
 
