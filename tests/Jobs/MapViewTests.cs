@@ -1144,6 +1144,65 @@ namespace Tests.Jobs
                 Assert.True(SouthEast(frame));
         }
 
+        // A layer whose hit test waits until the test opens its gate, then finds a waypoint
+        // named by the order in which the hit tests began.
+        public class GatedLayer : DispatchProxy
+        {
+            internal readonly List<TaskCompletionSource> Gates = new List<TaskCompletionSource>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name == "get_Visible")
+                    return true;
+                if (method.Name == "UpdateMarksAsync")
+                    return Hit((List<IMarkEx>)args[1]);
+                return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            }
+
+            async Task Hit(List<IMarkEx> found)
+            {
+                var gate = new TaskCompletionSource();
+                string name;
+                lock (Gates)
+                {
+                    name = "Hit " + Gates.Count;
+                    Gates.Add(gate);
+                }
+                await gate.Task;
+                found.Add(new WaypointEx(new Waypoint { Name = name }, null));
+            }
+        }
+
+        // The mouse rests, moves on and rests again while the first delayed check still waits on
+        // a layer: each check reports the objects under its own spot.
+        [Fact]
+        public async Task DelayedMouseChecksEachReportTheirOwnObjects()
+        {
+            var world = await program.OnUi(() => Task.FromResult(NewMapControl()));
+            try
+            {
+                var layer = DispatchProxy.Create<IMapRenderer, GatedLayer>();
+                var gates = ((GatedLayer)(object)layer).Gates;
+                world.Layer.Add(layer);
+                var reports = new List<string[]>();
+                var mouse = new ObjectsUnderMouse(world);
+                mouse.OnFoundObjects += found => { lock (reports) reports.Add(found.OfType<WaypointEx>().Select(w => w.Mark.Name).ToArray()); };
+
+                mouse.CheckDelayed(new Coordinate(47, 11), 5);
+                await Until(() => gates.Count == 1);
+                mouse.CheckDelayed(new Coordinate(47, 12), 5);
+                await Until(() => gates.Count == 2);
+                gates[0].SetResult();
+                gates[1].SetResult();
+                await Until(() => reports.Count == 2);
+                Assert.Equal(new[] { new[] { "Hit 0" }, new[] { "Hit 1" } }, reports);
+            }
+            finally
+            {
+                await program.OnUi(() => world.Dispose());
+            }
+        }
+
         // A tile map of a region (its bounds in the metadata, its tiles at levels 10 to 12 only
         // there) as base map, the view on the region: it draws its tiles, and zoomed in to level
         // 14 the view keeps level 12 and draws them larger.

@@ -53,13 +53,15 @@ namespace SylaNor.Maps.World {
             // px gives a 10 m search area.
             double e = _mapControlQvx1.ResolutionMeterPerPixel * _radiusPixel;
             LocationArea l = new LocationArea(_coo, e);
-            _found = new List<IMarkEx>();
+            // Each callback fills and reports its own list, even once a later callback has replaced
+            // _found.
+            List<IMarkEx> found = _found = new List<IMarkEx>();
             foreach (MarkLayerObject w in _mapControlQvx1.Layer) {
                 if (w.Visible) {
-                    await w.UpdateMarksAsync(l, _found);
+                    await w.UpdateMarksAsync(l, found);
                 }
             }
-            OnFoundObjects?.Invoke(_found);
+            OnFoundObjects?.Invoke(found);
         }
 
         /// <summary>
