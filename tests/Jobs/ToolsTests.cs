@@ -248,6 +248,22 @@ namespace Tests.Jobs
             }
         }
 
+        // The Diagram tab's counts on a log scale (its options' Y axis) are drawn where the cursor
+        // and the axis labels put them: the walk's fifth point, count 5, at ln 5 of the ln 100 that
+        // the 260 px span, 90.9 px up.
+        [Fact]
+        public async Task ImportedTrackDiagramOfCountsOnALogScaleDrawsThemWhereItsCursorIs()
+        {
+            await program.OnUi(async () =>
+            {
+                var (_, track) = await ShowImportedWalk("LogCounts");
+                var diagram = new Diagram(60, 340, 260, 40);
+                var counts = Curve.CreateCurves(new Selection(track), XAxisMode.distance, YAxisMode.CountsLog, true).Single();
+                Assert.Equal(90.9, diagram.GetCurvePointInfoIndex(counts, 4).UiY, 1);
+                Assert.Equal(90.9, diagram.GetCurvePoints(counts)[1, 4], 1);
+            });
+        }
+
         // The Track tab's Calc speed/course gives each point the speed from the one before it:
         // 582.9 m in 5 min is 7.0 km/h, 704.1 m in 7 min 6.0, 716.6 m in 8 min 5.4, 624.3 m in 10
         // min 3.7. The details' save stores them in the track's database.

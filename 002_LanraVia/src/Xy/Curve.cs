@@ -753,15 +753,15 @@ namespace LanraVia.Xy
         public double[,] GetCurvePoints(DiagramPart graph)
         {
             double fx = graph.Width / (_maxX - _minX);
-            double fy = graph.Height / (_maxY - _minY);
+            double fy = GetFY(graph);
             int count = _graphPoints.GetLength(1);
             double[,] points = new double[2, count];
 
             for (int i = 0; i < count; i++)
             {
                 points[0, i] = _graphPoints[0, i] * fx;
-                // This uses the linear min/max scale for every mode, including log mode.
-                points[1, i] = (_graphPoints[1, i] - _y0) * fy;
+                // Scaled as the axis labels and the cursor: by the log ticks in log mode.
+                points[1, i] = GetUIY(_graphPoints[1, i], fy);
             }
 
             return points;
