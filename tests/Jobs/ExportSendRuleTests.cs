@@ -12,12 +12,14 @@ using LanraVia;
 using LanraVia.Cyterix;
 using LanraVia.Db;
 using LanraVia.Export;
+using LanraVia.Gps;
 using LanraVia.Localization;
 using LanraVia.Xml;
 using SkiaSharp;
 using SQLite;
 using Tests.Start;
 using Xunit;
+using ZensaLix.Usb;
 
 namespace Tests.Jobs
 {
@@ -96,6 +98,21 @@ namespace Tests.Jobs
                 Assert.Equal(new[] { "Munich", "Garmisch", "Innsbruck" }, route.RWPs.Select(p => p.Name));
             }
             Assert.Contains("<sym>Lodging</sym>", File.ReadAllText(huts));
+        }
+
+        // The other conversion for the least limits, with no shaping points, keeps each station too
+        // where one step of its sampling passes over several: five stations along the lake, room for
+        // 4 route points.
+        [Fact]
+        public async Task GarminConversionWithoutShapingPointsKeepsTheStationsItsStepPassesOver()
+        {
+            var lake = new[] { ("Bregenz", 47.50311, 9.7471), ("Lindau", 47.54612, 9.68431), ("Wasserburg", 47.5667, 9.6333), ("Nonnenhorn", 47.5736, 9.6106), ("Kressbronn", 47.5953, 9.5978) };
+            var names = await program.OnUi(async () =>
+            {
+                var route = (RouteEx)(await ExportSendMarks.Routes(viewmodel ??= ExportSendMarks.Database(folder), ("Lake", lake))).Single();
+                return ((RouteEx)GarminHelper.ConvertRoute_oo(route, new GpsDeviceLimits { MaxRoutePts = 4 })).RWPs.Select(p => p.Name);
+            });
+            Assert.Equal(lake.Select(s => s.Item1), names);
         }
 
         [Fact]

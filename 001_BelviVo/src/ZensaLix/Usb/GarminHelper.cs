@@ -267,10 +267,12 @@ namespace ZensaLix.Usb
                         continue;
                     }
 
-                    var rwp2 = rwps[rwpi - 1];
-                    rwpx.Add(rwp2);
-                    trpiscovered = rwpi;
+                    while (trpiscovered < rwpi)
+                        rwpx.Add(rwps[trpiscovered++]);
                 }
+                // The stations after the last sample.
+                while (trpiscovered < rwps.Count - 1)
+                    rwpx.Add(rwps[trpiscovered++]);
             }
 
             rwpx.Add(rwps.Last()); // last point
