@@ -328,6 +328,37 @@ namespace Tests.Jobs
             });
         }
 
+        // With the map oriented to the next station and no navigation started since the start
+        // (no navigation manager yet), centre on location still centres the map window on it.
+        [Fact]
+        public async Task CentreOnLocationWithTheNextStationUpAndNoNavigationCentresTheMap()
+        {
+            var navi = typeof(global::BelviVo.Gps.MyLocationManager).GetField("_naviManager", BindingFlags.NonPublic | BindingFlags.Instance);
+            await program.OnUi(async () =>
+            {
+                var before = navi.GetValue(Location);
+                var orientation = QvxApp.Settings.Gps.MapOrientation;
+                navi.SetValue(Location, null);
+                QvxApp.Settings.Gps.MapOrientation = global::LanraVia.Navi.MapOrientation.NextStationUp;
+                try
+                {
+                    await SimulatedGpsAt("49 8");
+                    var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                    map.Center = new Coordinate(20, 20);
+                    Location.CenterLocatonCommand.Execute();
+                    Assert.True(Calculations.CalcDistanceDegree(map.Center, Location.Location) <= map.CurrentMapDetail.Height * 0.05, map.Center.ToString());
+                }
+                finally
+                {
+                    QvxApp.Settings.Gps.MapOrientation = orientation;
+                    if (Location.IsActive)
+                        await GpsOff();
+                    if (before != null)
+                        navi.SetValue(Location, before);
+                }
+            });
+        }
+
         // The route that the tests' server answers for the online router: from the start (49 N,
         // 8 E) by way of (49.005, 8.01) to the Hut, 1833 m in 2 minutes.
         const string RouteToTheHut = "{\"paths\":[{\"distance\":1833,\"time\":120000,\"points\":{\"coordinates\":[[8.0,49.0],[8.01,49.005],[8.02,49.01]]},"

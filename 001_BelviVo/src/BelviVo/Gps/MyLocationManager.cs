@@ -438,12 +438,12 @@ namespace BelviVo.Gps
 
                 float dir = 0.0f;
 
-                // Heading-up uses the course over ground. RoutePointer needs a NaviManager; Normal
-                // leaves the direction at 0, north up.
+                // Heading-up uses the course over ground. RoutePointer is north up until a NaviManager
+                // exists; Normal leaves the direction at 0, north up.
                 if (QvxApp.Settings.Gps.MapOrientation == MapOrientation.HeadingUp)
                     dir = (float)this.Location.Course;
                 else if (QvxApp.Settings.Gps.MapOrientation == MapOrientation.NextStationUp)
-                    dir = this._naviManager.GetVirtualTargetAngle();
+                    dir = this._naviManager?.GetVirtualTargetAngle() ?? 0.0f;
 
                 QvxApp.MapsManager.ActiveInstance._mapControlQvm3.ViewDirection = (int)dir;
                 LocationArea visibleMapDetail = QvxApp.MapsManager.ActiveInstance._mapControlQvm3.CurrentVisibleMapDetail;
