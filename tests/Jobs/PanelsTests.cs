@@ -578,6 +578,20 @@ namespace Tests.Jobs
             });
         }
 
+        // The GPS settings' serial port section shows its port search status once, beside the
+        // auto-scan switch.
+        [Fact]
+        public async Task SerialPortSectionShowsItsStatusOnceBesideTheAutoScanSwitch()
+        {
+            await program.OnUi(() =>
+            {
+                var section = QvxApp.Settings.Gps.GetSerialPortSection();
+                var status = Assert.Single(section.Children.OfType<ReportProgressControl>());
+                // The second row: the auto-scan switch and the status.
+                Assert.Contains(status, ((StackLayout)section.Items[1].Control).Children);
+            });
+        }
+
         [Fact]
         public async Task UnitsStoredInTheSettingsAreShownAfterARestart()
         {

@@ -220,9 +220,8 @@ namespace BelviVo.Settings
             }
             auto.ValueChangedAction = bscc;
 
-            // The same progress control is added twice: once next to the auto-scan switch and once
-            // at the end.
-            return StandardLayouts.StdLayoutVLRStd(ignorewindows, StandardLayouts.StdLayoutV(auto, progress), comportpicker, combaudpicker, logger, progress);
+            // The progress control stands next to the auto-scan switch.
+            return StandardLayouts.StdLayoutVLRStd(ignorewindows, StandardLayouts.StdLayoutV(auto, progress), comportpicker, combaudpicker, logger);
         }
 
         public StackLayout GetMapSection()
