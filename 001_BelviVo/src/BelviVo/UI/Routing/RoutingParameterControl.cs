@@ -427,7 +427,7 @@ namespace BelviVo.UI.Routing
                 var n = !string.IsNullOrEmpty(_p.RouterDb) ? _p.RouterDb : (!string.IsNullOrEmpty(lastrdb) ? lastrdb : "");
                 if (!_pickRoutingfile.SelectItemOrFirstIfnotExists(n))
                 {
-                    _p.RouterDb = RouterDbFactory.FindFile(_p.RouterDb, OptionFlags.EngineOnroadQMR, "");
+                    _p.RouterDb = RouterDbFactory.FindFile(_p.RouterDb, engine.Engine, "");
                     if (!_pickRoutingfile.SelectItemOrFirstIfnotExists(_p.RouterDb))
                         _pickRoutingfile.SelectedItem = null;
                 }
