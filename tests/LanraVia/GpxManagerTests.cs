@@ -61,5 +61,20 @@ namespace Tests.LanraVia
             Assert.NotNull(route.Profile);
             Assert.Equal(new[] { "Start", "Hut" }, route.RWPs.Where(r => !string.IsNullOrEmpty(r.Name)).Select(r => r.Name));
         }
+
+        [Theory]
+        [InlineData("1.0", "http://www.topografix.com/GPX/1/0")]
+        public async Task RouteWithNoPointsLeavesTheFollowingTrackImported(string version, string ns)
+        {
+            var gpx = $"<?xml version=\"1.0\"?><gpx version=\"{version}\" creator=\"tests\" xmlns=\"{ns}\">"
+                + "<rte><name>Empty</name></rte><trk><name>Walk</name><trkseg><trkpt lat=\"47.40\" lon=\"10.98\"/>"
+                + "<trkpt lat=\"47.41\" lon=\"10.99\"/></trkseg></trk></gpx>";
+            var reader = new GpxManager();
+            await reader.Read(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(gpx)));
+
+            Assert.Null(reader.Error);
+            Assert.Equal("Empty", reader.Marks.OfType<RouteEx>().Single().Mark.Name);
+            Assert.Equal("Walk", reader.Marks.OfType<TrackEx>().Single().Mark.Name);
+        }
     }
 }

@@ -511,10 +511,9 @@ namespace LanraVia.Xml
                             r.Info += (r.Info == "" ? "" : "\n") + gpxrte1.urlname;
                         if (gpxrte1.url != null)
                             r.Info += (r.Info == "" ? "" : "\n") + gpxrte1.url;
-                        // A route with no rtept elements gives a null array here, and the
-                        // exception that follows is recorded in Error, which stops the import of
-                        // any remaining marks.
-                        foreach (var rtpt in gpxrte1.rtept)
+                        // A route with no rtept elements gives a null array here; it is read as
+                        // a route with no points, and the import goes on with the remaining marks.
+                        foreach (var rtpt in gpxrte1.rtept ?? [])
                         {
                             var rwp = new RouteWaypoint() { Lat = (double)rtpt.lat, Lon = (double)rtpt.lon, Name = rtpt.name, Symbol = rtpt.sym };
                             var infotext = "";
