@@ -64,6 +64,7 @@ namespace Tests.LanraVia
 
         [Theory]
         [InlineData("1.0", "http://www.topografix.com/GPX/1/0")]
+        [InlineData("1.1", "http://www.topografix.com/GPX/1/1")]
         public async Task RouteWithNoPointsLeavesTheFollowingTrackImported(string version, string ns)
         {
             var gpx = $"<?xml version=\"1.0\"?><gpx version=\"{version}\" creator=\"tests\" xmlns=\"{ns}\">"

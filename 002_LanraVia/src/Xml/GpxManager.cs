@@ -662,7 +662,7 @@ namespace LanraVia.Xml
                             r.Info += (r.Info == "" ? "" : "\n") + gpxrte1.src;
                         if (gpxrte1.number != null)
                             r.Info += (r.Info == "" ? "" : "\n") + gpxrte1.number;
-                        foreach (var rtpt in gpxrte1.rtept)
+                        foreach (var rtpt in gpxrte1.rtept ?? [])
                         {
                             var rwp = new RouteWaypoint() { Lat = (double)rtpt.lat, Lon = (double)rtpt.lon, Name = rtpt.name, Symbol = rtpt.sym };
                             var infotext = "";
