@@ -68,7 +68,7 @@ namespace LanraVia.Db.Style
                     }
                     // Sorting by full path keeps the order stable across scans.
                     result.Sort();
-                    _symbols = result.Select(f => new Symbol(0, System.IO.Path.GetFileNameWithoutExtension(f), Rootfolder.ToQvmPath(f), "", "")).ToList();
+                    _symbols = result.Select((f, i) => new Symbol((short)i, System.IO.Path.GetFileNameWithoutExtension(f), Rootfolder.ToQvmPath(f), "", "")).ToList();
                 }
                 return _symbols;
             }

@@ -50,9 +50,9 @@ namespace LanraVia.Db.Style
 				// The style string keeps parts four to seven, so it starts with the set's
 				// ResourceId and can be matched back by MatchWithSymbol.
 				var r = string.Join(".", new[] { pngp[4], pngp[5], pngp[6], pngp[7] });
-				// Every OSM symbol gets id 0, so IdToMarkstyle(0) returns the first entry and
-				// MarkstyleToId gives 0 for any of them.
-				var s = new Symbol(0, n, r);
+				// Each OSM symbol's id is its place in the list, so MarkstyleToId and
+				// IdToMarkstyle convert back to the same entry.
+				var s = new Symbol((short)_symbols.Count, n, r);
 				_symbols.Add(s);
 			}
 		}
@@ -100,42 +100,42 @@ namespace LanraVia.Db.Style
 		private readonly List<Symbol> _symbols = new List<Symbol>()
 		{
 			new Symbol(0, "Airport       ","g16a_airport"),
-			new Symbol(0, "Anchor        ","g16a_anchor"),
-			new Symbol(0, "Arrow2        ","g16a_arrow2"),
-			new Symbol(0, "Arrow64       ","g16a_arrow2"),
-			new Symbol(0, "Bank          ","g16a_bank"),
-			new Symbol(0, "Bar           ","g16a_bar"),
-			new Symbol(0, "Beach         ","g16a_beach"),
-			new Symbol(0, "Bridge        ","g16a_bridge"),
-			new Symbol(0, "Building      ","g16a_building"),
-			new Symbol(0, "Campground    ","g16a_campground"),
-			new Symbol(0, "Cemetery      ","g16a_cemetery"),
-			new Symbol(0, "Church        ","g16a_church"),
-			new Symbol(0, "Circle        ","g16a_circle"),
-			new Symbol(0, "Fishingarea   ","g16a_fishingarea"),
-			new Symbol(0, "Flag          ","g16a_flag"),
-			new Symbol(0, "Fuel          ","g16a_fuel"),
-			new Symbol(0, "Geocache      ","g16a_geocache"),
-			new Symbol(0, "Geocachefound ","g16a_geocachefound"),
-			new Symbol(0, "Lodging       ","g16a_lodging"),
-			new Symbol(0, "Movietheater  ","g16a_movietheater"),
-			new Symbol(0, "Parking       ","g16a_parking"),
-			new Symbol(0, "Residence     ","g16a_residence"),
-			new Symbol(0, "Restaurant    ","g16a_restaurant"),
-			new Symbol(0, "Shipwreck     ","g16a_shipwreck"),
-			new Symbol(0, "Shopping      ","g16a_shopping"),
-			new Symbol(0, "Skull         ","g16a_skull"),
-			new Symbol(0, "Square        ","g16a_square"),
-			new Symbol(0, "Stadium       ","g16a_stadium"),
-			new Symbol(0, "Tower         ","g16a_tower"),
-			new Symbol(0, "Tunnel        ","g16a_tunnel"),
-			new Symbol(0, "Zoo           ","g16a_zoo"),
-			new Symbol(0, "Default Way", "osm16_way"),
-			new Symbol(0, "Default Node","osm16_node"),
-			new Symbol(0, "TF Hotel","TF_Icon_22px"),
-			new Symbol(0, "Flag, green","fahne_gruen"),
-			new Symbol(0, "Flag, blue","fahne_blau"),
-			new Symbol(0, "Flag, dest","fahne_ziel")
+			new Symbol(1, "Anchor        ","g16a_anchor"),
+			new Symbol(2, "Arrow2        ","g16a_arrow2"),
+			new Symbol(3, "Arrow64       ","g16a_arrow2"),
+			new Symbol(4, "Bank          ","g16a_bank"),
+			new Symbol(5, "Bar           ","g16a_bar"),
+			new Symbol(6, "Beach         ","g16a_beach"),
+			new Symbol(7, "Bridge        ","g16a_bridge"),
+			new Symbol(8, "Building      ","g16a_building"),
+			new Symbol(9, "Campground    ","g16a_campground"),
+			new Symbol(10, "Cemetery      ","g16a_cemetery"),
+			new Symbol(11, "Church        ","g16a_church"),
+			new Symbol(12, "Circle        ","g16a_circle"),
+			new Symbol(13, "Fishingarea   ","g16a_fishingarea"),
+			new Symbol(14, "Flag          ","g16a_flag"),
+			new Symbol(15, "Fuel          ","g16a_fuel"),
+			new Symbol(16, "Geocache      ","g16a_geocache"),
+			new Symbol(17, "Geocachefound ","g16a_geocachefound"),
+			new Symbol(18, "Lodging       ","g16a_lodging"),
+			new Symbol(19, "Movietheater  ","g16a_movietheater"),
+			new Symbol(20, "Parking       ","g16a_parking"),
+			new Symbol(21, "Residence     ","g16a_residence"),
+			new Symbol(22, "Restaurant    ","g16a_restaurant"),
+			new Symbol(23, "Shipwreck     ","g16a_shipwreck"),
+			new Symbol(24, "Shopping      ","g16a_shopping"),
+			new Symbol(25, "Skull         ","g16a_skull"),
+			new Symbol(26, "Square        ","g16a_square"),
+			new Symbol(27, "Stadium       ","g16a_stadium"),
+			new Symbol(28, "Tower         ","g16a_tower"),
+			new Symbol(29, "Tunnel        ","g16a_tunnel"),
+			new Symbol(30, "Zoo           ","g16a_zoo"),
+			new Symbol(31, "Default Way", "osm16_way"),
+			new Symbol(32, "Default Node","osm16_node"),
+			new Symbol(33, "TF Hotel","TF_Icon_22px"),
+			new Symbol(34, "Flag, green","fahne_gruen"),
+			new Symbol(35, "Flag, blue","fahne_blau"),
+			new Symbol(36, "Flag, dest","fahne_ziel")
 		};
 
 		public override EnumsConsts.eDatatypes SuitableForDatatypes => _suitableFor;
@@ -237,8 +237,7 @@ namespace LanraVia.Db.Style
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string IdToMarkstyle(short id)
 		{
-			// All symbols shown here have id 0, so only id 0 finds a match, and it is the first
-			// symbol.
+			// First match wins; an id that no symbol has gives an empty style.
 			var s = Symbols.Find(s => s.Id==id);
 			if (s != null)
 			{
