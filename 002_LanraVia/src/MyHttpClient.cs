@@ -14,13 +14,12 @@ namespace LanraVia
         /// </summary>
         public delegate HttpClient CreateHttpClientDelegate(bool autodecompress);
 
-        private static HttpClient _client;
-
         private static HttpClient _clientShort;
 
         /// <summary>
         /// Must be called before the first GetInstance or GetInstanceShortTimeout; clients already
-        /// created keep the old factory.
+        /// created keep the old factory. GetInstance calls the factory each time, so its clients
+        /// should share one handler.
         /// </summary>
         public static void InitNative(CreateHttpClientDelegate nativecreateclientfunc) { _clientCreateFunc = nativecreateclientfunc; }
 
@@ -30,18 +29,17 @@ namespace LanraVia
 
         public static HttpClient GetInstance(AuthenticationHeaderValue authorisation = null)
         {
-            if (_client == null)
-                _client = CreateClient();
+            // Each call gets a client of its own over the shared handler, so its headers and
+            // credentials, and any header its caller adds, go with that caller's requests alone.
+            HttpClient client = CreateClient();
 
-            // Headers are cleared and rebuilt on every call, so the User-Agent follows the current
-            // host and platform settings.
-            SetHeaders(_client);
+            // Headers are built on every call, so the User-Agent follows the current host and
+            // platform settings.
+            SetHeaders(client);
 
-            // Authorization is set on the one shared client, so a null argument removes
-            // credentials set by an earlier caller, and concurrent callers overwrite each other.
-            _client.DefaultRequestHeaders.Authorization = authorisation;
+            client.DefaultRequestHeaders.Authorization = authorisation;
 
-            return _client;
+            return client;
         }
 
         public static HttpClient GetInstanceShortTimeout()
@@ -87,9 +85,11 @@ namespace LanraVia
             return c;
         }
 
+        private static readonly HttpClientHandler _handler = new HttpClientHandler() { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate };
+
         private static HttpClient DefaultCreateHttpClientFunc(bool autodecompress)
         {
-            HttpClient c = new HttpClient(new HttpClientHandler() { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate });
+            HttpClient c = new HttpClient(_handler, false);
 
             return c;
         }

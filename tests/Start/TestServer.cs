@@ -12,7 +12,7 @@ namespace Tests.Start
     // The servers of the tests: the program's addresses are hidden strings (their numbers here), so
     // they resolve against this server's own address; there a test's file answers, else the licence
     // server's stand-in refuses. No other host is reached: there is no network here.
-    // The program makes its HTTP client once, at its start (its usage tracker posts), so the server
+    // The program makes its first HTTP client at its start (its usage tracker posts), so the server
     // is in place before any test class starts the program.
     public sealed class TestServer : DelegatingHandler
     {
