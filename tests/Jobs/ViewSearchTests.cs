@@ -336,6 +336,33 @@ namespace Tests.Jobs
             Assert.Equal(0.3, ((IMarkPoint)found.Mark).Coordinate.Longitude, 6);
         }
 
+        // The online tour searches with the login the user stored (name and password split by a
+        // tab): the server reads the search text and the password as typed.
+        [Fact]
+        public async Task TourSearchesSendTheStoredLoginAsTyped()
+        {
+            var queries = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            TestServer.Instance.Hosts["www.brateto.de"] = r =>
+            {
+                queries.Enqueue(r.RequestUri.Query);
+                return new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.NotFound);
+            };
+            try
+            {
+                var center = new Coordinate(47.3, 11.4);
+                await MultiSearch.AsyncSearchJob(new SearchJob(eSearchWhere.easyROUTES) { Phrase = "Sun & rain", Center = center, Radius_meter = 5000, UserId = "rider\tsun&rain+1" });
+                await MultiSearch.AsyncSearchJob(new SearchJob(eSearchWhere.BratetoDB) { Key = "pois", PointsInArea = new LocationArea(center, 5000), UserId = "rider\tsun&rain+1" });
+            }
+            finally
+            {
+                TestServer.Instance.Hosts.TryRemove("www.brateto.de", out _);
+            }
+
+            var fields = queries.Select(q => System.Web.HttpUtility.ParseQueryString(q)).ToList();
+            Assert.Equal("Sun & rain", fields[0]["searchText"]);
+            Assert.All(fields, f => Assert.Equal(("rider", "sun&rain+1"), (f["username"], f["password"])));
+        }
+
         // What the search panel's worker reports when it has nothing to search: text that is no
         // coordinate, an online place search (its portals are for the extended search, which an
         // account without premium does not have), a vector map search with no vector map shown.

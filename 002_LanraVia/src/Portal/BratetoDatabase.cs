@@ -174,7 +174,7 @@ namespace LanraVia.Portal
 				{
 					var login = thissearch.UserId.Split('\t');
 					if (login.Length == 2)
-						url += $"&username={login[0]}&password={login[1]}";
+						url += $"&username={Uri.EscapeDataString(login[0])}&password={Uri.EscapeDataString(login[1])}";
 				}
 			}
 			else if (key == "hotels")
@@ -188,7 +188,7 @@ namespace LanraVia.Portal
 				response = this._cachedResponse;
 			else
 			{
-				thissearch.Url = Uri.EscapeUriString(url);
+				thissearch.Url = url;
 				response = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 				_cachedResponse = response;
 				_cachedUrl = url;

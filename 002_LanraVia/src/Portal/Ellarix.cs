@@ -67,7 +67,7 @@ namespace LanraVia.Portal
 					thissearch.MaxResults);
 
 			// additional
-			if(!string.IsNullOrEmpty(thissearch.Phrase)) url += "&searchText=" + thissearch.Phrase;
+			if(!string.IsNullOrEmpty(thissearch.Phrase)) url += "&searchText=" + Uri.EscapeDataString(thissearch.Phrase);
 			if(!string.IsNullOrEmpty(thissearch.Key))
 			{
 				if (thissearch.Key == "2")
@@ -82,10 +82,10 @@ namespace LanraVia.Portal
 			if(!string.IsNullOrEmpty(thissearch.UserId))
 			{
 				var user = thissearch.UserId.Split('\t');
-				if (user.Length==2) url+="&username="+user[0]+"&password="+user[1];
+				if (user.Length==2) url+="&username="+Uri.EscapeDataString(user[0])+"&password="+Uri.EscapeDataString(user[1]);
 			}
 
-			thissearch.Url = Uri.EscapeUriString(url);
+			thissearch.Url = url;
 			var data = await HelperWeb.DownloadAsyncResult(thissearch.Url, HelperWeb.eWhat.text);
 			SearchResults results;
 			if (data.IsOk)
