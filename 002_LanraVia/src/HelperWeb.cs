@@ -365,9 +365,12 @@ namespace LanraVia
         {
             try
             {
-                using (var stream = await MyHttpClient.GetInstance().GetStreamAsync(url).ConfigureAwait(false))
+                // The size is the one the answer's headers give, -1 where they give none; an error
+                // status throws.
+                using (var response = await MyHttpClient.GetInstance().GetAsync(url, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
                 {
-                    return stream.Length;
+                    response.EnsureSuccessStatusCode();
+                    return response.Content.Headers.ContentLength ?? -1;
                 }
             }
             catch (Exception)
