@@ -107,9 +107,9 @@ namespace LanraVia.NetDrop
 
 
         /// <summary>
-        /// Keeps the worker in step with Listening: creates it when on, disposes it when off, and
-        /// otherwise only logs. Unhooking the handler before disposal stops status events from a
-        /// stopped worker.
+        /// Keeps the worker in step with Listening and Port: creates it when on, disposes it when
+        /// off, starts it again when the port changes, and otherwise only logs. Unhooking the
+        /// handler before disposal stops status events from a stopped worker.
         /// </summary>
         private void CheckWorker()
         {
@@ -128,6 +128,12 @@ namespace LanraVia.NetDrop
                 // Stopping is reported here, since the disposed worker can no longer raise its own
                 // event.
                 OnWorkerStatusChanged?.Invoke(AppResources.Stopped);
+            }
+            else if (_worker != null)
+            {
+                // Still listening, so the port has changed: the worker starts again on it.
+                _worker.Stop();
+                _worker.Start();
             }
             else
             {

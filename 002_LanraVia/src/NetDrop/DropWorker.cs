@@ -70,7 +70,7 @@ namespace LanraVia.NetDrop
 
         #region Methods
 
-        private void Start()
+        internal void Start()
         {
             _ownIp = Tools.GetOwnIp(out var _);
             if (!Tools.IpValid(_ownIp))
@@ -93,7 +93,7 @@ namespace LanraVia.NetDrop
             }
         }
 
-        private void Stop()
+        internal void Stop()
         {
             if (_server != null)
             {
