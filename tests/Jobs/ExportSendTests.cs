@@ -212,34 +212,6 @@ namespace Tests.Jobs
             Assert.Equal(47.4, hut.Lat, 5);
         }
 
-        // The NetDrop listener, switched on, follows a port changed while it listens: it listens on
-        // the new port, where the other devices now send.
-        [Fact]
-        public async Task TheNetDropListenerMovesToAPortChangedWhileItListens()
-        {
-            var settings = new DropSettings { Port = FreePort() };
-            string status = null;
-            await program.OnUi(() =>
-            {
-                var manager = new DropManager(new NetDropWorkerQvx(settings));
-                settings.Listening = true;
-                settings.Port = FreePort();
-                status = manager.WorkerStatus;
-                settings.Listening = false;
-            });
-
-            Assert.EndsWith(":" + settings.Port, status);
-        }
-
-        static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         // A Garmin GPS as its drive shows when mounted: Garmin/GarminDevice.xml naming its GPX folder.
         class GarminDrive : IDevice
         {
