@@ -871,6 +871,33 @@ namespace Tests.Jobs
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
         }
 
+        // A track coloured by its heights shown in the map window, then given the plain line style
+        // (passed on as the details' Save passes it): the window draws it in its own colour.
+        [Fact]
+        public async Task TrackColouredByHeightsThenGivenThePlainLineStyleIsDrawnInItsColour()
+        {
+            var vm = QvxApp.DatabaseFactory.OpenDatabase(Path.Combine(QvxApp.DbRoot, "MapView" + Guid.NewGuid().ToString("N") + ".qvf"));
+            var mark = new Track { Name = "Ridge", Color1 = HelperX.Argb2Color(255, 255, 0, 255), Flagstyle = (int)(EnumsConsts.eFlagsStyle.UseSegmentcolors | EnumsConsts.eFlagsStyle.SegmentcolorsAltitude), IdCat = vm.GetOrCreateCategorie("Walks", EnumsConsts.eDatatypes.Track, out _).Id };
+            var track = new TrackEx(mark, vm);
+            for (int i = 0; i < 5; i++)
+                track.AppendPoint(new Coordinate(10, 19 + i * 0.5, 500 * i), i == 0, 0);
+            await program.OnUi(() => track.Save(true));
+            var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+            var before = world.CurrentMapDetail;
+            await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, track));
+            try
+            {
+                await Until(() => MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Any(m => m.Mark == mark));
+                mark.Flagstyle = (int)EnumsConsts.eFlagsStyle.PlainLine;
+                await program.OnUi(() => QvxApp.CommandManager.UpdateAfterChange(new Selection(track), null, WhatsChanging.Name));
+                (await UntilShown(f => Centre(f) == Magenta, "the track in its colour")).Dispose();
+            }
+            finally
+            {
+                await program.OnUi(() => { OnSelected(QvxApp.CommandManager.RemoveFromMapCommand, track); world.CurrentMapDetail = before; });
+            }
+        }
+
         // The cursor panel of the map window's dashboard, an elevation model picked (as the Track
         // tab's elevation options leave it): the cursor put at 47.26075 N, 11.40525 E, in the cell
         // of row 9 and column 15 from the model's north-west corner, shows its 1,105 m.

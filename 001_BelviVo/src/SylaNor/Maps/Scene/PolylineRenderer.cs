@@ -100,6 +100,7 @@ namespace SylaNor.Maps.Scene {
             }
 
             _isDashed = false;
+            _segmentedColors = false;
 
             // PlainLine, PlainPoints and Dashed are checked in that order, so the first flag found wins.
             // Per-segment colours are only tried when none of them is set.
