@@ -871,6 +871,26 @@ namespace Tests.Jobs
             (await UntilShown(f => Quarters(f) && Marks(f) == (null, null), "the map without marks")).Dispose();
         }
 
+        // A texture cache disposed frees the marks' icons; an icon asked for after that is a texture
+        // that GL has again (the program's offscreen context current).
+        [Fact]
+        public async Task MarkIconAskedForAfterTheTextureCacheIsDisposedIsATexture()
+        {
+            var symbol = Path.Combine(dir, "cached.png");
+            File.WriteAllBytes(symbol, Png(24, Magenta));
+            var hut = new Waypoint { Name = "Hut", Symbol = symbol, Size1 = 100, Flagstyle = 1 };
+            await Task.Run(() =>
+            {
+                using (var context = new nJi())
+                {
+                    context.frB();
+                    TextureCache.GetCachedMarkStyle(hut, -1, out _);
+                    new TextureCache().Dispose();
+                    Assert.True(OpenTK.Graphics.OpenGL.GL.IsTexture(TextureCache.GetCachedMarkStyle(hut, -1, out _)));
+                }
+            });
+        }
+
         // A track coloured by its heights shown in the map window, then given the plain line style
         // (passed on as the details' Save passes it): the window draws it in its own colour.
         [Fact]

@@ -67,7 +67,7 @@ namespace SylaNor.Maps.OTK
 
         /// <summary>
         /// Frees textures of a static, shared cache, so disposing any one instance affects every
-        /// user. The entries are not removed, so later lookups return handles that have been freed.
+        /// user. The entries are removed too, so later lookups create their textures again.
         /// </summary>
         public void Dispose()
         {
@@ -77,6 +77,7 @@ namespace SylaNor.Maps.OTK
                 var x = texture.Item1;
                 HelperOGL.DeleteTexture(ref x);
             }
+            _textureCache.Clear();
         }
     }
 
