@@ -891,8 +891,9 @@ namespace Tests.Jobs
             });
         }
 
-        // A track coloured by its heights shown in the map window, then given the plain line style
-        // (passed on as the details' Save passes it): the window draws it in its own colour.
+        // A track coloured by its heights shown in the map window, blue at its lowest to red at its
+        // highest, green half way up at the centre; then given the plain line style (passed on as
+        // the details' Save passes it): the window draws it in its own colour.
         [Fact]
         public async Task TrackColouredByHeightsThenGivenThePlainLineStyleIsDrawnInItsColour()
         {
@@ -907,7 +908,7 @@ namespace Tests.Jobs
             await program.OnUi(() => OnSelected(QvxApp.CommandManager.ShowInMapCommand, track));
             try
             {
-                await Until(() => MapWindow.GetLoadedMarks(EnumsConsts.eDatatypes.Track).Any(m => m.Mark == mark));
+                (await UntilShown(f => Centre(f).Green == 255 && Centre(f).Red < 64 && Centre(f).Blue == 0, "the track in its heights' colours")).Dispose();
                 mark.Flagstyle = (int)EnumsConsts.eFlagsStyle.PlainLine;
                 await program.OnUi(() => QvxApp.CommandManager.UpdateAfterChange(new Selection(track), null, WhatsChanging.Name));
                 (await UntilShown(f => Centre(f) == Magenta, "the track in its colour")).Dispose();

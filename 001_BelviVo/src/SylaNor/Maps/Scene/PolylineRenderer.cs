@@ -189,7 +189,7 @@ namespace SylaNor.Maps.Scene {
                 // A width of zero or less skips the draw entirely.
                 float lineWidth = _style.Size1.StyleSizeToLinePixel() * QvxApp.Settings.Maps.RenderScaleFactor*widthFactor;
                 if (lineWidth > 0) {
-                    _shader.SetUniform("LineWidth", lineWidth);
+                    _shader.SetUniform("thickness", lineWidth);
                     _vertexArray.Render();
                 }
             }
