@@ -136,7 +136,7 @@ namespace SylaNor.Maps.Source.Covid19
                 // Split the day in 4 time slots of six hours, the actual time slot is passed as var slot
                 int slot = DateTime.Now.Hour / 6;
                 // File/directory to save file
-                string fn = Path.GetFileNameWithoutExtension("https://raw.githubusercontent.com/CSSEGISandData/COVID-19/master/csse_covid_19_data/csse_covid_19_daily_reports/04-25-2020.csv") + "_" + DateTime.Now.ToString("_MM-dd-yyyy_HH:mm:ss") + "_" + slot.ToString() + Path.GetExtension("https://raw.githubusercontent.com/CSSEGISandData/COVID-19/master/csse_covid_19_data/csse_covid_19_daily_reports/04-25-2020.csv");
+                string fn = Path.GetFileNameWithoutExtension("https://raw.githubusercontent.com/CSSEGISandData/COVID-19/master/csse_covid_19_data/csse_covid_19_daily_reports/04-25-2020.csv") + "_" + DateTime.Now.ToString("_MM-dd-yyyy_HH-mm-ss") + "_" + slot.ToString() + Path.GetExtension("https://raw.githubusercontent.com/CSSEGISandData/COVID-19/master/csse_covid_19_data/csse_covid_19_daily_reports/04-25-2020.csv");
                 string filename = Path.Combine(QvxApp.DownloadsDir, fn);
                 // Download file, if it does not exist or smaller than 100 bytes
                 if (!File.Exists(filename) || new FileInfo(filename).Length < 100)
