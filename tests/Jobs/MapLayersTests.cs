@@ -239,6 +239,46 @@ namespace Tests.Jobs
             });
         }
 
+        // The epidemic drawing's layer (a drawing of its name, here with a line across the world):
+        // the day's report from the university's repository, one marker a country, at the middle
+        // of the country.
+        [Fact]
+        public async Task EpidemicLayerPutsEachCountrysMarkerInThatCountry()
+        {
+            using var repository = new StandIn("raw.githubusercontent.com", @"Province/State,Country/Region,Last_Update,Confirmed,Deaths,Recovered,Latitude,Longitude
+,Russia,2020-04-25T00:00:00,74588,681,6250,61.524,105.3188
+,US,2020-04-25T00:00:00,938154,53755,100372,37.0902,-95.7129");
+            var line = new Segment();
+            line.Add(new Trackpoint { Lat = 60, Lon = -120 });
+            line.Add(new Trackpoint { Lat = 60, Lon = 100 });
+            var drawing = new DrawingEx(new Drawing { Name = "Epi-demic (Johns Hopkins)" }, null) { DREs = new List<DrawingEntity> { new DrawingEntity { Segment = line } } };
+            await program.OnUi(async () =>
+            {
+                var (world, view) = await NewMapView();
+                try
+                {
+                    await view.AddMark(drawing);
+                    var layer = Assert.IsType<SylaNor.Maps.Source.Covid19.GlobalCasesLayer>(world.Layer.FindLayer(drawing));
+                    await PrepareTile(world, layer);
+                    var markers = layer.RenderObjectsWorld.OfType<MapmarksRendererWorld>().Single();
+                    var until = DateTime.UtcNow.AddSeconds(30);
+                    while (markers.Count < 2 && DateTime.UtcNow < until)
+                        await Task.Delay(50);
+
+                    var inRussia = new List<IMarkEx>();
+                    markers.CollectMarksAtPoint(new LocationArea(81.9, 27.3, 41.2, 180.0), inRussia);
+                    Assert.Equal("Russia", ((SylaNor.Maps.Source.Covid19.CovidData)Assert.Single(inRussia).Mark).CountryRegions);
+                    var inUs = new List<IMarkEx>();
+                    markers.CollectMarksAtPoint(new LocationArea(49.4, -124.8, 24.5, -66.9), inUs);
+                    Assert.Equal("US", ((SylaNor.Maps.Source.Covid19.CovidData)Assert.Single(inUs).Mark).CountryRegions);
+                }
+                finally
+                {
+                    world.Dispose();
+                }
+            });
+        }
+
         [Fact]
         public async Task OnlinePoiMapAsksOverpassForItsPetrolStationsAndShowsThem()
         {

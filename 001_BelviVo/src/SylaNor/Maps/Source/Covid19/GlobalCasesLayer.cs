@@ -408,10 +408,9 @@ namespace SylaNor.Maps.Source.Covid19
                     latestdata.Lat = country.BoundingBox.Center.Latitude;
                     latestdata.Lon = country.BoundingBox.Center.Longitude;
 
-                    // Longitude is forced negative for any region whose name contains "US",
-                    // placing the marker in the western hemisphere whatever the bounding box
-                    // centre gives.
-                    if (latestdata.CountryRegions.ContainsCaseInvariant("US"))
+                    // Longitude is forced negative for the region named "US", placing the
+                    // marker in the western hemisphere whatever the bounding box centre gives.
+                    if (latestdata.CountryRegions.EqualCaseInvariant("US"))
                         latestdata.Lon = -Math.Abs(latestdata.Lon);
 
                     latestdata.Symbol = "cMap80p";
@@ -470,7 +469,7 @@ namespace SylaNor.Maps.Source.Covid19
                 // Add to renderer and data
                 foreach (var f in updates)
                 {
-                    if (f.CountryRegions.ContainsCaseInvariant("US"))
+                    if (f.CountryRegions.EqualCaseInvariant("US"))
                         f.Lon = -Math.Abs(f.Lon);
 
                     f.Symbol = "cMap80p";

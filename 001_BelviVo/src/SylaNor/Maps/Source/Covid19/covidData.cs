@@ -16,7 +16,7 @@ namespace SylaNor.Maps.Source.Covid19
 		{
 			get
 			{
-				return string.Format("{0}{1}: {2}   {3}  {4}  {5}",
+				return string.Format("{0}{1}: {2}   {3}  {4}",
 					CountryRegions,
 					string.IsNullOrEmpty(ProvinceState) ? "" : "\r\n " + ProvinceState,
 					Units.FormatInt1000(GlobalCasesLayer.CovidValue(this)),
