@@ -155,6 +155,42 @@ namespace Tests.Jobs
             Assert.False(AppItem(AppResources.TextBackup + AppResources.More).Enabled);
         }
 
+        // A change in the account dialog (here: its licences returned from this device, of which
+        // there are none) is kept when the dialog closes, also after the new-module prompt has
+        // called the dialog up again while it was open.
+        [Fact]
+        public async Task AccountChangesAreSavedAfterTheDialogIsCalledUpAgain()
+        {
+            var file = Path.Combine(PlatformDependant.AppDataRootFolder, "Account.json");
+            var stored = File.Exists(file) ? File.ReadAllText(file) : null;
+            File.Delete(file);
+            try
+            {
+                await program.OnUi(() =>
+                {
+                    UserAnswers.NextDialog(d =>
+                    {
+                        var tabs = d.Children.OfType<LazyTabControl>().Single();
+                        tabs.SelectedIndex = 1;
+                        UserAnswers.NextMenu(menu => menu.Items.OfType<ButtonMenuItem>().Single(i => i.Text == AppResources.LicDeactivateMenuThis).PerformClick());
+                        UserAnswers.NextButton(DialogResult.Yes);
+                        ((Container)tabs.Pages[1].Content).Children.OfType<global::BelviVo.UI.Controls.ButtonWithProgress>().Single().Children.OfType<Button>().Single().PerformClick();
+                        P7p.JmA();
+                        d.AbortButton.PerformClick();
+                    });
+                    AppItem(AppResources.TextAccount + AppResources.More).PerformClick();
+                });
+                Assert.True(File.Exists(file));
+            }
+            finally
+            {
+                if (stored != null)
+                    File.WriteAllText(file, stored);
+                else
+                    File.Delete(file);
+            }
+        }
+
         [Fact]
         public async Task BackupZipsTheDatabasesAndSettingsAndADatabaseComesBackFromIt()
         {

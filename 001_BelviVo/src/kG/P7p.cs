@@ -598,9 +598,11 @@ namespace kG
 
         internal static async System.Threading.Tasks.Task smn()
         {
-            // The flag is reset on every call, including one that only refocuses an open dialog.
-            // OnDialogClosed saves the account only if a page handler set it after this point.
-            changed = false;
+            // The flag is reset only for a new dialog; a call that only refocuses the open dialog
+            // keeps it. OnDialogClosed saves the account only if a page handler set it since the
+            // dialog was opened.
+            if (dialog == null)
+                changed = false;
             BelviVo.QvxApp.AccountManager.xXZ();
 
             // The early return comes after xXZ, so xXZ runs on every request even when no new
