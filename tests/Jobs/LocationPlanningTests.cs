@@ -312,7 +312,7 @@ namespace Tests.Jobs
                         // With a position there is nothing to say: the map window centres on it
                         // (where the view's centre is not nearer than 5% of its height already).
                         var map = QvxApp.MapsManager.GetCurrentMapControlQvx();
-                        map.Center = new Coordinate(0, 0);
+                        map.Center = new Coordinate(20, 20);
                         var here = Location.Location;
                         Location.CenterLocatonCommand.Execute();
                         Assert.Empty(shown.MessageBoxes);
