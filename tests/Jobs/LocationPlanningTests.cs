@@ -898,10 +898,14 @@ namespace Tests.Jobs
 
                 var draw = QvxApp.MapsManager.GetCurrentMapControlQvx().DrawInMap;
                 var tools = typeof(SylaNor.Maps.World.Draw.DrawManager);
-                void Insert(bool on) => tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new[] { tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw), on });
+                var insert = (SylaNor.Maps.World.Draw.IDrawInMap)tools.GetField("_drawInsert", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(draw);
+                void Insert(bool on) => tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new object[] { insert, on });
                 Insert(true);
-                await MoveInMap(-150, 300, () => route.MouseHit?.LineIdx != null);
-                await ClickInMap(-150, 300, () => true);
+                // The click takes what the map found under the mouse, which it sets after its hit test.
+                var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
+                var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
+                await MoveInMap(-150, 300, () => route.MouseHit?.LineIdx != null && ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is RouteEx && m.Mark.Id == route.Mark.Id) == true);
+                await ClickInMap(-150, 300, () => insert.CanUsePoint);
                 await MoveInMap(-150, 330, () => true);
                 await ClickInMap(-150, 330, () => Calculated(4));
 
