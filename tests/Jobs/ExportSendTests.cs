@@ -339,7 +339,14 @@ namespace Tests.Jobs
                     Assert.Equal(1000, (await route.CalculateAsync(null, false)).ResultOk ? route.Track.First().Count : 0);
                     var garmin = new GarminGpx(new GarminDrive { Source = drive }, QvxApp.FileOperations);
                     await garmin.CheckCapabilities();
-                    points = ((RouteEx)GarminHelper.ConvertRoute(route, true, garmin.Limits)).RWPs.Select(p => p.Name).ToList();
+                    // The converted route is recalculated in the background; with the router gone that
+                    // fails and leaves its points (the router here answers any route with Start and End
+                    // alone, which would replace them).
+                    TestServer.Instance.Hosts.TryRemove("graphhopper.com", out _);
+                    var converted = (RouteEx)GarminHelper.ConvertRoute(route, true, garmin.Limits);
+                    for (var i = 0; i < 500 && converted.IsBusyRecalc; i++)
+                        await Task.Delay(20);
+                    points = converted.RWPs.Select(p => p.Name).ToList();
                 });
             }
             finally
