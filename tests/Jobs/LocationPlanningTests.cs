@@ -902,9 +902,7 @@ namespace Tests.Jobs
                 void Insert(bool on) => tools.GetMethod("Activate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(draw, new object[] { insert, on });
                 Insert(true);
                 // The click takes what the map found under the mouse, which it sets after its hit test.
-                var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
-                var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
-                await MoveInMap(-150, 300, () => route.MouseHit?.LineIdx != null && ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is RouteEx && m.Mark.Id == route.Mark.Id) == true);
+                await MoveInMap(-150, 300, () => route.MouseHit?.LineIdx != null && FoundUnderMouse().Any(m => m is RouteEx && m.Mark.Id == route.Mark.Id));
                 await ClickInMap(-150, 300, () => insert.CanUsePoint);
                 await MoveInMap(-150, 330, () => true);
                 await ClickInMap(-150, 330, () => Calculated(4));
@@ -951,10 +949,16 @@ namespace Tests.Jobs
             vm.SaveMark(hut);
             MapAt49N8E();
             QvxApp.MapsManager.Active.ShowInMap(new Selection(new WaypointEx(hut, vm)), global::BelviVo.Settings.MapSettings.ShowInMapParameters.JustAddToMapCurrent);
+            return (() => { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); },
+                () => FoundUnderMouse().Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id));
+        }
+
+        // What the map window last found under the mouse (set once its hit test has ended).
+        static List<IMarkEx> FoundUnderMouse()
+        {
             var world = QvxApp.MapsManager.GetCurrentMapControlQvx();
             var under = world.GetType().GetField("_objectsUnderMouse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(world);
-            return (() => { var w = (Waypoint)vm.GetMark(hut.Id, EnumsConsts.eDatatypes.Waypoint); return (Math.Round(w.Lat, 4), Math.Round(w.Lon, 4)); },
-                () => ((List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under))?.Any(m => m is WaypointEx && m.Viewmodel == vm && m.Mark.Id == hut.Id) == true);
+            return (List<IMarkEx>)under.GetType().GetField("_found", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(under) ?? new List<IMarkEx>();
         }
 
         // The map finds what lies under the mouse after a move, once its layer has loaded it.
