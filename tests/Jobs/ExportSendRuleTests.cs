@@ -226,6 +226,28 @@ namespace Tests.Jobs
                 File.ReadAllLines(file).Where(l => l != ""));
         }
 
+        // Printing a list (as CSV) leaves the format last chosen for export as it was.
+        [Fact]
+        public async Task PrintingAListKeepsTheExportFormatChosenLast()
+        {
+            var file = Path.Combine(folder, "alps.gpx");
+            settings.Format = MarksExportFormat.GPX;
+            var alps = await program.OnUi(Alps);
+            var printed = false;
+            await program.OnUi(() =>
+            {
+                QvxApp.CommandManager.UpdateAfterSelectionChanged(alps, null, SelectionCreator.ListControl);
+                UserAnswers.NextDialog(d => printed = true);
+                QvxApp.CommandManager.PrintListCommand.Execute();
+            });
+            for (var i = 0; i < 100 && !printed; i++)
+                await Task.Delay(100);
+
+            await ExportSendMarks.ExportThroughTheDialog(program, () => Task.FromResult(alps), file, controls => { });
+
+            Assert.True(File.Exists(file));
+        }
+
         [Fact]
         public async Task QmpPackageHoldsTheSelectionAsOneGpx()
         {

@@ -77,10 +77,13 @@ namespace BelviVo.Export
 
             IDbExportDestination dest = null;
 
+            // The list prints as CSV; the format last chosen for export is kept in the settings.
+            var exportFormat = parameter.Format;
             parameter.Format = MarksExportFormat.CSV;
 
             // Created once when the dialog opens, and every print click reuses this destination.
             dest = DbExportWorker.Create(parameter, progress.ReportProgress, selection);
+            parameter.Format = exportFormat;
 
             btnExport.Click += async (s, e) =>
             {
