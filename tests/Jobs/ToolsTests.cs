@@ -223,6 +223,22 @@ namespace Tests.Jobs
             });
         }
 
+        // A point that carries its own diagram (a country of the epidemic layer) keeps its size on
+        // the map when its curves are made for the Diagram tab.
+        [Fact]
+        public void DiagramOfAPointsOwnCurvesKeepsThePointsSize()
+        {
+            var cases = new Segment();
+            cases.Add(new Trackpoint { Datetime = new DateTime(2020, 4, 24, 0, 0, 0, DateTimeKind.Utc), Pos = 68622 });
+            cases.Add(new Trackpoint { Datetime = new DateTime(2020, 4, 25, 0, 0, 0, DateTimeKind.Utc), Pos = 74588 });
+            var country = new WaypointEx(new Waypoint { Name = "Russia", Size1 = 120 })
+            {
+                MoreData = new MoreData { XYData = new List<CurveData> { new CurveData { Data = cases, Name = "Confirmed Cases" } }, XYSettings = new DiagranSettings { XAxisMode = XAxisMode.Day, YAxisMode = YAxisMode.Default } }
+            };
+            Assert.Single(Curve.CreateCurves(country));
+            Assert.Equal(120, ((Waypoint)country.Mark).Size1);
+        }
+
         // The Diagram tab over time (its options' X axis) gives the times of day in the user's
         // zone, as the track's summary: the walk from 08:00 UTC starts at 10:00 in Vienna in June.
         [Fact]

@@ -417,9 +417,9 @@ namespace LanraVia.Xy
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Curve(IMark mark, Segment data, XAxisMode modex, YAxisMode modey, bool ystars0, double xmin = double.MaxValue, double xmax = double.MinValue, double ymin = double.MaxValue, double ymax = double.MinValue)
         {
-            // The mark is cast to IMarkStyle so its Size1 can be set to 20, so the mark passed in
-            // must also implement IMarkStyle.
-            Mark = mark;
+            // A clone of the mark is stored, so setting Size1 on the next line only changes the
+            // curve's copy. The mark passed in must also implement IMarkStyle.
+            Mark = mark.Clone;
             (this.Mark as IMarkStyle).Size1 = 20;
             // A single segment is wrapped in a Segments collection so that the same point
             // iteration and GetPoint indexing work for both constructors.
