@@ -223,6 +223,22 @@ namespace Tests.Jobs
             });
         }
 
+        // The Diagram tab's heart rate (its options' Y axis) is labelled in beats: the walk at 120
+        // a minute, labelled every 20, the cursor on its last point at 2.63 km and 120.
+        [Fact]
+        public async Task ImportedTrackDiagramOfItsHeartRateLabelsItsBeats()
+        {
+            await program.OnUi(async () =>
+            {
+                var hr = Walk.Replace("</time></trkpt>", "</time><extensions><TrackPointExtension><hr>120</hr></TrackPointExtension></extensions></trkpt>");
+                var (_, track) = await ShowImportedWalk("Heart", hr);
+                var diagram = new Diagram(60, 340, 260, 40);
+                var beats = Curve.CreateCurves(new Selection(track), XAxisMode.distance, YAxisMode.heartbeats, true).Single();
+                Assert.Equal(new[] { "0", "20", "40", "60", "80", "100", "120", "140" }, diagram.GetLabelsY(beats).Skip(1).Select(l => l.Label));
+                Assert.StartsWith("2.63km / 120", diagram.GetCurvePointInfoIndex(beats, 4).ToString());
+            });
+        }
+
         // A point that carries its own diagram (a country of the epidemic layer) keeps its size on
         // the map when its curves are made for the Diagram tab.
         [Fact]

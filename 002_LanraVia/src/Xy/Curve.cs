@@ -698,7 +698,7 @@ namespace LanraVia.Xy
         private string FormatY(double value, bool no_unit)
         {
             // Zero is always shown as "0". Modes without a case, such as heart rate or cadence,
-            // get an empty label.
+            // are shown as plain numbers in the format that CreateCurve picked for the range.
             if (value == 0)
                 return "0";
 
@@ -714,7 +714,7 @@ namespace LanraVia.Xy
                 case YAxisMode.CountsLog:
                     return value.ToString("0");
             }
-            return "";
+            return value.ToString(_formatY);
         }
 
 
