@@ -480,12 +480,12 @@ namespace LanraVia.Geo
 			if ((Unit != otherloactionarea.Unit) || !IsValid(otherloactionarea))
 				return new LocationArea();
 
-			// Smaller North and East with larger South and West give the overlap of the two areas,
-			// not their combined extent.
-			var n = Math.Min(this.North, otherloactionarea.North);
-			var e = Math.Min(this.East, otherloactionarea.East);
-			var s = Math.Max(this.South, otherloactionarea.South);
-			var w = Math.Max(this.West, otherloactionarea.West);
+			// Larger North and East with smaller South and West give the combined extent of the
+			// two areas.
+			var n = Math.Max(this.North, otherloactionarea.North);
+			var e = Math.Max(this.East, otherloactionarea.East);
+			var s = Math.Min(this.South, otherloactionarea.South);
+			var w = Math.Min(this.West, otherloactionarea.West);
 			return new LocationArea(n, w, s, e) { Unit = Unit };
 		}
 
