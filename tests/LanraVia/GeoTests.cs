@@ -16,5 +16,21 @@ namespace Tests.LanraVia
 
             Assert.Equal(new[] { 49.2, 48.9, 8.0, 8.5 }, union.Values4);
         }
+
+        // A route of three stations whose first leg of 740 m is cut into legs of at most 300 m:
+        // the points put into the first leg lead to the second station, not to the third.
+        [Fact]
+        public void SubdividedRouteLeadsItsNewPointsToTheNextStation()
+        {
+            var stations = new List<RouteWaypoint> { new RouteWaypoint { Lat = 49.0, Lon = 8.0 }, new RouteWaypoint { Lat = 49.0, Lon = 8.01 }, new RouteWaypoint { Lat = 49.001, Lon = 8.01 } };
+            var track = new Segment(stations);
+            track.RecalcTrpIdx2RwpIdx(stations);
+
+            track.SubDivideMaxDist(300);
+            track.RecalcTrpIdx2RwpIdx(stations);
+
+            Assert.Equal(5, track.Count);
+            Assert.Equal(1, track.GetNextRwpIdx(2));
+        }
     }
 }

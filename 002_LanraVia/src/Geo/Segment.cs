@@ -475,10 +475,11 @@ namespace LanraVia.Geo
         }
       }
 
-      // AddRange on the base list does not call SetDirty, so cached values may stay stale after
-      // this.
+      // AddRange on the base list does not call SetDirty, so it is called here for the new
+      // points.
       Clear();
       AddRange(lst);
+      SetDirty();
     }
 
 
