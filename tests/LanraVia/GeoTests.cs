@@ -32,5 +32,18 @@ namespace Tests.LanraVia
             Assert.Equal(5, track.Count);
             Assert.Equal(1, track.GetNextRwpIdx(2));
         }
+
+        // A track from 10:00 to 10:10: a time before it gives its first position, one after it
+        // its last.
+        [Fact]
+        public void PointInTimeOutsideTheTrackIsItsFirstOrLastPosition()
+        {
+            var track = new Segment();
+            track.Add(new Trackpoint { Lat = 49.0, Lon = 8.0, Datetime = new DateTime(2020, 6, 1, 10, 0, 0, DateTimeKind.Utc) });
+            track.Add(new Trackpoint { Lat = 49.0, Lon = 8.1, Datetime = new DateTime(2020, 6, 1, 10, 10, 0, DateTimeKind.Utc) });
+
+            Assert.Equal(8.0, track.PointInTimeOnSegment(new DateTime(2020, 6, 1, 9, 55, 0, DateTimeKind.Utc)).Longitude, 6);
+            Assert.Equal(8.1, track.PointInTimeOnSegment(new DateTime(2020, 6, 1, 10, 20, 0, DateTimeKind.Utc)).Longitude, 6);
+        }
     }
 }

@@ -277,9 +277,9 @@ namespace LanraVia.Geo
       if (deltasec_total == 0)
         return this[ia].Coordinate;
 
-      // The factor may be below 0 or above 1 when the time is outside the segment. Example: 30 s
-      // into a 120 s interval gives 0.25.
-      var factor = deltasec / deltasec_total;
+      // The factor is kept within 0 and 1, so a time outside the segment gives its first or last
+      // position. Example: 30 s into a 120 s interval gives 0.25.
+      var factor = Math.Max(0, Math.Min(1, deltasec / deltasec_total));
 
       return Coordinate.Interpolate(this[ia].Coordinate, this[ib].Coordinate, factor);
 
