@@ -417,9 +417,9 @@ namespace LanraVia.Xy
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Curve(IMark mark, Segment data, XAxisMode modex, YAxisMode modey, bool ystars0, double xmin = double.MaxValue, double xmax = double.MinValue, double ymin = double.MaxValue, double ymax = double.MinValue)
         {
-            // The mark is cast to IMarkStyle so its Size1 can be set to 20, so the mark passed in
-            // must also implement IMarkStyle.
-            Mark = mark;
+            // A clone of the mark is stored, so setting Size1 on the next line only changes the
+            // curve's copy. The mark passed in must also implement IMarkStyle.
+            Mark = mark.Clone;
             (this.Mark as IMarkStyle).Size1 = 20;
             // A single segment is wrapped in a Segments collection so that the same point
             // iteration and GetPoint indexing work for both constructors.
@@ -698,7 +698,7 @@ namespace LanraVia.Xy
         private string FormatY(double value, bool no_unit)
         {
             // Zero is always shown as "0". Modes without a case, such as heart rate or cadence,
-            // get an empty label.
+            // are shown as plain numbers in the format that CreateCurve picked for the range.
             if (value == 0)
                 return "0";
 
@@ -714,7 +714,7 @@ namespace LanraVia.Xy
                 case YAxisMode.CountsLog:
                     return value.ToString("0");
             }
-            return "";
+            return value.ToString(_formatY);
         }
 
 
