@@ -56,6 +56,7 @@ namespace SylaNor.Maps.World
 		{
 			HelperOGL.DeleteVertexArray(ref _vertexArray);
 			HelperOGL.DeleteTexture(ref _textureId);
+			HelperOGL.DeleteTexture(ref _textureIdOld);
 		}
 
 		public string Key
@@ -216,8 +217,9 @@ namespace SylaNor.Maps.World
 						_image = task.Result;
 						// The old texture id is parked here rather than deleted, because GL calls
 						// belong on the render thread; CheckTexture deletes it once the new one
-						// exists.
-						_textureIdOld = _textureId;
+						// exists. An id parked earlier and not yet deleted stays parked.
+						if (_textureId != 0)
+							_textureIdOld = _textureId;
 						_textureId = 0;
 						_mapControlQvx1.RenderLoopController(eRenderLoopFlags.Render);
 					}
