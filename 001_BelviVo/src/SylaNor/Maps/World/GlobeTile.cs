@@ -311,9 +311,9 @@ namespace SylaNor.Maps.World
 
 		public void RefreshMesh()
 		{
-			// This clears the flag and cancels a running build; the continuation then sets the
-			// flag again, so the mesh is rebuilt on the next render.
-			NeedMeshUpdate = false;
+			// This sets the flag and cancels a running build, so the mesh is rebuilt on the next
+			// render.
+			NeedMeshUpdate = true;
 			if(_meshCancelTokenSource != null)
 				_meshCancelTokenSource.Cancel();
 		}
