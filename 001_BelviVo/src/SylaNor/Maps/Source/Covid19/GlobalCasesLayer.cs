@@ -313,11 +313,11 @@ namespace SylaNor.Maps.Source.Covid19
             switch (Mode)
             {
                 case eMode.Cases:
-                    return d.Item3;
+                    return d.Item2;
                 case eMode.Recovered:
-                    return d.Item4;
+                    return d.Item3;
                 case eMode.Deaths:
-                    return d.Item5;
+                    return d.Item4;
                 default:
                     return 0;
             }
