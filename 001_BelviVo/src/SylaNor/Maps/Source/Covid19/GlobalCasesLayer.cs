@@ -36,6 +36,7 @@ namespace SylaNor.Maps.Source.Covid19
 
         WaysRenderer _renderer = null;
         MapmarksRendererWorld _iconRenderer = null;
+        readonly object _updateLock = new object();
 
         // This Layer get the data realtime directly from the source, so no need to save them to the database
 
@@ -377,74 +378,77 @@ namespace SylaNor.Maps.Source.Covid19
         {
             Task.Run(() =>
             {
-                List<LanraVia.Db.WaypointEx> waypoints;
-
-                var locationarea = new LocationArea();
-
-                // Existing render objects are cleared before the new set is built so markers from
-                // an earlier run do not stay on the map.
-                _renderer.CleanUp();
-
-                waypoints = new List<LanraVia.Db.WaypointEx>();
-
-                // Get Countries with the most recent data
-                foreach (var region in _data.Select(d => d.CountryRegions).Distinct().ToList())
+                lock (_updateLock)
                 {
-                    // Get Country Data
-                    var country = Countries.FindName(region);
+                    List<LanraVia.Db.WaypointEx> waypoints;
 
-                    // Regions whose name is not matched by Countries.FindName get no marker.
-                    if (country == null)
-                        continue;
+                    var locationarea = new LocationArea();
 
-                    var regiondata = _data.Where(d => d.CountryRegions == region).ToList();
+                    // Existing render objects are cleared before the new set is built so markers from
+                    // an earlier run do not stay on the map.
+                    _renderer.CleanUp();
 
-                    // The newest row per region becomes the marker; its position and history are
-                    // overwritten below, so the other rows only feed the history.
-                    var latestdata = regiondata.OrderBy(d => d.Datetime).LastOrDefault();
+                    waypoints = new List<LanraVia.Db.WaypointEx>();
 
-                    // Markers sit at the centre of the country's bounding box rather than at the
-                    // coordinates in the report, giving one marker per country.
-                    latestdata.Lat = country.BoundingBox.Center.Latitude;
-                    latestdata.Lon = country.BoundingBox.Center.Longitude;
-
-                    // Longitude is forced negative for the region named "US", placing the
-                    // marker in the western hemisphere whatever the bounding box centre gives.
-                    if (latestdata.CountryRegions.EqualCaseInvariant("US"))
-                        latestdata.Lon = -Math.Abs(latestdata.Lon);
-
-                    latestdata.Symbol = "cMap80p";
-                    // History keeps only rows with at least one confirmed case, so days before the
-                    // first case are not plotted and do not feed the growth percentages.
-                    latestdata.History = _data.Where(d => d.Key == latestdata.Key && d.Confirmed > 0)
-                        .Select(d => new Tuple<DateTime, int, int, int, double, double, double>(d.Datetime, d.Confirmed, d.Recovered, d.Deaths, 0, 0, 0))
-                        .ToList();
-
-                    CalcDayCaseValues(latestdata);
-                    latestdata.Color1 = CalcColor(latestdata);
-                    // Halved so the markers are between 50 and 225 rather than 100 to 450.
-                    latestdata.Size1 = CalcSize(latestdata) / 2;
-                    latestdata.Flagstyle = 2;
-                    latestdata.Flags = (int)WaypointEx.WaypointOptions.CalloutText | (int)WaypointEx.WaypointOptions.Visible | (int)WaypointEx.WaypointOptions.MoreData;
-
-                    var wp = new WaypointEx(latestdata, null) { LegendFile = "cMap80p" };
-
-                    wp.MoreData = new MoreData()
+                    // Get Countries with the most recent data
+                    foreach (var region in _data.Select(d => d.CountryRegions).Distinct().ToList())
                     {
-                        XYData = GetCurveData(latestdata),
-                        XYSettings = new DiagranSettings() { Showmenu = false, XAxisMode = XAxisMode.Day, YAxisMode = YAxisMode.Default },
-                        DetailsMoreDataFunc = d => new MoreInfoCovid(d),
-                    };
+                        // Get Country Data
+                        var country = Countries.FindName(region);
 
-                    waypoints.Add(wp);
+                        // Regions whose name is not matched by Countries.FindName get no marker.
+                        if (country == null)
+                            continue;
+
+                        var regiondata = _data.Where(d => d.CountryRegions == region).ToList();
+
+                        // The newest row per region becomes the marker; its position and history are
+                        // overwritten below, so the other rows only feed the history.
+                        var latestdata = regiondata.OrderBy(d => d.Datetime).LastOrDefault();
+
+                        // Markers sit at the centre of the country's bounding box rather than at the
+                        // coordinates in the report, giving one marker per country.
+                        latestdata.Lat = country.BoundingBox.Center.Latitude;
+                        latestdata.Lon = country.BoundingBox.Center.Longitude;
+
+                        // Longitude is forced negative for the region named "US", placing the
+                        // marker in the western hemisphere whatever the bounding box centre gives.
+                        if (latestdata.CountryRegions.EqualCaseInvariant("US"))
+                            latestdata.Lon = -Math.Abs(latestdata.Lon);
+
+                        latestdata.Symbol = "cMap80p";
+                        // History keeps only rows with at least one confirmed case, so days before the
+                        // first case are not plotted and do not feed the growth percentages.
+                        latestdata.History = _data.Where(d => d.Key == latestdata.Key && d.Confirmed > 0)
+                            .Select(d => new Tuple<DateTime, int, int, int, double, double, double>(d.Datetime, d.Confirmed, d.Recovered, d.Deaths, 0, 0, 0))
+                            .ToList();
+
+                        CalcDayCaseValues(latestdata);
+                        latestdata.Color1 = CalcColor(latestdata);
+                        // Halved so the markers are between 50 and 225 rather than 100 to 450.
+                        latestdata.Size1 = CalcSize(latestdata) / 2;
+                        latestdata.Flagstyle = 2;
+                        latestdata.Flags = (int)WaypointEx.WaypointOptions.CalloutText | (int)WaypointEx.WaypointOptions.Visible | (int)WaypointEx.WaypointOptions.MoreData;
+
+                        var wp = new WaypointEx(latestdata, null) { LegendFile = "cMap80p" };
+
+                        wp.MoreData = new MoreData()
+                        {
+                            XYData = GetCurveData(latestdata),
+                            XYSettings = new DiagranSettings() { Showmenu = false, XAxisMode = XAxisMode.Day, YAxisMode = YAxisMode.Default },
+                            DetailsMoreDataFunc = d => new MoreInfoCovid(d),
+                        };
+
+                        waypoints.Add(wp);
+                    }
+
+                    // The marker list is replaced in one call after all countries are built, then a
+                    // render is requested so the map redraws.
+                    _iconRenderer.ClearAll();
+                    _iconRenderer.AddMarks(waypoints.ToArray());
+                    _renderer.Invalidate();
+                    _mapControl.RenderLoopController(eRenderLoopFlags.Render);
                 }
-
-                // The marker list is replaced in one call after all countries are built, then a
-                // render is requested so the map redraws.
-                _iconRenderer.ClearAll();
-                _iconRenderer.AddMarks(waypoints.ToArray());
-                _renderer.Invalidate();
-                _mapControl.RenderLoopController(eRenderLoopFlags.Render);
             });
         }
 
