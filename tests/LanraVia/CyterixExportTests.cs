@@ -59,5 +59,33 @@ namespace Tests.LanraVia
                 Assert.Equal(new byte[] { 1, 2, 3 }, theme.GetStyleIconPoi(poi));
             }
         }
+
+        [Fact]
+        public void MarksAddedToAnExistingMapTakeIdsNoLineHas()
+        {
+            var file = Path.Combine(_dir, "extend.cyterix");
+            var map = new MapItem { Name = "extend", Info = "", Source = "QV", Flags = 1, Datetime = DateTime.UtcNow, Layer = 99, Url = "extend.cyterix" };
+            var tour = new TrackEx(new Track { Name = "Tour", Color1 = -1, Color2 = -1, Flagstyle = 2 }, null);
+            tour.Track.AddPoint(new Trackpoint { Lat = 47.5, Lon = 11.1 });
+            using (var vm = new VectorMap(new SQLiteConnectionEx(file)))
+            {
+                vm.CreateNewWithMarkex(map);
+                vm.AddWaypoint(new Waypoint { Name = "Hut", Lat = 47.5, Lon = 11.1, Symbol = "hut", Flagstyle = 2 }, new byte[] { 1 });
+                vm.AddMarkex(tour);
+                vm.FinalizeNewMapWithMarkex((m, s, p) => true);
+            }
+
+            using (var vm = new VectorMap(new SQLiteConnectionEx(file)))
+            {
+                vm.CreateNewWithMarkex(map, false);
+                vm.AddWaypoint(new Waypoint { Name = "Inn", Lat = 47.6, Lon = 11.2, Symbol = "hut", Flagstyle = 2 }, new byte[] { 1 });
+            }
+
+            using (var vm = new VectorMap(new SQLiteConnectionEx(file)))
+            {
+                vm.OpenForRead();
+                Assert.NotEqual(vm.GetLinesByLabel("Tour").Single().Id, vm.GetPoisByLabel("Inn").Single().Id);
+            }
+        }
     }
 }

@@ -37,8 +37,9 @@ namespace LanraVia.Cyterix
 			{
 				CheckVersion(null);
 				_styleTags = GetAllStyles().ToList();
-				 // Continues from the largest poi id only. Line ids are not checked.
+				 // Continues from the largest poi or line id, as pois and lines share one numbering.
 				 _id = _connection.ExecuteScalar<int>("SELECT MAX(Id) FROM Pois");
+				_id = Math.Max(_id, _connection.ExecuteScalar<int>("SELECT MAX(Id) FROM Lines"));
 				_styleId = _connection.ExecuteScalar<int>("SELECT MAX(Id) FROM Styles");
 			}
 		}
