@@ -124,6 +124,34 @@ namespace Tests.Jobs
             }
         }
 
+        // A project whose map window was saved showing the globe (a project opened, or the session
+        // restored at start) opens that window as the globe with its Globe button checked, and
+        // leaves the setting for new map windows as the user left it.
+        [Fact]
+        public async Task AProjectSavedShowingTheGlobeOpensItsMapWindowAsTheGlobe()
+        {
+            var window = QvxApp.MapsManager[0];
+            var project = ProjectManagerControl.CurrentProject;
+            var globe = QvxApp.Settings.Maps.ShowInMap.Globe;
+            ProjectEx Saved(Worldmodes mode) => new ProjectEx(new Project { Name = "Globe" }, null, new List<ProjectItem> { new ProjectItem { MapwindowIndex = 0, Coordinate = Map(window).Center, Alt = Map(window).AltWorld, Worldmode = mode } }, QvxApp.DatabaseFactory);
+            try
+            {
+                await program.OnUi(() => QvxApp.MapsManager.CreateProject(Saved(Worldmodes.Globe)));
+                Assert.Equal(Worldmodes.Globe, Map(window).Worldmode);
+                Assert.True(window.Globe3DCheckButton.Checked);
+                Assert.Equal(globe, QvxApp.Settings.Maps.ShowInMap.Globe);
+            }
+            finally
+            {
+                await program.OnUi(async () =>
+                {
+                    await QvxApp.MapsManager.CreateProject(Saved(Worldmodes.Flat));
+                    ProjectManagerControl.CurrentProject = project;
+                    QvxApp.Settings.Maps.ShowInMap.Globe = globe;
+                });
+            }
+        }
+
         // Save cursor as waypoint (the toolbar's, a licensed edition's; what it runs) in a new map
         // window: with no cursor set it opens nothing; with the cursor where a click puts it, it
         // opens the new waypoint there.

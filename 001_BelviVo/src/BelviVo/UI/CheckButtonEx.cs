@@ -62,13 +62,13 @@ namespace BelviVo.UI
 
         public bool IsChecked => Checked;
         /// <summary>
-        /// Sets the state without calling the action, because Button is updated after Checked
-        /// changes and the handler finds the two still differ.
+        /// Sets the state without calling the action, because Button is updated before Checked
+        /// changes and the handler finds the two already match.
         /// </summary>
         public void SetCheckedSilently(bool c)
         {
-            Checked = c;
             if (Button != null) Button.Checked = c;
+            Checked = c;
         }
 
         /// <summary>
