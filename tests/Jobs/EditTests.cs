@@ -346,6 +346,34 @@ namespace Tests.Jobs
             });
         }
 
+        // Edit › Rename of a database as the explorer's Add dialog makes it from its view model:
+        // its file takes the new name.
+        [Fact]
+        public async Task RenameOfANewDatabaseRenamesItsFile()
+        {
+            await program.OnUi(async () =>
+            {
+                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
+                var renamed = Path.Combine(QvxApp.DbRoot, vm.Name + " renamed.qvf");
+                SelectInList(FileEx.Create(vm, QvxApp.DatabaseFactory).MarkExFirstItem);
+                UserAnswers.NextDialog(d =>
+                {
+                    d.Children.OfType<TextBox>().Single().Text = vm.Name + " renamed";
+                    d.DefaultButton.PerformClick();
+                });
+                try
+                {
+                    QvxApp.CommandManager.RenameCommand.Execute();
+
+                    await Until(() => File.Exists(renamed));
+                }
+                finally
+                {
+                    UserAnswers.Clear();
+                }
+            });
+        }
+
         // Edit › Delete of a folder: its databases go, a database in a folder whose name only
         // starts with the same name stays.
         [Fact]

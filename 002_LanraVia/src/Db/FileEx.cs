@@ -27,9 +27,9 @@ namespace LanraVia.Db
             return new Selection {dfe as IMarkEx};
         }
 
-        public static Selection Create(ViewModel viewmodel)
+        public static Selection Create(ViewModel viewmodel, IDbOperations dboperations)
         {
-            var dfe = new FileEx(new FileItem {Source = viewmodel.Path, Name = viewmodel.Name, Properties = new FileProperties(viewmodel.Path)}, viewmodel, null);
+            var dfe = new FileEx(new FileItem {Source = viewmodel.Path, Name = viewmodel.Name, Properties = new FileProperties(viewmodel.Path)}, viewmodel, dboperations);
             return new Selection {dfe as IMarkEx};
         }
 

@@ -122,7 +122,7 @@ namespace BelviVo.Import
                     m.Save(true);
                 }
                 
-                return new FileEx(db, vm, null);
+                return new FileEx(db, vm, QvxApp.DatabaseFactory);
             }
             catch (Exception)
             {

@@ -41,7 +41,7 @@ namespace BelviVo.UI.Xplorer.Dialogs
                 var viewmodel = QvxApp.DatabaseFactory.OpenDatabase(path);
                 foreach (var table in tables.NewTableNames)
                     viewmodel.GetOrCreateCategorie(table.Value, table.Key, out _);
-                created = FileEx.Create(viewmodel);
+                created = FileEx.Create(viewmodel, QvxApp.DatabaseFactory);
             });
             dialog.HideKeepOpen();
             await dialog.ShowModalAsync();
