@@ -76,11 +76,11 @@ namespace LanraVia
                 }
 
                 long? contentLength = httpresponsemessage.Content.Headers.ContentLength;
-                // Without a Content-Length header there is no total for the percent, so the
-                // download returns false without touching the stream and without reporting to the
-                // callback.
-                if (contentLength == null) return false;
-                long total1 = contentLength.Value;
+                // Without a Content-Length header there is no total for the percent, so a download
+                // with progress returns false without touching the stream and without reporting to
+                // the callback; a plain copy needs no total.
+                if (contentLength == null && reportprogress != null) return false;
+                long total1 = contentLength ?? 0;
 
                 using (var stream1 = await httpresponsemessage.Content.ReadAsStreamAsync().ConfigureAwait(false))
                 {

@@ -29,5 +29,24 @@ namespace Tests.LanraVia
 
             Assert.Equal(5000, await HelperWeb.DownloadFileSize("sizes/alps.sqlitedb"));
         }
+
+        // A file whose answer comes chunked, with no length in its headers, downloaded with no
+        // progress shown: the whole body is written.
+        [Fact]
+        public async Task DownloadFileWithoutALengthWritesTheWholeBody()
+        {
+            TestServer.Instance.Files["chunked/alps.gpx"] = () =>
+            {
+                var packed = new MemoryStream();
+                using (var gzip = new GZipStream(packed, CompressionLevel.Fastest, true))
+                    gzip.Write(new byte[5000]);
+                packed.Position = 0;
+                return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StreamContent(new GZipStream(packed, CompressionMode.Decompress)) };
+            };
+            var dest = new MemoryStream();
+
+            Assert.True(await HelperWeb.DownloadFile("chunked/alps.gpx", dest, null, false));
+            Assert.Equal(5000, dest.Length);
+        }
     }
 }
