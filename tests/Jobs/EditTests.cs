@@ -346,23 +346,30 @@ namespace Tests.Jobs
             });
         }
 
-        // Edit › Rename of a database as the explorer's Add dialog makes it from its view model:
-        // its file takes the new name.
+        // Edit › Rename of a database that the explorer's Add dialog has just made in a folder: its
+        // file takes the new name.
         [Fact]
         public async Task RenameOfANewDatabaseRenamesItsFile()
         {
             await program.OnUi(async () =>
             {
-                var (vm, huts, wps) = NewDbWithWaypoints("Huts", "Hut");
-                var renamed = Path.Combine(QvxApp.DbRoot, vm.Name + " renamed.qvf");
-                SelectInList(FileEx.Create(vm, QvxApp.DatabaseFactory).MarkExFirstItem);
-                UserAnswers.NextDialog(d =>
-                {
-                    d.Children.OfType<TextBox>().Single().Text = vm.Name + " renamed";
-                    d.DefaultButton.PerformClick();
-                });
+                var name = "Huts" + Guid.NewGuid().ToString("N");
+                var renamed = Path.Combine(QvxApp.DbRoot, name + " renamed.qvf");
+                Selection created = null;
                 try
                 {
+                    UserAnswers.NextDialog(d =>
+                    {
+                        d.Children.OfType<TextBox>().First().Text = name;
+                        d.DefaultButton.PerformClick();
+                    });
+                    await global::BelviVo.UI.Xplorer.Dialogs.Add.ShowDialog(new Selection(new FolderEx(new FolderItem { Source = QvxApp.DbRoot }, QvxApp.DatabaseFactory)), s => created = s);
+                    SelectInList(created.MarkExFirstItem);
+                    UserAnswers.NextDialog(d =>
+                    {
+                        d.Children.OfType<TextBox>().Single().Text = name + " renamed";
+                        d.DefaultButton.PerformClick();
+                    });
                     QvxApp.CommandManager.RenameCommand.Execute();
 
                     await Until(() => File.Exists(renamed));
