@@ -60,6 +60,8 @@ namespace Tests.LanraVia
             }
         }
 
+        // A map of a hut and a tour, extended by an inn: the inn takes an id that the tour's line
+        // does not hold.
         [Fact]
         public void MarksAddedToAnExistingMapTakeIdsNoLineHas()
         {

@@ -37,11 +37,9 @@ namespace Tests.LanraVia
         {
             TestServer.Instance.Files["chunked/alps.gpx"] = () =>
             {
-                var packed = new MemoryStream();
-                using (var gzip = new GZipStream(packed, CompressionLevel.Fastest, true))
-                    gzip.Write(new byte[5000]);
-                packed.Position = 0;
-                return new HttpResponseMessage(HttpStatusCode.OK) { Content = new StreamContent(new GZipStream(packed, CompressionMode.Decompress)) };
+                var body = new ByteArrayContent(new byte[5000]);
+                body.Headers.ContentLength = null;
+                return new HttpResponseMessage(HttpStatusCode.OK) { Content = body };
             };
             var dest = new MemoryStream();
 
